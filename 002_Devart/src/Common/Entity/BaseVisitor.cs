@@ -1,0 +1,68 @@
+namespace Devart.Common.Entity
+{
+    /// <summary>
+    /// Gives every schema node an empty handler, so a subclass overrides only the nodes it cares
+    /// about and the rest are skipped silently.
+    /// </summary>
+    internal abstract class BaseVisitor : SchemaVisitor
+    {
+        /// <summary>
+        /// Each override does nothing and does not descend into child nodes. A subclass that needs
+        /// child nodes visited has to walk them itself.
+        /// </summary>
+        public override void Visit(LockHint lockHint) { }
+
+        public override void Visit(Wildcard wildcard) { }
+
+        public override void VisitTable(DbTableAction table) { }
+
+        public override void Visit(ColumnReference column) { }
+
+        public override void Visit(EmptyStatement statement) { }
+
+        public override void Visit(LabelNode label) { }
+
+        public override void VisitTableColumn(DbEmptyAction column) { }
+
+        public override void VisitViewColumn(DbActionNode column) { }
+
+        public override void Visit(CheckConstraintInfo constraint) { }
+
+        public override void Visit(UniqueConstraintInfo constraint) { }
+
+        public override void VisitPrimaryKey(DbVariableAction key) { }
+
+        public override void Visit(ViewReference view) { }
+
+        public override void VisitForeignKey(DbForeignKeyAction key) { }
+
+        public override void Visit(SelectList selectList) { }
+
+        public override void VisitIndex(IndexDefinition index) { }
+
+        public override void Visit(IndexDescriptor index) { }
+
+        public override void VisitProcedure(ProcedureDefinition procedure) { }
+
+        public override void VisitFunction(FunctionDefinition function) { }
+
+        public override void VisitPackage(PackageDefinition package) { }
+
+        public override void Visit(NegatedPredicate predicate) { }
+
+        public override void VisitTrigger(TriggerDefinition trigger) { }
+
+        public override void Visit(LimitClause limit) { }
+
+        public override void VisitSynonym(SynonymDefinition synonym) { }
+
+        public override void VisitComment(CommentDefinition comment) { }
+
+        public override void VisitKey(KeyDefinition key) { }
+
+        public override void VisitPartitionedIndex(PartitionedIndexDefinition index) { }
+
+        public override void VisitUniqueKey(UniqueKeyDefinition key) { }
+    }
+
+}

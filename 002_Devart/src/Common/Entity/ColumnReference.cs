@@ -1,0 +1,102 @@
+using System;
+
+namespace Devart.Common.Entity
+{
+	internal partial class ColumnReference : ViewBase, INamedReference
+	{
+		#region Constructors
+
+		/// <summary>
+		/// Instances come only from this factory method, which keeps the constructor protected so
+		/// every node is built through one path.
+		/// </summary>
+		[Obsolete("Do not use this constructor explicitly. Use DbActionFactory for creating an instance of this class.")]
+		public static ColumnReference Create()
+		{
+			return new ColumnReference();
+		}
+
+		protected ColumnReference()
+			: base(ActionKind.d)
+		{
+		}
+
+		#endregion Constructors
+
+		#region Overrides
+
+		/// <summary>
+		/// Double dispatch: the visitor overload picked at compile time is the one for
+		/// ColumnReference, so the visitor can emit column-specific SQL.
+		/// </summary>
+		public override void Execute(SchemaVisitor __paramVisitor)
+		{
+			__paramVisitor.a(this);
+		}
+
+		#endregion Overrides
+
+		#region Properties
+
+		public bool IsVisible()
+		{
+			return pv;
+		}
+
+		public void IsVisible(bool __paramValue)
+		{
+			pv = __paramValue;
+		}
+
+		public string Name()
+		{
+			return pw;
+		}
+
+		/// <summary>
+		/// Explicit interface members let generic name handling read name, schema and qualifier
+		/// without knowing the concrete node type.
+		/// </summary>
+		string INamedReference.a()
+		{
+			return Name();
+		}
+
+		public void Name(string __paramValue)
+		{
+			pw = __paramValue;
+		}
+
+		public string Schema()
+		{
+			return px;
+		}
+
+		string INamedReference.b()
+		{
+			return Schema();
+		}
+
+		public void Schema(string __paramValue)
+		{
+			px = __paramValue;
+		}
+
+		public string Qualifier()
+		{
+			return py;
+		}
+
+		string INamedReference.c()
+		{
+			return Qualifier();
+		}
+
+		public void Qualifier(string __paramValue)
+		{
+			py = __paramValue;
+		}
+
+		#endregion Properties
+	}
+}

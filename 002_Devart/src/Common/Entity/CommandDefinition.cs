@@ -1,0 +1,17 @@
+namespace Devart.Common.Entity
+{
+    /// <summary>
+    /// Base for translated statements. IsReadOnly is false unless a subclass overrides it.
+    /// </summary>
+    internal abstract class CommandDefinition
+	{
+		public abstract ReturnMode GetCommandKind();
+		public virtual bool IsReadOnly
+		{
+			get
+			{
+				return false;
+			}
+		}
+	}
+}

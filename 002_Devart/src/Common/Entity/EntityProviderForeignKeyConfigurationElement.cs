@@ -1,0 +1,50 @@
+using System.ComponentModel;
+using System.Configuration;
+
+namespace Devart.Common.Entity
+{
+  [EditorBrowsable(EditorBrowsableState.Never)]
+  public class EntityProviderForeignKeyConfigurationElement : ConfigurationElement
+  {
+    public EntityProviderForeignKeyConfigurationElement() : base()
+    {
+      // Seeds from the runtime script flags, so omitted attributes keep their current values.
+      Copy(ComponentRegistry.NameResolver().a(), this);
+    }
+
+    protected override void PostDeserialize()
+    {
+      Copy(this, ComponentRegistry.NameResolver().a());
+    }
+
+    private static void Copy(EntityProviderForeignKeyConfigurationElement source,
+      ScriptFlags target)
+    {
+      target.SetEnabled(source.Enabled);
+      // IndexCreation is stored through the flags' Visible member. The reverse Copy reads it back
+      // through GetVisible.
+      target.SetVisible(source.IndexCreation);
+    }
+
+    private static void Copy(ScriptFlags source,
+      EntityProviderForeignKeyConfigurationElement target)
+    {
+      target.Enabled = source.GetEnabled();
+      target.IndexCreation = source.GetVisible();
+    }
+
+    [ConfigurationProperty("Enabled")]
+    public bool Enabled
+    {
+      get { return ((bool)(this["Enabled"])); }
+      set { this["Enabled"] = value; }
+    }
+
+    [ConfigurationProperty("IndexCreation")]
+    public bool IndexCreation
+    {
+      get { return ((bool)(this["IndexCreation"])); }
+      set { this["IndexCreation"] = value; }
+    }
+  }
+}

@@ -1,0 +1,69 @@
+using System.ComponentModel;
+using System.Configuration;
+
+namespace Devart.Common.Entity
+{
+  [EditorBrowsable(EditorBrowsableState.Never)]
+  public class EntityProviderCodeFirstConfigurationSection : ConfigurationElement
+  {
+    public EntityProviderCodeFirstConfigurationSection()
+    {
+      // The constructor seeds the element from the shared options object, so attributes left out
+      // of the config file keep the values already in effect.
+      Assign(ComponentRegistry.QueryCache(), this);
+    }
+
+    /// <summary>
+    /// PostDeserialize runs after the element's attributes are read, so the values are copied back
+    /// only once the configuration has been loaded.
+    /// </summary>
+    protected override void PostDeserialize()
+    {
+      Assign(this, ComponentRegistry.QueryCache());
+    }
+
+    /// <summary>
+    /// The section property names and the option setters are paired by position, not by name. Keep
+    /// this method and the reverse Assign in step, or a round trip will move values between
+    /// options.
+    /// </summary>
+    private static void Assign(EntityProviderCodeFirstConfigurationSection source, ScriptOptions target)
+    {
+      target.SetQuoteIdentifiers(source.AddTableNameInDefaultIndexName);
+      target.SetDropIfExists(source.DisableIndexQuoting);
+      target.SetIncludeSchema(source.RemoveSchemaFromDefaultConstraintName);
+    }
+
+    private static void Assign(ScriptOptions source, EntityProviderCodeFirstConfigurationSection target)
+    {
+      target.AddTableNameInDefaultIndexName = source.GetQuoteIdentifiers();
+      target.DisableIndexQuoting = source.GetDropIfExists();
+      target.RemoveSchemaFromDefaultConstraintName = source.GetIncludeSchema();
+    }
+
+    /// <summary>
+    /// The bool cast in the getter needs the seeded value to be present. The attribute declares no
+    /// default of its own.
+    /// </summary>
+    [ConfigurationProperty("AddTableNameInDefaultIndexName")]
+    public bool AddTableNameInDefaultIndexName
+    {
+      get { return (bool)base["AddTableNameInDefaultIndexName"]; }
+      set { base["AddTableNameInDefaultIndexName"] = value; }
+    }
+
+    [ConfigurationProperty("DisableIndexQuoting")]
+    public bool DisableIndexQuoting
+    {
+      get { return (bool)base["DisableIndexQuoting"]; }
+      set { base["DisableIndexQuoting"] = value; }
+    }
+
+    [ConfigurationProperty("RemoveSchemaFromDefaultConstraintName")]
+    public bool RemoveSchemaFromDefaultConstraintName
+    {
+      get { return (bool)base["RemoveSchemaFromDefaultConstraintName"]; }
+      set { base["RemoveSchemaFromDefaultConstraintName"] = value; }
+    }
+  }
+}

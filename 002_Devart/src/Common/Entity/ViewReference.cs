@@ -1,0 +1,91 @@
+using System;
+
+namespace Devart.Common.Entity
+{
+	internal partial class ViewReference : NamedObject, INamedReference
+	{
+		#region Constructors
+
+		/// <summary>
+		/// Built only through the factory; the protected constructor passes the view-reference kind
+		/// to the base.
+		/// </summary>
+		[Obsolete("Do not use this constructor explicitly. Use DbActionFactory for creating an instance of this class.")]
+		public static ViewReference Create()
+		{
+			return new ViewReference();
+		}
+
+		protected ViewReference()
+			: base(ActionKind.l)
+		{
+		}
+
+		#endregion Constructors
+
+		#region Overrides
+
+		/// <summary>
+		/// Double dispatch to the visitor overload for ViewReference.
+		/// </summary>
+		public override void Execute(SchemaVisitor __paramVisitor)
+		{
+			__paramVisitor.a(this);
+		}
+
+		#endregion Overrides
+
+		#region Properties
+
+		public string Name()
+		{
+			return qb;
+		}
+
+		/// <summary>
+		/// Explicit members expose name, schema and qualifier through INamedReference so callers
+		/// can treat every named node alike.
+		/// </summary>
+		string INamedReference.a()
+		{
+			return Name();
+		}
+
+		public void Name(string __paramValue)
+		{
+			qb = __paramValue;
+		}
+
+		public string Schema()
+		{
+			return qc;
+		}
+
+		string INamedReference.b()
+		{
+			return Schema();
+		}
+
+		public void Schema(string __paramValue)
+		{
+			qc = __paramValue;
+		}
+
+		public string Qualifier()
+		{
+			return qd;
+		}
+
+		string INamedReference.c()
+		{
+			return Qualifier();
+		}
+
+		public void Qualifier(string __paramValue)
+		{
+			qd = __paramValue;
+		}
+
+		#endregion Properties
+	}
+}

@@ -1,0 +1,61 @@
+using Devart.Common;
+using Devart.Common.Entity;
+
+namespace Devart.Data.Oracle.Entity.Configuration
+{
+  /// <summary>
+  /// Settings for foreign key constraints in generated scripts.
+  /// </summary>
+  public class OracleEntityProviderForeignKeyConfig : DbEntityProviderConfig
+  {
+    internal OracleEntityProviderForeignKeyConfig()
+      : base()
+    { }
+
+    /// <summary>
+    /// Specifies whether to create a foreign key constraint or not.
+    /// </summary>
+    public bool Enabled
+    {
+      get
+      {
+        return ComponentRegistry.NameResolver().FKGeneration.Enabled;
+      }
+      set
+      {
+        ComponentRegistry.NameResolver().FKGeneration.Enabled = value;
+      }
+    }
+
+    /// <summary>
+    /// Specifies whether to create an index on foreign keys or not.
+    /// </summary>
+    public bool IndexCreation
+    {
+      get
+      {
+        return ComponentRegistry.NameResolver().FKGeneration.IndexCreation;
+      }
+      set
+      {
+        ComponentRegistry.NameResolver().FKGeneration.IndexCreation = value;
+      }
+    }
+
+    string _indexTablespace;
+    /// <summary>
+    /// Specifies tablespace to create fk indices in.
+    /// </summary>
+    public string IndexTablespace
+    {
+      get
+      {
+        return _indexTablespace;
+      }
+      set
+      {
+        _indexTablespace = value;
+      }
+    }
+  }
+}

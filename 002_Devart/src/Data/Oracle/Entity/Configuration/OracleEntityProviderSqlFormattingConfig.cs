@@ -1,0 +1,86 @@
+using System;
+using System.ComponentModel;
+using Devart.Common.Entity;
+
+namespace Devart.Data.Oracle.Entity.Configuration
+{
+  /// <summary>
+  /// Represents configuration settings for SQL-formatting at Code-First.
+  /// </summary>
+  public class OracleEntityProviderSqlFormattingConfig : DbEntityProviderConfig
+  {
+    /// <summary>
+    /// Internal, so instances come only from within the provider.
+    /// </summary>
+    internal OracleEntityProviderSqlFormattingConfig() : base()
+    {
+    }
+
+    /// <summary>
+    /// Indicates whether an additional space is to be printed around operators, right and left of the parentheses.
+    /// </summary>
+    public bool ExtraSpaces
+    {
+      // Nothing is stored here. The getter and setter call different members of
+      // ComponentRegistry.ContextSettings(), and the same holds for each option below.
+      get { return ComponentRegistry.ContextSettings().j(); }
+      set { ComponentRegistry.ContextSettings().e(value); }
+    }
+
+    /// <summary>
+    /// Controls the formatting of statements spanning more than one line.
+    /// </summary>
+    public bool MultilineStatements
+    {
+      get { return ComponentRegistry.ContextSettings().p(); }
+      set { ComponentRegistry.ContextSettings().d(value); }
+    }
+
+    /// <summary>
+    /// Control identation.
+    /// </summary>
+    public bool Indenting
+    {
+      get { return ComponentRegistry.ContextSettings().t(); }
+      set { ComponentRegistry.ContextSettings().c(value); }
+    }
+
+    /// <summary>
+    /// Control identation.
+    /// </summary>
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    [Obsolete("Use 'Indenting' option.", false)]
+    public bool Identation
+    {
+      // Forwards to Indenting, so the old and new names always share one value.
+      get { return Indenting; }
+      set { Indenting = value; }
+    }
+
+    /// <summary>
+    /// Controls stacking of column lists.
+    /// </summary>
+    public bool ColumnListStacking
+    {
+      get { return ComponentRegistry.ContextSettings().r(); }
+      set { ComponentRegistry.ContextSettings().b(value); }
+    }
+
+    /// <summary>
+    /// Enables the formatting.
+    /// </summary>
+    public void Enable()
+    {
+      // Turns formatting as a whole on. Disable turns it off.
+      ComponentRegistry.ContextSettings().a();
+    }
+
+    /// <summary>
+    /// Disables the formatting.
+    /// </summary>
+    public void Disable()
+    {
+      ComponentRegistry.ContextSettings().e();
+    }
+  }
+}

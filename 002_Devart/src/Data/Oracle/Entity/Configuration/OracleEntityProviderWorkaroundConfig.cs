@@ -1,0 +1,86 @@
+using System.ComponentModel;
+using Devart.Common.Entity;
+using Devart.Data.Oracle.Entity.Configuration;
+
+namespace Devart.Data.Oracle.Entity.Configuration
+{
+  /// <summary>
+  /// Each property writes through to the shared SqlDialect in ComponentRegistry, so setting one
+  /// affects the whole process.
+  /// </summary>
+  public class OracleEntityProviderWorkaroundConfig : DbEntityProviderConfig
+  {
+    internal OracleEntityProviderWorkaroundConfig()
+    {
+    }
+
+    public bool IgnoreSchemaName
+    {
+      get { return ComponentRegistry.SqlDialect.IgnoreSchemaName; }
+      set { ComponentRegistry.SqlDialect.IgnoreSchemaName = value; }
+    }
+
+    public bool IgnoreDboSchemaName
+    {
+      get { return ComponentRegistry.SqlDialect.IgnoreDboSchemaName; }
+      set { ComponentRegistry.SqlDialect.IgnoreDboSchemaName = value; }
+    }
+
+    public bool DisableQuoting
+    {
+      get { return ComponentRegistry.SqlDialect.DisableQuoting; }
+      set { ComponentRegistry.SqlDialect.DisableQuoting = value; }
+    }
+
+    public bool UseInvariantProviderManifestToken
+    {
+      get { return ComponentRegistry.SqlDialect.UseInvariantProviderManifestToken; }
+      set { ComponentRegistry.SqlDialect.UseInvariantProviderManifestToken = value; }
+    }
+
+    /// <summary>
+    /// An empty string means no explicit storage version, and reading it back then gives
+    /// string.Empty.
+    /// </summary>
+    public string ProviderManifestToken
+    {
+      get
+      {
+        if (ExplicitStorage == null)
+          return string.Empty;
+
+        return ExplicitStorage.Name;
+      }
+      set
+      {
+        if (string.IsNullOrEmpty(value))
+        {
+          ExplicitStorage = null;
+          return;
+        }
+
+        // A new version is resolved only when the token changes. It is cleared first, so a failed
+        // Resolve leaves no explicit storage and not the old one.
+        if (ExplicitStorage == null || ExplicitStorage.Name != value)
+        {
+          ExplicitStorage = null;
+          ExplicitStorage = OracleServerVersionResolver.Instance.Resolve(value);
+        }
+      }
+    }
+
+    private OracleServerVersionBase storageVersion;
+    internal OracleServerVersionBase ExplicitStorage
+    {
+      get { return storageVersion; }
+      set { storageVersion = value; }
+    }
+
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    public bool ColumnTypeCasingConventionCompatibility
+    {
+      get { return OracleEntityProviderConfig.Instance.CodeFirstOptions.ColumnTypeCasingConventionCompatibility; }
+      set { OracleEntityProviderConfig.Instance.CodeFirstOptions.ColumnTypeCasingConventionCompatibility = value; }
+    }
+  }
+}

@@ -1,0 +1,115 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Devart.Common.Entity
+{
+  /// <summary>
+  /// Stored function call expression.
+  /// </summary>
+  internal sealed class DbFunctionExpression : FunctionExpression, IMetadataWriter, INamed, TypedExpression
+  {
+    /// <summary>
+    /// Holds the function name, which ResultType returns despite its name.
+    /// </summary>
+    private string _name;
+    private string _alias;
+    private bool _nullable;
+    /// <summary>
+    /// Holds the schema, which GetSize returns despite its name.
+    /// </summary>
+    private string _schema;
+
+    private DbFunctionExpression()
+    {
+    }
+
+    /// <summary>
+    /// The constructor is private, so instances come only from Create.
+    /// </summary>
+    public static DbFunctionExpression Create()
+    {
+      return new DbFunctionExpression();
+    }
+
+    public new string ResultType()
+    {
+      return _name;
+    }
+
+    public void SetName3(string value)
+    {
+      _name = value;
+    }
+
+    /// <summary>
+    /// IMetadataWriter members route to the public setters, so both paths store into the same
+    /// fields.
+    /// </summary>
+    void IMetadataWriter.c(string value)
+    {
+      SetName3(value);
+    }
+
+    public string GetAlias()
+    {
+      return _alias;
+    }
+
+    public void SetAlias(string value)
+    {
+      _alias = value;
+    }
+
+    void IMetadataWriter.d(string value)
+    {
+      SetAlias(value);
+    }
+
+    /// <summary>
+    /// Returns the nullable flag, despite the method name.
+    /// </summary>
+    public bool GetTypeKind()
+    {
+      return _nullable;
+    }
+
+    public void SetNullable(bool value)
+    {
+      _nullable = value;
+    }
+
+    public string GetSize()
+    {
+      return _schema;
+    }
+
+    public void SetSchema(string value)
+    {
+      _schema = value;
+    }
+
+    void IMetadataWriter.e(string value)
+    {
+      SetSchema(value);
+    }
+
+    /// <summary>
+    /// Every argument is cast to ParameterReferenceExpression, so an argument of another node type
+    /// throws InvalidCastException once enumerated.
+    /// </summary>
+    public IEnumerable<ParameterReferenceExpression> GetArguments()
+    {
+      return Arguments().Select(argument => (ParameterReferenceExpression)argument);
+    }
+
+    /// <summary>
+    /// Visitors and rewriters see this node as a plain FunctionExpression, so no separate visit
+    /// method is needed for stored function calls.
+    /// </summary>
+    public override void a(VoidExpressionVisitor visitor) { visitor.VisitFunction((FunctionExpression)this); }
+
+    public override T a<T>(ExpressionVisitor<T> visitor) { return visitor.VisitFunction((FunctionExpression)this); }
+
+    public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor) { return visitor.b((FunctionExpression)this); }
+  }
+}

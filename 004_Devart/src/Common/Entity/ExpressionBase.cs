@@ -1,0 +1,11 @@
+namespace Devart.Common.Entity
+{
+	/// <summary>
+	/// Empty abstract root type.
+	/// </summary>
+	internal abstract class ExpressionBase
+	{
+		protected ExpressionBase()
+		{ }
+	}
+}

@@ -1,0 +1,31 @@
+using System.Data.Common;
+
+namespace Devart.Common.Entity
+{
+	/// <summary>
+	/// Determines constant names of EntityFacet.
+	/// </summary>
+	internal static class FacetNames
+	{
+		public static readonly string FixedLength;
+
+		public static readonly string MaxLength;
+
+		public static readonly string Nullable;
+
+		public static readonly string Precision;
+
+		public static readonly string Scale;
+
+		public static readonly string Unicode;
+		static FacetNames()
+		{
+            FacetNames.FixedLength = "FixedLength";
+            FacetNames.MaxLength = "MaxLength";
+            FacetNames.Nullable = "Nullable";
+            FacetNames.Precision = "Precision";
+            FacetNames.Scale = "Scale";
+            FacetNames.Unicode = "Unicode";
+		}
+	}
+}

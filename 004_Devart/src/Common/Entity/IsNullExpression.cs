@@ -1,0 +1,31 @@
+namespace Devart.Common.Entity
+{
+  /// <summary>
+  /// IS NULL test on a single operand.
+  /// </summary>
+  internal class IsNullExpression : UnaryExpression
+  {
+    public IsNullExpression(ExpressionNode operand)
+      : base(DbExpressionKind.IsNull, operand)
+    {
+    }
+
+    public override void Accept(VoidExpressionVisitor visitor)
+    {
+      visitor.VisitIsNull(this);
+    }
+
+    public override T Accept<T>(ExpressionVisitor<T> visitor)
+    {
+      return visitor.VisitIsNull(this);
+    }
+
+    /// <summary>
+    /// Rewriting visitors may return a different node in place of this one.
+    /// </summary>
+    public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
+    {
+      return visitor.Visit(this);
+    }
+  }
+}

@@ -1,0 +1,22 @@
+namespace Devart.Common.Entity
+{
+  internal interface ISqlWriter
+  {
+    void Append(EntityDbCommand command);
+
+    void Reset();
+  }
+
+  /// <summary>
+  /// A factory is itself a writer. Begin returns a writer for the given connection.
+  /// </summary>
+  internal interface IWriterFactory : ISqlWriter
+  {
+    ISqlWriter Begin(DbConnectionBase connection);
+  }
+
+  internal interface SqlFragment
+  {
+    void Visit(IndentingWriter writer, SqlGenerator generator);
+  }
+}

@@ -1,0 +1,27 @@
+namespace Devart.Common.Entity
+{
+	/// <summary>
+	/// Logical OR of two nodes; either side may be null until set, as SplitLargeCollections does.
+	/// </summary>
+	internal class OrExpression : BinaryExpression
+	{
+		public OrExpression(ExpressionNode left, ExpressionNode right) : base(DbExpressionKind.Or, left, right)
+		{
+		}
+
+		public override void Accept(VoidExpressionVisitor visitor)
+		{
+			visitor.VisitLiteral(this);
+		}
+
+		public override T Accept<T>(ExpressionVisitor<T> visitor)
+		{
+			return visitor.VisitLiteral(this);
+		}
+
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
+		{
+			return visitor.Visit(this);
+		}
+	}
+}

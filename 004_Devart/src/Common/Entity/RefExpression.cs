@@ -1,0 +1,31 @@
+namespace Devart.Common.Entity
+{
+  /// <summary>
+  /// Builds a ref from its operand.
+  /// </summary>
+  internal class RefExpression : UnaryExpression
+  {
+    public RefExpression(ExpressionNode operand)
+      : base(DbExpressionKind.Ref, operand)
+    {
+    }
+
+    public override void Accept(VoidExpressionVisitor visitor)
+    {
+      visitor.VisitRef(this);
+    }
+
+    public override T Accept<T>(ExpressionVisitor<T> visitor)
+    {
+      return visitor.VisitRef(this);
+    }
+
+    /// <summary>
+    /// Rewriting visitors may return a different node in place of this one.
+    /// </summary>
+    public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
+    {
+      return visitor.Visit(this);
+    }
+  }
+}

@@ -1,0 +1,185 @@
+#nullable disable
+using System;
+using Devart.Common.Entity;
+
+namespace Devart.Data.Oracle.Entity.Configuration
+{
+  /// <summary>
+  /// Public spatial settings for the provider. Some of them are kept in ProviderSettings and some
+  /// in fields of this object.
+  /// </summary>
+  public class OracleEntityProviderSpatialConfig : DbEntityProviderConfig
+  {
+    private SpatialServiceType spatialServiceType;
+    private double geometryTolerance;
+    private double geographyTolerance;
+    private bool preferSpatialOperators;
+    private SpatialComparisonMethod comparisonMethod;
+    private SpatialTypeNameRepresentation spatialTypeNameRepresentation;
+    private OracleSpatialEngine oracleSpatialEngine;
+    private DistanceMeasurementUnit geometryDistanceUnit;
+    private DistanceMeasurementUnit geographyDistanceUnit;
+    private AreaMeasurementUnit geometryAreaUnit;
+    private AreaMeasurementUnit geographyAreaUnit;
+    private bool readAs2D;
+
+    internal OracleEntityProviderSpatialConfig()
+    {
+      // Setting SpatialServiceType to Default here does nothing, because the field already holds
+      // its default value and the setter returns early on an equal value.
+      this.SpatialServiceType = SpatialServiceType.Default;
+      this.GeometryTolerance = 0.005;
+      this.GeographyTolerance = 0.005;
+      this.ComparisonMethod = SpatialComparisonMethod.Default;
+      this.SpatialTypeNameRepresentation = SpatialTypeNameRepresentation.OpenGisCompatibleName;
+      this.OracleSpatialEngine = OracleSpatialEngine.Default;
+    }
+
+    /// <summary>
+    /// This value is stored in the shared ProviderSettings, not in this object, so every
+    /// configuration instance sees the same value.
+    /// </summary>
+    public int GeometryDefaultSrid
+    {
+      get => ProviderSettings.a().a();
+      set => ProviderSettings.a().a(value);
+    }
+
+    public int GeographyDefaultSrid
+    {
+      get => ProviderSettings.a().b();
+      set => ProviderSettings.a().b(value);
+    }
+
+    public bool AlwaysUseGeometryDefaultSrid
+    {
+      get => ProviderSettings.a().c();
+      set => ProviderSettings.a().a(value);
+    }
+
+    public bool AlwaysUseGeographyDefaultSrid
+    {
+      get => ProviderSettings.a().d();
+      set => ProviderSettings.a().b(value);
+    }
+
+    public double PrecisionModel
+    {
+      get => ProviderSettings.a().e();
+      set => ProviderSettings.a().a(value);
+    }
+
+    public SpatialServiceType SpatialServiceType
+    {
+      get => this.spatialServiceType;
+      set
+      {
+        // Returning early on an equal value avoids replacing the global default services again.
+        if (this.spatialServiceType == value)
+          return;
+        // Each case swaps the process-wide default spatial services. The plain NetTopologySuite
+        // value and the Unsigned variant both use the reflection loader, while the Signed variant
+        // uses the type referenced directly.
+        switch (value)
+        {
+          case SpatialServiceType.Default:
+            EntitySpatialServices.RestoreDefault();
+            break;
+          case SpatialServiceType.WellKnownBinary:
+            EntitySpatialServices.SetDefault((EntitySpatialServices) Spatials.OracleWkbSpatialServices.Instance);
+            break;
+          case SpatialServiceType.WellKnownText:
+            EntitySpatialServices.SetDefault((EntitySpatialServices) Spatials.OracleWktSpatialServices.Instance);
+            break;
+          case SpatialServiceType.ExtendedWellKnownText:
+            EntitySpatialServices.SetDefault((EntitySpatialServices) Spatials.OracleExtendedWktSpatialServices.Instance);
+            break;
+          case SpatialServiceType.OracleObject:
+            EntitySpatialServices.SetDefault((EntitySpatialServices) Spatials.OracleObjectSpatialServices.Instance);
+            break;
+          case SpatialServiceType.SharpMap:
+            EntitySpatialServices.SetDefault(SharpMapServiceLoader.GetSharpMapSpatialServices());
+            break;
+          case SpatialServiceType.NetTopologySuite:
+          case SpatialServiceType.NetTopologySuiteUnsigned:
+            EntitySpatialServices.SetDefault(NetTopologySuiteServiceLoader.LoadNetTopologySuiteServices());
+            break;
+          case SpatialServiceType.NetTopologySuiteSigned:
+            EntitySpatialServices.SetDefault(NetTopologySuiteServiceLoader.GetNetTopologySuiteInstance());
+            break;
+          default:
+            throw new InvalidOperationException();
+        }
+        // The field is stored only after SetDefault succeeds, so a failed load leaves the previous
+        // setting recorded.
+        this.spatialServiceType = value;
+      }
+    }
+
+    public double GeometryTolerance
+    {
+      get => this.geometryTolerance;
+      set => this.geometryTolerance = value;
+    }
+
+    public double GeographyTolerance
+    {
+      get => this.geographyTolerance;
+      set => this.geographyTolerance = value;
+    }
+
+    public bool PreferSpatialOperators
+    {
+      get => this.preferSpatialOperators;
+      set => this.preferSpatialOperators = value;
+    }
+
+    public SpatialComparisonMethod ComparisonMethod
+    {
+      get => this.comparisonMethod;
+      set => this.comparisonMethod = value;
+    }
+
+    public SpatialTypeNameRepresentation SpatialTypeNameRepresentation
+    {
+      get => this.spatialTypeNameRepresentation;
+      set => this.spatialTypeNameRepresentation = value;
+    }
+
+    public OracleSpatialEngine OracleSpatialEngine
+    {
+      get => this.oracleSpatialEngine;
+      set => this.oracleSpatialEngine = value;
+    }
+
+    public DistanceMeasurementUnit GeometryDistanceUnit
+    {
+      get => this.geometryDistanceUnit;
+      set => this.geometryDistanceUnit = value;
+    }
+
+    public DistanceMeasurementUnit GeographyDistanceUnit
+    {
+      get => this.geographyDistanceUnit;
+      set => this.geographyDistanceUnit = value;
+    }
+
+    public AreaMeasurementUnit GeometryAreaUnit
+    {
+      get => this.geometryAreaUnit;
+      set => this.geometryAreaUnit = value;
+    }
+
+    public AreaMeasurementUnit GeographyAreaUnit
+    {
+      get => this.geographyAreaUnit;
+      set => this.geographyAreaUnit = value;
+    }
+
+    public bool ReadAs2D
+    {
+      get => this.readAs2D;
+      set => this.readAs2D = value;
+    }
+  }
+}

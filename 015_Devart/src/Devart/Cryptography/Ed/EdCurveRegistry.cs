@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+
+namespace Devart.Cryptography.Ed
+{
+  internal class EdCurveRegistry
+  {
+    public static readonly string DefaultCurveName;
+
+    private static readonly EdDomainParameters domain;
+
+    private static readonly c curve;
+
+    private static readonly NamedEdCurve ed25519;
+
+    private static readonly Dictionary<string, NamedEdCurve> curves;
+
+    static EdCurveRegistry() {
+      EdCurveRegistry.DefaultCurveName = "Ed25519";
+      EdCurveRegistry.domain = new EdDomainParameters(256, m.a(""), new FieldElementCodec());
+      EdCurveRegistry.curve = new c(EdCurveRegistry.domain, m.a(""), EdCurveRegistry.domain.a(m.a("")));
+      EdCurveRegistry.ed25519 = new NamedEdCurve(EdCurveRegistry.DefaultCurveName, EdCurveRegistry.curve, "SHA-512", new EdPointEncoding(EdCurveRegistry.domain), EdCurveRegistry.curve.a(m.a("5866666666666666666666666666666666666666666666666666666666666666"), true));
+      EdCurveRegistry.curves = new Dictionary<string, NamedEdCurve>();
+      EdCurveRegistry.Register(EdCurveRegistry.ed25519);
+    }
+
+    public static void Register(NamedEdCurve namedCurve) {
+      EdCurveRegistry.curves.Add(namedCurve.Name().ToLower(), namedCurve);
+    }
+
+    public static NamedEdCurve Find(string name) {
+      return EdCurveRegistry.curves[name.ToLower()];
+    }
+  }
+}

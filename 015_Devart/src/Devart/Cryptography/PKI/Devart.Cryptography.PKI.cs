@@ -1,0 +1,25 @@
+namespace Devart.Cryptography.PKI
+{
+	/// <summary>
+	/// Members carry explicit values, so adding a member does not renumber the others.
+	/// </summary>
+	internal enum PublicKeyAlgorithm
+	{
+		DSA = 0,
+		RSA = 1,
+		ED25519 = 2,
+	}
+	internal interface IKeyTransform
+	{
+		byte[] Transform(byte[] data);
+	}
+	internal interface IPublicKey
+	{
+		void SetParameters(byte[] first, byte[] second);
+	}
+	internal interface KeyWriter
+	{
+		void WriteNumber(global::Devart.Cryptography.Devart.Data.Oracle197064.BigNumber value);
+		void WriteBytes(byte[] data);
+	}
+}

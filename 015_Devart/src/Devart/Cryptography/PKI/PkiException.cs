@@ -1,0 +1,10 @@
+using System;
+
+namespace Devart.Cryptography.PKI
+{
+  internal class PkiException : Exception
+  {
+    public PkiException(string message) : base(message) {
+    }
+  }
+}

@@ -1,0 +1,12 @@
+namespace Devart.Cryptography.PKI
+{
+    /// <summary>
+    /// Subclasses pair a key algorithm with how its key is written.
+    /// </summary>
+    internal abstract class PublicKeyFormat
+    {
+        public abstract PublicKeyAlgorithm Algorithm();
+
+        public abstract void WriteTo(KeyWriter writer);
+    }
+}

@@ -1,0 +1,75 @@
+using E9DD99316F3B1534313011B162B1E83A;
+using Devart.Common;
+using Devart.Cryptography.Devart.Data.Oracle197064;
+using System;
+
+namespace Devart.Cryptography.PKI;
+
+internal class RsaPublicKey : PublicKeyFormat, IPublicKey
+{
+	private readonly BigNumber modulus;
+
+	private readonly BigNumber exponent;
+
+	public override PublicKeyAlgorithm Algorithm()
+	{
+		return PublicKeyAlgorithm.RSA;
+	}
+
+	public BigNumber Modulus()
+	{
+		return modulus;
+	}
+
+	public BigNumber Exponent()
+	{
+		return exponent;
+	}
+
+	public RsaPublicKey(BigNumber modulus, BigNumber exponent)
+	{
+		this.modulus = modulus;
+		this.exponent = exponent;
+	}
+
+	public void Verify(byte[] signature, byte[] expected)
+	{
+		BigNumber expectedNumber = new BigNumber(expected);
+		// A true result from k rejects the signature.
+		if (BigNumber.k(this.ApplyKey(signature), expectedNumber))
+		{
+			throw new PkiException("Failed to verify");
+		}
+	}
+
+	private BigNumber ApplyKey(byte[] data)
+	{
+		return new BigNumber(data).p(modulus, exponent);
+	}
+
+	public void VerifyPadded(byte[] signature, byte[] hash)
+	{
+		byte[] array = o.a(this.ApplyKey(signature), 1).k();
+		// The recovered bytes must be exactly the j.a prefix followed by the hash, so any other
+		// length is rejected before comparing.
+		if (array.Length != j.a.Length + hash.Length)
+		{
+			throw new PkiException("result is too short");
+		}
+		// Expected bytes are built as j.a then hash, matching the recovered layout.
+		byte[] array2 = new byte[array.Length];
+		Buffer.BlockCopy(j.a, 0, array2, 0, j.a.Length);
+		Buffer.BlockCopy(hash, 0, array2, j.a.Length, hash.Length);
+		if (ByteUtils.CompareBytes(array2, array) != 0)
+		{
+			throw new PkiException("failed to verify");
+		}
+	}
+
+	public override void WriteTo4(KeyWriter writer)
+	{
+		// Modulus is written before exponent.
+		writer.af(modulus);
+		writer.af(exponent);
+	}
+}

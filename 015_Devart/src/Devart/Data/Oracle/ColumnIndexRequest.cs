@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using Devart.Data.Oracle;
+namespace Devart.Data.Oracle
+{
+    /// <summary>
+    /// Sends command code 105 with a count and one 32-bit value per item; items must not be null.
+    /// </summary>
+    internal class ColumnIndexRequest : OracleCommand
+    {
+        private List<cc> items;
+        public ColumnIndexRequest(List<cc> items, OracleNetSession session) : base(session)
+        {
+            this.cwg = 17;
+            this.a(105);
+            this.items = items;
+        }
+
+        public override void Send()
+        {
+            base.Send();
+            OutputWriter.a();
+            OutputWriter.b(this.items.Count);
+            for (int i = 0; i < this.items.Count; i++)
+            {
+                OutputWriter.b((int) this.items[i].a);
+            }
+        }
+    }
+}

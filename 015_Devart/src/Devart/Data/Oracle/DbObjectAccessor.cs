@@ -1,0 +1,86 @@
+using System;
+using System.Reflection;
+
+using Devart.Common;
+
+namespace Devart.Data.Oracle
+{
+  /// <summary>
+  /// Named attribute access goes through GetItemByName/SetItemByName; positional access is rejected
+  /// by the index overrides below.
+  /// </summary>
+  [DefaultMember("Item")]
+  internal class DbObjectAccessor : DbObjectBase, IObjectAccessor, IObjectInstance
+  {
+    public DbObjectAccessor(string schema, OracleConnection connection)
+      : base(schema, connection)
+    {
+    }
+
+    public DbObjectAccessor(ObjectTypeInfo objectType, OracleConnection connection)
+      : base(objectType, connection)
+    {
+    }
+
+    internal DbObjectAccessor(IObjectAccessor source, OracleConnection connection, bool copy)
+      : base((IObjectInstance)source, connection, copy)
+    {
+    }
+
+    internal IObjectAccessor GetInterfaceView()
+    {
+      // The associated instance is cast to IObjectAccessor, so every attribute read, write and
+      // removal below is delegated to it.
+      return (IObjectAccessor)GetAssoc();
+    }
+
+    public object ReadAttribute(ColumnInfo3 reference)
+    {
+      return GetDotNetValue(GetInterfaceView().ReadAttribute(reference), reference);
+    }
+
+    public void WriteAttribute(ColumnInfo3 reference, object oraValue)
+    {
+      // The value is converted to the common representation using the attribute's own database
+      // type before it is stored.
+      GetInterfaceView().WriteAttribute(reference, GetCommonValue(oraValue, reference.GetDbType()));
+    }
+
+    public object ReadAttributeValue(ColumnInfo3 reference)
+    {
+      return GetDotNetValue(GetInterfaceView().ReadAttributeValue(reference), reference);
+    }
+
+    public object GetAttributeByName(string name)
+    {
+      // Unlike the name indexer, this goes through ReadAttributeValue rather than ReadAttribute.
+      return ReadAttributeValue(GetObjectType().Metadata.GetEntry(name));
+    }
+
+    public void RemoveAttribute(ColumnInfo3 reference)
+    {
+      GetInterfaceView().RemoveAttribute(reference);
+    }
+
+    protected override object GetItemByIndex(int number)
+    {
+      // Attributes have no positional indexing here; only names resolve to an attribute entry.
+      throw new InvalidOperationException();
+    }
+
+    protected override void SetItemByIndex(object value, int number)
+    {
+      throw new InvalidOperationException();
+    }
+
+    protected override object GetItemByName(string name)
+    {
+      return ReadAttribute(GetObjectType().Metadata.GetEntry(name));
+    }
+
+    protected override void SetItemByName(object value, string name)
+    {
+      WriteAttribute(GetObjectType().Metadata.GetEntry(name), value);
+    }
+  }
+}

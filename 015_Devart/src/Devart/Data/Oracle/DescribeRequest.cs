@@ -1,0 +1,765 @@
+using System;
+using System.Text;
+
+namespace Devart.Data.Oracle
+{
+	/// <summary>
+	/// Describes a named object and decodes the nested reply into a ColumnInfo2 tree.
+	/// </summary>
+	internal class DescribeRequest : OracleCommand
+	{
+		private string objectName;
+		private byte objectType;
+		private ColumnInfo2 result;
+
+		public DescribeRequest(string objectName, byte objectType, OracleNetSession session) : base(session)
+		{
+			this.a(119);
+			this.objectName = objectName;
+			this.objectType = objectType;
+		}
+
+		public override void Write()
+		{
+			base.Write();
+			byte[] bytes = ProtocolInfo.ClientNEncoding().GetBytes(objectName);
+			// An empty name gets a null marker and a zero length, so the trailing bytes write adds
+			// nothing.
+			if (bytes == null || bytes.Length == 0)
+			{
+				OutputWriter.b();
+				OutputWriter.b(0);
+			}
+			else
+			{
+				OutputWriter.a();
+				OutputWriter.b(bytes.Length);
+			}
+			OutputWriter.a(objectType);
+			OutputWriter.b(0);
+			OutputWriter.b(0);
+			OutputWriter.a(2U);
+			OutputWriter.b(bytes);
+		}
+
+		public override void Read()
+		{
+			while (true)
+			{
+				byte code = InputReader.m();
+				if (code == 4)
+				{
+					new ServerResponse(ProtocolInfo).Receive();
+					return;
+				}
+				if (code == 8)
+				{
+					InputReader.a();
+					// A non-positive count means this block has no object, so only later blocks
+					// can fill the result.
+					if (InputReader.d() <= 0)
+					{
+						continue;
+					}
+					// Each object block overwrites result, so the last one received is kept.
+					result = this.ReadObject();
+					continue;
+				}
+				OracleHelper.ThrowUnknownError(1);
+			}
+		}
+
+		/// <summary>
+		/// Marker 0 means no object, which ends a list, and 1 means an object follows; any other
+		/// value raises an error.
+		/// </summary>
+		private ColumnInfo2 ReadObject()
+		{
+			switch (InputReader.c())
+			{
+			case 0:
+				return null;
+			case 1:
+				return this.ReadObjectBody();
+			default:
+				OracleHelper.ThrowUnknownError(1);
+				return null;
+			}
+		}
+
+		private ColumnInfo2 ReadObjectBody()
+		{
+			ColumnInfo2 info = new ColumnInfo2();
+			InputReader.a();
+			info.DataType = InputReader.a();
+			InputReader.j();
+			// Only the low byte of the depth is kept; a depth of 0 means a top-level object.
+			info.Depth = (ushort)(InputReader.c() & 255);
+			// The type code picks the reader; every reader must use exactly its object's bytes, or
+			// every later field is misread.
+			switch (info.DataType)
+			{
+			case 0:
+				this.ReadUnknown(ref info);
+				break;
+			case 1:
+				this.ReadTable(ref info);
+				break;
+			case 2:
+				this.ReadView(ref info);
+				break;
+			case 3:
+				this.ReadProcedure(ref info);
+				break;
+			case 4:
+				this.ReadFunction(ref info);
+				break;
+			case 5:
+				this.ReadPackage(ref info);
+				break;
+			case 6:
+				this.ReadType(ref info);
+				break;
+			case 7:
+				this.ReadSynonym(ref info);
+				break;
+			case 8:
+				this.ReadSequence(ref info);
+				break;
+			case 9:
+				this.ReadColumn(ref info);
+				break;
+			case 10:
+				this.ReadArgument(ref info);
+				break;
+			default:
+				OracleHelper.ThrowUnknownError(301);
+				break;
+			}
+			return info;
+		}
+
+		private ColumnGroup ReadGroup()
+		{
+			switch (InputReader.c())
+			{
+			case 0:
+				return null;
+			case 1:
+				return this.ReadGroupBody();
+			default:
+				OracleHelper.ThrowUnknownError(1);
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// Only group kind 11 is accepted; any other kind raises error 301.
+		/// </summary>
+		private ColumnGroup ReadGroupBody()
+		{
+			ColumnGroup group = new ColumnGroup();
+			InputReader.a();
+			byte kind = InputReader.a();
+			InputReader.j();
+			InputReader.c();
+			if (kind != 11)
+			{
+				OracleHelper.ThrowUnknownError(301);
+			}
+			else
+			{
+				this.ReadList(ref group);
+			}
+			return group;
+		}
+
+		private void ReadUnknown(ref ColumnInfo2 info)
+		{
+			InputReader.a(18);
+			// The server charset id also decides the record length: servers with ids of 10000 or
+			// more send 6 extra bytes here.
+			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			{
+				InputReader.a(6);
+			}
+		}
+
+		private void ReadTable(ref ColumnInfo2 info)
+		{
+			byte[] nameBytes = InputReader.j();
+			if (nameBytes != null)
+			{
+				info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+			}
+			else
+			{
+				info.Name = "";
+			}
+			byte[] schemaBytes = InputReader.j();
+			if (schemaBytes != null)
+			{
+				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+			}
+			else
+			{
+				info.SchemaName = "";
+			}
+			InputReader.e();
+			InputReader.a(3);
+			InputReader.a();
+			InputReader.c();
+			InputReader.e();
+			info.DefaultValue = InputReader.j();
+			InputReader.c();
+			if (InputReader.a() != 0)
+			{
+				info.Group = this.ReadGroup();
+			}
+			InputReader.a(11);
+			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			{
+				InputReader.a(6);
+			}
+			InputReader.c();
+			InputReader.c();
+			InputReader.e();
+			InputReader.a(4);
+			InputReader.c();
+			byte[] tableBytes = InputReader.j();
+			if (tableBytes != null)
+			{
+				info.TableName = ProtocolInfo.ClientNEncoding().GetString(tableBytes, 0, tableBytes.Length);
+			}
+			else
+			{
+				info.TableName = "";
+			}
+			byte[] columnBytes = InputReader.j();
+			if (columnBytes != null)
+			{
+				info.ColumnName = ProtocolInfo.ClientNEncoding().GetString(columnBytes, 0, columnBytes.Length);
+			}
+			else
+			{
+				info.ColumnName = "";
+			}
+			InputReader.a();
+			byte[] ownerBytes = InputReader.j();
+			if (ownerBytes != null)
+			{
+				info.TypeOwner = ProtocolInfo.ClientNEncoding().GetString(ownerBytes, 0, ownerBytes.Length);
+			}
+			else
+			{
+				info.TypeOwner = "";
+			}
+			InputReader.j();
+			InputReader.j();
+			InputReader.j();
+			InputReader.a();
+			InputReader.c();
+			InputReader.a(5);
+			// Extra trailing fields are read in steps for ids of 9000, 10000 and 11000 or more.
+			if (ProtocolInfo.ServerNCharsetId() >= 9000)
+			{
+				InputReader.a(4);
+				if (ProtocolInfo.ServerNCharsetId() >= 10000)
+				{
+					InputReader.a(9);
+					if (ProtocolInfo.ServerNCharsetId() >= 11000)
+					{
+						InputReader.a();
+					}
+				}
+			}
+		}
+
+		private void ReadView(ref ColumnInfo2 info)
+		{
+			byte[] nameBytes = InputReader.j();
+			if (nameBytes != null)
+			{
+				info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+			}
+			else
+			{
+				info.Name = "";
+			}
+			byte[] schemaBytes = InputReader.j();
+			if (schemaBytes != null)
+			{
+				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+			}
+			else
+			{
+				info.SchemaName = "";
+			}
+			InputReader.e();
+			InputReader.a(4);
+			InputReader.a();
+			InputReader.c();
+			InputReader.e();
+			InputReader.a();
+			InputReader.c();
+			if (InputReader.a() != 0)
+			{
+				info.Group = this.ReadGroup();
+			}
+			InputReader.a(11);
+			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			{
+				InputReader.a(6);
+			}
+			InputReader.c();
+			InputReader.a(13);
+			if (ProtocolInfo.ServerNCharsetId() >= 9000)
+			{
+				InputReader.a(4);
+				if (ProtocolInfo.ServerNCharsetId() >= 10000)
+				{
+					InputReader.a(6);
+					if (ProtocolInfo.ServerNCharsetId() >= 11000)
+					{
+						InputReader.a();
+					}
+				}
+			}
+		}
+
+		private void ReadProcedure(ref ColumnInfo2 info)
+		{
+			// Nested procedures (depth > 0) skip 11 bytes in place of a name.
+			if (info.Depth > 0)
+			{
+				InputReader.a(11);
+			}
+			else
+			{
+				byte[] nameBytes = InputReader.j();
+				if (nameBytes != null)
+				{
+					info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+				}
+				else
+				{
+					info.Name = "";
+				}
+			}
+			byte[] schemaBytes = InputReader.j();
+			if (schemaBytes != null)
+			{
+				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+			}
+			else
+			{
+				info.SchemaName = "";
+			}
+			InputReader.e();
+			if (info.Depth == 0)
+			{
+				InputReader.a(5);
+				InputReader.c();
+				InputReader.a();
+				InputReader.a(2);
+			}
+			InputReader.c();
+			if (InputReader.a() != 0)
+			{
+				info.Group = this.ReadGroup();
+			}
+			InputReader.a(20);
+			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			{
+				InputReader.a(12);
+			}
+		}
+
+		private void ReadFunction(ref ColumnInfo2 info)
+		{
+			// Nested functions skip 12 bytes in place of a name, one more than procedures.
+			if (info.Depth > 0)
+			{
+				InputReader.a(12);
+			}
+			else
+			{
+				byte[] nameBytes = InputReader.j();
+				if (nameBytes != null)
+				{
+					info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+				}
+				else
+				{
+					info.Name = "";
+				}
+			}
+			byte[] schemaBytes = InputReader.j();
+			if (schemaBytes != null)
+			{
+				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+			}
+			else
+			{
+				info.SchemaName = "";
+			}
+			InputReader.e();
+			if (info.Depth == 0)
+			{
+				InputReader.a(6);
+				InputReader.c();
+				InputReader.a();
+				InputReader.a(2);
+			}
+			InputReader.c();
+			if (InputReader.a() != 0)
+			{
+				info.Group = this.ReadGroup();
+			}
+			InputReader.a(19);
+			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			{
+				InputReader.a(12);
+			}
+		}
+
+		private void ReadPackage(ref ColumnInfo2 info)
+		{
+			byte[] nameBytes = InputReader.j();
+			if (nameBytes != null)
+			{
+				info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+			}
+			else
+			{
+				info.Name = "";
+			}
+			byte[] schemaBytes = InputReader.j();
+			if (schemaBytes != null)
+			{
+				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+			}
+			else
+			{
+				info.SchemaName = "";
+			}
+			InputReader.e();
+			InputReader.a(7);
+			InputReader.c();
+			InputReader.a();
+			if (InputReader.c() > 0)
+			{
+				if (InputReader.a() != 0)
+				{
+					info.Group = this.ReadGroup();
+				}
+				InputReader.a(17);
+			}
+			// The second group is read only to move past its bytes; its contents are dropped.
+			if (InputReader.c() > 0)
+			{
+				if (InputReader.a() != 0)
+				{
+					this.ReadGroup();
+				}
+				InputReader.a(18);
+			}
+			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			{
+				InputReader.a(12);
+			}
+		}
+
+		private void ReadType(ref ColumnInfo2 info)
+		{
+			byte[] nameBytes = InputReader.j();
+			if (nameBytes != null)
+			{
+				info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+			}
+			else
+			{
+				info.Name = "";
+			}
+			byte[] schemaBytes = InputReader.j();
+			if (schemaBytes != null)
+			{
+				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+			}
+			else
+			{
+				info.SchemaName = "";
+			}
+			InputReader.e();
+			InputReader.a(12);
+			InputReader.a();
+			InputReader.c();
+			InputReader.c();
+			info.DefaultValue = InputReader.j();
+			InputReader.a(8);
+			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			{
+				InputReader.a(6);
+			}
+		}
+
+		private void ReadSynonym(ref ColumnInfo2 info)
+		{
+			byte[] nameBytes = InputReader.j();
+			if (nameBytes != null)
+			{
+				info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+			}
+			else
+			{
+				info.Name = "";
+			}
+			byte[] schemaBytes = InputReader.j();
+			if (schemaBytes != null)
+			{
+				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+			}
+			else
+			{
+				info.SchemaName = "";
+			}
+			InputReader.e();
+			InputReader.a(8);
+			InputReader.a();
+			InputReader.c();
+			InputReader.e();
+			byte[] tableBytes = InputReader.j();
+			if (tableBytes != null)
+			{
+				info.TableName = ProtocolInfo.ClientNEncoding().GetString(tableBytes, 0, tableBytes.Length);
+			}
+			else
+			{
+				info.TableName = "";
+			}
+			byte[] columnBytes = InputReader.j();
+			if (columnBytes != null)
+			{
+				info.ColumnName = ProtocolInfo.ClientNEncoding().GetString(columnBytes, 0, columnBytes.Length);
+			}
+			else
+			{
+				info.ColumnName = "";
+			}
+			InputReader.a(7);
+			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			{
+				InputReader.a(6);
+			}
+		}
+
+		private void ReadSequence(ref ColumnInfo2 info)
+		{
+			byte[] nameBytes = InputReader.j();
+			if (nameBytes != null)
+			{
+				info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+			}
+			else
+			{
+				info.Name = "";
+			}
+			byte[] schemaBytes = InputReader.j();
+			if (schemaBytes != null)
+			{
+				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+			}
+			else
+			{
+				info.SchemaName = "";
+			}
+			InputReader.e();
+			InputReader.a(11);
+			InputReader.a();
+			InputReader.c();
+			InputReader.e();
+			InputReader.j();
+			InputReader.j();
+			InputReader.j();
+			InputReader.j();
+			InputReader.a();
+			InputReader.c();
+			InputReader.e();
+			InputReader.a(3);
+			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			{
+				InputReader.a(6);
+			}
+		}
+
+		private void ReadColumn(ref ColumnInfo2 info)
+		{
+			InputReader.a(12);
+			InputReader.a();
+			InputReader.c();
+			info.MaxSize = InputReader.c();
+			InputReader.a();
+			info.Precision = InputReader.a();
+			byte[] schemaBytes = InputReader.j();
+			if (schemaBytes != null)
+			{
+				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+			}
+			else
+			{
+				info.SchemaName = "";
+			}
+			info.Length = InputReader.a();
+			info.Scale = InputReader.d();
+			InputReader.a();
+			byte[] tableBytes = InputReader.j();
+			if (tableBytes != null)
+			{
+				info.TableName = ProtocolInfo.ClientNEncoding().GetString(tableBytes, 0, tableBytes.Length);
+			}
+			else
+			{
+				info.TableName = "";
+			}
+			byte[] columnBytes = InputReader.j();
+			if (columnBytes != null)
+			{
+				info.ColumnName = ProtocolInfo.ClientNEncoding().GetString(columnBytes, 0, columnBytes.Length);
+			}
+			else
+			{
+				info.ColumnName = "";
+			}
+			info.DefaultValue = InputReader.j();
+			info.CharsetId = InputReader.c();
+			info.CharsetForm = InputReader.a();
+			byte[] ownerBytes = InputReader.j();
+			if (ownerBytes != null)
+			{
+				info.TypeOwner = ProtocolInfo.ClientNEncoding().GetString(ownerBytes, 0, ownerBytes.Length);
+			}
+			else
+			{
+				info.TypeOwner = "";
+			}
+			InputReader.j();
+			InputReader.j();
+			InputReader.j();
+			InputReader.c();
+			if (ProtocolInfo.ServerNCharsetId() >= 9000)
+			{
+				InputReader.a(4);
+				if (ProtocolInfo.ServerNCharsetId() >= 10000)
+				{
+					InputReader.a(7);
+					if (ProtocolInfo.ServerNCharsetId() >= 11000)
+					{
+						InputReader.a();
+					}
+				}
+			}
+		}
+
+		private void ReadArgument(ref ColumnInfo2 info)
+		{
+			InputReader.a(13);
+			InputReader.a();
+			InputReader.c();
+			InputReader.c();
+			info.MaxSize = InputReader.c();
+			InputReader.a();
+			info.Precision = InputReader.a();
+			byte[] schemaBytes = InputReader.j();
+			if (schemaBytes != null)
+			{
+				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+			}
+			else
+			{
+				info.SchemaName = "";
+			}
+			info.Length = InputReader.a();
+			info.Scale = InputReader.d();
+			InputReader.c();
+			InputReader.a();
+			info.IsNullable = InputReader.a();
+			InputReader.a();
+			info.Flags = InputReader.a();
+			info.CharsetId = InputReader.c();
+			info.CharsetForm = InputReader.a();
+			byte[] tableBytes = InputReader.j();
+			if (tableBytes != null)
+			{
+				info.TableName = ProtocolInfo.ClientNEncoding().GetString(tableBytes, 0, tableBytes.Length);
+			}
+			else
+			{
+				info.TableName = "";
+			}
+			byte[] columnBytes = InputReader.j();
+			if (columnBytes != null)
+			{
+				info.ColumnName = ProtocolInfo.ClientNEncoding().GetString(columnBytes, 0, columnBytes.Length);
+			}
+			else
+			{
+				info.ColumnName = "";
+			}
+			byte[] ownerBytes = InputReader.j();
+			if (ownerBytes != null)
+			{
+				info.TypeOwner = ProtocolInfo.ClientNEncoding().GetString(ownerBytes, 0, ownerBytes.Length);
+			}
+			else
+			{
+				info.TypeOwner = "";
+			}
+			InputReader.a();
+			InputReader.j();
+			InputReader.c();
+			if (InputReader.a() != 0)
+			{
+				info.Group = this.ReadGroup();
+				// These skips belong to the group branch, so they happen only when a group is
+				// present.
+				InputReader.a(12);
+				if (ProtocolInfo.ServerNCharsetId() >= 10000)
+				{
+					InputReader.a(6);
+				}
+			}
+			InputReader.a(3);
+			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			{
+				InputReader.a(6);
+			}
+		}
+
+		/// <summary>
+		/// Reads objects until a 0 marker; an empty list sends that marker straight away.
+		/// </summary>
+		private void ReadList(ref ColumnGroup group)
+		{
+			InputReader.a(8);
+			group.Kind = InputReader.a();
+			InputReader.c();
+			if (InputReader.a() != 0)
+			{
+				while (true)
+				{
+					ColumnInfo2 item = this.ReadObject();
+					if (item == null)
+					{
+						break;
+					}
+					group.Columns.Add(item);
+				}
+			}
+		}
+
+		public ColumnInfo2 GetResult()
+		{
+			return result;
+		}
+	}
+}

@@ -1,0 +1,177 @@
+using System;
+using System.Collections;
+using Devart.Data.Oracle;
+namespace Devart.Data.Oracle
+{
+    /// <summary>
+    /// Execute-with-fetch request with command code 94; it supports batching.
+    /// </summary>
+    internal class ExecuteQueryRequest : ExecuteRequestBase
+    {
+        public ExecuteQueryRequest(short cursorId, BindKind kind, bool flag, uint options, byte[] statement, BindParameterInfo[] bindInfos, int[] bindLengths, byte[] bindData, Hashtable bindTable, BindParameterInfo[] defineInfos, byte[] defineData, Hashtable defineTable, bool fetchFlag, int prefetch, OracleNetSession session) : base(cursorId,
+ kind, flag, options, statement, bindInfos, bindLengths, bindData, bindTable, defineInfos, defineData, defineTable, fetchFlag, prefetch, session)
+        {
+            ((OracleCommand) this).a(94);
+        }
+
+        /// <summary>
+        /// Writes the execute header in an order that depends on protocol version.
+        /// </summary>
+        protected override void WriteHeader(uint options, ushort secondaryCount, ushort primaryCount)
+        {
+            OutputWriter.a(options);
+            OutputWriter.b((int) this.cvk);
+            if (this.cvn == null || this.cvn.Length == 0)
+            {
+                OutputWriter.b();
+                OutputWriter.b(0);
+            }
+            else
+            {
+                OutputWriter.a();
+                OutputWriter.b(this.cvn.Length);
+            }
+            OutputWriter.a();
+            OutputWriter.a((uint) 13);
+            OutputWriter.b();
+            OutputWriter.b();
+            OutputWriter.a((uint) 0);
+            // With option bit 0x8000, the count field and Int32.MaxValue are sent; otherwise 0 and
+            // 0x7FF8.
+            if ((options & 0x8000U) != 0)
+            {
+                if (this.cvo == BindKind.b)
+                {
+                    OutputWriter.a(this.cvr);
+                }
+                else
+                {
+                    OutputWriter.a((uint) 0);
+                }
+                OutputWriter.a((uint) Int32.MaxValue);
+            }
+            else
+            {
+                OutputWriter.a((uint) 0);
+                OutputWriter.a((uint) 0x7FF8);
+            }
+            if (primaryCount > 0)
+            {
+                OutputWriter.a();
+            }
+            else
+            {
+                OutputWriter.b();
+            }
+            OutputWriter.b((int) primaryCount);
+            OutputWriter.c(5);
+
+            if (this.ProtocolInfo.ProtocolVersion >= 7)
+            {
+                if (secondaryCount > 0)
+                {
+                    OutputWriter.a();
+                }
+                else
+                {
+                    OutputWriter.b();
+                }
+                OutputWriter.b((int) secondaryCount);
+                if (this.ProtocolInfo.ProtocolVersion >= 10)
+                {
+                    OutputWriter.a((uint) 0);
+                    OutputWriter.b();
+                    OutputWriter.a();
+                    if (this.ProtocolInfo.ProtocolVersion >= 11)
+                    {
+                        OutputWriter.c(5);
+                        if (this.ProtocolInfo.ProtocolVersion >= 13)
+                        {
+                            // From version 13, option bit 0x4000 writes 1 followed by the count
+                            // when the count is above 1; otherwise 0.
+                            if ((options & 0x4000U) != 0)
+                            {
+                                OutputWriter.a((byte) 1);
+                                if (this.cvr > 1)
+                                {
+                                    OutputWriter.a(this.cvr);
+                                }
+                                else
+                                {
+                                    OutputWriter.a((byte) 0);
+                                }
+                            }
+                            else
+                            {
+                                OutputWriter.a((byte) 0);
+                                OutputWriter.a((byte) 0);
+                            }
+                            OutputWriter.a((byte) 0);
+                        }
+                    }
+                }
+            }
+            OutputWriter.b(this.cvn);
+            OutputWriter.b((options & 1) == 0 ? 0 : 1);
+            // Bind kinds i and j always send an iteration count of 1.
+            if (this.cvo != BindKind.i && this.cvo != BindKind.j)
+            {
+                OutputWriter.b((int) this.cvr);
+            }
+            else
+            {
+                OutputWriter.b(1);
+            }
+            OutputWriter.c(5);
+            if (this.cvo == BindKind.b)
+            {
+                OutputWriter.a((uint) 1);
+                OutputWriter.a((uint) 0);
+                OutputWriter.a((uint) 0x8000);
+            }
+            else
+            {
+                OutputWriter.a((uint) 0);
+                OutputWriter.a((uint) 0);
+                if (this.ProtocolInfo.ProtocolVersion >= 13)
+                {
+                    // From version 13 the 0x4000 option is mirrored into this flags word alongside
+                    // 0x8000.
+                    int flags = 0x8000;
+                    if ((options & 0x4000U) != 0)
+                    {
+                        flags |= 0x4000;
+                    }
+                    this.OutputWriter.a((uint) flags);
+                }
+                else
+                {
+                    OutputWriter.a((uint) 0);
+                }
+            }
+            OutputWriter.a((uint) 0);
+            OutputWriter.a((uint) 0);
+            OutputWriter.a((uint) 0);
+        }
+
+        public override void Prepare()
+        {
+            base.Prepare();
+            // With data in cvw, ab is set to one less than aa; otherwise it is -1.
+            if (this.cvw != null && this.cvw.Length != 0)
+            {
+                this.ab = this.aa - 1;
+                return;
+            }
+            this.ab = -1;
+        }
+
+        public override bool SupportsBatch
+        {
+            get
+            {
+                return true;
+            }
+        }
+    }
+}

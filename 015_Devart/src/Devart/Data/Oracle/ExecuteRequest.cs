@@ -1,0 +1,198 @@
+using System.Text;
+using Devart.Data.Oracle;
+namespace Devart.Data.Oracle
+{
+    /// <summary>
+    /// Execute request with command code 98 for an existing cursor. Receive fills Columns when the
+    /// server sends a describe.
+    /// </summary>
+    internal class ExecuteRequest : OracleCommand
+    {
+        private byte[] data;
+        private short cursorId;
+        private BindParameterInfo[] columns;
+        public ExecuteRequest(short cursorId, byte[] data, OracleNetSession session) : base(session)
+        {
+            this.a(98);
+            this.data = data;
+            this.cursorId = cursorId;
+        }
+
+        public override void Send()
+        {
+            base.Send();
+            OutputWriter.a((byte) 7);
+            OutputWriter.b((int) this.cursorId);
+            // Empty or null data writes a null marker and zero length; otherwise a present marker
+            // and the byte count. The payload itself is written last.
+            if (this.data == null || this.data.Length == 0)
+            {
+                OutputWriter.b();
+                OutputWriter.b(0);
+            }
+            else
+            {
+                OutputWriter.a();
+                OutputWriter.b(this.data.Length);
+            }
+            OutputWriter.a((uint) 2);
+            OutputWriter.a(true);
+            OutputWriter.a(true);
+            OutputWriter.b(this.data);
+        }
+
+        public override void Receive()
+        {
+            bool done = false;
+            while (!done)
+            {
+                // Dispatches on a peeked tag byte. Tag 8 carries column descriptions, 4 is a
+                // status or error reply that ends the call, 9 ends normally, and any other tag
+                // throws.
+                switch (InputReader.m())
+                {
+                    case 8:
+                        {
+                            InputReader.a();
+                            this.ReadColumns(false);
+                            break;
+                        }
+
+                    case 4:
+                        {
+                            ServerResponse response = new ServerResponse(this.ProtocolInfo);
+                            response.Receive();
+                            // Returns right after the status reply; ServerResponse throws on a
+                            // nonzero error code other than 1403.
+                            return;
+                        }
+
+                    case 9:
+                        {
+                            InputReader.a();
+                            done = true;
+                            break;
+                        }
+
+                    default:
+                        {
+                            OracleHelper.ThrowUnknownError(1);
+                            break;
+                        }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The field counts read after the columns grow with protocol version. The flag argument is
+        /// not used.
+        /// </summary>
+        public void ReadDescribe(bool flag)
+        {
+            InputReader.e();
+            this.ReadColumns(true);
+            InputReader.j();
+            if (this.ProtocolInfo.ProtocolVersion >= 9)
+            {
+                InputReader.e();
+                InputReader.e();
+                if (this.ProtocolInfo.ProtocolVersion >= 10)
+                {
+                    InputReader.e();
+                    InputReader.e();
+                    if (this.ProtocolInfo.ProtocolVersion >= 11)
+                    {
+                        InputReader.j();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// When hasPrefix is set, an extra byte follows a nonzero count; with count zero, nothing
+        /// more is read.
+        /// </summary>
+        public void ReadColumns(bool hasPrefix)
+        {
+            // Replaces any earlier column list; a count of zero leaves an empty array.
+            ushort count = InputReader.c();
+            if (hasPrefix && count > 0)
+            {
+                InputReader.a();
+            }
+            this.columns = new BindParameterInfo[(int) count];
+            for (int index = 0; index < count; index++)
+            {
+                OracleBindMessage bind = new OracleBindMessage(this.ProtocolInfo);
+                bind.ReadBind(ref this.columns[index]);
+                byte nullable = InputReader.a();
+                InputReader.a();
+                byte[] nameBytes = InputReader.j();
+                // The column name is decoded without a null check, unlike schema and type name.
+                this.columns[index].cwf = this.ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
+                byte[] schemaBytes = InputReader.j();
+                string schema = null;
+                if (schemaBytes != null)
+                {
+                    schema = this.ProtocolInfo.ClientNEncoding.GetString(schemaBytes, 0, schemaBytes.Length);
+                }
+                byte[] typeNameBytes = InputReader.j();
+                string typeName = null;
+                if (typeNameBytes != null)
+                {
+                    typeName = this.ProtocolInfo.ClientNEncoding.GetString(typeNameBytes, 0, typeNameBytes.Length);
+                }
+                // The qualified type name is set only when a schema is present. The type name may
+                // still be null, in which case it is passed to NameUtil.e as null.
+                if (schema != null)
+                {
+                    this.columns[index].v = NameUtil.e(schema) + "." + NameUtil.e(typeName);
+                }
+                this.columns[index].j = nullable != 0;
+                if (this.ProtocolInfo.ProtocolVersion >= 9)
+                {
+                    InputReader.c();
+                    if (this.ProtocolInfo.ProtocolVersion >= 12)
+                    {
+                        // From protocol version 12 a code selects the column data kind. Unknown
+                        // codes fall back to ColumnDataType.a.
+                        switch (InputReader.e())
+                        {
+                            case 16:
+                                {
+                                    this.columns[index].ae = ColumnDataType.b;
+                                    break;
+                                }
+
+                            case 48:
+                                {
+                                    this.columns[index].ae = ColumnDataType.d;
+                                    break;
+                                }
+
+                            case 80:
+                                {
+                                    this.columns[index].ae = ColumnDataType.c;
+                                    break;
+                                }
+
+                            default:
+                                {
+                                    this.columns[index].ae = ColumnDataType.a;
+                                    break;
+                                }
+                        }
+                    }
+                }
+            }
+        }
+
+        public BindParameterInfo[] Columns
+        {
+            get
+            {
+                return this.columns;
+            }
+        }
+    }
+}

@@ -1,0 +1,1447 @@
+namespace Devart.Data.Oracle
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.Text;
+    using System.Threading;
+    using Devart.Common.Devart.Data.Oracle197064;
+
+    internal class OracleStatement : StringValue
+    {
+        private static da[] ServerFunctions;
+
+        public OracleStatement(IConnectionInfo connection)
+            : base(connection)
+        {
+            this.dee = new cc(0);
+            // Hex digits used by EscapeNationalString.
+            this.y = new char[]
+            {
+                '0',
+                '1',
+                '2',
+                '3',
+                '4',
+                '5',
+                '6',
+                '7',
+                '8',
+                '9',
+                'A',
+                'B',
+                'C',
+                'D',
+                'E',
+                'F'
+            };
+            this.ddv = (OracleConnectionCore)connection;
+            this.ddu = this.ddv.cok;
+            this.w = c8.a;
+        }
+
+        /// <summary>
+        /// Wraps a cursor that already exists on the server, such as an implicit result, so it can
+        /// be fetched without Prepare.
+        /// </summary>
+        internal OracleStatement(IConnectionInfo connection, short cursor, ushort functionCode, c8 state)
+            : this(connection)
+        {
+            this.dee = new cc(cursor);
+            this.def = functionCode;
+            this.w = state;
+        }
+
+        /// <summary>
+        /// The binds, columns and occurrence data are cleared and the cursor is set back to 0 even
+        /// if releasing the cursor throws.
+        /// </summary>
+        public override void ExecuteAndReset()
+        {
+            try
+            {
+                this.ddv.ReleaseCursor(this.dee, this.UseQueryRequest(), this.ddp);
+            }
+            finally
+            {
+                this.ddi = null;
+                this.ddx = null;
+                this.ddy = null;
+                this.ddz = null;
+                this.ddw = null;
+                this.w = c8.a;
+                this.dee = new cc(0);
+            }
+        }
+
+        public override void ReleaseResources()
+        {
+        }
+
+        private int NextToken(StringBuilder text, int position, int end, ref int tokenStart)
+        {
+            tokenStart = -1;
+            bool lineComment = false;
+            bool blockComment = false;
+            bool hintComment = false;
+            bool quote = false;
+            bool dquote = false;
+            for (; position < end; position++)
+            {
+                char ch = text[position];
+                switch (ch)
+                {
+                    // Only tab and LF end a "--" comment, so with CRLF line endings the LF still
+                    // closes it.
+                    case '\t':
+                    case '\n':
+                        lineComment = false;
+                        break;
+                    case '-':
+                        if (!(blockComment || quote || dquote))
+                            if (position + 1 < end && text[position + 1] == '-')
+                                lineComment = true;
+                        break;
+                    case '/':
+                        if (!(lineComment || quote || dquote))
+                            if (position + 1 < end && text[position + 1] == '*')
+                            {
+                                blockComment = true;
+                                if (position + 2 < end && text[position + 2] == '+')
+                                {
+                                    hintComment = true;
+                                    tokenStart = position;
+                                }
+                                else
+                                    hintComment = false;
+                            }
+                        break;
+                    case '"':
+                        if (!(lineComment || blockComment || quote))
+                        {
+                            dquote = !dquote;
+                            if (dquote)
+                                tokenStart = position;
+                            else
+                                return ++position;
+                        }
+                        break;
+                    case '\'':
+                        if (!(lineComment || blockComment || dquote))
+                        {
+                            // A doubled quote inside a single-quoted literal is an escaped quote.
+                            // Both characters are skipped and the literal stays open, so 'it''s'
+                            // comes back as one token.
+                            if (quote && position + 1 < end && text[position + 1] == '\'')
+                            {
+                                position++;
+                            }
+                            else
+                            {
+                                quote = !quote;
+                                if (quote)
+                                    tokenStart = position;
+                                else
+                                    return ++position;
+                            }
+                        }
+                        break;
+                    case '*':
+                        if (!(lineComment || quote || dquote) && blockComment)
+                            if (position + 1 < end && text[position + 1] == '/')
+                            {
+                                blockComment = false;
+                                if (hintComment)
+                                {
+                                    position += 2;
+                                    return position;
+                                }
+                            }
+                        break;
+                    case ':':
+                        // While the statement kind is f (CREATE), colons are never treated as
+                        // binds, so nothing in that text is collected as a parameter.
+                        if (dec != BindKind.f && !(lineComment || blockComment || quote || dquote))
+                        {
+                            tokenStart = position++;
+                            bool escaped = false;
+                            // A bind written as :"name" runs to the closing double quote and may
+                            // contain any characters. An unclosed one runs to end.
+                            if (position < end && text[position] == '"')
+                            {
+                                escaped = true;
+                                position++;
+                            }
+                            while (position < end)
+                            {
+                                ch = text[position];
+                                if (escaped)
+                                {
+                                    if (ch == '"')
+                                    {
+                                        position++;
+                                        break;
+                                    }
+
+                                    position++;
+                                }
+                                else if (('0' <= ch && ch <= '9')
+                                     || ('A' <= ch && ch <= 'Z') || ('a' <= ch && ch <= 'z') || ch == '_' || ch == '#' || ch == '$')
+                                    position++;
+                                else
+                                    break;
+                            }
+
+                            // A colon with no name after it, such as a lone ":", is not a token
+                            // and scanning continues.
+                            if (position > tokenStart + 1)
+                                return position;
+                        }
+
+                        break;
+                    default:
+                        if (!(lineComment || blockComment || quote || dquote))
+                            if (dec == BindKind.a || dec == BindKind.e || dec == BindKind.c || dec == BindKind.d)
+                                if ('0' <= ch && ch <= '9' || ('A' <= ch && ch <= 'Z') || ('a' <= ch && ch <= 'z') || ch == '_' || ch == '$')
+                                {
+                                    tokenStart = position;
+                                    while (position < end)
+                                    {
+                                        ch = text[position];
+                                        if (!(('0' <= ch && ch <= '9') || ('A' <= ch && ch <= 'Z') || ('a' <= ch && ch <= 'z') || ch == '_' || ch == '$'))
+                                            break;
+                                        position++;
+                                    }
+
+                                    if (position > tokenStart)
+                                        return position;
+                                }
+
+                        break;
+                }
+            }
+
+            tokenStart = -1;
+            return position;
+        }
+
+        /// <summary>
+        /// Rewrites an N'...' literal in place as U'...' with every non-ASCII character as a
+        /// backslash and four hex digits. start points at the N, and length covers N through the
+        /// closing quote. Example: N'é' (é = 0xE9) becomes U'\00E9'.
+        /// </summary>
+        private void EscapeNationalString(StringBuilder sb, int start, int length)
+        {
+            // start is -1 when the literal is at the very beginning of the text and no prefix
+            // character exists.
+            if (start < 0)
+                return;
+            // Worst case every character grows to five ("\" plus four hex digits), plus one for
+            // the leading U.
+            char[] buff = new char[length * 5 + 1];
+            if (sb[start] == 'N' || sb[start] == 'n')
+                buff[0] = 'U';
+            else
+                buff[0] = 'U';
+            int index = 1;
+            for (int i = start + 1; i < start + length; i++)
+            {
+                ushort ordchar = sb[i];
+                // ASCII characters, including both quotes, are copied unchanged.
+                if (ordchar < 128)
+                {
+                    buff[index] = (char)ordchar;
+                    index++;
+                }
+                else
+                {
+                    buff[index] = '\\'; index++;
+                    buff[index] = y[ordchar >> 12]; index++;
+                    buff[index] = y[(ordchar >> 8) & 0xF]; index++;
+                    buff[index] = y[(ordchar >> 4) & 0xF]; index++;
+                    buff[index] = y[ordchar & 0xF]; index++;
+                }
+            }
+
+            if (index > 0)
+            {
+                sb.Remove(start, length);
+                sb.Insert(start, buff, 0, index);
+            }
+        }
+
+        /// <summary>
+        /// Parses sql once to set the statement kind (dec), the bind name table (ddx), the bind
+        /// occurrence list (ddy), the first-occurrence map (ddz), the optimizer hint (deg) and the
+        /// encoded text (dek). It resets the previous binding and column state first.
+        /// </summary>
+        public override void Prepare(string sql)
+        {
+            base.b(sql);
+            this.ddw = null;
+            this.ddi = null;
+            // ddx holds one entry per distinct bind name: the key used for matching and the
+            // spelling written in the SQL.
+            this.ddx = new List<KeyValuePair<string, string>>();
+            // ddy holds one entry per bind occurrence: the index into ddx, and true for the first
+            // occurrence of that name.
+            this.ddy = new List<KeyValuePair<int, bool>>();
+            this.w = c8.b;
+            // The kind starts at a so the first word is returned by NextToken and can be
+            // classified.
+            this.dec = BindKind.a;
+            this.ded = false;
+            this.deg = null;
+            int position = 0;
+            int tokenStart = -1;
+            StringBuilder text = new StringBuilder(sql);
+            string original = text.ToString();
+            int length = sql != null ? sql.Length : 0;
+            string word = "";
+            bool hasReturning = false;
+            bool kindFound = false;
+            bool afterNationalPrefix = false;
+            bool isMerge = false;
+            while (position < length)
+            {
+                position = this.NextToken(text, position, length, ref tokenStart);
+                if (tokenStart == -1)
+                    break;
+                char chFirst = text[tokenStart];
+                switch (chFirst)
+                {
+                    case ':':
+                        if (!(this.dec == BindKind.f || position <= tokenStart))
+                        {
+                            string name;
+                            // A quoted bind keeps its case and is matched without the quotes. An
+                            // unquoted one is uppercased with the invariant culture, so :abc and
+                            // :ABC are the same parameter.
+                            if (text[tokenStart + 1] == '"' && text[position - 1] == '"')
+                            {
+                                name = original.Substring(tokenStart + 2, position - tokenStart - 3);
+                                word = ":" + original.Substring(tokenStart + 1, position - tokenStart - 1);
+                            }
+                            else
+                            {
+                                name = original.Substring(tokenStart + 1, position - tokenStart - 1);
+                                name = name.ToUpper(CultureInfo.InvariantCulture);
+                                word = ":" + name;
+                            }
+
+                            int index = -1;
+                            for (int i = 0; i < this.ddx.Count; ++i)
+                            {
+                                if (this.ddx[i].Key == name)
+                                {
+                                    index = i;
+                                    break;
+                                }
+                            }
+
+                            if (index == -1)
+                            {
+                                this.ddy.Add(new KeyValuePair<int, bool>(this.ddx.Count, true));
+                                this.ddx.Add(new KeyValuePair<string, string>(name, word));
+                            }
+                            else if (isMerge || this.dec != BindKind.i && this.dec != BindKind.j)
+                                this.ddy.Add(new KeyValuePair<int, bool>(index, false));
+                        }
+
+                        break;
+                    case '\'':
+                        // An N prefix directly before a literal is only rewritten when the
+                        // national charset is UTF-16 and its id is 10000 or above. tokenStart - 1
+                        // is the prefix character.
+                        if (afterNationalPrefix && this.ddu.IsNCharUtf16() && this.ddu.ServerNCharsetId() >= 10000)
+                            this.EscapeNationalString(text, tokenStart - 1, position - tokenStart + 1);
+                        break;
+                    default:
+                        // Only the first recognised keyword sets the kind. An unknown leading word
+                        // leaves the kind at a and keeps looking at later words.
+                        if (!kindFound)
+                        {
+                            bool check = false;
+                            switch (chFirst)
+                            {
+                                case 'A':
+                                case 'a':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "ALTER")
+                                    {
+                                        this.dec = BindKind.h; kindFound = true;
+                                    }
+                                    else if (word == "AUDIT")
+                                    {
+                                        this.dec = BindKind.a; kindFound = true;
+                                    }
+                                    break;
+                                case 'B':
+                                case 'b':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "BEGIN")
+                                    {
+                                        this.dec = BindKind.i; kindFound = true;
+                                    }
+
+                                    break;
+                                case 'C':
+                                case 'c':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "CREATE")
+                                    {
+                                        this.dec = BindKind.f; kindFound = true;
+                                    }
+                                    else if (word == "CALL")
+                                    {
+                                        this.dec = BindKind.j; kindFound = true;
+                                    }
+
+                                    break;
+                                case 'D':
+                                case 'd':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "DECLARE")
+                                    {
+                                        this.dec = BindKind.j; kindFound = true;
+                                    }
+                                    else if (word == "DELETE")
+                                    {
+                                        this.dec = BindKind.d; kindFound = true; check = true;
+                                    }
+                                    else if (word == "DROP")
+                                    {
+                                        this.dec = BindKind.g; kindFound = true;
+                                    }
+
+                                    break;
+                                case 'E':
+                                case 'e':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "EXPLAIN")
+                                    {
+                                        this.dec = BindKind.a; kindFound = true;
+                                    }
+
+                                    break;
+                                case 'G':
+                                case 'g':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "GRANT")
+                                    {
+                                        this.dec = BindKind.h; kindFound = true;
+                                    }
+
+                                    break;
+                                case 'I':
+                                case 'i':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "INSERT")
+                                    {
+                                        this.dec = BindKind.e; kindFound = true; check = true;
+                                    }
+
+                                    break;
+                                case 'M':
+                                case 'm':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "MERGE")
+                                    {
+                                        // MERGE is treated as kind j, but isMerge keeps its
+                                        // repeated binds (see the occurrence rule above).
+                                        this.dec = BindKind.j; kindFound = true; isMerge = true;
+                                    }
+
+                                    break;
+                                case 'N':
+                                case 'n':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "NOAUDIT")
+                                    {
+                                        this.dec = BindKind.a; kindFound = true;
+                                    }
+
+                                    break;
+                                case 'R':
+                                case 'r':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "REVOKE")
+                                    {
+                                        this.dec = BindKind.h; kindFound = true;
+                                    }
+
+                                    break;
+                                case 'S':
+                                case 's':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "SELECT")
+                                    {
+                                        this.dec = BindKind.b; kindFound = true;
+                                    }
+
+                                    break;
+                                case 'U':
+                                case 'u':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "UPDATE")
+                                    {
+                                        this.dec = BindKind.c; kindFound = true; check = true;
+                                    }
+                                    break;
+                                case 'W':
+                                case 'w':
+                                    word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
+                                    if (word == "WITH")
+                                    {
+                                        this.dec = BindKind.b; kindFound = true;
+                                    }
+
+                                    break;
+                            }
+
+                            // For DELETE, INSERT and UPDATE the rest of the text is scanned ahead
+                            // for RETURNING and for a hint. This uses its own cursor, start, so
+                            // the outer loop still rescans those tokens and collects their binds.
+                            if (check && !hasReturning)
+                            {
+                                int start = position;
+                                while (true)
+                                {
+                                    start = this.NextToken(text, start, length, ref tokenStart);
+                                    if (tokenStart != -1)
+                                    {
+                                        chFirst = text[tokenStart];
+                                        if ((chFirst == 'R' || chFirst == 'r') && (word = original.Substring(tokenStart, start - tokenStart)).ToUpper(CultureInfo.InvariantCulture) == "RETURNING")
+                                        {
+                                            // Without protocol 8 support a RETURNING statement is
+                                            // run as a PL/SQL block (kind i, wrapped below).
+                                            // Otherwise ded marks it for returning handling.
+                                            if (!this.SupportsV8Protocol())
+                                                this.dec = BindKind.i;
+                                            else
+                                                this.ded = true;
+                                            hasReturning = true;
+                                            break;
+                                        }
+
+                                        if (chFirst == '/' && start - tokenStart > 5 && (text[tokenStart + 1] == '*' && text[tokenStart + 2] == '+'))
+                                            this.deg = original.Substring(tokenStart, start - tokenStart);
+                                    }
+                                    else
+                                        break;
+                                }
+                            }
+                        }
+
+                        break;
+                }
+
+                // afterNationalPrefix is set only when the previous token was the single character
+                // N or n. It survives only into the immediately following quote token.
+                if (position - tokenStart == 1)
+                {
+                    if (chFirst == 'N' || chFirst == 'n')
+                        afterNationalPrefix = true;
+                    else if (chFirst != '\'')
+                        afterNationalPrefix = false;
+                }
+                else
+                    afterNationalPrefix = false;
+            }
+
+            // The wrapped block turns CRLF into LF. Its text then differs from sql, so error
+            // offsets are clamped later by AdjustErrorOffset.
+            if (!this.SupportsV8Protocol() && hasReturning)
+                this.r = "begin " + text.Replace("\r\n", "\n") + "; end;";
+            else
+                this.r = text.ToString();
+            // The statement bytes are encoded once here and resent only when the cursor's cached
+            // text differs (see ExecuteStatement).
+            this.dek = this.ddu.ClientNEncoding().GetBytes(this.r);
+            // ddz[n] is the occurrence index of the first use of name n. With the example above,
+            // ddz is [0, 1].
+            this.ddz = new int[this.ddx.Count];
+            int firstIndex = 0;
+            for (int occurrence = 0; occurrence < this.ddy.Count; ++occurrence)
+            {
+                if (this.ddy[occurrence].Value)
+                {
+                    this.ddz[firstIndex] = occurrence;
+                    ++firstIndex;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Matches each supplied parameter to the parsed names and fills ddi with one slot per bind
+        /// occurrence, in the order of ddy. Throws ORA-01036 if Prepare has not run, if a name is
+        /// not in the SQL, or if fewer occurrences are covered than exist. Null parameters leave
+        /// ddi null.
+        /// </summary>
+        public override void BindParameters(BindParameterInfo[] parameters, byte[] buffer, Hashtable map)
+        {
+            this.ddi = null;
+            this.ddj = buffer;
+            this.ddk = map;
+            if (this.ddx == null || this.ddy == null)
+                throw new OracleException(1036, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("ORA01036"));
+            if (parameters != null)
+            {
+                int boundCount = 0;
+                this.ddi = new BindParameterInfo[this.ddy.Count];
+                for (int parameterIndex = 0; parameterIndex < parameters.Length; ++parameterIndex)
+                {
+                    BindParameterInfo parameter = parameters[parameterIndex];
+                    string name = parameter.cwf;
+                    // Names are normalised the same way as in Prepare: the leading colon is
+                    // dropped, a quoted name keeps its case, and others are uppercased.
+                    if (name.Length >= 1 && name[0] == ':')
+                        name = name.Substring(1);
+                    if (name.Length >= 2 && name[0] == '"' && name[name.Length - 1] == '"')
+                        name = name.Substring(1, name.Length - 2);
+                    else
+                        name = name.ToUpper(CultureInfo.InvariantCulture);
+                    int nameIndex = -1;
+                    for (int index = 0; index < this.ddx.Count; ++index)
+                    {
+                        if (this.ddx[index].Key == name)
+                        {
+                            nameIndex = index;
+                            break;
+                        }
+                    }
+
+                    if (nameIndex == -1)
+                        throw new OracleException(1036, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("ORA01036"));
+                    for (int index = 0; index < this.ddy.Count; ++index)
+                    {
+                        if (this.ddy[index].Key == nameIndex)
+                        {
+                            // The parameter's name is replaced with the spelling found in the SQL,
+                            // for example :"mixed" or :UPPER.
+                            parameter.cwf = this.ddx[this.ddy[index].Key].Value;
+                            if (this.ddy[index].Value)
+                                this.ddi[index] = parameter;
+                            else
+                                this.ddi[index].c = 0;
+                            ++boundCount;
+                        }
+                    }
+                }
+
+                // boundCount counts occurrences, not names. Every occurrence of every bind must be
+                // covered by some parameter.
+                if (boundCount < this.ddi.Length)
+                    throw new OracleException(1036, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("ORA01036"));
+            }
+        }
+
+        public override void StoreBindings(BindParameterInfo[] columns, byte[] buffer, Hashtable map)
+        {
+            this.ddw = columns;
+            this.dea = buffer;
+            this.deb = map;
+        }
+
+        /// <summary>
+        /// Describes result columns only for function code 3, the code given to implicit result
+        /// statements. Any other code clears ddw and returns null. The command timeout is switched
+        /// to ddp and always restored.
+        /// </summary>
+        public override BindParameterInfo[] FetchAll()
+        {
+            if (this.def == 3)
+            {
+                lock (this.ddu)
+                {
+                    int savedTimeout = this.ddu.CurrentTimeout();
+                    try
+                    {
+                        this.ddu.CommandTimeout(this.ddp);
+                        // Below charset id 8000, column names arrive in pages. Each reply gives
+                        // the next cursor position, and 0 ends the loop. Pages are appended in
+                        // order.
+                        if (this.ddu.ServerNCharsetId() < 8000)
+                        {
+                            this.ddw = null;
+                            ushort cursorPosition = 1;
+                            do
+                            {
+                                ServerNamesRequest request = new ServerNamesRequest(this.dee.a, "", cursorPosition, this.ddu);
+                                request.Write();
+                                request.Read();
+                                BindParameterInfo[] names = request.GetNames();
+                                if (this.ddw == null)
+                                {
+                                    this.ddw = names;
+                                }
+                                else
+                                {
+                                    BindParameterInfo[] merged = new BindParameterInfo[this.ddw.Length + names.Length];
+                                    int index = 0;
+                                    for (; index < this.ddw.Length; ++index)
+                                        merged[index] = this.ddw[index];
+                                    int target = this.ddw.Length;
+                                    for (int nameIndex = 0; nameIndex < names.Length; ++nameIndex)
+                                    {
+                                        merged[target] = names[nameIndex];
+                                        ++target;
+                                    }
+
+                                    this.ddw = merged;
+                                }
+
+                                cursorPosition = request.GetCursorPosition();
+                            }
+                            while (cursorPosition != 0);
+                        }
+                        else
+                        {
+                            // On this path, existing columns, such as those given to an implicit
+                            // result, are kept and not re-described.
+                            if (this.ddw == null)
+                            {
+                                ExecuteRequest request = new ExecuteRequest(this.dee.a, null, this.ddu);
+                                request.Send();
+                                request.Receive();
+                                this.ddw = request.Columns();
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        this.ddu.CommandTimeout(savedTimeout);
+                    }
+                }
+            }
+            else
+                this.ddw = null;
+            return this.ddw;
+        }
+
+        private bool SupportsV8Protocol()
+        {
+            return this.ddu.ProtocolVersion() >= 8;
+        }
+
+        private bool UseQueryRequest()
+        {
+            return this.SupportsV8Protocol();
+        }
+
+        /// <summary>
+        /// Runs one execute round trip under the connection lock. Exceptions are stored on the
+        /// request instead of thrown, because this may run on a worker thread. Execute rethrows
+        /// them.
+        /// </summary>
+        private void RunExecute(ExecuteRequestBase request)
+        {
+            request.a((Exception)null);
+            lock (this.ddu)
+            {
+                try
+                {
+                    try
+                    {
+                        // Pending cursor closes are flushed before a query request so that they go
+                        // out ahead of it on the wire.
+                        if (request is ExecuteQueryRequest)
+                            this.ddv.FlushCursorCloses();
+                        request.x();
+                    }
+                    catch
+                    {
+                        // If sending fails, request.z() runs before the exception propagates.
+                        request.z();
+                        throw;
+                    }
+
+                    try
+                    {
+                        request.v();
+                        if (this.dec == BindKind.b && (request.q() && this.ddw == null))
+                            this.ddw = request.h();
+                        this.x = request.t();
+                    }
+                    catch (OracleException)
+                    {
+                        // A server error marks the cursor with d.
+                        this.dee.d = true;
+                        throw;
+                    }
+                    finally
+                    {
+                        // The cursor handle is taken from the reply even on failure. A non-zero
+                        // handle remembers this SQL text so later executes can skip resending it.
+                        this.dee.a = request.r();
+                        if (this.dee.a != 0)
+                        {
+                            this.dee.e = this.r;
+                            this.def = request.m();
+                        }
+                    }
+                }
+                catch (Exception exception)
+                {
+                    request.a(exception);
+                }
+            }
+        }
+
+        /// <summary>
+        /// With ddp &gt; 0 the connection timeout is set to 0 and the work runs on a worker thread
+        /// that is waited on for ddp seconds. Example: ddp = 30 gives Join(30000). When that wait
+        /// expires, StartSession(ddp) is called and the wait continues with no limit. With ddp
+        /// &lt;= 0 the work runs inline with the connection timeout set to ddp. Either way the
+        /// previous timeout is restored, and any stored exception is rethrown after that.
+        /// </summary>
+        private void Execute(ExecuteRequestBase request, int iterations)
+        {
+            request.b((uint)iterations);
+            Thread worker = new Thread(() => this.RunExecute(request));
+            int savedTimeout = this.ddu.CurrentTimeout();
+            try
+            {
+                if (this.ddp > 0)
+                {
+                    this.ddu.CommandTimeout(0);
+                    worker.Start();
+                    if (!worker.Join(this.ddp * 1000))
+                    {
+                        this.ddu.StartSession(this.ddp);
+                        worker.Join();
+                    }
+                }
+                else
+                {
+                    this.ddu.CommandTimeout(this.ddp);
+                    this.RunExecute(request);
+                }
+            }
+            finally
+            {
+                this.ddu.CommandTimeout(savedTimeout);
+            }
+
+            if (request.s() != null)
+                throw request.s();
+        }
+
+        /// <summary>
+        /// Sends the prepared statement with the current bindings and records the counts, warnings
+        /// and row id data. Returns the negation of request.k(), and leaves the state at c so
+        /// ExecuteBatch may fetch.
+        /// </summary>
+        public override bool ExecuteStatement(int iterations, BindModes mode)
+        {
+            this.ddm = false;
+            this.ddn = "";
+            uint flags = 0;
+            if (((int)mode & 32) > 0)
+                flags = 256U;
+            if (((int)mode & 1048576) > 0)
+                flags |= 16384U;
+            // The flag for mode bit 128 is skipped when the hint already contains APPEND_VALUES.
+            if (((int)mode & 128) > 0 && (this.deg == null || this.deg.ToUpper(CultureInfo.InvariantCulture).IndexOf("APPEND_VALUES") < 0))
+                flags |= 524288U;
+            // 0 iterations is treated as 1.
+            if (iterations == 0)
+                iterations = 1;
+            bool onlyOraCmd = !this.SupportsV8Protocol();
+            ExecuteRequestBase request = this.v;
+            if (!onlyOraCmd && (this.dec != BindKind.b || this.UseQueryRequest()))
+            {
+                // With no cursor yet, a pending cursor is taken from the connection.
+                if (this.dee.a == 0)
+                {
+                    lock (this.ddu)
+                        this.dee = this.ddv.TakePendingCursor();
+                }
+
+                int passes;
+                // PL/SQL kinds (i, j) cannot be array executed, so they make one round trip per
+                // iteration with one iteration each. A query executes with 0 iterations, and its
+                // rows come from ExecuteBatch.
+                if (this.dec == BindKind.i || this.dec == BindKind.j)
+                {
+                    passes = iterations;
+                    iterations = 1;
+                }
+                else if (this.dec == BindKind.b)
+                {
+                    passes = 1;
+                    iterations = 0;
+                }
+                else
+                    passes = 1;
+                int offset = 0;
+                int rowOffset = 0;
+                for (int pass = 0; pass < passes; ++pass)
+                {
+                    byte[] statementBytes = null;
+                    uint passFlags = flags | 32U;
+                    // Statement bytes and flag 1 are sent for every query, and for other kinds
+                    // only when the cursor last ran different text.
+                    if (this.dec == BindKind.b || this.dee.e != this.r)
+                    {
+                        passFlags |= 1U;
+                        statementBytes = this.dek;
+                    }
+
+                    // An existing request is reused after all its inputs are reset. A request of
+                    // another type is replaced by an ExecuteQueryRequest.
+                    if (!(request is ExecuteQueryRequest))
+                    {
+                        this.v = new ExecuteQueryRequest(this.dee.a, this.dec, this.ded, passFlags, statementBytes, this.ddi, this.ddz, this.ddj, this.ddk, (BindParameterInfo[])null, this.dea, this.deb, false, this.ddq, this.ddu);
+                        request = this.v;
+                    }
+                    else
+                    {
+                        request.a(passFlags);
+                        request.a(statementBytes);
+                        request.a((List<cc>)null);
+                        request.a(this.ddi);
+                        request.b((BindParameterInfo[])null);
+                        request.b(this.ddj);
+                        request.a(this.ddk);
+                        request.c(this.dea);
+                        request.b(this.deb);
+                        request.a(false);
+                        request.b(false);
+                    }
+
+                    // offset and rowOffset carry over from one pass to the next, so each pass
+                    // continues where the previous one stopped.
+                    request.a(offset);
+                    request.b(rowOffset);
+                    this.Execute(request, iterations);
+                    offset = request.c();
+                    rowOffset = request.d();
+                }
+            }
+            else
+            {
+                // Older protocol path: the pending cursor is cleared and, when needed, a cursor is
+                // opened with a handshake before the execute.
+                this.ddv.ClearPendingCursor();
+                if (this.dee.a == 0 && this.dec == BindKind.b | onlyOraCmd)
+                {
+                    lock (this.ddu)
+                    {
+                        HandshakeRequest handshake = new HandshakeRequest(this.ddu);
+                        handshake.WriteHandshake();
+                        handshake.ReadHandshake();
+                        this.dee.a = handshake.GetResult();
+                    }
+                }
+
+                byte[] statementBytes = null;
+                if (this.dee.e != this.r)
+                {
+                    flags |= 1U;
+                    statementBytes = this.dek;
+                }
+
+                uint requestFlags = flags | 32U;
+                // Flag 64 is added for a query with more than one iteration.
+                if (this.dec == BindKind.b && iterations > 1)
+                    requestFlags |= 64U;
+                if (request == null)
+                {
+                    this.v = new ExecuteRequestBase(this.dee.a, this.dec, this.ded, requestFlags, statementBytes, this.ddi, this.ddz, this.ddj, this.ddk, this.ddw, this.dea, this.deb, false, this.ddq, this.ddu);
+                    request = this.v;
+                }
+                else
+                {
+                    request.a(requestFlags);
+                    request.a(statementBytes);
+                    request.a((List<cc>)null);
+                    request.a(this.ddi);
+                    request.b(this.ddw);
+                    request.b(this.ddj);
+                    request.a(this.ddk);
+                    request.c(this.dea);
+                    request.b(this.deb);
+                    request.a(false);
+                    request.b(false);
+                    // Offsets start at 0 on this path because it makes a single round trip.
+                    request.a(0);
+                    request.b(0);
+                }
+
+                this.Execute(request, iterations);
+            }
+
+            this.ddm = false;
+            this.ddn = "";
+            // Results are read according to the server function for the code the reply returned.
+            da function = this.GetServerFunction();
+            switch (function)
+            {
+                case da.d:
+                case da.f:
+                case da.j:
+                case da.c1:
+                    this.s = request.i();
+                    this.t = request.j();
+                    break;
+                case da.e:
+                    if (iterations > 0)
+                        this.dej = request.i();
+                    this.s = -1;
+                    this.t = null;
+                    break;
+                case da.x:
+                case da.y:
+                case da.ad:
+                case da.a6:
+                case da.a7:
+                case da.bn:
+                case da.bq:
+                case da.br:
+                case da.bs:
+                case da.b1:
+                case da.b2:
+                case da.b4:
+                case da.b5:
+                case da.b7:
+                case da.b8:
+                case da.c2:
+                    // For these functions a version text of "10" or above, compared as strings,
+                    // reports warning 24439.
+                    if (string.Compare(NameUtil.h(this.y().ai()), "10") >= 0)
+                    {
+                        this.ddm = true;
+                        this.ddn = "24439";
+                    }
+
+                    break;
+                default:
+                    this.s = -1;
+                    this.t = null;
+                    break;
+            }
+
+            // Error 24344 from the server is kept as a warning on ddm/ddn instead of thrown.
+            if (request.p() == 24344)
+            {
+                this.ddm = true;
+                this.ddn = Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("ORA24344");
+            }
+
+            this.u = request.l();
+            this.deh = request.n();
+            this.dei = request.o();
+            this.w = c8.c;
+            return !request.k();
+        }
+
+        private void RunFetch(ExecuteRequestBase request)
+        {
+            request.a((Exception)null);
+            lock (this.ddu)
+            {
+                try
+                {
+                    // If request.q() is true and ddq is 0, a setup message with value 5 is written
+                    // instead of request.x().
+                    if (request.q() && this.ddq == 0)
+                    {
+                        ProtocolSetupMessage message = new ProtocolSetupMessage(this.dee.a, request.i(), this.ddu);
+                        message.a(5);
+                        message.Write();
+                    }
+                    else
+                        request.x();
+                    request.v();
+                    this.dej = request.i();
+                    this.ddo = request.k();
+                }
+                catch (Exception exception)
+                {
+                    request.a(exception);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Fetches up to rowCount rows on the executed cursor. Throws ORA-24338 if the statement
+        /// has not reached state c. Uses the same timeout and worker thread scheme as Execute.
+        /// Returns the negation of request.k().
+        /// </summary>
+        public override bool ExecuteBatch(int rowCount)
+        {
+            if (this.w < c8.c)
+                throw new OracleException(24338, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("ORA24338"));
+            ExecuteRequestBase request = this.v;
+            if (request == null)
+            {
+                // A new request carries no statement text or binds, only flag 64 and the defines.
+                if (this.dec == BindKind.b && this.UseQueryRequest())
+                    this.v = new ExecuteQueryRequest(this.dee.a, this.dec, this.ded, 64U, (byte[])null, (BindParameterInfo[])null, (int[])null, this.ddj, this.ddk, this.ddw, this.dea, this.deb, true, this.ddq, this.ddu);
+                else
+                    this.v = new ExecuteRequestBase(this.dee.a, this.dec, this.ded, 64U, (byte[])null, (BindParameterInfo[])null, (int[])null, this.ddj, this.ddk, this.ddw, this.dea, this.deb, true, this.ddq, this.ddu);
+                request = this.v;
+            }
+            else
+            {
+                request.a(64U);
+                request.a((byte[])null);
+                request.a((List<cc>)null);
+                request.a((BindParameterInfo[])null);
+                request.b(this.ddw);
+                request.b(this.ddj);
+                request.a(this.ddk);
+                request.c(this.dea);
+                request.b(this.deb);
+                request.a(true);
+                request.a(0);
+                request.b(0);
+            }
+
+            request.b((uint)rowCount);
+            request.c(rowCount);
+            int savedTimeout = this.ddu.CurrentTimeout();
+            try
+            {
+                if (this.ddp > 0)
+                {
+                    this.ddu.CommandTimeout(0);
+                    Thread worker = new Thread(() => this.RunFetch(request));
+                    worker.Start();
+                    if (!worker.Join(this.ddp * 1000))
+                    {
+                        this.ddu.StartSession(this.ddp);
+                        worker.Join();
+                    }
+                }
+                else
+                {
+                    this.ddu.CommandTimeout(this.ddp);
+                    this.RunFetch(request);
+                }
+            }
+            finally
+            {
+                this.ddu.CommandTimeout(savedTimeout);
+            }
+
+            if (request.s() != null)
+                throw request.s();
+            return !request.k();
+        }
+
+        public override void AdjustErrorOffset(OracleException error)
+        {
+            // The server offset can point past the end of the text sent, for example with the
+            // wrapped RETURNING block. It is clamped to the last index. Example: length 10 and
+            // offset 15 give 9.
+            if (this.aa().Length > 0 && error.ErrorOffset() > this.aa().Length - 1)
+                error.ErrorOffset(this.aa().Length - 1);
+        }
+
+        public override bool HasNoCursor()
+        {
+            return this.dee.a == 0;
+        }
+
+        public override int GetUpdateCount()
+        {
+            return this.s;
+        }
+
+        public override long[] GetBatchCounts()
+        {
+            return this.t;
+        }
+
+        public override int GetFetchSize()
+        {
+            return 0;
+        }
+
+        public override void SetFetchSize(int size)
+        {
+        }
+
+        public override c8 GetState()
+        {
+            return this.w;
+        }
+
+        public override BindKind GetStatementKind()
+        {
+            return this.dec;
+        }
+
+        public override da GetServerFunction()
+        {
+            // Codes beyond the table map to da.a.
+            if (this.def >= OracleStatement.ServerFunctions.Length)
+                return da.a;
+            return OracleStatement.ServerFunctions[this.def];
+        }
+
+        public override int GetLastRowId()
+        {
+            return this.dej;
+        }
+
+        public override string GetServerVersionText()
+        {
+            if (this.dei != null && this.dei.Length != 0)
+                return IdFormatter.FormatPrefixed(this.dei, this.dei.Length);
+            return IdFormatter.FormatGuid(this.deh);
+        }
+
+        public short GetCursorHandle()
+        {
+            return this.dee.a;
+        }
+
+        /// <summary>
+        /// Statements are equal when their cursor handles match, so any two without a cursor
+        /// (handle 0) compare equal.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            if (!(obj is OracleStatement statement))
+                return base.Equals(obj);
+            return statement.GetCursorHandle() == this.GetCursorHandle();
+        }
+
+        public override int GetHashCode6()
+        {
+            return this.GetCursorHandle().GetHashCode();
+        }
+
+        /// <summary>
+        /// Each implicit result becomes its own statement on the returned cursor, with function
+        /// code 3, state c and its columns already set, so it can be fetched directly. Returns null
+        /// when none were returned.
+        /// </summary>
+        public override StringValue[] GetImplicitResults()
+        {
+            if (this.x == null)
+                return null;
+            StringValue[] results = new StringValue[this.x.Count];
+            for (int index = 0; index < this.x.Count; ++index)
+            {
+                OracleStatement statement = new OracleStatement((IConnectionInfo)this.y(), this.x[index].a, 3, c8.c)
+                {
+                    ddw = this.x[index].b
+                };
+                results[index] = statement;
+            }
+
+            return results;
+        }
+
+        static OracleStatement()
+        {
+            // Indexed by the function code in def. Every code not listed maps to da.a.
+            OracleStatement.ServerFunctions = new da[]
+            {
+                da.a,
+                da.b,
+                da.d,
+                da.e,
+                da.a,
+                da.a,
+                da.f,
+                da.j,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.i,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.ab,
+                da.ac,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.x,
+                da.y,
+                da.ai,
+                da.a,
+                da.ak,
+                da.al,
+                da.am,
+                da.an,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a1,
+                da.a2,
+                da.a3,
+                da.ah,
+                da.ag,
+                da.a,
+                da.a,
+                da.aa,
+                da.a,
+                da.a,
+                da.a,
+                da.c,
+                da.a,
+                da.a,
+                da.a,
+                da.a6,
+                da.a7,
+                da.a,
+                da.a9,
+                da.ba,
+                da.bb,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.bn,
+                da.a,
+                da.bp,
+                da.bq,
+                da.br,
+                da.bs,
+                da.a,
+                da.a,
+                da.bv,
+                da.bw,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.b1,
+                da.b2,
+                da.a,
+                da.b4,
+                da.b5,
+                da.a,
+                da.b7,
+                da.b8,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.cn,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.c1,
+                da.a,
+                da.a,
+                da.c2,
+                da.a,
+                da.a,
+                da.a,
+                da.a,
+                da.a
+            };
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System.ComponentModel.Design.Serialization;
+using System.Globalization;
+using System.ComponentModel.Design;
+using System.ComponentModel;
+using System;
+using System.Reflection;
+using Devart.Common.Devart.Data.Oracle197064;
+
+namespace Devart.Data.Oracle
+{
+    internal class ParameterDescriptorConverter : ExpandableObjectConverter
+	{
+		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+		{
+			if (destinationType == typeof(InstanceDescriptor))
+				return true;
+			return base.CanConvertTo(context, destinationType);
+		}
+
+		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+		{
+			if (destinationType == null)
+				throw new ArgumentException(ErrorMessages.GetString("InvalidDestinationType"));
+
+			if (destinationType == typeof(InstanceDescriptor))
+			{
+				if (value is ParameterDescriptor)
+				{
+					ParameterDescriptor descriptor = (ParameterDescriptor)value;
+
+					// The two byte arguments are always passed as zero, so precision and scale of
+					// the descriptor are never written to generated code.
+					ConstructorInfo info1 = typeof(ParameterDescriptor).GetConstructor(new Type[] { typeof(string), typeof(OracleDbType), typeof(int), typeof(byte), typeof(byte), typeof(string) });
+					if (info1 != null)
+						return new InstanceDescriptor(info1, new object[]
+                                { 
+                                    descriptor.Name, 
+                                    descriptor.OracleDbType, 
+                                    descriptor.Size,
+                                    (byte)0, 
+                                    (byte)0, 
+                                    descriptor.DateFormat
+                                });
+				}
+			}
+
+			// Values that are not a ParameterDescriptor, or have no matching constructor, fall
+			// back to the default expandable-object conversion.
+			return base.ConvertTo(context, culture, value, destinationType);
+		}
+    }
+}

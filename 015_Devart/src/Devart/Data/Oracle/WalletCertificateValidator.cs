@@ -1,0 +1,89 @@
+using System;
+using Devart.Common;
+using System.Diagnostics;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
+
+namespace Devart.Data.Oracle
+{
+  internal class WalletCertificateValidator
+  {
+    private by wallet = (by) null;
+    private string serverCertDn;
+
+    public WalletCertificateValidator(by walletStore, string expectedSubject)
+    {
+      this.wallet = walletStore;
+      this.serverCertDn = expectedSubject;
+    }
+
+    public static WalletCertificateValidator Create(SslOptions options, string expectedSubject)
+    {
+      by walletStore = new by();
+      if (options != null)
+      {
+        walletStore.a(options);
+        if (walletStore.b())
+          return new WalletCertificateValidator(walletStore, expectedSubject);
+        if (options.d() != "")
+        {
+          walletStore.b(options.d());
+          return new WalletCertificateValidator(walletStore, expectedSubject);
+        }
+      }
+      switch (OracleHelper.TraceOptions)
+      {
+        case LogLevelOptions.a:
+          walletStore.b(OracleHelper.ConnectionTag);
+          break;
+        case LogLevelOptions.b:
+          walletStore.c(OracleHelper.ConnectionTag);
+          break;
+        case LogLevelOptions.c:
+          walletStore.a();
+          break;
+        default:
+          throw new Exception("Not supported wallet method");
+      }
+      if (walletStore.b())
+        return new WalletCertificateValidator(walletStore, expectedSubject);
+      else
+        return new WalletCertificateValidator((by) null, expectedSubject);
+    }
+
+    private bool SubjectsMatch(string actual, string expected)
+    {
+      actual = string.Join("", actual.Split(new string[1]{" "}, StringSplitOptions.RemoveEmptyEntries));
+      expected = string.Join("", expected.Split(new string[1]{" "}, StringSplitOptions.RemoveEmptyEntries));
+      expected = expected.Replace("ST=", "S=");
+      return expected.Equals(actual);
+    }
+
+    public bool ValidateServerCertificate(X509Certificate certificate, SslPolicyErrors errors)
+    {
+      if (string.IsNullOrEmpty(this.serverCertDn))
+        return true;
+      bool flag = false;
+      if (this.serverCertDn != null && certificate != null)
+      {
+        string subjectName = certificate.Subject;
+        if (string.IsNullOrEmpty(subjectName))
+          return false;
+        flag = this.SubjectsMatch(subjectName, this.serverCertDn);
+      }
+      return flag;
+    }
+
+    public X509CertificateCollection Certificates
+    {
+      get
+      {
+        if (this.wallet != null)
+          return this.wallet.c();
+        else
+          return (X509CertificateCollection) null;
+      }
+    }
+  }
+}

@@ -1,0 +1,234 @@
+using System;
+using System.ComponentModel;
+using System.ComponentModel.Design.Serialization;
+using System.Globalization;
+
+namespace Devart.Data.Oracle
+{
+	#region NameConverter
+	/// <summary>
+	/// Lets a designer save a MessageAgent as a call to its (string, string) constructor, passing
+	/// Name and Address.
+	/// </summary>
+	internal class NameConverter : ExpandableObjectConverter
+	{
+		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+		{
+			if (destinationType == typeof(InstanceDescriptor))
+				return true;
+
+			return base.CanConvertTo(context, destinationType);
+		}
+
+		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+		{
+			if (destinationType == null)
+				throw new ArgumentException("Invalid destination type");
+
+			// This branch is taken only for a MessageAgent. Any other value, or any other
+			// destination type, goes to the base converter.
+			if (destinationType == typeof(InstanceDescriptor) && value is MessageAgent)
+			{
+				MessageAgent o = (MessageAgent)value;
+				Type[] typeArr = new Type[] { typeof(string), typeof(string) };
+				System.Reflection.ConstructorInfo ci = typeof(MessageAgent).GetConstructor(typeArr);
+				// If the (string, string) constructor cannot be found, the code falls back to the
+				// base conversion instead of failing.
+				if (ci != null)
+					return new InstanceDescriptor(ci, new object[] { o.Name, o.Address });
+			}
+			return base.ConvertTo(context, culture, value, destinationType);
+		}
+	}
+	#endregion
+
+	#region PartitionOptionsConverter
+	/// <summary>
+	/// Despite its name, this converter handles MessageProperties. The typeArr list must match that
+	/// constructor's parameter types exactly, in the same order.
+	/// </summary>
+	internal class PartitionOptionsConverter : ExpandableObjectConverter
+	{
+		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+		{
+			if (destinationType == typeof(InstanceDescriptor))
+				return true;
+
+			return base.CanConvertTo(context, destinationType);
+		}
+
+		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+		{
+			if (destinationType == null)
+				throw new ArgumentException("Invalid destination type");
+
+			if (destinationType == typeof(InstanceDescriptor) && value is MessageProperties)
+			{
+				MessageProperties o = (MessageProperties)value;
+				Type[] typeArr = new Type[] { typeof(int), typeof(int), typeof(int), typeof(string),
+					typeof(MessageAgent[]), typeof(string), typeof(MessageAgent), typeof(MessageState) };
+				System.Reflection.ConstructorInfo ci = typeof(MessageProperties).GetConstructor(typeArr);
+				if (ci != null)
+				{
+					// The recipients collection is copied into an array because the constructor
+					// takes a MessageAgent[]. An empty collection gives an empty array.
+					MessageAgent[] arr = new MessageAgent[o.Recipients.Count];
+					o.Recipients.CopyTo(arr, 0);
+					return new InstanceDescriptor(ci, new object[] { o.Priority, o.Expiration, o.RetryCount, o.Correlation,
+						arr, o.ExceptionQueue, o.Agent, o.MessageState });
+				}
+			}
+			return base.ConvertTo(context, culture, value, destinationType);
+		}
+	}
+	#endregion
+
+	#region NameTypeConverter
+	/// <summary>
+	/// Converts a MessageAgent to and from its name alone. Reading a string creates an agent with
+	/// only the name set, so the address is lost on a round trip.
+	/// </summary>
+	internal class NameTypeConverter : TypeConverter
+	{
+		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+		{
+			if (destinationType == typeof(InstanceDescriptor))
+				return true;
+
+			return base.CanConvertTo(context, destinationType);
+		}
+
+		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+		{
+			if (destinationType == null)
+				throw new ArgumentException("Invalid destination type");
+
+			// The value returned here is the name string, not an InstanceDescriptor, even though
+			// the requested type is InstanceDescriptor.
+			if (destinationType == typeof(InstanceDescriptor) && value is MessageAgent)
+				return ((MessageAgent)value).Name;
+
+			return base.ConvertTo(context, culture, value, destinationType);
+		}
+
+		public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+		{
+			if (sourceType == typeof(string))
+				return true;
+
+			return base.CanConvertFrom(context, sourceType);
+		}
+
+		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+		{
+			if (value is string)
+				return new MessageAgent((string)value);
+
+			return base.ConvertFrom(context, culture, value);
+		}
+	}
+	#endregion
+
+	#region QueueOptionsConverter
+	/// <summary>
+	/// Saves QueueOptions through its (QueueMode, double, double, double, string) constructor.
+	/// Argument order: mode, min, max, step, label.
+	/// </summary>
+	internal class QueueOptionsConverter : ExpandableObjectConverter
+	{
+		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+		{
+			if (destinationType == typeof(InstanceDescriptor))
+				return true;
+
+			return base.CanConvertTo(context, destinationType);
+		}
+
+		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+		{
+			if (destinationType == null)
+				throw new ArgumentException("Invalid destination type");
+
+			if (destinationType == typeof(InstanceDescriptor) && value is QueueOptions)
+			{
+				QueueOptions o = (QueueOptions)value;
+				Type[] typeArr = new Type[] { typeof(QueueMode), typeof(double), typeof(double), typeof(double), typeof(string) };
+				System.Reflection.ConstructorInfo ci = typeof(QueueOptions).GetConstructor(typeArr);
+				if (ci != null)
+					return new InstanceDescriptor(ci, new object[] { o.Mode, o.MinValue, o.MaxValue, o.Step, o.Label });
+			}
+			return base.ConvertTo(context, culture, value, destinationType);
+		}
+	}
+	#endregion
+
+	#region ExtendedOptionsConverter
+	/// <summary>
+	/// Despite its name, this converter handles DequeueOptions. The nine constructor arguments must
+	/// keep the order shown in typeArr.
+	/// </summary>
+	internal class ExtendedOptionsConverter : ExpandableObjectConverter
+	{
+		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+		{
+			if (destinationType == typeof(InstanceDescriptor))
+				return true;
+
+			return base.CanConvertTo(context, destinationType);
+		}
+
+		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+		{
+			if (destinationType == null)
+				throw new ArgumentException("Invalid destination type");
+
+			if (destinationType == typeof(InstanceDescriptor) && value is DequeueOptions)
+			{
+				DequeueOptions o = (DequeueOptions)value;
+				Type[] typeArr = new Type[] { typeof(string), typeof(NavigationMode), typeof(DequeueMode), 
+					typeof(Visibility), typeof(int), typeof(string), typeof(string), 
+					typeof(string), typeof(MessageState) };
+				System.Reflection.ConstructorInfo ci = typeof(DequeueOptions).GetConstructor(typeArr);
+				if (ci != null)
+					return new InstanceDescriptor(ci, new object[] { 
+						o.ConsumerName, o.Navigation, o.DequeueMode, 
+						o.Visibility, o.Wait, o.MsgId, o.CorrelationId, o.Transformation, o.MessageState });
+			}
+			return base.ConvertTo(context, culture, value, destinationType);
+		}
+	}
+	#endregion
+
+	#region TypeOptionsConverter
+	/// <summary>
+	/// Despite its name, this converter handles EnqueueOptions. Arguments are passed as visibility,
+	/// delivery mode, correlation and message state.
+	/// </summary>
+	internal class TypeOptionsConverter : ExpandableObjectConverter
+	{
+		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+		{
+			if (destinationType == typeof(InstanceDescriptor))
+				return true;
+
+			return base.CanConvertTo(context, destinationType);
+		}
+
+		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+		{
+			if (destinationType == null)
+				throw new ArgumentException("Invalid destination type");
+
+			if (destinationType == typeof(InstanceDescriptor) && value is EnqueueOptions)
+			{
+				EnqueueOptions o = (EnqueueOptions)value;
+				Type[] typeArr = new Type[] { typeof(Visibility), typeof(DeliveryMode), typeof(string), typeof(MessageState)};
+				System.Reflection.ConstructorInfo ci = typeof(EnqueueOptions).GetConstructor(typeArr);
+				if (ci != null)
+					return new InstanceDescriptor(ci, new object[] { o.Visibility, o.DeliveryMode, o.Correlation, o.MessageState});
+			}
+			return base.ConvertTo(context, culture, value, destinationType);
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,233 @@
+using System;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using Devart.Common.Devart.Data.Oracle197064;
+using System.ComponentModel.Design.Serialization;
+using System.Globalization;
+using Devart.Data.Oracle;
+
+namespace Devart.Data.Oracle
+{
+	/// <summary>
+	/// Creation options for a queue table. They are saved through the ten-argument constructor,
+	/// whose order must match QueueTableOptionsConverter.
+	/// </summary>
+	[TypeConverter(typeof(QueueTableOptionsConverter))]
+	internal sealed class QueueTableOptions
+	{
+		#region Fields
+		/// <summary>
+		/// The payload and comment start as empty strings. The default-instance comparison in
+		/// ShouldSerializeOptions depends on these initial values.
+		/// </summary>
+		private string _payloadTypeName = "";
+		private string _comment = "";
+		private QueueType _queueType;
+		private bool _multipleConsumers;
+		private SortOrder _sortOrder;
+		private string _storageClause;
+		private ApiVersion _compatible;
+		private int _primaryInstance;
+		private int _secondaryInstance;
+		private bool _secure;
+		#endregion
+
+
+		#region Constructors
+
+		public QueueTableOptions()
+		{}
+
+		public QueueTableOptions(string payloadTypeName)
+		{
+			_payloadTypeName = payloadTypeName;
+		}
+
+		public QueueTableOptions(string payloadTypeName, string storageClause, SortOrder sortOrder,
+			bool multipleConsumers, QueueType queueType, string comment,
+			ApiVersion compatible, int primaryInstance, int secondaryInstance, bool secure)
+		{
+			_payloadTypeName = payloadTypeName;
+			_storageClause = storageClause;
+			_sortOrder = sortOrder;
+			_multipleConsumers = multipleConsumers;
+			_queueType = queueType;
+			_comment = comment;
+			_compatible = compatible;
+			_primaryInstance = primaryInstance;
+			_secondaryInstance = secondaryInstance;
+			_secure = secure;
+		}
+		#endregion
+
+		#region Properties
+		public string Name
+		{
+			get
+			{
+				if (_payloadTypeName == null)
+					return "";
+				return _payloadTypeName;
+			}
+			// The name is normalized the same way as QueueTable.Name. Unquoted owner and type are
+			// upper-cased, so "scott.msg" is stored as "SCOTT.MSG".
+			set
+			{
+				if (value != null && value != string.Empty)
+				{
+					string owner, name;
+					IdentifierHelper.SplitQualifiedName(value, out owner, out name, false);
+					if (owner != null && owner != String.Empty && !IdentifierHelper.IsQuoted(owner))
+						owner = owner.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+					if (name != null && name != String.Empty && !IdentifierHelper.IsQuoted(name))
+						name = name.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+					if (owner != null && owner != String.Empty)
+						_payloadTypeName = owner + "." + name;
+					else
+						_payloadTypeName = name;
+				}
+				else
+					_payloadTypeName = value;
+			}
+		}
+
+		public string StorageClause
+		{
+			set { _storageClause = value; }
+			get
+			{
+				if (_storageClause == null)
+					return string.Empty;
+				return _storageClause;
+			}
+		}
+
+		public SortOrder SortList
+		{
+			set { _sortOrder = value; }
+			get { return _sortOrder; }
+		}
+
+		public bool MultipleConsumers
+		{
+			set { _multipleConsumers = value; }
+			get { return _multipleConsumers; }
+		}
+
+		public QueueType MessageGrouping
+		{
+			set { _queueType = value; }
+			get { return _queueType; }
+		}
+
+		/// <summary>
+		/// Comment can hold null, for example a null database column read back in Load. Equals and
+		/// GetHashCode allow for that.
+		/// </summary>
+		public string Comment
+		{
+			set { _comment = value; }
+			get { return _comment; }
+		}
+
+		public ApiVersion Compatible
+		{
+			set { _compatible = value; }
+			get { return _compatible; }
+		}
+
+		public int PrimaryInstance
+		{
+			set { _primaryInstance = value; }
+			get { return _primaryInstance; }
+		}
+
+		public int SecondaryInstance
+		{
+			set { _secondaryInstance = value; }
+			get { return _secondaryInstance; }
+		}
+
+		public bool Secure
+		{
+			set { _secure = value; }
+			get { return _secure; }
+		}
+		#endregion
+
+		#region Methods
+		/// <summary>
+		/// All ten fields take part. An empty comment and a null comment count as different.
+		/// </summary>
+		public override bool Equals(Object obj)
+		{
+			if (obj is QueueTableOptions)
+				return Name == ((QueueTableOptions)obj).Name &
+					   StorageClause == ((QueueTableOptions)obj).StorageClause &
+					   SortList == ((QueueTableOptions)obj).SortList &
+					   MultipleConsumers == ((QueueTableOptions)obj).MultipleConsumers &
+					   MessageGrouping == ((QueueTableOptions)obj).MessageGrouping &
+					   Comment == ((QueueTableOptions)obj).Comment &
+					   Compatible == ((QueueTableOptions)obj).Compatible &
+					   PrimaryInstance == ((QueueTableOptions)obj).PrimaryInstance &
+					   SecondaryInstance == ((QueueTableOptions)obj).SecondaryInstance &
+					   Secure == ((QueueTableOptions)obj).Secure;
+			else
+				return base.Equals(obj);
+		}
+
+		public override int GetHashCode()
+		{
+			// StorageClause is hashed directly because its getter maps null to an empty string.
+			return ((Name == null) ? 0 : Name.GetHashCode()) ^
+					   StorageClause.GetHashCode() ^
+					   SortList.GetHashCode() ^
+					   MultipleConsumers.GetHashCode() ^
+					   MessageGrouping.GetHashCode() ^
+					   ((Comment == null) ? 0 : Comment.GetHashCode()) ^
+					   Compatible.GetHashCode() ^
+					   PrimaryInstance.GetHashCode() ^
+					   SecondaryInstance.GetHashCode() ^
+					   Secure.GetHashCode();
+		}
+
+		public override string ToString()
+		{
+			return "OracleQueueTableOptions";
+		}
+		#endregion
+	}
+
+	internal class QueueTableOptionsConverter : ExpandableObjectConverter
+	{
+		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+		{
+			if (destinationType == typeof(System.ComponentModel.Design.Serialization.InstanceDescriptor))
+				return true;
+
+			return base.CanConvertTo(context, destinationType);
+		}
+
+		public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
+		{
+			if (destinationType == null)
+				throw new ArgumentException("Invalid destination type");
+
+			if (destinationType == typeof(System.ComponentModel.Design.Serialization.InstanceDescriptor) && value is QueueTableOptions)
+			{
+				QueueTableOptions o = (QueueTableOptions)value;
+				// The types must follow the ten-argument constructor order: payload, storage,
+				// sort, consumers, grouping, comment, compatible, primary, secondary, secure.
+				System.Type[] typeArr = new Type[] { typeof(string), typeof(string), typeof(SortOrder), typeof(bool),
+					typeof(QueueType), typeof(string), typeof(ApiVersion), typeof(int), typeof(int), 
+					typeof(bool) };
+				System.Reflection.ConstructorInfo ci = typeof(QueueTableOptions).GetConstructor(typeArr);
+				if (ci != null)
+					return new System.ComponentModel.Design.Serialization.InstanceDescriptor(ci, new object[] { o.Name, o.StorageClause, o.SortList, 
+						o.MultipleConsumers, o.MessageGrouping, o.Comment, o.Compatible, o.PrimaryInstance, o.SecondaryInstance, 
+						o.Secure});
+			}
+			return base.ConvertTo(context, culture, value, destinationType);
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using System;
+namespace Devart.Security.Ssh
+{
+    internal partial class SessionPacketSink : IPacketSink, IPacketErrorSink
+    {
+        internal SessionPacketSink(SshSession owner)
+        {
+            session = owner;
+        }
+		public void Deliver(SshPacket packet)
+		{
+		    session.ProcessPacket(packet);
+        }
+		public void HandleError(System.Exception error, string message)
+		{
+		    session.ReportError(error, message);
+            session.IncomingQueue().ReportError(error, message);
+        }
+		public void Close()
+		{
+		    session.IncomingQueue().Close();
+        }
+    }
+}

@@ -1,0 +1,312 @@
+using System;
+using System.Threading;
+
+using Devart.Common;
+
+namespace Devart.Security.Ssh
+{
+    internal class SshChannel : ChannelBase
+    {
+        public SshChannel(SessionBase session, IChannelSink sink, ChannelType type)
+            : base(session, sink, type)
+        {
+            windowAdjusted = new ManualResetEvent(false);
+            localWindow = localWindowSize = session.Auth.MaxWindowSize;
+            remoteWindow = 0;
+            int initialState;
+            switch (type)
+            {
+                case ChannelType.DirectTcpip:
+                    initialState = 1;
+                    break;
+                case ChannelType.Exec:
+                    initialState = 3;
+                    break;
+                default:
+                    initialState = type != ChannelType.Session ? 0 : 1;
+                    break;
+            }
+            state = initialState;
+            writer = new MpintWriter();
+        }
+
+        public SshChannel(SessionBase session, IChannelSink sink, ChannelType type,
+                          int remoteChannelId, int windowSize, int maxPacketSize)
+            : base(session, sink, type)
+        {
+            windowAdjusted = new ManualResetEvent(false);
+            localWindowSize = localWindow = windowSize;
+            remoteWindow = 0;
+            remoteId = remoteChannelId;
+            remoteMaxPacketSize = maxPacketSize;
+            state = 0;
+            writer = new MpintWriter();
+        }
+
+        public override void WriteBytes(byte[] data)
+        {
+            Write(data, 0, data.Length);
+        }
+
+        public override void WriteData(byte[] buf, int offset, int count)
+        {
+            while (count > 0)
+            {
+                try
+                {
+                    if (!((SshChannelStream.ChannelBuffer)Sink).IsOpen())
+                        throw new SshProtocolException("Channel not ready");
+                    while (Session.IsRekeying)
+                        Thread.Sleep(100);
+                    while (remoteWindow <= 0)
+                    {
+                        if (!windowAdjusted.WaitOne(1000, false))
+                            throw new SshProtocolException("Seesion timeout expired.");
+                        windowAdjusted.Reset();
+                    }
+                    writer.WriteMessageType(PacketTypeSsh2.CHANNEL_DATA);
+                    writer.Put(remoteId);
+                    int length = Math.Min(remoteWindow < 0 ? 0 : remoteWindow, Math.Min(remoteMaxPacketSize, count));
+                    writer.Put(buf, offset, length);
+                    Send(writer.Buffer);
+                    offset += length;
+                    count -= length;
+                    remoteWindow -= length;
+                }
+                finally
+                {
+                    writer.Reset();
+                }
+            }
+        }
+
+        public override void SendEof()
+        {
+            if (session.IsClosed)
+                return;
+            try
+            {
+                writer.WriteMessageType(PacketTypeSsh2.CHANNEL_EOF);
+                writer.Put(remoteId);
+                Send(writer.Buffer);
+            }
+            finally
+            {
+                writer.Reset();
+            }
+        }
+
+        public override void Close()
+        {
+            CloseChannel(false);
+        }
+
+        private void CloseChannel(bool fromReceiver)
+        {
+            if (session.IsClosed)
+                return;
+            try
+            {
+                writer.WriteMessageType(PacketTypeSsh2.CHANNEL_CLOSE);
+                writer.Put(remoteId);
+                Send(writer.Buffer, fromReceiver);
+            }
+            finally
+            {
+                writer.Reset();
+            }
+        }
+
+        public void RequestEnvironment(string name, string value)
+        {
+            try
+            {
+                writer.WriteMessageType(PacketTypeSsh2.CHANNEL_REQUEST);
+                writer.Put(remoteId);
+                writer.Put("env");
+                writer.Put(false);
+                writer.Put(name);
+                writer.Put(value);
+                Send(writer.Buffer);
+            }
+            finally
+            {
+                writer.Reset();
+            }
+        }
+
+        public void RequestBreak(int length)
+        {
+            try
+            {
+                writer.WriteMessageType(PacketTypeSsh2.CHANNEL_REQUEST);
+                writer.Put(remoteId);
+                writer.Put("break");
+                writer.Put(true);
+                writer.Put(length);
+                Send(writer.Buffer);
+            }
+            finally
+            {
+                writer.Reset();
+            }
+        }
+
+        public override void AdjustWindow()
+        {
+            SendWindowAdjust(false);
+        }
+
+        private void SendWindowAdjust(bool fromReceiver)
+        {
+            if (Session.IsRekeying)
+                return;
+            MpintWriter adjust = new MpintWriter();
+            while (localWindow <= 0)
+            {
+                adjust.WriteMessageType(PacketTypeSsh2.CHANNEL_WINDOW_ADJUST);
+                adjust.Put(remoteId);
+                adjust.Put(localWindowSize);
+                Send(adjust.Buffer, fromReceiver);
+                localWindow += localWindowSize;
+            }
+        }
+
+        internal void HandlePacket(IChannelSink sink, PacketTypeSsh2 packetType, int length, SshDataReader packet, bool fromReceiver)
+        {
+            localWindow -= length;
+            if (localWindow <= 0)
+                SendWindowAdjust(fromReceiver);
+            if (packetType == PacketTypeSsh2.CHANNEL_WINDOW_ADJUST)
+            {
+                remoteWindow += packet.ReadInt32();
+                windowAdjusted.Set();
+                return;
+            }
+            if (state != 0)
+            {
+                if (channelType == ChannelType.DirectTcpip)
+                {
+                    HandleDirectOpenReply(sink, packetType, packet, fromReceiver);
+                    return;
+                }
+                if (channelType == ChannelType.Session)
+                {
+                    HandleSessionOpenReply(sink, packetType, packet, fromReceiver);
+                    return;
+                }
+            }
+            else
+            {
+                switch (packetType)
+                {
+                    case PacketTypeSsh2.CHANNEL_DATA:
+                        int dataLength = packet.ReadInt32();
+                        sink.OnData(packet.Data, packet.Offset, dataLength);
+                        return;
+                    case PacketTypeSsh2.CHANNEL_EXTENDED_DATA:
+                        int dataType = packet.ReadInt32();
+                        byte[] data = packet.ReadBlob();
+                        sink.OnExtendedData(dataType, data);
+                        return;
+                    case PacketTypeSsh2.CHANNEL_REQUEST:
+                        string request = ByteUtils.GetString(packet.ReadBlob());
+                        bool wantReply = packet.ReadBoolean();
+                        if (request == "exit-status")
+                        {
+                            packet.ReadInt32();
+                            return;
+                        }
+                        if (wantReply)
+                        {
+                            MpintWriter reply = new MpintWriter();
+                            reply.PutByte(100);
+                            reply.Put(remoteId);
+                            Send(reply.Buffer, fromReceiver);
+                            return;
+                        }
+                        break;
+                    case PacketTypeSsh2.CHANNEL_EOF:
+                        sink.OnEof();
+                        return;
+                    case PacketTypeSsh2.CHANNEL_CLOSE:
+                        session.RemoveChannel(localId);
+                        sink.OnClose();
+                        return;
+                    case PacketTypeSsh2.CHANNEL_SUCCESS:
+                    case PacketTypeSsh2.CHANNEL_FAILURE:
+                        sink.OnRequest((byte)packetType, packet.Data, packet.Offset, packet.Length);
+                        return;
+                    default:
+                        sink.OnRequest((byte)packetType, packet.Data, packet.Offset, packet.Length);
+                        break;
+                }
+            }
+        }
+
+        private void Send(byte[] data)
+        {
+            Send(data, false);
+        }
+
+        private void Send(byte[] data, bool fromReceiver)
+        {
+            ((SshSession)session).SendLocked(data, 0, data.Length);
+        }
+
+        private void HandleDirectOpenReply(IChannelSink sink, PacketTypeSsh2 packetType, SshDataReader packet, bool fromReceiver)
+        {
+            if (state != 1)
+                return;
+            switch (packetType)
+            {
+                case PacketTypeSsh2.CHANNEL_OPEN_CONFIRMATION:
+                    remoteId = packet.ReadInt32();
+                    remoteWindow = packet.ReadInt32();
+                    remoteMaxPacketSize = packet.ReadInt32();
+                    state = 0;
+                    sink.MarkReady();
+                    return;
+                case PacketTypeSsh2.CHANNEL_OPEN_FAILURE:
+                    packet.ReadInt32();
+                    string description = ByteUtils.GetString(packet.ReadBlob());
+                    sink.RaiseError(null, description);
+                    break;
+                default:
+                    sink.RaiseError(null, "opening channel failed; packet type=" + packetType);
+                    break;
+            }
+            CloseChannel(fromReceiver);
+        }
+
+        private void HandleSessionOpenReply(IChannelSink sink, PacketTypeSsh2 packetType, SshDataReader packet, bool fromReceiver)
+        {
+            if (state != 1)
+                return;
+            switch (packetType)
+            {
+                case PacketTypeSsh2.CHANNEL_OPEN_CONFIRMATION:
+                    remoteId = packet.ReadInt32();
+                    remoteWindow = packet.ReadInt32();
+                    remoteMaxPacketSize = packet.ReadInt32();
+                    state = 0;
+                    sink.MarkReady();
+                    return;
+                case PacketTypeSsh2.CHANNEL_OPEN_FAILURE:
+                    packet.ReadInt32();
+                    packet.ReadInt32();
+                    string description = ByteUtils.GetString(packet.ReadBlob());
+                    sink.RaiseError(null, description);
+                    break;
+                default:
+                    sink.RaiseError(null, "opening channel failed; packet type=" + packetType);
+                    break;
+            }
+            CloseChannel(fromReceiver);
+        }
+
+        private int localWindowSize;
+        private int remoteWindow;
+        private int remoteMaxPacketSize;
+    }
+}

@@ -1,0 +1,837 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using VelneNo.Common;
+using VelneNo.Syntax;
+
+namespace VelneNo.Editor.Dialogs
+{
+	internal partial class EditorSettingsDialog : EditorSettingsBase, IDocumentSettings, ITextPersistence
+	{
+		/// <summary>
+		/// Field defaults are set before InitializeDefaults, which adds render flags on top of the
+		/// renderFlags value set here.
+		/// </summary>
+		public EditorSettingsDialog()
+		{
+			this.document = new SyntaxState();
+			this.wordWrap = true;
+			this.autoIndent = true;
+			this.tabSize = DialogStrings.c7;
+			this.indentSize = DialogStrings.c9;
+			this.keywords = new int[]
+			{
+				DialogStrings.dc
+			};
+			// Empty arrays rather than null, so CopyFrom can read their Length without a null
+			// check.
+			this.comments = new string[0];
+			this.regions = new FontOption[0];
+			this.drawOptions = DialogStrings.k;
+			this.scrollBars = System.Windows.Forms.RichTextBoxScrollBars.Both;
+			this.exportOptions = DialogStrings.j;
+			this.renderFlags = DialogStrings.g;
+			this.printFlags = PrintFlags.None;
+			this.editFlags = DialogStrings.f;
+			this.InitializeDefaults();
+		}
+
+		/// <summary>
+		/// Builds one style per default entry, in the same order, so a style's index matches its
+		/// entry in DefaultEntries.Defaults.
+		/// </summary>
+		private void CreateStyles(out SyntaxStyle[] styles)
+		{
+			styles = new SyntaxStyle[DefaultEntries.Defaults.Length];
+			for (int i = 0; i < styles.Length; i++)
+			{
+				SyntaxStyle style = new SyntaxStyle();
+				StyleDefinition definition = DefaultEntries.Defaults[i];
+				style.set_Name(definition.Description);
+				style.set_Description(definition.Name);
+				style.set_ForeColor(definition.ForeColor);
+				style.set_BackColor(definition.BackColor);
+				style.set_FontStyle(definition.FontStyle);
+				style.set_DefinedFlag(definition.IsEnabled);
+				// The first 18 entries always allow italic and bold; later entries allow them only
+				// when the matching colour is set. ToggleFlag uses the same limit of 18.
+				style.set_AllowItalic((i < 18 || definition.BackColor != Color.Empty));
+				style.set_AllowBold((i < 18 || definition.ForeColor != Color.Empty));
+				styles[i] = style;
+			}
+		}
+
+		/// <summary>
+		/// Clears the document and then adds one scheme, so afterwards it holds exactly one block
+		/// and that block is the selected one.
+		/// </summary>
+		private void InitializeDefaults()
+		{
+			this.document.Dispose();
+			this.highlightLine = true;
+			// Adds Flag1, Flag2 and Flag5 to whatever flags are already set; flags set earlier are
+			// kept.
+			this.renderFlags = (this.renderFlags | (RenderFlags.Flag1 | RenderFlags.Flag2 | RenderFlags.Flag5));
+			SyntaxStyle[] styles;
+			this.CreateStyles(out styles);
+			SyntaxScheme2 scheme = new SyntaxScheme2("Default", true, "Courier New", 10f, FontStyle.Regular, styles);
+			SyntaxStyle[] items = styles;
+			for (int i = 0; i < items.Length; i++)
+			{
+				IStyle style = items[i];
+				scheme.GetStyle(style.ResetDefined()).CopyFrom(style);
+			}
+			this.document.AddBlock(scheme);
+			this.document.SetBlockIndex(0);
+		}
+
+		/// <summary>
+		/// Copies onto a target only when a style with the same name exists there; unmatched
+		/// sources are skipped, and either array being null does nothing.
+		/// </summary>
+		private void MergeStyles(IStyle[] sources, IStyle[] targets)
+		{
+			if (sources != null && targets != null)
+			{
+				IStyle[] items = sources;
+				for (int i = 0; i < items.Length; i++)
+				{
+					IStyle source = items[i];
+					int index = this.FindStyle(targets, source.ResetDefined());
+					if (index >= 0)
+					{
+						IStyle target = targets[index];
+						target.set_ForeColor(source.get_Color());
+						target.set_BackColor(source.h());
+						target.set_FontStyle(source.i());
+						target.set_Name(source.get_Name());
+						target.set_Description(source.get_Description());
+						target.set_AllowItalic(source.get_ForeColor());
+						target.set_AllowUnderline(source.m());
+						target.set_AllowStrikethrough(source.get_ForeColorName());
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// The name match ignores case; returns the first match, or -1 when none is found.
+		/// </summary>
+		private int FindStyle(IStyle[] styles, string name)
+		{
+			for (int i = 0; i < styles.Length; i++)
+			{
+				if (string.Compare(styles[i].ResetDefined(), name, true) == 0)
+				{
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		/// <summary>
+		/// Returns null when the view has no scheme, and MergeStyles treats that as nothing to
+		/// merge.
+		/// </summary>
+		private IStyle[] GetDocumentStyles(IEditorView view)
+		{
+			if (view.ae().k() == null)
+			{
+				return null;
+			}
+			return ((SyntaxScheme)view.ae().k().ah()).TokenRuleArray();
+		}
+
+		/// <summary>
+		/// Resets the shared defaults before rebuilding, so the styles created afterwards come from
+		/// the reset entries.
+		/// </summary>
+		public void Fonts()
+		{
+			DefaultEntries.ResetDefaults();
+			this.InitializeDefaults();
+		}
+
+		void IDocumentSettings.ResetDefaults()
+		{
+			this.Fonts();
+		}
+
+		/// <summary>
+		/// Only negative indexes are rejected; an index past the end of the style array throws.
+		/// </summary>
+		public bool IsFlagSet(int index)
+		{
+			return index >= 0 && this.document.GetBlock().get_FontFamily()[index].get_Description() != string.Empty;
+		}
+
+		/// <summary>
+		/// True only for indexes 0 to 17, the same range that CreateStyles always lets use italic
+		/// and bold.
+		/// </summary>
+		public bool ToggleFlag(int index)
+		{
+			return index >= 0 && index < 18;
+		}
+
+		public bool ClearFlag(int index)
+		{
+			return index >= 0 && this.document.GetBlock().get_FontFamily()[index].get_AllowItalic();
+		}
+
+		/// <summary>
+		/// Reads the editor's current state into these settings; named styles missing from the
+		/// scheme are skipped.
+		/// </summary>
+		public void AddProvider(ChartModel editor)
+		{
+			this.Breakpoints(editor.dr().an());
+			this.Margins(editor.d1().i());
+			this.TabSize(editor.dr().y());
+			this.AutoIndent(((IStatusBar)editor.d3()).b());
+			this.IndentSize(editor.ds().j());
+			this.Style(editor.a7());
+			this.HighlightLine(editor.d4().a4());
+			this.Ruler(editor.d4().a5());
+			this.ScrollBars(editor.d6().d());
+			this.Bookmarks(editor.dq().bq());
+			this.WordWrap(editor.dr().ad());
+			this.ShowLineNumbers(editor.ds().p());
+			this.Keywords(editor.dm().f().n());
+			this.ShowWhitespace(editor.dm().f().o());
+			this.SetShowTabs(editor.bc());
+			this.ShowEndOfLine(editor.d0().h());
+			this.Theme(editor.dz().s());
+			this.Comments(((IUndoHost)editor.du()).m().w());
+			this.Regions(((IUndoHost)editor.du()).n());
+			this.Tag((IUndoHost)editor.du());
+			this.BaseFont(editor.Font);
+			// Each named style is looked up again on every use; a null result means the scheme has
+			// no such style and the editor value is not copied.
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).set_BackColor(editor.BackColor);
+			}
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName).set_ForeColor(editor.d5().d());
+			}
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).set_ForeColor(editor.d3().h());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).set_FontStyle(editor.d3().g());
+			}
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName).set_ForeColor(editor.dr().ai());
+			}
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).set_BackColor(editor.dr().ab());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).set_ForeColor(editor.dr().ac());
+			}
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName).set_ForeColor(editor.d0().s());
+			}
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName).set_ForeColor(editor.dr().au());
+			}
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName).set_ForeColor(editor.dr().av());
+			}
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName).set_ForeColor(editor.d1().l());
+			}
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).set_ForeColor(editor.d2().l());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).set_BackColor(editor.d2().m());
+			}
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName).set_ForeColor(editor.d4().d());
+			}
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).set_ForeColor(editor.dq().br());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).set_BackColor(editor.dq().bs());
+			}
+			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
+			{
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).set_ForeColor(editor.dq().bt());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).set_BackColor(editor.dq().bv());
+			}
+		}
+
+		/// <summary>
+		/// Applies these settings to the editor; the finally block always runs the closing call,
+		/// even if applying a value throws.
+		/// </summary>
+		public void RemoveProvider(ChartModel editor)
+		{
+			((IBufferView)editor.dm()).FindBufferIndex(TokenKind.h);
+			try
+			{
+				((ILayoutModel)editor.d4()).SetLayoutValid(this.ShowEndOfLine());
+				((ILayoutModel)editor.d4()).SetLayoutGrid(this.AutoIndent());
+				editor.Font = this.Bookmarks();
+				editor.dr().a(this.ShowLineNumbers());
+				editor.d1().a(this.WordWrap());
+				editor.dr().a(this.Comments());
+				editor.ds().a(this.Regions());
+				editor.b(this.Breakpoints());
+				editor.d6().a(this.Margins());
+				editor.dq().a(this.ExportSettings());
+				editor.dr().a(this.ShowWhitespace());
+				editor.ds().a(this.HighlightLine());
+				((IIndexState)editor.dm().f()).Indexes(this.Margins2());
+				((IIndexState)editor.dm().f()).IsDirty(this.TabSize());
+				editor.j(this.IndentSize());
+				editor.d0().a(this.Keywords());
+				editor.dz().a(this.Theme());
+				// Styles are merged by name into the editor's own scheme; when the editor has no
+				// scheme, nothing is merged.
+				this.MergeStyles(this.BaseFont(), this.GetDocumentStyles(editor));
+				((IStatusBar)editor.d3()).SetStatusVisible(this.ShowTabs());
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName) != null)
+				{
+					editor.d5().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName).get_Color());
+				}
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName) != null)
+				{
+					editor.d3().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).get_Color());
+					editor.d3().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).i());
+				}
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName) != null)
+				{
+					editor.dr().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName).get_Color());
+				}
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName) != null)
+				{
+					editor.dr().d(this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).h());
+				}
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName) != null)
+				{
+					editor.dr().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).h());
+					editor.dr().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).get_Color());
+				}
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
+				{
+					editor.d0().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName).get_Color());
+				}
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
+				{
+					editor.dr().f(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName).get_Color());
+				}
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
+				{
+					editor.dr().g(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName).get_Color());
+				}
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName) != null)
+				{
+					editor.d1().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName).get_Color());
+				}
+				// The back colour is only applied when it is set, so an empty colour keeps the
+				// editor's current background.
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName) != null && this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).h() != Color.Empty)
+				{
+					editor.BackColor = this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).h();
+				}
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName) != null)
+				{
+					editor.d2().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).get_Color());
+					editor.d2().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).h());
+				}
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
+				{
+					editor.d4().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName).get_Color());
+				}
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
+				{
+					editor.dq().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).get_Color());
+					editor.dq().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).h());
+				}
+				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
+				{
+					editor.dq().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).get_Color());
+					editor.dq().e(this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).h());
+				}
+			}
+			finally
+			{
+				editor.dm().am();
+			}
+			// Repaints after all values are applied so the editor shows them together.
+			editor.Invalidate();
+		}
+
+		/// <summary>
+		/// Sources of any other type are ignored and leave this instance unchanged.
+		/// </summary>
+		public override void CopyFrom(ITextPersistence source)
+		{
+			if (source is EditorSettingsDialog)
+			{
+				EditorSettingsDialog settings = (EditorSettingsDialog)source;
+				this.drawOptions = settings.drawOptions;
+				this.scrollBars = settings.scrollBars;
+				this.exportOptions = settings.exportOptions;
+				this.renderFlags = settings.renderFlags;
+				this.printFlags = settings.printFlags;
+				this.editFlags = settings.editFlags;
+				this.showLineNumbers = settings.showLineNumbers;
+				this.wordWrap = settings.wordWrap;
+				this.autoIndent = settings.autoIndent;
+				this.highlightLine = settings.highlightLine;
+				this.showWhitespace = settings.showWhitespace;
+				this.showTabs = settings.showTabs;
+				this.showEndOfLine = settings.showEndOfLine;
+				this.alignMode = settings.alignMode;
+				this.tabSize = settings.tabSize;
+				this.indentSize = settings.indentSize;
+				// Keywords(int[]) makes a copy, so the two instances do not share one array.
+				this.Keywords(settings.Margins2());
+				// The document is cloned so that editing one settings object does not change the
+				// other.
+				this.document = (SyntaxState)settings.document.Clone();
+				// Comments and regions are copied into new arrays; the elements themselves are not
+				// cloned.
+				this.comments = new string[settings.Names().Length];
+				settings.Names().CopyTo(this.comments, 0);
+				this.regions = new FontOption[settings.Entries().Length];
+				settings.Entries().CopyTo(this.regions, 0);
+				// The undo host is shared, not copied.
+				this.Tag(settings.Tag());
+			}
+		}
+
+		public override Type ac()
+		{
+			return typeof(FontAndColorSettings);
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public SyntaxStyle[] BaseFont()
+		{
+			return this.document.GetBlock().get_FontFamily();
+		}
+
+		SyntaxStyle[] IDocumentSettings.Fonts()
+		{
+			return this.BaseFont();
+		}
+
+		/// <summary>
+		/// Allocates a fresh array and copies into it, so later changes to the caller's array do
+		/// not reach the scheme; a null value throws.
+		/// </summary>
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Fonts(SyntaxStyle[] value)
+		{
+			this.document.GetBlock().set_Styles(new SyntaxStyle[value.Length]);
+			Array.Copy(value, this.document.GetBlock().get_FontFamily(), value.Length);
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public ICloneableSyntax Style()
+		{
+			return this.document;
+		}
+
+		ICloneableSyntax IDocumentSettings.Colors()
+		{
+			return this.Style();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Colors(ICloneableSyntax value)
+		{
+			this.document = value;
+		}
+
+		/// <summary>
+		/// Direct cast; it throws if the document's blocks are not a SyntaxScheme2 array.
+		/// </summary>
+		[System.Runtime.CompilerServices.SpecialName]
+		public SyntaxScheme2[] Schemes()
+		{
+			return (SyntaxScheme2[])this.document.GetBlocks();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Schemes(SyntaxScheme2[] value)
+		{
+			this.document.SetBlocks(value);
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public Font Bookmarks()
+		{
+			return this.document.GetBlock().get_Font();
+		}
+
+		Font IDocumentSettings.BaseFont()
+		{
+			return this.Bookmarks();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void BaseFont(Font value)
+		{
+			this.document.GetBlock().set_Font(value);
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public DrawOptions Breakpoints()
+		{
+			return this.drawOptions;
+		}
+
+		DrawOptions IDocumentSettings.Style()
+		{
+			return this.Breakpoints();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Style(DrawOptions value)
+		{
+			this.drawOptions = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public RichTextBoxScrollBars Margins()
+		{
+			return this.scrollBars;
+		}
+
+		RichTextBoxScrollBars IDocumentSettings.f()
+		{
+			return this.Margins();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void ScrollBars(RichTextBoxScrollBars value)
+		{
+			this.scrollBars = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public ExportOptions ExportSettings()
+		{
+			return this.exportOptions;
+		}
+
+		ExportOptions IDocumentSettings.Bookmarks()
+		{
+			return this.ExportSettings();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Bookmarks(ExportOptions value)
+		{
+			this.exportOptions = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public RenderFlags ShowLineNumbers()
+		{
+			return this.renderFlags;
+		}
+
+		RenderFlags IDocumentSettings.Breakpoints()
+		{
+			return this.ShowLineNumbers();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Breakpoints(RenderFlags value)
+		{
+			this.renderFlags = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public PrintFlags WordWrap()
+		{
+			return this.printFlags;
+		}
+
+		PrintFlags IDocumentSettings.Margins()
+		{
+			return this.WordWrap();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Margins(PrintFlags value)
+		{
+			this.printFlags = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public EditFlags AutoIndent()
+		{
+			return this.editFlags;
+		}
+
+		EditFlags IDocumentSettings.Ruler()
+		{
+			return this.AutoIndent();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Ruler(EditFlags value)
+		{
+			this.editFlags = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public bool HighlightLine()
+		{
+			return this.showLineNumbers;
+		}
+
+		bool IDocumentSettings.ShowLineNumbers()
+		{
+			return this.HighlightLine();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void ShowLineNumbers(bool value)
+		{
+			this.showLineNumbers = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public bool ShowWhitespace()
+		{
+			return this.wordWrap;
+		}
+
+		bool IDocumentSettings.WordWrap()
+		{
+			return this.ShowWhitespace();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void WordWrap(bool value)
+		{
+			this.wordWrap = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public bool ShowTabs()
+		{
+			return this.autoIndent;
+		}
+
+		bool IDocumentSettings.AutoIndent()
+		{
+			return this.ShowTabs();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void AutoIndent(bool value)
+		{
+			this.autoIndent = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public bool ShowEndOfLine()
+		{
+			return this.highlightLine;
+		}
+
+		bool IDocumentSettings.HighlightLine()
+		{
+			return this.ShowEndOfLine();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void HighlightLine(bool value)
+		{
+			this.highlightLine = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public bool TabSize()
+		{
+			return this.showWhitespace;
+		}
+
+		bool IDocumentSettings.ShowWhitespace()
+		{
+			return this.TabSize();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void ShowWhitespace(bool value)
+		{
+			this.showWhitespace = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public bool IndentSize()
+		{
+			return this.showTabs;
+		}
+
+		bool IDocumentSettings.ShowTabs()
+		{
+			return this.IndentSize();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void SetShowTabs(bool value)
+		{
+			this.showTabs = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public bool Keywords()
+		{
+			return this.showEndOfLine;
+		}
+
+		bool IDocumentSettings.ShowEndOfLine()
+		{
+			return this.Keywords();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void ShowEndOfLine(bool value)
+		{
+			this.showEndOfLine = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public int Comments()
+		{
+			return this.tabSize;
+		}
+
+		int IDocumentSettings.TabSize()
+		{
+			return this.Comments();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void TabSize(int value)
+		{
+			this.tabSize = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public int Regions()
+		{
+			return this.indentSize;
+		}
+
+		int IDocumentSettings.IndentSize()
+		{
+			return this.Regions();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void IndentSize(int value)
+		{
+			this.indentSize = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public int[] Margins2()
+		{
+			return this.keywords;
+		}
+
+		int[] IDocumentSettings.Keywords()
+		{
+			return this.Margins2();
+		}
+
+		/// <summary>
+		/// Stores a copy; a null value throws before anything is changed.
+		/// </summary>
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Keywords(int[] value)
+		{
+			this.keywords = new int[value.Length];
+			Array.Copy(value, this.keywords, value.Length);
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public AlignMode Theme()
+		{
+			return this.alignMode;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Theme(AlignMode value)
+		{
+			this.alignMode = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public string[] Names()
+		{
+			return this.comments;
+		}
+
+		string[] IDocumentSettings.Comments()
+		{
+			return this.Names();
+		}
+
+		/// <summary>
+		/// Stores the caller's array itself, unlike Keywords, so later changes to it show up here.
+		/// </summary>
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Comments(string[] value)
+		{
+			this.comments = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public FontOption[] Entries()
+		{
+			return this.regions;
+		}
+
+		FontOption[] IDocumentSettings.Regions()
+		{
+			return this.Entries();
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Regions(FontOption[] value)
+		{
+			this.regions = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public IUndoHost Tag()
+		{
+			return this.undoHost;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public void Tag(IUndoHost value)
+		{
+			this.undoHost = value;
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public override object ad()
+		{
+			return new FontAndColorSettings(this);
+		}
+
+		[System.Runtime.CompilerServices.SpecialName]
+		public override void a(object state)
+		{
+			((FontAndColorSettings)state).Attach(this);
+		}
+	}
+}

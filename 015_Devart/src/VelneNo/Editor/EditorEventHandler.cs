@@ -1,0 +1,7 @@
+namespace VelneNo.Editor
+{
+	/// <summary>
+	/// Handler whose argument is typed AlertMessageHandler.
+	/// </summary>
+	internal delegate void EditorEventHandler(object sender, AlertMessageHandler e);
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace VelneNo.Editor
+{
+	/// <summary>
+	/// Seven single-bit flags, 1 through 0x40, combinable.
+	/// </summary>
+	[Flags]
+	internal enum RenderFlags
+	{
+		None = 0,
+		Flag1 = 1,
+		Flag2 = 2,
+		Flag3 = 4,
+		Flag4 = 8,
+		Flag5 = 0x10,
+		Flag6 = 0x20,
+		Flag7 = 0x40
+	}
+}

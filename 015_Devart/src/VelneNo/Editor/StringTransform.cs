@@ -1,0 +1,7 @@
+namespace VelneNo.Editor
+{
+	/// <summary>
+	/// Maps one string to another.
+	/// </summary>
+	internal delegate string StringTransform(string value);
+}

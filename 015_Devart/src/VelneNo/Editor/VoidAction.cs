@@ -1,0 +1,7 @@
+namespace VelneNo.Editor
+{
+	/// <summary>
+	/// Parameterless callback with no result.
+	/// </summary>
+	internal delegate void VoidAction();
+}

@@ -1,0 +1,17 @@
+using VelneNo.Common;
+namespace VelneNo.Syntax.Parsers
+{
+    internal class MethodNodeFactory : SyntaxNodeList
+    {
+        /// <summary>
+        /// Every item produced by this list is a MethodNode owned by it.
+        /// </summary>
+        public override INode Clone()
+        {
+            return new MethodNode(this);
+        }
+        public MethodNodeFactory()
+        {
+        }
+    }
+}

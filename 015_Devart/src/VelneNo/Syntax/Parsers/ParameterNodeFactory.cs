@@ -1,0 +1,17 @@
+using VelneNo.Common;
+namespace VelneNo.Syntax.Parsers
+{
+    internal class ParameterNodeFactory : SyntaxNodeList
+    {
+        /// <summary>
+        /// Every item produced by this list is a ParameterNode owned by it.
+        /// </summary>
+        public override INode Clone()
+        {
+            return new ParameterNode(this);
+        }
+        public ParameterNodeFactory()
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using VelneNo.Common;
+namespace VelneNo.Syntax.Parsers
+{
+    internal class ParameterNodeProvider : RootSyntaxNodeList
+    {
+        /// <summary>
+        /// This root list produces ParameterNode items owned by itself.
+        /// </summary>
+        public override INode Clone()
+        {
+            return new ParameterNode(this);
+        }
+        public ParameterNodeProvider()
+        {
+        }
+    }
+}

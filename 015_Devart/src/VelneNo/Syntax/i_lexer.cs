@@ -1,0 +1,406 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Collections;
+
+namespace VelneNo.Syntax
+{
+    /// <summary>
+    /// The stage value is passed to TryGetToken to choose how far the document has been processed.
+    /// </summary>
+    internal enum ParseStage
+    {
+        None,
+        Stage1,
+        Stage2,
+        Stage3,
+        Stage4,
+        Stage5,
+        Stage6
+    }
+
+    internal enum TokenKind
+    {
+        None,
+        Kind1,
+        Kind2,
+        Kind3,
+        Kind4,
+        Kind5,
+        Kind6,
+        Kind7
+    }
+
+    /// <summary>
+    /// Each member other than None is a single bit, so values combine with bitwise OR and are
+    /// tested with a mask.
+    /// </summary>
+    [Flags()]
+    internal enum ParseFlags
+    {
+        /// <summary>
+        /// None is zero, so a HasFlag(None) check is always true; test the other bits instead.
+        /// </summary>
+        None,
+        Flag1 = 1,
+        Flag2 = 2,
+        Flag4 = 4,
+        Flag8 = 8,
+        Flag16 = 0x10,
+        Flag32 = 0x20,
+        Flag64 = 0x40,
+        Flag128 = 0x80,
+        Flag256 = 0x100,
+        Flag512 = 0x200,
+        Flag1024 = 0x400
+    }
+
+    /// <summary>
+    /// Bits run from 0x1 to 0x40, which leaves room for seven independent options in one value.
+    /// </summary>
+    [Flags()]
+    internal enum ScanFlags
+    {
+        None = 0,
+        Flag1 = 0x1,
+        Flag2 = 0x2,
+        Flag4 = 0x4,
+        Flag8 = 0x8,
+        Flag16 = 0x10,
+        Flag32 = 0x20,
+        Flag64 = 0x40
+    }
+
+    internal delegate void NodeEventHandler2(object sender, ChangeEventArgs e);
+    internal delegate void NodeChangedHandler(object sender, b6 e);
+
+    internal enum ScanState
+    {
+        None,
+        State1,
+        State2,
+        State3,
+        State4,
+        State5,
+        State6,
+        State7,
+        State8
+    }
+
+    /// <summary>
+    /// Levels rise with severity, so comparisons such as level &gt;= Warning filter by importance.
+    /// </summary>
+    internal enum ErrorLevel
+    {
+        None = 0,
+        Info = 1,
+        Warning = 2,
+        Error = 3
+    }
+
+    /// <summary>
+    /// Bit values allow a character to belong to more than one class at once.
+    /// </summary>
+    internal enum CharClass
+    {
+        None = 0x0,
+        Flag1 = 0x1,
+        Flag2 = 0x2,
+        Flag4 = 0x4,
+        Flag8 = 0x8
+    }
+
+    internal interface IParseListener
+    {
+        void OnEvent(object sender, EventArgs e);
+    }
+
+    /// <summary>
+    /// The document combines lexer state, parse context and text loading, so one object carries
+    /// both the text and its parse results.
+    /// </summary>
+    internal interface ISyntaxDocument : ISyntaxState, IParseContext, ITextSource
+    {
+
+        void Load();
+        /// <summary>
+        /// Positions use Point, with X as the column and Y as the line, the same convention the
+        /// other members that take a Point use.
+        /// </summary>
+        bool ApplyEditAt(Point position);
+        bool TryGetToken(Point position, out ISyntaxToken token, ParseStage stage);
+        int AddItems(IList items);
+        int Locate(int index, bool exact);
+        /// <summary>
+        /// The styles array runs parallel to the characters of text, one entry for each character.
+        /// </summary>
+        string Format(int index, string text, short[] styles);
+        int RemoveItems(IList items);
+
+        void Attach(string name, Point position, b4 callback);
+        bool TryGetText(Point position, out string text);
+
+        string get_Title();
+        ISyntaxToken GetNodeAt(Point position, out Point location);
+        ISyntaxToken GetTokenAt(Point position);
+        bool ShiftBlock(ISyntaxToken token);
+        object Evaluate(string text, Point position);
+        int CollectChildren(ISyntaxToken token, ISyntaxItemList2 items);
+
+        void Update();
+        void Validate();
+        void LoadReservedWords();
+        void Refresh();
+        void Invalidate();
+        bool IsValidLine(int index);
+        
+        ScanFlags GetFlags();
+        void SetFlags(ScanFlags value);
+        ISyntaxView ScanCommentStart();
+        void SetView(ISyntaxView value);
+        ISyntaxEditor ScanComment();
+        void SetEditor(ISyntaxEditor value);
+        IStreamableList ScanCDataEnd();
+
+        bool ScanCData();
+        bool ScanWhitespace();
+        void SetEnabled(bool value);
+
+        char[] ScanText();
+        void SetTextChars(char[] value);
+        char[] ScanTagOpen();
+        void SetTagChars(char[] value);
+        char[] Comments();
+        void SetComments(char[] value);
+        char[] Delimiters();
+        void IsItemAt(char[] value);
+
+        void AddChanged(EventHandler handler);
+        void RemoveChanged(EventHandler handler);
+    }
+    /// <summary>
+    /// Single-bit members allow modifier combinations to be stored in one value passed to
+    /// SetOptions.
+    /// </summary>
+    [Flags()]
+    internal enum ModifierFlags
+    {
+        None = 0,
+        Flag1 = 1,
+        Flag2 = 2,
+        Flag4 = 0x4,
+        Flag8 = 8,
+        Flag16 = 0x10
+    }
+
+    internal interface ISyntaxTokenList : IList, ICollection, IEnumerable
+    {
+        [System.Runtime.CompilerServices.SpecialName]
+        ISyntaxPair GetItem(int index);
+        [System.Runtime.CompilerServices.SpecialName]
+        void SetItem(int index, ISyntaxPair value);
+    }
+    internal interface ISyntaxItemList2 : IList, ICollection, IEnumerable
+    {
+        ISyntaxToken GetItem(int index);
+        void SetItem(int index, ISyntaxToken value);
+    }
+    internal interface ISyntaxSpanList : IList, ICollection, IEnumerable
+    {
+        [System.Runtime.CompilerServices.SpecialName]
+        ISyntaxRange GetItem(int index);
+        [System.Runtime.CompilerServices.SpecialName]
+        void SetItem(int index, ISyntaxRange value);
+    }
+    internal interface ISyntaxEditor
+    {
+
+        object Resolve(string text, ISyntaxToken token, Point position);
+        /// <summary>
+        /// pattern, start and end are passed by ref, so the call can narrow or move the range it
+        /// was given; the out flags report how it matched.
+        /// </summary>
+        object ResolveRange(string text, ISyntaxToken token, ref string pattern, ref Point start, ref Point end, out ParseFlags flags);
+        object ResolveNextRange(string text, ISyntaxToken token, ref string pattern, ref Point start, ref Point end, out ParseFlags flags);
+        /// <summary>
+        /// This overload also returns the character offsets of the match alongside the point range.
+        /// </summary>
+        object ResolveRange(string text, ISyntaxToken token, ref string pattern, ref Point start, ref Point end, out int startIndex, out int endIndex, out ParseFlags flags);
+
+        /// <summary>
+        /// index is passed by ref so successive calls continue collecting from where the last one
+        /// stopped.
+        /// </summary>
+        void Collect(ISyntaxToken token, Point position, INodeList nodes, object data, string text, ParseFlags flags, ref int index);
+        void Collect(INodeList nodes, object data, string text, int index, ParseFlags flags);
+        object Evaluate(ISyntaxToken token, Point position, object data, string text, out ParseFlags flags);
+        string Format(INodeList nodes, ISyntaxToken token, object data, string text, bool full);
+        object ResolveAt(string pattern, ISyntaxToken token, Point position);
+
+        int CollectChildren(ISyntaxToken token, ISyntaxItemList2 items);
+
+        void AddObserver(ISyntaxView view);
+        bool RemoveObserver(ISyntaxView view);
+
+        void SetState(string name, bool folded);
+        bool Insert(string name);
+        IStreamableList GetState(string name);
+
+        bool IsEnabled();
+        void SetEnabled(bool value);
+
+        bool IsActive();
+
+        ISyntaxView GetView();
+
+        IList GetItems();
+
+        void AddNodeRequested(TokenEventHandler handler);
+        void RemoveNodeRequested(TokenEventHandler handler);
+
+        void AddTextRequested(NodeEventHandler handler);
+        void RemoveTextRequested(NodeEventHandler handler);
+
+
+    }
+
+    /// <summary>
+    /// A token node holds three separate collections, child tokens, key/value pairs and ranges,
+    /// each with its own add, count and array accessors.
+    /// </summary>
+    internal interface ISyntaxToken
+    {
+
+
+        void Clear();
+
+        int AddChild(ISyntaxToken child);
+
+        ISyntaxToken ToString();
+
+        /// <summary>
+        /// The comparer decides the insert position, so children added this way stay ordered only
+        /// if every insert uses the same comparer.
+        /// </summary>
+        int InsertChild(ISyntaxToken child, IComparer comparer);
+
+        void AddChildren(ISyntaxItemList2 children);
+
+        int AddToken(ISyntaxPair token);
+
+        ISyntaxPair get_Start();
+
+        void AddTokens(ISyntaxTokenList tokens);
+
+        int AddBlock(ISyntaxRange block);
+
+        ISyntaxRange get_End();
+
+        void AddBlocks(ISyntaxSpanList blocks);
+
+        ISyntaxToken FindChildByText(string text);
+
+        ISyntaxToken FindChildByDepth(int depth);
+
+        ISyntaxToken FindChild(object value, IComparer comparer);
+
+        ISyntaxPair FindToken(string key);
+
+        void SortChildren(IComparer comparer);
+
+        int AdjustLength(int index, int count);
+
+        void SetBounds(VelneNo.Common.Extent value);
+        void SetLocation(Point value);
+        void SetSize(Size value);
+
+        void SetText(string value);
+        void SetDepth(int value);
+
+        void SetParent(ISyntaxToken value);
+        void SetOptions(ModifierFlags value);
+
+        ISyntaxToken[] GetChildArray();
+        void SetChildArray(ISyntaxToken[] value);
+        ISyntaxPair[] GetTokenArray();
+        void SetTokenArray(ISyntaxPair[] value);
+        ISyntaxRange[] GetBlockArray();
+        void SetBlockArray(ISyntaxRange[] value);
+
+        ISyntaxItemList2 GetChildList();
+        ISyntaxTokenList GetTokenList();
+        ISyntaxSpanList GetBlockList();
+        bool HasChildren();
+        bool HasTokens();
+        bool HasBlocks();
+        int CountAncestors();
+        int ChildCount();
+        int TokenCount();
+        int BlockCount();
+        int IndexInParent();
+
+
+
+    }
+
+    internal interface ISyntaxPair
+    {
+
+
+
+        string get_Key();
+        void set_Key(string value);
+        object get_Value();
+        void set_Value(object value);
+        Point get_Location();
+        void set_Location(Point value);
+
+
+    }
+
+    internal interface ISyntaxRange
+    {
+        string get_Text();
+        void Text(string value);
+        string Text();
+        void Tooltip(string value);
+        void Location(Point value);
+        Size Extent();
+        void Extent(Size value);
+        void Bounds(VelneNo.Common.Extent value);
+    }
+
+    internal interface ISyntaxView
+    {
+        void Refresh();
+        void Push(ISyntaxToken value);
+        ISyntaxToken Clear();
+        void Fill(Rectangle rect);
+        void Fill(int left, int top, int width, int height, TokenKind type);
+
+        ISyntaxToken Find(object value, IComparer comparer);
+
+        void Sort(IComparer comparer);
+
+        ISyntaxToken Root();
+        ISyntaxToken Top();
+
+    }
+
+    internal enum LexerStage
+    {
+        None,
+        Stage1,
+        Stage2,
+        Stage3,
+        Stage4,
+        Stage5,
+        Stage6,
+        Stage7,
+        Stage8,
+        Stage9,
+        Stage10,
+        Stage11
+    }
+
+}

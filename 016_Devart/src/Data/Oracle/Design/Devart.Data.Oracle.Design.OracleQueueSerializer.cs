@@ -1,0 +1,22 @@
+using System;
+using System.ComponentModel.Design.Serialization;
+using Devart.Common.Design;
+
+namespace Devart.Data.Oracle.Design
+{
+	/// <summary>
+	/// Serializes OracleQueue with its Connection written as a child reference.
+	/// </summary>
+	public class OracleQueueSerializer : ReferenceSerializer
+	{
+		protected override Type GetSerializedType()
+		{
+			return typeof(OracleQueue);
+		}
+
+		protected override void Initialize()
+		{
+			serializers.Add(new ChildSerializer(GetSerializedType().GetProperty("Connection", DesignerUtils.FlagsProperties)));
+		}
+	}
+}

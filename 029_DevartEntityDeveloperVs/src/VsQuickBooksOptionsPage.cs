@@ -1,0 +1,24 @@
+using System;
+using System.Runtime.InteropServices;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
+using System.Windows.Forms;
+using Devart.Shell.Vs.ED;
+
+namespace Devart.EntityDeveloper.Vs
+{
+	/// <summary>
+	/// Options page for QuickBooks; only the attribute values differ from the sibling option pages.
+	/// </summary>
+	[Guid("40C4D823-C085-48BC-859E-3778135D42B4")]
+	[FormattingGroup("QuickBooksOptions", "0A62FB8B-91A2-4e73-B80A-1C517EF24B90")]
+	public class VsQuickBooksOptionsPage : VsDialogPageEx
+	{
+
+		public VsQuickBooksOptionsPage()
+		{
+		}
+
+	}
+}

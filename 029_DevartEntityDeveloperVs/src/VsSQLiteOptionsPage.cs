@@ -1,0 +1,25 @@
+using System;
+using System.Runtime.InteropServices;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
+using System.Windows.Forms;
+using Devart.Shell.Vs.ED;
+
+namespace Devart.EntityDeveloper.Vs
+{
+	/// <summary>
+	/// Options page for SQLite; all behaviour comes from the base page, selected by the formatting
+	/// group name.
+	/// </summary>
+	[Guid("680A1EB4-75CD-4553-B2A4-CFDAB6418FA4")]
+	[FormattingGroup("SQLiteOptions", "0A62FB8B-91A2-4e73-B80A-1C517EF24B90")]
+	public class VsSQLiteOptionsPage : VsDialogPageEx
+	{
+
+		public VsSQLiteOptionsPage()
+		{
+		}
+
+	}
+}

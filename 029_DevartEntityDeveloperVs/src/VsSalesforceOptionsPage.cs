@@ -1,0 +1,25 @@
+using System;
+using System.Runtime.InteropServices;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
+using System.Windows.Forms;
+using Devart.Shell.Vs.ED;
+
+namespace Devart.EntityDeveloper.Vs
+{
+	/// <summary>
+	/// Options page for Salesforce; the group name picks the settings, the Guid identifies the
+	/// page.
+	/// </summary>
+	[Guid("5AD39561-7CC2-43A3-9487-C1BBE0815C3E")]
+	[FormattingGroup("SalesforceOptions", "0A62FB8B-91A2-4e73-B80A-1C517EF24B90")]
+	public class VsSalesforceOptionsPage : VsDialogPageEx
+	{
+
+		public VsSalesforceOptionsPage()
+		{
+		}
+
+	}
+}
