@@ -7,12 +7,10 @@ using Devart.Shell;
 using CommandLine;
 using CommandLine.Text;
 
-using ToolService = EntityDeveloper.Studio.ToolService;
 using EntityDeveloper.TemplateEngine;
 using System.Diagnostics;
 using EntityDeveloper.EntityModel;
 using Devart.Shell.Studio;
-using Devart.Shell.Studio.ED.UI;
 
 namespace EntityDeveloper.ConsoleApp
 {

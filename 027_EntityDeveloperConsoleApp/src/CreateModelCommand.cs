@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using EntityDeveloper.Common;
 
 namespace EntityDeveloper.ConsoleApp
 {
@@ -54,9 +55,9 @@ namespace EntityDeveloper.ConsoleApp
                     ProjectFileLoader modelSettings = new ProjectFileLoader();
                     modelSettings.LoadFromFile(loadedSettingsFile);
 
-                    connectionProvider = modelSettings.ConnectionProvider();
-                    connectionString = modelSettings.ConnectionString();
-                    framework = modelSettings.TemplateNames();
+                    connectionProvider = modelSettings.ConnectionProvider;
+                    connectionString = modelSettings.ConnectionString;
+                    framework = modelSettings.TemplateNames;
                 }
             }
 

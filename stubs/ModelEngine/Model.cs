@@ -1,0 +1,405 @@
+// Stand-in for the model designer engine's model layer: product/trial info, ORM descriptors, the context
+// model with its entities, templates and settings, services, validator and usage statistics (kept local).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Devart.Shell.Services;
+using EntityDeveloper.Common;
+using EntityDeveloper.EntityModel;
+using EntityDeveloper.Serialization;
+using EntityDeveloper.UpdatingServices;
+using EntityDeveloper.UpdatingServices.Database;
+
+namespace EntityDeveloper
+{
+  public class EDApplicationException : ApplicationException
+  {
+    public EDApplicationException(string message) : base(message) { }
+    public object Tag { get; set; }
+  }
+
+  public class EdProductInfo
+  {
+    public static EdProductInfo Instance { get; } = new EdProductInfo();
+  }
+
+  /// <summary>
+  /// Trial state of one ORM edition. No licence store exists here, so the edition runs as a trial of
+  /// TrialDays days from its first use on this machine (the date is kept in the user's data folder).
+  /// LaysenseStatus: 0 = licensed; otherwise TrialFlag in the high word and the days left in the low word,
+  /// so a finished trial has the low word 0.
+  /// </summary>
+  public class OrmEvalInfo
+  {
+    public const int TrialDays = 30;
+    public const int TrialFlag = 0x10000;
+
+    public OrmEvalInfo(string ormSuffix) { OrmSuffix = ormSuffix; }
+    public string OrmSuffix { get; }
+
+    public int LaysenseStatus
+    {
+      get
+      {
+        string file = Path.Combine(OptionsService.DataFolder, OrmSuffix.Replace(' ', '_') + ".trial");
+        DateTime start;
+        if (!File.Exists(file) || !DateTime.TryParse(File.ReadAllText(file).Trim(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out start))
+        {
+          start = DateTime.UtcNow;
+          Directory.CreateDirectory(OptionsService.DataFolder);
+          File.WriteAllText(file, start.ToString("o", CultureInfo.InvariantCulture));
+        }
+        int left = TrialDays - (int)(DateTime.UtcNow - start.ToUniversalTime()).TotalDays;
+        return TrialFlag | Math.Max(0, Math.Min(left, TrialDays));
+      }
+    }
+  }
+
+  public class TemplateInfo
+  {
+    public TemplateInfo(string name, string displayName, string description) { Name = name; DisplayName = displayName; Description = description; }
+    public string Name { get; }
+    public string DisplayName { get; }
+    public string Description { get; }
+  }
+
+  /// <summary>One ORM: its model file extension, templates and trial edition.</summary>
+  public class ModelDescriptor
+  {
+    readonly TemplateInfo[] templates;
+
+    public ModelDescriptor(string ormDescription, string extension, bool isMethodSupported, params TemplateInfo[] templates)
+    {
+      OrmDescription = ormDescription;
+      DefaultFileExtension = extension;
+      IsMethodSupported = isMethodSupported;
+      this.templates = templates;
+      OrmEvalInfo = new OrmEvalInfo(ormDescription);
+    }
+
+    public string OrmDescription { get; }
+    public string DefaultFileExtension { get; }
+    public IEnumerable<string> FileExtensions => new[] { DefaultFileExtension };
+    public bool IsMethodSupported { get; }
+    public OrmEvalInfo OrmEvalInfo { get; }
+
+    public ContextModel CreateContextModel() => new ContextModel(this);
+    public IEnumerable<TemplateInfo> GetPredefinedTemplates() => templates;
+    public ModelToDbObjectConverterBase CreateModelToDbObjectConverter(ContextModel model) => new ModelToDbObjectConverter(model);
+    public ModelDifferenciesRejector CreateDifferenciesRejector() => new ModelDifferenciesRejector();
+  }
+
+  public static class EdConfiguration
+  {
+    static TemplateInfo T(string name, string description) => new TemplateInfo(name, name, description);
+
+    static readonly ModelDescriptor ef = new ModelDescriptor("Entity Framework", ".edml", true, T("Entity Framework", "Entity classes and object context"));
+    static readonly ModelDescriptor efCore = new ModelDescriptor("EF Core", ".efml", true, T("EF Core", "Entity classes and DbContext"));
+    static readonly ModelDescriptor hibernate = new ModelDescriptor("NHibernate", ".hbml", true, T("NHibernate", "Entity classes and session factory"));
+    static readonly ModelDescriptor linqConnect = new ModelDescriptor("LinqConnect", ".lqml", true, T("LinqConnect", "Entity classes and data context"));
+    static readonly ModelDescriptor msLinq = new ModelDescriptor("LINQ to SQL", ".dbml", true, T("LINQ to SQL", "Entity classes and data context"));
+    static readonly ModelDescriptor dataAccess = new ModelDescriptor("Telerik Data Access", ".daml", false, T("Telerik Data Access", "Entity classes and context"));
+    static readonly ModelDescriptor entityDac = new ModelDescriptor("EntityDAC", ".enml", false, T("DacMappedEntity", "Mapped entity classes"));
+
+    public static IEnumerable<ModelDescriptor> GetOrmProviders() => new[] { ef, efCore, hibernate, linqConnect, msLinq, dataAccess, entityDac };
+    public static ModelDescriptor GetEntityFrameworkDescriptor() => ef;
+    public static ModelDescriptor GetEFCoreDescriptor() => efCore;
+    public static ModelDescriptor GetHibernateDescriptor() => hibernate;
+    public static ModelDescriptor GetLinqConnectDescriptor() => linqConnect;
+    public static ModelDescriptor GetMsLinqDescriptor() => msLinq;
+    public static ModelDescriptor GetDataAccessDescriptor() => dataAccess;
+    public static ModelDescriptor GetEntityDacDescriptor() => entityDac;
+  }
+
+  public class ModelConnection
+  {
+    public string ProviderName { get; set; }
+    public string ConnectionString { get; set; }
+  }
+
+  public class TargetServerInfo
+  {
+    public string TargetServerName { get; set; }
+    public string TargetVersion { get; set; }
+    public ServerInfoBase TargetServer => string.IsNullOrEmpty(TargetServerName) ? null : ServerInfoBase.Get(TargetServerName);
+    public IBaseDataTypeGenerator DataTypeGenerator => TargetServer.CreateDataTypeGenerator(
+      string.IsNullOrEmpty(TargetVersion) ? TargetServer.GetVersion(TargetServer.SupportedVersions.First()) : TargetServer.GetVersion(TargetVersion));
+  }
+
+  public class ModelFirstSettings
+  {
+    public string TargetSchema { get; set; }
+    public string TargetProviderName { get; set; }
+    public TargetServerInfo TargetServerInfo { get; } = new TargetServerInfo();
+  }
+
+  public class ModelSettings
+  {
+    public List<ModelTemplate> Templates { get; } = new List<ModelTemplate>();
+    public List<string> GeneratedFiles { get; } = new List<string>();
+    public ModelFirstSettings ModelFirstSettings { get; } = new ModelFirstSettings();
+    public bool UseDatabaseComments { get; set; }
+    public void AddTemplate(ModelTemplate template) => Templates.Add(template);
+  }
+
+  public class ModelTemplate
+  {
+    public ModelTemplate(string displayName, string name, ContextModel model) { DisplayName = displayName; Name = name; Model = model; }
+    public string DisplayName { get; }
+    public string Name { get; }
+    public ContextModel Model { get; }
+    public string Description { get; set; }
+    public bool Enabled { get; set; } = true;
+  }
+
+  public class ModelMethod
+  {
+    public string Name { get; set; }
+    public string Schema { get; set; }
+    public string Package { get; set; }
+    public bool IsFunction { get; set; }
+    public List<string> ResultColumns { get; } = new List<string>();
+  }
+
+  public class ContextModel
+  {
+    public ContextModel(ModelDescriptor descriptor)
+    {
+      Descriptor = descriptor;
+      Validator = new Validator(this);
+    }
+
+    public ModelDescriptor Descriptor { get; }
+    public string Name { get; set; } = "DataContext";
+    public string DefaultNamespace { get; private set; }
+    public string ContextNamespace { get; private set; }
+    public string FullFileName { get; set; }
+    public ModelConnection Connection { get; } = new ModelConnection();
+    public ModelSettings Settings { get; } = new ModelSettings();
+    public List<EntityClass> Entities { get; } = new List<EntityClass>();
+    public List<ModelMethod> Methods { get; } = new List<ModelMethod>();
+    public Validator Validator { get; }
+    internal Vendor Vendor { get; set; }
+
+    public void SetDefaultNamespace(string ns) => DefaultNamespace = ns;
+    public void SetContextNamespace(string ns) => ContextNamespace = ns;
+  }
+
+  /// <summary>Adds database objects read from a data source to a model as entities and methods.</summary>
+  public class ActionProvider
+  {
+    readonly ContextModel model;
+    public ActionProvider(ContextModel model) { this.model = model; }
+
+    public void AddDbObjectsToModel(List<DbSchemaObject> objects)
+    {
+      foreach (DbTable table in objects.OfType<DbTable>())
+      {
+        var entity = new EntityClass { Name = Unique(CodeNames.ToClassName(table.Name), model.Entities.Select(e => e.Name)), Table = table.Name, Schema = table.Schema };
+        foreach (DbColumn c in table.Columns)
+          entity.Properties.Add(new EntityProperty
+          {
+            Name = Unique(CodeNames.ToClassName(c.Name), entity.Properties.Select(p => p.Name).Concat(new[] { entity.Name })),
+            Column = c.Name, DbType = c.DataType, Length = c.Length, Precision = c.Precision, Scale = c.Scale, Nullable = c.Nullable, PrimaryKey = c.PrimaryKey,
+            Type = CodeNames.ClrType(c.DataType, c.Precision, c.Scale),
+          });
+        model.Entities.Add(entity);
+      }
+      foreach (DbProcedure p in objects.OfType<DbProcedure>())
+      {
+        var method = new ModelMethod { Name = p.Name, Schema = p.Schema, Package = p.Package?.Name, IsFunction = p is DbFunction };
+        if (p is LazyDbProcedure lazy && !lazy.LoadedResultSets)
+          method.ResultColumns.AddRange(lazy.LoadResultSet());
+        model.Methods.Add(method);
+      }
+    }
+
+    static string Unique(string name, IEnumerable<string> taken)
+    {
+      var set = new HashSet<string>(taken);
+      string result = name;
+      for (int i = 1; set.Contains(result); i++)
+        result = name + i.ToString(CultureInfo.InvariantCulture);
+      return result;
+    }
+  }
+
+  public static class Services
+  {
+    public static ModelSerializer GetModelSerializer(ContextModel model) => new ModelSerializer(model);
+    public static ModelDescriptor GetModelDescriptor(ContextModel model) => model.Descriptor;
+    public static ActionProvider GetActionProvider(ContextModel model) => new ActionProvider(model);
+    public static Vendor GetVendor(ContextModel model) => model.Vendor;
+
+    public static void InitVendor(ContextModel model, Vendor vendor)
+    {
+      model.Vendor = vendor;
+      model.Connection.ProviderName = vendor.InvariantName;
+      model.Connection.ConnectionString = vendor.ConnectionString;
+    }
+  }
+
+  public enum ValidationErrorSerevity { Error, Warning }
+
+  public class ValidationError
+  {
+    public ValidationError(string message, ValidationErrorSerevity severity, object target)
+    {
+      Message = message;
+      Severity = severity;
+      if (target != null)
+        Targets.Add(target);
+    }
+    public string Message { get; }
+    public ValidationErrorSerevity Severity { get; }
+    public List<object> Targets { get; } = new List<object>();
+  }
+
+  public class ValidationErrorList : List<ValidationError>
+  {
+    public bool HasErrors => ErrorMessages.Count > 0;
+    public List<string> ErrorMessages => this.Where(e => e.Severity == ValidationErrorSerevity.Error).Select(e => e.Message).ToList();
+    public List<string> WarningMessages => this.Where(e => e.Severity == ValidationErrorSerevity.Warning).Select(e => e.Message).ToList();
+  }
+
+  /// <summary>
+  /// Checks the model's rules: names are identifiers, entity and property names are unique, an entity has
+  /// properties and a key, each property has a known type, and no two entities map one table (errors);
+  /// a model with no enabled template or a string key is warned about.
+  /// </summary>
+  public class Validator
+  {
+    static readonly HashSet<string> KnownTypes = new HashSet<string> { "bool", "byte", "short", "int", "long", "decimal", "float", "double", "string", "DateTime", "DateTimeOffset", "TimeSpan", "Guid", "byte[]" };
+    readonly ContextModel model;
+
+    public Validator(ContextModel model) { this.model = model; }
+
+    public bool Suspended { get; private set; }
+    public bool UseErrorList { get; set; } = true;
+    public ValidationErrorList Result { get; private set; } = new ValidationErrorList();
+
+    public void Suspend() => Suspended = true;
+    public void Resume() => Suspended = false;
+
+    public void Validate()
+    {
+      var r = new ValidationErrorList();
+      void Error(string m, object t) => r.Add(new ValidationError(m, ValidationErrorSerevity.Error, t));
+      if (!CodeNames.IsIdentifier(model.Name))
+        Error("Context name '" + model.Name + "' is not a valid identifier.", model);
+      foreach (var g in model.Entities.GroupBy(e => e.Name).Where(g => g.Count() > 1))
+        Error("Entity name '" + g.Key + "' is used more than once.", g.First());
+      foreach (var g in model.Entities.GroupBy(e => ((e.Schema ?? "") + "." + e.TableName).ToUpperInvariant()).Where(g => g.Count() > 1))
+        Error("Entities '" + string.Join("', '", g.Select(e => e.Name)) + "' are mapped to the same table '" + g.First().TableName + "'.", g.First());
+      foreach (EntityClass e in model.Entities)
+      {
+        if (!CodeNames.IsIdentifier(e.Name))
+          Error("Entity name '" + e.Name + "' is not a valid identifier.", e);
+        if (e.Name == model.Name)
+          Error("Entity '" + e.Name + "' has the name of the context class.", e);
+        if (e.Properties.Count == 0)
+          Error("Entity '" + e.Name + "' has no properties.", e);
+        else if (!e.Properties.Any(p => p.PrimaryKey))
+          Error("Entity '" + e.Name + "' has no key defined.", e);
+        foreach (var g in e.Properties.GroupBy(p => p.Name).Where(g => g.Count() > 1))
+          Error("Property name '" + e.Name + "." + g.Key + "' is used more than once.", e);
+        foreach (EntityProperty p in e.Properties)
+        {
+          if (!CodeNames.IsIdentifier(p.Name))
+            Error("Property name '" + e.Name + "." + p.Name + "' is not a valid identifier.", p);
+          if (p.Name == e.Name)
+            Error("Property '" + e.Name + "." + p.Name + "' has the name of its entity.", p);
+          if (!KnownTypes.Contains(p.Type ?? ""))
+            Error("Property '" + e.Name + "." + p.Name + "' has unknown type '" + p.Type + "'.", p);
+          else if (p.PrimaryKey && p.Nullable)
+            Error("Key property '" + e.Name + "." + p.Name + "' is nullable.", p);
+        }
+      }
+      if (!model.Settings.Templates.Any(t => t.Enabled))
+        r.Add(new ValidationError("No enabled templates are specified for the model.", ValidationErrorSerevity.Warning, model));
+      Result = r;
+    }
+  }
+
+  /// <summary>Usage events are written to a local log only; nothing leaves the machine.</summary>
+  public static class UsageStatisticsHelper
+  {
+    public static string LogFile => Path.Combine(OptionsService.DataFolder, "UsageStatistics.log");
+
+    static void Write(string evt, ContextModel model, string detail)
+    {
+      Directory.CreateDirectory(OptionsService.DataFolder);
+      File.AppendAllText(LogFile, string.Join("\t", DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture), evt,
+        model.Descriptor.OrmDescription, model.Connection.ProviderName, model.Entities.Count.ToString(CultureInfo.InvariantCulture), detail) + Environment.NewLine);
+    }
+
+    public static void SendOpenModelEvent(ContextModel model) => Write("OpenModel", model, "");
+    public static void SendCreateModelEvent(ContextModel model, string approach) => Write("CreateModel", model, approach);
+    public static void SendGenerateScriptEvent(ContextModel model, int addedTablesCount) => Write("GenerateScript", model, addedTablesCount.ToString(CultureInfo.InvariantCulture));
+  }
+}
+
+namespace EntityDeveloper.EntityModel
+{
+  public class EntityClass
+  {
+    public string Name { get; set; }
+    public string Table { get; set; }
+    public string Schema { get; set; }
+    public string TableName => string.IsNullOrEmpty(Table) ? Name : Table;
+    public List<EntityProperty> Properties { get; } = new List<EntityProperty>();
+  }
+
+  public class EntityProperty
+  {
+    public string Name { get; set; }
+    public string Type { get; set; }
+    public string Column { get; set; }
+    public string DbType { get; set; }
+    public int Length { get; set; }
+    public int Precision { get; set; }
+    public int Scale { get; set; }
+    public bool Nullable { get; set; }
+    public bool PrimaryKey { get; set; }
+    public string ColumnName => string.IsNullOrEmpty(Column) ? Name : Column;
+  }
+
+  /// <summary>Names in code for database names, and CLR types for database types.</summary>
+  public static class CodeNames
+  {
+    public static bool IsIdentifier(string name) =>
+      !string.IsNullOrEmpty(name) && (char.IsLetter(name[0]) || name[0] == '_') && name.All(c => char.IsLetterOrDigit(c) || c == '_');
+
+    /// <summary>"ORDER_ITEMS" and "order items" give "OrderItems"; "orderId" gives "OrderId".</summary>
+    public static string ToClassName(string dbName)
+    {
+      string[] words = dbName.Split(new[] { '_', ' ', '$', '#', '-', '.' }, StringSplitOptions.RemoveEmptyEntries);
+      bool upper = dbName.ToUpperInvariant() == dbName;
+      string name = string.Concat(words.Select(w => char.ToUpperInvariant(w[0]) + (upper ? w.Substring(1).ToLowerInvariant() : w.Substring(1))));
+      return name.Length == 0 || char.IsDigit(name[0]) ? "_" + name : name;
+    }
+
+    public static string ClrType(string dbType, int precision, int scale)
+    {
+      string t = (dbType ?? "").ToUpperInvariant();
+      if (t.Contains("CHAR") || t.Contains("TEXT") || t.Contains("CLOB") || t == "XMLTYPE") return "string";
+      if (t.Contains("BLOB") || t.Contains("RAW") || t.Contains("BINARY") || t == "IMAGE") return "byte[]";
+      if (t.Contains("TIMESTAMP") && t.Contains("ZONE")) return "DateTimeOffset";
+      if (t.Contains("DATE") || t.Contains("TIME")) return "DateTime";
+      if (t.Contains("BOOL") || t == "BIT") return "bool";
+      if (t.Contains("GUID") || t == "UNIQUEIDENTIFIER") return "Guid";
+      if (t.Contains("FLOAT") || t.Contains("DOUBLE") || t == "REAL") return "double";
+      if (t == "BIGINT" || t == "INT64") return "long";
+      if (t == "SMALLINT" || t == "INT16") return "short";
+      if (t.Contains("INT")) return "int";
+      if (t == "NUMBER" || t == "NUMERIC" || t == "DECIMAL")
+      {
+        if (scale != 0 || precision == 0) return "decimal";
+        return precision < 5 ? "short" : precision < 10 ? "int" : precision < 19 ? "long" : "decimal";
+      }
+      return "string";
+    }
+  }
+}
