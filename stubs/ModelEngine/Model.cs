@@ -117,6 +117,14 @@ namespace EntityDeveloper
   {
     public string ProviderName { get; set; }
     public string ConnectionString { get; set; }
+    /// <summary>The connection string as the user saved it with the model (the model keeps only that one).</summary>
+    public string GetSavedUsersConnectionString() => ConnectionString;
+  }
+
+  public static class ModelUtils
+  {
+    /// <summary>The value with each double quote doubled, as a quoted connection-string value needs.</summary>
+    public static string GetQuotedString(string value) => value?.Replace("\"", "\"\"");
   }
 
   public class TargetServerInfo
@@ -176,6 +184,7 @@ namespace EntityDeveloper
     public string DefaultNamespace { get; private set; }
     public string ContextNamespace { get; private set; }
     public string FullFileName { get; set; }
+    public string FileName => Path.GetFileNameWithoutExtension(FullFileName);
     public ModelConnection Connection { get; } = new ModelConnection();
     public ModelSettings Settings { get; } = new ModelSettings();
     public List<EntityClass> Entities { get; } = new List<EntityClass>();

@@ -19,7 +19,7 @@ namespace Devart
 
 namespace Devart.Shell
 {
-  public static class ServiceManager
+  public static partial class ServiceManager
   {
     public static object Shell { get; set; }
     public static OptionsService Options { get; set; } = new OptionsService(OptionsService.DefaultFile);
@@ -30,7 +30,7 @@ namespace Devart.Shell.Services
 {
   /// <summary>Option values by page and name, read from an XML file
   /// (&lt;Options&gt;&lt;Page Name="value"/&gt;&lt;/Options&gt;), with the defaults below where the file has none.</summary>
-  public class OptionsService
+  public partial class OptionsService
   {
     static readonly Dictionary<string, object> Defaults = new Dictionary<string, object>
     {
@@ -44,7 +44,7 @@ namespace Devart.Shell.Services
 
     public OptionsService(string file)
     {
-      if (!File.Exists(file))
+      if (file == null || !File.Exists(file))
         return;
       foreach (XElement page in XDocument.Load(file).Root.Elements())
         foreach (XAttribute a in page.Attributes())
