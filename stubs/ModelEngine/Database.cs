@@ -243,7 +243,7 @@ namespace EntityDeveloper.Common
   }
 
   /// <summary>The database's schemas, tables, views, columns and (when asked) routines, read on first use
-  /// from the connection's schema collections: Tables, Views, Columns, PrimaryKeys and Procedures.</summary>
+  /// from the connection's schema collections: Tables, Views, Columns, PrimaryKeys or PrimaryKeyColumns, Procedures and Functions.</summary>
   public class LazyDbDataSource : DbDataSource
   {
     readonly Vendor vendor;
@@ -333,15 +333,13 @@ namespace EntityDeveloper.Common
             PrimaryKey = (Get(row, "PRIMARY_KEY") ?? "").Equals("true", StringComparison.OrdinalIgnoreCase),
           });
         }
-      DataTable keys = vendor.GetSchema("PrimaryKeys");
-      if (keys != null)
+      foreach (DataTable keys in new[] { "PrimaryKeys", "PrimaryKeyColumns" }.Select(vendor.GetSchema).Where(k => k != null))
         foreach (DataRow row in keys.Rows)
           if (tables.TryGetValue(SchemaOf(row) + "." + Get(row, "TABLE_NAME"), out DbTable table))
             foreach (DbColumn c in table.Columns.Where(c => c.Name == Get(row, "COLUMN_NAME")))
               c.PrimaryKey = true;
-      DataTable routines = withMethods ? vendor.GetSchema("Procedures") : null;
-      if (routines != null)
-        foreach (DataRow row in routines.Rows)
+      foreach (var (collection, functions) in withMethods ? new[] { ("Procedures", false), ("Functions", true) } : new (string, bool)[0])
+        foreach (DataRow row in vendor.GetSchema(collection)?.Rows.Cast<DataRow>() ?? Enumerable.Empty<DataRow>())
         {
           DbSchema schema = Schema(SchemaOf(row));
           string name = Get(row, "ROUTINE_NAME", "PROCEDURE_NAME", "OBJECT_NAME", "NAME");
@@ -353,7 +351,7 @@ namespace EntityDeveloper.Common
             if (package == null)
               schema.Packages.Add(package = new DbPackage { Name = packageName, Schema = schema.Name });
           }
-          if ((Get(row, "ROUTINE_TYPE", "TYPE", "OBJECT_TYPE") ?? "").IndexOf("FUNCTION", StringComparison.OrdinalIgnoreCase) >= 0)
+          if (functions || (Get(row, "ROUTINE_TYPE", "TYPE", "OBJECT_TYPE") ?? "").IndexOf("FUNCTION", StringComparison.OrdinalIgnoreCase) >= 0)
           {
             var f = new LazyDbFunction { Name = name, Schema = schema.Name, Package = package, Vendor = vendor };
             if (package != null) package.Functions.Add(f); else schema.Functions.Add(f);
