@@ -31,10 +31,13 @@ namespace Security.Tests.P027
             using (var p = Process.Start(psi))
             {
                 p.StandardInput.Close();
-                var err = p.StandardError.ReadToEndAsync();
+                string error = null;
+                var reader = new System.Threading.Thread(() => error = p.StandardError.ReadToEnd());
+                reader.Start();
                 string output = p.StandardOutput.ReadToEnd();
                 p.WaitForExit();
-                return (p.ExitCode, output + err.Result);
+                reader.Join();
+                return (p.ExitCode, output + error);
             }
         }
 
@@ -97,6 +100,14 @@ namespace Security.Tests.P027
             Assert.Contains("Name=\"Price\" Type=\"decimal\" Column=\"PRICE\" DbType=\"numeric\"", model);
             Assert.DoesNotContain("NOTES", model);
             Assert.Contains("public decimal? Price { get; set; }", File.ReadAllText(Path.Combine(dir, "OrderLines.cs")));
+
+            // Provider, connection and templates from a settings file made by Init-Settings.
+            Run("Init-Settings", "--Templates", "LinqConnect", "--SettingsFile", "Notes.edps");
+            string edps = Path.Combine(dir, "Notes.edps");
+            File.WriteAllText(edps, File.ReadAllText(edps).Replace("<Connection />", "<Connection Provider=\"Mono.Data.Sqlite\" ConnectionString=\"" + cs + "\" />"));
+            (code, output) = Run("Create-Model", "--SettingsFile", "Notes.edps");
+            Assert.True(code == 0, output);
+            Assert.Contains("<Entity Name=\"Notes\" Table=\"NOTES\"", File.ReadAllText(Path.Combine(dir, "Notes.lqml")));
 
             (code, output) = Run("Create-Model", "--Provider", "No.Such.Provider", "--Connection", cs, "--Templates", "Entity Framework", "--ModelFile", "x.edml");
             Assert.Equal(255, code);
