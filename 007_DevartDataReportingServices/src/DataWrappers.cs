@@ -200,3 +200,104 @@ namespace Devart.Data.ReportingServices
         }
     }
 }
+
+namespace Devart.Data.ReportingServices
+{
+
+    /// <summary>
+    /// The connection the Report Server opens through the data extension: it forwards to a provider
+    /// connection and gives out command and transaction wrappers. Credentials the server sets go
+    /// into the connection string when the connection opens, unless integrated security is on.
+    /// </summary>
+    internal class DbConnectionWrapper : BaseDataWrapper, IDbConnectionExtension
+    {
+        private string userName;
+        private string password;
+        private bool integratedSecurity;
+        private string configuration;
+
+        protected internal DbConnectionWrapper(System.Data.IDbConnection underlying)
+            : base(underlying)
+        {
+        }
+
+        public System.Data.IDbConnection GetUnderlyingConnection()
+        {
+            return (System.Data.IDbConnection)UnderlyingObject;
+        }
+
+        public virtual string LocalizedName
+        {
+            get { return GetUnderlyingConnection().GetType().Name; }
+        }
+
+        /// <summary>
+        /// The extension's Configuration element from the server's configuration file.
+        /// </summary>
+        protected string Configuration
+        {
+            get { return configuration; }
+        }
+
+        public virtual void SetConfiguration(string configuration)
+        {
+            this.configuration = configuration;
+        }
+
+        public string ConnectionString
+        {
+            get { return GetUnderlyingConnection().ConnectionString; }
+            set { GetUnderlyingConnection().ConnectionString = value; }
+        }
+
+        public int ConnectionTimeout
+        {
+            get { return GetUnderlyingConnection().ConnectionTimeout; }
+        }
+
+        public bool IntegratedSecurity
+        {
+            get { return integratedSecurity; }
+            set { integratedSecurity = value; }
+        }
+
+        public string UserName
+        {
+            set { userName = value; }
+        }
+
+        public string Password
+        {
+            set { password = value; }
+        }
+
+        public virtual void Open()
+        {
+            System.Data.IDbConnection connection = GetUnderlyingConnection();
+            if (!integratedSecurity && !string.IsNullOrEmpty(userName))
+            {
+                System.Data.Common.DbConnectionStringBuilder builder = new System.Data.Common.DbConnectionStringBuilder();
+                builder.ConnectionString = connection.ConnectionString;
+                builder["User Id"] = userName;
+                builder["Password"] = password;
+                connection.ConnectionString = builder.ConnectionString;
+            }
+            connection.Open();
+        }
+
+        public void Close()
+        {
+            GetUnderlyingConnection().Close();
+        }
+
+        public virtual IDbCommand CreateCommand()
+        {
+            return new DbCommandAnalyzer(GetUnderlyingConnection().CreateCommand());
+        }
+
+        public IDbTransaction BeginTransaction()
+        {
+            return new TransactionWrapper(GetUnderlyingConnection().BeginTransaction());
+        }
+    }
+}

@@ -83,7 +83,6 @@ namespace Microsoft.ReportingServices.DataProcessing
 
   public interface IDbConnectionExtension : IDbConnection
   {
-    string Impersonate { set; }
     bool IntegratedSecurity { get; set; }
     string Password { set; }
     string UserName { set; }
