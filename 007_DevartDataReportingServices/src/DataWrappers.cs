@@ -9,7 +9,7 @@ namespace Devart.Data.ReportingServices
     /// Base of the wrappers that show a provider object to the Report Server through the data
     /// processing interfaces. Disposing the wrapper disposes the provider object.
     /// </summary>
-    internal abstract class BaseDataWrapper : IDisposable
+    public abstract class BaseDataWrapper : IDisposable
     {
         private readonly object underlyingObject;
 
@@ -209,7 +209,7 @@ namespace Devart.Data.ReportingServices
     /// connection and gives out command and transaction wrappers. Credentials the server sets go
     /// into the connection string when the connection opens, unless integrated security is on.
     /// </summary>
-    internal class DbConnectionWrapper : BaseDataWrapper, IDbConnectionExtension
+    public class DbConnectionWrapper : BaseDataWrapper, IDbConnectionExtension
     {
         private string userName;
         private string password;
