@@ -95,6 +95,14 @@ namespace Devart.Cryptography
     {
         protected SymmetricCipher cipher;
 
+        public abstract int a(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);
+
+        /// <summary>The cipher's block size in bytes.</summary>
+        protected int c()
+        {
+            return cipher.BlockSize / 8;
+        }
+
         public CryptoTransformBase(SymmetricCipher cipher)
         {
             this.cipher = cipher;
@@ -102,7 +110,7 @@ namespace Devart.Cryptography
 
         public virtual int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
         {
-            return 0;
+            return a(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
         }
 
         public virtual byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount)

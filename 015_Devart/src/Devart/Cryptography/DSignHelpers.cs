@@ -106,9 +106,9 @@ namespace Devart.Cryptography
         /// Returns the hash output size in bytes, not the algorithm's input block size: SHA-1's 160
         /// bits give 20.
         /// </summary>
-        public int BlockSize()
+        public int BlockSize
         {
-            return (this.hashAlgorithm.HashSize / 8);
+            get { return (this.hashAlgorithm.HashSize / 8); }
         }
     }
 }

@@ -61,17 +61,15 @@ namespace Devart.Cryptography
     /// <summary>
     /// Gets the name of the md5 hash.
     /// </summary>
-    internal override string AlgorithmName {
-      get {
-        return "MD5";
-      }
+    internal override string GetAlgorithmName() {
+      return "MD5";
     }
 
     /// <summary>
     /// Returns the size of the hash in bytes.
     /// </summary>
     /// <returns>The size of the hash in bytes.</returns>
-    internal override int HashSize() {
+    internal override int GetHashSize() {
       return 16;
     }
 
@@ -80,7 +78,7 @@ namespace Devart.Cryptography
     /// </summary>
     /// <param name="data">Input data</param>
     /// <param name="offset">Index in input data</param>
-    internal override void LoadWord(byte[] data, int offset) {
+    internal override void ProcessBlock(byte[] data, int offset) {
       // Little-endian: bytes 01 02 03 04 give 0x04030201. The & 0xff stops bytes above 0x7f from
       // sign-extending.
       words[wordCount++] = data[offset] & 0xff |
@@ -97,7 +95,7 @@ namespace Devart.Cryptography
     /// Writes the length of input data in bits.
     /// </summary>
     /// <param name="input">length of input data</param>
-    internal override void WriteBitLength(long input) {
+    internal override void ProcessLength(long input) {
       // Words 14 and 15 hold the length. If more than 14 words are filled, the block is flushed
       // first and the length goes into the next block.
       if (wordCount > 14) {
@@ -122,7 +120,7 @@ namespace Devart.Cryptography
     /// <param name="data">Result</param>
     /// <param name="offset">Index in input data</param>
     /// <returns>numbers of bytes are written</returns>
-    internal override int WriteDigest(byte[] data, int offset) {
+    internal override int CopyHashTo(byte[] data, int offset) {
       // Each state int is written little-endian, 4 bytes apiece, 16 bytes in all. The instance is
       // then reset, so one message yields one digest.
       PadAndFinish();
@@ -134,7 +132,7 @@ namespace Devart.Cryptography
       return 16;
     }
 
-    internal override void ResetState() {
+    internal override void Reset() {
       base.Reset();
       // The MD5 initial chaining values.
       stateA = unchecked((int)0x67452301);
@@ -187,7 +185,7 @@ namespace Devart.Cryptography
     /// <summary>
     /// Processes the current block of words and updates the state.
     /// </summary>
-    internal override void ProcessBlock() {
+    internal override void FinalizeState() {
       // Works on copies and adds them back at the end, so the state holds a running sum across
       // blocks. Every addition relies on int wrap-around, so a build with overflow checking would
       // throw here.

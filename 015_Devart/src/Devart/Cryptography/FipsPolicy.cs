@@ -14,7 +14,7 @@ namespace Devart.Cryptography {
 
 		public static int GetFipsMode() {
 			// On Mono nothing is probed and the method keeps returning -1.
-			if (state == -1 && !StringUtil.IsRunningOnMono()) {
+			if (state == -1 && Type.GetType("Mono.Runtime") == null) {
 				if (Environment.OSVersion.Version.Major >= 6) {
 					bool fipsEnabled = false;
 					uint res = 0;

@@ -27,7 +27,7 @@ namespace Devart.Cryptography
             : this(hash, null)
         {
             this.HashSizeValue = hash.HashSize;
-            this.KeyValue = ByteUtils.GetRandomBytes(64);
+            this.KeyValue = ByteUtils.GenerateRandomBytes(64);
         }
 
         public Hmac(HashAlgorithm hash, byte[] key)
