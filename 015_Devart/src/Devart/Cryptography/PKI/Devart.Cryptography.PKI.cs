@@ -15,11 +15,11 @@ namespace Devart.Cryptography.PKI
 	}
 	internal interface IPublicKey
 	{
-		void SetParameters(byte[] first, byte[] second);
+		void Verify(byte[] signature, byte[] message);
 	}
 	internal interface KeyWriter
 	{
-		void WriteNumber(global::Devart.Cryptography.Devart.Data.Oracle197064.BigNumber value);
-		void WriteBytes(byte[] data);
+		void WriteMpint(global::Devart.Cryptography.Devart.Data.Oracle197064.BigNumber value);
+		void Put(byte[] data);
 	}
 }

@@ -31,8 +31,13 @@ namespace Devart.Cryptography.PKI
     }
 
     public byte[] Sign(byte[] hash) {
-      BigNumber r = BigNumber.e(this.dvi.duz.p(this.privateX, this.dvi.duy), this.dvi.dva);
-      BigNumber s = BigNumber.e(BigNumber.m(this.privateX.i(this.dvi.dva), BigNumber.o(new BigNumber(hash), BigNumber.m(this.privateX, r))), this.dvi.dva);
+      // A fresh secret nonce k in [1, q-1] per signature; reusing the private key as k would
+      // reveal it.
+      byte[] random = new byte[this.dvi.G.k().Length + 8];
+      System.Security.Cryptography.RandomNumberGenerator.Create().GetBytes(random);
+      BigNumber nonce = BigNumber.o(BigNumber.e(new BigNumber(random), BigNumber.n(this.dvi.G, new BigNumber(1L))), new BigNumber(1L));
+      BigNumber r = BigNumber.e(this.dvi.Q.p(nonce, this.dvi.P), this.dvi.G);
+      BigNumber s = BigNumber.e(BigNumber.m(nonce.i(this.dvi.G), BigNumber.o(new BigNumber(hash), BigNumber.m(this.privateX, r))), this.dvi.G);
       byte[] signature = new byte[hash.Length * 2];
       byte[] rBytes = r.k();
       byte[] sBytes = s.k();
@@ -41,8 +46,8 @@ namespace Devart.Cryptography.PKI
       return signature;
     }
 
-    public void LoadKeys(byte[] data, byte[] signature) {
-      this.dvi.Verify(data, signature);
+    public void Verify(byte[] signature, byte[] message) {
+      this.dvi.Verify(signature, message);
     }
 
     public static DsaPrivateKey Generate(int bits, Random random) {

@@ -39,7 +39,7 @@ namespace Devart.Cryptography.PKI
             get { return _q; }
         }
 
-        public override void WriteTo2(KeyWriter pkt)
+        public override void WriteTo(KeyWriter pkt)
         {
             pkt.WriteMpint(_p);
             pkt.WriteMpint(_g);

@@ -80,8 +80,8 @@ namespace Devart.Cryptography.PKI
       return signature;
     }
 
-    public void LoadKeys(byte[] data, byte[] signature) {
-      this.dup.Verify(data, signature);
+    public void Verify(byte[] signature, byte[] message) {
+      this.dup.Verify(signature, message);
     }
 
     private byte[] DerivePublicKey(byte[] key, bool isSeed) {

@@ -50,7 +50,7 @@ namespace Devart.Cryptography.PKI
             KeyParameters pubkey;
             try
             {
-                pubkey = _ed.Cv().DecodePubkey(_encodedPublicKey, true);
+                pubkey = _ed.Curve().DecodePubkey(_encodedPublicKey, true);
             }
             catch (Exception e)
             {
@@ -74,31 +74,31 @@ namespace Devart.Cryptography.PKI
             {
                 messageDigest = sha.ComputeHash(bytesToHash);
             }
-            messageDigest = _ed.Mod().Reduce(messageDigest);
+            messageDigest = _ed.Encoding().a(messageDigest);
 
-            byte[] EncodedPoint = _ed.G().DoubleScalarMultIgnoreSecret(
+            byte[] EncodedPoint = _ed.KeyParameters().DoubleScalarMultIgnoreSecret(
                 pubkey,
                 messageDigest,
                 s
-                ).Encode();
+                ).g();
 
-            if (Equivalence.Compare(encodedR, EncodedPoint) != 1)
+            if (m.a(encodedR, EncodedPoint) != 1)
             {
                 throw new PkiException("Failed to verify");
             }
         }
 
-        public override void WriteTo3(KeyWriter pkt)
+        public override void WriteTo(KeyWriter pkt)
         {
             pkt.Put(_encodedPublicKey);
         }
 
         public byte[] Encode(byte[] H)
         {
-            return _ed.Mod().Reduce(H, _encodedPublicKey);
+            return _ed.Encoding().a(H, _encodedPublicKey);
         }
 
-        EdHelper _ed;
+        EdCurveParameters _ed;
         readonly byte[] _encodedPublicKey;
     }
 }

@@ -5,7 +5,7 @@ namespace Devart.Cryptography.PKI
     /// </summary>
     internal abstract class PublicKeyFormat
     {
-        public abstract PublicKeyAlgorithm Algorithm();
+        public abstract PublicKeyAlgorithm Algorithm { get; }
 
         public abstract void WriteTo(KeyWriter writer);
     }

@@ -1,5 +1,6 @@
 using Devart.Cryptography.Devart.Data.Oracle197064;
 using System;
+using E9DD99316F3B1534313011B162B1E83A;
 using System.Security.Cryptography;
 
 namespace Devart.Cryptography.PKI
@@ -64,8 +65,8 @@ namespace Devart.Cryptography.PKI
       return this.DecryptCrt(new BigNumber(data), exponentP, exponentQ).k();
     }
 
-    public void LoadKeys(byte[] data, byte[] signature) {
-      this.dvd.a(data, signature);
+    public void Verify(byte[] signature, byte[] message) {
+      this.dvd.VerifyPadded(signature, (new SHA1CryptoServiceProvider()).ComputeHash(message));
     }
 
     public byte[] Sign(byte[] data) {
@@ -74,7 +75,7 @@ namespace Devart.Cryptography.PKI
       Array.Copy(j.a, 0, digestInfo, 0, j.a.Length);
       Array.Copy(hash, 0, digestInfo, j.a.Length, hash.Length);
       BigNumber message = new BigNumber(digestInfo);
-      int length = (this.dvd.dux.f() + 7) / 8;
+      int length = (this.dvd.Modulus().f() + 7) / 8;
       message = o.b(message, length);
       return this.Decrypt(message.k());
     }
@@ -101,8 +102,8 @@ namespace Devart.Cryptography.PKI
     public RSAParameters ExportParameters() {
       RSAParameters parameters = new RSAParameters();
       parameters.D = this.privateExponent.k();
-      parameters.Exponent = this.dvd.b().k();
-      parameters.Modulus = this.dvd.c().k();
+      parameters.Exponent = this.dvd.Exponent().k();
+      parameters.Modulus = this.dvd.Modulus().k();
       parameters.P = this.primeP.k();
       parameters.Q = this.primeQ.k();
       BigNumber exponentP = RsaPrivateKey.ReduceExponent(this.privateExponent, this.primeP);

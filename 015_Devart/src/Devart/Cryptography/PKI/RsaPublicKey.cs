@@ -11,9 +11,9 @@ internal class RsaPublicKey : PublicKeyFormat, IPublicKey
 
 	private readonly BigNumber exponent;
 
-	public override PublicKeyAlgorithm Algorithm()
+	public override PublicKeyAlgorithm Algorithm
 	{
-		return PublicKeyAlgorithm.RSA;
+		get { return PublicKeyAlgorithm.RSA; }
 	}
 
 	public BigNumber Modulus()
@@ -26,7 +26,7 @@ internal class RsaPublicKey : PublicKeyFormat, IPublicKey
 		return exponent;
 	}
 
-	public RsaPublicKey(BigNumber modulus, BigNumber exponent)
+	public RsaPublicKey(BigNumber exponent, BigNumber modulus)
 	{
 		this.modulus = modulus;
 		this.exponent = exponent;
@@ -44,7 +44,7 @@ internal class RsaPublicKey : PublicKeyFormat, IPublicKey
 
 	private BigNumber ApplyKey(byte[] data)
 	{
-		return new BigNumber(data).p(modulus, exponent);
+		return new BigNumber(data).p(exponent, modulus);
 	}
 
 	public void VerifyPadded(byte[] signature, byte[] hash)
@@ -66,10 +66,10 @@ internal class RsaPublicKey : PublicKeyFormat, IPublicKey
 		}
 	}
 
-	public override void WriteTo4(KeyWriter writer)
+	public override void WriteTo(KeyWriter writer)
 	{
-		// Modulus is written before exponent.
-		writer.af(modulus);
-		writer.af(exponent);
+		// The exponent is written before the modulus, as in an ssh-rsa key blob.
+		writer.WriteMpint(exponent);
+		writer.WriteMpint(modulus);
 	}
 }

@@ -1,0 +1,42 @@
+using System.Collections;
+
+namespace Devart.Cryptography.PKI
+{
+  /// <summary>
+  /// Sieve of Eratosthenes for the small primes below a limit, used to weed out DSA prime
+  /// candidates.
+  /// </summary>
+  internal class l
+  {
+    private readonly BitArray composite;
+    private readonly uint count;
+
+    public l(int limit)
+    {
+      composite = new BitArray(limit);
+      for (int i = 2; i < limit; i++)
+      {
+        if (composite[i])
+          continue;
+        count++;
+        for (long j = (long)i * i; j < limit; j += i)
+          composite[(int)j] = true;
+      }
+    }
+
+    /// <summary>The number of primes in the sieve plus one.</summary>
+    public uint a()
+    {
+      return count + 1;
+    }
+
+    /// <summary>The next prime after the given one, or 0 past the last.</summary>
+    public int a(int prime)
+    {
+      for (int i = prime + 1; i < composite.Length; i++)
+        if (!composite[i])
+          return i;
+      return 0;
+    }
+  }
+}
