@@ -46,6 +46,13 @@ namespace Devart.Common
         return new byte[] {125, 68, 255, 57, 213, 57, 196, 206, 45, 86, 211, 92, 160, 189, 198, 183};
         }
 
+		/// <summary>
+		/// The text of a licence message; a product's message provider gives its own wording.
+		/// </summary>
+		internal virtual string BuildLicenseKey(int messageId, string argument) {
+			return argument == null ? "License check failed (" + messageId + ")." : "License check failed (" + messageId + "): " + argument;
+		}
+
 		internal virtual string GetLicenseCheckDescription(int licenseVal, string providerId) {
 			return "";
 		}
@@ -807,8 +814,10 @@ namespace Devart.Common
 					if (cipherInstance != null)
 						return cipherInstance;
 
-					cipherInstance = new SymmetricCipher();
-					cipherInstance.b(GetCipherKey());
+					// Keyed before it is shared, so a key that cannot be had leaves no keyless cipher behind.
+					SymmetricCipher cipher = new SymmetricCipher();
+					cipher.b(GetCipherKey());
+					cipherInstance = cipher;
 
 					return cipherInstance;
 				}

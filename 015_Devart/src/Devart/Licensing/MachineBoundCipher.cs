@@ -32,7 +32,7 @@ namespace Devart.Licensing
       if (index1 == null)
         index1 = MachineBoundCipher.GetMachineKey();
       byte[] index2 = index1;
-      int int32 = KeyHasher.a(index2);
+      int int32 = KeyHasher.ComputeHash(index2);
       int index3 = MachineBoundCipher.ReadInt32(data, 0) ^ int32;
       int index4 = MachineBoundCipher.ReadInt32(data, 4) ^ int32;
       // The true length must be positive and no larger than the padded length. The padded length
@@ -56,7 +56,7 @@ namespace Devart.Licensing
       // Rounds up to a multiple of 16, e.g. 17 becomes 32 and 16 stays 16.
       int length2 = length1 + 15 >> 4 << 4;
       byte[] index1 = MachineBoundCipher.GetMachineKey();
-      int int32 = KeyHasher.a(index1);
+      int int32 = KeyHasher.ComputeHash(index1);
       byte[] numArray1 = new byte[8 + length2];
       // The lengths are masked with the key hash, so a different key fails the header check
       // instead of returning garbage.
@@ -76,10 +76,10 @@ namespace Devart.Licensing
     private static byte[] DeriveKey(string text)
     {
       Digest digest = new Digest();
-      byte[] numArray = new byte[digest.j()];
+      byte[] numArray = new byte[digest.GetHashSize()];
       byte[] bytes = Encoding.Unicode.GetBytes(text);
-      digest.a(bytes, 0, bytes.Length);
-      digest.d(numArray, 0);
+      digest.Update(bytes, 0, bytes.Length);
+      digest.CopyHashTo(numArray, 0);
       return numArray;
     }
 

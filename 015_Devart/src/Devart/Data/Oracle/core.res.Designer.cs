@@ -26,9 +26,8 @@ namespace Devart.Data.Oracle
             return LengthPrefixedCipher.DecodeBytes(new byte[] { 190, 11, 149, 158, 218, 34, 28, 73, 170, 143, 44, 100, 252, 132, 100, 76, 74, 187, 100, 144, 227, 233, 115, 100, 80, 54, 188, 211, 9, 40, 186, 219, 195, 7, 0, 140, 222, 18, 249, 237, 122, 165, 88, 219, 249, 188, 119, 41, 101, 248, 68, 169, 99, 27, 156, 222 });
         }
 
-        public static LicenseValidator Instance
+        public static LicenseValidator Instance()
         {
-            get
             {
                 if (LicenseValidator.instance == null || !(LicenseValidator.instance is OracleMessageProvider))
                 {
