@@ -178,13 +178,15 @@ namespace Devart.Cryptography.Devart.Data.Oracle197064
       return be;
     }
 
-    /// <summary>The two's-complement big-endian bytes of an SSH mpint.</summary>
+    /// <summary>The magnitude as big-endian bytes; MpintWriter adds the sign byte an mpint needs.</summary>
     public byte[] ToByteArray()
     {
-      if (value.IsZero) return new byte[0];
-      byte[] le = value.ToByteArray();
-      Array.Reverse(le);
-      return le;
+      return k();
+    }
+
+    public int BitCount()
+    {
+      return f();
     }
 
     public override bool Equals(object obj)

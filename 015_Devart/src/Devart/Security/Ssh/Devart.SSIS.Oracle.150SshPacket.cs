@@ -31,7 +31,7 @@ namespace Devart.Security.Ssh
             byte[] array = new byte[8 + this.packetLength];
             SshWire.EncodeInt32(array, 0, pSeqNo);
             Buffer.BlockCopy(pPacket, 0, array, 4, pPacket.Length);
-            return authenticator.ComputeMac(array);
+            return authenticator.ComputeHash(array);
         }
         public void WriteTo(TransportBase transport, ICryptoTransform encryptor, MacSettings mac, int sequenceNumber)
         {
@@ -166,7 +166,7 @@ namespace Devart.Security.Ssh
             packet.payload = array4;
             // The MAC is read from just after the packet body, since offset has already moved past
             // the decrypted data.
-            if (ByteUtils.Compare(mac.EncryptThenMac ? mac.Authenticator.ComputeMac(array) : mac.Authenticator.ComputeMac(array3), 0, data, offset, mac.Authenticator.MacLength()) != 0)
+            if (ByteUtils.CompareBytesAt(mac.EncryptThenMac ? mac.Authenticator.ComputeHash(array) : mac.Authenticator.ComputeHash(array3), 0, data, offset, mac.Authenticator.BlockSize) != 0)
             {
                 throw new SshProtocolException("MAC Error");
             }

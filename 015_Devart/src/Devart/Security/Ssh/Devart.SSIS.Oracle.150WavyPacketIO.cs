@@ -83,7 +83,7 @@ namespace Devart.Security.Ssh
             missing = 0;
 			int length = 0;
 			// A TimeSpan built from ticks, so 30000 ticks is 3 milliseconds and not 30 seconds.
-			if (this.receiveGate != null && !StringUtil.WaitOne(this.receiveGate, new TimeSpan(30000L), false))
+			if (this.receiveGate != null && !this.receiveGate.WaitOne(new TimeSpan(30000L), false))
 			{
 			    throw new System.Exception("waithandle timed out");
 			}
@@ -150,14 +150,14 @@ namespace Devart.Security.Ssh
 				length = SshWire.DecodeInt32(this.header, 0);
 				// The rest of the packet plus the MAC must be buffered; for a decrypted block of
 				// 16, that is length - 12 + MacLength bytes.
-				if (bufToRead.End() - bufToRead.Position() < length + (4 - this.header.Length) + this.mac.Authenticator.MacLength())
+				if (bufToRead.End() - bufToRead.Position() < length + (4 - this.header.Length) + this.mac.Authenticator.BlockSize)
 				{
 				    return null;
 				}
 				// The post-increment advances the sequence number for every encrypted packet, and
 				// it wraps on int overflow.
 				packet = SshPacket.ParseEncrypted(this.header, bufToRead.Data(), bufToRead.Position(), this.decryptor, this.sequenceNumber++, this.mac);
-				bufToRead.SetPosition(bufToRead.Position() + length + (4 - this.header.Length) + this.mac.Authenticator.MacLength());
+				bufToRead.SetPosition(bufToRead.Position() + length + (4 - this.header.Length) + this.mac.Authenticator.BlockSize);
                 this.header = null;
 			}
             return packet;
