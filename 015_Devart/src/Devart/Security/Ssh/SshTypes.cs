@@ -63,6 +63,14 @@ namespace Devart.Security.Ssh
     BlowfishCBC,
   }
 
+  /// <summary>How the client signs in to the SSH server.</summary>
+  internal enum SshAuthenticationMethod
+  {
+    Password,
+    KeyboardInteractive,
+    PublicKey,
+  }
+
   /// <summary>A fault in the SSH exchange: a bad packet, a refused request or a lost connection.</summary>
   internal class SshProtocolException : Exception
   {
