@@ -480,8 +480,9 @@ namespace Devart.Security.Ssh
 		    BigNumber exponent = keyReader.ReadMpint();
             BigNumber modulus = keyReader.ReadMpint();
             RsaPublicKey rSASignature = new RsaPublicKey(exponent, modulus);
-			// The exchange hash is hashed again with SHA-1 before RSA verification.
-			rSASignature.Verify(signature, new System.Security.Cryptography.SHA1CryptoServiceProvider().ComputeHash(hash));
+			// The exchange hash is hashed again with SHA-1 and checked against the PKCS#1 v1.5
+			// signature block, as ssh-rsa signs.
+			rSASignature.VerifyPadded(signature, new System.Security.Cryptography.SHA1CryptoServiceProvider().ComputeHash(hash));
 			((SshKeyDescriptor)connectionInfo).keyFormat = rSASignature;
         }
 		private void VerifyDsa(SshDataReader keyReader, byte[] signature, byte[] hash)
