@@ -26,35 +26,17 @@ namespace EntityDeveloper
   }
 
   /// <summary>
-  /// Trial state of one ORM edition. No licence store exists here, so the edition runs as a trial of
-  /// TrialDays days from its first use on this machine (the date is kept in the user's data folder).
-  /// LaysenseStatus: 0 = licensed; otherwise TrialFlag in the high word and the days left in the low word,
-  /// so a finished trial has the low word 0.
+  /// Trial state of one ORM edition. No licence store exists here, so no edition is licensed and every
+  /// trial is over: LaysenseStatus has TrialFlag in the high word and no days left in the low word.
   /// </summary>
   public class OrmEvalInfo
   {
-    public const int TrialDays = 30;
     public const int TrialFlag = 0x10000;
 
     public OrmEvalInfo(string ormSuffix) { OrmSuffix = ormSuffix; }
     public string OrmSuffix { get; }
 
-    public int LaysenseStatus
-    {
-      get
-      {
-        string file = Path.Combine(OptionsService.DataFolder, OrmSuffix.Replace(' ', '_') + ".trial");
-        DateTime start;
-        if (!File.Exists(file) || !DateTime.TryParse(File.ReadAllText(file).Trim(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out start))
-        {
-          start = DateTime.UtcNow;
-          Directory.CreateDirectory(OptionsService.DataFolder);
-          File.WriteAllText(file, start.ToString("o", CultureInfo.InvariantCulture));
-        }
-        int left = TrialDays - (int)(DateTime.UtcNow - start.ToUniversalTime()).TotalDays;
-        return TrialFlag | Math.Max(0, Math.Min(left, TrialDays));
-      }
-    }
+    public int LaysenseStatus => TrialFlag;
   }
 
   public class TemplateInfo
