@@ -20,9 +20,12 @@ namespace EntityDeveloper
     public object Tag { get; set; }
   }
 
-  public class EdProductInfo
+  /// <summary>The designer's product; no licence store exists here, so its licence check always fails.</summary>
+  public class EdProductInfo : Devart.Shell.IProductInfo, Devart.Shell.ILaysenseInfo
   {
     public static EdProductInfo Instance { get; } = new EdProductInfo();
+
+    public void ValidateLaysense(int code) => throw new EDApplicationException("Entity Developer is not licensed on this machine: the trial is finished.");
   }
 
   /// <summary>
@@ -107,6 +110,13 @@ namespace EntityDeveloper
   {
     /// <summary>The value with each double quote doubled, as a quoted connection-string value needs.</summary>
     public static string GetQuotedString(string value) => value?.Replace("\"", "\"\"");
+
+    /// <summary>Clears the read-only attribute of an existing file so that generated code can overwrite it.</summary>
+    public static void CleanReadOnlyAttribute(string fileName)
+    {
+      if (File.Exists(fileName) && (File.GetAttributes(fileName) & FileAttributes.ReadOnly) != 0)
+        File.SetAttributes(fileName, File.GetAttributes(fileName) & ~FileAttributes.ReadOnly);
+    }
   }
 
   public class TargetServerInfo

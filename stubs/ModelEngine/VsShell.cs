@@ -143,3 +143,66 @@ namespace Devart.Shell.Vs.ED
     public object CreateOptionPage(string pageId) => new BaseOptionsControl(pageId);
   }
 }
+
+namespace Devart.Shell
+{
+  /// <summary>A product of the shell, as error handlers and the update check see it.</summary>
+  public interface IProductInfo { }
+
+  /// <summary>A product's licence; ValidateLaysense throws when the product may not be used.</summary>
+  public interface ILaysenseInfo
+  {
+    void ValidateLaysense(int code);
+  }
+
+  /// <summary>Thrown to abort an operation the user cancelled; error handlers keep it quiet.</summary>
+  public class OperationAbortException : Exception
+  {
+    public OperationAbortException() : base("The operation was aborted.") { }
+  }
+
+  /// <summary>The parts of an error report a handler may add text to.</summary>
+  public enum ErrorReportInfoType { Message, Details }
+
+  /// <summary>Decides, for the shell's error report service, how an exception is shown.</summary>
+  public interface IErrorHandler
+  {
+    void AddErrorReportText(ErrorReportInfoType contentType, System.Text.StringBuilder text, object sender, Exception ex, IProductInfo productInfo);
+    IProductInfo GetProductInfo(object sender, Exception ex);
+    bool IsFatalException(object sender, Exception ex);
+    bool IsMessageException(object sender, Exception ex);
+    bool ShouldShowMessageException(object sender, Exception ex);
+    bool ShouldSuppressException(object sender, Exception ex);
+    bool ShouldTrackMessages(Control control);
+    string GetCustomMessage(Exception e);
+  }
+
+  /// <summary>A shell window that shows a document.</summary>
+  public interface IDocumentWindow
+  {
+    object Document { get; }
+  }
+}
+
+namespace Devart.Shell.Vs
+{
+  /// <summary>Gives Visual Studio the command UI and editor type of a document window and handles its keys.</summary>
+  public interface IEditorController
+  {
+    Guid GetCmdUIGuid(IDocumentWindow documentWindow);
+    Guid GetEditorTypeGuid(IDocumentWindow documentWindow);
+    bool TranslateAccelerator(IDocumentWindow documentWindow, Microsoft.VisualStudio.OLE.Interop.MSG m, out Guid cmdSetId, out uint cmdId);
+  }
+}
+
+namespace EntityDeveloper.NetShell
+{
+  /// <summary>A model diagram document of the designer (its editor windows are not rebuilt here).</summary>
+  public class EdDocument { }
+
+  /// <summary>Opens a scope in which windows are made with the host's DPI awareness.</summary>
+  public interface IDpiAwarenessService
+  {
+    IDisposable EnterDpiScope();
+  }
+}
