@@ -404,3 +404,32 @@ namespace EntityDeveloper.EntityModel
     }
   }
 }
+
+namespace EntityDeveloper.SourceControl
+{
+  /// <summary>Asks the host (Visual Studio's source control) whether files may be changed or saved.</summary>
+  public interface IRequestHandler
+  {
+    bool CanSave(string[] files);
+    bool CanModify(string[] files);
+  }
+
+  public class EdSourceControlException : EDApplicationException
+  {
+    public EdSourceControlException(string message) : base(message) { }
+  }
+
+  /// <summary>The host's request handler, once the host has set one up; without one, Instance is null.</summary>
+  public class RequestManager
+  {
+    readonly IRequestHandler handler;
+
+    RequestManager(IRequestHandler handler) { this.handler = handler; }
+
+    public static RequestManager Instance { get; private set; }
+
+    public static void Initialize(IRequestHandler handler) => Instance = new RequestManager(handler);
+
+    public bool CanModify(params string[] files) => handler.CanModify(files);
+  }
+}
