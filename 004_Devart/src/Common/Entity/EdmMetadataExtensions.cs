@@ -20,7 +20,7 @@ namespace Devart.Common.Entity
 		{
 			if (entitySet == null)
 				throw new ArgumentNullException("entitySet");
-			if (ProviderSettings.c().a())
+			if (ProviderSettings.Workarounds().IgnoreSchemaName())
 				return null;
 
 			string schemaName = null;
@@ -34,7 +34,7 @@ namespace Devart.Common.Entity
 					schemaName = property.Value as string;
 			}
 
-			if (ProviderSettings.c().b() && schemaName == MigrationDefaults.DefaultSchema)
+			if (ProviderSettings.Workarounds().IgnoreDboSchemaName() && schemaName == MigrationDefaults.DefaultSchema)
 				return null;
 			return schemaName;
 		}
@@ -122,7 +122,7 @@ namespace Devart.Common.Entity
 		public static StoreGeneratedPattern GetStoreGeneratedPattern(this EdmProperty property)
 		{
 			Facet facet = null;
-			if (property.TypeUsage.Facets.TryGetValue(FacetNames.h, false, out facet))
+			if (property.TypeUsage.Facets.TryGetValue(FacetNames.StoreGeneratedPattern, false, out facet))
 				return (StoreGeneratedPattern)facet.Value;
 			return StoreGeneratedPattern.None;
 		}

@@ -122,7 +122,7 @@ namespace Devart.Common.Entity
 			// false instead of throwing.
 			if (typeUsage != null && typeUsage.EdmType != null && typeUsage.EdmType.BuiltInTypeKind == BuiltInTypeKind.PrimitiveType)
 			{
-				type = ((PrimitiveType)typeUsage.EdmType).PrimitiveTypeKind;
+				type = (PrimitiveTypeKind)((int)((PrimitiveType)typeUsage.EdmType).PrimitiveTypeKind + 1);
 				return true;
 			}
 			// The out value must be set even on failure; zero only means no kind, so callers must

@@ -18,6 +18,8 @@ namespace Devart.Common.Entity
 		public static readonly string Scale;
 
 		public static readonly string Unicode;
+
+		public static readonly string StoreGeneratedPattern;
 		static FacetNames()
 		{
             FacetNames.FixedLength = "FixedLength";
@@ -26,6 +28,7 @@ namespace Devart.Common.Entity
             FacetNames.Precision = "Precision";
             FacetNames.Scale = "Scale";
             FacetNames.Unicode = "Unicode";
+            FacetNames.StoreGeneratedPattern = "StoreGeneratedPattern";
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace Devart.Common.Entity.Migrations
   /// <summary>
   /// Rewrites operations through DboSchemaRewriter before the base class generates code.
   /// </summary>
-  public abstract class EntityVisualBasicMigrationCodeGenerator : CSharpMigrationCodeGenerator
+  public abstract class EntityVisualBasicMigrationCodeGenerator : VisualBasicMigrationCodeGenerator
   {
     private DboSchemaRewriter migrationHelper;
 

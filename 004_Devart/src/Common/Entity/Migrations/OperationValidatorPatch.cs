@@ -34,7 +34,7 @@ namespace Devart.Common.Entity.Migrations
 		public IEnumerable<MigrationOperation> RewriteOperations(IEnumerable<MigrationOperation> migrationOperations)
 		{
 			// Rewriting is lazy: the operations are processed only as the result is enumerated.
-			return ProviderSettings.c().b() ? ProcessInternal(migrationOperations) : migrationOperations;
+			return ProviderSettings.Workarounds().IgnoreDboSchemaName() ? ProcessInternal(migrationOperations) : migrationOperations;
 		}
 
 		private IEnumerable<MigrationOperation> ProcessInternal(IEnumerable<MigrationOperation> migrationOperations)
@@ -88,9 +88,9 @@ namespace Devart.Common.Entity.Migrations
 				case OperationKind.AddForeignKeyOperation:
 					// When the foreign key setting is off, both adding and dropping foreign keys
 					// produce nothing at all.
-					return ProviderSettings.d().c().a() ? Process((AddForeignKeyOperation)op) : null;
+					return ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys() ? Process((AddForeignKeyOperation)op) : null;
 				case OperationKind.DropForeignKeyOperation:
-					return ProviderSettings.d().c().a() ? Process((DropForeignKeyOperation)op) : null;
+					return ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys() ? Process((DropForeignKeyOperation)op) : null;
 				case OperationKind.SqlOperation:
 					return Process((SqlOperation)op);
 				case OperationKind.HistoryOperation:
@@ -262,14 +262,14 @@ namespace Devart.Common.Entity.Migrations
 		/// </summary>
 		private static bool IsChanged(string tableName)
 		{
-			return ProviderSettings.c().b() && (tableName != null && tableName.StartsWith("dbo."));
+			return ProviderSettings.Workarounds().IgnoreDboSchemaName() && (tableName != null && tableName.StartsWith("dbo."));
 		}
 
 		private static string GetAlternativeName(string tableName)
 		{
 			// Replace removes every "dbo." in the name, not just the prefix, e.g. "dbo.dbo.T"
 			// becomes "T".
-			if (ProviderSettings.c().b() && tableName != null)
+			if (ProviderSettings.Workarounds().IgnoreDboSchemaName() && tableName != null)
 				return tableName.Replace("dbo.", string.Empty);
 
 			return tableName;

@@ -31,7 +31,7 @@ namespace Devart.Common.Entity.Migrations
     {
       // Runs before the base writes the column so the filled-in precision appears in the generated
       // code; this mutates the caller's ColumnModel.
-      this.migrationsCodeGenerator.ApplyDateTimePrecision(column);
+      this.migrationsCodeGenerator.SetDefaultPrecision(column);
 
       base.Generate(column, writer, emitName);
     }
