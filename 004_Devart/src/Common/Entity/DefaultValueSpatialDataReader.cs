@@ -21,7 +21,7 @@ namespace Devart.Common.Entity
     /// </summary>
     /// <param name="ordinal">The zero-based column ordinal.</param>
     /// <returns>The value of the specified column as a geometry instance.</returns>
-    public override DbGeometry GetDbGeometry(int ordinal)
+    public override DbGeometry GetGeometry(int ordinal)
     {
       // The raw column value goes straight to the service; its type is checked by the service, not
       // by this reader.
@@ -34,7 +34,7 @@ namespace Devart.Common.Entity
     /// </summary>
     /// <param name="ordinal">The zero-based column ordinal.</param>
     /// <returns>The value of the specified column as a geography instance.</returns>
-    public override DbGeography GetDbGeography(int ordinal)
+    public override DbGeography GetGeography(int ordinal)
     {
       object value = GetColumnValue(ordinal);
       return spatialServices.GeographyFromProviderValue(value);

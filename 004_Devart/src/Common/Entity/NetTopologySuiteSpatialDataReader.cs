@@ -20,13 +20,13 @@ namespace Devart.Common.Entity
       spatialServicesInstance = (EntityNetTopologySuiteSpatialServices)spatialService;
     }
 
-    public override DbGeometry GetDbGeometry(int ordinal)
+    public override DbGeometry GetGeometry(int ordinal)
     {
       object value = GetProviderValueFromWkt(ordinal, isGeometry: true);
       return spatialServices.GeometryFromProviderValue(value);
     }
 
-    public override DbGeography GetDbGeography(int ordinal)
+    public override DbGeography GetGeography(int ordinal)
     {
       object value = GetProviderValueFromWkt(ordinal, isGeometry: false);
       return spatialServices.GeographyFromProviderValue(value);

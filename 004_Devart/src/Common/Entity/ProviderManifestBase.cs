@@ -32,7 +32,7 @@ namespace Devart.Common.Entity
 			ValidateVersion(version);
 			// When the settings call returns true, the fallback text is used and BuildVersionText
 			// is never called.
-			if (ProviderSettings.c().d())
+			if (ProviderSettings.Workarounds().UseInvariantProviderManifestToken())
 			{
 				return GetFallbackText;
 			}

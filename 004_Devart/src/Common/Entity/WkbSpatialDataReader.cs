@@ -13,14 +13,14 @@ namespace Devart.Common.Entity
     {
     }
 
-    public override DbGeometry GetDbGeometry(int ordinal)
+    public override DbGeometry GetGeometry(int ordinal)
     {
       // Reads the raw column value, which is expected to be a byte array for WKB.
       object value = GetColumnValue(ordinal);
       return spatialServices.GeometryFromProviderValue(value);
     }
 
-    public override DbGeography GetDbGeography(int ordinal)
+    public override DbGeography GetGeography(int ordinal)
     {
       object value = GetColumnValue(ordinal);
       return spatialServices.GeographyFromProviderValue(value);

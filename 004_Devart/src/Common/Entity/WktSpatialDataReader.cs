@@ -14,14 +14,14 @@ namespace Devart.Common.Entity
     {
     }
 
-    public override DbGeometry GetDbGeometry(int ordinal)
+    public override DbGeometry GetGeometry(int ordinal)
     {
       // Reads the column as a string; a database NULL is not handled here and GetString throws.
       object value = DataReader.GetString(ordinal);
       return spatialServices.GeometryFromProviderValue(value);
     }
 
-    public override DbGeography GetDbGeography(int ordinal)
+    public override DbGeography GetGeography(int ordinal)
     {
       object value = DataReader.GetString(ordinal);
       return spatialServices.GeographyFromProviderValue(value);

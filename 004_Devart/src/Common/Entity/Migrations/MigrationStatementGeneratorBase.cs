@@ -37,11 +37,11 @@ namespace Devart.Common.Entity.Migrations
 			bool scriptMode = false;
 			// Script mode is guessed from the host: in the Package Manager Console from the call
 			// stack, in command-line tools from the arguments.
-			if (HostToolDetector.Current() == HostToolKind.PackageManagerConsole)
+			if (HostToolDetector.Current == HostToolKind.VisualStudio)
 			{
 				scriptMode = Environment.StackTrace.Contains("ScriptUpdateRunner");
 			}
-			else if (HostToolDetector.Current() == HostToolKind.Ef6Tool || HostToolDetector.Current() == HostToolKind.DotNetEf)
+			else if (HostToolDetector.Current == HostToolKind.EntityFramework6 || HostToolDetector.Current == HostToolKind.DotNetEntityFramework6)
 			{
 				string[] args = Environment.GetCommandLineArgs();
 				// Only "database update ... --script" with at least four arguments counts; args[0]
@@ -71,8 +71,8 @@ namespace Devart.Common.Entity.Migrations
 			// previous run gives one; 00:00:05 gives none.
 			bool addHeader = elapsed >= new TimeSpan(0, 0, 8);
 
-			List<MigrationStatement> statements = new List<MigrationStatement>(builder.Statements().Count);
-			foreach (ScriptBatch batch in builder.Statements())
+			List<MigrationStatement> statements = new List<MigrationStatement>(builder.Statements.Count);
+			foreach (ScriptBatch batch in builder.Statements)
 			{
 				MigrationStatement statement = new MigrationStatement();
 				statement.Sql = batch.Text;
@@ -86,11 +86,11 @@ namespace Devart.Common.Entity.Migrations
 					}
 					// A script needs the separator inside its text; direct execution takes it as
 					// the batch terminator instead.
-					statement.Sql += builder.StatementSeparator();
+					statement.Sql += builder.StatementSeparator;
 				}
 				else
 				{
-					statement.BatchTerminator = builder.StatementSeparator();
+					statement.BatchTerminator = builder.StatementSeparator;
 				}
 				statement.SuppressTransaction = false;
 				statements.Add(statement);

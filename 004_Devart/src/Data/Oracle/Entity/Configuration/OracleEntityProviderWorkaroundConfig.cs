@@ -54,7 +54,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
         else if (ExplicitStorage == null || ExplicitStorage.Text() != value)
         {
           ExplicitStorage = null;
-          ExplicitStorage = ap.zu.a(value);
+          ExplicitStorage = ProviderManifestTokens.Parse(value);
         }
       }
     }

@@ -40,7 +40,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
 
     private CommandContext GetManifest(string providerManifestToken)
     {
-      return ap.zu.a(providerManifestToken);
+      return ProviderManifestTokens.Parse(providerManifestToken);
     }
 
     private OracleMigrationStatementGenerator GetSqlGenerator(object connection)

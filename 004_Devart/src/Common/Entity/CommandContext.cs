@@ -1,0 +1,93 @@
+using System;
+using System.Text;
+using Devart.Data.Oracle;
+using Devart.Data.Oracle.Entity;
+
+namespace Devart.Common.Entity
+{
+  /// <summary>
+  /// The provider manifest of one Oracle server kind and version: what its token says, which
+  /// versions it accepts and the length limits of its types. OracleProviderManifest and
+  /// TimesTenProviderManifest fill it in.
+  /// </summary>
+  internal abstract class CommandContext : ProviderManifestBase
+  {
+    /// <summary>
+    /// A major version of 999 marks a token that names no version (e.g. "ORA").
+    /// </summary>
+    internal const int UnknownVersionPart = 999;
+
+    private readonly bool? allowSpatialFeatures;
+    private readonly bool? useCatalogMetadataView;
+
+    protected CommandContext(Version version, bool? allowSpatialFeatures, bool? useCatalogMetadataView)
+      : base(version)
+    {
+      this.allowSpatialFeatures = allowSpatialFeatures;
+      this.useCatalogMetadataView = useCatalogMetadataView;
+    }
+
+    public abstract OracleServerType ServerType { get; }
+
+    /// <summary>
+    /// The short token used when the workaround asks for an invariant manifest token.
+    /// </summary>
+    protected abstract string ProviderPrefix { get; }
+
+    protected abstract void ValidateServerVersion(Version version);
+
+    public abstract int MaxVarcharLength { get; }
+    public abstract int MaxNVarcharLength { get; }
+    public abstract int MaxStringLength { get; }
+    public abstract int MaxBinaryLength { get; }
+    public abstract int MaxNCharLength { get; }
+    public abstract int MaxRawLength { get; }
+
+    public bool? AllowSpatialFeatures { get { return allowSpatialFeatures; } }
+
+    public bool? UseCatalogMetadataView { get { return useCatalogMetadataView; } }
+
+    /// <summary>
+    /// MAX_STRING_SIZE = EXTENDED exists from Oracle 12c on.
+    /// </summary>
+    protected bool ExtendedStringSizeSupported
+    {
+      get { return ServerType == OracleServerType.Oracle && Version.Major >= 12 && Version.Major != UnknownVersionPart; }
+    }
+
+    protected override void ValidateVersion(Version version)
+    {
+      if (version.Major != UnknownVersionPart)
+        ValidateServerVersion(version);
+    }
+
+    protected override string GetFallbackText
+    {
+      get { return ProviderPrefix; }
+    }
+
+    /// <summary>
+    /// "Oracle, 11.2.0.2" or "TimesTen, 11.2.2"; an unknown version gives the server name alone.
+    /// </summary>
+    protected override string BuildVersionText(Version version)
+    {
+      StringBuilder text = new StringBuilder(ServerName(ServerType));
+      if (version.Major != UnknownVersionPart)
+        text.Append(", ").Append(version);
+      return text.ToString();
+    }
+
+    internal static string ServerName(OracleServerType serverType)
+    {
+      switch (serverType)
+      {
+        case OracleServerType.Oracle:
+          return "Oracle";
+        case OracleServerType.TimesTen:
+          return "TimesTen";
+        default:
+          throw OracleErrorFactory.NotSupported(serverType);
+      }
+    }
+  }
+}

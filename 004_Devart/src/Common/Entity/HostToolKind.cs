@@ -1,0 +1,18 @@
+namespace Devart.Common.Entity
+{
+  /// <summary>
+  /// The program the provider runs in, as HostToolDetector finds it. Zero is left unnamed: it means
+  /// "not detected yet".
+  /// </summary>
+  internal enum HostToolKind
+  {
+    Unknown = 1,
+    VisualStudio,
+    EdmGen,
+    EntityFramework6,
+    EFCore,
+    EFCore3,
+    DotNetEntityFramework6,
+    Other
+  }
+}
