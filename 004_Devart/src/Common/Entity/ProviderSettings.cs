@@ -8,6 +8,7 @@ namespace Devart.Common.Entity
   {
     private static readonly WorkaroundSettings workarounds = new WorkaroundSettings();
     private static readonly ScriptSettings scriptOptions = new ScriptSettings();
+    private static readonly SpatialSettings spatialOptions = new SpatialSettings();
 
     public static WorkaroundSettings Workarounds()
     {
@@ -17,6 +18,51 @@ namespace Devart.Common.Entity
     public static ScriptSettings ScriptOptions()
     {
       return scriptOptions;
+    }
+
+    /// <summary>
+    /// The spatial settings (OracleEntityProviderSpatialConfig keeps its SRID and precision values
+    /// here).
+    /// </summary>
+    public static SpatialSettings GetInstance()
+    {
+      return spatialOptions;
+    }
+
+    internal sealed class SpatialSettings
+    {
+      private int geometryDefaultSrid = SpatialConstants.Unspecified;
+      private int geographyDefaultSrid = SpatialConstants.Wgs84Srid;
+      private bool useGeometryDefaultSrid;
+      private bool useGeographyDefaultSrid;
+      private double precisionModel;
+
+      /// <summary>
+      /// The SRID a geometry value without one gets; 0 (unspecified) unless configured.
+      /// </summary>
+      public int GetGeometryDefaultSrid() { return geometryDefaultSrid; }
+      public void SetGeometryDefaultSrid(int value) { geometryDefaultSrid = value; }
+
+      /// <summary>
+      /// The SRID a geography value without one gets; WGS 84 (4326) unless configured.
+      /// </summary>
+      public int GetGeographyDefaultSrid() { return geographyDefaultSrid; }
+      public void SetGeographyDefaultSrid(int value) { geographyDefaultSrid = value; }
+
+      /// <summary>
+      /// When set, every geometry value is given the default SRID, whatever SRID it carries.
+      /// </summary>
+      public bool UseGeometryDefaultSrid() { return useGeometryDefaultSrid; }
+      public void SetUseGeometryDefaultSrid(bool value) { useGeometryDefaultSrid = value; }
+
+      public bool UseGeographyDefaultSrid() { return useGeographyDefaultSrid; }
+      public void SetUseGeographyDefaultSrid(bool value) { useGeographyDefaultSrid = value; }
+
+      /// <summary>
+      /// The NetTopologySuite precision model scale; 0 means floating precision.
+      /// </summary>
+      public double GetPrecisionModel() { return precisionModel; }
+      public void SetPrecisionModel(double value) { precisionModel = value; }
     }
 
     internal sealed class WorkaroundSettings

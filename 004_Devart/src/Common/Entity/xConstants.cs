@@ -215,7 +215,13 @@ namespace Devart.Common.Entity
     Xy = 1,
     Xyz = 2,
     Xym = 3,
-    Xyzm = 4
+    Xyzm = 4,
+    // How the SRID of a spatial value travels to and from the provider: inside the provider's own
+    // object, as a separate parameter, written into the text, or in the provider's extended form.
+    ProviderObject,
+    ExplicitParameter,
+    EmbeddedInText,
+    NativeExtended
   }
 
   /// <summary>
