@@ -31,5 +31,24 @@ namespace Security.Tests.P004
       Assert.Equal("POINT (30 40)", place.AsText());
       Assert.Throws<InvalidOperationException>(() => OracleWktSpatialServices.Instance.CreateProviderValue(new DbGeographyWellKnownValue { CoordinateSystemId = 1234, WellKnownText = "POINT (1 1)" }));
     }
+
+    [Fact]
+    public void NetTopologySuiteGeometryConvertsAndComputes()
+    {
+      var services = OracleNetTopologySuiteSpatialServices.Instance;
+      DbGeometry square = services.GeometryFromText("POLYGON ((0 0, 4 0, 4 4, 0 4, 0 0))", 8307);
+      Assert.IsAssignableFrom<NetTopologySuite.Geometries.Geometry>(square.ProviderValue);
+      Assert.Equal(8307, square.CoordinateSystemId);
+      Assert.Equal(16, square.Area);
+      DbGeometry point = OracleNetTopologySuiteSpatialServices.CreateGeometry(new NetTopologySuite.Geometries.Point(7, 4) { SRID = 8307 });
+      Assert.Equal(3, square.Distance(point));
+      Assert.False(square.Intersects(point));
+      // Round trip through the well-known value EF uses for serialization.
+      DbGeometry back = services.GeometryFromProviderValue(services.CreateProviderValue(point.WellKnownValue));
+      Assert.True(back.SpatialEquals(point));
+      Assert.Equal(8307, back.CoordinateSystemId);
+      // The value written to the database is plain text: this provider takes no extended text.
+      Assert.Equal("POINT (7 4)", services.ConvertToDbValue(point.ProviderValue));
+    }
   }
 }
