@@ -36,7 +36,7 @@ namespace Devart.Data.Oracle.Entity
       OracleException oracleException = scriptException as OracleException;
       if (oracleException == null)
         return false;
-      return (script.ErrorCodes.Contains(oracleException.Code));
+      return (script.ErrorCodes.Contains(oracleException.ErrorCode));
     }
 
     protected override string ProductName

@@ -54,6 +54,12 @@ namespace Devart.Data.Oracle.Entity.Migrations
           case OperationKind.MoveProcedureOperation:
           case OperationKind.RenameProcedureOperation:
             throw new NotSupportedException(operation.GetType().Name + " is not supported by Oracle migrations.");
+          case OperationKind.AddForeignKeyOperation:
+          case OperationKind.DropForeignKeyOperation:
+            // With foreign keys turned off, neither adding nor dropping one writes anything.
+            if (ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys())
+              result.Add(operation);
+            break;
           case OperationKind.CreateTableOperation:
             CheckIdentityColumns((CreateTableOperation)operation);
             result.Add(operation);
