@@ -108,6 +108,27 @@ namespace Security.Tests.P004
     }
 
     [Fact]
+    public void AnonymousArgumentsConfigureTheStatements()
+    {
+      var create = new CreateTableOperation("Orders", new { Tablespace = "USERS", Unlogged = true, IdentitySequenceName = "ORDER_IDS" });
+      create.Columns.Add(new ColumnModel(PrimitiveTypeKind.Int32) { Name = "Id", IsNullable = false, IsIdentity = true });
+      string[] sql = Generate(create,
+        new AddColumnOperation("Orders", new ColumnModel(PrimitiveTypeKind.Int32) { Name = "Qty", IsNullable = false },
+          new { NotNullConstraintName = "QTY_NN", CheckConstraintName = "QTY_POS", CheckConstraintExpression = "\"Qty\" > 0" }),
+        new AddColumnOperation("Orders", new ColumnModel(PrimitiveTypeKind.Int32) { Name = "Twice" }, new { VirtualColumnExpression = "\"Qty\" * 2" }),
+        new AlterColumnOperation("Orders", new ColumnModel(PrimitiveTypeKind.String) { Name = "Notes", IsNullable = false }, false,
+          new { DataTypeAlteringEnabled = false, ErrorCatchingForNullableAltering = false }),
+        new DropTableOperation("Orders", new { IdentitySequenceDroppingEnabled = true, IdentitySequenceName = "ORDER_IDS" }));
+      Assert.EndsWith(") NOLOGGING TABLESPACE \"USERS\"", sql[0]);
+      Assert.Equal("CREATE SEQUENCE \"ORDER_IDS\"", sql[1]);
+      Assert.Contains("SELECT \"ORDER_IDS\".NEXTVAL", sql[2]);
+      Assert.Equal("ALTER TABLE \"Orders\" ADD (\"Qty\" NUMBER(10) DEFAULT 0 CONSTRAINT \"QTY_NN\" NOT NULL CONSTRAINT \"QTY_POS\" CHECK (\"Qty\" > 0))", sql[3]);
+      Assert.Equal("ALTER TABLE \"Orders\" ADD (\"Twice\" NUMBER(10) GENERATED ALWAYS AS (\"Qty\" * 2) VIRTUAL)", sql[4]);
+      Assert.Equal("ALTER TABLE \"Orders\" MODIFY (\"Notes\" NOT NULL)", sql[5]);
+      Assert.Equal(new[] { "DROP TABLE \"Orders\"", "DROP SEQUENCE \"ORDER_IDS\"" }, sql.Skip(6).ToArray());
+    }
+
+    [Fact]
     public void TwoIdentityColumnsAreRejected()
     {
       var create = Orders();

@@ -8,7 +8,7 @@ namespace Devart.Common.Entity
   {
     private static readonly WorkaroundSettings workarounds = new WorkaroundSettings();
     private static readonly ScriptSettings scriptOptions = new ScriptSettings();
-    private static readonly SpatialSettings spatialOptions = new SpatialSettings();
+    private static readonly InstanceSettings instance = new InstanceSettings();
 
     public static WorkaroundSettings Workarounds()
     {
@@ -21,16 +21,17 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// The spatial settings (OracleEntityProviderSpatialConfig keeps its SRID and precision values
-    /// here).
+    /// The spatial and table settings (OracleEntityProviderSpatialConfig keeps its SRID and
+    /// precision values here).
     /// </summary>
-    public static SpatialSettings GetInstance()
+    public static InstanceSettings GetInstance()
     {
-      return spatialOptions;
+      return instance;
     }
 
-    internal sealed class SpatialSettings
+    internal sealed class InstanceSettings
     {
+      private readonly TableSettings tableSettings = new TableSettings();
       private int geometryDefaultSrid = SpatialConstants.Unspecified;
       private int geographyDefaultSrid = SpatialConstants.Wgs84Srid;
       private bool useGeometryDefaultSrid;
@@ -63,6 +64,19 @@ namespace Devart.Common.Entity
       /// </summary>
       public double GetPrecisionModel() { return precisionModel; }
       public void SetPrecisionModel(double value) { precisionModel = value; }
+
+      public TableSettings GetTableSettings() { return tableSettings; }
+    }
+
+    internal sealed class TableSettings
+    {
+      private string tablespace;
+
+      /// <summary>
+      /// The tablespace new tables go to; null leaves it to the server.
+      /// </summary>
+      public string GetTablespace() { return tablespace; }
+      public void SetTablespace(string value) { tablespace = value; }
     }
 
     internal sealed class WorkaroundSettings

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text;
 using Devart.Common.Entity;
 using Devart.Common.Entity.Migrations;
+using DbExpressionKind = System.Data.Entity.Core.Common.CommandTrees.DbExpressionKind;
 using PrimitiveTypeKind = System.Data.Entity.Core.Metadata.Edm.PrimitiveTypeKind;
 
 namespace Devart.Data.Oracle.Entity.Migrations
@@ -60,21 +61,10 @@ namespace Devart.Data.Oracle.Entity.Migrations
           break;
         case OperationKind.AddColumnOperation:
           AddColumnOperation add = (AddColumnOperation)operation;
-          Add("ALTER TABLE " + Name(add.Table) + " ADD (" + Column(add.Column, true) + ")");
+          Add("ALTER TABLE " + Name(add.Table) + " ADD (" + Column(add.Column, true, AddColumnConfigurationFactory.CreateAddColumnConfiguration(add), null) + ")");
           break;
         case OperationKind.AlterColumnOperation:
-          AlterColumnOperation alter = (AlterColumnOperation)operation;
-          // MODIFY fails when the column already has the nullability asked for; the block lets
-          // those two errors pass, both when EF runs the statement and in a script.
-          string modify = "ALTER TABLE " + Name(alter.Table) + " MODIFY (" + Column(alter.Column, false, true) + ")";
-          ScriptBatch batch = Add(string.Join(NewLine, new string[] {
-            "BEGIN",
-            "  EXECUTE IMMEDIATE '" + modify.Replace("'", "''") + "';",
-            "EXCEPTION",
-            string.Format("  WHEN OTHERS THEN IF SQLCODE NOT IN (-{0}, -{1}) THEN RAISE; END IF;", AlreadyNotNull, AlreadyNull),
-            "END;" }));
-          batch.ErrorCodes.Add(AlreadyNotNull);
-          batch.ErrorCodes.Add(AlreadyNull);
+          AlterColumn((AlterColumnOperation)operation);
           break;
         case OperationKind.DropColumnOperation:
           DropColumnOperation dropColumn = (DropColumnOperation)operation;
@@ -104,7 +94,8 @@ namespace Devart.Data.Oracle.Entity.Migrations
           Add("CREATE " + (index.IsUnique ? "UNIQUE " : "") + "INDEX " + IndexName(index) + " ON " + Name(index.Table) + " (" + Columns(index.Columns) + ")");
           break;
         case OperationKind.DropIndexOperation:
-          Add("DROP INDEX " + IndexName((DropIndexOperation)operation));
+          // FORCE drops a domain (Oracle Text) index whatever state it is in.
+          Add("DROP INDEX " + IndexName((DropIndexOperation)operation) + (operation.ReadDropIndexConfiguration().Force ? " FORCE" : ""));
           break;
         case OperationKind.RenameIndexOperation:
           RenameIndexOperation renameIndex = (RenameIndexOperation)operation;
@@ -128,22 +119,28 @@ namespace Devart.Data.Oracle.Entity.Migrations
     {
       StringBuilder sql = new StringBuilder();
       sql.Append("CREATE TABLE ").Append(Name(operation.Name)).Append(" (");
-      List<string> items = operation.Columns.Select(c => Column(c, false)).ToList();
+      OracleCreateTableConfiguration options = operation.ReadCreateTableConfiguration();
+      List<string> items = operation.Columns.Select(c => Column(c, false, null, null)).ToList();
       if (operation.PrimaryKey != null && operation.PrimaryKey.Columns.Count > 0)
         items.Add(PrimaryKey(operation.PrimaryKey));
       sql.Append(Environment.NewLine).Append("  ").Append(string.Join("," + Environment.NewLine + "  ", items.ToArray()));
       sql.Append(Environment.NewLine).Append(")");
+      if (options.Unlogged)
+        sql.Append(" NOLOGGING");
+      if (!string.IsNullOrEmpty(options.Tablespace))
+        sql.Append(" TABLESPACE ").Append(Quote(options.Tablespace));
       Add(sql.ToString());
 
       ColumnModel identity = operation.Columns.FirstOrDefault(IsSequenceIdentity);
       if (identity != null)
       {
-        Add("CREATE SEQUENCE " + SequenceName(operation.Name));
+        string sequence = SequenceName(operation.Name, options.IdentitySequenceName);
+        Add("CREATE SEQUENCE " + sequence);
         Add(string.Join(NewLine, new string[] {
-          "CREATE OR REPLACE TRIGGER " + TriggerName(operation.Name),
+          "CREATE OR REPLACE TRIGGER " + (string.IsNullOrEmpty(options.IdentityTriggerName) ? TriggerName(operation.Name) : Name(options.IdentityTriggerName)),
           "BEFORE INSERT ON " + Name(operation.Name) + " FOR EACH ROW",
           "BEGIN",
-          string.Format("  SELECT {0}.NEXTVAL INTO :NEW.{1} FROM DUAL;", SequenceName(operation.Name), Quote(identity.Name)),
+          string.Format("  SELECT {0}.NEXTVAL INTO :NEW.{1} FROM DUAL;", sequence, Quote(identity.Name)),
           "END;" }));
       }
     }
@@ -152,9 +149,11 @@ namespace Devart.Data.Oracle.Entity.Migrations
     {
       Add("DROP TABLE " + Name(operation.Name));
       // The sequence of an identity column lives apart from the table; the trigger goes with it.
+      // Without a setting, it is dropped when the table being dropped had an identity column.
+      OracleDropTableConfiguration options = operation.ReadDropTableConfiguration();
       CreateTableOperation created = operation.Inverse as CreateTableOperation;
-      if (created != null && created.Columns.Any(IsSequenceIdentity))
-        Add("DROP SEQUENCE " + SequenceName(operation.Name));
+      if (options.IdentitySequenceDroppingEnabled ?? (created != null && created.Columns.Any(IsSequenceIdentity)))
+        Add("DROP SEQUENCE " + SequenceName(operation.Name, options.IdentitySequenceName));
     }
 
     /// <summary>
@@ -165,8 +164,10 @@ namespace Devart.Data.Oracle.Entity.Migrations
       return column.IsIdentity && (column.Type == PrimitiveTypeKind.Int16 || column.Type == PrimitiveTypeKind.Int32 || column.Type == PrimitiveTypeKind.Int64);
     }
 
-    private string SequenceName(string table)
+    private string SequenceName(string table, string configuredName)
     {
+      if (!string.IsNullOrEmpty(configuredName))
+        return Name(configuredName);
       return SchemaPrefix(table) + Quote(ObjectName(table) + IdentityNaming.SequenceSuffix);
     }
 
@@ -209,19 +210,74 @@ namespace Devart.Data.Oracle.Entity.Migrations
 
     #region Columns and types
 
-    private string Column(ColumnModel column, bool forAdd, bool forAlter = false)
+    /// <summary>
+    /// Writes a column: name, type, default, nullability and check constraint, or a virtual column
+    /// with its expression. For ALTER ... MODIFY the alter configuration says which of type,
+    /// default and nullability are written.
+    /// </summary>
+    private string Column(ColumnModel column, bool forAdd, OracleAddColumnConfiguration options, OracleAlterColumnConfiguration alter)
     {
       StringBuilder sql = new StringBuilder();
-      sql.Append(Quote(column.Name)).Append(' ').Append(StoreType(column));
-      string defaultValue = DefaultValue(column, forAdd);
+      sql.Append(Quote(column.Name));
+      string type = StoreType(column);
+      // Oracle cannot change a column to or from a LOB type with MODIFY.
+      bool writeType = alter == null || (alter.DataTypeAlteringEnabled && (alter.LobModificationAllowed || !IsLob(type)));
+      if (writeType)
+        sql.Append(' ').Append(type);
+      if (options != null && !string.IsNullOrEmpty(options.VirtualColumnExpression))
+        return sql.Append(" GENERATED ALWAYS AS (").Append(options.VirtualColumnExpression).Append(") VIRTUAL").ToString();
+      string defaultValue = alter == null || alter.DefaultValueAlteringEnabled ? DefaultValue(column, forAdd) : null;
       if (defaultValue != null)
         sql.Append(" DEFAULT ").Append(defaultValue);
-      bool nullable = column.IsNullable ?? true;
-      if (!nullable)
-        sql.Append(" NOT NULL");
-      else if (forAlter)
-        sql.Append(" NULL");
+      if (alter == null || alter.NullableAlteringEnabled)
+      {
+        bool nullable = column.IsNullable ?? true;
+        if (!nullable)
+        {
+          if (options != null && !string.IsNullOrEmpty(options.NotNullConstraintName))
+            sql.Append(" CONSTRAINT ").Append(Quote(options.NotNullConstraintName));
+          sql.Append(" NOT NULL");
+        }
+        else if (alter != null)
+          sql.Append(" NULL");
+      }
+      if (options != null && !string.IsNullOrEmpty(options.CheckConstraintExpression))
+      {
+        if (!string.IsNullOrEmpty(options.CheckConstraintName))
+          sql.Append(" CONSTRAINT ").Append(Quote(options.CheckConstraintName));
+        sql.Append(" CHECK (").Append(options.CheckConstraintExpression).Append(")");
+      }
       return sql.ToString();
+    }
+
+    private static bool IsLob(string storeType)
+    {
+      return storeType == "CLOB" || storeType == "NCLOB" || storeType == "BLOB";
+    }
+
+    private void AlterColumn(AlterColumnOperation operation)
+    {
+      OracleAlterColumnConfiguration options = operation.ReadAlterColumnConfiguration();
+      string column = Column(operation.Column, false, options, options);
+      // Nothing to change when type, default and nullability are all turned off.
+      if (column == Quote(operation.Column.Name))
+        return;
+      string modify = "ALTER TABLE " + Name(operation.Table) + " MODIFY (" + column + ")";
+      if (!(options.NullableAlteringEnabled && options.ErrorCatchingForNullableAltering))
+      {
+        Add(modify);
+        return;
+      }
+      // MODIFY fails when the column already has the nullability asked for; the block lets those
+      // two errors pass, both when EF runs the statement and in a script.
+      ScriptBatch batch = Add(string.Join(NewLine, new string[] {
+        "BEGIN",
+        "  EXECUTE IMMEDIATE '" + modify.Replace("'", "''") + "';",
+        "EXCEPTION",
+        string.Format("  WHEN OTHERS THEN IF SQLCODE NOT IN (-{0}, -{1}) THEN RAISE; END IF;", AlreadyNotNull, AlreadyNull),
+        "END;" }));
+      batch.ErrorCodes.Add(AlreadyNotNull);
+      batch.ErrorCodes.Add(AlreadyNull);
     }
 
     /// <summary>
