@@ -41,32 +41,32 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public int GeometryDefaultSrid
     {
-      get => ProviderSettings.a().a();
-      set => ProviderSettings.a().a(value);
+      get => ProviderSettings.GetInstance().GetGeometryDefaultSrid();
+      set => ProviderSettings.GetInstance().SetGeometryDefaultSrid(value);
     }
 
     public int GeographyDefaultSrid
     {
-      get => ProviderSettings.a().b();
-      set => ProviderSettings.a().b(value);
+      get => ProviderSettings.GetInstance().GetGeographyDefaultSrid();
+      set => ProviderSettings.GetInstance().SetGeographyDefaultSrid(value);
     }
 
     public bool AlwaysUseGeometryDefaultSrid
     {
-      get => ProviderSettings.a().c();
-      set => ProviderSettings.a().a(value);
+      get => ProviderSettings.GetInstance().UseGeometryDefaultSrid();
+      set => ProviderSettings.GetInstance().SetUseGeometryDefaultSrid(value);
     }
 
     public bool AlwaysUseGeographyDefaultSrid
     {
-      get => ProviderSettings.a().d();
-      set => ProviderSettings.a().b(value);
+      get => ProviderSettings.GetInstance().UseGeographyDefaultSrid();
+      set => ProviderSettings.GetInstance().SetUseGeographyDefaultSrid(value);
     }
 
     public double PrecisionModel
     {
-      get => ProviderSettings.a().e();
-      set => ProviderSettings.a().a(value);
+      get => ProviderSettings.GetInstance().GetPrecisionModel();
+      set => ProviderSettings.GetInstance().SetPrecisionModel(value);
     }
 
     public SpatialServiceType SpatialServiceType
