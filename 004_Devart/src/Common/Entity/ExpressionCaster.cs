@@ -8,7 +8,7 @@ namespace Devart.Common.Entity
   /// Finds the expression whose type stands for the type of a whole expression, such as one used
   /// for a cast.
   /// </summary>
-  internal static class ExpressionCaster
+  internal static partial class ExpressionCaster
   {
     /// <summary>
     /// Visitor that walks down to one typed leaf; a null result means no single type could be
