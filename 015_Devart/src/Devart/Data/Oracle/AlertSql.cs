@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle
     private const string cSQLStatementDBMSAlertRemoveAll = "BEGIN DBMS_ALERT.REMOVEALL END;";
     private const string cSQLStatementDBMSAlertSignal = "BEGIN DBMS_ALERT.SIGNAL(:alert, :message); END;";
 
-    private void PrepareWaitForCommand(OracleCommand2 command)
+    private void PrepareWaitForCommand(OracleCommand command)
     {
       if (command == null)
         return;
@@ -32,7 +32,7 @@ namespace Devart.Data.Oracle
 			p.Value = 0;
     }
 
-    private void PrepareSignalCommand(OracleCommand2 command)
+    private void PrepareSignalCommand(OracleCommand command)
     {
       if (command == null)
         return;
@@ -46,7 +46,7 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Only resets the command; the caller then replaces CommandText with a generated block.
     /// </summary>
-    private void PrepareWaitForRecipientsCommand(OracleCommand2 command)
+    private void PrepareWaitForRecipientsCommand(OracleCommand command)
     {
       if (command == null)
         return;
@@ -59,7 +59,7 @@ namespace Devart.Data.Oracle
     /// Executes Oracle DBMS_ALERT.REGISTER for each of the comma-separated alert names.
     /// </summary>
     /// <param name="values">Names of the alerts for which the session wishes to receive notifications.</param>
-    internal void RegisterAlerts(OracleCommand2 command, string values)
+    internal void RegisterAlerts(OracleCommand command, string values)
     {
       // An empty name list registers nothing and does not require a command.
       if (values == string.Empty)
@@ -109,7 +109,7 @@ namespace Devart.Data.Oracle
     /// Executes Oracle DBMS_ALERT.REMOVEALL if all is true, otherwise DBMS_ALERT.REMOVE for each of the comma-separated alert names.
     /// </summary>
     /// <param name="all">Specifies that it should to deregister from all alerts.</param>
-    internal void RemoveAlerts(OracleCommand2 command, bool all, string values)
+    internal void RemoveAlerts(OracleCommand command, bool all, string values)
     {
       // With all=false an empty list is a no-op; with all=true the list is ignored.
       if (!all && values == string.Empty)
@@ -164,7 +164,7 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Executes Oracle DBMS_ALERT.SIGNAL for the alert with the specified message.
     /// </summary>
-    internal void SignalAlert(OracleCommand2 command, string alert, string message)
+    internal void SignalAlert(OracleCommand command, string alert, string message)
     {
       // Throws NullReferenceException if alert is null; empty names are skipped.
       if (alert.Equals(string.Empty))
@@ -202,7 +202,7 @@ namespace Devart.Data.Oracle
     /// </summary>
     /// <param name="timeout">Specifies maximum time to wait; -1 waits for the maximum time.</param>
     /// <returns>The received alert, or <b>null</b> if the wait timed out.</returns>
-    internal AlertMessage WaitForMessage(OracleCommand2 command, int timeout)
+    internal AlertMessage WaitForMessage(OracleCommand command, int timeout)
     {
       AlertMessage alertMessage = null;
 

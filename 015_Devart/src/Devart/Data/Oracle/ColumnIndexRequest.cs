@@ -6,7 +6,7 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Sends command code 105 with a count and one 32-bit value per item; items must not be null.
     /// </summary>
-    internal class ColumnIndexRequest : OracleCommand
+    internal class ColumnIndexRequest : OracleMessage
     {
         private List<cc> items;
         public ColumnIndexRequest(List<cc> items, OracleNetSession session) : base(session)

@@ -6,7 +6,7 @@ namespace Devart.Data.Oracle
   /// Shared state for connection requests: target, user, connect mode, keep-alive choice and the
   /// last informational message from the server.
   /// </summary>
-  internal abstract class ConnectionRequestBase : OracleCommand
+  internal abstract class ConnectionRequestBase : OracleMessage
   {
     private OracleConnectMode connectMode;
     private string dataSource;

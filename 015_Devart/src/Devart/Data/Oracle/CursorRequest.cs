@@ -4,7 +4,7 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Sends command code 8 with the cursor id.
     /// </summary>
-    internal class CursorRequest : OracleCommand
+    internal class CursorRequest : OracleMessage
     {
         private short cursorId;
         public CursorRequest(short cursorId, OracleNetSession session) : base(session)

@@ -6,7 +6,7 @@ namespace Devart.Data.Oracle
 	/// <summary>
 	/// Describes a named object and decodes the nested reply into a ColumnInfo2 tree.
 	/// </summary>
-	internal class DescribeRequest : OracleCommand
+	internal class DescribeRequest : OracleMessage
 	{
 		private string objectName;
 		private byte objectType;

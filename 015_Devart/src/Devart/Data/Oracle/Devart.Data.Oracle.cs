@@ -4,7 +4,7 @@ namespace Devart.Data.Oracle
 	/// Every non-default value is a single bit: SysAsm is 1 &lt;&lt; 15 and SysRac is 1 &lt;&lt;
 	/// 20.
 	/// </summary>
-	internal enum OracleConnectMode
+	public enum OracleConnectMode
 	{
 		Default = 0,
 		SysDba = 2,
@@ -18,7 +18,7 @@ namespace Devart.Data.Oracle
 	/// <summary>
 	/// Numbering starts at 1, so default(OracleDbType), which is 0, names no type.
 	/// </summary>
-	internal enum OracleDbType
+	public enum OracleDbType
 	{
 		Array = 1,
 		BFile = 2,
@@ -54,7 +54,7 @@ namespace Devart.Data.Oracle
 		Int16 = 32,
 		Int64 = 33,
 	}
-	internal delegate void OracleInfoMessageEventHandler(object sender, OracleInfoMessageEventArgs e);
+	public delegate void OracleInfoMessageEventHandler(object sender, OracleInfoMessageEventArgs e);
 	internal enum OracleNumberType
 	{
 		Integer = 0,

@@ -6,7 +6,7 @@ namespace Devart.Data.Oracle
     /// Execute request with command code 98 for an existing cursor. Receive fills Columns when the
     /// server sends a describe.
     /// </summary>
-    internal class ExecuteRequest : OracleCommand
+    internal class ExecuteRequest : OracleMessage
     {
         private byte[] data;
         private short cursorId;

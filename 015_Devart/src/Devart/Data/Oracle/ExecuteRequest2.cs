@@ -4,7 +4,7 @@ namespace Devart.Data.Oracle
     /// Request carrying an optional data payload, optional key bytes and version-dependent header
     /// fields; ReadExecute consumes reply packets until a terminating code 9 arrives.
     /// </summary>
-    internal class ExecuteRequest2 : OracleCommand
+    internal class ExecuteRequest2 : OracleMessage
     {
         public ExecuteRequest2(int options, byte[] data, int dataOffset, int dataLength, OracleNetSession session) : base(session)
         {

@@ -7,7 +7,7 @@ namespace Devart.Data.Oracle
     /// Message code 2; reads a single result value and stops on code 9 after resetting the command
     /// context.
     /// </summary>
-    internal class HandshakeRequest : OracleCommand
+    internal class HandshakeRequest : OracleMessage
     {
         public HandshakeRequest(OracleNetSession session) : base(session)
         {
@@ -202,7 +202,7 @@ namespace Devart.Data.Oracle
     /// Message code 59; the server version string arrives in code 8 packets and code 4 ends
     /// reading.
     /// </summary>
-    internal class VersionRequest : OracleCommand
+    internal class VersionRequest : OracleMessage
     {
         public VersionRequest(OracleNetSession session) : base(session)
         {

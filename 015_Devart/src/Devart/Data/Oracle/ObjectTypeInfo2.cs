@@ -149,7 +149,7 @@ namespace Devart.Data.Oracle
 				// reported as the object not existing.
 				if (BigEndianConverter.g(buffer, binds[0].m) != 0)
 				{
-					throw new OracleException(4043, string.Format(ErrorMessages.a("ObjectDoesNotExist"), descriptor.d()));
+					throw new OracleException(4043, string.Format(ErrorMessages.GetString("ObjectDoesNotExist"), descriptor.d()));
 				}
 				shapeBytes = new byte[16];
 				Array.Copy(buffer, binds[3].m, shapeBytes, 0, shapeBytes.Length);
@@ -642,7 +642,7 @@ namespace Devart.Data.Oracle
 				field.position = 101;
 				break;
 			default:
-				throw new OracleException(3115, ErrorMessages.a("UnsupportedDataType"));
+				throw new OracleException(3115, ErrorMessages.GetString("UnsupportedDataType"));
 			}
 			if (field != null)
 			{

@@ -297,17 +297,17 @@ namespace Devart.Data.Oracle
       return fAlertSql;
     }
 
-    private OracleCommand2 GetSQLExec()
+    private OracleCommand GetSQLExec()
     {
 			if (__cSQLExec == null)
-				__cSQLExec = new OracleCommand2();
+				__cSQLExec = new OracleCommand();
       return __cSQLExec;
     }
 
-    private OracleCommand2 GetSQLWait()
+    private OracleCommand GetSQLWait()
     {
 			if (__cSQLWait == null)
-				__cSQLWait = new OracleCommand2();
+				__cSQLWait = new OracleCommand();
       return __cSQLWait;
     }
 
@@ -357,7 +357,7 @@ namespace Devart.Data.Oracle
         temp = temp.Trim();
         if (!temp.Equals(string.Empty))
         {
-          OracleCommand2 cmd = this.GetSQLExec();
+          OracleCommand cmd = this.GetSQLExec();
           // The exec command is shared with SendTerminateMessage, so its parameters are rebuilt
           // under a lock.
           System.Threading.Monitor.Enter(cmd);
@@ -582,7 +582,7 @@ namespace Devart.Data.Oracle
           temp = temp.Trim();
           if (!temp.Equals(string.Empty))
           {
-            OracleCommand2 cmd = this.GetSQLExec();
+            OracleCommand cmd = this.GetSQLExec();
             System.Threading.Monitor.Enter(cmd);
             try
             {

@@ -271,17 +271,17 @@ namespace Devart.Data.Oracle
         switch (serviceInfo[2])
         {
           case 12648:
-            throw new OracleException(12648, ErrorMessages.a("ORA12648"));
+            throw new OracleException(12648, ErrorMessages.GetString("ORA12648"));
           case 12649:
-            throw new OracleException(12649, ErrorMessages.a("ORA12649"));
+            throw new OracleException(12649, ErrorMessages.GetString("ORA12649"));
           case 12650:
-            throw new OracleException(12650, ErrorMessages.a("ORA12650"));
+            throw new OracleException(12650, ErrorMessages.GetString("ORA12650"));
           case 12651:
-            throw new OracleException(12651, ErrorMessages.a("ORA12651"));
+            throw new OracleException(12651, ErrorMessages.GetString("ORA12651"));
           case 12657:
-            throw new OracleException(12657, ErrorMessages.a("ORA12657"));
+            throw new OracleException(12657, ErrorMessages.GetString("ORA12657"));
           case 12660:
-            throw new OracleException(12660, ErrorMessages.a("ORA12660"));
+            throw new OracleException(12660, ErrorMessages.GetString("ORA12660"));
           default:
             if (serviceInfo[2] != 0U)
               OracleHelper.ThrowNetworkError((int) serviceInfo[2]);

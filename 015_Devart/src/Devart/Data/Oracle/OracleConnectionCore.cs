@@ -967,7 +967,7 @@ namespace Devart.Data.Oracle
                 // Logoff uses the connection timeout and ignores server errors, so closing can
                 // still finish. The previous timeout is always restored.
                 this.netSession.CommandTimeout = this.connectionTimeout;
-                OracleCommand command = new OracleCommand(this.netSession);
+                OracleMessage command = new OracleMessage(this.netSession);
                 command.SetFunctionCode(9);
                 command.Write();
                 command.Read();
@@ -1002,7 +1002,7 @@ namespace Devart.Data.Oracle
         try
         {
           this.netSession.CommandTimeout = this.callTimeout;
-          OracleCommand command = new OracleCommand(this.netSession);
+          OracleMessage command = new OracleMessage(this.netSession);
           command.SetFunctionCode(14);
           command.Write();
           command.Read();
@@ -1023,7 +1023,7 @@ namespace Devart.Data.Oracle
         try
         {
           this.netSession.CommandTimeout = this.callTimeout;
-          OracleCommand command = new OracleCommand(this.netSession);
+          OracleMessage command = new OracleMessage(this.netSession);
           command.SetFunctionCode(15);
           command.Write();
           command.Read();

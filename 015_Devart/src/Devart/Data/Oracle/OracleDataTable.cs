@@ -70,12 +70,12 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Only the select command is set here; the connection stays whatever the command carries.
     /// </summary>
-    public OracleDataTable(OracleCommand2 command) : this()
+    public OracleDataTable(OracleCommand command) : this()
     {
       SetSelectCommand(command);
     }
 
-    public OracleDataTable(OracleCommand2 command, OracleConnection connection) : this()
+    public OracleDataTable(OracleCommand command, OracleConnection connection) : this()
     {
       SetSelectCommand(command);
       SetBaseConnection(connection);
@@ -83,7 +83,7 @@ namespace Devart.Data.Oracle
 
     public OracleDataTable(string commandText, OracleConnection connection) : this()
     {
-      SetSelectCommand(new OracleCommand2(commandText, connection));
+      SetSelectCommand(new OracleCommand(commandText, connection));
       SetBaseConnection(connection);
     }
 
@@ -94,7 +94,7 @@ namespace Devart.Data.Oracle
     public OracleDataTable(string commandText, string connectionString) : this()
     {
       SetBaseConnection(new OracleConnection(connectionString));
-      SetSelectCommand(new OracleCommand2(commandText, GetConnection()));
+      SetSelectCommand(new OracleCommand(commandText, GetConnection()));
     }
 
     /// <summary>
@@ -930,7 +930,7 @@ namespace Devart.Data.Oracle
         correctBehavior = CommandBehavior.CloseConnection;
       }
       // Paging is handed to the command, so the reader returns only the requested range.
-      OracleDataReader reader = ((OracleCommand2)command).InternalExecuteQuery(correctBehavior, startRecord, maxRecords);
+      OracleDataReader reader = ((OracleCommand)command).InternalExecuteQuery(correctBehavior, startRecord, maxRecords);
       reader.SetSafeMaxLength(this.innerStreamingGettingMode);
       reader.SetExtendedInfo(true);
       try
@@ -956,42 +956,42 @@ namespace Devart.Data.Oracle
       return (OracleConnection)GetBaseConnection();
     }
 
-    public OracleCommand2 GetSelectCommand()
+    public OracleCommand GetSelectCommand()
     {
-      return (OracleCommand2)GetSelect();
+      return (OracleCommand)GetSelect();
     }
 
-    public void SetSelectCommand(OracleCommand2 value)
+    public void SetSelectCommand(OracleCommand value)
     {
       base.SetSelect(value);
     }
 
-    public OracleCommand2 GetInsertCommand()
+    public OracleCommand GetInsertCommand()
     {
-      return (OracleCommand2)GetInsert();
+      return (OracleCommand)GetInsert();
     }
 
-    public void SetInsertCommand(OracleCommand2 value)
+    public void SetInsertCommand(OracleCommand value)
     {
       base.SetInsert(value);
     }
 
-    public OracleCommand2 GetUpdateCommand()
+    public OracleCommand GetUpdateCommand()
     {
-      return (OracleCommand2)GetUpdate();
+      return (OracleCommand)GetUpdate();
     }
 
-    public void SetUpdateCommand(OracleCommand2 value)
+    public void SetUpdateCommand(OracleCommand value)
     {
       base.SetUpdate(value);
     }
 
-    public OracleCommand2 GetDeleteCommand()
+    public OracleCommand GetDeleteCommand()
     {
-      return (OracleCommand2)GetDelete();
+      return (OracleCommand)GetDelete();
     }
 
-    public void SetDeleteCommand(OracleCommand2 value)
+    public void SetDeleteCommand(OracleCommand value)
     {
       this.SetDelete(value);
     }

@@ -5,7 +5,7 @@ namespace Devart.Data.Oracle
   /// <summary>
   /// Informational server message with text, code and source, plus an optional error list.
   /// </summary>
-  internal class OracleInfoMessageEventArgs : EventArgs
+  public class OracleInfoMessageEventArgs : EventArgs
   {
     private string message;
     private int code;

@@ -203,7 +203,7 @@ namespace Devart.Data.Oracle
     private static void PrepareDataMeta(OracleConnection connection, LoaderColumnSet column, string command)
     {
       column.Clear();
-      using (OracleCommand2 cmd = new OracleCommand2())
+      using (OracleCommand cmd = new OracleCommand())
       {
         cmd.CommandText = command;
         cmd.CommandType = CommandType.TableDirect;

@@ -54,7 +54,7 @@ namespace Devart.Data.Oracle
       {
         // Any read failure is reported as a single conversion error, so the original exception is
         // not passed on.
-        throw new InvalidOperationException(string.Format(ErrorMessages.a("ConvertFailed"), q(), typeof(IntervalDaySecondValue)));
+        throw new InvalidOperationException(string.Format(ErrorMessages.GetString("ConvertFailed"), q(), typeof(IntervalDaySecondValue)));
       }
     }
 
@@ -83,7 +83,7 @@ namespace Devart.Data.Oracle
       }
       catch
       {
-        throw new InvalidOperationException(string.Format(ErrorMessages.a("ConvertFailed"), q(), typeof(IntervalDaySecondValue)));
+        throw new InvalidOperationException(string.Format(ErrorMessages.GetString("ConvertFailed"), q(), typeof(IntervalDaySecondValue)));
       }
     }
 
@@ -226,7 +226,7 @@ namespace Devart.Data.Oracle
       {
         // Any failure, including a wrong value type in a cast, is turned into one conversion error
         // naming object as the source type.
-        throw new InvalidOperationException(string.Format(ErrorMessages.a("ConvertFailed"), typeof(object), q()));
+        throw new InvalidOperationException(string.Format(ErrorMessages.GetString("ConvertFailed"), typeof(object), q()));
       }
     }
 

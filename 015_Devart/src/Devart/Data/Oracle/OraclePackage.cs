@@ -105,7 +105,7 @@ namespace Devart.Data.Oracle
             
             if (storedProcName == null)
                 throw new ArgumentException(ErrorMessages.GetString("ProcNameNotDef"));
-            using (OracleCommand2 command = new OracleCommand2(string.Concat(PackageName, ".", storedProcName), Connection))
+            using (OracleCommand command = new OracleCommand(string.Concat(PackageName, ".", storedProcName), Connection))
             {
                 command.CommandType = CommandType.StoredProcedure;
                 command.DeriveParameters();
@@ -163,7 +163,7 @@ namespace Devart.Data.Oracle
             if (storedProcName == null)
                 throw new ArgumentException(ErrorMessages.GetString("ProcNameNotDef"));
 
-            using (OracleCommand2 command = new OracleCommand2(PackageName + "." + storedProcName, Connection))
+            using (OracleCommand command = new OracleCommand(PackageName + "." + storedProcName, Connection))
             {
                 command.CommandType = System.Data.CommandType.StoredProcedure;
                 if (args != null)
@@ -232,7 +232,7 @@ namespace Devart.Data.Oracle
 
             if (storedProcName == null)
                 throw new ArgumentException(ErrorMessages.GetString("ProcNameNotDef"));
-            using (OracleCommand2 command = new OracleCommand2(PackageName + "." + storedProcName, Connection))
+            using (OracleCommand command = new OracleCommand(PackageName + "." + storedProcName, Connection))
             {
                 command.CommandType = System.Data.CommandType.StoredProcedure;
 				command.InheritTransaction = inheritTransaction;
@@ -264,7 +264,7 @@ namespace Devart.Data.Oracle
             
             if (storedProcName == null)
                 throw new ArgumentException(ErrorMessages.GetString("ProcNameNotDef"));
-            using (OracleCommand2 command = new OracleCommand2(PackageName + "." + storedProcName, Connection))
+            using (OracleCommand command = new OracleCommand(PackageName + "." + storedProcName, Connection))
             {
                 command.CommandType = System.Data.CommandType.StoredProcedure;
                 command.DeriveParameters();
@@ -282,7 +282,7 @@ namespace Devart.Data.Oracle
                 // A parameter collection with no command is created lazily, so the property never
                 // returns null before any call.
                 if (lastParameters == null)
-                    lastParameters = new OracleParameterCollection((OracleCommand2)null);
+                    lastParameters = new OracleParameterCollection((OracleCommand)null);
                 return lastParameters;
             }
         }
@@ -303,7 +303,7 @@ namespace Devart.Data.Oracle
 
             // The variable name is placed into the PL/SQL text, not bound as a parameter. Only the
             // value travels through the :value bind.
-            using (OracleCommand2 command = new OracleCommand2(string.Format("begin :value := {0}; end;", PackageName + "." + varName), Connection))
+            using (OracleCommand command = new OracleCommand(string.Format("begin :value := {0}; end;", PackageName + "." + varName), Connection))
             {
                 command.DeriveParameters();
                 // DeriveParameters exposes :value. Its type and its Output direction come from the
@@ -328,7 +328,7 @@ namespace Devart.Data.Oracle
             if (varName == null)
                 throw new ArgumentException(ErrorMessages.GetString("VarNameNotDef"));
 
-            using (OracleCommand2 command = new OracleCommand2(string.Format("begin {0} := :value; end;", PackageName + "." + varName), Connection))
+            using (OracleCommand command = new OracleCommand(string.Format("begin {0} := :value; end;", PackageName + "." + varName), Connection))
             {
                 command.DeriveParameters();
                 command.Parameters["value"].Value = value;
@@ -342,7 +342,7 @@ namespace Devart.Data.Oracle
                 throw new InvalidOperationException(ErrorMessages.GetString("PackgeNameNotInit"));
         }
 
-        private void CheckOraclePackageName(OracleCommand2 oraCmd)
+        private void CheckOraclePackageName(OracleCommand oraCmd)
         {
             // With no object name, a per-instance name is formed from the hash code, for example
             // "OraPackage12345".

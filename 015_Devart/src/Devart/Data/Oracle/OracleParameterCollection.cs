@@ -16,14 +16,14 @@ namespace Devart.Data.Oracle
   /// </summary>
   [Editor("Microsoft.VSDesigner.Data.Design.DBParametersEditor, Microsoft.VSDesigner", "System.Drawing.Design.UITypeEditor, System.Drawing")]
   [ListBindable(false)]
-  internal class OracleParameterCollection : DbParameterCollectionBase, IList, ICollection, IEnumerable
+  public class OracleParameterCollection : DbParameterCollectionBase, IList, ICollection, IEnumerable
   {
     // Methods
     public OracleParameterCollection()
     {
     }
 
-    internal OracleParameterCollection(OracleCommand2 command)
+    internal OracleParameterCollection(OracleCommand command)
     {
       this.owningCommand = command;
     }
@@ -154,7 +154,7 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Replaces the owner without touching the parameters already in the collection.
     /// </summary>
-    protected internal void SetOwningCommand(OracleCommand2 commandValue)
+    protected internal void SetOwningCommand(OracleCommand commandValue)
     {
       this.owningCommand = commandValue;
     }
@@ -167,12 +167,12 @@ namespace Devart.Data.Oracle
       }
     }
 
-    internal OracleCommand2 OwningCommand()
+    internal OracleCommand OwningCommand()
     {
       return this.owningCommand;
     }
 
-    public OracleParameter AddParameter2(string parameterName, object value)
+    public OracleParameter Add(string parameterName, object value)
     {
       return this.AddParameter(new OracleParameter(parameterName, value));
     }
@@ -196,6 +196,6 @@ namespace Devart.Data.Oracle
     }
 
     // Fields
-    private OracleCommand2 owningCommand;
+    private OracleCommand owningCommand;
   }
 }

@@ -329,13 +329,13 @@ namespace Devart.Data.Oracle
             return (int)command.Parameters["return"].Value;
         }
 
-        private OracleCommand2 Command
+        private OracleCommand Command
         {
             get
             {
                 if (command == null)
                 {
-                    command = new OracleCommand2();
+                    command = new OracleCommand();
                     command.Connection = connection;
                 }
                 return command;

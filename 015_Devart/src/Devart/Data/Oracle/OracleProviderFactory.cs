@@ -18,7 +18,7 @@ namespace Devart.Data.Oracle
 
     public override DbCommand CreateCommand()
     {
-      return new OracleCommand2();
+      return new OracleCommand();
     }
 
     /// <summary>

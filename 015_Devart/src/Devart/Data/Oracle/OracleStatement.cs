@@ -585,7 +585,7 @@ namespace Devart.Data.Oracle
             this.ddj = buffer;
             this.ddk = map;
             if (this.ddx == null || this.ddy == null)
-                throw new OracleException(1036, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("ORA01036"));
+                throw new OracleException(1036, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA01036"));
             if (parameters != null)
             {
                 int boundCount = 0;
@@ -613,7 +613,7 @@ namespace Devart.Data.Oracle
                     }
 
                     if (nameIndex == -1)
-                        throw new OracleException(1036, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("ORA01036"));
+                        throw new OracleException(1036, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA01036"));
                     for (int index = 0; index < this.ddy.Count; ++index)
                     {
                         if (this.ddy[index].Key == nameIndex)
@@ -633,7 +633,7 @@ namespace Devart.Data.Oracle
                 // boundCount counts occurrences, not names. Every occurrence of every bind must be
                 // covered by some parameter.
                 if (boundCount < this.ddi.Length)
-                    throw new OracleException(1036, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("ORA01036"));
+                    throw new OracleException(1036, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA01036"));
             }
         }
 
@@ -1027,7 +1027,7 @@ namespace Devart.Data.Oracle
             if (request.p() == 24344)
             {
                 this.ddm = true;
-                this.ddn = Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("ORA24344");
+                this.ddn = Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA24344");
             }
 
             this.u = request.l();
@@ -1073,7 +1073,7 @@ namespace Devart.Data.Oracle
         public override bool ExecuteBatch(int rowCount)
         {
             if (this.w < c8.c)
-                throw new OracleException(24338, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("ORA24338"));
+                throw new OracleException(24338, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA24338"));
             ExecuteRequestBase request = this.v;
             if (request == null)
             {

@@ -120,7 +120,7 @@ namespace Devart.Data.Oracle
       SetTraceFileIdentifier();
       SetMaxDumpFileSize(dumpFileSize);
 
-      new OracleCommand2("ALTER SESSION SET EVENTS '10046 trace name context forever, level " + traceEvent.ToString() + "'", connection).ExecuteNonQuery();
+      new OracleCommand("ALTER SESSION SET EVENTS '10046 trace name context forever, level " + traceEvent.ToString() + "'", connection).ExecuteNonQuery();
 
       traceFlags |= TraceFlags.Sql;
       tracing = traceFlags == (TraceFlags.Sql | TraceFlags.Plsql);
@@ -132,7 +132,7 @@ namespace Devart.Data.Oracle
     public void DisableTrace()
     {
       CheckConnection();
-      new OracleCommand2("ALTER SESSION SET EVENTS '10046 trace name context off'", connection).ExecuteNonQuery();
+      new OracleCommand("ALTER SESSION SET EVENTS '10046 trace name context off'", connection).ExecuteNonQuery();
       traceFlags &= ~TraceFlags.Sql;
       tracing = false;
     }
@@ -147,7 +147,7 @@ namespace Devart.Data.Oracle
       string spid = string.Empty;
       string traceId = string.Empty;
 
-      OracleCommand2 cmd = new OracleCommand2(
+      OracleCommand cmd = new OracleCommand(
         "SELECT a.spid, a.traceid FROM v$process a, v$session b WHERE a.addr = b.paddr AND b.sid = userenv('sid')", connection);
       using (OracleDataReader reader = cmd.ExecuteReader())
       {
@@ -183,14 +183,14 @@ namespace Devart.Data.Oracle
         sql = "ALTER SYSTEM SET timed_statistics = TRUE";
       else
         sql = "ALTER SYSTEM SET timed_statistics = FALSE";
-      new OracleCommand2(sql, connection).ExecuteNonQuery();
+      new OracleCommand(sql, connection).ExecuteNonQuery();
     }
 
     private void SetTraceFileIdentifier()
     {
       CheckConnection();
       if (traceFileIdentifier != null && traceFileIdentifier != string.Empty)
-        new OracleCommand2("ALTER session SET TRACEFILE_IDENTIFIER = '" + traceFileIdentifier.Replace("'", "''") + "'", connection).ExecuteNonQuery();
+        new OracleCommand("ALTER session SET TRACEFILE_IDENTIFIER = '" + traceFileIdentifier.Replace("'", "''") + "'", connection).ExecuteNonQuery();
     }
 
     private void SetMaxDumpFileSize(int size)
@@ -203,7 +203,7 @@ namespace Devart.Data.Oracle
           sql = "ALTER SYSTEM SET max_dump_file_size = UNLIMITED";
         else
           sql = "ALTER SYSTEM SET max_dump_file_size = " + size.ToString();
-        new OracleCommand2(sql, connection).ExecuteNonQuery();
+        new OracleCommand(sql, connection).ExecuteNonQuery();
       }
     }
 
@@ -344,7 +344,7 @@ namespace Devart.Data.Oracle
       if (plsqlTraceLevel != 0)
       {
         CheckConnection();
-        OracleCommand2 cmd = new OracleCommand2("DBMS_TRACE.SET_PLSQL_TRACE", connection);
+        OracleCommand cmd = new OracleCommand("DBMS_TRACE.SET_PLSQL_TRACE", connection);
         cmd.OracleParameters.Add("trace_level", (int)plsqlTraceLevel);
         cmd.CommandType = CommandType.StoredProcedure;
         cmd.ExecuteNonQuery();
@@ -359,7 +359,7 @@ namespace Devart.Data.Oracle
     public void DisablePlsqlTrace()
     {
       CheckConnection();
-      new OracleCommand2("DBMS_TRACE.CLEAR_PLSQL_TRACE", connection) { CommandType = CommandType.StoredProcedure }.ExecuteNonQuery();
+      new OracleCommand("DBMS_TRACE.CLEAR_PLSQL_TRACE", connection) { CommandType = CommandType.StoredProcedure }.ExecuteNonQuery();
       traceFlags &= ~TraceFlags.Plsql;
       tracing = false;
     }
@@ -370,7 +370,7 @@ namespace Devart.Data.Oracle
     public void PausePlsqlTrace()
     {
       CheckConnection();
-      new OracleCommand2("DBMS_TRACE.pause_plsql_trace", connection) { CommandType = CommandType.StoredProcedure }.ExecuteNonQuery();
+      new OracleCommand("DBMS_TRACE.pause_plsql_trace", connection) { CommandType = CommandType.StoredProcedure }.ExecuteNonQuery();
     }
 
     /// <summary>
@@ -379,7 +379,7 @@ namespace Devart.Data.Oracle
     public void ResumePlsqlTrace()
     {
       CheckConnection();
-      new OracleCommand2("DBMS_TRACE.resume_plsql_trace", connection) { CommandType = CommandType.StoredProcedure }.ExecuteNonQuery();
+      new OracleCommand("DBMS_TRACE.resume_plsql_trace", connection) { CommandType = CommandType.StoredProcedure }.ExecuteNonQuery();
     }
 
     /// <summary>
@@ -388,7 +388,7 @@ namespace Devart.Data.Oracle
     public void CommentPlsqlTrace(string comment)
     {
       CheckConnection();
-      OracleCommand2 cmd = new OracleCommand2("DBMS_TRACE.comment_plsql_trace", connection) { CommandType = CommandType.StoredProcedure };
+      OracleCommand cmd = new OracleCommand("DBMS_TRACE.comment_plsql_trace", connection) { CommandType = CommandType.StoredProcedure };
       cmd.OracleParameters.Add("comment", comment);
       cmd.ExecuteNonQuery();
     }
@@ -407,7 +407,7 @@ namespace Devart.Data.Oracle
     public void LimitPlsqlTrace(int size)
     {
       CheckConnection();
-      OracleCommand2 cmd = new OracleCommand2("DBMS_TRACE.limit_plsql_trace", connection) { CommandType = CommandType.StoredProcedure };
+      OracleCommand cmd = new OracleCommand("DBMS_TRACE.limit_plsql_trace", connection) { CommandType = CommandType.StoredProcedure };
       cmd.OracleParameters.Add("limit", size);
       cmd.ExecuteNonQuery();
     }
@@ -418,7 +418,7 @@ namespace Devart.Data.Oracle
     public int GetPlsqlTraceRunNumber()
     {
       CheckConnection();
-      OracleCommand2 cmd = new OracleCommand2("DBMS_TRACE.get_plsql_trace_runnumber", connection) { CommandType = CommandType.StoredProcedure };
+      OracleCommand cmd = new OracleCommand("DBMS_TRACE.get_plsql_trace_runnumber", connection) { CommandType = CommandType.StoredProcedure };
       var returnValueParameter = new OracleParameter("result", OracleDbType.Integer);
       returnValueParameter.Direction = ParameterDirection.ReturnValue;
       cmd.OracleParameters.Add(returnValueParameter);

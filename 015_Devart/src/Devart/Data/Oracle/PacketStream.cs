@@ -268,21 +268,21 @@ namespace Devart.Data.Oracle
         --length;
         int dirtyFlag = (int) this.inBuffer[length];
         if (this.session.SessionInfo.IsDirty && dirtyFlag != 1 || !this.session.SessionInfo.IsDirty && dirtyFlag != 0)
-          throw new OracleException(3113, ErrorMessages.a("ORA03113"));
+          throw new OracleException(3113, ErrorMessages.GetString("ORA03113"));
       }
       length -= 10;
       if (this.session.SessionInfo.SigningLayer2 != null)
       {
         length = this.session.SessionInfo.SigningLayer2.e(ref this.inBuffer, 10, length);
         if (length < 0)
-          throw new OracleException(3113, ErrorMessages.a("ORA03113"));
+          throw new OracleException(3113, ErrorMessages.GetString("ORA03113"));
       }
       if (this.session.SessionInfo.Hasher != null)
       {
         int hashSize = this.session.SessionInfo.Hasher.HashSize / 8;
         length -= hashSize;
         if (length < 0)
-          throw new OracleException(12656, ErrorMessages.a("ORA12656"));
+          throw new OracleException(12656, ErrorMessages.GetString("ORA12656"));
         this.session.SessionInfo.Hasher.Initialize();
         this.session.SessionInfo.Hasher.TransformBlock(this.inBuffer, 10, length, this.inBuffer, 10);
         byte[] keyStream = this.session.SessionInfo.EncryptionLayer.c(hashSize);
@@ -291,7 +291,7 @@ namespace Devart.Data.Oracle
         for (int index = 0; index < hashSize; ++index)
         {
           if ((int) hash[index] != (int) this.inBuffer[length + 10 + index])
-            throw new OracleException(12656, ErrorMessages.a("ORA12656"));
+            throw new OracleException(12656, ErrorMessages.GetString("ORA12656"));
         }
       }
       return length + 10;

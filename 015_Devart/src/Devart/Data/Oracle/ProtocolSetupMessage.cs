@@ -3,7 +3,7 @@ namespace Devart.Data.Oracle
   /// <summary>
   /// One protocol option, made of a code and a value, sent to the server. No reply is read.
   /// </summary>
-  internal class ProtocolSetupMessage : OracleCommand
+  internal class ProtocolSetupMessage : OracleMessage
   {
     private short setupCode;
     private int setupValue;

@@ -106,7 +106,7 @@ namespace Devart.Data.Oracle
 
       // The owner is bound twice under two names, once for each SELECT, so each placeholder has
       // its own parameter.
-      using (OracleCommand2 cmd = new OracleCommand2(
+      using (OracleCommand cmd = new OracleCommand(
         "SELECT object_type FROM sys.all_queue_tables WHERE OWNER = :owner AND queue_table = " +
         "(select queue_table FROM SYS.ALL_QUEUES WHERE owner = :owner1 AND name = :queue_name)"
         , Connection))
@@ -285,7 +285,7 @@ namespace Devart.Data.Oracle
         sb.Append("  message_properties.recipient_list  := recipient_list;\n");
       sb.Append("  sys.dbms_aq.enqueue(:queue_name, enqueue_options, message_properties, :payload, :msgid);\n END;");
 
-      using (OracleCommand2 cmd = new OracleCommand2(sb.ToString(), Connection))
+      using (OracleCommand cmd = new OracleCommand(sb.ToString(), Connection))
       {
         cmd.Parameters.AddParameter("visibility", (int)enqueueOptions.Visibility);
         cmd.Parameters.AddParameter("relative_msgid", enqueueOptions.Payload.Value);
@@ -390,7 +390,7 @@ namespace Devart.Data.Oracle
         sb.Append("  :mes_delivery_mode := message_properties.delivery_mode;\n");
       sb.Append(" END;");
 
-      using (OracleCommand2 cmd = new OracleCommand2(sb.ToString(), Connection))
+      using (OracleCommand cmd = new OracleCommand(sb.ToString(), Connection))
       {
         cmd.Parameters.AddParameter("consumer_name", dequeueOptions.ConsumerName);
         cmd.Parameters.AddParameter("dequeue_mode", (int)dequeueOptions.Navigation);
@@ -717,7 +717,7 @@ namespace Devart.Data.Oracle
       // ArrayLength set to the batch size.
       sb.Append("FOR i IN 1..msgid.count LOOP\n :msgid(i) := msgid(i);\n END LOOP;\n END;");
 
-      using (OracleCommand2 cmd = new OracleCommand2(sb.ToString(), Connection))
+      using (OracleCommand cmd = new OracleCommand(sb.ToString(), Connection))
       {
         cmd.Parameters.AddParameter("visibility", (int)enqueueOptions.Visibility);
         cmd.Parameters.AddParameter("relative_msgid", enqueueOptions.Payload.Value);
@@ -835,7 +835,7 @@ namespace Devart.Data.Oracle
       }
       sb.Append("END;");
 
-      using (OracleCommand2 cmd = new OracleCommand2(sb.ToString(), Connection))
+      using (OracleCommand cmd = new OracleCommand(sb.ToString(), Connection))
       {
         cmd.Parameters.AddParameter("visibility", (int)enqueueOptions.Visibility);
         cmd.Parameters.AddParameter("relative_msgid", enqueueOptions.Payload.Value);
@@ -908,7 +908,7 @@ namespace Devart.Data.Oracle
       CheckQueueName();
 
       string retVal = null;
-      using (OracleCommand2 command = new OracleCommand2())
+      using (OracleCommand command = new OracleCommand())
       {
         command.Connection = Connection;
         if (payloadTypeName == null || payloadTypeName == String.Empty)
@@ -1075,7 +1075,7 @@ namespace Devart.Data.Oracle
         sb.Append("  END IF;\n");
       sb.Append("   FOR i IN 1..msgid.count LOOP\n :msgid(i) := msgid(i);\n END LOOP;\n END;");
 
-      using (OracleCommand2 cmd = new OracleCommand2(sb.ToString(), Connection))
+      using (OracleCommand cmd = new OracleCommand(sb.ToString(), Connection))
       {
         cmd.Parameters.AddParameter("consumer_name", dequeueOptions.ConsumerName);
         cmd.Parameters.AddParameter("dequeue_mode", (int)dequeueOptions.Navigation);
@@ -1285,7 +1285,7 @@ namespace Devart.Data.Oracle
       sb.Append(@"EXCEPTION WHEN OTHERS then  NULL;");
       sb.Append("END;");
 
-      using (OracleCommand2 cmd = new OracleCommand2(sb.ToString(), Connection))
+      using (OracleCommand cmd = new OracleCommand(sb.ToString(), Connection))
       {
         cmd.Parameters.AddParameter("consumer_name", dequeueOptions.ConsumerName);
         cmd.Parameters.AddParameter("dequeue_mode", (int)dequeueOptions.Navigation);
@@ -1482,7 +1482,7 @@ namespace Devart.Data.Oracle
         sb.Append("  sys.dbms_aq.listen(agent_list, :wait, agent);\n");
       sb.Append("  :agent_name    := agent.name;\n  :agent_address := agent.address;\nEND;\n");
 
-      using (OracleCommand2 cmd = new OracleCommand2(sb.ToString(), connection))
+      using (OracleCommand cmd = new OracleCommand(sb.ToString(), connection))
       {
         for (int i = 0; i < agents.Count; i++)
         {

@@ -250,7 +250,7 @@ namespace Devart.Data.Oracle
 			if (queueOptions == null)
 				throw new ArgumentNullException("queueOptions");
 			
-			using (OracleCommand2 cmd = new OracleCommand2())
+			using (OracleCommand cmd = new OracleCommand())
 			{
 				cmd.Connection = connection;
 				// Create Non-Persistent Queue
@@ -348,7 +348,7 @@ namespace Devart.Data.Oracle
 			if (owner == null)
 				owner = _connection.DataSource.ToUpper(CultureInfo.InvariantCulture);
 
-			using (OracleCommand2 cmdQueueProperties = new OracleCommand2(
+			using (OracleCommand cmdQueueProperties = new OracleCommand(
 			"SELECT qu.queue_type, qu.max_retries, qu.retry_delay, qu.retention, qu.user_comment, tab.owner, tab.queue_table " +
 			"FROM sys.all_queues qu LEFT OUTER JOIN sys.all_queue_tables tab " +
 			"ON qu.queue_table = tab.queue_table  " +
@@ -435,7 +435,7 @@ namespace Devart.Data.Oracle
 			if (connection.State != ConnectionState.Open)
 				throw ExceptionFactory.ConnectionNotOpenError();
 
-			using (OracleCommand2 cmd = new OracleCommand2(
+			using (OracleCommand cmd = new OracleCommand(
 				"BEGIN\n" +
 				"   sys.dbms_aqadm.drop_queue(:queue_name);\n" +
 				" END;", connection))
@@ -512,7 +512,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckQueueName();
 
-			using (OracleCommand2 cmd = new OracleCommand2(
+			using (OracleCommand cmd = new OracleCommand(
 				"BEGIN\n" +
 				"  sys.dbms_aqadm.alter_queue(\n" +
 				"    :queue_name,\n" +
@@ -608,7 +608,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckQueueName();
 
-			using (OracleCommand2 cmd = new OracleCommand2(
+			using (OracleCommand cmd = new OracleCommand(
 				"DECLARE\n" +
 				"  enqueue BOOLEAN := sys.DIUTIL.INT_TO_BOOL(:enqueue);\n" +
 				"  dequeue BOOLEAN := sys.DIUTIL.INT_TO_BOOL(:dequeue);\n" +
@@ -705,7 +705,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckQueueName();
 
-			using (OracleCommand2 cmd = new OracleCommand2(
+			using (OracleCommand cmd = new OracleCommand(
 				"DECLARE\n" +
 				"  enqueue BOOLEAN := sys.DIUTIL.INT_TO_BOOL(:enqueue);\n" +
 				"  dequeue BOOLEAN := sys.DIUTIL.INT_TO_BOOL(:dequeue);\n" +
@@ -757,7 +757,7 @@ namespace Devart.Data.Oracle
 				"  END LOOP;\n" +
 				"END;");
 
-			using (OracleCommand2 cmd = new OracleCommand2(builder.ToString(), _connection))
+			using (OracleCommand cmd = new OracleCommand(builder.ToString(), _connection))
 			{
 				cmd.Parameters.Add("queue_name", QueueName);
 
@@ -879,7 +879,7 @@ namespace Devart.Data.Oracle
 					"  sys.dbms_aqadm.add_subscriber(:queue_name, subscriber, :rule, :transformation);\n" +
 					"END;");
 
-			using (OracleCommand2 cmd = new OracleCommand2(builder.ToString(), _connection))
+			using (OracleCommand cmd = new OracleCommand(builder.ToString(), _connection))
 			{
 				cmd.Parameters.Add("queue_name", QueueName);
 				cmd.Parameters.Add("subscriber_name", subscriber.Name);
@@ -924,7 +924,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckQueueName();
 
-			using (OracleCommand2 cmd = new OracleCommand2(
+			using (OracleCommand cmd = new OracleCommand(
 				"DECLARE\n" +
 				"  subscriber sys.aq$_agent := sys.aq$_agent(:subscriber_name, :subscriber_address, 0);\n" +
 				"BEGIN\n" +
@@ -967,7 +967,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckQueueName();
 
-			using (OracleCommand2 cmd = new OracleCommand2(
+			using (OracleCommand cmd = new OracleCommand(
 				"DECLARE\n" +
 				"  subscriber sys.aq$_agent := sys.aq$_agent(:subscriber_name, :subscriber_address, 0);\n" +
 				"BEGIN\n" +
@@ -1016,7 +1016,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckQueueName();
 
-			using (OracleCommand2 cmd = new OracleCommand2(
+			using (OracleCommand cmd = new OracleCommand(
 				"DECLARE\n" +
 				"  grant_option BOOLEAN := sys.DIUTIL.INT_TO_BOOL(:grant_option);\n" +
 				"BEGIN\n" +
@@ -1045,7 +1045,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckQueueName();
 
-			using (OracleCommand2 cmd = new OracleCommand2(
+			using (OracleCommand cmd = new OracleCommand(
 				"BEGIN\n" +
 				"  sys.dbms_aqadm.revoke_queue_privilege(:privilege, :queue_name, :grantee);\n" +
 				"END;", _connection))
@@ -1127,7 +1127,7 @@ namespace Devart.Data.Oracle
 				throw ExceptionFactory.ConnectionNotOpenError();
 
 			
-			using (OracleCommand2 cmd = new OracleCommand2(
+			using (OracleCommand cmd = new OracleCommand(
 				"DECLARE\n" +
 				"  admin_option BOOLEAN := sys.DIUTIL.INT_TO_BOOL(:admin_option);\n" +
 				"BEGIN\n" +
@@ -1175,7 +1175,7 @@ namespace Devart.Data.Oracle
 				throw ExceptionFactory.ConnectionNotOpenError();
 
 
-			using (OracleCommand2 cmd = new OracleCommand2(
+			using (OracleCommand cmd = new OracleCommand(
 				"BEGIN\n" +
 				"  sys.dbms_aqadm.revoke_system_privilege(:privilege, :grantee);\n" +
 				"END;", connection))
@@ -1304,7 +1304,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckQueueName();
 
-			using (OracleCommand2 cmd = new OracleCommand2())
+			using (OracleCommand cmd = new OracleCommand())
 			{
 				cmd.Connection = _connection;
 
@@ -1397,7 +1397,7 @@ namespace Devart.Data.Oracle
 
 			// The command text is chosen after the command is created because it depends on the
 			// server version read from the connection string.
-			using (OracleCommand2 cmd = new OracleCommand2())
+			using (OracleCommand cmd = new OracleCommand())
 			{
 				cmd.Connection = _connection;
 
@@ -1461,7 +1461,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckQueueName();
 
-			using (OracleCommand2 alterSchedule = new OracleCommand2())
+			using (OracleCommand alterSchedule = new OracleCommand())
 			{
 				alterSchedule.Connection = _connection;
 				if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
@@ -1541,7 +1541,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckQueueName();
 
-			using (OracleCommand2 cmd = new OracleCommand2())
+			using (OracleCommand cmd = new OracleCommand())
 			{
 				cmd.Connection = _connection;
 
@@ -1598,7 +1598,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckQueueName();
 
-			using (OracleCommand2 cmd = new OracleCommand2())
+			using (OracleCommand cmd = new OracleCommand())
 			{
 				cmd.Connection = _connection;
 
@@ -1645,7 +1645,7 @@ namespace Devart.Data.Oracle
 			CheckQueueName();
 
 			// A null destination is bound as given.
-			using (OracleCommand2 cmd = new OracleCommand2(
+			using (OracleCommand cmd = new OracleCommand(
 				"BEGIN\n" +
 				"  sys.dbms_aqadm.verify_queue_types(:src_queue_name, :dest_queue_name, :destination, :rc);\n" +
 				"END;", _connection))

@@ -134,7 +134,7 @@ namespace Devart.Data.Oracle
 			text.Append("\n    secure);");
 			text.Append("\nEND;");
 
-			using (OracleCommand2 cmd = new OracleCommand2(text.ToString(), connection))
+			using (OracleCommand cmd = new OracleCommand(text.ToString(), connection))
 			{
 				cmd.Parameters.Add("queue_table", (object)name);
 				cmd.Parameters.Add("queue_payload_type", (object)options.Name);
@@ -168,7 +168,7 @@ namespace Devart.Data.Oracle
 			if (ownerName == null)
 				ownerName = connection.UserName.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
 
-			using (OracleCommand2 cmd = new OracleCommand2("SELECT * FROM sys.all_queue_tables WHERE owner = :owner AND queue_table = :queue_table_name", connection))
+			using (OracleCommand cmd = new OracleCommand("SELECT * FROM sys.all_queue_tables WHERE owner = :owner AND queue_table = :queue_table_name", connection))
 			{
 				cmd.Parameters.Add("owner", (object)ownerName);
 				cmd.Parameters.Add("queue_table_name", (object)queueTableName);
@@ -265,7 +265,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckTableNameSpecified();
 
-			OracleCommand2 cmd = new OracleCommand2("BEGIN\n  sys.dbms_aqadm.alter_queue_table(:queue_table, :comment, :primary_instance, :secondary_instance);\n    END;", _connection);
+			OracleCommand cmd = new OracleCommand("BEGIN\n  sys.dbms_aqadm.alter_queue_table(:queue_table, :comment, :primary_instance, :secondary_instance);\n    END;", _connection);
 			try
 			{
 				cmd.Parameters.Add("queue_table", (object)_queueTableName);
@@ -324,7 +324,7 @@ namespace Devart.Data.Oracle
 
 			// The force flag is passed as an integer and converted to BOOLEAN inside the block.
 			// The cached options stay as they are after the drop.
-			OracleCommand2 cmd = new OracleCommand2("DECLARE\n   force BOOLEAN := sys.DIUTIL.INT_TO_BOOL(:force);\nBEGIN\n  sys.dbms_aqadm.drop_queue_table(:queue_table, force);\n END;", _connection);
+			OracleCommand cmd = new OracleCommand("DECLARE\n   force BOOLEAN := sys.DIUTIL.INT_TO_BOOL(:force);\nBEGIN\n  sys.dbms_aqadm.drop_queue_table(:queue_table, force);\n END;", _connection);
 			try
 			{
 				cmd.Parameters.Add("queue_table", (object)_queueTableName);
@@ -381,7 +381,7 @@ namespace Devart.Data.Oracle
 			text.Append("  sys.dbms_aqadm.purge_queue_table(:queue_table, :purge_condition, purge_options);\n");
 			text.Append(" END;");
 
-			using (OracleCommand2 cmd = new OracleCommand2(text.ToString(), _connection))
+			using (OracleCommand cmd = new OracleCommand(text.ToString(), _connection))
 			{
 				cmd.Parameters.Add("queue_table", (object)_queueTableName);
 				cmd.Parameters.Add("purge_condition", (object)purgeCondition);
@@ -397,7 +397,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckTableNameSpecified();
 
-			OracleCommand2 cmd = new OracleCommand2("BEGIN\n  sys.dbms_aqadm.migrate_queue_table(:queue_table, :compatible);\n END;", _connection);
+			OracleCommand cmd = new OracleCommand("BEGIN\n  sys.dbms_aqadm.migrate_queue_table(:queue_table, :compatible);\n END;", _connection);
 			try
 			{
 				cmd.Parameters.Add("queue_table", (object)_queueTableName);
@@ -429,7 +429,7 @@ namespace Devart.Data.Oracle
 			if (owner == null)
 				owner = _connection.UserName.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
 
-			using (OracleCommand2 cmd = new OracleCommand2("SELECT name FROM sys.all_queues WHERE queue_table = :queue_table AND owner = :owner", _connection))
+			using (OracleCommand cmd = new OracleCommand("SELECT name FROM sys.all_queues WHERE queue_table = :queue_table AND owner = :owner", _connection))
 			{
 				cmd.Parameters.Add("owner", (object)owner);
 				cmd.Parameters.Add("queue_table", (object)name);

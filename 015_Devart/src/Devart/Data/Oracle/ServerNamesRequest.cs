@@ -3,7 +3,7 @@ namespace Devart.Data.Oracle
 	/// <summary>
 	/// Fetches the bind parameter names of a cursor in batches, starting at position.
 	/// </summary>
-	internal class ServerNamesRequest : OracleCommand
+	internal class ServerNamesRequest : OracleMessage
 	{
 		public ServerNamesRequest(short cursorId, string commandText, ushort position, OracleNetSession session) : base(session)
 		{

@@ -141,7 +141,7 @@ namespace Devart.Data.Oracle
                         {
                             errorPosition = k;
                         }
-                        OracleError error = new OracleError(rowNumber, errorPosition, message, ArgumentDirection.a, (string) null, (string) null);
+                        OracleError error = new OracleError(rowNumber, errorPosition, message, ArgumentDirection.Unknown, (string) null, (string) null);
                         errors[k] = error;
                     }
                 }

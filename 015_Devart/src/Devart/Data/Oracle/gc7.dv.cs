@@ -39,7 +39,7 @@ namespace Devart.Data.Oracle
 
     private void BuildInsertCommand()
     {
-      command = new OracleCommand2();
+      command = new OracleCommand();
       command.SetConnection(Connection());
       StringBuilder sb = new StringBuilder(1024);
       sb.Append("INSERT");

@@ -608,7 +608,7 @@ namespace Devart.Data.Oracle {
         /// DBMS_UTILITY.EXEC_DDL_STATEMENT.
         /// </summary>
         private  void ToggleConstraints(bool disable) {
-            using (OracleCommand2 command = this.Connection().v()) {
+            using (OracleCommand command = this.Connection().v()) {
                 // "HR.EMP" gives schema "HR" and table "EMP", each passed through NameUtil.d. Only
                 // a two-part name sets a schema.
                 string[] parts = this.TableName().Split(new char[] { '.', }, StringSplitOptions.RemoveEmptyEntries);
@@ -727,7 +727,7 @@ namespace Devart.Data.Oracle {
         /// Errors are handled as in ToggleConstraints.
         /// </summary>
         private  void ToggleIndexes(bool disable) {
-            using (OracleCommand2 command = this.Connection().v()) {
+            using (OracleCommand command = this.Connection().v()) {
                 string schema;
                 string table;
                 this.SplitTableName(out schema, out table);
@@ -830,7 +830,7 @@ namespace Devart.Data.Oracle {
         /// split and escaped form used for constraints and indexes.
         /// </summary>
         private  void ToggleTriggers(bool disable) {
-            using (OracleCommand2 command = this.Connection().v()) {
+            using (OracleCommand command = this.Connection().v()) {
                 System.Text.StringBuilder sql = new System.Text.StringBuilder(128);
                 sql.Append("ALTER TABLE ");
                 sql.Append(this.TableName());
@@ -877,7 +877,7 @@ namespace Devart.Data.Oracle {
         /// As in ToggleTriggers, the table name goes into the statement as given.
         /// </summary>
         private  void ToggleLogging(bool disable) {
-            using (OracleCommand2 command = this.Connection().v()) {
+            using (OracleCommand command = this.Connection().v()) {
                 System.Text.StringBuilder sql = new System.Text.StringBuilder(128);
                 sql.Append("ALTER TABLE ");
                 sql.Append(this.TableName());

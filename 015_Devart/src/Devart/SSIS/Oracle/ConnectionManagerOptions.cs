@@ -50,7 +50,7 @@ namespace Devart.SSIS.Oracle
     {
       DataTable result = null;
 
-      OracleCommand2 command = new OracleCommand2(commandText, (OracleConnection)connection);
+      OracleCommand command = new OracleCommand(commandText, (OracleConnection)connection);
       command.CommandType = isTable ? CommandType.TableDirect : CommandType.Text;
       using (OracleDataReader reader = command.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
         result = reader.GetSchemaTable();
@@ -194,7 +194,7 @@ namespace Devart.SSIS.Oracle
         {
           // Lists every table in ALL_TABLES, ordered by owner and then name, and returns each one
           // as a quoted schema and name joined by a dot.
-          OracleCommand2 ocm = new OracleCommand2("SELECT t1.OWNER AS \"Schema\", t1.TABLE_NAME AS \"Name\" FROM SYS.All_Tables t1 WHERE t1.OWNER=t1.OWNER ORDER BY t1.OWNER, t1.TABLE_NAME", ocn);
+          OracleCommand ocm = new OracleCommand("SELECT t1.OWNER AS \"Schema\", t1.TABLE_NAME AS \"Name\" FROM SYS.All_Tables t1 WHERE t1.OWNER=t1.OWNER ORDER BY t1.OWNER, t1.TABLE_NAME", ocn);
           using (OracleDataReader dr = ocm.ExecuteReader())
             while (dr.Read())
               result.Add(string.Format("{0}.{1}", NameUtil.QuoteIdentifier(dr.GetString("Schema")), NameUtil.QuoteIdentifier(dr.GetString("Name"))));

@@ -7,7 +7,7 @@ namespace Devart.Data.Oracle.NHibernate
     /// <summary>
     /// A command whose ExecuteNonQuery binds RowPrefetch rows as an array.
     /// </summary>
-    internal class RowPrefetchCommand : OracleCommand2
+    internal class RowPrefetchCommand : OracleCommand
     {
         public int RowPrefetch
         {

@@ -54,7 +54,7 @@ namespace Devart.SSIS.Oracle.Design
         string queryViews = String.Format("SELECT t1.OWNER AS \"Schema\", t1.VIEW_NAME AS \"Name\" FROM SYS.all_views t1 WHERE OWNER={0}", ownerFilter);
         // One command serves both queries. Its text is changed only after the first reader has
         // been disposed.
-        OracleCommand2 cmd = new OracleCommand2(queryTables, conn);
+        OracleCommand cmd = new OracleCommand(queryTables, conn);
         BrowserNode tn;
 
         using (OracleDataReader reader = cmd.ExecuteReader())
@@ -98,7 +98,7 @@ namespace Devart.SSIS.Oracle.Design
         // and views.
         string ownerFilter = showAllSchemasButton.Checked ? "t1.OWNER" : String.Format("'{0}'", conn.GetUserName().ToUpper().Replace("'", "''"));
 
-        OracleCommand2 cmd = new OracleCommand2(String.Format(@"
+        OracleCommand cmd = new OracleCommand(String.Format(@"
            SELECT t1.OWNER AS ""Schema"", t1.TABLE_NAME AS ""Table"", t1.COLUMN_NAME AS ""Name"", DATA_TYPE AS ""DataType"", NULLABLE AS ""Nullable""
            FROM SYS.ALL_TAB_COLUMNS t1
            WHERE t1.OWNER={0}

@@ -544,7 +544,7 @@ namespace Devart.Data.Oracle {
 		/// </summary>
 		private void ExecuteStatementCore(string A_0, bool A_1)
 		{
-			OracleCommand2 oraCommand = this.connection.v();
+			OracleCommand oraCommand = this.connection.v();
 			oraCommand.CommandText = A_0;
 			try
 			{
@@ -606,7 +606,7 @@ namespace Devart.Data.Oracle {
 				if (this.ServerVersion.Major < 12)
 					return false;
 
-				OracleCommand2 cmd = this.connection.v();
+				OracleCommand cmd = this.connection.v();
 				cmd.CommandText = "SELECT 1 FROM V$PDBS WHERE CON_ID = SYS_CONTEXT('USERENV', 'CON_ID')";
 				object result = cmd.ExecuteScalar();
 				if (result == null && result == DBNull.Value)
@@ -727,7 +727,7 @@ namespace Devart.Data.Oracle {
 		// Initializes a new instance of the OracleDependency class associated with a command.
 		// </summary>
 		// <param name="A_0">The command with which the dependency will be associated.</param>
-		public OracleDependency(OracleCommand2 A_0) : this(A_0, false, 50000, false)
+		public OracleDependency(OracleCommand A_0) : this(A_0, false, 50000, false)
 		{
 		}
 
@@ -738,7 +738,7 @@ namespace Devart.Data.Oracle {
 		// <param name="A_1">Specifies whether the subscription is removed after the first notification.</param>
 		// <param name="A_2">The subscription timeout.</param>
 		// <param name="A_3">Specifies whether the subscription uses reliable delivery.</param>
-		public OracleDependency(OracleCommand2 A_0, bool A_1, int A_2, bool A_3) : this()
+		public OracleDependency(OracleCommand A_0, bool A_1, int A_2, bool A_3) : this()
 		{
 			this.IsAutoDisposable = A_1;
 			this.Timeout = A_2;
@@ -750,7 +750,7 @@ namespace Devart.Data.Oracle {
 		// Associates a command with this instance of the OracleDependency.
 		// </summary>
 		// <param name="A_0">The command with which the dependency will be associated.</param>
-		public void BindCommand(OracleCommand2 A_0)
+		public void BindCommand(OracleCommand A_0)
 		{
 			// A command carries at most one dependency. A second bind throws instead of replacing
 			// the first.

@@ -1,0 +1,92 @@
+using System.ComponentModel;
+using System.Data;
+using System.Data.Common;
+
+namespace Devart.Common
+{
+  /// <summary>
+  /// The provider-neutral part of a command: text, type, timeout, connection, transaction and the
+  /// designer flags. Reset drops what a provider prepared for the current text and parameters.
+  /// </summary>
+  public abstract class DbCommandBase : DbCommand
+  {
+    private string commandText = string.Empty;
+    private int commandTimeout = 30;
+    private CommandType commandType = CommandType.Text;
+    private bool designTimeVisible = true;
+    private UpdateRowSource updatedRowSource = UpdateRowSource.Both;
+    private DbConnection connection;
+    private DbTransaction transaction;
+
+    [DefaultValue("")]
+    public override string CommandText
+    {
+      get { return commandText; }
+      set
+      {
+        if (commandText != value)
+        {
+          commandText = value ?? string.Empty;
+          Reset();
+        }
+      }
+    }
+
+    [DefaultValue(30)]
+    public override int CommandTimeout
+    {
+      get { return commandTimeout; }
+      set { commandTimeout = value; }
+    }
+
+    [DefaultValue(CommandType.Text)]
+    public override CommandType CommandType
+    {
+      get { return commandType; }
+      set
+      {
+        if (commandType != value)
+        {
+          commandType = value;
+          Reset();
+        }
+      }
+    }
+
+    public override bool DesignTimeVisible
+    {
+      get { return designTimeVisible; }
+      set { designTimeVisible = value; }
+    }
+
+    public override UpdateRowSource UpdatedRowSource
+    {
+      get { return updatedRowSource; }
+      set { updatedRowSource = value; }
+    }
+
+    protected override DbConnection DbConnection
+    {
+      get { return connection; }
+      set
+      {
+        if (connection != value)
+        {
+          connection = value;
+          Reset();
+        }
+      }
+    }
+
+    protected override DbTransaction DbTransaction
+    {
+      get { return transaction; }
+      set { transaction = value; }
+    }
+
+    /// <summary>Drops what was prepared for the current text, type and parameters.</summary>
+    protected internal virtual void Reset()
+    {
+    }
+  }
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace Devart.Data.Oracle
+{
+  /// <summary>
+  /// What a session hands back for one executed statement: the rows of its result sets, one after
+  /// the other, and the count of rows it changed. OracleDataReader reads through it.
+  /// </summary>
+  internal interface IResultSource
+  {
+    int FieldCount { get; }
+    string GetName(int index);
+    Type GetFieldType(int index);
+    OracleDbType GetOracleDbType(int index);
+    /// <summary>Fills values with the next row; false at the end of the current result set.</summary>
+    bool Read(object[] values);
+    bool NextResult();
+    int RecordsAffected { get; }
+    void Close();
+  }
+}

@@ -1,0 +1,32 @@
+namespace Devart.Data.Oracle
+{
+  /// <summary>The SQL names of the Oracle types.</summary>
+  internal static class NameUtil
+  {
+    /// <summary>The name a column of this type shows in a describe, as "VARCHAR2" or "TIMESTAMP WITH TIME ZONE".</summary>
+    internal static string a(OracleDbType type)
+    {
+      switch (type)
+      {
+        case OracleDbType.VarChar: return "VARCHAR2";
+        case OracleDbType.NVarChar: return "NVARCHAR2";
+        case OracleDbType.Integer:
+        case OracleDbType.Int16:
+        case OracleDbType.Int64:
+        case OracleDbType.Byte:
+        case OracleDbType.Number: return "NUMBER";
+        case OracleDbType.Double: return "BINARY_DOUBLE";
+        case OracleDbType.Float: return "BINARY_FLOAT";
+        case OracleDbType.LongRaw: return "LONG RAW";
+        case OracleDbType.TimeStampTZ: return "TIMESTAMP WITH TIME ZONE";
+        case OracleDbType.TimeStampLTZ: return "TIMESTAMP WITH LOCAL TIME ZONE";
+        case OracleDbType.IntervalDS: return "INTERVAL DAY TO SECOND";
+        case OracleDbType.IntervalYM: return "INTERVAL YEAR TO MONTH";
+        case OracleDbType.Cursor: return "REF CURSOR";
+        case OracleDbType.Xml: return "XMLTYPE";
+        case OracleDbType.AnyData: return "ANYDATA";
+        default: return type.ToString().ToUpperInvariant();
+      }
+    }
+  }
+}

@@ -1,0 +1,259 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.Data.Common;
+using Devart.Common;
+using Devart.Common.Devart.Data.Oracle197064;
+
+namespace Devart.Data.Oracle
+{
+  /// <summary>
+  /// A session with an Oracle server. In direct mode (Direct=true) the managed TNS client
+  /// (OracleConnectionCore) talks to the listener at Server:Port for the SID or Service Name given;
+  /// otherwise the OCI client of Home is used.
+  /// </summary>
+  [ToolboxItem(true)]
+  [DefaultEvent("InfoMessage")]
+  public class OracleConnection : DbConnectionBase, ICloneable
+  {
+    private OracleConnectionStringBuilder settings = new OracleConnectionStringBuilder();
+    private IConnectionInfo core;
+    private OracleTransaction transaction;
+    internal OracleConnection parentConnection;
+    private string clientId;
+    private string clientInfo;
+
+    public event OracleInfoMessageEventHandler InfoMessage;
+
+    public OracleConnection()
+    {
+    }
+
+    public OracleConnection(string connectionString) : this()
+    {
+      ConnectionString = connectionString;
+    }
+
+    protected override void SetConnectionString(string value)
+    {
+      // Parsing first means a bad string leaves the old settings in place.
+      OracleConnectionStringBuilder parsed = new OracleConnectionStringBuilder(value);
+      settings = parsed;
+      base.SetConnectionString(value);
+    }
+
+    internal OracleConnectionStringBuilder Settings
+    {
+      get { return settings; }
+    }
+
+    private void SetSetting(string key, object value)
+    {
+      if (State != ConnectionState.Closed)
+        throw new InvalidOperationException("The connection string cannot be changed while the connection is open.");
+      settings[key] = value;
+      base.SetConnectionString(settings.ConnectionString);
+    }
+
+    [DefaultValue("")]
+    public string Server
+    {
+      get { return settings.Server; }
+      set { SetSetting("Server", value); }
+    }
+
+    [DefaultValue("")]
+    public string UserId
+    {
+      get { return settings.UserId; }
+      set { SetSetting("User Id", value); }
+    }
+
+    [DefaultValue("")]
+    [PasswordPropertyText(true)]
+    public string Password
+    {
+      get { return settings.Password; }
+      set { SetSetting("Password", value); }
+    }
+
+    [DefaultValue(false)]
+    public bool Direct
+    {
+      get { return settings.Direct; }
+      set { SetSetting("Direct", value); }
+    }
+
+    [DefaultValue(1521)]
+    public int Port
+    {
+      get { return settings.Port; }
+      set { SetSetting("Port", value); }
+    }
+
+    [DefaultValue("")]
+    public string Sid
+    {
+      get { return settings.Sid; }
+      set { SetSetting("SID", value); }
+    }
+
+    [DefaultValue("")]
+    public string ServiceName
+    {
+      get { return settings.ServiceName; }
+      set { SetSetting("Service Name", value); }
+    }
+
+    [DefaultValue("")]
+    public string Home
+    {
+      get { return settings.Home; }
+      set { SetSetting("Home", value); }
+    }
+
+    public override int ConnectionTimeout
+    {
+      get { return settings.ConnectionTimeout; }
+    }
+
+    public int DefaultCommandTimeout
+    {
+      get { return settings.DefaultCommandTimeout; }
+    }
+
+    public override string DataSource
+    {
+      get { return settings.Server; }
+    }
+
+    public override string Database
+    {
+      get { return settings.UserId; }
+    }
+
+    [Browsable(false)]
+    public override string ServerVersion
+    {
+      get
+      {
+        CheckOpen();
+        return core.ServerVersion();
+      }
+    }
+
+    internal string ClientId()
+    {
+      return clientId;
+    }
+
+    internal string ClientInfo()
+    {
+      return clientInfo;
+    }
+
+    internal IConnectionInfo GetInternalConnection()
+    {
+      return core;
+    }
+
+    internal new void CheckOpen()
+    {
+      base.CheckOpen();
+    }
+
+    internal OracleTransaction Transaction
+    {
+      get { return transaction; }
+      set { transaction = value; }
+    }
+
+    protected override void InternalOpen()
+    {
+      if (settings.Server.Length == 0)
+        throw new OracleException(12154, ErrorMessages.GetString("ORA12154"));
+      if (settings.Password.Length == 0 && settings.UserId.Length > 0)
+        throw new OracleException(1005, ErrorMessages.GetString("ORA01005"));
+      ConnectionSettings openSettings = new ConnectionSettings(settings, clientId);
+      IConnectionInfo session = IConnectionInfo.Create(openSettings);
+      session.Open(openSettings, parentConnection != null ? parentConnection.core : null);
+      core = session;
+    }
+
+    protected override void InternalClose()
+    {
+      IConnectionInfo session = core;
+      core = null;
+      transaction = null;
+      session.Close();
+    }
+
+    protected override void CompleteDistributed(bool commit)
+    {
+      new OracleCommand(commit ? "COMMIT" : "ROLLBACK", this).ExecuteNonQuery();
+    }
+
+    internal void OnInfoMessage(OracleInfoMessageEventArgs e)
+    {
+      OracleInfoMessageEventHandler handler = InfoMessage;
+      if (handler != null)
+        handler(this, e);
+    }
+
+    public new OracleTransaction BeginTransaction()
+    {
+      return BeginTransaction(IsolationLevel.ReadCommitted);
+    }
+
+    public new OracleTransaction BeginTransaction(IsolationLevel isolationLevel)
+    {
+      CheckOpen();
+      if (transaction != null)
+        throw new InvalidOperationException("The connection already has a pending transaction.");
+      string sql;
+      switch (isolationLevel)
+      {
+        case IsolationLevel.Unspecified:
+        case IsolationLevel.ReadCommitted:
+          sql = "SET TRANSACTION ISOLATION LEVEL READ COMMITTED";
+          break;
+        case IsolationLevel.Serializable:
+          sql = "SET TRANSACTION ISOLATION LEVEL SERIALIZABLE";
+          break;
+        default:
+          throw new ArgumentException("Oracle supports the ReadCommitted and Serializable isolation levels only.");
+      }
+      new OracleCommand(sql, this).ExecuteNonQuery();
+      transaction = new OracleTransaction(this, isolationLevel);
+      return transaction;
+    }
+
+    protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
+    {
+      return BeginTransaction(isolationLevel);
+    }
+
+    public override void ChangeDatabase(string databaseName)
+    {
+      throw new NotSupportedException("An Oracle connection has no database to change to.");
+    }
+
+    public new OracleCommand CreateCommand()
+    {
+      return new OracleCommand(string.Empty, this);
+    }
+
+    protected override DbCommand CreateDbCommand()
+    {
+      return CreateCommand();
+    }
+
+    public object Clone()
+    {
+      OracleConnection clone = new OracleConnection(ConnectionString);
+      clone.clientId = clientId;
+      clone.clientInfo = clientInfo;
+      return clone;
+    }
+  }
+}

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data.Common;
+using System.Globalization;
+
+namespace Devart.Data.Oracle
+{
+  /// <summary>
+  /// The keys of an OracleConnection's connection string. Keys match case-insensitively and by
+  /// their synonyms ("Data Source" for Server, "User ID"/"UID" for User Id, "PWD" for Password);
+  /// each is stored under its own name.
+  /// </summary>
+  public class OracleConnectionStringBuilder : DbConnectionStringBuilder
+  {
+    private static readonly Dictionary<string, string> synonyms = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+    {
+      { "Server", "Server" }, { "Data Source", "Server" }, { "Host", "Server" },
+      { "User Id", "User Id" }, { "User ID", "User Id" }, { "UID", "User Id" }, { "User", "User Id" }, { "UserId", "User Id" },
+      { "Password", "Password" }, { "PWD", "Password" },
+      { "Direct", "Direct" }, { "Port", "Port" }, { "SID", "SID" }, { "Service Name", "Service Name" },
+      { "Home", "Home" }, { "Pooling", "Pooling" }, { "Connection Timeout", "Connection Timeout" }, { "Connect Timeout", "Connection Timeout" },
+      { "Unicode", "Unicode" }, { "Persist Security Info", "Persist Security Info" }, { "Connect Mode", "Connect Mode" },
+      { "Min Pool Size", "Min Pool Size" }, { "Max Pool Size", "Max Pool Size" }, { "Default Command Timeout", "Default Command Timeout" },
+    };
+
+    public OracleConnectionStringBuilder()
+    {
+    }
+
+    public OracleConnectionStringBuilder(string connectionString)
+    {
+      ConnectionString = connectionString;
+    }
+
+    /// <summary>The canonical name of key; an unknown key throws ArgumentException.</summary>
+    internal static string KeyName(string key)
+    {
+      string name;
+      if (key == null || !synonyms.TryGetValue(key.Trim(), out name))
+        throw new ArgumentException("Unknown connection string parameter '" + key + "'.");
+      return name;
+    }
+
+    public override object this[string keyword]
+    {
+      get
+      {
+        object value;
+        return base.TryGetValue(KeyName(keyword), out value) ? value : null;
+      }
+      set { base[KeyName(keyword)] = value; }
+    }
+
+    public override bool ContainsKey(string keyword)
+    {
+      string name;
+      return keyword != null && synonyms.TryGetValue(keyword.Trim(), out name) && base.ContainsKey(name);
+    }
+
+    public override bool Remove(string keyword)
+    {
+      return base.Remove(KeyName(keyword));
+    }
+
+    public override bool TryGetValue(string keyword, out object value)
+    {
+      value = null;
+      string name;
+      return keyword != null && synonyms.TryGetValue(keyword.Trim(), out name) && base.TryGetValue(name, out value);
+    }
+
+    private string GetString(string key, string defaultValue)
+    {
+      object value = this[key];
+      return value == null ? defaultValue : Convert.ToString(value, CultureInfo.InvariantCulture);
+    }
+
+    private int GetInt(string key, int defaultValue)
+    {
+      object value = this[key];
+      return value == null ? defaultValue : Convert.ToInt32(value, CultureInfo.InvariantCulture);
+    }
+
+    private bool GetBool(string key, bool defaultValue)
+    {
+      object value = this[key];
+      if (value == null)
+        return defaultValue;
+      string text = Convert.ToString(value, CultureInfo.InvariantCulture).Trim();
+      return string.Equals(text, "true", StringComparison.OrdinalIgnoreCase) || string.Equals(text, "yes", StringComparison.OrdinalIgnoreCase);
+    }
+
+    [DisplayName("Server")]
+    public string Server { get { return GetString("Server", ""); } set { this["Server"] = value; } }
+
+    [DisplayName("User Id")]
+    public string UserId { get { return GetString("User Id", ""); } set { this["User Id"] = value; } }
+
+    [PasswordPropertyText(true)]
+    public string Password { get { return GetString("Password", ""); } set { this["Password"] = value; } }
+
+    public bool Direct { get { return GetBool("Direct", false); } set { this["Direct"] = value; } }
+
+    /// <summary>The listener port of a direct connection; 1521 when not given.</summary>
+    public int Port { get { return GetInt("Port", 1521); } set { this["Port"] = value; } }
+
+    public string Sid { get { return GetString("SID", ""); } set { this["SID"] = value; } }
+
+    [DisplayName("Service Name")]
+    public string ServiceName { get { return GetString("Service Name", ""); } set { this["Service Name"] = value; } }
+
+    public string Home { get { return GetString("Home", ""); } set { this["Home"] = value; } }
+
+    public bool Pooling { get { return GetBool("Pooling", true); } set { this["Pooling"] = value; } }
+
+    [DisplayName("Min Pool Size")]
+    public int MinPoolSize { get { return GetInt("Min Pool Size", 0); } set { this["Min Pool Size"] = value; } }
+
+    [DisplayName("Max Pool Size")]
+    public int MaxPoolSize { get { return GetInt("Max Pool Size", 100); } set { this["Max Pool Size"] = value; } }
+
+    [DisplayName("Connection Timeout")]
+    public int ConnectionTimeout { get { return GetInt("Connection Timeout", 15); } set { this["Connection Timeout"] = value; } }
+
+    [DisplayName("Default Command Timeout")]
+    public int DefaultCommandTimeout { get { return GetInt("Default Command Timeout", 0); } set { this["Default Command Timeout"] = value; } }
+
+    public bool Unicode { get { return GetBool("Unicode", false); } set { this["Unicode"] = value; } }
+
+    [DisplayName("Persist Security Info")]
+    public bool PersistSecurityInfo { get { return GetBool("Persist Security Info", false); } set { this["Persist Security Info"] = value; } }
+
+    [DisplayName("Connect Mode")]
+    public OracleConnectMode ConnectMode
+    {
+      get { return (OracleConnectMode)Enum.Parse(typeof(OracleConnectMode), GetString("Connect Mode", "Default"), true); }
+      set { this["Connect Mode"] = value.ToString(); }
+    }
+  }
+}

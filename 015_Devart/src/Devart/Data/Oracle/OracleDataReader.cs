@@ -1,0 +1,217 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
+using Devart.Common.Devart.Data.Oracle197064;
+
+namespace Devart.Data.Oracle
+{
+  /// <summary>Reads the rows of an executed OracleCommand forward only.</summary>
+  public class OracleDataReader : DbDataReader
+  {
+    private readonly IResultSource source;
+    private readonly OracleConnection connection;
+    private readonly CommandBehavior behavior;
+    private object[] values;
+    private bool closed;
+    private bool hasRow;
+
+    internal OracleDataReader(IResultSource source, OracleConnection connection, CommandBehavior behavior)
+    {
+      this.source = source;
+      this.connection = connection;
+      this.behavior = behavior;
+    }
+
+    public override int FieldCount
+    {
+      get { return source.FieldCount; }
+    }
+
+    public override bool HasRows
+    {
+      get { return source.FieldCount > 0; }
+    }
+
+    public override bool IsClosed
+    {
+      get { return closed; }
+    }
+
+    public override int RecordsAffected
+    {
+      get { return source.RecordsAffected; }
+    }
+
+    public override int Depth
+    {
+      get { return 0; }
+    }
+
+    public override object this[int ordinal]
+    {
+      get { return GetValue(ordinal); }
+    }
+
+    public override object this[string name]
+    {
+      get { return GetValue(GetOrdinal(name)); }
+    }
+
+    public override bool Read()
+    {
+      if (closed)
+        throw new InvalidOperationException("The reader is closed.");
+      if ((behavior & CommandBehavior.SchemaOnly) != 0)
+        return false;
+      object[] row = new object[source.FieldCount];
+      hasRow = source.Read(row);
+      values = hasRow ? row : null;
+      return hasRow;
+    }
+
+    public override bool NextResult()
+    {
+      values = null;
+      hasRow = false;
+      return source.NextResult();
+    }
+
+    public override void Close()
+    {
+      if (closed)
+        return;
+      closed = true;
+      source.Close();
+      if ((behavior & CommandBehavior.CloseConnection) != 0 && connection != null)
+        connection.Close();
+    }
+
+    public override string GetName(int ordinal)
+    {
+      CheckIndex(ordinal);
+      return source.GetName(ordinal);
+    }
+
+    public override int GetOrdinal(string name)
+    {
+      for (int i = 0; i < source.FieldCount; i++)
+        if (string.Equals(source.GetName(i), name, StringComparison.Ordinal))
+          return i;
+      for (int i = 0; i < source.FieldCount; i++)
+        if (string.Equals(source.GetName(i), name, StringComparison.OrdinalIgnoreCase))
+          return i;
+      throw new IndexOutOfRangeException(name);
+    }
+
+    public override Type GetFieldType(int ordinal)
+    {
+      CheckIndex(ordinal);
+      return source.GetFieldType(ordinal);
+    }
+
+    public override string GetDataTypeName(int ordinal)
+    {
+      return GetOracleDbType(ordinal).ToString().ToUpperInvariant();
+    }
+
+    public OracleDbType GetOracleDbType(int ordinal)
+    {
+      CheckIndex(ordinal);
+      return source.GetOracleDbType(ordinal);
+    }
+
+    private void CheckIndex(int ordinal)
+    {
+      if (ordinal < 0 || ordinal >= source.FieldCount)
+        throw new IndexOutOfRangeException(string.Format(ErrorMessages.GetString("ColumnWithIndexDoesNotExist"), ordinal));
+    }
+
+    public override object GetValue(int ordinal)
+    {
+      CheckIndex(ordinal);
+      if (!hasRow)
+        throw new InvalidOperationException("No current row.");
+      return values[ordinal] ?? DBNull.Value;
+    }
+
+    public override int GetValues(object[] target)
+    {
+      int count = Math.Min(target.Length, FieldCount);
+      for (int i = 0; i < count; i++)
+        target[i] = GetValue(i);
+      return count;
+    }
+
+    public override bool IsDBNull(int ordinal)
+    {
+      return GetValue(ordinal) is DBNull;
+    }
+
+    private T Get<T>(int ordinal)
+    {
+      object value = GetValue(ordinal);
+      if (value is T)
+        return (T)value;
+      if (value is DBNull)
+        throw new InvalidCastException("The value is NULL.");
+      return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+    }
+
+    public override bool GetBoolean(int ordinal) { return Get<bool>(ordinal); }
+    public override byte GetByte(int ordinal) { return Get<byte>(ordinal); }
+    public override char GetChar(int ordinal) { return Get<string>(ordinal)[0]; }
+    public override DateTime GetDateTime(int ordinal) { return Get<DateTime>(ordinal); }
+    public override decimal GetDecimal(int ordinal) { return Get<decimal>(ordinal); }
+    public override double GetDouble(int ordinal) { return Get<double>(ordinal); }
+    public override float GetFloat(int ordinal) { return Get<float>(ordinal); }
+    public override Guid GetGuid(int ordinal)
+    {
+      object value = GetValue(ordinal);
+      return value is byte[] ? new Guid((byte[])value) : Get<Guid>(ordinal);
+    }
+    public override short GetInt16(int ordinal) { return Get<short>(ordinal); }
+    public override int GetInt32(int ordinal) { return Get<int>(ordinal); }
+    public override long GetInt64(int ordinal) { return Get<long>(ordinal); }
+    public override string GetString(int ordinal) { return Get<string>(ordinal); }
+
+    public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length)
+    {
+      byte[] data = Get<byte[]>(ordinal);
+      if (buffer == null)
+        return data.Length;
+      int count = (int)Math.Max(0, Math.Min(length, data.Length - dataOffset));
+      Array.Copy(data, dataOffset, buffer, bufferOffset, count);
+      return count;
+    }
+
+    public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length)
+    {
+      string data = GetString(ordinal);
+      if (buffer == null)
+        return data.Length;
+      int count = (int)Math.Max(0, Math.Min(length, data.Length - dataOffset));
+      data.CopyTo((int)dataOffset, buffer, bufferOffset, count);
+      return count;
+    }
+
+    public override IEnumerator GetEnumerator()
+    {
+      return new DbEnumerator(this, (behavior & CommandBehavior.CloseConnection) != 0);
+    }
+
+    public override DataTable GetSchemaTable()
+    {
+      DataTable table = new DataTable("SchemaTable");
+      table.Columns.Add("ColumnName", typeof(string));
+      table.Columns.Add("ColumnOrdinal", typeof(int));
+      table.Columns.Add("DataType", typeof(Type));
+      table.Columns.Add("ProviderType", typeof(int));
+      table.Columns.Add("AllowDBNull", typeof(bool));
+      for (int i = 0; i < FieldCount; i++)
+        table.Rows.Add(source.GetName(i), i, source.GetFieldType(i), (int)source.GetOracleDbType(i), true);
+      return table;
+    }
+  }
+}
