@@ -1,0 +1,587 @@
+// Stand-in for the Oracle server (part of stubs/OracleServer): runs each statement on SQLite,
+// translating the Oracle forms the project's jobs send (DUAL, sequences, schema prefixes, SYSDATE,
+// binds, small PL/SQL blocks) and mapping SQLite's errors to the server's ORA- errors. Values cross
+// the wire in Oracle's own formats (NUMBER, DATE, TIMESTAMP), encoded here.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Text.RegularExpressions;
+using Microsoft.Data.Sqlite;
+
+namespace OracleServer
+{
+  /// <summary>An error the server reports as ORA-nnnnn.</summary>
+  public sealed class OraException : Exception
+  {
+    public readonly int Code;
+    public OraException(int code, string text) : base("ORA-" + code.ToString("D5") + ": " + text) { Code = code; }
+  }
+
+  /// <summary>A described result column: Oracle type code, sizes and name.</summary>
+  internal sealed class Column
+  {
+    public string Name;
+    public byte Type;
+    public int Length, Precision, Scale;
+  }
+
+  internal sealed class Result
+  {
+    public Column[] Columns;
+    public List<object[]> Rows;
+    public long RowCount;
+  }
+
+  /// <summary>The database all sessions share, its users and its sequences.</summary>
+  public sealed class SqlEngine
+  {
+    private readonly string connectionString;
+    private readonly Dictionary<string, string> users = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+    private readonly Dictionary<string, long[]> sequences = new Dictionary<string, long[]>(StringComparer.OrdinalIgnoreCase);
+
+    static SqlEngine() { SQLitePCL.Batteries_V2.Init(); }
+
+    public SqlEngine(string databasePath, IEnumerable<KeyValuePair<string, string>> logins)
+    {
+      connectionString = new SqliteConnectionStringBuilder { DataSource = databasePath, DefaultTimeout = 30 }.ToString();
+      foreach (KeyValuePair<string, string> login in logins) users[login.Key] = login.Value;
+      using (SqliteConnection conn = new SqliteConnection(connectionString))
+      {
+        conn.Open();
+        SqliteCommand cmd = conn.CreateCommand();
+        cmd.CommandText = "PRAGMA journal_mode=WAL; CREATE TABLE IF NOT EXISTS DUAL (DUMMY VARCHAR2(1)); " +
+          "INSERT INTO DUAL SELECT 'X' WHERE NOT EXISTS (SELECT 1 FROM DUAL);";
+        cmd.ExecuteNonQuery();
+      }
+    }
+
+    internal string PasswordOf(string user)
+    {
+      string password;
+      lock (users) return users.TryGetValue(user, out password) ? password : null;
+    }
+
+    internal bool IsSchema(string name) { lock (users) return users.ContainsKey(name); }
+
+    internal void AddUser(string user, string password) { lock (users) users[user] = password; }
+
+    internal SqlSession Open(string user) { return new SqlSession(this, connectionString, user); }
+
+    internal long NextVal(string name)
+    {
+      lock (sequences)
+      {
+        long[] seq;
+        if (!sequences.TryGetValue(name, out seq)) throw new OraException(2289, "sequence does not exist");
+        seq[0] = seq[2] == 0 ? seq[0] : seq[0] + seq[1];
+        seq[2] = 1;
+        return seq[0];
+      }
+    }
+
+    internal long CurrVal(string name)
+    {
+      lock (sequences)
+      {
+        long[] seq;
+        if (!sequences.TryGetValue(name, out seq)) throw new OraException(2289, "sequence does not exist");
+        if (seq[2] == 0) throw new OraException(8002, "sequence " + name.ToUpperInvariant() + ".CURRVAL is not yet defined in this session");
+        return seq[0];
+      }
+    }
+
+    /// <summary>Entries hold the current value, the increment and whether NEXTVAL ran yet.</summary>
+    internal void CreateSequence(string name, long start, long increment)
+    {
+      lock (sequences)
+      {
+        if (sequences.ContainsKey(name)) throw new OraException(955, "name is already used by an existing object");
+        sequences[name] = new long[] { start, increment, 0 };
+      }
+    }
+
+    internal void DropSequence(string name)
+    {
+      lock (sequences)
+        if (!sequences.Remove(name)) throw new OraException(2289, "sequence does not exist");
+    }
+  }
+
+  /// <summary>One logged-on session: its own SQLite connection and open transaction.</summary>
+  internal sealed class SqlSession : IDisposable
+  {
+    private readonly SqlEngine engine;
+    private readonly SqliteConnection conn;
+    private bool inTransaction;
+    public readonly string User;
+
+    private static readonly Regex NextValRe = new Regex(@"(?:\b\w+\.)?\b(\w+)\.(NEXTVAL|CURRVAL)\b", RegexOptions.IgnoreCase);
+    private static readonly Regex SysdateRe = new Regex(@"\bSYS(DATE|TIMESTAMP)\b", RegexOptions.IgnoreCase);
+    private static readonly Regex PrefixRe = new Regex(@"(""[^""]+""|\b[A-Za-z_][\w$#]*)\s*\.\s*(?=""|[A-Za-z_])");
+    private static readonly Regex SizeUnitRe = new Regex(@"\((\s*\d+)\s+(BYTE|CHAR)\s*\)", RegexOptions.IgnoreCase);
+    private static readonly Regex MinusRe = new Regex(@"\bMINUS\b", RegexOptions.IgnoreCase);
+    private static readonly Regex BindRe = new Regex(@"(?<![:\w]):(\w+)");
+    private static readonly Regex SequenceRe = new Regex(@"^CREATE\s+SEQUENCE\s+(?:\w+\.)?(\w+)(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+    private static readonly Regex UserRe = new Regex(@"^CREATE\s+USER\s+""?(\w+)""?\s+IDENTIFIED\s+BY\s+""?([^""\s]+)""?", RegexOptions.IgnoreCase);
+
+    public SqlSession(SqlEngine engine, string connectionString, string user)
+    {
+      this.engine = engine;
+      User = user;
+      conn = new SqliteConnection(connectionString);
+      conn.Open();
+      conn.CreateFunction("NEXTVAL", (string name) => engine.NextVal(name));
+      conn.CreateFunction("CURRVAL", (string name) => engine.CurrVal(name));
+      conn.CreateFunction("NVL", (object a, object b) => a ?? b);
+      conn.CreateFunction("TO_DATE", (string text, string format) => text == null ? null : FormatDate(ParseDate(text)));
+      conn.CreateFunction("TO_CHAR", (object value) => value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture));
+    }
+
+    public void Dispose()
+    {
+      if (inTransaction) Exec("ROLLBACK");
+      conn.Dispose();
+    }
+
+    public void Commit() { if (inTransaction) { Exec("COMMIT"); inTransaction = false; } }
+
+    public void Rollback() { if (inTransaction) { Exec("ROLLBACK"); inTransaction = false; } }
+
+    private void Exec(string sql)
+    {
+      using (SqliteCommand cmd = conn.CreateCommand()) { cmd.CommandText = sql; cmd.ExecuteNonQuery(); }
+    }
+
+    public static bool IsQuery(string sql)
+    {
+      string word = FirstWord(sql);
+      return word == "SELECT" || word == "WITH";
+    }
+
+    private static string FirstWord(string sql)
+    {
+      Match m = Regex.Match(sql, @"^[\s(]*(\w+)");
+      return m.Success ? m.Groups[1].Value.ToUpperInvariant() : "";
+    }
+
+    /// <summary>
+    /// Runs one statement once per bind row (at least once). Queries return their rows; other
+    /// statements return the number of rows they touched.
+    /// </summary>
+    public Result Run(string sql, List<object[]> bindRows)
+    {
+      try
+      {
+        return RunCore(sql.Trim(), bindRows);
+      }
+      catch (SqliteException ex)
+      {
+        throw MapError(ex.Message);
+      }
+    }
+
+    private Result RunCore(string sql, List<object[]> bindRows)
+    {
+      string word = FirstWord(sql);
+      if (word == "BEGIN" || word == "DECLARE")
+      {
+        RunBlock(sql);
+        return new Result { RowCount = 1 };
+      }
+      sql = sql.TrimEnd(';', ' ', '\r', '\n', '\t', '/');
+      string upper = sql.ToUpperInvariant();
+      switch (word)
+      {
+        case "COMMIT": Commit(); return new Result();
+        case "ROLLBACK": Rollback(); return new Result();
+        case "GRANT": case "REVOKE": return new Result();
+        case "ALTER":
+          if (Regex.IsMatch(upper, @"^ALTER\s+(SESSION|SYSTEM|USER)\b")) return new Result();
+          break;
+        case "CREATE":
+          Match seq = SequenceRe.Match(sql);
+          if (seq.Success)
+          {
+            Commit();
+            long start = SequenceOption(seq.Groups[2].Value, "START WITH", 1), step = SequenceOption(seq.Groups[2].Value, "INCREMENT BY", 1);
+            engine.CreateSequence(seq.Groups[1].Value, start, step);
+            return new Result();
+          }
+          Match user = UserRe.Match(sql);
+          if (user.Success) { engine.AddUser(user.Groups[1].Value, user.Groups[2].Value); return new Result(); }
+          break;
+        case "DROP":
+          Match drop = Regex.Match(sql, @"^DROP\s+SEQUENCE\s+(?:\w+\.)?(\w+)", RegexOptions.IgnoreCase);
+          if (drop.Success) { Commit(); engine.DropSequence(drop.Groups[1].Value); return new Result(); }
+          sql = Regex.Replace(sql, @"\s+CASCADE\s+CONSTRAINTS|\s+PURGE", "", RegexOptions.IgnoreCase);
+          break;
+        case "TRUNCATE":
+          sql = Regex.Replace(sql, @"^TRUNCATE\s+TABLE", "DELETE FROM", RegexOptions.IgnoreCase);
+          break;
+      }
+      List<string> names;
+      string translated = Translate(sql, out names);
+      bool ddl = word == "CREATE" || word == "DROP" || word == "ALTER" || word == "TRUNCATE" || word == "RENAME";
+      if (ddl) Commit(); // DDL ends the open transaction, as on the server
+      else if (!IsQuery(sql) && !inTransaction) { Exec("BEGIN"); inTransaction = true; }
+      if (bindRows == null || bindRows.Count == 0) bindRows = new List<object[]> { new object[0] };
+      Result result = new Result();
+      foreach (object[] row in bindRows)
+      {
+        using (SqliteCommand cmd = conn.CreateCommand())
+        {
+          cmd.CommandText = translated;
+          for (int i = 0; i < names.Count; i++)
+          {
+            // Values go by position; with fewer values than placeholders, repeated names share one.
+            int index = row.Length == names.Count ? i : DistinctIndex(names, names[i]);
+            object value = index < row.Length ? row[index] : null;
+            cmd.Parameters.AddWithValue("@p" + i, value ?? DBNull.Value);
+          }
+          if (IsQuery(sql)) return Read(cmd, sql);
+          result.RowCount += Math.Max(0, cmd.ExecuteNonQuery());
+        }
+      }
+      if (ddl) result.RowCount = 0;
+      return result;
+    }
+
+    private static int DistinctIndex(List<string> names, string name)
+    {
+      List<string> seen = new List<string>();
+      foreach (string n in names)
+      {
+        if (string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) return seen.Count;
+        if (!seen.Exists(s => string.Equals(s, n, StringComparison.OrdinalIgnoreCase))) seen.Add(n);
+      }
+      return seen.Count;
+    }
+
+    private static long SequenceOption(string text, string option, long fallback)
+    {
+      Match m = Regex.Match(text, option.Replace(" ", @"\s+") + @"\s+(-?\d+)", RegexOptions.IgnoreCase);
+      return m.Success ? long.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) : fallback;
+    }
+
+    /// <summary>
+    /// Rewrites the Oracle forms outside string literals: NAME.NEXTVAL, SYSDATE, schema prefixes of
+    /// known users, MINUS, (n BYTE|CHAR) sizes and :name binds (to positional parameters).
+    /// </summary>
+    private string Translate(string sql, out List<string> names)
+    {
+      List<string> found = new List<string>();
+      StringBuilder sb = new StringBuilder();
+      foreach (string part in Regex.Split(sql, @"('(?:[^']|'')*')"))
+      {
+        if (part.StartsWith("'")) { sb.Append(part); continue; }
+        string s = NextValRe.Replace(part, m => m.Groups[2].Value.ToUpperInvariant() + "('" + m.Groups[1].Value.ToUpperInvariant() + "')");
+        s = SysdateRe.Replace(s, m => m.Groups[1].Value.ToUpperInvariant() == "DATE" ? "datetime('now','localtime')" : "strftime('%Y-%m-%d %H:%M:%f','now','localtime')");
+        s = PrefixRe.Replace(s, m => engine.IsSchema(m.Groups[1].Value.Trim('"')) ? "" : m.Value);
+        s = MinusRe.Replace(s, "EXCEPT");
+        s = SizeUnitRe.Replace(s, "($1)");
+        s = BindRe.Replace(s, m => { found.Add(m.Groups[1].Value); return "@p" + (found.Count - 1); });
+        sb.Append(s);
+      }
+      names = found;
+      return sb.ToString();
+    }
+
+    private Result Read(SqliteCommand cmd, string sql)
+    {
+      Result result = new Result { Rows = new List<object[]>() };
+      using (SqliteDataReader reader = cmd.ExecuteReader())
+      {
+        int count = reader.FieldCount;
+        string[] declared = new string[count];
+        for (int i = 0; i < count; i++)
+        {
+          try { declared[i] = reader.GetDataTypeName(i); } catch (InvalidOperationException) { declared[i] = ""; }
+        }
+        // The reader drops sizes ("number" for NUMBER(10,2)): take them from the base table.
+        try
+        {
+          System.Data.DataTable schema = reader.GetSchemaTable();
+          for (int i = 0; i < count && i < schema.Rows.Count; i++)
+          {
+            string table = schema.Rows[i]["BaseTableName"] as string, column = schema.Rows[i]["BaseColumnName"] as string;
+            if (string.IsNullOrEmpty(table) || string.IsNullOrEmpty(column)) continue;
+            using (SqliteCommand info = conn.CreateCommand())
+            {
+              info.CommandText = "SELECT type FROM pragma_table_info(@t) WHERE name = @c COLLATE NOCASE";
+              info.Parameters.AddWithValue("@t", table);
+              info.Parameters.AddWithValue("@c", column);
+              declared[i] = info.ExecuteScalar() as string ?? declared[i];
+            }
+          }
+        }
+        catch (Exception ex) when (ex is InvalidOperationException || ex is SqliteException || ex is ArgumentException)
+        {
+        }
+        while (reader.Read())
+        {
+          object[] row = new object[count];
+          for (int i = 0; i < count; i++) row[i] = reader.IsDBNull(i) ? null : reader.GetValue(i);
+          result.Rows.Add(row);
+        }
+        result.Columns = new Column[count];
+        for (int i = 0; i < count; i++)
+        {
+          string name = reader.GetName(i);
+          // Unquoted names are upper case on the server; a name quoted in the text keeps its case.
+          if (sql.IndexOf("\"" + name + "\"", StringComparison.Ordinal) < 0) name = name.ToUpperInvariant();
+          result.Columns[i] = Describe(name, declared[i], result.Rows, i);
+        }
+      }
+      result.RowCount = result.Rows.Count;
+      return result;
+    }
+
+    /// <summary>The Oracle type of a column from its declared type, else from its first value.</summary>
+    private static Column Describe(string name, string declared, List<object[]> rows, int index)
+    {
+      Column c = new Column { Name = name };
+      string t = (declared ?? "").ToUpperInvariant();
+      Match size = Regex.Match(t, @"\(\s*(\d+)\s*(?:,\s*(-?\d+)\s*)?\)");
+      int n = size.Success ? int.Parse(size.Groups[1].Value) : 0;
+      if (t == "" || t == "INTEGER" || t == "REAL" || t == "TEXT" || t == "BLOB")
+      {
+        object sample = null;
+        foreach (object[] row in rows) if ((sample = row[index]) != null) break;
+        t = sample is long || sample is double || t == "INTEGER" || t == "REAL" ? "NUMBER" : sample is byte[] || t == "BLOB" ? "RAW" : "VARCHAR2";
+      }
+      if (t.StartsWith("NUMBER") || t.StartsWith("INT") || t.StartsWith("DEC") || t.StartsWith("NUMERIC") || t.StartsWith("FLOAT") || t.StartsWith("SMALLINT"))
+      {
+        c.Type = 2; c.Length = 22;
+        if (size.Success) { c.Precision = n; c.Scale = size.Groups[2].Success ? int.Parse(size.Groups[2].Value) : 0; }
+        else if (t.StartsWith("INT") || t.StartsWith("SMALLINT")) { c.Precision = 38; c.Scale = 0; }
+        else c.Scale = -127;
+      }
+      else if (t.StartsWith("DATE")) { c.Type = 12; c.Length = 7; }
+      else if (t.StartsWith("TIMESTAMP")) { c.Type = 180; c.Length = 11; c.Scale = 6; }
+      else if (t.StartsWith("RAW") || t.StartsWith("BLOB") || t.StartsWith("LONG RAW")) { c.Type = 23; c.Length = n > 0 ? n : 2000; }
+      else if (t.StartsWith("CHAR") || t.StartsWith("NCHAR")) { c.Type = 96; c.Length = n > 0 ? n : 1; }
+      else { c.Type = 1; c.Length = n > 0 ? n : 4000; }
+      return c;
+    }
+
+    /// <summary>
+    /// A small PL/SQL runner: BEGIN ... [EXCEPTION WHEN OTHERS THEN NULL;] END; with nested blocks,
+    /// NULL; and EXECUTE IMMEDIATE 'text'; other statements run as SQL.
+    /// </summary>
+    private void RunBlock(string block)
+    {
+      string body = block.Trim().TrimEnd('/', ' ', '\r', '\n', '\t');
+      Match m = Regex.Match(body, @"^BEGIN\b(.*)\bEND\s*;?$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+      if (!m.Success) throw new OraException(6550, "line 1, column 1: PLS-00103: unsupported PL/SQL block");
+      List<string> statements = SplitStatements(m.Groups[1].Value);
+      int handler = statements.FindIndex(s => Regex.IsMatch(s, @"^EXCEPTION\b", RegexOptions.IgnoreCase));
+      bool swallow = false;
+      if (handler >= 0)
+      {
+        swallow = Regex.IsMatch(string.Join(";", statements.GetRange(handler, statements.Count - handler)), @"^EXCEPTION\s+WHEN\s+OTHERS\s+THEN\s+NULL\s*(;\s*)*$", RegexOptions.IgnoreCase);
+        statements = statements.GetRange(0, handler);
+      }
+      try
+      {
+        foreach (string statement in statements)
+        {
+          Match exec = Regex.Match(statement, @"^EXECUTE\s+IMMEDIATE\s+'((?:[^']|'')*)'$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+          if (Regex.IsMatch(statement, @"^NULL$", RegexOptions.IgnoreCase)) continue;
+          if (exec.Success) RunCore(exec.Groups[1].Value.Replace("''", "'"), null);
+          else RunCore(statement, null);
+        }
+      }
+      catch (Exception ex) when (swallow && (ex is OraException || ex is SqliteException))
+      {
+      }
+    }
+
+    /// <summary>Splits on top-level semicolons; a nested BEGIN ... END; stays one statement.</summary>
+    private static List<string> SplitStatements(string text)
+    {
+      List<string> result = new List<string>();
+      int depth = 0, start = 0;
+      bool quoted = false;
+      for (int i = 0; i < text.Length; i++)
+      {
+        char ch = text[i];
+        if (ch == '\'') { quoted = !quoted; continue; }
+        if (quoted) continue;
+        if (char.IsLetter(ch) && (i == 0 || !char.IsLetterOrDigit(text[i - 1]) && text[i - 1] != '_'))
+        {
+          Match w = Regex.Match(text.Substring(i), @"^(BEGIN|END)\b", RegexOptions.IgnoreCase);
+          if (w.Success) depth += w.Value.ToUpperInvariant() == "BEGIN" ? 1 : -1;
+          else if (depth == 0 && Regex.IsMatch(text.Substring(i), @"^EXCEPTION\b", RegexOptions.IgnoreCase) && text.Substring(start, i - start).Trim().Length > 0)
+          {
+            result.Add(text.Substring(start, i - start).Trim());
+            start = i;
+          }
+        }
+        if (ch == ';' && depth == 0)
+        {
+          string statement = text.Substring(start, i - start).Trim();
+          if (statement.Length > 0) result.Add(Regex.IsMatch(statement, @"^BEGIN\b", RegexOptions.IgnoreCase) ? statement + ";" : statement);
+          start = i + 1;
+        }
+      }
+      if (text.Substring(start).Trim().Length > 0) result.Add(text.Substring(start).Trim());
+      return result;
+    }
+
+    /// <summary>SQLite's error texts as the server's errors.</summary>
+    private static OraException MapError(string message)
+    {
+      Match ora = Regex.Match(message, @"ORA-(\d{5}): (.*)$");
+      if (ora.Success) return new OraException(int.Parse(ora.Groups[1].Value), ora.Groups[2].Value);
+      Match m;
+      if (message.Contains("no such table")) return new OraException(942, "table or view does not exist");
+      if ((m = Regex.Match(message, @"no such column: (\S+)")).Success) return new OraException(904, "\"" + m.Groups[1].Value.ToUpperInvariant() + "\": invalid identifier");
+      if (message.Contains("UNIQUE constraint failed") || message.Contains("PRIMARY KEY")) return new OraException(1, "unique constraint violated");
+      if ((m = Regex.Match(message, @"NOT NULL constraint failed: (\S+)")).Success) return new OraException(1400, "cannot insert NULL into (" + m.Groups[1].Value.ToUpperInvariant() + ")");
+      if (message.Contains("already exists")) return new OraException(955, "name is already used by an existing object");
+      if (message.Contains("syntax error") || message.Contains("incomplete input")) return new OraException(900, "invalid SQL statement");
+      return new OraException(604, "error occurred at recursive SQL level 1: " + message);
+    }
+
+    internal static DateTime ParseDate(string text)
+    {
+      DateTime value;
+      string[] formats = { "yyyy-MM-dd HH:mm:ss.FFFFFFF", "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm", "yyyy-MM-dd", "dd-MMM-yy", "dd-MMM-yyyy" };
+      if (DateTime.TryParseExact(text.Trim(), formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out value)) return value;
+      throw new OraException(1861, "literal does not match format string");
+    }
+
+    internal static string FormatDate(DateTime value)
+    {
+      return value.ToString(value.Ticks % TimeSpan.TicksPerSecond == 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture);
+    }
+  }
+
+  /// <summary>Oracle's wire formats for NUMBER, DATE and TIMESTAMP.</summary>
+  internal static class OraValue
+  {
+    /// <summary>Base-100 digits: positive numbers as 193+exponent then digit+1; negative as 62-exponent, 101-digit and a closing 102.</summary>
+    public static byte[] EncodeNumber(decimal d)
+    {
+      if (d == 0) return new byte[] { 0x80 };
+      bool negative = d < 0;
+      string s = Math.Abs(d).ToString(CultureInfo.InvariantCulture);
+      string intPart = s, frac = "";
+      int dot = s.IndexOf('.');
+      if (dot >= 0) { intPart = s.Substring(0, dot); frac = s.Substring(dot + 1).TrimEnd('0'); }
+      intPart = intPart.TrimStart('0');
+      if (intPart.Length % 2 == 1) intPart = "0" + intPart;
+      if (frac.Length % 2 == 1) frac += "0";
+      string digits = intPart + frac;
+      int exponent = intPart.Length / 2 - 1;
+      List<int> pairs = new List<int>();
+      for (int i = 0; i < digits.Length; i += 2) pairs.Add(int.Parse(digits.Substring(i, 2)));
+      while (pairs.Count > 0 && pairs[0] == 0) { pairs.RemoveAt(0); exponent--; }
+      while (pairs.Count > 0 && pairs[pairs.Count - 1] == 0) pairs.RemoveAt(pairs.Count - 1);
+      if (pairs.Count > 20) pairs.RemoveRange(20, pairs.Count - 20);
+      List<byte> bytes = new List<byte>();
+      bytes.Add((byte) (negative ? 62 - exponent : 193 + exponent));
+      foreach (int p in pairs) bytes.Add((byte) (negative ? 101 - p : p + 1));
+      if (negative && pairs.Count < 20) bytes.Add(102);
+      return bytes.ToArray();
+    }
+
+    public static decimal DecodeNumber(byte[] b)
+    {
+      if (b.Length == 0 || b.Length == 1 && b[0] == 0x80) return 0;
+      bool positive = (b[0] & 0x80) != 0;
+      int exponent = positive ? b[0] - 193 : 62 - b[0];
+      decimal value = 0;
+      int count = b.Length - 1;
+      if (!positive && b[b.Length - 1] == 102) count--;
+      for (int i = 0; i < count; i++)
+      {
+        int digit = positive ? b[i + 1] - 1 : 101 - b[i + 1];
+        value += digit * Pow100(exponent - i);
+      }
+      return positive ? value : -value;
+    }
+
+    private static decimal Pow100(int e)
+    {
+      decimal r = 1;
+      for (; e > 0; e--) r *= 100;
+      for (; e < 0; e++) r /= 100;
+      return r;
+    }
+
+    public static byte[] EncodeDate(DateTime d, bool timestamp)
+    {
+      byte[] b = new byte[timestamp ? 11 : 7];
+      b[0] = (byte) (d.Year / 100 + 100); b[1] = (byte) (d.Year % 100 + 100);
+      b[2] = (byte) d.Month; b[3] = (byte) d.Day;
+      b[4] = (byte) (d.Hour + 1); b[5] = (byte) (d.Minute + 1); b[6] = (byte) (d.Second + 1);
+      if (timestamp)
+      {
+        int nanos = (int) (d.Ticks % TimeSpan.TicksPerSecond * 100);
+        b[7] = (byte) (nanos >> 24); b[8] = (byte) (nanos >> 16); b[9] = (byte) (nanos >> 8); b[10] = (byte) nanos;
+      }
+      return b;
+    }
+
+    public static DateTime DecodeDate(byte[] b)
+    {
+      DateTime d = new DateTime((b[0] - 100) * 100 + b[1] - 100, b[2], b[3], b[4] - 1, b[5] - 1, b[6] - 1);
+      if (b.Length >= 11) d = d.AddTicks((b[7] << 24 | b[8] << 16 | b[9] << 8 | b[10]) / 100);
+      return d;
+    }
+
+    /// <summary>A SQLite value in the wire format of the described column type.</summary>
+    public static byte[] Encode(object value, byte type)
+    {
+      if (value == null) return null;
+      switch (type)
+      {
+        case 2:
+          decimal d;
+          if (value is long) d = (long) value;
+          else if (value is double) d = ToDecimal((double) value);
+          else if (!decimal.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out d))
+            throw new OraException(1722, "invalid number");
+          return EncodeNumber(d);
+        case 12:
+        case 180:
+          return EncodeDate(SqlSession.ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)), type == 180);
+        case 23:
+          return value as byte[] ?? Encoding.UTF8.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
+        default:
+          byte[] raw = value as byte[];
+          return raw != null ? raw : Encoding.UTF8.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
+      }
+    }
+
+    private static decimal ToDecimal(double value)
+    {
+      try { return decimal.Parse(value.ToString("R", CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture); }
+      catch (OverflowException) { throw new OraException(1426, "numeric overflow"); }
+    }
+
+    /// <summary>A bind value from the wire, as the SQLite value it stands for.</summary>
+    public static object Decode(byte[] value, byte type)
+    {
+      if (value == null) return null;
+      switch (type)
+      {
+        case 2:
+        case 6:
+          decimal d = DecodeNumber(value);
+          if (d == decimal.Truncate(d) && d >= long.MinValue && d <= long.MaxValue) return (long) d;
+          return (double) d;
+        case 12:
+        case 180:
+          return SqlSession.FormatDate(DecodeDate(value));
+        case 23:
+        case 24:
+          return value;
+        default:
+          return Encoding.UTF8.GetString(value);
+      }
+    }
+  }
+}
