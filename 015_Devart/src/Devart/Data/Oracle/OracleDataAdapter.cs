@@ -1,0 +1,124 @@
+using System.ComponentModel;
+using System.Data;
+using System.Data.Common;
+
+namespace Devart.Data.Oracle
+{
+  public delegate void OracleRowUpdatingEventHandler(object sender, OracleRowUpdatingEventArgs e);
+  public delegate void OracleRowUpdatedEventHandler(object sender, OracleRowUpdatedEventArgs e);
+
+  public sealed class OracleRowUpdatingEventArgs : RowUpdatingEventArgs
+  {
+    public OracleRowUpdatingEventArgs(DataRow row, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
+      : base(row, command, statementType, tableMapping)
+    {
+    }
+
+    public new OracleCommand Command
+    {
+      get { return (OracleCommand)base.Command; }
+      set { base.Command = value; }
+    }
+  }
+
+  public sealed class OracleRowUpdatedEventArgs : RowUpdatedEventArgs
+  {
+    public OracleRowUpdatedEventArgs(DataRow row, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
+      : base(row, command, statementType, tableMapping)
+    {
+    }
+
+    public new OracleCommand Command
+    {
+      get { return (OracleCommand)base.Command; }
+    }
+  }
+
+  /// <summary>Fills DataSets from an OracleCommand and writes their changes back with the other three.</summary>
+  [ToolboxItem(true)]
+  [DefaultEvent("RowUpdated")]
+  public class OracleDataAdapter : DbDataAdapter
+  {
+    private static readonly object RowUpdatingEvent = new object();
+    private static readonly object RowUpdatedEvent = new object();
+
+    public OracleDataAdapter()
+    {
+    }
+
+    public OracleDataAdapter(OracleCommand selectCommand)
+    {
+      SelectCommand = selectCommand;
+    }
+
+    public OracleDataAdapter(string selectCommandText, OracleConnection selectConnection)
+      : this(new OracleCommand(selectCommandText, selectConnection))
+    {
+    }
+
+    public OracleDataAdapter(string selectCommandText, string selectConnectionString)
+      : this(selectCommandText, new OracleConnection(selectConnectionString))
+    {
+    }
+
+    public new OracleCommand SelectCommand
+    {
+      get { return (OracleCommand)base.SelectCommand; }
+      set { base.SelectCommand = value; }
+    }
+
+    public new OracleCommand InsertCommand
+    {
+      get { return (OracleCommand)base.InsertCommand; }
+      set { base.InsertCommand = value; }
+    }
+
+    public new OracleCommand UpdateCommand
+    {
+      get { return (OracleCommand)base.UpdateCommand; }
+      set { base.UpdateCommand = value; }
+    }
+
+    public new OracleCommand DeleteCommand
+    {
+      get { return (OracleCommand)base.DeleteCommand; }
+      set { base.DeleteCommand = value; }
+    }
+
+    public event OracleRowUpdatingEventHandler RowUpdating
+    {
+      add { Events.AddHandler(RowUpdatingEvent, value); }
+      remove { Events.RemoveHandler(RowUpdatingEvent, value); }
+    }
+
+    public event OracleRowUpdatedEventHandler RowUpdated
+    {
+      add { Events.AddHandler(RowUpdatedEvent, value); }
+      remove { Events.RemoveHandler(RowUpdatedEvent, value); }
+    }
+
+    protected override RowUpdatingEventArgs CreateRowUpdatingEvent(DataRow dataRow, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
+    {
+      return new OracleRowUpdatingEventArgs(dataRow, command, statementType, tableMapping);
+    }
+
+    protected override RowUpdatedEventArgs CreateRowUpdatedEvent(DataRow dataRow, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
+    {
+      return new OracleRowUpdatedEventArgs(dataRow, command, statementType, tableMapping);
+    }
+
+    protected override void OnRowUpdating(RowUpdatingEventArgs value)
+    {
+      OracleRowUpdatingEventHandler handler = (OracleRowUpdatingEventHandler)Events[RowUpdatingEvent];
+      if (handler != null && value is OracleRowUpdatingEventArgs)
+        handler(this, (OracleRowUpdatingEventArgs)value);
+    }
+
+    protected override void OnRowUpdated(RowUpdatedEventArgs value)
+    {
+      OracleRowUpdatedEventHandler handler = (OracleRowUpdatedEventHandler)Events[RowUpdatedEvent];
+      if (handler != null && value is OracleRowUpdatedEventArgs)
+        handler(this, (OracleRowUpdatedEventArgs)value);
+    }
+  }
+}
