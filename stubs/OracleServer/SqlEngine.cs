@@ -194,7 +194,17 @@ namespace OracleServer
       switch (word)
       {
         case "COMMIT": Commit(); return new Result();
-        case "ROLLBACK": Rollback(); return new Result();
+        case "ROLLBACK":
+          if (Regex.IsMatch(upper, @"^ROLLBACK\s+(WORK\s+)?TO\b")) { if (inTransaction) Exec(Regex.Replace(sql, @"\s+WORK\b", "", RegexOptions.IgnoreCase)); return new Result(); }
+          Rollback();
+          return new Result();
+        case "SAVEPOINT":
+          if (!inTransaction) { Exec("BEGIN"); inTransaction = true; }
+          Exec(sql);
+          return new Result();
+        case "SET":
+          if (Regex.IsMatch(upper, @"^SET\s+TRANSACTION\b")) return new Result();
+          break;
         case "GRANT": case "REVOKE": return new Result();
         case "ALTER":
           if (Regex.IsMatch(upper, @"^ALTER\s+(SESSION|SYSTEM|USER)\b")) return new Result();
