@@ -55,13 +55,13 @@ namespace Devart.Data.Oracle
 		Int64 = 33,
 	}
 	public delegate void OracleInfoMessageEventHandler(object sender, OracleInfoMessageEventArgs e);
-	internal enum OracleNumberType
+	public enum OracleNumberType
 	{
 		Integer = 0,
 		Number = 1,
 		Float = 2,
 	}
-	internal enum OracleServerType
+	public enum OracleServerType
 	{
 		/// <summary>
 		/// Undefined is 0 and therefore the default value.
