@@ -402,8 +402,10 @@ namespace OracleServer
         byte bindType = ReadBindDescription();
         if (i < bindCount) bindTypes[i] = bindType;
       }
+      // One row of values per iteration; a query sends one row whatever its prefetch count.
       List<object[]> rows = new List<object[]>();
-      while (bindCount > 0 && input.HasData && input.Peek() == BindRow)
+      int expected = bindCount == 0 ? 0 : settings[7] == 1 ? 1 : Math.Max(1, settings[1]);
+      while (rows.Count < expected && (input.HasData || rows.Count > 0) && input.Peek() == BindRow)
       {
         input.Byte();
         object[] row = new object[bindCount];

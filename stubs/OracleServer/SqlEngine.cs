@@ -62,7 +62,9 @@ namespace OracleServer
       lock (users) return users.TryGetValue(user, out password) ? password : null;
     }
 
-    internal bool IsSchema(string name) { lock (users) return users.ContainsKey(name); }
+    internal bool IsSchema(string name) { lock (users) return users.ContainsKey(name) || string.Equals(name, "SYS", StringComparison.OrdinalIgnoreCase) || string.Equals(name, "PUBLIC", StringComparison.OrdinalIgnoreCase); }
+
+    internal string[] Users() { lock (users) return new List<string>(users.Keys).ToArray(); }
 
     internal void AddUser(string user, string password) { lock (users) users[user] = password; }
 
@@ -121,6 +123,7 @@ namespace OracleServer
     private static readonly Regex PrefixRe = new Regex(@"(""[^""]+""|\b[A-Za-z_][\w$#]*)\s*\.\s*(?=""|[A-Za-z_])");
     private static readonly Regex SizeUnitRe = new Regex(@"\((\s*\d+)\s+(BYTE|CHAR)\s*\)", RegexOptions.IgnoreCase);
     private static readonly Regex MinusRe = new Regex(@"\bMINUS\b", RegexOptions.IgnoreCase);
+    private static readonly Regex UserRe2 = new Regex(@"(?<![.\w""])\bUSER\b(?![.\w(""])", RegexOptions.IgnoreCase);
     private static readonly Regex BindRe = new Regex(@"(?<![:\w]):(\w+)");
     private static readonly Regex SequenceRe = new Regex(@"^CREATE\s+SEQUENCE\s+(?:\w+\.)?(\w+)(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
     private static readonly Regex UserRe = new Regex(@"^CREATE\s+USER\s+""?(\w+)""?\s+IDENTIFIED\s+BY\s+""?([^""\s]+)""?", RegexOptions.IgnoreCase);
@@ -136,6 +139,54 @@ namespace OracleServer
       conn.CreateFunction("NVL", (object a, object b) => a ?? b);
       conn.CreateFunction("TO_DATE", (string text, string format) => text == null ? null : FormatDate(ParseDate(text)));
       conn.CreateFunction("TO_CHAR", (object value) => value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture));
+      conn.CreateFunction("ORA_USER", () => User.ToUpperInvariant());
+      conn.CreateFunction("ORA_TYPE", (string type, long part) => TypePart(type, (int) part));
+      Exec(Dictionary);
+      using (SqliteCommand cmd = conn.CreateCommand())
+      {
+        cmd.CommandText = "INSERT INTO temp.ALL_USERS VALUES (@u, 0)";
+        SqliteParameter name = cmd.Parameters.Add("@u", SqliteType.Text);
+        foreach (string login in engine.Users()) { name.Value = login.ToUpperInvariant(); cmd.ExecuteNonQuery(); }
+      }
+    }
+
+    /// <summary>
+    /// The data dictionary views the provider's metadata queries read, over SQLite's catalog. All
+    /// objects belong to the session user; a primary key is named PK_table.
+    /// </summary>
+    private const string Dictionary =
+      "CREATE TEMP TABLE ALL_USERS (USERNAME VARCHAR2(128), USER_ID NUMBER);" +
+      "CREATE TEMP VIEW ALL_TABLES AS SELECT ORA_USER() OWNER, upper(name) TABLE_NAME, NULL TABLESPACE_NAME FROM main.sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name <> 'DUAL';" +
+      "CREATE TEMP VIEW USER_TABLES AS SELECT TABLE_NAME, TABLESPACE_NAME FROM ALL_TABLES;" +
+      "CREATE TEMP VIEW ALL_VIEWS AS SELECT ORA_USER() OWNER, upper(name) VIEW_NAME, sql TEXT FROM main.sqlite_master WHERE type = 'view';" +
+      "CREATE TEMP VIEW USER_VIEWS AS SELECT VIEW_NAME, TEXT FROM ALL_VIEWS;" +
+      "CREATE TEMP VIEW ALL_TAB_COLUMNS AS SELECT ORA_USER() OWNER, upper(m.name) TABLE_NAME, upper(p.name) COLUMN_NAME, ORA_TYPE(p.type, 0) DATA_TYPE, " +
+      "ORA_TYPE(p.type, 1) DATA_LENGTH, ORA_TYPE(p.type, 2) DATA_PRECISION, ORA_TYPE(p.type, 3) DATA_SCALE, CASE WHEN p.\"notnull\" OR p.pk THEN 'N' ELSE 'Y' END NULLABLE, p.cid + 1 COLUMN_ID, p.dflt_value DATA_DEFAULT " +
+      "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view') AND m.name NOT LIKE 'sqlite%' AND m.name <> 'DUAL';" +
+      "CREATE TEMP VIEW USER_TAB_COLUMNS AS SELECT TABLE_NAME, COLUMN_NAME, DATA_TYPE, DATA_LENGTH, DATA_PRECISION, DATA_SCALE, NULLABLE, COLUMN_ID, DATA_DEFAULT FROM ALL_TAB_COLUMNS;" +
+      "CREATE TEMP VIEW ALL_CONSTRAINTS AS SELECT DISTINCT ORA_USER() OWNER, 'PK_' || upper(m.name) CONSTRAINT_NAME, 'P' CONSTRAINT_TYPE, upper(m.name) TABLE_NAME, 'ENABLED' STATUS, NULL R_OWNER, NULL R_CONSTRAINT_NAME " +
+      "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0;" +
+      "CREATE TEMP VIEW USER_CONSTRAINTS AS SELECT * FROM ALL_CONSTRAINTS;" +
+      "CREATE TEMP VIEW ALL_CONS_COLUMNS AS SELECT ORA_USER() OWNER, 'PK_' || upper(m.name) CONSTRAINT_NAME, upper(m.name) TABLE_NAME, upper(p.name) COLUMN_NAME, p.pk POSITION " +
+      "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0;" +
+      "CREATE TEMP VIEW USER_CONS_COLUMNS AS SELECT * FROM ALL_CONS_COLUMNS;" +
+      "CREATE TEMP VIEW ALL_INDEXES AS SELECT ORA_USER() OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || upper(m.name) ELSE upper(i.name) END INDEX_NAME, ORA_USER() TABLE_OWNER, upper(m.name) TABLE_NAME, CASE WHEN i.\"unique\" THEN 'UNIQUE' ELSE 'NONUNIQUE' END UNIQUENESS " +
+      "FROM main.sqlite_master m JOIN pragma_index_list(m.name) i WHERE m.type = 'table';" +
+      "CREATE TEMP VIEW USER_INDEXES AS SELECT * FROM ALL_INDEXES;";
+
+    /// <summary>Part of a declared type: 0 the name, 1 the byte length, 2 the precision, 3 the scale.</summary>
+    private static object TypePart(string type, int part)
+    {
+      Match m = Regex.Match(type ?? "", @"^\s*([A-Za-z0-9_ ]*?)\s*(?:\(\s*(\d+)\s*(?:,\s*(-?\d+)\s*)?\))?\s*$");
+      string name = m.Success ? m.Groups[1].Value.ToUpperInvariant() : (type ?? "").ToUpperInvariant();
+      bool number = name.StartsWith("NUMBER") || name.StartsWith("INT") || name.StartsWith("DEC") || name.StartsWith("NUMERIC");
+      switch (part)
+      {
+        case 0: return number ? "NUMBER" : name;
+        case 1: return number ? 22 : name == "DATE" ? 7 : m.Success && m.Groups[2].Success ? (object) long.Parse(m.Groups[2].Value) : null;
+        case 2: return number && m.Success && m.Groups[2].Success ? (object) long.Parse(m.Groups[2].Value) : null;
+        default: return number && m.Success ? (object) (m.Groups[3].Success ? long.Parse(m.Groups[3].Value) : m.Groups[2].Success ? 0L : (long?) null) : null;
+      }
     }
 
     public void Dispose()
@@ -226,6 +277,9 @@ namespace OracleServer
           if (drop.Success) { Commit(); engine.DropSequence(drop.Groups[1].Value); return new Result(); }
           sql = Regex.Replace(sql, @"\s+CASCADE\s+CONSTRAINTS|\s+PURGE", "", RegexOptions.IgnoreCase);
           break;
+        case "SELECT":
+          sql = Regex.Replace(sql, @"\s+FOR\s+UPDATE(\s+OF\s+.*?)?(\s+(NOWAIT|SKIP\s+LOCKED|WAIT\s+\d+))?$", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+          break;
         case "TRUNCATE":
           sql = Regex.Replace(sql, @"^TRUNCATE\s+TABLE", "DELETE FROM", RegexOptions.IgnoreCase);
           break;
@@ -278,6 +332,15 @@ namespace OracleServer
     /// Rewrites the Oracle forms outside string literals: NAME.NEXTVAL, SYSDATE, schema prefixes of
     /// known users, MINUS, (n BYTE|CHAR) sizes and :name binds (to positional parameters).
     /// </summary>
+    private readonly Dictionary<string, string> rewritten = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+    /// <summary>Keeps the Oracle text of a rewrite, so a result column shows the name the server gives it.</summary>
+    private string Rewrite(string oracle, string sqlite)
+    {
+      rewritten[sqlite] = Regex.Replace(oracle, @"\s+", "").ToUpperInvariant();
+      return sqlite;
+    }
+
     private string Translate(string sql, out List<string> names)
     {
       List<string> found = new List<string>();
@@ -285,10 +348,11 @@ namespace OracleServer
       foreach (string part in Regex.Split(sql, @"('(?:[^']|'')*')"))
       {
         if (part.StartsWith("'")) { sb.Append(part); continue; }
-        string s = NextValRe.Replace(part, m => m.Groups[2].Value.ToUpperInvariant() + "('" + m.Groups[1].Value.ToUpperInvariant() + "')");
-        s = SysdateRe.Replace(s, m => m.Groups[1].Value.ToUpperInvariant() == "DATE" ? "datetime('now','localtime')" : "strftime('%Y-%m-%d %H:%M:%f','now','localtime')");
+        string s = NextValRe.Replace(part, m => Rewrite(m.Groups[1].Value + "." + m.Groups[2].Value, m.Groups[2].Value.ToUpperInvariant() + "('" + m.Groups[1].Value.ToUpperInvariant() + "')"));
+        s = SysdateRe.Replace(s, m => Rewrite(m.Value, m.Groups[1].Value.ToUpperInvariant() == "DATE" ? "datetime('now','localtime')" : "strftime('%Y-%m-%d %H:%M:%f','now','localtime')"));
         s = PrefixRe.Replace(s, m => engine.IsSchema(m.Groups[1].Value.Trim('"')) ? "" : m.Value);
         s = MinusRe.Replace(s, "EXCEPT");
+        s = UserRe2.Replace(s, m => Rewrite(m.Value, "ORA_USER()"));
         s = SizeUnitRe.Replace(s, "($1)");
         s = BindRe.Replace(s, m => { found.Add(m.Groups[1].Value); return "@p" + (found.Count - 1); });
         sb.Append(s);
@@ -337,7 +401,10 @@ namespace OracleServer
         result.Columns = new Column[count];
         for (int i = 0; i < count; i++)
         {
-          string name = reader.GetName(i);
+          string name = reader.GetName(i), oracle;
+          if (rewritten.TryGetValue(name, out oracle)) name = oracle;
+          if (name == "SYSDATE" || name.StartsWith("TO_DATE(")) declared[i] = "DATE";
+          else if (name == "SYSTIMESTAMP") declared[i] = "TIMESTAMP";
           // Unquoted names are upper case on the server; a name quoted in the text keeps its case.
           if (sql.IndexOf("\"" + name + "\"", StringComparison.Ordinal) < 0) name = name.ToUpperInvariant();
           result.Columns[i] = Describe(name, declared[i], result.Rows, i);
@@ -358,7 +425,7 @@ namespace OracleServer
       {
         object sample = null;
         foreach (object[] row in rows) if ((sample = row[index]) != null) break;
-        t = sample is long || sample is double || t == "INTEGER" || t == "REAL" ? "NUMBER" : sample is byte[] || t == "BLOB" ? "RAW" : "VARCHAR2";
+        t = sample is long || sample is double || t == "INTEGER" || t == "REAL" ? "NUMBER" : sample is byte[] ? "RAW" : "VARCHAR2";
       }
       if (t.StartsWith("NUMBER") || t.StartsWith("INT") || t.StartsWith("DEC") || t.StartsWith("NUMERIC") || t.StartsWith("FLOAT") || t.StartsWith("SMALLINT"))
       {
