@@ -16,7 +16,7 @@ namespace Devart.Data.Oracle
     private static readonly Dictionary<string, string> synonyms = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
     {
       { "Server", "Server" }, { "Data Source", "Server" }, { "Host", "Server" },
-      { "User Id", "User Id" }, { "User ID", "User Id" }, { "UID", "User Id" }, { "User", "User Id" }, { "UserId", "User Id" },
+      { "User Id", "User Id" }, { "UID", "User Id" }, { "User", "User Id" }, { "UserId", "User Id" },
       { "Password", "Password" }, { "PWD", "Password" },
       { "Direct", "Direct" }, { "Port", "Port" }, { "SID", "SID" }, { "Service Name", "Service Name" },
       { "Home", "Home" }, { "Pooling", "Pooling" }, { "Connection Timeout", "Connection Timeout" }, { "Connect Timeout", "Connection Timeout" },
