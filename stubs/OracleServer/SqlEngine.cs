@@ -434,6 +434,8 @@ namespace OracleServer
         else if (t.StartsWith("INT") || t.StartsWith("SMALLINT")) { c.Precision = 38; c.Scale = 0; }
         else c.Scale = -127;
       }
+      else if (t.StartsWith("BINARY_FLOAT")) { c.Type = 100; c.Length = 4; }
+      else if (t.StartsWith("BINARY_DOUBLE")) { c.Type = 101; c.Length = 8; }
       else if (t.StartsWith("DATE")) { c.Type = 12; c.Length = 7; }
       else if (t.StartsWith("TIMESTAMP")) { c.Type = 180; c.Length = 11; c.Scale = 6; }
       else if (t.StartsWith("RAW") || t.StartsWith("BLOB") || t.StartsWith("LONG RAW")) { c.Type = 23; c.Length = n > 0 ? n : 2000; }
@@ -627,6 +629,9 @@ namespace OracleServer
           return EncodeDate(SqlSession.ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)), type == 180);
         case 23:
           return value as byte[] ?? Encoding.UTF8.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
+        case 100:
+        case 101:
+          return EncodeBinary(Convert.ToDouble(value, CultureInfo.InvariantCulture), type == 100);
         default:
           byte[] raw = value as byte[];
           return raw != null ? raw : Encoding.UTF8.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
@@ -637,6 +642,25 @@ namespace OracleServer
     {
       try { return decimal.Parse(value.ToString("R", CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture); }
       catch (OverflowException) { throw new OraException(1426, "numeric overflow"); }
+    }
+
+    /// <summary>BINARY_FLOAT/DOUBLE: big-endian IEEE bytes, the sign bit set for positive values and all bits inverted for negative ones.</summary>
+    public static double DecodeBinary(byte[] value)
+    {
+      byte[] b = (byte[]) value.Clone();
+      if ((b[0] & 0x80) != 0) b[0] &= 0x7f;
+      else for (int i = 0; i < b.Length; i++) b[i] = (byte) ~b[i];
+      Array.Reverse(b);
+      return b.Length == 4 ? BitConverter.ToSingle(b, 0) : BitConverter.ToDouble(b, 0);
+    }
+
+    public static byte[] EncodeBinary(double value, bool single)
+    {
+      byte[] b = single ? BitConverter.GetBytes((float) value) : BitConverter.GetBytes(value);
+      Array.Reverse(b);
+      if ((b[0] & 0x80) == 0) b[0] |= 0x80;
+      else for (int i = 0; i < b.Length; i++) b[i] = (byte) ~b[i];
+      return b;
     }
 
     /// <summary>A bind value from the wire, as the SQLite value it stands for.</summary>
@@ -652,7 +676,12 @@ namespace OracleServer
           return (double) d;
         case 12:
         case 180:
+        case 181:
+        case 231:
           return SqlSession.FormatDate(DecodeDate(value));
+        case 100:
+        case 101:
+          return DecodeBinary(value);
         case 23:
         case 24:
           return value;
