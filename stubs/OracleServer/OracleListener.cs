@@ -132,7 +132,9 @@ namespace OracleServer
         while (true)
         {
           input.NextData();
-          while (input.HasData) Dispatch();
+          // One message per packet run; only a piggy-backed call shares it with the next message.
+          while (input.HasData && Dispatch() == 17) { }
+          input.SkipRest();
         }
       }
       finally
@@ -160,7 +162,7 @@ namespace OracleServer
       output.SendPacket(Tns.Accept, accept);
     }
 
-    private void Dispatch()
+    private byte Dispatch()
     {
       byte type = input.Byte();
       switch (type)
@@ -181,6 +183,7 @@ namespace OracleServer
           input.SkipRest();
           break;
       }
+      return type;
     }
 
     /// <summary>The client's version list and name in; the server's versions, charset and capabilities out.</summary>
