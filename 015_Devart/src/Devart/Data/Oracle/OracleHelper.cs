@@ -155,7 +155,7 @@ namespace Devart.Data.Oracle
     internal const int Index21 = 21;
     internal const int IndexBase = 7;
 
-    internal static LogLevelOptions defaultTraceOptions = LogLevelOptions.a;
+    internal static LogLevelOptions defaultTraceOptions = LogLevelOptions.Level1;
     internal static string connectionTag = null;
     internal static int packetBufferSizeValue = 0;
     internal static int effectiveBufferSize = 8192;
@@ -163,8 +163,8 @@ namespace Devart.Data.Oracle
     private static bool asyncEnabled = false;
     private static bool localFallbackEnabled = false;
     private static bool keepAliveEnabled = true;
-    private static CharsetInfo clientCharset = CharsetInfo.a;
-    private static CharsetInfo serverCharset = CharsetInfo.a;
+    private static CharsetInfo clientCharset = CharsetInfo.Kind0;
+    private static CharsetInfo serverCharset = CharsetInfo.Kind0;
 
     public static LogLevelOptions TraceOptions
     {

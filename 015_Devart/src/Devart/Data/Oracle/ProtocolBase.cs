@@ -152,7 +152,7 @@ namespace Devart.Data.Oracle
 
 		public virtual int BeginSession()
 		{
-            state = CharsetInfo.a;
+            state = CharsetInfo.Kind0;
 			return 1;
 		}
 

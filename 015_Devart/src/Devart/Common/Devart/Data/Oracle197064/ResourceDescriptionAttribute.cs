@@ -1,0 +1,14 @@
+using System;
+using System.ComponentModel;
+
+namespace Devart.Common.Devart.Data.Oracle197064
+{
+  /// <summary>A component's description, read by key from the provider's message texts.</summary>
+  [AttributeUsage(AttributeTargets.All)]
+  internal sealed class ResourceDescriptionAttribute : DescriptionAttribute
+  {
+    public ResourceDescriptionAttribute(string key) : base(ErrorMessages.GetString(key))
+    {
+    }
+  }
+}
