@@ -45,7 +45,9 @@ namespace Devart.Common.Web.Providers {
         }
 
         /// <summary>
-        /// Rows are read in id order; a node whose parent is not yet known, or is missing, throws.
+        /// Rows are read in id order; a node whose parent is not yet known, or is missing, throws
+        /// and leaves no map. The root is set as soon as it is read, since adding a node may look
+        /// the map up again.
         /// </summary>
         public override SiteMapNode BuildSiteMap() {
             lock (syncRoot) {
@@ -64,7 +66,6 @@ namespace Devart.Common.Web.Providers {
                     p.ParameterName = "applicationname";
                     p.Value = applicationName;
                     cmd.Parameters.Add(p);
-                    SiteMapNode newRoot = null;
                     using (IDataReader reader = cmd.ExecuteReader()) {
                         while (reader.Read()) {
                             int id = Convert.ToInt32(reader.GetValue(0));
@@ -74,9 +75,9 @@ namespace Devart.Common.Web.Providers {
                                 string.IsNullOrEmpty(roles) ? null : roles.Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries),
                                 null, null, null);
                             if (reader.IsDBNull(1)) {
-                                if (newRoot != null)
+                                if (root != null)
                                     throw new ProviderException("The site map has more than one root node.");
-                                newRoot = node;
+                                root = node;
                                 AddNode(node, null);
                             }
                             else {
@@ -88,7 +89,10 @@ namespace Devart.Common.Web.Providers {
                             nodes[id] = node;
                         }
                     }
-                    root = newRoot;
+                }
+                catch {
+                    Clear();
+                    throw;
                 }
                 finally {
                     conn.Close();
