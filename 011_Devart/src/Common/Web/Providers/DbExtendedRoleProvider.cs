@@ -110,10 +110,14 @@ namespace Devart.Common.Web.Providers {
       }
       base.Initialize(name, config);
       // Takes over from the previous provider only when the id column, name column, user table and
-      // connection string are all non-empty; otherwise calls keep being forwarded.
+      // connection string are all non-empty; otherwise calls keep being forwarded. Taking over
+      // creates the role tables when they are missing.
       string[] values = new string[] { userIdColumn, userNameColumn, userTableName, connectionString};
-      if (!StringsHasNullOrEmptyIndex(values)) 
+      if (!StringsHasNullOrEmptyIndex(values)) {
         InitializeCalled = true;
+        EnsureTablesExist();
+        Initialized = true;
+      }
     }
 
     public override void AddUsersToRoles(string[] usernames, string[] roleNames) {
