@@ -14,12 +14,9 @@ namespace Security.Tests.P012
 	// The stores as Identity's UserManager/RoleManager (stubs/AspNetIdentity) drive them, over the
 	// shipped Identity schema, through a System.Data provider that runs here (Mono's SQLite) with
 	// the Oracle data source's quoting.
-	public class IdentityStoresTests : IDisposable
+	public class SqliteIdentityStoresTests : IdentityStoresTests
 	{
 		readonly string file = Path.GetTempFileName();
-		readonly DataSource source;
-		readonly UserManager<Identity.IdentityUser> users;
-		readonly RoleManager<Identity.IdentityRole> roles;
 
 		class DataSource : Identity.DbDataSource
 		{
@@ -27,6 +24,30 @@ namespace Security.Tests.P012
 			public override DbConnection CreateConnection() { return new SqliteConnection(); }
 			protected override string QuoteIfNeed(string name) { return OracleUtils.QuoteIfNeed(name); }
 		}
+
+		protected override Identity.DbDataSource CreateSource() { return new DataSource("Data Source=" + file); }
+
+		public override void Dispose() { File.Delete(file); }
+
+		[Fact]
+		public void DataSource_ConnectionStringByNameOrText()
+		{
+			Assert.Equal("Data Source=x", new DataSource("Data Source=x").ConnectionString);
+			Assert.Throws<ArgumentException>(() => new DataSource("NoSuchConnection"));
+			Assert.Throws<ArgumentException>(() => new DataSource("name=NoSuchConnection"));
+		}
+	}
+
+	// The jobs, for any data source that holds the shipped schema.
+	public abstract class IdentityStoresTests : IDisposable
+	{
+		readonly Identity.DbDataSource source;
+		readonly UserManager<Identity.IdentityUser> users;
+		readonly RoleManager<Identity.IdentityRole> roles;
+
+		protected abstract Identity.DbDataSource CreateSource();
+
+		public abstract void Dispose();
 
 		class UserStore : Identity.UserStore<Identity.IdentityUser, Identity.IdentityRole, string>, IUserStore<Identity.IdentityUser>
 		{
@@ -38,14 +59,15 @@ namespace Security.Tests.P012
 			public RoleStore(Identity.DbDataSource source) : base(source) { }
 		}
 
-		public IdentityStoresTests()
+		protected IdentityStoresTests()
 		{
-			source = new DataSource("Data Source=" + file);
+			source = CreateSource();
 			string schema;
 			using (Stream s = typeof(Identity.DbDataSource).Assembly.GetManifestResourceStream("Devart.Data.Oracle.Web.Identity.IdentityTables.sql"))
 				schema = new StreamReader(s).ReadToEnd();
-			using (DbConnection conn = new SqliteConnection(source.ConnectionString))
+			using (DbConnection conn = source.CreateConnection())
 			{
+				conn.ConnectionString = source.ConnectionString;
 				conn.Open();
 				foreach (string statement in schema.Split(new[] { ";\n" }, StringSplitOptions.RemoveEmptyEntries))
 				{
@@ -59,8 +81,6 @@ namespace Security.Tests.P012
 			users = new UserManager<Identity.IdentityUser>(new UserStore(source));
 			roles = new RoleManager<Identity.IdentityRole>(new RoleStore(source));
 		}
-
-		public void Dispose() { File.Delete(file); }
 
 		Identity.IdentityUser Create(string name, string email)
 		{
@@ -179,14 +199,6 @@ namespace Security.Tests.P012
 			Assert.Equal(new[] { "Admins" }, users.GetRolesAsync(ann.Id).Result.ToArray());
 			new UserStore(source).RemoveFromRoleAsync(ann, "Admins").Wait();
 			Assert.Empty(users.GetRolesAsync(ann.Id).Result);
-		}
-
-		[Fact]
-		public void DataSource_ConnectionStringByNameOrText()
-		{
-			Assert.Equal("Data Source=x", new DataSource("Data Source=x").ConnectionString);
-			Assert.Throws<ArgumentException>(() => new DataSource("NoSuchConnection"));
-			Assert.Throws<ArgumentException>(() => new DataSource("name=NoSuchConnection"));
 		}
 	}
 }
