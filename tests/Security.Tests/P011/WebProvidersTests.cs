@@ -124,6 +124,13 @@ namespace Security.Tests.P011
 			Assert.Equal("bob", provider.GetUserNameByEmail("BOB@example.com"));
 			Assert.Equal("Ann", provider.GetUser(ann.ProviderUserKey, false).UserName);
 
+			ann = provider.GetUser("ann", true);
+			ann.Email = "ann@example.org";
+			ann.Comment = "vip";
+			provider.UpdateUser(ann);
+			Assert.Equal("ann@example.org|vip", provider.GetUser("ann", false).Email + "|" + provider.GetUser("ann", false).Comment);
+			Assert.Equal(2, provider.GetNumberOfUsersOnline());
+
 			Assert.True(provider.DeleteUser("ANN", true));
 			Assert.Null(provider.GetUser("ann", false));
 			Assert.False(provider.ValidateUser("ann", reset));
