@@ -157,11 +157,11 @@ namespace Devart.Data.Oracle
       }
       else if(key == "SID")
       {
-        descriptor.ServiceName = value;
+        descriptor.Sid = value;
       }
       else if(key == "SERVICE_NAME")
       {
-        descriptor.Sid = value;
+        descriptor.ServiceName = value;
       }
       else if(key == "SSL_SERVER_CERT_DN")
       {
@@ -395,17 +395,17 @@ namespace Devart.Data.Oracle
           if(part.IndexOf('=') < 0)
           {
             if(part[0] == '/')
-              descriptor.Sid = part.Substring(1, part.Length - 1);
+              descriptor.ServiceName = part.Substring(1, part.Length - 1);
             else
-              descriptor.ServiceName = part;
+              descriptor.Sid = part;
           }
           else if(part.Substring(0, 4).ToUpper() == "SID=")
           {
-            descriptor.ServiceName = part.Substring(4, part.Length - 4);
+            descriptor.Sid = part.Substring(4, part.Length - 4);
           }
           else if(part.Substring(0, 3).ToUpper() == "SN=")
           {
-            descriptor.Sid = part.Substring(3, part.Length - 3);
+            descriptor.ServiceName = part.Substring(3, part.Length - 3);
           }
           else
           {
