@@ -47,7 +47,7 @@ namespace Devart.Common
 			// Unregisters under the same conditions SetOwner registers: an owner is set and not in
 			// design mode.
 			if (GetOwner() != null && !DesignMode)
-				ComponentTracker.Remove(this);
+				GlobalComponentsCache.Remove(this);
 		}
 
 		#region SuppressDataRelationSchema
@@ -551,12 +551,12 @@ namespace Devart.Common
 			// registered again only for a non-null owner. Design mode never registers. Setting the
 			// same owner still removes and re-adds the entry.
 			if (m_data_source != null && !DesignMode)
-				ComponentTracker.Remove(this);
+				GlobalComponentsCache.Remove(this);
 
 			m_data_source = value;
 
 			if (m_data_source != null && !DesignMode)
-				ComponentTracker.Add(this);
+				GlobalComponentsCache.Add(this);
 		}
 		[System.Runtime.CompilerServices.SpecialName]
 		protected internal bool IsSuspended()

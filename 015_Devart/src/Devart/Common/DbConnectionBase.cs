@@ -15,6 +15,7 @@ namespace Devart.Common
     private string connectionString = string.Empty;
     private ConnectionState state = ConnectionState.Closed;
     private Transaction distributedTransaction;
+    private object owner;
 
     /// <summary>Opens the session described by the connection string.</summary>
     protected abstract void InternalOpen();
@@ -45,6 +46,25 @@ namespace Devart.Common
     public override ConnectionState State
     {
       get { return state; }
+    }
+
+    /// <summary>
+    /// The form or control the connection belongs to. Outside the designer a connection with an
+    /// owner is listed in GlobalComponentsCache under "OwnerName.ConnectionName".
+    /// </summary>
+    [Browsable(false)]
+    [DefaultValue(null)]
+    public object Owner
+    {
+      get { return owner; }
+      set
+      {
+        if (owner != null && !DesignMode)
+          GlobalComponentsCache.Remove(this);
+        owner = value;
+        if (owner != null && !DesignMode)
+          GlobalComponentsCache.Add(this);
+      }
     }
 
     [Browsable(false)]
