@@ -102,7 +102,7 @@ namespace OracleServer
     private const ushort ServerCharset = 871; // UTF8
     private const ushort NationalCharset = 2000; // AL16UTF16
     private const int VerifierType = 6949; // 11g: SHA-1 of password and salt
-    private const int BindRow = 7, RowHeader = 6, Describe = 16, Status = 4, Parameters = 8, EndOfCall = 9;
+    private const int BindRow = 7, RowHeader = 6, IoVector = 11, Describe = 16, Status = 4, Parameters = 8, EndOfCall = 9;
 
     private readonly SqlEngine engine;
     private readonly Stream stream;
@@ -434,6 +434,7 @@ namespace OracleServer
           if ((options & 0x100) != 0) sql.Commit();
           if (!query)
           {
+            if (result.Outputs != null && result.Outputs.Count > 0) OutBinds(result, bindTypes);
             StatusBlock(0, null, result.RowCount, cursorId);
             output.Flush();
             return;
@@ -508,10 +509,50 @@ namespace OracleServer
       StatusBlock(done ? 1403 : 0, done ? "ORA-01403: no data found" : null, cursor.Position, cursorId);
     }
 
+    /// <summary>
+    /// A PL/SQL call's out binds: an I/O vector (tag 11, header like the row header, then a
+    /// direction per bind: 16 out, 32 in), then one row (tag 7) with the out values. A REF CURSOR
+    /// value is a byte 1, the cursor's description and its id; its rows come by fetch.
+    /// </summary>
+    private void OutBinds(Result result, byte[] bindTypes)
+    {
+      output.Byte(IoVector);
+      output.Byte(0); output.UB2(0); output.UB4(0); output.UB4(1); output.UB2(0); output.UB4(0); output.UB4(0);
+      for (int i = 0; i < bindTypes.Length; i++) output.Byte(IsOut(result, i) ? 16 : 32);
+      output.Byte(BindRow);
+      for (int i = 0; i < bindTypes.Length; i++)
+      {
+        if (!IsOut(result, i)) continue;
+        object value = result.Vars[result.Binds[i]];
+        Result rows = value as Result;
+        if (rows != null)
+        {
+          int id = NewCursor();
+          cursors[id].Result = rows;
+          cursors[id].Described = true;
+          output.Byte(1);
+          DescribeBody(rows.Columns);
+          output.UB2(id);
+        }
+        else
+          output.Clr(OraValue.Encode(value, bindTypes[i]));
+      }
+    }
+
+    private static bool IsOut(Result result, int index)
+    {
+      return index < result.Binds.Count && result.Outputs.Contains(result.Binds[index]);
+    }
+
     /// <summary>Column descriptions as ExecuteRequest.ReadDescribe and OracleBindMessage.ReadBind read them.</summary>
     private void DescribeColumns(Column[] columns)
     {
       output.Byte(Describe);
+      DescribeBody(columns);
+    }
+
+    private void DescribeBody(Column[] columns)
+    {
       int rowSize = 0;
       foreach (Column c in columns) rowSize += c.Length;
       output.UB4(rowSize);

@@ -31,6 +31,11 @@ namespace OracleServer
     public Column[] Columns;
     public List<object[]> Rows;
     public long RowCount;
+    // A PL/SQL block: its bind names (one per value sent), their values after the run and the
+    // names it assigned (out binds); an OPEN ... FOR cursor's value is its Result.
+    public List<string> Binds;
+    public Dictionary<string, object> Vars;
+    public HashSet<string> Outputs;
   }
 
   /// <summary>The database all sessions share, its users and its sequences.</summary>
@@ -237,8 +242,16 @@ namespace OracleServer
       string word = FirstWord(sql);
       if (word == "BEGIN" || word == "DECLARE")
       {
-        RunBlock(sql);
-        return new Result { RowCount = 1 };
+        List<string> occurrences;
+        Translate(sql, out occurrences);
+        List<string> binds = new List<string>();
+        foreach (string n in occurrences) if (!binds.Exists(b => string.Equals(b, n, StringComparison.OrdinalIgnoreCase))) binds.Add(n);
+        object[] row = bindRows != null && bindRows.Count > 0 ? bindRows[0] : new object[0];
+        if (row.Length == occurrences.Count && row.Length != binds.Count) binds = occurrences;
+        Result block = new Result { RowCount = 1, Binds = binds, Vars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase), Outputs = new HashSet<string>(StringComparer.OrdinalIgnoreCase) };
+        for (int i = 0; i < binds.Count; i++) block.Vars[binds[i]] = i < row.Length ? row[i] : null;
+        RunBlock(sql, block.Vars, block.Outputs);
+        return block;
       }
       sql = sql.TrimEnd(';', ' ', '\r', '\n', '\t', '/');
       string upper = sql.ToUpperInvariant();
@@ -448,7 +461,7 @@ namespace OracleServer
     /// A small PL/SQL runner: BEGIN ... [EXCEPTION WHEN OTHERS THEN NULL;] END; with nested blocks,
     /// NULL; and EXECUTE IMMEDIATE 'text'; other statements run as SQL.
     /// </summary>
-    private void RunBlock(string block)
+    private void RunBlock(string block, Dictionary<string, object> vars, HashSet<string> outputs)
     {
       string body = block.Trim().TrimEnd('/', ' ', '\r', '\n', '\t');
       Match m = Regex.Match(body, @"^BEGIN\b(.*)\bEND\s*;?$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -465,15 +478,44 @@ namespace OracleServer
       {
         foreach (string statement in statements)
         {
-          Match exec = Regex.Match(statement, @"^EXECUTE\s+IMMEDIATE\s+'((?:[^']|'')*)'$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+          const RegexOptions options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
+          Match exec = Regex.Match(statement, @"^EXECUTE\s+IMMEDIATE\s+'((?:[^']|'')*)'$", options);
+          Match assign = Regex.Match(statement, @"^:(\w+)\s*:=\s*(.+)$", options);
+          Match into = Regex.Match(statement, @"^SELECT\s+(.*?)\s+INTO\s+(:\w+(?:\s*,\s*:\w+)*)\s+(FROM\b.*)$", options);
+          Match open = Regex.Match(statement, @"^OPEN\s+:(\w+)\s+FOR\s+(.+)$", options);
           if (Regex.IsMatch(statement, @"^NULL$", RegexOptions.IgnoreCase)) continue;
           if (exec.Success) RunCore(exec.Groups[1].Value.Replace("''", "'"), null);
-          else RunCore(statement, null);
+          else if (FirstWord(statement) == "BEGIN") RunBlock(statement, vars, outputs);
+          else if (open.Success) Assign(vars, outputs, open.Groups[1].Value, RunWith(open.Groups[2].Value, vars));
+          else if (assign.Success || into.Success)
+          {
+            Result r = RunWith(assign.Success ? "SELECT " + assign.Groups[2].Value + " FROM DUAL" : "SELECT " + into.Groups[1].Value + " " + into.Groups[3].Value, vars);
+            if (r.Rows.Count == 0) throw new OraException(1403, "no data found");
+            string[] targets = assign.Success ? new[] { assign.Groups[1].Value } : Regex.Split(into.Groups[2].Value.Replace(":", ""), @"\s*,\s*");
+            for (int i = 0; i < targets.Length; i++) Assign(vars, outputs, targets[i].Trim(), i < r.Rows[0].Length ? r.Rows[0][i] : null);
+          }
+          else RunWith(statement, vars);
         }
       }
       catch (Exception ex) when (swallow && (ex is OraException || ex is SqliteException))
       {
       }
+    }
+
+    private static void Assign(Dictionary<string, object> vars, HashSet<string> outputs, string name, object value)
+    {
+      vars[name] = value;
+      outputs.Add(name);
+    }
+
+    /// <summary>A statement inside a block, its :names bound from the block's variables.</summary>
+    private Result RunWith(string statement, Dictionary<string, object> vars)
+    {
+      List<string> names;
+      Translate(statement, out names);
+      object[] row = new object[names.Count];
+      for (int i = 0; i < row.Length; i++) vars.TryGetValue(names[i], out row[i]);
+      return RunCore(statement, new List<object[]> { row });
     }
 
     /// <summary>Splits on top-level semicolons; a nested BEGIN ... END; stays one statement.</summary>
