@@ -49,7 +49,7 @@ namespace OracleServer
 
     public SqlEngine(string databasePath, IEnumerable<KeyValuePair<string, string>> logins)
     {
-      connectionString = new SqliteConnectionStringBuilder { DataSource = databasePath, DefaultTimeout = 30 }.ToString();
+      connectionString = new SqliteConnectionStringBuilder { DataSource = databasePath, DefaultTimeout = 10 }.ToString();
       foreach (KeyValuePair<string, string> login in logins) users[login.Key] = login.Value;
       using (SqliteConnection conn = new SqliteConnection(connectionString))
       {
@@ -145,6 +145,16 @@ namespace OracleServer
       conn.CreateFunction("TO_DATE", (string text, string format) => text == null ? null : FormatDate(ParseDate(text)));
       conn.CreateFunction("TO_CHAR", (object value) => value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture));
       conn.CreateFunction("ORA_USER", () => User.ToUpperInvariant());
+      conn.CreateFunction("SYS_CONTEXT", (string space, string key) => Regex.IsMatch(key ?? "", "^(CURRENT_SCHEMA|CURRENT_USER|SESSION_USER)$", RegexOptions.IgnoreCase) ? User.ToUpperInvariant() : null);
+      conn.CreateFunction("SYS_GUID", () => Guid.NewGuid().ToByteArray());
+      conn.CreateFunction("TO_NUMBER", (object value) => value == null ? null : (object) OraValue.Decode(OraValue.Encode(value, 2), 2));
+      conn.CreateFunction("DECODE", (object[] args) =>
+      {
+        // DECODE(expr, search1, result1, ..., [default]); NULL matches NULL.
+        for (int i = 1; i + 1 < args.Length; i += 2)
+          if (SameValue(args[0], args[i])) return args[i + 1];
+        return args.Length % 2 == 0 ? args[args.Length - 1] : null;
+      });
       conn.CreateFunction("ORA_TYPE", (string type, long part) => TypePart(type, (int) part));
       Exec(Dictionary);
       using (SqliteCommand cmd = conn.CreateCommand())
@@ -178,6 +188,13 @@ namespace OracleServer
       "CREATE TEMP VIEW ALL_INDEXES AS SELECT ORA_USER() OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || upper(m.name) ELSE upper(i.name) END INDEX_NAME, ORA_USER() TABLE_OWNER, upper(m.name) TABLE_NAME, CASE WHEN i.\"unique\" THEN 'UNIQUE' ELSE 'NONUNIQUE' END UNIQUENESS " +
       "FROM main.sqlite_master m JOIN pragma_index_list(m.name) i WHERE m.type = 'table';" +
       "CREATE TEMP VIEW USER_INDEXES AS SELECT * FROM ALL_INDEXES;";
+
+    private static bool SameValue(object a, object b)
+    {
+      if (a == null || b == null) return a == null && b == null;
+      if ((a is long || a is double) && (b is long || b is double)) return Convert.ToDouble(a) == Convert.ToDouble(b);
+      return string.Equals(Convert.ToString(a, CultureInfo.InvariantCulture), Convert.ToString(b, CultureInfo.InvariantCulture), StringComparison.Ordinal);
+    }
 
     /// <summary>Part of a declared type: 0 the name, 1 the byte length, 2 the precision, 3 the scale.</summary>
     private static object TypePart(string type, int part)
@@ -263,7 +280,7 @@ namespace OracleServer
           Rollback();
           return new Result();
         case "SAVEPOINT":
-          if (!inTransaction) { Exec("BEGIN"); inTransaction = true; }
+          if (!inTransaction) { Exec("BEGIN IMMEDIATE"); inTransaction = true; }
           Exec(sql);
           return new Result();
         case "SET":
@@ -301,7 +318,7 @@ namespace OracleServer
       string translated = Translate(sql, out names);
       bool ddl = word == "CREATE" || word == "DROP" || word == "ALTER" || word == "TRUNCATE" || word == "RENAME";
       if (ddl) Commit(); // DDL ends the open transaction, as on the server
-      else if (!IsQuery(sql) && !inTransaction) { Exec("BEGIN"); inTransaction = true; }
+      else if (!IsQuery(sql) && !inTransaction) { Exec("BEGIN IMMEDIATE"); inTransaction = true; }
       if (bindRows == null || bindRows.Count == 0) bindRows = new List<object[]> { new object[0] };
       Result result = new Result();
       foreach (object[] row in bindRows)
@@ -560,6 +577,7 @@ namespace OracleServer
       if ((m = Regex.Match(message, @"no such column: (\S+)")).Success) return new OraException(904, "\"" + m.Groups[1].Value.ToUpperInvariant() + "\": invalid identifier");
       if (message.Contains("UNIQUE constraint failed") || message.Contains("PRIMARY KEY")) return new OraException(1, "unique constraint violated");
       if ((m = Regex.Match(message, @"NOT NULL constraint failed: (\S+)")).Success) return new OraException(1400, "cannot insert NULL into (" + m.Groups[1].Value.ToUpperInvariant() + ")");
+      if (message.Contains("database is locked") || message.Contains("database table is locked")) return new OraException(54, "resource busy and acquire with NOWAIT specified or timeout expired");
       if (message.Contains("already exists")) return new OraException(955, "name is already used by an existing object");
       if (message.Contains("syntax error") || message.Contains("incomplete input")) return new OraException(900, "invalid SQL statement");
       return new OraException(604, "error occurred at recursive SQL level 1: " + message);
