@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Devart.Data.Oracle;
 using Xunit;
 
@@ -66,6 +67,28 @@ namespace Security.Tests.P015
       Assert.Equal(OracleDbType.Int64, command.Parameters["sal"].OracleDbType);
       Assert.Throws<IndexOutOfRangeException>(() => command.Parameters["missing"]);
       Assert.Throws<ArgumentException>(() => ((System.Collections.IList)command.Parameters).Add("not a parameter"));
+    }
+
+    [Fact]
+    public void ComponentsWithAnOwnerAreFoundByOwnerAndName()
+    {
+      // Any object with a Name can own components; a form is the usual owner.
+      using (OracleConnection form = new OracleConnection { Name = "MainForm" })
+      {
+        OracleConnection connection = new OracleConnection { Name = "connection" };
+        connection.Owner = form;
+        try
+        {
+          Assert.Equal("MainForm.connection", Devart.Common.GlobalComponentsCache.GetKeyString(connection));
+          Assert.Same(connection, Devart.Common.GlobalComponentsCache.GetObjectByName("MainForm.connection"));
+          Assert.Contains(connection, Devart.Common.GlobalComponentsCache.GetObjects(typeof(OracleConnection)).Cast<object>());
+        }
+        finally
+        {
+          connection.Owner = null;
+        }
+        Assert.Null(Devart.Common.GlobalComponentsCache.GetObjectByName("MainForm.connection"));
+      }
     }
   }
 }

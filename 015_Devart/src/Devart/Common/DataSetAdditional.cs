@@ -10,7 +10,7 @@ namespace Devart.Common
 {
 	#region DataSet
 
-	internal abstract class DataSetBase : System.Data.DataSet, IListSource, ISupportInitialize
+	public abstract class DbDataSet : System.Data.DataSet, IListSource, ISupportInitialize
 	{
 		private DataViewManagerListAdapter iListSource;
 		private object m_data_source;
@@ -20,14 +20,14 @@ namespace Devart.Common
 		private object dataSetInitializer;
 		private string m_server_name = string.Empty;
 
-		public DataSetBase()
+		public DbDataSet()
 		{
 			collectionChanged = new CollectionChangeEventHandler(this.SchemaChanged);
 			this.Tables.CollectionChanged += collectionChanged;
 			this.Relations.CollectionChanged += new CollectionChangeEventHandler(this.RelationsSchemaChanged);
 		}
 
-		public DataSetBase(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context, bool ConstructSchema)
+		public DbDataSet(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context, bool ConstructSchema)
 			: base(info, context, ConstructSchema)
 		{
 			collectionChanged = new CollectionChangeEventHandler(this.SchemaChanged);
@@ -53,7 +53,7 @@ namespace Devart.Common
 		#region SuppressDataRelationSchema
 
 		/// <summary>
-		/// When a relation is added, every unsited column of a sited ScriptSource child or parent
+		/// When a relation is added, every unsited column of a sited DbDataTable child or parent
 		/// table is added to that table's container. The name joins the table's site name and the
 		/// column name: site "orders" with column "id" gives "orders_id". Columns that already have
 		/// a site are skipped, so a second relation does not add them again.
@@ -64,7 +64,7 @@ namespace Devart.Common
 
 			if (e.Action == CollectionChangeAction.Add && rel != null)
 			{
-				ScriptSource tbl = rel.ChildTable as ScriptSource;
+				DbDataTable tbl = rel.ChildTable as DbDataTable;
 
 				if (tbl != null && tbl.Site != null && tbl.Site.Container != null)
 				{
@@ -77,7 +77,7 @@ namespace Devart.Common
 					}
 				}
 
-				tbl = rel.ParentTable as ScriptSource;
+				tbl = rel.ParentTable as DbDataTable;
 
 				if (tbl != null && tbl.Site != null && tbl.Site.Container != null)
 				{
@@ -116,14 +116,14 @@ namespace Devart.Common
         #region Schema change handling
 
         /// <summary>
-        /// A newly added ScriptSource table takes the set's current owner. Any change to the table
+        /// A newly added DbDataTable table takes the set's current owner. Any change to the table
         /// collection then resets bound lists.
         /// </summary>
         private void SchemaChanged(object sender, CollectionChangeEventArgs e)
 		{
 			if (e.Action == CollectionChangeAction.Add)
 			{
-				ScriptSource table = e.Element as ScriptSource;
+				DbDataTable table = e.Element as DbDataTable;
 
 				if (table != null)
 					table.SetOwner(this.GetOwner());
@@ -148,7 +148,7 @@ namespace Devart.Common
 
 				for (int i = Tables.Count - 1; i >= 0; i--)
 				{
-					ScriptSource table = Tables[i] as ScriptSource;
+					DbDataTable table = Tables[i] as DbDataTable;
 					if (table != null)
 						table.Prepare();
 				}
@@ -169,7 +169,7 @@ namespace Devart.Common
 				for (int i = 0; i < Tables.Count; i++)
 				{
 					DataTable table = Tables[i];
-					ScriptSource dbtable = table as ScriptSource;
+					DbDataTable dbtable = table as DbDataTable;
 					if (dbtable != null)
 						dbtable.ClearData();
 					else
@@ -194,7 +194,7 @@ namespace Devart.Common
 				int count = Tables.Count;
 				while (idx < count)
 				{
-					ScriptSource table = Tables[idx] as ScriptSource;
+					DbDataTable table = Tables[idx] as DbDataTable;
 					if (table != null)
 						table.Commit();
 					++idx;
@@ -210,18 +210,18 @@ namespace Devart.Common
 
 		/// <summary>
 		/// DataSet.Clone copies the schema, not the rows. Table i of this set is paired with table
-		/// i of the clone, which must also be a ScriptSource or the cast throws. The clone shares
+		/// i of the clone, which must also be a DbDataTable or the cast throws. The clone shares
 		/// this set's connection object.
 		/// </summary>
 		override public DataSet Clone()
 		{
-			DataSetBase cln = (DataSetBase)base.Clone();
+			DbDataSet cln = (DbDataSet)base.Clone();
 			for (int i = 0; i < cln.Tables.Count; i++)
 			{
-				ScriptSource table = Tables[i] as ScriptSource;
+				DbDataTable table = Tables[i] as DbDataTable;
 				if (table != null)
 				{
-					table.Cloned((ScriptSource)cln.Tables[i]);
+					table.Cloned((DbDataTable)cln.Tables[i]);
 				}
 			}
 
@@ -230,12 +230,12 @@ namespace Devart.Common
 		}
 
 		/// <summary>
-		/// Walks the accessor chain from startIndex and returns the ScriptSource it ends on, with
+		/// Walks the accessor chain from startIndex and returns the DbDataTable it ends on, with
 		/// lastIndex set to the last accessor consumed. Null with -1 means no table could be
 		/// resolved. Only the first step starts from a null master, and that accessor must be a
 		/// ChildListPropertyDescriptor.
 		/// </summary>
-		internal ScriptSource ResolveTable(ScriptSource master, PropertyDescriptor[] listAccessors, int startIndex, out int lastIndex)
+		internal DbDataTable ResolveTable(DbDataTable master, PropertyDescriptor[] listAccessors, int startIndex, out int lastIndex)
 		{
 			// Every accessor was consumed, so lastIndex is Length - 1.
 			if (listAccessors.Length < (startIndex + 1))
@@ -260,7 +260,7 @@ namespace Devart.Common
 
 			if (pd is NavigationProperty && ((NavigationProperty)pd).GetRelation() != null)
 			{
-				return ResolveTable((ScriptSource)(((NavigationProperty)pd).GetRelation().ChildTable), listAccessors, startIndex + 1, out lastIndex);
+				return ResolveTable((DbDataTable)(((NavigationProperty)pd).GetRelation().ChildTable), listAccessors, startIndex + 1, out lastIndex);
 			}
 
 			// A navigation property without a relation stops the walk. lastIndex points one before
@@ -337,15 +337,15 @@ namespace Devart.Common
 
 		/// <summary>
 		/// Runs after every ReadXmlData overload. When the read left any plain DataTable, every
-		/// table is rebuilt through CreateTable so the set holds only ScriptSource tables. When all
-		/// tables are already ScriptSource, nothing changes.
+		/// table is rebuilt through CreateTable so the set holds only DbDataTable tables. When all
+		/// tables are already DbDataTable, nothing changes.
 		/// </summary>
 		private void FixTablesAfterRead()
 		{
 			bool fix = false;
 			for (int i = 0; i < Tables.Count; i++)
 			{
-				if (!(Tables[i] is ScriptSource))
+				if (!(Tables[i] is DbDataTable))
 				{
 					fix = true;
 					break;
@@ -398,8 +398,8 @@ namespace Devart.Common
 
 			for (int i = 0; i < tables.Length; i++)
 			{
-				ScriptSource newTable = CreateTable();
-				ScriptSource.TableCopy(tables[i], newTable);
+				DbDataTable newTable = CreateTable();
+				DbDataTable.TableCopy(tables[i], newTable);
 				// Loading mode holds back notifications, index upkeep and constraint checks while
 				// the rows are copied by value from the old table.
 				newTable.BeginLoadData();
@@ -503,12 +503,31 @@ namespace Devart.Common
 		/// The base version always throws, so a derived set must override it before a read can
 		/// produce plain tables.
 		/// </summary>
-		public virtual ScriptSource CreateTable()
+		public virtual DbDataTable CreateTable()
 		{
 			throw new Exception();
 		}
 
 		#endregion ReadXml
+
+		/// <summary>The set's name, owner and connection as properties, over the accessors below.</summary>
+		public string Name
+		{
+			get { return GetName(); }
+			set { SetFallbackName(value); }
+		}
+
+		public object Owner
+		{
+			get { return GetOwner(); }
+			set { SetOwner(value); }
+		}
+
+		public DbConnection Connection
+		{
+			get { return GetConnection(); }
+			set { SetConnection(value); }
+		}
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public string GetName()
@@ -542,7 +561,7 @@ namespace Devart.Common
             {
                 for (int i = 0; i < Tables.Count; i++)
                 {
-                    ScriptSource table = Tables[i] as ScriptSource;
+                    DbDataTable table = Tables[i] as DbDataTable;
                     if (table != null && table.GetOwner() != value)
                         table.SetOwner(value);
                 }
@@ -568,10 +587,10 @@ namespace Devart.Common
 		{
 			m_bInitializing = value;
 
-			// The flag cascades so the set and its ScriptSource tables stay suspended together.
+			// The flag cascades so the set and its DbDataTable tables stay suspended together.
 			for (int i = 0; i < Tables.Count; i++)
 			{
-				ScriptSource table = Tables[i] as ScriptSource;
+				DbDataTable table = Tables[i] as DbDataTable;
 
 				if (table != null)
 					table.SetSuspended(value);
@@ -630,7 +649,7 @@ namespace Devart.Common
 
 			for (int i = 0; i < Tables.Count; i++)
 			{
-				ScriptSource table = Tables[i] as ScriptSource;
+				DbDataTable table = Tables[i] as DbDataTable;
 				if (table != null)
 					table.BeginInit();
 			}
@@ -642,7 +661,7 @@ namespace Devart.Common
 			// nest.
 			for (int i = 0; i < Tables.Count; i++)
 			{
-				ScriptSource table = Tables[i] as ScriptSource;
+				DbDataTable table = Tables[i] as DbDataTable;
 				if (table != null)
 					table.EndInit();
 			}
@@ -658,7 +677,7 @@ namespace Devart.Common
 
 	/// <summary>
 	/// Exposes the default view manager for binding. It forwards every member except ListChanged
-	/// and the top-level item properties, which are replaced to describe ScriptSource tables.
+	/// and the top-level item properties, which are replaced to describe DbDataTable tables.
 	/// </summary>
 	internal class DataViewManagerListAdapter : IList, ICollection, IEnumerable, IBindingList, ITypedList
 	{
@@ -892,13 +911,13 @@ namespace Devart.Common
 					{
 						// Property i is paired with table i, which relies on the view manager
 						// returning one property per table, in table order.
-						if (!(dataViewManager.DataSet.Tables[i] is ScriptSource))
+						if (!(dataViewManager.DataSet.Tables[i] is DbDataTable))
 						{
 							prop_list.Add(props[i]);
 						}
 						else
 						{
-							PropertyDescriptor newPDesc = new ChildListPropertyDescriptor(props[i], (ScriptSource)dataViewManager.DataSet.Tables[i]);
+							PropertyDescriptor newPDesc = new ChildListPropertyDescriptor(props[i], (DbDataTable)dataViewManager.DataSet.Tables[i]);
 							prop_list.Add(newPDesc);
 						}
 					}
@@ -909,8 +928,8 @@ namespace Devart.Common
 			{
 				PropertyDescriptorCollection newProps = ((ITypedList)dataViewManager).GetItemProperties(listAccessors);
 				// ResolveTable works on the set's own tables, so the view manager's set is
-				// expected to be a DataSetBase.
-				ScriptSource tbl = ((DataSetBase)dataViewManager.DataSet).ResolveTable(null, listAccessors, 0, out int lastIndex);
+				// expected to be a DbDataSet.
+				DbDataTable tbl = ((DbDataSet)dataViewManager.DataSet).ResolveTable(null, listAccessors, 0, out int lastIndex);
 				if (tbl != null)
 				{
 					PropertyDescriptor[] otherAccessors;
@@ -966,7 +985,7 @@ namespace Devart.Common
 		private EventHandler cmMetadataChanged;
 
 		// Constructor
-		public ControlBinding(ScriptSource ms, Control ctrl, IndexChangedHandler method)
+		public ControlBinding(DbDataTable ms, Control ctrl, IndexChangedHandler method)
 		{
 			cmPositionChanged = new EventHandler(this.OnCurrencyMgrPositionChanged);
 			cmMetadataChanged = new EventHandler(this.OnCurrencyMgrPositionChanged);
@@ -1189,7 +1208,7 @@ namespace Devart.Common
 
 		private static object GetList(IListSource lists)
 		{
-			ScriptSource ms = lists as ScriptSource;
+			DbDataTable ms = lists as DbDataTable;
 			if (ms != null)
 			{
 				return ms.GetOwner();
@@ -1268,9 +1287,9 @@ namespace Devart.Common
 			if (ls == null)
 				return;
 
-			// A ScriptSource is watched through the list from its IListSource.GetList, and a
+			// A DbDataTable is watched through the list from its IListSource.GetList, and a
 			// DataListSource directly. Other sources get no list notifications.
-			ScriptSource table = ls as ScriptSource;
+			DbDataTable table = ls as DbDataTable;
 			if (table != null)
 			{
 				((IBindingList)((IListSource)table).GetList()).ListChanged += handler;
@@ -1291,7 +1310,7 @@ namespace Devart.Common
 			if (ls == null)
 				return;
 
-			ScriptSource table = ls as ScriptSource;
+			DbDataTable table = ls as DbDataTable;
 			if (table != null)
 			{
 				((IBindingList)((IListSource)table).GetList()).ListChanged -= handler;

@@ -16,6 +16,7 @@ namespace Devart.Common
     private ConnectionState state = ConnectionState.Closed;
     private Transaction distributedTransaction;
     private object owner;
+    private string name = string.Empty;
 
     /// <summary>Opens the session described by the connection string.</summary>
     protected abstract void InternalOpen();
@@ -46,6 +47,15 @@ namespace Devart.Common
     public override ConnectionState State
     {
       get { return state; }
+    }
+
+    /// <summary>The component's name: its site name when sited, else the name given here.</summary>
+    [Browsable(false)]
+    [DefaultValue("")]
+    public string Name
+    {
+      get { return Site != null ? Site.Name : name; }
+      set { name = value ?? string.Empty; }
     }
 
     /// <summary>

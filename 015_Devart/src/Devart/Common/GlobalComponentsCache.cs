@@ -63,6 +63,9 @@ namespace Devart.Common
       Control control = component as Control;
       if (control != null)
         return control.Name;
+      DataTable table = component as DataTable;
+      if (table != null)
+        return table.TableName;
       return GetProperty(component, "Name") as string ?? string.Empty;
     }
 
@@ -75,8 +78,6 @@ namespace Devart.Common
       DataTable table = component as DataTable;
       if (table != null && table.DataSet != null)
         return GetKeyString(table.DataSet) + "." + table.TableName;
-      if (table != null)
-        return table.TableName;
       object owner = GetProperty(component, "Owner");
       string name = NameOf(component);
       return owner != null ? NameOf(owner) + "." + name : name;

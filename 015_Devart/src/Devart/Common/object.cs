@@ -361,14 +361,14 @@ namespace Devart.Common
 
   /// <summary>
   /// Forwards every member to the wrapped descriptor except GetValue, which returns a list instead
-  /// of the DataView, and keeps the related ScriptSource for callers to read back.
+  /// of the DataView, and keeps the related DbDataTable for callers to read back.
   /// </summary>
   internal class ChildListPropertyDescriptor : PropertyDescriptor
   {
     private readonly PropertyDescriptor extenderSdescriptor;
-    private readonly ScriptSource relation;
+    private readonly DbDataTable relation;
 
-    public ChildListPropertyDescriptor(PropertyDescriptor sd, ScriptSource relation)
+    public ChildListPropertyDescriptor(PropertyDescriptor sd, DbDataTable relation)
       : base(sd.Name, null)
     {
       this.extenderSdescriptor = sd;
@@ -436,7 +436,7 @@ namespace Devart.Common
     }
 
 
-    internal ScriptSource GetRelation()
+    internal DbDataTable GetRelation()
     {
       return relation;
     }

@@ -55,7 +55,7 @@ namespace Devart.Data.Oracle
     /// </summary>
     /// <returns>A new DataTable.</returns>
     /// <filterpriority>2</filterpriority>
-    public override ScriptSource CreateDataTable()
+    public override DbDataTable CreateDataTable()
     {
       return new OracleDataTable();
     }

@@ -20,7 +20,7 @@ namespace Devart.Data.Oracle
   [ResourceDescription("DbDataTable_Description")]
   [DesignerSerializer("Devart.Data.Oracle.Design.OracleDataTableSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [ToolboxItem(true)]
-  internal class OracleDataTable : ScriptSource, ITypedList
+  internal class OracleDataTable : DbDataTable, ITypedList
   {
     /// <summary>
     /// Keys for the Events handler list, so row-updating and row-updated subscribers are stored in

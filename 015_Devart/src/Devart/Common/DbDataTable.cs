@@ -1,0 +1,338 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.Data.Common;
+using System.Runtime.Serialization;
+
+namespace Devart.Common
+{
+  /// <summary>
+  /// A DataTable that fills itself through its own select command and connection and writes its
+  /// changes back through insert, update and delete commands (built by the provider's command
+  /// builder when not given). With CachedUpdates off each row change is written as it is made;
+  /// with it on, Commit (or Update) writes them all.
+  /// </summary>
+  public abstract class DbDataTable : DataTable
+  {
+    private DbConnection connection;
+    private DbCommand selectCommand;
+    private DbCommand insertCommand;
+    private DbCommand updateCommand;
+    private DbCommand deleteCommand;
+    private DbDataAdapter adapter;
+    private DbCommandBuilder builder;
+    private object owner;
+    private bool suspended;
+    private bool filling;
+    private bool opened;
+    private bool cachedUpdates = true;
+    private bool fetchAll = true;
+    private bool quoted;
+    private bool designTimeVisible = true;
+    private DataTableMapping tableMapping = new DataTableMapping();
+
+    protected DbDataTable()
+    {
+      RowChanged += OnRowChanged;
+      RowDeleted += OnRowChanged;
+    }
+
+    protected DbDataTable(SerializationInfo info, StreamingContext context) : base(info, context)
+    {
+      RowChanged += OnRowChanged;
+      RowDeleted += OnRowChanged;
+    }
+
+    /// <summary>The provider's adapter, over which the table fills and updates.</summary>
+    protected abstract DbDataAdapter CreateDataAdapter();
+
+    /// <summary>The provider's command builder for adapter.</summary>
+    protected abstract DbCommandBuilder CreateCommandBuilder(DbDataAdapter adapter);
+
+    [DefaultValue(null)]
+    public DbConnection Connection
+    {
+      get { return connection; }
+      set
+      {
+        connection = value;
+        foreach (DbCommand command in new DbCommand[] { selectCommand, insertCommand, updateCommand, deleteCommand })
+          if (command != null)
+            command.Connection = value;
+      }
+    }
+
+    [DefaultValue(null)]
+    public DbCommand SelectCommand
+    {
+      get { return selectCommand; }
+      set { selectCommand = value; ResetAdapter(); }
+    }
+
+    [DefaultValue(null)]
+    public DbCommand InsertCommand
+    {
+      get { return insertCommand; }
+      set { insertCommand = value; ResetAdapter(); }
+    }
+
+    [DefaultValue(null)]
+    public DbCommand UpdateCommand
+    {
+      get { return updateCommand; }
+      set { updateCommand = value; ResetAdapter(); }
+    }
+
+    [DefaultValue(null)]
+    public DbCommand DeleteCommand
+    {
+      get { return deleteCommand; }
+      set { deleteCommand = value; ResetAdapter(); }
+    }
+
+    /// <summary>The form or control the table belongs to; see GlobalComponentsCache.</summary>
+    [Browsable(false)]
+    [DefaultValue(null)]
+    public object Owner
+    {
+      get { return GetOwner(); }
+      set { SetOwner(value); }
+    }
+
+    [DefaultValue(true)]
+    public bool CachedUpdates
+    {
+      get { return cachedUpdates; }
+      set { cachedUpdates = value; }
+    }
+
+    /// <summary>Whether Open reads all rows; otherwise the select command's FetchSize rows are read first.</summary>
+    [DefaultValue(true)]
+    public bool FetchAll
+    {
+      get { return fetchAll; }
+      set { fetchAll = value; }
+    }
+
+    /// <summary>Whether the built commands quote the table and column names.</summary>
+    [DefaultValue(false)]
+    public bool Quoted
+    {
+      get { return quoted; }
+      set { quoted = value; ResetAdapter(); }
+    }
+
+    [DefaultValue(true)]
+    public bool DesignTimeVisible
+    {
+      get { return designTimeVisible; }
+      set { designTimeVisible = value; }
+    }
+
+    [Browsable(false)]
+    public DataTableMapping TableMapping
+    {
+      get { return tableMapping; }
+    }
+
+    [Browsable(false)]
+    public bool Opened
+    {
+      get { return opened; }
+    }
+
+    public object GetOwner()
+    {
+      return owner;
+    }
+
+    /// <summary>Outside the designer a table with an owner and no DataSet is listed in GlobalComponentsCache.</summary>
+    public void SetOwner(object value)
+    {
+      bool listed = owner != null && DataSet == null && !DesignMode;
+      if (listed)
+        GlobalComponentsCache.Remove(this);
+      owner = value;
+      if (owner != null && DataSet == null && !DesignMode)
+        GlobalComponentsCache.Add(this);
+    }
+
+    protected internal void SetSuspended(bool value)
+    {
+      suspended = value;
+    }
+
+    public DataColumnCollection GetColumns()
+    {
+      return Columns;
+    }
+
+    private void ResetAdapter()
+    {
+      adapter = null;
+      builder = null;
+    }
+
+    /// <summary>The adapter over this table's commands, made on first use.</summary>
+    protected DbDataAdapter GetDataAdapter()
+    {
+      if (adapter == null)
+      {
+        if (selectCommand == null)
+          throw new InvalidOperationException("The SelectCommand property has not been set.");
+        if (selectCommand.Connection == null)
+          selectCommand.Connection = connection;
+        adapter = CreateDataAdapter();
+        adapter.SelectCommand = selectCommand;
+        adapter.InsertCommand = insertCommand;
+        adapter.UpdateCommand = updateCommand;
+        adapter.DeleteCommand = deleteCommand;
+        adapter.MissingSchemaAction = MissingSchemaAction.AddWithKey;
+        if (insertCommand == null || updateCommand == null || deleteCommand == null)
+        {
+          builder = CreateCommandBuilder(adapter);
+          if (!quoted)
+          {
+            builder.QuotePrefix = string.Empty;
+            builder.QuoteSuffix = string.Empty;
+          }
+        }
+      }
+      return adapter;
+    }
+
+    /// <summary>Reads the select command's rows into the table, its schema first.</summary>
+    public void Open()
+    {
+      filling = true;
+      try
+      {
+        Clear();
+        GetDataAdapter().Fill(this);
+        opened = true;
+      }
+      finally
+      {
+        filling = false;
+      }
+    }
+
+    /// <summary>Drops the rows and keeps the schema.</summary>
+    public void Close()
+    {
+      ClearData();
+      opened = false;
+    }
+
+    /// <summary>Opens the table if it is not open yet; DbDataSet calls it for each table.</summary>
+    public void Prepare()
+    {
+      if (!opened && selectCommand != null)
+        Open();
+    }
+
+    public void ClearData()
+    {
+      filling = true;
+      try
+      {
+        Rows.Clear();
+      }
+      finally
+      {
+        filling = false;
+      }
+    }
+
+    /// <summary>Writes the changed rows through the adapter and returns how many it wrote.</summary>
+    public int Update()
+    {
+      filling = true;
+      try
+      {
+        return GetDataAdapter().Update(this);
+      }
+      finally
+      {
+        filling = false;
+      }
+    }
+
+    /// <summary>Writes the pending changes of cached updates.</summary>
+    public void Commit()
+    {
+      if (GetChanges() != null)
+        Update();
+    }
+
+    private void OnRowChanged(object sender, DataRowChangeEventArgs e)
+    {
+      if (cachedUpdates || filling || suspended || e.Action == DataRowAction.Commit || e.Action == DataRowAction.Rollback || e.Action == DataRowAction.Nothing)
+        return;
+      filling = true;
+      try
+      {
+        GetDataAdapter().Update(new DataRow[] { e.Row });
+      }
+      finally
+      {
+        filling = false;
+      }
+    }
+
+    /// <summary>Gives clone, a copy of this table, the same commands, connection and settings.</summary>
+    public virtual void Cloned(DbDataTable clone)
+    {
+      clone.connection = connection;
+      clone.selectCommand = selectCommand;
+      clone.insertCommand = insertCommand;
+      clone.updateCommand = updateCommand;
+      clone.deleteCommand = deleteCommand;
+      clone.cachedUpdates = cachedUpdates;
+      clone.fetchAll = fetchAll;
+      clone.quoted = quoted;
+      clone.owner = owner;
+    }
+
+    /// <summary>Copies the name, columns, key and rows of source into target.</summary>
+    public static void TableCopy(DataTable source, DbDataTable target)
+    {
+      target.TableName = source.TableName;
+      target.Namespace = source.Namespace;
+      target.Prefix = source.Prefix;
+      foreach (DataColumn column in source.Columns)
+      {
+        DataColumn copy = new DataColumn(column.ColumnName, column.DataType, column.Expression, column.ColumnMapping);
+        copy.AllowDBNull = column.AllowDBNull;
+        copy.AutoIncrement = column.AutoIncrement;
+        copy.Caption = column.Caption;
+        copy.DefaultValue = column.DefaultValue;
+        copy.MaxLength = column.MaxLength;
+        copy.ReadOnly = column.ReadOnly;
+        copy.Unique = column.Unique;
+        target.Columns.Add(copy);
+      }
+      DataColumn[] key = new DataColumn[source.PrimaryKey.Length];
+      for (int i = 0; i < key.Length; i++)
+        key[i] = target.Columns[source.PrimaryKey[i].ColumnName];
+      target.PrimaryKey = key;
+      target.filling = true;
+      try
+      {
+        foreach (DataRow row in source.Rows)
+          target.ImportRow(row);
+      }
+      finally
+      {
+        target.filling = false;
+      }
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing && owner != null && DataSet == null && !DesignMode)
+        GlobalComponentsCache.Remove(this);
+      base.Dispose(disposing);
+    }
+  }
+}
