@@ -104,6 +104,8 @@ namespace OracleServer
     private const int VerifierType = 6949; // 11g: SHA-1 of password and salt
     private const int BindRow = 7, RowHeader = 6, IoVector = 11, Describe = 16, Status = 4, Parameters = 8, EndOfCall = 9;
 
+    private static readonly string Banner = "Oracle stand-in on SQLite " + SQLitePCL.raw.sqlite3_libversion().utf8_to_string() + " Release 10.2.0.1.0 - Production";
+
     private readonly SqlEngine engine;
     private readonly Stream stream;
     private readonly WireReader input;
@@ -194,7 +196,7 @@ namespace OracleServer
       output.Byte(1);
       output.Byte(6);          // response version: charsets and capabilities follow
       output.Byte(0);
-      output.CString("Oracle stand-in (SQLite)");
+      output.CString(Banner);
       output.UB2(ServerCharset);
       output.Byte(1);          // server flags
       output.UB2(0);           // no extra elements
@@ -245,6 +247,12 @@ namespace OracleServer
           case 2: // open a cursor
             input.SkipRest();
             output.Byte(Parameters); output.Byte(0); output.UB4(NewCursor()); output.Byte(EndOfCall);
+            break;
+          case 59: // server version
+            input.SkipRest();
+            output.Byte(Parameters);
+            output.LengthString(Banner);
+            StatusBlock(0, null, 0, 0);
             break;
           case 8: // close a cursor
             cursors.Remove(input.UB4());
