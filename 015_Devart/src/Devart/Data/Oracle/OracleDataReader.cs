@@ -171,6 +171,16 @@ namespace Devart.Data.Oracle
       object value = GetValue(ordinal);
       return value is byte[] ? new Guid((byte[])value) : Get<Guid>(ordinal);
     }
+    public OracleTimeStamp GetOracleTimeStamp(int ordinal)
+    {
+      object value = GetValue(ordinal);
+      if (value is DBNull)
+        return OracleTimeStamp.Null;
+      if (value is DateTimeOffset)
+        return new OracleTimeStamp((DateTimeOffset)value);
+      return value is OracleTimeStamp ? (OracleTimeStamp)value : new OracleTimeStamp(Get<DateTime>(ordinal));
+    }
+
     public override short GetInt16(int ordinal) { return Get<short>(ordinal); }
     public override int GetInt32(int ordinal) { return Get<int>(ordinal); }
     public override long GetInt64(int ordinal) { return Get<long>(ordinal); }

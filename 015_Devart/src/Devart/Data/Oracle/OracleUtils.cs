@@ -230,7 +230,7 @@ namespace Devart.Data.Oracle
         return OracleDbType.Raw;
       if (type == typeof(TimeSpan))
         return OracleDbType.IntervalDS;
-      if (type == typeof(DateTimeOffset))
+      if (type == typeof(DateTimeOffset) || type == typeof(OracleTimeStamp))
         return OracleDbType.TimeStampTZ;
       return OracleDbType.Object;
     }
