@@ -248,6 +248,10 @@ namespace OracleServer
             input.SkipRest();
             output.Byte(Parameters); output.Byte(0); output.UB4(NewCursor()); output.Byte(EndOfCall);
             break;
+          case 98: DescribeCall(); break;
+          case 119: // describe a stored object: there are none
+            input.SkipRest();
+            throw new OraException(4043, "object does not exist");
           case 59: // server version
             input.SkipRest();
             output.Byte(Parameters);
@@ -564,8 +568,15 @@ namespace OracleServer
       int rowSize = 0;
       foreach (Column c in columns) rowSize += c.Length;
       output.UB4(rowSize);
+      ColumnList(columns, true);
+      output.UB4(0);
+    }
+
+    /// <summary>ExecuteRequest.ReadColumns: the count, a byte when asked for, then each column.</summary>
+    private void ColumnList(Column[] columns, bool prefix)
+    {
       output.UB2(columns.Length);
-      if (columns.Length > 0) output.Byte(0);
+      if (prefix && columns.Length > 0) output.Byte(0);
       foreach (Column c in columns)
       {
         bool text = c.Type == 1 || c.Type == 96;
@@ -585,7 +596,29 @@ namespace OracleServer
         output.LengthString(c.Name);
         output.UB4(0); output.UB4(0);  // no schema, no type name
       }
-      output.UB4(0);
+    }
+
+    /// <summary>
+    /// The describe call (code 98, ExecuteRequest): the columns of a cursor's query, running it
+    /// when it has not run yet (a query changes nothing); [8] then the list, then [9].
+    /// </summary>
+    private void DescribeCall()
+    {
+      input.Byte();
+      int cursorId = input.UB4();
+      input.SkipRest();
+      Cursor cursor;
+      if (!cursors.TryGetValue(cursorId, out cursor) || cursor.Sql == null) throw new OraException(1001, "invalid cursor");
+      Result result = cursor.Result;
+      if (result == null)
+      {
+        if (!SqlSession.IsQuery(cursor.Sql)) throw new OraException(24333, "zero iteration count");
+        result = Session().Run(cursor.Sql, null);
+      }
+      output.Byte(Parameters);
+      output.Byte(0);
+      ColumnList(result.Columns, false);
+      output.Byte(EndOfCall);
     }
 
     /// <summary>
