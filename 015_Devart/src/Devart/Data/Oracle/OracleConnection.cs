@@ -22,6 +22,7 @@ namespace Devart.Data.Oracle
     internal OracleConnection parentConnection;
     private string clientId;
     private string clientInfo;
+    private readonly OracleNumberMappingCollection numberMappings = new OracleNumberMappingCollection();
 
     public event OracleInfoMessageEventHandler InfoMessage;
 
@@ -110,6 +111,13 @@ namespace Devart.Data.Oracle
     {
       get { return settings.Home; }
       set { SetSetting("Home", value); }
+    }
+
+    /// <summary>The .NET types that NUMBER values of given kinds and precisions are read as.</summary>
+    [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+    public OracleNumberMappingCollection NumberMappings
+    {
+      get { return numberMappings; }
     }
 
     public override int ConnectionTimeout

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.ObjectModel;
+
+namespace Devart.Data.Oracle
+{
+  /// <summary>
+  /// Which .NET type a NUMBER of a kind (integer, with scale, floating) and a precision range is
+  /// read as.
+  /// </summary>
+  public class OracleNumberMapping
+  {
+    public OracleNumberMapping()
+    {
+    }
+
+    public OracleNumberMapping(OracleNumberType numberType, int precision, Type valueType)
+      : this(numberType, precision, precision, valueType)
+    {
+    }
+
+    public OracleNumberMapping(OracleNumberType numberType, int fromPrecision, int toPrecision, Type valueType)
+    {
+      NumberType = numberType;
+      FromPrecision = fromPrecision;
+      ToPrecision = toPrecision;
+      ValueType = valueType;
+    }
+
+    public OracleNumberType NumberType { get; set; }
+    public int FromPrecision { get; set; }
+    public int ToPrecision { get; set; }
+    public Type ValueType { get; set; }
+
+    public override string ToString()
+    {
+      return "(" + NumberType + "," + FromPrecision + "," + ToPrecision + "," + (ValueType != null ? ValueType.FullName : "") + ")";
+    }
+  }
+
+  /// <summary>The number mappings of a connection, tried in order.</summary>
+  public class OracleNumberMappingCollection : Collection<OracleNumberMapping>
+  {
+    public void Add(OracleNumberType numberType, int precision, Type valueType)
+    {
+      Add(new OracleNumberMapping(numberType, precision, valueType));
+    }
+
+    public void Add(OracleNumberType numberType, int fromPrecision, int toPrecision, Type valueType)
+    {
+      Add(new OracleNumberMapping(numberType, fromPrecision, toPrecision, valueType));
+    }
+
+    /// <summary>The first mapping of numberType whose range holds precision; null if none.</summary>
+    public OracleNumberMapping Find(OracleNumberType numberType, int precision)
+    {
+      foreach (OracleNumberMapping mapping in this)
+        if (mapping.NumberType == numberType && precision >= mapping.FromPrecision && precision <= mapping.ToPrecision)
+          return mapping;
+      return null;
+    }
+  }
+}
