@@ -49,14 +49,5 @@ namespace Devart.Data.Oracle
     {
       Add(new OracleNumberMapping(numberType, fromPrecision, toPrecision, valueType));
     }
-
-    /// <summary>The first mapping of numberType whose range holds precision; null if none.</summary>
-    public OracleNumberMapping Find(OracleNumberType numberType, int precision)
-    {
-      foreach (OracleNumberMapping mapping in this)
-        if (mapping.NumberType == numberType && precision >= mapping.FromPrecision && precision <= mapping.ToPrecision)
-          return mapping;
-      return null;
-    }
   }
 }
