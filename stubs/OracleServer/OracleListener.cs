@@ -246,7 +246,7 @@ namespace OracleServer
           case 5: FetchCall(); return;
           case 2: // open a cursor
             input.SkipRest();
-            output.Byte(Parameters); output.Byte(0); output.UB4(NewCursor()); output.Byte(EndOfCall);
+            output.Byte(Parameters); output.UB4(NewCursor()); output.Byte(EndOfCall);
             break;
           case 98: DescribeCall(); break;
           case 119: // describe a stored object: there are none
@@ -600,7 +600,7 @@ namespace OracleServer
 
     /// <summary>
     /// The describe call (code 98, ExecuteRequest): the columns of a cursor's query, running it
-    /// when it has not run yet (a query changes nothing); [8] then the list, then [9].
+    /// when it has not run yet (a query changes nothing); the tag 8, the list, then the tag 9.
     /// </summary>
     private void DescribeCall()
     {
@@ -616,7 +616,6 @@ namespace OracleServer
         result = Session().Run(cursor.Sql, null);
       }
       output.Byte(Parameters);
-      output.Byte(0);
       ColumnList(result.Columns, false);
       output.Byte(EndOfCall);
     }
