@@ -66,8 +66,17 @@ namespace Devart.Data.Oracle
       return ":" + GetParameterName(parameterOrdinal);
     }
 
+    /// <summary>Whether the built commands quote table and column names (double quotes) or write them as they are.</summary>
+    public void SetQuoteIdentifiers(bool value)
+    {
+      QuotePrefix = value ? "\"" : string.Empty;
+      QuoteSuffix = value ? "\"" : string.Empty;
+    }
+
     public override string QuoteIdentifier(string unquotedIdentifier)
     {
+      if (QuotePrefix.Length == 0)
+        return unquotedIdentifier;
       return "\"" + unquotedIdentifier.Replace("\"", "\"\"") + "\"";
     }
 

@@ -31,7 +31,7 @@ namespace Devart.Data.Oracle
 
     public override DbProviderFactory ProviderFactory()
     {
-      return OracleProviderFactory.Default;
+      return OracleProviderFactory.Instance;
     }
 
     protected override CommandAdapter CreateCommandInfo(SessionState session)

@@ -6,11 +6,11 @@ using Devart.Common;
 
 namespace Devart.Data.Oracle
 {
-  internal class OracleProviderFactory : DbProviderFactory, IServiceProvider
+  public class OracleProviderFactory : DbProviderFactory, IServiceProvider
   {
     private static object _esInstance = null;
 
-    public static OracleProviderFactory Default = new OracleProviderFactory();
+    public static readonly OracleProviderFactory Instance = new OracleProviderFactory();
 
     public OracleProviderFactory()
     {

@@ -51,7 +51,7 @@ namespace Devart.SSIS.Oracle
     /// </summary>
     protected override DbProviderFactory ProviderFactory
     {
-      get { return OracleProviderFactory.Default; }
+      get { return OracleProviderFactory.Instance; }
     }
 
     /// <summary>
