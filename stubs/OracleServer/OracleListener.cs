@@ -102,7 +102,9 @@ namespace OracleServer
     private const ushort ServerCharset = 871; // UTF8
     private const ushort NationalCharset = 2000; // AL16UTF16
     private const int VerifierType = 6949; // 11g: SHA-1 of password and salt
-    private const int BindRow = 7, RowHeader = 6, Describe = 16, Status = 4, Parameters = 8, EndOfCall = 9;
+    private const int BindRow = 7, RowHeader = 6, IoVector = 11, Describe = 16, Status = 4, Parameters = 8, EndOfCall = 9;
+
+    private static readonly string Banner = "Oracle stand-in on SQLite " + SQLitePCL.raw.sqlite3_libversion().utf8_to_string() + " Release 10.2.0.1.0 - Production";
 
     private readonly SqlEngine engine;
     private readonly Stream stream;
@@ -194,7 +196,7 @@ namespace OracleServer
       output.Byte(1);
       output.Byte(6);          // response version: charsets and capabilities follow
       output.Byte(0);
-      output.CString("Oracle stand-in (SQLite)");
+      output.CString(Banner);
       output.UB2(ServerCharset);
       output.Byte(1);          // server flags
       output.UB2(0);           // no extra elements
@@ -244,7 +246,17 @@ namespace OracleServer
           case 5: FetchCall(); return;
           case 2: // open a cursor
             input.SkipRest();
-            output.Byte(Parameters); output.Byte(0); output.UB4(NewCursor()); output.Byte(EndOfCall);
+            output.Byte(Parameters); output.UB4(NewCursor()); output.Byte(EndOfCall);
+            break;
+          case 98: DescribeCall(); break;
+          case 119: // describe a stored object: there are none
+            input.SkipRest();
+            throw new OraException(4043, "object does not exist");
+          case 59: // server version
+            input.SkipRest();
+            output.Byte(Parameters);
+            output.LengthString(Banner);
+            StatusBlock(0, null, 0, 0);
             break;
           case 8: // close a cursor
             cursors.Remove(input.UB4());
@@ -434,6 +446,7 @@ namespace OracleServer
           if ((options & 0x100) != 0) sql.Commit();
           if (!query)
           {
+            if (result.Outputs != null && result.Outputs.Count > 0) OutBinds(result, bindTypes);
             StatusBlock(0, null, result.RowCount, cursorId);
             output.Flush();
             return;
@@ -508,15 +521,62 @@ namespace OracleServer
       StatusBlock(done ? 1403 : 0, done ? "ORA-01403: no data found" : null, cursor.Position, cursorId);
     }
 
+    /// <summary>
+    /// A PL/SQL call's out binds: an I/O vector (tag 11, header like the row header, then a
+    /// direction per bind: 16 out, 32 in), then one row (tag 7) with the out values. A REF CURSOR
+    /// value is a byte 1, the cursor's description and its id; its rows come by fetch.
+    /// </summary>
+    private void OutBinds(Result result, byte[] bindTypes)
+    {
+      output.Byte(IoVector);
+      output.Byte(0); output.UB2(0); output.UB4(0); output.UB4(1); output.UB2(0); output.UB4(0); output.UB4(0);
+      for (int i = 0; i < bindTypes.Length; i++) output.Byte(IsOut(result, i) ? 16 : 32);
+      output.Byte(BindRow);
+      for (int i = 0; i < bindTypes.Length; i++)
+      {
+        if (!IsOut(result, i)) continue;
+        object value = result.Vars[result.Binds[i]];
+        Result rows = value as Result;
+        if (rows != null)
+        {
+          int id = NewCursor();
+          cursors[id].Result = rows;
+          cursors[id].Described = true;
+          output.Byte(1);
+          DescribeBody(rows.Columns);
+          output.UB2(id);
+        }
+        else
+          output.Clr(OraValue.Encode(value, bindTypes[i]));
+      }
+    }
+
+    private static bool IsOut(Result result, int index)
+    {
+      return index < result.Binds.Count && result.Outputs.Contains(result.Binds[index]);
+    }
+
     /// <summary>Column descriptions as ExecuteRequest.ReadDescribe and OracleBindMessage.ReadBind read them.</summary>
     private void DescribeColumns(Column[] columns)
     {
       output.Byte(Describe);
+      DescribeBody(columns);
+    }
+
+    private void DescribeBody(Column[] columns)
+    {
       int rowSize = 0;
       foreach (Column c in columns) rowSize += c.Length;
       output.UB4(rowSize);
+      ColumnList(columns, true);
+      output.UB4(0);
+    }
+
+    /// <summary>ExecuteRequest.ReadColumns: the count, a byte when asked for, then each column.</summary>
+    private void ColumnList(Column[] columns, bool prefix)
+    {
       output.UB2(columns.Length);
-      if (columns.Length > 0) output.Byte(0);
+      if (prefix && columns.Length > 0) output.Byte(0);
       foreach (Column c in columns)
       {
         bool text = c.Type == 1 || c.Type == 96;
@@ -536,7 +596,28 @@ namespace OracleServer
         output.LengthString(c.Name);
         output.UB4(0); output.UB4(0);  // no schema, no type name
       }
-      output.UB4(0);
+    }
+
+    /// <summary>
+    /// The describe call (code 98, ExecuteRequest): the columns of a cursor's query, running it
+    /// when it has not run yet (a query changes nothing); the tag 8, the list, then the tag 9.
+    /// </summary>
+    private void DescribeCall()
+    {
+      input.Byte();
+      int cursorId = input.UB4();
+      input.SkipRest();
+      Cursor cursor;
+      if (!cursors.TryGetValue(cursorId, out cursor) || cursor.Sql == null) throw new OraException(1001, "invalid cursor");
+      Result result = cursor.Result;
+      if (result == null)
+      {
+        if (!SqlSession.IsQuery(cursor.Sql)) throw new OraException(24333, "zero iteration count");
+        result = Session().Run(cursor.Sql, null);
+      }
+      output.Byte(Parameters);
+      ColumnList(result.Columns, false);
+      output.Byte(EndOfCall);
     }
 
     /// <summary>

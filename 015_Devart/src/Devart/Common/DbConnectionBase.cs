@@ -15,6 +15,8 @@ namespace Devart.Common
     private string connectionString = string.Empty;
     private ConnectionState state = ConnectionState.Closed;
     private Transaction distributedTransaction;
+    private object owner;
+    private string name = string.Empty;
 
     /// <summary>Opens the session described by the connection string.</summary>
     protected abstract void InternalOpen();
@@ -45,6 +47,34 @@ namespace Devart.Common
     public override ConnectionState State
     {
       get { return state; }
+    }
+
+    /// <summary>The component's name: its site name when sited, else the name given here.</summary>
+    [Browsable(false)]
+    [DefaultValue("")]
+    public string Name
+    {
+      get { return Site != null ? Site.Name : name; }
+      set { name = value ?? string.Empty; }
+    }
+
+    /// <summary>
+    /// The form or control the connection belongs to. Outside the designer a connection with an
+    /// owner is listed in GlobalComponentsCache under "OwnerName.ConnectionName".
+    /// </summary>
+    [Browsable(false)]
+    [DefaultValue(null)]
+    public object Owner
+    {
+      get { return owner; }
+      set
+      {
+        if (owner != null && !DesignMode)
+          GlobalComponentsCache.Remove(this);
+        owner = value;
+        if (owner != null && !DesignMode)
+          GlobalComponentsCache.Add(this);
+      }
     }
 
     [Browsable(false)]

@@ -10,7 +10,7 @@ namespace Devart.Data.Oracle
   {
     private static object _esInstance = null;
 
-    public static OracleProviderFactory Instance = new OracleProviderFactory();
+    public static readonly OracleProviderFactory Instance = new OracleProviderFactory();
 
     public OracleProviderFactory()
     {
