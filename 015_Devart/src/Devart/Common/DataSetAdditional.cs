@@ -1059,10 +1059,10 @@ namespace Devart.Common
 			object result = null;
 			if (cm != null && cm.Position >= 0 && keyNames != null && keyNames.Length > 0)
 			{
-				RowSource dbrow = cm.Current as RowSource;
+				DataRowView dbrow = cm.Current as DataRowView;
 				if (dbrow != null)
 				{
-					DataRow row = dbrow.GetRow();
+					DataRow row = dbrow.Row;
 
 					if (keyNames.Length > 1)
 						result = new object[keyNames.Length];
@@ -1296,7 +1296,7 @@ namespace Devart.Common
 				return;
 			}
 
-			DataListSource view = ls as DataListSource;
+			DataView view = ls as DataView;
 			if (view != null)
 			{
 				view.ListChanged += handler;
@@ -1317,7 +1317,7 @@ namespace Devart.Common
 				return;
 			}
 
-			DataListSource view = ls as DataListSource;
+			DataView view = ls as DataView;
 			if (view != null)
 			{
 				view.ListChanged -= handler;

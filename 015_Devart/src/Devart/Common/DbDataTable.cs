@@ -162,6 +162,25 @@ namespace Devart.Common
       suspended = value;
     }
 
+    /// <summary>
+    /// The properties of the table's rows for binding, as its default view gives them, with each
+    /// child relation's list property wrapped in a NavigationProperty.
+    /// </summary>
+    public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
+    {
+      PropertyDescriptorCollection properties = ((ITypedList)DefaultView).GetItemProperties(listAccessors);
+      if (listAccessors != null && listAccessors.Length > 0)
+        return properties;
+      PropertyDescriptor[] result = new PropertyDescriptor[properties.Count];
+      for (int i = 0; i < properties.Count; i++)
+      {
+        PropertyDescriptor property = properties[i];
+        DataRelation relation = ChildRelations.Contains(property.Name) ? ChildRelations[property.Name] : null;
+        result[i] = relation != null ? new NavigationProperty(property, relation) : property;
+      }
+      return new PropertyDescriptorCollection(result);
+    }
+
     public DataColumnCollection GetColumns()
     {
       return Columns;
