@@ -49,7 +49,8 @@ namespace OracleServer
 
     public SqlEngine(string databasePath, IEnumerable<KeyValuePair<string, string>> logins)
     {
-      connectionString = new SqliteConnectionStringBuilder { DataSource = databasePath, DefaultTimeout = 10 }.ToString();
+      // Unpooled: each session registers its own functions and temporary dictionary views.
+      connectionString = new SqliteConnectionStringBuilder { DataSource = databasePath, DefaultTimeout = 10, Pooling = false }.ToString();
       foreach (KeyValuePair<string, string> login in logins) users[login.Key] = login.Value;
       using (SqliteConnection conn = new SqliteConnection(connectionString))
       {
