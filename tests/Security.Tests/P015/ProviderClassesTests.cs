@@ -90,5 +90,25 @@ namespace Security.Tests.P015
         Assert.Null(Devart.Common.GlobalComponentsCache.GetObjectByName("MainForm.connection"));
       }
     }
+
+    [Fact]
+    public void NumbersTravelInOraclesBase100Format()
+    {
+      byte[] buffer = new byte[22];
+      foreach (object[] c in new object[][] {
+        new object[] { 0m, "80" }, new object[] { 1m, "C102" }, new object[] { 100m, "C202" },
+        new object[] { 123.45m, "C202182E" }, new object[] { -123.45m, "3D644E3866" }, new object[] { 0.001m, "BF0B" } })
+      {
+        int length = OracleNumber2.FromDecimal((decimal)c[0], buffer, 0);
+        Assert.Equal((string)c[1], BitConverter.ToString(buffer, 0, length).Replace("-", ""));
+        Assert.Equal((decimal)c[0], OracleNumber2.ToDecimal(buffer, 0, length));
+      }
+      int sign;
+      int size = OracleNumber2.a(1234567890123UL, buffer, 0, false);
+      Assert.Equal(1234567890123UL, OracleNumber2.a(buffer, 0, size, out sign));
+      Assert.Equal(-1, sign);
+      Assert.Equal(-1234567890123d, OracleNumber2.a(buffer, 0, size));
+      Assert.True(OracleNumber.NotEqual(OracleNumber.BuildFromInvariantString("2.5"), OracleNumber.FromInt(2)));
+    }
   }
 }

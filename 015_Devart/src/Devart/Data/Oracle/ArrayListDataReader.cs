@@ -154,14 +154,14 @@ namespace Devart.Data.Oracle
             return long.Parse(this.GetString(data, offset, index));
         }
         /// <summary>
-        /// Returns the value of the specified column as a <see cref="NumberValue"/>.
+        /// Returns the value of the specified column as a <see cref="OracleNumber"/>.
         /// </summary>
         /// <param name="data">The array of a data bytes.</param>
         /// <param name="offset">The number of column or a key into the array list in which data is contained.</param>
         /// <param name="index">The number of row or a key into the array list in which data is contained.</param>
-        public override NumberValue GetNumber(byte[] data, int offset, int index)
+        public override OracleNumber GetNumber(byte[] data, int offset, int index)
         {
-            return NumberValue.Parse(this.GetString(data, offset, index));
+            return OracleNumber.Parse(this.GetString(data, offset, index));
         }
         /// <summary>
         /// Returns the value of the specified column as a <see cref="string"/>.

@@ -37,7 +37,7 @@ namespace Devart.Data.Oracle
       if (type.Namespace == "Devart.Data.Oracle")
       {
         string udtName = null;
-        if (type == typeof(NumberValue))
+        if (type == typeof(OracleNumber))
           udtName = "OracleNumber";
         else if (type == typeof(OracleTimeStamp))
           udtName = "OracleTimeStamp";

@@ -349,13 +349,13 @@ namespace Devart.Data.Oracle
     }
 
     // Number
-    public void SetParameterValue(string columnName, NumberValue value)
+    public void SetParameterValue(string columnName, OracleNumber value)
     {
       int columnIndex = GetColumnIndex(columnName);
       SetParameterValue(columnIndex, value);
     }
 
-    public void SetParameterValue(int columnIndex, NumberValue value)
+    public void SetParameterValue(int columnIndex, OracleNumber value)
     {
       CheckWrapper();
       wrapper.SetValue(columnIndex, value, Columns);

@@ -249,12 +249,12 @@ namespace Devart.Data.Oracle
         case 4:
         case 22:
         case 101:
-          // Floating codes are wrapped in NumberValue: double for 4, 22 and 101, float for 21 and
+          // Floating codes are wrapped in OracleNumber: double for 4, 22 and 101, float for 21 and
           // 100. The cast requires the converter to return exactly that boxed type.
-          return new NumberValue((double)DataValueConverter.ConvertFromBytes(encodedValue, typeCode, isNational, connection));
+          return new OracleNumber((double)DataValueConverter.ConvertFromBytes(encodedValue, typeCode, isNational, connection));
         case 21:
         case 100:
-          return new NumberValue((float)DataValueConverter.ConvertFromBytes(encodedValue, typeCode, isNational, connection));
+          return new OracleNumber((float)DataValueConverter.ConvertFromBytes(encodedValue, typeCode, isNational, connection));
         case 1:
         case 9:
         case 96:

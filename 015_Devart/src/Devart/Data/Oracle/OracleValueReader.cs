@@ -233,13 +233,13 @@ namespace Devart.Data.Oracle
           return base.ReadLobCore(bufferData, bufferOffset, isNullable, notNull);
       }
     }
-    public override NumberValue ReadNumber(byte[] bufferData, int bufferOffset, int size)
+    public override OracleNumber ReadNumber(byte[] bufferData, int bufferOffset, int size)
     {
       int fieldKind = base.FieldKind;
       switch (fieldKind)
       {
         // Binary floating and integer kinds are stored big-endian in the buffer. They are
-        // converted into a 22-byte native number so every numeric kind yields the same NumberValue
+        // converted into a 22-byte native number so every numeric kind yields the same OracleNumber
         // form.
         case 4:
         case 22:
@@ -247,20 +247,20 @@ namespace Devart.Data.Oracle
           double num = BigEndianConverter.ToDouble(bufferData, bufferOffset);
           byte[] array = new byte[22];
           Check(oci.OCINumberFromReal(errorHandle, ref num, Marshal.SizeOf(typeof(double)), array));
-          return new NumberValue(array);
+          return new OracleNumber(array);
         case 21:
         case 100:
           float num2 = BigEndianConverter.ToSingle(bufferData, bufferOffset);
           byte[] array2 = new byte[22];
           Check(oci.OCINumberFromReal(errorHandle, ref num2, Marshal.SizeOf(typeof(float)), array2));
-          return new NumberValue(array2);
+          return new OracleNumber(array2);
         case 3:
         case 246:
           int num3 = BigEndianConverter.ToInt32(bufferData, bufferOffset);
           byte[] array3 = new byte[22];
           // The 2 passed here is the sign flag given to OCINumberFromInt for this 4-byte integer.
           Check(oci.OCINumberFromInt(errorHandle, ref num3, Marshal.SizeOf(typeof(int)), 2, array3));
-          return new NumberValue(array3);
+          return new OracleNumber(array3);
         default:
           return base.ReadNumber(bufferData, bufferOffset, size);
       }

@@ -48,13 +48,13 @@ namespace Devart.Data.Oracle
       switch (oraType)
       {
         case OracleDbType.Number:
-          NumberValue v;
-          if (keyPart is NumberValue)
-            v = (NumberValue)keyPart;
+          OracleNumber v;
+          if (keyPart is OracleNumber)
+            v = (OracleNumber)keyPart;
           else if (keyPart is string || keyPart is CursorValue)
-            v = NumberValue.BuildFromInvariantString(OracleParameter.CoerceToString(keyPart));
+            v = OracleNumber.BuildFromInvariantString(OracleParameter.CoerceToString(keyPart));
           else
-            v = new NumberValue(System.Convert.ToDecimal(keyPart));
+            v = new OracleNumber(System.Convert.ToDecimal(keyPart));
           keyPart = v;
           if (v.IsNull)
             throw new System.ArgumentNullException("data");
@@ -63,8 +63,8 @@ namespace Devart.Data.Oracle
         case OracleDbType.Integer:
           if (!(keyPart is int))
           {
-            if (keyPart is NumberValue)
-              keyPart = NumberValue.ToInt32((NumberValue)keyPart);
+            if (keyPart is OracleNumber)
+              keyPart = OracleNumber.ToInt32((OracleNumber)keyPart);
             else
               keyPart = System.Convert.ToInt32(keyPart);
           }

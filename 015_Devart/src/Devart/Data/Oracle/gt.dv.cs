@@ -143,7 +143,7 @@ namespace Devart.Data.Oracle
     }
 
     public override void SetNumber(int index,
-      NumberValue value,
+      OracleNumber value,
       LoaderColumnSet columns)
     {
       SetValueOrNull(index, value, columns);

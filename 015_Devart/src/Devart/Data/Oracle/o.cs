@@ -455,7 +455,7 @@ namespace Devart.Data.Oracle {
         
         public abstract void SetValue(int index, double value, LoaderColumnSet columnSet);
         
-        public abstract void SetValue(int index, NumberValue value, LoaderColumnSet columnSet);
+        public abstract void SetValue(int index, OracleNumber value, LoaderColumnSet columnSet);
         
         public abstract void SetValue(int index, string value, LoaderColumnSet columnSet);
 
