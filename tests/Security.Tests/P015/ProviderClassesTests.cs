@@ -110,5 +110,28 @@ namespace Security.Tests.P015
       Assert.Equal(-1234567890123d, OracleNumber2.a(buffer, 0, size));
       Assert.True(OracleNumber.NotEqual(OracleNumber.BuildFromInvariantString("2.5"), OracleNumber.FromInt(2)));
     }
+
+    private sealed class Script : Devart.Common.DbScript
+    {
+    }
+
+    [Fact]
+    public void ScriptsSplitAtSemicolonsAndSlashLinesAndKeepBlocksWhole()
+    {
+      Script script = new Script();
+      script.ScriptText = "CREATE TABLE t (a VARCHAR2(10)); -- done;\n" +
+        "INSERT INTO t VALUES ('x;y');\n/* ; */\n" +
+        "CREATE OR REPLACE PROCEDURE p IS\nBEGIN\n  NULL;\nEND;\n/\n" +
+        "SELECT a / 2 FROM t\n/\n";
+      Devart.Common.SqlStatementCollection statements = script.Statements;
+      Assert.Equal(4, statements.Count);
+      Assert.Equal("CREATE TABLE t (a VARCHAR2(10))", statements[0].GetText());
+      Assert.Equal("INSERT INTO t VALUES ('x;y')", statements[1].GetText());
+      Assert.Equal("CREATE OR REPLACE PROCEDURE p IS\nBEGIN\n  NULL;\nEND;", statements[2].GetText());
+      Assert.Equal(4, statements[2].GetLine());
+      Assert.Equal("SELECT a / 2 FROM t", statements[3].GetText());
+      script.ScriptText = "SELECT 1 FROM dual";
+      Assert.Throws<InvalidOperationException>(() => statements[0].GetText());
+    }
   }
 }
