@@ -14,6 +14,9 @@ namespace Devart.Data.Oracle
 
     public abstract bool IsClosed();
 
+    /// <summary>Asks the server to stop the call now running on the session.</summary>
+    public abstract void Break();
+
     protected abstract string GetServerVersion();
 
     public string ServerVersion()

@@ -90,8 +90,13 @@ namespace Devart.Data.Oracle
       CheckConnection();
     }
 
+    /// <summary>Stops the statement now running on the command's connection; nothing happens when none runs.</summary>
     public override void Cancel()
     {
+      OracleConnection connection = Connection;
+      IConnectionInfo session = connection != null ? connection.GetInternalConnection() : null;
+      if (session != null)
+        session.Break();
     }
 
     private IConnectionInfo CheckConnection()
