@@ -68,11 +68,11 @@ namespace Devart.Data.Oracle
 			// Opcode 115 is sent without credentials or when keep-alive is off, and 118 otherwise.
 			if (noCredentials || !GetKeepAlive())
 			{
-				base.a(115);
+				base.SetFunctionCode(115);
 			}
 			else
 			{
-				base.a(118);
+				base.SetFunctionCode(118);
 			}
 			base.Write();
 			byte[] passwordHash = null;
@@ -84,10 +84,10 @@ namespace Devart.Data.Oracle
 				int keyLength = sessionKey.Length;
 				if (keyLength == 16)
 				{
-					passwordHash = bo.a(ProtocolInfo.ClientNEncoding(), this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), sessionKey);
+					passwordHash = bo.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), sessionKey);
 					if (changePassword)
 					{
-						newPasswordHash = bo.a(ProtocolInfo.ClientNEncoding(), this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), this.TrimQuotes(this.GetNewPassword()), sessionKey);
+						newPasswordHash = bo.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), this.TrimQuotes(this.GetNewPassword()), sessionKey);
 					}
 				}
 				else
@@ -98,33 +98,33 @@ namespace Devart.Data.Oracle
 						{
 							OracleHelper.ThrowGenericError();
 						}
-						passwordHash = bn.a(ProtocolInfo.ClientNEncoding(), this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), ProtocolInfo.ServerTypeCode(), this.verifierType, sessionKey, this.verifierData, this.cskSalt, this.vgenCount, this.sderCount, ref this.clientKey, ref this.encryptedSessionKey, ref this.authData, ref this.derivedKey, out this.speedyKey);
+						passwordHash = bn.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), ProtocolInfo.ServerTypeCode, this.verifierType, sessionKey, this.verifierData, this.cskSalt, this.vgenCount, this.sderCount, ref this.clientKey, ref this.encryptedSessionKey, ref this.authData, ref this.derivedKey, out this.speedyKey);
 						if (changePassword)
 						{
-							newPasswordHash = bn.a(ProtocolInfo.ClientNEncoding(), this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), this.TrimQuotes(this.GetNewPassword()), ProtocolInfo.ServerTypeCode(), this.verifierType, sessionKey, this.verifierData, this.cskSalt, this.vgenCount, this.sderCount, ref this.clientKey, ref this.encryptedSessionKey, ref this.authData, ref this.derivedKey, out this.speedyKey);
+							newPasswordHash = bn.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), this.TrimQuotes(this.GetNewPassword()), ProtocolInfo.ServerTypeCode, this.verifierType, sessionKey, this.verifierData, this.cskSalt, this.vgenCount, this.sderCount, ref this.clientKey, ref this.encryptedSessionKey, ref this.authData, ref this.derivedKey, out this.speedyKey);
 						}
 					}
 					else
 					{
-						passwordHash = bp.a(ProtocolInfo.ClientNEncoding(), this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), sessionKey);
+						passwordHash = bp.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), sessionKey);
 						if (changePassword)
 						{
-							newPasswordHash = bp.a(ProtocolInfo.ClientNEncoding(), this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), this.TrimQuotes(this.GetNewPassword()), sessionKey);
+							newPasswordHash = bp.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), this.TrimQuotes(this.GetNewPassword()), sessionKey);
 						}
 					}
 				}
 			}
 
-			byte[] userBytes = ProtocolInfo.ClientNEncoding().GetBytes(this.GetDataSource());
+			byte[] userBytes = ProtocolInfo.ClientNEncoding.GetBytes(this.GetDataSource());
 			if (userBytes.Length == 0)
 			{
-				OutputWriter.b();
+				OutputWriter.WriteFalse();
 			}
 			else
 			{
-				OutputWriter.a();
+				OutputWriter.WriteTrue();
 			}
-			OutputWriter.b(userBytes.Length);
+			OutputWriter.WriteInt32(userBytes.Length);
 
 			OracleConnectMode oracleConnectMode = this.GetConnectMode();
 			uint privilegeFlags;
@@ -166,29 +166,29 @@ namespace Devart.Data.Oracle
 			{
 				privilegeFlags = (privilegeFlags | 258U);
 			}
-			OutputWriter.a(privilegeFlags);
-			OutputWriter.a(true);
+			OutputWriter.WriteUInt32(privilegeFlags);
+			OutputWriter.WriteBoolean(true);
 
 			// fieldCount has to match the number of key/value pairs written below, or the server
 			// misreads the message.
 			uint fieldCount = 0U;
-			if (OracleHelper.MachineName().Length > 0)
+			if (OracleHelper.MachineName.Length > 0)
 			{
 				fieldCount += 1U;
 			}
-			if (OracleHelper.ApplicationName().Length > 0)
+			if (OracleHelper.ApplicationName.Length > 0)
 			{
 				fieldCount += 1U;
 			}
-			if (OracleHelper.QualifiedMachineName().Length > 0)
+			if (OracleHelper.QualifiedMachineName.Length > 0)
 			{
 				fieldCount += 1U;
 			}
-			if (OracleHelper.UserName().Length > 0)
+			if (OracleHelper.UserName.Length > 0)
 			{
 				fieldCount += 1U;
 			}
-			if (OracleHelper.ProcessThreadId().Length > 0)
+			if (OracleHelper.ProcessThreadId.Length > 0)
 			{
 				fieldCount += 1U;
 			}
@@ -218,64 +218,64 @@ namespace Devart.Data.Oracle
 				}
 			}
 
-			OutputWriter.a(fieldCount);
-			OutputWriter.a(true);
-			OutputWriter.a(true);
-			OutputWriter.b(userBytes);
+			OutputWriter.WriteUInt32(fieldCount);
+			OutputWriter.WriteBoolean(true);
+			OutputWriter.WriteBoolean(true);
+			OutputWriter.WriteBytes(userBytes);
 
 			if (!GetKeepAlive())
 			{
 				if (passwordHash != null && passwordHash.Length != 0)
 				{
-					OutputWriter.b("AUTH_PASSWORD");
-					OutputWriter.c(passwordHash);
-					OutputWriter.b(0);
+					OutputWriter.WriteString("AUTH_PASSWORD");
+					OutputWriter.WriteLengthPrefixedBytes(passwordHash);
+					OutputWriter.WriteInt32(0);
 				}
 				if (changePassword)
 				{
-					OutputWriter.b("AUTH_NEWPASSWORD");
-					OutputWriter.c(newPasswordHash);
-					OutputWriter.b(0);
+					OutputWriter.WriteString("AUTH_NEWPASSWORD");
+					OutputWriter.WriteLengthPrefixedBytes(newPasswordHash);
+					OutputWriter.WriteInt32(0);
 				}
 				if (encryptedSessionKey != null && encryptedSessionKey.Length != 0)
 				{
-					OutputWriter.b("AUTH_SESSKEY");
-					OutputWriter.c(encryptedSessionKey);
-					OutputWriter.b(1);
+					OutputWriter.WriteString("AUTH_SESSKEY");
+					OutputWriter.WriteLengthPrefixedBytes(encryptedSessionKey);
+					OutputWriter.WriteInt32(1);
 				}
 				if (speedyKey != null && speedyKey.Length != 0)
 				{
-					OutputWriter.b("AUTH_PBKDF2_SPEEDY_KEY");
-					OutputWriter.c(speedyKey);
-					OutputWriter.b(1);
+					OutputWriter.WriteString("AUTH_PBKDF2_SPEEDY_KEY");
+					OutputWriter.WriteLengthPrefixedBytes(speedyKey);
+					OutputWriter.WriteInt32(1);
 				}
 				if (sessionKey != null && sessionKey.Length > 16)
 				{
-					OutputWriter.b("AUTH_ACL");
-					OutputWriter.b("4400");
-					OutputWriter.b(1);
+					OutputWriter.WriteString("AUTH_ACL");
+					OutputWriter.WriteString("4400");
+					OutputWriter.WriteInt32(1);
 				}
 			}
 
-			OutputWriter.b("AUTH_TERMINAL");
-			OutputWriter.b(OracleHelper.MachineName());
-			OutputWriter.b(0);
+			OutputWriter.WriteString("AUTH_TERMINAL");
+			OutputWriter.b(OracleHelper.MachineName);
+			OutputWriter.WriteInt32(0);
 
-			OutputWriter.b("AUTH_PROGRAM_NM");
-			OutputWriter.b(OracleHelper.ApplicationName());
-			OutputWriter.b(0);
+			OutputWriter.WriteString("AUTH_PROGRAM_NM");
+			OutputWriter.b(OracleHelper.ApplicationName);
+			OutputWriter.WriteInt32(0);
 
-			OutputWriter.b("AUTH_MACHINE");
-			OutputWriter.b(OracleHelper.QualifiedMachineName());
-			OutputWriter.b(0);
+			OutputWriter.WriteString("AUTH_MACHINE");
+			OutputWriter.b(OracleHelper.QualifiedMachineName);
+			OutputWriter.WriteInt32(0);
 
-			OutputWriter.b("AUTH_PID");
-			OutputWriter.b(OracleHelper.ProcessThreadId());
-			OutputWriter.b(0);
+			OutputWriter.WriteString("AUTH_PID");
+			OutputWriter.b(OracleHelper.ProcessThreadId);
+			OutputWriter.WriteInt32(0);
 
-			OutputWriter.b("AUTH_SID");
-			OutputWriter.b(OracleHelper.UserName());
-			OutputWriter.b(0);
+			OutputWriter.WriteString("AUTH_SID");
+			OutputWriter.b(OracleHelper.UserName);
+			OutputWriter.WriteInt32(0);
 		}
 
 		/// <summary>
@@ -286,21 +286,21 @@ namespace Devart.Data.Oracle
 		{
 			while (true)
 			{
-				byte code = InputReader.m();
+				byte code = InputReader.ReadRawByte();
 				switch (code)
 				{
 					case 4:
-						new ServerResponse(ProtocolInfo).Receive();
+						new ServerResponse(ProtocolInfo).Read();
 						return;
 					case 8:
 					{
-						InputReader.a();
-						int count = InputReader.c();
+						InputReader.ReadByte();
+						int count = InputReader.ReadUInt16();
 						while (count-- != 0)
 						{
-							string key = InputReader.h();
-							byte[] data = InputReader.g();
-							uint value = InputReader.e();
+							string key = InputReader.ReadLengthString();
+							byte[] data = InputReader.ReadLengthBytes();
+							uint value = InputReader.ReadUInt32();
 							switch (key)
 							{
 								case "AUTH_SESSKEY":
@@ -363,7 +363,7 @@ namespace Devart.Data.Oracle
 						{
 							this.SetLastInfoMessage(new OracleInfoMessageEventArgs(message.GetMessage(), message.GetErrorNumber(), "Devart.Data.Oracle"));
 						}
-						if (InputReader.l())
+						if (InputReader.ReadBoolean())
 						{
 							continue;
 						}

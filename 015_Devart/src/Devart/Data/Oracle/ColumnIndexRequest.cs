@@ -12,13 +12,13 @@ namespace Devart.Data.Oracle
         public ColumnIndexRequest(List<cc> items, OracleNetSession session) : base(session)
         {
             this.cwg = 17;
-            this.a(105);
+            this.SetFunctionCode(105);
             this.items = items;
         }
 
-        public override void Send()
+        public override void Write()
         {
-            base.Send();
+            base.Write();
             OutputWriter.a();
             OutputWriter.b(this.items.Count);
             for (int i = 0; i < this.items.Count; i++)

@@ -10,32 +10,32 @@ namespace Devart.Data.Oracle
         public CursorRequest(short cursorId, OracleNetSession session) : base(session)
         {
             this.cursorId = cursorId;
-            this.a(8);
+            this.SetFunctionCode(8);
         }
 
-        public override void Send()
+        public override void Write()
         {
-            base.Send();
-            OutputWriter.b((int) this.cursorId);
+            base.Write();
+            OutputWriter.WriteInt32((int) this.cursorId);
         }
 
-        public override void Receive()
+        public override void Read()
         {
             bool done = false;
             while (!done)
             {
-                switch (InputReader.m())
+                switch (InputReader.ReadRawByte())
                 {
                     case 4:
                         {
                             ServerResponse response = new ServerResponse(this.ProtocolInfo);
-                            response.Receive();
+                            response.Read();
                             return;
                         }
 
                     case 9:
                         {
-                            InputReader.a();
+                            InputReader.ReadByte();
                             done = true;
                             // The stored id is reset to 0 only on a normal end (tag 9). The
                             // status-reply path returns before this and keeps it.

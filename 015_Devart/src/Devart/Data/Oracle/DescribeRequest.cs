@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle
 
 		public DescribeRequest(string objectName, byte objectType, OracleNetSession session) : base(session)
 		{
-			this.a(119);
+			this.SetFunctionCode(119);
 			this.objectName = objectName;
 			this.objectType = objectType;
 		}
@@ -49,7 +49,7 @@ namespace Devart.Data.Oracle
 				byte code = InputReader.m();
 				if (code == 4)
 				{
-					new ServerResponse(ProtocolInfo).Receive();
+					new ServerResponse(ProtocolInfo).Read();
 					return;
 				}
 				if (code == 8)

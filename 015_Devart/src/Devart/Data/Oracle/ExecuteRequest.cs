@@ -13,14 +13,14 @@ namespace Devart.Data.Oracle
         private BindParameterInfo[] columns;
         public ExecuteRequest(short cursorId, byte[] data, OracleNetSession session) : base(session)
         {
-            this.a(98);
+            this.SetFunctionCode(98);
             this.data = data;
             this.cursorId = cursorId;
         }
 
-        public override void Send()
+        public override void Write()
         {
-            base.Send();
+            base.Write();
             OutputWriter.a((byte) 7);
             OutputWriter.b((int) this.cursorId);
             // Empty or null data writes a null marker and zero length; otherwise a present marker
@@ -41,7 +41,7 @@ namespace Devart.Data.Oracle
             OutputWriter.b(this.data);
         }
 
-        public override void Receive()
+        public override void Read()
         {
             bool done = false;
             while (!done)
@@ -61,7 +61,7 @@ namespace Devart.Data.Oracle
                     case 4:
                         {
                             ServerResponse response = new ServerResponse(this.ProtocolInfo);
-                            response.Receive();
+                            response.Read();
                             // Returns right after the status reply; ServerResponse throws on a
                             // nonzero error code other than 1403.
                             return;

@@ -2,14 +2,14 @@ namespace Devart.Data.Oracle
 {
     /// <summary>
     /// Request carrying an optional data payload, optional key bytes and version-dependent header
-    /// fields; ReadExecute consumes reply packets until a terminating code 9 arrives.
+    /// fields; Read consumes reply packets until a terminating code 9 arrives.
     /// </summary>
     internal class ExecuteRequest2 : OracleMessage
     {
         public ExecuteRequest2(int options, byte[] data, int dataOffset, int dataLength, OracleNetSession session) : base(session)
         {
             // Registers this message as code 96 with the base command before any field is set.
-            base.a(96);
+            base.SetFunctionCode(96);
             this.options = options;
             this.data = data;
             this.dataOffset = dataOffset;
@@ -88,7 +88,7 @@ namespace Devart.Data.Oracle
         {
             return this.buffer;
         }
-        public override void ReadExecute()
+        public override void Read()
         {
             bool flag = false;
             while (!flag)
@@ -139,7 +139,7 @@ namespace Devart.Data.Oracle
                     case 4:
                         // Code 4 hands the rest of the reply to ServerResponse and ends reading at
                         // once, without waiting for code 9.
-                        new ServerResponse(ProtocolInfo).Receive();
+                        new ServerResponse(ProtocolInfo).Read();
                         return;
                     case 9:
                         InputReader.b();
@@ -151,9 +151,9 @@ namespace Devart.Data.Oracle
                 }
             }
         }
-        public override void WriteExecute()
+        public override void Write()
         {
-            base.WriteExecute();
+            base.Write();
             if (this.data != null)
             {
                 // Each optional field is preceded by a presence boolean; for null data the length

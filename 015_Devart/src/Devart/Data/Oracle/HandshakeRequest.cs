@@ -11,29 +11,29 @@ namespace Devart.Data.Oracle
     {
         public HandshakeRequest(OracleNetSession session) : base(session)
         {
-            this.a(2);
+            this.SetFunctionCode(2);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public short GetResult()
         {
             return this.result;
         }
-        public override void ReadHandshake()
+        public override void Read()
         {
             bool flag = false;
             while (!flag)
             {
-                 switch (InputReader.m())
+                 switch (InputReader.ReadRawByte())
                 {
                     case 8:
-                        InputReader.b();
-                        this.result = (short)InputReader.f();
+                        InputReader.ReadSByte();
+                        this.result = (short)InputReader.ReadInt32();
                         break;
                     case 4:
-                        new ServerResponse(ProtocolInfo).Receive();
+                        new ServerResponse(ProtocolInfo).Read();
                         return;
                     case 9:
-                        ProtocolInfo.CommandContext.t();
+                        ProtocolInfo.CommandContext.ReadRemaining();
                         flag = true;
                         break;
                     default:
@@ -44,12 +44,12 @@ namespace Devart.Data.Oracle
                 }
             }
         }
-        public override void WriteHandshake()
+        public override void Write()
         {
-            base.WriteHandshake();
+            base.Write();
             // Body is a presence flag followed by a zero 32-bit value.
-            OutputWriter.a(true);
-            OutputWriter.a(0u);
+            OutputWriter.WriteBoolean(true);
+            OutputWriter.WriteUInt32(0u);
         }
 
         private short result;
@@ -206,27 +206,27 @@ namespace Devart.Data.Oracle
     {
         public VersionRequest(OracleNetSession session) : base(session)
         {
-            this.a(59);
+            this.SetFunctionCode(59);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public string GetServerVersion()
         {
             return this.serverVersion;
         }
-        public override void ReadVersionResponse()
+        public override void Read()
         {
             while (true)
             {
-                byte b = InputReader.m();
+                byte b = InputReader.ReadRawByte();
                 switch (b)
                 {
                     case 4:
-                        ProtocolInfo.CommandContext.t();
+                        ProtocolInfo.CommandContext.ReadRemaining();
                         return;
                     case 8:
                     {
-                        InputReader.a();
-                        byte[] versionBytes = InputReader.j();
+                        InputReader.ReadByte();
+                        byte[] versionBytes = InputReader.ReadBlob();
                         // The version bytes are decoded with the client national encoding, not the
                         // database charset.
                         this.serverVersion = ProtocolInfo.ClientNEncoding.GetString(versionBytes, 0, versionBytes.Length);
@@ -238,14 +238,14 @@ namespace Devart.Data.Oracle
                 }
             }
         }
-        public override void WriteVersionRequest()
+        public override void Write()
         {
-            base.WriteVersionRequest();
-            OutputWriter.a(true);
+            base.Write();
+            OutputWriter.WriteBoolean(true);
             // Requests up to 256 bytes for the version string, bracketed by presence flags.
-            OutputWriter.b(256);
-            OutputWriter.a(true);
-            OutputWriter.a(true);
+            OutputWriter.WriteInt32(256);
+            OutputWriter.WriteBoolean(true);
+            OutputWriter.WriteBoolean(true);
         }
 
         private string serverVersion;

@@ -18,12 +18,12 @@ namespace Devart.Data.Oracle
 		public override void Read()
 		{
 			base.Read();
-			errorNumber = InputReader.c();
-			int length = InputReader.c();
-			InputReader.c();
+			errorNumber = InputReader.ReadUInt16();
+			int length = InputReader.ReadUInt16();
+			InputReader.ReadUInt16();
 			if (errorNumber != 0 && length > 0)
 			{
-				byte[] text = InputReader.i();
+				byte[] text = InputReader.ReadChunkedBytes();
 				int end = 0;
 				while (end < text.Length && text[end] != 0)
 				{
@@ -37,7 +37,7 @@ namespace Devart.Data.Oracle
 					text[end] = 0;
 					end--;
 				}
-				message = ProtocolInfo.ClientNEncoding().GetString(text, 0, end + 1);
+				message = ProtocolInfo.ClientNEncoding.GetString(text, 0, end + 1);
 			}
 		}
 		public string GetMessage()

@@ -19,16 +19,16 @@ namespace Devart.Data.Oracle
 		{
 			if (this.GetKeepAlive())
 			{
-				a(82);
+				SetFunctionCode(82);
 			}
 			else
 			{
-				a(81);
+				SetFunctionCode(81);
 			}
 			// The base header has to go out before any field, because the server reads fields by
 			// position.
 			base.Write();
-			OracleHelper.MachineName();
+			_ = OracleHelper.MachineName;
 			byte[] passwordHash;
 			if (this.GetKeepAlive())
 			{
@@ -36,32 +36,32 @@ namespace Devart.Data.Oracle
 			}
 			else
 			{
-				passwordHash = bo.a(ProtocolInfo.ClientNEncoding(), this.TrimQuotes(this.GetDataSource()), this.GetUserName(), sessionKey);
+				passwordHash = bo.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.GetUserName(), sessionKey);
 			}
-			byte[] userBytes = ProtocolInfo.ClientNEncoding().GetBytes(this.GetDataSource());
+			byte[] userBytes = ProtocolInfo.ClientNEncoding.GetBytes(this.GetDataSource());
 			if (userBytes.Length == 0)
 			{
-				OutputWriter.b();
+				OutputWriter.WriteFalse();
 			}
 			else
 			{
-				OutputWriter.a();
+				OutputWriter.WriteTrue();
 			}
 			// Each string field is written as a presence marker followed by its length; the bytes
 			// themselves follow at the end in the same order.
-			OutputWriter.b(userBytes.Length);
+			OutputWriter.WriteInt32(userBytes.Length);
 			// With no hash, a marker and a zero length keep the field layout the same size.
 			if (passwordHash == null)
 			{
-				OutputWriter.b();
-				OutputWriter.b(0);
+				OutputWriter.WriteFalse();
+				OutputWriter.WriteInt32(0);
 			}
 			else
 			{
-				OutputWriter.a();
-				OutputWriter.b(passwordHash.Length);
+				OutputWriter.WriteTrue();
+				OutputWriter.WriteInt32(passwordHash.Length);
 			}
-			OutputWriter.b(0);
+			OutputWriter.WriteInt32(0);
 			OracleConnectMode oracleConnectMode = this.GetConnectMode();
 			byte privilegeFlag;
 			// SysDba maps to 8, SysOper to 16 and every other mode to 0 in this message;
@@ -78,77 +78,77 @@ namespace Devart.Data.Oracle
 					privilegeFlag = 0;
 					break;
 			}
-			OutputWriter.a((uint)privilegeFlag);
-			OutputWriter.b(0);
-			OutputWriter.a(false);
-			byte[] terminalBytes = ProtocolInfo.ClientNEncoding().GetBytes(OracleHelper.MachineName());
+			OutputWriter.WriteUInt32((uint)privilegeFlag);
+			OutputWriter.WriteInt32(0);
+			OutputWriter.WriteBoolean(false);
+			byte[] terminalBytes = ProtocolInfo.ClientNEncoding.GetBytes(OracleHelper.MachineName);
 			if (terminalBytes.Length == 0)
 			{
-				OutputWriter.b();
+				OutputWriter.WriteFalse();
 			}
 			else
 			{
-				OutputWriter.a();
+				OutputWriter.WriteTrue();
 			}
-			OutputWriter.b(terminalBytes.Length);
+			OutputWriter.WriteInt32(terminalBytes.Length);
 			// The machine field reuses the terminal bytes, so both carry the local machine name.
 			byte[] machineBytes = terminalBytes;
 			if (machineBytes.Length == 0)
 			{
-				OutputWriter.b();
+				OutputWriter.WriteFalse();
 			}
 			else
 			{
-				OutputWriter.a();
+				OutputWriter.WriteTrue();
 			}
-			OutputWriter.b(machineBytes.Length);
-			byte[] osUserBytes = ProtocolInfo.ClientNEncoding().GetBytes(OracleHelper.UserName());
+			OutputWriter.WriteInt32(machineBytes.Length);
+			byte[] osUserBytes = ProtocolInfo.ClientNEncoding.GetBytes(OracleHelper.UserName);
 			if (osUserBytes.Length == 0)
 			{
-				OutputWriter.b();
+				OutputWriter.WriteFalse();
 			}
 			else
 			{
-				OutputWriter.a();
+				OutputWriter.WriteTrue();
 			}
-			OutputWriter.b(osUserBytes.Length);
-			OutputWriter.b(4096);
-			byte[] processBytes = ProtocolInfo.ClientNEncoding().GetBytes(OracleHelper.ProcessThreadId());
+			OutputWriter.WriteInt32(osUserBytes.Length);
+			OutputWriter.WriteInt32(4096);
+			byte[] processBytes = ProtocolInfo.ClientNEncoding.GetBytes(OracleHelper.ProcessThreadId);
 			if (processBytes.Length == 0)
 			{
-				OutputWriter.b();
+				OutputWriter.WriteFalse();
 			}
 			else
 			{
-				OutputWriter.a();
+				OutputWriter.WriteTrue();
 			}
-			OutputWriter.b(processBytes.Length);
-			byte[] programBytes = ProtocolInfo.ClientNEncoding().GetBytes(OracleHelper.ApplicationName());
+			OutputWriter.WriteInt32(processBytes.Length);
+			byte[] programBytes = ProtocolInfo.ClientNEncoding.GetBytes(OracleHelper.ApplicationName);
 			if (programBytes.Length == 0)
 			{
-				OutputWriter.b();
+				OutputWriter.WriteFalse();
 			}
 			else
 			{
-				OutputWriter.a();
+				OutputWriter.WriteTrue();
 			}
-			OutputWriter.b(programBytes.Length);
-			OutputWriter.a((short)0);
-			OutputWriter.b(0);
-			OutputWriter.a(false);
-			OutputWriter.b(0);
-			OutputWriter.a(this.GetKeepAlive());
-			OutputWriter.b(16);
-			OutputWriter.a(this.GetKeepAlive());
+			OutputWriter.WriteInt32(programBytes.Length);
+			OutputWriter.WriteInt16((short)0);
+			OutputWriter.WriteInt32(0);
+			OutputWriter.WriteBoolean(false);
+			OutputWriter.WriteInt32(0);
+			OutputWriter.WriteBoolean(this.GetKeepAlive());
+			OutputWriter.WriteInt32(16);
+			OutputWriter.WriteBoolean(this.GetKeepAlive());
 			// The payloads must follow the order of the length fields written above, or the server
 			// will pair lengths with the wrong bytes.
-			OutputWriter.b(userBytes);
-			OutputWriter.b(passwordHash);
-			OutputWriter.b(terminalBytes);
-			OutputWriter.b(machineBytes);
-			OutputWriter.b(osUserBytes);
-			OutputWriter.b(processBytes);
-			OutputWriter.b(programBytes);
+			OutputWriter.WriteBytes(userBytes);
+			OutputWriter.WriteBytes(passwordHash);
+			OutputWriter.WriteBytes(terminalBytes);
+			OutputWriter.WriteBytes(machineBytes);
+			OutputWriter.WriteBytes(osUserBytes);
+			OutputWriter.WriteBytes(processBytes);
+			OutputWriter.WriteBytes(programBytes);
 		}
 		/// <summary>
 		/// Loops until the server sends a status (4) or a last info message; any other code raises
@@ -159,23 +159,23 @@ namespace Devart.Data.Oracle
 			bool sessionKeyReceived = false;
 			while (true)
 			{
-				byte code = InputReader.m();
+				byte code = InputReader.ReadRawByte();
 				switch (code)
 				{
 					case 4:
-						new ServerResponse(ProtocolInfo).Receive();
+						new ServerResponse(ProtocolInfo).Read();
 						return;
 					case 8:
 						if (this.GetKeepAlive())
 						{
-							InputReader.a();
+							InputReader.ReadByte();
 							// A second session key in one exchange is rejected.
 							if (sessionKeyReceived)
 							{
 								OracleHelper.ThrowUnknownError(1);
 							}
-							InputReader.c();
-							sessionKey = InputReader.b(16);
+							InputReader.ReadUInt16();
+							sessionKey = InputReader.ReadByteArray(16);
 							if (sessionKey == null)
 							{
 								OracleHelper.ThrowUnknownError(210);
@@ -195,7 +195,7 @@ namespace Devart.Data.Oracle
 						}
 						// More data after an info message means further responses follow in the
 						// same reply.
-						if (InputReader.l())
+						if (InputReader.ReadBoolean())
 						{
 							continue;
 						}

@@ -11,9 +11,9 @@ namespace Devart.Data.Oracle
         public OracleBindMessage(OracleNetSession session) : base(session)
         {
         }
-        public override void Send()
+        public override void Write()
         {
-            throw new Exception("OracleBind.Send() is depricated");
+            throw new Exception("OracleBind.Write() is depricated");
         }
         /// <summary>
         /// Maps the client type code in info.c to the wire type code and byte length, writes the
@@ -318,9 +318,9 @@ namespace Devart.Data.Oracle
             }
         }
 
-        public override void Receive()
+        public override void Read()
         {
-            throw new Exception("OracleBind.Receive() is depricated");
+            throw new Exception("OracleBind.Read() is depricated");
         }
 
         /// <summary>

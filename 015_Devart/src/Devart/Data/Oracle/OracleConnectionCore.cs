@@ -556,8 +556,8 @@ namespace Devart.Data.Oracle
       // which needs it.
       netSession.ApplyPacketHeader(new byte[] { 0, 2, 1, 1 });
       ServerInfoResponse serverInfo = new ServerInfoResponse(netSession);
-      serverInfo.WriteClientInfo();
-      serverInfo.ReadServerInfo();
+      serverInfo.Write();
+      serverInfo.Read();
       serverVersion = serverInfo.GetResponseVersion();
       this.netSession.ServerCharsetId = serverInfo.GetSessionFlags();
       this.netSession.ClientCharsetId = serverInfo.GetColumnOffset();
@@ -1455,8 +1455,8 @@ namespace Devart.Data.Oracle
     {
       this.CheckConnected();
       VersionRequest request = new VersionRequest(netSession);
-      request.WriteVersionRequest();
-      request.ReadVersionResponse();
+      request.Write();
+      request.Read();
       return request.GetServerVersion();
     }
     internal ushort ServerPort()
@@ -1549,8 +1549,8 @@ namespace Devart.Data.Oracle
           {
             netSession.CommandTimeout = timeout;
             CursorRequest request = new CursorRequest(cursor.Id, netSession);
-            request.Send();
-            request.Receive();
+            request.Write();
+            request.Read();
           }
           finally
           {
@@ -1572,8 +1572,8 @@ namespace Devart.Data.Oracle
             netSession.CommandTimeout = timeout;
             var request = new CursorRequest(cursor.Id, netSession);
             request.SetFunctionCode(20);
-            request.Send();
-            request.Receive();
+            request.Write();
+            request.Read();
           }
           finally
           {
@@ -1597,7 +1597,7 @@ namespace Devart.Data.Oracle
     {
       if(cursorsToClose.Count > 0)
       {
-        new ColumnIndexRequest(cursorsToClose, netSession).Send();
+        new ColumnIndexRequest(cursorsToClose, netSession).Write();
         cursorsToClose.Clear();
       }
     }

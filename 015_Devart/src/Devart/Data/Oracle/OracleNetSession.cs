@@ -988,8 +988,8 @@ namespace Devart.Data.Oracle
 			packetHeader[1] = header[1];
 			packetHeader[2] = header[2];
 			packetHeader[3] = header[3];
-			packetStream.CipherState.a(header);
-			packetStream.CipherWriter.a(header);
+			packetStream.CipherState.SetTypeFlags(header);
+			packetStream.CipherWriter.SetTypeFlags(header);
 		}
 		private void ConnectToAddress(string protocol, string host, int port, string sid, string serviceName, string instanceName, SshOptions sshOptions, SslOptions sslOptions, string connectionInfo, bool authOption)
 		{

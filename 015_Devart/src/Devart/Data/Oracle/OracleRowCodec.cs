@@ -141,9 +141,9 @@ namespace Devart.Data.Oracle
             this.cwj.WriteByte((byte)0);
         }
 
-        public override void FetchRow()
+        public override void Read()
         {
-            base.FetchRow();
+            base.Read();
             int sourceDataOffset = 0;
             int sourceIndicatorOffset = 0;
             int sourceLengthOffset = 0;
@@ -1283,7 +1283,7 @@ namespace Devart.Data.Oracle
             return false;
         }
 
-        public override void WriteRowValues()
+        public override void Write()
         {
             List<DeferredColumn> deferred = new List<DeferredColumn>();
             // This leading byte opens the row data and must come before any column.

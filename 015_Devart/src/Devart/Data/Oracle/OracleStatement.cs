@@ -703,8 +703,8 @@ namespace Devart.Data.Oracle
                             if (this.ddw == null)
                             {
                                 ExecuteRequest request = new ExecuteRequest(this.dee.a, null, this.ddu);
-                                request.Send();
-                                request.Receive();
+                                request.Write();
+                                request.Read();
                                 this.ddw = request.Columns();
                             }
                         }
@@ -930,8 +930,8 @@ namespace Devart.Data.Oracle
                     lock (this.ddu)
                     {
                         HandshakeRequest handshake = new HandshakeRequest(this.ddu);
-                        handshake.WriteHandshake();
-                        handshake.ReadHandshake();
+                        handshake.Write();
+                        handshake.Read();
                         this.dee.a = handshake.GetResult();
                     }
                 }

@@ -28,8 +28,8 @@ namespace Devart.Data.Oracle
     {
       this.packetType = 6;
       this.dataLength = 10;
-      this.reader = new PacketReader(netSession, (Packet) this);
-      this.writer = new PacketWriter(netSession, (Packet) this);
+      this.reader = new PacketReader(netSession, this);
+      this.writer = new PacketWriter(netSession, this);
     }
 
     public void WriteByte(byte value)

@@ -13,7 +13,7 @@ namespace Devart.Data.Oracle
       this.setupCode = setupCode;
       this.setupValue = setupValue;
       // Set before Write so that base.Write emits this message kind.
-      this.a(5);
+      this.SetFunctionCode(5);
     }
 
     /// <summary>
@@ -23,14 +23,14 @@ namespace Devart.Data.Oracle
     public override void Write()
     {
       base.Write();
-      OutputWriter.b((int)this.setupCode);
-      OutputWriter.b(this.setupValue);
+      OutputWriter.WriteInt32((int)this.setupCode);
+      OutputWriter.WriteInt32(this.setupValue);
     }
 
     /// <summary>
     /// Left empty so that no response is read or handled for this message.
     /// </summary>
-    public override void Finish()
+    public override void Read()
     {
     }
   }

@@ -7,9 +7,9 @@ namespace Devart.Data.Oracle
             // cwg starts at 1 and must still be 1 after the base read, or the reply is rejected.
             this.cwg = 1;
         }
-        public override void ReadServerInfo()
+        public override void Read()
         {
-			base.ReadServerInfo();
+			base.Read();
 			
 			if (this.cwg != 1)
 			{
@@ -18,27 +18,27 @@ namespace Devart.Data.Oracle
 			
             // responseVersion decides which trailing sections follow: 5 adds the block with the
             // column offset, 6 adds both charset byte arrays.
-            this.responseVersion = (byte)InputReader.b();
-            InputReader.b();
+            this.responseVersion = (byte)InputReader.ReadSByte();
+            InputReader.ReadSByte();
 			
-            InputReader.e(50);
-            this.sessionFlags = InputReader.c();
+            InputReader.ReadCString(50);
+            this.sessionFlags = InputReader.ReadUInt16();
 			
-            InputReader.a();
-            ushort num = InputReader.c();
+            InputReader.ReadByte();
+            ushort num = InputReader.ReadUInt16();
 			
             if (num > 0)
             {
                    // Each entry in this counted list occupies 5 bytes and is skipped unread.
-                   InputReader.a((int)num * 5);
+                   InputReader.ReadRaw((int)num * 5);
             }
 			
             if (this.responseVersion >= 5)
             {
-                ushort num2 = (ushort)(InputReader.a() << 8);
-                num2 |= (ushort)InputReader.a();
+                ushort num2 = (ushort)(InputReader.ReadByte() << 8);
+                num2 |= (ushort)InputReader.ReadByte();
 				
-                byte[] b = InputReader.d((int)num2);
+                byte[] b = InputReader.ReadFixedBytes((int)num2);
                 // The column offset sits at 9 plus the values of bytes 5 and 6 of the block, read
                 // big-endian from two bytes; e.g. b[5]=2, b[6]=3 puts it at indexes 14 and 15.
                 int num3 = (int)b[5] + (int)b[6] + 9;
@@ -46,16 +46,16 @@ namespace Devart.Data.Oracle
 				
                 if (this.responseVersion >= 6)
                 {
-                    ushort num4 = InputReader.a();
-					this.serverCharsetData = InputReader.d((int)num4);
-                    num4 = InputReader.a();
-					this.nationalCharsetData = InputReader.d((int)num4);
+                    ushort num4 = InputReader.ReadByte();
+					this.serverCharsetData = InputReader.ReadFixedBytes((int)num4);
+                    num4 = InputReader.ReadByte();
+					this.nationalCharsetData = InputReader.ReadFixedBytes((int)num4);
                 }
             }
         }
-        public override void WriteClientInfo()
+        public override void Write()
         {
-            base.WriteClientInfo();
+            base.Write();
             byte[] buffer = new byte[]
             {
                 6,
@@ -84,8 +84,8 @@ namespace Devart.Data.Oracle
 				 0
             };
             // Sends the fixed 7-byte sequence and then the NUL-terminated client name.
-            OutputWriter.d(buffer);
-            OutputWriter.d(bytes);
+            OutputWriter.WriteRawBytes(buffer);
+            OutputWriter.WriteRawBytes(bytes);
         }
         public byte GetResponseVersion()
         {

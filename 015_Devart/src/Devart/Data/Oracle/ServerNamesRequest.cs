@@ -7,7 +7,7 @@ namespace Devart.Data.Oracle
 	{
 		public ServerNamesRequest(short cursorId, string commandText, ushort position, OracleNetSession session) : base(session)
 		{
-			this.a(43);
+			this.SetFunctionCode(43);
 			this.commandText = commandText;
 			this.position = position;
 			this.cursorId = cursorId;
@@ -40,7 +40,7 @@ namespace Devart.Data.Oracle
 				switch (code)
 				{
 					case 4:
-						new ServerResponse(ProtocolInfo).Receive();
+						new ServerResponse(ProtocolInfo).Read();
 						return;
 					case 8:
 					{

@@ -31,37 +31,37 @@ namespace Devart.Data.Oracle
             this.throwOnNoData = false;
         }
 
-        public override void Receive()
+        public override void Read()
         {
             // Fields must be read in exact wire order; the unnamed reads skip fields this class
             // does not keep.
-            base.Receive();
-            this.handle = InputReader.e();
-            this.errorCode = InputReader.c();
-            InputReader.c();
-            InputReader.c();
-            this.reserved = InputReader.c();
-            this.sequence = InputReader.d();
-            this.position = InputReader.a();
-            InputReader.b();
-            InputReader.d();
-            InputReader.d();
-            InputReader.a();
-            this.flags = InputReader.a();
-            this.dataType = InputReader.o();
-            InputReader.f();
-            InputReader.a();
-            InputReader.a();
-            InputReader.c();
-            InputReader.e();
+            base.Read();
+            this.handle = InputReader.ReadUInt32();
+            this.errorCode = InputReader.ReadUInt16();
+            InputReader.ReadUInt16();
+            InputReader.ReadUInt16();
+            this.reserved = InputReader.ReadUInt16();
+            this.sequence = InputReader.ReadInt16();
+            this.position = InputReader.ReadByte();
+            InputReader.ReadSByte();
+            InputReader.ReadInt16();
+            InputReader.ReadInt16();
+            InputReader.ReadByte();
+            this.flags = InputReader.ReadByte();
+            this.dataType = InputReader.ReadDescriptor();
+            InputReader.ReadInt32();
+            InputReader.ReadByte();
+            InputReader.ReadByte();
+            InputReader.ReadUInt16();
+            InputReader.ReadUInt32();
             this.token = null;
             OracleError[] errors = null;
             // Protocol version 6 and later append a token, error positions, row numbers and
             // per-row error messages.
             if (this.ProtocolInfo.ProtocolVersion >= 6)
             {
-                this.token = InputReader.a(ref this.dataType);
-                int count = InputReader.c();
+                this.token = InputReader.ReadDescriptorInto(ref this.dataType);
+                int count = InputReader.ReadUInt16();
                 ushort[] positions = null;
                 if (count > 0)
                 {
@@ -70,65 +70,65 @@ namespace Devart.Data.Oracle
                     {
                         // A leading 254 marks a list ended by a 0 byte; entries beyond count are
                         // read and dropped. Without the marker, a single value is stored.
-                        if (InputReader.m() != 254)
+                        if (InputReader.ReadRawByte() != 254)
                         {
-                            positions[0] = InputReader.c();
+                            positions[0] = InputReader.ReadUInt16();
                         }
                         else
                         {
-                            InputReader.a();
-                            for (int i = 0; InputReader.m() != 0; i++)
+                            InputReader.ReadByte();
+                            for (int i = 0; InputReader.ReadRawByte() != 0; i++)
                             {
                                 if (i < count)
                                 {
-                                    positions[i] = InputReader.c();
+                                    positions[i] = InputReader.ReadUInt16();
                                 }
                                 else
                                 {
-                                    InputReader.c();
+                                    InputReader.ReadUInt16();
                                 }
                             }
-                            InputReader.a();
+                            InputReader.ReadByte();
                         }
                     }
                 }
-                count = InputReader.c();
+                count = InputReader.ReadUInt16();
                 int[] rowNumbers = null;
                 if (count > 0)
                 {
                     rowNumbers = new int[count];
-                    if (InputReader.m() != 254)
+                    if (InputReader.ReadRawByte() != 254)
                     {
-                        rowNumbers[0] = InputReader.c();
+                        rowNumbers[0] = InputReader.ReadUInt16();
                     }
                     else
                     {
-                        InputReader.a();
-                        for (int j = 0; InputReader.m() != 0; j++)
+                        InputReader.ReadByte();
+                        for (int j = 0; InputReader.ReadRawByte() != 0; j++)
                         {
                             if (j < count)
                             {
-                                rowNumbers[j] = InputReader.c();
+                                rowNumbers[j] = InputReader.ReadUInt16();
                             }
                             else
                             {
-                                InputReader.c();
+                                InputReader.ReadUInt16();
                             }
                         }
-                        InputReader.a();
+                        InputReader.ReadByte();
                     }
                 }
-                count = (int) InputReader.e();
+                count = (int) InputReader.ReadUInt32();
                 if (count > 0)
                 {
                     errors = new OracleError[count];
-                    InputReader.a();
+                    InputReader.ReadByte();
                     for (int k = 0; k < count; k++)
                     {
-                        byte[] messageBytes = InputReader.j();
+                        byte[] messageBytes = InputReader.ReadBlob();
                         string message = this.ProtocolInfo.ClientNEncoding.GetString(messageBytes, 0, messageBytes.Length);
-                        InputReader.a();
-                        InputReader.a();
+                        InputReader.ReadByte();
+                        InputReader.ReadByte();
                         int rowNumber = 0;
                         // rowNumber is 1-based, taken from the index, and is set only when a
                         // row-number entry exists. errorPosition is the index itself.
@@ -148,7 +148,7 @@ namespace Devart.Data.Oracle
             }
             if (this.errorCode != 0)
             {
-                byte[] textBytes = InputReader.i();
+                byte[] textBytes = InputReader.ReadChunkedBytes();
                 int end;
                 // Finds the first NUL, then strips trailing CR and LF bytes. The first byte is
                 // never trimmed, because the loop stops at end 0.
