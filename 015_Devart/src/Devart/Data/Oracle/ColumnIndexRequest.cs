@@ -8,8 +8,8 @@ namespace Devart.Data.Oracle
     /// </summary>
     internal class ColumnIndexRequest : OracleMessage
     {
-        private List<cc> items;
-        public ColumnIndexRequest(List<cc> items, OracleNetSession session) : base(session)
+        private List<CursorHandle> items;
+        public ColumnIndexRequest(List<CursorHandle> items, OracleNetSession session) : base(session)
         {
             this.cwg = 17;
             this.SetFunctionCode(105);
@@ -23,7 +23,7 @@ namespace Devart.Data.Oracle
             OutputWriter.b(this.items.Count);
             for (int i = 0; i < this.items.Count; i++)
             {
-                OutputWriter.b((int) this.items[i].a);
+                OutputWriter.b((int) this.items[i].Id);
             }
         }
     }

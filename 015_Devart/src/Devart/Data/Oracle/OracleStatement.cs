@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle
         public OracleStatement(IConnectionInfo connection)
             : base(connection)
         {
-            this.dee = new cc(0);
+            this.dee = new CursorHandle(0);
             // Hex digits used by EscapeNationalString.
             this.y = new char[]
             {
@@ -48,7 +48,7 @@ namespace Devart.Data.Oracle
         internal OracleStatement(IConnectionInfo connection, short cursor, ushort functionCode, c8 state)
             : this(connection)
         {
-            this.dee = new cc(cursor);
+            this.dee = new CursorHandle(cursor);
             this.def = functionCode;
             this.w = state;
         }
@@ -71,7 +71,7 @@ namespace Devart.Data.Oracle
                 this.ddz = null;
                 this.ddw = null;
                 this.w = c8.a;
-                this.dee = new cc(0);
+                this.dee = new CursorHandle(0);
             }
         }
 
@@ -668,7 +668,7 @@ namespace Devart.Data.Oracle
                             ushort cursorPosition = 1;
                             do
                             {
-                                ServerNamesRequest request = new ServerNamesRequest(this.dee.a, "", cursorPosition, this.ddu);
+                                ServerNamesRequest request = new ServerNamesRequest(this.dee.Id, "", cursorPosition, this.ddu);
                                 request.Write();
                                 request.Read();
                                 BindParameterInfo[] names = request.GetNames();
@@ -702,7 +702,7 @@ namespace Devart.Data.Oracle
                             // result, are kept and not re-described.
                             if (this.ddw == null)
                             {
-                                ExecuteRequest request = new ExecuteRequest(this.dee.a, null, this.ddu);
+                                ExecuteRequest request = new ExecuteRequest(this.dee.Id, null, this.ddu);
                                 request.Write();
                                 request.Read();
                                 this.ddw = request.Columns();
@@ -767,17 +767,17 @@ namespace Devart.Data.Oracle
                     catch (OracleException)
                     {
                         // A server error marks the cursor with d.
-                        this.dee.d = true;
+                        this.dee.IsInvalid = true;
                         throw;
                     }
                     finally
                     {
                         // The cursor handle is taken from the reply even on failure. A non-zero
                         // handle remembers this SQL text so later executes can skip resending it.
-                        this.dee.a = request.r();
-                        if (this.dee.a != 0)
+                        this.dee.Id = request.r();
+                        if (this.dee.Id != 0)
                         {
-                            this.dee.e = this.r;
+                            this.dee.SqlText = this.r;
                             this.def = request.m();
                         }
                     }
@@ -853,7 +853,7 @@ namespace Devart.Data.Oracle
             if (!onlyOraCmd && (this.dec != BindKind.b || this.UseQueryRequest()))
             {
                 // With no cursor yet, a pending cursor is taken from the connection.
-                if (this.dee.a == 0)
+                if (this.dee.Id == 0)
                 {
                     lock (this.ddu)
                         this.dee = this.ddv.TakePendingCursor();
@@ -883,7 +883,7 @@ namespace Devart.Data.Oracle
                     uint passFlags = flags | 32U;
                     // Statement bytes and flag 1 are sent for every query, and for other kinds
                     // only when the cursor last ran different text.
-                    if (this.dec == BindKind.b || this.dee.e != this.r)
+                    if (this.dec == BindKind.b || this.dee.SqlText != this.r)
                     {
                         passFlags |= 1U;
                         statementBytes = this.dek;
@@ -893,14 +893,14 @@ namespace Devart.Data.Oracle
                     // another type is replaced by an ExecuteQueryRequest.
                     if (!(request is ExecuteQueryRequest))
                     {
-                        this.v = new ExecuteQueryRequest(this.dee.a, this.dec, this.ded, passFlags, statementBytes, this.ddi, this.ddz, this.ddj, this.ddk, (BindParameterInfo[])null, this.dea, this.deb, false, this.ddq, this.ddu);
+                        this.v = new ExecuteQueryRequest(this.dee.Id, this.dec, this.ded, passFlags, statementBytes, this.ddi, this.ddz, this.ddj, this.ddk, (BindParameterInfo[])null, this.dea, this.deb, false, this.ddq, this.ddu);
                         request = this.v;
                     }
                     else
                     {
                         request.a(passFlags);
                         request.a(statementBytes);
-                        request.a((List<cc>)null);
+                        request.a((List<CursorHandle>)null);
                         request.a(this.ddi);
                         request.b((BindParameterInfo[])null);
                         request.b(this.ddj);
@@ -925,19 +925,19 @@ namespace Devart.Data.Oracle
                 // Older protocol path: the pending cursor is cleared and, when needed, a cursor is
                 // opened with a handshake before the execute.
                 this.ddv.ClearPendingCursor();
-                if (this.dee.a == 0 && this.dec == BindKind.b | onlyOraCmd)
+                if (this.dee.Id == 0 && this.dec == BindKind.b | onlyOraCmd)
                 {
                     lock (this.ddu)
                     {
                         HandshakeRequest handshake = new HandshakeRequest(this.ddu);
                         handshake.Write();
                         handshake.Read();
-                        this.dee.a = handshake.GetResult();
+                        this.dee.Id = handshake.GetResult();
                     }
                 }
 
                 byte[] statementBytes = null;
-                if (this.dee.e != this.r)
+                if (this.dee.SqlText != this.r)
                 {
                     flags |= 1U;
                     statementBytes = this.dek;
@@ -949,14 +949,14 @@ namespace Devart.Data.Oracle
                     requestFlags |= 64U;
                 if (request == null)
                 {
-                    this.v = new ExecuteRequestBase(this.dee.a, this.dec, this.ded, requestFlags, statementBytes, this.ddi, this.ddz, this.ddj, this.ddk, this.ddw, this.dea, this.deb, false, this.ddq, this.ddu);
+                    this.v = new ExecuteRequestBase(this.dee.Id, this.dec, this.ded, requestFlags, statementBytes, this.ddi, this.ddz, this.ddj, this.ddk, this.ddw, this.dea, this.deb, false, this.ddq, this.ddu);
                     request = this.v;
                 }
                 else
                 {
                     request.a(requestFlags);
                     request.a(statementBytes);
-                    request.a((List<cc>)null);
+                    request.a((List<CursorHandle>)null);
                     request.a(this.ddi);
                     request.b(this.ddw);
                     request.b(this.ddj);
@@ -1048,7 +1048,7 @@ namespace Devart.Data.Oracle
                     // instead of request.x().
                     if (request.q() && this.ddq == 0)
                     {
-                        ProtocolSetupMessage message = new ProtocolSetupMessage(this.dee.a, request.i(), this.ddu);
+                        ProtocolSetupMessage message = new ProtocolSetupMessage(this.dee.Id, request.i(), this.ddu);
                         message.a(5);
                         message.Write();
                     }
@@ -1079,16 +1079,16 @@ namespace Devart.Data.Oracle
             {
                 // A new request carries no statement text or binds, only flag 64 and the defines.
                 if (this.dec == BindKind.b && this.UseQueryRequest())
-                    this.v = new ExecuteQueryRequest(this.dee.a, this.dec, this.ded, 64U, (byte[])null, (BindParameterInfo[])null, (int[])null, this.ddj, this.ddk, this.ddw, this.dea, this.deb, true, this.ddq, this.ddu);
+                    this.v = new ExecuteQueryRequest(this.dee.Id, this.dec, this.ded, 64U, (byte[])null, (BindParameterInfo[])null, (int[])null, this.ddj, this.ddk, this.ddw, this.dea, this.deb, true, this.ddq, this.ddu);
                 else
-                    this.v = new ExecuteRequestBase(this.dee.a, this.dec, this.ded, 64U, (byte[])null, (BindParameterInfo[])null, (int[])null, this.ddj, this.ddk, this.ddw, this.dea, this.deb, true, this.ddq, this.ddu);
+                    this.v = new ExecuteRequestBase(this.dee.Id, this.dec, this.ded, 64U, (byte[])null, (BindParameterInfo[])null, (int[])null, this.ddj, this.ddk, this.ddw, this.dea, this.deb, true, this.ddq, this.ddu);
                 request = this.v;
             }
             else
             {
                 request.a(64U);
                 request.a((byte[])null);
-                request.a((List<cc>)null);
+                request.a((List<CursorHandle>)null);
                 request.a((BindParameterInfo[])null);
                 request.b(this.ddw);
                 request.b(this.ddj);
@@ -1143,7 +1143,7 @@ namespace Devart.Data.Oracle
 
         public override bool HasNoCursor()
         {
-            return this.dee.a == 0;
+            return this.dee.Id == 0;
         }
 
         public override int GetUpdateCount()
@@ -1197,7 +1197,7 @@ namespace Devart.Data.Oracle
 
         public short GetCursorHandle()
         {
-            return this.dee.a;
+            return this.dee.Id;
         }
 
         /// <summary>
