@@ -10,37 +10,37 @@ namespace Devart.Common.Entity
         /// Each override does nothing and does not descend into child nodes. A subclass that needs
         /// child nodes visited has to walk them itself.
         /// </summary>
-        public override void Visit(LockHint lockHint) { }
+        public override void VisitIdentifier(LockHint lockHint) { }
 
-        public override void Visit(Wildcard wildcard) { }
+        public override void VisitColumnName(Wildcard wildcard) { }
 
         public override void VisitTable(DbTableAction table) { }
 
-        public override void Visit(ColumnReference column) { }
+        public override void VisitDropTable(ColumnReference column) { }
 
-        public override void Visit(EmptyStatement statement) { }
+        public override void VisitRenameTable(EmptyStatement statement) { }
 
-        public override void Visit(LabelNode label) { }
+        public override void VisitMoveTable(LabelNode label) { }
 
         public override void VisitTableColumn(DbEmptyAction column) { }
 
         public override void VisitViewColumn(DbActionNode column) { }
 
-        public override void Visit(CheckConstraintInfo constraint) { }
+        public override void VisitDropColumn(CheckConstraintInfo constraint) { }
 
-        public override void Visit(UniqueConstraintInfo constraint) { }
+        public override void VisitRenameColumn(UniqueConstraintInfo constraint) { }
 
         public override void VisitPrimaryKey(DbVariableAction key) { }
 
-        public override void Visit(ViewReference view) { }
+        public override void VisitDropConstraint(ViewReference view) { }
 
         public override void VisitForeignKey(DbForeignKeyAction key) { }
 
-        public override void Visit(SelectList selectList) { }
+        public override void VisitDropNamedConstraint(SelectList selectList) { }
 
         public override void VisitIndex(IndexDefinition index) { }
 
-        public override void Visit(IndexDescriptor index) { }
+        public override void VisitDropIndex(IndexDescriptor index) { }
 
         public override void VisitProcedure(ProcedureDefinition procedure) { }
 
@@ -48,11 +48,11 @@ namespace Devart.Common.Entity
 
         public override void VisitPackage(PackageDefinition package) { }
 
-        public override void Visit(NegatedPredicate predicate) { }
+        public override void VisitDropSequence(NegatedPredicate predicate) { }
 
         public override void VisitTrigger(TriggerDefinition trigger) { }
 
-        public override void Visit(LimitClause limit) { }
+        public override void VisitDropTrigger(LimitClause limit) { }
 
         public override void VisitSynonym(SynonymDefinition synonym) { }
 

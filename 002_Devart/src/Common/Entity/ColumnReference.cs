@@ -31,7 +31,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public override void Execute(SchemaVisitor __paramVisitor)
 		{
-			__paramVisitor.a(this);
+			__paramVisitor.VisitDropTable(this);
 		}
 
 		#endregion Overrides
@@ -57,7 +57,7 @@ namespace Devart.Common.Entity
 		/// Explicit interface members let generic name handling read name, schema and qualifier
 		/// without knowing the concrete node type.
 		/// </summary>
-		string INamedReference.a()
+		string INamedReference.GetName()
 		{
 			return Name();
 		}
@@ -72,7 +72,7 @@ namespace Devart.Common.Entity
 			return px;
 		}
 
-		string INamedReference.b()
+		string INamedReference.GetSchemaName()
 		{
 			return Schema();
 		}
@@ -87,7 +87,7 @@ namespace Devart.Common.Entity
 			return py;
 		}
 
-		string INamedReference.c()
+		string INamedReference.GetObjectName()
 		{
 			return Qualifier();
 		}

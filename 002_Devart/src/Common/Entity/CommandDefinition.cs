@@ -5,7 +5,7 @@ namespace Devart.Common.Entity
     /// </summary>
     internal abstract class CommandDefinition
 	{
-		public abstract ReturnMode GetCommandKind();
+		public abstract ReturnMode Kind { get; }
 		public virtual bool IsReadOnly
 		{
 			get

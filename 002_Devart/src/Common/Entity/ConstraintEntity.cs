@@ -130,22 +130,22 @@ namespace Devart.Common.Entity
             return this.GetName();
         }
         
-        string INamedReference.GetTitle()
+        string INamedReference.GetSchemaName()
         {
             return this.GetTitle();
         }
         
-        void INamedReference.SetTitle(string value)
+        void INamedReference.SetSchemaName(string value)
         {
             this.SetTitle(value);
         }
         
-        string INamedReference.GetCaption()
+        string INamedReference.GetObjectName()
         {
             return this.GetCaption();
         }
         
-        void INamedReference.SetCaption(string value)
+        void INamedReference.SetObjectName(string value)
         {
             this.SetCaption(value);
         }

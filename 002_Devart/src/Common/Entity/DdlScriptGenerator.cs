@@ -1049,9 +1049,9 @@ namespace Devart.Common.Entity
 		{
 			string schemaQualifier, schemaName, tableName;
 			string schemaTableName = GetSchemaAndTableName(entitySet, out schemaQualifier, out schemaName, out tableName);
-			operation.a(schemaQualifier);
-			operation.b(schemaName);
-			operation.c(tableName);
+			operation.SetName(schemaQualifier);
+			operation.SetSchemaName(schemaName);
+			operation.SetObjectName(tableName);
 			return schemaTableName;
 		}
 

@@ -2,7 +2,7 @@ namespace Devart.Common.Entity
 {
     /// <summary>
     /// Delete statement with a binding and a target. It reports no result and does not override
-    /// HasCondition.
+    /// IsReadOnly.
     /// </summary>
     internal class DeleteStatement : SqlContextBase
     {

@@ -14,7 +14,6 @@ namespace Devart.Common.Entity
   /// <summary>
   /// Represents a DbDataReader with an additional mappings of column types.
   /// </summary>
-  [DefaultMember("Item")]
   internal abstract class MappedDataReaderBase : DbDataReader
   {
     /// <summary>

@@ -293,7 +293,7 @@ internal static class FunctionNames
 }
 internal interface ISqlNode
 {
-	void WriteSelectHead(IndentedSqlWriter writer, IMetadataContext context);
+	void WriteTo(IndentedSqlWriter writer, IMetadataContext context);
 }
 internal static class ProviderMethodNames
 {
@@ -722,7 +722,7 @@ internal class IndexDescriptor : NamedObject, INamedReference
 	/// </summary>
 	public override void Execute(SchemaVisitor visitor)
 	{
-		visitor.VisitIndexReference(this);
+		visitor.VisitDropIndex(this);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -829,14 +829,14 @@ namespace Devart.Data.Oracle.Entity
 {
 /// <summary>
 /// The base constructor sets ActionKind.Index, so this type reports the index kind and Execute
-/// still goes to VisitIndexReference.
+/// goes to VisitDropIndex.
 /// </summary>
-internal class OracleDbActionBase : IndexDescriptor
+internal class OracleIndexDescriptor : IndexDescriptor
 {
 	private bool isForced;
 	private string extraClause;
 
-	public OracleDbActionBase()
+	public OracleIndexDescriptor()
 	{
 	}
 
@@ -895,7 +895,7 @@ internal class CheckConstraintInfo : NamedObject
 
 	public override void Execute(SchemaVisitor visitor)
 	{
-		visitor.VisitCheckConstraint(this);
+		visitor.VisitDropColumn(this);
 	}
 }
 internal class UniqueConstraintInfo : ColumnBase
@@ -930,7 +930,7 @@ internal class UniqueConstraintInfo : ColumnBase
 
 	public override void Execute(SchemaVisitor visitor)
 	{
-		visitor.VisitUniqueConstraint(this);
+		visitor.VisitRenameColumn(this);
 	}
 }
 }

@@ -67,7 +67,7 @@ namespace Devart.Common.Entity
 					{
 						// Unless the host asks for the latest version, the first match wins;
 						// otherwise the highest loaded version is chosen.
-						if (HostDetector.Current() != EfVersionKind.Latest)
+						if (HostDetector.Current != EfVersionKind.Latest)
 						{
 							return name;
 						}

@@ -16,6 +16,6 @@ namespace Devart.Common.Entity
     public PrimitiveKind PrimitiveTypeKind { get; set; }
     PrimitiveKind ColumnMapping.PrimitiveTypeKind { get { return PrimitiveTypeKind; } }
     public int DatabaseSpecificType { get; set; }
-    int ColumnMapping.DatabaseSpecificType { get { return DatabaseSpecificType; } }
+    int ColumnMapping.DatabaseSpecificType { get { return DatabaseSpecificType; } set { DatabaseSpecificType = value; } }
   }
 }

@@ -29,7 +29,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public override void Execute(SchemaVisitor __paramVisitor)
 		{
-			__paramVisitor.a(this);
+			__paramVisitor.VisitIdentifier(this);
 		}
 
 		#endregion Overrides

@@ -46,7 +46,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public override void Execute(SchemaVisitor __paramVisitor)
 		{
-			__paramVisitor.a(this);
+			__paramVisitor.VisitDropSequence(this);
 		}
 
 		#endregion Overrides

@@ -33,14 +33,14 @@ namespace Devart.Common.Entity
             this.Initialize(version);
             if (ComponentRegistry.SqlDialect().HideVersion())
             {
-                return this.GetProviderName();
+                return this.GetProviderName;
             }
             return this.FormatVersion(version);
         }
 
         protected abstract string FormatVersion(Version version);
 
-        protected abstract string GetProviderName();
+        protected abstract string GetProviderName { get; }
 
         public Version Version
         {

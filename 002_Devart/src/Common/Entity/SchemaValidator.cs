@@ -98,6 +98,64 @@ namespace Devart.Common.Entity
     {
     }
 
+    /// <summary>
+    /// Drops, moves and resets name no new object, so they carry nothing to check; renames check
+    /// the new name as SqlStatementGenerator writes it.
+    /// </summary>
+    public override void VisitIdentifier(LockHint action)
+    {
+    }
+
+    public override void VisitColumnName(Wildcard action)
+    {
+    }
+
+    public override void VisitDropTable(ColumnReference action)
+    {
+    }
+
+    public override void VisitRenameTable(EmptyStatement action)
+    {
+      ValidateName(action.GetDataType());
+    }
+
+    public override void VisitMoveTable(LabelNode action)
+    {
+    }
+
+    public override void VisitRenameColumn(UniqueConstraintInfo action)
+    {
+      ValidateName(action.GetDataType());
+    }
+
+    public override void VisitDropColumn(CheckConstraintInfo action)
+    {
+    }
+
+    public override void VisitDropConstraint(ViewReference action)
+    {
+    }
+
+    public override void VisitDropIndex(IndexDescriptor action)
+    {
+    }
+
+    public override void VisitResetTable(AliasNode action)
+    {
+    }
+
+    public override void VisitDropNamedConstraint(SelectList action)
+    {
+    }
+
+    public override void VisitDropSequence(NegatedPredicate action)
+    {
+    }
+
+    public override void VisitDropTrigger(LimitClause action)
+    {
+    }
+
     public override void VisitKey(KeyDefinition action)
     {
       // The comment text is checked against the table name limit.

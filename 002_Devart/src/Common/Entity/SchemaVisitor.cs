@@ -21,6 +21,19 @@ namespace Devart.Common.Entity
     public abstract void VisitKey(KeyDefinition action);
     public abstract void VisitPartitionedIndex(PartitionedIndexDefinition action);
     public abstract void VisitUniqueKey(UniqueKeyDefinition action);
+    public abstract void VisitIdentifier(LockHint action);
+    public abstract void VisitColumnName(Wildcard action);
+    public abstract void VisitDropTable(ColumnReference action);
+    public abstract void VisitRenameTable(EmptyStatement action);
+    public abstract void VisitMoveTable(LabelNode action);
+    public abstract void VisitRenameColumn(UniqueConstraintInfo action);
+    public abstract void VisitDropColumn(CheckConstraintInfo action);
+    public abstract void VisitDropConstraint(ViewReference action);
+    public abstract void VisitDropIndex(IndexDescriptor action);
+    public abstract void VisitResetTable(AliasNode action);
+    public abstract void VisitDropNamedConstraint(SelectList action);
+    public abstract void VisitDropSequence(NegatedPredicate action);
+    public abstract void VisitDropTrigger(LimitClause action);
 
     protected SchemaVisitor()
     {

@@ -31,7 +31,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public override void Execute(SchemaVisitor __paramVisitor)
 		{
-			__paramVisitor.a(this);
+			__paramVisitor.VisitDropNamedConstraint(this);
 		}
 
 		#endregion Overrides
@@ -60,7 +60,7 @@ namespace Devart.Common.Entity
 		/// Only name and schema are mapped here; Qualifier has no explicit INamedReference member
 		/// in this class.
 		/// </summary>
-		string INamedReference.a()
+		string INamedReference.GetName()
 		{
 			return Name();
 		}
@@ -75,7 +75,7 @@ namespace Devart.Common.Entity
 			return qh;
 		}
 
-		string INamedReference.b()
+		string INamedReference.GetSchemaName()
 		{
 			return Schema();
 		}

@@ -57,7 +57,7 @@ namespace Devart.Common.Entity
         /// <summary>
         /// Only a non-null filter counts as a condition.
         /// </summary>
-        public override bool HasCondition
+        public override bool IsReadOnly
         {
             get
             {

@@ -170,7 +170,7 @@ namespace Devart.Common.Entity
     /// Through ISqlNode, a nested statement writes itself in full. This is not the protected hook
     /// of the same name.
     /// </summary>
-    void ISqlNode.WriteSelectHead(IndentedSqlWriter writer, IMetadataContext context)
+    void ISqlNode.WriteTo(IndentedSqlWriter writer, IMetadataContext context)
     {
       WriteSelect(writer, context);
     }

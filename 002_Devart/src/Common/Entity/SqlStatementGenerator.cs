@@ -41,7 +41,7 @@ namespace Devart.Common.Entity
 
     public override void VisitColumnName(Wildcard action)
     {
-      this.WriteAddWithName(action.GetObjectName());
+      this.WriteAddWithName(action.GetSource());
       this.EndStatement();
     }
 
@@ -87,19 +87,19 @@ namespace Devart.Common.Entity
 
     public override void VisitRenameColumn(UniqueConstraintInfo action)
     {
-      this.WriteAlterTable(action.GetTableName());
+      this.WriteAlterTable(action.GetExpression());
       this.Writer().Append("RENAME COLUMN ");
-      this.Writer().Append(action.GetOldName());
+      this.Writer().Append(action.Label());
       this.Writer().Append(" TO ");
-      this.Writer().Append(action.GetNewName());
+      this.Writer().Append(action.GetDataType());
       this.EndStatement();
     }
 
     public override void VisitDropColumn(CheckConstraintInfo action)
     {
-      this.WriteAlterTable(action.GetTableName());
+      this.WriteAlterTable(action.GetSource());
       this.Writer().Append(this.GetRenameKeyword());
-      this.Writer().Append(action.GetColumnName());
+      this.Writer().Append(action.GetCaption());
       this.EndStatement();
     }
 
@@ -330,9 +330,9 @@ namespace Devart.Common.Entity
 
     protected virtual void WriteRenameTable(EmptyStatement action)
     {
-      this.WriteAlterTable(action.GetTableName());
+      this.WriteAlterTable(action.GetExpression());
       this.Writer().Append(" RENAME TO ");
-      this.Writer().Append(action.GetNewName());
+      this.Writer().Append(action.GetDataType());
     }
 
     protected virtual void WriteDropTable(ColumnReference action)
@@ -551,7 +551,7 @@ namespace Devart.Common.Entity
     protected virtual void WriteDropIndex(IndexDescriptor action)
     {
       this.Writer().Append("DROP INDEX ");
-      this.Writer().Append(action.GetIndexName());
+      this.Writer().Append(action.FirstName());
     }
 
     protected virtual void WriteResetTable(AliasNode action)

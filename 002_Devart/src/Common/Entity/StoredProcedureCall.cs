@@ -49,10 +49,10 @@ namespace Devart.Common.Entity
         }
 
         /// <summary>
-        /// Here HasCondition only reports whether an arguments expression is present. It is not a
+        /// Here IsReadOnly only reports whether an arguments expression is present. It is not a
         /// filter.
         /// </summary>
-        public override bool HasCondition
+        public override bool IsReadOnly
         {
             get
             {

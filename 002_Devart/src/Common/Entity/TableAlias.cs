@@ -44,7 +44,7 @@ namespace Devart.Common.Entity
       set { this.isExcluded = value; }
     }
 
-    public void WriteSelectHead(IndentedSqlWriter writer, IMetadataContext context)
+    public void WriteTo(IndentedSqlWriter writer, IMetadataContext context)
     {
       // The rename happens once, at the first write, so later writes emit the same alias.
       if (this.NeedsRename)

@@ -74,7 +74,7 @@ namespace Devart.Common.Entity
         /// The statement is conditional only when Condition is non-null. With no condition, every
         /// row of the target is affected.
         /// </summary>
-        public override bool HasCondition
+        public override bool IsReadOnly
         {
             get
             {

@@ -22,9 +22,9 @@ namespace Devart.Common.Entity
 		{
 			return this.valueType;
 		}
-		PrimitiveKind ColumnMapping.GetValueType()
+		PrimitiveKind ColumnMapping.PrimitiveTypeKind
 		{
-			return this.GetValueType();
+			get { return this.GetValueType(); }
 		}
 		public void SetValueType(PrimitiveKind value)
 		{
@@ -34,9 +34,10 @@ namespace Devart.Common.Entity
 		{
 			return this.flags;
 		}
-		int ColumnMapping.GetFlags()
+		int ColumnMapping.DatabaseSpecificType
 		{
-			return this.GetFlags();
+			get { return this.GetFlags(); }
+			set { this.SetFlags(value); }
 		}
 		public void SetFlags(int value)
 		{

@@ -30,7 +30,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public override void Execute(SchemaVisitor __paramVisitor)
 		{
-			__paramVisitor.a(this);
+			__paramVisitor.VisitDropConstraint(this);
 		}
 
 		#endregion Overrides
@@ -46,7 +46,7 @@ namespace Devart.Common.Entity
 		/// Explicit members expose name, schema and qualifier through INamedReference so callers
 		/// can treat every named node alike.
 		/// </summary>
-		string INamedReference.a()
+		string INamedReference.GetName()
 		{
 			return Name();
 		}
@@ -61,7 +61,7 @@ namespace Devart.Common.Entity
 			return qc;
 		}
 
-		string INamedReference.b()
+		string INamedReference.GetSchemaName()
 		{
 			return Schema();
 		}
@@ -76,7 +76,7 @@ namespace Devart.Common.Entity
 			return qd;
 		}
 
-		string INamedReference.c()
+		string INamedReference.GetObjectName()
 		{
 			return Qualifier();
 		}

@@ -47,10 +47,10 @@ namespace Devart.Data.Oracle.Entity
         // throws.
         switch (connectionInfo.ServerType)
         {
-          case OracleServerType.ORACLE_NORMAL_SERVER:
+          case OracleServerType.Oracle:
             command.CommandText = Resources.SqlSystemPrivileges;
             break;
-          case OracleServerType.ORACLE_TIMESTEN_SERVER:
+          case OracleServerType.TimesTen:
             command.CommandText = Resources.TTSqlSystemPrivileges;
             break;
           default:
@@ -85,10 +85,10 @@ namespace Devart.Data.Oracle.Entity
       {
         switch (connectionInfo.ServerType)
         {
-          case OracleServerType.ORACLE_NORMAL_SERVER:
+          case OracleServerType.Oracle:
             command.CommandText = Resources.SqlGrants;
             break;
-          case OracleServerType.ORACLE_TIMESTEN_SERVER:
+          case OracleServerType.TimesTen:
             command.CommandText = Resources.TTSqlGrants;
             break;
           default:

@@ -39,7 +39,7 @@ namespace Devart.Data.Oracle.Entity
         OracleStoreType usage = (OracleStoreType)type.DatabaseSpecificType;
         // National or unknown store types on the escape expression get their type replaced before
         // the escape is written. This changes the shared expression node, not a copy.
-        if (usage == OracleStoreType.nstring || usage == OracleStoreType.nchar || usage == OracleStoreType.ntext || usage == OracleStoreType.Unknown)
+        if (usage == OracleStoreType.NVarChar || usage == OracleStoreType.NChar || usage == OracleStoreType.NClob || usage == OracleStoreType.Unknown)
           type.DatabaseSpecificType = 28;
       }
       base.AppendEscape(expression);
@@ -115,7 +115,7 @@ namespace Devart.Data.Oracle.Entity
 }
 namespace Devart.Common.Entity
 {
-  using Devart.Data.Oracle;
+  using global::Devart.Data.Oracle;
 
   using System;
   using System.Collections.Generic;

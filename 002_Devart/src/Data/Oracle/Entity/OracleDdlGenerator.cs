@@ -142,9 +142,9 @@ namespace Devart.Data.Oracle.Entity
       WriteCheckConstraint(oraColumn, true);
     }
 
-    protected override bool SupportsInlineCheck
+    protected override bool SupportsInlineCheck()
     {
-      get { return true; }
+      return true;
     }
 
     protected override string GetAddColumnKeyword()
@@ -267,9 +267,9 @@ namespace Devart.Data.Oracle.Entity
 
     protected override void WriteInlinePrimaryKey(IndexEntity action)
     {
-      // The label is cleared for the Devart server type, so the inline key is written without a
+      // The label is cleared for TimesTen, so the inline key is written without a
       // name.
-      if (ServerVersion.ServerType == OracleServerType.Devart)
+      if (ServerVersion.ServerType == OracleServerType.TimesTen)
         action.SetLabel(null);
       base.WriteInlinePrimaryKey(action);
     }
@@ -380,7 +380,7 @@ namespace Devart.Data.Oracle.Entity
     {
       OracleIndexDescriptor dependentIndex = (OracleIndexDescriptor)action;
       // Same by-column matching as the constraint drop, but over ALL_IND_COLUMNS.
-      if (!OracleEntityProviderConfig.Instance.CodeFirstOptions.DropConstraintsByColumns || dependentIndex.ColumnNames == null || dependentIndex.ColumnNames.Count == 0)
+      if (!OracleEntityProviderConfig.Instance.CodeFirstOptions.DropConstraintsByColumns || dependentIndex.Names() == null || dependentIndex.Names().Count == 0)
       {
         base.VisitDropIndex(dependentIndex);
         return;
@@ -394,28 +394,28 @@ namespace Devart.Data.Oracle.Entity
       Writer.Append("    SELECT INDEX_OWNER, INDEX_NAME\n");
       Writer.Append("      FROM SYS.ALL_IND_COLUMNS\n");
       Writer.Append("    WHERE TABLE_OWNER = ");
-      if (!string.IsNullOrEmpty(dependentIndex.SchemaName))
+      if (!string.IsNullOrEmpty(dependentIndex.SecondName()))
       {
         Writer.Append("'");
-        Writer.Append(EscapeLiteral(dependentIndex.SchemaName));
+        Writer.Append(EscapeLiteral(dependentIndex.SecondName()));
         Writer.Append("'");
       }
       else
         Writer.Append("SYS_CONTEXT('USERENV', 'CURRENT_SCHEMA')");
       Writer.Append(" AND TABLE_NAME = '");
-      Writer.Append(EscapeLiteral(dependentIndex.TableName));
+      Writer.Append(EscapeLiteral(dependentIndex.ThirdName()));
       Writer.Append("'");
-      if (dependentIndex.ColumnNames.Count == 1)
+      if (dependentIndex.Names().Count == 1)
       {
         Writer.Append(" AND COLUMN_NAME = '");
-        Writer.Append(EscapeLiteral(dependentIndex.ColumnNames[0]));
+        Writer.Append(EscapeLiteral(dependentIndex.Names()[0]));
         Writer.Append("'\n");
       }
       else
       {
         Writer.Append(" AND COLUMN_NAME IN (");
         bool first = true;
-        foreach (string columnName in dependentIndex.ColumnNames)
+        foreach (string columnName in dependentIndex.Names())
         {
           if (!first)
             Writer.Append(ComponentRegistry.ContextSettings.ListSeparator);
@@ -426,7 +426,7 @@ namespace Devart.Data.Oracle.Entity
           Writer.Append("'");
         }
         Writer.Append(")\n");
-        Writer.Append("    HAVING COUNT(*) = " + dependentIndex.ColumnNames.Count.ToString((IFormatProvider)CultureInfo.InvariantCulture) + "\n");
+        Writer.Append("    HAVING COUNT(*) = " + dependentIndex.Names().Count.ToString((IFormatProvider)CultureInfo.InvariantCulture) + "\n");
         Writer.Append("    GROUP BY INDEX_OWNER, INDEX_NAME\n");
       }
       Writer.Append("  )\n");
@@ -576,19 +576,19 @@ namespace Devart.Data.Oracle.Entity
 
       WriteBeginCommand(index);
       Writer.Append("DROP INDEX ");
-      Writer.Append(index.AsTargetName());
+      Writer.Append(index.FirstName());
 
-      if (index.ForceClause)
+      if (index.IsForced())
         Writer.Append(" FORCE");
     }
 
     private void WriteBeginCommand(OracleIndexDescriptor index)
     {
-      if (!string.IsNullOrEmpty(index.TextIndexSetName))
+      if (!string.IsNullOrEmpty(index.GetExtraClause()))
       {
         Writer.Append("BEGIN\n");
         Writer.Append("  CTX_DDL.DROP_INDEX_SET('");
-        Writer.Append(index.TextIndexSetName);
+        Writer.Append(index.GetExtraClause());
         Writer.Append("');\n");
         Writer.Append("END;");
 
@@ -598,7 +598,7 @@ namespace Devart.Data.Oracle.Entity
       }
     }
 
-    protected override void WriteRenameIndex(AliasNode action)
+    protected override void WriteResetTable(AliasNode action)
     {
       Writer.Append("ALTER INDEX ");
       Writer.Append(action.OldIndexName);
@@ -668,7 +668,7 @@ namespace Devart.Data.Oracle.Entity
 
     public override void VisitDropTrigger(LimitClause action)
     {
-      Writer.AppendFormat("DROP TRIGGER {0}", new object[] { action.GetTriggerName() });
+      Writer.AppendFormat("DROP TRIGGER {0}", new object[] { action.GetSource() });
       EndStatement();
     }
 
@@ -753,7 +753,7 @@ namespace Devart.Data.Oracle.Entity
 
     /// <summary>
     /// Returns true when identity needs a trigger plus sequence. Default uses a trigger only before
-    /// Oracle 12. The Devart server type does not support triggers or identity clauses.
+    /// Oracle 12. TimesTen does not support triggers or identity clauses.
     /// </summary>
     internal static bool ResolveIdentityTrigger(OracleServerVersionBase oraMan)
     {
@@ -761,30 +761,30 @@ namespace Devart.Data.Oracle.Entity
       switch (numericIdentityBehavior)
       {
         case NumericIdentityBehavior.ExplicitTriggerAndSequence:
-          if (oraMan.ServerType == OracleServerType.OracleOver11)
+          if (oraMan.ServerType == OracleServerType.Oracle)
             return true;
-          else if (oraMan.ServerType == OracleServerType.Devart)
+          else if (oraMan.ServerType == OracleServerType.TimesTen)
             throw ExceptionFactory2.CreateNotSupported("Database triggers", false, numericIdentityBehavior);
           else
             throw ExceptionFactory.CreateUnexpectedServerTypeException(oraMan.ServerType);
         case NumericIdentityBehavior.Default:
-          if (oraMan.ServerType == OracleServerType.OracleOver11)
+          if (oraMan.ServerType == OracleServerType.Oracle)
           {
             if (oraMan.IsOracle12OrLater)
               return false;
             else
               return true;
           }
-          else if (oraMan.ServerType == OracleServerType.Devart)
+          else if (oraMan.ServerType == OracleServerType.TimesTen)
             return false;
           else
             throw ExceptionFactory.CreateUnexpectedServerTypeException(oraMan.ServerType);
         case NumericIdentityBehavior.GeneratedAlwaysAsIdentity:
         case NumericIdentityBehavior.GeneratedByDefaultAsIdentity:
         case NumericIdentityBehavior.GeneratedByDefaultOnNullAsIdentity:
-          if (oraMan.ServerType == OracleServerType.OracleOver11)
+          if (oraMan.ServerType == OracleServerType.Oracle)
             return false;
-          else if (oraMan.ServerType == OracleServerType.Devart)
+          else if (oraMan.ServerType == OracleServerType.TimesTen)
             throw ExceptionFactory2.CreateNotSupported(GetIdentityClause(numericIdentityBehavior), numericIdentityBehavior);
           else
             throw ExceptionFactory.CreateUnexpectedServerTypeException(oraMan.ServerType);

@@ -418,7 +418,7 @@ namespace Devart.Data.Oracle.Entity
       get { return "Deleting all schema objects"; }
     }
 
-    protected override void AddDropAllObjectsScript(List<string> schemas)
+    protected override void DropAllSchemaObjects(List<string> schemas)
     {
       UserSchemaFilter criteria = new UserSchemaFilter(TypeMapper);
       criteria.SetSchemas(schemas);

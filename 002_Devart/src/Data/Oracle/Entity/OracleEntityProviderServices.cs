@@ -75,7 +75,7 @@ namespace Devart.Data.Oracle.Entity
       QueryCommandTreeBuilder treeBuilder = new QueryCommandTreeBuilder(manifest);
       // The tree is first turned into a provider-neutral definition, and the executor then binds
       // it to the server version that sets the type limits and SQL dialect.
-      CommandTreeExecutor executor = new CommandTreeExecutor(treeBuilder.BuildCommandDefinition(commandTree), manifest.CurrentOracleOptions);
+      CommandTreeExecutor executor = new CommandTreeExecutor(treeBuilder.Translate(commandTree), manifest.CurrentOracleOptions);
       return executor.Execute();
     }
 

@@ -34,7 +34,7 @@ namespace Devart.Data.Oracle.Entity
       if (this.Offset != null)
       {
         writer.Write("OFFSET ");
-        this.Offset.WriteSelectHead(writer, context);
+        this.Offset.WriteTo(writer, context);
         writer.Write(" ROWS");
       }
       if (this.Fetch != null)
@@ -45,7 +45,7 @@ namespace Devart.Data.Oracle.Entity
           writer.Write("FETCH FIRST ");
         else
           writer.Write(" FETCH NEXT ");
-        this.Fetch.WriteSelectHead(writer, context);
+        this.Fetch.WriteTo(writer, context);
         if (this.WithTies)
           writer.Write(" ROWS WITH TIES");
         else

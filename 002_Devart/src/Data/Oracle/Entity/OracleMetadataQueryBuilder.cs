@@ -41,7 +41,7 @@ namespace Devart.Data.Oracle.Entity
     {
       if (OracleEntityProviderConfig.Instance.QueryOptions.AdvancedMetadataQuery)
         return true;
-      EfVersionKind versionKind = HostDetector.Current();
+      EfVersionKind versionKind = HostDetector.Current;
       return versionKind == EfVersionKind.Advanced || versionKind == EfVersionKind.Auto;
     }
 
@@ -149,12 +149,12 @@ namespace Devart.Data.Oracle.Entity
         objectConditions.Append(ComponentRegistry.ContextSettings().OperatorEqual());
         objectConditions.AppendFormat("{0} OR\r\n{1}", RestrictionsSupportedBuilder(), conditions);
       }
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         command.CommandText = string.Format(Resources.SqlProcedureList, objectConditions);
         return;
       }
-      if (serverVersion.ServerType() == OracleServerType.TimesTenUnknown)
+      if (serverVersion.ServerType == OracleServerType.TimesTen)
       {
         // Without a grant filter, one condition fits both parts of the TimesTen query.
         if (!stringBuilderXtimesTwo)
@@ -170,7 +170,7 @@ namespace Devart.Data.Oracle.Entity
         command.CommandText = string.Format(Resources.TTSqlProcedureList, objectConditions, objectConditions2);
         return;
       }
-      throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+      throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
     }
 
     /// <summary>
@@ -350,7 +350,7 @@ namespace Devart.Data.Oracle.Entity
       bool cmd = analyseSupportedRestrictions(command.CommandText, text, out str);
       StringBuilder where1 = new StringBuilder();
       StringBuilder where2 = null;
-      bool isBuildWhere2 = serverVersion.ServerType() == OracleServerType.TimesTenUnknown;
+      bool isBuildWhere2 = serverVersion.ServerType == OracleServerType.TimesTen;
       if (isBuildWhere2)
         where2 = new StringBuilder();
       // Zero parameters, or one or three parameters that are all "%", means no real filter, so
@@ -436,7 +436,7 @@ namespace Devart.Data.Oracle.Entity
       OracleNumberMappingCollection numberMappings2 = GetNumberMappingCollection();
       string type2 = GenerateTypeMapping(numberMappings2, "ret.DATA_TYPE", "ret.DATA_PRECISION", "ret.DATA_SCALE", true);
       string name;
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         string semantic2 = GenerateRealType("arg.DATA_TYPE");
         string semantic3 = GenerateRealType("ret.DATA_TYPE");
@@ -447,8 +447,8 @@ namespace Devart.Data.Oracle.Entity
       }
       else
       {
-        if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown)
-          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+        if (serverVersion.ServerType != OracleServerType.TimesTen)
+          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         name = Resources.TTSqlProcedureDetails;
         command.CommandText = string.Format(name, where1.ToString(), where1.Replace(" arg.", " ret.").ToString(), type1, type2, where2.ToString());
       }
@@ -494,7 +494,7 @@ namespace Devart.Data.Oracle.Entity
       string value;
       bool cmd = analyseSupportedRestrictions(command.CommandText, fieldCatObject, out value);
       StringBuilder builderType2Where = new StringBuilder();
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         // Two or six parameters are one or three pairs of tables, with "%" for each meaning no
         // filter.
@@ -557,7 +557,7 @@ namespace Devart.Data.Oracle.Entity
         // Null tells the caller to run the rewritten command itself.
         return null;
       }
-      if (serverVersion.ServerType() == OracleServerType.TimesTenUnknown)
+      if (serverVersion.ServerType == OracleServerType.TimesTen)
       {
         // TimesTen has no foreign key view to query, so the result is built in memory from the
         // FullForeignKeyColumns schema collection, with column names laid out to match the Oracle
@@ -751,7 +751,7 @@ namespace Devart.Data.Oracle.Entity
         }
         return new DataTableReader(dataTable);
       }
-      throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+      throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
     }
 
     private bool analyseSupportedRestrictions(string conditions, string fieldCatObject, out string inputConditions)
@@ -919,7 +919,7 @@ namespace Devart.Data.Oracle.Entity
       string format;
       string fieldCatObject;
       string fieldObject;
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         format = Resources.SqlTableList;
         fieldCatObject = "OWNER";
@@ -927,8 +927,8 @@ namespace Devart.Data.Oracle.Entity
       }
       else
       {
-        if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown)
-          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+        if (serverVersion.ServerType != OracleServerType.TimesTen)
+          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         format = Resources.TTSqlTableList;
         fieldCatObject = "RTRIM(TBLOWNER)";
         fieldObject = "RTRIM(TBLNAME)";
@@ -966,20 +966,20 @@ namespace Devart.Data.Oracle.Entity
       string fieldCatObject = "OWNER";
       string format;
       string fieldObject;
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         format = Resources.SqlViewList;
         fieldObject = "VIEW_NAME";
       }
       else
       {
-        if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown)
-          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+        if (serverVersion.ServerType != OracleServerType.TimesTen)
+          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         format = Resources.TTSqlViewList;
         fieldObject = "NAME";
       }
       // TimesTen views are never listed.
-      if (serverVersion.ServerType() == OracleServerType.TimesTenUnknown)
+      if (serverVersion.ServerType == OracleServerType.TimesTen)
       {
         stringBuilder.Append("1");
         stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
@@ -1016,15 +1016,15 @@ namespace Devart.Data.Oracle.Entity
       StringBuilder stringBuilder = new StringBuilder();
       string fieldTable;
       string fieldCatalog;
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         fieldTable = "TAB.OWNER";
         fieldCatalog = "TAB.TABLE_NAME";
       }
       else
       {
-        if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown)
-          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+        if (serverVersion.ServerType != OracleServerType.TimesTen)
+          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         fieldTable = "RTRIM(TAB.TBLOWNER)";
         fieldCatalog = "RTRIM(TAB.TBLNAME)";
       }
@@ -1103,7 +1103,7 @@ namespace Devart.Data.Oracle.Entity
       string identityJoin;
       string generatedColumn;
       string generatedColumn2;
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         format = Resources.SqlTableDetails;
         type2 = GenerateTypeMapping(GetNumberMappingCollection(), "DATA_TYPE", "DATA_PRECISION", "DATA_SCALE", false);
@@ -1137,8 +1137,8 @@ namespace Devart.Data.Oracle.Entity
       }
       else
       {
-        if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown)
-          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+        if (serverVersion.ServerType != OracleServerType.TimesTen)
+          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         format = Resources.TTSqlTableDetails;
         type2 = GenerateTypeMapping(GetNumberMappingCollection(), "COLS.COLTYPE", "COLS.SYS9", "COLS.SYS10", false);
         type3 = string.Empty;
@@ -1155,7 +1155,7 @@ namespace Devart.Data.Oracle.Entity
 
     public string BuildViewDetailsQuery(OraclePrivileges privileges, string fieldCatObject, Action<StringBuilder, string, string> appendCondition)
     {
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         string value;
         bool cmd = analyseSupportedRestrictions(command.CommandText, fieldCatObject, out value);
@@ -1205,8 +1205,8 @@ namespace Devart.Data.Oracle.Entity
         command.Parameters.Clear();
         return string.Format(Resources.SqlViewDetails, stringBuilder, type2 + type);
       }
-      if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown)
-        throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+      if (serverVersion.ServerType != OracleServerType.TimesTen)
+        throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
       command.Parameters.Clear();
       return Resources.TTSqlViewDetails;
     }
@@ -1236,7 +1236,7 @@ namespace Devart.Data.Oracle.Entity
       string text3;
       // Oracle dictionaries store the type name and leave precision and scale null; TimesTen table
       // columns store numeric codes instead, so the literals differ.
-      if (serverVersion.ServerType() == OracleServerType.Oracle || serverVersion.ServerType() == OracleServerType.TimesTenUnknown && designType2)
+      if (serverVersion.ServerType == OracleServerType.Oracle || serverVersion.ServerType == OracleServerType.TimesTen && designType2)
       {
         text = "'NUMBER'";
         text2 = " IS NULL";
@@ -1246,8 +1246,8 @@ namespace Devart.Data.Oracle.Entity
       {
         // The numeric-code form is used only for TimesTen table or view columns, never for
         // procedure arguments.
-        if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown || designType2)
-          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+        if (serverVersion.ServerType != OracleServerType.TimesTen || designType2)
+          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         text = "25";
         text2 = ComponentRegistry.ContextSettings().OperatorEqual() + "39";
         text3 = ComponentRegistry.ContextSettings().OperatorEqual() + "128";

@@ -338,7 +338,7 @@ namespace Devart.Data.Oracle.Entity
 			throw ProviderInfo.NotSupportedStoreType(storeTypeName);
 		}
 
-		internal override TypeUsage GetEdmType(TypeUsage type, PrimitiveTypeKind newPrimitiveTypeKind, string storeTypeNameOverride)
+		internal override TypeUsage GetStoreType(TypeUsage type, PrimitiveTypeKind newPrimitiveTypeKind, string storeTypeNameOverride)
 		{
 			// A non-empty override name wins. Otherwise the name comes from the type itself, which
 			// is null when the type is not in this provider's namespace, so the helper methods
@@ -466,7 +466,7 @@ namespace Devart.Data.Oracle.Entity
 			return functions;
 		}
 
-		protected override string WizardName
+		protected override string ProviderNameForResourceName
 		{
 			get { return "EdmWizard"; }
 		}
@@ -476,7 +476,7 @@ namespace Devart.Data.Oracle.Entity
 			get { return "Devart.Data.Oracle"; }
 		}
 
-		protected override string GetStoreType(TypeUsage type, bool isPrimaryKeyColumn, string defaultSchemaName)
+		protected override string BuildStoreTypeName(TypeUsage type, bool isPrimaryKeyColumn, string defaultSchemaName)
 		{
 			PrimitiveType storeEdmType = (PrimitiveType)type.EdmType;
 			PrimitiveTypeKind storePrimitiveTypeKind = storeEdmType.PrimitiveTypeKind;
@@ -528,7 +528,7 @@ namespace Devart.Data.Oracle.Entity
 
 			// From here on, the value is the base provider's lowercase name, possibly with a size
 			// such as "decimal(18,2)". The switch below compares against those lowercase forms.
-			string storeType = base.GetStoreType(type, isPrimaryKeyColumn, defaultSchemaName);
+			string storeType = base.BuildStoreTypeName(type, isPrimaryKeyColumn, defaultSchemaName);
 
 			var identityBehavior = string.Empty;
 			NumericIdentityBehavior identityBehaviorOverride = NumericIdentityBehavior.None;
@@ -672,7 +672,7 @@ namespace Devart.Data.Oracle.Entity
 		/// argument to the Get...TypeUsage calls, for example 22 for raw and 3 for blob. Unknown
 		/// names throw.
 		/// </summary>
-		internal override int GetMaxLength(string storeType)
+		internal override int GetSizeForTypeName(string storeType)
 		{
 			switch (storeType)
 			{
@@ -865,53 +865,53 @@ namespace Devart.Data.Oracle.Entity
 			switch (oracleStoreType)
 			{
 				case OracleStoreType.NClob:
-					result = GetStringTypeUsage("nclob", true, false, null, (int)oracleStoreType);
+					result = CreateStringType("nclob", true, false, null, (int)oracleStoreType);
 					break;
 				case OracleStoreType.Clob:
-					result = GetStringTypeUsage("clob", false, false, null, (int)oracleStoreType);
+					result = CreateStringType("clob", false, false, null, (int)oracleStoreType);
 					break;
 				case OracleStoreType.NVarChar:
 					if (isTTOracleLite)
 					{
-						result = GetStringTypeUsage("tt_nvarchar", true, false, new int?(maxlength), (int)oracleStoreType);
+						result = CreateStringType("tt_nvarchar", true, false, new int?(maxlength), (int)oracleStoreType);
 					}
 					else
 					{
-						result = GetStringTypeUsage("nvarchar2", true, false, new int?(maxlength), (int)oracleStoreType);
+						result = CreateStringType("nvarchar2", true, false, new int?(maxlength), (int)oracleStoreType);
 					}
 					break;
 				case OracleStoreType.VarChar:
 					if (isTTOracleLite)
 					{
-						result = GetStringTypeUsage("tt_varchar", true, false, new int?(maxlength), (int)oracleStoreType);
+						result = CreateStringType("tt_varchar", true, false, new int?(maxlength), (int)oracleStoreType);
 					}
 					else
 					{
-						result = GetStringTypeUsage("varchar2", false, false, new int?(maxlength), (int)oracleStoreType);
+						result = CreateStringType("varchar2", false, false, new int?(maxlength), (int)oracleStoreType);
 					}
 					break;
 				case OracleStoreType.NChar:
 					if (isTTOracleLite)
 					{
-						result = GetStringTypeUsage("tt_nchar", true, false, new int?(maxlength), (int)oracleStoreType);
+						result = CreateStringType("tt_nchar", true, false, new int?(maxlength), (int)oracleStoreType);
 					}
 					else
 					{
-						result = GetStringTypeUsage("nchar", true, true, new int?(maxlength), (int)oracleStoreType);
+						result = CreateStringType("nchar", true, true, new int?(maxlength), (int)oracleStoreType);
 					}
 					break;
 				case OracleStoreType.Char:
 					if (isTTOracleLite)
 					{
-						result = GetStringTypeUsage("tt_char", true, false, new int?(maxlength), (int)oracleStoreType);
+						result = CreateStringType("tt_char", true, false, new int?(maxlength), (int)oracleStoreType);
 					}
 					else
 					{
-						result = GetStringTypeUsage("char", false, true, new int?(maxlength), (int)oracleStoreType);
+						result = CreateStringType("char", false, true, new int?(maxlength), (int)oracleStoreType);
 					}
 					break;
 				case OracleStoreType.XmlType:
-					result = GetStringTypeUsage("xmltype", true, false, null, (int)oracleStoreType);
+					result = CreateStringType("xmltype", true, false, null, (int)oracleStoreType);
 					break;
 				default:
 					throw new InvalidOperationException();
@@ -961,16 +961,16 @@ namespace Devart.Data.Oracle.Entity
 			{
 				case OracleStoreType.Date:
 					if (isTTOracleLite)
-						return GetDateTimeTypeUsage("tt_date", null, (int)oracleStoreType);
-					return GetDateTimeTypeUsage("date", null, (int)oracleStoreType);
+						return CreateDateTimeType("tt_date", null, (int)oracleStoreType);
+					return CreateDateTimeType("date", null, (int)oracleStoreType);
 				case OracleStoreType.TimeStamp:
 					if (isTTOracleLite)
-						return GetDateTimeTypeUsage("tt_timestamp", TtTimestampPrecision, (int)oracleStoreType);
+						return CreateDateTimeType("tt_timestamp", TtTimestampPrecision, (int)oracleStoreType);
 					// The precision is passed on only when it differs from the default of 7.
 					// Otherwise it is left null, and the default applies.
 					if (scale != DefaultPrecision)
-						return GetDateTimeTypeUsage("timestamp", scale, (int)oracleStoreType);
-					return GetDateTimeTypeUsage("timestamp", null, (int)oracleStoreType);
+						return CreateDateTimeType("timestamp", scale, (int)oracleStoreType);
+					return CreateDateTimeType("timestamp", null, (int)oracleStoreType);
 				default:
 					throw new InvalidOperationException();
 			}
@@ -983,8 +983,8 @@ namespace Devart.Data.Oracle.Entity
 			// wrote to the out parameter. That value is not necessarily the initializer.
 			MetadataHelper.TryGetPrecision(type, out scale);
 			if (scale != DefaultPrecision)
-				return GetDateTimeOffsetTypeUsage("datetimeoffset", scale, 27);
-			return GetDateTimeOffsetTypeUsage("datetimeoffset", null, 27);
+				return CreateDateTimeOffsetType("datetimeoffset", scale, 27);
+			return CreateDateTimeOffsetType("datetimeoffset", null, 27);
 		}
 
 		private TypeUsage GetEdmBinaryType(TypeUsage type, ReadOnlyMetadataCollection<Facet> typeFacets, string storeTypeName)
@@ -1000,39 +1000,39 @@ namespace Devart.Data.Oracle.Entity
 				// Lengths above the server's binary limit drop the length facet and do not clamp
 				// it.
 				if (maxlength > CurrentOracleOptions.MaxBinaryLength)
-					return GetBinaryTypeUsage("raw", false, null, 22);
-				return GetBinaryTypeUsage("raw", false, maxlength, 22);
+					return CreateBinaryType("raw", false, null, 22);
+				return CreateBinaryType("raw", false, maxlength, 22);
 			}
 			if (storeTypeName == "long raw")
 			{
-				return GetBinaryTypeUsage("long raw", false, null, 15);
+				return CreateBinaryType("long raw", false, null, 15);
 			}
 			if (CurrentOracleOptions.ServerType == OracleServerType.TimesTen)
 			{
 				if (storeTypeName == "binary")
 				{
 					if (maxlength > CurrentOracleOptions.MaxBinaryLength)
-						return GetBinaryTypeUsage("binary", false, null, 22);
-					return GetBinaryTypeUsage("binary", false, maxlength, 22);
+						return CreateBinaryType("binary", false, null, 22);
+					return CreateBinaryType("binary", false, maxlength, 22);
 				}
 				if (storeTypeName == "varbinary")
 				{
 					if (maxlength > 4194304)
-						return GetBinaryTypeUsage("varbinary", false, null, 22);
-					return GetBinaryTypeUsage("varbinary", false, maxlength, 22);
+						return CreateBinaryType("varbinary", false, null, 22);
+					return CreateBinaryType("varbinary", false, maxlength, 22);
 				}
 			}
 
 			// Fallback: Oracle and TimesTen 11.2.2 or later use BLOB. Older TimesTen has no BLOB,
 			// so unbounded VARBINARY is used.
 			if (CurrentOracleOptions.ServerType == OracleServerType.Oracle || CurrentOracleOptions.IsTimesTenAtLeast11_2_2)
-				return GetBinaryTypeUsage("blob", false, null, 3);
+				return CreateBinaryType("blob", false, null, 3);
 			if (CurrentOracleOptions.ServerType == OracleServerType.TimesTen)
-				return GetBinaryTypeUsage("varbinary", false, null, 22);
+				return CreateBinaryType("varbinary", false, null, 22);
 			throw ExceptionFactory.CreateUnexpectedServerTypeException(CurrentOracleOptions.ServerType);
 		}
 
-		internal override int MaxTypeNameLength
+		internal int MaxTypeNameLength
 		{
 			get
 			{
@@ -1072,7 +1072,7 @@ namespace Devart.Data.Oracle.Entity
 			get { return (OracleServerVersionBase)base.DbProviderServices; }
 		}
 
-		private class OracleManifestXmlRewriter : StoreSchemaDocumentProcessor
+		private class OracleManifestXmlRewriter : ManifestFilter
 		{
 			private OracleServerVersionBase serverVersion;
 			private bool columnTypeCasingConventionDefault;
@@ -1083,7 +1083,7 @@ namespace Devart.Data.Oracle.Entity
 				this.columnTypeCasingConventionDefault = columnTypeCasingConventionDefault;
 			}
 
-			protected override void ProcessTypeElement(XmlNode node, XmlAttribute attribute, ref bool drop)
+			protected override void ShouldRemoveTypeNode(XmlNode node, XmlAttribute attribute, ref bool drop)
 			{
 				String dataTypeValue = attribute.Value;
 				if (serverVersion.ServerType == OracleServerType.Oracle)
@@ -1171,7 +1171,7 @@ namespace Devart.Data.Oracle.Entity
 					attribute.Value = attribute.Value.ToLowerInvariant();
 			}
 
-			protected override void ProcessFunctionElement(XmlAttribute attribute, ref bool drop)
+			protected override void ShouldRemoveFunctionNode(XmlAttribute attribute, ref bool drop)
 			{
 				if (attribute.Value.StartsWith("SDO_"))
 				{

@@ -22,10 +22,12 @@ namespace Devart.Data.Oracle.Entity
       this.SetLegacyCasing(legacyCasing);
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public bool? ColumnTypeCasingCompatibility()
+    public bool? ColumnTypeCasingCompatibility
     {
-      return this.columnTypeCasingCompatibility;
+      get
+      {
+        return this.columnTypeCasingCompatibility;
+      }
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -34,10 +36,12 @@ namespace Devart.Data.Oracle.Entity
       this.columnTypeCasingCompatibility = value;
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public bool? LegacyCasing()
+    public bool? LegacyCasing
     {
-      return this.legacyCasing;
+      get
+      {
+        return this.legacyCasing;
+      }
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -54,18 +58,18 @@ namespace Devart.Data.Oracle.Entity
         return "ORA";
 
       StringBuilder stringBuilder = new StringBuilder();
-      if (this.ServerType() ==  OracleServerType.Database)
+      if (this.ServerType ==  OracleServerType.Oracle)
       {
         stringBuilder.Append("Oracle");
       }
-      else if (this.ServerType() ==  OracleServerType.TimesTen)
+      else if (this.ServerType ==  OracleServerType.TimesTen)
       {
         stringBuilder.Append("TimesTen");
       }
       else
       {
         // Only Database and TimesTen produce a label; any other server type throws.
-        throw ExceptionFactory.CreateUnexpectedServerTypeException(this.ServerType());
+        throw ExceptionFactory.CreateUnexpectedServerTypeException(this.ServerType);
       }
 
       // A major of 999 marks an unknown version, so no version number is written.
@@ -76,65 +80,66 @@ namespace Devart.Data.Oracle.Entity
       }
 
       // LegacyCasing is not part of the label; only the column type casing flag is appended.
-      if (this.ColumnTypeCasingCompatibility().HasValue)
+      if (this.ColumnTypeCasingCompatibility.HasValue)
       {
         stringBuilder.Append("; CodeFirstOptions.ColumnTypeCasingConventionCompatibility=");
-        stringBuilder.Append(this.ColumnTypeCasingCompatibility().Value.ToString());
+        stringBuilder.Append(this.ColumnTypeCasingCompatibility.Value.ToString());
       }
       return stringBuilder.ToString();
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public bool IsOracle10OrLater()
+    public bool IsOracle10OrLater
     {
-      // Always false for TimesTen, whatever its version number.
-      if (this.ServerType() != OracleServerType.Database) return false;
-      return !(this.Version().Major < 10);
+      get
+      {
+        // Always false for TimesTen, whatever its version number.
+        if (this.ServerType != OracleServerType.Oracle) return false;
+        return !(this.Version.Major < 10);
+      }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public bool IsOracle12OrLater()
+    public bool IsOracle12OrLater
     {
-      if (this.ServerType() != OracleServerType.Database) return false;
-      return !(this.Version().Major < 12);
+      get
+      {
+        if (this.ServerType != OracleServerType.Oracle) return false;
+        return !(this.Version.Major < 12);
+      }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public bool IsOracle12R2OrLater()
+    public bool IsOracle12R2OrLater
     {
-      if (this.ServerType() != OracleServerType.Database) return false;
-      // True for 12.2 and above or any major above 12; 12.1 gives false.
-      return this.Version().Major > 12 || (this.Version().Major == 12 && !(this.Version().Minor < 2));
+      get
+      {
+        if (this.ServerType != OracleServerType.Oracle) return false;
+        // True for 12.2 and above or any major above 12; 12.1 gives false.
+        return this.Version.Major > 12 || (this.Version.Major == 12 && !(this.Version.Minor < 2));
+      }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public bool IsTimesTenAtLeast11_2_2()
+    public bool IsTimesTenAtLeast11_2_2
     {
-      Version minVersion = new Version(11, 2, 2);
-      if (this.ServerType() != OracleServerType.TimesTen) return false;
-      return (this.Version() >= minVersion);
+      get
+      {
+        Version minVersion = new Version(11, 2, 2);
+        if (this.ServerType != OracleServerType.TimesTen) return false;
+        return (this.Version >= minVersion);
+      }
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public abstract OracleServerType ServerType();
+    public abstract OracleServerType ServerType { get; }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public abstract int NumberPrecision();
+    public abstract int NumberPrecision { get; }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public abstract int NumericScale();
+    public abstract int NumericScale { get; }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public abstract int MaxVarcharLength();
+    public abstract int MaxVarcharLength { get; }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public abstract int DateScale();
+    public abstract int DateScale { get; }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public abstract int TimestampPrecision();
+    public abstract int TimestampPrecision { get; }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public abstract int MaxBinaryLength();
+    public abstract int MaxBinaryLength { get; }
 
     internal const int UnknownVersionPart = 999;
   }

@@ -320,11 +320,11 @@ namespace Devart.Data.Oracle.Entity
       }
     }
 
-    public override object DbValue
+    public override object Value
     {
       get
       {
-        return Value;
+        return base.Value;
       }
       set
       {
@@ -386,6 +386,7 @@ namespace Devart.Data.Oracle.Entity
     int ColumnMapping.DatabaseSpecificType
     {
       get { return (int)GetOwner(); }
+      set { SetOwner((OracleStoreType)value); }
     }
     
     /// <summary>

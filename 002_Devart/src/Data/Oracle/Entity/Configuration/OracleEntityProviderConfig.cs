@@ -43,7 +43,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       // Outside the designer host, or inside the migrations tooling process, the runtime defaults
       // are applied and the configuration section is read.
-      if (HostDetector.Current() != EfVersionKind.Designer || EntityFrameworkEnvironment.IsMigrationsToolingProcess())
+      if (HostDetector.Current != EfVersionKind.Designer || EntityFrameworkEnvironment.IsMigrationsToolingProcess())
       {
         // The casing compatibility flag is set only with Entity Framework 4.3 or higher, no
         // EntityClient connection and no user EDM assembly.

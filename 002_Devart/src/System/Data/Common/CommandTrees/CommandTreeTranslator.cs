@@ -1578,25 +1578,25 @@ namespace System.Data.Common.CommandTrees
         /// <summary>
         /// Finds the typed value among the results of a CASE expression.
         /// </summary>
-        protected static IBoundValue FindCommonType(CaseExpression caseExpression)
+        protected static ColumnMapping FindCommonType(CaseExpression caseExpression)
         {
             // The search order is a property in ELSE, a property in any THEN, then values with a
             // non-default database type, then values with a known primitive kind. ELSE is checked
             // before the THEN values at each step.
             if (caseExpression.GetElse() != null && caseExpression.GetElse().IsKind(ExpressionKind2.Property))
             {
-                return (IBoundValue)caseExpression.GetElse();
+                return (ColumnMapping)caseExpression.GetElse();
             }
             foreach (DbExpression2 value in caseExpression.GetThens())
             {
                 if (value.IsKind(ExpressionKind2.Property))
                 {
-                    return (IBoundValue)value;
+                    return (ColumnMapping)value;
                 }
             }
             if (caseExpression.GetElse() != null)
             {
-                IBoundValue elseValue = caseExpression.GetElse() as IBoundValue;
+                ColumnMapping elseValue = caseExpression.GetElse() as ColumnMapping;
                 if (elseValue != null && elseValue.DatabaseSpecificType != ValueNodeBase.DefaultFlags)
                 {
                     return elseValue;
@@ -1604,7 +1604,7 @@ namespace System.Data.Common.CommandTrees
             }
             foreach (DbExpression2 value in caseExpression.GetThens())
             {
-                IBoundValue boundValue = value as IBoundValue;
+                ColumnMapping boundValue = value as ColumnMapping;
                 if (boundValue != null && boundValue.DatabaseSpecificType != ValueNodeBase.DefaultFlags)
                 {
                     return boundValue;
@@ -1612,7 +1612,7 @@ namespace System.Data.Common.CommandTrees
             }
             if (caseExpression.GetElse() != null)
             {
-                IBoundValue elseValue = caseExpression.GetElse() as IBoundValue;
+                ColumnMapping elseValue = caseExpression.GetElse() as ColumnMapping;
                 if (elseValue != null && elseValue.PrimitiveTypeKind != PrimitiveKind.Unknown)
                 {
                     return elseValue;
@@ -1620,7 +1620,7 @@ namespace System.Data.Common.CommandTrees
             }
             foreach (DbExpression2 value in caseExpression.GetThens())
             {
-                IBoundValue boundValue = value as IBoundValue;
+                ColumnMapping boundValue = value as ColumnMapping;
                 if (boundValue != null && boundValue.PrimitiveTypeKind != PrimitiveKind.Unknown)
                 {
                     return boundValue;
@@ -1718,8 +1718,8 @@ namespace System.Data.Common.CommandTrees
                 return;
             if (!comparison.IsAnyKind(new ExpressionKind2[] { ExpressionKind2.Equals, ExpressionKind2.NotEquals }))
                 return;
-            IBoundValue leftType = comparison.GetLeft().ToSql();
-            IBoundValue rightType = comparison.GetRight().ToSql();
+            ColumnMapping leftType = comparison.GetLeft().ToSql();
+            ColumnMapping rightType = comparison.GetRight().ToSql();
             if (leftType == null || rightType == null)
                 return;
             if (leftType.PrimitiveTypeKind != PrimitiveKind.String || rightType.PrimitiveTypeKind != PrimitiveKind.String)
@@ -1746,7 +1746,7 @@ namespace System.Data.Common.CommandTrees
             }
             FunctionCall result = FunctionCall.Create("Edm", functionName, PrimitiveKind.String);
             result.GetArguments().Add(expression);
-            IBoundValue boundValue = expression as IBoundValue;
+            ColumnMapping boundValue = expression as ColumnMapping;
             if (boundValue != null)
             {
                 // The wrapper takes the database specific type of the wrapped value, so the
@@ -1896,7 +1896,7 @@ namespace System.Data.Common.CommandTrees
             return expression;
         }
 
-        protected IBoundValue ResolveCommonType(DbExpression2 target, DbExpression2 source)
+        protected ColumnMapping ResolveCommonType(DbExpression2 target, DbExpression2 source)
         {
             // A common type is returned only when both sides are strings. The source's typed value
             // is then used.
@@ -1905,7 +1905,7 @@ namespace System.Data.Common.CommandTrees
             return source.ToSql();
         }
 
-        protected bool HasValidType(IBoundValue value)
+        protected bool HasValidType(ColumnMapping value)
         {
             if (value == null)
                 return false;
@@ -1917,14 +1917,14 @@ namespace System.Data.Common.CommandTrees
         /// <summary>
         /// This check is met only when both values have the Binary primitive kind.
         /// </summary>
-        protected IBoundValue ResolveBooleanType(DbExpression2 target, DbExpression2 source)
+        protected ColumnMapping ResolveBooleanType(DbExpression2 target, DbExpression2 source)
         {
             if (!IsBooleanType(target.ToSql()) || !IsBooleanType(source.ToSql()))
                 return null;
             return source.ToSql();
         }
 
-        protected bool IsBooleanType(IBoundValue value)
+        protected bool IsBooleanType(ColumnMapping value)
         {
             if (value == null)
                 return false;
@@ -2009,10 +2009,10 @@ namespace System.Data.Common.CommandTrees
 
         protected virtual void ApplyDatabaseType(DbExpression2 source, DbExpression2 target)
         {
-            IBoundValue commonType = ResolveCommonType(target, source);
+            ColumnMapping commonType = ResolveCommonType(target, source);
             if (commonType != null)
             {
-                ((IBoundValue)target).DatabaseSpecificType = commonType.DatabaseSpecificType;
+                ((ColumnMapping)target).DatabaseSpecificType = commonType.DatabaseSpecificType;
             }
         }
 
@@ -2099,7 +2099,7 @@ namespace System.Data.Common.CommandTrees
                         expression = ((NestedSelectExpression)expression).GetInput().Expression;
                         break;
                     case ExpressionKind2.NestedAccess:
-                        expression = ((NestedAccess)expression).GetSource().GetBinding().Expression;
+                        expression = ((NestedAccess)expression).Instance;
                         break;
                     case ExpressionKind2.Limit:
                         expression = ((BinaryExpression)expression).GetLeft();
@@ -2161,7 +2161,7 @@ namespace System.Data.Common.CommandTrees
             // node's own flags are used, as with any other value node.
             if (value is CaseExpression)
             {
-                IBoundValue commonType = FindCommonType((CaseExpression)value);
+                ColumnMapping commonType = FindCommonType((CaseExpression)value);
                 if (commonType != null)
                 {
                     property.SetFlags(commonType.DatabaseSpecificType);

@@ -1,0 +1,227 @@
+namespace Devart.Common.Entity
+{
+  using System;
+  using System.Collections.Generic;
+  using System.Data.Common;
+  using System.Linq;
+  using System.Text;
+
+  /// <summary>
+  /// Writes the INSERT, UPDATE and DELETE text of a modification statement into a command. The
+  /// provider supplies the expression writer, the parameters and its dialect's hooks; an
+  /// attached command (EntityCommand.ResultSink) is applied once and then detached.
+  /// </summary>
+  internal abstract class CommandOptions
+  {
+    private readonly ProviderVersionBase options;
+    private ParameterBuilder sharedParameters;
+
+    protected CommandOptions(ProviderVersionBase options)
+    {
+      this.options = options;
+    }
+
+    internal ProviderVersionBase GetOptions()
+    {
+      return options;
+    }
+
+    /// <summary>
+    /// True once the command's parameters go to a builder shared by a batch, so the text becomes
+    /// part of an enclosing block that owns the parameters.
+    /// </summary>
+    protected bool IsNestedCommand
+    {
+      get { return sharedParameters != null; }
+    }
+
+    public void MergeParameters(ParameterBuilder builder)
+    {
+      sharedParameters = builder;
+    }
+
+    protected virtual bool SupportsBatchUpdates
+    {
+      get { return false; }
+    }
+
+    protected virtual bool SupportsReturningClause
+    {
+      get { return false; }
+    }
+
+    protected virtual bool SupportsDefaultValues
+    {
+      get { return false; }
+    }
+
+    protected virtual List<string> GetReservedWords()
+    {
+      return new List<string>();
+    }
+
+    protected virtual string QuoteIdentifier(string identifier)
+    {
+      return identifier;
+    }
+
+    internal virtual string ToAliasName(string name)
+    {
+      return QuoteIdentifier(name);
+    }
+
+    protected virtual void AppendLineBreak(StringBuilder commandText)
+    {
+      commandText.AppendLine();
+    }
+
+    internal abstract DbParameterBase CreateParameter();
+
+    protected abstract ParameterBuilder CreateStatementContext();
+
+    protected abstract SqlGeneratorBase CreateExpressionBuilder(StringBuilder commandText, SqlContextBase context, bool usesAliases);
+
+    protected abstract string ToDatabaseType(PrimitiveKind type);
+
+    /// <summary>
+    /// Writes the rest of an INSERT that sets no column; false when the dialect cannot.
+    /// </summary>
+    protected virtual bool BuildInsertCommand(SelectStatement statement, DbCommand command, SqlGeneratorBase generator, StringBuilder commandText)
+    {
+      return false;
+    }
+
+    protected virtual void AppendReturningClause(StringBuilder commandText, SqlContextBase context, SqlGeneratorBase generator, DbExpression2 returning)
+    {
+      if (returning != null)
+        throw new NotSupportedException("Returning values from a modification statement is not supported.");
+    }
+
+    public void ApplyTo(SelectStatement statement, DbCommand command)
+    {
+      StringBuilder commandText = new StringBuilder();
+      SqlGeneratorBase generator = CreateGenerator(commandText, statement);
+      commandText.Append("INSERT INTO ");
+      generator.VisitExpression(statement.Expression.Expression);
+      if (statement.Items.Count == 0)
+      {
+        if (!BuildInsertCommand(statement, command, generator, commandText))
+          throw new NotSupportedException("An INSERT without column values is not supported.");
+        return;
+      }
+      commandText.Append('(');
+      AppendList(commandText, statement.Items, item => generator.VisitExpression(item.Property));
+      commandText.Append(')');
+      AppendLineBreak(commandText);
+      commandText.Append("VALUES (");
+      AppendList(commandText, statement.Items, item => generator.VisitExpression(item.Value));
+      commandText.Append(')');
+      Finish(commandText, statement, generator, statement.Filter, command);
+    }
+
+    public void ApplyTo(UpdateStatement statement, DbCommand command)
+    {
+      StringBuilder commandText = new StringBuilder();
+      SqlGeneratorBase generator = CreateGenerator(commandText, statement);
+      commandText.Append("UPDATE ");
+      generator.VisitExpression(statement.Expression.Expression);
+      AppendLineBreak(commandText);
+      commandText.Append("SET ");
+      AppendList(commandText, statement.Assignments, item =>
+      {
+        generator.VisitExpression(item.Property);
+        commandText.Append(" = ");
+        generator.VisitExpression(item.Value);
+        generator.RegisterParameter(item.Property, item.Value);
+      });
+      AppendWhere(commandText, generator, statement.Target);
+      Finish(commandText, statement, generator, statement.Condition, command);
+    }
+
+    public void ApplyTo(DeleteStatement statement, DbCommand command)
+    {
+      StringBuilder commandText = new StringBuilder();
+      SqlGeneratorBase generator = CreateGenerator(commandText, statement);
+      commandText.Append("DELETE FROM ");
+      generator.VisitExpression(statement.Expression.Expression);
+      AppendWhere(commandText, generator, statement.Target);
+      Finish(commandText, statement, generator, null, command);
+    }
+
+    /// <summary>
+    /// Columns of the target table that the returning row expression reads, in table order.
+    /// </summary>
+    protected List<PropertyReference> GetReturnedColumns(DbExpression2 returning, EntityTableDefinition table)
+    {
+      HashSet<string> names = new HashSet<string>();
+      BindingListExpression row = returning as BindingListExpression;
+      if (row != null)
+      {
+        foreach (VariableBinding binding in row.Bindings)
+        {
+          PropertyReference property = binding.Expression as PropertyReference;
+          if (property != null)
+            names.Add(property.PropertyName);
+        }
+      }
+      return table.GetColumns().Where(column => names.Contains(column.PropertyName)).ToList();
+    }
+
+    protected string GetColumnName(PropertyReference column)
+    {
+      return column.PropertyName;
+    }
+
+    protected bool IsKeyColumn(ColumnProperty column)
+    {
+      return column.IsPrimaryKey;
+    }
+
+    protected bool IsStoreGenerated(ColumnProperty column)
+    {
+      return column.IsIdentity || column.IsComputed;
+    }
+
+    private SqlGeneratorBase CreateGenerator(StringBuilder commandText, SqlContextBase statement)
+    {
+      SqlGeneratorBase generator = CreateExpressionBuilder(commandText, statement, false);
+      generator.ParameterBuilder = sharedParameters ?? CreateStatementContext();
+      return generator;
+    }
+
+    private void AppendWhere(StringBuilder commandText, SqlGeneratorBase generator, DbExpression2 condition)
+    {
+      if (condition == null)
+        return;
+      AppendLineBreak(commandText);
+      commandText.Append("WHERE ");
+      generator.VisitExpression(condition);
+    }
+
+    private static void AppendList<T>(StringBuilder commandText, IEnumerable<T> items, Action<T> append)
+    {
+      string separator = string.Empty;
+      foreach (T item in items)
+      {
+        commandText.Append(separator);
+        append(item);
+        separator = ", ";
+      }
+    }
+
+    private void Finish(StringBuilder commandText, SqlContextBase statement, SqlGeneratorBase generator, DbExpression2 returning, DbCommand command)
+    {
+      if (SupportsReturningClause)
+        AppendReturningClause(commandText, statement, generator, returning);
+      else if (returning != null)
+        throw new NotSupportedException("Returning values from a modification statement is not supported.");
+      // A nested command leaves its parameters to the enclosing block.
+      if (!IsNestedCommand)
+      {
+        foreach (DbParameter parameter in generator.BuilderParameters)
+          command.Parameters.Add(parameter);
+      }
+      command.CommandText = commandText.ToString();
+    }
+  }
+}

@@ -1,0 +1,16 @@
+namespace Devart.Common.Entity
+{
+    /// <summary>
+    /// A store function or procedure as the command builder calls it (StoredProcedure2).
+    /// </summary>
+    internal interface IProcedureDefinition
+    {
+        string GetName();
+
+        string GetSchema();
+
+        bool GetIsReadOnly();
+
+        string GetAlias();
+    }
+}

@@ -1,0 +1,17 @@
+namespace Devart.Common.Entity
+{
+	using System.Collections.Generic;
+
+	/// <summary>
+	/// The rest of NegatedPredicate: its fields and the names the script writers read.
+	/// </summary>
+	internal partial class NegatedPredicate
+	{
+		private bool qn;
+
+		public string GetSequenceName()
+		{
+			return GetSource();
+		}
+	}
+}
