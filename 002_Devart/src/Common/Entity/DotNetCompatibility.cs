@@ -29,7 +29,7 @@ namespace Devart.Common.Entity
 			QuoteNames(false);
 			Parameterized(false);
 			CompactOutput(false);
-			Flags(OptionFlags.Default);
+			Flags(OptionFlags.None);
 			FullyQualified(false);
 		}
 
@@ -141,12 +141,12 @@ namespace Devart.Common.Entity
 			SetQueryCache(new ScriptOptions());
 			// The index setting is fixed once, at type initialization, from whether the framework
 			// is loaded at that moment.
-			SqlDialect().SetIncludeIndexes(EntityFrameworkEnvironment.IsFrameworkLoaded());
+			SqlDialect.SetIncludeIndexes(EntityFrameworkEnvironment.IsFrameworkLoaded());
 		}
 
-		public static SqlSyntaxOptions ContextSettings()
+		public static SqlSyntaxOptions ContextSettings
 		{
-			return contextSettings;
+			get { return contextSettings; }
 		}
 
 		private static void SetContextSettings(SqlSyntaxOptions value)
@@ -154,9 +154,9 @@ namespace Devart.Common.Entity
 			contextSettings = value;
 		}
 
-		public static GenerationOptions GenerationOptions()
+		public static GenerationOptions GenerationOptions
 		{
-			return generationOptions;
+			get { return generationOptions; }
 		}
 
 		private static void SetGenerationOptions(GenerationOptions value)
@@ -164,9 +164,9 @@ namespace Devart.Common.Entity
 			generationOptions = value;
 		}
 
-		public static EntityInsertOptions TypeMapper()
+		public static EntityInsertOptions TypeMapper
 		{
-			return typeMapper;
+			get { return typeMapper; }
 		}
 
 		private static void SetTypeMapper(EntityInsertOptions value)
@@ -174,9 +174,9 @@ namespace Devart.Common.Entity
 			typeMapper = value;
 		}
 
-		public static ScriptOptions2 NameResolver()
+		public static ScriptOptions2 NameResolver
 		{
-			return nameResolver;
+			get { return nameResolver; }
 		}
 
 		private static void SetNameResolver(ScriptOptions2 value)
@@ -184,9 +184,9 @@ namespace Devart.Common.Entity
 			nameResolver = value;
 		}
 
-		public static SchemaOptions SqlDialect()
+		public static SchemaOptions SqlDialect
 		{
-			return sqlDialect;
+			get { return sqlDialect; }
 		}
 
 		private static void SetSqlDialect(SchemaOptions value)
@@ -194,9 +194,9 @@ namespace Devart.Common.Entity
 			sqlDialect = value;
 		}
 
-		public static ScriptOptions QueryCache()
+		public static ScriptOptions QueryCache
 		{
-			return queryCache;
+			get { return queryCache; }
 		}
 
 		private static void SetQueryCache(ScriptOptions value)

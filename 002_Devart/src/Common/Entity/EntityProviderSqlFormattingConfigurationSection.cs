@@ -10,12 +10,12 @@ namespace Devart.Common.Entity
   {
     public EntityProviderSqlFormattingConfigurationSection()
     {
-      Assign(ComponentRegistry.ContextSettings(), this);
+      Assign(ComponentRegistry.ContextSettings, this);
     }
 
     protected override void PostDeserialize()
     {
-      Assign(this, ComponentRegistry.ContextSettings());
+      Assign(this, ComponentRegistry.ContextSettings);
     }
 
     /// <summary>

@@ -12,7 +12,7 @@ namespace Devart.Common.Entity
   {
     public EntityProviderCaseInsensitiveQueryConfigurationSection()
     {
-      Assign(ComponentRegistry.GenerationOptions(), this);
+      Assign(ComponentRegistry.GenerationOptions, this);
     }
 
     /// <summary>
@@ -22,7 +22,7 @@ namespace Devart.Common.Entity
     protected override void PostDeserialize()
     {
       base.PostDeserialize();
-      Assign(this, ComponentRegistry.GenerationOptions());
+      Assign(this, ComponentRegistry.GenerationOptions);
     }
 
     private static void Assign(EntityProviderCaseInsensitiveQueryConfigurationSection source, GenerationOptions target)

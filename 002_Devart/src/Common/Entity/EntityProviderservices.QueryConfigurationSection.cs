@@ -12,12 +12,12 @@ namespace Devart.Common.Entity
   {
     public EntityProviderQueryConfigurationSection()
     {
-      Assign(ComponentRegistry.GenerationOptions(), this);
+      Assign(ComponentRegistry.GenerationOptions, this);
     }
 
     protected override void PostDeserialize()
     {
-      Assign(this, ComponentRegistry.GenerationOptions());
+      Assign(this, ComponentRegistry.GenerationOptions);
     }
 
     /// <summary>

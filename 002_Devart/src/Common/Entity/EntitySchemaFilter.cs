@@ -41,7 +41,7 @@ namespace Devart.Common.Entity
 
       // With quoted output on EF 4.3 or later, the history table is matched by its prefix instead
       // of its full name.
-      if (ComponentRegistry.SqlDialect().QuotedOutput && EntityFrameworkEnvironment.IsVersion43OrHigher() && tableName == EntityFrameworkEnvironment.HistoryTableName)
+      if (ComponentRegistry.SqlDialect.QuotedOutput && EntityFrameworkEnvironment.IsVersion43OrHigher() && tableName == EntityFrameworkEnvironment.HistoryTableName)
         tableName = EntityFrameworkEnvironment.HistoryTablePrefix;
 
       if (!SchemaObjects.Keys.Contains(schemaName))
@@ -115,7 +115,7 @@ namespace Devart.Common.Entity
               if (firstSchema)
                 firstSchema = false;
               else
-                ssql.Append(ComponentRegistry.ContextSettings().ValuesSeparator);
+                ssql.Append(ComponentRegistry.ContextSettings.ValuesSeparator);
               ssql.AppendFormat("'{0}'", EscapeLiteral(upperCaseTable));
             }
             ssql.Append(")");
@@ -133,7 +133,7 @@ namespace Devart.Common.Entity
       if (UseUpperCase())
         return s.ToUpperInvariant();
       else
-        if (!ComponentRegistry.SqlDialect().QuotedOutput)
+        if (!ComponentRegistry.SqlDialect.QuotedOutput)
           return s;
         else
           if (UseLowerCase())

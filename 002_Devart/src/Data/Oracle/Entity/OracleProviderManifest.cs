@@ -47,9 +47,9 @@ namespace Devart.Data.Oracle.Entity
 			else
 				columnTypeCasingConventionDefault = IsMigrationContext();
 
-			var xmlReader = GetResourceXmlReader(ManifestResourceName);
+			var xmlReader = LoadManifestResource(ManifestResourceName);
 			var documentProcessor = new OracleManifestXmlRewriter(serverVersion, columnTypeCasingConventionDefault);
-			return documentProcessor.Execute(xmlReader);
+			return documentProcessor.FilterManifest(xmlReader);
 		}
 
 		public override ReadOnlyCollection<PrimitiveType> GetStoreTypes()

@@ -129,7 +129,7 @@ namespace Devart.Data.Oracle.Entity
           if (firstSchema)
             firstSchema = false;
           else
-            ssql.Append(ComponentRegistry.ContextSettings().ValuesSeparator);
+            ssql.Append(ComponentRegistry.ContextSettings.ValuesSeparator);
           ssql.AppendFormat("'{0}'", EscapeLiteral(upperCaseTable));
         }
         ssql.Append(")");

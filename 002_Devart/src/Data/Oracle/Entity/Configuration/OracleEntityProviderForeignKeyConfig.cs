@@ -19,11 +19,11 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       get
       {
-        return ComponentRegistry.NameResolver().FKGeneration.Enabled;
+        return ComponentRegistry.NameResolver.FKGeneration.Enabled;
       }
       set
       {
-        ComponentRegistry.NameResolver().FKGeneration.Enabled = value;
+        ComponentRegistry.NameResolver.FKGeneration.Enabled = value;
       }
     }
 
@@ -34,11 +34,11 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       get
       {
-        return ComponentRegistry.NameResolver().FKGeneration.IndexCreation;
+        return ComponentRegistry.NameResolver.FKGeneration.IndexCreation;
       }
       set
       {
-        ComponentRegistry.NameResolver().FKGeneration.IndexCreation = value;
+        ComponentRegistry.NameResolver.FKGeneration.IndexCreation = value;
       }
     }
 

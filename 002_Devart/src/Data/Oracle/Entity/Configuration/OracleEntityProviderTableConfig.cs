@@ -17,9 +17,9 @@ namespace Devart.Data.Oracle.Entity.Configuration
     public string Tablespace
     {
       // This instance stores nothing. Both accessors forward to the object returned by
-      // ComponentRegistry.NameResolver().
-      get { return ComponentRegistry.NameResolver().d().a(); }
-      set { ComponentRegistry.NameResolver().d().a(value); }
+      // ComponentRegistry.NameResolver.
+      get { return ComponentRegistry.NameResolver.d().a(); }
+      set { ComponentRegistry.NameResolver.d().a(value); }
     }
   }
 }
