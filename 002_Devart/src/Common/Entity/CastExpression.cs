@@ -5,7 +5,7 @@ namespace Devart.Common.Entity
     /// </summary>
     internal class CastExpression : UnaryExpressionBase
     {
-        public CastExpression(DbExpression2 operand) : base(Devart.Common.Entity.ExpressionKind2.Convert, operand)
+        public CastExpression(DbExpression2 operand) : base(global::Devart.Common.Entity.ExpressionKind2.Convert, operand)
         {
         }
 

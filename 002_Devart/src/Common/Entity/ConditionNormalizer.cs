@@ -252,7 +252,7 @@ namespace Devart.Common.Entity
 			VariableReference rightVariable = right.Instance as VariableReference;
 			if (leftVariable != null && rightVariable != null)
 			{
-				return leftVariable.Name() == rightVariable.Name();
+				return leftVariable.Name == rightVariable.Name;
 			}
 			PropertyReference leftProperty = left.Instance as PropertyReference;
 			PropertyReference rightProperty = right.Instance as PropertyReference;

@@ -183,7 +183,7 @@ namespace Devart.Common.Entity
     public override void Visit(BindingListExpression expression)
     {
       this.ValidateArgument(expression, "expression");
-      this.VisitAggregates(expression.Bindings());
+      this.VisitAggregates(expression.Bindings);
     }
 
     public override void Visit(NotExpression2 expression)
@@ -214,9 +214,9 @@ namespace Devart.Common.Entity
     public override void Visit(AssignmentExpression expression)
     {
       this.ValidateArgument(expression, "expression");
-      this.VisitBinding(expression.Target());
-      this.VisitExpression(expression.Value());
-      this.VisitBindingEnd(expression.Target());
+      this.VisitBinding(expression.Target);
+      this.VisitExpression(expression.Value);
+      this.VisitBindingEnd(expression.Target);
     }
 
     public override void Visit(PropertyReference expression)
@@ -248,7 +248,7 @@ namespace Devart.Common.Entity
     public override void Visit(OperandExpression expression)
     {
       this.ValidateArgument(expression, "expression");
-      this.VisitExpression(expression.Operand());
+      this.VisitExpression(expression.Operand);
     }
 
     public override void Visit(TableDefinition expression)

@@ -82,7 +82,7 @@ namespace Devart.Common.Entity
 					AppendCreateTable(setToClaim);
 			}
 
-			if (ComponentRegistry.NameResolver.a().a() || ComponentRegistry.NameResolver.a().b())
+			if (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() || ComponentRegistry.NameResolver.ColumnOptions.GetVisible())
 			{
 				if (Settings.SupportsSequences() && Settings.SupportsTriggers())
 				{
@@ -95,12 +95,12 @@ namespace Devart.Common.Entity
 						{
 							AppendForeignKey(set);
 						}
-						if (ComponentRegistry.NameResolver.a().b())
+						if (ComponentRegistry.NameResolver.ColumnOptions.GetVisible())
 							CreateIndexesForForeignKeys();
 						// The key statements are still built when only the index option is on,
 						// because CreateIndexesForForeignKeys reads them to find columns. They are
 						// removed afterwards, so only the indexes are kept.
-						if (!ComponentRegistry.NameResolver.a().a())
+						if (!ComponentRegistry.NameResolver.ColumnOptions.GetEnabled())
 						{
 							SchemaAction[] foreignKeys = statements.OfType<DbForeignKeyAction>().ToArray();
 							statements.RemoveAll(statement => foreignKeys.Contains(statement));
@@ -182,7 +182,7 @@ namespace Devart.Common.Entity
 
 			// When triggers are not supported, foreign keys go inline in the create-table
 			// statement instead of being added later as separate statements.
-			bool addKeys = (ComponentRegistry.NameResolver.a().a() || ComponentRegistry.NameResolver.a().b()) && !Settings.SupportsTriggers();
+			bool addKeys = (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() || ComponentRegistry.NameResolver.ColumnOptions.GetVisible()) && !Settings.SupportsTriggers();
 			if (addKeys)
 			{
 				AddForeignKeysToTable(createTable.Table, entitySet);
@@ -194,13 +194,13 @@ namespace Devart.Common.Entity
 
 			if (addKeys)
 			{
-				if (ComponentRegistry.NameResolver.a().b())
+				if (ComponentRegistry.NameResolver.ColumnOptions.GetVisible())
 				{
 					CreateForeignKeys(createTable.Table);
 				}
 				// The constraints are cleared after the statement has been added, so only index
 				// creation uses them when key output is off.
-				if (!ComponentRegistry.NameResolver.a().a())
+				if (!ComponentRegistry.NameResolver.ColumnOptions.GetEnabled())
 				{
 					createTable.Table.a(null);
 				}
@@ -445,7 +445,7 @@ namespace Devart.Common.Entity
 			index.SetEnabled(false);
 
 			string indexName = QuoteIdentifier(PrefixIndexName(foreignKey.GetCaption()));
-			if (Settings.SupportsComments() || ComponentRegistry.SqlDialect.d())
+			if (Settings.SupportsComments() || ComponentRegistry.SqlDialect.GetIncludeKeys())
 			{
 				index.SetLabel(indexName);
 			}
@@ -533,9 +533,9 @@ namespace Devart.Common.Entity
 		{
 			BeforeGenerate();
 			List<EntitySet> entitySetCollection = GetEntitySets();
-			if (ComponentRegistry.NameResolver.b().a() == DeleteDatabaseBehaviour.Schema || ComponentRegistry.NameResolver.b().a() == DeleteDatabaseBehaviour.Database)
+			if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema || ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
 			{
-				if (ComponentRegistry.NameResolver.b().a() == DeleteDatabaseBehaviour.Database)
+				if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
 					CreateDatabase();
 				string[] extraNames = GetExtraCreateNames();
 				if (entitySetCollection.Count > 0 || extraNames.Length != 0)
@@ -665,9 +665,9 @@ namespace Devart.Common.Entity
 			List<EntitySet> entitySetCollection = GetEntitySets();
 			bool entityCollectionIsEmpty = entitySetCollection.Count == 0;
 
-			if (ComponentRegistry.NameResolver.b().a() == DeleteDatabaseBehaviour.ModelObjectsOnly)
+			if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.ModelObjectsOnly)
 			{
-				if (ComponentRegistry.NameResolver.a().a() && Settings.SupportsSequences() && GetAssociationSets().Count > 0)
+				if (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() && Settings.SupportsSequences() && GetAssociationSets().Count > 0)
 				{
 					DropForeignKeys();
 				}
@@ -679,14 +679,14 @@ namespace Devart.Common.Entity
 				}
 				DropHistoryTable();
 			}
-			else if (ComponentRegistry.NameResolver.b().a() == DeleteDatabaseBehaviour.Database)
+			else if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
 			{
 				DropDatabase();
 			}
 			else
 			{
 				List<string> schemaNames = GetSchemaNames(entitySetCollection);
-				if (ComponentRegistry.NameResolver.b().a() == DeleteDatabaseBehaviour.Schema)
+				if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
 				{
 					if (!entityCollectionIsEmpty)
 					{
@@ -698,7 +698,7 @@ namespace Devart.Common.Entity
 						DropHistoryTable();
 					}
 				}
-				else if (ComponentRegistry.NameResolver.b().a() == DeleteDatabaseBehaviour.AllSchemaObjects)
+				else if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.AllSchemaObjects)
 				{
 					DropSchemaObjects(schemaNames);
 					if (!entityCollectionIsEmpty)
@@ -708,7 +708,7 @@ namespace Devart.Common.Entity
 				}
 				else
 				{
-					throw CreateSchemaArgumentOutOfRange(ComponentRegistry.NameResolver.b().a());
+					throw CreateSchemaArgumentOutOfRange(ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour());
 				}
 			}
 			AfterGenerate();
@@ -726,7 +726,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		private static void CheckForIgnoreSchemaName()
 		{
-			if (ComponentRegistry.SqlDialect.d() && ComponentRegistry.NameResolver.b().a() == DeleteDatabaseBehaviour.Schema)
+			if (ComponentRegistry.SqlDialect.GetIncludeKeys() && ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
 			{
 				throw new NotSupportedException("IgnoreSchemaName and DeleteDatabaseBehaviour.Schema cannot be used simultaneously.");
 			}
@@ -757,15 +757,15 @@ namespace Devart.Common.Entity
 			if (!EntityFrameworkEnvironment.IsVersion43OrHigher())
 				return;
 			ColumnReference delete = StatementFactory.CreateMAction();
-			delete.IsVisible = true;
+			delete.IsVisible(true);
 			StringBuilder builder = new StringBuilder(32);
-			if (!ComponentRegistry.SqlDialect.a() && !ComponentRegistry.SqlDialect.d())
+			if (!ComponentRegistry.SqlDialect.GetIncludeIndexes() && !ComponentRegistry.SqlDialect.GetIncludeKeys())
 			{
-				string schemaName = ComponentRegistry.SqlDialect.c() ? EntityFrameworkEnvironment.DefaultSchema : QuoteIdentifier(EntityFrameworkEnvironment.DefaultSchema);
+				string schemaName = ComponentRegistry.SqlDialect.UseCustomHistoryTable ? EntityFrameworkEnvironment.DefaultSchema : QuoteIdentifier(EntityFrameworkEnvironment.DefaultSchema);
 				builder.Append(schemaName);
 				builder.Append(".");
 			}
-			string tableName = ComponentRegistry.SqlDialect.c() ? EntityFrameworkEnvironment.HistoryTablePrefix : QuoteIdentifier(EntityFrameworkEnvironment.HistoryTableName);
+			string tableName = ComponentRegistry.SqlDialect.UseCustomHistoryTable ? EntityFrameworkEnvironment.HistoryTablePrefix : QuoteIdentifier(EntityFrameworkEnvironment.HistoryTableName);
 			builder.Append(tableName);
 			delete.f(builder.ToString());
 			statements.Add(delete);
@@ -837,9 +837,9 @@ namespace Devart.Common.Entity
 
 		private void DropCreateSchemaNames(List<string> schemaNames, List<EntitySet> entitySetCollection, string methodName)
 		{
-			if (ComponentRegistry.NameResolver.b().a() != DeleteDatabaseBehaviour.Database && ComponentRegistry.NameResolver.b().a() != DeleteDatabaseBehaviour.Schema)
+			if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != DeleteDatabaseBehaviour.Database && ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != DeleteDatabaseBehaviour.Schema)
 			{
-				throw CreateSchemaArgumentOutOfRange(ComponentRegistry.NameResolver.b().a());
+				throw CreateSchemaArgumentOutOfRange(ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour());
 			}
 			if (EntityFrameworkEnvironment.IsVersion43OrHigher() && entitySetCollection.Count == 1)
 			{
@@ -859,7 +859,7 @@ namespace Devart.Common.Entity
 			if (!EntityFrameworkEnvironment.IsVersion43OrHigher())
 				return false;
 			string tableName = GetEntitySchema(entitySetToClaim);
-			return tableName == EntityFrameworkEnvironment.HistoryTableName || (ComponentRegistry.SqlDialect.c() && tableName == EntityFrameworkEnvironment.HistoryTablePrefix);
+			return tableName == EntityFrameworkEnvironment.HistoryTableName || (ComponentRegistry.SqlDialect.UseCustomHistoryTable && tableName == EntityFrameworkEnvironment.HistoryTablePrefix);
 		}
 
 		private void RemoveUsedSchemaNames(List<string> schemaNames)
@@ -1064,7 +1064,7 @@ namespace Devart.Common.Entity
 
 		protected virtual string GetSchemaName(string name)
 		{
-			if (ComponentRegistry.SqlDialect.c() && EntityFrameworkEnvironment.IsVersion43OrHigher() && name == EntityFrameworkEnvironment.HistoryTableName)
+			if (ComponentRegistry.SqlDialect.UseCustomHistoryTable && EntityFrameworkEnvironment.IsVersion43OrHigher() && name == EntityFrameworkEnvironment.HistoryTableName)
 				return EntityFrameworkEnvironment.HistoryTablePrefix;
 			return NormalizeName(name);
 		}
@@ -1189,7 +1189,7 @@ namespace Devart.Common.Entity
 			}
 			List<string> schemaCollection;
 
-			if (ComponentRegistry.SqlDialect.d())
+			if (ComponentRegistry.SqlDialect.GetIncludeKeys())
 			{
 				schemaCollection = new List<string>();
 			}

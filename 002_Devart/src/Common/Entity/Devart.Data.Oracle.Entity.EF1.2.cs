@@ -159,7 +159,13 @@ internal enum OptionFlags
 	/// No values are written, so the members get 0, 1, 2 and 3. Both equals Primary | Secondary (1
 	/// | 2 = 3) only while this order holds; a member inserted before Both would break that.
 	/// </summary>
-	Both
+	Both,
+	/// <summary>
+	/// The names QueryOptimizations and the query translator give Primary.
+	/// </summary>
+	SubQueryElimination = Primary,
+	SimplifyDistinctProjection = Primary,
+	Default = Primary
 }
 internal interface IValueSetter
 {

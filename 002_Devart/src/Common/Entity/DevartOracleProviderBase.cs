@@ -36,7 +36,7 @@ namespace Devart.Common.Entity
       this.connection = connection;
       this.commands = commands;
       parameterBuilder = CreateParameterBuilder();
-      if (ComponentRegistry.TypeMapper.UseInlineParameters)
+      if (ComponentRegistry.TypeMapper.ParametersAsLiterals)
       {
         literalFormatter = CreateSqlGenerator();
       }
@@ -63,7 +63,7 @@ namespace Devart.Common.Entity
         return true;
 
       return definition.Kind == ReturnMode.Function &&
-          ComponentRegistry.TypeMapper.BatchOptions.CheckParameters() &&
+          ComponentRegistry.TypeMapper.ValueGenerator().CheckParameters() &&
           String.IsNullOrEmpty(((StoredProcedureCall)definition).Procedure.Schema);
     }
 
@@ -123,7 +123,7 @@ namespace Devart.Common.Entity
       // With inline parameters, values are written into the SQL as literals and the command
       // carries no parameters. Otherwise, the parameters collected from every statement are typed
       // with the batch settings and attached once.
-      if (!ComponentRegistry.TypeMapper.UseInlineParameters)
+      if (!ComponentRegistry.TypeMapper.ParametersAsLiterals)
       {
         DbParameterBase[] outParameters = parameterBuilder.GetParameters().ToArray();
         if (outParameters.Length != 0)
@@ -150,7 +150,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public void ValidateRowCount()
     {
-      if (ComponentRegistry.TypeMapper.BatchOptions.UseTransactions())
+      if (ComponentRegistry.TypeMapper.ValueGenerator().UseTransactions())
         CheckRowCount(command, rowsAffected);
     }
 
@@ -232,7 +232,7 @@ namespace Devart.Common.Entity
       if (!cmd.IsResultAttached)
         throw new InvalidOperationException();
 
-      if (!ComponentRegistry.TypeMapper.UseInlineParameters)
+      if (!ComponentRegistry.TypeMapper.ParametersAsLiterals)
         cmd.ResultSink.MergeParameters(parameterBuilder);
       cmd.ResultSink.ApplyTo((SelectStatement)cmd.Entry, cmd.WrappedCommand);
       cmd.ResultSink = null;
@@ -245,7 +245,7 @@ namespace Devart.Common.Entity
       if (!cmd.IsResultAttached)
         throw new InvalidOperationException();
 
-      if (!ComponentRegistry.TypeMapper.UseInlineParameters)
+      if (!ComponentRegistry.TypeMapper.ParametersAsLiterals)
         cmd.ResultSink.MergeParameters(parameterBuilder);
       cmd.ResultSink.ApplyTo((UpdateStatement)cmd.Entry, cmd.WrappedCommand);
       cmd.ResultSink = null;
@@ -407,7 +407,7 @@ namespace Devart.Common.Entity
       if (!cmd.IsResultAttached)
         throw new InvalidOperationException();
 
-      if (!ComponentRegistry.TypeMapper.UseInlineParameters)
+      if (!ComponentRegistry.TypeMapper.ParametersAsLiterals)
         cmd.ResultSink.MergeParameters(parameterBuilder);
       cmd.ResultSink.ApplyTo((DeleteStatement)cmd.Entry, cmd.WrappedCommand);
       cmd.ResultSink = null;
@@ -429,7 +429,7 @@ namespace Devart.Common.Entity
 
       StoredProcedure2 procedure = ((StoredProcedureCall)cmd.Entry).Procedure;
       List<ColumnMapping> parameters = null;
-      if (ComponentRegistry.TypeMapper.UseInlineParameters)
+      if (ComponentRegistry.TypeMapper.ParametersAsLiterals)
         parameters = ((IEnumerable)procedure.Parameters).OfType<ColumnMapping>().ToList();
 
       List<string> paramNames = parameterBuilder.RenameParameters(cmd.WrappedCommand, parameters);
@@ -467,13 +467,13 @@ namespace Devart.Common.Entity
 
       builder.Append("(");
 
-      string paramSeparator = ComponentRegistry.ContextSettings.ListSeparator;
+      string paramSeparator = ComponentRegistry.ContextSettings.GetSeparator();
       for (int i = 0; i < parameters.Count; ++i)
       {
         DbParameterBase parameter = (DbParameterBase)parameters[i];
         if (i != 0)
           builder.Append(paramSeparator);
-        if (ComponentRegistry.TypeMapper.UseInlineParameters)
+        if (ComponentRegistry.TypeMapper.ParametersAsLiterals)
           builder.Append(GenerateInlineParamText(funcParams[i], parameter));
         else
           builder.Append(FormatParameter(paramNames[i], parameter.ParameterName));
@@ -571,7 +571,7 @@ namespace Devart.Common.Entity
       SetTypeUsages(typeUsages);
       // A rewriter is created only when batching is enabled. Without one, ExecuteNonQuery runs the
       // wrapped command directly.
-      if (ComponentRegistry.TypeMapper.BatchOptions.IsBatchingEnabled())
+      if (ComponentRegistry.TypeMapper.ValueGenerator().IsBatchingEnabled())
         SetCommandRewriter(CreateRewriter());
     }
 
@@ -850,7 +850,7 @@ namespace Devart.Common.Entity
     public ParameterBuilder()
     {
       SetParameters(new List<DbParameterBase>());
-      if (ComponentRegistry.TypeMapper.UseParameterLookup)
+      if (ComponentRegistry.TypeMapper.ReuseParameters)
         parameterLookup = new Dictionary<DbType, List<DbParameterBase>>();
     }
 
@@ -876,7 +876,7 @@ namespace Devart.Common.Entity
 
     private void AddToParameters(DbParameterBase param)
     {
-      if (ComponentRegistry.TypeMapper.UseParameterLookup)
+      if (ComponentRegistry.TypeMapper.ReuseParameters)
       {
         List<DbParameterBase> typeGroup;
         if (!parameterLookup.TryGetValue(param.DbType, out typeGroup))
@@ -1063,7 +1063,7 @@ namespace Devart.Common.Entity
       param.Value = value;
       SetParameterType(param, typeUsage);
 
-      if (ComponentRegistry.TypeMapper.UseParameterLookup)
+      if (ComponentRegistry.TypeMapper.ReuseParameters)
       {
         DbParameterBase findResult = FindParameterInLookup(param);
         if (findResult != null && findResult != param)
@@ -1130,7 +1130,7 @@ namespace Devart.Common.Entity
           paramNames.Add(param.ParameterName);
           param.ParameterName = GenerateParameterName();
 
-          if (ComponentRegistry.TypeMapper.UseParameterLookup)
+          if (ComponentRegistry.TypeMapper.ReuseParameters)
           {
             DbParameterBase findResult = FindParameterInLookup(param);
             if (findResult != null && findResult != param)

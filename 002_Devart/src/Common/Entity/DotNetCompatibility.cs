@@ -29,7 +29,7 @@ namespace Devart.Common.Entity
 			QuoteNames(false);
 			Parameterized(false);
 			CompactOutput(false);
-			Flags(OptionFlags.None);
+			Flags(OptionFlags.Default);
 			FullyQualified(false);
 		}
 

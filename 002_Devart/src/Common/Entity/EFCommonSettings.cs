@@ -24,6 +24,27 @@ namespace Devart.Common.Entity
       this.SetNullBehaviour(InsertNullBehaviour.InsertNull);
     }
 
+    /// <summary>
+    /// Values are written into the SQL text as literals instead of parameters.
+    /// </summary>
+    public bool ParametersAsLiterals { get; set; }
+
+    /// <summary>
+    /// One parameter serves every occurrence of the same value in a batch.
+    /// </summary>
+    public bool ReuseParameters { get; set; }
+
+    /// <summary>
+    /// An UPDATE is sent even when no column changed.
+    /// </summary>
+    public bool EmptyUpdates { get; set; }
+
+    public InsertNullBehaviour InsertNullBehaviour
+    {
+      get { return NullBehaviour(); }
+      set { SetNullBehaviour(value); }
+    }
+
     [System.Runtime.CompilerServices.SpecialName]
     public BatchOptions ValueGenerator()
     {

@@ -9,12 +9,12 @@ namespace Devart.Common.Entity
     public EntityProviderForeignKeyConfigurationElement() : base()
     {
       // Seeds from the runtime script flags, so omitted attributes keep their current values.
-      Copy(ComponentRegistry.NameResolver.a(), this);
+      Copy(ComponentRegistry.NameResolver.ColumnOptions, this);
     }
 
     protected override void PostDeserialize()
     {
-      Copy(this, ComponentRegistry.NameResolver.a());
+      Copy(this, ComponentRegistry.NameResolver.ColumnOptions);
     }
 
     private static void Copy(EntityProviderForeignKeyConfigurationElement source,

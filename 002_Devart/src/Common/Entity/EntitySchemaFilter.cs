@@ -115,7 +115,7 @@ namespace Devart.Common.Entity
               if (firstSchema)
                 firstSchema = false;
               else
-                ssql.Append(ComponentRegistry.ContextSettings.ValuesSeparator);
+                ssql.Append(ComponentRegistry.ContextSettings.GetSeparator());
               ssql.AppendFormat("'{0}'", EscapeLiteral(upperCaseTable));
             }
             ssql.Append(")");

@@ -6,7 +6,7 @@ namespace Devart.Common.Entity
         {
             // Loops while the node is of kind Cast; a Cast-kind node that is not a CastExpression2
             // leaves expression unchanged, so the loop does not end.
-            while ((expression != null) && expression.IsKind(Devart.Common.Entity.ExpressionKind2.Cast))
+            while ((expression != null) && expression.IsKind(global::Devart.Common.Entity.ExpressionKind2.Cast))
             {
                 CastExpression2 castExpression;
                 if ((castExpression = expression as CastExpression2) != null)
@@ -27,7 +27,7 @@ namespace Devart.Common.Entity
         public static bool IsLogical(this DbExpression2 expression)
         {
             // Counts And, Or, Any and All as logical after casts are removed; Not does not count.
-            return expression.Unwrap().IsAnyKind(new ExpressionKind2[] { Devart.Common.Entity.ExpressionKind2.And, Devart.Common.Entity.ExpressionKind2.Or, Devart.Common.Entity.ExpressionKind2.Any, Devart.Common.Entity.ExpressionKind2.All });
+            return expression.Unwrap().IsAnyKind(new ExpressionKind2[] { global::Devart.Common.Entity.ExpressionKind2.And, global::Devart.Common.Entity.ExpressionKind2.Or, global::Devart.Common.Entity.ExpressionKind2.Any, global::Devart.Common.Entity.ExpressionKind2.All });
         }
 
         public static bool TryGetConstantValue(this DbExpression2 expression, out object value)

@@ -20,12 +20,12 @@ namespace Devart.Common.Entity
 
         public static ComparisonExpression2 CreateEqualityComparison(DbExpression2 left, DbExpression2 right)
         {
-            return new ComparisonExpression2(Devart.Common.Entity.ExpressionKind2.Equal, left, right);
+            return new ComparisonExpression2(global::Devart.Common.Entity.ExpressionKind2.Equal, left, right);
         }
 
         public static ComparisonExpression2 CreateOrderComparison(DbExpression2 left, DbExpression2 right)
         {
-            return new ComparisonExpression2(Devart.Common.Entity.ExpressionKind2.LessThan, left, right);
+            return new ComparisonExpression2(global::Devart.Common.Entity.ExpressionKind2.LessThan, left, right);
         }
 
         public static EqualityExpression CreateBinary(DbExpression2 left, DbExpression2 right)

@@ -26,10 +26,10 @@ namespace Devart.Common.Entity
         public override DbExpression2 Rewrite(RangeExpression expression)
         {
             this.ValidateArgument(expression, "expression");
-            expression.LeftOperand = this.VisitBinding(expression.LeftOperand);
-            if (expression.RightOperand != null)
+            expression.LeftOperand(this.VisitBinding(expression.LeftOperand()));
+            if (expression.RightOperand() != null)
             {
-                expression.RightOperand = this.VisitBinding(expression.RightOperand);
+                expression.RightOperand(this.VisitBinding(expression.RightOperand()));
             }
             return expression;
         }
@@ -321,9 +321,9 @@ namespace Devart.Common.Entity
             // The inner left/right walk runs first. The table alias is visited only when present
             // and must stay a BindingListExpression.
             QualifiedExpression result = (QualifiedExpression)this.VisitNode(expression);
-            if (result.TableAlias != null)
+            if (result.TableAlias() != null)
             {
-                result.TableAlias = (BindingListExpression)this.VisitExpression(result.TableAlias);
+                result.TableAlias((BindingListExpression)this.VisitExpression(result.TableAlias()));
             }
             return result;
         }
@@ -444,7 +444,7 @@ namespace Devart.Common.Entity
         protected virtual DbExpression2 VisitListExpression(InListExpression expression)
         {
             this.ValidateArgument(expression, "expression");
-            this.VisitAggregates(expression.Items);
+            this.VisitAggregates(expression.Items());
             return expression;
         }
 

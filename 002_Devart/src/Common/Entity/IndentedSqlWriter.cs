@@ -34,7 +34,7 @@ namespace Devart.Common.Entity
       if (atLineStart)
       {
         atLineStart = false;
-        if (indentLevel > 0 && ComponentRegistry.ContextSettings.Indentation)
+        if (indentLevel > 0 && ComponentRegistry.ContextSettings.GetKeywordsUpperCase())
           base.Write(indent);
       }
       base.Write(value);
@@ -45,7 +45,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public override void WriteLine()
     {
-      if (ComponentRegistry.ContextSettings.NewLines)
+      if (ComponentRegistry.ContextSettings.GetQuoteIdentifiers())
       {
         base.WriteLine();
         atLineStart = true;
@@ -66,7 +66,7 @@ namespace Devart.Common.Entity
     internal void SetIndentLevel(int value)
     {
       indentLevel = value;
-      if (indentLevel > 0 && ComponentRegistry.ContextSettings.Indentation)
+      if (indentLevel > 0 && ComponentRegistry.ContextSettings.GetKeywordsUpperCase())
         indent = new string('\t', indentLevel);
     }
   }

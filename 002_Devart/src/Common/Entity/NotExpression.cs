@@ -5,7 +5,7 @@ namespace Devart.Common.Entity
     /// </summary>
     internal class NotExpression : UnaryExpressionBase
     {
-        public NotExpression(DbExpression2 operand) : base(Devart.Common.Entity.ExpressionKind2.Not, operand)
+        public NotExpression(DbExpression2 operand) : base(global::Devart.Common.Entity.ExpressionKind2.Not, operand)
         {
         }
 

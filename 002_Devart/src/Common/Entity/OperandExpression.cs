@@ -7,7 +7,7 @@ namespace Devart.Common.Entity
     {
         private DbExpression2 operand;
 
-        public OperandExpression(DbExpression2 operand) : base(Devart.Common.Entity.ExpressionKind2.Operand)
+        public OperandExpression(DbExpression2 operand) : base(global::Devart.Common.Entity.ExpressionKind2.Operand)
         {
             this.Operand = operand;
         }

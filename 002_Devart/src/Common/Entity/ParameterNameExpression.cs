@@ -8,7 +8,7 @@ namespace Devart.Common.Entity
     {
         private string parameterName;
 
-        public ParameterNameExpression(string parameterName) : base(Devart.Common.Entity.ExpressionKind2.ParameterName)
+        public ParameterNameExpression(string parameterName) : base(global::Devart.Common.Entity.ExpressionKind2.ParameterName)
         {
             this.ParameterName = parameterName;
         }

@@ -48,5 +48,26 @@ namespace Devart.Common.Entity
 		{
 			this.includeDefaults = value;
 		}
+
+		// Switches that only the provider code reads; each is off unless a host turns it on.
+		private bool hideVersion;
+		public bool HideVersion()
+		{
+			return this.hideVersion;
+		}
+		public void SetHideVersion(bool value)
+		{
+			this.hideVersion = value;
+		}
+		public bool QuoteIdentifiersWithCase { get; set; }
+		public bool QuotedOutput { get; set; }
+		public bool UseColumnAliases { get; set; }
+		public bool IsCaseSensitive { get; set; }
+		public bool GrantTablesPermission { get; set; }
+		/// <summary>
+		/// The migrations history table keeps the name EntityFrameworkEnvironment.HistoryTablePrefix
+		/// instead of the quoted default schema and table name.
+		/// </summary>
+		public bool UseCustomHistoryTable { get; set; }
 	}
 }

@@ -30,7 +30,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public void AppendSpace()
     {
-      if (ComponentRegistry.ContextSettings.NewLines)
+      if (ComponentRegistry.ContextSettings.GetQuoteIdentifiers())
       {
         fragments.Add("\r\n");
         return;

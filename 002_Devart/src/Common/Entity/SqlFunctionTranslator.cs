@@ -86,7 +86,7 @@ namespace Devart.Common.Entity
         {
           if (i > 0)
           {
-            builder.AppendFragment(ComponentRegistry.ContextSettings.q());
+            builder.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
           }
           AppendExpression(function.f()[i], context, builder);
         }
@@ -166,7 +166,7 @@ namespace Devart.Common.Entity
       {
         exprText.AppendFragment(prefix);
         AppendExpression(item, this.context, exprText);
-        prefix = ComponentRegistry.ContextSettings.q();
+        prefix = ComponentRegistry.ContextSettings.GetSeparator();
       }
 
       exprText.AppendFragment(")");
@@ -183,9 +183,9 @@ namespace Devart.Common.Entity
       var procedure = function as StoredProcedure2;
       if (procedure != null)
       {
-        if (!string.IsNullOrEmpty(procedure.Name) && !ComponentRegistry.SqlDialect.d())
+        if (!string.IsNullOrEmpty(procedure.Name) && !ComponentRegistry.SqlDialect.GetIncludeKeys())
         {
-          if (!ComponentRegistry.SqlDialect.a() || (procedure.Name != EntityFrameworkEnvironment.DefaultSchema))
+          if (!ComponentRegistry.SqlDialect.GetIncludeIndexes() || (procedure.Name != EntityFrameworkEnvironment.DefaultSchema))
           {
             builder.AppendFragment(this.context.l().a(procedure.Name));
             builder.AppendFragment(".");
@@ -318,7 +318,7 @@ namespace Devart.Common.Entity
       if (!leftOpen)
       {
         builder.AppendFragment("'");
-        builder.AppendFragment(ComponentRegistry.ContextSettings.n());
+        builder.AppendFragment(ComponentRegistry.ContextSettings.GetConcat());
       }
 
       var needBracket = expression is InListExpression;
@@ -336,7 +336,7 @@ namespace Devart.Common.Entity
 
       if (!rightOpen)
       {
-        builder.AppendFragment(ComponentRegistry.ContextSettings.n());
+        builder.AppendFragment(ComponentRegistry.ContextSettings.GetConcat());
         builder.AppendFragment("'");
       }
     }
@@ -436,7 +436,7 @@ namespace Devart.Common.Entity
       {
         builder.AppendFragment(str);
         builder.AppendFragment(item.Accept<ISqlNode>(context));
-        str = ComponentRegistry.ContextSettings.q();
+        str = ComponentRegistry.ContextSettings.GetSeparator();
       }
 
       builder.AppendFragment(")");
@@ -619,17 +619,17 @@ namespace Devart.Common.Entity
     /// </summary>
     internal static DbExpression2 FoldArithmetic(InListExpression expression)
     {
-      if (expression.Items.Count != 2)
+      if (expression.Items().Count != 2)
       {
         return expression;
       }
 
-      if (expression.Items.Any(x1 => !x1.IsKind(ExpressionKind2.Constant)))
+      if (expression.Items().Any(x1 => !x1.IsKind(ExpressionKind2.Constant)))
       {
         return expression;
       }
 
-      var args = expression.Items.OfType<ConstantExpression>();
+      var args = expression.Items().OfType<ConstantExpression>();
       var types = args.Select(t => t.GetValueType()).Distinct();
 
       if (types.Count() != 1)

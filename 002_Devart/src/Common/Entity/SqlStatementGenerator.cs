@@ -197,7 +197,7 @@ namespace Devart.Common.Entity
             if (flag)
               flag = false;
             else
-              this.Writer().Append(ComponentRegistry.ContextSettings.GetListSeparator());
+              this.Writer().Append(ComponentRegistry.ContextSettings.GetSeparator());
             this.Writer().Append(column_name);
           }
           this.Writer().Append(")");
@@ -206,7 +206,7 @@ namespace Devart.Common.Entity
         for (int index2 = 0; index2 < action.GetKeyValues().GetLength(1); ++index2)
         {
           if (index2 > 0)
-            this.Writer().Append(ComponentRegistry.ContextSettings.GetListSeparator());
+            this.Writer().Append(ComponentRegistry.ContextSettings.GetSeparator());
           string str = action.GetKeyValues()[index1, index2];
           this.Writer().Append(str);
         }
@@ -230,10 +230,10 @@ namespace Devart.Common.Entity
         for (int index2 = 0; index2 < action.GetPartitionValues().GetLength(1); ++index2)
         {
           if (index2 > 0)
-            this.Writer().Append(ComponentRegistry.ContextSettings.GetListSeparator());
+            this.Writer().Append(ComponentRegistry.ContextSettings.GetSeparator());
           string str1 = action.GetPartitionColumns()[index2];
           string str2 = action.GetPartitionValues()[index1, index2];
-          this.Writer().Append(str1).Append(ComponentRegistry.ContextSettings.GetEqualsOperator()).Append(str2);
+          this.Writer().Append(str1).Append(ComponentRegistry.ContextSettings.GetEqual()).Append(str2);
         }
         this.Writer().Append(" WHERE ");
         for (int index2 = 0; index2 < action.GetIndexColumns().Length; ++index2)
@@ -242,7 +242,7 @@ namespace Devart.Common.Entity
             this.Writer().Append(" AND ");
           string column_name = action.GetIndexColumns()[index2];
           string str1 = action.GetIndexValues()[index1, index2];
-          this.Writer().Append(column_name).Append(ComponentRegistry.ContextSettings.GetEqualsOperator()).Append(str1);
+          this.Writer().Append(column_name).Append(ComponentRegistry.ContextSettings.GetEqual()).Append(str1);
         }
         this.EndStatement();
       }
@@ -264,7 +264,7 @@ namespace Devart.Common.Entity
             this.Writer().Append(" AND ");
           string column_name = action.GetUniqueColumns()[index2];
           string str = action.GetUniqueValues()[index1, index2];
-          this.Writer().Append(column_name).Append(ComponentRegistry.ContextSettings.GetEqualsOperator()).Append(str);
+          this.Writer().Append(column_name).Append(ComponentRegistry.ContextSettings.GetEqual()).Append(str);
         }
         this.EndStatement();
       }
@@ -448,7 +448,7 @@ namespace Devart.Common.Entity
     /// </summary>
     protected virtual string Generate(List<string> columns)
     {
-      return string.Join(ComponentRegistry.ContextSettings.GetListSeparator(), columns.ToArray());
+      return string.Join(ComponentRegistry.ContextSettings.GetSeparator(), columns.ToArray());
     }
 
     protected virtual string GetNullableText(bool nullable)

@@ -19,7 +19,7 @@ namespace Devart.Common.Entity
             SetEntries(new List<ColumnInfo>());
             // The description default comes from the registry's name resolver, so a new table
             // depends on ComponentRegistry being ready when it is constructed.
-            SetDescription(ComponentRegistry.NameResolver.d().a());
+            SetDescription(ComponentRegistry.NameResolver.SchemaOptions.GetDescription());
         }
         
         #region Factory constructor

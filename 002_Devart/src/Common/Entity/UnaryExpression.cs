@@ -5,7 +5,7 @@ namespace Devart.Common.Entity
     /// </summary>
     internal class UnaryExpression : UnaryExpressionBase
     {
-        public UnaryExpression(DbExpression2 operand) : base(Devart.Common.Entity.ExpressionKind2.Negate, operand)
+        public UnaryExpression(DbExpression2 operand) : base(global::Devart.Common.Entity.ExpressionKind2.Negate, operand)
         {
         }
 

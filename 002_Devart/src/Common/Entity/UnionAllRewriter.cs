@@ -40,7 +40,7 @@ namespace Devart.Common.Entity
 
       public void ProcessTree(DbStatement tree)
       {
-        this.VisitExpression(tree.Expression());
+        this.VisitExpression(tree.Expression);
       }
 
       /// <summary>
@@ -93,7 +93,7 @@ namespace Devart.Common.Entity
                 targets.Add(columns[i]);
             }
 
-            targets.Add(this.resultColumns.Bindings()[i].Expression);
+            targets.Add(this.resultColumns.Bindings[i].Expression);
             // Only the first source is used. With no source the column is left unchanged, even
             // when targets are present.
             if (targets.Count > 0 && sources.Count > 0)
@@ -130,7 +130,7 @@ namespace Devart.Common.Entity
         if (!this.unionColumns.TryGetValue(name, out columns))
           return;
 
-        VariableBinding column = columns.Bindings().FirstOrDefault(binding => binding.VariableName == expression.PropertyName);
+        VariableBinding column = columns.Bindings.FirstOrDefault(binding => binding.VariableName == expression.PropertyName);
         if (column == null)
           return;
 
@@ -156,34 +156,34 @@ namespace Devart.Common.Entity
         AssignmentExpression right = (AssignmentExpression)unionAll.GetRight();
         // A projection that is not a new instance gives -1, which stops the copying for this UNION
         // ALL.
-        if (!left.Value().IsKind(ExpressionKind2.NewInstance) || !right.Value().IsKind(ExpressionKind2.NewInstance))
+        if (!left.Value.IsKind(ExpressionKind2.NewInstance) || !right.Value.IsKind(ExpressionKind2.NewInstance))
           return -1;
 
-        BindingListExpression leftColumns = (BindingListExpression)left.Value();
-        BindingListExpression rightColumns = (BindingListExpression)right.Value();
+        BindingListExpression leftColumns = (BindingListExpression)left.Value;
+        BindingListExpression rightColumns = (BindingListExpression)right.Value;
         // An empty column list, or a different column count on each side, gives -1 so that column
         // indexes cannot go out of range.
-        if (leftColumns.Bindings().Count == 0 || leftColumns.Bindings().Count != rightColumns.Bindings().Count)
+        if (leftColumns.Bindings.Count == 0 || leftColumns.Bindings.Count != rightColumns.Bindings.Count)
           return -1;
 
-        int count = leftColumns.Bindings().Count;
+        int count = leftColumns.Bindings.Count;
         // When an operand projects over another UNION ALL, its own columns become targets and the
         // inner operands join the search for sources.
-        if (left.Target().Expression.IsKind(ExpressionKind2.UnionAll))
+        if (left.Target.Expression.IsKind(ExpressionKind2.UnionAll))
         {
-          this.CollectNestedColumns(count, (QualifiedExpression)left.Target().Expression, operandColumns, nestedColumns);
-          nestedColumns.Add(leftColumns.Bindings().Select(binding => binding.Expression).ToList());
+          this.CollectNestedColumns(count, (QualifiedExpression)left.Target.Expression, operandColumns, nestedColumns);
+          nestedColumns.Add(leftColumns.Bindings.Select(binding => binding.Expression).ToList());
         }
         else
-          operandColumns.Add(leftColumns.Bindings().Select(binding => binding.Expression).ToList());
+          operandColumns.Add(leftColumns.Bindings.Select(binding => binding.Expression).ToList());
 
-        if (right.Target().Expression.IsKind(ExpressionKind2.UnionAll))
+        if (right.Target.Expression.IsKind(ExpressionKind2.UnionAll))
         {
-          this.CollectNestedColumns(count, (QualifiedExpression)right.Target().Expression, operandColumns, nestedColumns);
-          nestedColumns.Add(rightColumns.Bindings().Select(binding => binding.Expression).ToList());
+          this.CollectNestedColumns(count, (QualifiedExpression)right.Target.Expression, operandColumns, nestedColumns);
+          nestedColumns.Add(rightColumns.Bindings.Select(binding => binding.Expression).ToList());
         }
         else
-          operandColumns.Add(rightColumns.Bindings().Select(binding => binding.Expression).ToList());
+          operandColumns.Add(rightColumns.Bindings.Select(binding => binding.Expression).ToList());
 
         return count;
       }

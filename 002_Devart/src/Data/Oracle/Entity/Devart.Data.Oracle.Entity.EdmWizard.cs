@@ -284,7 +284,7 @@ namespace Devart.Data.Oracle.Entity
           foreach (string tableName in tableNames)
           {
             if (namesPart.Length > 0)
-              namesPart.Append(ComponentRegistry.ContextSettings.ListSeparator);
+              namesPart.Append(ComponentRegistry.ContextSettings.GetSeparator());
             namesPart.AppendFormat("'{0}'", tableName == null ? null : tableName.Replace("'", "''"));
           }
           resWhere.AppendFormat("({0} = '{1}' AND {2} IN ({3}))", "{0}", schema == null ? null : schema.Replace("'", "''"), "{1}", namesPart.ToString());

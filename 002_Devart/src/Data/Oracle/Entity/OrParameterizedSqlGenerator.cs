@@ -217,22 +217,22 @@ namespace Devart.Common.Entity
       switch (expression.ExpressionKind)
       {
         case ExpressionKind2.Equals:
-          comparisonType = ComponentRegistry.ContextSettings.GetEqualsOperator();
+          comparisonType = ComponentRegistry.ContextSettings.GetEqual();
           break;
         case ExpressionKind2.NotEquals:
-          comparisonType = ComponentRegistry.ContextSettings.GetNotEqualsOperator();
+          comparisonType = ComponentRegistry.ContextSettings.GetNotEqual();
           break;
         case ExpressionKind2.LessThan:
-          comparisonType = ComponentRegistry.ContextSettings.GetLessThanOperator();
+          comparisonType = ComponentRegistry.ContextSettings.GetLess();
           break;
         case ExpressionKind2.LessThanOrEquals:
-          comparisonType = ComponentRegistry.ContextSettings.GetLessThanOrEqualsOperator();
+          comparisonType = ComponentRegistry.ContextSettings.GetLessOrEqual();
           break;
         case ExpressionKind2.GreaterThan:
-          comparisonType = ComponentRegistry.ContextSettings.GetGreaterThanOperator();
+          comparisonType = ComponentRegistry.ContextSettings.GetGreater();
           break;
         case ExpressionKind2.GreaterThanOrEquals:
-          comparisonType = ComponentRegistry.ContextSettings.GetGreaterThanOrEqualsOperator();
+          comparisonType = ComponentRegistry.ContextSettings.GetGreaterOrEqual();
           break;
         default:
           throw ErrorFactory.UnexpectedExpressionKindError(expression.ExpressionKind);
@@ -281,7 +281,7 @@ namespace Devart.Common.Entity
     {
       // When constants are embedded, no parameter is created, so the ParameterMap entry for this
       // comparison would point at an earlier parameter, or the index would fail on an empty list.
-      if (ComponentRegistry.TypeMapper.EmbedConstantsInSql)
+      if (ComponentRegistry.TypeMapper.ParametersAsLiterals)
       {
         sqlBuilder.Append(literalFormatter.FormatParameter(expression));
       }
@@ -303,7 +303,7 @@ namespace Devart.Common.Entity
 
     public override void Visit(BindingListExpression expression)
     {
-      string concatText = ComponentRegistry.ContextSettings.GetConcatOperator();
+      string concatText = ComponentRegistry.ContextSettings.GetConcat();
 
       bool VisitConcatOperator = true;
       // The concatenation operator goes between items only, so one binding gives just that item
@@ -322,7 +322,7 @@ namespace Devart.Common.Entity
     public override void Visit(NotExpression2 expression)
     {
       // The dialect setting only decides whether a space follows NOT.
-      string notSqlText = ComponentRegistry.ContextSettings.ParenthesizeOnlyWhenNecessary() ? "NOT (" : "NOT(";
+      string notSqlText = ComponentRegistry.ContextSettings.GetSpaceOperators() ? "NOT (" : "NOT(";
       sqlBuilder.Append(notSqlText);
       expression.Visit(this);
       sqlBuilder.Append(")");

@@ -234,7 +234,7 @@ namespace Devart.Data.Oracle.Entity
     {
       // -942 (table or view does not exist) is tolerated either inside the block or through the
       // statement's error codes. Both paths make dropping a missing table non-fatal.
-      if (action.IsVisible)
+      if (action.IsVisible())
       {
         Writer.Append("BEGIN\n");
         Writer.Append("  EXECUTE IMMEDIATE '");
@@ -242,7 +242,7 @@ namespace Devart.Data.Oracle.Entity
 
       base.WriteDropTable(action);
 
-      if (action.IsVisible)
+      if (action.IsVisible())
       {
         Writer.Append("';\n");
         Writer.Append("EXCEPTION\n");
@@ -288,7 +288,7 @@ namespace Devart.Data.Oracle.Entity
     {
       // Without the option, or without any columns, the base implementation drops the constraint
       // by name.
-      if (!OracleEntityProviderConfig.Instance.CodeFirstOptions.DropConstraintsByColumns || dependentConstraint.Columns == null || dependentConstraint.Columns.Count == 0)
+      if (!OracleEntityProviderConfig.Instance.CodeFirstOptions.DropConstraintsByColumns || dependentConstraint.Columns() == null || dependentConstraint.Columns().Count == 0)
       {
         base.VisitDropNamedConstraint(dependentConstraint);
         return;
@@ -303,21 +303,21 @@ namespace Devart.Data.Oracle.Entity
       Writer.Append("        ON (FKCOLS.OWNER = FKCON.OWNER AND FKCOLS.CONSTRAINT_NAME = FKCON.CONSTRAINT_NAME)\n");
       Writer.Append("    WHERE FKCON.CONSTRAINT_TYPE = 'R' AND FKCOLS.OWNER = ");
       // An empty schema means the session's current schema.
-      if (!string.IsNullOrEmpty(dependentConstraint.Schema))
+      if (!string.IsNullOrEmpty(dependentConstraint.Schema()))
       {
         Writer.Append("'");
-        Writer.Append(EscapeLiteral(dependentConstraint.Schema));
+        Writer.Append(EscapeLiteral(dependentConstraint.Schema()));
         Writer.Append("'");
       }
       else
         Writer.Append("SYS_CONTEXT('USERENV', 'CURRENT_SCHEMA')");
       Writer.Append(" AND FKCOLS.TABLE_NAME = '");
-      Writer.Append(EscapeLiteral(dependentConstraint.Qualifier));
+      Writer.Append(EscapeLiteral(dependentConstraint.Qualifier()));
       Writer.Append("'");
       // With several columns, HAVING COUNT(*) keeps only constraints that cover all of them. For
       // columns A and B, a key on A alone counts 1 and is skipped. Keys with extra columns still
       // match.
-      if (dependentConstraint.Columns.Count == 1)
+      if (dependentConstraint.Columns().Count == 1)
       {
         Writer.Append(" AND FKCOLS.COLUMN_NAME = '");
         Writer.Append(EscapeLiteral(dependentConstraint.Columns[0]));
@@ -330,7 +330,7 @@ namespace Devart.Data.Oracle.Entity
         foreach (string columnName in dependentConstraint.Columns)
         {
           if (!first)
-            Writer.Append(ComponentRegistry.ContextSettings.ListSeparator);
+            Writer.Append(ComponentRegistry.ContextSettings.GetSeparator());
           else
             first = false;
           Writer.Append("'");
@@ -340,7 +340,7 @@ namespace Devart.Data.Oracle.Entity
         Writer.Append(")\n");
         // The count is formatted with the invariant culture, so the SQL number never picks up
         // locale formatting.
-        Writer.Append("    HAVING COUNT(*) = " + dependentConstraint.Columns.Count.ToString((IFormatProvider)CultureInfo.InvariantCulture) + "\n");
+        Writer.Append("    HAVING COUNT(*) = " + dependentConstraint.Columns().Count.ToString((IFormatProvider)CultureInfo.InvariantCulture) + "\n");
         Writer.Append("    GROUP BY FKCOLS.OWNER, FKCOLS.TABLE_NAME, FKCON.CONSTRAINT_NAME\n");
       }
       Writer.Append("  )\n");
@@ -418,7 +418,7 @@ namespace Devart.Data.Oracle.Entity
         foreach (string columnName in dependentIndex.Names())
         {
           if (!first)
-            Writer.Append(ComponentRegistry.ContextSettings.ListSeparator);
+            Writer.Append(ComponentRegistry.ContextSettings.GetSeparator());
           else
             first = false;
           Writer.Append("'");
@@ -621,7 +621,7 @@ namespace Devart.Data.Oracle.Entity
     public override void VisitDropSequence(NegatedPredicate action)
     {
       // -2289 (sequence does not exist) is tolerated either way.
-      if (action.IsNegated)
+      if (action.IsNegated())
       {
         Writer.Append("BEGIN\n");
         Writer.Append("  EXECUTE IMMEDIATE '");
@@ -629,7 +629,7 @@ namespace Devart.Data.Oracle.Entity
 
       WriteDropSequence(action);
 
-      if (action.IsNegated)
+      if (action.IsNegated())
       {
         Writer.Append("';\n");
         Writer.Append("EXCEPTION\n");

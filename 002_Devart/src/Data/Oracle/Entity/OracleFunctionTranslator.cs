@@ -233,7 +233,7 @@ namespace Devart.Data.Oracle.Entity
     {
       SqlFragmentList result = CreateBuilder(context);
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Concat);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetConcat());
       AppendExpression(expression.Arguments[1], context, result);
       return result;
     }
@@ -256,11 +256,11 @@ namespace Devart.Data.Oracle.Entity
       {
         result.AppendFragment("SUBSTR(");
         AppendExpression(expression.Arguments[0], context, result);
-        result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+        result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
         AppendExpression(expression.Arguments[1], context, result);
         if (expression.Arguments.Count > 2)
         {
-          result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+          result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
           AppendExpression(expression.Arguments[2], context, result);
         }
       }
@@ -270,12 +270,12 @@ namespace Devart.Data.Oracle.Entity
         // reverse of SUBSTR.
         result.AppendFragment("DBMS_LOB.SUBSTR(");
         AppendExpression(expression.Arguments[0], context, result);
-        result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+        result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
         if (expression.Arguments.Count > 2)
           AppendExpression(expression.Arguments[2], context, result);
         else
           result.AppendFragment("32767");
-        result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+        result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
         AppendExpression(expression.Arguments[1], context, result);
       }
       result.AppendFragment(")");
@@ -291,9 +291,9 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("SUBSTR(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       result.AppendFragment("1");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
 
@@ -311,19 +311,18 @@ namespace Devart.Data.Oracle.Entity
       result.AppendFragment("(CASE WHEN LENGTH(");
       AppendExpression(expression.Arguments[0], context, result);
       result.AppendFragment(")");
-      // Comparison is whatever operator the context settings supply. The THEN branch assumes it
-      // means the length is at least n.
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comparison);
+      // The length is at least n: the THEN branch takes the right-most n characters.
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetGreaterOrEqual());
       result.AppendFragment("(");
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(") THEN ");
       result.AppendFragment("SUBSTR(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       result.AppendFragment("-(");
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
       result.AppendFragment(" ELSE ");
@@ -342,11 +341,11 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("INSTR(");
       AppendExpression(expression.Arguments[1], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[0], context, result);
       if (expression.Arguments.Count > 2)
       {
-        result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+        result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
         AppendExpression(expression.Arguments[2], context, result);
       }
       result.AppendFragment(")");
@@ -392,9 +391,9 @@ namespace Devart.Data.Oracle.Entity
       result.AppendFragment("(EXTRACT (TIMEZONE_HOUR FROM (");
       AppendExpression(expression, context, result);
       result.AppendFragment("))");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Mult);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetMultiply());
       result.AppendFragment("60");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
       result.AppendFragment("EXTRACT (TIMEZONE_MINUTE FROM (");
       AppendExpression(expression, context, result);
       result.AppendFragment(")))");
@@ -451,11 +450,11 @@ namespace Devart.Data.Oracle.Entity
       AppendExpression(dateTimeExpression, context, result);
       if (toTimestamp)
       {
-        result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+        result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
         // Seconds formatted as hh24:mi:ss lose any fraction, so SECOND from the converted path is
         // a whole number.
         result.AppendFragment("'yyyy-mm-dd hh24:mi:ss')");
-        result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+        result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
         result.AppendFragment("'yyyy-mm-dd hh24:mi:ss')");
       }
       result.AppendFragment("))");
@@ -478,9 +477,9 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("TO_NUMBER(TO_CHAR(");
       AppendExpression(dateTimeExpression, context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       result.AppendFragment("'FF'))");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Div);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetDivide());
       result.AppendFragment("1000");
       return result;
     }
@@ -492,7 +491,7 @@ namespace Devart.Data.Oracle.Entity
       // arithmetically.
       result.AppendFragment("TO_NUMBER(BITAND(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment("))");
 
@@ -508,14 +507,14 @@ namespace Devart.Data.Oracle.Entity
       result.AppendFragment("((");
       AppendExpression(expression.Arguments[0], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
       result.AppendFragment("(");
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Minus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetMinus());
       result.AppendFragment("BITAND(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment("))");
 
@@ -531,16 +530,16 @@ namespace Devart.Data.Oracle.Entity
       result.AppendFragment("((");
       AppendExpression(expression.Arguments[0], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
       result.AppendFragment("(");
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Minus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetMinus());
       result.AppendFragment("2");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Mult);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetMultiply());
       result.AppendFragment("BITAND(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment("))");
 
@@ -573,10 +572,10 @@ namespace Devart.Data.Oracle.Entity
       // CASE yields 0.
       result.AppendFragment("INSTR(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Bigger);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetGreater());
       result.AppendFragment("0");
     }
 
@@ -594,10 +593,10 @@ namespace Devart.Data.Oracle.Entity
       // A match at position 1 means a prefix.
       result.AppendFragment("INSTR(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.EqualTo);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetEqual());
       result.AppendFragment("1");
     }
 
@@ -619,24 +618,24 @@ namespace Devart.Data.Oracle.Entity
     {
       result.AppendFragment("INSTR(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Bigger);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetGreater());
       result.AppendFragment("0 AND INSTR(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.EqualTo);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetEqual());
       result.AppendFragment("LENGTH(");
       AppendExpression(expression.Arguments[0], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Minus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetMinus());
       result.AppendFragment("LENGTH(");
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
       result.AppendFragment("1");
     }
 
@@ -645,7 +644,7 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("POWER(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
       return result;
@@ -660,7 +659,7 @@ namespace Devart.Data.Oracle.Entity
       // decimal places.
       if (expression.Arguments.Count > 1)
       {
-        result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+        result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
         AppendExpression(expression.Arguments[1], context, result);
       }
       result.AppendFragment(")");
@@ -674,7 +673,7 @@ namespace Devart.Data.Oracle.Entity
       AppendExpression(expression.Arguments[0], context, result);
       if (expression.Arguments.Count > 1)
       {
-        result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+        result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
         AppendExpression(expression.Arguments[1], context, result);
       }
       result.AppendFragment(")");
@@ -701,7 +700,7 @@ namespace Devart.Data.Oracle.Entity
       result.AppendFragment(":");
       // The seconds part closes the quoted literal, and hh24:mi:ss keeps no fraction.
       AppendValue(expression.Arguments[5], result, context, expression, false, true);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       result.AppendFragment("'yyyy-mm-dd hh24:mi:ss')");
 
       return result;
@@ -758,7 +757,7 @@ namespace Devart.Data.Oracle.Entity
         AppendExpression(offsetExpression, context, result);
         result.AppendFragment("), 60)");
       }
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       result.AppendFragment("'yyyy-mm-dd hh24:mi:ss TZH:TZM')");
 
       return result;
@@ -790,13 +789,13 @@ namespace Devart.Data.Oracle.Entity
       result.AppendFragment("TRUNC(CAST(");
       AppendExpression(expression.Arguments[0], context, result);
       result.AppendFragment(" AS DATE)");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Minus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetMinus());
       result.AppendFragment("ROUND(CAST(");
       AppendExpression(expression.Arguments[0], context, result);
       result.AppendFragment(" AS DATE)");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       result.AppendFragment("'YEAR'))");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
       result.AppendFragment("1");
       return result;
     }
@@ -810,11 +809,11 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("ADD_MONTHS(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       result.AppendFragment("(");
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Mult);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetMultiply());
       result.AppendFragment("12)");
       return result;
     }
@@ -824,7 +823,7 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("ADD_MONTHS(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
       return result;
@@ -838,10 +837,10 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
       result.AppendFragment("NUMTODSINTERVAL(");
       AppendExpression(expression.Arguments[1], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       result.AppendFragment("'DAY'))");
       return result;
     }
@@ -851,10 +850,10 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
       result.AppendFragment("NUMTODSINTERVAL(");
       AppendExpression(expression.Arguments[1], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       result.AppendFragment("'HOUR'))");
       return result;
     }
@@ -864,10 +863,10 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
       result.AppendFragment("NUMTODSINTERVAL(");
       AppendExpression(expression.Arguments[1], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       result.AppendFragment("'MINUTE'))");
       return result;
     }
@@ -877,10 +876,10 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
       result.AppendFragment("NUMTODSINTERVAL(");
       AppendExpression(expression.Arguments[1], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       result.AppendFragment("'SECOND'))");
       return result;
     }
@@ -894,12 +893,12 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
       result.AppendFragment("NUMTODSINTERVAL(");
       AppendExpression(expression.Arguments[1], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Div);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetDivide());
       result.AppendFragment("1000");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       result.AppendFragment("'SECOND'))");
       return result;
     }
@@ -913,10 +912,10 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
       result.AppendFragment("NUMTODSINTERVAL(");
       AppendExpression(expression.Arguments[1], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Div);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetDivide());
       result.AppendFragment("1000000, 'SECOND'))");
       return result;
     }
@@ -926,10 +925,10 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
       result.AppendFragment("NUMTODSINTERVAL(");
       AppendExpression(expression.Arguments[1], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Div);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetDivide());
       result.AppendFragment("1000000000, 'SECOND'))");
       return result;
     }
@@ -943,10 +942,10 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("TRUNC(MONTHS_BETWEEN(");
       AppendExpression(expression.Arguments[1], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[0], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Div);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetDivide());
       result.AppendFragment("12)");
       return result;
     }
@@ -956,7 +955,7 @@ namespace Devart.Data.Oracle.Entity
       SqlFragmentList result = CreateBuilder(context);
       result.AppendFragment("TRUNC(MONTHS_BETWEEN(");
       AppendExpression(expression.Arguments[1], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[0], context, result);
       result.AppendFragment("))");
       return result;
@@ -971,7 +970,7 @@ namespace Devart.Data.Oracle.Entity
       result.AppendFragment("CAST(");
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(" AS DATE)");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Minus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetMinus());
       result.AppendFragment("CAST(");
       AppendExpression(expression.Arguments[0], context, result);
       result.AppendFragment(" AS DATE)");
@@ -1004,7 +1003,7 @@ namespace Devart.Data.Oracle.Entity
       }
       result.AppendFragment("JSON_VALUE(");
       AppendExpression(expression.Arguments[0], context, result);
-      result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
       if (!string.IsNullOrEmpty(returningType))
       {
@@ -1042,7 +1041,7 @@ namespace Devart.Data.Oracle.Entity
       result.AppendFragment("TO_TIMESTAMP(");
       AppendExpression(expression.Arguments[0], context, result);
       result.AppendFragment(")");
-      result.AppendFragment(ComponentRegistry.ContextSettings.Minus);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetMinus());
       result.AppendFragment("TO_TIMESTAMP(");
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");

@@ -6,7 +6,7 @@ using Devart.Common.Entity;
 
 namespace Devart.Data.Oracle.Entity
 {
-  class OracleLiteralFormatter : Devart.Common.Entity.LiteralFormatter
+  class OracleLiteralFormatter : global::Devart.Common.Entity.LiteralFormatter
   {
     private OracleLiteralFormatter()
     {

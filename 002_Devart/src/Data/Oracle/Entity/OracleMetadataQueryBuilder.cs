@@ -130,13 +130,13 @@ namespace Devart.Data.Oracle.Entity
       if (privileges.CanExecuteAnyProcedure())
       {
         objectConditions.Append("1");
-        objectConditions.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        objectConditions.Append(ComponentRegistry.ContextSettings.GetEqual());
         objectConditions.Append("1");
       }
       else if (!privileges.CanExecuteProcedures())
       {
         objectConditions.Append("obj.OWNER");
-        objectConditions.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        objectConditions.Append(ComponentRegistry.ContextSettings.GetEqual());
         objectConditions.Append(RestrictionsSupportedBuilder());
       }
       else
@@ -146,7 +146,7 @@ namespace Devart.Data.Oracle.Entity
         stringBuilderXtimesTwo = true;
         string conditions = privileges.BuildExecuteFilter("obj.OWNER", "CASE WHEN arg.PACKAGE_NAME IS NOT NULL THEN arg.PACKAGE_NAME ELSE arg.OBJECT_NAME END");
         objectConditions.Append("obj.OWNER");
-        objectConditions.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        objectConditions.Append(ComponentRegistry.ContextSettings.GetEqual());
         objectConditions.AppendFormat("{0} OR\r\n{1}", RestrictionsSupportedBuilder(), conditions);
       }
       if (serverVersion.ServerType == OracleServerType.Oracle)
@@ -165,7 +165,7 @@ namespace Devart.Data.Oracle.Entity
         string conditions = privileges.BuildExecuteFilter("obj.OWNER", "obj.OBJECT_NAME");
         StringBuilder objectConditions2 = new StringBuilder();
         objectConditions2.Append("obj.OWNER");
-        objectConditions2.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        objectConditions2.Append(ComponentRegistry.ContextSettings.GetEqual());
         objectConditions2.AppendFormat("{0} OR\r\n{1}", RestrictionsSupportedBuilder(), conditions);
         command.CommandText = string.Format(Resources.TTSqlProcedureList, objectConditions, objectConditions2);
         return;
@@ -361,7 +361,7 @@ namespace Devart.Data.Oracle.Entity
         {
           // A negated match-everything filter selects nothing.
           where1.Append("0");
-          where1.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+          where1.Append(ComponentRegistry.ContextSettings.GetEqual());
           where1.Append("1");
           if (isBuildWhere2)
             where2.Append(where1.ToString());
@@ -373,7 +373,7 @@ namespace Devart.Data.Oracle.Entity
           if (privileges.CanExecuteAnyProcedure())
           {
             where1.Append("1");
-            where1.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+            where1.Append(ComponentRegistry.ContextSettings.GetEqual());
             where1.Append("1");
             if (isBuildWhere2)
               where2.Append(where1.ToString());
@@ -381,7 +381,7 @@ namespace Devart.Data.Oracle.Entity
           else if (!privileges.CanExecuteProcedures())
           {
             where1.Append("obj.OWNER");
-            where1.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+            where1.Append(ComponentRegistry.ContextSettings.GetEqual());
             where1.Append(RestrictionsSupportedBuilder());
             if (isBuildWhere2)
               where2.Append(where1.ToString());
@@ -390,13 +390,13 @@ namespace Devart.Data.Oracle.Entity
           {
             string conditions = privileges.BuildExecuteFilter("obj.OWNER", "CASE WHEN arg.PACKAGE_NAME IS NOT NULL THEN arg.PACKAGE_NAME || '.' ELSE '' END || CASE WHEN obj.OBJECT_TYPE = 'PACKAGE' THEN arg.OBJECT_NAME ELSE obj.OBJECT_NAME END");
             where1.Append("(obj.OWNER");
-            where1.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+            where1.Append(ComponentRegistry.ContextSettings.GetEqual());
             where1.AppendFormat("{0}\r\n   OR {1})", RestrictionsSupportedBuilder(), conditions);
             if (isBuildWhere2)
             {
               string conditions2 = privileges.BuildExecuteFilter("obj.OWNER", "obj.OBJECT_NAME");
               where2.Append("(obj.OWNER");
-              where2.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+              where2.Append(ComponentRegistry.ContextSettings.GetEqual());
               where2.AppendFormat("{0} OR\r\n{1})", RestrictionsSupportedBuilder(), conditions2);
             }
           }
@@ -880,7 +880,7 @@ namespace Devart.Data.Oracle.Entity
         DbParameter dbParameter = command.Parameters[num3];
         DbParameter dbParameter2 = command.Parameters[num3 + 1];
         if (i > 0)
-          stringBuilder.Append(ComponentRegistry.ContextSettings.CommaSpace());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetSeparator());
         // Single quotes are doubled because values are written directly into the SQL literal.
         stringBuilder.AppendFormat("'{0}.{1}'", EscapeLiteral((string)dbParameter.Value), EscapeLiteral((string)dbParameter2.Value));
       }
@@ -936,20 +936,20 @@ namespace Devart.Data.Oracle.Entity
       if (privileges.CanSelectAnyTable())
       {
         stringBuilder.Append("1");
-        stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append("1");
       }
       else if (!privileges.CanSelectTables())
       {
         stringBuilder.Append(fieldCatObject);
-        stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append(RestrictionsSupportedBuilder());
       }
       else
       {
         stringBuilder.Append("(");
         stringBuilder.Append(fieldCatObject);
-        stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.AppendFormat("{0} OR\r\n{1})", RestrictionsSupportedBuilder(), privileges.BuildTableFilter(fieldCatObject, fieldObject));
       }
       // On 10g and later, tables that were dropped into the recycle bin are left out.
@@ -982,25 +982,25 @@ namespace Devart.Data.Oracle.Entity
       if (serverVersion.ServerType == OracleServerType.TimesTen)
       {
         stringBuilder.Append("1");
-        stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append("0");
       }
       else if (privileges.CanSelectAnyTable())
       {
         stringBuilder.Append("1");
-        stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append("1");
       }
       else if (!privileges.CanSelectViews())
       {
         stringBuilder.Append(fieldCatObject);
-        stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append(RestrictionsSupportedBuilder());
       }
       else
       {
         stringBuilder.Append(fieldCatObject);
-        stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.AppendFormat("{0} OR\r\n{1}", RestrictionsSupportedBuilder(), privileges.BuildViewFilter(fieldCatObject, fieldObject));
       }
       if (appendCondition != null)
@@ -1033,26 +1033,26 @@ namespace Devart.Data.Oracle.Entity
         if (cmd)
         {
           stringBuilder.Append("0");
-          stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
           stringBuilder.Append("1");
         }
         else if (privileges.CanSelectAnyTable())
         {
           stringBuilder.Append("1");
-          stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
           stringBuilder.Append("1");
         }
         else if (!privileges.CanSelectTables())
         {
           stringBuilder.Append(fieldTable);
-          stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
           stringBuilder.Append(RestrictionsSupportedBuilder());
         }
         else
         {
           stringBuilder.Append("(");
           stringBuilder.Append(fieldTable);
-          stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
           stringBuilder.AppendFormat("{0} OR\r\n   {1})", RestrictionsSupportedBuilder(), privileges.BuildTableFilter(fieldTable, fieldCatalog));
         }
       }
@@ -1069,20 +1069,20 @@ namespace Devart.Data.Oracle.Entity
           if (privileges.CanSelectAnyTable())
           {
             stringBuilder.Append("1");
-            stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+            stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
             stringBuilder.Append("1");
           }
           else if (!privileges.CanSelectTables())
           {
             stringBuilder.Append(fieldTable);
-            stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+            stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
             stringBuilder.Append(RestrictionsSupportedBuilder());
           }
           else
           {
             stringBuilder.Append("(");
             stringBuilder.Append(fieldTable);
-            stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+            stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
             stringBuilder.AppendFormat("{0} OR\r\n   {1})", RestrictionsSupportedBuilder(), privileges.BuildTableFilter(fieldTable, fieldCatalog));
           }
           stringBuilder.Append("\r\n    AND NOT (");
@@ -1249,8 +1249,8 @@ namespace Devart.Data.Oracle.Entity
         if (serverVersion.ServerType != OracleServerType.TimesTen || designType2)
           throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         text = "25";
-        text2 = ComponentRegistry.ContextSettings.OperatorEqual() + "39";
-        text3 = ComponentRegistry.ContextSettings.OperatorEqual() + "128";
+        text2 = ComponentRegistry.ContextSettings.GetEqual() + "39";
+        text3 = ComponentRegistry.ContextSettings.GetEqual() + "128";
       }
       StringBuilder stringBuilder = new StringBuilder(1024);
       // The one-digit bool mapping is emitted first so that NUMBER(1) maps to bool before any
@@ -1277,7 +1277,7 @@ namespace Devart.Data.Oracle.Entity
       {
         stringBuilder.Append("  WHEN ");
         stringBuilder.Append(typeField);
-        stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append(text);
         stringBuilder.Append(" AND ");
         stringBuilder.Append(precisionField);
@@ -1292,7 +1292,7 @@ namespace Devart.Data.Oracle.Entity
       // Last branch: any NUMBER not matched above maps to decimal.
       stringBuilder.Append("  WHEN ");
       stringBuilder.Append(typeField);
-      stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+      stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
       stringBuilder.Append(text);
       stringBuilder.AppendLine(" THEN 'decimal'");
       return stringBuilder.ToString();
@@ -1446,7 +1446,7 @@ namespace Devart.Data.Oracle.Entity
       StringBuilder stringBuilder = new StringBuilder(256);
       stringBuilder.Append("  WHEN ");
       stringBuilder.Append(typeField);
-      stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+      stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
       stringBuilder.Append(strType);
       stringBuilder.Append(" AND ");
       // WHEN form: scale 0 with precision in range. THEN form: negative scale, found by ABS(scale)
@@ -1456,7 +1456,7 @@ namespace Devart.Data.Oracle.Entity
         if (isWhen)
         {
           stringBuilder.Append(scaleField);
-          stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
           stringBuilder.Append("0 AND ");
           stringBuilder.Append(precisionField);
         }
@@ -1465,11 +1465,11 @@ namespace Devart.Data.Oracle.Entity
           stringBuilder.Append("ABS(");
           stringBuilder.Append(scaleField);
           stringBuilder.Append(")");
-          stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorMore());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetGreater());
           stringBuilder.Append(scaleField);
           stringBuilder.Append(" AND ");
           stringBuilder.Append(precisionField);
-          stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorMoreOrEqual());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetGreaterOrEqual());
           stringBuilder.Append("ABS(");
           stringBuilder.Append(scaleField);
           stringBuilder.Append(')');
@@ -1480,11 +1480,11 @@ namespace Devart.Data.Oracle.Entity
         stringBuilder.Append("ABS(");
         stringBuilder.Append(scaleField);
         stringBuilder.Append(")");
-        stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append(scaleField);
         stringBuilder.Append(" AND ");
         stringBuilder.Append(precisionField);
-        stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorLess());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetLess());
         stringBuilder.Append(scaleField);
         if (isWhen)
         {
@@ -1503,7 +1503,7 @@ namespace Devart.Data.Oracle.Entity
       // BETWEEN, inclusive at both ends.
       if (numberMapping.ToPrecision == numberMapping.FromPrecision)
       {
-        stringBuilder.Append(ComponentRegistry.ContextSettings.OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append(numberMapping.ToPrecision.ToString());
       }
       else

@@ -12,7 +12,7 @@ namespace Devart.Data.Oracle.Entity
   /// <summary>
   /// Provides methods to bridge ADO.NET 2.0 provider model and ADO.NET Entity Framework provider model.
   /// </summary>
-  internal class OracleParameterBuilder : Devart.Common.Entity.ParameterBuilder
+  internal class OracleParameterBuilder : global::Devart.Common.Entity.ParameterBuilder
   {
     public OracleParameterBuilder()
     {
@@ -23,12 +23,12 @@ namespace Devart.Data.Oracle.Entity
       return new OracleTypedParameter();
     }
 
-    protected override DbType ResolveGuidDbType(DbParameterBase dbParameter, Devart.Common.Entity.ColumnMapping columnMapping)
+    protected override DbType ResolveGuidDbType(DbParameterBase dbParameter, global::Devart.Common.Entity.ColumnMapping columnMapping)
     {
       return DbType.Guid;
     }
 
-    protected override void ApplyValue(DbParameterBase dbParameter, object value, DbType dbType, Devart.Common.Entity.ColumnMapping ptk)
+    protected override void ApplyValue(DbParameterBase dbParameter, object value, DbType dbType, global::Devart.Common.Entity.ColumnMapping ptk)
     {
       // Assumes the column mapping carries an OracleStoreType in DatabaseSpecificType; any other
       // type there makes this cast throw.
@@ -200,12 +200,12 @@ namespace Devart.Data.Oracle.Entity
       return null;
     }
 
-    public override List<DbParameterBase> CreateParameters(Devart.Common.Entity.StoredProcedure2 entityParameters)
+    public override List<DbParameterBase> CreateParameters(global::Devart.Common.Entity.StoredProcedure2 entityParameters)
     {
       List<DbParameterBase> parameters = new List<DbParameterBase>();
       // Parameters are added in the order the procedure declares them, and extra cursor and return
       // parameters are appended after them, so positional binding depends on this order.
-      foreach (Devart.Common.Entity.DbParameter2 storeParam in entityParameters.Parameters())
+      foreach (global::Devart.Common.Entity.DbParameter2 storeParam in entityParameters.Parameters)
       {
         OracleTypedParameter parameter = (OracleTypedParameter)CreateParameter();
 
@@ -215,7 +215,7 @@ namespace Devart.Data.Oracle.Entity
 
         OracleStoreType oet = (OracleStoreType)storeParam.GetFlags();
 
-        if (storeParam.Mode == Devart.Common.Entity.ParameterMode.In)
+        if (storeParam.Mode == global::Devart.Common.Entity.ParameterMode.In)
         {
           // A cursor declared as an input in the model is really produced by the procedure: a
           // RefCursor becomes an Output parameter, a SubRefCursor a ReturnValue. Both skip the
@@ -239,11 +239,11 @@ namespace Devart.Data.Oracle.Entity
 
       // A non-empty alias adds one trailing output cursor under that name, which carries the
       // result set.
-      if (!String.IsNullOrEmpty(entityParameters.Alias()))
+      if (!String.IsNullOrEmpty(entityParameters.Alias))
       {
         OracleTypedParameter parameter = (OracleTypedParameter)CreateParameter();
-        parameter.SetValueKind(Devart.Common.Entity.PrimitiveKind.Unknown);
-        parameter.ParameterName = entityParameters.Alias();
+        parameter.SetValueKind(global::Devart.Common.Entity.PrimitiveKind.Unknown);
+        parameter.ParameterName = entityParameters.Alias;
         parameter.Direction = ParameterDirection.Output;
         parameter.OracleDbType = OracleDbType.Cursor;
         parameters.Add(parameter);
@@ -252,12 +252,12 @@ namespace Devart.Data.Oracle.Entity
       // For a read-only procedure with a store type other than None, a return-value parameter is
       // appended. Store types that GetParameterDbType does not know throw an
       // InvalidOperationException here.
-      if (entityParameters.IsReadOnly())
+      if (entityParameters.IsReadOnly)
       {
         OracleStoreType oet = (OracleStoreType)entityParameters.GetFlags();
 
         OracleTypedParameter parameter = (OracleTypedParameter)CreateParameter();
-        parameter.SetValueKind(Devart.Common.Entity.PrimitiveKind.Unknown);
+        parameter.SetValueKind(global::Devart.Common.Entity.PrimitiveKind.Unknown);
         parameter.Direction = ParameterDirection.ReturnValue;
         if (oet != OracleStoreType.None)
         {
@@ -332,7 +332,7 @@ namespace Devart.Data.Oracle.Entity
     }
     #region ApplyEntityParameters
 
-    public override void ApplyParameters(IEnumerable<DbParameter> dbParameters, Devart.Common.Entity.ProviderVersionBase hook)
+    public override void ApplyParameters(IEnumerable<DbParameter> dbParameters, global::Devart.Common.Entity.ProviderVersionBase hook)
     {
       foreach (OracleParameter parameter in dbParameters)
       {
@@ -407,7 +407,7 @@ namespace Devart.Data.Oracle.Entity
     /// Converts values after execution back to CLR types. Null and DBNull values are left
     /// unchanged.
     /// </summary>
-    public override void AttachParameters(IEnumerable<DbParameter> dbParameters, Devart.Common.Entity.ProviderVersionBase hook)
+    public override void AttachParameters(IEnumerable<DbParameter> dbParameters, global::Devart.Common.Entity.ProviderVersionBase hook)
     {
       foreach (OracleParameter parameter in dbParameters)
       {
@@ -455,31 +455,31 @@ namespace Devart.Data.Oracle.Entity
         {
           // Output values are converted to the CLR type declared for the parameter. Convert throws
           // when the value does not fit; for example, 300 into Byte raises an OverflowException.
-          Devart.Common.Entity.PrimitiveKind ptk = oracleParameter.GetValueKind();
+          global::Devart.Common.Entity.PrimitiveKind ptk = oracleParameter.GetValueKind();
           switch (ptk)
           {
-            case Devart.Common.Entity.PrimitiveKind.Int32:
+            case global::Devart.Common.Entity.PrimitiveKind.Int32:
               oracleParameter.Value = Convert.ToInt32(oracleParameter.Value);
               break;
-            case Devart.Common.Entity.PrimitiveKind.Int64:
+            case global::Devart.Common.Entity.PrimitiveKind.Int64:
               oracleParameter.Value = Convert.ToInt64(oracleParameter.Value);
               break;
-            case Devart.Common.Entity.PrimitiveKind.Decimal:
+            case global::Devart.Common.Entity.PrimitiveKind.Decimal:
               oracleParameter.Value = Convert.ToDecimal(oracleParameter.Value);
               break;
-            case Devart.Common.Entity.PrimitiveKind.Double:
+            case global::Devart.Common.Entity.PrimitiveKind.Double:
               oracleParameter.Value = Convert.ToDouble(oracleParameter.Value);
               break;
-            case Devart.Common.Entity.PrimitiveKind.Single:
+            case global::Devart.Common.Entity.PrimitiveKind.Single:
               oracleParameter.Value = Convert.ToSingle(oracleParameter.Value);
               break;
-            case Devart.Common.Entity.PrimitiveKind.Int16:
+            case global::Devart.Common.Entity.PrimitiveKind.Int16:
               oracleParameter.Value = Convert.ToInt16(oracleParameter.Value);
               break;
-            case Devart.Common.Entity.PrimitiveKind.Byte:
+            case global::Devart.Common.Entity.PrimitiveKind.Byte:
               oracleParameter.Value = Convert.ToByte(oracleParameter.Value);
               break;
-            case Devart.Common.Entity.PrimitiveKind.SByte:
+            case global::Devart.Common.Entity.PrimitiveKind.SByte:
               oracleParameter.Value = Convert.ToSByte(oracleParameter.Value);
               break;
           }

@@ -55,9 +55,9 @@ namespace Devart.Data.Oracle.Entity
         {
           // When DeleteDatabaseBehaviour is Database, a failed open does not throw. It returns the
           // default version with the default server type and a null IsDirect.
-          if (ComponentRegistry.NameResolver.DatabaseScript.DeleteDatabaseBehaviour == DeleteDatabaseBehaviour.Database)
+          if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
           {
-            storageInfo.ServerVersion = DefaultServerVersion;
+            storageInfo.ServerVersion = DefaultServerVersion();
             return storageInfo;
           }
 
@@ -163,7 +163,7 @@ namespace Devart.Data.Oracle.Entity
 
       // A kind with no version, such as a bare "Oracle", gets DefaultServerVersion.
       if (version == null)
-        version = DefaultServerVersion;
+        version = DefaultServerVersion();
 
       bool? allowCodeFirstCasingConventionCompatibilityFlag = null;
       if (tokenParts.Length > 1)

@@ -153,7 +153,7 @@ namespace Devart.Data.Oracle.Entity
                 SqlFragmentList result = NewStringBuilder();
                 result.AppendFragment("MOD(");
                 result.AppendFragment(expression.Items[0].Accept<ISqlNode>(this));
-                result.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+                result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
                 result.AppendFragment(expression.Items[1].Accept<ISqlNode>(this));
                 result.AppendFragment(")");
                 return result;
@@ -218,7 +218,7 @@ namespace Devart.Data.Oracle.Entity
             }
 
             source.WhereClause.AppendFragment(" ROWNUM");
-            source.WhereClause.AppendFragment(ComponentRegistry.ContextSettings.LessOrEqual);
+            source.WhereClause.AppendFragment(ComponentRegistry.ContextSettings.GetLessOrEqual());
 
             // A nullable limit operand is wrapped in parentheses so that it is read as a single
             // value after the comparison operator.
@@ -283,7 +283,7 @@ namespace Devart.Data.Oracle.Entity
             this.AddFromItem(result, expression.Argument.VariableName, newSymbol);
             List<TableAlias> columnList = this.GetColumns(result);
 
-            result.SelectClause.AppendFragment(ComponentRegistry.ContextSettings.Comma);
+            result.SelectClause.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
             result.SelectClause.AppendSpace();
 
             // Without sort keys, ROWNUM numbers the rows in fetch order. With keys, row_number()
@@ -349,7 +349,7 @@ namespace Devart.Data.Oracle.Entity
             projectStatement.WhereClause.AppendFragment(projectSymbol);
             projectStatement.WhereClause.AppendFragment(".");
             projectStatement.WhereClause.AppendFragment(rowNumAlias);
-            projectStatement.WhereClause.AppendFragment(ComponentRegistry.ContextSettings.GreaterThan);
+            projectStatement.WhereClause.AppendFragment(ComponentRegistry.ContextSettings.GetGreater());
             projectStatement.WhereClause.AppendFragment(GetNameListString(expression.Arguments));
 
             // This adds the upper bound row_number <= (skip + take). For example, a skip of 10 and
@@ -360,10 +360,10 @@ namespace Devart.Data.Oracle.Entity
                 projectStatement.WhereClause.AppendFragment(projectSymbol);
                 projectStatement.WhereClause.AppendFragment(".");
                 projectStatement.WhereClause.AppendFragment(rowNumAlias);
-                projectStatement.WhereClause.AppendFragment(ComponentRegistry.ContextSettings.LessOrEqual);
+                projectStatement.WhereClause.AppendFragment(ComponentRegistry.ContextSettings.GetLessOrEqual());
                 projectStatement.WhereClause.AppendFragment("(");
                 projectStatement.WhereClause.AppendFragment(GetNameListString(expression.Arguments));
-                projectStatement.WhereClause.AppendFragment(ComponentRegistry.ContextSettings.Plus);
+                projectStatement.WhereClause.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
 
                 bool parenthesis = IsNullableOperand(keyExpr);
                 if (parenthesis) projectStatement.WhereClause.AppendFragment("(");

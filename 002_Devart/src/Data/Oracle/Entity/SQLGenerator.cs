@@ -54,7 +54,7 @@ namespace Devart.Data.Oracle.Entity
     /// </summary>
     protected override void AppendLineBreak(StringBuilder commandText)
     {
-      if (ComponentRegistry.ContextSettings.NewLines)
+      if (ComponentRegistry.ContextSettings.GetQuoteIdentifiers())
       {
         if (IsNestedCommand)
           commandText.Append('\n');
@@ -187,7 +187,7 @@ namespace Devart.Data.Oracle.Entity
         if (mode == ReturnMode.RowCount)
         {
           commandText.Append("rowsAffected");
-          commandText.Append(ComponentRegistry.ContextSettings.AssignmentOperator);
+          commandText.Append(ComponentRegistry.ContextSettings.GetAssign());
           commandText.Append("SQL%ROWCOUNT;\n");
         }
       }
@@ -218,7 +218,7 @@ namespace Devart.Data.Oracle.Entity
             commandText.Append(aliasName);
           }
         }
-        delimiter = ComponentRegistry.ContextSettings.ListSeparator;
+        delimiter = ComponentRegistry.ContextSettings.GetSeparator();
       }
 
       string tableName = OracleSqlGenerator.GetInstance().GenerateTableName((TableDefinition)table);
@@ -237,7 +237,7 @@ namespace Devart.Data.Oracle.Entity
           commandText.Append(separator);
           string quotedKey = NameQuoting.QuoteIdentifier(keyColumn);
           commandText.Append(quotedKey);
-          commandText.Append(ComponentRegistry.ContextSettings.EqualsOperator);
+          commandText.Append(ComponentRegistry.ContextSettings.GetEqual());
           DbParameter keyParameter = null;
           if (!generator.ParameterMap.TryGetValue(keyColumn, out keyParameter))
             throw new InvalidOperationException("Key member parameter not found.");

@@ -22,18 +22,18 @@ namespace Devart.Data.Oracle.Entity
     {
       // Oracle reads the session's current schema and keeps the name's case. TimesTen uses USER
       // and upper-cases names.
-      if (config.ServerType() == OracleServerType.Oracle)
+      if (config.ServerType == OracleServerType.Oracle)
       {
         _currentSchemaFunction = $"SYS_CONTEXT('USERENV', 'CURRENT_SCHEMA')";
         _needConvertToUpperCase = false;
       }
-      else if (config.ServerType() == OracleServerType.TimesTen)
+      else if (config.ServerType == OracleServerType.TimesTen)
       {
         _currentSchemaFunction = "USER";
         _needConvertToUpperCase = true;
       }
       else
-        throw ExceptionFactory.CreateUnexpectedServerTypeException(config.ServerType());
+        throw ExceptionFactory.CreateUnexpectedServerTypeException(config.ServerType);
     }
 
     public override string BuildFilter(string schemaColumn, string tableColumn)
@@ -129,7 +129,7 @@ namespace Devart.Data.Oracle.Entity
           if (firstSchema)
             firstSchema = false;
           else
-            ssql.Append(ComponentRegistry.ContextSettings.ValuesSeparator);
+            ssql.Append(ComponentRegistry.ContextSettings.GetSeparator());
           ssql.AppendFormat("'{0}'", EscapeLiteral(upperCaseTable));
         }
         ssql.Append(")");

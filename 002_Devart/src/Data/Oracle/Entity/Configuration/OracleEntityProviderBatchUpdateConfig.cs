@@ -3,7 +3,7 @@ using Devart.Common.Entity;
 namespace Devart.Data.Oracle.Entity.Configuration
 {
   /// <summary>
-  /// Batch update settings. Every property forwards to ComponentRegistry.TypeMapper.d() and
+  /// Batch update settings. Every property forwards to ComponentRegistry.TypeMapper.ValueGenerator() and
   /// stores nothing itself.
   /// </summary>
   public class OracleEntityProviderBatchUpdateConfig : DbEntityProviderConfig
@@ -17,10 +17,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool Enabled
     {
-      // The getter and setter call different members. Keep each pair matched when editing, as in
-      // the properties below.
-      get { return ComponentRegistry.TypeMapper.d().a(); }
-      set { ComponentRegistry.TypeMapper.d().b(value); }
+      get { return ComponentRegistry.TypeMapper.ValueGenerator().IsBatchingEnabled(); }
+      set { ComponentRegistry.TypeMapper.ValueGenerator().SetBatchingEnabled(value); }
     }
 
     /// <summary>
@@ -28,8 +26,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public int BatchSize
     {
-      get { return ComponentRegistry.TypeMapper.d().c(); }
-      set { ComponentRegistry.TypeMapper.d().a(value); }
+      get { return ComponentRegistry.TypeMapper.ValueGenerator().GetCommandTimeout(); }
+      set { ComponentRegistry.TypeMapper.ValueGenerator().SetCommandTimeout(value); }
     }
 
     /// <summary>
@@ -37,8 +35,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool AsynchronousBatch
     {
-      get { return ComponentRegistry.TypeMapper.d().d(); }
-      set { ComponentRegistry.TypeMapper.d().d(value); }
+      get { return ComponentRegistry.TypeMapper.ValueGenerator().IsQuoteIdentifiers(); }
+      set { ComponentRegistry.TypeMapper.ValueGenerator().SetQuoteIdentifiers(value); }
     }
 
     /// <summary>
@@ -46,8 +44,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool ConcurrencyCheck
     {
-      get { return ComponentRegistry.TypeMapper.d().b(); }
-      set { ComponentRegistry.TypeMapper.d().c(value); }
+      get { return ComponentRegistry.TypeMapper.ValueGenerator().UseTransactions(); }
+      set { ComponentRegistry.TypeMapper.ValueGenerator().SetUseTransactions(value); }
     }
   }
 }

@@ -19,11 +19,11 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       get
       {
-        return ComponentRegistry.NameResolver.FKGeneration.Enabled;
+        return ComponentRegistry.NameResolver.ColumnOptions.GetEnabled();
       }
       set
       {
-        ComponentRegistry.NameResolver.FKGeneration.Enabled = value;
+        ComponentRegistry.NameResolver.ColumnOptions.SetEnabled(value);
       }
     }
 
@@ -34,11 +34,11 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       get
       {
-        return ComponentRegistry.NameResolver.FKGeneration.IndexCreation;
+        return ComponentRegistry.NameResolver.ColumnOptions.GetVisible();
       }
       set
       {
-        ComponentRegistry.NameResolver.FKGeneration.IndexCreation = value;
+        ComponentRegistry.NameResolver.ColumnOptions.SetVisible(value);
       }
     }
 

@@ -12,7 +12,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     internal OracleEntityProviderIndexConfig()
     {
-      ComponentRegistry.NameResolver.c().a(false);
+      ComponentRegistry.NameResolver.IndexOptions.Enabled = false;
     }
 
     public string Tablespace

@@ -29,8 +29,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       // The LIKE and comparison options read and write the shared generation options each time, so
       // a change takes effect for every query generated afterwards.
-      get { return ComponentRegistry.GenerationOptions.GetNoEscapeLike(); }
-      set { ComponentRegistry.GenerationOptions.SetNoEscapeLike(value); }
+      get { return ComponentRegistry.GenerationOptions.UseAliases(); }
+      set { ComponentRegistry.GenerationOptions.UseAliases(value); }
     }
 
     /// <summary>
@@ -38,8 +38,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool CaseInsensitiveLike
     {
-      get { return ComponentRegistry.GenerationOptions.GetCaseInsensitiveLike(); }
-      set { ComponentRegistry.GenerationOptions.SetCaseInsensitiveLike(value); }
+      get { return ComponentRegistry.GenerationOptions.QuoteNames(); }
+      set { ComponentRegistry.GenerationOptions.QuoteNames(value); }
     }
 
     /// <summary>
@@ -47,8 +47,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool CaseInsensitiveComparison
     {
-      get { return ComponentRegistry.GenerationOptions.GetCaseInsensitiveComparison(); }
-      set { ComponentRegistry.GenerationOptions.SetCaseInsensitiveComparison(value); }
+      get { return ComponentRegistry.GenerationOptions.Parameterized(); }
+      set { ComponentRegistry.GenerationOptions.Parameterized(value); }
     }
 
     /// <summary>
@@ -56,8 +56,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool UseCSharpNullComparisonBehavior
     {
-      get { return ComponentRegistry.GenerationOptions.GetUseCSharpNullComparison(); }
-      set { ComponentRegistry.GenerationOptions.SetUseCSharpNullComparison(value); }
+      get { return ComponentRegistry.GenerationOptions.FullyQualified(); }
+      set { ComponentRegistry.GenerationOptions.FullyQualified(value); }
     }
 
     /// <summary>
@@ -89,9 +89,9 @@ namespace Devart.Data.Oracle.Entity.Configuration
       { 
         // The option is read twice, so a change made between the two reads can make the result mix
         // the old and new values.
-        if (ComponentRegistry.GenerationOptions.GetOrderByNullsFirst() == null)
+        if (ComponentRegistry.GenerationOptions.ReturnsNullable() == null)
           return OrderByNullBehavior.Default;
-        if (ComponentRegistry.GenerationOptions.GetOrderByNullsFirst().Value)
+        if (ComponentRegistry.GenerationOptions.ReturnsNullable().Value)
           return OrderByNullBehavior.NullsFirst;
         return OrderByNullBehavior.NullsLast;
       }
@@ -100,15 +100,15 @@ namespace Devart.Data.Oracle.Entity.Configuration
         switch (value)
         {
           case OrderByNullBehavior.NullsFirst:
-            ComponentRegistry.GenerationOptions.SetOrderByNullsFirst(true);
+            ComponentRegistry.GenerationOptions.ReturnsNullable(true);
             break;
           case OrderByNullBehavior.NullsLast:
-            ComponentRegistry.GenerationOptions.SetOrderByNullsFirst(false);
+            ComponentRegistry.GenerationOptions.ReturnsNullable(false);
             break;
           // Any value other than NullsFirst or NullsLast, including Default and undefined enum
           // values, clears the flag to null.
           default:
-            ComponentRegistry.GenerationOptions.SetOrderByNullsFirst(null);
+            ComponentRegistry.GenerationOptions.ReturnsNullable(null);
             break;
         }
       }
@@ -122,8 +122,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       // The cast in each direction assumes QueryOptimizations and OptionFlags share the same
       // numeric values.
-      get { return (QueryOptimizations) ComponentRegistry.GenerationOptions.GetOptimizations(); }
-      set { ComponentRegistry.GenerationOptions.SetOptimizations((OptionFlags)value); }
+      get { return (QueryOptimizations) ComponentRegistry.GenerationOptions.Flags(); }
+      set { ComponentRegistry.GenerationOptions.Flags((OptionFlags)value); }
     }
   }
 }

@@ -23,8 +23,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       // Nothing is stored here. The getter and setter call different members of
       // ComponentRegistry.ContextSettings, and the same holds for each option below.
-      get { return ComponentRegistry.ContextSettings.j(); }
-      set { ComponentRegistry.ContextSettings.e(value); }
+      get { return ComponentRegistry.ContextSettings.GetSpaceOperators(); }
+      set { ComponentRegistry.ContextSettings.SetSpaceOperators(value); }
     }
 
     /// <summary>
@@ -32,8 +32,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool MultilineStatements
     {
-      get { return ComponentRegistry.ContextSettings.p(); }
-      set { ComponentRegistry.ContextSettings.d(value); }
+      get { return ComponentRegistry.ContextSettings.GetQuoteIdentifiers(); }
+      set { ComponentRegistry.ContextSettings.SetQuoteIdentifiers(value); }
     }
 
     /// <summary>
@@ -41,8 +41,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool Indenting
     {
-      get { return ComponentRegistry.ContextSettings.t(); }
-      set { ComponentRegistry.ContextSettings.c(value); }
+      get { return ComponentRegistry.ContextSettings.GetKeywordsUpperCase(); }
+      set { ComponentRegistry.ContextSettings.SetKeywordsUpperCase(value); }
     }
 
     /// <summary>
@@ -62,8 +62,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool ColumnListStacking
     {
-      get { return ComponentRegistry.ContextSettings.r(); }
-      set { ComponentRegistry.ContextSettings.b(value); }
+      get { return ComponentRegistry.ContextSettings.GetOmitSchema(); }
+      set { ComponentRegistry.ContextSettings.SetOmitSchema(value); }
     }
 
     /// <summary>
@@ -72,7 +72,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
     public void Enable()
     {
       // Turns formatting as a whole on. Disable turns it off.
-      ComponentRegistry.ContextSettings.a();
+      ComponentRegistry.ContextSettings.EnableAll();
     }
 
     /// <summary>
@@ -80,7 +80,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public void Disable()
     {
-      ComponentRegistry.ContextSettings.e();
+      ComponentRegistry.ContextSettings.DisableAll();
     }
   }
 }

@@ -18,8 +18,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       // This instance stores nothing. Both accessors forward to the object returned by
       // ComponentRegistry.NameResolver.
-      get { return ComponentRegistry.NameResolver.d().a(); }
-      set { ComponentRegistry.NameResolver.d().a(value); }
+      get { return ComponentRegistry.NameResolver.SchemaOptions.GetDescription(); }
+      set { ComponentRegistry.NameResolver.SchemaOptions.SetDescription(value); }
     }
   }
 }

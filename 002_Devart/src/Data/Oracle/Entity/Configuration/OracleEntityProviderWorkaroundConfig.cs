@@ -16,26 +16,26 @@ namespace Devart.Data.Oracle.Entity.Configuration
 
     public bool IgnoreSchemaName
     {
-      get { return ComponentRegistry.SqlDialect.IgnoreSchemaName; }
-      set { ComponentRegistry.SqlDialect.IgnoreSchemaName = value; }
+      get { return ComponentRegistry.SqlDialect.GetIncludeKeys(); }
+      set { ComponentRegistry.SqlDialect.SetIncludeKeys(value); }
     }
 
     public bool IgnoreDboSchemaName
     {
-      get { return ComponentRegistry.SqlDialect.IgnoreDboSchemaName; }
-      set { ComponentRegistry.SqlDialect.IgnoreDboSchemaName = value; }
+      get { return ComponentRegistry.SqlDialect.GetIncludeIndexes(); }
+      set { ComponentRegistry.SqlDialect.SetIncludeIndexes(value); }
     }
 
     public bool DisableQuoting
     {
-      get { return ComponentRegistry.SqlDialect.DisableQuoting; }
-      set { ComponentRegistry.SqlDialect.DisableQuoting = value; }
+      get { return ComponentRegistry.SqlDialect.GetIncludeRelations(); }
+      set { ComponentRegistry.SqlDialect.SetIncludeRelations(value); }
     }
 
     public bool UseInvariantProviderManifestToken
     {
-      get { return ComponentRegistry.SqlDialect.UseInvariantProviderManifestToken; }
-      set { ComponentRegistry.SqlDialect.UseInvariantProviderManifestToken = value; }
+      get { return ComponentRegistry.SqlDialect.GetIncludeDefaults(); }
+      set { ComponentRegistry.SqlDialect.SetIncludeDefaults(value); }
     }
 
     /// <summary>

@@ -142,7 +142,7 @@ namespace System.Data.Common.CommandTrees
             OnExpressionVisited(result);
             // Simplification runs after OnExpressionVisited, so derived post-processing sees the
             // tree before any DISTINCT projection is removed.
-            if (ComponentRegistry.GenerationOptions.IsEnabled(OptionFlags.SimplifyDistinctProjection))
+            if (ComponentRegistry.GenerationOptions.HasFlag(OptionFlags.SimplifyDistinctProjection))
             {
                 result = SimplifyDistinctProjection(result);
             }
@@ -1358,11 +1358,11 @@ namespace System.Data.Common.CommandTrees
         protected virtual BetweenExpression CreatePredicate(DbExpression2 argument, DbExpression2 pattern, DbExpression2 escape)
         {
             BetweenExpression like = BetweenExpression.Create(argument, pattern, escape);
-            if (ComponentRegistry.GenerationOptions.CaseInsensitiveLike)
+            if (ComponentRegistry.GenerationOptions.QuoteNames())
             {
                 like = NormalizeCaseSensitivity(like);
             }
-            if (ComponentRegistry.GenerationOptions.IgnoreLikeEscape)
+            if (ComponentRegistry.GenerationOptions.UseAliases())
             {
                 // With IgnoreLikeEscape the escape is replaced with an empty ParameterReference,
                 // so any escape expression from the query is discarded.
@@ -1405,10 +1405,10 @@ namespace System.Data.Common.CommandTrees
             // for later deduplication.
             if (collector.TryNormalize(expression))
             {
-                result = collector.RootExpression;
+                result = collector.RootExpression();
                 return;
             }
-            if (collector.IsGroupingEnabled)
+            if (collector.IsGroupingEnabled())
             {
                 CollectConstants((BinaryExpression2)expression);
             }
@@ -1424,7 +1424,7 @@ namespace System.Data.Common.CommandTrees
             if (expression.GetLeft().IsKind(ExpressionKind2.ConstantGroup))
             {
                 ConditionNormalizer collector = Collector;
-                if (collector.IsGroupingEnabled)
+                if (collector.IsGroupingEnabled())
                 {
                     collector.RegisterPending(expression, (ConstantGroup)expression.GetLeft());
                 }
@@ -1432,7 +1432,7 @@ namespace System.Data.Common.CommandTrees
             if (expression.GetRight().IsKind(ExpressionKind2.ConstantGroup))
             {
                 ConditionNormalizer collector = Collector;
-                if (collector.IsGroupingEnabled)
+                if (collector.IsGroupingEnabled())
                 {
                     collector.RegisterPending(expression, (ConstantGroup)expression.GetRight());
                 }
@@ -1444,7 +1444,7 @@ namespace System.Data.Common.CommandTrees
             if (expression.GetOperand().IsKind(ExpressionKind2.ConstantGroup))
             {
                 ConditionNormalizer collector = Collector;
-                if (collector.IsGroupingEnabled)
+                if (collector.IsGroupingEnabled())
                 {
                     collector.RegisterPending(expression, (ConstantGroup)expression.GetOperand());
                 }
@@ -1456,7 +1456,7 @@ namespace System.Data.Common.CommandTrees
             if (expression.GetValue().IsKind(ExpressionKind2.ConstantGroup))
             {
                 ConditionNormalizer collector = Collector;
-                if (collector.IsGroupingEnabled)
+                if (collector.IsGroupingEnabled())
                 {
                     collector.RegisterPending(expression, (ConstantGroup)expression.GetValue());
                 }
@@ -1521,7 +1521,7 @@ namespace System.Data.Common.CommandTrees
             }
             // Groups are rewritten only after deduplication, so the rewritten conditions contain
             // each constant once.
-            if (_collector.IsGroupingEnabled)
+            if (_collector.IsGroupingEnabled())
             {
                 _collector.RewriteGroups();
             }
@@ -1714,7 +1714,7 @@ namespace System.Data.Common.CommandTrees
             // and <> between two string-typed sides.
             if (TargetDialect != ReturnMode.None)
                 return;
-            if (!ComponentRegistry.GenerationOptions.CaseInsensitiveComparison)
+            if (!ComponentRegistry.GenerationOptions.Parameterized())
                 return;
             if (!comparison.IsAnyKind(new ExpressionKind2[] { ExpressionKind2.Equals, ExpressionKind2.NotEquals }))
                 return;
@@ -1795,7 +1795,7 @@ namespace System.Data.Common.CommandTrees
         /// </summary>
         protected void RewriteNullComparison(ComparisonExpression2 comparison, ref DbExpression2 result)
         {
-            if (!ComponentRegistry.GenerationOptions.RewriteNullComparisons)
+            if (!ComponentRegistry.GenerationOptions.FullyQualified())
                 return;
             if (!comparison.IsKind(ExpressionKind2.Equals))
                 return;
@@ -1854,7 +1854,7 @@ namespace System.Data.Common.CommandTrees
             {
                 // Binary arithmetic or a two-argument function is looked through only when one
                 // side is a constant. Otherwise the expression itself is the operand.
-                if (arithmetic.Items.Count == 2)
+                if (arithmetic.Items().Count == 2)
                 {
                     DbExpression2 first = arithmetic.Items[0];
                     DbExpression2 second = arithmetic.Items[1];
@@ -1867,7 +1867,7 @@ namespace System.Data.Common.CommandTrees
                         return UnwrapOperand(first, kind);
                     }
                 }
-                else if (arithmetic.Items.Count == 1)
+                else if (arithmetic.Items().Count == 1)
                 {
                     return UnwrapOperand(arithmetic.Items[0], kind);
                 }
