@@ -80,7 +80,13 @@ internal enum LikeOperatorKind
 {
 	Disabled,
 	Enabled,
-	Shared
+	Shared,
+	/// <summary>
+	/// The names the LIKE node and the translator use: a plain LIKE, and a LIKE a function call
+	/// stands for.
+	/// </summary>
+	Default = Disabled,
+	Like = Enabled
 }
 /// <summary>
 /// A factory that is itself a setter. Create gives back a setter bound to a particular connection.
@@ -185,7 +191,11 @@ internal enum StringFunctionKind
 	Contains,
 	StartsWith,
 	EndsWith,
-	Like
+	Like,
+	/// <summary>
+	/// Not a string-matching function.
+	/// </summary>
+	None
 }
 internal enum ReturnMode
 {
@@ -193,7 +203,19 @@ internal enum ReturnMode
 	RowCount,
 	RowIdentity,
 	OutputParameters,
-	ResultSet
+	ResultSet,
+	NoResult,
+	/// <summary>
+	/// A command whose execution waits for the batch it was added to.
+	/// </summary>
+	Deferred,
+	/// <summary>
+	/// The names the command builders give the kinds above: a query reads a result set, a function
+	/// call its output parameters, a delete returns nothing.
+	/// </summary>
+	Query = ResultSet,
+	Function = OutputParameters,
+	Delete = NoResult
 }
 /// <summary>
 /// Restrict comes first, so default(DeleteRule) is Restrict rather than Unspecified.

@@ -28,7 +28,7 @@ namespace Devart.Common.Entity
     {
       target.SetSendAsBatch(source.EmptyUpdates);
       target.SetNullBehaviour(source.InsertNullBehaviour);
-      target.SetParametersAsLiterals(source.ParametersAsLiterals);
+      target.ParametersAsLiterals = source.ParametersAsLiterals;
       target.SetReturnIdentity(source.ReuseParameters);
     }
 
@@ -36,7 +36,7 @@ namespace Devart.Common.Entity
     {
       target.EmptyUpdates = source.SendAsBatch();
       target.InsertNullBehaviour = source.NullBehaviour();
-      target.ParametersAsLiterals = source.ParametersAsLiterals();
+      target.ParametersAsLiterals = source.ParametersAsLiterals;
       target.ReuseParameters = source.ReturnIdentity();
     }
 

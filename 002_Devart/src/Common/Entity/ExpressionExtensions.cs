@@ -13,7 +13,7 @@ namespace Devart.Common.Entity
                 {
                     // Recurses on the inner expression, so nested casts are all removed; a null
                     // inner result ends the loop.
-                    expression = StripConversions(castExpression.GetInnerExpression());
+                    expression = StripConversions(castExpression.GetArgument());
                 }
             }
             return expression;

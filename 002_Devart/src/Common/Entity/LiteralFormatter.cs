@@ -227,7 +227,7 @@ namespace Devart.Common.Entity
 
     protected string QuoteString(string value)
     {
-      return SqlContext.SqlQuote(value);
+      return "'" + value.Replace("'", "''") + "'";
     }
     #endregion
 

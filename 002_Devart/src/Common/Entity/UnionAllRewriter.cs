@@ -79,7 +79,7 @@ namespace Devart.Common.Entity
                 sources.Add((PropertyReference)column);
               else if (column.IsKind(ExpressionKind2.Deref))
               {
-                DbExpression2 resolved = ExpressionSource.Resolve(column) as DbExpression2;
+                DbExpression2 resolved = ((DerefExpression)column).GetOperand();
                 if (resolved != null)
                   sources.Add(resolved);
               }

@@ -82,12 +82,12 @@ namespace Devart.Data.Oracle.Entity
     protected override string GetDbProviderManifestToken(DbConnection connection)
     {
       // Resolving from a live connection may open and close it when it arrives closed.
-      return OracleServerVersionResolver.Instance.Resolve(connection).Name;
+      return OracleProviderServices.Instance.GetProviderManifest(connection).Name;
     }
 
     protected override DbProviderManifest GetDbProviderManifest(string versionHint)
     {
-      return new OracleProviderManifest(OracleServerVersionResolver.Instance.Resolve(versionHint));
+      return new OracleProviderManifest(OracleProviderServices.Instance.GetProviderManifest(versionHint));
     }
 
     /// <summary>

@@ -23,7 +23,7 @@ namespace Devart.Data.Oracle.Entity
       // With neither Offset nor Fetch set, nothing is written, not even a line break.
       if (this.Offset != null || this.Fetch != null)
       {
-        OracleServerVersionBase manifest = (OracleServerVersionBase)context.StorageManifest;
+        OracleServerVersionBase manifest = (OracleServerVersionBase)context.GetServerInfo;
         writer.WriteLine();
         WriteOffsetFetch(writer, context, manifest);
       }

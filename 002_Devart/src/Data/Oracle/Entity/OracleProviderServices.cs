@@ -103,7 +103,7 @@ namespace Devart.Data.Oracle.Entity
     /// example "TimesTen;config.CodeFirstOptions.ColumnTypeCasingConventionCompatibility=false". An
     /// explicitly configured manifest still wins over the token.
     /// </summary>
-    public new OracleServerVersionBase UnexpectedManifestTokenError(string manifestToken)
+    public OracleServerVersionBase GetProviderManifest(string manifestToken)
     {
       var explicitStorage = Configuration.OracleEntityProviderConfig.Instance.Workarounds.ExplicitStorage;
       if (explicitStorage != null)

@@ -733,7 +733,7 @@ namespace Devart.Data.Oracle.Entity
             return new OracleFunctionTranslator(this);
         }
 
-        protected new OracleServerVersionBase GetServerInfo
+        internal new OracleServerVersionBase GetServerInfo
         {
             get
             {
@@ -745,7 +745,7 @@ namespace Devart.Data.Oracle.Entity
         /// Identifiers may be up to 128 characters from 12c Release 2 onward and up to 30
         /// characters before that.
         /// </summary>
-        public override int GetMaxIdentifierLength
+        public override int MaxIdentifierLength
         {
             get
             {

@@ -64,7 +64,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
         if (ExplicitStorage == null || ExplicitStorage.Name != value)
         {
           ExplicitStorage = null;
-          ExplicitStorage = OracleServerVersionResolver.Instance.Resolve(value);
+          ExplicitStorage = OracleProviderServices.Instance.GetProviderManifest(value);
         }
       }
     }

@@ -101,7 +101,7 @@ namespace System.Data.Common.CommandTrees
 
         protected ProviderVersionBase ProviderSettings
         {
-            get { return ProviderInfo.VersionInfo; }
+            get { return ProviderInfo.GetStorage(); }
         }
 
         protected bool IsInPredicate
@@ -534,7 +534,7 @@ namespace System.Data.Common.CommandTrees
                 // When a custom history table is configured, the default history table name is
                 // replaced by the configured prefix. This applies only in environments reported as
                 // version 4.3 or higher.
-                if (ComponentRegistry.SqlDialect.UseCustomHistoryTable && EntityFrameworkEnvironment.IsVersion43OrHigher && scanExpression.GetName() == EntityFrameworkEnvironment.HistoryTableName)
+                if (ComponentRegistry.SqlDialect.UseCustomHistoryTable && EntityFrameworkEnvironment.IsVersion43OrHigher() && scanExpression.GetName() == EntityFrameworkEnvironment.HistoryTableName)
                 {
                     scanExpression.SetName(EntityFrameworkEnvironment.HistoryTablePrefix);
                 }
@@ -1483,7 +1483,7 @@ namespace System.Data.Common.CommandTrees
             List<int> hashes = new List<int>(1024);
             List<object> values = new List<object>(1024);
             List<ConstantExpression> duplicates = new List<ConstantExpression>(32);
-            foreach (ConstantGroup group in _collector.ConditionList)
+            foreach (ConstantGroup group in _collector.ConditionList())
             {
                 hashes.Clear();
                 duplicates.Clear();
@@ -1516,7 +1516,7 @@ namespace System.Data.Common.CommandTrees
                 // enumerator.
                 foreach (ConstantExpression duplicate in duplicates)
                 {
-                    group.GetConstants().Remove(duplicate);
+                    group.GetValues().Remove(duplicate);
                 }
             }
             // Groups are rewritten only after deduplication, so the rewritten conditions contain
@@ -1693,13 +1693,13 @@ namespace System.Data.Common.CommandTrees
             if (leftParam.IsKind(ExpressionKind2.Function))
             {
                 NamedFunctionCall function = leftParam as NamedFunctionCall;
-                if (function != null && function.GetNamespace() == "Edm" && function.GetName() == "ToLower")
+                if (function != null && function.GetQualifier() == "Edm" && function.GetName() == "ToLower")
                     return false;
             }
             if (rightParam.IsKind(ExpressionKind2.Function))
             {
                 NamedFunctionCall function = rightParam as NamedFunctionCall;
-                if (function != null && function.GetNamespace() == "Edm" && function.GetName() == "ToLower")
+                if (function != null && function.GetQualifier() == "Edm" && function.GetName() == "ToLower")
                     return false;
             }
             return true;
@@ -1739,7 +1739,7 @@ namespace System.Data.Common.CommandTrees
                 NamedFunctionCall function = expression as NamedFunctionCall;
                 // An expression that already is the same canonical case conversion is returned as
                 // it is, so no double wrapping occurs.
-                if (function != null && function.GetNamespace() == "Edm" && function.GetName() == functionName)
+                if (function != null && function.GetQualifier() == "Edm" && function.GetName() == functionName)
                 {
                     return (FunctionCall)function;
                 }
@@ -1856,8 +1856,8 @@ namespace System.Data.Common.CommandTrees
                 // side is a constant. Otherwise the expression itself is the operand.
                 if (arithmetic.Items().Count == 2)
                 {
-                    DbExpression2 first = arithmetic.Items[0];
-                    DbExpression2 second = arithmetic.Items[1];
+                    DbExpression2 first = arithmetic.Items()[0];
+                    DbExpression2 second = arithmetic.Items()[1];
                     if (first.IsKind(ExpressionKind2.Constant))
                     {
                         return UnwrapOperand(second, kind);
@@ -1869,7 +1869,7 @@ namespace System.Data.Common.CommandTrees
                 }
                 else if (arithmetic.Items().Count == 1)
                 {
-                    return UnwrapOperand(arithmetic.Items[0], kind);
+                    return UnwrapOperand(arithmetic.Items()[0], kind);
                 }
             }
             FunctionCall function = expression as FunctionCall;
@@ -1977,7 +1977,7 @@ namespace System.Data.Common.CommandTrees
                         }
                         else if (value.IsKind(ExpressionKind2.Case))
                         {
-                            DbExpression2 source = ExpressionSource.Find(value) as DbExpression2;
+                            DbExpression2 source = FindCommonType((CaseExpression)value) as DbExpression2;
                             if (source != null)
                             {
                                 sources.Add(source);

@@ -90,7 +90,7 @@ namespace System.Data.Common.CommandTrees
 		protected void TranslateQueryWithContext(DbQueryCommandTree tree, out DbStatement statement, out CommandTreeTranslator translator)
 		{
 			translator = this.CreateContext();
-			translator.SetTargetDialect(ReturnMode.Query);
+			translator.TargetDialect = ReturnMode.Query;
 			// The context's collected parameter list is handed to the statement together with the
 			// translated expression.
 			statement = this.CreateQueryExpression(translator.TranslateExpression(tree.Query), translator.Parameters);
@@ -103,29 +103,29 @@ namespace System.Data.Common.CommandTrees
 		private CommandDefinition Translate(DbInsertCommandTree tree)
 		{
 			CommandTreeTranslator translator = this.CreateContext();
-			translator.SetTargetDialect(ReturnMode.RowIdentity);
+			translator.TargetDialect = ReturnMode.RowIdentity;
 			// Returning is optional; a null stays null rather than being visited.
-			return new SelectStatement(translator.TranslateBinding(tree.Target), translator.TranslateAggregates(tree.SetClauses), (tree.Returning == null) ? null : translator.VisitExpression(tree.Returning));
+			return new SelectStatement(translator.TranslateBinding(tree.Target), translator.TranslateModificationClauses(tree.SetClauses), (tree.Returning == null) ? null : translator.VisitExpression(tree.Returning));
 		}
 
 		private CommandDefinition Translate(DbUpdateCommandTree tree)
 		{
 			CommandTreeTranslator translator = this.CreateContext();
-			translator.SetTargetDialect(ReturnMode.RowCount);
-			return new UpdateStatement(translator.TranslateBinding(tree.Target), translator.TranslateInPredicate(tree.Predicate), translator.TranslateAggregates(tree.SetClauses), (tree.Returning == null) ? null : translator.VisitExpression(tree.Returning));
+			translator.TargetDialect = ReturnMode.RowCount;
+			return new UpdateStatement(translator.TranslateBinding(tree.Target), translator.TranslateInPredicate(tree.Predicate), translator.TranslateModificationClauses(tree.SetClauses), (tree.Returning == null) ? null : translator.VisitExpression(tree.Returning));
 		}
 
 		private CommandDefinition Translate(DbDeleteCommandTree tree)
 		{
 			CommandTreeTranslator translator = this.CreateContext();
-			translator.SetTargetDialect(ReturnMode.Delete);
+			translator.TargetDialect = ReturnMode.Delete;
 			return new DeleteStatement(translator.TranslateBinding(tree.Target), translator.TranslateInPredicate(tree.Predicate));
 		}
 
 		private CommandDefinition Translate(DbFunctionCommandTree tree)
 		{
 			CommandTreeTranslator translator = this.CreateContext();
-			translator.SetTargetDialect(ReturnMode.Function);
+			translator.TargetDialect = ReturnMode.Function;
 			return new StoredProcedureCall(translator.CreateStoreFunction(tree.EdmFunction), (tree.ResultType == null) ? null : translator.TranslateTypeUsage(tree.ResultType));
 		}
 
