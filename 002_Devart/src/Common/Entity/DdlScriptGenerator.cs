@@ -202,7 +202,7 @@ namespace Devart.Common.Entity
 				// creation uses them when key output is off.
 				if (!ComponentRegistry.NameResolver.ColumnOptions.GetEnabled())
 				{
-					createTable.Table.a(null);
+					createTable.Table.SetConstraints(null);
 				}
 			}
 		}
@@ -223,7 +223,7 @@ namespace Devart.Common.Entity
 		{
 			TypeUsage usage = edmProperty.TypeUsage;
 
-			return ProviderManifest.b(usage, primaryKey, null);
+			return ProviderManifest.BuildStoreTypeName(usage, primaryKey, null);
 		}
 
 		/// <summary>
@@ -327,7 +327,7 @@ namespace Devart.Common.Entity
 					ConstraintEntity foreignKey = CreateForeignKey(constraint, fromSet.EntitySet, toSet.EntitySet);
 					if (table.GetConstraints() == null)
 					{
-						table.a(new List<ConstraintEntity>());
+						table.SetConstraints(new List<ConstraintEntity>());
 					}
 					table.GetConstraints().Add(foreignKey);
 				}
@@ -344,7 +344,7 @@ namespace Devart.Common.Entity
 			foreignKeyInfo.SetIdentifier(GetQualifiedNameParts(fromSet, out fromSchemaQualifier, out fromSchemaName));
 			foreignKeyInfo.SetName(fromSchemaQualifier);
 			foreignKeyInfo.SetTitle(fromSchemaName);
-			foreignKeyInfo.b(QuotePropertyNames(constraint.ToProperties));
+			foreignKeyInfo.SetColumns(QuotePropertyNames(constraint.ToProperties));
 
 			if (Settings.SupportsSynonyms())
 				foreignKeyInfo.SetTable(GetQualifiedName(toSet));
@@ -631,7 +631,7 @@ namespace Devart.Common.Entity
 		protected virtual void AddDropTableByName(string name)
 		{
 			LockHint schema = StatementFactory.CreateBeAction();
-			schema.b(QuoteIdentifier(name));
+			schema.HintText(QuoteIdentifier(name));
 			statements.Add(schema);
 		}
 
@@ -743,7 +743,7 @@ namespace Devart.Common.Entity
 		protected virtual void AddDropTable(EntitySet entitySet)
 		{
 			ColumnReference delete = StatementFactory.CreateMAction();
-			delete.f(ApplyNameParts(entitySet, delete));
+			delete.Name(ApplyNameParts(entitySet, delete));
 			statements.Add(delete);
 		}
 
@@ -767,7 +767,7 @@ namespace Devart.Common.Entity
 			}
 			string tableName = ComponentRegistry.SqlDialect.UseCustomHistoryTable ? EntityFrameworkEnvironment.HistoryTablePrefix : QuoteIdentifier(EntityFrameworkEnvironment.HistoryTableName);
 			builder.Append(tableName);
-			delete.f(builder.ToString());
+			delete.Name(builder.ToString());
 			statements.Add(delete);
 		}
 
@@ -796,7 +796,7 @@ namespace Devart.Common.Entity
 		private void DeleteSchemaName(string name)
 		{
 			Wildcard drop = StatementFactory.CreateE4Action();
-			drop.f(QuoteIdentifier(name));
+			drop.SetSource(QuoteIdentifier(name));
 			statements.Add(drop);
 		}
 
@@ -822,8 +822,8 @@ namespace Devart.Common.Entity
 			string schemaName = NormalizeName(GetEntityTableName(toSet));
 			string tableName = NormalizeName(GetEntitySchema(toSet));
 			SelectList drop = StatementFactory.CreateD8Action();
-			drop.f(QuoteIdentifier(GetConstraintName(constraint)));
-			drop.e(QualifyName(schemaName, tableName));
+			drop.SetCaption(QuoteIdentifier(GetConstraintName(constraint)));
+			drop.Name(QualifyName(schemaName, tableName));
 			statements.Add(drop);
 		}
 
@@ -1127,7 +1127,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		protected string ShortenName(string prefix, string name, int maxLength)
 		{
-			if (ComponentRegistry.QueryCache.b())
+			if (ComponentRegistry.QueryCache.GetIncludeComments())
 				return TruncateName(prefix, name, maxLength);
 			return MakeUniqueName(name, maxLength);
 		}
@@ -1253,7 +1253,7 @@ namespace Devart.Common.Entity
 
 		protected ProviderVersionBase TypeMapper
 		{
-			get { return ProviderManifest.d(); }
+			get { return ProviderManifest.GetStorage(); }
 		}
 
 		protected DbConnection Connection

@@ -217,7 +217,7 @@ namespace Devart.Common.Entity
 		/// non-primitive types. String or binary appends the length, e.g. "varchar(100)"; decimal
 		/// appends precision and scale, e.g. "decimal(10,2)".
 		/// </summary>
-		protected virtual string BuildStoreTypeName(TypeUsage type, bool isParamOrProp, string storeParameterName)
+		protected internal virtual string BuildStoreTypeName(TypeUsage type, bool isParamOrProp, string storeParameterName)
 		{
 			string typeName = string.Empty;
 			if (type == null)

@@ -185,7 +185,7 @@ namespace Devart.Common.Entity
     {
       for (int index1 = 0; index1 < action.GetKeyValues().GetLength(0); ++index1)
       {
-        this.Writer().Append("INSERT INTO ").Append(action.GetTableName());
+        this.Writer().Append("INSERT INTO ").Append(action.GetComment());
         // When the column list is null or empty, the column list is left out of the INSERT. The
         // values must then match the table's own column order and count.
         if (action.GetKeyColumns() != null && action.GetKeyColumns().Length != 0)
@@ -225,7 +225,7 @@ namespace Devart.Common.Entity
     {
       for (int index1 = 0; index1 < action.GetPartitionValues().GetLength(0); ++index1)
       {
-        this.Writer().Append("UPDATE ").Append(action.GetTableName());
+        this.Writer().Append("UPDATE ").Append(action.GetComment());
         this.Writer().Append(" SET ");
         for (int index2 = 0; index2 < action.GetPartitionValues().GetLength(1); ++index2)
         {
@@ -256,7 +256,7 @@ namespace Devart.Common.Entity
     {
       for (int index1 = 0; index1 < action.GetUniqueValues().GetLength(0); ++index1)
       {
-        this.Writer().Append("DELETE FROM ").Append(action.GetTableName());
+        this.Writer().Append("DELETE FROM ").Append(action.GetComment());
         this.Writer().Append(" WHERE ");
         for (int index2 = 0; index2 < action.GetUniqueColumns().Length; ++index2)
         {
@@ -640,7 +640,7 @@ namespace Devart.Common.Entity
           return "NO ACTION";
         case DeleteRule.Cascade:
           return "CASCADE";
-        case DeleteRule.Restricted:
+        case DeleteRule.Restrict:
           return "RESTRICT";
         case DeleteRule.SetNull:
           return "SET NULL";

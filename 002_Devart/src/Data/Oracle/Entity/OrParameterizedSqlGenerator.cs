@@ -265,7 +265,7 @@ namespace Devart.Common.Entity
     {
       // Only the default mode maps to LIKE; any other mode throws instead of producing different
       // SQL.
-      if (expression.GetMode() != LikeMode.Default)
+      if (expression.GetMode() != LikeOperatorKind.Default)
         throw new InvalidOperationException("Unexpected LikeKind in DML tree.");
 
       sqlBuilder.Append(" LIKE ");

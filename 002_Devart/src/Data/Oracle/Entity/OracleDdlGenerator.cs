@@ -320,14 +320,14 @@ namespace Devart.Data.Oracle.Entity
       if (dependentConstraint.Columns().Count == 1)
       {
         Writer.Append(" AND FKCOLS.COLUMN_NAME = '");
-        Writer.Append(EscapeLiteral(dependentConstraint.Columns[0]));
+        Writer.Append(EscapeLiteral(dependentConstraint.Columns()[0]));
         Writer.Append("'\n");
       }
       else
       {
         Writer.Append(" AND FKCOLS.COLUMN_NAME IN (");
         bool first = true;
-        foreach (string columnName in dependentConstraint.Columns)
+        foreach (string columnName in dependentConstraint.Columns())
         {
           if (!first)
             Writer.Append(ComponentRegistry.ContextSettings.GetSeparator());
@@ -608,13 +608,13 @@ namespace Devart.Data.Oracle.Entity
 
     public override void VisitProcedure(ProcedureDefinition action)
     {
-      WriteCreateSequence(action.GetSequence());
+      WriteCreateSequence(action.GetSpec());
       EndStatement();
     }
 
     public override void VisitFunction(FunctionDefinition action)
     {
-      WriteAlterSequence(action.GetSequence());
+      WriteAlterSequence(action.GetSpec());
       EndStatement();
     }
 
@@ -812,7 +812,7 @@ namespace Devart.Data.Oracle.Entity
 
     protected new OracleScriptBuilder Writer
     {
-      get { return (OracleScriptBuilder)base.Writer; }
+      get { return (OracleScriptBuilder)base.Writer(); }
     }
 
     private OracleServerVersionBase ServerVersion

@@ -83,7 +83,7 @@ namespace Devart.Data.Oracle.Entity
       // schema-level delete behaviour. It is skipped when table permissions are already granted.
       if (ComponentRegistry.SqlDialect.GrantTablesPermission)
         return;
-      if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != DeleteDatabaseBehaviour.Schema)
+      if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != global::Devart.Common.Entity.DeleteDatabaseBehaviour.Schema)
         return;
 
       string schemaSource = GetEntityTableName(setSource);
@@ -167,7 +167,7 @@ namespace Devart.Data.Oracle.Entity
       // run only when the delete behaviour is AllSchemaObjects; for any other behaviour an empty
       // model is simply reported as having objects.
       bool all = entitySets.Count == 0;
-      if (all && ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != DeleteDatabaseBehaviour.AllSchemaObjects)
+      if (all && ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != global::Devart.Common.Entity.DeleteDatabaseBehaviour.AllSchemaObjects)
       {
         return true;
       }

@@ -114,14 +114,14 @@ namespace Devart.Data.Oracle.Entity
       // The connection overload resolves the manifest from the server itself, so the connection
       // has to be reachable.
       OracleDdlGenerator2 scriptExecutor = new OracleDdlGenerator2(storeItemCollection, connection, commandTimeout, GetEntityProviderManifest(connection));
-      scriptExecutor.CreateDatabase();
+      scriptExecutor.ExecuteCreate();
     }
 
     public string CreateDatabaseScript(string providerManifestToken, StoreItemCollection storeItemCollection)
     {
       // Script generation needs no connection; the manifest token alone picks the server version.
       OracleDdlGenerator2 scriptExecutor = new OracleDdlGenerator2(storeItemCollection, GetEntityProviderManifest(providerManifestToken));
-      return scriptExecutor.CreateDatabaseScript();
+      return scriptExecutor.GetCreateScript();
     }
 
     /// <summary>
@@ -132,7 +132,7 @@ namespace Devart.Data.Oracle.Entity
     /// <param name="storeItemCollection">Represents the storage model (SSDL).</param>
     public void DeleteDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
     {
-      new OracleDdlGenerator2(storeItemCollection, connection, commandTimeout, GetEntityProviderManifest(connection)).DeleteDatabase();
+      new OracleDdlGenerator2(storeItemCollection, connection, commandTimeout, GetEntityProviderManifest(connection)).ExecuteDrop();
     }
 
     /// <summary>
@@ -149,7 +149,7 @@ namespace Devart.Data.Oracle.Entity
 
     public string DeleteDatabaseScript(string providerManifestToken, StoreItemCollection storeItemCollection)
     {
-      return new OracleDdlGenerator2(storeItemCollection, GetEntityProviderManifest(providerManifestToken)).DeleteDatabaseScript();
+      return new OracleDdlGenerator2(storeItemCollection, GetEntityProviderManifest(providerManifestToken)).GetDropScript();
     }
   }
 }

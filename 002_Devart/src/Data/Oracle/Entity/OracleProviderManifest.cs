@@ -110,7 +110,7 @@ namespace Devart.Data.Oracle.Entity
 
 			PrimitiveType baseEdmType;
 			if (!StoreTypeNameToEdmPrimitiveType.TryGetValue(storeTypeName, out baseEdmType))
-				throw ProviderInfo.NotSupportedStoreType(storeTypeName);
+				throw ProviderInfo.CreateUnsupportedTypeException(storeTypeName);
 
 			int maxLength = 0;
 			bool isUnicode = true;
@@ -319,7 +319,7 @@ namespace Devart.Data.Oracle.Entity
 					// fixed-length binary value of 1000 bytes.
 					return TypeUsage.CreateBinaryTypeUsage(baseEdmType, isFixedLength: true, maxLength: 1000);
 				default:
-					throw ProviderInfo.NotSupportedStoreType(storeTypeName);
+					throw ProviderInfo.CreateUnsupportedTypeException(storeTypeName);
 			}
 
 			// Only the string and binary cases leave the first switch through break. Every other
@@ -335,7 +335,7 @@ namespace Devart.Data.Oracle.Entity
 						? TypeUsage.CreateBinaryTypeUsage(baseEdmType, isFixedLength)
 						: TypeUsage.CreateBinaryTypeUsage(baseEdmType, isFixedLength, maxLength);
 			}
-			throw ProviderInfo.NotSupportedStoreType(storeTypeName);
+			throw ProviderInfo.CreateUnsupportedTypeException(storeTypeName);
 		}
 
 		internal override TypeUsage GetStoreType(TypeUsage type, PrimitiveTypeKind newPrimitiveTypeKind, string storeTypeNameOverride)
@@ -406,7 +406,7 @@ namespace Devart.Data.Oracle.Entity
 				case PrimitiveTypeKind.String:
 					return GetEdmStringType(type, typeFacets, storeTypeName);
 				default:
-					throw ProviderInfo.NotSupportedEdmPrimitiveType(type, newPrimitiveTypeKind);
+					throw ProviderInfo.CreateNoStoreTypeException(type, newPrimitiveTypeKind);
 			}
 		}
 
@@ -476,7 +476,7 @@ namespace Devart.Data.Oracle.Entity
 			get { return "Devart.Data.Oracle"; }
 		}
 
-		protected override string BuildStoreTypeName(TypeUsage type, bool isPrimaryKeyColumn, string defaultSchemaName)
+		protected internal override string BuildStoreTypeName(TypeUsage type, bool isPrimaryKeyColumn, string defaultSchemaName)
 		{
 			PrimitiveType storeEdmType = (PrimitiveType)type.EdmType;
 			PrimitiveTypeKind storePrimitiveTypeKind = storeEdmType.PrimitiveTypeKind;
@@ -1069,7 +1069,7 @@ namespace Devart.Data.Oracle.Entity
 
 		internal OracleServerVersionBase CurrentOracleOptions
 		{
-			get { return (OracleServerVersionBase)base.DbProviderServices; }
+			get { return (OracleServerVersionBase)base.GetStorage(); }
 		}
 
 		private class OracleManifestXmlRewriter : ManifestFilter

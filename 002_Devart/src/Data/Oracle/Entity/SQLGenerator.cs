@@ -26,7 +26,7 @@ namespace Devart.Data.Oracle.Entity
       commandText.Append(" VALUES");
 
       commandText.Append(" (DEFAULT) ");
-      if (statement.HasFilter)
+      if (statement.Filter != null)
       {
         AppendReturningClause(commandText, statement, generator, statement.Filter);
       }
@@ -133,7 +133,7 @@ namespace Devart.Data.Oracle.Entity
         throw new InvalidOperationException(String.Format("DbDmlScanExpression waiting, but '{0}' found.", context.Expression.Expression.GetType().FullName));
 
       List<PropertyReference> returnedColumns = GetReturnedColumns(returning, table);
-      ReturnMode mode = context.ReturnMode;
+      ReturnMode mode = context.Kind;
       List<string> columnNames = returnedColumns.Select(column => GetColumnName(column)).ToList();
       // When the option is on, the row is always located by ROWID; otherwise key columns are used
       // unless a store-generated key forces ROWID.
