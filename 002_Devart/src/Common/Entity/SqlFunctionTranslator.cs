@@ -51,9 +51,9 @@ namespace Devart.Common.Entity
       {
         throw new InvalidOperationException("Undefined empty arguments.");
       }
-      if (!argumentCounts.Contains<int>(function.f().Count))
+      if (!argumentCounts.Contains<int>(function.GetArguments().Count))
       {
-        throw new InvalidOperationException(string.Format("Unexpected count of arguments ({0}) in function expression '{1}'.", function.f().Count, function.e()));
+        throw new InvalidOperationException(string.Format("Unexpected count of arguments ({0}) in function expression '{1}'.", function.GetArguments().Count, function.GetName()));
       }
     }
 
@@ -68,7 +68,7 @@ namespace Devart.Common.Entity
     /// </summary>
     protected static ISqlNode BuildUpperCall(IMetadataContext context, FunctionDefinition2 function)
     {
-      return WriteFunctionCall(context, function, function.e().ToUpperInvariant());
+      return WriteFunctionCall(context, function, function.GetName().ToUpperInvariant());
     }
 
     /// <summary>
@@ -80,15 +80,15 @@ namespace Devart.Common.Entity
       SqlFragmentList builder = CreateBuilder(context);
       builder.AppendFragment(name);
       builder.AppendFragment("(");
-      if (function.f().Count > 0)
+      if (function.GetArguments().Count > 0)
       {
-        for (var i = 0; i < function.f().Count; i++)
+        for (var i = 0; i < function.GetArguments().Count; i++)
         {
           if (i > 0)
           {
             builder.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
           }
-          AppendExpression(function.f()[i], context, builder);
+          AppendExpression(function.GetArguments()[i], context, builder);
         }
       }
 
@@ -127,7 +127,7 @@ namespace Devart.Common.Entity
         if (this.HasNameMapping(function))
         {
           canBeWrittenToExpression = false;
-          exprText.AppendFragment(this.NameMappings[function.e()]);
+          exprText.AppendFragment(this.NameMappings[function.GetName()]);
         }
         else if (this.IsUnsupportedFunction(function))
         {
@@ -142,13 +142,13 @@ namespace Devart.Common.Entity
 
         // Niladic functions are written with no parentheses at all; passing any argument to one
         // throws instead.
-        if (functionCall.n())
+        if (functionCall.IsNiladic())
         {
-          if (function.f().Count == 0)
+          if (function.GetArguments().Count == 0)
           {
             return exprText;
           }
-          throw new InvalidOperationException(string.Format("Niladic function '{0}' cannot have parameters.", functionCall.j()));
+          throw new InvalidOperationException(string.Format("Niladic function '{0}' cannot have parameters.", functionCall.GetQualifiedName()));
         }
       }
 
@@ -162,7 +162,7 @@ namespace Devart.Common.Entity
       exprText.AppendFragment("(");
 
       var prefix = string.Empty;
-      foreach (var item in function.f())
+      foreach (var item in function.GetArguments())
       {
         exprText.AppendFragment(prefix);
         AppendExpression(item, this.context, exprText);
@@ -187,48 +187,47 @@ namespace Devart.Common.Entity
         {
           if (!ComponentRegistry.SqlDialect.GetIncludeIndexes() || (procedure.Name != EntityFrameworkEnvironment.DefaultSchema))
           {
-            builder.AppendFragment(this.context.l().a(procedure.Name));
+            builder.AppendFragment(this.context.Quoter.QuoteIdentifier(procedure.Name));
             builder.AppendFragment(".");
           }
         }
 
-        builder.AppendFragment(this.context.l().c(function.e()));
+        builder.AppendFragment(this.context.Quoter.QuoteLiteral(function.GetName()));
         return;
       }
 
       var exprText = string.Empty;
       var functionCall = function as FunctionCall;
-      if ((functionCall != null) && functionCall.l())
+      if ((functionCall != null) && functionCall.IsBuiltIn())
       {
         // A display name is checked before the reserved list, so a reserved name that has a
         // display name is still written.
-        if (functionCall.k())
+        if (functionCall.GetNamespace() == "Edm")
         {
-          var displayName = this.GetDisplayName(function.e());
+          var displayName = this.GetDisplayName(function.GetName());
           if (!string.IsNullOrEmpty(displayName))
           {
             exprText = displayName;
           }
           else
           {
-            if (this.IsReservedName(function.e()))
+            if (this.IsReservedName(function.GetName()))
             {
               throw this.CreateUnsupportedError(functionCall);
             }
 
-            exprText = function.e();
+            exprText = function.GetName();
           }
         }
         else
         {
-          exprText = function.e();
+          exprText = function.GetName();
         }
       }
       else
       {
-        // Everything else goes through the context's a() conversion rather than being written as
-        // the raw name.
-        exprText = this.context.l().a(function.e());
+        // Everything else is quoted as an identifier rather than being written as the raw name.
+        exprText = this.context.Quoter.QuoteIdentifier(function.GetName());
       }
 
       builder.AppendFragment(exprText);
@@ -236,12 +235,12 @@ namespace Devart.Common.Entity
 
     protected NotSupportedException CreateUnsupportedError(FunctionCall function)
     {
-      return new NotSupportedException(string.Format("The EDM function '{0}' is not supported.", function.j()));
+      return new NotSupportedException(string.Format("The EDM function '{0}' is not supported.", function.GetQualifiedName()));
     }
 
     private bool HasNameMapping(FunctionDefinition2 function)
     {
-      return this.NameMappings.ContainsKey(function.e());
+      return this.NameMappings.ContainsKey(function.GetName());
     }
 
     private string GetDisplayName(string name)
@@ -253,7 +252,7 @@ namespace Devart.Common.Entity
 
     private bool IsUnsupportedFunction(FunctionDefinition2 function)
     {
-      return this.UnsupportedNames.Contains(function.e());
+      return this.UnsupportedNames.Contains(function.GetName());
     }
 
     private bool IsReservedName(string name)
@@ -277,7 +276,7 @@ namespace Devart.Common.Entity
     private ISqlNode InvokeHandler(FunctionDefinition2 function, Dictionary<string, FunctionHandler> handlers)
     {
       FunctionHandler action = null;
-      var key = function.e();
+      var key = function.GetName();
       if (handlers.TryGetValue(key, out action))
       {
         return action(this.context, function);
@@ -360,9 +359,9 @@ namespace Devart.Common.Entity
 
       var prefix = ExpressionFactory.CreateConstant("$.", PrimitiveKind.String, flags, typeof(string));
 
-      var concat = FunctionCall.a("Edm", "Concat", PrimitiveKind.String);
-      concat.f().Add(prefix);
-      concat.f().Add(expression);
+      var concat = FunctionCall.Create("Edm", "Concat", PrimitiveKind.String);
+      concat.GetArguments().Add(prefix);
+      concat.GetArguments().Add(expression);
       return concat;
     }
 
@@ -383,12 +382,12 @@ namespace Devart.Common.Entity
     protected static ISqlNode BuildLikeWithOperator(IMetadataContext context, FunctionDefinition2 function, string likeOperator)
     {
       var builder = CreateBuilder(context);
-      AppendExpression(function.f()[0], context, builder);
+      AppendExpression(function.GetArguments()[0], context, builder);
       builder.AppendFragment(likeOperator);
-      AppendExpression(function.f()[1], context, builder);
-      if (function.f().Count == 3)
+      AppendExpression(function.GetArguments()[1], context, builder);
+      if (function.GetArguments().Count == 3)
       {
-        var escape = function.f()[2];
+        var escape = function.GetArguments()[2];
         if (!escape.IsKind(ExpressionKind2.Null))
         {
           builder.AppendFragment(" ESCAPE ");
@@ -408,14 +407,14 @@ namespace Devart.Common.Entity
       {
         AggregateHandler handler = null;
 
-        var str = aggregate.a().e();
+        var str = aggregate.Function.GetName();
         if (this.GetAggregateHandlers().TryGetValue(str, out handler))
         {
           return handler(this.context, aggregate);
         }
       }
       var name = new SqlFragmentList(this.context);
-      this.WriteMemberReference(name, aggregate.a());
+      this.WriteMemberReference(name, aggregate.Function);
 
       return BuildAggregate(this.context, aggregate, name);
     }
@@ -426,13 +425,13 @@ namespace Devart.Common.Entity
       builder.AppendFragment(name);
       builder.AppendFragment("(");
 
-      if (aggregate.b())
+      if (aggregate.Distinct)
       {
         builder.AppendFragment("DISTINCT ");
       }
 
       var str = "";
-      foreach (var item in aggregate.c())
+      foreach (var item in aggregate.GetExpressions())
       {
         builder.AppendFragment(str);
         builder.AppendFragment(item.Accept<ISqlNode>(context));
@@ -449,23 +448,23 @@ namespace Devart.Common.Entity
     /// </summary>
     internal static DbExpression2 SimplifyFunction(FunctionDefinition2 function)
     {
-      if (function.f().Any(x1 => !x1.IsKind(ExpressionKind2.Constant)))
+      if (function.GetArguments().Any(x1 => !x1.IsKind(ExpressionKind2.Constant)))
       {
         return function;
       }
 
-      if (function.f().Count == 0)
+      if (function.GetArguments().Count == 0)
       {
         return function;
       }
 
       var functionCall = function as FunctionCall;
-      if (functionCall != null && functionCall.i() != "Edm")
+      if (functionCall != null && functionCall.GetNamespace() != "Edm")
       {
         return function;
       }
 
-      var mapping = function.f()[0] as ColumnMapping;
+      var mapping = function.GetArguments()[0] as ColumnMapping;
       if (mapping != null)
       {
         switch (mapping.PrimitiveTypeKind)
@@ -495,14 +494,14 @@ namespace Devart.Common.Entity
     private static DbExpression2 SimplifyStringFunction(FunctionDefinition2 function)
     {
       // A null string value is left unfolded so that null semantics stay with the database.
-      var str = ((ConstantExpression)function.f()[0]).Value as string;
+      var str = ((ConstantExpression)function.GetArguments()[0]).Value as string;
       if (str == null)
       {
         return function;
       }
 
       object result = null;
-      switch (function.e())
+      switch (function.GetName())
       {
         case "Length":
           result = str.Length;
@@ -512,10 +511,10 @@ namespace Devart.Common.Entity
           // Uses 1-based SQL indexing and clamps the length to the end of the string. For example
           // "hello" with start 2 and length 10 gives "ello", and start 9 gives "". A start below 1
           // is not clamped.
-          if (function.f().Count == 3)
+          if (function.GetArguments().Count == 3)
           {
-            var start = (ConstantExpression)function.f()[1];
-            var count = (ConstantExpression)function.f()[2];
+            var start = (ConstantExpression)function.GetArguments()[1];
+            var count = (ConstantExpression)function.GetArguments()[2];
             var index = Convert.ToInt32(start.Value);
             var length = Convert.ToInt32(count.Value);
             if (index > str.Length)
@@ -560,7 +559,7 @@ namespace Devart.Common.Entity
     {
       // Only DateTime values fold; a DateTimeOffset constant fails the type test and is returned
       // unchanged.
-      var constant = (ConstantExpression)function.f()[0];
+      var constant = (ConstantExpression)function.GetArguments()[0];
       if (!(constant.Value is DateTime))
       {
         return function;
@@ -569,7 +568,7 @@ namespace Devart.Common.Entity
       var date = (DateTime)constant.Value;
       object result = null;
 
-      switch (function.e())
+      switch (function.GetName())
       {
         case "Year":
           result = date.Year;
