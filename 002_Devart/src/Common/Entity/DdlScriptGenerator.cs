@@ -82,7 +82,7 @@ namespace Devart.Common.Entity
 					AppendCreateTable(setToClaim);
 			}
 
-			if (ComponentRegistry.NameResolver().a().a() || ComponentRegistry.NameResolver().a().b())
+			if (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() || ComponentRegistry.NameResolver.ColumnOptions.GetVisible())
 			{
 				if (Settings.SupportsSequences() && Settings.SupportsTriggers())
 				{
@@ -95,12 +95,12 @@ namespace Devart.Common.Entity
 						{
 							AppendForeignKey(set);
 						}
-						if (ComponentRegistry.NameResolver().a().b())
+						if (ComponentRegistry.NameResolver.ColumnOptions.GetVisible())
 							CreateIndexesForForeignKeys();
 						// The key statements are still built when only the index option is on,
 						// because CreateIndexesForForeignKeys reads them to find columns. They are
 						// removed afterwards, so only the indexes are kept.
-						if (!ComponentRegistry.NameResolver().a().a())
+						if (!ComponentRegistry.NameResolver.ColumnOptions.GetEnabled())
 						{
 							SchemaAction[] foreignKeys = statements.OfType<DbForeignKeyAction>().ToArray();
 							statements.RemoveAll(statement => foreignKeys.Contains(statement));
@@ -182,7 +182,7 @@ namespace Devart.Common.Entity
 
 			// When triggers are not supported, foreign keys go inline in the create-table
 			// statement instead of being added later as separate statements.
-			bool addKeys = (ComponentRegistry.NameResolver().a().a() || ComponentRegistry.NameResolver().a().b()) && !Settings.SupportsTriggers();
+			bool addKeys = (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() || ComponentRegistry.NameResolver.ColumnOptions.GetVisible()) && !Settings.SupportsTriggers();
 			if (addKeys)
 			{
 				AddForeignKeysToTable(createTable.Table, entitySet);
@@ -194,15 +194,15 @@ namespace Devart.Common.Entity
 
 			if (addKeys)
 			{
-				if (ComponentRegistry.NameResolver().a().b())
+				if (ComponentRegistry.NameResolver.ColumnOptions.GetVisible())
 				{
 					CreateForeignKeys(createTable.Table);
 				}
 				// The constraints are cleared after the statement has been added, so only index
 				// creation uses them when key output is off.
-				if (!ComponentRegistry.NameResolver().a().a())
+				if (!ComponentRegistry.NameResolver.ColumnOptions.GetEnabled())
 				{
-					createTable.Table.a(null);
+					createTable.Table.SetConstraints(null);
 				}
 			}
 		}
@@ -223,7 +223,7 @@ namespace Devart.Common.Entity
 		{
 			TypeUsage usage = edmProperty.TypeUsage;
 
-			return ProviderManifest.b(usage, primaryKey, null);
+			return ProviderManifest.BuildStoreTypeName(usage, primaryKey, null);
 		}
 
 		/// <summary>
@@ -327,7 +327,7 @@ namespace Devart.Common.Entity
 					ConstraintEntity foreignKey = CreateForeignKey(constraint, fromSet.EntitySet, toSet.EntitySet);
 					if (table.GetConstraints() == null)
 					{
-						table.a(new List<ConstraintEntity>());
+						table.SetConstraints(new List<ConstraintEntity>());
 					}
 					table.GetConstraints().Add(foreignKey);
 				}
@@ -344,7 +344,7 @@ namespace Devart.Common.Entity
 			foreignKeyInfo.SetIdentifier(GetQualifiedNameParts(fromSet, out fromSchemaQualifier, out fromSchemaName));
 			foreignKeyInfo.SetName(fromSchemaQualifier);
 			foreignKeyInfo.SetTitle(fromSchemaName);
-			foreignKeyInfo.b(QuotePropertyNames(constraint.ToProperties));
+			foreignKeyInfo.SetColumns(QuotePropertyNames(constraint.ToProperties));
 
 			if (Settings.SupportsSynonyms())
 				foreignKeyInfo.SetTable(GetQualifiedName(toSet));
@@ -445,7 +445,7 @@ namespace Devart.Common.Entity
 			index.SetEnabled(false);
 
 			string indexName = QuoteIdentifier(PrefixIndexName(foreignKey.GetCaption()));
-			if (Settings.SupportsComments() || ComponentRegistry.SqlDialect().d())
+			if (Settings.SupportsComments() || ComponentRegistry.SqlDialect.GetIncludeKeys())
 			{
 				index.SetLabel(indexName);
 			}
@@ -533,9 +533,9 @@ namespace Devart.Common.Entity
 		{
 			BeforeGenerate();
 			List<EntitySet> entitySetCollection = GetEntitySets();
-			if (ComponentRegistry.NameResolver().b().a() == DeleteDatabaseBehaviour.Schema || ComponentRegistry.NameResolver().b().a() == DeleteDatabaseBehaviour.Database)
+			if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema || ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
 			{
-				if (ComponentRegistry.NameResolver().b().a() == DeleteDatabaseBehaviour.Database)
+				if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
 					CreateDatabase();
 				string[] extraNames = GetExtraCreateNames();
 				if (entitySetCollection.Count > 0 || extraNames.Length != 0)
@@ -631,7 +631,7 @@ namespace Devart.Common.Entity
 		protected virtual void AddDropTableByName(string name)
 		{
 			LockHint schema = StatementFactory.CreateBeAction();
-			schema.b(QuoteIdentifier(name));
+			schema.HintText(QuoteIdentifier(name));
 			statements.Add(schema);
 		}
 
@@ -665,9 +665,9 @@ namespace Devart.Common.Entity
 			List<EntitySet> entitySetCollection = GetEntitySets();
 			bool entityCollectionIsEmpty = entitySetCollection.Count == 0;
 
-			if (ComponentRegistry.NameResolver().b().a() == DeleteDatabaseBehaviour.ModelObjectsOnly)
+			if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.ModelObjectsOnly)
 			{
-				if (ComponentRegistry.NameResolver().a().a() && Settings.SupportsSequences() && GetAssociationSets().Count > 0)
+				if (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() && Settings.SupportsSequences() && GetAssociationSets().Count > 0)
 				{
 					DropForeignKeys();
 				}
@@ -679,14 +679,14 @@ namespace Devart.Common.Entity
 				}
 				DropHistoryTable();
 			}
-			else if (ComponentRegistry.NameResolver().b().a() == DeleteDatabaseBehaviour.Database)
+			else if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
 			{
 				DropDatabase();
 			}
 			else
 			{
 				List<string> schemaNames = GetSchemaNames(entitySetCollection);
-				if (ComponentRegistry.NameResolver().b().a() == DeleteDatabaseBehaviour.Schema)
+				if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
 				{
 					if (!entityCollectionIsEmpty)
 					{
@@ -698,7 +698,7 @@ namespace Devart.Common.Entity
 						DropHistoryTable();
 					}
 				}
-				else if (ComponentRegistry.NameResolver().b().a() == DeleteDatabaseBehaviour.AllSchemaObjects)
+				else if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.AllSchemaObjects)
 				{
 					DropSchemaObjects(schemaNames);
 					if (!entityCollectionIsEmpty)
@@ -708,7 +708,7 @@ namespace Devart.Common.Entity
 				}
 				else
 				{
-					throw CreateSchemaArgumentOutOfRange(ComponentRegistry.NameResolver().b().a());
+					throw CreateSchemaArgumentOutOfRange(ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour());
 				}
 			}
 			AfterGenerate();
@@ -726,7 +726,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		private static void CheckForIgnoreSchemaName()
 		{
-			if (ComponentRegistry.SqlDialect().d() && ComponentRegistry.NameResolver().b().a() == DeleteDatabaseBehaviour.Schema)
+			if (ComponentRegistry.SqlDialect.GetIncludeKeys() && ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
 			{
 				throw new NotSupportedException("IgnoreSchemaName and DeleteDatabaseBehaviour.Schema cannot be used simultaneously.");
 			}
@@ -743,7 +743,7 @@ namespace Devart.Common.Entity
 		protected virtual void AddDropTable(EntitySet entitySet)
 		{
 			ColumnReference delete = StatementFactory.CreateMAction();
-			delete.f(ApplyNameParts(entitySet, delete));
+			delete.Name(ApplyNameParts(entitySet, delete));
 			statements.Add(delete);
 		}
 
@@ -757,17 +757,17 @@ namespace Devart.Common.Entity
 			if (!EntityFrameworkEnvironment.IsVersion43OrHigher())
 				return;
 			ColumnReference delete = StatementFactory.CreateMAction();
-			delete.IsVisible = true;
+			delete.IsVisible(true);
 			StringBuilder builder = new StringBuilder(32);
-			if (!ComponentRegistry.SqlDialect().a() && !ComponentRegistry.SqlDialect().d())
+			if (!ComponentRegistry.SqlDialect.GetIncludeIndexes() && !ComponentRegistry.SqlDialect.GetIncludeKeys())
 			{
-				string schemaName = ComponentRegistry.SqlDialect().c() ? EntityFrameworkEnvironment.DefaultSchema : QuoteIdentifier(EntityFrameworkEnvironment.DefaultSchema);
+				string schemaName = ComponentRegistry.SqlDialect.UseCustomHistoryTable ? EntityFrameworkEnvironment.DefaultSchema : QuoteIdentifier(EntityFrameworkEnvironment.DefaultSchema);
 				builder.Append(schemaName);
 				builder.Append(".");
 			}
-			string tableName = ComponentRegistry.SqlDialect().c() ? EntityFrameworkEnvironment.HistoryTablePrefix : QuoteIdentifier(EntityFrameworkEnvironment.HistoryTableName);
+			string tableName = ComponentRegistry.SqlDialect.UseCustomHistoryTable ? EntityFrameworkEnvironment.HistoryTablePrefix : QuoteIdentifier(EntityFrameworkEnvironment.HistoryTableName);
 			builder.Append(tableName);
-			delete.f(builder.ToString());
+			delete.Name(builder.ToString());
 			statements.Add(delete);
 		}
 
@@ -796,7 +796,7 @@ namespace Devart.Common.Entity
 		private void DeleteSchemaName(string name)
 		{
 			Wildcard drop = StatementFactory.CreateE4Action();
-			drop.f(QuoteIdentifier(name));
+			drop.SetSource(QuoteIdentifier(name));
 			statements.Add(drop);
 		}
 
@@ -822,8 +822,8 @@ namespace Devart.Common.Entity
 			string schemaName = NormalizeName(GetEntityTableName(toSet));
 			string tableName = NormalizeName(GetEntitySchema(toSet));
 			SelectList drop = StatementFactory.CreateD8Action();
-			drop.f(QuoteIdentifier(GetConstraintName(constraint)));
-			drop.e(QualifyName(schemaName, tableName));
+			drop.SetCaption(QuoteIdentifier(GetConstraintName(constraint)));
+			drop.Name(QualifyName(schemaName, tableName));
 			statements.Add(drop);
 		}
 
@@ -837,9 +837,9 @@ namespace Devart.Common.Entity
 
 		private void DropCreateSchemaNames(List<string> schemaNames, List<EntitySet> entitySetCollection, string methodName)
 		{
-			if (ComponentRegistry.NameResolver().b().a() != DeleteDatabaseBehaviour.Database && ComponentRegistry.NameResolver().b().a() != DeleteDatabaseBehaviour.Schema)
+			if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != DeleteDatabaseBehaviour.Database && ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != DeleteDatabaseBehaviour.Schema)
 			{
-				throw CreateSchemaArgumentOutOfRange(ComponentRegistry.NameResolver().b().a());
+				throw CreateSchemaArgumentOutOfRange(ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour());
 			}
 			if (EntityFrameworkEnvironment.IsVersion43OrHigher() && entitySetCollection.Count == 1)
 			{
@@ -859,7 +859,7 @@ namespace Devart.Common.Entity
 			if (!EntityFrameworkEnvironment.IsVersion43OrHigher())
 				return false;
 			string tableName = GetEntitySchema(entitySetToClaim);
-			return tableName == EntityFrameworkEnvironment.HistoryTableName || (ComponentRegistry.SqlDialect().c() && tableName == EntityFrameworkEnvironment.HistoryTablePrefix);
+			return tableName == EntityFrameworkEnvironment.HistoryTableName || (ComponentRegistry.SqlDialect.UseCustomHistoryTable && tableName == EntityFrameworkEnvironment.HistoryTablePrefix);
 		}
 
 		private void RemoveUsedSchemaNames(List<string> schemaNames)
@@ -1049,9 +1049,9 @@ namespace Devart.Common.Entity
 		{
 			string schemaQualifier, schemaName, tableName;
 			string schemaTableName = GetSchemaAndTableName(entitySet, out schemaQualifier, out schemaName, out tableName);
-			operation.a(schemaQualifier);
-			operation.b(schemaName);
-			operation.c(tableName);
+			operation.SetName(schemaQualifier);
+			operation.SetSchemaName(schemaName);
+			operation.SetObjectName(tableName);
 			return schemaTableName;
 		}
 
@@ -1064,7 +1064,7 @@ namespace Devart.Common.Entity
 
 		protected virtual string GetSchemaName(string name)
 		{
-			if (ComponentRegistry.SqlDialect().c() && EntityFrameworkEnvironment.IsVersion43OrHigher() && name == EntityFrameworkEnvironment.HistoryTableName)
+			if (ComponentRegistry.SqlDialect.UseCustomHistoryTable && EntityFrameworkEnvironment.IsVersion43OrHigher() && name == EntityFrameworkEnvironment.HistoryTableName)
 				return EntityFrameworkEnvironment.HistoryTablePrefix;
 			return NormalizeName(name);
 		}
@@ -1127,7 +1127,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		protected string ShortenName(string prefix, string name, int maxLength)
 		{
-			if (ComponentRegistry.QueryCache().b())
+			if (ComponentRegistry.QueryCache.GetIncludeComments())
 				return TruncateName(prefix, name, maxLength);
 			return MakeUniqueName(name, maxLength);
 		}
@@ -1189,7 +1189,7 @@ namespace Devart.Common.Entity
 			}
 			List<string> schemaCollection;
 
-			if (ComponentRegistry.SqlDialect().d())
+			if (ComponentRegistry.SqlDialect.GetIncludeKeys())
 			{
 				schemaCollection = new List<string>();
 			}
@@ -1253,7 +1253,7 @@ namespace Devart.Common.Entity
 
 		protected ProviderVersionBase TypeMapper
 		{
-			get { return ProviderManifest.d(); }
+			get { return ProviderManifest.GetStorage(); }
 		}
 
 		protected DbConnection Connection

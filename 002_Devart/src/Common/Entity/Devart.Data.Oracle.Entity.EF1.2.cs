@@ -80,7 +80,13 @@ internal enum LikeOperatorKind
 {
 	Disabled,
 	Enabled,
-	Shared
+	Shared,
+	/// <summary>
+	/// The names the LIKE node and the translator use: a plain LIKE, and a LIKE a function call
+	/// stands for.
+	/// </summary>
+	Default = Disabled,
+	Like = Enabled
 }
 /// <summary>
 /// A factory that is itself a setter. Create gives back a setter bound to a particular connection.
@@ -159,7 +165,13 @@ internal enum OptionFlags
 	/// No values are written, so the members get 0, 1, 2 and 3. Both equals Primary | Secondary (1
 	/// | 2 = 3) only while this order holds; a member inserted before Both would break that.
 	/// </summary>
-	Both
+	Both,
+	/// <summary>
+	/// The names QueryOptimizations and the query translator give Primary.
+	/// </summary>
+	SubQueryElimination = Primary,
+	SimplifyDistinctProjection = Primary,
+	Default = Primary
 }
 internal interface IValueSetter
 {
@@ -179,7 +191,11 @@ internal enum StringFunctionKind
 	Contains,
 	StartsWith,
 	EndsWith,
-	Like
+	Like,
+	/// <summary>
+	/// Not a string-matching function.
+	/// </summary>
+	None
 }
 internal enum ReturnMode
 {
@@ -187,7 +203,19 @@ internal enum ReturnMode
 	RowCount,
 	RowIdentity,
 	OutputParameters,
-	ResultSet
+	ResultSet,
+	NoResult,
+	/// <summary>
+	/// A command whose execution waits for the batch it was added to.
+	/// </summary>
+	Deferred,
+	/// <summary>
+	/// The names the command builders give the kinds above: a query reads a result set, a function
+	/// call its output parameters, a delete returns nothing.
+	/// </summary>
+	Query = ResultSet,
+	Function = OutputParameters,
+	Delete = NoResult
 }
 /// <summary>
 /// Restrict comes first, so default(DeleteRule) is Restrict rather than Unspecified.
@@ -293,7 +321,7 @@ internal static class FunctionNames
 }
 internal interface ISqlNode
 {
-	void WriteSelectHead(IndentedSqlWriter writer, IMetadataContext context);
+	void WriteTo(IndentedSqlWriter writer, IMetadataContext context);
 }
 internal static class ProviderMethodNames
 {
@@ -722,7 +750,7 @@ internal class IndexDescriptor : NamedObject, INamedReference
 	/// </summary>
 	public override void Execute(SchemaVisitor visitor)
 	{
-		visitor.VisitIndexReference(this);
+		visitor.VisitDropIndex(this);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -829,14 +857,14 @@ namespace Devart.Data.Oracle.Entity
 {
 /// <summary>
 /// The base constructor sets ActionKind.Index, so this type reports the index kind and Execute
-/// still goes to VisitIndexReference.
+/// goes to VisitDropIndex.
 /// </summary>
-internal class OracleDbActionBase : IndexDescriptor
+internal class OracleIndexDescriptor : IndexDescriptor
 {
 	private bool isForced;
 	private string extraClause;
 
-	public OracleDbActionBase()
+	public OracleIndexDescriptor()
 	{
 	}
 
@@ -895,7 +923,7 @@ internal class CheckConstraintInfo : NamedObject
 
 	public override void Execute(SchemaVisitor visitor)
 	{
-		visitor.VisitCheckConstraint(this);
+		visitor.VisitDropColumn(this);
 	}
 }
 internal class UniqueConstraintInfo : ColumnBase
@@ -930,7 +958,7 @@ internal class UniqueConstraintInfo : ColumnBase
 
 	public override void Execute(SchemaVisitor visitor)
 	{
-		visitor.VisitUniqueConstraint(this);
+		visitor.VisitRenameColumn(this);
 	}
 }
 }

@@ -19,7 +19,7 @@ namespace Devart.Common.Entity
             SetEntries(new List<ColumnInfo>());
             // The description default comes from the registry's name resolver, so a new table
             // depends on ComponentRegistry being ready when it is constructed.
-            SetDescription(ComponentRegistry.NameResolver().d().a());
+            SetDescription(ComponentRegistry.NameResolver.SchemaOptions.GetDescription());
         }
         
         #region Factory constructor
@@ -148,22 +148,22 @@ namespace Devart.Common.Entity
             return this.GetName();
         }
         
-        string INamedReference.GetTitle()
+        string INamedReference.GetSchemaName()
         {
             return this.GetTitle();
         }
         
-        void INamedReference.SetTitle(string value)
+        void INamedReference.SetSchemaName(string value)
         {
             this.SetTitle(value);
         }
         
-        string INamedReference.GetCaption()
+        string INamedReference.GetObjectName()
         {
             return this.GetCaption();
         }
         
-        void INamedReference.SetCaption(string value)
+        void INamedReference.SetObjectName(string value)
         {
             this.SetCaption(value);
         }

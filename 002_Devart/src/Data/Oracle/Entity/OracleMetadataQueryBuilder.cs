@@ -41,7 +41,7 @@ namespace Devart.Data.Oracle.Entity
     {
       if (OracleEntityProviderConfig.Instance.QueryOptions.AdvancedMetadataQuery)
         return true;
-      EfVersionKind versionKind = HostDetector.Current();
+      EfVersionKind versionKind = HostDetector.Current;
       return versionKind == EfVersionKind.Advanced || versionKind == EfVersionKind.Auto;
     }
 
@@ -130,13 +130,13 @@ namespace Devart.Data.Oracle.Entity
       if (privileges.CanExecuteAnyProcedure())
       {
         objectConditions.Append("1");
-        objectConditions.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        objectConditions.Append(ComponentRegistry.ContextSettings.GetEqual());
         objectConditions.Append("1");
       }
       else if (!privileges.CanExecuteProcedures())
       {
         objectConditions.Append("obj.OWNER");
-        objectConditions.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        objectConditions.Append(ComponentRegistry.ContextSettings.GetEqual());
         objectConditions.Append(RestrictionsSupportedBuilder());
       }
       else
@@ -146,15 +146,15 @@ namespace Devart.Data.Oracle.Entity
         stringBuilderXtimesTwo = true;
         string conditions = privileges.BuildExecuteFilter("obj.OWNER", "CASE WHEN arg.PACKAGE_NAME IS NOT NULL THEN arg.PACKAGE_NAME ELSE arg.OBJECT_NAME END");
         objectConditions.Append("obj.OWNER");
-        objectConditions.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        objectConditions.Append(ComponentRegistry.ContextSettings.GetEqual());
         objectConditions.AppendFormat("{0} OR\r\n{1}", RestrictionsSupportedBuilder(), conditions);
       }
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         command.CommandText = string.Format(Resources.SqlProcedureList, objectConditions);
         return;
       }
-      if (serverVersion.ServerType() == OracleServerType.TimesTenUnknown)
+      if (serverVersion.ServerType == OracleServerType.TimesTen)
       {
         // Without a grant filter, one condition fits both parts of the TimesTen query.
         if (!stringBuilderXtimesTwo)
@@ -165,12 +165,12 @@ namespace Devart.Data.Oracle.Entity
         string conditions = privileges.BuildExecuteFilter("obj.OWNER", "obj.OBJECT_NAME");
         StringBuilder objectConditions2 = new StringBuilder();
         objectConditions2.Append("obj.OWNER");
-        objectConditions2.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        objectConditions2.Append(ComponentRegistry.ContextSettings.GetEqual());
         objectConditions2.AppendFormat("{0} OR\r\n{1}", RestrictionsSupportedBuilder(), conditions);
         command.CommandText = string.Format(Resources.TTSqlProcedureList, objectConditions, objectConditions2);
         return;
       }
-      throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+      throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
     }
 
     /// <summary>
@@ -350,7 +350,7 @@ namespace Devart.Data.Oracle.Entity
       bool cmd = analyseSupportedRestrictions(command.CommandText, text, out str);
       StringBuilder where1 = new StringBuilder();
       StringBuilder where2 = null;
-      bool isBuildWhere2 = serverVersion.ServerType() == OracleServerType.TimesTenUnknown;
+      bool isBuildWhere2 = serverVersion.ServerType == OracleServerType.TimesTen;
       if (isBuildWhere2)
         where2 = new StringBuilder();
       // Zero parameters, or one or three parameters that are all "%", means no real filter, so
@@ -361,7 +361,7 @@ namespace Devart.Data.Oracle.Entity
         {
           // A negated match-everything filter selects nothing.
           where1.Append("0");
-          where1.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+          where1.Append(ComponentRegistry.ContextSettings.GetEqual());
           where1.Append("1");
           if (isBuildWhere2)
             where2.Append(where1.ToString());
@@ -373,7 +373,7 @@ namespace Devart.Data.Oracle.Entity
           if (privileges.CanExecuteAnyProcedure())
           {
             where1.Append("1");
-            where1.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+            where1.Append(ComponentRegistry.ContextSettings.GetEqual());
             where1.Append("1");
             if (isBuildWhere2)
               where2.Append(where1.ToString());
@@ -381,7 +381,7 @@ namespace Devart.Data.Oracle.Entity
           else if (!privileges.CanExecuteProcedures())
           {
             where1.Append("obj.OWNER");
-            where1.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+            where1.Append(ComponentRegistry.ContextSettings.GetEqual());
             where1.Append(RestrictionsSupportedBuilder());
             if (isBuildWhere2)
               where2.Append(where1.ToString());
@@ -390,13 +390,13 @@ namespace Devart.Data.Oracle.Entity
           {
             string conditions = privileges.BuildExecuteFilter("obj.OWNER", "CASE WHEN arg.PACKAGE_NAME IS NOT NULL THEN arg.PACKAGE_NAME || '.' ELSE '' END || CASE WHEN obj.OBJECT_TYPE = 'PACKAGE' THEN arg.OBJECT_NAME ELSE obj.OBJECT_NAME END");
             where1.Append("(obj.OWNER");
-            where1.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+            where1.Append(ComponentRegistry.ContextSettings.GetEqual());
             where1.AppendFormat("{0}\r\n   OR {1})", RestrictionsSupportedBuilder(), conditions);
             if (isBuildWhere2)
             {
               string conditions2 = privileges.BuildExecuteFilter("obj.OWNER", "obj.OBJECT_NAME");
               where2.Append("(obj.OWNER");
-              where2.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+              where2.Append(ComponentRegistry.ContextSettings.GetEqual());
               where2.AppendFormat("{0} OR\r\n{1})", RestrictionsSupportedBuilder(), conditions2);
             }
           }
@@ -436,7 +436,7 @@ namespace Devart.Data.Oracle.Entity
       OracleNumberMappingCollection numberMappings2 = GetNumberMappingCollection();
       string type2 = GenerateTypeMapping(numberMappings2, "ret.DATA_TYPE", "ret.DATA_PRECISION", "ret.DATA_SCALE", true);
       string name;
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         string semantic2 = GenerateRealType("arg.DATA_TYPE");
         string semantic3 = GenerateRealType("ret.DATA_TYPE");
@@ -447,8 +447,8 @@ namespace Devart.Data.Oracle.Entity
       }
       else
       {
-        if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown)
-          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+        if (serverVersion.ServerType != OracleServerType.TimesTen)
+          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         name = Resources.TTSqlProcedureDetails;
         command.CommandText = string.Format(name, where1.ToString(), where1.Replace(" arg.", " ret.").ToString(), type1, type2, where2.ToString());
       }
@@ -494,7 +494,7 @@ namespace Devart.Data.Oracle.Entity
       string value;
       bool cmd = analyseSupportedRestrictions(command.CommandText, fieldCatObject, out value);
       StringBuilder builderType2Where = new StringBuilder();
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         // Two or six parameters are one or three pairs of tables, with "%" for each meaning no
         // filter.
@@ -557,7 +557,7 @@ namespace Devart.Data.Oracle.Entity
         // Null tells the caller to run the rewritten command itself.
         return null;
       }
-      if (serverVersion.ServerType() == OracleServerType.TimesTenUnknown)
+      if (serverVersion.ServerType == OracleServerType.TimesTen)
       {
         // TimesTen has no foreign key view to query, so the result is built in memory from the
         // FullForeignKeyColumns schema collection, with column names laid out to match the Oracle
@@ -751,7 +751,7 @@ namespace Devart.Data.Oracle.Entity
         }
         return new DataTableReader(dataTable);
       }
-      throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+      throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
     }
 
     private bool analyseSupportedRestrictions(string conditions, string fieldCatObject, out string inputConditions)
@@ -880,7 +880,7 @@ namespace Devart.Data.Oracle.Entity
         DbParameter dbParameter = command.Parameters[num3];
         DbParameter dbParameter2 = command.Parameters[num3 + 1];
         if (i > 0)
-          stringBuilder.Append(ComponentRegistry.ContextSettings().CommaSpace());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetSeparator());
         // Single quotes are doubled because values are written directly into the SQL literal.
         stringBuilder.AppendFormat("'{0}.{1}'", EscapeLiteral((string)dbParameter.Value), EscapeLiteral((string)dbParameter2.Value));
       }
@@ -919,7 +919,7 @@ namespace Devart.Data.Oracle.Entity
       string format;
       string fieldCatObject;
       string fieldObject;
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         format = Resources.SqlTableList;
         fieldCatObject = "OWNER";
@@ -927,8 +927,8 @@ namespace Devart.Data.Oracle.Entity
       }
       else
       {
-        if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown)
-          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+        if (serverVersion.ServerType != OracleServerType.TimesTen)
+          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         format = Resources.TTSqlTableList;
         fieldCatObject = "RTRIM(TBLOWNER)";
         fieldObject = "RTRIM(TBLNAME)";
@@ -936,20 +936,20 @@ namespace Devart.Data.Oracle.Entity
       if (privileges.CanSelectAnyTable())
       {
         stringBuilder.Append("1");
-        stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append("1");
       }
       else if (!privileges.CanSelectTables())
       {
         stringBuilder.Append(fieldCatObject);
-        stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append(RestrictionsSupportedBuilder());
       }
       else
       {
         stringBuilder.Append("(");
         stringBuilder.Append(fieldCatObject);
-        stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.AppendFormat("{0} OR\r\n{1})", RestrictionsSupportedBuilder(), privileges.BuildTableFilter(fieldCatObject, fieldObject));
       }
       // On 10g and later, tables that were dropped into the recycle bin are left out.
@@ -966,41 +966,41 @@ namespace Devart.Data.Oracle.Entity
       string fieldCatObject = "OWNER";
       string format;
       string fieldObject;
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         format = Resources.SqlViewList;
         fieldObject = "VIEW_NAME";
       }
       else
       {
-        if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown)
-          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+        if (serverVersion.ServerType != OracleServerType.TimesTen)
+          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         format = Resources.TTSqlViewList;
         fieldObject = "NAME";
       }
       // TimesTen views are never listed.
-      if (serverVersion.ServerType() == OracleServerType.TimesTenUnknown)
+      if (serverVersion.ServerType == OracleServerType.TimesTen)
       {
         stringBuilder.Append("1");
-        stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append("0");
       }
       else if (privileges.CanSelectAnyTable())
       {
         stringBuilder.Append("1");
-        stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append("1");
       }
       else if (!privileges.CanSelectViews())
       {
         stringBuilder.Append(fieldCatObject);
-        stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append(RestrictionsSupportedBuilder());
       }
       else
       {
         stringBuilder.Append(fieldCatObject);
-        stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.AppendFormat("{0} OR\r\n{1}", RestrictionsSupportedBuilder(), privileges.BuildViewFilter(fieldCatObject, fieldObject));
       }
       if (appendCondition != null)
@@ -1016,15 +1016,15 @@ namespace Devart.Data.Oracle.Entity
       StringBuilder stringBuilder = new StringBuilder();
       string fieldTable;
       string fieldCatalog;
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         fieldTable = "TAB.OWNER";
         fieldCatalog = "TAB.TABLE_NAME";
       }
       else
       {
-        if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown)
-          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+        if (serverVersion.ServerType != OracleServerType.TimesTen)
+          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         fieldTable = "RTRIM(TAB.TBLOWNER)";
         fieldCatalog = "RTRIM(TAB.TBLNAME)";
       }
@@ -1033,26 +1033,26 @@ namespace Devart.Data.Oracle.Entity
         if (cmd)
         {
           stringBuilder.Append("0");
-          stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
           stringBuilder.Append("1");
         }
         else if (privileges.CanSelectAnyTable())
         {
           stringBuilder.Append("1");
-          stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
           stringBuilder.Append("1");
         }
         else if (!privileges.CanSelectTables())
         {
           stringBuilder.Append(fieldTable);
-          stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
           stringBuilder.Append(RestrictionsSupportedBuilder());
         }
         else
         {
           stringBuilder.Append("(");
           stringBuilder.Append(fieldTable);
-          stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
           stringBuilder.AppendFormat("{0} OR\r\n   {1})", RestrictionsSupportedBuilder(), privileges.BuildTableFilter(fieldTable, fieldCatalog));
         }
       }
@@ -1069,20 +1069,20 @@ namespace Devart.Data.Oracle.Entity
           if (privileges.CanSelectAnyTable())
           {
             stringBuilder.Append("1");
-            stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+            stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
             stringBuilder.Append("1");
           }
           else if (!privileges.CanSelectTables())
           {
             stringBuilder.Append(fieldTable);
-            stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+            stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
             stringBuilder.Append(RestrictionsSupportedBuilder());
           }
           else
           {
             stringBuilder.Append("(");
             stringBuilder.Append(fieldTable);
-            stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+            stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
             stringBuilder.AppendFormat("{0} OR\r\n   {1})", RestrictionsSupportedBuilder(), privileges.BuildTableFilter(fieldTable, fieldCatalog));
           }
           stringBuilder.Append("\r\n    AND NOT (");
@@ -1103,7 +1103,7 @@ namespace Devart.Data.Oracle.Entity
       string identityJoin;
       string generatedColumn;
       string generatedColumn2;
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         format = Resources.SqlTableDetails;
         type2 = GenerateTypeMapping(GetNumberMappingCollection(), "DATA_TYPE", "DATA_PRECISION", "DATA_SCALE", false);
@@ -1137,8 +1137,8 @@ namespace Devart.Data.Oracle.Entity
       }
       else
       {
-        if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown)
-          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+        if (serverVersion.ServerType != OracleServerType.TimesTen)
+          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         format = Resources.TTSqlTableDetails;
         type2 = GenerateTypeMapping(GetNumberMappingCollection(), "COLS.COLTYPE", "COLS.SYS9", "COLS.SYS10", false);
         type3 = string.Empty;
@@ -1155,7 +1155,7 @@ namespace Devart.Data.Oracle.Entity
 
     public string BuildViewDetailsQuery(OraclePrivileges privileges, string fieldCatObject, Action<StringBuilder, string, string> appendCondition)
     {
-      if (serverVersion.ServerType() == OracleServerType.Oracle)
+      if (serverVersion.ServerType == OracleServerType.Oracle)
       {
         string value;
         bool cmd = analyseSupportedRestrictions(command.CommandText, fieldCatObject, out value);
@@ -1205,8 +1205,8 @@ namespace Devart.Data.Oracle.Entity
         command.Parameters.Clear();
         return string.Format(Resources.SqlViewDetails, stringBuilder, type2 + type);
       }
-      if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown)
-        throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+      if (serverVersion.ServerType != OracleServerType.TimesTen)
+        throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
       command.Parameters.Clear();
       return Resources.TTSqlViewDetails;
     }
@@ -1236,7 +1236,7 @@ namespace Devart.Data.Oracle.Entity
       string text3;
       // Oracle dictionaries store the type name and leave precision and scale null; TimesTen table
       // columns store numeric codes instead, so the literals differ.
-      if (serverVersion.ServerType() == OracleServerType.Oracle || serverVersion.ServerType() == OracleServerType.TimesTenUnknown && designType2)
+      if (serverVersion.ServerType == OracleServerType.Oracle || serverVersion.ServerType == OracleServerType.TimesTen && designType2)
       {
         text = "'NUMBER'";
         text2 = " IS NULL";
@@ -1246,11 +1246,11 @@ namespace Devart.Data.Oracle.Entity
       {
         // The numeric-code form is used only for TimesTen table or view columns, never for
         // procedure arguments.
-        if (serverVersion.ServerType() != OracleServerType.TimesTenUnknown || designType2)
-          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType());
+        if (serverVersion.ServerType != OracleServerType.TimesTen || designType2)
+          throw ExceptionFactory.CreateUnexpectedServerTypeException(serverVersion.ServerType);
         text = "25";
-        text2 = ComponentRegistry.ContextSettings().OperatorEqual() + "39";
-        text3 = ComponentRegistry.ContextSettings().OperatorEqual() + "128";
+        text2 = ComponentRegistry.ContextSettings.GetEqual() + "39";
+        text3 = ComponentRegistry.ContextSettings.GetEqual() + "128";
       }
       StringBuilder stringBuilder = new StringBuilder(1024);
       // The one-digit bool mapping is emitted first so that NUMBER(1) maps to bool before any
@@ -1277,7 +1277,7 @@ namespace Devart.Data.Oracle.Entity
       {
         stringBuilder.Append("  WHEN ");
         stringBuilder.Append(typeField);
-        stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append(text);
         stringBuilder.Append(" AND ");
         stringBuilder.Append(precisionField);
@@ -1292,7 +1292,7 @@ namespace Devart.Data.Oracle.Entity
       // Last branch: any NUMBER not matched above maps to decimal.
       stringBuilder.Append("  WHEN ");
       stringBuilder.Append(typeField);
-      stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+      stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
       stringBuilder.Append(text);
       stringBuilder.AppendLine(" THEN 'decimal'");
       return stringBuilder.ToString();
@@ -1446,7 +1446,7 @@ namespace Devart.Data.Oracle.Entity
       StringBuilder stringBuilder = new StringBuilder(256);
       stringBuilder.Append("  WHEN ");
       stringBuilder.Append(typeField);
-      stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+      stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
       stringBuilder.Append(strType);
       stringBuilder.Append(" AND ");
       // WHEN form: scale 0 with precision in range. THEN form: negative scale, found by ABS(scale)
@@ -1456,7 +1456,7 @@ namespace Devart.Data.Oracle.Entity
         if (isWhen)
         {
           stringBuilder.Append(scaleField);
-          stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
           stringBuilder.Append("0 AND ");
           stringBuilder.Append(precisionField);
         }
@@ -1465,11 +1465,11 @@ namespace Devart.Data.Oracle.Entity
           stringBuilder.Append("ABS(");
           stringBuilder.Append(scaleField);
           stringBuilder.Append(")");
-          stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorMore());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetGreater());
           stringBuilder.Append(scaleField);
           stringBuilder.Append(" AND ");
           stringBuilder.Append(precisionField);
-          stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorMoreOrEqual());
+          stringBuilder.Append(ComponentRegistry.ContextSettings.GetGreaterOrEqual());
           stringBuilder.Append("ABS(");
           stringBuilder.Append(scaleField);
           stringBuilder.Append(')');
@@ -1480,11 +1480,11 @@ namespace Devart.Data.Oracle.Entity
         stringBuilder.Append("ABS(");
         stringBuilder.Append(scaleField);
         stringBuilder.Append(")");
-        stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append(scaleField);
         stringBuilder.Append(" AND ");
         stringBuilder.Append(precisionField);
-        stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorLess());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetLess());
         stringBuilder.Append(scaleField);
         if (isWhen)
         {
@@ -1503,7 +1503,7 @@ namespace Devart.Data.Oracle.Entity
       // BETWEEN, inclusive at both ends.
       if (numberMapping.ToPrecision == numberMapping.FromPrecision)
       {
-        stringBuilder.Append(ComponentRegistry.ContextSettings().OperatorEqual());
+        stringBuilder.Append(ComponentRegistry.ContextSettings.GetEqual());
         stringBuilder.Append(numberMapping.ToPrecision.ToString());
       }
       else
