@@ -18,5 +18,8 @@ namespace Microsoft.Synchronization.Data
     public string Size { get; set; }
 
     public bool IsNullable { get; set; }
+
+    /// <summary>True for a column of the table's primary key.</summary>
+    public bool IsPrimaryKey { get; set; }
   }
 }

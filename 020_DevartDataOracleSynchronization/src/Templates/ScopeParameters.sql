@@ -1,0 +1,3 @@
+CREATE TABLE {Name} (
+  sync_scope_name NVARCHAR2(100) NOT NULL PRIMARY KEY,
+  parameter_data CLOB NULL)

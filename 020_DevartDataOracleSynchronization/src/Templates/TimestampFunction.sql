@@ -1,0 +1,6 @@
+CREATE OR REPLACE FUNCTION {Name} RETURN NUMBER IS
+  ts NUMBER;
+BEGIN
+  SELECT {SequenceName}.nextval INTO ts FROM dual;
+  RETURN ts;
+END;

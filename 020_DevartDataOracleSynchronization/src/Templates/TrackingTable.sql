@@ -1,0 +1,16 @@
+CREATE TABLE {Name} (
+  {PrimaryKeyColumnsDefinition}{FilterColumnsDefinition},
+  update_scope_local_id NUMBER(10) NULL,
+  scope_update_peer_key NUMBER(10) NULL,
+  scope_update_peer_timestamp NUMBER(20) NULL,
+  local_update_peer_key NUMBER(10) NOT NULL,
+  local_update_peer_timestamp NUMBER(20) NOT NULL,
+  create_scope_local_id NUMBER(10) NULL,
+  scope_create_peer_key NUMBER(10) NULL,
+  scope_create_peer_timestamp NUMBER(20) NULL,
+  local_create_peer_key NUMBER(10) NOT NULL,
+  local_create_peer_timestamp NUMBER(20) NOT NULL,
+  sync_row_is_tombstone NUMBER(1) NOT NULL,
+  restore_timestamp NUMBER(20) NULL,
+  last_change_datetime DATE NULL,
+  CONSTRAINT "PK_{TrackingTableNameShort}" PRIMARY KEY ({PrimaryKeyColumns}))
