@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Devart.Data.Oracle;
 using Xunit;
 
@@ -66,6 +67,71 @@ namespace Security.Tests.P015
       Assert.Equal(OracleDbType.Int64, command.Parameters["sal"].OracleDbType);
       Assert.Throws<IndexOutOfRangeException>(() => command.Parameters["missing"]);
       Assert.Throws<ArgumentException>(() => ((System.Collections.IList)command.Parameters).Add("not a parameter"));
+    }
+
+    [Fact]
+    public void ComponentsWithAnOwnerAreFoundByOwnerAndName()
+    {
+      // Any object with a Name can own components; a form is the usual owner.
+      using (OracleConnection form = new OracleConnection { Name = "MainForm" })
+      {
+        OracleConnection connection = new OracleConnection { Name = "connection" };
+        connection.Owner = form;
+        try
+        {
+          Assert.Equal("MainForm.connection", Devart.Common.GlobalComponentsCache.GetKeyString(connection));
+          Assert.Same(connection, Devart.Common.GlobalComponentsCache.GetObjectByName("MainForm.connection"));
+          Assert.Contains(connection, Devart.Common.GlobalComponentsCache.GetObjects(typeof(OracleConnection)).Cast<object>());
+        }
+        finally
+        {
+          connection.Owner = null;
+        }
+        Assert.Null(Devart.Common.GlobalComponentsCache.GetObjectByName("MainForm.connection"));
+      }
+    }
+
+    [Fact]
+    public void NumbersTravelInOraclesBase100Format()
+    {
+      byte[] buffer = new byte[22];
+      foreach (object[] c in new object[][] {
+        new object[] { 0m, "80" }, new object[] { 1m, "C102" }, new object[] { 100m, "C202" },
+        new object[] { 123.45m, "C202182E" }, new object[] { -123.45m, "3D644E3866" }, new object[] { 0.001m, "BF0B" } })
+      {
+        int length = OracleNumber2.FromDecimal((decimal)c[0], buffer, 0);
+        Assert.Equal((string)c[1], BitConverter.ToString(buffer, 0, length).Replace("-", ""));
+        Assert.Equal((decimal)c[0], OracleNumber2.ToDecimal(buffer, 0, length));
+      }
+      int sign;
+      int size = OracleNumber2.a(1234567890123UL, buffer, 0, false);
+      Assert.Equal(1234567890123UL, OracleNumber2.a(buffer, 0, size, out sign));
+      Assert.Equal(-1, sign);
+      Assert.Equal(-1234567890123d, OracleNumber2.a(buffer, 0, size));
+      Assert.True(OracleNumber.NotEqual(OracleNumber.BuildFromInvariantString("2.5"), OracleNumber.FromInt(2)));
+    }
+
+    private sealed class Script : Devart.Common.DbScript
+    {
+    }
+
+    [Fact]
+    public void ScriptsSplitAtSemicolonsAndSlashLinesAndKeepBlocksWhole()
+    {
+      Script script = new Script();
+      script.ScriptText = "CREATE TABLE t (a VARCHAR2(10)); -- done;\n" +
+        "INSERT INTO t VALUES ('x;y');\n/* ; */\n" +
+        "CREATE OR REPLACE PROCEDURE p IS\nBEGIN\n  NULL;\nEND;\n/\n" +
+        "SELECT a / 2 FROM t\n/\n";
+      Devart.Common.SqlStatementCollection statements = script.Statements;
+      Assert.Equal(4, statements.Count);
+      Assert.Equal("CREATE TABLE t (a VARCHAR2(10))", statements[0].GetText());
+      Assert.Equal("INSERT INTO t VALUES ('x;y')", statements[1].GetText());
+      Assert.Equal("CREATE OR REPLACE PROCEDURE p IS\nBEGIN\n  NULL;\nEND;", statements[2].GetText());
+      Assert.Equal(4, statements[2].GetLine());
+      Assert.Equal("SELECT a / 2 FROM t", statements[3].GetText());
+      script.ScriptText = "SELECT 1 FROM dual";
+      Assert.Throws<InvalidOperationException>(() => statements[0].GetText());
     }
   }
 }
