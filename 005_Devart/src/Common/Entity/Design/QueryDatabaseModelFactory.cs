@@ -20,9 +20,9 @@ namespace Devart.Common.Entity.Design
 
         protected override void AddTableDetails(DatabaseModel databaseModel, DbConnection dbConnection, Dictionary<string, TableModel> tables)
         {
-            // Each table in the model is handed to queryBuilder.b with its schema and name, so the
+            // Each table in the model is handed to queryBuilder.AddTable with its schema and name, so the
             // generated SQL can cover the selected tables.
-            QueryBuilder queryBuilder = CreateQueryBuilder();
+            SchemaProvider queryBuilder = CreateQueryBuilder();
             var tablesValues = databaseModel.Tables;
             // With no tables left after filtering there is nothing to restrict the catalog queries
             // to, so none of them is run.
@@ -33,7 +33,7 @@ namespace Devart.Common.Entity.Design
 
             foreach (TableModel tableModel in tablesValues)
             {
-                queryBuilder.b(tableModel.GetSchemaName(), tableModel.Name);
+                queryBuilder.AddTable(tableModel.GetSchemaName(), tableModel.Name);
             }
 
             string columnsQuery = GetColumnsSql(dbConnection, queryBuilder);
@@ -51,7 +51,7 @@ namespace Devart.Common.Entity.Design
         /// Rows whose table key is not in the dictionary are skipped, so a query that returns extra
         /// tables is harmless. Columns get ordinals in the order the rows arrive.
         /// </summary>
-        private void ReadColumns(DatabaseModel databaseModel, DbConnection dbConnection, QueryBuilder queryBuilder, Dictionary<string, TableModel> tables, string columnsQuery, bool isNullable)
+        private void ReadColumns(DatabaseModel databaseModel, DbConnection dbConnection, SchemaProvider queryBuilder, Dictionary<string, TableModel> tables, string columnsQuery, bool isNullable)
         {
             using (DbCommand command = dbConnection.CreateCommand())
             {
@@ -60,7 +60,7 @@ namespace Devart.Common.Entity.Design
                 {
                     while (reader.Read())
                     {
-                        string name = ReadTableName(reader);
+                        string name = GetForeignKeyTableName(reader);
                         TableModel table;
                         if (tables.TryGetValue(name, out table))
                         {
@@ -87,7 +87,7 @@ namespace Devart.Common.Entity.Design
         /// principal column, 5 ordinal or NULL, 6 delete action or NULL. A key is kept only if both
         /// of its tables were selected.
         /// </summary>
-        private void ReadForeignKeys(DatabaseModel databaseModel, DbConnection dbConnection, QueryBuilder queryBuilder, Dictionary<string, TableModel> tables)
+        private void ReadForeignKeys(DatabaseModel databaseModel, DbConnection dbConnection, SchemaProvider queryBuilder, Dictionary<string, TableModel> tables)
         {
             using (DbCommand command = dbConnection.CreateCommand())
             {
@@ -138,7 +138,7 @@ namespace Devart.Common.Entity.Design
         /// uniqueness or NULL. The reader is also passed to AddIndexColumn, so overrides can read
         /// more fields.
         /// </summary>
-        protected virtual void ReadIndexes(DatabaseModel databaseModel, DbConnection dbConnection, QueryBuilder queryBuilder, Dictionary<string, TableModel> tables)
+        protected virtual void ReadIndexes(DatabaseModel databaseModel, DbConnection dbConnection, SchemaProvider queryBuilder, Dictionary<string, TableModel> tables)
         {
             using (DbCommand command = dbConnection.CreateCommand())
             {
@@ -171,7 +171,7 @@ namespace Devart.Common.Entity.Design
                             // An index with any column that cannot be resolved is collected once
                             // and dropped from its table once the whole result is read, so no
                             // partial index stays in the model.
-                            if (!AddIndexColumn(index, table, columnName, ordinal, reader))
+                            if (!SetIndexAdditionalFields(index, table, columnName, ordinal, reader))
                             {
                                 if (wrongIndexes == null)
                                 {
@@ -198,10 +198,78 @@ namespace Devart.Common.Entity.Design
             }
         }
 
-        protected abstract string GetColumnsSql(DbConnection dbConnection, QueryBuilder queryBuilder);
-        protected abstract string GetKeyColumnsSql(DbConnection dbConnection, QueryBuilder queryBuilder);
-        protected abstract string GetForeignKeysSql(DbConnection dbConnection, QueryBuilder queryBuilder);
-        protected abstract string GetIndexesSql(DbConnection dbConnection, QueryBuilder queryBuilder);
-        protected abstract QueryBuilder CreateQueryBuilder();
+        /// <summary>Runs once an opened connection is at hand, before any query text is asked for.</summary>
+        protected virtual void SetupQueries(DbConnection connection)
+        {
+        }
+
+        protected override void PrepareConnection(DbConnection dbConnection)
+        {
+            SetupQueries(dbConnection);
+        }
+
+        /// <summary>The tables query with the selection's filter.</summary>
+        protected abstract string GetTableFilter(DbConnection connection, TableSelectionSet tableSelectionSet);
+
+        /// <summary>The views query with the selection's filter.</summary>
+        protected abstract string GetTableNamesQuery(DbConnection connection, TableSelectionSet tableSelectionSet);
+
+        protected override string GetTablesSql(DbConnection dbConnection, TableSelectionSet tableSelectionSet)
+        {
+            return GetTableFilter(dbConnection, tableSelectionSet);
+        }
+
+        protected override string GetSchemasSql(DbConnection dbConnection, TableSelectionSet tableSelectionSet)
+        {
+            return GetTableNamesQuery(dbConnection, tableSelectionSet);
+        }
+
+        protected virtual void SetTableFields(TableModel model, DbDataReader reader)
+        {
+            base.ReadTableProperties(model, reader);
+        }
+
+        protected override void ReadTableProperties(TableModel tableModel, DbDataReader tableReader)
+        {
+            SetTableFields(tableModel, tableReader);
+        }
+
+        /// <summary>The "schema.name" key of the table a column or key row belongs to.</summary>
+        protected virtual string GetForeignKeyTableName(DbDataReader reader)
+        {
+            return ReadTableName(reader);
+        }
+
+        protected abstract void SetColumnBaseFields(ColumnModel model, DbDataReader reader, bool designTime);
+
+        protected override void ReadColumnDetails(ColumnModel columnModel, DbDataReader dataReader, bool nullable)
+        {
+            SetColumnBaseFields(columnModel, dataReader, false);
+        }
+
+        protected abstract bool IsUnique(object dataReaderIndexUniqueValue);
+
+        protected override bool ToBoolean(object boolValues)
+        {
+            return IsUnique(boolValues);
+        }
+
+        /// <summary>Adds a column to an index; false drops the index.</summary>
+        protected virtual bool SetIndexAdditionalFields(IndexModel model, TableModel table, string indexName, int typeCode, DbDataReader reader)
+        {
+            return AddIndexColumn(model, table, indexName, typeCode, reader);
+        }
+
+        protected abstract SchemaProvider GetSchemaProvider();
+
+        protected virtual SchemaProvider CreateQueryBuilder()
+        {
+            return GetSchemaProvider();
+        }
+
+        protected abstract string GetColumnsSql(DbConnection dbConnection, SchemaProvider queryBuilder);
+        protected abstract string GetKeyColumnsSql(DbConnection dbConnection, SchemaProvider queryBuilder);
+        protected abstract string GetForeignKeysSql(DbConnection dbConnection, SchemaProvider queryBuilder);
+        protected abstract string GetIndexesSql(DbConnection dbConnection, SchemaProvider queryBuilder);
     }
 }

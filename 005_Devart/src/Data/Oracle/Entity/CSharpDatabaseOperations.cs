@@ -499,7 +499,7 @@ namespace Devart.Data.Oracle.Entity
         { OracleNumberType.Integer, 1, typeof(bool) },
         { OracleNumberType.Integer, 2, 9, typeof(int) },
         { OracleNumberType.Integer, 10, 18, typeof(long) },
-        { OracleNumberType.FloatingPoint, 1, 15, typeof(double) }
+        { OracleNumberType.Float, 1, 15, typeof(double) }
       };
     }
 
@@ -557,7 +557,7 @@ namespace Devart.Data.Oracle.Entity
         // disjoint runs.
         mergedResourceMappings.Clear();
         mergedResourceMappings.AddRange(BuildRangesFromMappingsCopy(OracleNumberType.Integer, integerMapping));
-        mergedResourceMappings.AddRange(BuildRangesFromMappingsCopy(OracleNumberType.FloatingPoint, floatingPointMapping));
+        mergedResourceMappings.AddRange(BuildRangesFromMappingsCopy(OracleNumberType.Float, floatingPointMapping));
       }
 
       return mergedResourceMappings;
@@ -693,7 +693,7 @@ namespace Devart.Data.Oracle.Entity
           expression.Append(')');
         }
       }
-      else if (numberMapping.NumberType == OracleNumberType.FloatingPoint)
+      else if (numberMapping.NumberType == OracleNumberType.Float)
       {
         expression.Append("ABS(");
         expression.Append(scaleField);
@@ -852,7 +852,7 @@ namespace Devart.Data.Oracle.Entity
     {
       // Matches only floating-point mappings whose upper bound is exactly 38, the largest
       // precision the merge keeps.
-      return mapping.NumberType == OracleNumberType.FloatingPoint && mapping.ToPrecision == 38;
+      return mapping.NumberType == OracleNumberType.Float && mapping.ToPrecision == 38;
     }
 
     /// <summary>
@@ -860,7 +860,7 @@ namespace Devart.Data.Oracle.Entity
     /// </summary>
     private static bool IsSupportedValueType(OracleNumberMapping mapping)
     {
-      if (mapping.NumberType == OracleNumberType.Integer || mapping.NumberType == OracleNumberType.FloatingPoint)
+      if (mapping.NumberType == OracleNumberType.Integer || mapping.NumberType == OracleNumberType.Float)
       {
         if (mapping.ValueType != null)
         {

@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle.Entity.Design
 
   internal class OracleDatabaseModelFactory : QueryDatabaseModelFactory
   {
-    private Identifier _identifier;
+    private OracleStorage _identifier;
     private OracleSchemaProvider _schemaProvider;
     private ConnectionSchemaInfo _schemaInfo;
     private OracleSchemaQueries _queries;
