@@ -55,3 +55,36 @@ namespace Microsoft.ReportingServices.QueryDesigners.Extensions
     }
   }
 }
+
+namespace Microsoft.ReportingServices.QueryDesigners
+{
+  using System;
+  using System.Windows.Forms;
+  using Microsoft.ReportingServices.DataProcessing;
+
+  public class EnableEventArgs : EventArgs
+  {
+    public EnableEventArgs(bool enable) { Enable = enable; }
+    public bool Enable { get; private set; }
+  }
+
+  public delegate void EnableEventHandler(object sender, EnableEventArgs e);
+
+  /// <summary>
+  /// A query designer the BI host shows for a data source: the host sets the connection, command
+  /// and its services, initializes it, places QueryDesigner and ToolBar in its window, tells it of
+  /// activation, and reads Command back when the user is done.
+  /// </summary>
+  public interface IQueryDesigner
+  {
+    event EnableEventHandler EnableAltDesignerChanged;
+    IDbCommand Command { get; set; }
+    IDbConnection Connection { set; }
+    IServiceProvider ServiceProvider { set; }
+    Control QueryDesigner { get; }
+    Control ToolBar { get; }
+    bool InitializeQueryDesigner();
+    void OnActivateView();
+    void OnDeactivateView();
+  }
+}

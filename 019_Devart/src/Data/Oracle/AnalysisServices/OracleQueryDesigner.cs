@@ -1,4 +1,3 @@
-using Microsoft.DataWarehouse.Interfaces;
 using System.Resources;
 using Microsoft.VisualStudio.Data;
 using Devart.Common.AnalysisServices;
