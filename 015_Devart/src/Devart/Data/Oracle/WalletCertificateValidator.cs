@@ -26,21 +26,21 @@ namespace Devart.Data.Oracle
         walletStore.a(options);
         if (walletStore.b())
           return new WalletCertificateValidator(walletStore, expectedSubject);
-        if (options.d() != "")
+        if (options.WalletPath != "")
         {
-          walletStore.b(options.d());
+          walletStore.b(options.WalletPath);
           return new WalletCertificateValidator(walletStore, expectedSubject);
         }
       }
       switch (OracleHelper.TraceOptions)
       {
-        case LogLevelOptions.a:
+        case LogLevelOptions.Level1:
           walletStore.b(OracleHelper.ConnectionTag);
           break;
-        case LogLevelOptions.b:
+        case LogLevelOptions.Level2:
           walletStore.c(OracleHelper.ConnectionTag);
           break;
-        case LogLevelOptions.c:
+        case LogLevelOptions.Level3:
           walletStore.a();
           break;
         default:

@@ -1,0 +1,103 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading;
+using Devart.Data.Oracle;
+using Xunit;
+
+namespace Security.Tests.P015Security
+{
+  // SslConnection with the SslOptions' server DN check, against an SslStream echo server on loopback.
+  public class SslConnectionTests : IDisposable
+  {
+    readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+    readonly X509Certificate2 serverCertificate;
+
+    public SslConnectionTests()
+    {
+      // A self-signed certificate made for the test (Mono has no CertificateRequest).
+      string dir = Path.Combine(Path.GetTempPath(), "ssl-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(dir);
+      Run("req -x509 -newkey rsa:2048 -nodes -days 1 -subj /ST=Somewhere/O=Test/CN=db.test -keyout key.pem -out cert.pem", dir);
+      Run("pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -passout pass:t -inkey key.pem -in cert.pem -out server.p12", dir);
+      serverCertificate = new X509Certificate2(Path.Combine(dir, "server.p12"), "t", X509KeyStorageFlags.Exportable);
+      Directory.Delete(dir, true);
+      listener.Start();
+      new Thread(Serve) { IsBackground = true }.Start();
+    }
+
+    static void Run(string arguments, string dir)
+    {
+      var start = new ProcessStartInfo("openssl", arguments) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true };
+      using (Process p = Process.Start(start)) { p.StandardError.ReadToEnd(); p.WaitForExit(); Assert.Equal(0, p.ExitCode); }
+    }
+
+    void Serve()
+    {
+      try
+      {
+        while (true)
+        {
+          TcpClient client = listener.AcceptTcpClient();
+          new Thread(() =>
+          {
+            try
+            {
+              using (client)
+              using (var ssl = new SslStream(client.GetStream()))
+              {
+                ssl.AuthenticateAsServer(serverCertificate, false, SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12, false);
+                var b = new byte[256];
+                int n;
+                while ((n = ssl.Read(b, 0, b.Length)) > 0) ssl.Write(b, 0, n);
+              }
+            }
+            catch { }
+          }) { IsBackground = true }.Start();
+        }
+      }
+      catch { }
+    }
+
+    Stream Open(string serverCertDn)
+    {
+      var options = new SslOptions(null, null, serverCertDn, null);
+      var connection = new SslConnection(WalletCertificateValidator.Create(options, options.ServerCertDN));
+      connection.SetStatus(5000);
+      connection.Connect(5000, "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+      return connection.GetStream();
+    }
+
+    [Fact]
+    public void TalksTlsToAServerWithTheExpectedSubject()
+    {
+      using (Stream stream = Open("CN=db.test,O=Test,ST=Somewhere"))
+      {
+        byte[] ping = Encoding.ASCII.GetBytes("ping over TLS");
+        stream.Write(ping, 0, ping.Length);
+        var back = new byte[ping.Length];
+        int read = 0;
+        while (read < back.Length) read += stream.Read(back, read, back.Length - read);
+        Assert.Equal(ping, back);
+        Assert.True(((SslStream)stream).IsEncrypted);
+      }
+    }
+
+    [Fact]
+    public void RefusesAServerWithAnotherSubject()
+    {
+      Assert.Throws<AuthenticationException>(() => Open("CN=other.test, O=Test"));
+    }
+
+    public void Dispose()
+    {
+      listener.Stop();
+    }
+  }
+}
