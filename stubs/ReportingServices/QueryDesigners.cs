@@ -1,7 +1,8 @@
-// Stand-in for the Report Designer's query designer base (Microsoft.ReportingServices.QueryDesigners,
-// Visual Studio's Report Designer, not served): the host hands the designer the dataset's command,
-// asks it to initialize, and the base opens the text query designer or the stored-procedure
-// designer. Here the base records which designer it opened and the command it holds.
+// Stand-in for the Report Designer's query designer base and the BI hosts' query designer interface
+// (Microsoft.ReportingServices.QueryDesigners, Visual Studio's Report Designer, not served): the host
+// hands the designer the dataset's command, asks it to initialize, and the base opens the text query
+// designer or the stored-procedure designer. Here the base records which designer it opened and the
+// command it holds. IQueryDesigner is what a BI host calls on a designer (019's DbQueryDesigner).
 using Microsoft.ReportingServices.DataProcessing;
 
 namespace Microsoft.ReportingServices.QueryDesigners.Extensions
