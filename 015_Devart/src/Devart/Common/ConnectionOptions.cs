@@ -16,7 +16,7 @@ namespace Devart.Common
     private global::Devart.Security.Ssh.SshAlgorithm[] ciphers;
     private string keyFile;
     private string passphrase;
-    private global::Devart.Security.Ssh.at authMethod;
+    private global::Devart.Security.Ssh.SshAuthenticationMethod authMethod;
     private global::Devart.Security.StorageType storage;
     private string terminalType;
     private bool useCompression;
@@ -27,7 +27,7 @@ namespace Devart.Common
     /// storage and keyStorage share a type, as do most of the string arguments, so swapping two of
     /// them still compiles. Keep the argument order exact.
     /// </summary>
-    public ConnectionOptions(SessionLogger logger, TransportFactory factory, string host, int port, string userName, string password, global::Devart.Security.Ssh.SshAlgorithm[] ciphers, string keyFile, string passphrase, global::Devart.Security.Ssh.at authMethod, global::Devart.Security.StorageType storage, string terminalType, bool useCompression, global::Devart.Security.StorageType keyStorage, int timeout)
+    public ConnectionOptions(SessionLogger logger, TransportFactory factory, string host, int port, string userName, string password, global::Devart.Security.Ssh.SshAlgorithm[] ciphers, string keyFile, string passphrase, global::Devart.Security.Ssh.SshAuthenticationMethod authMethod, global::Devart.Security.StorageType storage, string terminalType, bool useCompression, global::Devart.Security.StorageType keyStorage, int timeout)
     {
       this.logger = logger;
       this.factory = factory;
@@ -91,7 +91,7 @@ namespace Devart.Common
       return this.passphrase;
     }
 
-    public global::Devart.Security.Ssh.at AuthMethod()
+    public global::Devart.Security.Ssh.SshAuthenticationMethod AuthMethod()
     {
       return this.authMethod;
     }

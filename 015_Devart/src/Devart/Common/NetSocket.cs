@@ -22,7 +22,7 @@ namespace Devart.Common
     private string cipherList;
     private string keyFile;
     private string keyPassphrase;
-    private SshAuthentications authentications;
+    private SshAuthenticationMethod authentications;
     private bool compressionEnabled;
     private int timeout;
     private SessionLogger logger;
@@ -38,7 +38,7 @@ namespace Devart.Common
       targetPort = port;
       sshHost = "localhost";
       sshPort = SessionContext.DefaultPort;
-      authentications = SshAuthentications.Password;
+      authentications = SshAuthenticationMethod.Password;
     }
 
     public override int GetTimeout() {
@@ -340,7 +340,7 @@ namespace Devart.Common
       keyPassphrase = value;
     }
 
-    public SshAuthentications Authentications {
+    public SshAuthenticationMethod Authentications {
       get {
         return authentications;
       }

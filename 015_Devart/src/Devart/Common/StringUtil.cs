@@ -1,4 +1,6 @@
+using System;
 using System.Net;
+using System.Threading;
 
 namespace Devart.Common
 {
@@ -22,6 +24,14 @@ namespace Devart.Common
     {
       IPAddress address;
       return !string.IsNullOrEmpty(host) && IPAddress.TryParse(host, out address);
+    }
+
+    /// <summary>
+    /// Waits for the handle; a negative timeout waits without limit. True when it was signalled.
+    /// </summary>
+    public static bool a(WaitHandle handle, TimeSpan timeout, bool exitContext)
+    {
+      return handle.WaitOne(timeout, exitContext);
     }
   }
 }
