@@ -28,6 +28,7 @@ namespace Devart.Common
     private SessionLogger logger;
     private TransportFactory transportFactory;
     private int keepAliveInterval;
+    private bool strictHostKeyChecking;
 
     /// <summary>
     /// Defaults are an SSH server on localhost at SessionContext.DefaultPort with password
@@ -53,7 +54,7 @@ namespace Devart.Common
       if (timeout != value) {
         timeout = value;
         if (channel != null) {
-          channel.SetTimeout(value);
+          channel.SetReadTimeout(value);
         }
       }
     }
@@ -86,13 +87,13 @@ namespace Devart.Common
       serverInfo = "ConnectoToMySqlServer";
 
       channel = context.OpenChannel(targetHost, targetPort);
-      channel.SetTimeout(timeout);
+      channel.SetReadTimeout(timeout);
       // Polls every 50 ms against a budget of timeout + 1, less 50 per pass. With timeout 120 the
       // budget goes 121, 71, 21, -29: three sleeps, about 150 ms, before the final check. A
       // timeout of 0 resets the budget to 50 on each pass, so the loop waits until the channel
       // connects.
       int waitTime = timeout + 1;
-      while (!channel.IsConnected() && waitTime > 0) {
+      while (!channel.IsOpen() && waitTime > 0) {
         System.Threading.Thread.Sleep(50);
         if (timeout == 0) { //infinity
           waitTime = 50;
@@ -100,7 +101,7 @@ namespace Devart.Common
           waitTime -= 50;
         }
       }
-      if (!channel.IsConnected()) {
+      if (!channel.IsOpen()) {
         throw new System.Exception("Connection timeout expired.");
       }
 
@@ -133,7 +134,7 @@ namespace Devart.Common
       if (channel == null)
         return 0;
       try {
-        return channel.Receive(buffer, offset, count);
+        return channel.Read(buffer, offset, count);
       } catch (System.Exception e) {
         // Exceptions that IsTimeout accepts become a TimeoutException, with the original as the
         // inner exception.
@@ -168,7 +169,7 @@ namespace Devart.Common
       if (channel != null) {
         for (int i = 0; i < tryCount; i++) {
           try {
-            channel.Send(buffer, offset, count);
+            channel.Write(buffer, offset, count);
           } catch {
             System.Threading.Thread.Sleep(tryTimeoutMs);
             continue; // next attempt 
@@ -385,6 +386,18 @@ namespace Devart.Common
       }
       set {
         compressionEnabled = value;
+      }
+    }
+
+    /// <summary>
+    /// Whether a server whose host key is not the one PublicKeyUrl names is refused.
+    /// </summary>
+    public bool StrictHostKeyChecking {
+      get {
+        return strictHostKeyChecking;
+      }
+      set {
+        strictHostKeyChecking = value;
       }
     }
 

@@ -11,6 +11,7 @@ namespace Devart.Data.Oracle
   internal class RawSocketConnection : TimedConnector
   {
     private SshOptions sshOptions;
+    private Devart.Common.NetSocket cld;
 
     public RawSocketConnection(SshOptions options)
     {
@@ -20,17 +21,17 @@ namespace Devart.Data.Oracle
     private Devart.Common.NetSocket CreateSocket(System.Net.Sockets.AddressFamily addressFamily)
     {
       Devart.Common.NetSocket socketClient = new Devart.Common.NetSocket(this.HostName, this.Port);
-      socketClient.c(this.sshOptions.a());
-      socketClient.b(this.sshOptions.b());
-      socketClient.d(this.sshOptions.c());
-      socketClient.e(this.sshOptions.bzd());
-      socketClient.f(this.sshOptions.e());
-      socketClient.g(this.sshOptions.f());
-      socketClient.h(this.sshOptions.g());
-      socketClient.a(this.sshOptions.GetAuthMethod());
-      socketClient.i(this.sshOptions.HostKey);
-      socketClient.a(this.sshOptions.StrictHostKeyChecking);
-      socketClient.e(this.Status);
+      socketClient.SshHost = this.sshOptions.Host;
+      socketClient.SshPort = this.sshOptions.Port;
+      socketClient.SshUser = this.sshOptions.User;
+      socketClient.SetPassword(this.sshOptions.Password);
+      socketClient.SetCipherList(this.sshOptions.CipherList);
+      socketClient.KeyFile = this.sshOptions.PrivateKey;
+      socketClient.SetKeyPassphrase(this.sshOptions.Passphrase);
+      socketClient.Authentications = this.sshOptions.GetAuthMethod();
+      socketClient.PublicKeyUrl = this.sshOptions.HostKey;
+      socketClient.StrictHostKeyChecking = this.sshOptions.StrictHostKeyChecking;
+      socketClient.OpenWithTimeout(this.Status);
       return socketClient;
     }
 
@@ -43,7 +44,7 @@ namespace Devart.Data.Oracle
       try
       {
         this.cld = this.CreateSocket(System.Net.Sockets.AddressFamily.Unknown);
-        this.cld.s();
+        this.cld.Open();
       }
       catch (Exception ex)
       {
@@ -55,7 +56,7 @@ namespace Devart.Data.Oracle
     {
       if (this.cld == null)
         return;
-      this.cld.e(timeout);
+      this.cld.OpenWithTimeout(timeout);
     }
 
     /// <summary>
@@ -67,7 +68,7 @@ namespace Devart.Data.Oracle
       try
       {
         if (this.cld != null)
-          this.cld.t();
+          this.cld.Close();
       }
       finally
       {
@@ -77,12 +78,12 @@ namespace Devart.Data.Oracle
 
     public override Stream GetStream()
     {
-      return this.cld.u();
+      return this.cld.GetStream();
     }
 
     public override bool IsConnected
     {
-      get { return this.cld != null && this.cld.z(); }
+      get { return this.cld != null && this.cld.IsConnected; }
     }
   }
 }
