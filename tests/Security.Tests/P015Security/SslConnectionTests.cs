@@ -18,6 +18,8 @@ namespace Security.Tests.P015Security
   {
     readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
     readonly X509Certificate2 serverCertificate;
+    readonly string certDir;
+    volatile string clientSeen;
 
     public SslConnectionTests()
     {
@@ -27,7 +29,7 @@ namespace Security.Tests.P015Security
       Run("req -x509 -newkey rsa:2048 -nodes -days 1 -subj /ST=Somewhere/O=Test/CN=db.test -keyout key.pem -out cert.pem", dir);
       Run("pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -passout pass:t -inkey key.pem -in cert.pem -out server.p12", dir);
       serverCertificate = new X509Certificate2(Path.Combine(dir, "server.p12"), "t", X509KeyStorageFlags.Exportable);
-      Directory.Delete(dir, true);
+      certDir = dir;
       listener.Start();
       new Thread(Serve) { IsBackground = true }.Start();
     }
@@ -50,9 +52,10 @@ namespace Security.Tests.P015Security
             try
             {
               using (client)
-              using (var ssl = new SslStream(client.GetStream()))
+              using (var ssl = new SslStream(client.GetStream(), false, (o, c, ch, e) => true))
               {
-                ssl.AuthenticateAsServer(serverCertificate, false, SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12, false);
+                ssl.AuthenticateAsServer(serverCertificate, true, SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12, false);
+                clientSeen = ssl.RemoteCertificate == null ? null : ssl.RemoteCertificate.Subject;
                 var b = new byte[256];
                 int n;
                 while ((n = ssl.Read(b, 0, b.Length)) > 0) ssl.Write(b, 0, n);
@@ -65,9 +68,9 @@ namespace Security.Tests.P015Security
       catch { }
     }
 
-    Stream Open(string serverCertDn)
+    Stream Open(string serverCertDn, string cert = null, string key = null)
     {
-      var options = new SslOptions(null, null, serverCertDn, null);
+      var options = new SslOptions(cert, key, serverCertDn, null);
       var connection = new SslConnection(WalletCertificateValidator.Create(options, options.ServerCertDN));
       connection.SetStatus(5000);
       connection.Connect(5000, "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
@@ -90,6 +93,17 @@ namespace Security.Tests.P015Security
     }
 
     [Fact]
+    public void OffersTheClientCertificateOfTheCertAndKeyFiles()
+    {
+      using (Stream stream = Open("", Path.Combine(certDir, "cert.pem"), Path.Combine(certDir, "key.pem")))
+      {
+        stream.Write(new byte[] { 1 }, 0, 1);
+        Assert.Equal(1, stream.ReadByte());
+      }
+      Assert.Equal(serverCertificate.Subject, clientSeen);
+    }
+
+    [Fact]
     public void RefusesAServerWithAnotherSubject()
     {
       Assert.Throws<AuthenticationException>(() => Open("CN=other.test, O=Test"));
@@ -98,6 +112,7 @@ namespace Security.Tests.P015Security
     public void Dispose()
     {
       listener.Stop();
+      Directory.Delete(certDir, true);
     }
   }
 }
