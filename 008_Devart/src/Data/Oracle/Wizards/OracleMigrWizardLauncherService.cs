@@ -10,7 +10,7 @@ namespace Devart.Data.Oracle.Wizards
     /// </summary>
     public static void ActivateMigrationWizard(object application, IDesignerHost designerHost, IIdeProject project, string documentName)
     {
-      MigrationWizard service = new MigrationWizard(application);
+      OracleMigrationWizard service = new OracleMigrationWizard(application);
       service.ShowWizard(designerHost, project, documentName);
     }
   }

@@ -1,0 +1,35 @@
+using System;
+using EnvDTE;
+using Microsoft.VisualStudio.Shell;
+
+namespace Devart.Common.Design
+{
+  /// <summary>
+  /// Visual Studio as an IIde: its services are those of the DTE automation object.
+  /// </summary>
+  public class VsIde : IIde
+  {
+    private readonly _DTE dte;
+    private readonly ServiceProvider serviceProvider;
+
+    public VsIde(_DTE dte)
+    {
+      this.dte = dte;
+      serviceProvider = new ServiceProvider((Microsoft.VisualStudio.OLE.Interop.IServiceProvider)dte);
+    }
+
+    public static VsIde Create(_DTE dte)
+    {
+      return new VsIde(dte);
+    }
+
+    public _DTE Dte { get { return dte; } }
+
+    public object GetService(Type serviceType)
+    {
+      if (serviceType == typeof(IIde))
+        return this;
+      return serviceProvider.GetService(serviceType);
+    }
+  }
+}

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using EnvDTE;
+
+namespace Devart.Common.Design
+{
+  /// <summary>
+  /// A Visual Studio project (EnvDTE.Project) as an IIdeProject.
+  /// </summary>
+  public class VsIdeProject : IIdeProject
+  {
+    private readonly Project project;
+
+    public VsIdeProject(Project project)
+    {
+      this.project = project;
+    }
+
+    public Project Project { get { return project; } }
+
+    public string Name { get { return project.Name; } }
+
+    public string[] GetFiles()
+    {
+      List<string> files = new List<string>();
+      AddFiles(project.ProjectItems, files);
+      return files.ToArray();
+    }
+
+    private static void AddFiles(ProjectItems items, List<string> files)
+    {
+      if (items == null)
+        return;
+      foreach (ProjectItem item in items)
+      {
+        if (item.Kind == Constants.vsProjectItemKindPhysicalFile)
+          files.Add(item.get_FileNames(1));
+        AddFiles(item.ProjectItems, files);
+      }
+    }
+
+    public void AddReference(string assemblyName)
+    {
+      VSLangProj.VSProject vsProject = project.Object as VSLangProj.VSProject;
+      if (vsProject != null && vsProject.References.Find(assemblyName.Split(',')[0]) == null)
+        vsProject.References.Add(assemblyName);
+    }
+
+    /// <summary>
+    /// The project selected in the IDE (the first of the active solution projects), the designer
+    /// host of the active window when it is a designer, and the active document's name.
+    /// </summary>
+    public static void GetCurrentProject(_DTE dte, out IDesignerHost designerHost, out IIdeProject project, out string documentName)
+    {
+      designerHost = null;
+      project = null;
+      documentName = null;
+      if (dte == null)
+        return;
+      object[] projects = dte.ActiveSolutionProjects as object[];
+      if (projects != null && projects.Length > 0)
+        project = new VsIdeProject((Project)projects[0]);
+      if (dte.ActiveWindow != null)
+        designerHost = dte.ActiveWindow.Object as IDesignerHost;
+      if (dte.ActiveDocument != null)
+        documentName = dte.ActiveDocument.Name;
+    }
+  }
+}
