@@ -54,12 +54,12 @@ namespace Devart.Data.Oracle.Vs.DDEX
 
 		internal override DbType GetDbTypeFromNativeType(string nativeType)
 		{
-			return OracleUtils.OracleDbTypeToDbType(GetProviderTypeFromNativeType(nativeType));
+			return OracleUtils.OracleDbTypeToDbType((OracleDbType)GetProviderTypeFromNativeType(nativeType));
 		}
 
 		internal override Type GetFrameworkTypeFromNativeType(string nativeType)
 		{
-			return OracleUtils.OracleDbTypeToType(GetProviderTypeFromNativeType(nativeType));
+			return OracleUtils.OracleDbTypeToType((OracleDbType)GetProviderTypeFromNativeType(nativeType));
 		}
 	}
 }

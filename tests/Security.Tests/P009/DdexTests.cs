@@ -1,0 +1,72 @@
+using System;
+using System.Data;
+using System.IO;
+using Devart.Data.Oracle;
+using Devart.Data.Oracle.Vs.DDEX;
+using Microsoft.VisualStudio.Data;
+using Microsoft.VisualStudio.Data.AdoDotNet;
+using Xunit;
+
+namespace Security.Tests.P009
+{
+  public class DdexTests
+  {
+    [Fact]
+    public void ConnectionPropertiesParseAndBuildTheConnectionString()
+    {
+      OracleConnectionProperties properties = new OracleConnectionProperties("Data Source=ora1;UID=scott;PWD=tiger");
+      Assert.Equal(new[] { "Server", "Sid", "User" }, properties.GetBasicProperties());
+      Assert.Equal("ora1", properties["Server"]);
+      Assert.Equal("scott", properties["User"]);
+      Assert.True(properties.IsComplete);
+      properties["Sid"] = "orcl";
+      OracleConnectionStringBuilder built = new OracleConnectionStringBuilder(properties.ToFullString());
+      Assert.Equal("ora1", built.Server);
+      Assert.Equal("scott", built.UserId);
+      Assert.Equal("tiger", built.Password);
+      Assert.Equal("orcl", built["Sid"]);
+      Assert.DoesNotContain("tiger", properties.ToDisplayString());
+
+      Assert.False(new OracleConnectionProperties().IsComplete);
+      Assert.False(new OracleConnectionProperties("Server=;User Id=scott").IsComplete);
+    }
+
+    [Fact]
+    public void TypeMapperMapsOracleTypes()
+    {
+      OracleObjectConceptMapper mapper = new OracleObjectConceptMapper();
+      Func<string, string, object> map = (concept, type) => mapper.MapValuesToConcept("Column", concept, new object[] { type });
+      Assert.Equal((int)OracleDbType.VarChar, map("ProviderDataType", "varchar2"));
+      Assert.Equal((int)OracleDbType.TimeStampLTZ, map("ProviderDataType", "TIMESTAMP(6) WITH LOCAL TIME ZONE"));
+      Assert.Equal((int)OracleDbType.TimeStampTZ, map("ProviderDataType", "TIMESTAMP(6) WITH TIME ZONE"));
+      Assert.Equal((int)OracleDbType.IntervalDS, map("ProviderDataType", "INTERVAL DAY(2) TO SECOND(6)"));
+      Assert.Equal((int)OracleDbType.IntervalYM, map("ProviderDataType", "INTERVAL YEAR(2) TO MONTH"));
+      Assert.Equal((int)OracleDbType.Cursor, map("ProviderDataType", "REF CURSOR"));
+      Assert.Equal((int)OracleDbType.Object, map("ProviderDataType", "SCOTT.ADDRESS_T"));
+      Assert.Equal(DbType.DateTime, map("ProviderDbType", "DATE"));
+      Assert.Equal(typeof(decimal), map("FrameworkDataType", "NUMBER"));
+      Assert.Equal(typeof(string), map("FrameworkDataType", "NVARCHAR2"));
+      Assert.Throws<ArgumentException>(() => mapper.MapValuesToConcept("Column", "ProviderDataType", new object[] { 1 }));
+      Assert.Throws<NotImplementedException>(() => map("Precision", "NUMBER"));
+    }
+
+    [Fact]
+    public void ResolverCompletesIdentifiersByTheObjectSupportTypes()
+    {
+      Assert.Equal(3, OracleDataObjectIdentifierResolver.GetIdentifierLength("Column"));
+      Assert.Equal(2, OracleDataObjectIdentifierResolver.GetIdentifierLength("StoredProcedure"));
+      Assert.Equal(-1, OracleDataObjectIdentifierResolver.GetIdentifierLength("Synonym"));
+
+      DataConnection connection = new DataConnection(new AdoDotNetConnectionSupport("Devart.Data.Oracle"), "Server=ora1;User Id=scott;Password=tiger");
+      OracleDataObjectIdentifierResolver resolver = new OracleDataObjectIdentifierResolver(connection);
+      Assert.Equal(new object[] { "SCOTT", "EMP", "ENAME" }, resolver.ExpandIdentifier("Column", new object[] { null, "EMP", "ENAME" }));
+      Assert.Equal(new object[] { "HR", "EMP" }, resolver.ExpandIdentifier("Table", new object[] { "HR", "EMP" }));
+      connection = new DataConnection(new AdoDotNetConnectionSupport("Devart.Data.Oracle"), "Server=ora1;User Id=scott;Connect Mode=SysDba");
+      Assert.Equal(new object[] { "SYS", "EMP" }, new OracleDataObjectIdentifierResolver(connection).ExpandIdentifier("Table", new object[] { "EMP" }));
+
+      // The Server Explorer tree names the provider through its macro.
+      using (StreamReader reader = new StreamReader(new OracleDataViewSupport().GetSupportStream()))
+        Assert.Contains("<DisplayName>dotConnect for Oracle</DisplayName>", reader.ReadToEnd());
+    }
+  }
+}
