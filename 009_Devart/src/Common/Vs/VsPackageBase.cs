@@ -189,8 +189,8 @@ internal abstract class VsPackageBase : AsyncPackage, IVsInstalledProduct
 
 		// The BuildEvents object is held in a field because the event source has to stay
 		// referenced, or the handler can stop firing.
-		_buildEvents = Addin.GetDte().Events.BuildEvents;
-		_dispBuildEvents_OnBuildBeginEventHandler buildEventHandler = LinqDesignerHook.CreateDesignerHandler(Addin.GetDte());
+		_buildEvents = Addin.GetDte.Events.BuildEvents;
+		_dispBuildEvents_OnBuildBeginEventHandler buildEventHandler = LinqDesignerHook.CreateDesignerHandler(Addin.GetDte);
 		if (buildEventHandler != null)
 			_buildEvents.OnBuildBegin += buildEventHandler;
 	}

@@ -67,8 +67,8 @@ namespace Devart.Data.Linq.Vs
           string assemblyName = array[i];
           if (AddIfTrial(this.providerAssemblies, assemblyName))
           {
-            // trialAssemblyVersion starts as null, so this comparison decides whether the version
-            // is read.
+            // trialAssemblyVersion starts empty, so the version is read from the first trial
+            // assembly only.
             if (trialAssemblyVersion == "")
             {
               Assembly da = System.Reflection.Assembly.LoadWithPartialName(assemblyName);

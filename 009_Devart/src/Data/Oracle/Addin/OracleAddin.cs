@@ -93,12 +93,12 @@ internal class OracleAddin : AddInBase
 			IIdeProject ideProject;
 			string providerFactoryNetName;
 
-			VsIdeProject.GetCurrentProject(GetDte(), out designerHost, out ideProject, out providerFactoryNetName);
+			VsIdeProject.GetCurrentProject(GetDte, out designerHost, out ideProject, out providerFactoryNetName);
 
 			if (ideProject == null)
 				MessageBox.Show("Unable to start wizard. No project selected.", CreateSettings().ProviderFullName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			else
-				Wizards.OracleMigrWizardLauncherService.ActivateMigrationWizard(GetDte(), designerHost, ideProject, providerFactoryNetName);
+				Wizards.OracleMigrWizardLauncherService.ActivateMigrationWizard(GetDte, designerHost, ideProject, providerFactoryNetName);
 		}
 		catch (Exception e)
 		{
@@ -114,7 +114,7 @@ internal class OracleAddin : AddInBase
 			IIdeProject ideProject;
 			string providerFactoryNetName;
 
-			VsIdeProject.GetCurrentProject(GetDte(), out designerHost, out ideProject, out providerFactoryNetName);
+			VsIdeProject.GetCurrentProject(GetDte, out designerHost, out ideProject, out providerFactoryNetName);
 
 			if (ideProject == null)
 				MessageBox.Show("Unable to start wizard. No project selected.", CreateSettings().ProviderFullName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -135,7 +135,7 @@ internal class OracleAddin : AddInBase
 			IIdeProject ideProject;
 			string providerFactoryNetName;
 
-			VsIdeProject.GetCurrentProject(GetDte(), out designerHost, out ideProject, out providerFactoryNetName);
+			VsIdeProject.GetCurrentProject(GetDte, out designerHost, out ideProject, out providerFactoryNetName);
 
 			if (ideProject == null)
 				MessageBox.Show("Unable to start wizard. No project selected.", CreateSettings().ProviderFullName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -152,7 +152,7 @@ internal class OracleAddin : AddInBase
 	{
 		OracleProvidersForm form = new OracleProvidersForm();
 
-		form.SetIde(VsIde.Create(GetDte()));
+		form.SetIde(VsIde.Create(GetDte));
 
 		return form;
 	}
@@ -165,7 +165,7 @@ internal class OracleAddin : AddInBase
 		}
 	}
 
-	protected override ToolboxItem GetToolboxItem(Type inType, Type outType)
+	protected override ToolboxItem CreateToolboxItem(Type inType, Type outType)
 	{
 		// DataLink gets its own toolbox item. The Visual Studio DataSet toolbox item is created
 		// through reflection with OracleDataSet as its argument. Every other type is left to the
@@ -193,7 +193,7 @@ internal class OracleAddin : AddInBase
 
 	private void ShowLicenseInfoDialog()
 	{
-		OracleLicenseDialogLauncherService.ActivateLicenseDialog(GetDte());
+		OracleLicenseDialogLauncherService.ActivateLicenseDialog(GetDte);
 	}
 
 	public override DbToolsProviderHelper GetProviderHelper
