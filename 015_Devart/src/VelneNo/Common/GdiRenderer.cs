@@ -159,7 +159,7 @@ namespace VelneNo.Common
             return false;
         }
 
-        protected override FontVariantCache CreateFont(Font font)
+        protected override FontVariantCache CreateFontVariantCache(Font font)
         {
             return new GdiFontCache(font, DeviceContext);
         }
@@ -182,17 +182,17 @@ namespace VelneNo.Common
             base.ClearForegroundCache();
         }
 
-        protected override object CreatePenFor(Color color)
+        protected override object CreateBackgroundBrush(Color color)
         {
             return GdiNative.CreatePen(0, 1, GdiNative.ColorToRgb(color));
         }
 
-        protected override object CreateBrushFor(Color color)
+        protected override object CreateForegroundBrush(Color color)
         {
             return GdiNative.CreateSolidBrush(GdiNative.ColorToRgb(color));
         }
 
-        protected override void ChangeFont(Font font, FontStyle style)
+        protected override void SetFont(Font font, FontStyle style)
         {
             base.SetFont(font, style);
             if (this.CurrentFontEntry == null)
@@ -200,7 +200,7 @@ namespace VelneNo.Common
             this.SelectFontHandle(this.CurrentFontEntry.Handle);
         }
 
-        protected override void ChangeFontStyle(FontStyle style)
+        protected override void SetFontStyle(FontStyle style)
         {
             base.SetFontStyle(style);
             if (this.CurrentFontEntry == null)
@@ -208,7 +208,7 @@ namespace VelneNo.Common
             this.SelectFontHandle(this.CurrentFontEntry.Handle);
         }
 
-        protected override void SetTextColorValue(Color color)
+        protected override void OnTextColorChanged(Color color)
         {
             if (hdc == IntPtr.Zero)
                 return;
@@ -219,7 +219,7 @@ namespace VelneNo.Common
         /// Turns a StringFormat into DrawText format flags; alignments not listed leave the flags
         /// at zero.
         /// </summary>
-        protected override void ApplyStringFormat(StringFormat format)
+        protected override void OnFormatChanged(StringFormat format)
         {
             this.textFormatFlags = 0;
             switch (format.Alignment)
@@ -268,17 +268,17 @@ namespace VelneNo.Common
             this.textFormatFlags |= 256;
         }
 
-        protected override void SetPen(Color color, bool select)
+        protected override void OnBorderColorChanged(Color color, bool select)
         {
             // The pen is taken from the background cache and the brush from the foreground cache;
-            // CreatePenFor and CreateBrushFor give what each cache holds.
+            // CreateBackgroundBrush and CreateForegroundBrush give what each cache holds.
             this.pen = (IntPtr) this.GetBackgroundBrush(color);
             if (!select || this.hdc == IntPtr.Zero)
                 return;
             GdiNative.SelectObject(this.hdc, this.pen);
         }
 
-        protected override void SetBackground(Color color, bool apply)
+        protected override void OnBackColorChanged(Color color, bool apply)
         {
             this.brush = (IntPtr) this.GetForegroundBrush(color);
             if (!apply || this.hdc == IntPtr.Zero)
@@ -286,7 +286,7 @@ namespace VelneNo.Common
             GdiNative.SetBkColor(this.hdc, GdiNative.ColorToRgb(color));
         }
 
-        protected override void SetOpaqueBackground(bool opaque)
+        protected override void OnUseCachedMetricsChanged(bool opaque)
         {
             if (hdc == IntPtr.Zero)
                 return;
@@ -682,7 +682,7 @@ namespace VelneNo.Common
                 return;
             // All bits set means no color is given for the background or the blend.
             uint colorNone = uint.MaxValue;
-            GdiNative.ImageList_DrawEx(images.Handle, index, this.hdc, rect.Left, rect.Top, rect.Width, rect.Height, (int) colorNone, (int) colorNone, 1);
+            GdiNative.ImageList_DrawEx(GdiNative.ImageListHandle(images), index, this.hdc, rect.Left, rect.Top, rect.Width, rect.Height, (int) colorNone, (int) colorNone, 1);
         }
 
         public void DrawImageScaled(ImageList images, int index, Rectangle rect, int srcX, int srcY, int srcWidth, int srcHeight, GraphicsUnit unit, ImageAttributes attributes)

@@ -50,7 +50,7 @@ namespace VelneNo.Common
 			try
 			{
 				this.DeviceContext = VelneNo.Common.GdiNative.CreateCompatibleDC(screenDc);
-				this.fontHandle = defaultFont.ToHfont();
+				this.fontHandle = VelneNo.Common.GdiNative.CreateFontHandle(defaultFont);
 				// The DC's previous font is kept so the finalizer can restore it before the font
 				// handle is deleted.
 				this.oldFont = VelneNo.Common.GdiNative.SelectObject(this.DeviceContext, this.fontHandle);

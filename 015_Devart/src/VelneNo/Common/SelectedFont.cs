@@ -22,7 +22,7 @@ namespace VelneNo.Common
         public SelectedFont(Font font, IntPtr deviceContext)
         {
             this.font = font;
-            this.handle = font.ToHfont();
+            this.handle = GdiNative.CreateFontHandle(font);
             this.deviceContext = deviceContext;
             GdiNative.SelectObject(deviceContext, this.handle);
             GdiNative.GetTextMetrics(deviceContext, ref this.metrics);

@@ -82,6 +82,21 @@ namespace VelneNo.Editor
 			this.SetText2(value);
 		}
 
+		string IEditorSource.a()
+		{
+			return this.GetText();
+		}
+
+		void IEditorSource.a(short[] value)
+		{
+			this.SetCells(value);
+		}
+
+		short[] IEditorSource.b()
+		{
+			return this.GetCells();
+		}
+
 		public short[] GetCells()
 		{
 			return this.cells;

@@ -236,9 +236,10 @@ namespace VelneNo.Editor
             set { Height = value; }
         }
 
-        void EditorPanel.set_Bounds(Rectangle rectangle1)
+        Rectangle EditorPanel.Bounds
         {
-            Bounds = rectangle1;
+            get { return Bounds; }
+            set { Bounds = value; }
         }
 
         Rectangle EditorPanel.ClientRectangle
@@ -262,14 +263,10 @@ namespace VelneNo.Editor
             get { return IsHandleCreated; }
         }
 
-        void EditorPanel.add_Click(EventHandler eventhandler1)
+        event EventHandler EditorPanel.Click
         {
-            Click += eventhandler1;
-        }
-
-        void EditorPanel.remove_Click(EventHandler eventhandler1)
-        {
-            Click -= eventhandler1;
+            add { Click += value; }
+            remove { Click -= value; }
         }
     }
 }

@@ -267,10 +267,10 @@ namespace VelneNo.Editor {
 		/// hitInfo is passed by ref and is both read and updated, so callers must reuse the same
 		/// instance across the select and extend calls.
 		/// </summary>
-		void SelectAtPoint(Point position, ref dr hitInfo);
-		void SelectAtCoords(int x, int y, ref dr hitInfo);
-		void ExtendSelectionToPoint(Point position, ref dr hitInfo);
-		void ExtendSelectionToCoords(int x, int y, ref dr hitInfo);
+		void SelectAtPoint(Point position, ref HitTestInfo hitInfo);
+		void SelectAtCoords(int x, int y, ref HitTestInfo hitInfo);
+		void ExtendSelectionToPoint(Point position, ref HitTestInfo hitInfo);
+		void ExtendSelectionToCoords(int x, int y, ref HitTestInfo hitInfo);
 		string SelectedText();
 		DialogResult ShowEditorDialog(FindOptions options);
 		void InsertChar(char value);
