@@ -946,7 +946,7 @@ namespace VelneNo.Editor
 			this.lineSeparator = value;
 		}
 
-		void IFileCollection.f(string value)
+		void IFileCollection.set_FileName(string value)
 		{
 			this.LineSeparator(value);
 		}

@@ -678,6 +678,10 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
 
   Rectangle EditorPanel.Bounds
   {
+    get
+    {
+      return Bounds;
+    }
     set
     {
       Bounds = value;

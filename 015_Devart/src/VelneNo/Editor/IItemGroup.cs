@@ -19,26 +19,15 @@ namespace VelneNo.Editor
 
 		void Sort();
 
-		IStyleSpec[] get_Styles();
+		IStyleSpec[] Styles { get; }
 
-		int get_Count();
+		int Count { get; set; }
 
-		/// <summary>
-		/// Count has a setter as well as a getter.
-		/// </summary>
-		void set_Count(int value);
+		bool IsReadOnly { get; set; }
 
-		bool get_IsReadOnly();
+		string Name { get; set; }
 
-		void set_IsReadOnly(bool value);
-
-		string get_Name();
-
-		void set_Name(string value);
-
-		bool get_IsSorted();
-
-		void set_IsSorted(bool value);
+		bool IsSorted { get; set; }
 
 		void AddChanged(EventHandler handler);
 

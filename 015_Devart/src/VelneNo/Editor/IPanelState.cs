@@ -24,16 +24,14 @@ namespace VelneNo.Editor
 
 		void Activate();
 
-		void set_PrintOptions(PrintFlags value);
+		PrintFlags PrintOptions { set; }
 
-		void set_Background(Color value);
+		Color Background { set; }
 
-		void set_Foreground(Color value);
+		Color Foreground { set; }
 
-		void set_Border(Color value);
+		Color Border { set; }
 
-		Color get_Tint();
-
-		void set_Tint(Color value);
+		Color Tint { get; set; }
 	}
 }

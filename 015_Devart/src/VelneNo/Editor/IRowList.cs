@@ -9,7 +9,7 @@ namespace VelneNo.Editor
 
 		IIconSource GetRow(int index);
 
-		int get_Count();
+		int Count { get; }
 
 		/// <summary>
 		/// Searches by key and caption from startIndex.

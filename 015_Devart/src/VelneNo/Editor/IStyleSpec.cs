@@ -13,23 +13,19 @@ namespace VelneNo.Editor
 
 		void Validate();
 
-		string get_FontName();
+		string FontName { get; set; }
 
-		void set_FontName(string value);
-
-		FontStyle get_FontStyle();
+		FontStyle FontStyle { get; }
 
 		/// <summary>
 		/// Setter names differ from the getters (FontStyleValue, ForeColorValue).
 		/// </summary>
-		void set_FontStyleValue(FontStyle value);
+		FontStyle FontStyleValue { set; }
 
-		Color get_ForeColor();
+		Color ForeColor { get; }
 
-		void set_ForeColorValue(Color value);
+		Color ForeColorValue { set; }
 
-		bool get_IsBold();
-
-		void set_IsBold(bool value);
+		bool IsBold { get; set; }
 	}
 }

@@ -7,16 +7,10 @@ namespace VelneNo.Editor
 	/// </summary>
 	internal interface ITextItem : IEditableItem, EditorPanel
 	{
-		string get_Text();
+		string Text { get; set; }
 
-		void set_Text(string value);
+		string ToolTip { get; set; }
 
-		string get_ToolTip();
-
-		void set_ToolTip(string value);
-
-		string get_Caption();
-
-		void set_Caption(string value);
+		string Caption { get; set; }
 	}
 }

@@ -1692,7 +1692,7 @@ namespace VelneNo.Editor
             ((IFileCollection)lines).f(value);
         }
 
-        void IFileCollection.f(string value)
+        void IFileCollection.set_FileName(string value)
         {
             this.SetNewLine(value);
         }

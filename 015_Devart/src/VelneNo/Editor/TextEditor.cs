@@ -482,7 +482,7 @@ namespace VelneNo.Editor
 		{
 			return buffer.ReadAt(position);
 		}
-		int ITextDocument.PointToOffset(Point position)
+		int ITextDocument.LineIndexAt(Point position)
 		{
 			return PointToOffset(position);
 		}

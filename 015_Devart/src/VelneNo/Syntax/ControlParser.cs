@@ -47,12 +47,12 @@ namespace VelneNo.Syntax
 			return this.GetStrict();
 		}
 
-		ISyntaxView ISyntaxEditor.c()
+		ISyntaxView ISyntaxEditor.GetView()
 		{
 			return this.GetContext();
 		}
 
-		IList ISyntaxEditor.d()
+		IList ISyntaxEditor.GetItems()
 		{
 			return this.GetObservers();
 		}
@@ -198,7 +198,7 @@ namespace VelneNo.Syntax
 			suppressions.Add(A_0, A_1);
 		}
 
-		void ISyntaxEditor.a(String A_0, bool A_1)
+		void ISyntaxEditor.SetState(String A_0, bool A_1)
 		{
 			this.AddSuppression(A_0, A_1);
 		}
@@ -221,7 +221,7 @@ namespace VelneNo.Syntax
 			return this.RemoveSuppression(A_0);
 		}
 
-		IStreamableList ISyntaxEditor.b(String A_0)
+		IStreamableList ISyntaxEditor.GetState(String A_0)
 		{
 			return null;
 		}
@@ -256,7 +256,7 @@ namespace VelneNo.Syntax
 			return suppressions;
 		}
 
-		void ISyntaxEditor.a(INodeList A_0, object A_1, String A_2, int A_3, ParseFlags A_4)
+		void ISyntaxEditor.Collect(INodeList A_0, object A_1, String A_2, int A_3, ParseFlags A_4)
 		{
 			// The duplicate registry is cleared on every parse so nodes from an earlier run are
 			// never treated as duplicates.
@@ -265,7 +265,7 @@ namespace VelneNo.Syntax
 			this.SetDepthRecursive(A_0, A_3);
 		}
 
-		void ISyntaxEditor.a(ISyntaxToken A_0, Point A_1, INodeList A_2, object A_3, String A_4, ParseFlags A_5, ref int A_6)
+		void ISyntaxEditor.Collect(ISyntaxToken A_0, Point A_1, INodeList A_2, object A_3, String A_4, ParseFlags A_5, ref int A_6)
 		{
 			registeredNodes.Clear();
 			IList nodes = new ArrayList();
@@ -297,7 +297,7 @@ namespace VelneNo.Syntax
 			}
 		}
 
-		object ISyntaxEditor.a(ISyntaxToken A_0, Point A_1, object A_2, String A_3, out ParseFlags A_4)
+		object ISyntaxEditor.Evaluate(ISyntaxToken A_0, Point A_1, object A_2, String A_3, out ParseFlags A_4)
 		{
 			// A handler that leaves Value null counts as no answer, and the flags fall back to
 			// ParseFlags.a.
@@ -330,7 +330,7 @@ namespace VelneNo.Syntax
 			return null;
 		}
 
-		object ISyntaxEditor.a(String A_0, ISyntaxToken A_1, ref String A_2, ref Point A_3, ref Point A_4, out int A_5, out int A_6, out ParseFlags A_7)
+		object ISyntaxEditor.ResolveRange(String A_0, ISyntaxToken A_1, ref String A_2, ref Point A_3, ref Point A_4, out int A_5, out int A_6, out ParseFlags A_7)
 		{
 			A_5 = -1;
 			A_6 = 0;
@@ -341,7 +341,7 @@ namespace VelneNo.Syntax
 		/// <summary>
 		/// The list is cleared first, so on return it holds only the given token.
 		/// </summary>
-		int ISyntaxEditor.a(ISyntaxToken A_0, ISyntaxItemList2 A_1)
+		int ISyntaxEditor.CollectChildren(ISyntaxToken A_0, ISyntaxItemList2 A_1)
 		{
 			A_1.Clear();
 			A_1.Add(A_0);
@@ -715,14 +715,14 @@ namespace VelneNo.Syntax
 			this.a(ScanFlags.b | ScanFlags.c);
 		}
 
-		public override ParseStage GetHighlightKind(b4 A_0)
+		public override ParseStage GetStyleOf(CompletionRequest A_0)
 		{
 			if ((int)A_0.c == 0)
 			{
 				char ch = A_0.b;
 				if (ch == '<')
 				{
-					return ParseStage.c;
+					return ParseStage.ListMembers;
 				}
 			}
 			return base.GetStyleOf(A_0);

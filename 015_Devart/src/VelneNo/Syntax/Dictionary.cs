@@ -145,7 +145,7 @@ namespace VelneNo.Syntax
 			SetCaseSensitive(false);
 		}
 
-		void IHighlightRule.NotifyChanged()
+		void IHighlightRule.Build()
 		{
 			Refresh();
 		}

@@ -48,7 +48,7 @@ namespace VelneNo.Syntax
         {
             if (rectangle1.a && SelectedIndex() >= 0 && SelectedIndex() < Count)
             {
-                rectangle1.e=Indexer(SelectedIndex()).g();
+                rectangle1.e=Indexer(SelectedIndex()).Next();
                 rectangle1.c=rectangle1.e.Count > 0;
             }
             base.OnNodeExpanding(object0, rectangle1);

@@ -62,7 +62,7 @@ namespace VelneNo.Syntax
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		void ITokenInfo.a(bool value)
+		void ITokenInfo.Start(bool value)
 		{
 			this.enabled = value;
 		}

@@ -45,7 +45,7 @@ namespace VelneNo.Syntax
                 object interface0=this[SelectedIndex()];
                 if (interface0 is ISyntaxBlock)
                 {
-                    rectangle1.e=((ISyntaxBlock)interface0).g();
+                    rectangle1.e=((ISyntaxBlock)interface0).Next();
                     rectangle1.c=rectangle1.e.Count > 0;
                 }
             }

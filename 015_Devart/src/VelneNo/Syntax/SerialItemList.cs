@@ -15,8 +15,8 @@ namespace VelneNo.Syntax
         private bool allowEdit;
         private bool isSorted;
         private string caption;
-        private by nodeExpanding;
-        private bz selectionChanged;
+        private NodeChangedHandler nodeExpanding;
+        private NodeEventHandler2 selectionChanged;
 
         /// <summary>
         /// The type handed to XmlSerializer; null here, which makes every save and load in this
@@ -455,22 +455,22 @@ namespace VelneNo.Syntax
 		/// The Added pair maps to the nodeExpanding event, and the Removed pair below maps to
 		/// selectionChanged.
 		/// </summary>
-		public void SubscribeAdded(by handler0)
+		public void SubscribeAdded(NodeChangedHandler handler0)
 		{
 			nodeExpanding+=handler0;
 		}
 
-		public void UnsubscribeAdded(by handler0)
+		public void UnsubscribeAdded(NodeChangedHandler handler0)
 		{
 			nodeExpanding-=handler0;
 		}
 		
-		public void SubscribeRemoved(bz handler0)
+		public void SubscribeRemoved(NodeEventHandler2 handler0)
 		{
 			selectionChanged+=handler0;
 		}
 
-		public void UnsubscribeRemoved(bz handler0)
+		public void UnsubscribeRemoved(NodeEventHandler2 handler0)
 		{
 			selectionChanged-=handler0;
 		}

@@ -190,7 +190,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		int IParseContext.BeginParsing(int nStyle, int nLanguage, string range, ref int index, ref int length, ref int token)
+		int IParseContext.Parse(int nStyle, int nLanguage, string range, ref int index, ref int length, ref int token)
 		{
 			length = 0;
 			token = 0;
@@ -257,7 +257,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		int IParseContext.BeginParsing(int nStyle, int nLanguage, string range, ref short[] aToken)
+		int IParseContext.Parse(int nStyle, int nLanguage, string range, ref short[] aToken)
 		{
 			if (range == null || range == string.Empty)
 			{
@@ -365,7 +365,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		void IParseContext.SaveToFile(string fileName)
+		void IParseContext.DefineSymbol(string fileName)
 		{
 			SaveToFile(fileName);
 		}

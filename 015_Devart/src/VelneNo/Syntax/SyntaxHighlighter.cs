@@ -686,7 +686,7 @@ namespace VelneNo.Syntax
 		
 		#region Information Screen
 
-		string ISyntaxDocument.GetDescription(int nIndex, string strText, short[] aToken)
+		string ISyntaxDocument.Format(int nIndex, string strText, short[] aToken)
 		{
 			return strText;
 		}
@@ -704,7 +704,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		bool ISyntaxDocument.NodeHint(Point point, out string text)
+		bool ISyntaxDocument.TryGetText(Point point, out string text)
 		{
 			text = string.Empty;
 			return false;
@@ -905,7 +905,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		ISyntaxToken ISyntaxDocument.ItemAt(Point point)
+		ISyntaxToken ISyntaxDocument.GetTokenAt(Point point)
 		{
 			return GetItemAt(point);
 		}
@@ -960,7 +960,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		bool ISyntaxDocument.HasLineState(int line)
+		bool ISyntaxDocument.IsValidLine(int line)
 		{
 			return false;
 		}
@@ -1043,7 +1043,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		ScanFlags ISyntaxDocument.GetScanFlags()
+		ScanFlags ISyntaxDocument.GetFlags()
 		{
 			return Parser;
 		}
@@ -1101,7 +1101,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		void ISyntaxDocument.SetReadOnly(bool value)
+		void ISyntaxDocument.SetEnabled(bool value)
 		{
 			IsReadOnly = value;
 		}

@@ -286,7 +286,7 @@ namespace VelneNo.Syntax
 			return this.get_Children();
 		}
 
-		void INode.a(object A_0)
+		void INode.SetValue(object A_0)
 		{
 			this.SetTag(A_0);
 		}

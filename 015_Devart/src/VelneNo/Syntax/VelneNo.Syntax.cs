@@ -80,6 +80,7 @@ namespace VelneNo.Syntax
 		string ISyntaxPair.Key
 		{
 			get { return Key; }
+			set { Key = value; }
 		}
 
 		public object Tag
@@ -91,6 +92,7 @@ namespace VelneNo.Syntax
 		object ISyntaxPair.Value
 		{
 			get { return Tag; }
+			set { Tag = value; }
 		}
 
 		public System.Drawing.Point Location
@@ -102,6 +104,7 @@ namespace VelneNo.Syntax
 		System.Drawing.Point ISyntaxPair.Location
 		{
 			get { return Location; }
+			set { Location = value; }
 		}
 	}
 

@@ -6,17 +6,17 @@ using System.Collections;
 namespace VelneNo.Syntax
 {
     /// <summary>
-    /// The stage value is passed to TryGetToken to choose how far the document has been processed.
+    /// What a completion request shows; also passed to TryGetToken.
     /// </summary>
     internal enum ParseStage
     {
         None,
-        Stage1,
-        Stage2,
-        Stage3,
-        Stage4,
-        Stage5,
-        Stage6
+        QuickInfo,
+        ListMembers,
+        ParameterInfo,
+        CompleteWord,
+        ListAlternatives,
+        ListSnippets
     }
 
     internal enum TokenKind
@@ -137,7 +137,7 @@ namespace VelneNo.Syntax
         string Format(int index, string text, short[] styles);
         int RemoveItems(IList items);
 
-        void Attach(string name, Point position, b4 callback);
+        void Attach(string name, Point position, CompletionRequest callback);
         bool TryGetText(Point position, out string text);
 
         string get_Title();
@@ -348,12 +348,9 @@ namespace VelneNo.Syntax
 
 
 
-        string get_Key();
-        void set_Key(string value);
-        object get_Value();
-        void set_Value(object value);
-        Point get_Location();
-        void set_Location(Point value);
+        string Key { get; set; }
+        object Value { get; set; }
+        Point Location { get; set; }
 
 
     }

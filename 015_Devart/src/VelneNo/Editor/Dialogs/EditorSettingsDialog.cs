@@ -508,7 +508,7 @@ namespace VelneNo.Editor.Dialogs
 			return this.scrollBars;
 		}
 
-		RichTextBoxScrollBars IDocumentSettings.f()
+		RichTextBoxScrollBars IDocumentSettings.ScrollBars()
 		{
 			return this.Margins();
 		}

@@ -5,7 +5,7 @@ namespace VelneNo.Syntax.Parsers
         /// <summary>
         /// Returns a new blank TypeNode tied to this list, not a copy of its contents.
         /// </summary>
-        public override INode Clone()
+        public override object Clone()
         {
             return new TypeNode(this);
         }
@@ -16,7 +16,7 @@ namespace VelneNo.Syntax.Parsers
         /// <summary>
         /// Same as the root list: yields a fresh TypeNode bound to this list.
         /// </summary>
-        public override INode Clone()
+        public override object Clone()
         {
             return new TypeNode(this);
         }

@@ -6,7 +6,7 @@ namespace VelneNo.Syntax.Parsers
         /// <summary>
         /// Every item produced by this list is a MethodNode owned by it.
         /// </summary>
-        public override INode Clone()
+        public override object Clone()
         {
             return new MethodNode(this);
         }

@@ -6,7 +6,7 @@ namespace VelneNo.Syntax.Parsers
         /// <summary>
         /// This root list produces MethodNode items owned by itself.
         /// </summary>
-        public override INode Clone()
+        public override object Clone()
         {
             return new MethodNode(this);
         }

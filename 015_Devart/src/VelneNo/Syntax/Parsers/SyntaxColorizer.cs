@@ -228,7 +228,7 @@ namespace VelneNo.Syntax.Parsers
         /// Kind-0 tokens get special treatment: '(' maps to stage d, while '.' and any keyword map
         /// to stage c. Every other token falls through to the base style.
         /// </summary>
-        public override ParseStage ClassifyToken(b4 token)
+        public override ParseStage GetStyleOf(CompletionRequest token)
         {
             if (token.c == 0)
             {
@@ -237,16 +237,16 @@ namespace VelneNo.Syntax.Parsers
                 {
                     if (ch == '.')
                     {
-                        return ParseStage.c;
+                        return ParseStage.ListMembers;
                     }
                 }
                 else
                 {
-                    return ParseStage.d;
+                    return ParseStage.ParameterInfo;
                 }
                 if (Array.IndexOf(Keywords(), token.b) >= 0)
                 {
-                    return ParseStage.c;
+                    return ParseStage.ListMembers;
                 }
             }
             return base.GetStyleOf(token);

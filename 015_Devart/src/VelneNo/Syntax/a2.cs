@@ -1,0 +1,9 @@
+namespace VelneNo.Syntax
+{
+	/// <summary>
+	/// An entry of an IEntryList: a tag set (ExtendedProperty).
+	/// </summary>
+	internal interface a2 : ITagSet
+	{
+	}
+}
