@@ -413,7 +413,7 @@ namespace VelneNo.Editor
                 // listeners have already been told about the key.
                 if (fActionManager.HasObservers())
                 {
-                    fActionManager.NotifyObservers(new AxtObserverData(key.fKey, key.fCmd, key.fCategory, key.fCatEx, key.fMapSlot, key.fNextHandler));
+                    fActionManager.NotifyObservers(new FontOption(key.fKey, key.fCmd, key.fCategory, key.fCatEx, key.fMapSlot, key.fNextHandler));
                 }
                 // A plain action takes precedence over a category action. A chord prefix has
                 // neither, so it runs nothing but still returns true and switches the table.

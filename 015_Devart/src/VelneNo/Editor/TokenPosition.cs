@@ -4,6 +4,10 @@ namespace VelneNo.Editor
 {
 	internal partial class TokenPosition : IViewportInfo
 	{
+		private int row;
+		private int column;
+		private int offset;
+
 		/// <summary>
 		/// Holds a row, column and character offset; nothing here checks that the three agree with
 		/// each other.
