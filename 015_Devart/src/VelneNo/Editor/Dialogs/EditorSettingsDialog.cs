@@ -409,7 +409,7 @@ namespace VelneNo.Editor.Dialogs
 			}
 		}
 
-		public override Type ac()
+		public override Type GetSerializedType()
 		{
 			return typeof(FontAndColorSettings);
 		}
@@ -823,13 +823,13 @@ namespace VelneNo.Editor.Dialogs
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public override object ad()
+		public override object GetDataObject()
 		{
 			return new FontAndColorSettings(this);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public override void a(object state)
+		public override void SetDataObject(object state)
 		{
 			((FontAndColorSettings)state).Attach(this);
 		}
