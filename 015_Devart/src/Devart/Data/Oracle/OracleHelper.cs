@@ -155,7 +155,7 @@ namespace Devart.Data.Oracle
     internal const int Index21 = 21;
     internal const int IndexBase = 7;
 
-    internal static LogLevelOptions defaultTraceOptions = LogLevelOptions.a;
+    internal static LogLevelOptions defaultTraceOptions = LogLevelOptions.Level1;
     internal static string connectionTag = null;
     internal static int packetBufferSizeValue = 0;
     internal static int effectiveBufferSize = 8192;
@@ -163,8 +163,8 @@ namespace Devart.Data.Oracle
     private static bool asyncEnabled = false;
     private static bool localFallbackEnabled = false;
     private static bool keepAliveEnabled = true;
-    private static CharsetInfo clientCharset = CharsetInfo.a;
-    private static CharsetInfo serverCharset = CharsetInfo.a;
+    private static CharsetInfo clientCharset = CharsetInfo.Kind0;
+    private static CharsetInfo serverCharset = CharsetInfo.Kind0;
 
     public static LogLevelOptions TraceOptions
     {
@@ -231,15 +231,15 @@ namespace Devart.Data.Oracle
 
     internal static void ThrowUnknownError(int code)
     {
-      throw new System.Exception(Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("NETUnknownError") + " " + code.ToString());
+      throw new System.Exception(Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("NETUnknownError") + " " + code.ToString());
     }
 
     internal static void ThrowNetworkError(int code)
     {
       // A zero code is reported as ORA-12571 rather than as a generic network error with code 0.
       if (code == 0)
-        throw new OracleException(12571, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("ORA12571"));
-      throw new OracleException(code, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("NETNetworkError") + " " + code.ToString());
+        throw new OracleException(12571, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA12571"));
+      throw new OracleException(code, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("NETNetworkError") + " " + code.ToString());
     }
 
     internal static bool IsUnicodeCharsetId(int charsetId)
