@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Security.Tests.P004
 {
+  [Collection("ProviderSettings")] // shares the static ProviderSettings with MigrationSqlGeneratorTests
   public class MigrationCodeGeneratorTests
   {
     static MigrationOperation[] Operations()

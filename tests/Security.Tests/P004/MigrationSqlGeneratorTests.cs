@@ -1,6 +1,3 @@
-#if ORACLE_ENTITY_MIGRATIONS
-// Joins the build with 004's migration SQL chain (CommandContext, g, q, OracleScriptDialect), which
-// needs 015's public OracleServerType and OracleException; then drop this #if.
 using System;
 using System.Data.Entity.Migrations.Model;
 using System.Data.Entity.Core.Common.CommandTrees;
@@ -15,6 +12,7 @@ using PrimitiveTypeKind = System.Data.Entity.Core.Metadata.Edm.PrimitiveTypeKind
 
 namespace Security.Tests.P004
 {
+  [Collection("ProviderSettings")]
   public class MigrationSqlGeneratorTests
   {
     static string[] Generate(params MigrationOperation[] operations)
@@ -152,4 +150,3 @@ namespace Security.Tests.P004
     }
   }
 }
-#endif
