@@ -6,6 +6,7 @@ using System.Data.Entity.Core.Metadata.Edm;
 using System.Linq;
 using Devart.Common.Entity;
 using Devart.Data.Oracle.Entity;
+using Devart.Data.Oracle.Entity.Configuration;
 using Devart.Data.Oracle.Entity.Migrations;
 using Xunit;
 using PrimitiveTypeKind = System.Data.Entity.Core.Metadata.Edm.PrimitiveTypeKind;
@@ -17,8 +18,7 @@ namespace Security.Tests.P004
   {
     static string[] Generate(params MigrationOperation[] operations)
     {
-      var generator = new OracleMigrationStatementGenerator(DateTime.MinValue);
-      return generator.GenerateStatements(operations, new TimesTenProviderManifest(new Version(11, 2, 2), null)).Select(s => s.Sql).ToArray();
+      return new OracleEntityMigrationSqlGenerator().Generate(operations, "Oracle, 11.2.0.2").Select(s => s.Sql).ToArray();
     }
 
     static CreateTableOperation Orders()
@@ -136,16 +136,21 @@ namespace Security.Tests.P004
     }
 
     [Fact]
-    public void ForeignKeysAreLeftOutWhenTurnedOff()
+    public void ConfigurationTurnsOffForeignKeysAndTableNamesInIndexNames()
     {
-      ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys(false);
+      var config = OracleEntityProviderConfig.Instance;
+      config.DatabaseScript.ForeignKey.Enabled = false;
+      config.CodeFirstOptions.AddTableNameInDefaultIndexName = false;
       try
       {
-        Assert.Empty(Generate(new AddForeignKeyOperation { Name = "FK", DependentTable = "L", PrincipalTable = "O", DependentColumns = { "A" }, PrincipalColumns = { "B" } }));
+        Assert.Equal(new[] { "CREATE INDEX \"IX_Customer\" ON \"Orders\" (\"Customer\")" }, Generate(
+          new AddForeignKeyOperation { Name = "FK", DependentTable = "L", PrincipalTable = "O", DependentColumns = { "A" }, PrincipalColumns = { "B" } },
+          new CreateIndexOperation { Table = "Orders", Columns = { "Customer" } }));
       }
       finally
       {
-        ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys(true);
+        config.DatabaseScript.ForeignKey.Enabled = true;
+        config.CodeFirstOptions.AddTableNameInDefaultIndexName = true;
       }
     }
   }

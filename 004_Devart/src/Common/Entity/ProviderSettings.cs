@@ -9,6 +9,24 @@ namespace Devart.Common.Entity
     private static readonly WorkaroundSettings workarounds = new WorkaroundSettings();
     private static readonly ScriptSettings scriptOptions = new ScriptSettings();
     private static readonly InstanceSettings instance = new InstanceSettings();
+    private static readonly CodeFirstSettings codeFirstOptions = new CodeFirstSettings();
+    private static readonly MigrationHandlerSettings migrationHandler = new MigrationHandlerSettings();
+
+    /// <summary>
+    /// The Code-First naming switches (OracleEntityProviderCodeFirstConfig reads and writes them).
+    /// </summary>
+    public static CodeFirstSettings CodeFirstOptions
+    {
+      get { return codeFirstOptions; }
+    }
+
+    /// <summary>
+    /// What database deletion drops, and whether Code-First runs through the EF provider.
+    /// </summary>
+    public static MigrationHandlerSettings MigrationHandler
+    {
+      get { return migrationHandler; }
+    }
 
     public static WorkaroundSettings Workarounds()
     {
@@ -101,6 +119,45 @@ namespace Devart.Common.Entity
 
       public bool UseInvariantProviderManifestToken() { return useInvariantProviderManifestToken; }
       public void UseInvariantProviderManifestToken(bool value) { useInvariantProviderManifestToken = value; }
+    }
+
+    internal sealed class CodeFirstSettings
+    {
+      private bool quotedIdentifiers;
+      private bool generateDefaultNames = true;
+      private bool implicitCasts = true;
+      private bool skipSchemaCheck;
+
+      public bool GetQuotedIdentifiers() { return quotedIdentifiers; }
+      public void SetQuotedIdentifiers(bool value) { quotedIdentifiers = value; }
+
+      public bool GetGenerateDefaultNames() { return generateDefaultNames; }
+      public void SetGenerateDefaultNames(bool value) { generateDefaultNames = value; }
+
+      /// <summary>
+      /// When set (the default), an index name EF made up gets the table name after its prefix.
+      /// </summary>
+      public bool GetImplicitCasts() { return implicitCasts; }
+      public void SetImplicitCasts(bool value) { implicitCasts = value; }
+
+      public bool GetSkipSchemaCheck() { return skipSchemaCheck; }
+      public void SetSkipSchemaCheck(bool value) { skipSchemaCheck = value; }
+    }
+
+    internal sealed class MigrationHandlerSettings
+    {
+      public readonly HandlerConfig Config = new HandlerConfig();
+      public readonly CompatibilitySettings CodeFirstCompatibility = new CompatibilitySettings();
+
+      internal sealed class HandlerConfig
+      {
+        public DeleteDatabaseBehaviour DeleteDatabaseBehaviour;
+      }
+
+      internal sealed class CompatibilitySettings
+      {
+        public bool IsUsingEFProvider = true;
+      }
     }
 
     internal sealed class ScriptSettings

@@ -18,32 +18,32 @@ namespace Devart.Data.Oracle.Entity.Configuration
 
     public bool IgnoreSchemaName
     {
-      get { return ProviderSettings.c().a(); }
-      set { ProviderSettings.c().a(value); }
+      get { return ProviderSettings.Workarounds().IgnoreSchemaName(); }
+      set { ProviderSettings.Workarounds().IgnoreSchemaName(value); }
     }
 
     public bool IgnoreDboSchemaName
     {
-      get { return ProviderSettings.c().b(); }
-      set { ProviderSettings.c().b(value); }
+      get { return ProviderSettings.Workarounds().IgnoreDboSchemaName(); }
+      set { ProviderSettings.Workarounds().IgnoreDboSchemaName(value); }
     }
 
     public bool DisableQuoting
     {
-      get { return ProviderSettings.c().c(); }
-      set {ProviderSettings.c().c(value);}
+      get { return ProviderSettings.Workarounds().DisableQuoting(); }
+      set {ProviderSettings.Workarounds().DisableQuoting(value);}
     }
 
     public bool UseInvariantProviderManifestToken
     {
-      get { return ProviderSettings.c().d(); }
-      set { ProviderSettings.c().d(value); }
+      get { return ProviderSettings.Workarounds().UseInvariantProviderManifestToken(); }
+      set { ProviderSettings.Workarounds().UseInvariantProviderManifestToken(value); }
     }
 
     public string ProviderManifestToken
     {
       // An empty string means no explicit storage version is set; the getter never returns null.
-      get { return (ExplicitStorage == null) ? String.Empty : ExplicitStorage.Text(); }
+      get { return (ExplicitStorage == null) ? String.Empty : ExplicitStorage.Text; }
       set
       {
         // Both null and empty clear the explicit storage version.
@@ -51,7 +51,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
         {
           ExplicitStorage = null;
         }
-        else if (ExplicitStorage == null || ExplicitStorage.Text() != value)
+        else if (ExplicitStorage == null || ExplicitStorage.Text != value)
         {
           ExplicitStorage = null;
           ExplicitStorage = ProviderManifestTokens.Parse(value);

@@ -196,12 +196,13 @@ namespace Devart.Data.Oracle.Entity.Migrations
 
     /// <summary>
     /// Index names are unique per schema in Oracle, so a name EF made up ("IX_Column") gets the
-    /// table name after its prefix: "IX_Orders_Column".
+    /// table name (unless CodeFirstOptions.AddTableNameInDefaultIndexName is turned off) after its
+    /// prefix: "IX_Orders_Column".
     /// </summary>
     private string IndexName(IndexOperation operation)
     {
       string name = operation.Name;
-      if (operation.HasDefaultName && name.Length > 2 && name[2] == '_')
+      if (ProviderSettings.CodeFirstOptions.GetImplicitCasts() && operation.HasDefaultName && name.Length > 2 && name[2] == '_')
         name = name.Insert(2, "_" + ObjectName(operation.Table));
       return SchemaPrefix(operation.Table) + Quote(name);
     }

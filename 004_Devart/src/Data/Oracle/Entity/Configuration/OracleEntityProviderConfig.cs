@@ -1,0 +1,96 @@
+using Devart.Common.Entity;
+
+namespace Devart.Data.Oracle.Entity.Configuration
+{
+  /// <summary>
+  /// The provider configuration root: one shared instance whose option groups the provider reads.
+  /// </summary>
+  public class OracleEntityProviderConfig : DbEntityProviderConfig
+  {
+    private static readonly OracleEntityProviderConfig instance = new OracleEntityProviderConfig();
+
+    private OracleEntityProviderConfig()
+    {
+      CodeFirstOptions = new OracleEntityProviderCodeFirstConfig();
+      DatabaseScript = new OracleEntityProviderDatabaseScriptConfig();
+      Workarounds = new OracleEntityProviderWorkaroundConfig();
+    }
+
+    public static OracleEntityProviderConfig Instance
+    {
+      get { return instance; }
+    }
+
+    public OracleEntityProviderCodeFirstConfig CodeFirstOptions { get; private set; }
+
+    public OracleEntityProviderDatabaseScriptConfig DatabaseScript { get; private set; }
+
+    public OracleEntityProviderWorkaroundConfig Workarounds { get; private set; }
+  }
+
+  /// <summary>
+  /// The per-object settings of database scripts and migrations.
+  /// </summary>
+  public class OracleEntityProviderDatabaseScriptConfig : DbEntityProviderConfig
+  {
+    internal OracleEntityProviderDatabaseScriptConfig()
+    {
+      Schema = new OracleEntityProviderSchemaConfig();
+      Table = new OracleEntityProviderTableConfig();
+      Column = new OracleEntityProviderColumnConfig();
+      PrimaryKey = new OracleEntityProviderPrimaryKeyConfig();
+      ForeignKey = new OracleEntityProviderForeignKeyConfig();
+      Index = new OracleEntityProviderIndexConfig();
+    }
+
+    public OracleEntityProviderSchemaConfig Schema { get; private set; }
+    public OracleEntityProviderTableConfig Table { get; private set; }
+    public OracleEntityProviderColumnConfig Column { get; private set; }
+    public OracleEntityProviderPrimaryKeyConfig PrimaryKey { get; private set; }
+    public OracleEntityProviderForeignKeyConfig ForeignKey { get; private set; }
+    public OracleEntityProviderIndexConfig Index { get; private set; }
+  }
+
+  /// <summary>
+  /// Settings of the tables that scripts and migrations create.
+  /// </summary>
+  public class OracleEntityProviderTableConfig : DbEntityProviderConfig
+  {
+    internal OracleEntityProviderTableConfig()
+    {
+    }
+
+    /// <summary>
+    /// The tablespace of new tables; null leaves it to the server.
+    /// </summary>
+    public string Tablespace
+    {
+      get { return ProviderSettings.GetInstance().GetTableSettings().GetTablespace(); }
+      set { ProviderSettings.GetInstance().GetTableSettings().SetTablespace(value); }
+    }
+  }
+
+  /// <summary>
+  /// Settings of foreign key constraints in scripts and migrations.
+  /// </summary>
+  public class OracleEntityProviderForeignKeyConfig : DbEntityProviderConfig
+  {
+    internal OracleEntityProviderForeignKeyConfig()
+    {
+    }
+
+    /// <summary>
+    /// Whether foreign key constraints are written at all.
+    /// </summary>
+    public bool Enabled
+    {
+      get { return ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys(); }
+      set { ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys(value); }
+    }
+
+    /// <summary>
+    /// The tablespace of the indexes on foreign key columns.
+    /// </summary>
+    public string IndexTablespace { get; set; }
+  }
+}
