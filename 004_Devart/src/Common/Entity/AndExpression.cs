@@ -1,7 +1,7 @@
 namespace Devart.Common.Entity
 {
   /// <summary>
-  /// Logical AND of two operands, dispatched to VisitAnd on each visitor kind.
+  /// Logical AND of two operands, dispatched to Visit(AndExpression) on each visitor kind.
   /// </summary>
   internal class AndExpression : BinaryExpression
   {
@@ -12,12 +12,12 @@ namespace Devart.Common.Entity
 
     public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitAnd(this);
+      visitor.Visit(this);
     }
 
     public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitAnd(this);
+      return visitor.Visit(this);
     }
 
     /// <summary>

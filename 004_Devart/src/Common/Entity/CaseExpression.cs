@@ -62,17 +62,17 @@ namespace Devart.Common.Entity
 
     public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitCase(this);
+      visitor.Visit(this);
     }
 
     public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitCase(this);
+      return visitor.Visit(this);
     }
 
-    public override ExpressionNode AcceptRewriter(DbExpressionVisitor2 visitor)
+    public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
     {
-      return visitor.VisitCase(this);
+      return visitor.Visit(this);
     }
   }
 }

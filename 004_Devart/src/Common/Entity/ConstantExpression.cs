@@ -48,12 +48,12 @@ namespace Devart.Common.Entity
 
 		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitScan(this);
+			visitor.Visit(this);
 		}
 
 		public override T Accept<T>(ExpressionVisitor<T> visitor)
 		{
-			return visitor.VisitScan(this);
+			return visitor.Visit(this);
 		}
 
 		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)

@@ -28,12 +28,12 @@ namespace Devart.Common.Entity
 
     public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitCrossJoin(this);
+      visitor.Visit(this);
     }
 
     public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitCrossJoin(this);
+      return visitor.Visit(this);
     }
 
     public override ExpressionNode Accept(DbExpressionVisitor2 visitor)

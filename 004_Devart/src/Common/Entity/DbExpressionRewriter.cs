@@ -31,7 +31,7 @@ namespace Devart.Common.Entity
             return expression;
         }
 
-        public override ExpressionNode RewriteArithmetic(ArithmeticExpression expression)
+        public override ExpressionNode Visit(ArithmeticExpression expression)
         {
             return this.VisitArithmeticArguments(expression);
         }
@@ -100,7 +100,7 @@ namespace Devart.Common.Entity
             return this.VisitBinary(expression);
         }
 
-        public override ExpressionNode RewriteUnknown(ExpressionNode expression)
+        public override ExpressionNode Visit(ExpressionNode expression)
         {
             this.CheckArgument(expression, "expression");
             // Any node type without an override ends here and stops the rewrite.
@@ -226,7 +226,7 @@ namespace Devart.Common.Entity
             return expression;
         }
 
-        public override ExpressionNode RewriteProject(ProjectExpression expression)
+        public override ExpressionNode Visit(ProjectExpression expression)
         {
             this.CheckArgument(expression, "expression");
             expression.SetInput(this.VisitBinding(expression.GetInput()));
@@ -234,7 +234,7 @@ namespace Devart.Common.Entity
             return expression;
         }
 
-        public override ExpressionNode RewriteProperty(PropertyExpression expression)
+        public override ExpressionNode Visit(PropertyExpression expression)
         {
             this.CheckArgument(expression, "expression");
             if (expression.Instance != null)

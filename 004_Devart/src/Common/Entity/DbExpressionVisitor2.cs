@@ -11,7 +11,7 @@ namespace Devart.Common.Entity
 	{
 		public abstract ExpressionNode Visit(AndExpression expression);
 
-		public abstract ExpressionNode RewriteArithmetic(ArithmeticExpression expression);
+		public abstract ExpressionNode Visit(ArithmeticExpression expression);
 
 		public abstract ExpressionNode Visit(EqualityExpression expression);
 
@@ -32,7 +32,7 @@ namespace Devart.Common.Entity
 		/// <summary>
 		/// Fallback for node types that have no dedicated Visit method.
 		/// </summary>
-		public abstract ExpressionNode RewriteUnknown(ExpressionNode expression);
+		public abstract ExpressionNode Visit(ExpressionNode expression);
 
 		public abstract ExpressionNode Visit(FunctionExpression expression);
 
@@ -67,6 +67,40 @@ namespace Devart.Common.Entity
 		public abstract ExpressionNode Visit(VariableReferenceExpression expression);
 
 		public abstract ExpressionNode Visit(RawSqlExpression expression);
+
+		public abstract ExpressionNode Visit(BinaryExpression2 expression);
+
+		public abstract ExpressionNode Visit(BindingExpression expression);
+
+		public abstract ExpressionNode Visit(BoundedExpression expression);
+
+		public abstract ExpressionNode Visit(CaseExpression expression);
+
+		public abstract ExpressionNode Visit(CastExpression2 expression);
+
+		public abstract ExpressionNode Visit(CollectionExpression expression);
+
+		public abstract ExpressionNode Visit(FilterExpression expression);
+
+		public abstract ExpressionNode Visit(GroupByExpression expression);
+
+		public abstract ExpressionNode Visit(LikeExpression expression);
+
+		public abstract ExpressionNode Visit(LimitExpression expression);
+
+		public abstract ExpressionNode Visit(ParameterReferenceExpression expression);
+
+		public abstract ExpressionNode Visit(ProjectExpression expression);
+
+		public abstract ExpressionNode Visit(PropertyExpression expression);
+
+		public abstract ExpressionNode Visit(ScanExpression expression);
+
+		public abstract ExpressionNode Visit(SkipExpression expression);
+
+		public abstract ExpressionNode Visit(SkipTakeExpression expression);
+
+		public abstract ExpressionNode Visit(SortExpression expression);
 
 		protected DbExpressionVisitor2()
 		{ }

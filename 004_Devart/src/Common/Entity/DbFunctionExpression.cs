@@ -106,10 +106,10 @@ namespace Devart.Common.Entity
     /// Visitors and rewriters see this node as a plain FunctionExpression, so no separate visit
     /// method is needed for stored function calls.
     /// </summary>
-    public override void a(VoidExpressionVisitor visitor) { visitor.VisitFunction((FunctionExpression)this); }
+    public override void Accept(VoidExpressionVisitor visitor) { visitor.Visit((FunctionExpression)this); }
 
-    public override T a<T>(ExpressionVisitor<T> visitor) { return visitor.VisitFunction((FunctionExpression)this); }
+    public override T Accept<T>(ExpressionVisitor<T> visitor) { return visitor.Visit((FunctionExpression)this); }
 
-    public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor) { return visitor.b((FunctionExpression)this); }
+    public override ExpressionNode Accept(DbExpressionVisitor2 visitor) { return visitor.Visit((FunctionExpression)this); }
   }
 }

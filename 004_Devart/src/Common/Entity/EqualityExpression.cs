@@ -24,12 +24,12 @@ namespace Devart.Common.Entity
 
 		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitConstant(this);
+			visitor.Visit(this);
 		}
 
 		public override T Accept<T>(ExpressionVisitor<T> visitor)
 		{
-			return visitor.VisitConstant(this);
+			return visitor.Visit(this);
 		}
 
 		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)

@@ -20,7 +20,7 @@ namespace Devart.Common.Entity
       {
       }
 
-      public override TypedExpression VisitAnd(AndExpression expression)
+      public override TypedExpression Visit(AndExpression expression)
       {
         return this.EmptyResult();
       }
@@ -28,12 +28,12 @@ namespace Devart.Common.Entity
       /// <summary>
       /// Only the left input is followed; the right side is assumed to share its type.
       /// </summary>
-      public override TypedExpression VisitBinaryExpression2(BinaryExpression2 expression)
+      public override TypedExpression Visit(BinaryExpression2 expression)
       {
         return expression.Left().Expression.Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitColumn(ArithmeticExpression expression)
+      public override TypedExpression Visit(ArithmeticExpression expression)
       {
         if (expression.GetArguments().Count > 0)
           return expression.GetArguments()[0].Accept<TypedExpression>(this);
@@ -44,7 +44,7 @@ namespace Devart.Common.Entity
       /// A non-null else branch is preferred; otherwise the first then branch that is typed and not
       /// NULL is used, since NULL carries no usable type.
       /// </summary>
-      public override TypedExpression VisitCaseExpression(CaseExpression expression)
+      public override TypedExpression Visit(CaseExpression expression)
       {
         if (expression.ElseExpression() != null && !expression.ElseExpression().IsKind(DbExpressionKind.Null) && expression.ElseExpression() is TypedExpression)
           return (TypedExpression) expression.ElseExpression();
@@ -56,47 +56,47 @@ namespace Devart.Common.Entity
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitCastExpression2(CastExpression2 expression)
+      public override TypedExpression Visit(CastExpression2 expression)
       {
         return expression;
       }
 
-      public override TypedExpression VisitEqualityExpression(EqualityExpression expression)
+      public override TypedExpression Visit(EqualityExpression expression)
       {
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitConstantExpression(ConstantExpression expression)
+      public override TypedExpression Visit(ConstantExpression expression)
       {
         return expression;
       }
 
-      public override TypedExpression VisitCrossJoinExpression(CrossJoinExpression expression)
+      public override TypedExpression Visit(CrossJoinExpression expression)
       {
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitDerefExpression(DerefExpression expression)
+      public override TypedExpression Visit(DerefExpression expression)
       {
         return expression.GetOperand().Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitDistinctExpression(DistinctExpression expression)
+      public override TypedExpression Visit(DistinctExpression expression)
       {
         return expression.GetOperand().Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitElementExpression(ElementExpression expression)
+      public override TypedExpression Visit(ElementExpression expression)
       {
         return expression.GetOperand().Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitEntityRefExpression(EntityRefExpression expression)
+      public override TypedExpression Visit(EntityRefExpression expression)
       {
         return expression.GetOperand().Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitExceptExpression(ExceptExpression expression)
+      public override TypedExpression Visit(ExceptExpression expression)
       {
         return expression.GetLeft().Accept<TypedExpression>(this);
       }
@@ -104,17 +104,17 @@ namespace Devart.Common.Entity
       /// <summary>
       /// Any node kind without its own handler ends here and throws instead of guessing a type.
       /// </summary>
-      public override TypedExpression VisitName(ExpressionNode expression)
+      public override TypedExpression Visit(ExpressionNode expression)
       {
         throw new NotSupportedException(string.Format("The specified expression is of an unsupported type: '{0}'.", (object) expression.GetType().FullName));
       }
 
-      public override TypedExpression VisitFilterExpression(FilterExpression expression)
+      public override TypedExpression Visit(FilterExpression expression)
       {
         return expression.GetBinding().Expression.Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitFunctionExpression(FunctionExpression expression)
+      public override TypedExpression Visit(FunctionExpression expression)
       {
         return expression;
       }
@@ -123,7 +123,7 @@ namespace Devart.Common.Entity
       /// A type is found only for exactly one aggregate with one item; any other shape returns
       /// null.
       /// </summary>
-      public override TypedExpression VisitGroupByExpression(GroupByExpression expression)
+      public override TypedExpression Visit(GroupByExpression expression)
       {
         if (expression.Aggregates().Count == 1)
         {
@@ -134,37 +134,37 @@ namespace Devart.Common.Entity
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitIntersectExpression(IntersectExpression expression)
+      public override TypedExpression Visit(IntersectExpression expression)
       {
         return expression.GetLeft().Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitIsEmptyExpression(IsEmptyExpression expression)
+      public override TypedExpression Visit(IsEmptyExpression expression)
       {
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitIsNullExpression(IsNullExpression expression)
+      public override TypedExpression Visit(IsNullExpression expression)
       {
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitKindedUnaryExpression(KindedUnaryExpression expression)
+      public override TypedExpression Visit(KindedUnaryExpression expression)
       {
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitBoundedExpression(BoundedExpression expression)
+      public override TypedExpression Visit(BoundedExpression expression)
       {
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitLikeExpression(LikeExpression expression)
+      public override TypedExpression Visit(LikeExpression expression)
       {
         return expression.Argument().Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitLimitExpression(LimitExpression expression)
+      public override TypedExpression Visit(LimitExpression expression)
       {
         return expression.Argument().Accept<TypedExpression>(this);
       }
@@ -173,14 +173,14 @@ namespace Devart.Common.Entity
       /// Only a constructor with exactly one argument passes its type through; with more arguments
       /// there is no single type.
       /// </summary>
-      public override TypedExpression VisitTypeUsage(NewInstanceExpression expression)
+      public override TypedExpression Visit(NewInstanceExpression expression)
       {
         if (expression.GetArguments().Count == 1)
           return expression.GetArguments()[0].Expression.Accept<TypedExpression>(this);
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitNotExpression(NotExpression expression)
+      public override TypedExpression Visit(NotExpression expression)
       {
         return expression.GetOperand().Accept<TypedExpression>(this);
       }
@@ -188,57 +188,57 @@ namespace Devart.Common.Entity
       /// <summary>
       /// A NULL literal is returned as is, unlike in CASE, where NULL branches are skipped.
       /// </summary>
-      public override TypedExpression VisitNullExpression(NullExpression expression)
+      public override TypedExpression Visit(NullExpression expression)
       {
         return expression;
       }
 
-      public override TypedExpression VisitTypedUnaryExpression(TypedUnaryExpression expression)
+      public override TypedExpression Visit(TypedUnaryExpression expression)
       {
         return expression.GetOperand().Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitOrExpression(OrExpression expression)
+      public override TypedExpression Visit(OrExpression expression)
       {
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitParameterReferenceExpression(ParameterReferenceExpression expression)
+      public override TypedExpression Visit(ParameterReferenceExpression expression)
       {
         return expression;
       }
 
-      public override TypedExpression VisitProjectExpression(ProjectExpression expression)
+      public override TypedExpression Visit(ProjectExpression expression)
       {
         return expression.GetProjection().Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitPropertyExpression(PropertyExpression expression)
+      public override TypedExpression Visit(PropertyExpression expression)
       {
         return expression;
       }
 
-      public override TypedExpression VisitBindingExpression(BindingExpression expression)
+      public override TypedExpression Visit(BindingExpression expression)
       {
         return expression.Variable().Expression.Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitRefExpression(RefExpression expression)
+      public override TypedExpression Visit(RefExpression expression)
       {
         return expression.GetOperand().Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitRefKeyExpression(RefKeyExpression expression)
+      public override TypedExpression Visit(RefKeyExpression expression)
       {
         return expression.GetOperand().Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitCastExpression(CastExpression expression)
+      public override TypedExpression Visit(CastExpression expression)
       {
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitScanExpression(ScanExpression expression)
+      public override TypedExpression Visit(ScanExpression expression)
       {
         // A scan has a type only when it exposes exactly one column; zero or several columns give
         // null.
@@ -247,17 +247,17 @@ namespace Devart.Common.Entity
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitSkipExpression(SkipExpression expression)
+      public override TypedExpression Visit(SkipExpression expression)
       {
         return expression.Source().Expression.Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitSortExpression(SortExpression expression)
+      public override TypedExpression Visit(SortExpression expression)
       {
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitDerefExpression2(DerefExpression2 expression)
+      public override TypedExpression Visit(DerefExpression2 expression)
       {
         return expression.GetOperand().Accept<TypedExpression>(this);
       }
@@ -265,27 +265,27 @@ namespace Devart.Common.Entity
       /// <summary>
       /// Set operations take the type of their left input.
       /// </summary>
-      public override TypedExpression VisitUnionAllExpression(UnionAllExpression expression)
+      public override TypedExpression Visit(UnionAllExpression expression)
       {
         return expression.GetLeft().Accept<TypedExpression>(this);
       }
 
-      public override TypedExpression VisitVariableReferenceExpression(VariableReferenceExpression expression)
+      public override TypedExpression Visit(VariableReferenceExpression expression)
       {
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitRawSqlExpression(RawSqlExpression expression)
+      public override TypedExpression Visit(RawSqlExpression expression)
       {
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitCollectionExpression(CollectionExpression expression)
+      public override TypedExpression Visit(CollectionExpression expression)
       {
         return this.EmptyResult();
       }
 
-      public override TypedExpression VisitSkipTakeExpression(SkipTakeExpression expression)
+      public override TypedExpression Visit(SkipTakeExpression expression)
       {
         return expression.Source().Accept<TypedExpression>(this);
       }

@@ -16,12 +16,12 @@ namespace Devart.Common.Entity
 		{
 		}
 
-		public override void VisitAnd(AndExpression expression)
+		public override void Visit(AndExpression expression)
 		{
 			this.VisitBinary(expression);
 		}
 
-		public override void VisitJoin(BinaryExpression2 expression)
+		public override void Visit(BinaryExpression2 expression)
 		{
 			this.Trace(expression, "expression");
 			// The left binding stays open while the right side is visited, so the right side can
@@ -34,12 +34,12 @@ namespace Devart.Common.Entity
 			this.EndBinding(expression.Left());
 		}
 
-		public override void VisitColumn(ArithmeticExpression expression)
+		public override void Visit(ArithmeticExpression expression)
 		{
 			this.VisitArithmetic(expression);
 		}
 
-		public override void VisitCase(CaseExpression expression)
+		public override void Visit(CaseExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitExpressionList(expression.WhenExpressions());
@@ -47,23 +47,23 @@ namespace Devart.Common.Entity
 			this.VisitExpression(expression.ElseExpression());
 		}
 
-		public override void VisitConversion(CastExpression2 expression)
+		public override void Visit(CastExpression2 expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitExpression(expression.GetOperand());
 		}
 
-		public override void VisitConstant(EqualityExpression expression)
+		public override void Visit(EqualityExpression expression)
 		{
 			this.VisitBinary(expression);
 		}
 
-		public override void VisitScan(ConstantExpression expression)
+		public override void Visit(ConstantExpression expression)
 		{
 			this.Trace(expression, "expression");
 		}
 
-		public override void VisitCrossJoin(CrossJoinExpression expression)
+		public override void Visit(CrossJoinExpression expression)
 		{
 			this.Trace(expression, "expression");
 			// All inputs are opened before any is closed, since a cross join's inputs share one
@@ -78,27 +78,27 @@ namespace Devart.Common.Entity
 			}
 		}
 
-		public override void VisitDeref(DerefExpression expression)
+		public override void Visit(DerefExpression expression)
 		{
 			this.VisitUnary(expression);
 		}
 
-		public override void VisitDistinct(DistinctExpression expression)
+		public override void Visit(DistinctExpression expression)
 		{
 			this.VisitUnary(expression);
 		}
 
-		public override void VisitElement(ElementExpression expression)
+		public override void Visit(ElementExpression expression)
 		{
 			this.VisitUnary(expression);
 		}
 
-		public override void VisitEntityRef(EntityRefExpression expression)
+		public override void Visit(EntityRefExpression expression)
 		{
 			this.VisitUnary(expression);
 		}
 
-		public override void VisitExcept(ExceptExpression expression)
+		public override void Visit(ExceptExpression expression)
 		{
 			this.VisitBinary(expression);
 		}
@@ -107,13 +107,13 @@ namespace Devart.Common.Entity
 		/// Fallback for node types without a specific visit; such nodes make the walk fail instead
 		/// of being skipped.
 		/// </summary>
-		public override void VisitName(ExpressionNode expression)
+		public override void Visit(ExpressionNode expression)
 		{
 			this.Trace(expression, "expression");
 			throw new NotSupportedException(string.Format("The specified expression is of an unsupported type: {0}.", expression.GetType().FullName));
 		}
 
-		public override void VisitFilter(FilterExpression expression)
+		public override void Visit(FilterExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitBinding(expression.GetBinding());
@@ -121,13 +121,13 @@ namespace Devart.Common.Entity
 			this.EndBinding(expression.GetBinding());
 		}
 
-		public override void VisitFunction(FunctionExpression expression)
+		public override void Visit(FunctionExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitExpressionList(expression.Arguments());
 		}
 
-		public override void VisitGroupBy(GroupByExpression expression)
+		public override void Visit(GroupByExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitGroupBinding(expression.Input());
@@ -139,27 +139,27 @@ namespace Devart.Common.Entity
 			this.EndGroupBinding(expression.Input());
 		}
 
-		public override void VisitIntersect(IntersectExpression expression)
+		public override void Visit(IntersectExpression expression)
 		{
 			this.VisitBinary(expression);
 		}
 
-		public override void VisitIsEmpty(IsEmptyExpression expression)
+		public override void Visit(IsEmptyExpression expression)
 		{
 			this.VisitUnary(expression);
 		}
 
-		public override void VisitIsNull(IsNullExpression expression)
+		public override void Visit(IsNullExpression expression)
 		{
 			this.VisitUnary(expression);
 		}
 
-		public override void VisitKindedUnary(KindedUnaryExpression expression)
+		public override void Visit(KindedUnaryExpression expression)
 		{
 			this.VisitUnary(expression);
 		}
 
-		public override void VisitBounded(BoundedExpression expression)
+		public override void Visit(BoundedExpression expression)
 		{
 			this.Trace(expression, "expression");
 			// Both bindings must be open before the input is visited, since the input may refer to
@@ -171,7 +171,7 @@ namespace Devart.Common.Entity
 			this.EndBinding(expression.Upper());
 		}
 
-		public override void VisitLike(LikeExpression expression)
+		public override void Visit(LikeExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitExpression(expression.Argument());
@@ -180,45 +180,45 @@ namespace Devart.Common.Entity
 			this.VisitExpression(expression.Escape());
 		}
 
-		public override void VisitLimit(LimitExpression expression)
+		public override void Visit(LimitExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitExpression(expression.Argument());
 			this.VisitExpression(expression.Count());
 		}
 
-		public override void VisitTypeUsage(NewInstanceExpression expression)
+		public override void Visit(NewInstanceExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitBindingList(expression.GetArguments());
 		}
 
-		public override void VisitNot(NotExpression expression)
+		public override void Visit(NotExpression expression)
 		{
 			this.VisitUnary(expression);
 		}
 
-		public override void VisitOracleFormatter(NullExpression expression)
+		public override void Visit(NullExpression expression)
 		{
 			this.Trace(expression, "expression");
 		}
 
-		public override void VisitTypedUnary(TypedUnaryExpression expression)
+		public override void Visit(TypedUnaryExpression expression)
 		{
 			this.VisitUnary(expression);
 		}
 
-		public override void VisitLiteral(OrExpression expression)
+		public override void Visit(OrExpression expression)
 		{
 			this.VisitBinary(expression);
 		}
 
-		public override void VisitParameterReference(ParameterReferenceExpression expression)
+		public override void Visit(ParameterReferenceExpression expression)
 		{
 			this.Trace(expression, "expression");
 		}
 
-		public override void VisitProject(ProjectExpression expression)
+		public override void Visit(ProjectExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitBinding(expression.GetInput());
@@ -226,7 +226,7 @@ namespace Devart.Common.Entity
 			this.EndBinding(expression.GetInput());
 		}
 
-		public override void VisitProperty(PropertyExpression expression)
+		public override void Visit(PropertyExpression expression)
 		{
 			this.Trace(expression, "expression");
 			// A property may have no instance; only a present one is walked.
@@ -236,7 +236,7 @@ namespace Devart.Common.Entity
 			}
 		}
 
-		public override void VisitBindingExpression(BindingExpression expression)
+		public override void Visit(BindingExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitBinding(expression.Variable());
@@ -244,28 +244,28 @@ namespace Devart.Common.Entity
 			this.EndBinding(expression.Variable());
 		}
 
-		public override void VisitRef(RefExpression expression)
+		public override void Visit(RefExpression expression)
 		{
 			this.VisitUnary(expression);
 		}
 
-		public override void VisitRefKey(RefKeyExpression expression)
+		public override void Visit(RefKeyExpression expression)
 		{
 			this.VisitUnary(expression);
 		}
 
-		public override void VisitCast(CastExpression expression)
+		public override void Visit(CastExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitExpression(expression.GetOperand());
 		}
 
-		public override void VisitConstant(ScanExpression expression)
+		public override void Visit(ScanExpression expression)
 		{
 			this.Trace(expression, "expression");
 		}
 
-		public override void VisitSkip(SkipExpression expression)
+		public override void Visit(SkipExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitBinding(expression.Source());
@@ -278,7 +278,7 @@ namespace Devart.Common.Entity
 			this.VisitExpression(expression.Count());
 		}
 
-		public override void VisitSort(SortExpression expression)
+		public override void Visit(SortExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitBinding(expression.Source());
@@ -289,17 +289,17 @@ namespace Devart.Common.Entity
 			this.EndBinding(expression.Source());
 		}
 
-		public override void VisitOrderBy(DerefExpression2 expression)
+		public override void Visit(DerefExpression2 expression)
 		{
 			this.VisitUnary(expression);
 		}
 
-		public override void VisitParameter(UnionAllExpression expression)
+		public override void Visit(UnionAllExpression expression)
 		{
 			this.VisitBinary(expression);
 		}
 
-		public override void VisitSet(VariableReferenceExpression expression)
+		public override void Visit(VariableReferenceExpression expression)
 		{
 			this.Trace(expression, "expression");
 		}
@@ -393,12 +393,12 @@ namespace Devart.Common.Entity
 			this.VisitExpression(expression.GetOperand());
 		}
 
-		public override void VisitRawSql(RawSqlExpression expression)
+		public override void Visit(RawSqlExpression expression)
 		{
 			this.Trace(expression, "expression");
 		}
 
-		public override void VisitCollection(CollectionExpression expression)
+		public override void Visit(CollectionExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitExpression(expression.GetExpression());
@@ -406,7 +406,7 @@ namespace Devart.Common.Entity
 			this.VisitExpressionList(expression.GetArguments().OfType<ExpressionNode>().ToList<ExpressionNode>());
 		}
 
-		public override void VisitSkipTake(SkipTakeExpression expression)
+		public override void Visit(SkipTakeExpression expression)
 		{
 			this.Trace(expression, "expression");
 			this.VisitExpression((ExpressionNode)expression.Source());

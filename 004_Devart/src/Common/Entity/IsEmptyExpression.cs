@@ -12,12 +12,12 @@ namespace Devart.Common.Entity
 
     public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitIsEmpty(this);
+      visitor.Visit(this);
     }
 
     public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitIsEmpty(this);
+      return visitor.Visit(this);
     }
 
     /// <summary>

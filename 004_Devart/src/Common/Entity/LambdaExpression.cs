@@ -48,17 +48,17 @@ namespace Devart.Common.Entity
     /// </summary>
     public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitUnknown(this);
+      visitor.Visit(this);
     }
 
     public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitUnknown(this);
+      return visitor.Visit(this);
     }
 
-    public override ExpressionNode AcceptRewriter(DbExpressionVisitor2 visitor)
+    public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
     {
-      return visitor.VisitLambda(this);
+      return visitor.Visit(this);
     }
   }
 }

@@ -55,19 +55,19 @@ namespace Devart.Common.Entity
     /// The visitor hooks all dispatch to VisitLike, so every visitor handles this node as a LIKE
     /// predicate.
     /// </summary>
-    public override void Accept10(VoidExpressionVisitor visitor)
+    public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitLike(this);
+      visitor.Visit(this);
     }
 
-    public override T Accept9<T>(ExpressionVisitor<T> visitor)
+    public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitLike(this);
+      return visitor.Visit(this);
     }
 
-    public override ExpressionNode Accept8(DbExpressionVisitor2 converter)
+    public override ExpressionNode Accept(DbExpressionVisitor2 converter)
     {
-      return converter.VisitLike(this);
+      return converter.Visit(this);
     }
   }
 
@@ -182,19 +182,19 @@ namespace Devart.Common.Entity
       get { return this; }
     }
 
-    public override void Accept4(VoidExpressionVisitor visitor)
+    public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitFunction(this);
+      visitor.Visit(this);
     }
 
-    public override T Accept3<T>(ExpressionVisitor<T> visitor)
+    public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitFunction(this);
+      return visitor.Visit(this);
     }
 
-    public override ExpressionNode Accept2(DbExpressionVisitor2 converter)
+    public override ExpressionNode Accept(DbExpressionVisitor2 converter)
     {
-      return converter.VisitFunction(this);
+      return converter.Visit(this);
     }
   }
 
@@ -222,17 +222,17 @@ namespace Devart.Common.Entity
 
     public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitSkipTake(this);
+      visitor.Visit(this);
     }
 
     public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitSkipTake(this);
+      return visitor.Visit(this);
     }
 
-    public override ExpressionNode Accept11(DbExpressionVisitor2 converter)
+    public override ExpressionNode Accept(DbExpressionVisitor2 converter)
     {
-      return converter.VisitSkipTake(this);
+      return converter.Visit(this);
     }
   }
 
@@ -268,14 +268,14 @@ namespace Devart.Common.Entity
       return this.Columns.OfType<PropertyExpression>();
     }
 
-    public override void Accept6(VoidExpressionVisitor visitor)
+    public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitTable(this);
+      visitor.Visit(this);
     }
 
-    public override T Accept5<T>(ExpressionVisitor<T> visitor)
+    public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitTable(this);
+      return visitor.Visit(this);
     }
   }
 }

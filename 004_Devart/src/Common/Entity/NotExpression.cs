@@ -12,12 +12,12 @@ namespace Devart.Common.Entity
 
     public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitNot(this);
+      visitor.Visit(this);
     }
 
     public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitNot(this);
+      return visitor.Visit(this);
     }
 
     /// <summary>

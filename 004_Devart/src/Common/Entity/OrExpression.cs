@@ -11,12 +11,12 @@ namespace Devart.Common.Entity
 
 		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitLiteral(this);
+			visitor.Visit(this);
 		}
 
 		public override T Accept<T>(ExpressionVisitor<T> visitor)
 		{
-			return visitor.VisitLiteral(this);
+			return visitor.Visit(this);
 		}
 
 		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)

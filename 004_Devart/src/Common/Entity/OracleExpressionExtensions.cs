@@ -184,7 +184,7 @@ namespace Devart.Common.Entity
 			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -355,7 +355,7 @@ namespace Devart.Common.Entity
 			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -427,7 +427,7 @@ namespace Devart.Common.Entity
 			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -488,7 +488,7 @@ namespace Devart.Common.Entity
 			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -617,7 +617,7 @@ namespace Devart.Common.Entity
 			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}

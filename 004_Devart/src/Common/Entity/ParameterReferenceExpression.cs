@@ -46,10 +46,10 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Each visitor entry point dispatches to the overload taking this node type.
     /// </summary>
-    public override void a(VoidExpressionVisitor visitor) { visitor.c(this); }
+    public override void Accept(VoidExpressionVisitor visitor) { visitor.Visit(this); }
 
-    public override T a<T>(ExpressionVisitor<T> visitor) { return visitor.d(this); }
+    public override T Accept<T>(ExpressionVisitor<T> visitor) { return visitor.Visit(this); }
 
-    public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor) { return visitor.b(this); }
+    public override ExpressionNode Accept(DbExpressionVisitor2 visitor) { return visitor.Visit(this); }
   }
 }

@@ -88,10 +88,10 @@ namespace Devart.Common.Entity
       return column;
     }
 
-    public override void Accept6(VoidExpressionVisitor visitor) { visitor.c(this); }
+    public override void Accept(VoidExpressionVisitor visitor) { visitor.Visit(this); }
 
-    public override T Accept5<T>(ExpressionVisitor<T> visitor) { return visitor.d(this); }
+    public override T Accept<T>(ExpressionVisitor<T> visitor) { return visitor.Visit(this); }
 
-    public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor) { return visitor.b(this); }
+    public override ExpressionNode Accept(DbExpressionVisitor2 visitor) { return visitor.Visit(this); }
   }
 }

@@ -1175,7 +1175,7 @@ namespace Devart.Common.Entity
 			return builder;
 		}
 
-		public override SqlFragment VisitExpression(ExpressionNode expression)
+		public override SqlFragment Visit(ExpressionNode expression)
 		{
 			throw new NotSupportedException(string.Format("The specified expression is of an unsupported type: '{0}'.", expression.GetType().FullName));
 		}

@@ -88,14 +88,14 @@ namespace Devart.Common.Entity
       this.parameterMap[propertyName] = (DbParameter) this.GetParameterList()[this.GetParameterList().Count - 1];
     }
 
-    public override void VisitAnd2(AndExpression expression)
+    public override void Visit(AndExpression expression)
     {
       // Nested ANDs and equalities are left unwrapped, because AND is associative and = binds
       // tighter; every other operand gets parentheses.
       this.WriteBinary(expression.GetLeft(), !expression.GetLeft().IsAnyKind(new DbExpressionKind[] { DbExpressionKind.And, DbExpressionKind.Equals }), " AND ", expression.GetRight(), !expression.GetRight().IsAnyKind(new DbExpressionKind[] { DbExpressionKind.And, DbExpressionKind.Equals }));
     }
 
-    public override void VisitComparison(EqualityExpression expression)
+    public override void Visit(EqualityExpression expression)
     {
       string op = string.Empty;
       switch (expression.ExpressionKind)
@@ -127,7 +127,7 @@ namespace Devart.Common.Entity
       this.MapParameter(expression.GetLeft(), expression.GetRight());
     }
 
-    public override void VisitLike(LikeExpression like)
+    public override void Visit(LikeExpression like)
     {
       like.Argument().Accept((VoidExpressionVisitor) this);
       if (like.IsNegated())
@@ -154,7 +154,7 @@ namespace Devart.Common.Entity
       like.Escape().Accept((VoidExpressionVisitor) this);
     }
 
-    public override void VisitParameterReference(ConstantExpression constant)
+    public override void Visit(ConstantExpression constant)
     {
       // When values are inlined, the constant is written as a literal and no parameter is added,
       // which MapParameter depends on.
@@ -171,13 +171,13 @@ namespace Devart.Common.Entity
       }
     }
 
-    public override void VisitIsNull2(IsNullExpression expression)
+    public override void Visit(IsNullExpression expression)
     {
       expression.GetOperand().Accept((VoidExpressionVisitor) this);
       this.sqlBuilder.Append(" IS NULL");
     }
 
-    public override void VisitCase(NewInstanceExpression expression)
+    public override void Visit(NewInstanceExpression expression)
     {
       string separator = ProviderSettings.GetSyntax().ListSeparator();
       bool flag = true;
@@ -192,7 +192,7 @@ namespace Devart.Common.Entity
       }
     }
 
-    public override void VisitNot2(NotExpression expression)
+    public override void Visit(NotExpression expression)
     {
       this.sqlBuilder.Append(ProviderSettings.GetSyntax().SpaceAfterNot() ? "NOT (" : "NOT(");
       // The NotExpression itself is passed to Accept, not its operand.
@@ -200,12 +200,12 @@ namespace Devart.Common.Entity
       this.sqlBuilder.Append(")");
     }
 
-    public override void VisitNull(NullExpression expression)
+    public override void Visit(NullExpression expression)
     {
       this.sqlBuilder.Append("NULL");
     }
 
-    public override void VisitOr(OrExpression expression)
+    public override void Visit(OrExpression expression)
     {
       // Same grouping rule as AND: nested ORs and equalities are left bare, everything else is
       // parenthesised.
@@ -228,13 +228,13 @@ namespace Devart.Common.Entity
       this.sqlBuilder.Append(')');
     }
 
-    public override void VisitLiteral(RawSqlExpression expression)
+    public override void Visit(RawSqlExpression expression)
     {
       // Raw SQL is appended exactly as given, with no quoting or escaping.
       this.sqlBuilder.Append(expression.Sql());
     }
 
-    public override void VisitIn(CollectionExpression expression)
+    public override void Visit(CollectionExpression expression)
     {
       expression.GetExpression().Accept((VoidExpressionVisitor) this);
       // An empty argument list writes "x IN ()".
@@ -251,7 +251,7 @@ namespace Devart.Common.Entity
       this.sqlBuilder.Append(")");
     }
 
-    public override void VisitFunction2(FunctionExpression function)
+    public override void Visit(FunctionExpression function)
     {
       this.sqlBuilder.Append(function.Name());
       this.sqlBuilder.Append('(');
@@ -267,7 +267,7 @@ namespace Devart.Common.Entity
       this.sqlBuilder.Append(')');
     }
 
-    public override void VisitProperty(PropertyExpression property)
+    public override void Visit(PropertyExpression property)
     {
       // The alias is compared with the quoted name, so when the two are equal no "AS" is written.
       string identifierName = this.identifierFormatter.QuoteIdentifier(property.PropertyName);

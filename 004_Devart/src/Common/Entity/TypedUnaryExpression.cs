@@ -1,7 +1,7 @@
 namespace Devart.Common.Entity
 {
   /// <summary>
-  /// Unary node with a caller-given kind, dispatched to VisitTypedUnary.
+  /// Unary node with a caller-given kind, dispatched to Visit(TypedUnaryExpression).
   /// </summary>
   internal class TypedUnaryExpression : UnaryExpression
   {
@@ -12,12 +12,12 @@ namespace Devart.Common.Entity
 
     public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitTypedUnary(this);
+      visitor.Visit(this);
     }
 
     public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitTypedUnary(this);
+      return visitor.Visit(this);
     }
 
     /// <summary>

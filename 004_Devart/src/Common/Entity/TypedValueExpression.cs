@@ -53,12 +53,12 @@ namespace Devart.Common.Entity
 
 		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitName(this);
+			visitor.Visit(this);
 		}
 
 		public override T Accept<T>(ExpressionVisitor<T> visitor)
 		{
-			return visitor.VisitName(this);
+			return visitor.Visit(this);
 		}
 	}
 }

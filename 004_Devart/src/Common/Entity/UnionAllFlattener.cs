@@ -52,10 +52,10 @@ namespace Devart.Common.Entity
 				this.VisitExpression(tree.GetExpression());
 			}
 
-			public override void VisitParameter(UnionAllExpression expression)
+			public override void Visit(UnionAllExpression expression)
 			{
 				// Children are visited first, so nested UNION ALLs are handled before this one.
-				base.VisitParameter(expression);
+				base.Visit(expression);
 				this.rowConstructor = expression.GetRowConstructor();
 				if (this.rowConstructor == null)
 				{
@@ -137,9 +137,9 @@ namespace Devart.Common.Entity
 				}
 			}
 
-			public override void VisitProperty(PropertyExpression property)
+			public override void Visit(PropertyExpression property)
 			{
-				base.VisitProperty(property);
+				base.Visit(property);
 				if (this.unionAllBindings.Count == 0)
 				{
 					return;

@@ -25,12 +25,12 @@ namespace Devart.Common.Entity
 
 		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitSet(this);
+			visitor.Visit(this);
 		}
 
 		public override T Accept<T>(ExpressionVisitor<T> visitor)
 		{
-			return visitor.VisitSet(this);
+			return visitor.Visit(this);
 		}
 
 		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)

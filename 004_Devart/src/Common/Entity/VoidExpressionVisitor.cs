@@ -8,70 +8,110 @@ namespace Devart.Common.Entity
   /// </summary>
   internal abstract class VoidExpressionVisitor
   {
-    public abstract void VisitAnd(AndExpression expression);
+    public abstract void Visit(AndExpression expression);
 
     /// <summary>
-    /// Method names do not always match the parameter type; dispatch goes by the type, so keep each
-    /// node's Accept call paired with the method that takes that type.
+    /// One Visit overload per node type; each node's Accept calls the overload for its own type.
     /// </summary>
-    public abstract void VisitColumn(ArithmeticExpression expression);
+    public abstract void Visit(ArithmeticExpression expression);
 
-    public abstract void VisitConstant(EqualityExpression expression);
+    public abstract void Visit(EqualityExpression expression);
 
-    public abstract void VisitScan(ConstantExpression expression);
+    public abstract void Visit(ConstantExpression expression);
 
-    public abstract void VisitCrossJoin(CrossJoinExpression expression);
+    public abstract void Visit(CrossJoinExpression expression);
 
-    public abstract void VisitDeref(DerefExpression expression);
+    public abstract void Visit(DerefExpression expression);
 
-    public abstract void VisitDistinct(DistinctExpression expression);
+    public abstract void Visit(DistinctExpression expression);
 
-    public abstract void VisitElement(ElementExpression expression);
+    public abstract void Visit(ElementExpression expression);
 
-    public abstract void VisitEntityRef(EntityRefExpression expression);
+    public abstract void Visit(EntityRefExpression expression);
 
-    public abstract void VisitExcept(ExceptExpression expression);
+    public abstract void Visit(ExceptExpression expression);
 
-    public abstract void VisitName(ExpressionNode expression);
 
-    public abstract void VisitFunction(FunctionExpression expression);
+    public abstract void Visit(FunctionExpression expression);
 
-    public abstract void VisitIntersect(IntersectExpression expression);
+    public abstract void Visit(IntersectExpression expression);
 
-    public abstract void VisitIsEmpty(IsEmptyExpression expression);
+    public abstract void Visit(IsEmptyExpression expression);
 
-    public abstract void VisitIsNull(IsNullExpression expression);
+    public abstract void Visit(IsNullExpression expression);
 
-    public abstract void VisitKindedUnary(KindedUnaryExpression expression);
+    public abstract void Visit(KindedUnaryExpression expression);
 
-    public abstract void VisitTypeUsage(NewInstanceExpression expression);
+    public abstract void Visit(NewInstanceExpression expression);
 
-    public abstract void VisitNot(NotExpression expression);
+    public abstract void Visit(NotExpression expression);
 
-    public abstract void VisitOracleFormatter(NullExpression expression);
+    public abstract void Visit(NullExpression expression);
     
-    public abstract void VisitTypedUnary(TypedUnaryExpression expression);
+    public abstract void Visit(TypedUnaryExpression expression);
 
-    public abstract void VisitLiteral(OrExpression expression);
+    public abstract void Visit(OrExpression expression);
 
-    public abstract void VisitRef(RefExpression expression);
+    public abstract void Visit(RefExpression expression);
 
-    public abstract void VisitRefKey(RefKeyExpression expression);
+    public abstract void Visit(RefKeyExpression expression);
     
-    public abstract void VisitCast(CastExpression expression);
+    public abstract void Visit(CastExpression expression);
 
-    public abstract void VisitOrderBy(DerefExpression2 expression);
+    public abstract void Visit(DerefExpression2 expression);
 
-    public abstract void VisitParameter(UnionAllExpression expression);
+    public abstract void Visit(UnionAllExpression expression);
 
-    public abstract void VisitSet(VariableReferenceExpression expression);
+    public abstract void Visit(VariableReferenceExpression expression);
 
-    public abstract void VisitRawSql(RawSqlExpression expression);
+    public abstract void Visit(RawSqlExpression expression);
+
+    public abstract void Visit(BinaryExpression2 expression);
+
+    public abstract void Visit(BindingExpression expression);
+
+    public abstract void Visit(BoundedExpression expression);
+
+    public abstract void Visit(CaseExpression expression);
+
+    public abstract void Visit(CastExpression2 expression);
+
+    public abstract void Visit(CollectionExpression expression);
+
+    public abstract void Visit(FilterExpression expression);
+
+    public abstract void Visit(GroupByExpression expression);
+
+    public abstract void Visit(LikeExpression expression);
+
+    public abstract void Visit(LimitExpression expression);
+
+    public abstract void Visit(ParameterReferenceExpression expression);
+
+    public abstract void Visit(ProjectExpression expression);
+
+    public abstract void Visit(PropertyExpression expression);
+
+    public abstract void Visit(ScanExpression expression);
+
+    public abstract void Visit(SkipExpression expression);
+
+    public abstract void Visit(SkipTakeExpression expression);
+
+    public abstract void Visit(SortExpression expression);
+
+    /// <summary>
+    /// Not abstract: a node type without its own overload (the abstract bases) is not supported.
+    /// </summary>
+    public virtual void Visit(ExpressionNode expression)
+    {
+      throw new NotSupportedException();
+    }
 
     /// <summary>
     /// Not abstract: visitors that do not handle lambdas get NotSupportedException by default.
     /// </summary>
-    public virtual void VisitUnknown(LambdaExpression expression)
+    public virtual void Visit(LambdaExpression expression)
     {
       throw new NotSupportedException();
     }

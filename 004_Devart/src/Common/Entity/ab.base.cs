@@ -84,12 +84,12 @@ namespace Devart.Common.Entity
     /// </summary>
     public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitFunction(this);
+      visitor.Visit(this);
     }
 
     public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitFunction(this);
+      return visitor.Visit(this);
     }
   }
 }

@@ -100,17 +100,17 @@ namespace Devart.Common.Entity
 
         public override void Accept(VoidExpressionVisitor visitor)
         {
-            visitor.VisitTypeUsage(this);
+            visitor.Visit(this);
         }
 
         public override TResult Accept<TResult>(ExpressionVisitor<TResult> visitor)
         {
-            return visitor.VisitTypeUsage(this);
+            return visitor.Visit(this);
         }
 
         public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
         {
-            return visitor.b(this);
+            return visitor.Visit(this);
         }
     }
 
@@ -196,17 +196,17 @@ namespace Devart.Common.Entity
 
         public override void Accept(VoidExpressionVisitor visitor)
         {
-            visitor.VisitParameter(this);
+            visitor.Visit(this);
         }
 
         public override TResult Accept<TResult>(ExpressionVisitor<TResult> visitor)
         {
-            return visitor.VisitParameter(this);
+            return visitor.Visit(this);
         }
 
         public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
         {
-            return visitor.b(this);
+            return visitor.Visit(this);
         }
     }
 
@@ -236,17 +236,17 @@ namespace Devart.Common.Entity
 
         public override void Accept(VoidExpressionVisitor visitor)
         {
-            visitor.VisitOracleFormatter(this);
+            visitor.Visit(this);
         }
 
         public override TResult Accept<TResult>(ExpressionVisitor<TResult> visitor)
         {
-            return visitor.VisitOracleFormatter(this);
+            return visitor.Visit(this);
         }
 
         public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
         {
-            return visitor.b(this);
+            return visitor.Visit(this);
         }
     }
 

@@ -46,14 +46,14 @@ namespace Devart.Common.Entity
 
 		#region visitor overrides
 
-		public override void Accept12(VoidExpressionVisitor visitor)
+		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitPropertyNode(this);
+			visitor.Visit(this);
 		}
 
-		public override R AcceptTyped<R>(ExpressionVisitor<R> visitor)
+		public override R Accept<R>(ExpressionVisitor<R> visitor)
 		{
-			return visitor.VisitPropertyNode(this);
+			return visitor.Visit(this);
 		}
 
 		#endregion
@@ -118,7 +118,7 @@ namespace Devart.Data.Oracle.Entity
 
 		#region methods
 
-		public override SqlFragment VisitProperty(PropertyExpression column)
+		public override SqlFragment Visit(PropertyExpression column)
 		{
 			// Stays null until a filter matches; null after the loop is the "not found" signal
 			// below.
@@ -160,7 +160,7 @@ namespace Devart.Data.Oracle.Entity
 			return builder;
 		}
 
-		public override SqlFragment WriteParameter(ParameterReferenceExpression parameter)
+		public override SqlFragment Visit(ParameterReferenceExpression parameter)
 		{
 			// The parameter's current value is written into the SQL text as a literal rather than
 			// bound as a command parameter; a name missing from the collection fails in the
@@ -174,7 +174,7 @@ namespace Devart.Data.Oracle.Entity
 			return builder;
 		}
 
-		public override SqlFragment VisitNavigation(EqualityExpression predicate)
+		public override SqlFragment Visit(EqualityExpression predicate)
 		{
 			// A comparison whose left side is the CatalogName property is replaced by an
 			// always-false condition; anything else goes to the normal comparison translation.
@@ -184,7 +184,7 @@ namespace Devart.Data.Oracle.Entity
 			return formNode;
 		}
 
-		public override SqlFragment VisitTypeRef(LikeExpression function)
+		public override SqlFragment Visit(LikeExpression function)
 		{
 			// Same rule as for comparisons: a LIKE on CatalogName becomes an always-false
 			// condition.
@@ -221,37 +221,37 @@ namespace Devart.Data.Oracle.Entity
 			throw new NotSupportedException($"The specified metadata query predicate expression is of an unsupported type: '{expression.GetType().FullName}'.");
 		}
 
-		public override SqlFragment WriteApply(BinaryExpression2 exp)
+		public override SqlFragment Visit(BinaryExpression2 exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitUnary(CrossJoinExpression exp)
+		public override SqlFragment Visit(CrossJoinExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitCast(DerefExpression exp)
+		public override SqlFragment Visit(DerefExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitIsNull(DistinctExpression exp)
+		public override SqlFragment Visit(DistinctExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitNot(ElementExpression exp)
+		public override SqlFragment Visit(ElementExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitLike(EntityRefExpression exp)
+		public override SqlFragment Visit(EntityRefExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitExcept(ExceptExpression exp)
+		public override SqlFragment Visit(ExceptExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
@@ -260,117 +260,117 @@ namespace Devart.Data.Oracle.Entity
 		/// Catch-all for node kinds with no more specific visit method; every kind listed in this
 		/// class is rejected the same way.
 		/// </summary>
-		public override SqlFragment VisitExpression(ExpressionNode exp)
+		public override SqlFragment Visit(ExpressionNode exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitCase(FilterExpression exp)
+		public override SqlFragment Visit(FilterExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitGroupBy(GroupByExpression exp)
+		public override SqlFragment Visit(GroupByExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitNewInstance(IntersectExpression exp)
+		public override SqlFragment Visit(IntersectExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitExists(IsEmptyExpression exp)
+		public override SqlFragment Visit(IsEmptyExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitIn(KindedUnaryExpression exp)
+		public override SqlFragment Visit(KindedUnaryExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitBounded(BoundedExpression exp)
+		public override SqlFragment Visit(BoundedExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitLimit(LimitExpression exp)
+		public override SqlFragment Visit(LimitExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitIsOf(NewInstanceExpression exp)
+		public override SqlFragment Visit(NewInstanceExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitConditional(TypedUnaryExpression exp)
+		public override SqlFragment Visit(TypedUnaryExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitProject(ProjectExpression exp)
+		public override SqlFragment Visit(ProjectExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitBinding(BindingExpression exp)
+		public override SqlFragment Visit(BindingExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitNull(RefExpression exp)
+		public override SqlFragment Visit(RefExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitRef(RefKeyExpression exp)
+		public override SqlFragment Visit(RefKeyExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitExtent(CastExpression exp)
+		public override SqlFragment Visit(CastExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitScan(ScanExpression exp)
+		public override SqlFragment Visit(ScanExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitSkip(SkipExpression exp)
+		public override SqlFragment Visit(SkipExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitSort(SortExpression exp)
+		public override SqlFragment Visit(SortExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitDeref(DerefExpression2 exp)
+		public override SqlFragment Visit(DerefExpression2 exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitLiteral(UnionAllExpression exp)
+		public override SqlFragment Visit(UnionAllExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitFilter(VariableReferenceExpression exp)
+		public override SqlFragment Visit(VariableReferenceExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment VisitNotNull(RawSqlExpression exp)
+		public override SqlFragment Visit(RawSqlExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
 
-		public override SqlFragment WriteSkipTake(SkipTakeExpression exp)
+		public override SqlFragment Visit(SkipTakeExpression exp)
 		{
 			throw CreateUnsupportedExpressionException(exp);
 		}
@@ -414,15 +414,15 @@ namespace Devart.Common.Entity
 
 		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.WriteApply(this);
+			visitor.Visit(this);
 		}
 
 		public override R Accept<R>(ExpressionVisitor<R> visitor)
 		{
-			return visitor.WriteApply(this);
+			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -479,17 +479,17 @@ namespace Devart.Common.Entity
 
 		#region factory methods
 
-		public override void Accept7(VoidExpressionVisitor visitor)
+		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitGroupByNode(this);
+			visitor.Visit(this);
 		}
 
-		public override R AcceptTyped<R>(ExpressionVisitor<R> visitor)
+		public override R Accept<R>(ExpressionVisitor<R> visitor)
 		{
-			return visitor.VisitGroupByNode(this);
+			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -557,15 +557,15 @@ namespace Devart.Common.Entity
 
 		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitBoundedNode(this);
+			visitor.Visit(this);
 		}
 
 		public override R Accept<R>(ExpressionVisitor<R> visitor)
 		{
-			return visitor.VisitBoundedNode(this);
+			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -627,15 +627,15 @@ namespace Devart.Common.Entity
 
 		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitBindingNode(this);
+			visitor.Visit(this);
 		}
 
 		public override R Accept<R>(ExpressionVisitor<R> visitor)
 		{
-			return visitor.VisitBindingNode(this);
+			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -693,15 +693,15 @@ namespace Devart.Common.Entity
 
 		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitSkipNode(this);
+			visitor.Visit(this);
 		}
 
 		public override R Accept<R>(ExpressionVisitor<R> visitor)
 		{
-			return visitor.VisitSkipNode(this);
+			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -762,15 +762,15 @@ namespace Devart.Common.Entity
 
 		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitSortNode(this);
+			visitor.Visit(this);
 		}
 
 		public override R Accept<R>(ExpressionVisitor<R> visitor)
 		{
-			return visitor.VisitSortNode(this);
+			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -827,15 +827,15 @@ namespace Devart.Common.Entity
 
 		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitLimitNode(this);
+			visitor.Visit(this);
 		}
 
 		public override R Accept<R>(ExpressionVisitor<R> visitor)
 		{
-			return visitor.VisitLimitNode(this);
+			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}

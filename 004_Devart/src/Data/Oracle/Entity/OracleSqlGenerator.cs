@@ -69,7 +69,7 @@ namespace Devart.Data.Oracle.Entity
     /// <summary>
     /// Translates a parameter reference to a bind variable
     /// </summary>
-    public override SqlFragment WriteParameter(ParameterReferenceExpression expression)
+    public override SqlFragment Visit(ParameterReferenceExpression expression)
     {
       SqlBuilder builder = CreateBuilder();
       
@@ -158,7 +158,7 @@ namespace Devart.Data.Oracle.Entity
       return result;
     }
 
-    public override SqlFragment WriteApply(BinaryExpression2 expression)
+    public override SqlFragment Visit(BinaryExpression2 expression)
     {
       String str_cross_apply_name;
       if (expression.ExpressionKind == DbExpressionKind.OuterApply)
@@ -181,7 +181,7 @@ namespace Devart.Data.Oracle.Entity
     /// Translates an arithmetic expression, writing the modulo operation
     /// as the MOD function
     /// </summary>
-    public override SqlFragment VisitColumn(ArithmeticExpression expression)
+    public override SqlFragment Visit(ArithmeticExpression expression)
     {
       DbExpressionKind expressionKind = expression.ExpressionKind;
       // Modulo is written as MOD(a, b) instead of an infix operator. All other arithmetic kinds go
@@ -197,7 +197,7 @@ namespace Devart.Data.Oracle.Entity
         return builder;
       }
 
-      return base.VisitColumn(expression);
+      return base.Visit(expression);
     }
 
     protected override SqlBuilder BuildInfix(string applyTypeString, ExpressionNode left, ExpressionNode right)
@@ -209,7 +209,7 @@ namespace Devart.Data.Oracle.Entity
     /// Translates a limit expression either to a FETCH clause or
     /// to a ROWNUM condition
     /// </summary>
-    public override SqlFragment WriteLimit(LimitExpression expression)
+    public override SqlFragment Visit(LimitExpression expression)
     {
       OracleSelectStatement result = (OracleSelectStatement)ToSelectStatement(expression.Argument, false);
 
@@ -272,7 +272,7 @@ namespace Devart.Data.Oracle.Entity
     /// Translates a skip expression either to an OFFSET clause or
     /// to a row number filter over a subquery
     /// </summary>
-    public override SqlFragment WriteSkipWithRowNumber(SkipExpression expression)
+    public override SqlFragment Visit(SkipExpression expression)
     {
       return WriteSkip(expression, null);
     }
@@ -433,7 +433,7 @@ namespace Devart.Data.Oracle.Entity
     /// <summary>
     /// Translates a combined skip and take expression
     /// </summary>
-    public override SqlFragment WriteSkipTake(SkipTakeExpression expression)
+    public override SqlFragment Visit(SkipTakeExpression expression)
     {
       // The take count is passed into WriteSkip so the legacy path can build both bounds in a
       // single filter. For that reason, only the window-function path adjusts the result here.
@@ -457,7 +457,7 @@ namespace Devart.Data.Oracle.Entity
     /// <summary>
     /// Translates a set difference to the MINUS operator
     /// </summary>
-    public override SqlFragment VisitExcept(ExceptExpression expression)
+    public override SqlFragment Visit(ExceptExpression expression)
     {
       return BuildOperation(expression.GetLeft(), expression.GetRight(), "MINUS");
     }
@@ -465,7 +465,7 @@ namespace Devart.Data.Oracle.Entity
     /// <summary>
     /// Translates null literal
     /// </summary>
-    public override SqlFragment VisitOracleFormatter(NullExpression expression)
+    public override SqlFragment Visit(NullExpression expression)
     {
       SqlBuilder builder = CreateBuilder();
       // A string null of size 29 is written as a bare NULL with no CAST around it. Every other
@@ -508,7 +508,7 @@ namespace Devart.Data.Oracle.Entity
     /// <summary>
     /// Translates cast expression
     /// </summary>
-    public override SqlFragment WriteTypedExpression(CastExpression2 expression)
+    public override SqlFragment Visit(CastExpression2 expression)
     {
       SqlBuilder builder = CreateBuilder();
       // Only explicit casts to string go through the string conversion rules. Everything else is

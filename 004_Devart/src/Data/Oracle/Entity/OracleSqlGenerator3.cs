@@ -11,19 +11,19 @@ namespace Devart.Data.Oracle.Entity
     {
     }
 
-    public override void VisitConstant(ScanExpression scan)
+    public override void Visit(ScanExpression scan)
     {
       // The table name is taken from the shared OracleSqlGenerator, so both generators write table
       // names the same way.
       this.sqlBuilder.Append(OracleSqlGenerator.Instance().GetTableName(scan));
     }
 
-    public override void VisitScan(ConstantExpression constant)
+    public override void Visit(ConstantExpression constant)
     {
       base.VisitParameterReference(constant);
     }
 
-    public override void VisitDefaultFormat(ParameterReferenceExpression parameter)
+    public override void Visit(ParameterReferenceExpression parameter)
     {
       base.VisitParameter(parameter);
     }
@@ -42,7 +42,7 @@ namespace Devart.Data.Oracle.Entity
       base.WriteEscape(like);
     }
 
-    public override void VisitFunction(FunctionExpression function)
+    public override void Visit(FunctionExpression function)
     {
       TypedMemberInfo member = function as TypedMemberInfo;
       // Only functions in the "Edm" namespace are renamed; other functions are written under their
@@ -69,7 +69,7 @@ namespace Devart.Data.Oracle.Entity
       base.VisitFunction2(function);
     }
 
-    public override void VisitCast(CastExpression2 cast)
+    public override void Visit(CastExpression2 cast)
     {
       string str;
       switch (cast.GetTypeKind())

@@ -2439,9 +2439,9 @@ namespace System.Data.Common.CommandTrees
         Rewrite(project);
       }
 
-      public override ExpressionNode RewriteProperty(PropertyExpression property)
+      public override ExpressionNode Visit(PropertyExpression property)
       {
-        PropertyExpression x = (PropertyExpression)base.RewriteProperty(property);
+        PropertyExpression x = (PropertyExpression)base.Visit(property);
         VariableReference field;
         if (x.Owner == owner && map.TryGetValue(x.PropertyName, out field) && field.Expression.IsKind(DbExpressionKind.Property))
         {
