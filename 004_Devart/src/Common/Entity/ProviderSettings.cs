@@ -1,3 +1,5 @@
+using Devart.Data.Oracle.Entity.Configuration;
+
 namespace Devart.Common.Entity
 {
   /// <summary>
@@ -11,6 +13,20 @@ namespace Devart.Common.Entity
     private static readonly InstanceSettings instance = new InstanceSettings();
     private static readonly CodeFirstSettings codeFirstOptions = new CodeFirstSettings();
     private static readonly MigrationHandlerSettings migrationHandler = new MigrationHandlerSettings();
+    private static readonly QuerySettings queryOptions = new QuerySettings();
+
+    /// <summary>
+    /// How queries are written (OracleEntityProviderQueryConfig reads and writes them).
+    /// </summary>
+    public static QuerySettings QueryOptions
+    {
+      get { return queryOptions; }
+    }
+
+    public static QuerySettings GetQueryOptions()
+    {
+      return queryOptions;
+    }
 
     /// <summary>
     /// The Code-First naming switches (OracleEntityProviderCodeFirstConfig reads and writes them).
@@ -119,6 +135,44 @@ namespace Devart.Common.Entity
 
       public bool UseInvariantProviderManifestToken() { return useInvariantProviderManifestToken; }
       public void UseInvariantProviderManifestToken(bool value) { useInvariantProviderManifestToken = value; }
+    }
+
+    internal sealed class QuerySettings
+    {
+      private bool nullEscape;
+      private bool caseInsensitiveLike;
+      private bool caseInsensitiveComparison;
+      private bool nullComparison;
+      private bool columnAliases = true;
+      private QueryOptimizations optimizations = QueryOptimizations.Default;
+
+      /// <summary>
+      /// NULLS FIRST (true), NULLS LAST (false) or the server's order (null) in ORDER BY.
+      /// </summary>
+      public bool? NullsFirst;
+
+      /// <summary>
+      /// LIKE gets a NULL escape instead of the generated one.
+      /// </summary>
+      public bool UseNullEscape() { return nullEscape; }
+      public void UseNullEscape(bool value) { nullEscape = value; }
+
+      public bool IsCaseInsensitiveLike() { return caseInsensitiveLike; }
+      public void IsCaseInsensitiveLike(bool value) { caseInsensitiveLike = value; }
+
+      public bool IsCaseInsensitiveComparison() { return caseInsensitiveComparison; }
+      public void IsCaseInsensitiveComparison(bool value) { caseInsensitiveComparison = value; }
+
+      /// <summary>
+      /// Equality with a nullable parameter follows C# (null == null is true).
+      /// </summary>
+      public bool UseNullComparison() { return nullComparison; }
+      public void UseNullComparison(bool value) { nullComparison = value; }
+
+      public bool UseColumnAliases() { return columnAliases; }
+
+      public QueryOptimizations Optimizations() { return optimizations; }
+      public void Optimizations(QueryOptimizations value) { optimizations = value; }
     }
 
     internal sealed class CodeFirstSettings

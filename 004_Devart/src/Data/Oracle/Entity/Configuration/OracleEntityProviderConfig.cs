@@ -14,6 +14,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
       CodeFirstOptions = new OracleEntityProviderCodeFirstConfig();
       DatabaseScript = new OracleEntityProviderDatabaseScriptConfig();
       Workarounds = new OracleEntityProviderWorkaroundConfig();
+      QueryOptions = new OracleEntityProviderQueryConfig();
     }
 
     public static OracleEntityProviderConfig Instance
@@ -26,6 +27,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     public OracleEntityProviderDatabaseScriptConfig DatabaseScript { get; private set; }
 
     public OracleEntityProviderWorkaroundConfig Workarounds { get; private set; }
+
+    public OracleEntityProviderQueryConfig QueryOptions { get; private set; }
   }
 
   /// <summary>

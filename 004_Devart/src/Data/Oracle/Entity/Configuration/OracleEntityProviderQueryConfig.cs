@@ -17,26 +17,26 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool NoEscapeLike
     {
-      get { return ProviderSettings.f().a(); }
-      set { ProviderSettings.f().a(value); }
+      get { return ProviderSettings.QueryOptions.UseNullEscape(); }
+      set { ProviderSettings.QueryOptions.UseNullEscape(value); }
     }
     
     public bool CaseInsensitiveLike
     {
-      get { return ProviderSettings.f().b(); }
-      set { ProviderSettings.f().b(value); }
+      get { return ProviderSettings.QueryOptions.IsCaseInsensitiveLike(); }
+      set { ProviderSettings.QueryOptions.IsCaseInsensitiveLike(value); }
     }
     
     public bool CaseInsensitiveComparison
     {
-      get { return ProviderSettings.f().c(); }
-      set { ProviderSettings.f().c(value); }
+      get { return ProviderSettings.QueryOptions.IsCaseInsensitiveComparison(); }
+      set { ProviderSettings.QueryOptions.IsCaseInsensitiveComparison(value); }
     }
     
     public bool UseCSharpNullComparisonBehavior
     {
-      get { return ProviderSettings.f().d(); }
-      set { ProviderSettings.f().d(value); }
+      get { return ProviderSettings.QueryOptions.UseNullComparison(); }
+      set { ProviderSettings.QueryOptions.UseNullComparison(value); }
     }
 
     /// <summary>
@@ -70,21 +70,21 @@ namespace Devart.Data.Oracle.Entity.Configuration
 	{
 	  // A null setting maps to Default, true to NullsFirst and false to NullsLast; the setter
 	  // below writes the same mapping back.
-	  get { return ProviderSettings.f().f().HasValue ? (ProviderSettings.f().f().Value ? OrderByNullBehavior.NullsFirst : OrderByNullBehavior.NullsLast) : OrderByNullBehavior.Default; }
+	  get { return ProviderSettings.QueryOptions.NullsFirst.HasValue ? (ProviderSettings.QueryOptions.NullsFirst.Value ? OrderByNullBehavior.NullsFirst : OrderByNullBehavior.NullsLast) : OrderByNullBehavior.Default; }
 	  set
 	  {
 		switch (value)
 		{
 		  case OrderByNullBehavior.NullsFirst:
-			ProviderSettings.f().a((bool?)true);
+			ProviderSettings.QueryOptions.NullsFirst = true;
 			break;
 		  case OrderByNullBehavior.NullsLast:
-			ProviderSettings.f().a((bool?)false);
+			ProviderSettings.QueryOptions.NullsFirst = false;
 			break;
 		  default:
 			// Any value other than NullsFirst or NullsLast clears the setting to null, which reads
 			// back as Default.
-			ProviderSettings.f().a((bool?)null);
+			ProviderSettings.QueryOptions.NullsFirst = null;
 			break;
 		}
 	  }
@@ -99,10 +99,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     [EditorBrowsable(EditorBrowsableState.Never)]
     public QueryOptimizations Optimizations
     {
-      // The getter and setter cast between QueryOptimizations and ConfigurationFlags, so both
-      // enums must keep matching numeric values.
-      get { return (QueryOptimizations)ProviderSettings.f().g(); }
-      set { ProviderSettings.f().a((ConfigurationFlags)value); }
+      get { return ProviderSettings.QueryOptions.Optimizations(); }
+      set { ProviderSettings.QueryOptions.Optimizations(value); }
     }
 
     #endregion
