@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Xml;
 using System.Globalization;
 using System.IO;
+using EdmPrimitiveTypeKind = System.Data.Entity.Core.Metadata.Edm.PrimitiveTypeKind;
 
 namespace Devart.Common.Entity
 {
@@ -28,7 +29,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		private ProviderManifestBase storage;
 
-		internal abstract TypeUsage CreateStoreTypeUsage(TypeUsage edmTypeUsage, PrimitiveTypeKind primitiveTypeKind, string edmPrimitiveTypeName);
+		internal abstract TypeUsage CreateStoreTypeUsage(TypeUsage edmTypeUsage, EdmPrimitiveTypeKind primitiveTypeKind, string edmPrimitiveTypeName);
 
 		public ProviderManifestBase2(ProviderManifestBase storage, XmlReader reader)
 			: base(reader)
@@ -162,7 +163,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public override TypeUsage GetStoreType(TypeUsage edmTypeUsage)
 		{
-			PrimitiveTypeKind primitiveTypeKind = GetPrimitiveTypeKind(edmTypeUsage);
+			EdmPrimitiveTypeKind primitiveTypeKind = GetPrimitiveTypeKind(edmTypeUsage);
 			return CreateStoreTypeUsage(edmTypeUsage, primitiveTypeKind, null);
 		}
 
@@ -172,12 +173,12 @@ namespace Devart.Common.Entity
 		/// </summary>
 		internal string GetStoreTypeName(TypeUsage edmTypeUsage, bool allowDefaultTypeName, string edmPrimitiveTypeName)
 		{
-			PrimitiveTypeKind primitiveTypeKind = GetPrimitiveTypeKind(edmTypeUsage);
+			EdmPrimitiveTypeKind primitiveTypeKind = GetPrimitiveTypeKind(edmTypeUsage);
 			TypeUsage storeTypeUsage = CreateStoreTypeUsage(edmTypeUsage, primitiveTypeKind, edmPrimitiveTypeName);
 			return BuildStoreTypeName(storeTypeUsage, allowDefaultTypeName, edmPrimitiveTypeName);
 		}
 
-		private static PrimitiveTypeKind GetPrimitiveTypeKind(TypeUsage edmTypeUsage)
+		private static EdmPrimitiveTypeKind GetPrimitiveTypeKind(TypeUsage edmTypeUsage)
 		{
 			ArgumentGuard.RequireNotNull(edmTypeUsage, "edmTypeUsage");
 			PrimitiveType type = edmTypeUsage.EdmType as PrimitiveType;
@@ -186,7 +187,7 @@ namespace Devart.Common.Entity
 			return type.PrimitiveTypeKind;
 		}
 
-		protected static NotSupportedException CreateNotSupportedTypeException(TypeUsage edmTypeUsage, PrimitiveTypeKind expectedPrimitiveTypeKind)
+		protected static NotSupportedException CreateNotSupportedTypeException(TypeUsage edmTypeUsage, EdmPrimitiveTypeKind expectedPrimitiveTypeKind)
 		{
 			return new NotSupportedException(string.Format("There is no store type corresponding to the EDM type '{0}' of primitive type '{1}'.", edmTypeUsage, expectedPrimitiveTypeKind));
 		}
@@ -194,7 +195,7 @@ namespace Devart.Common.Entity
 		public override string EscapeLikeArgument(string text)
 		{
 			// When this setting is on, the text goes to the pattern unescaped.
-			if (ProviderSettings.f().a())
+			if (ProviderSettings.QueryOptions.UseNullEscape())
 				return text;
 			// Fast path returns the same string when nothing needs escaping.
 			if (!text.Contains("%") && !text.Contains("_")
@@ -256,17 +257,17 @@ namespace Devart.Common.Entity
 			if (storePrimitiveType == null)
 				return result;
 
-			PrimitiveTypeKind primitiveTypeKind = storePrimitiveType.PrimitiveTypeKind;
+			EdmPrimitiveTypeKind primitiveTypeKind = storePrimitiveType.PrimitiveTypeKind;
 
 			if (!string.IsNullOrEmpty(edmPrimitiveTypeName))
 				result = edmPrimitiveTypeName;
 
 			switch (primitiveTypeKind)
 			{
-				case PrimitiveTypeKind.String:
-				case PrimitiveTypeKind.Binary:
+				case EdmPrimitiveTypeKind.String:
+				case EdmPrimitiveTypeKind.Binary:
 					Facet maxLengthFacet = null;
-					if (storeTypeUsage.Facets.TryGetValue(FacetNames.a, false, out maxLengthFacet))
+					if (storeTypeUsage.Facets.TryGetValue(FacetNames.MaxLength, false, out maxLengthFacet))
 					{
 						// Constant facets are left off the name because they cannot vary per
 						// column.
@@ -294,14 +295,14 @@ namespace Devart.Common.Entity
 						}
 					}
 					return result;
-				case PrimitiveTypeKind.Decimal:
+				case EdmPrimitiveTypeKind.Decimal:
 					Facet precisionFacet = null;
 					Facet scaleFacet = null;
 
 					// Both facets must be present, and with precision 18 and scale 2 the result is
 					// "name(18,2)".
-					if (storeTypeUsage.Facets.TryGetValue(FacetNames.d, false, out precisionFacet)
-						&& storeTypeUsage.Facets.TryGetValue(FacetNames.e, false, out scaleFacet)
+					if (storeTypeUsage.Facets.TryGetValue(FacetNames.Precision, false, out precisionFacet)
+						&& storeTypeUsage.Facets.TryGetValue(FacetNames.Scale, false, out scaleFacet)
 						&& scaleFacet != null && precisionFacet != null)
 					{
 						if (!precisionFacet.Description.IsConstant)
@@ -397,11 +398,11 @@ namespace Devart.Common.Entity
 			return TypedValueExpression.DefaultSize;
 		}
 
-		internal virtual int GetTypeSizeAndKind(string typeName, out PrimitiveTypeKind typeKind)
+		internal virtual int GetTypeSizeAndKind(string typeName, out EdmPrimitiveTypeKind typeKind)
 		{
 			// Callers get the default kind, so overrides must set typeKind themselves when it
 			// matters.
-			typeKind = default(PrimitiveTypeKind);
+			typeKind = default(EdmPrimitiveTypeKind);
 			return this.GetTypeSize(typeName);
 		}
 
