@@ -14,6 +14,20 @@ namespace Devart.Common.Entity
     private static readonly CodeFirstSettings codeFirstOptions = new CodeFirstSettings();
     private static readonly MigrationHandlerSettings migrationHandler = new MigrationHandlerSettings();
     private static readonly QuerySettings queryOptions = new QuerySettings();
+    private static readonly FormattingSettings formatting = new FormattingSettings();
+
+    /// <summary>
+    /// How generated SQL is laid out (OracleEntityProviderSqlFormattingConfig reads and writes it).
+    /// </summary>
+    public static FormattingSettings Formatting()
+    {
+      return formatting;
+    }
+
+    public static FormattingSettings SqlFormatting
+    {
+      get { return formatting; }
+    }
 
     /// <summary>
     /// How queries are written (OracleEntityProviderQueryConfig reads and writes them).
@@ -135,6 +149,50 @@ namespace Devart.Common.Entity
 
       public bool UseInvariantProviderManifestToken() { return useInvariantProviderManifestToken; }
       public void UseInvariantProviderManifestToken(bool value) { useInvariantProviderManifestToken = value; }
+    }
+
+    internal sealed class FormattingSettings
+    {
+      private bool enabled = true;
+      private bool extraSpaces = true;
+      private bool multiLine = true;
+      private bool indent = true;
+      private bool columnsOnNewLines;
+
+      /// <summary>
+      /// Formatting as a whole; when off, every option below reads false.
+      /// </summary>
+      public void Enable(bool value) { enabled = value; }
+
+      public bool ExtraSpaces() { return enabled && extraSpaces; }
+      public void ExtraSpaces(bool value) { extraSpaces = value; }
+
+      /// <summary>
+      /// Clauses and statements on lines of their own; otherwise one line.
+      /// </summary>
+      public bool MultiLine() { return enabled && multiLine; }
+      public void MultiLine(bool value) { multiLine = value; }
+
+      public bool Indent() { return enabled && indent; }
+      public void Indent(bool value) { indent = value; }
+
+      /// <summary>
+      /// Each select-list column on its own line.
+      /// </summary>
+      public bool ColumnsOnNewLines
+      {
+        get { return enabled && columnsOnNewLines; }
+        set { columnsOnNewLines = value; }
+      }
+
+      public string ListSeparator
+      {
+        get { return ExtraSpaces() ? ", " : ","; }
+      }
+
+      public string AssignmentOperator() { return ExtraSpaces() ? " := " : ":="; }
+
+      public string EqualsOperator() { return ExtraSpaces() ? " = " : "="; }
     }
 
     internal sealed class QuerySettings

@@ -260,7 +260,7 @@ namespace Devart.Data.Oracle.Entity
           }
         }
 
-        separator = Devart.Common.Entity.ProviderSettings.Formatting().ListSeparator();
+        separator = Devart.Common.Entity.ProviderSettings.Formatting().ListSeparator;
       }
 
       string tableName = OracleSqlGenerator.Instance().GetTableName((ScanExpression) table);

@@ -1,3 +1,5 @@
+using System;
+using System.ComponentModel;
 using Devart.Common.Entity;
 
 namespace Devart.Data.Oracle.Entity.Configuration
@@ -15,6 +17,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
       DatabaseScript = new OracleEntityProviderDatabaseScriptConfig();
       Workarounds = new OracleEntityProviderWorkaroundConfig();
       QueryOptions = new OracleEntityProviderQueryConfig();
+      SqlFormatting = new OracleEntityProviderSqlFormattingConfig();
     }
 
     public static OracleEntityProviderConfig Instance
@@ -29,6 +32,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     public OracleEntityProviderWorkaroundConfig Workarounds { get; private set; }
 
     public OracleEntityProviderQueryConfig QueryOptions { get; private set; }
+
+    public OracleEntityProviderSqlFormattingConfig SqlFormatting { get; private set; }
   }
 
   /// <summary>
@@ -95,5 +100,58 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// The tablespace of the indexes on foreign key columns.
     /// </summary>
     public string IndexTablespace { get; set; }
+  }
+
+  /// <summary>
+  /// The layout of generated SQL: spaces around operators, clauses on their own lines, indenting,
+  /// one select-list column a line.
+  /// </summary>
+  public class OracleEntityProviderSqlFormattingConfig : DbEntityProviderConfig
+  {
+    internal OracleEntityProviderSqlFormattingConfig()
+    {
+    }
+
+    public bool ExtraSpaces
+    {
+      get { return ProviderSettings.Formatting().ExtraSpaces(); }
+      set { ProviderSettings.Formatting().ExtraSpaces(value); }
+    }
+
+    public bool MultilineStatements
+    {
+      get { return ProviderSettings.Formatting().MultiLine(); }
+      set { ProviderSettings.Formatting().MultiLine(value); }
+    }
+
+    public bool Indenting
+    {
+      get { return ProviderSettings.Formatting().Indent(); }
+      set { ProviderSettings.Formatting().Indent(value); }
+    }
+
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    [Obsolete("Use 'Indenting' option.", false)]
+    public bool Identation
+    {
+      get { return Indenting; }
+      set { Indenting = value; }
+    }
+
+    public bool ColumnListStacking
+    {
+      get { return ProviderSettings.Formatting().ColumnsOnNewLines; }
+      set { ProviderSettings.Formatting().ColumnsOnNewLines = value; }
+    }
+
+    public void Enable()
+    {
+      ProviderSettings.Formatting().Enable(true);
+    }
+
+    public void Disable()
+    {
+      ProviderSettings.Formatting().Enable(false);
+    }
   }
 }
