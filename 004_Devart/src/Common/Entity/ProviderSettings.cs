@@ -30,6 +30,24 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
+    /// The operator and separator tokens of generated SQL, spaced as the formatting says.
+    /// </summary>
+    public static FormattingSettings Syntax
+    {
+      get { return formatting; }
+    }
+
+    public static FormattingSettings Current
+    {
+      get { return formatting; }
+    }
+
+    public static FormattingSettings GetSyntax()
+    {
+      return formatting;
+    }
+
+    /// <summary>
     /// How queries are written (OracleEntityProviderQueryConfig reads and writes them).
     /// </summary>
     public static QuerySettings QueryOptions
@@ -185,14 +203,37 @@ namespace Devart.Common.Entity
         set { columnsOnNewLines = value; }
       }
 
-      public string ListSeparator
+      private string Op(string token)
       {
-        get { return ExtraSpaces() ? ", " : ","; }
+        return ExtraSpaces() ? " " + token + " " : token;
       }
 
-      public string AssignmentOperator() { return ExtraSpaces() ? " := " : ":="; }
-
-      public string EqualsOperator() { return ExtraSpaces() ? " = " : "="; }
+      public string ListSeparator { get { return ExtraSpaces() ? ", " : ","; } }
+      public string Comma { get { return ListSeparator; } }
+      public bool SpaceAfterNot { get { return ExtraSpaces(); } }
+      public string AssignmentOperator { get { return Op(":="); } }
+      public string EqualsOperator { get { return Op("="); } }
+      public string Equal { get { return EqualsOperator; } }
+      public string NotEqualsOperator { get { return Op("<>"); } }
+      public string LessThanOperator { get { return Op("<"); } }
+      public string LessThanOrEqualsOperator { get { return Op("<="); } }
+      public string LessOrEqual { get { return LessThanOrEqualsOperator; } }
+      public string GreaterThanOperator { get { return Op(">"); } }
+      public string GreaterThan { get { return GreaterThanOperator; } }
+      public string Greater { get { return GreaterThanOperator; } }
+      public string GreaterThanOrEqualsOperator { get { return Op(">="); } }
+      public string GreaterOrEqual { get { return GreaterThanOrEqualsOperator; } }
+      public string AddOperator { get { return Op("+"); } }
+      public string Plus { get { return AddOperator; } }
+      /// <summary>
+      /// Always spaced: "a--1" would start a comment.
+      /// </summary>
+      public string SubtractOperator { get { return " - "; } }
+      public string Minus { get { return SubtractOperator; } }
+      public string Multiply { get { return Op("*"); } }
+      public string Divide { get { return Op("/"); } }
+      public string ConcatOperator { get { return Op("||"); } }
+      public string Concat { get { return ConcatOperator; } }
     }
 
     internal sealed class QuerySettings

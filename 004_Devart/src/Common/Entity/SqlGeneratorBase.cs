@@ -101,22 +101,22 @@ namespace Devart.Common.Entity
       switch (expression.ExpressionKind)
       {
         case DbExpressionKind.Equals:
-          op = ProviderSettings.GetSyntax().EqualsOperator();
+          op = ProviderSettings.GetSyntax().EqualsOperator;
           break;
         case DbExpressionKind.NotEquals:
-          op = ProviderSettings.GetSyntax().NotEqualsOperator();
+          op = ProviderSettings.GetSyntax().NotEqualsOperator;
           break;
         case DbExpressionKind.LessThan:
-          op = ProviderSettings.GetSyntax().LessThanOperator();
+          op = ProviderSettings.GetSyntax().LessThanOperator;
           break;
         case DbExpressionKind.LessThanOrEquals:
-          op = ProviderSettings.GetSyntax().LessThanOrEqualsOperator();
+          op = ProviderSettings.GetSyntax().LessThanOrEqualsOperator;
           break;
         case DbExpressionKind.GreaterThan:
-          op = ProviderSettings.GetSyntax().GreaterThanOperator();
+          op = ProviderSettings.GetSyntax().GreaterThanOperator;
           break;
         case DbExpressionKind.GreaterThanOrEquals:
-          op = ProviderSettings.GetSyntax().GreaterThanOrEqualsOperator();
+          op = ProviderSettings.GetSyntax().GreaterThanOrEqualsOperator;
           break;
         default:
           throw ErrorFactory.UnexpectedExpressionKind(expression.ExpressionKind);
@@ -179,7 +179,7 @@ namespace Devart.Common.Entity
 
     public override void Visit(NewInstanceExpression expression)
     {
-      string separator = ProviderSettings.GetSyntax().ListSeparator();
+      string separator = ProviderSettings.GetSyntax().ListSeparator;
       bool flag = true;
       foreach (VariableReference variable in expression.GetArguments())
       {
@@ -194,7 +194,7 @@ namespace Devart.Common.Entity
 
     public override void Visit(NotExpression expression)
     {
-      this.sqlBuilder.Append(ProviderSettings.GetSyntax().SpaceAfterNot() ? "NOT (" : "NOT(");
+      this.sqlBuilder.Append(ProviderSettings.GetSyntax().SpaceAfterNot ? "NOT (" : "NOT(");
       // The NotExpression itself is passed to Accept, not its operand.
       expression.Accept((VoidExpressionVisitor) this);
       this.sqlBuilder.Append(")");

@@ -211,7 +211,7 @@ namespace Devart.Data.Oracle.Entity
         if (kind == DbCommandTreeKind.Update)
         {
           builder.Append("rowsAffected");
-          builder.Append(Devart.Common.Entity.ProviderSettings.Formatting().AssignmentOperator());
+          builder.Append(Devart.Common.Entity.ProviderSettings.Formatting().AssignmentOperator);
           // Keeps the affected row count so the read-back can match only when exactly one row
           // changed.
           builder.Append("SQL%ROWCOUNT;\n");
@@ -286,7 +286,7 @@ namespace Devart.Data.Oracle.Entity
 
           builder.Append(quotedKey);
 
-          builder.Append(Devart.Common.Entity.ProviderSettings.Formatting().EqualsOperator());
+          builder.Append(Devart.Common.Entity.ProviderSettings.Formatting().EqualsOperator);
 
           DbParameter dbParameter = null;
 
