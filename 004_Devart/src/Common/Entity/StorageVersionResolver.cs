@@ -58,7 +58,7 @@ namespace Devart.Common.Entity
         {
           // If opening fails under this behaviour setting, the placeholder version is returned
           // instead of the error. Under any other setting, the original exception is rethrown.
-          if (ProviderSettings.d().a().a() == DeleteDatabaseBehaviour.Database)
+          if (ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour == DeleteDatabaseBehaviour.Database)
           {
             return DefaultStorageVersion();
           }

@@ -80,7 +80,7 @@ namespace Devart.Data.Oracle.Entity
       // The REFERENCES grant is only emitted when the database is deleted per schema and objects
       // are not scoped to all schema objects. It is also skipped when either schema is unset or
       // both are the same.
-      if (ProviderSettings.GetDatabaseScript().GetDeleteDatabase().GetBehaviour() != DeleteDatabaseBehaviour.Schema)
+      if (ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour != DeleteDatabaseBehaviour.Schema)
         return;
       string principalSchemaName = GetSchemaName(principalEntitySet);
       string dependentSchemaName = GetSchemaName(dependentEntitySet);
@@ -166,7 +166,7 @@ namespace Devart.Data.Oracle.Entity
       bool deleteAllObjects = entitySets.Count == 0;
       // With no entity sets, existence can only be checked for the AllSchemaObjects behaviour.
       // Otherwise true is returned, so the database is treated as existing and gets recreated.
-      if (deleteAllObjects && ProviderSettings.GetDatabaseScript().GetDeleteDatabase().GetBehaviour() != DeleteDatabaseBehaviour.AllSchemaObjects)
+      if (deleteAllObjects && ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour != DeleteDatabaseBehaviour.AllSchemaObjects)
       {
         // Cannot check if Oracle database has all seria objects.
         // Conservative result should be returned to trigger DB recreation.  
