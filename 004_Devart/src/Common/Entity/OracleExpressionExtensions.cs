@@ -52,9 +52,10 @@ namespace Devart.Common.Entity
 			return GetFirstArgument().GetTypeKind();
 		}
 
-		PrimitiveTypeKind TypedExpression.GetTypeKind()
+		PrimitiveTypeKind TypedExpression.PrimitiveTypeKind
 		{
-			return this.GetTypeKind();
+			get { return this.GetTypeKind(); }
+			set { this.SetTypeKind(value); }
 		}
 
 		/// <summary>
@@ -75,9 +76,10 @@ namespace Devart.Common.Entity
 			return GetFirstArgument().GetSize();
 		}
 
-		int TypedExpression.GetSize()
+		int TypedExpression.DatabaseSpecificType
 		{
-			return this.GetSize();
+			get { return this.GetSize(); }
+			set { this.SetSize(value); }
 		}
 
 		/// <summary>

@@ -26,9 +26,10 @@ namespace Devart.Common.Entity
 			return this.typeKind;
 		}
 
-		PrimitiveTypeKind TypedExpression.GetTypeKind()
+		PrimitiveTypeKind TypedExpression.PrimitiveTypeKind
 		{
-			return this.GetTypeKind();
+			get { return this.GetTypeKind(); }
+			set { this.SetTypeKind(value); }
 		}
 
 		public void SetTypeKind(PrimitiveTypeKind value)
@@ -41,9 +42,10 @@ namespace Devart.Common.Entity
 			return this.size;
 		}
 
-		int TypedExpression.GetSize()
+		int TypedExpression.DatabaseSpecificType
 		{
-			return this.GetSize();
+			get { return this.GetSize(); }
+			set { this.SetSize(value); }
 		}
 
 		public void SetSize(int value)
