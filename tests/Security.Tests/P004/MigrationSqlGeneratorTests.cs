@@ -127,6 +127,26 @@ namespace Security.Tests.P004
     }
 
     [Fact]
+    public void ManifestTokenAndMaxStringSizeSetTheStringLimit()
+    {
+      var column = new AddColumnOperation("T", new ColumnModel(PrimitiveTypeKind.String) { Name = "Notes", MaxLength = 6000, IsUnicode = false });
+      Func<string, string> sql = token => new OracleEntityMigrationSqlGenerator().Generate(new[] { column }, token).Single().Sql;
+      Assert.Equal("ALTER TABLE \"T\" ADD (\"Notes\" CLOB)", sql("Oracle, 12.1.0.1"));
+      Assert.EndsWith("(\"Notes\" VARCHAR2(6000))", sql("TimesTen, 11.2.2"));
+      OracleEntityProviderConfig.Instance.DatabaseScript.Column.MaxStringSize = OracleMaxStringSize.Extended;
+      try
+      {
+        Assert.EndsWith("(\"Notes\" VARCHAR2(6000))", sql("Oracle, 12.1.0.1"));
+        Assert.EndsWith("(\"Notes\" CLOB)", sql("Oracle, 11.2.0.2"));
+      }
+      finally
+      {
+        OracleEntityProviderConfig.Instance.DatabaseScript.Column.MaxStringSize = OracleMaxStringSize.Standard;
+      }
+      Assert.Throws<ArgumentException>(() => sql("Sybase, 15"));
+    }
+
+    [Fact]
     public void TwoIdentityColumnsAreRejected()
     {
       var create = Orders();
