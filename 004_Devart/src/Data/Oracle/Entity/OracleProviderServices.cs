@@ -11,6 +11,8 @@ using Devart.Data.Oracle.Entity.Configuration;
 
 namespace Devart.Data.Oracle.Entity
 {
+  using PrimitiveTypeKind = System.Data.Entity.Core.Metadata.Edm.PrimitiveTypeKind;
+
   internal partial class OracleProviderServices : ProviderManifestBase2
   {
     public OracleProviderServices(CommandContext storeConnectionInfo)
@@ -47,7 +49,7 @@ namespace Devart.Data.Oracle.Entity
     /// is off and migrations are detected. This keeps names in step with the lowercase keys used by
     /// the lookups in this class.
     /// </summary>
-    public override ReadOnlyCollection<PrimitiveType> LowercasePrimitiveTypeNames()
+    public override ReadOnlyCollection<PrimitiveType> GetStoreTypes()
     {
       var storeTypes = base.GetStoreTypes();
       if (!OracleEntityProviderConfig.Instance.CodeFirstOptions.ThreadColumnTypeCasingConventionCompatibility
@@ -492,7 +494,7 @@ namespace Devart.Data.Oracle.Entity
       throw ProviderManifestBase2.CreateUnsupportedTypeException(name);
     }
 
-    internal override TypeUsage CreateUsageForKind(TypeUsage edmType, PrimitiveTypeKind primitiveTypeKind, string storeTypeName)
+    internal override TypeUsage CreateStoreTypeUsage(TypeUsage edmType, PrimitiveTypeKind primitiveTypeKind, string storeTypeName)
     {
       // An explicit store type name takes priority. Otherwise the name comes from the EDM type,
       // which is null when that type belongs to a different namespace.
@@ -649,7 +651,7 @@ namespace Devart.Data.Oracle.Entity
     /// and lose the prefix. For example, "SqlServer_FOO" becomes "FOO" in "SqlServer". This uses
     /// private fields of the base type of EdmFunction.
     /// </summary>
-    public override ReadOnlyCollection<EdmFunction> RemoveSqlServerFunctionPrefix()
+    public override ReadOnlyCollection<EdmFunction> GetStoreFunctions()
     {
       var storeFunctions = base.GetStoreFunctions();
 
@@ -694,7 +696,7 @@ namespace Devart.Data.Oracle.Entity
     }
 
 
-    protected override string GetWizardName
+    protected override string ManifestTypeName
     {
       get { return "EdmWizard"; }
     }
@@ -709,7 +711,7 @@ namespace Devart.Data.Oracle.Entity
     /// and return early. Every other kind goes through the base name, an optional identity suffix,
     /// and the mapping below.
     /// </summary>
-    protected override string GetStoreTypeDeclaration(
+    protected override string BuildStoreTypeName(
       TypeUsage edmType, bool isPrimaryKeyColumn, string databaseName)
     {
       // use precision for datetime store types if set
@@ -978,7 +980,7 @@ namespace Devart.Data.Oracle.Entity
     /// Maps each store type name to a fixed integer code. Some names share a code, such as "raw"
     /// and "guid". An unknown name throws.
     /// </summary>
-    internal override int OpenManifestResource(string storeTypeName)
+    internal override int GetTypeSize(string storeTypeName)
     {
       switch (storeTypeName)
       {
@@ -1418,7 +1420,7 @@ namespace Devart.Data.Oracle.Entity
       return CreateDecimalType(storeTypeName, null, null, 19);
     }
 
-    internal override int GetMaxStoreTypeNameLength
+    internal override int DefaultSize
     {
       get { return 28; }
     }
@@ -1473,7 +1475,7 @@ namespace Devart.Data.Oracle.Entity
       /// Called for each primitive type in the manifest. Setting removed drops the type and returns
       /// early, which also skips the lowercasing at the end.
       /// </summary>
-      protected override void RewriteAttribute(XmlNode primitiveTypeXmlNode, XmlAttribute storeTypeNameXmlAttribute, ref bool removed)
+      protected override void ShouldRemoveType(XmlNode primitiveTypeXmlNode, XmlAttribute storeTypeNameXmlAttribute, ref bool removed)
       {
         string storeTypeName = storeTypeNameXmlAttribute.Value;
 
@@ -1545,7 +1547,7 @@ namespace Devart.Data.Oracle.Entity
 
       }
 
-      protected override void IgnoreAttributeValue(XmlAttribute nameXmlAttribute, ref bool removed)
+      protected override void ShouldRemoveFunction(XmlAttribute nameXmlAttribute, ref bool removed)
       {
       }
     }
