@@ -17,6 +17,6 @@ namespace Devart.Common.Entity
 
   internal interface SqlFragment
   {
-    void Visit(IndentingWriter writer, SqlGenerator generator);
+    void WriteTo(IndentingWriter writer, SqlGenerator generator);
   }
 }

@@ -81,9 +81,9 @@ namespace Devart.Common.Entity
       }
     }
 
-    public bool IsEmpty()
+    public bool IsEmpty
     {
-      return fragments.Count == 0;
+      get { return fragments.Count == 0; }
     }
   }
 }

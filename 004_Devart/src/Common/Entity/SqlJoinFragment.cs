@@ -8,10 +8,10 @@ namespace Devart.Common.Entity
   /// </summary>
   internal class SqlJoinFragment : SqlFragment
   {
-    public SqlTableSource RightSource;
-    public SqlTableSource LeftSource;
+    public SymbolRef RightSource;
+    public SymbolRef LeftSource;
 
-    public SqlJoinFragment(SqlTableSource leftSource, SqlTableSource rightSource)
+    public SqlJoinFragment(SymbolRef leftSource, SymbolRef rightSource)
     {
       this.LeftSource = leftSource;
       this.RightSource = rightSource;

@@ -152,9 +152,9 @@ namespace Devart.Common.Entity
             bindings = value;
         }
 
-        public override DbCommandTreeKind Kind()
+        public override DbCommandTreeKind Kind
         {
-            return DbCommandTreeKind.Query;
+            get { return DbCommandTreeKind.Query; }
         }
 
         public int GetResultLimit()

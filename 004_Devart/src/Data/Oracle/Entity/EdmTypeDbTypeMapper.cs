@@ -2,6 +2,8 @@
 using System;
 using System.Data.Entity.Core.Metadata.Edm;
 using EdmMetadataHelper = Devart.Common.Entity.EdmMetadataHelper;
+using CommandContext = Devart.Common.Entity.CommandContext;
+using PrimitiveTypeKind = Devart.Common.Entity.PrimitiveTypeKind;
 
 namespace Devart.Data.Oracle.Entity
 {

@@ -181,7 +181,7 @@ namespace Devart.Data.Oracle.Entity
       int count = Convert.ToInt32(ExecuteScalar(query));
       if (count > 0)
         return true;
-      if (!nameClause.IsEmpty())
+      if (!nameClause.IsEmpty)
       {
         string query2 = GetCheckSequenceSchemaQuery(nameClause, deleteAllObjects);
         return Convert.ToInt32(ExecuteScalar(query2)) > 0;

@@ -33,13 +33,13 @@ namespace Devart.Data.Oracle.Entity
       }
     }
 
-    protected override SelectStatement BuildSelect(QueryCommandTree commandTree, out List<TypedExpression> parameters)
+    protected override SqlSelect BuildSelect(QueryCommandTree commandTree, out List<TypedExpression> parameters)
     {
-      SelectStatement builder = base.BuildSelect(commandTree, out parameters);
+      SqlSelect builder = base.BuildSelect(commandTree, out parameters);
 
       QueryPlan plan = (QueryPlan)commandTree;
       if (!string.IsNullOrEmpty(plan.Hint))
-        builder.SelectClause.PrependFragment("/*+ " + plan.Hint + " */");
+        builder.Select.PrependFragment("/*+ " + plan.Hint + " */");
 
       return builder;
     }
@@ -89,16 +89,16 @@ namespace Devart.Data.Oracle.Entity
     /// Adds the table source to the FROM clause of the statement and optionally
     /// registers it in the current symbol scope
     /// </summary>
-    protected override void RegisterSymbol(SelectStatement fragment, string tableAlias, SqlTableSource prop, bool isTopLevel)
+    protected override void RegisterSymbol(SqlSelect fragment, string tableAlias, SymbolRef prop, bool isTopLevel)
     {
       // A table source that is already the first FROM entry is not appended a second time. It can
       // still be registered in the scope when isTopLevel is set.
-      if (fragment.FromSymbols.Count == 0 || (object)prop != fragment.FromSymbols[0])
+      if (fragment.FromExtents.Count == 0 || (object)prop != fragment.FromExtents[0])
       {
-        fragment.FromSymbols.Add(prop);
+        fragment.FromExtents.Add(prop);
 
-        fragment.FromClause.AppendFragment(" ");
-        fragment.FromClause.AppendFragment(prop);
+        fragment.From.AppendFragment(" ");
+        fragment.From.AppendFragment(prop);
 
         // Reserves the source's name so that later aliases do not reuse it.
         this.SymbolNames[prop.Name] = 0;
@@ -120,10 +120,10 @@ namespace Devart.Data.Oracle.Entity
       if (expression.GetArguments().Count == 1 && expression.GetArguments()[0].Expression.ExpressionKind == DbExpressionKind.Element)
       {
         ElementExpression element = (expression.GetArguments()[0].Expression as ElementExpression);
-        SelectStatement builder = ToSelect(element.GetOperand());
+        SqlSelect builder = ToSelect(element.GetOperand());
         if (!CanFlattenInto(builder, DbExpressionKind.Element))
         {
-          SqlTableSource prop;
+          SymbolRef prop;
           builder = WrapSubquery(builder, "element", element.GetOperand(), out prop);
           RegisterSymbol(builder, "element", prop, false);
         }
@@ -220,7 +220,7 @@ namespace Devart.Data.Oracle.Entity
         OffsetFetchClause orderByFragment;
         if (!CanFlattenInto(result, expression.ExpressionKind))
         {
-          SqlTableSource prop;
+          SymbolRef prop;
           result = (OracleSelectStatement)WrapSubquery(result, "top", expression.Argument, out prop);
           RegisterSymbol(result, "top", prop, false);
         }
@@ -238,9 +238,9 @@ namespace Devart.Data.Oracle.Entity
       // ROWNUM is assigned before ORDER BY and DISTINCT are applied. A statement with either is
       // therefore wrapped first, so the row limit counts rows that are already sorted and
       // deduplicated.
-      if (!result.OrderByClause.IsEmpty || result.IsDistinct)
+      if (!result.OrderBy.IsEmpty || result.IsDistinct)
       {
-        SqlTableSource prop;
+        SymbolRef prop;
         OracleSelectStatement newResult = (OracleSelectStatement)WrapSubquery(result, "top", expression.Argument, out prop);
         RegisterSymbol(newResult, "top", prop, false);
         result = newResult;
@@ -248,22 +248,22 @@ namespace Devart.Data.Oracle.Entity
 
       // The existing condition is parenthesised before "AND ROWNUM <= n" is added, so an OR inside
       // it cannot swallow the limit. For example, "a OR b" becomes "(a OR b) AND ROWNUM <= n".
-      if (!result.WhereClause.IsEmpty)
+      if (!result.Where.IsEmpty)
       {
-        result.WhereClause.PrependFragment("(");
-        result.WhereClause.AppendFragment(") AND");
+        result.Where.PrependFragment("(");
+        result.Where.AppendFragment(") AND");
       }
 
-      result.WhereClause.AppendFragment(" ROWNUM");
-      result.WhereClause.AppendFragment(ProviderSettings.Current.LessOrEqual);
+      result.Where.AppendFragment(" ROWNUM");
+      result.Where.AppendFragment(ProviderSettings.Current.LessOrEqual);
       // A count expression that is not a simple operand is bracketed, so the comparison applies to
       // the whole expression.
       bool appendBrackets = NeedsWrapping(expression.Count);
       if (appendBrackets)
-        result.WhereClause.AppendFragment("(");
-      result.WhereClause.AppendFragment(ToFragment(expression.Count));
+        result.Where.AppendFragment("(");
+      result.Where.AppendFragment(ToFragment(expression.Count));
       if (appendBrackets)
-        result.WhereClause.AppendFragment(") ");
+        result.Where.AppendFragment(") ");
 
       return result;
     }
@@ -283,16 +283,16 @@ namespace Devart.Data.Oracle.Entity
     /// </summary>
     private SqlFragment WriteSkip(SkipExpression expression, ExpressionNode endSizeExpr)
     {
-      SqlTableSource source;
+      SymbolRef source;
       OracleSelectStatement left = (OracleSelectStatement)AddProjection(expression.Source.Expression, expression.Source.VariableName, expression.Source.Expression, out source);
 
       if (!CanFlattenInto(left, expression.ExpressionKind))
         left = (OracleSelectStatement)WrapSubquery(left, expression.Source.VariableName, expression.Source.Expression, out source);
 
-      List<SqlTableSource> symbols;
-      SqlTableSource cast;
-      SelectStatement appendix;
-      SqlTableSource appendixCast;
+      List<SymbolRef> symbols;
+      SymbolRef cast;
+      SqlSelect appendix;
+      SymbolRef appendixCast;
 
       // On servers with window functions, the skip becomes OFFSET. Any FETCH already present is
       // kept, and sort keys go straight into the statement's ORDER BY.
@@ -310,7 +310,7 @@ namespace Devart.Data.Oracle.Entity
           this.SelectStack.Push(left);
           this.Symbols.EnterScope();
           AddSymbol(left, expression.Source.VariableName, source);
-          AppendSortKeys(left.OrderByClause, expression.SortClauses);
+          AppendSortKeys(left.OrderBy, expression.SortClauses);
           this.Symbols.ExitScope();
           this.SelectStack.Pop();
         }
@@ -326,53 +326,53 @@ namespace Devart.Data.Oracle.Entity
 
       symbols = GetSymbols(left);
 
-      left.SelectClause.AppendFragment(ProviderSettings.Current.ListSeparator);
-      left.SelectClause.AppendSeparator();
+      left.Select.AppendFragment(ProviderSettings.Current.ListSeparator);
+      left.Select.AppendSeparator();
 
       // Without sort clauses, ROWNUM numbers rows in whatever order they are returned. With sort
       // clauses, row_number() OVER (ORDER BY ...) gives a deterministic numbering.
       if (expression.SortClauses.Count == 0)
       {
-        left.SelectClause.AppendFragment("ROWNUM");
+        left.Select.AppendFragment("ROWNUM");
       }
       else
       {
-        left.SelectClause.AppendFragment("row_number()");
+        left.Select.AppendFragment("row_number()");
 
-        left.SelectClause.AppendFragment(" OVER (ORDER BY ");
+        left.Select.AppendFragment(" OVER (ORDER BY ");
 
-        base.AppendSortKeys(left.SelectClause, expression.SortClauses, true);
+        base.AppendSortKeys(left.Select, expression.SortClauses, true);
 
         // The inner ORDER BY is only needed when there is no upper bound. The outer select
         // re-applies the sort keys in either case.
         if (endSizeExpr == null)
-          AppendSortKeys(left.OrderByClause, expression.SortClauses);
+          AppendSortKeys(left.OrderBy, expression.SortClauses);
 
-        left.SelectClause.AppendFragment(")");
+        left.Select.AppendFragment(")");
       }
 
-      left.SelectClause.AppendFragment(" AS ");
+      left.Select.AppendFragment(" AS ");
 
-      cast = new SqlTableSource("row_number", null);
-      left.SelectClause.AppendFragment(cast);
+      cast = new SymbolRef("row_number", null);
+      left.Select.AppendFragment(cast);
 
       this.Symbols.ExitScope();
       this.SelectStack.Pop();
 
       appendix = CreateSelect();
-      appendix.FromClause.AppendFragment("(");
-      appendix.FromClause.AppendSeparator();
-      appendix.FromClause.AppendFragment(left);
-      appendix.FromClause.AppendSeparator();
-      appendix.FromClause.AppendFragment(")");
+      appendix.From.AppendFragment("(");
+      appendix.From.AppendSeparator();
+      appendix.From.AppendFragment(left);
+      appendix.From.AppendSeparator();
+      appendix.From.AppendFragment(")");
 
       appendixCast = null;
       // A single nested source is re-exposed under the skip's variable name together with its
       // column map. The outer select can then still resolve the inner columns by their original
       // names.
-      if (left.FromSymbols.Count == 1)
+      if (left.FromExtents.Count == 1)
       {
-        NestedTableSource prop = left.FromSymbols[0] as NestedTableSource;
+        NestedTableSource prop = left.FromExtents[0] as NestedTableSource;
         if (prop != null)
         {
           NestedTableSource propr = new NestedTableSource(expression.Source.VariableName, expression.Source.Expression, prop.Columns);
@@ -385,44 +385,44 @@ namespace Devart.Data.Oracle.Entity
       }
 
       if (appendixCast == null)
-        appendixCast = new SqlTableSource(expression.Source.VariableName, expression.Source.Expression);
+        appendixCast = new SymbolRef(expression.Source.VariableName, expression.Source.Expression);
 
       this.SelectStack.Push(appendix);
       this.Symbols.EnterScope();
 
       AddSymbol(appendix, expression.Source.VariableName, appendixCast);
 
-      appendix.WhereClause.AppendFragment(appendixCast);
-      appendix.WhereClause.AppendFragment(".");
-      appendix.WhereClause.AppendFragment(cast);
+      appendix.Where.AppendFragment(appendixCast);
+      appendix.Where.AppendFragment(".");
+      appendix.Where.AppendFragment(cast);
       // Rows numbered up to the skip count are dropped. With a skip of 10, row_number > 10 keeps
       // rows from the 11th onward.
-      appendix.WhereClause.AppendFragment(ProviderSettings.Current.GreaterThan);
-      appendix.WhereClause.AppendFragment(ToFragment(expression.Count));
+      appendix.Where.AppendFragment(ProviderSettings.Current.GreaterThan);
+      appendix.Where.AppendFragment(ToFragment(expression.Count));
 
       // The upper bound is skip + take. With skip 10 and take 5, the condition is row_number <=
       // (10 + 5), which keeps rows 11 through 15.
       if (endSizeExpr != null)
       {
-        appendix.WhereClause.AppendFragment(" AND ");
-        appendix.WhereClause.AppendFragment(appendixCast);
-        appendix.WhereClause.AppendFragment(".");
-        appendix.WhereClause.AppendFragment(cast);
-        appendix.WhereClause.AppendFragment(ProviderSettings.Current.LessOrEqual);
+        appendix.Where.AppendFragment(" AND ");
+        appendix.Where.AppendFragment(appendixCast);
+        appendix.Where.AppendFragment(".");
+        appendix.Where.AppendFragment(cast);
+        appendix.Where.AppendFragment(ProviderSettings.Current.LessOrEqual);
 
-        appendix.WhereClause.AppendFragment("(");
-        appendix.WhereClause.AppendFragment(ToFragment(expression.Count));
-        appendix.WhereClause.AppendFragment(ProviderSettings.Current.Plus);
+        appendix.Where.AppendFragment("(");
+        appendix.Where.AppendFragment(ToFragment(expression.Count));
+        appendix.Where.AppendFragment(ProviderSettings.Current.Plus);
         bool endSizeExprBrackets = NeedsWrapping(endSizeExpr);
         if (endSizeExprBrackets)
-          appendix.WhereClause.AppendFragment("(");
-        appendix.WhereClause.AppendFragment(ToFragment(endSizeExpr));
+          appendix.Where.AppendFragment("(");
+        appendix.Where.AppendFragment(ToFragment(endSizeExpr));
         if (endSizeExprBrackets)
-          appendix.WhereClause.AppendFragment(")");
-        appendix.WhereClause.AppendFragment(")");
+          appendix.Where.AppendFragment(")");
+        appendix.Where.AppendFragment(")");
       }
 
-      AppendSortKeys(appendix.OrderByClause, expression.SortClauses);
+      AppendSortKeys(appendix.OrderBy, expression.SortClauses);
 
       this.Symbols.ExitScope();
       this.SelectStack.Pop();
@@ -534,7 +534,7 @@ namespace Devart.Data.Oracle.Entity
       base.WriteTypeSpecifier(builder, expression);
     }
 
-    protected override bool CanFlattenInto(SelectStatement select, DbExpressionKind expressionKind)
+    protected override bool CanFlattenInto(SqlSelect select, DbExpressionKind expressionKind)
     {
       bool result = base.CanFlattenInto(select, expressionKind);
       // When window functions are in use, a filter cannot be merged into a select that already has
@@ -552,7 +552,7 @@ namespace Devart.Data.Oracle.Entity
       get { return true; }
     }
 
-    protected override SelectStatement CreateSelect()
+    protected override SqlSelect CreateSelect()
     {
       return new OracleSelectStatement(this);
     }

@@ -95,7 +95,7 @@ namespace System.Data.Common.CommandTrees
     /// </summary>
     /// <param name="expression">An instance of System.Data.Entity.Core.Common.CommandTrees DbLimitExpression.</param>
     /// <returns>An instance of System.Data.Common.CommandTrees equivalent.</returns>
-    public override ExpressionNode VisitLimit(System.Data.Entity.Core.Common.CommandTrees.DbLimitExpression expression)
+    public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbLimitExpression expression)
     {
       LimitExpression e = (LimitExpression)base.VisitLimit(expression);
       if (!e.Argument.IsKind(DbExpressionKind.Skip))
@@ -114,7 +114,7 @@ namespace System.Data.Common.CommandTrees
     /// </summary>
     /// <param name="expression">An instance of System.Data.Entity.Core.Common.CommandTrees DbUnionAllExpression.</param>
     /// <returns>An instance of System.Data.Common.CommandTrees equivalent.</returns>
-    public override ExpressionNode VisitUnionAll(System.Data.Entity.Core.Common.CommandTrees.DbUnionAllExpression expression)
+    public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbUnionAllExpression expression)
     {
       UnionAllExpression e = (UnionAllExpression)base.VisitUnionAll(expression);
 
@@ -144,7 +144,7 @@ namespace System.Data.Common.CommandTrees
     /// </summary>
     /// <param name="expression">An instance of System.Data.Entity.Core.Common.CommandTrees DbApplyExpression.</param>
     /// <returns>An instance of System.Data.Common.CommandTrees equivalent.</returns>
-    public override ExpressionNode VisitApply(System.Data.Entity.Core.Common.CommandTrees.DbApplyExpression expression)
+    public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbApplyExpression expression)
     {
       BinaryExpression2 apply = (BinaryExpression2)base.VisitApply(expression);
 
@@ -160,7 +160,7 @@ namespace System.Data.Common.CommandTrees
     /// </summary>
     /// <param name="expression">An instance of System.Data.Entity.Core.Common.CommandTrees DbPropertyExpression.</param>
     /// <returns>An instance of System.Data.Common.CommandTrees equivalent.</returns>
-    public override ExpressionNode VisitProperty(System.Data.Entity.Core.Common.CommandTrees.DbPropertyExpression expression)
+    public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbPropertyExpression expression)
     {
       PropertyExpression dbProperty = (PropertyExpression)base.VisitProperty(expression);
 
@@ -257,7 +257,7 @@ namespace System.Data.Common.CommandTrees
       hint = value;
     }
 
-    public override ExpressionNode VisitParameterReference(System.Data.Entity.Core.Common.CommandTrees.DbParameterReferenceExpression expression)
+    public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbParameterReferenceExpression expression)
     {
       ExpressionNode result = base.VisitParameterReference(expression);
       if (result.IsKind(DbExpressionKind.ParameterReference))
@@ -312,7 +312,7 @@ namespace System.Data.Common.CommandTrees
     /// GUID constants are wrapped in a cast only in the marking pass of UPDATE and DELETE trees,
     /// and only when KeepGuidConstants is off. Every other constant is returned as is.
     /// </summary>
-    public override ExpressionNode VisitConstant(System.Data.Entity.Core.Common.CommandTrees.DbConstantExpression expression)
+    public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbConstantExpression expression)
     {
       ExpressionNode result = base.VisitConstant(expression);
       ConstantExpression constant = result as ConstantExpression;
@@ -337,7 +337,7 @@ namespace System.Data.Common.CommandTrees
       return cast;
     }
 
-    public override ExpressionNode VisitIsNull(System.Data.Entity.Core.Common.CommandTrees.DbIsNullExpression expression)
+    public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbIsNullExpression expression)
     {
       IsNullExpression isNull = (IsNullExpression)base.VisitIsNull(expression);
       // On server type 2 only, a parameter tested with IS NULL is wrapped in a cast carrying its
@@ -396,7 +396,7 @@ namespace System.Data.Common.CommandTrees
       return result;
     }
 
-    protected override PrimitiveTypeKind ResolveTypeFromUsage(TypeUsage typeUsage, out int databaseType)
+    protected override PrimitiveTypeKind GetStorageTypeInfo(TypeUsage typeUsage, out int databaseType)
     {
       PrimitiveTypeKind kind = GetPrimitiveTypeInfo(typeUsage, out databaseType);
       // Only Boolean and Byte have their size adjusted from the store type name.
@@ -409,7 +409,7 @@ namespace System.Data.Common.CommandTrees
       return kind;
     }
 
-    public override ExpressionNode VisitLike(System.Data.Entity.Core.Common.CommandTrees.DbLikeExpression expression)
+    public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbLikeExpression expression)
     {
       LikeExpression like = (LikeExpression)base.VisitLike(expression);
       TypedExpression argumentType = like.Argument.GetTypeUsage();
@@ -485,7 +485,7 @@ namespace System.Data.Common.CommandTrees
     /// </summary>
     /// <param name="expression">An instance of System.Data.Entity.Core.Common.CommandTrees DbCaseExpression.</param>
     /// <returns>An instance of System.Data.Common.CommandTrees equivalent.</returns>
-    public override ExpressionNode VisitCase(System.Data.Entity.Core.Common.CommandTrees.DbCaseExpression expression)
+    public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbCaseExpression expression)
     {
       CaseExpression before = (CaseExpression)base.VisitCase(expression);
 
@@ -822,7 +822,7 @@ namespace System.Data.Common.CommandTrees
     /// </summary>
     /// <param name="expression">An instance of System.Data.Entity.Core.Common.CommandTrees DbFunctionExpression.</param>
     /// <returns>An instance of System.Data.Common.CommandTrees equivalent.</returns>
-    public override ExpressionNode VisitFunction(System.Data.Entity.Core.Common.CommandTrees.DbFunctionExpression expression)
+    public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbFunctionExpression expression)
     {
       ExpressionNode before = base.VisitFunction(expression);
 

@@ -19,7 +19,7 @@ namespace System.Data.Common.CommandTrees
     {
     }
 
-    protected override SqlExpressionTranslator CreateStatement()
+    protected override SqlExpressionTranslator CreateContext()
     {
       return new OracleCommandTreeRewriter(this.ProviderManifest());
     }

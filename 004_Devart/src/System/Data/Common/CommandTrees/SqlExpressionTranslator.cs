@@ -1948,7 +1948,7 @@ namespace System.Data.Common.CommandTrees
     /// The translated arguments replace whatever argument list the function node was created with,
     /// and then constants are folded.
     /// </summary>
-    public override ExpressionNode Visit(DbFunctionExpression e)
+    public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbFunctionExpression e)
     {
       int size;
       PrimitiveTypeKind type = GetResultTypeInfo(e, out size);
