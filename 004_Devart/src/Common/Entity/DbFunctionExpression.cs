@@ -45,7 +45,7 @@ namespace Devart.Common.Entity
     /// IMetadataWriter members route to the public setters, so both paths store into the same
     /// fields.
     /// </summary>
-    void IMetadataWriter.c(string value)
+    void IMetadataWriter.SetName3(string value)
     {
       SetName3(value);
     }
@@ -60,7 +60,7 @@ namespace Devart.Common.Entity
       _alias = value;
     }
 
-    void IMetadataWriter.d(string value)
+    void IMetadataWriter.SetAlias(string value)
     {
       SetAlias(value);
     }
@@ -88,7 +88,12 @@ namespace Devart.Common.Entity
       _schema = value;
     }
 
-    void IMetadataWriter.e(string value)
+    List<ExpressionNode> IMetadataWriter.Arguments
+    {
+      get { return Arguments(); }
+    }
+
+    void IMetadataWriter.SetSchema(string value)
     {
       SetSchema(value);
     }

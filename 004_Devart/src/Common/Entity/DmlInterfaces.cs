@@ -1,82 +1,33 @@
 #pragma warning disable 1591  // Missing XML comment for publicly visible type or member
 #pragma warning disable 1592  // Badly formed XML in included comments file
 
+using System.Collections.Generic;
+
 namespace Devart.Common.Entity
 {
   /// <summary>
-  /// Each member is declared as an explicit accessor method marked SpecialName, not as a property.
-  /// Members that have only a get_ method are read-only through this interface.
+  /// A canonical or built-in function call as the translators inspect it: namespace (Name2), name,
+  /// arguments, and the flags set from the function's metadata.
   /// </summary>
   internal interface FunctionCall : INamed, TypedExpression
   {
-    [System.Runtime.CompilerServices.SpecialName]
-    string get_Alias();
-
-    [System.Runtime.CompilerServices.SpecialName]
-    void set_Alias(string value);
-
-    /// <summary>
-    /// Label has no setter here.
-    /// </summary>
-    [System.Runtime.CompilerServices.SpecialName]
-    string get_Label();
-
-    [System.Runtime.CompilerServices.SpecialName]
-    bool get_IsEnabled();
-
-    [System.Runtime.CompilerServices.SpecialName]
-    void set_IsEnabled(bool value);
-
-    [System.Runtime.CompilerServices.SpecialName]
-    bool get_IsVisible();
-
-    [System.Runtime.CompilerServices.SpecialName]
-    void set_IsVisible(bool value);
-
-    [System.Runtime.CompilerServices.SpecialName]
-    bool get_IsRequired();
-
-    [System.Runtime.CompilerServices.SpecialName]
-    void set_IsRequired(bool value);
-
-    [System.Runtime.CompilerServices.SpecialName]
-    bool get_IsKey();
-
-    [System.Runtime.CompilerServices.SpecialName]
-    void set_IsKey(bool value);
+    string Name2 { get; }
+    List<ExpressionNode> Arguments { get; }
+    void SetIsRequired(bool value);
+    void SetIsUnicode(bool value);
+    void SetIsStoreGenerated(bool value);
+    string GetQualifiedName();
   }
-
   /// <summary>
-  /// Uses the same accessor-method pattern as FunctionCall. Every member here has both a getter and
-  /// a setter.
+  /// A stored function call as the rewriters fill it: name, alias, schema and arguments.
   /// </summary>
   internal interface IMetadataWriter : INamed, TypedExpression
   {
-    [System.Runtime.CompilerServices.SpecialName]
-    string get_Filter();
-
-    [System.Runtime.CompilerServices.SpecialName]
-    void set_Filter(string value);
-
-    [System.Runtime.CompilerServices.SpecialName]
-    string get_Expression();
-
-    [System.Runtime.CompilerServices.SpecialName]
-    void set_Expression(string value);
-
-    [System.Runtime.CompilerServices.SpecialName]
-    bool get_IsUnique();
-
-    [System.Runtime.CompilerServices.SpecialName]
-    void set_IsUnique(bool value);
-
-    [System.Runtime.CompilerServices.SpecialName]
-    string get_Tablespace();
-
-    [System.Runtime.CompilerServices.SpecialName]
-    void set_Tablespace(string value);
+    List<ExpressionNode> Arguments { get; }
+    void SetName3(string value);
+    void SetAlias(string value);
+    void SetSchema(string value);
   }
-
   /// <summary>
   /// This interface does not derive from INamed; it declares its own Name accessors.
   /// </summary>

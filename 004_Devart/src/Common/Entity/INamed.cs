@@ -5,19 +5,13 @@ using System.Collections.Generic;
 namespace Devart.Common.Entity
 {
   /// <summary>
-  /// Name can be read and written. Columns has only a getter, so callers can edit the list through
-  /// this interface but cannot replace it.
+  /// A node with a name the rewriters read and replace.
   /// </summary>
   internal interface INamed : TypedExpression
   {
-    [System.Runtime.CompilerServices.SpecialName]
-    string get_Name();
+    string Name { get; }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    void set_Name(string value);
-
-    [System.Runtime.CompilerServices.SpecialName]
-    List<ExpressionNode> get_Columns();
+    void SetName(string value);
   }
 }
 #pragma warning restore 1591

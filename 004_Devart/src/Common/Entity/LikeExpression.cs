@@ -173,6 +173,11 @@ namespace Devart.Common.Entity
       return this.QualifiedName;
     }
 
+    List<ExpressionNode> FunctionCall.Arguments
+    {
+      get { return this.Arguments(); }
+    }
+
     /// <summary>
     /// Exposes this instance through the FunctionCall interface, so explicitly implemented members
     /// can be reached.

@@ -26,7 +26,7 @@ namespace Devart.Common.Entity
 			return this.typeKind;
 		}
 
-		PrimitiveTypeKind TypedExpression.PrimitiveTypeKind
+		public PrimitiveTypeKind PrimitiveTypeKind
 		{
 			get { return this.GetTypeKind(); }
 			set { this.SetTypeKind(value); }
@@ -42,7 +42,7 @@ namespace Devart.Common.Entity
 			return this.size;
 		}
 
-		int TypedExpression.DatabaseSpecificType
+		public int DatabaseSpecificType
 		{
 			get { return this.GetSize(); }
 			set { this.SetSize(value); }

@@ -45,6 +45,11 @@ namespace Devart.Common.Entity
       name = value;
     }
 
+    string INamed.Name
+    {
+      get { return this.Name(); }
+    }
+
     void INamed.SetName(string value)
     {
       this.SetName(value);

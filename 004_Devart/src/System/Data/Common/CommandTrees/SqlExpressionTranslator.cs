@@ -757,10 +757,10 @@ namespace System.Data.Common.CommandTrees
     {
       TypedMemberInfo x = TypedMemberInfo.Create();
       x.SetName(function.Name);
-      x.SetName2(function.NamespaceName);
-      x.SetIsRequired(EdmMetadataHelper.IsBuiltInFunction(function));
-      x.SetIsUnicode(EdmMetadataHelper.IsAggregate(function));
-      x.SetIsStoreGenerated(EdmMetadataHelper.IsBuiltInAttribute(function));
+      x.Name2 = function.NamespaceName;
+      x.IsRequired = EdmMetadataHelper.IsBuiltInFunction(function);
+      x.IsUnicode = EdmMetadataHelper.IsAggregate(function);
+      x.IsStoreGenerated = EdmMetadataHelper.IsBuiltInAttribute(function);
 
       // SqlServer functions get a prefixed name so they cannot collide with provider functions of
       // the same name.
@@ -1824,14 +1824,14 @@ namespace System.Data.Common.CommandTrees
       if (left.IsKind(DbExpressionKind.Function))
       {
         FunctionCall func = left as FunctionCall;
-        if (func != null && func.Name2() == "Edm" && func.Name() == "ToLower")
+        if (func != null && func.Name2 == "Edm" && func.Name == "ToLower")
           return false;
       }
 
       if (right.IsKind(DbExpressionKind.Function))
       {
         FunctionCall func = right as FunctionCall;
-        if (func != null && func.Name2() == "Edm" && func.Name() == "ToLower")
+        if (func != null && func.Name2 == "Edm" && func.Name == "ToLower")
           return false;
       }
 
@@ -1880,7 +1880,7 @@ namespace System.Data.Common.CommandTrees
       if (expression.IsKind(DbExpressionKind.Function))
       {
         FunctionCall func = expression as FunctionCall;
-        if (func != null && func.Name2() == "Edm" && func.Name() == funcName)
+        if (func != null && func.Name2 == "Edm" && func.Name == funcName)
           return (TypedMemberInfo)func;
       }
 
