@@ -14,7 +14,7 @@ namespace Devart.Common.Entity
     private static Dictionary<DbConnectionBase, ICommandBatch> handlers = new Dictionary<DbConnectionBase, ICommandBatch>();
     private static object syncRoot = new object();
 
-    protected abstract CommandHandler CreateHandler();
+    protected abstract DbCommandBatch CreateHandler();
 
     public DbCommandBase PrepareCommand(EntityDbCommand command)
     {

@@ -82,7 +82,7 @@ namespace Devart.Common.Entity
       }
     }
 
-    void ICommandBatch.RunBatch()
+    void ICommandBatch.Flush()
     {
       RunBatch();
     }
@@ -187,7 +187,7 @@ namespace Devart.Common.Entity
       }
     }
 
-    void ICommandBatch.DispatchCommand(EntityDbCommand command)
+    void ICommandBatch.AddCommand(EntityDbCommand command)
     {
       DispatchCommand(command);
     }
