@@ -524,7 +524,7 @@ namespace Devart.Data.Oracle.Entity
           // The TimesTen-specific integer and decimal types are chosen only when the server is
           // TimesTen and the name matches. On an Oracle server the same name falls back to the
           // generic type.
-          if (GetServerInfo.ServerType == OracleServerType.Timesten && typeName == "tt_tinyint")
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen && typeName == "tt_tinyint")
             return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["tt_tinyint"]);
             
           return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["byte"]);
@@ -540,7 +540,7 @@ namespace Devart.Data.Oracle.Entity
           if (GetServerInfo.ServerType == OracleServerType.Oracle)
             return TypeUsage.CreateTimeTypeUsage(StoreTypeNameToStorePrimitiveType["interval day to second"], null);
 
-          if (GetServerInfo.ServerType == OracleServerType.Timesten)
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen)
             return TypeUsage.CreateTimeTypeUsage(StoreTypeNameToStorePrimitiveType["time"], null);        
 
           throw OracleErrorFactory.GetUnknownServerTypeException(GetServerInfo.ServerType);
@@ -558,7 +558,7 @@ namespace Devart.Data.Oracle.Entity
             decimalScale = 0;
 
 
-          if (GetServerInfo.ServerType == OracleServerType.Timesten && typeName == "tt_decimal")
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen && typeName == "tt_decimal")
             return             
               TypeUsage.CreateDecimalTypeUsage(
                 (PrimitiveType) StoreTypeNameToStorePrimitiveType["tt_decimal"],
@@ -578,17 +578,17 @@ namespace Devart.Data.Oracle.Entity
         case PrimitiveTypeKind.Guid:
           return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["guid"]);
         case PrimitiveTypeKind.Int16:
-          if (GetServerInfo.ServerType == OracleServerType.Timesten && typeName == "tt_smallint")
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen && typeName == "tt_smallint")
             return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["tt_smallint"]);
 
           return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["int16"]);
         case PrimitiveTypeKind.Int32:
-          if (GetServerInfo.ServerType == OracleServerType.Timesten && typeName == "tt_integer")
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen && typeName == "tt_integer")
             return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["tt_integer"]);
 
           return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["int"]);
         case PrimitiveTypeKind.Int64:
-          if (GetServerInfo.ServerType == OracleServerType.Timesten && typeName == "tt_bigint")
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen && typeName == "tt_bigint")
             return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["tt_bigint"]);
 
           return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["int64"]);
@@ -744,7 +744,7 @@ namespace Devart.Data.Oracle.Entity
             return String.Format(CultureInfo.InvariantCulture,
                                  "TIMESTAMP({0}) WITH TIME ZONE", precision);
           }
-          if (GetServerInfo.ServerType == OracleServerType.Timesten)
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen)
           {
             return String.Format(CultureInfo.InvariantCulture,
               "TIMESTAMP({0})", precision);
@@ -832,7 +832,7 @@ namespace Devart.Data.Oracle.Entity
               if (GetServerInfo.IsOracle12OrHigher == false)
                 throw GetNotSupportedIdentityException(numericIdentityBehavior);
             }
-            else if (serverType == OracleServerType.Timesten)
+            else if (serverType == OracleServerType.TimesTen)
               throw BackendErrorWrapper.GetSyntaxErrorException(
                 NumericIdentityBehaviorUtils.GetAttributeValue(numericIdentityBehavior), numericIdentityBehavior);
             else
@@ -890,7 +890,7 @@ namespace Devart.Data.Oracle.Entity
         case "guid":
           if (GetServerInfo.ServerType == OracleServerType.Oracle)
             return "RAW(16)";
-          if (GetServerInfo.ServerType == OracleServerType.Timesten)
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen)
             return "BINARY(16)";       
           
           throw OracleErrorFactory.GetUnknownServerTypeException(GetServerInfo.ServerType);
@@ -917,7 +917,7 @@ namespace Devart.Data.Oracle.Entity
         return typeName.Replace("decimal(", "NUMBER(");
       }
 
-      if (GetServerInfo.ServerType == OracleServerType.Timesten &&
+      if (GetServerInfo.ServerType == OracleServerType.TimesTen &&
         typeName.StartsWith("tt_decimal("))
       {
         if (typeName == "tt_decimal(29,0)")
@@ -950,7 +950,7 @@ namespace Devart.Data.Oracle.Entity
       if (primitiveTypeKind == PrimitiveTypeKind.String &&
           (sTypeNameUpper.StartsWith("VARCHAR2(") ||
            sTypeNameUpper.StartsWith("CHAR(") ||
-           (GetServerInfo.ServerType == OracleServerType.Timesten
+           (GetServerInfo.ServerType == OracleServerType.TimesTen
             && (sTypeNameUpper.StartsWith("TT_VARCHAR(")
                 || sTypeNameUpper.StartsWith("TT_CHAR(")
                )
@@ -1192,7 +1192,7 @@ namespace Devart.Data.Oracle.Entity
           // With the non-LOB option, or on a TimesTen server without LOB support, the length is
           // clamped first. As a result the size test below can never choose a LOB type.
           if (OracleEntityProviderConfig.Instance.CodeFirstOptions.UseNonLobStrings ||
-              (this.GetServerInfo.ServerType == OracleServerType.Timesten
+              (this.GetServerInfo.ServerType == OracleServerType.TimesTen
                && !this.GetServerInfo.SupportsLobTypes))
           {
             if (maxLength > GetServerInfo.MaxNationalVarcharSize)
@@ -1211,7 +1211,7 @@ namespace Devart.Data.Oracle.Entity
         else
         {
           if (OracleEntityProviderConfig.Instance.CodeFirstOptions.UseNonLobStrings ||
-              (this.GetServerInfo.ServerType == OracleServerType.Timesten
+              (this.GetServerInfo.ServerType == OracleServerType.TimesTen
                && !this.GetServerInfo.SupportsLobTypes))
           {
             if (maxLength > GetServerInfo.MaxAnsiVarcharSize)
@@ -1300,7 +1300,7 @@ namespace Devart.Data.Oracle.Entity
       {
         // The server type is used to choose between TimesTen and Oracle names only when no
         // explicit store type name decided it.
-        IS_TIMESTEN = GetServerInfo.ServerType == OracleServerType.Timesten;
+        IS_TIMESTEN = GetServerInfo.ServerType == OracleServerType.TimesTen;
 
         // The date option forces DATE. Otherwise an explicit precision of 0 also gives DATE, and
         // anything else gives TIMESTAMP.
@@ -1378,7 +1378,7 @@ namespace Devart.Data.Oracle.Entity
 
       // The binary and varbinary names are honoured only on TimesTen. On Oracle they fall through
       // to blob.
-      if (GetServerInfo.ServerType == OracleServerType.Timesten)
+      if (GetServerInfo.ServerType == OracleServerType.TimesTen)
       {
         if (storeTypeName == "binary")
         {
@@ -1406,7 +1406,7 @@ namespace Devart.Data.Oracle.Entity
         return CreateBinaryType("blob", false, null, 3);
       }
 
-      if (GetServerInfo.ServerType == OracleServerType.Timesten)
+      if (GetServerInfo.ServerType == OracleServerType.TimesTen)
       {
         // varbinary
         return CreateBinaryType("varbinary", false, null, 22);
@@ -1510,7 +1510,7 @@ namespace Devart.Data.Oracle.Entity
             }
           }
         }
-        else if (serverInfo.ServerType == OracleServerType.Timesten)
+        else if (serverInfo.ServerType == OracleServerType.TimesTen)
         {
           if (OraProviderTypes.TimesTenUnsupportedStoreTypes.Contains(storeTypeName))
           {
