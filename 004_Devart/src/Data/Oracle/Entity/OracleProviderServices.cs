@@ -11,6 +11,8 @@ using Devart.Data.Oracle.Entity.Configuration;
 
 namespace Devart.Data.Oracle.Entity
 {
+  using PrimitiveTypeKind = System.Data.Entity.Core.Metadata.Edm.PrimitiveTypeKind;
+
   internal partial class OracleProviderServices : ProviderManifestBase2
   {
     public OracleProviderServices(CommandContext storeConnectionInfo)
@@ -47,7 +49,7 @@ namespace Devart.Data.Oracle.Entity
     /// is off and migrations are detected. This keeps names in step with the lowercase keys used by
     /// the lookups in this class.
     /// </summary>
-    public override ReadOnlyCollection<PrimitiveType> LowercasePrimitiveTypeNames()
+    public override ReadOnlyCollection<PrimitiveType> GetStoreTypes()
     {
       var storeTypes = base.GetStoreTypes();
       if (!OracleEntityProviderConfig.Instance.CodeFirstOptions.ThreadColumnTypeCasingConventionCompatibility
@@ -492,7 +494,7 @@ namespace Devart.Data.Oracle.Entity
       throw ProviderManifestBase2.CreateUnsupportedTypeException(name);
     }
 
-    internal override TypeUsage CreateUsageForKind(TypeUsage edmType, PrimitiveTypeKind primitiveTypeKind, string storeTypeName)
+    internal override TypeUsage CreateStoreTypeUsage(TypeUsage edmType, PrimitiveTypeKind primitiveTypeKind, string storeTypeName)
     {
       // An explicit store type name takes priority. Otherwise the name comes from the EDM type,
       // which is null when that type belongs to a different namespace.
@@ -522,7 +524,7 @@ namespace Devart.Data.Oracle.Entity
           // The TimesTen-specific integer and decimal types are chosen only when the server is
           // TimesTen and the name matches. On an Oracle server the same name falls back to the
           // generic type.
-          if (GetServerInfo.ServerType == OracleServerType.Timesten && typeName == "tt_tinyint")
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen && typeName == "tt_tinyint")
             return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["tt_tinyint"]);
             
           return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["byte"]);
@@ -538,7 +540,7 @@ namespace Devart.Data.Oracle.Entity
           if (GetServerInfo.ServerType == OracleServerType.Oracle)
             return TypeUsage.CreateTimeTypeUsage(StoreTypeNameToStorePrimitiveType["interval day to second"], null);
 
-          if (GetServerInfo.ServerType == OracleServerType.Timesten)
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen)
             return TypeUsage.CreateTimeTypeUsage(StoreTypeNameToStorePrimitiveType["time"], null);        
 
           throw OracleErrorFactory.GetUnknownServerTypeException(GetServerInfo.ServerType);
@@ -556,7 +558,7 @@ namespace Devart.Data.Oracle.Entity
             decimalScale = 0;
 
 
-          if (GetServerInfo.ServerType == OracleServerType.Timesten && typeName == "tt_decimal")
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen && typeName == "tt_decimal")
             return             
               TypeUsage.CreateDecimalTypeUsage(
                 (PrimitiveType) StoreTypeNameToStorePrimitiveType["tt_decimal"],
@@ -576,17 +578,17 @@ namespace Devart.Data.Oracle.Entity
         case PrimitiveTypeKind.Guid:
           return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["guid"]);
         case PrimitiveTypeKind.Int16:
-          if (GetServerInfo.ServerType == OracleServerType.Timesten && typeName == "tt_smallint")
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen && typeName == "tt_smallint")
             return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["tt_smallint"]);
 
           return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["int16"]);
         case PrimitiveTypeKind.Int32:
-          if (GetServerInfo.ServerType == OracleServerType.Timesten && typeName == "tt_integer")
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen && typeName == "tt_integer")
             return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["tt_integer"]);
 
           return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["int"]);
         case PrimitiveTypeKind.Int64:
-          if (GetServerInfo.ServerType == OracleServerType.Timesten && typeName == "tt_bigint")
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen && typeName == "tt_bigint")
             return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["tt_bigint"]);
 
           return TypeUsage.CreateDefaultTypeUsage((PrimitiveType)StoreTypeNameToStorePrimitiveType["int64"]);
@@ -649,7 +651,7 @@ namespace Devart.Data.Oracle.Entity
     /// and lose the prefix. For example, "SqlServer_FOO" becomes "FOO" in "SqlServer". This uses
     /// private fields of the base type of EdmFunction.
     /// </summary>
-    public override ReadOnlyCollection<EdmFunction> RemoveSqlServerFunctionPrefix()
+    public override ReadOnlyCollection<EdmFunction> GetStoreFunctions()
     {
       var storeFunctions = base.GetStoreFunctions();
 
@@ -694,7 +696,7 @@ namespace Devart.Data.Oracle.Entity
     }
 
 
-    protected override string GetWizardName
+    protected override string ManifestTypeName
     {
       get { return "EdmWizard"; }
     }
@@ -709,7 +711,7 @@ namespace Devart.Data.Oracle.Entity
     /// and return early. Every other kind goes through the base name, an optional identity suffix,
     /// and the mapping below.
     /// </summary>
-    protected override string GetStoreTypeDeclaration(
+    protected override string BuildStoreTypeName(
       TypeUsage edmType, bool isPrimaryKeyColumn, string databaseName)
     {
       // use precision for datetime store types if set
@@ -742,7 +744,7 @@ namespace Devart.Data.Oracle.Entity
             return String.Format(CultureInfo.InvariantCulture,
                                  "TIMESTAMP({0}) WITH TIME ZONE", precision);
           }
-          if (GetServerInfo.ServerType == OracleServerType.Timesten)
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen)
           {
             return String.Format(CultureInfo.InvariantCulture,
               "TIMESTAMP({0})", precision);
@@ -830,7 +832,7 @@ namespace Devart.Data.Oracle.Entity
               if (GetServerInfo.IsOracle12OrHigher == false)
                 throw GetNotSupportedIdentityException(numericIdentityBehavior);
             }
-            else if (serverType == OracleServerType.Timesten)
+            else if (serverType == OracleServerType.TimesTen)
               throw BackendErrorWrapper.GetSyntaxErrorException(
                 NumericIdentityBehaviorUtils.GetAttributeValue(numericIdentityBehavior), numericIdentityBehavior);
             else
@@ -888,7 +890,7 @@ namespace Devart.Data.Oracle.Entity
         case "guid":
           if (GetServerInfo.ServerType == OracleServerType.Oracle)
             return "RAW(16)";
-          if (GetServerInfo.ServerType == OracleServerType.Timesten)
+          if (GetServerInfo.ServerType == OracleServerType.TimesTen)
             return "BINARY(16)";       
           
           throw OracleErrorFactory.GetUnknownServerTypeException(GetServerInfo.ServerType);
@@ -915,7 +917,7 @@ namespace Devart.Data.Oracle.Entity
         return typeName.Replace("decimal(", "NUMBER(");
       }
 
-      if (GetServerInfo.ServerType == OracleServerType.Timesten &&
+      if (GetServerInfo.ServerType == OracleServerType.TimesTen &&
         typeName.StartsWith("tt_decimal("))
       {
         if (typeName == "tt_decimal(29,0)")
@@ -948,7 +950,7 @@ namespace Devart.Data.Oracle.Entity
       if (primitiveTypeKind == PrimitiveTypeKind.String &&
           (sTypeNameUpper.StartsWith("VARCHAR2(") ||
            sTypeNameUpper.StartsWith("CHAR(") ||
-           (GetServerInfo.ServerType == OracleServerType.Timesten
+           (GetServerInfo.ServerType == OracleServerType.TimesTen
             && (sTypeNameUpper.StartsWith("TT_VARCHAR(")
                 || sTypeNameUpper.StartsWith("TT_CHAR(")
                )
@@ -978,7 +980,7 @@ namespace Devart.Data.Oracle.Entity
     /// Maps each store type name to a fixed integer code. Some names share a code, such as "raw"
     /// and "guid". An unknown name throws.
     /// </summary>
-    internal override int OpenManifestResource(string storeTypeName)
+    internal override int GetTypeSize(string storeTypeName)
     {
       switch (storeTypeName)
       {
@@ -1190,7 +1192,7 @@ namespace Devart.Data.Oracle.Entity
           // With the non-LOB option, or on a TimesTen server without LOB support, the length is
           // clamped first. As a result the size test below can never choose a LOB type.
           if (OracleEntityProviderConfig.Instance.CodeFirstOptions.UseNonLobStrings ||
-              (this.GetServerInfo.ServerType == OracleServerType.Timesten
+              (this.GetServerInfo.ServerType == OracleServerType.TimesTen
                && !this.GetServerInfo.SupportsLobTypes))
           {
             if (maxLength > GetServerInfo.MaxNationalVarcharSize)
@@ -1209,7 +1211,7 @@ namespace Devart.Data.Oracle.Entity
         else
         {
           if (OracleEntityProviderConfig.Instance.CodeFirstOptions.UseNonLobStrings ||
-              (this.GetServerInfo.ServerType == OracleServerType.Timesten
+              (this.GetServerInfo.ServerType == OracleServerType.TimesTen
                && !this.GetServerInfo.SupportsLobTypes))
           {
             if (maxLength > GetServerInfo.MaxAnsiVarcharSize)
@@ -1298,7 +1300,7 @@ namespace Devart.Data.Oracle.Entity
       {
         // The server type is used to choose between TimesTen and Oracle names only when no
         // explicit store type name decided it.
-        IS_TIMESTEN = GetServerInfo.ServerType == OracleServerType.Timesten;
+        IS_TIMESTEN = GetServerInfo.ServerType == OracleServerType.TimesTen;
 
         // The date option forces DATE. Otherwise an explicit precision of 0 also gives DATE, and
         // anything else gives TIMESTAMP.
@@ -1376,7 +1378,7 @@ namespace Devart.Data.Oracle.Entity
 
       // The binary and varbinary names are honoured only on TimesTen. On Oracle they fall through
       // to blob.
-      if (GetServerInfo.ServerType == OracleServerType.Timesten)
+      if (GetServerInfo.ServerType == OracleServerType.TimesTen)
       {
         if (storeTypeName == "binary")
         {
@@ -1404,7 +1406,7 @@ namespace Devart.Data.Oracle.Entity
         return CreateBinaryType("blob", false, null, 3);
       }
 
-      if (GetServerInfo.ServerType == OracleServerType.Timesten)
+      if (GetServerInfo.ServerType == OracleServerType.TimesTen)
       {
         // varbinary
         return CreateBinaryType("varbinary", false, null, 22);
@@ -1418,7 +1420,7 @@ namespace Devart.Data.Oracle.Entity
       return CreateDecimalType(storeTypeName, null, null, 19);
     }
 
-    internal override int GetMaxStoreTypeNameLength
+    internal override int DefaultSize
     {
       get { return 28; }
     }
@@ -1473,7 +1475,7 @@ namespace Devart.Data.Oracle.Entity
       /// Called for each primitive type in the manifest. Setting removed drops the type and returns
       /// early, which also skips the lowercasing at the end.
       /// </summary>
-      protected override void RewriteAttribute(XmlNode primitiveTypeXmlNode, XmlAttribute storeTypeNameXmlAttribute, ref bool removed)
+      protected override void ShouldRemoveType(XmlNode primitiveTypeXmlNode, XmlAttribute storeTypeNameXmlAttribute, ref bool removed)
       {
         string storeTypeName = storeTypeNameXmlAttribute.Value;
 
@@ -1508,7 +1510,7 @@ namespace Devart.Data.Oracle.Entity
             }
           }
         }
-        else if (serverInfo.ServerType == OracleServerType.Timesten)
+        else if (serverInfo.ServerType == OracleServerType.TimesTen)
         {
           if (OraProviderTypes.TimesTenUnsupportedStoreTypes.Contains(storeTypeName))
           {
@@ -1545,7 +1547,7 @@ namespace Devart.Data.Oracle.Entity
 
       }
 
-      protected override void IgnoreAttributeValue(XmlAttribute nameXmlAttribute, ref bool removed)
+      protected override void ShouldRemoveFunction(XmlAttribute nameXmlAttribute, ref bool removed)
       {
       }
     }
