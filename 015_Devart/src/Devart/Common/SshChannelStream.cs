@@ -65,7 +65,7 @@ namespace Devart.Common
                 this.SetClosed(true);
             }
 
-            void IChannelSink.Close()
+            void IChannelSink.OnEof()
             {
                 this.Disconnect();
             }
@@ -76,7 +76,7 @@ namespace Devart.Common
                 this.SetClosed(true);
             }
 
-            void IChannelSink.Disconnect()
+            void IChannelSink.OnClose()
             {
                 this.Terminate();
             }
@@ -85,7 +85,7 @@ namespace Devart.Common
             {
             }
 
-            void IChannelSink.Abort(Exception exception, string message)
+            void IChannelSink.RaiseError(Exception exception, string message)
             {
                 this.Fail(exception, message);
             }
@@ -99,23 +99,23 @@ namespace Devart.Common
                 this.isClosed = false;
             }
 
-            void IChannelSink.Terminate()
+            void IChannelSink.MarkReady()
             {
                 // The sink's Terminate marks the channel open rather than closed, unlike the
                 // public Terminate.
                 this.MarkOpen();
             }
 
-            public void Enqueue(byte[] buffer, int offset, int count)
+            public void OnData(byte[] buffer, int offset, int count)
             {
                 this.receiveQueue.WriteFrom(buffer, offset, count);
             }
 
-            public void OnWindowAdjust(int size, byte[] data)
+            public void OnExtendedData(int size, byte[] data)
             {
             }
 
-            public void OnExtendedData(byte type, byte[] buffer, int offset, int count)
+            public void OnRequest(byte type, byte[] buffer, int offset, int count)
             {
             }
 
@@ -168,7 +168,7 @@ namespace Devart.Common
         /// </summary>
         public bool IsOpen()
         {
-            return ((SshChannelStream.ChannelBuffer)this.channel.h()).IsOpen();
+            return ((SshChannelStream.ChannelBuffer)this.channel.Endpoint()).IsOpen();
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace Devart.Common
         /// </summary>
         public bool HasPendingData()
         {
-            return ((SshChannelStream.ChannelBuffer)this.channel.h()).ReceiveQueue().GetBufferedCount() != 0;
+            return ((SshChannelStream.ChannelBuffer)this.channel.Endpoint()).ReceiveQueue().GetBufferedCount() != 0;
         }
 
         private SessionContext session;
@@ -196,7 +196,7 @@ namespace Devart.Common
         /// </summary>
         public void Close()
         {
-            this.channel.j();
+            this.channel.Close();
             SessionCache.ReleaseConnection(this.session);
         }
 
@@ -206,7 +206,7 @@ namespace Devart.Common
         /// </summary>
         public int Read(byte[] buffer, int offset, int count)
         {
-            SshChannelStream.ChannelBuffer receiver = (SshChannelStream.ChannelBuffer)this.channel.h();
+            SshChannelStream.ChannelBuffer receiver = (SshChannelStream.ChannelBuffer)this.channel.Endpoint();
             if (receiver.IsClosed())
             {
                 if (receiver.ReceiveQueue().GetBufferedCount() == 0)
@@ -256,7 +256,7 @@ namespace Devart.Common
                 return;
             }
 
-            this.channel.b(buffer, offset, count);
+            this.channel.WriteData(buffer, offset, count);
         }
     }
 }

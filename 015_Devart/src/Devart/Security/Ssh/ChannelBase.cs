@@ -8,15 +8,15 @@ namespace Devart.Security.Ssh
     protected SessionBase SessionOwner;
     private IChannelSink EndpointSink;
 
-    public abstract void Write(byte[] data);
+    public abstract void WriteBytes(byte[] data);
 
-    public abstract void WriteSegment(byte[] buffer, int offset, int count);
+    public abstract void WriteData(byte[] buffer, int offset, int count);
 
-    public abstract void Open();
+    public abstract void AdjustWindow();
 
     public abstract void Close();
 
-    public abstract void Flush();
+    public abstract void SendEof();
 
     protected ChannelBase(SessionBase session, IChannelSink endpoint, am context)
     {

@@ -4,7 +4,7 @@ namespace Devart.Security.Ssh
 {
 	internal class DataChannel : TransportBase, IChannelSink
 	{
-		internal DataChannel(PacketProcessor eventSource)
+		internal DataChannel(IReceiveHandler eventSource)
 			: base(eventSource)
 		{
             ready = false;
@@ -20,19 +20,19 @@ namespace Devart.Security.Ssh
 		{
 			if (!ready || _session == null)
                 throw new SshProtocolException("Channel not ready.");
-			_session.Write(buf, packStart, packLen);
+			_session.WriteData(buf, packStart, packLen);
 		}
 
 		internal override void WriteByte(byte b)
 		{
 			if (!ready || _session == null)
                 throw new SshProtocolException("Channel not ready.");
-			_session.Write(new byte[] { b });
+			_session.WriteBytes(new byte[] { b });
 		}
 
 		internal override bool HasData
 		{
-			get { return _session.Session.HasData; }
+			get { return _session.Session().IsConnected(); }
 		}
 
 		public void DeliverData(byte[] buf, int start, int len)
@@ -46,7 +46,7 @@ namespace Devart.Security.Ssh
 
 		public void RaiseClosed()
 		{
-			((TransportEventSource)EventSource).ConnectionClosed();
+			((IPacketErrorSink)EventSource).Close();
 		}
 
 		void IChannelSink.OnEof()
@@ -56,12 +56,12 @@ namespace Devart.Security.Ssh
 
 		public void RaiseError(System.Exception e, string message)
 		{
-			((TransportEventSource)EventSource).ErrorOccured(e, message);
+			((IPacketErrorSink)EventSource).HandleError(e, message);
 		}
 
 		public void RaiseEof()
 		{
-			((TransportEventSource)EventSource).ConnectionClosed();
+			((IPacketErrorSink)EventSource).Close();
 		}
 
 		void IChannelSink.OnClose()
@@ -87,8 +87,8 @@ namespace Devart.Security.Ssh
 			if (!ready || _session == null)
 				throw new SshProtocolException("channel not ready");
 			_session.Close();
-            if (_session.Session.ChannelCount <= 1)
-                _session.Session.CloseTransport();
+            if (_session.Session().ChannelCount() <= 1)
+                _session.Session().CloseTransport();
 		}
 
 		internal override void Flush()

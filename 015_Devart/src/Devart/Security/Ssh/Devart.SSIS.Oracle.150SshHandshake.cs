@@ -9,8 +9,9 @@ namespace Devart.Security.Ssh
 {
     internal partial class KeyExchange
     {
-        private SshSettings settings;
-        private SshConnectionInfo connectionInfo;
+        private SshSession session;
+        private SessionConfig settings;
+        private PublicKeyInfo connectionInfo;
         private byte[] serverKexInit;
         private byte[] clientKexInit;
         private bool serverInitiated;
@@ -36,8 +37,8 @@ namespace Devart.Security.Ssh
 		public KeyExchange(SshSession owner, byte[] existingSessionId)
 		{
 		    session = owner;
-            settings = owner.Settings();
-			connectionInfo = (SshConnectionInfo)owner.ConnectionParams();
+            settings = owner.Config();
+			connectionInfo = (PublicKeyInfo)owner.ConnectionParams;
             this.sessionId = existingSessionId;
 			state = KeyExchange.KexState.Initial;
         }
@@ -49,7 +50,7 @@ namespace Devart.Security.Ssh
 		{
 		    this.SendKexInit();
 			this.ProcessKexInit(session.ReceivePacket());
-			switch (connectionInfo.keyExchangeAlgorithm)
+			switch (connectionInfo.RawCurve)
 			{
 			case KeyExchangeAlgorithm.DiffieHellmanGroup1Sha1:
 			case KeyExchangeAlgorithm.DiffieHellmanGroup14Sha1:
@@ -74,7 +75,7 @@ namespace Devart.Security.Ssh
 				this.ProcessEcdhReply(session.ReceivePacket());
 				break;
 			default:
-				throw new SshProtocolException("Unknown Key Exchange Algorithm " + connectionInfo.keyExchangeAlgorithm);
+				throw new SshProtocolException("Unknown Key Exchange Algorithm " + connectionInfo.RawCurve);
 			}
 			this.SendNewKeys();
 			this.ProcessNewKeys(session.ReceivePacket());
@@ -105,7 +106,7 @@ namespace Devart.Security.Ssh
 				serverInitiated = true;
 				this.ProcessKexInit(packet);
 				this.SendKexInit();
-				switch (connectionInfo.keyExchangeAlgorithm)
+				switch (connectionInfo.RawCurve)
 				{
 				case KeyExchangeAlgorithm.DiffieHellmanGroup1Sha1:
 				case KeyExchangeAlgorithm.DiffieHellmanGroup14Sha1:
@@ -119,11 +120,11 @@ namespace Devart.Security.Ssh
 					this.SendEcdhInit();
 					return;
 				default:
-					throw new SshProtocolException("Unknown Key Exchange Algorithm " + connectionInfo.keyExchangeAlgorithm);
+					throw new SshProtocolException("Unknown Key Exchange Algorithm " + connectionInfo.RawCurve);
 				}
 			case KeyExchange.KexState.KexInitSent:
 				this.ProcessKexInit(packet);
-				switch (connectionInfo.keyExchangeAlgorithm)
+				switch (connectionInfo.RawCurve)
 				{
 				case KeyExchangeAlgorithm.DiffieHellmanGroup1Sha1:
 				case KeyExchangeAlgorithm.DiffieHellmanGroup14Sha1:
@@ -137,7 +138,7 @@ namespace Devart.Security.Ssh
 					this.SendEcdhInit();
 					return;
 				default:
-					throw new SshProtocolException("Unknown Key Exchange Algorithm " + connectionInfo.keyExchangeAlgorithm);
+					throw new SshProtocolException("Unknown Key Exchange Algorithm " + connectionInfo.RawCurve);
 				}
 			case KeyExchange.KexState.DhInitSent:
 				this.ProcessDhReply(packet);
@@ -169,7 +170,7 @@ namespace Devart.Security.Ssh
 			// 16 random cookie bytes as the KEXINIT format requires; the whole payload is kept
 			// because it feeds the exchange hash.
 			byte[] array = new byte[16];
-			settings.RandomGenerator().NextBytes(array);
+			settings.RandomSource().NextBytes(array);
 			mREKey.Write(array);
 			mREKey.Write(this.GetKeyExchangeList());
 			mREKey.Write(this.GetHostKeyAlgorithmList());
@@ -182,7 +183,7 @@ namespace Devart.Security.Ssh
 			mREKey.Write("none");
 			mREKey.Write("");
 			mREKey.Write("");
-			((PacketWriterBase)mREKey).WriteBoolean(false);
+			((PacketWriterBase)mREKey).Put(false);
 			mREKey.WriteInt32(0);
 			// This must be the exact bytes sent; any change breaks the exchange hash that the
 			// server signs.
@@ -200,30 +201,30 @@ namespace Devart.Security.Ssh
 			{
 				throw new SshProtocolException(string.Format("Server response is not KEXINIT but {0}", header[0]));
             }
-            string kexList = ByteUtils.GetString(reader.ReadString());
-            connectionInfo.serverKeyExchangeAlgorithms = kexList;
+            string kexList = ByteUtils.BytesToAsciiString(reader.ReadString());
+            connectionInfo.RawName = kexList;
             // Choice follows our own preference order, not the server's; the same applies to the
             // other negotiated lists.
-            connectionInfo.keyExchangeAlgorithm = this.NegotiateKeyExchange(kexList);
-            string hostKeyList = ByteUtils.GetString(reader.ReadString());
-            connectionInfo.serverHostKeyAlgorithms = hostKeyList;
-            connectionInfo.hostKeyAlgorithm = this.NegotiateHostKeyAlgorithm(hostKeyList);
-            string cipherList = ByteUtils.GetString(reader.ReadString());
+            connectionInfo.RawCurve = this.NegotiateKeyExchange(kexList);
+            string hostKeyList = ByteUtils.BytesToAsciiString(reader.ReadString());
+            connectionInfo.RawComment = hostKeyList;
+            connectionInfo.RawAlgorithm = this.NegotiateHostKeyAlgorithm(hostKeyList);
+            string cipherList = ByteUtils.BytesToAsciiString(reader.ReadString());
 			((SshKeyDescriptor)connectionInfo).tag = cipherList;
 			((SshKeyDescriptor)connectionInfo).encryptionAlgorithm = this.NegotiateCipher(cipherList);
-            string cipherList2 = ByteUtils.GetString(reader.ReadString());
+            string cipherList2 = ByteUtils.BytesToAsciiString(reader.ReadString());
 			((SshKeyDescriptor)connectionInfo).decryptionAlgorithm = this.NegotiateCipher(cipherList2);
-            string macList = ByteUtils.GetString(reader.ReadString());
-			connectionInfo.serverMacAlgorithms = macList;
-			connectionInfo.macClientToServer = this.NegotiateMac(macList);
-            string macList2 = ByteUtils.GetString(reader.ReadString());
-			connectionInfo.macServerToClient = this.NegotiateMac(macList2);
-            string compression = ByteUtils.GetString(reader.ReadString());
+            string macList = ByteUtils.BytesToAsciiString(reader.ReadString());
+			connectionInfo.RawOwner = macList;
+			connectionInfo.RawPrimary = this.NegotiateMac(macList);
+            string macList2 = ByteUtils.BytesToAsciiString(reader.ReadString());
+			connectionInfo.RawSecondary = this.NegotiateMac(macList2);
+            string compression = ByteUtils.BytesToAsciiString(reader.ReadString());
             CheckSupported("compression", compression, "none");
-            string compression2 = ByteUtils.GetString(reader.ReadString());
+            string compression2 = ByteUtils.BytesToAsciiString(reader.ReadString());
             CheckSupported("compression", compression2, "none");
-            ByteUtils.GetString(reader.ReadString());
-            ByteUtils.GetString(reader.ReadString());
+            ByteUtils.BytesToAsciiString(reader.ReadString());
+            ByteUtils.BytesToAsciiString(reader.ReadString());
             // A server announcing a guessed follow-up packet is refused, since guessed packets are
             // not handled.
             bool flag = reader.ReadBoolean();
@@ -261,13 +262,13 @@ namespace Devart.Security.Ssh
 		private void SendDhInit()
 		{
 		    PacketTypeSsh2 packetType = PacketTypeSsh2.KEXDH_GEX_INIT;
-			if (!this.IsGroupExchange(connectionInfo.keyExchangeAlgorithm))
+			if (!this.IsGroupExchange(connectionInfo.RawCurve))
 			{
 			    packetType = PacketTypeSsh2.KEXDH_INIT;
 				// Fixed groups use generator 2 with a built-in prime; group exchange keeps the
 				// prime and generator sent by the server.
 				generator = new BigNumber(2L);
-				prime = this.GetGroupPrime(connectionInfo.keyExchangeAlgorithm);
+				prime = this.GetGroupPrime(connectionInfo.RawCurve);
 			}
 			byte[] randomBytesHMACKey = new byte[16];
 			using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
@@ -285,7 +286,7 @@ namespace Devart.Security.Ssh
         }
 		private bool ProcessDhReply(SshPacket packet)
 		{
-		    bool flag = this.IsGroupExchange(connectionInfo.keyExchangeAlgorithm);
+		    bool flag = this.IsGroupExchange(connectionInfo.RawCurve);
 			PacketTypeSsh2 packetTypeSsh = flag ? PacketTypeSsh2.KEXDH_GEX_REPLY : PacketTypeSsh2.KEXDH_REPLY;
 			SshDataReader reader = new SshDataReader(packet.Payload());
             PacketTypeSsh2 packetType = reader.ReadPacketType();
@@ -342,7 +343,7 @@ namespace Devart.Security.Ssh
 			this.ephemeralKey = new Ed25519PrivateKey(randomBytesPrivateKey, false);
 			MpintWriter mREKey = new MpintWriter();
 			mREKey.WriteMessageType(packetType);
-			this.ephemeralKey.Parameters().WriteTo(mREKey);
+			this.ephemeralKey.Parameters.WriteTo(mREKey);
 			state = KeyExchange.KexState.EcdhInitSent;
 			session.Send(mREKey.ToArray());
         }
@@ -361,7 +362,7 @@ namespace Devart.Security.Ssh
             Ed25519PublicKey diffieHellanKey;
             byte[] secret;
             diffieHellanKey = new Ed25519PublicKey(array2);
-            secret = diffieHellanKey.Encode(this.ephemeralKey.PrivateKey());
+            secret = diffieHellanKey.Encode(this.ephemeralKey.PrivateKey);
             this.sharedSecret = new BigNumber(secret);
             int bitLength = 0;
             // Counts leading zero bytes; a secret that is all zeros is rejected.
@@ -386,7 +387,7 @@ namespace Devart.Security.Ssh
             aREQM.WriteBlob(array);
             // The client's ephemeral public key is written between the server host key and the
             // server's ephemeral key, matching the key-agreement hash order.
-            this.ephemeralKey.Parameters().WriteTo(aREQM);
+            this.ephemeralKey.Parameters.WriteTo(aREQM);
             aREQM.WriteBlob(array2);
             aREQM.WriteMpint(this.sharedSecret);
             this.exchangeHash = this.ComputeHash(aREQM.ToArray());
@@ -414,8 +415,8 @@ namespace Devart.Security.Ssh
 			// client-to-server; B, D and F are server-to-client.
 			this.encryptionCipher = CipherFactory.Create(SshProtocolVersion.Ssh2, ((SshKeyDescriptor)connectionInfo).encryptionAlgorithm, this.DeriveKey(this.sharedSecret, this.exchangeHash, 'C', CipherFactory.GetKeySize(((SshKeyDescriptor)connectionInfo).encryptionAlgorithm)), this.DeriveKey(this.sharedSecret, this.exchangeHash, 'A', CipherFactory.GetIvSize(((SshKeyDescriptor)connectionInfo).encryptionAlgorithm)));
 			this.decryptionCipher = CipherFactory.Create(SshProtocolVersion.Ssh2, ((SshKeyDescriptor)connectionInfo).decryptionAlgorithm, this.DeriveKey(this.sharedSecret, this.exchangeHash, 'D', CipherFactory.GetKeySize(((SshKeyDescriptor)connectionInfo).decryptionAlgorithm)), this.DeriveKey(this.sharedSecret, this.exchangeHash, 'B', CipherFactory.GetIvSize(((SshKeyDescriptor)connectionInfo).decryptionAlgorithm)));
-			this.sendMac = MacFactory.Create(connectionInfo.GetMacClientToServer(), this.DeriveKey(this.sharedSecret, this.exchangeHash, 'E', MacFactory.GetKeyLength(connectionInfo.GetMacClientToServer())));
-			this.receiveMac = MacFactory.Create(connectionInfo.GetMacServerToClient(), this.DeriveKey(this.sharedSecret, this.exchangeHash, 'F', MacFactory.GetKeyLength(connectionInfo.GetMacServerToClient())));
+			this.sendMac = MacFactory.Create(connectionInfo.Primary(), this.DeriveKey(this.sharedSecret, this.exchangeHash, 'E', MacFactory.GetKeyLength(connectionInfo.Primary())));
+			this.receiveMac = MacFactory.Create(connectionInfo.Secondary(), this.DeriveKey(this.sharedSecret, this.exchangeHash, 'F', MacFactory.GetKeyLength(connectionInfo.Secondary())));
 			// New outgoing keys take effect right after our NEWKEYS is sent; inbound keys wait for
 			// the server's NEWKEYS.
 			session.SetKeys(this.sessionId, this.encryptionCipher.CreateEncryptor(), this.sendMac);
@@ -441,29 +442,29 @@ namespace Devart.Security.Ssh
 		private bool VerifyHostKey(byte[] hostKey, byte[] signature, byte[] hash)
 		{
 		    SshDataReader hostKeyContents = new SshDataReader(hostKey);
-            if (ByteUtils.GetString(hostKeyContents.ReadString()) != SshAlgorithmNames.ToSshName(connectionInfo.hostKeyAlgorithm))
+            if (ByteUtils.BytesToAsciiString(hostKeyContents.ReadString()) != SshAlgorithmNames.ToSshName(connectionInfo.RawAlgorithm))
 			{
 			    throw new SshProtocolException("Protocol Error: Host Key Algorithm Mismatch");
 			}
             SshDataReader hostKeySignatureContents = new SshDataReader(signature);
-            if (ByteUtils.GetString(hostKeySignatureContents.ReadString()) != SshAlgorithmNames.ToSshName(connectionInfo.hostKeyAlgorithm))
+            if (ByteUtils.BytesToAsciiString(hostKeySignatureContents.ReadString()) != SshAlgorithmNames.ToSshName(connectionInfo.RawAlgorithm))
 			{
 			    throw new SshProtocolException("Protocol Error: Host Key Algorithm Mismatch");
 			}
             byte[] array = hostKeySignatureContents.ReadString();
-            if (connectionInfo.hostKeyAlgorithm == PublicKeyAlgorithm.RSA)
+            if (connectionInfo.RawAlgorithm == PublicKeyAlgorithm.RSA)
 			{
 			    this.VerifyRsa(hostKeyContents, array, hash);
 			}
-			else if (connectionInfo.hostKeyAlgorithm == PublicKeyAlgorithm.DSA)
+			else if (connectionInfo.RawAlgorithm == PublicKeyAlgorithm.DSA)
 			{
 			    this.VerifyDsa(hostKeyContents, array, hash);
 			}
 			else
 			{
-			    if (connectionInfo.hostKeyAlgorithm != PublicKeyAlgorithm.ED25519)
+			    if (connectionInfo.RawAlgorithm != PublicKeyAlgorithm.ED25519)
 				{
-				    throw new SshProtocolException("Bad host key algorithm " + connectionInfo.hostKeyAlgorithm);
+				    throw new SshProtocolException("Bad host key algorithm " + connectionInfo.RawAlgorithm);
 				}
 				this.VerifyEd25519(hostKeyContents, array, hash);
 			}
@@ -535,7 +536,7 @@ namespace Devart.Security.Ssh
         }
 		private byte[] ComputeHash(byte[] data)
 		{
-		    return this.CreateHashAlgorithm(connectionInfo.keyExchangeAlgorithm).ComputeHash(data);
+		    return this.CreateHashAlgorithm(connectionInfo.RawCurve).ComputeHash(data);
         }
 		/// <summary>
 		/// Exact match against one comma-separated entry; throws if it is missing.
@@ -597,7 +598,7 @@ namespace Devart.Security.Ssh
 			{
 				','
 			});
-			SshAlgorithm[] array2 = settings.CipherAlgorithms();
+			SshAlgorithm[] array2 = settings.Ciphers();
 			for (int i = 0; i < array2.Length; i++)
 			{
 			    SshAlgorithm algorithm = array2[i];
@@ -624,15 +625,15 @@ namespace Devart.Security.Ssh
         }
 		private string GetCipherList()
 		{
-		    if (settings.CipherAlgorithms().Length == 0)
+		    if (settings.Ciphers().Length == 0)
 			{
 			    throw new SshProtocolException("CipherAlgorithm is not set");
 			}
-            System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(CipherFactory.GetName(settings.CipherAlgorithms()[0]));
-			for (int i = 1; i < settings.CipherAlgorithms().Length; i++)
+            System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(CipherFactory.GetName(settings.Ciphers()[0]));
+			for (int i = 1; i < settings.Ciphers().Length; i++)
 			{
 			    stringBuilder.Append(',');
-				stringBuilder.Append(CipherFactory.GetName(settings.CipherAlgorithms()[i]));
+				stringBuilder.Append(CipherFactory.GetName(settings.Ciphers()[i]));
 			}
 			return stringBuilder.ToString();
         }

@@ -3,6 +3,7 @@ namespace Devart.Security.Ssh
 {
     internal partial class SessionPacketSink : IPacketSink, IPacketErrorSink
     {
+        private SshSession session;
         internal SessionPacketSink(SshSession owner)
         {
             session = owner;

@@ -2,7 +2,7 @@ using Devart.Cryptography.Devart.Data.Oracle197064;
 
 namespace Devart.Security.Ssh
 {
-    internal class MpintWriter : PacketWriterBase
+    internal class MpintWriter : PacketWriterBase, Devart.Cryptography.PKI.KeyWriter
     {
         public MpintWriter()
         {

@@ -66,6 +66,19 @@ namespace Devart.Security.Ssh
       PutRaw(data);
     }
 
+    /// <summary>A string field holding count bytes of data from offset.</summary>
+    public void Put(byte[] data, int offset, int count)
+    {
+      Put(count);
+      stream.Write(data, offset, count);
+    }
+
+    /// <summary>Empties the writer for the next message.</summary>
+    public void Reset()
+    {
+      stream.SetLength(0);
+    }
+
     public void WriteBlob(byte[] data)
     {
       Put(data);

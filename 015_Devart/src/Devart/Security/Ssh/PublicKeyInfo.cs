@@ -9,10 +9,10 @@ namespace Devart.Security.Ssh
     internal string RawName;
     internal PublicKeyAlgorithm RawAlgorithm;
     internal string RawComment;
-    internal ak RawCurve;
+    internal KeyExchangeAlgorithm RawCurve;
     internal string RawOwner;
-    internal av RawPrimary;
-    internal av RawSecondary;
+    internal MacAlgorithm RawPrimary;
+    internal MacAlgorithm RawSecondary;
 
     public string Name2()
     {
@@ -29,7 +29,7 @@ namespace Devart.Security.Ssh
       return this.RawComment;
     }
 
-    public ak Curve()
+    public KeyExchangeAlgorithm Curve()
     {
       return this.RawCurve;
     }
@@ -39,12 +39,12 @@ namespace Devart.Security.Ssh
       return this.RawOwner;
     }
 
-    public av Primary()
+    public MacAlgorithm Primary()
     {
       return this.RawPrimary;
     }
 
-    public av Secondary()
+    public MacAlgorithm Secondary()
     {
       return this.RawSecondary;
     }
@@ -63,15 +63,15 @@ namespace Devart.Security.Ssh
       StringBuilder builder = new StringBuilder();
       if (includeAlgorithm)
       {
-        builder.Append(SshAlgorithmNames.ToSshName(this.keyFormat.f()));
+        builder.Append(SshAlgorithmNames.ToSshName(this.keyFormat.Algorithm));
         builder.Append(' ');
       }
       MpintWriter writer = new MpintWriter();
       // The blob starts with the algorithm name again, ahead of the key's own fields. The full
       // form therefore holds the name twice.
-      writer.a(SshAlgorithmNames.ToSshName(this.keyFormat.f()));
-      this.keyFormat.b(writer);
-      builder.Append(ByteUtils.BytesToAsciiString(BufferEncoder.b(writer.b())));
+      writer.Put(SshAlgorithmNames.ToSshName(this.keyFormat.Algorithm));
+      this.keyFormat.WriteTo(writer);
+      builder.Append(System.Convert.ToBase64String(writer.ToArray()));
       return builder.ToString();
     }
   }

@@ -7,19 +7,18 @@ namespace Devart.Security.Ssh
 {
     internal sealed class SshSession : SessionBase
     {
-        public SshSession(SSH2ProtocolEventSource EventSource, SshChannelBase eventSink, string username, string password)
-            : base(EventSource, eventSink)
+        public SshSession(SessionConfig config, SshChannelBase eventSink, string serverVersion, string clientVersion)
+            : base(config, eventSink)
         {
-            connectionParams = new Authentications();
-            connectionParams.name = username;
-            connectionParams.label = password;
-            connectionParams.identifier = EventSource.ClientVersion;
-            connectionParams.size = EventSource.ServerVersion;
+            connectionParams = new PublicKeyInfo();
+            connectionParams.name = serverVersion;
+            connectionParams.label = clientVersion;
+            incoming = new PacketQueue();
             DataTransport = new PacketDecoder(null);
-            DataTransport.SetSink(new PacketQueue());
+            DataTransport.SetSink(incoming);
         }
 
-        internal override PacketProcessor Transport
+        internal override IReceiveHandler Processor
         {
             get { return DataTransport; }
         }
@@ -34,18 +33,18 @@ namespace Devart.Security.Ssh
             get { return current_handler != null;}
         }
 
-        internal override NonSecureTransport Authenticate(TransportBase transport)
+        internal override au Authenticate(TransportBase transport)
         {
-            _socket = transport;
+            Transport = transport;
             KeyExchange hs = new KeyExchange(this, null);
             if (!hs.RunClientExchange())
             {
-                _socket.Close();
-                return NonSecureTransport.Failure;
+                Transport.Close();
+                return au.Failure;
             }
             SendServiceRequest("ssh-userauth");
-            transportStatus = Authenticate();
-            return transportStatus;
+            CurrentAuthState = Authenticate();
+            return CurrentAuthState;
         }
 
         private void SendServiceRequest(string serviceName)
@@ -54,33 +53,33 @@ namespace Devart.Security.Ssh
             pkt.WriteMessageType(PacketTypeSsh2.SERVICE_REQUEST);
             pkt.Put(serviceName);
             Send(pkt.Buffer);
-            SshDataReader packet = new SshDataReader(ReceivePacket().Payload);
+            SshDataReader packet = new SshDataReader(ReceivePacket().Payload());
             PacketTypeSsh2 packetType = packet.ReadPacketType();
             if (packetType != PacketTypeSsh2.SERVICE_ACCEPT)
             {
                 throw new SshProtocolException("service establishment failed " + packetType);
             }
-            string protocol = ByteUtils.GetString(packet.ReadBlob());
+            string protocol = ByteUtils.BytesToAsciiString(packet.ReadBlob());
             if (serviceName != protocol)
             {
                 throw new SshProtocolException("protocol error");
             }
         }
 
-        private NonSecureTransport Authenticate()
+        private au Authenticate()
         {
             string service = "ssh-connection";
             MpintWriter pkt = new MpintWriter();
             pkt.WriteMessageType(PacketTypeSsh2.USERAUTH_REQUEST);
-            pkt.Put(auth.UserName);
-            if (auth.AuthType == AuthType.Password)
+            pkt.Put(ConfigSnapshot.UserName());
+            if (ConfigSnapshot.AuthMethod() == SshAuthenticationMethod.Password)
             {
                 pkt.Put(service);
                 pkt.Put("password");
                 pkt.Put(false);
-                pkt.Put(auth.Password);
+                pkt.Put(ConfigSnapshot.Password());
             }
-            else if (auth.AuthType == AuthType.KeyboardInteractive)
+            else if (ConfigSnapshot.AuthMethod() == SshAuthenticationMethod.KeyboardInteractive)
             {
                 pkt.Put(service);
                 pkt.Put("keyboard-interactive");
@@ -90,29 +89,29 @@ namespace Devart.Security.Ssh
             else
             {
                 PublicKey key = null;
-                StorageType varStorageType = auth.KeyStorageType;
+                StorageType varStorageType = ConfigSnapshot.Storage();
                 switch (varStorageType)
                 {
                     case StorageType.WinStorage:
-                        key = PublicKey.PublicPrivatKeyFromWin(auth.PrivateKey, auth.Password);
+                        key = PublicKey.PublicPrivatKeyFromWin(ConfigSnapshot.KeyFile(), ConfigSnapshot.Password());
                         break;
                     case StorageType.Resource:
-                        key = PublicKey.PublicPrivatKeyFromResource(auth.PrivateKey, auth.Password);
+                        key = PublicKey.PublicPrivatKeyFromResource(ConfigSnapshot.KeyFile(), ConfigSnapshot.Password());
                         break;
                     case StorageType.Binary:
-                        key = PublicKey.PublicPrivatKeyFromBinary(System.Text.Encoding.ASCII.GetBytes(auth.PrivateKey), auth.Password);
+                        key = PublicKey.PublicPrivatKeyFromBinary(System.Text.Encoding.ASCII.GetBytes(ConfigSnapshot.KeyFile()), ConfigSnapshot.Password());
                         break;
                     case StorageType.Memory:
-                        key = PublicKey.PublicPrivatKeyFromBinary(KeyStorage.GetBytes(auth.PrivateKey), auth.Password);
+                        key = PublicKey.PublicPrivatKeyFromBinary(KeyStorage.GetBytes(ConfigSnapshot.KeyFile()), ConfigSnapshot.Password());
                         break;
                     default:
-                        key = PublicKey.PublicPrivatKeyFromFile(auth.PrivateKey, auth.Password);
+                        key = PublicKey.PublicPrivatKeyFromFile(ConfigSnapshot.KeyFile(), ConfigSnapshot.Password());
                         break;
                 }
                 MpintWriter buf = new MpintWriter();
-                buf.Put(_sessionIdentifier);
+                buf.Put(SessionId);
                 buf.WriteMessageType(PacketTypeSsh2.USERAUTH_REQUEST);
-                buf.Put(auth.UserName);
+                buf.Put(ConfigSnapshot.UserName());
                 buf.Put(service);
                 buf.Put("publickey");
                 buf.Put(true);
@@ -132,23 +131,23 @@ namespace Devart.Security.Ssh
             Send(pkt.Buffer);
             do
             {
-                transportStatus = AuthAck();
-            } while (transportStatus == NonSecureTransport.MoreData);
-            return transportStatus;
+                CurrentAuthState = AuthAck();
+            } while (CurrentAuthState == au.MoreData);
+            return CurrentAuthState;
         }
 
-        private NonSecureTransport AuthAck()
+        private au AuthAck()
         {
             SshDataReader packet;
             PacketTypeSsh2 packetType;
             while (true)
             {
-                packet = new SshDataReader(ReceivePacket().Payload);
+                packet = new SshDataReader(ReceivePacket().Payload());
                 packetType = packet.ReadPacketType();
                 if (packetType == PacketTypeSsh2.USERAUTH_FAILURE)
                 {
-                    ByteUtils.GetString(packet.ReadBlob());
-                    return NonSecureTransport.Failure;
+                    ByteUtils.BytesToAsciiString(packet.ReadBlob());
+                    return au.Failure;
                 }
                 if (packetType == PacketTypeSsh2.USERAUTH_BANNER)
                     continue;
@@ -158,13 +157,13 @@ namespace Devart.Security.Ssh
             if (packetType == PacketTypeSsh2.USERAUTH_SUCCESS)
             {
                 DataTransport.SetSink(new SessionPacketSink(this));
-                return NonSecureTransport.Success;
+                return au.Success;
             }
             if (packetType == PacketTypeSsh2.USERAUTH_INFO_REQUEST)
             {
-                string name = ByteUtils.GetString(packet.ReadBlob());
-                string instruction = ByteUtils.GetString(packet.ReadBlob());
-                ByteUtils.GetString(packet.ReadBlob());
+                string name = ByteUtils.BytesToAsciiString(packet.ReadBlob());
+                string instruction = ByteUtils.BytesToAsciiString(packet.ReadBlob());
+                ByteUtils.BytesToAsciiString(packet.ReadBlob());
                 int packetMessageCount = packet.ReadInt32();
                 // each prompt carries at least a 4-byte string length and a 1-byte echo flag
                 if (packetMessageCount < 0 || packetMessageCount > (packet.Data.Length - packet.Offset) / 5)
@@ -175,14 +174,14 @@ namespace Devart.Security.Ssh
                 string[] replies = new string[packetMessageCount];
                 for (int i = 0; i < packetMessageCount; i++)
                 {
-                    messages[i] = ByteUtils.GetString(packet.ReadBlob());
+                    messages[i] = ByteUtils.BytesToAsciiString(packet.ReadBlob());
                     packet.ReadBoolean();
                     replies[i] = string.Empty;
                 }
                 if (messages.Length!=0)
-                     clientEventSource.UserInteraction(name, instruction, messages, replies);
+                     ListenerInstance.SendRequest(name, instruction, messages, replies);
                 SendAuthenticationResponse(replies);
-                return NonSecureTransport.MoreData;
+                return au.MoreData;
             }
             throw new SshProtocolException("protocol error: unexpected packet type " + packetType);
         }
@@ -199,9 +198,9 @@ namespace Devart.Security.Ssh
             Send(reply.Buffer);
         }
 
-        public NonSecureTransport AnswerKeyboardInteractive(string[] responses)
+        public au AnswerKeyboardInteractive(string[] responses)
         {
-            if (auth.AuthType != AuthType.KeyboardInteractive)
+            if (ConfigSnapshot.AuthMethod() != SshAuthenticationMethod.KeyboardInteractive)
                 throw new SshProtocolException(
                     "DoKeyboardInteractiveAuth() must be called with keyboard-interactive authentication");
 
@@ -211,33 +210,33 @@ namespace Devart.Security.Ssh
             foreach (string response in responses)
                pkt.Put(response);
             Send(pkt.Buffer);
-            transportStatus = AuthAck();
-            if (transportStatus == NonSecureTransport.Failure)
+            CurrentAuthState = AuthAck();
+            if (CurrentAuthState == au.Failure)
             {
                 MpintWriter buf = new MpintWriter();
                 buf.WriteMessageType(PacketTypeSsh2.USERAUTH_REQUEST);
-                buf.Put(auth.UserName);
+                buf.Put(ConfigSnapshot.UserName());
                 buf.Put("ssh-connection");
                 buf.Put("keyboard-interactive");
                 buf.Put("");
                 buf.Put("");
                 Send(buf.Buffer);
-                transportStatus = AuthAck();
+                CurrentAuthState = AuthAck();
             }
-            return transportStatus;
+            return CurrentAuthState;
         }
 
         public override ChannelBase OpenDirectChannel(IChannelSink sink, string destinationHost,
                                                       int destinationPort, string originatorHost,
                                                       int originatorPort)
         {
-            SshChannel channel = new SshChannel(this, sink, ChannelType.DirectTcpip);
+            SshChannel channel = new SshChannel(this, sink, am.DirectTcpip);
             MpintWriter buf = new MpintWriter();
             buf.WriteMessageType(PacketTypeSsh2.CHANNEL_OPEN);
             buf.Put("direct-tcpip");
-            buf.Put(channel.Id);
-            buf.Put(auth.MaxWindowSize);
-            buf.Put(auth.MaximumPacketSize);
+            buf.Put(channel.LocalId());
+            buf.Put(ConfigSnapshot.BufferSize());
+            buf.Put(ConfigSnapshot.MaxPacketSize());
             buf.Put(destinationHost);
             buf.Put(destinationPort);
             buf.Put(originatorHost);
@@ -271,35 +270,50 @@ namespace Devart.Security.Ssh
 
         private void Doforward(SshChannelBase session, SshDataReader packet)
         {
-            ByteUtils.GetString(packet.ReadBlob());
+            ByteUtils.BytesToAsciiString(packet.ReadBlob());
             int remote_id = packet.ReadInt32();
             packet.ReadInt32();
             int lwsize = packet.ReadInt32();
-            string remotehost = ByteUtils.GetString(packet.ReadBlob());
+            string remotehost = ByteUtils.BytesToAsciiString(packet.ReadBlob());
             int remotePort = packet.ReadInt32();
-            string originHost = ByteUtils.GetString(packet.ReadBlob());
+            string originHost = ByteUtils.BytesToAsciiString(packet.ReadBlob());
             int originPort = packet.ReadInt32();
-            SshOpenResult channel = session.HandleForwardingRequest(remotehost, remotePort, originHost, originPort);
+            SshOpenResult channel = session.OpenChannel(remotehost, remotePort, originHost, originPort);
             MpintWriter buf = new MpintWriter();
-            if (channel.Opened)
+            if (channel.HasValue)
             {
-                SshChannel nChannel = new SshChannel(this, channel.Sink, ChannelType.ForwardedTcpip, remote_id, auth.MaxWindowSize, lwsize);
+                SshChannel nChannel = new SshChannel(this, channel.Handle, am.ForwardedTcpip, remote_id, ConfigSnapshot.BufferSize(), lwsize);
                 buf.WriteMessageType(PacketTypeSsh2.CHANNEL_OPEN_CONFIRMATION);
                 buf.Put(remote_id);
-                buf.Put(nChannel.Id);
-                buf.Put(auth.MaxWindowSize);
-                buf.Put(auth.MaximumPacketSize);
-                session.BindChannel(channel.Sink, nChannel);
+                buf.Put(nChannel.LocalId());
+                buf.Put(ConfigSnapshot.BufferSize());
+                buf.Put(ConfigSnapshot.MaxPacketSize());
+                session.Initialize(channel.Handle, nChannel);
             }
             else
             {
                 buf.WriteMessageType(PacketTypeSsh2.CHANNEL_OPEN_FAILURE);
                 buf.Put(remote_id);
-                buf.Put(channel.Reason);
-                buf.Put(channel.Description);
+                buf.Put(channel.Id);
+                buf.Put(channel.Name);
                 buf.Put("");
             }
             Send(buf.Buffer);
+        }
+
+        /// <summary>The queue the synchronous key exchange and authentication read from.</summary>
+        internal PacketQueue IncomingQueue()
+        {
+            return incoming;
+        }
+
+        /// <summary>A read error: the owner and every open channel hear of it.</summary>
+        internal void ReportError(Exception error, string message)
+        {
+            if (ClosedFlag)
+                return;
+            ListenerInstance.Abort(error, message);
+            Fail(error, message);
         }
 
         internal void Send(byte[] buf)
@@ -309,15 +323,15 @@ namespace Devart.Security.Ssh
 
         internal void SendLocked(byte[] buf, int start, int len)
         {
-            object _libLock = write_lock;
+            object _libLock = SyncRoot;
             System.Threading.Monitor.Enter(_libLock);
             try
             {
                 SshPacket.CreateOutbound(buf, start, len,
-                                         _cipherWrite == null
+                                         Encryptor == null
                                              ? 8
-                                             : _cipherWrite.OutputBlockSize, auth.Random,
-                                         _macWrite).WriteTo(_socket, _cipherWrite, _macWrite, outputSequenceNumber++);
+                                             : Encryptor.OutputBlockSize, ConfigSnapshot.RandomSource(),
+                                         _macWrite).WriteTo(Transport, Encryptor, _macWrite, outputSequenceNumber++);
             }
             finally
             {
@@ -343,22 +357,22 @@ namespace Devart.Security.Ssh
                     }
                 }
                 SshPacket packet = queue.Dequeue();
-                SshDataReader packet2 = new SshDataReader(packet.Payload);
+                SshDataReader packet2 = new SshDataReader(packet.Payload());
                 PacketTypeSsh2 packetType = packet2.ReadPacketType();
                 if (packetType == PacketTypeSsh2.IGNORE)
                 {
-                    if (clientEventSource != null)
+                    if (ListenerInstance != null)
                     {
-                        clientEventSource.ReceivedIgnorePacket(packet2.ReadBlob());
+                        ListenerInstance.OnData(packet2.ReadBlob());
                     }
                     continue;
                 }
                 if (packetType == PacketTypeSsh2.DEBUG)
                 {
                     bool debugMsgAlways = packet2.ReadBoolean();
-                    if (clientEventSource != null)
+                    if (ListenerInstance != null)
                     {
-                        clientEventSource.ReceivedDebugProtocolMessage(debugMsgAlways, packet2.ReadBlob());
+                        ListenerInstance.OnRequestReply(debugMsgAlways, packet2.ReadBlob());
                     }
                     continue;
                 }
@@ -374,48 +388,48 @@ namespace Devart.Security.Ssh
             }
             catch (Exception e)
             {
-                if (_isClosed) 
+                if (ClosedFlag) 
                    return;
-                clientEventSource.ErrorOccured(e, e.Message);
+                ListenerInstance.Abort(e, e.Message);
             }
         }
 
         private bool DispatchPacket(SshPacket buf)
         {
-            SshDataReader packet = new SshDataReader(buf.Payload);
+            SshDataReader packet = new SshDataReader(buf.Payload());
             PacketTypeSsh2 packetType = packet.ReadPacketType();
             if (packetType == PacketTypeSsh2.DISCONNECT)
             {
                 packet.ReadInt32();
-                clientEventSource.ConnectionClosed();
+                ListenerInstance.Close();
                 return false;
             }
             if (_do_tcpip)
             {
                 if (packetType != PacketTypeSsh2.REQUEST_SUCCESS)
                 {
-                    clientEventSource.UnexpectedPacket((byte)packetType, packet.Data);
+                    ListenerInstance.OnSignal((byte)packetType, packet.Data);
                 }
                 _do_tcpip = false;
                 return true;
             }
             if (packetType == PacketTypeSsh2.CHANNEL_OPEN)
             {
-                Doforward(clientEventSource, packet);
+                Doforward(ListenerInstance, packet);
                 return true;
             }
             // byte #91 to #100 - Channel Related Messages
             if (packetType >= PacketTypeSsh2.CHANNEL_OPEN_CONFIRMATION && packetType <= PacketTypeSsh2.CHANNEL_FAILURE)
             {
                 int recipientChannel = packet.ReadInt32();
-                object _irp_lock = write_lock;
+                object _irp_lock = SyncRoot;
                 System.Threading.Monitor.Enter(_irp_lock);
                 try
                 {
-                    SessionBase.ChannelEntry _channel = findChannel(recipientChannel);
+                    SessionBase.ChannelEntry _channel = GetChannel(recipientChannel);
                     if (_channel != null)
                     {
-                        ((SshChannel)_channel.Channel).HandlePacket(_channel.Channel.Sink, packetType, 5 + packet.Length, packet, true);
+                        ((SshChannel)_channel.Channel()).HandlePacket(_channel.Channel().Endpoint(), packetType, 5 + packet.Length, packet, true);
                     }
                 }
                 finally
@@ -426,7 +440,7 @@ namespace Devart.Security.Ssh
             }
             if (packetType == PacketTypeSsh2.IGNORE)
             {
-                clientEventSource.ReceivedIgnorePacket(packet.ReadBlob());
+                ListenerInstance.OnData(packet.ReadBlob());
                 return true;
             }
             if (current_handler != null)
@@ -440,33 +454,33 @@ namespace Devart.Security.Ssh
             }
             if (packetType == PacketTypeSsh2.KEXINIT)
             {
-                current_handler = new KeyExchange(this, _sessionIdentifier);
+                current_handler = new KeyExchange(this, SessionId);
                 current_handler.HandlePacket(buf);
                 return true;
             }
-            clientEventSource.UnexpectedPacket((byte)packetType, packet.Data);
+            ListenerInstance.OnSignal((byte)packetType, packet.Data);
             return false;
         }
 
         public override void Disconnect(string description)
         {
-            if (_isClosed) return;
+            if (ClosedFlag) return;
             MpintWriter memoryPacket = new MpintWriter();
             memoryPacket.WriteMessageType(PacketTypeSsh2.DISCONNECT);
             memoryPacket.Put(0);
             memoryPacket.Put(description);
             memoryPacket.Put("");
             Send(memoryPacket.Buffer);
-            _socket.Flush();
-            _isClosed = true;
-            _socket.Close();
+            Transport.Flush();
+            ClosedFlag = true;
+            Transport.Close();
         }
 
         public override void CloseTransport()
         {
-            if (_isClosed) return;
-            _isClosed = true;
-            _socket.Close();
+            if (ClosedFlag) return;
+            ClosedFlag = true;
+            Transport.Close();
         }
 
         public override void SendIgnore(string msg)
@@ -477,42 +491,55 @@ namespace Devart.Security.Ssh
             Send(memoryPacket.Buffer);
         }
 
+        /// <summary>
+        /// Window adjustments are held back while keys change; each channel sends its own now.
+        /// </summary>
+        private void OnKeyExchangeCompleted()
+        {
+            lock (Channels)
+            {
+                foreach (SessionBase.ChannelEntry entry in Channels.Values)
+                    entry.Channel().AdjustWindow();
+            }
+        }
+
         public void StartKeyExchange()
         {
-            current_handler = new KeyExchange(this, _sessionIdentifier);
+            current_handler = new KeyExchange(this, SessionId);
             current_handler.Rekey();
         }
 
         internal void ActivateKeys(byte[] sessionID, ICryptoTransform writeCipher,
-                                   ICryptoTransform readCipher, SshMac writeMac,
-                                   SshMac readMac)
+                                   ICryptoTransform readCipher, MacSettings writeMac,
+                                   MacSettings readMac)
         {
-            _sessionIdentifier = sessionID;
-            _cipherWrite = writeCipher;
+            SessionId = sessionID;
+            Encryptor = writeCipher;
             _macWrite = writeMac;
-            DataTransport.SetCipher(readCipher, auth.UseMac ? readMac : null);
+            DataTransport.SetCipher(readCipher, ConfigSnapshot.UseSecureDefaults() ? readMac : null);
             current_handler = null;
         }
 
         internal void SetKeys(byte[] sessionID, ICryptoTransform writeCipher,
-                              SshMac writeMac)
+                              MacSettings writeMac)
         {
-            _sessionIdentifier = sessionID;
-            _cipherWrite = writeCipher;
+            SessionId = sessionID;
+            Encryptor = writeCipher;
             _macWrite = writeMac;
         }
 
-        internal void ActivateCipher(ICryptoTransform readCipher, SshMac readMac)
+        internal void ActivateCipher(ICryptoTransform readCipher, MacSettings readMac)
         {
-            DataTransport.SetCipher(readCipher, auth.UseMac ? readMac : null);
+            DataTransport.SetCipher(readCipher, ConfigSnapshot.UseSecureDefaults() ? readMac : null);
             current_handler = null;
         }
 
-        private readonly Authentications connectionParams;
+        private readonly PublicKeyInfo connectionParams;
         private readonly PacketDecoder DataTransport;
+        private readonly PacketQueue incoming;
         private bool _do_tcpip;
         private KeyExchange current_handler;
         private int outputSequenceNumber;
-        private SshMac _macWrite;
+        private MacSettings _macWrite;
     }
 }

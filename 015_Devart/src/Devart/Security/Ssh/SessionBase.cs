@@ -36,13 +36,13 @@ namespace Devart.Security.Ssh
       this.ActiveFlag = true;
     }
 
-    public abstract SshKeyDescriptor HostKey();
+    public abstract SshKeyDescriptor ConnectionParams { get; }
 
     public bool IsConnected()
     {
       if (this.ClosedFlag)
         return false;
-      return this.Transport.HasData();
+      return this.Transport.HasData;
     }
 
     public SessionConfig Config()
@@ -55,7 +55,7 @@ namespace Devart.Security.Ssh
       return this.CurrentAuthState;
     }
 
-    internal abstract p KeyExchange();
+    internal abstract IReceiveHandler Processor { get; }
 
     public SshChannelBase Listener()
     {
@@ -77,10 +77,7 @@ namespace Devart.Security.Ssh
       this.ActiveFlag = active;
     }
 
-    public virtual bool IsEncrypted()
-    {
-      return false;
-    }
+    public abstract bool IsRekeying { get; }
 
     /// <summary>
     /// Opens a session tunnelled through this one: a channel to host and port becomes the transport
@@ -90,26 +87,26 @@ namespace Devart.Security.Ssh
     {
       t stream = new t(config);
       DataChannel dataChannel = new DataChannel(stream);
-      ChannelBase channel = this.Connect((IChannelSink) dataChannel, host, port, "localhost", 0);
+      ChannelBase channel = this.OpenDirectChannel((IChannelSink) dataChannel, host, port, "localhost", 0);
       // The data channel learns its channel only after Connect returns, because Connect takes the
       // data channel as its sink.
-      dataChannel.Channel(channel);
+      dataChannel.Channel = channel;
       return SessionBase.Create(config, listener, stream, (TransportBase) dataChannel);
     }
 
     internal abstract au Authenticate(TransportBase transport);
 
-    public abstract void SendBanner(string banner);
+    public abstract void Disconnect(string description);
 
-    public abstract ChannelBase Connect(IChannelSink sink, string remoteHost, int remotePort, string originHost, int originPort);
+    public abstract ChannelBase OpenDirectChannel(IChannelSink sink, string remoteHost, int remotePort, string originHost, int originPort);
 
-    public abstract void Forward(string host, int port);
+    public abstract void RequestPortForward(string host, int port);
 
-    public abstract void SendCommand(string command, int value);
+    public abstract void CancelPortForward(string host, int port);
 
-    public abstract void Start();
+    public abstract void CloseTransport();
 
-    public abstract void Notify(string message);
+    public abstract void SendIgnore(string message);
 
     protected int NextChannelId()
     {
@@ -186,7 +183,7 @@ namespace Devart.Security.Ssh
           // over.
           SshChannelBase listener = current.Channel().Endpoint() as SshChannelBase;
           if (listener != null)
-            listener.a(error, message);
+            listener.Abort(error, message);
         }
       }
       finally
@@ -238,7 +235,7 @@ namespace Devart.Security.Ssh
           {
             SessionBase.ChannelEntry entry = (SessionBase.ChannelEntry) enumerator.Current;
             if (entry.Channel() != null)
-              entry.Channel().Flush();
+              entry.Channel().SendEof();
           }
         }
         finally
@@ -266,15 +263,15 @@ namespace Devart.Security.Ssh
       SessionBase session = (SessionBase) new SshSession(config, listener, serverVersion, SshWire.GetVersionString(config.EncryptionMode()));
       // The key exchange is handed to the transport before the version line is written, so it is
       // in place for whatever the peer sends back.
-      transport.a(session.KeyExchange());
+      transport.SetEventSource(session.Processor);
       SessionBase.SendVersion(transport, config);
       au authState = session.Authenticate(transport);
-      if (authState == au.b)
+      if (authState == au.Failure)
       {
         // The transport is closed before the throw, because the caller never receives the session
         // and cannot close it.
         transport.Close();
-        throw new SshProtocolException(Devart.Common.Devart.Data.Oracle197064.ErrorMessages.a("AuthenticationFailed"));
+        throw new SshProtocolException(Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("AuthenticationFailed"));
       }
       return session;
     }

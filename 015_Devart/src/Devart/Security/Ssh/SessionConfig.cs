@@ -12,13 +12,13 @@ namespace Devart.Security.Ssh
     private ar encryptionMode;
     private SshAlgorithm[] ciphers;
     private PublicKeyAlgorithm[] hostKeyAlgorithms;
-    private ak[] macAlgorithms;
-    private av[] compressionAlgorithms;
-    private at authMethod;
+    private KeyExchangeAlgorithm[] keyExchangeAlgorithms;
+    private MacAlgorithm[] macAlgorithms;
+    private SshAuthenticationMethod authMethod;
     private string userName;
     private string password;
     private string keyFile;
-    private e authOptions;
+    private e hostKeyCallback;
     private string terminalType;
     private int terminalWidth;
     private int terminalHeight;
@@ -63,32 +63,32 @@ namespace Devart.Security.Ssh
       this.hostKeyAlgorithms = value;
     }
 
-    public ak[] MacAlgorithms()
+    public KeyExchangeAlgorithm[] KeyExchangeAlgorithms()
+    {
+      return this.keyExchangeAlgorithms;
+    }
+
+    public void KeyExchangeAlgorithms(KeyExchangeAlgorithm[] value)
+    {
+      this.keyExchangeAlgorithms = value;
+    }
+
+    public MacAlgorithm[] MacAlgorithms()
     {
       return this.macAlgorithms;
     }
 
-    public void MacAlgorithms(ak[] value)
+    public void MacAlgorithms(MacAlgorithm[] value)
     {
       this.macAlgorithms = value;
     }
 
-    public av[] CompressionAlgorithms()
-    {
-      return this.compressionAlgorithms;
-    }
-
-    public void CompressionAlgorithms(av[] value)
-    {
-      this.compressionAlgorithms = value;
-    }
-
-    public at AuthMethod()
+    public SshAuthenticationMethod AuthMethod()
     {
       return this.authMethod;
     }
 
-    public void AuthMethod(at value)
+    public void AuthMethod(SshAuthenticationMethod value)
     {
       this.authMethod = value;
     }
@@ -123,14 +123,14 @@ namespace Devart.Security.Ssh
       this.keyFile = value;
     }
 
-    public e AuthOptions()
+    public e HostKeyCallback()
     {
-      return this.authOptions;
+      return this.hostKeyCallback;
     }
 
-    public void AuthOptions(e value)
+    public void HostKeyCallback(e value)
     {
-      this.authOptions = value;
+      this.hostKeyCallback = value;
     }
 
     public string TerminalType()
@@ -268,16 +268,16 @@ namespace Devart.Security.Ssh
       // Each new config gets its own Random, but Clone shares the source's instance. System.Random
       // is not thread-safe, so sessions sharing one must not use it at the same time.
       this.randomSource = new Random();
-      this.authMethod = at.b;
+      this.authMethod = SshAuthenticationMethod.Password;
       this.terminalType = "vt100";
       this.terminalWidth = 80;
       this.terminalHeight = 25;
       this.encryptionMode = ar.b;
       this.ciphers = new SshAlgorithm[3]
       {
-        SshAlgorithm.c,
-        SshAlgorithm.b,
-        SshAlgorithm.a
+        SshAlgorithm.AES_192_CBC,
+        SshAlgorithm.AES_128_CBC,
+        SshAlgorithm.TripleDES_168_CBC
       };
       this.hostKeyAlgorithms = new PublicKeyAlgorithm[3]
       {
@@ -285,22 +285,20 @@ namespace Devart.Security.Ssh
         PublicKeyAlgorithm.DSA,
         PublicKeyAlgorithm.ED25519
       };
-      this.macAlgorithms = new ak[5]
+      this.keyExchangeAlgorithms = new KeyExchangeAlgorithm[5]
       {
-        ak.d,
-        ak.c,
-        ak.b,
-        ak.a,
-        ak.e
+        KeyExchangeAlgorithm.DiffieHellmanGroupExchangeSha256,
+        KeyExchangeAlgorithm.DiffieHellmanGroupExchangeSha1,
+        KeyExchangeAlgorithm.DiffieHellmanGroup14Sha1,
+        KeyExchangeAlgorithm.DiffieHellmanGroup1Sha1,
+        KeyExchangeAlgorithm.Curve25519Sha256
       };
-      this.compressionAlgorithms = new av[6]
+      this.macAlgorithms = new MacAlgorithm[4]
       {
-        av.a,
-        av.c,
-        av.b,
-        av.f,
-        av.e,
-        av.d
+        MacAlgorithm.HmacSha1,
+        MacAlgorithm.HmacSha256,
+        MacAlgorithm.HmacSha512,
+        MacAlgorithm.HmacMd5
       };
       // keepAliveInterval and connectTimeout are not set here and stay 0.
       this.bufferSize = 4096;
@@ -326,10 +324,10 @@ namespace Devart.Security.Ssh
         ciphers = this.ciphers,
         terminalHeight = this.terminalHeight,
         hostKeyAlgorithms = this.hostKeyAlgorithms,
+        keyExchangeAlgorithms = this.keyExchangeAlgorithms,
         macAlgorithms = this.macAlgorithms,
-        compressionAlgorithms = this.compressionAlgorithms,
         keyFile = this.keyFile,
-        authOptions = this.authOptions,
+        hostKeyCallback = this.hostKeyCallback,
         maxPacketSize = this.maxPacketSize,
         password = this.password,
         encryptionMode = this.encryptionMode,

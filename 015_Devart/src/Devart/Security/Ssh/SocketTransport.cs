@@ -7,21 +7,21 @@ namespace Devart.Security.Ssh
 {
 	internal class SocketTransport : TransportBase
 	{
-		internal SocketTransport(Socket socket, PacketProcessor eventSource)
+		internal SocketTransport(Socket socket, IReceiveHandler eventSource)
 			: base(eventSource)
 		{
 			this.socket = socket;
 			receiveBuffer = new byte[65536];
             closed = false;
-            packetBuilder = new PacketBuilder();
+            packetBuilder = new ReceiveBuffer();
 		}
 
-		internal override void Send(byte[] buf, int packStart, int packLen)
+		internal override void Write(byte[] buf, int packStart, int packLen)
 		{
             socket.Send(buf, packStart, packLen, SocketFlags.None);
 		}
 
-		internal override void SendByte(byte b)
+		internal override void WriteByte(byte b)
 		{
             socket.Send(new byte[] { b }, 0, 1, SocketFlags.None);
 		}
@@ -45,7 +45,7 @@ namespace Devart.Security.Ssh
 		{
             if (closed)
             {
-                ((TransportEventSource)EventSource).ConnectionClosed();
+                ((IPacketErrorSink)EventSource).Close();
                 return;
             }
             packetBuilder.Ensure(1024);
@@ -57,7 +57,7 @@ namespace Devart.Security.Ssh
 		{
             if (closed)
             {
-                ((TransportEventSource)EventSource).ConnectionClosed();
+                ((IPacketErrorSink)EventSource).Close();
                 return;
             }
             int plen = 0;
@@ -67,7 +67,7 @@ namespace Devart.Security.Ssh
                 if ( nrecv > 0 )
                 {
                     packetBuilder.Length += nrecv;
-                    EventSource.Process(packetBuilder, out plen);
+                    EventSource.ProcessReceived(packetBuilder, out plen);
                     while (plen > 0)
                     {
                         if (plen > 35840)
@@ -77,7 +77,7 @@ namespace Devart.Security.Ssh
                         packetBuilder.Ensure(plen);
                         nrecv = socket.Receive(packetBuilder.Buffer, packetBuilder.Length, plen, SocketFlags.None);
                         packetBuilder.Length += nrecv;
-                        EventSource.Process(packetBuilder, out plen);
+                        EventSource.ProcessReceived(packetBuilder, out plen);
                     }
                     if (closed)
                     {
@@ -93,7 +93,7 @@ namespace Devart.Security.Ssh
                 }
                 else
                 {
-                    ((TransportEventSource)EventSource).ConnectionClosed();
+                    ((IPacketErrorSink)EventSource).Close();
                 }
             }
             catch (Exception e)
@@ -104,11 +104,11 @@ namespace Devart.Security.Ssh
                 }
                 else if (!closed)
                 {
-                    ((TransportEventSource)EventSource).ErrorOccured(e, e.Message);
+                    ((IPacketErrorSink)EventSource).HandleError(e, e.Message);
                 }
                 else
                 {
-                    ((TransportEventSource)EventSource).ConnectionClosed();
+                    ((IPacketErrorSink)EventSource).Close();
                 }
             }
 		}
@@ -116,5 +116,6 @@ namespace Devart.Security.Ssh
 		private readonly Socket socket;
 		private readonly byte[] receiveBuffer;
 		private bool closed;
+		private ReceiveBuffer packetBuilder;
 	}
 }

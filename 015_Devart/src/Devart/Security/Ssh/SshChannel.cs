@@ -7,37 +7,37 @@ namespace Devart.Security.Ssh
 {
     internal class SshChannel : ChannelBase
     {
-        public SshChannel(SessionBase session, IChannelSink sink, ChannelType type)
+        public SshChannel(SessionBase session, IChannelSink sink, am type)
             : base(session, sink, type)
         {
             windowAdjusted = new ManualResetEvent(false);
-            localWindow = localWindowSize = session.Auth.MaxWindowSize;
+            localWindow = localWindowSize = session.Config().BufferSize();
             remoteWindow = 0;
             int initialState;
             switch (type)
             {
-                case ChannelType.DirectTcpip:
+                case am.DirectTcpip:
                     initialState = 1;
                     break;
-                case ChannelType.Exec:
+                case am.Exec:
                     initialState = 3;
                     break;
                 default:
-                    initialState = type != ChannelType.Session ? 0 : 1;
+                    initialState = type != am.Session ? 0 : 1;
                     break;
             }
             state = initialState;
             writer = new MpintWriter();
         }
 
-        public SshChannel(SessionBase session, IChannelSink sink, ChannelType type,
+        public SshChannel(SessionBase session, IChannelSink sink, am type,
                           int remoteChannelId, int windowSize, int maxPacketSize)
             : base(session, sink, type)
         {
             windowAdjusted = new ManualResetEvent(false);
             localWindowSize = localWindow = windowSize;
             remoteWindow = 0;
-            remoteId = remoteChannelId;
+            RemoteChannelId = remoteChannelId;
             remoteMaxPacketSize = maxPacketSize;
             state = 0;
             writer = new MpintWriter();
@@ -45,7 +45,7 @@ namespace Devart.Security.Ssh
 
         public override void WriteBytes(byte[] data)
         {
-            Write(data, 0, data.Length);
+            WriteData(data, 0, data.Length);
         }
 
         public override void WriteData(byte[] buf, int offset, int count)
@@ -54,9 +54,9 @@ namespace Devart.Security.Ssh
             {
                 try
                 {
-                    if (!((SshChannelStream.ChannelBuffer)Sink).IsOpen())
+                    if (!((SshChannelStream.ChannelBuffer)Endpoint()).IsOpen())
                         throw new SshProtocolException("Channel not ready");
-                    while (Session.IsRekeying)
+                    while (SessionOwner.IsRekeying)
                         Thread.Sleep(100);
                     while (remoteWindow <= 0)
                     {
@@ -65,7 +65,7 @@ namespace Devart.Security.Ssh
                         windowAdjusted.Reset();
                     }
                     writer.WriteMessageType(PacketTypeSsh2.CHANNEL_DATA);
-                    writer.Put(remoteId);
+                    writer.Put(RemoteChannelId);
                     int length = Math.Min(remoteWindow < 0 ? 0 : remoteWindow, Math.Min(remoteMaxPacketSize, count));
                     writer.Put(buf, offset, length);
                     Send(writer.Buffer);
@@ -82,12 +82,12 @@ namespace Devart.Security.Ssh
 
         public override void SendEof()
         {
-            if (session.IsClosed)
+            if (SessionOwner.IsClosed())
                 return;
             try
             {
                 writer.WriteMessageType(PacketTypeSsh2.CHANNEL_EOF);
-                writer.Put(remoteId);
+                writer.Put(RemoteChannelId);
                 Send(writer.Buffer);
             }
             finally
@@ -103,12 +103,12 @@ namespace Devart.Security.Ssh
 
         private void CloseChannel(bool fromReceiver)
         {
-            if (session.IsClosed)
+            if (SessionOwner.IsClosed())
                 return;
             try
             {
                 writer.WriteMessageType(PacketTypeSsh2.CHANNEL_CLOSE);
-                writer.Put(remoteId);
+                writer.Put(RemoteChannelId);
                 Send(writer.Buffer, fromReceiver);
             }
             finally
@@ -122,7 +122,7 @@ namespace Devart.Security.Ssh
             try
             {
                 writer.WriteMessageType(PacketTypeSsh2.CHANNEL_REQUEST);
-                writer.Put(remoteId);
+                writer.Put(RemoteChannelId);
                 writer.Put("env");
                 writer.Put(false);
                 writer.Put(name);
@@ -140,7 +140,7 @@ namespace Devart.Security.Ssh
             try
             {
                 writer.WriteMessageType(PacketTypeSsh2.CHANNEL_REQUEST);
-                writer.Put(remoteId);
+                writer.Put(RemoteChannelId);
                 writer.Put("break");
                 writer.Put(true);
                 writer.Put(length);
@@ -159,13 +159,13 @@ namespace Devart.Security.Ssh
 
         private void SendWindowAdjust(bool fromReceiver)
         {
-            if (Session.IsRekeying)
+            if (SessionOwner.IsRekeying)
                 return;
             MpintWriter adjust = new MpintWriter();
             while (localWindow <= 0)
             {
                 adjust.WriteMessageType(PacketTypeSsh2.CHANNEL_WINDOW_ADJUST);
-                adjust.Put(remoteId);
+                adjust.Put(RemoteChannelId);
                 adjust.Put(localWindowSize);
                 Send(adjust.Buffer, fromReceiver);
                 localWindow += localWindowSize;
@@ -185,12 +185,12 @@ namespace Devart.Security.Ssh
             }
             if (state != 0)
             {
-                if (channelType == ChannelType.DirectTcpip)
+                if (TransportContext == am.DirectTcpip)
                 {
                     HandleDirectOpenReply(sink, packetType, packet, fromReceiver);
                     return;
                 }
-                if (channelType == ChannelType.Session)
+                if (TransportContext == am.Session)
                 {
                     HandleSessionOpenReply(sink, packetType, packet, fromReceiver);
                     return;
@@ -210,7 +210,7 @@ namespace Devart.Security.Ssh
                         sink.OnExtendedData(dataType, data);
                         return;
                     case PacketTypeSsh2.CHANNEL_REQUEST:
-                        string request = ByteUtils.GetString(packet.ReadBlob());
+                        string request = ByteUtils.BytesToAsciiString(packet.ReadBlob());
                         bool wantReply = packet.ReadBoolean();
                         if (request == "exit-status")
                         {
@@ -221,7 +221,7 @@ namespace Devart.Security.Ssh
                         {
                             MpintWriter reply = new MpintWriter();
                             reply.PutByte(100);
-                            reply.Put(remoteId);
+                            reply.Put(RemoteChannelId);
                             Send(reply.Buffer, fromReceiver);
                             return;
                         }
@@ -230,7 +230,7 @@ namespace Devart.Security.Ssh
                         sink.OnEof();
                         return;
                     case PacketTypeSsh2.CHANNEL_CLOSE:
-                        session.RemoveChannel(localId);
+                        SessionOwner.Remove(LocalChannelId);
                         sink.OnClose();
                         return;
                     case PacketTypeSsh2.CHANNEL_SUCCESS:
@@ -251,7 +251,7 @@ namespace Devart.Security.Ssh
 
         private void Send(byte[] data, bool fromReceiver)
         {
-            ((SshSession)session).SendLocked(data, 0, data.Length);
+            ((SshSession)SessionOwner).SendLocked(data, 0, data.Length);
         }
 
         private void HandleDirectOpenReply(IChannelSink sink, PacketTypeSsh2 packetType, SshDataReader packet, bool fromReceiver)
@@ -261,7 +261,7 @@ namespace Devart.Security.Ssh
             switch (packetType)
             {
                 case PacketTypeSsh2.CHANNEL_OPEN_CONFIRMATION:
-                    remoteId = packet.ReadInt32();
+                    RemoteChannelId = packet.ReadInt32();
                     remoteWindow = packet.ReadInt32();
                     remoteMaxPacketSize = packet.ReadInt32();
                     state = 0;
@@ -269,7 +269,7 @@ namespace Devart.Security.Ssh
                     return;
                 case PacketTypeSsh2.CHANNEL_OPEN_FAILURE:
                     packet.ReadInt32();
-                    string description = ByteUtils.GetString(packet.ReadBlob());
+                    string description = ByteUtils.BytesToAsciiString(packet.ReadBlob());
                     sink.RaiseError(null, description);
                     break;
                 default:
@@ -286,7 +286,7 @@ namespace Devart.Security.Ssh
             switch (packetType)
             {
                 case PacketTypeSsh2.CHANNEL_OPEN_CONFIRMATION:
-                    remoteId = packet.ReadInt32();
+                    RemoteChannelId = packet.ReadInt32();
                     remoteWindow = packet.ReadInt32();
                     remoteMaxPacketSize = packet.ReadInt32();
                     state = 0;
@@ -295,7 +295,7 @@ namespace Devart.Security.Ssh
                 case PacketTypeSsh2.CHANNEL_OPEN_FAILURE:
                     packet.ReadInt32();
                     packet.ReadInt32();
-                    string description = ByteUtils.GetString(packet.ReadBlob());
+                    string description = ByteUtils.BytesToAsciiString(packet.ReadBlob());
                     sink.RaiseError(null, description);
                     break;
                 default:
@@ -305,6 +305,10 @@ namespace Devart.Security.Ssh
             CloseChannel(fromReceiver);
         }
 
+        private ManualResetEvent windowAdjusted;
+        private MpintWriter writer;
+        private int state;
+        private int localWindow;
         private int localWindowSize;
         private int remoteWindow;
         private int remoteMaxPacketSize;

@@ -109,6 +109,21 @@ namespace Devart.Security.Ssh
   /// <summary>The connection a packet is written to.</summary>
   internal abstract class TransportBase
   {
+    /// <summary>Reads the received bytes: first the version reader, then the session's decoder.</summary>
+    internal IReceiveHandler EventSource;
+
+    protected TransportBase(IReceiveHandler eventSource)
+    {
+      EventSource = eventSource;
+    }
+
+    internal void SetEventSource(IReceiveHandler eventSource)
+    {
+      EventSource = eventSource;
+    }
+
+    internal abstract bool HasData { get; }
+    internal abstract void WriteByte(byte value);
     internal abstract void Write(byte[] buffer, int offset, int count);
     internal abstract void Flush();
     internal abstract void Close();

@@ -32,7 +32,8 @@ namespace Devart.Data.Oracle.NHibernate
             // RowPrefetch is only zero before it is first set, so an unset command leaves the
             // array bind count unchanged.
             if (RowPrefetch > 0)
-                arrayBindCount = RowPrefetch;
+                foreach (OracleParameter parameter in Parameters)
+                    parameter.ArrayLength = RowPrefetch;
 
             return base.ExecuteNonQuery();
         }
