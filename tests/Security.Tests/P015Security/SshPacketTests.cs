@@ -15,6 +15,9 @@ namespace Security.Tests.P015Security
     class Wire : TransportBase
     {
       public readonly MemoryStream Bytes = new MemoryStream();
+      public Wire() : base(null) { }
+      internal override bool HasData { get { return false; } }
+      internal override void WriteByte(byte value) { Bytes.WriteByte(value); }
       internal override void Write(byte[] buffer, int offset, int count) { Bytes.Write(buffer, offset, count); }
       internal override void Flush() { }
       internal override void Close() { }

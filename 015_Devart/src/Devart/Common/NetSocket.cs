@@ -252,6 +252,8 @@ namespace Devart.Common
     /// <param name="keyType">A type of the storage.</param>
     /// <param name="pass">The name of the key.</param>
     private void convertFullNameToPassphraseStorageTypeAndString(string url, out StorageType keyType, out string pass) {
+      // An unset key (password authentication, no host key) is an empty file name.
+      url = url ?? string.Empty;
       if (url.StartsWith("file://")) {
         keyType = StorageType.File;
         pass = url.Substring(7, url.Length - 7);

@@ -398,8 +398,10 @@ namespace Devart.Security.Ssh
 
     private static PublicKey FromParameters(RSAParameters p)
     {
+      // RsaPrivateKey's CRT step takes the inverse of its first prime modulo the second, so the
+      // primes go in as (Q, P) with InverseQ = Q^-1 mod P.
       return new PublicKey(new RsaPrivateKey(new BigNumber(p.Exponent), new BigNumber(p.D), new BigNumber(p.Modulus),
-        new BigNumber(p.InverseQ), new BigNumber(p.P), new BigNumber(p.Q)));
+        new BigNumber(p.InverseQ), new BigNumber(p.Q), new BigNumber(p.P)));
     }
 
     public static PublicKey PublicPrivatKeyFromBinary(byte[] pem, string passphrase)

@@ -1,0 +1,123 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Devart.Data.Oracle;
+using Devart.Security.Ssh;
+using Xunit;
+
+namespace Security.Tests.P015Security
+{
+  // The SSH tunnel of a connection (SshOptions -> RawSocketConnection -> NetSocket -> SSH session
+  // and direct-tcpip channel) against Debian's OpenSSH server, started here on loopback with its
+  // own config and keys, forwarding to a loopback echo port.
+  public class SshTunnelTests : IDisposable
+  {
+    readonly string dir = Path.Combine(Path.GetTempPath(), "sshd-" + Guid.NewGuid().ToString("N"));
+    readonly TcpListener echo = new TcpListener(IPAddress.Loopback, 0);
+    readonly Process sshd;
+    readonly int port;
+
+    static void Run(string file, string args)
+    {
+      using (Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true }))
+      {
+        p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        Assert.Equal(0, p.ExitCode);
+      }
+    }
+
+    public SshTunnelTests()
+    {
+      Directory.CreateDirectory(dir);
+      Directory.CreateDirectory("/run/sshd");
+      Run("ssh-keygen", "-q -t rsa -b 2048 -m PEM -N \"\" -f " + dir + "/host_rsa");
+      Run("ssh-keygen", "-q -t rsa -b 2048 -m PEM -N \"\" -f " + dir + "/user_rsa");
+      File.Copy(dir + "/user_rsa.pub", dir + "/authorized_keys");
+      var free = new TcpListener(IPAddress.Loopback, 0);
+      free.Start();
+      port = ((IPEndPoint)free.LocalEndpoint).Port;
+      free.Stop();
+      File.WriteAllText(dir + "/sshd_config", string.Join("\n",
+        "ListenAddress 127.0.0.1", "HostKey " + dir + "/host_rsa", "PidFile " + dir + "/sshd.pid", "UsePAM no", "StrictModes no",
+        "AllowTcpForwarding local", "PermitRootLogin prohibit-password", "PasswordAuthentication yes",
+        "AuthorizedKeysFile " + dir + "/authorized_keys", "KexAlgorithms curve25519-sha256,diffie-hellman-group14-sha1",
+        "Ciphers aes128-ctr,aes256-ctr", "MACs hmac-sha1,hmac-sha2-256", "HostKeyAlgorithms +ssh-rsa",
+        "PubkeyAcceptedAlgorithms +ssh-rsa", ""));
+      sshd = Process.Start(new ProcessStartInfo("/usr/sbin/sshd", "-D -e -f " + dir + "/sshd_config -p " + port) { UseShellExecute = false, RedirectStandardError = true });
+      sshd.ErrorDataReceived += (s, e) => { };
+      sshd.BeginErrorReadLine();
+      for (int i = 0; ; i++)
+      {
+        try { using (new TcpClient("127.0.0.1", port)) break; }
+        catch (SocketException) { if (i > 50) throw; Thread.Sleep(100); }
+      }
+      echo.Start();
+      new Thread(() =>
+      {
+        try
+        {
+          while (true)
+          {
+            TcpClient c = echo.AcceptTcpClient();
+            new Thread(() => { try { using (c) c.GetStream().CopyTo(c.GetStream()); } catch { } }) { IsBackground = true }.Start();
+          }
+        }
+        catch { }
+      }) { IsBackground = true }.Start();
+    }
+
+    public void Dispose()
+    {
+      echo.Stop();
+      try { sshd.Kill(); sshd.WaitForExit(); } catch { }
+      Directory.Delete(dir, true);
+    }
+
+    RawSocketConnection Connect(string password, string privateKey, SshAuthenticationType auth, string hostKey)
+    {
+      var options = new SshOptions("127.0.0.1", port, Environment.UserName, password, null, privateKey, null, auth, hostKey, hostKey != null);
+      var connector = new RawSocketConnection(options);
+      connector.SetStatus(10000);
+      connector.Connect(20000, "127.0.0.1", ((IPEndPoint)echo.LocalEndpoint).Port);
+      return connector;
+    }
+
+    [Fact]
+    public void ForwardsAChannelThroughTheTunnelWithAPrivateKey()
+    {
+      RawSocketConnection connector = Connect(null, dir + "/user_rsa", SshAuthenticationType.PublicKey, dir + "/host_rsa.pub");
+      try
+      {
+        Stream stream = connector.GetStream();
+        // More than the channel windows of both sides, so window adjustments must flow.
+        var data = new byte[300000];
+        new Random(5).NextBytes(data);
+        var writer = new Thread(() => stream.Write(data, 0, data.Length));
+        writer.Start();
+        var back = new byte[data.Length];
+        int read = 0, n;
+        while (read < back.Length && (n = stream.Read(back, read, back.Length - read)) > 0) read += n;
+        writer.Join();
+        Assert.Equal(data, back);
+        Assert.True(connector.IsConnected);
+      }
+      finally
+      {
+        connector.Abort();
+      }
+    }
+
+    [Fact]
+    public void RefusesAWrongPasswordAndAnUnknownHostKey()
+    {
+      Exception denied = Assert.ThrowsAny<Exception>(() => Connect("not the password", null, SshAuthenticationType.Password, null));
+      Assert.Contains("Authentication failed", denied.Message);
+      Exception unknown = Assert.ThrowsAny<Exception>(() => Connect(null, dir + "/user_rsa", SshAuthenticationType.PublicKey, dir + "/user_rsa.pub"));
+      Assert.Contains("Host key verification failed", unknown.Message);
+    }
+  }
+}
