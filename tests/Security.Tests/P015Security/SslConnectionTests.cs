@@ -52,10 +52,9 @@ namespace Security.Tests.P015Security
             try
             {
               using (client)
-              using (var ssl = new SslStream(client.GetStream(), false, (o, c, ch, e) => true))
+              using (var ssl = new SslStream(client.GetStream(), false, (o, c, ch, e) => { if (c != null) clientSeen = c.Subject; return true; }))
               {
                 ssl.AuthenticateAsServer(serverCertificate, true, SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12, false);
-                clientSeen = ssl.RemoteCertificate == null ? null : ssl.RemoteCertificate.Subject;
                 var b = new byte[256];
                 int n;
                 while ((n = ssl.Read(b, 0, b.Length)) > 0) ssl.Write(b, 0, n);
