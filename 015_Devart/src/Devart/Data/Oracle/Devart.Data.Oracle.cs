@@ -69,6 +69,8 @@ namespace Devart.Data.Oracle
 		Undefined = 0,
 		Oracle = 1,
 		TimesTen = 2,
+		OracleLite = 3,
+		Oracle8I = 4,
 	}
 	internal enum OracleShutdownMode
 	{

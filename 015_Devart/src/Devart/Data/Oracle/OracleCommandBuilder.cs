@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
+using System.Text.RegularExpressions;
 
 namespace Devart.Data.Oracle
 {
@@ -83,6 +84,82 @@ namespace Devart.Data.Oracle
     public override string UnquoteIdentifier(string quotedIdentifier)
     {
       return OracleUtils.UnQuote(quotedIdentifier);
+    }
+
+    // Literals, quoted names and comments are skipped; group 1 is the name of a ":name" placeholder.
+    private static readonly Regex placeholders = new Regex(@"'(?:[^']|'')*'|""[^""]*""|--[^\n]*|/\*[\s\S]*?\*/|:([\w$#]+)");
+
+    /// <summary>
+    /// Replaces the command's parameters: for a stored procedure ("[schema.][package.]name[:overload]")
+    /// with its arguments from ALL_ARGUMENTS, read through the command's open connection (a function's
+    /// return value is "RESULT"); for a text command with its ":name" placeholders in order of first use.
+    /// </summary>
+    public static void DeriveParameters(OracleCommand command)
+    {
+      if (command == null)
+        throw new ArgumentNullException("command");
+      command.Parameters.Clear();
+      if (command.CommandType != CommandType.StoredProcedure)
+      {
+        foreach (Match match in placeholders.Matches(command.CommandText))
+          if (match.Groups[1].Success && !command.Parameters.Contains(match.Groups[1].Value))
+            command.Parameters.Add(match.Groups[1].Value, null);
+        return;
+      }
+      string text = command.CommandText.Trim();
+      string overload = null;
+      int colon = text.LastIndexOf(':');
+      if (colon > text.LastIndexOf('"'))
+      {
+        overload = text.Substring(colon + 1);
+        text = text.Substring(0, colon);
+      }
+      string[] parts = Regex.Split(text, @"\.(?=(?:[^""]*""[^""]*"")*[^""]*$)");
+      for (int i = 0; i < parts.Length; i++)
+        parts[i] = parts[i].StartsWith("\"") ? OracleUtils.UnQuote(parts[i]) : parts[i].ToUpperInvariant();
+      string[] scopes = { "OWNER = USER AND PACKAGE_NAME IS NULL",
+        "(OWNER = USER AND PACKAGE_NAME = :p0 OR OWNER = :p0 AND PACKAGE_NAME IS NULL)",
+        "OWNER = :p0 AND PACKAGE_NAME = :p1" };
+      OracleCommand describe = new OracleCommand("SELECT OWNER, PACKAGE_NAME, OVERLOAD, ARGUMENT_NAME, DATA_TYPE, IN_OUT, DATA_LENGTH, DATA_PRECISION, DATA_SCALE, TYPE_OWNER, TYPE_NAME FROM ALL_ARGUMENTS WHERE "
+        + scopes[Math.Min(parts.Length, 3) - 1] + " AND OBJECT_NAME = :name AND DATA_LEVEL = 0" + (overload != null ? " AND OVERLOAD = :overload" : "")
+        + " ORDER BY OWNER, PACKAGE_NAME, OVERLOAD, SEQUENCE", command.Connection, command.Transaction);
+      for (int i = 0; i < parts.Length - 1; i++)
+        describe.Parameters.Add("p" + i, parts[i]);
+      describe.Parameters.Add("name", parts[parts.Length - 1]);
+      if (overload != null)
+        describe.Parameters.Add("overload", overload);
+      using (describe)
+      using (OracleDataReader reader = describe.ExecuteReader())
+      {
+        string first = null;
+        while (reader.Read())
+        {
+          string routine = reader[0] + "." + reader[1] + ":" + reader[2];
+          if (first != null && first != routine)
+            break;
+          first = routine;
+          if (reader.IsDBNull(4))
+            continue;
+          string dataType = reader.GetString(4);
+          OracleParameter parameter = new OracleParameter();
+          parameter.ParameterName = reader.IsDBNull(3) ? "RESULT" : reader.GetString(3);
+          foreach (OracleDbType type in Enum.GetValues(typeof(OracleDbType)))
+            if (NameUtil.a(type) == dataType && (dataType != "NUMBER" || type == OracleDbType.Number))
+              parameter.OracleDbType = type;
+          string direction = reader.GetString(5);
+          parameter.Direction = reader.IsDBNull(3) ? ParameterDirection.ReturnValue
+            : direction == "IN" ? ParameterDirection.Input : direction == "OUT" ? ParameterDirection.Output : ParameterDirection.InputOutput;
+          if (!reader.IsDBNull(6))
+            parameter.Size = Convert.ToInt32(reader[6]);
+          if (!reader.IsDBNull(7))
+            parameter.Precision = Convert.ToByte(reader[7]);
+          if (!reader.IsDBNull(8))
+            parameter.Scale = Convert.ToByte(reader[8]);
+          if (!reader.IsDBNull(10))
+            parameter.ObjectTypeName = reader[9] + "." + reader[10];
+          command.Parameters.Add(parameter);
+        }
+      }
     }
 
     private void RowUpdatingHandler(object sender, OracleRowUpdatingEventArgs e)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace Devart.Data.Oracle
@@ -48,6 +49,12 @@ namespace Devart.Data.Oracle
     public void Add(OracleNumberType numberType, int fromPrecision, int toPrecision, Type valueType)
     {
       Add(new OracleNumberMapping(numberType, fromPrecision, toPrecision, valueType));
+    }
+
+    public void AddRange(IEnumerable<OracleNumberMapping> mappings)
+    {
+      foreach (OracleNumberMapping mapping in mappings)
+        Add(mapping);
     }
   }
 }

@@ -177,6 +177,16 @@ namespace Devart.Data.Oracle
       return this.AddParameter(new OracleParameter(parameterName, value));
     }
 
+    public OracleParameter Add(string parameterName, OracleDbType oracleType)
+    {
+      return this.AddParameter(parameterName, oracleType);
+    }
+
+    public OracleParameter Add(string parameterName, OracleDbType oracleType, ParameterDirection direction)
+    {
+      return this.AddParameter(parameterName, oracleType, direction);
+    }
+
     /// <summary>
     /// When a parameter whose type was inferred replaces a non-input parameter at the same index
     /// with the same direction, it keeps that parameter's Cursor type. The base rule is applied
