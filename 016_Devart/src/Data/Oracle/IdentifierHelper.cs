@@ -106,7 +106,7 @@ namespace Devart.Data.Oracle
             if (str != name)
                 return true;
             // A non-null entry under the upper-cased name marks a reserved word.
-            if (OracleReservedWords.Keywords[(object)str.ToUpper(CultureInfo.InvariantCulture)] != null)
+            if (OracleReservedWords.Words[(object)str.ToUpper(CultureInfo.InvariantCulture)] != null)
                 return true;
             int length = str.Length;
             // An empty string skips every check and needs no quoting.

@@ -102,7 +102,7 @@ namespace Devart.Data.Oracle
 
       // The keyword lookup is case-insensitive because the name is upper-cased with the invariant
       // culture first.
-      if (ReservedWords.Keywords[trimmed.ToUpper(CultureInfo.InvariantCulture)] != null)
+      if (OracleReservedWords.Words[trimmed.ToUpper(CultureInfo.InvariantCulture)] != null)
         return true;
 
       int length = trimmed.Length;

@@ -77,7 +77,7 @@ namespace Devart.Data.Oracle.Design
       const char quote = '"';
 
       string identifier = name.Trim();
-      if (OracleReservedWords.StandardIdentifiers[identifier.ToUpper(System.Globalization.CultureInfo.InvariantCulture)] != null)
+      if (OracleReservedWords.Words[identifier.ToUpper(System.Globalization.CultureInfo.InvariantCulture)] != null)
         return true;
 
       int len = identifier.Length;
