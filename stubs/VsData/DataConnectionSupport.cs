@@ -100,28 +100,36 @@ namespace Microsoft.VisualStudio.Data.AdoDotNet
   /// <summary>Connection support over the provider's DbConnection.</summary>
   public class AdoDotNetConnectionSupport : DataConnectionSupport
   {
-    private readonly DbConnection connection;
+    private readonly string providerInvariantName;
+    private DbConnection connection;
 
     public AdoDotNetConnectionSupport(string providerInvariantName)
     {
-      connection = AdoDotNetConnectionProperties.GetProviderFactory(providerInvariantName).CreateConnection();
+      this.providerInvariantName = providerInvariantName;
     }
 
-    public override object ProviderObject { get { return connection; } }
+    /// <summary>The provider's connection, made by its factory when first asked for.</summary>
+    public override object ProviderObject { get { return Connection; } }
+
+    private DbConnection Connection
+    {
+      get { return connection ?? (connection = AdoDotNetConnectionProperties.GetProviderFactory(providerInvariantName).CreateConnection()); }
+    }
 
     public override bool Open(bool doPromptCheck)
     {
-      if (connection.State != ConnectionState.Open)
+      if (Connection.State != ConnectionState.Open)
       {
-        connection.ConnectionString = ConnectionString;
-        connection.Open();
+        Connection.ConnectionString = ConnectionString;
+        Connection.Open();
       }
       return true;
     }
 
     public override void Close()
     {
-      connection.Close();
+      if (connection != null)
+        connection.Close();
     }
 
     protected override object GetServiceImpl(Type serviceType)
