@@ -258,23 +258,23 @@ namespace Devart.Data.Oracle
 			}
 
 			OutputWriter.WriteString("AUTH_TERMINAL");
-			OutputWriter.b(OracleHelper.MachineName);
+			OutputWriter.WriteString(OracleHelper.MachineName);
 			OutputWriter.WriteInt32(0);
 
 			OutputWriter.WriteString("AUTH_PROGRAM_NM");
-			OutputWriter.b(OracleHelper.ApplicationName);
+			OutputWriter.WriteString(OracleHelper.ApplicationName);
 			OutputWriter.WriteInt32(0);
 
 			OutputWriter.WriteString("AUTH_MACHINE");
-			OutputWriter.b(OracleHelper.QualifiedMachineName);
+			OutputWriter.WriteString(OracleHelper.QualifiedMachineName);
 			OutputWriter.WriteInt32(0);
 
 			OutputWriter.WriteString("AUTH_PID");
-			OutputWriter.b(OracleHelper.ProcessThreadId);
+			OutputWriter.WriteString(OracleHelper.ProcessThreadId);
 			OutputWriter.WriteInt32(0);
 
 			OutputWriter.WriteString("AUTH_SID");
-			OutputWriter.b(OracleHelper.UserName);
+			OutputWriter.WriteString(OracleHelper.UserName);
 			OutputWriter.WriteInt32(0);
 		}
 

@@ -19,11 +19,11 @@ namespace Devart.Data.Oracle
         public override void Write()
         {
             base.Write();
-            OutputWriter.a();
-            OutputWriter.b(this.items.Count);
+            OutputWriter.WriteTrue();
+            OutputWriter.WriteInt32(this.items.Count);
             for (int i = 0; i < this.items.Count; i++)
             {
-                OutputWriter.b((int) this.items[i].Id);
+                OutputWriter.WriteInt32((int) this.items[i].Id);
             }
         }
     }

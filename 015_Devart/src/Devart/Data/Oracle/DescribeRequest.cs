@@ -22,31 +22,31 @@ namespace Devart.Data.Oracle
 		public override void Write()
 		{
 			base.Write();
-			byte[] bytes = ProtocolInfo.ClientNEncoding().GetBytes(objectName);
+			byte[] bytes = ProtocolInfo.ClientNEncoding.GetBytes(objectName);
 			// An empty name gets a null marker and a zero length, so the trailing bytes write adds
 			// nothing.
 			if (bytes == null || bytes.Length == 0)
 			{
-				OutputWriter.b();
-				OutputWriter.b(0);
+				OutputWriter.WriteFalse();
+				OutputWriter.WriteInt32(0);
 			}
 			else
 			{
-				OutputWriter.a();
-				OutputWriter.b(bytes.Length);
+				OutputWriter.WriteTrue();
+				OutputWriter.WriteInt32(bytes.Length);
 			}
-			OutputWriter.a(objectType);
-			OutputWriter.b(0);
-			OutputWriter.b(0);
-			OutputWriter.a(2U);
-			OutputWriter.b(bytes);
+			OutputWriter.WriteByte(objectType);
+			OutputWriter.WriteInt32(0);
+			OutputWriter.WriteInt32(0);
+			OutputWriter.WriteUInt32(2U);
+			OutputWriter.WriteBytes(bytes);
 		}
 
 		public override void Read()
 		{
 			while (true)
 			{
-				byte code = InputReader.m();
+				byte code = InputReader.ReadRawByte();
 				if (code == 4)
 				{
 					new ServerResponse(ProtocolInfo).Read();
@@ -54,10 +54,10 @@ namespace Devart.Data.Oracle
 				}
 				if (code == 8)
 				{
-					InputReader.a();
+					InputReader.ReadByte();
 					// A non-positive count means this block has no object, so only later blocks
 					// can fill the result.
-					if (InputReader.d() <= 0)
+					if (InputReader.ReadInt16() <= 0)
 					{
 						continue;
 					}
@@ -75,7 +75,7 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		private ColumnInfo2 ReadObject()
 		{
-			switch (InputReader.c())
+			switch (InputReader.ReadUInt16())
 			{
 			case 0:
 				return null;
@@ -90,11 +90,11 @@ namespace Devart.Data.Oracle
 		private ColumnInfo2 ReadObjectBody()
 		{
 			ColumnInfo2 info = new ColumnInfo2();
-			InputReader.a();
-			info.DataType = InputReader.a();
-			InputReader.j();
+			InputReader.ReadByte();
+			info.DataType = InputReader.ReadByte();
+			InputReader.ReadBlob();
 			// Only the low byte of the depth is kept; a depth of 0 means a top-level object.
-			info.Depth = (ushort)(InputReader.c() & 255);
+			info.Depth = (ushort)(InputReader.ReadUInt16() & 255);
 			// The type code picks the reader; every reader must use exactly its object's bytes, or
 			// every later field is misread.
 			switch (info.DataType)
@@ -141,7 +141,7 @@ namespace Devart.Data.Oracle
 
 		private ColumnGroup ReadGroup()
 		{
-			switch (InputReader.c())
+			switch (InputReader.ReadUInt16())
 			{
 			case 0:
 				return null;
@@ -159,10 +159,10 @@ namespace Devart.Data.Oracle
 		private ColumnGroup ReadGroupBody()
 		{
 			ColumnGroup group = new ColumnGroup();
-			InputReader.a();
-			byte kind = InputReader.a();
-			InputReader.j();
-			InputReader.c();
+			InputReader.ReadByte();
+			byte kind = InputReader.ReadByte();
+			InputReader.ReadBlob();
+			InputReader.ReadUInt16();
 			if (kind != 11)
 			{
 				OracleHelper.ThrowUnknownError(301);
@@ -176,100 +176,100 @@ namespace Devart.Data.Oracle
 
 		private void ReadUnknown(ref ColumnInfo2 info)
 		{
-			InputReader.a(18);
+			InputReader.ReadRaw(18);
 			// The server charset id also decides the record length: servers with ids of 10000 or
 			// more send 6 extra bytes here.
-			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			if (ProtocolInfo.ServerNCharsetId >= 10000)
 			{
-				InputReader.a(6);
+				InputReader.ReadRaw(6);
 			}
 		}
 
 		private void ReadTable(ref ColumnInfo2 info)
 		{
-			byte[] nameBytes = InputReader.j();
+			byte[] nameBytes = InputReader.ReadBlob();
 			if (nameBytes != null)
 			{
-				info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+				info.Name = ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
 			}
 			else
 			{
 				info.Name = "";
 			}
-			byte[] schemaBytes = InputReader.j();
+			byte[] schemaBytes = InputReader.ReadBlob();
 			if (schemaBytes != null)
 			{
-				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+				info.SchemaName = ProtocolInfo.ClientNEncoding.GetString(schemaBytes, 0, schemaBytes.Length);
 			}
 			else
 			{
 				info.SchemaName = "";
 			}
-			InputReader.e();
-			InputReader.a(3);
-			InputReader.a();
-			InputReader.c();
-			InputReader.e();
-			info.DefaultValue = InputReader.j();
-			InputReader.c();
-			if (InputReader.a() != 0)
+			InputReader.ReadUInt32();
+			InputReader.ReadRaw(3);
+			InputReader.ReadByte();
+			InputReader.ReadUInt16();
+			InputReader.ReadUInt32();
+			info.DefaultValue = InputReader.ReadBlob();
+			InputReader.ReadUInt16();
+			if (InputReader.ReadByte() != 0)
 			{
 				info.Group = this.ReadGroup();
 			}
-			InputReader.a(11);
-			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			InputReader.ReadRaw(11);
+			if (ProtocolInfo.ServerNCharsetId >= 10000)
 			{
-				InputReader.a(6);
+				InputReader.ReadRaw(6);
 			}
-			InputReader.c();
-			InputReader.c();
-			InputReader.e();
-			InputReader.a(4);
-			InputReader.c();
-			byte[] tableBytes = InputReader.j();
+			InputReader.ReadUInt16();
+			InputReader.ReadUInt16();
+			InputReader.ReadUInt32();
+			InputReader.ReadRaw(4);
+			InputReader.ReadUInt16();
+			byte[] tableBytes = InputReader.ReadBlob();
 			if (tableBytes != null)
 			{
-				info.TableName = ProtocolInfo.ClientNEncoding().GetString(tableBytes, 0, tableBytes.Length);
+				info.TableName = ProtocolInfo.ClientNEncoding.GetString(tableBytes, 0, tableBytes.Length);
 			}
 			else
 			{
 				info.TableName = "";
 			}
-			byte[] columnBytes = InputReader.j();
+			byte[] columnBytes = InputReader.ReadBlob();
 			if (columnBytes != null)
 			{
-				info.ColumnName = ProtocolInfo.ClientNEncoding().GetString(columnBytes, 0, columnBytes.Length);
+				info.ColumnName = ProtocolInfo.ClientNEncoding.GetString(columnBytes, 0, columnBytes.Length);
 			}
 			else
 			{
 				info.ColumnName = "";
 			}
-			InputReader.a();
-			byte[] ownerBytes = InputReader.j();
+			InputReader.ReadByte();
+			byte[] ownerBytes = InputReader.ReadBlob();
 			if (ownerBytes != null)
 			{
-				info.TypeOwner = ProtocolInfo.ClientNEncoding().GetString(ownerBytes, 0, ownerBytes.Length);
+				info.TypeOwner = ProtocolInfo.ClientNEncoding.GetString(ownerBytes, 0, ownerBytes.Length);
 			}
 			else
 			{
 				info.TypeOwner = "";
 			}
-			InputReader.j();
-			InputReader.j();
-			InputReader.j();
-			InputReader.a();
-			InputReader.c();
-			InputReader.a(5);
+			InputReader.ReadBlob();
+			InputReader.ReadBlob();
+			InputReader.ReadBlob();
+			InputReader.ReadByte();
+			InputReader.ReadUInt16();
+			InputReader.ReadRaw(5);
 			// Extra trailing fields are read in steps for ids of 9000, 10000 and 11000 or more.
-			if (ProtocolInfo.ServerNCharsetId() >= 9000)
+			if (ProtocolInfo.ServerNCharsetId >= 9000)
 			{
-				InputReader.a(4);
-				if (ProtocolInfo.ServerNCharsetId() >= 10000)
+				InputReader.ReadRaw(4);
+				if (ProtocolInfo.ServerNCharsetId >= 10000)
 				{
-					InputReader.a(9);
-					if (ProtocolInfo.ServerNCharsetId() >= 11000)
+					InputReader.ReadRaw(9);
+					if (ProtocolInfo.ServerNCharsetId >= 11000)
 					{
-						InputReader.a();
+						InputReader.ReadByte();
 					}
 				}
 			}
@@ -277,51 +277,51 @@ namespace Devart.Data.Oracle
 
 		private void ReadView(ref ColumnInfo2 info)
 		{
-			byte[] nameBytes = InputReader.j();
+			byte[] nameBytes = InputReader.ReadBlob();
 			if (nameBytes != null)
 			{
-				info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+				info.Name = ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
 			}
 			else
 			{
 				info.Name = "";
 			}
-			byte[] schemaBytes = InputReader.j();
+			byte[] schemaBytes = InputReader.ReadBlob();
 			if (schemaBytes != null)
 			{
-				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+				info.SchemaName = ProtocolInfo.ClientNEncoding.GetString(schemaBytes, 0, schemaBytes.Length);
 			}
 			else
 			{
 				info.SchemaName = "";
 			}
-			InputReader.e();
-			InputReader.a(4);
-			InputReader.a();
-			InputReader.c();
-			InputReader.e();
-			InputReader.a();
-			InputReader.c();
-			if (InputReader.a() != 0)
+			InputReader.ReadUInt32();
+			InputReader.ReadRaw(4);
+			InputReader.ReadByte();
+			InputReader.ReadUInt16();
+			InputReader.ReadUInt32();
+			InputReader.ReadByte();
+			InputReader.ReadUInt16();
+			if (InputReader.ReadByte() != 0)
 			{
 				info.Group = this.ReadGroup();
 			}
-			InputReader.a(11);
-			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			InputReader.ReadRaw(11);
+			if (ProtocolInfo.ServerNCharsetId >= 10000)
 			{
-				InputReader.a(6);
+				InputReader.ReadRaw(6);
 			}
-			InputReader.c();
-			InputReader.a(13);
-			if (ProtocolInfo.ServerNCharsetId() >= 9000)
+			InputReader.ReadUInt16();
+			InputReader.ReadRaw(13);
+			if (ProtocolInfo.ServerNCharsetId >= 9000)
 			{
-				InputReader.a(4);
-				if (ProtocolInfo.ServerNCharsetId() >= 10000)
+				InputReader.ReadRaw(4);
+				if (ProtocolInfo.ServerNCharsetId >= 10000)
 				{
-					InputReader.a(6);
-					if (ProtocolInfo.ServerNCharsetId() >= 11000)
+					InputReader.ReadRaw(6);
+					if (ProtocolInfo.ServerNCharsetId >= 11000)
 					{
-						InputReader.a();
+						InputReader.ReadByte();
 					}
 				}
 			}
@@ -332,46 +332,46 @@ namespace Devart.Data.Oracle
 			// Nested procedures (depth > 0) skip 11 bytes in place of a name.
 			if (info.Depth > 0)
 			{
-				InputReader.a(11);
+				InputReader.ReadRaw(11);
 			}
 			else
 			{
-				byte[] nameBytes = InputReader.j();
+				byte[] nameBytes = InputReader.ReadBlob();
 				if (nameBytes != null)
 				{
-					info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+					info.Name = ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
 				}
 				else
 				{
 					info.Name = "";
 				}
 			}
-			byte[] schemaBytes = InputReader.j();
+			byte[] schemaBytes = InputReader.ReadBlob();
 			if (schemaBytes != null)
 			{
-				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+				info.SchemaName = ProtocolInfo.ClientNEncoding.GetString(schemaBytes, 0, schemaBytes.Length);
 			}
 			else
 			{
 				info.SchemaName = "";
 			}
-			InputReader.e();
+			InputReader.ReadUInt32();
 			if (info.Depth == 0)
 			{
-				InputReader.a(5);
-				InputReader.c();
-				InputReader.a();
-				InputReader.a(2);
+				InputReader.ReadRaw(5);
+				InputReader.ReadUInt16();
+				InputReader.ReadByte();
+				InputReader.ReadRaw(2);
 			}
-			InputReader.c();
-			if (InputReader.a() != 0)
+			InputReader.ReadUInt16();
+			if (InputReader.ReadByte() != 0)
 			{
 				info.Group = this.ReadGroup();
 			}
-			InputReader.a(20);
-			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			InputReader.ReadRaw(20);
+			if (ProtocolInfo.ServerNCharsetId >= 10000)
 			{
-				InputReader.a(12);
+				InputReader.ReadRaw(12);
 			}
 		}
 
@@ -380,281 +380,281 @@ namespace Devart.Data.Oracle
 			// Nested functions skip 12 bytes in place of a name, one more than procedures.
 			if (info.Depth > 0)
 			{
-				InputReader.a(12);
+				InputReader.ReadRaw(12);
 			}
 			else
 			{
-				byte[] nameBytes = InputReader.j();
+				byte[] nameBytes = InputReader.ReadBlob();
 				if (nameBytes != null)
 				{
-					info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+					info.Name = ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
 				}
 				else
 				{
 					info.Name = "";
 				}
 			}
-			byte[] schemaBytes = InputReader.j();
+			byte[] schemaBytes = InputReader.ReadBlob();
 			if (schemaBytes != null)
 			{
-				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+				info.SchemaName = ProtocolInfo.ClientNEncoding.GetString(schemaBytes, 0, schemaBytes.Length);
 			}
 			else
 			{
 				info.SchemaName = "";
 			}
-			InputReader.e();
+			InputReader.ReadUInt32();
 			if (info.Depth == 0)
 			{
-				InputReader.a(6);
-				InputReader.c();
-				InputReader.a();
-				InputReader.a(2);
+				InputReader.ReadRaw(6);
+				InputReader.ReadUInt16();
+				InputReader.ReadByte();
+				InputReader.ReadRaw(2);
 			}
-			InputReader.c();
-			if (InputReader.a() != 0)
+			InputReader.ReadUInt16();
+			if (InputReader.ReadByte() != 0)
 			{
 				info.Group = this.ReadGroup();
 			}
-			InputReader.a(19);
-			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			InputReader.ReadRaw(19);
+			if (ProtocolInfo.ServerNCharsetId >= 10000)
 			{
-				InputReader.a(12);
+				InputReader.ReadRaw(12);
 			}
 		}
 
 		private void ReadPackage(ref ColumnInfo2 info)
 		{
-			byte[] nameBytes = InputReader.j();
+			byte[] nameBytes = InputReader.ReadBlob();
 			if (nameBytes != null)
 			{
-				info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+				info.Name = ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
 			}
 			else
 			{
 				info.Name = "";
 			}
-			byte[] schemaBytes = InputReader.j();
+			byte[] schemaBytes = InputReader.ReadBlob();
 			if (schemaBytes != null)
 			{
-				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+				info.SchemaName = ProtocolInfo.ClientNEncoding.GetString(schemaBytes, 0, schemaBytes.Length);
 			}
 			else
 			{
 				info.SchemaName = "";
 			}
-			InputReader.e();
-			InputReader.a(7);
-			InputReader.c();
-			InputReader.a();
-			if (InputReader.c() > 0)
+			InputReader.ReadUInt32();
+			InputReader.ReadRaw(7);
+			InputReader.ReadUInt16();
+			InputReader.ReadByte();
+			if (InputReader.ReadUInt16() > 0)
 			{
-				if (InputReader.a() != 0)
+				if (InputReader.ReadByte() != 0)
 				{
 					info.Group = this.ReadGroup();
 				}
-				InputReader.a(17);
+				InputReader.ReadRaw(17);
 			}
 			// The second group is read only to move past its bytes; its contents are dropped.
-			if (InputReader.c() > 0)
+			if (InputReader.ReadUInt16() > 0)
 			{
-				if (InputReader.a() != 0)
+				if (InputReader.ReadByte() != 0)
 				{
 					this.ReadGroup();
 				}
-				InputReader.a(18);
+				InputReader.ReadRaw(18);
 			}
-			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			if (ProtocolInfo.ServerNCharsetId >= 10000)
 			{
-				InputReader.a(12);
+				InputReader.ReadRaw(12);
 			}
 		}
 
 		private void ReadType(ref ColumnInfo2 info)
 		{
-			byte[] nameBytes = InputReader.j();
+			byte[] nameBytes = InputReader.ReadBlob();
 			if (nameBytes != null)
 			{
-				info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+				info.Name = ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
 			}
 			else
 			{
 				info.Name = "";
 			}
-			byte[] schemaBytes = InputReader.j();
+			byte[] schemaBytes = InputReader.ReadBlob();
 			if (schemaBytes != null)
 			{
-				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+				info.SchemaName = ProtocolInfo.ClientNEncoding.GetString(schemaBytes, 0, schemaBytes.Length);
 			}
 			else
 			{
 				info.SchemaName = "";
 			}
-			InputReader.e();
-			InputReader.a(12);
-			InputReader.a();
-			InputReader.c();
-			InputReader.c();
-			info.DefaultValue = InputReader.j();
-			InputReader.a(8);
-			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			InputReader.ReadUInt32();
+			InputReader.ReadRaw(12);
+			InputReader.ReadByte();
+			InputReader.ReadUInt16();
+			InputReader.ReadUInt16();
+			info.DefaultValue = InputReader.ReadBlob();
+			InputReader.ReadRaw(8);
+			if (ProtocolInfo.ServerNCharsetId >= 10000)
 			{
-				InputReader.a(6);
+				InputReader.ReadRaw(6);
 			}
 		}
 
 		private void ReadSynonym(ref ColumnInfo2 info)
 		{
-			byte[] nameBytes = InputReader.j();
+			byte[] nameBytes = InputReader.ReadBlob();
 			if (nameBytes != null)
 			{
-				info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+				info.Name = ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
 			}
 			else
 			{
 				info.Name = "";
 			}
-			byte[] schemaBytes = InputReader.j();
+			byte[] schemaBytes = InputReader.ReadBlob();
 			if (schemaBytes != null)
 			{
-				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+				info.SchemaName = ProtocolInfo.ClientNEncoding.GetString(schemaBytes, 0, schemaBytes.Length);
 			}
 			else
 			{
 				info.SchemaName = "";
 			}
-			InputReader.e();
-			InputReader.a(8);
-			InputReader.a();
-			InputReader.c();
-			InputReader.e();
-			byte[] tableBytes = InputReader.j();
+			InputReader.ReadUInt32();
+			InputReader.ReadRaw(8);
+			InputReader.ReadByte();
+			InputReader.ReadUInt16();
+			InputReader.ReadUInt32();
+			byte[] tableBytes = InputReader.ReadBlob();
 			if (tableBytes != null)
 			{
-				info.TableName = ProtocolInfo.ClientNEncoding().GetString(tableBytes, 0, tableBytes.Length);
+				info.TableName = ProtocolInfo.ClientNEncoding.GetString(tableBytes, 0, tableBytes.Length);
 			}
 			else
 			{
 				info.TableName = "";
 			}
-			byte[] columnBytes = InputReader.j();
+			byte[] columnBytes = InputReader.ReadBlob();
 			if (columnBytes != null)
 			{
-				info.ColumnName = ProtocolInfo.ClientNEncoding().GetString(columnBytes, 0, columnBytes.Length);
+				info.ColumnName = ProtocolInfo.ClientNEncoding.GetString(columnBytes, 0, columnBytes.Length);
 			}
 			else
 			{
 				info.ColumnName = "";
 			}
-			InputReader.a(7);
-			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			InputReader.ReadRaw(7);
+			if (ProtocolInfo.ServerNCharsetId >= 10000)
 			{
-				InputReader.a(6);
+				InputReader.ReadRaw(6);
 			}
 		}
 
 		private void ReadSequence(ref ColumnInfo2 info)
 		{
-			byte[] nameBytes = InputReader.j();
+			byte[] nameBytes = InputReader.ReadBlob();
 			if (nameBytes != null)
 			{
-				info.Name = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+				info.Name = ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
 			}
 			else
 			{
 				info.Name = "";
 			}
-			byte[] schemaBytes = InputReader.j();
+			byte[] schemaBytes = InputReader.ReadBlob();
 			if (schemaBytes != null)
 			{
-				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+				info.SchemaName = ProtocolInfo.ClientNEncoding.GetString(schemaBytes, 0, schemaBytes.Length);
 			}
 			else
 			{
 				info.SchemaName = "";
 			}
-			InputReader.e();
-			InputReader.a(11);
-			InputReader.a();
-			InputReader.c();
-			InputReader.e();
-			InputReader.j();
-			InputReader.j();
-			InputReader.j();
-			InputReader.j();
-			InputReader.a();
-			InputReader.c();
-			InputReader.e();
-			InputReader.a(3);
-			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			InputReader.ReadUInt32();
+			InputReader.ReadRaw(11);
+			InputReader.ReadByte();
+			InputReader.ReadUInt16();
+			InputReader.ReadUInt32();
+			InputReader.ReadBlob();
+			InputReader.ReadBlob();
+			InputReader.ReadBlob();
+			InputReader.ReadBlob();
+			InputReader.ReadByte();
+			InputReader.ReadUInt16();
+			InputReader.ReadUInt32();
+			InputReader.ReadRaw(3);
+			if (ProtocolInfo.ServerNCharsetId >= 10000)
 			{
-				InputReader.a(6);
+				InputReader.ReadRaw(6);
 			}
 		}
 
 		private void ReadColumn(ref ColumnInfo2 info)
 		{
-			InputReader.a(12);
-			InputReader.a();
-			InputReader.c();
-			info.MaxSize = InputReader.c();
-			InputReader.a();
-			info.Precision = InputReader.a();
-			byte[] schemaBytes = InputReader.j();
+			InputReader.ReadRaw(12);
+			InputReader.ReadByte();
+			InputReader.ReadUInt16();
+			info.MaxSize = InputReader.ReadUInt16();
+			InputReader.ReadByte();
+			info.Precision = InputReader.ReadByte();
+			byte[] schemaBytes = InputReader.ReadBlob();
 			if (schemaBytes != null)
 			{
-				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+				info.SchemaName = ProtocolInfo.ClientNEncoding.GetString(schemaBytes, 0, schemaBytes.Length);
 			}
 			else
 			{
 				info.SchemaName = "";
 			}
-			info.Length = InputReader.a();
-			info.Scale = InputReader.d();
-			InputReader.a();
-			byte[] tableBytes = InputReader.j();
+			info.Length = InputReader.ReadByte();
+			info.Scale = InputReader.ReadInt16();
+			InputReader.ReadByte();
+			byte[] tableBytes = InputReader.ReadBlob();
 			if (tableBytes != null)
 			{
-				info.TableName = ProtocolInfo.ClientNEncoding().GetString(tableBytes, 0, tableBytes.Length);
+				info.TableName = ProtocolInfo.ClientNEncoding.GetString(tableBytes, 0, tableBytes.Length);
 			}
 			else
 			{
 				info.TableName = "";
 			}
-			byte[] columnBytes = InputReader.j();
+			byte[] columnBytes = InputReader.ReadBlob();
 			if (columnBytes != null)
 			{
-				info.ColumnName = ProtocolInfo.ClientNEncoding().GetString(columnBytes, 0, columnBytes.Length);
+				info.ColumnName = ProtocolInfo.ClientNEncoding.GetString(columnBytes, 0, columnBytes.Length);
 			}
 			else
 			{
 				info.ColumnName = "";
 			}
-			info.DefaultValue = InputReader.j();
-			info.CharsetId = InputReader.c();
-			info.CharsetForm = InputReader.a();
-			byte[] ownerBytes = InputReader.j();
+			info.DefaultValue = InputReader.ReadBlob();
+			info.CharsetId = InputReader.ReadUInt16();
+			info.CharsetForm = InputReader.ReadByte();
+			byte[] ownerBytes = InputReader.ReadBlob();
 			if (ownerBytes != null)
 			{
-				info.TypeOwner = ProtocolInfo.ClientNEncoding().GetString(ownerBytes, 0, ownerBytes.Length);
+				info.TypeOwner = ProtocolInfo.ClientNEncoding.GetString(ownerBytes, 0, ownerBytes.Length);
 			}
 			else
 			{
 				info.TypeOwner = "";
 			}
-			InputReader.j();
-			InputReader.j();
-			InputReader.j();
-			InputReader.c();
-			if (ProtocolInfo.ServerNCharsetId() >= 9000)
+			InputReader.ReadBlob();
+			InputReader.ReadBlob();
+			InputReader.ReadBlob();
+			InputReader.ReadUInt16();
+			if (ProtocolInfo.ServerNCharsetId >= 9000)
 			{
-				InputReader.a(4);
-				if (ProtocolInfo.ServerNCharsetId() >= 10000)
+				InputReader.ReadRaw(4);
+				if (ProtocolInfo.ServerNCharsetId >= 10000)
 				{
-					InputReader.a(7);
-					if (ProtocolInfo.ServerNCharsetId() >= 11000)
+					InputReader.ReadRaw(7);
+					if (ProtocolInfo.ServerNCharsetId >= 11000)
 					{
-						InputReader.a();
+						InputReader.ReadByte();
 					}
 				}
 			}
@@ -662,76 +662,76 @@ namespace Devart.Data.Oracle
 
 		private void ReadArgument(ref ColumnInfo2 info)
 		{
-			InputReader.a(13);
-			InputReader.a();
-			InputReader.c();
-			InputReader.c();
-			info.MaxSize = InputReader.c();
-			InputReader.a();
-			info.Precision = InputReader.a();
-			byte[] schemaBytes = InputReader.j();
+			InputReader.ReadRaw(13);
+			InputReader.ReadByte();
+			InputReader.ReadUInt16();
+			InputReader.ReadUInt16();
+			info.MaxSize = InputReader.ReadUInt16();
+			InputReader.ReadByte();
+			info.Precision = InputReader.ReadByte();
+			byte[] schemaBytes = InputReader.ReadBlob();
 			if (schemaBytes != null)
 			{
-				info.SchemaName = ProtocolInfo.ClientNEncoding().GetString(schemaBytes, 0, schemaBytes.Length);
+				info.SchemaName = ProtocolInfo.ClientNEncoding.GetString(schemaBytes, 0, schemaBytes.Length);
 			}
 			else
 			{
 				info.SchemaName = "";
 			}
-			info.Length = InputReader.a();
-			info.Scale = InputReader.d();
-			InputReader.c();
-			InputReader.a();
-			info.IsNullable = InputReader.a();
-			InputReader.a();
-			info.Flags = InputReader.a();
-			info.CharsetId = InputReader.c();
-			info.CharsetForm = InputReader.a();
-			byte[] tableBytes = InputReader.j();
+			info.Length = InputReader.ReadByte();
+			info.Scale = InputReader.ReadInt16();
+			InputReader.ReadUInt16();
+			InputReader.ReadByte();
+			info.IsNullable = InputReader.ReadByte();
+			InputReader.ReadByte();
+			info.Flags = InputReader.ReadByte();
+			info.CharsetId = InputReader.ReadUInt16();
+			info.CharsetForm = InputReader.ReadByte();
+			byte[] tableBytes = InputReader.ReadBlob();
 			if (tableBytes != null)
 			{
-				info.TableName = ProtocolInfo.ClientNEncoding().GetString(tableBytes, 0, tableBytes.Length);
+				info.TableName = ProtocolInfo.ClientNEncoding.GetString(tableBytes, 0, tableBytes.Length);
 			}
 			else
 			{
 				info.TableName = "";
 			}
-			byte[] columnBytes = InputReader.j();
+			byte[] columnBytes = InputReader.ReadBlob();
 			if (columnBytes != null)
 			{
-				info.ColumnName = ProtocolInfo.ClientNEncoding().GetString(columnBytes, 0, columnBytes.Length);
+				info.ColumnName = ProtocolInfo.ClientNEncoding.GetString(columnBytes, 0, columnBytes.Length);
 			}
 			else
 			{
 				info.ColumnName = "";
 			}
-			byte[] ownerBytes = InputReader.j();
+			byte[] ownerBytes = InputReader.ReadBlob();
 			if (ownerBytes != null)
 			{
-				info.TypeOwner = ProtocolInfo.ClientNEncoding().GetString(ownerBytes, 0, ownerBytes.Length);
+				info.TypeOwner = ProtocolInfo.ClientNEncoding.GetString(ownerBytes, 0, ownerBytes.Length);
 			}
 			else
 			{
 				info.TypeOwner = "";
 			}
-			InputReader.a();
-			InputReader.j();
-			InputReader.c();
-			if (InputReader.a() != 0)
+			InputReader.ReadByte();
+			InputReader.ReadBlob();
+			InputReader.ReadUInt16();
+			if (InputReader.ReadByte() != 0)
 			{
 				info.Group = this.ReadGroup();
 				// These skips belong to the group branch, so they happen only when a group is
 				// present.
-				InputReader.a(12);
-				if (ProtocolInfo.ServerNCharsetId() >= 10000)
+				InputReader.ReadRaw(12);
+				if (ProtocolInfo.ServerNCharsetId >= 10000)
 				{
-					InputReader.a(6);
+					InputReader.ReadRaw(6);
 				}
 			}
-			InputReader.a(3);
-			if (ProtocolInfo.ServerNCharsetId() >= 10000)
+			InputReader.ReadRaw(3);
+			if (ProtocolInfo.ServerNCharsetId >= 10000)
 			{
-				InputReader.a(6);
+				InputReader.ReadRaw(6);
 			}
 		}
 
@@ -740,10 +740,10 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		private void ReadList(ref ColumnGroup group)
 		{
-			InputReader.a(8);
-			group.Kind = InputReader.a();
-			InputReader.c();
-			if (InputReader.a() != 0)
+			InputReader.ReadRaw(8);
+			group.Kind = InputReader.ReadByte();
+			InputReader.ReadUInt16();
+			if (InputReader.ReadByte() != 0)
 			{
 				while (true)
 				{

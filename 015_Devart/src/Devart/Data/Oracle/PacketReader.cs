@@ -186,7 +186,7 @@ namespace Devart.Data.Oracle
           if (destinationOffset > 0)
           {
             if (destinationOffset != numArray1.Length)
-              numArray1 = Devart.Common.ByteUtils.a(numArray1, destinationOffset);
+              numArray1 = Devart.Common.ByteUtils.ResizeBytes(numArray1, destinationOffset);
             return numArray1;
           }
           return (byte[]) null;
@@ -194,7 +194,7 @@ namespace Devart.Data.Oracle
         if (destinationOffset > 0)
         {
           if (destinationOffset != numArray1.Length)
-            numArray1 = Devart.Common.ByteUtils.a(numArray1, destinationOffset);
+            numArray1 = Devart.Common.ByteUtils.ResizeBytes(numArray1, destinationOffset);
           lobBuffer.a(numArray1);
         }
         return lobBuffer.f();
@@ -466,11 +466,11 @@ namespace Devart.Data.Oracle
     {
       return new IdFormatter.RawGuid()
       {
-        b = (uint) OracleHelper.SwapUInt32Bytes(this.ReadUInt32()),
-        c = (ushort) OracleHelper.SwapUInt16Bytes((int) this.ReadUInt16()),
-        a = this.ReadByte(),
-        ctk = (uint) OracleHelper.SwapUInt32Bytes(this.ReadUInt32()),
-        e = (ushort) OracleHelper.SwapUInt16Bytes((int) this.ReadUInt16())
+        High = (uint) OracleHelper.SwapUInt32Bytes(this.ReadUInt32()),
+        Mid = (ushort) OracleHelper.SwapUInt16Bytes((int) this.ReadUInt16()),
+        Tag = this.ReadByte(),
+        Low = (uint) OracleHelper.SwapUInt32Bytes(this.ReadUInt32()),
+        Sequence = (ushort) OracleHelper.SwapUInt16Bytes((int) this.ReadUInt16())
       };
     }
 
@@ -490,11 +490,11 @@ namespace Devart.Data.Oracle
         }
         if (numArray[0] == (byte) 1 && numArray.Length == 13)
         {
-          descriptor.b = ((uint) ((int) numArray[4] << 24) | (uint) ((int) numArray[3] << 16) | (uint) ((int) numArray[2] << 8) | (uint) numArray[1]);
-          descriptor.c = (ushort) ((int) numArray[6] << 8 | (int) numArray[5]);
-          descriptor.a = 0;
-          descriptor.ctk = ((uint) ((int) numArray[10] << 24) | (uint) ((int) numArray[9] << 16) | (uint) ((int) numArray[8] << 8) | (uint) numArray[7]);
-          descriptor.e = (ushort) ((int) numArray[12] << 8 | (int) numArray[11]);
+          descriptor.High = ((uint) ((int) numArray[4] << 24) | (uint) ((int) numArray[3] << 16) | (uint) ((int) numArray[2] << 8) | (uint) numArray[1]);
+          descriptor.Mid = (ushort) ((int) numArray[6] << 8 | (int) numArray[5]);
+          descriptor.Tag = 0;
+          descriptor.Low = ((uint) ((int) numArray[10] << 24) | (uint) ((int) numArray[9] << 16) | (uint) ((int) numArray[8] << 8) | (uint) numArray[7]);
+          descriptor.Sequence = (ushort) ((int) numArray[12] << 8 | (int) numArray[11]);
         }
       }
       return (byte[]) null;

@@ -164,7 +164,7 @@ namespace Devart.Data.Oracle
               if ((int) this.inBuffer[this.offset] == 19)
               {
                 this.Reset();
-                new b3(this.session).SendPacket();
+                new MarkerPacket((byte) 2, this.session).SendPacket();
                 resetPending = false;
                 continue;
               }

@@ -69,7 +69,7 @@ namespace Devart.Data.Oracle
       return Encoding.ASCII.GetBytes(ToHex(Aes(combined, plain, true, PaddingMode.PKCS7)));
     }
 
-    private static byte[] Aes(byte[] key, byte[] data, bool encrypt, PaddingMode padding)
+    internal static byte[] Aes(byte[] key, byte[] data, bool encrypt, PaddingMode padding)
     {
       using (Rijndael aes = Rijndael.Create())
       {
@@ -94,6 +94,84 @@ namespace Devart.Data.Oracle
     internal static string ToHex(byte[] bytes)
     {
       return BitConverter.ToString(bytes).Replace("-", "");
+    }
+  }
+
+  /// <summary>
+  /// The password proof for servers that send an 8-byte session key (16 hex digits) and no
+  /// verifier: the key is the DES hash of the upper-cased user and password (UTF-16BE, zero
+  /// padded to 8 bytes, DES-CBC under 0123456789ABCDEF, then again under the last block); the
+  /// server's session key is decrypted with it, and the password, zero padded, is encrypted
+  /// (DES-CBC) with the session key. The proof is the hex text of the cipher and a final digit
+  /// with the number of pad bytes.
+  /// </summary>
+  internal static class bo
+  {
+    public static byte[] a(Encoding encoding, string user, string password, byte[] sessionKey)
+    {
+      return a(encoding, user, password, password, sessionKey);
+    }
+
+    public static byte[] a(Encoding encoding, string user, string password, string secret, byte[] sessionKey)
+    {
+      byte[] key = Des(PasswordHash(user, password), bn.FromHex(Encoding.ASCII.GetString(sessionKey)), false);
+      byte[] secretBytes = encoding.GetBytes(secret);
+      int pad = (8 - secretBytes.Length % 8) % 8;
+      byte[] plain = new byte[secretBytes.Length + pad];
+      Buffer.BlockCopy(secretBytes, 0, plain, 0, secretBytes.Length);
+      return Encoding.ASCII.GetBytes(bn.ToHex(Des(key, plain, true)) + pad);
+    }
+
+    /// <summary>The DES hash of the upper-cased user name and password (8 bytes).</summary>
+    internal static byte[] PasswordHash(string user, string password)
+    {
+      byte[] text = Encoding.BigEndianUnicode.GetBytes((user + password).ToUpperInvariant());
+      byte[] data = new byte[(text.Length + 7) / 8 * 8];
+      Buffer.BlockCopy(text, 0, data, 0, text.Length);
+      byte[] first = Des(new byte[] { 0x01, 0x23, 0x45, 0x67, 0x89, 0xAB, 0xCD, 0xEF }, data, true);
+      byte[] key = new byte[8];
+      Buffer.BlockCopy(first, first.Length - 8, key, 0, 8);
+      byte[] second = Des(key, data, true);
+      Buffer.BlockCopy(second, second.Length - 8, key, 0, 8);
+      return key;
+    }
+
+    private static byte[] Des(byte[] key, byte[] data, bool encrypt)
+    {
+      using (DESCryptoServiceProvider des = new DESCryptoServiceProvider())
+      {
+        des.Mode = CipherMode.CBC;
+        des.Padding = PaddingMode.None;
+        using (ICryptoTransform transform = encrypt ? des.CreateEncryptor(key, new byte[8]) : des.CreateDecryptor(key, new byte[8]))
+          return transform.TransformFinalBlock(data, 0, data.Length);
+      }
+    }
+  }
+
+  /// <summary>
+  /// The password proof for servers that send a 16-byte session key (32 hex digits) and no
+  /// verifier: the key is the DES password hash of bo padded with zeros to 16 bytes; the server's
+  /// session key is decrypted with it (AES-128-CBC, zero IV), and the password, after 16 random
+  /// bytes, is encrypted (PKCS#7) with the session key. Upper-case hex text.
+  /// </summary>
+  internal static class bp
+  {
+    public static byte[] a(Encoding encoding, string user, string password, byte[] sessionKey)
+    {
+      return a(encoding, user, password, password, sessionKey);
+    }
+
+    public static byte[] a(Encoding encoding, string user, string password, string secret, byte[] sessionKey)
+    {
+      byte[] key = new byte[16];
+      Buffer.BlockCopy(bo.PasswordHash(user, password), 0, key, 0, 8);
+      byte[] session = bn.Aes(key, bn.FromHex(Encoding.ASCII.GetString(sessionKey)), false, PaddingMode.None);
+      byte[] secretBytes = encoding.GetBytes(secret);
+      byte[] plain = new byte[16 + secretBytes.Length];
+      using (RandomNumberGenerator random = RandomNumberGenerator.Create())
+        random.GetBytes(plain, 0, 16);
+      Buffer.BlockCopy(secretBytes, 0, plain, 16, secretBytes.Length);
+      return Encoding.ASCII.GetBytes(bn.ToHex(bn.Aes(session, plain, true, PaddingMode.PKCS7)));
     }
   }
 }

@@ -5,7 +5,7 @@ namespace Devart.Data.Oracle
   /// <summary>
   /// Builds the session-opening packet that agrees on capabilities, client time zone and type
   /// formats with the server, then reads the server's matching reply. Field contents depend on the
-  /// negotiated protocol level from ProtocolInfo.v().
+  /// negotiated protocol level from ProtocolInfo.ProtocolVersion.
   /// </summary>
   internal class SessionInitPacket : OracleResponse
   {
@@ -40,7 +40,7 @@ namespace Devart.Data.Oracle
     }
 
     /// <summary>
-    /// The reduced flag lowers byte 4 of the compile-time block to 5 unless the level-13 bw.a()
+    /// The reduced flag lowers byte 4 of the compile-time block to 5 unless the level-13
     /// case applies. clientFlags is echoed in byte 14 of the time zone block.
     /// </summary>
     public SessionInitPacket(OracleNetSession session, bool reducedCapabilities, byte clientFlags)
@@ -56,18 +56,18 @@ namespace Devart.Data.Oracle
     public override void Write()
     {
       // Runs before base.Write so the base header is written with this setting already in place.
-      ProtocolInfo.a((byte)2);
+      ProtocolInfo.ServerVersion = (byte)2;
       base.Write();
       // The first three fields go out at every protocol level, ahead of any version-dependent
       // data.
-      OutputWriter.a(ProtocolInfo.o());
-      OutputWriter.a(ProtocolInfo.o());
-      OutputWriter.a(ProtocolInfo.j());
+      OutputWriter.WriteUInt16(ProtocolInfo.ClientNCharsetId);
+      OutputWriter.WriteUInt16(ProtocolInfo.ClientNCharsetId);
+      OutputWriter.WriteByte(ProtocolInfo.ServerVersion);
       // Below level 6 the packet carries no capability or time zone data, only the type
       // representation list.
-      if (ProtocolInfo.v() >= 6)
+      if (ProtocolInfo.ProtocolVersion >= 6)
       {
-        if (ProtocolInfo.v() >= 13)
+        if (ProtocolInfo.ProtocolVersion >= 13)
         {
           // Level-13 layout. Its length 38 is sent as a single-byte prefix, so it must stay at or
           // below 255.
@@ -176,40 +176,40 @@ namespace Devart.Data.Oracle
         {
           // Bits are OR-ed in step by step, so a level-11 server gets both the 2 bit and the 64
           // bit.
-          if (ProtocolInfo.v() >= 9)
+          if (ProtocolInfo.ProtocolVersion >= 9)
             this.compileTimeCapabilities[23] |= (byte)2;
-          if (ProtocolInfo.v() >= 11)
+          if (ProtocolInfo.ProtocolVersion >= 11)
             this.compileTimeCapabilities[23] |= (byte)64;
         }
         // Byte 4 is always overwritten here, which makes the value 15 in both array literals only
         // a placeholder.
-        if (ProtocolInfo.v() >= 13 && bw.a())
+        if (ProtocolInfo.ProtocolVersion >= 13 && !this.reducedCapabilities)
           this.compileTimeCapabilities[4] = (byte)47;
         else if (this.reducedCapabilities)
           this.compileTimeCapabilities[4] = (byte)5;
         else
           this.compileTimeCapabilities[4] = (byte)15;
-        // The mask from ProtocolInfo.w() is applied last. This keeps byte 4 within what w()
+        // The mask from ProtocolInfo.ServerTypeCode is applied last. This keeps byte 4 within what w()
         // allows, whichever of the three values was picked above.
-        this.compileTimeCapabilities[4] &= ProtocolInfo.w();
-        if (ProtocolInfo.y())
+        this.compileTimeCapabilities[4] &= ProtocolInfo.ServerTypeCode;
+        if (ProtocolInfo.IsFastAuthAllowed)
           this.compileTimeCapabilities[15] = (byte)40;
         // The length goes out as one byte, so array lengths above 255 would be truncated.
-        OutputWriter.a((byte)this.compileTimeCapabilities.Length);
-        OutputWriter.d(this.compileTimeCapabilities);
-        OutputWriter.a((byte)this.runtimeCapabilities.Length);
-        OutputWriter.d(this.runtimeCapabilities);
+        OutputWriter.WriteByte((byte)this.compileTimeCapabilities.Length);
+        OutputWriter.WriteRawBytes(this.compileTimeCapabilities);
+        OutputWriter.WriteByte((byte)this.runtimeCapabilities.Length);
+        OutputWriter.WriteRawBytes(this.runtimeCapabilities);
         // Order matters: compile-time, runtime, then time zone, then extended. The server parses
         // the fields by position.
         if (this.clientTimeZoneInfo != null)
-          OutputWriter.d(this.clientTimeZoneInfo);
+          OutputWriter.WriteRawBytes(this.clientTimeZoneInfo);
         if (this.extendedCapabilities != null)
-          OutputWriter.d(this.extendedCapabilities);
+          OutputWriter.WriteRawBytes(this.extendedCapabilities);
       }
       // Set before the type list is written, and replaced with a different array at the end of
       // Read.
-      ProtocolInfo.a(new byte[4] { (byte)0, (byte)0, (byte)1, (byte) 1 });
-      if (ProtocolInfo.v() >= 5)
+      ProtocolInfo.ApplyPacketHeader(new byte[4] { (byte)0, (byte)0, (byte)1, (byte) 1 });
+      if (ProtocolInfo.ProtocolVersion >= 5)
       {
         // Writes indices 1 through typeRepresentations[0] inclusive. Element 0 is the next free
         // slot, so the last value sent is that unfilled slot, which is still 0 and closes the
@@ -218,14 +218,14 @@ namespace Devart.Data.Oracle
         {
           // At level 13 or higher each value is sent as 16 bits, which is the only form that
           // carries type codes above 255.
-          if (ProtocolInfo.v() >= 13)
-            OutputWriter.a((ushort)SessionInitPacket.typeRepresentations[index]);
+          if (ProtocolInfo.ProtocolVersion >= 13)
+            OutputWriter.WriteUInt16((ushort)SessionInitPacket.typeRepresentations[index]);
           else
-            OutputWriter.a((byte)SessionInitPacket.typeRepresentations[index]);
+            OutputWriter.WriteByte((byte)SessionInitPacket.typeRepresentations[index]);
         }
       }
       else
-        OutputWriter.d(GetLegacyTypeRepresentations());
+        OutputWriter.WriteRawBytes(GetLegacyTypeRepresentations());
     }
 
     /// <summary>
@@ -238,11 +238,11 @@ namespace Devart.Data.Oracle
       // Any reply kind other than 2 aborts the session before any payload is read.
       if ((int)this.cwg != (int)2)
         OracleHelper.ThrowUnknownError(1);
-      if (ProtocolInfo.v() >= 13)
+      if (ProtocolInfo.ProtocolVersion >= 13)
       {
         // Mirrors the client's 15-byte time zone block. Only the last byte is kept, as the server
         // flags.
-        byte[] bytes = InputReader.d(15);
+        byte[] bytes = InputReader.ReadFixedBytes(15);
         this.serverFlags = bytes[14];
       }
       else
@@ -253,7 +253,7 @@ namespace Devart.Data.Oracle
       // c(), otherwise with a(), matching the width used by Write.
       do
       {
-        if ((ProtocolInfo.v() >= 13 ? (int)InputReader.c() : (int)InputReader.a()) != 0)
+        if ((ProtocolInfo.ProtocolVersion >= 13 ? (int)InputReader.ReadUInt16() : (int)InputReader.ReadByte()) != 0)
           num = 0;
         else
           ++num;
@@ -261,7 +261,7 @@ namespace Devart.Data.Oracle
       while (num < 2);
       // Switches the ProtocolInfo setting once the negotiation reply is fully read. Later packets
       // rely on this value, not the one set in Write.
-      ProtocolInfo.a(new byte[4] { (byte)0, (byte)1, (byte)1, (byte) 1 });
+      ProtocolInfo.ApplyPacketHeader(new byte[4] { (byte)0, (byte)1, (byte)1, (byte) 1 });
     }
 
     [System.Runtime.CompilerServices.SpecialName]
