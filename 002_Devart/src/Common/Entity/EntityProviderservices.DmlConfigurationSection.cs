@@ -12,12 +12,12 @@ namespace Devart.Common.Entity
     /// </summary>
     public EntityProviderDmlConfigurationSection()
     {
-      Assign(ComponentRegistry.TypeMapper(), this);
+      Assign(ComponentRegistry.TypeMapper, this);
     }
 
     protected override void PostDeserialize()
     {
-      Assign(this, ComponentRegistry.TypeMapper());
+      Assign(this, ComponentRegistry.TypeMapper);
     }
 
     /// <summary>
@@ -28,7 +28,7 @@ namespace Devart.Common.Entity
     {
       target.SetSendAsBatch(source.EmptyUpdates);
       target.SetNullBehaviour(source.InsertNullBehaviour);
-      target.SetParametersAsLiterals(source.ParametersAsLiterals);
+      target.ParametersAsLiterals = source.ParametersAsLiterals;
       target.SetReturnIdentity(source.ReuseParameters);
     }
 
@@ -36,7 +36,7 @@ namespace Devart.Common.Entity
     {
       target.EmptyUpdates = source.SendAsBatch();
       target.InsertNullBehaviour = source.NullBehaviour();
-      target.ParametersAsLiterals = source.ParametersAsLiterals();
+      target.ParametersAsLiterals = source.ParametersAsLiterals;
       target.ReuseParameters = source.ReturnIdentity();
     }
 

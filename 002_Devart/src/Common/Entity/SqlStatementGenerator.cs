@@ -41,7 +41,7 @@ namespace Devart.Common.Entity
 
     public override void VisitColumnName(Wildcard action)
     {
-      this.WriteAddWithName(action.GetObjectName());
+      this.WriteAddWithName(action.GetSource());
       this.EndStatement();
     }
 
@@ -87,19 +87,19 @@ namespace Devart.Common.Entity
 
     public override void VisitRenameColumn(UniqueConstraintInfo action)
     {
-      this.WriteAlterTable(action.GetTableName());
+      this.WriteAlterTable(action.GetExpression());
       this.Writer().Append("RENAME COLUMN ");
-      this.Writer().Append(action.GetOldName());
+      this.Writer().Append(action.Label());
       this.Writer().Append(" TO ");
-      this.Writer().Append(action.GetNewName());
+      this.Writer().Append(action.GetDataType());
       this.EndStatement();
     }
 
     public override void VisitDropColumn(CheckConstraintInfo action)
     {
-      this.WriteAlterTable(action.GetTableName());
+      this.WriteAlterTable(action.GetSource());
       this.Writer().Append(this.GetRenameKeyword());
-      this.Writer().Append(action.GetColumnName());
+      this.Writer().Append(action.GetCaption());
       this.EndStatement();
     }
 
@@ -185,7 +185,7 @@ namespace Devart.Common.Entity
     {
       for (int index1 = 0; index1 < action.GetKeyValues().GetLength(0); ++index1)
       {
-        this.Writer().Append("INSERT INTO ").Append(action.GetTableName());
+        this.Writer().Append("INSERT INTO ").Append(action.GetComment());
         // When the column list is null or empty, the column list is left out of the INSERT. The
         // values must then match the table's own column order and count.
         if (action.GetKeyColumns() != null && action.GetKeyColumns().Length != 0)
@@ -197,7 +197,7 @@ namespace Devart.Common.Entity
             if (flag)
               flag = false;
             else
-              this.Writer().Append(ComponentRegistry.ContextSettings().GetListSeparator());
+              this.Writer().Append(ComponentRegistry.ContextSettings.GetSeparator());
             this.Writer().Append(column_name);
           }
           this.Writer().Append(")");
@@ -206,7 +206,7 @@ namespace Devart.Common.Entity
         for (int index2 = 0; index2 < action.GetKeyValues().GetLength(1); ++index2)
         {
           if (index2 > 0)
-            this.Writer().Append(ComponentRegistry.ContextSettings().GetListSeparator());
+            this.Writer().Append(ComponentRegistry.ContextSettings.GetSeparator());
           string str = action.GetKeyValues()[index1, index2];
           this.Writer().Append(str);
         }
@@ -225,15 +225,15 @@ namespace Devart.Common.Entity
     {
       for (int index1 = 0; index1 < action.GetPartitionValues().GetLength(0); ++index1)
       {
-        this.Writer().Append("UPDATE ").Append(action.GetTableName());
+        this.Writer().Append("UPDATE ").Append(action.GetComment());
         this.Writer().Append(" SET ");
         for (int index2 = 0; index2 < action.GetPartitionValues().GetLength(1); ++index2)
         {
           if (index2 > 0)
-            this.Writer().Append(ComponentRegistry.ContextSettings().GetListSeparator());
+            this.Writer().Append(ComponentRegistry.ContextSettings.GetSeparator());
           string str1 = action.GetPartitionColumns()[index2];
           string str2 = action.GetPartitionValues()[index1, index2];
-          this.Writer().Append(str1).Append(ComponentRegistry.ContextSettings().GetEqualsOperator()).Append(str2);
+          this.Writer().Append(str1).Append(ComponentRegistry.ContextSettings.GetEqual()).Append(str2);
         }
         this.Writer().Append(" WHERE ");
         for (int index2 = 0; index2 < action.GetIndexColumns().Length; ++index2)
@@ -242,7 +242,7 @@ namespace Devart.Common.Entity
             this.Writer().Append(" AND ");
           string column_name = action.GetIndexColumns()[index2];
           string str1 = action.GetIndexValues()[index1, index2];
-          this.Writer().Append(column_name).Append(ComponentRegistry.ContextSettings().GetEqualsOperator()).Append(str1);
+          this.Writer().Append(column_name).Append(ComponentRegistry.ContextSettings.GetEqual()).Append(str1);
         }
         this.EndStatement();
       }
@@ -256,7 +256,7 @@ namespace Devart.Common.Entity
     {
       for (int index1 = 0; index1 < action.GetUniqueValues().GetLength(0); ++index1)
       {
-        this.Writer().Append("DELETE FROM ").Append(action.GetTableName());
+        this.Writer().Append("DELETE FROM ").Append(action.GetComment());
         this.Writer().Append(" WHERE ");
         for (int index2 = 0; index2 < action.GetUniqueColumns().Length; ++index2)
         {
@@ -264,7 +264,7 @@ namespace Devart.Common.Entity
             this.Writer().Append(" AND ");
           string column_name = action.GetUniqueColumns()[index2];
           string str = action.GetUniqueValues()[index1, index2];
-          this.Writer().Append(column_name).Append(ComponentRegistry.ContextSettings().GetEqualsOperator()).Append(str);
+          this.Writer().Append(column_name).Append(ComponentRegistry.ContextSettings.GetEqual()).Append(str);
         }
         this.EndStatement();
       }
@@ -330,9 +330,9 @@ namespace Devart.Common.Entity
 
     protected virtual void WriteRenameTable(EmptyStatement action)
     {
-      this.WriteAlterTable(action.GetTableName());
+      this.WriteAlterTable(action.GetExpression());
       this.Writer().Append(" RENAME TO ");
-      this.Writer().Append(action.GetNewName());
+      this.Writer().Append(action.GetDataType());
     }
 
     protected virtual void WriteDropTable(ColumnReference action)
@@ -448,7 +448,7 @@ namespace Devart.Common.Entity
     /// </summary>
     protected virtual string Generate(List<string> columns)
     {
-      return string.Join(ComponentRegistry.ContextSettings().GetListSeparator(), columns.ToArray());
+      return string.Join(ComponentRegistry.ContextSettings.GetSeparator(), columns.ToArray());
     }
 
     protected virtual string GetNullableText(bool nullable)
@@ -551,7 +551,7 @@ namespace Devart.Common.Entity
     protected virtual void WriteDropIndex(IndexDescriptor action)
     {
       this.Writer().Append("DROP INDEX ");
-      this.Writer().Append(action.GetIndexName());
+      this.Writer().Append(action.FirstName());
     }
 
     protected virtual void WriteResetTable(AliasNode action)
@@ -640,7 +640,7 @@ namespace Devart.Common.Entity
           return "NO ACTION";
         case DeleteRule.Cascade:
           return "CASCADE";
-        case DeleteRule.Restricted:
+        case DeleteRule.Restrict:
           return "RESTRICT";
         case DeleteRule.SetNull:
           return "SET NULL";

@@ -39,7 +39,7 @@ namespace Devart.Data.Oracle.Entity
         OracleStoreType usage = (OracleStoreType)type.DatabaseSpecificType;
         // National or unknown store types on the escape expression get their type replaced before
         // the escape is written. This changes the shared expression node, not a copy.
-        if (usage == OracleStoreType.nstring || usage == OracleStoreType.nchar || usage == OracleStoreType.ntext || usage == OracleStoreType.Unknown)
+        if (usage == OracleStoreType.NVarChar || usage == OracleStoreType.NChar || usage == OracleStoreType.NClob || usage == OracleStoreType.Unknown)
           type.DatabaseSpecificType = 28;
       }
       base.AppendEscape(expression);
@@ -115,7 +115,7 @@ namespace Devart.Data.Oracle.Entity
 }
 namespace Devart.Common.Entity
 {
-  using Devart.Data.Oracle;
+  using global::Devart.Data.Oracle;
 
   using System;
   using System.Collections.Generic;
@@ -217,22 +217,22 @@ namespace Devart.Common.Entity
       switch (expression.ExpressionKind)
       {
         case ExpressionKind2.Equals:
-          comparisonType = ComponentRegistry.ContextSettings.GetEqualsOperator();
+          comparisonType = ComponentRegistry.ContextSettings.GetEqual();
           break;
         case ExpressionKind2.NotEquals:
-          comparisonType = ComponentRegistry.ContextSettings.GetNotEqualsOperator();
+          comparisonType = ComponentRegistry.ContextSettings.GetNotEqual();
           break;
         case ExpressionKind2.LessThan:
-          comparisonType = ComponentRegistry.ContextSettings.GetLessThanOperator();
+          comparisonType = ComponentRegistry.ContextSettings.GetLess();
           break;
         case ExpressionKind2.LessThanOrEquals:
-          comparisonType = ComponentRegistry.ContextSettings.GetLessThanOrEqualsOperator();
+          comparisonType = ComponentRegistry.ContextSettings.GetLessOrEqual();
           break;
         case ExpressionKind2.GreaterThan:
-          comparisonType = ComponentRegistry.ContextSettings.GetGreaterThanOperator();
+          comparisonType = ComponentRegistry.ContextSettings.GetGreater();
           break;
         case ExpressionKind2.GreaterThanOrEquals:
-          comparisonType = ComponentRegistry.ContextSettings.GetGreaterThanOrEqualsOperator();
+          comparisonType = ComponentRegistry.ContextSettings.GetGreaterOrEqual();
           break;
         default:
           throw ErrorFactory.UnexpectedExpressionKindError(expression.ExpressionKind);
@@ -265,7 +265,7 @@ namespace Devart.Common.Entity
     {
       // Only the default mode maps to LIKE; any other mode throws instead of producing different
       // SQL.
-      if (expression.GetMode() != LikeMode.Default)
+      if (expression.GetMode() != LikeOperatorKind.Default)
         throw new InvalidOperationException("Unexpected LikeKind in DML tree.");
 
       sqlBuilder.Append(" LIKE ");
@@ -281,7 +281,7 @@ namespace Devart.Common.Entity
     {
       // When constants are embedded, no parameter is created, so the ParameterMap entry for this
       // comparison would point at an earlier parameter, or the index would fail on an empty list.
-      if (ComponentRegistry.TypeMapper.EmbedConstantsInSql)
+      if (ComponentRegistry.TypeMapper.ParametersAsLiterals)
       {
         sqlBuilder.Append(literalFormatter.FormatParameter(expression));
       }
@@ -303,7 +303,7 @@ namespace Devart.Common.Entity
 
     public override void Visit(BindingListExpression expression)
     {
-      string concatText = ComponentRegistry.ContextSettings.GetConcatOperator();
+      string concatText = ComponentRegistry.ContextSettings.GetConcat();
 
       bool VisitConcatOperator = true;
       // The concatenation operator goes between items only, so one binding gives just that item
@@ -322,7 +322,7 @@ namespace Devart.Common.Entity
     public override void Visit(NotExpression2 expression)
     {
       // The dialect setting only decides whether a space follows NOT.
-      string notSqlText = ComponentRegistry.ContextSettings.ParenthesizeOnlyWhenNecessary() ? "NOT (" : "NOT(";
+      string notSqlText = ComponentRegistry.ContextSettings.GetSpaceOperators() ? "NOT (" : "NOT(";
       sqlBuilder.Append(notSqlText);
       expression.Visit(this);
       sqlBuilder.Append(")");

@@ -142,9 +142,9 @@ namespace Devart.Data.Oracle.Entity
       WriteCheckConstraint(oraColumn, true);
     }
 
-    protected override bool SupportsInlineCheck
+    protected override bool SupportsInlineCheck()
     {
-      get { return true; }
+      return true;
     }
 
     protected override string GetAddColumnKeyword()
@@ -234,7 +234,7 @@ namespace Devart.Data.Oracle.Entity
     {
       // -942 (table or view does not exist) is tolerated either inside the block or through the
       // statement's error codes. Both paths make dropping a missing table non-fatal.
-      if (action.IsVisible)
+      if (action.IsVisible())
       {
         Writer.Append("BEGIN\n");
         Writer.Append("  EXECUTE IMMEDIATE '");
@@ -242,7 +242,7 @@ namespace Devart.Data.Oracle.Entity
 
       base.WriteDropTable(action);
 
-      if (action.IsVisible)
+      if (action.IsVisible())
       {
         Writer.Append("';\n");
         Writer.Append("EXCEPTION\n");
@@ -267,9 +267,9 @@ namespace Devart.Data.Oracle.Entity
 
     protected override void WriteInlinePrimaryKey(IndexEntity action)
     {
-      // The label is cleared for the Devart server type, so the inline key is written without a
+      // The label is cleared for TimesTen, so the inline key is written without a
       // name.
-      if (ServerVersion.ServerType == OracleServerType.Devart)
+      if (ServerVersion.ServerType == OracleServerType.TimesTen)
         action.SetLabel(null);
       base.WriteInlinePrimaryKey(action);
     }
@@ -288,7 +288,7 @@ namespace Devart.Data.Oracle.Entity
     {
       // Without the option, or without any columns, the base implementation drops the constraint
       // by name.
-      if (!OracleEntityProviderConfig.Instance.CodeFirstOptions.DropConstraintsByColumns || dependentConstraint.Columns == null || dependentConstraint.Columns.Count == 0)
+      if (!OracleEntityProviderConfig.Instance.CodeFirstOptions.DropConstraintsByColumns || dependentConstraint.Columns() == null || dependentConstraint.Columns().Count == 0)
       {
         base.VisitDropNamedConstraint(dependentConstraint);
         return;
@@ -303,34 +303,34 @@ namespace Devart.Data.Oracle.Entity
       Writer.Append("        ON (FKCOLS.OWNER = FKCON.OWNER AND FKCOLS.CONSTRAINT_NAME = FKCON.CONSTRAINT_NAME)\n");
       Writer.Append("    WHERE FKCON.CONSTRAINT_TYPE = 'R' AND FKCOLS.OWNER = ");
       // An empty schema means the session's current schema.
-      if (!string.IsNullOrEmpty(dependentConstraint.Schema))
+      if (!string.IsNullOrEmpty(dependentConstraint.Schema()))
       {
         Writer.Append("'");
-        Writer.Append(EscapeLiteral(dependentConstraint.Schema));
+        Writer.Append(EscapeLiteral(dependentConstraint.Schema()));
         Writer.Append("'");
       }
       else
         Writer.Append("SYS_CONTEXT('USERENV', 'CURRENT_SCHEMA')");
       Writer.Append(" AND FKCOLS.TABLE_NAME = '");
-      Writer.Append(EscapeLiteral(dependentConstraint.Qualifier));
+      Writer.Append(EscapeLiteral(dependentConstraint.Qualifier()));
       Writer.Append("'");
       // With several columns, HAVING COUNT(*) keeps only constraints that cover all of them. For
       // columns A and B, a key on A alone counts 1 and is skipped. Keys with extra columns still
       // match.
-      if (dependentConstraint.Columns.Count == 1)
+      if (dependentConstraint.Columns().Count == 1)
       {
         Writer.Append(" AND FKCOLS.COLUMN_NAME = '");
-        Writer.Append(EscapeLiteral(dependentConstraint.Columns[0]));
+        Writer.Append(EscapeLiteral(dependentConstraint.Columns()[0]));
         Writer.Append("'\n");
       }
       else
       {
         Writer.Append(" AND FKCOLS.COLUMN_NAME IN (");
         bool first = true;
-        foreach (string columnName in dependentConstraint.Columns)
+        foreach (string columnName in dependentConstraint.Columns())
         {
           if (!first)
-            Writer.Append(ComponentRegistry.ContextSettings.ListSeparator);
+            Writer.Append(ComponentRegistry.ContextSettings.GetSeparator());
           else
             first = false;
           Writer.Append("'");
@@ -340,7 +340,7 @@ namespace Devart.Data.Oracle.Entity
         Writer.Append(")\n");
         // The count is formatted with the invariant culture, so the SQL number never picks up
         // locale formatting.
-        Writer.Append("    HAVING COUNT(*) = " + dependentConstraint.Columns.Count.ToString((IFormatProvider)CultureInfo.InvariantCulture) + "\n");
+        Writer.Append("    HAVING COUNT(*) = " + dependentConstraint.Columns().Count.ToString((IFormatProvider)CultureInfo.InvariantCulture) + "\n");
         Writer.Append("    GROUP BY FKCOLS.OWNER, FKCOLS.TABLE_NAME, FKCON.CONSTRAINT_NAME\n");
       }
       Writer.Append("  )\n");
@@ -380,7 +380,7 @@ namespace Devart.Data.Oracle.Entity
     {
       OracleIndexDescriptor dependentIndex = (OracleIndexDescriptor)action;
       // Same by-column matching as the constraint drop, but over ALL_IND_COLUMNS.
-      if (!OracleEntityProviderConfig.Instance.CodeFirstOptions.DropConstraintsByColumns || dependentIndex.ColumnNames == null || dependentIndex.ColumnNames.Count == 0)
+      if (!OracleEntityProviderConfig.Instance.CodeFirstOptions.DropConstraintsByColumns || dependentIndex.Names() == null || dependentIndex.Names().Count == 0)
       {
         base.VisitDropIndex(dependentIndex);
         return;
@@ -394,31 +394,31 @@ namespace Devart.Data.Oracle.Entity
       Writer.Append("    SELECT INDEX_OWNER, INDEX_NAME\n");
       Writer.Append("      FROM SYS.ALL_IND_COLUMNS\n");
       Writer.Append("    WHERE TABLE_OWNER = ");
-      if (!string.IsNullOrEmpty(dependentIndex.SchemaName))
+      if (!string.IsNullOrEmpty(dependentIndex.SecondName()))
       {
         Writer.Append("'");
-        Writer.Append(EscapeLiteral(dependentIndex.SchemaName));
+        Writer.Append(EscapeLiteral(dependentIndex.SecondName()));
         Writer.Append("'");
       }
       else
         Writer.Append("SYS_CONTEXT('USERENV', 'CURRENT_SCHEMA')");
       Writer.Append(" AND TABLE_NAME = '");
-      Writer.Append(EscapeLiteral(dependentIndex.TableName));
+      Writer.Append(EscapeLiteral(dependentIndex.ThirdName()));
       Writer.Append("'");
-      if (dependentIndex.ColumnNames.Count == 1)
+      if (dependentIndex.Names().Count == 1)
       {
         Writer.Append(" AND COLUMN_NAME = '");
-        Writer.Append(EscapeLiteral(dependentIndex.ColumnNames[0]));
+        Writer.Append(EscapeLiteral(dependentIndex.Names()[0]));
         Writer.Append("'\n");
       }
       else
       {
         Writer.Append(" AND COLUMN_NAME IN (");
         bool first = true;
-        foreach (string columnName in dependentIndex.ColumnNames)
+        foreach (string columnName in dependentIndex.Names())
         {
           if (!first)
-            Writer.Append(ComponentRegistry.ContextSettings.ListSeparator);
+            Writer.Append(ComponentRegistry.ContextSettings.GetSeparator());
           else
             first = false;
           Writer.Append("'");
@@ -426,7 +426,7 @@ namespace Devart.Data.Oracle.Entity
           Writer.Append("'");
         }
         Writer.Append(")\n");
-        Writer.Append("    HAVING COUNT(*) = " + dependentIndex.ColumnNames.Count.ToString((IFormatProvider)CultureInfo.InvariantCulture) + "\n");
+        Writer.Append("    HAVING COUNT(*) = " + dependentIndex.Names().Count.ToString((IFormatProvider)CultureInfo.InvariantCulture) + "\n");
         Writer.Append("    GROUP BY INDEX_OWNER, INDEX_NAME\n");
       }
       Writer.Append("  )\n");
@@ -576,19 +576,19 @@ namespace Devart.Data.Oracle.Entity
 
       WriteBeginCommand(index);
       Writer.Append("DROP INDEX ");
-      Writer.Append(index.AsTargetName());
+      Writer.Append(index.FirstName());
 
-      if (index.ForceClause)
+      if (index.IsForced())
         Writer.Append(" FORCE");
     }
 
     private void WriteBeginCommand(OracleIndexDescriptor index)
     {
-      if (!string.IsNullOrEmpty(index.TextIndexSetName))
+      if (!string.IsNullOrEmpty(index.GetExtraClause()))
       {
         Writer.Append("BEGIN\n");
         Writer.Append("  CTX_DDL.DROP_INDEX_SET('");
-        Writer.Append(index.TextIndexSetName);
+        Writer.Append(index.GetExtraClause());
         Writer.Append("');\n");
         Writer.Append("END;");
 
@@ -598,7 +598,7 @@ namespace Devart.Data.Oracle.Entity
       }
     }
 
-    protected override void WriteRenameIndex(AliasNode action)
+    protected override void WriteResetTable(AliasNode action)
     {
       Writer.Append("ALTER INDEX ");
       Writer.Append(action.OldIndexName);
@@ -608,20 +608,20 @@ namespace Devart.Data.Oracle.Entity
 
     public override void VisitProcedure(ProcedureDefinition action)
     {
-      WriteCreateSequence(action.GetSequence());
+      WriteCreateSequence(action.GetSpec());
       EndStatement();
     }
 
     public override void VisitFunction(FunctionDefinition action)
     {
-      WriteAlterSequence(action.GetSequence());
+      WriteAlterSequence(action.GetSpec());
       EndStatement();
     }
 
     public override void VisitDropSequence(NegatedPredicate action)
     {
       // -2289 (sequence does not exist) is tolerated either way.
-      if (action.IsNegated)
+      if (action.IsNegated())
       {
         Writer.Append("BEGIN\n");
         Writer.Append("  EXECUTE IMMEDIATE '");
@@ -629,7 +629,7 @@ namespace Devart.Data.Oracle.Entity
 
       WriteDropSequence(action);
 
-      if (action.IsNegated)
+      if (action.IsNegated())
       {
         Writer.Append("';\n");
         Writer.Append("EXCEPTION\n");
@@ -668,7 +668,7 @@ namespace Devart.Data.Oracle.Entity
 
     public override void VisitDropTrigger(LimitClause action)
     {
-      Writer.AppendFormat("DROP TRIGGER {0}", new object[] { action.GetTriggerName() });
+      Writer.AppendFormat("DROP TRIGGER {0}", new object[] { action.GetSource() });
       EndStatement();
     }
 
@@ -753,7 +753,7 @@ namespace Devart.Data.Oracle.Entity
 
     /// <summary>
     /// Returns true when identity needs a trigger plus sequence. Default uses a trigger only before
-    /// Oracle 12. The Devart server type does not support triggers or identity clauses.
+    /// Oracle 12. TimesTen does not support triggers or identity clauses.
     /// </summary>
     internal static bool ResolveIdentityTrigger(OracleServerVersionBase oraMan)
     {
@@ -761,30 +761,30 @@ namespace Devart.Data.Oracle.Entity
       switch (numericIdentityBehavior)
       {
         case NumericIdentityBehavior.ExplicitTriggerAndSequence:
-          if (oraMan.ServerType == OracleServerType.OracleOver11)
+          if (oraMan.ServerType == OracleServerType.Oracle)
             return true;
-          else if (oraMan.ServerType == OracleServerType.Devart)
+          else if (oraMan.ServerType == OracleServerType.TimesTen)
             throw ExceptionFactory2.CreateNotSupported("Database triggers", false, numericIdentityBehavior);
           else
             throw ExceptionFactory.CreateUnexpectedServerTypeException(oraMan.ServerType);
         case NumericIdentityBehavior.Default:
-          if (oraMan.ServerType == OracleServerType.OracleOver11)
+          if (oraMan.ServerType == OracleServerType.Oracle)
           {
             if (oraMan.IsOracle12OrLater)
               return false;
             else
               return true;
           }
-          else if (oraMan.ServerType == OracleServerType.Devart)
+          else if (oraMan.ServerType == OracleServerType.TimesTen)
             return false;
           else
             throw ExceptionFactory.CreateUnexpectedServerTypeException(oraMan.ServerType);
         case NumericIdentityBehavior.GeneratedAlwaysAsIdentity:
         case NumericIdentityBehavior.GeneratedByDefaultAsIdentity:
         case NumericIdentityBehavior.GeneratedByDefaultOnNullAsIdentity:
-          if (oraMan.ServerType == OracleServerType.OracleOver11)
+          if (oraMan.ServerType == OracleServerType.Oracle)
             return false;
-          else if (oraMan.ServerType == OracleServerType.Devart)
+          else if (oraMan.ServerType == OracleServerType.TimesTen)
             throw ExceptionFactory2.CreateNotSupported(GetIdentityClause(numericIdentityBehavior), numericIdentityBehavior);
           else
             throw ExceptionFactory.CreateUnexpectedServerTypeException(oraMan.ServerType);
@@ -812,7 +812,7 @@ namespace Devart.Data.Oracle.Entity
 
     protected new OracleScriptBuilder Writer
     {
-      get { return (OracleScriptBuilder)base.Writer; }
+      get { return (OracleScriptBuilder)base.Writer(); }
     }
 
     private OracleServerVersionBase ServerVersion

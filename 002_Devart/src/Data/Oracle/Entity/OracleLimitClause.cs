@@ -23,7 +23,7 @@ namespace Devart.Data.Oracle.Entity
       // With neither Offset nor Fetch set, nothing is written, not even a line break.
       if (this.Offset != null || this.Fetch != null)
       {
-        OracleServerVersionBase manifest = (OracleServerVersionBase)context.StorageManifest;
+        OracleServerVersionBase manifest = (OracleServerVersionBase)context.GetServerInfo;
         writer.WriteLine();
         WriteOffsetFetch(writer, context, manifest);
       }
@@ -34,7 +34,7 @@ namespace Devart.Data.Oracle.Entity
       if (this.Offset != null)
       {
         writer.Write("OFFSET ");
-        this.Offset.WriteSelectHead(writer, context);
+        this.Offset.WriteTo(writer, context);
         writer.Write(" ROWS");
       }
       if (this.Fetch != null)
@@ -45,7 +45,7 @@ namespace Devart.Data.Oracle.Entity
           writer.Write("FETCH FIRST ");
         else
           writer.Write(" FETCH NEXT ");
-        this.Fetch.WriteSelectHead(writer, context);
+        this.Fetch.WriteTo(writer, context);
         if (this.WithTies)
           writer.Write(" ROWS WITH TIES");
         else
