@@ -196,7 +196,7 @@ namespace OracleServer
       output.Byte(1);
       output.Byte(6);          // response version: charsets and capabilities follow
       output.Byte(0);
-      output.CString(Banner);
+      output.CString("x86_64/Linux 2.4.xx");   // the client reads at most 50 characters here
       output.UB2(ServerCharset);
       output.Byte(1);          // server flags
       output.UB2(0);           // no extra elements
