@@ -29,8 +29,8 @@ namespace Devart.Data.Oracle
         {
             // Writes a code 14 marker ahead of the buffered bytes so the reader can tell this
             // segment apart from others.
-            OutputWriter.a((byte)14);
-            OutputWriter.a(this.buffer, this.bufferOffset, this.bufferCount);
+            OutputWriter.WriteByte((byte)14);
+            OutputWriter.WriteSegment(this.buffer, this.bufferOffset, this.bufferCount);
         }
         [System.Runtime.CompilerServices.SpecialName]
         public void SetRowCursor(long value)
@@ -95,45 +95,45 @@ namespace Devart.Data.Oracle
             {
                  // Each loop pass dispatches on one leading code byte; unknown codes go to the
                  // error helper rather than being skipped.
-                 switch (InputReader.m())
+                 switch (InputReader.ReadRawByte())
                 {
                     case 14:
-                        InputReader.b();
+                        InputReader.ReadSByte();
                         // With a caller-supplied buffer the read fills it in place and bufferCount
                         // becomes the count actually read; otherwise a new array is taken and
                         // offset resets to zero, and a null read yields a count of zero.
                         if (this.buffer != null)
                         {
-                            this.bufferCount = InputReader.a(this.buffer, this.bufferOffset, this.bufferCount);
+                            this.bufferCount = InputReader.ReadInto(this.buffer, this.bufferOffset, this.bufferCount);
                             break;
                         }
-                        this.buffer = InputReader.i();
+                        this.buffer = InputReader.ReadChunkedBytes();
                         this.bufferCount = ((this.buffer == null) ? 0 : this.buffer.Length);
                         this.bufferOffset = 0;
                         break;
                     case 8:
-                        InputReader.b();
+                        InputReader.ReadSByte();
                         if (this.data != null)
                         {
-                            ProtocolInfo.CommandContext.b(this.data, this.dataOffset, this.dataLength);
+                            ProtocolInfo.CommandContext.ReadBytes(this.data, this.dataOffset, this.dataLength);
                         }
                         if (this.keyData != null)
                         {
-                            ProtocolInfo.CommandContext.b(this.keyData, 0, this.keyData.Length);
+                            ProtocolInfo.CommandContext.ReadBytes(this.keyData, 0, this.keyData.Length);
                         }
                         // Only reply fields whose matching request flag was set are present, so
                         // these checks must mirror the write side in the same order.
                         if (this.flags != 0)
                         {
-                            this.flags = InputReader.d();
+                            this.flags = InputReader.ReadInt16();
                         }
                         if (this.hasLongOffset)
                         {
-                            this.rowCursor = InputReader.n();
+                            this.rowCursor = InputReader.ReadLong();
                         }
                         if (this.extendedFlag)
                         {
-                            this.extendedResult = InputReader.d();
+                            this.extendedResult = InputReader.ReadInt16();
                         }
                         break;
                     case 4:
@@ -142,7 +142,7 @@ namespace Devart.Data.Oracle
                         new ServerResponse(ProtocolInfo).Read();
                         return;
                     case 9:
-                        InputReader.b();
+                        InputReader.ReadSByte();
                         flag = true;
                         break;
                     default:
@@ -158,97 +158,97 @@ namespace Devart.Data.Oracle
             {
                 // Each optional field is preceded by a presence boolean; for null data the length
                 // slot is still written as a single zero byte so the header layout stays fixed.
-                OutputWriter.a((this.dataLength > 0));
-                OutputWriter.b(this.dataLength);
+                OutputWriter.WriteBoolean((this.dataLength > 0));
+                OutputWriter.WriteInt32(this.dataLength);
             }
             else
             {
-                OutputWriter.a(false);
-                OutputWriter.a((byte)0);
+                OutputWriter.WriteBoolean(false);
+                OutputWriter.WriteByte((byte)0);
             }
             if (this.keyData != null)
             {
-                OutputWriter.a(this.keyData.Length != 0);
+                OutputWriter.WriteBoolean(this.keyData.Length != 0);
                 // keyLength is taken from the key array when one is present, overriding any value
                 // set through SetKeyLength.
                 this.keyLength = this.keyData.Length;
             }
             else
             {
-                OutputWriter.a(false);
+                OutputWriter.WriteBoolean(false);
             }
-            OutputWriter.b(this.keyLength);
+            OutputWriter.WriteInt32(this.keyLength);
             // From protocol version 9 the timestamp and sequence move after the extra values, so
             // zeros fill their old slots; version 8 writes them here.
             if (ProtocolInfo.ProtocolVersion >= 9)
             {
-                OutputWriter.b(0);
-                OutputWriter.b(0);
+                OutputWriter.WriteInt32(0);
+                OutputWriter.WriteInt32(0);
             }
             else
             {
                 // Only the low 32 bits of the timestamp are sent.
-                OutputWriter.a((uint)this.timestamp);
-                OutputWriter.b(this.sequence);
+                OutputWriter.WriteUInt32((uint)this.timestamp);
+                OutputWriter.WriteInt32(this.sequence);
             }
-            OutputWriter.a(this.flags != 0);
+            OutputWriter.WriteBoolean(this.flags != 0);
             // The long-offset flag is sent in this slot only below version 9; from 9 on it is
             // written after the sequence instead.
-            OutputWriter.a(this.hasLongOffset && ProtocolInfo.ProtocolVersion < 9);
-            OutputWriter.a(this.extendedFlag);
-            OutputWriter.b(this.options);
+            OutputWriter.WriteBoolean(this.hasLongOffset && ProtocolInfo.ProtocolVersion < 9);
+            OutputWriter.WriteBoolean(this.extendedFlag);
+            OutputWriter.WriteInt32(this.options);
             if (this.extraValues != null)
             {
-                OutputWriter.a(this.extraValues.Length != 0);
-                OutputWriter.b(this.extraValues.Length);
+                OutputWriter.WriteBoolean(this.extraValues.Length != 0);
+                OutputWriter.WriteInt32(this.extraValues.Length);
             }
             else
             {
-                OutputWriter.a(false);
-                OutputWriter.a((byte)0);
+                OutputWriter.WriteBoolean(false);
+                OutputWriter.WriteByte((byte)0);
             }
             if (ProtocolInfo.ProtocolVersion >= 9)
             {
-                OutputWriter.a((uint)this.timestamp);
-                OutputWriter.b(this.sequence);
-                OutputWriter.a(this.hasLongOffset);
+                OutputWriter.WriteUInt32((uint)this.timestamp);
+                OutputWriter.WriteInt32(this.sequence);
+                OutputWriter.WriteBoolean(this.hasLongOffset);
                 if (ProtocolInfo.ProtocolVersion >= 10)
                 {
                     // Version 10 and above append one more header value after the version 9
                     // fields.
-                    OutputWriter.c(6);
+                    OutputWriter.WritePadding(6);
                 }
             }
             // Payload bodies follow the header in the same order their presence flags were
             // written; changing either order desynchronises the stream.
             if (this.data != null)
             {
-                ProtocolInfo.CommandContext.a(this.data, this.dataOffset, this.dataLength);
+                ProtocolInfo.CommandContext.WriteBytes(this.data, this.dataOffset, this.dataLength);
             }
             if (this.keyData != null)
             {
-                OutputWriter.d(this.keyData);
+                OutputWriter.WriteRawBytes(this.keyData);
             }
             if (this.flags != 0)
             {
-                OutputWriter.b((int)this.flags);
+                OutputWriter.WriteInt32((int)this.flags);
             }
             if (this.hasLongOffset && ProtocolInfo.ProtocolVersion < 9)
             {
                 // rowCursor is truncated to 32 bits; below version 9 it precedes the extra values,
                 // from 9 on it comes last.
-                OutputWriter.a((uint)this.rowCursor);
+                OutputWriter.WriteUInt32((uint)this.rowCursor);
             }
             if (this.extraValues != null)
             {
                 for (int i = 0; i < this.extraValues.Length; i++)
                 {
-                    OutputWriter.b(this.extraValues[i]);
+                    OutputWriter.WriteInt32(this.extraValues[i]);
                 }
             }
             if (this.hasLongOffset && ProtocolInfo.ProtocolVersion >= 9)
             {
-                OutputWriter.a((uint)this.rowCursor);
+                OutputWriter.WriteUInt32((uint)this.rowCursor);
             }
         }
 
