@@ -21,24 +21,24 @@ namespace Devart.Data.Oracle
         public override void Write()
         {
             base.Write();
-            OutputWriter.a((byte) 7);
-            OutputWriter.b((int) this.cursorId);
+            OutputWriter.WriteByte((byte) 7);
+            OutputWriter.WriteInt32((int) this.cursorId);
             // Empty or null data writes a null marker and zero length; otherwise a present marker
             // and the byte count. The payload itself is written last.
             if (this.data == null || this.data.Length == 0)
             {
-                OutputWriter.b();
-                OutputWriter.b(0);
+                OutputWriter.WriteFalse();
+                OutputWriter.WriteInt32(0);
             }
             else
             {
-                OutputWriter.a();
-                OutputWriter.b(this.data.Length);
+                OutputWriter.WriteTrue();
+                OutputWriter.WriteInt32(this.data.Length);
             }
-            OutputWriter.a((uint) 2);
-            OutputWriter.a(true);
-            OutputWriter.a(true);
-            OutputWriter.b(this.data);
+            OutputWriter.WriteUInt32((uint) 2);
+            OutputWriter.WriteBoolean(true);
+            OutputWriter.WriteBoolean(true);
+            OutputWriter.WriteBytes(this.data);
         }
 
         public override void Read()
@@ -49,11 +49,11 @@ namespace Devart.Data.Oracle
                 // Dispatches on a peeked tag byte. Tag 8 carries column descriptions, 4 is a
                 // status or error reply that ends the call, 9 ends normally, and any other tag
                 // throws.
-                switch (InputReader.m())
+                switch (InputReader.ReadRawByte())
                 {
                     case 8:
                         {
-                            InputReader.a();
+                            InputReader.ReadByte();
                             this.ReadColumns(false);
                             break;
                         }
@@ -69,7 +69,7 @@ namespace Devart.Data.Oracle
 
                     case 9:
                         {
-                            InputReader.a();
+                            InputReader.ReadByte();
                             done = true;
                             break;
                         }
@@ -89,20 +89,20 @@ namespace Devart.Data.Oracle
         /// </summary>
         public void ReadDescribe(bool flag)
         {
-            InputReader.e();
+            InputReader.ReadUInt32();
             this.ReadColumns(true);
-            InputReader.j();
+            InputReader.ReadBlob();
             if (this.ProtocolInfo.ProtocolVersion >= 9)
             {
-                InputReader.e();
-                InputReader.e();
+                InputReader.ReadUInt32();
+                InputReader.ReadUInt32();
                 if (this.ProtocolInfo.ProtocolVersion >= 10)
                 {
-                    InputReader.e();
-                    InputReader.e();
+                    InputReader.ReadUInt32();
+                    InputReader.ReadUInt32();
                     if (this.ProtocolInfo.ProtocolVersion >= 11)
                     {
-                        InputReader.j();
+                        InputReader.ReadBlob();
                     }
                 }
             }
@@ -115,28 +115,28 @@ namespace Devart.Data.Oracle
         public void ReadColumns(bool hasPrefix)
         {
             // Replaces any earlier column list; a count of zero leaves an empty array.
-            ushort count = InputReader.c();
+            ushort count = InputReader.ReadUInt16();
             if (hasPrefix && count > 0)
             {
-                InputReader.a();
+                InputReader.ReadByte();
             }
             this.columns = new BindParameterInfo[(int) count];
             for (int index = 0; index < count; index++)
             {
                 OracleBindMessage bind = new OracleBindMessage(this.ProtocolInfo);
                 bind.ReadBind(ref this.columns[index]);
-                byte nullable = InputReader.a();
-                InputReader.a();
-                byte[] nameBytes = InputReader.j();
+                byte nullable = InputReader.ReadByte();
+                InputReader.ReadByte();
+                byte[] nameBytes = InputReader.ReadBlob();
                 // The column name is decoded without a null check, unlike schema and type name.
                 this.columns[index].cwf = this.ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
-                byte[] schemaBytes = InputReader.j();
+                byte[] schemaBytes = InputReader.ReadBlob();
                 string schema = null;
                 if (schemaBytes != null)
                 {
                     schema = this.ProtocolInfo.ClientNEncoding.GetString(schemaBytes, 0, schemaBytes.Length);
                 }
-                byte[] typeNameBytes = InputReader.j();
+                byte[] typeNameBytes = InputReader.ReadBlob();
                 string typeName = null;
                 if (typeNameBytes != null)
                 {
@@ -151,12 +151,12 @@ namespace Devart.Data.Oracle
                 this.columns[index].j = nullable != 0;
                 if (this.ProtocolInfo.ProtocolVersion >= 9)
                 {
-                    InputReader.c();
+                    InputReader.ReadUInt16();
                     if (this.ProtocolInfo.ProtocolVersion >= 12)
                     {
                         // From protocol version 12 a code selects the column data kind. Unknown
                         // codes fall back to ColumnDataType.a.
-                        switch (InputReader.e())
+                        switch (InputReader.ReadUInt32())
                         {
                             case 16:
                                 {

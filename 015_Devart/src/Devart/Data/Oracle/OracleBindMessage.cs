@@ -269,13 +269,13 @@ namespace Devart.Data.Oracle
             }
             // Field order is fixed by the wire format: type, flags, two zero bytes, length, array
             // length, options. Later fields depend on protocol version.
-            OutputWriter.a(typeCode);
-            OutputWriter.a(flags);
-            OutputWriter.a((byte) 0);
-            OutputWriter.a((byte) 0);
-            OutputWriter.b(length);
-            OutputWriter.b(arrayLength);
-            OutputWriter.b(options);
+            OutputWriter.WriteByte(typeCode);
+            OutputWriter.WriteByte(flags);
+            OutputWriter.WriteByte((byte) 0);
+            OutputWriter.WriteByte((byte) 0);
+            OutputWriter.WriteInt32(length);
+            OutputWriter.WriteInt32(arrayLength);
+            OutputWriter.WriteInt32(options);
             if (ProtocolInfo.ProtocolVersion >= 5)
             {
                 // Object types send their shape bytes and record length; other types send a null
@@ -284,36 +284,36 @@ namespace Devart.Data.Oracle
                 {
                     ObjectTypeInfo2 typeInfo = (ObjectTypeInfo2) info.t;
                     OutputWriter.e(typeInfo.ShapeBytes);
-                    OutputWriter.a((ushort) typeInfo.RecordLength2);
+                    OutputWriter.WriteUInt16((ushort) typeInfo.RecordLength2);
                 }
                 else
                 {
-                    OutputWriter.e(null);
-                    OutputWriter.a((ushort) 0);
+                    OutputWriter.WriteSizedBytes(null);
+                    OutputWriter.WriteUInt16((ushort) 0);
                 }
                 // A form value other than 2 sends charset 0 and form 1. Form 2 sends the client
                 // charset unless the type is 112 or the client code is 108, then writes the form
                 // itself.
                 if (info.h != 2)
                 {
-                    OutputWriter.b(0);
-                    OutputWriter.a((byte) 1);
+                    OutputWriter.WriteInt32(0);
+                    OutputWriter.WriteByte((byte) 1);
                 }
                 else
                 {
                     if (typeCode != 112 && info.c != 108)
                     {
-                        OutputWriter.b((int) ProtocolInfo.ClientCharsetId);
+                        OutputWriter.WriteInt32((int) ProtocolInfo.ClientCharsetId);
                     }
                     else
                     {
-                        OutputWriter.b(0);
+                        OutputWriter.WriteInt32(0);
                     }
-                    OutputWriter.a((byte) info.h);
+                    OutputWriter.WriteByte((byte) info.h);
                 }
                 if (ProtocolInfo.ProtocolVersion >= 7)
                 {
-                    OutputWriter.a((uint) prefetch);
+                    OutputWriter.WriteUInt32((uint) prefetch);
                 }
             }
         }
@@ -329,7 +329,7 @@ namespace Devart.Data.Oracle
         /// </summary>
         public void ReadBind(ref BindParameterInfo info)
         {
-            byte typeCode = InputReader.a();
+            byte typeCode = InputReader.ReadByte();
             switch (typeCode)
             {
                 case 109:
@@ -381,11 +381,11 @@ namespace Devart.Data.Oracle
                     }
             }
             // This byte is not used and is skipped to stay aligned.
-            InputReader.a();
-            byte precisionFlag = InputReader.a();
-            short scale = (short) InputReader.c();
+            InputReader.ReadByte();
+            byte precisionFlag = InputReader.ReadByte();
+            short scale = (short) InputReader.ReadUInt16();
             byte reserved = 0;
-            int length = InputReader.f();
+            int length = InputReader.ReadInt32();
             // Fixed-width types have their length forced only when the server reports a nonzero
             // length. A zero length is kept as zero.
             if (length > 0)
@@ -413,19 +413,19 @@ namespace Devart.Data.Oracle
                 }
             }
             // Skips the array-length and options fields that WriteBind writes after the length.
-            InputReader.f();
-            InputReader.f();
+            InputReader.ReadInt32();
+            InputReader.ReadInt32();
             if (ProtocolInfo.ProtocolVersion >= 5)
             {
                 // From version 5 on, this skips the type shape block and two 16-bit fields, then
                 // reads the charset form. Version 7 and later also carry the prefetch value.
-                InputReader.j();
-                InputReader.c();
-                InputReader.c();
-                info.h = InputReader.a();
+                InputReader.ReadBlob();
+                InputReader.ReadUInt16();
+                InputReader.ReadUInt16();
+                info.h = InputReader.ReadByte();
                 if (ProtocolInfo.ProtocolVersion >= 7)
                 {
-                    info.i = (int) InputReader.e();
+                    info.i = (int) InputReader.ReadUInt32();
                 }
             }
             else

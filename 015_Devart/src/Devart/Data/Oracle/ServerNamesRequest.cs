@@ -16,17 +16,17 @@ namespace Devart.Data.Oracle
 		public override void Write()
 		{
 			base.Write();
-			OutputWriter.b((int)cursorId);
-			OutputWriter.b((int)position);
-			OutputWriter.a(true);
-			OutputWriter.a(true);
+			OutputWriter.WriteInt32((int)cursorId);
+			OutputWriter.WriteInt32((int)position);
+			OutputWriter.WriteBoolean(true);
+			OutputWriter.WriteBoolean(true);
 			// Requests at most 32 names and a name buffer of up to 960 bytes; Read enforces the
 			// same byte limit.
-			OutputWriter.b(NameBufferSize);
-			OutputWriter.a(true);
-			OutputWriter.a(true);
-			OutputWriter.b(960);
-			OutputWriter.a(true);
+			OutputWriter.WriteInt32(NameBufferSize);
+			OutputWriter.WriteBoolean(true);
+			OutputWriter.WriteBoolean(true);
+			OutputWriter.WriteInt32(960);
+			OutputWriter.WriteBoolean(true);
 		}
 
 		public override void Read()
@@ -36,7 +36,7 @@ namespace Devart.Data.Oracle
 			byte[] namesBuffer = null;
 			while (!done)
 			{
-				byte code = InputReader.m();
+				byte code = InputReader.ReadRawByte();
 				switch (code)
 				{
 					case 4:
@@ -44,29 +44,29 @@ namespace Devart.Data.Oracle
 						return;
 					case 8:
 					{
-						InputReader.b();
-						int total = InputReader.c();
-						int count = InputReader.c();
+						InputReader.ReadSByte();
+						int total = InputReader.ReadUInt16();
+						int count = InputReader.ReadUInt16();
 						byte[] nameLengths = new byte[count];
 						this.parameters = new BindParameterInfo[count];
 						for (int i = 0; i < count; i++)
 						{
 							OracleBindMessage bindMessage = new OracleBindMessage(ProtocolInfo);
 							bindMessage.ReadBind(ref this.parameters[i]);
-							byte flag = InputReader.a();
-							nameLengths[i] = InputReader.a();
+							byte flag = InputReader.ReadByte();
+							nameLengths[i] = InputReader.ReadByte();
 							// Servers with ids of 8000 or more also send each name inline; the
 							// shared buffer below then sets the name again.
-							if (ProtocolInfo.ServerNCharsetId() >= 8000)
+							if (ProtocolInfo.ServerNCharsetId >= 8000)
 							{
-								nameBytes = InputReader.k();
-								InputReader.j();
-								InputReader.j();
-								this.parameters[i].cwf = ProtocolInfo.ClientNEncoding().GetString(nameBytes, 0, nameBytes.Length);
+								nameBytes = InputReader.ReadOptionalBlob();
+								InputReader.ReadBlob();
+								InputReader.ReadBlob();
+								this.parameters[i].cwf = ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
 							}
 							this.parameters[i].j = (flag != 0);
 						}
-						int bufferLength = InputReader.c();
+						int bufferLength = InputReader.ReadUInt16();
 						if (bufferLength > 960)
 						{
 							OracleHelper.ThrowUnknownError(107);
@@ -76,7 +76,7 @@ namespace Devart.Data.Oracle
 						{
 							OracleHelper.ThrowUnknownError(112);
 						}
-						namesBuffer = InputReader.i();
+						namesBuffer = InputReader.ReadChunkedBytes();
 						if (namesBuffer == null || bufferLength == 0)
 						{
 							OracleHelper.ThrowUnknownError(210);
@@ -84,7 +84,7 @@ namespace Devart.Data.Oracle
 						int offset = 0;
 						for (int j = 0; j < count; j++)
 						{
-							this.parameters[j].cwf = ProtocolInfo.ClientNEncoding().GetString(namesBuffer, offset, (int)nameLengths[j]);
+							this.parameters[j].cwf = ProtocolInfo.ClientNEncoding.GetString(namesBuffer, offset, (int)nameLengths[j]);
 							// The names are packed with one separator byte each: lengths 3 and 5
 							// begin at offsets 0 and 4.
 							offset += (int)(nameLengths[j] + 1);
@@ -100,7 +100,7 @@ namespace Devart.Data.Oracle
 					}
 					// Code 9 ends the reply.
 					case 9:
-						InputReader.b();
+						InputReader.ReadSByte();
 						done = true;
 						break;
 					default:
