@@ -117,7 +117,7 @@ namespace Devart.Data.Oracle
             if (collected != null && collected.Length != 0 && parameter.c == 8)
             {
                 Encoding sourceEncoding;
-                if (!this.cwh.IsNCharUtf16)
+                if (!this.ProtocolInfo.IsNCharUtf16)
                 {
                     sourceEncoding = Encoding.Default;
                 }
@@ -125,7 +125,7 @@ namespace Devart.Data.Oracle
                 {
                     sourceEncoding = Encoding.Unicode;
                 }
-                Encoding targetEncoding = this.cwh.ClientNEncoding;
+                Encoding targetEncoding = this.ProtocolInfo.ClientNEncoding;
                 if (sourceEncoding != targetEncoding)
                 {
                     collected = Encoding.Convert(sourceEncoding, targetEncoding, collected);
@@ -133,12 +133,12 @@ namespace Devart.Data.Oracle
             }
             if (collected != null)
             {
-                this.cwj.WriteSegment(collected, 0, collected.Length);
+                this.OutputWriter.WriteSegment(collected, 0, collected.Length);
                 return;
             }
             // A value that is missing or empty is sent as a single zero byte, not as an empty
             // segment.
-            this.cwj.WriteByte((byte)0);
+            this.OutputWriter.WriteByte((byte)0);
         }
 
         public override void Read()
@@ -190,7 +190,7 @@ namespace Devart.Data.Oracle
                 // On protocol versions below 8 without streaming, a column longer than 4000 sets
                 // splitState to 1. The next column that is not long sets it to 2, and the skip at
                 // 202 then clears it.
-                if (this.cwh.ProtocolVersion < 8 && !this.streaming)
+                if (this.ProtocolInfo.ProtocolVersion < 8 && !this.streaming)
                 {
                     if (parameter.n > 4000)
                     {
@@ -208,7 +208,7 @@ namespace Devart.Data.Oracle
                     {
                         // The element count is read from the wire for array binds. If parameter.ac
                         // is non-zero, the count is also stored big-endian at that buffer offset.
-                        elementCount = this.cwi.f();
+                        elementCount = this.InputReader.ReadInt32();
                         if (parameter.ac != 0)
                         {
                             System.Buffer.BlockCopy(BigEndianConverter.a(elementCount), 0, this.rowBuffer, parameter.ac, 4);
@@ -223,7 +223,7 @@ namespace Devart.Data.Oracle
                     // follows.
                     if (splitState > 0 && column != 0)
                     {
-                        this.cwi.a();
+                        this.InputReader.ReadByte();
                         if (splitState == 2)
                         {
                             splitState = 0;
@@ -322,7 +322,7 @@ namespace Devart.Data.Oracle
                                                 }
                                                 if (readState != -1)
                                                 {
-                                                    written += this.cwi.a(lob.g(), written, available, ref readState, ref chunkState);
+                                                    written += this.InputReader.ReadChunk(lob.g(), written, available, ref readState, ref chunkState);
                                                     if (written > 0)
                                                     {
                                                         lob.b(0);
@@ -335,7 +335,7 @@ namespace Devart.Data.Oracle
                                                         // for the next iteration.
                                                         if (lob.g().Length - written > 0)
                                                         {
-                                                            pending = this.cwi.a(this.scratch, 0, 256, ref readState, ref chunkState);
+                                                            pending = this.InputReader.ReadChunk(this.scratch, 0, 256, ref readState, ref chunkState);
                                                             pendingOffset = lob.g().Length - written;
                                                             System.Buffer.BlockCopy(this.scratch, 0, lob.g(), written, pendingOffset);
                                                             pending -= pendingOffset;
@@ -362,32 +362,32 @@ namespace Devart.Data.Oracle
                                             // arrive as UTF-8. They are re-encoded as UTF-16 or as
                                             // the client national encoding before the caller sees
                                             // them.
-                                            if (OracleHelper.IsUnicodeCharsetId((int)this.cwh.ClientNCharsetId) && parameter.c == 8 && lob != null)
+                                            if (OracleHelper.IsUnicodeCharsetId((int)this.ProtocolInfo.ClientNCharsetId) && parameter.c == 8 && lob != null)
                                             {
                                                 byte[] utf8Bytes = lob.f();
                                                 string text = Encoding.UTF8.GetString(utf8Bytes, 0, utf8Bytes.Length);
                                                 byte[] converted;
-                                                if (this.cwh.IsNCharUtf16)
+                                                if (this.ProtocolInfo.IsNCharUtf16)
                                                 {
                                                     converted = new byte[text.Length * 2];
                                                     Encoding.Unicode.GetBytes(text, 0, text.Length, converted, 0);
                                                 }
                                                 else
                                                 {
-                                                    converted = this.cwh.ClientNEncoding.GetBytes(text);
+                                                    converted = this.ProtocolInfo.ClientNEncoding.GetBytes(text);
                                                 }
                                                 lob.b(converted);
                                             }
                                             // The indicator follows the LOB data on the wire, so
                                             // it can only be read after the loop has consumed
                                             // every chunk.
-                                            indicator = this.cwi.d();
+                                            indicator = this.InputReader.ReadInt16();
                                             if (this.batchMode && this.streaming)
                                             {
                                                 // In batch streaming mode, an extra 16-bit field
                                                 // follows and is discarded so that the stream stays
                                                 // aligned.
-                                                this.cwi.d();
+                                                this.InputReader.ReadInt16();
                                             }
                                             lob.b((int)indicator);
                                         }
@@ -415,7 +415,7 @@ namespace Devart.Data.Oracle
                                         if (this.BatchMode)
                                         {
                                             this.SkipCursorDescription(this.rowBuffer, dataOffset);
-                                            short cursor = this.cwi.d();
+                                            short cursor = this.InputReader.ReadInt16();
                                             // The value is stored as a little-endian short. length
                                             // is 1 when the high byte is zero and 2 otherwise,
                                             // which matches the one-byte and two-byte forms at
@@ -430,9 +430,9 @@ namespace Devart.Data.Oracle
                                             // When fast auth and streaming are both on, no
                                             // indicator is sent, and it is derived from the value
                                             // instead: positive means present, otherwise null.
-                                            if (!this.cwh.IsFastAuthAllowed || !this.streaming)
+                                            if (!this.ProtocolInfo.IsFastAuthAllowed || !this.streaming)
                                             {
-                                                indicator = this.cwi.d();
+                                                indicator = this.InputReader.ReadInt16();
                                             }
                                             else if (cursor > 0)
                                             {
@@ -442,14 +442,14 @@ namespace Devart.Data.Oracle
                                             {
                                                 indicator = -1;
                                             }
-                                            if (!this.cwh.IsFastAuthAllowed && this.streaming)
+                                            if (!this.ProtocolInfo.IsFastAuthAllowed && this.streaming)
                                             {
-                                                this.cwi.d();
+                                                this.InputReader.ReadInt16();
                                             }
                                             break;
                                         }
-                                        length = this.cwi.a(this.scratch, 0, 256);
-                                        indicator = this.cwi.d();
+                                        length = this.InputReader.ReadInto(this.scratch, 0, 256);
+                                        indicator = this.InputReader.ReadInt16();
                                         // scratch[0] holds the number of value bytes that follow.
                                         // For the two-byte form, the bytes come high then low and
                                         // are swapped into little-endian order.
@@ -494,16 +494,16 @@ namespace Devart.Data.Oracle
                                             this.objectValues[dataOffset] = this.objectValues[sourceDataOffset];
                                             break;
                                         }
-                                        if (this.cwi.e() > 0u)
+                                        if (this.InputReader.ReadUInt32() > 0u)
                                         {
-                                            if (this.cwh.ProtocolVersion >= 11 && this.collectionOption > 0)
+                                            if (this.ProtocolInfo.ProtocolVersion >= 11 && this.collectionOption > 0)
                                             {
-                                                this.objectValues[dataOffset] = ByteBufferWriter.a(this.cwi, this.collectionOption, parameter.c);
+                                                this.objectValues[dataOffset] = ByteBufferWriter.a(this.InputReader, this.collectionOption, parameter.c);
                                             }
                                             // Layout at dataOffset: 2 bytes of type code, 2 bytes
                                             // of received length (both big-endian), then the raw
                                             // data starting at +4, with up to 512 bytes read.
-                                            length = this.cwi.a(this.rowBuffer, dataOffset + 4, 512);
+                                            length = this.InputReader.ReadInto(this.rowBuffer, dataOffset + 4, 512);
                                             System.Buffer.BlockCopy(BigEndianConverter.a(parameter.c), 0, this.rowBuffer, dataOffset, 2);
                                             System.Buffer.BlockCopy(BigEndianConverter.a(length), 0, this.rowBuffer, dataOffset + 2, 2);
                                             // The first two data bytes give a big-endian inner
@@ -534,13 +534,13 @@ namespace Devart.Data.Oracle
                                         // Outside the combination of fast auth, batch and
                                         // streaming, the indicator read from the wire replaces the
                                         // one computed above.
-                                        if (!this.cwh.IsFastAuthAllowed || !this.batchMode || !this.streaming)
+                                        if (!this.ProtocolInfo.IsFastAuthAllowed || !this.batchMode || !this.streaming)
                                         {
-                                            indicator = this.cwi.d();
+                                            indicator = this.InputReader.ReadInt16();
                                         }
-                                        if (!this.cwh.IsFastAuthAllowed && this.batchMode && this.streaming)
+                                        if (!this.ProtocolInfo.IsFastAuthAllowed && this.batchMode && this.streaming)
                                         {
-                                            this.cwi.d();
+                                            this.InputReader.ReadInt16();
                                         }
                                         break;
                                     }
@@ -554,18 +554,18 @@ namespace Devart.Data.Oracle
                                         // Three length-prefixed fields and one 16-bit field are
                                         // read and discarded. WriteRowValues at 1219 sends the
                                         // same shape with empty fields.
-                                        this.cwi.j();
-                                        this.cwi.j();
-                                        this.cwi.j();
-                                        this.cwi.c();
-                                        uint valueLength = this.cwi.e();
-                                        this.cwi.c();
+                                        this.InputReader.ReadBlob();
+                                        this.InputReader.ReadBlob();
+                                        this.InputReader.ReadBlob();
+                                        this.InputReader.ReadUInt16();
+                                        uint valueLength = this.InputReader.ReadUInt32();
+                                        this.InputReader.ReadUInt16();
                                         byte[] value;
                                         if (valueLength > 0u)
                                         {
                                             // The bytes are read only when the declared length is
                                             // non-zero. A zero length stores null in objectValues.
-                                            value = this.cwi.i();
+                                            value = this.InputReader.ReadChunkedBytes();
                                         }
                                         else
                                         {
@@ -574,13 +574,13 @@ namespace Devart.Data.Oracle
                                         this.objectValues[dataOffset] = value;
                                         length = 0;
                                         indicator = 0;
-                                        if (!this.cwh.IsFastAuthAllowed || !this.batchMode || !this.streaming)
+                                        if (!this.ProtocolInfo.IsFastAuthAllowed || !this.batchMode || !this.streaming)
                                         {
-                                            this.cwi.d();
+                                            this.InputReader.ReadInt16();
                                         }
-                                        if (!this.cwh.IsFastAuthAllowed && this.batchMode && this.streaming)
+                                        if (!this.ProtocolInfo.IsFastAuthAllowed && this.batchMode && this.streaming)
                                         {
-                                            this.cwi.d();
+                                            this.InputReader.ReadInt16();
                                         }
                                         break;
                                     }
@@ -591,17 +591,17 @@ namespace Devart.Data.Oracle
                                             this.objectValues[dataOffset] = this.objectValues[sourceDataOffset];
                                             break;
                                         }
-                                        byte[] value = this.cwi.i();
+                                        byte[] value = this.InputReader.ReadChunkedBytes();
                                         this.objectValues[dataOffset] = value;
                                         length = 0;
                                         indicator = 0;
-                                        if (!this.cwh.IsFastAuthAllowed || !this.batchMode || !this.streaming)
+                                        if (!this.ProtocolInfo.IsFastAuthAllowed || !this.batchMode || !this.streaming)
                                         {
-                                            this.cwi.d();
+                                            this.InputReader.ReadInt16();
                                         }
-                                        if (!this.cwh.IsFastAuthAllowed && this.batchMode && this.streaming)
+                                        if (!this.ProtocolInfo.IsFastAuthAllowed && this.batchMode && this.streaming)
                                         {
-                                            this.cwi.d();
+                                            this.InputReader.ReadInt16();
                                         }
                                         break;
                                     }
@@ -628,7 +628,7 @@ namespace Devart.Data.Oracle
                                                         this.objectValues[dataOffset] = this.objectValues[sourceDataOffset];
                                                         break;
                                                     }
-                                                    byte[] textBytes = this.cwi.i();
+                                                    byte[] textBytes = this.InputReader.ReadChunkedBytes();
                                                     if (textBytes == null)
                                                     {
                                                         length = 0;
@@ -647,9 +647,9 @@ namespace Devart.Data.Oracle
                                                     // UTF-16 and as Encoding.Default when it is not.
                                                     if (parameter.h == 2)
                                                     {
-                                                        encoding = this.cwh.ClientEncoding;
+                                                        encoding = this.ProtocolInfo.ClientEncoding;
                                                     }
-                                                    else if (!this.cwh.IsNCharUtf16)
+                                                    else if (!this.ProtocolInfo.IsNCharUtf16)
                                                     {
                                                         encoding = Encoding.Default;
                                                     }
@@ -689,29 +689,29 @@ namespace Devart.Data.Oracle
                                                         if (parameter.c == 104 || parameter.c == 208)
                                                         {
                                                             IdFormatter.RawGuid rawId = default(IdFormatter.RawGuid);
-                                                            rawId.a = 255;
+                                                            rawId.Tag = 255;
                                                             // Setting a to 255 before the read lets the code
                                                             // detect when the reader has overwritten it. A
                                                             // returned null with a == 0 means the struct itself
                                                             // carries the identifier.
-                                                            byte[] rowIdBytes = this.cwi.a(ref rawId);
+                                                            byte[] rowIdBytes = this.InputReader.ReadDescriptorInto(ref rawId);
                                                             if (rowIdBytes != null)
                                                             {
                                                                 rowId = IdFormatter.FormatPrefixed(rowIdBytes, rowIdBytes.Length);
                                                             }
-                                                            else if (rawId.a == 0)
+                                                            else if (rawId.Tag == 0)
                                                             {
                                                                 rowId = IdFormatter.FormatRawGuid(rawId);
                                                             }
                                                         }
-                                                        else if (this.cwi.a() > 0)
+                                                        else if (this.InputReader.ReadByte() > 0)
                                                         {
-                                                            rowId = IdFormatter.FormatGuid(this.cwi.o());
+                                                            rowId = IdFormatter.FormatGuid(this.InputReader.ReadDescriptor());
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        byte[] rowIdText = this.cwi.i();
+                                                        byte[] rowIdText = this.InputReader.ReadChunkedBytes();
                                                         if (rowIdText != null)
                                                         {
                                                             rowId = CharsetMapper.a().GetString(rowIdText, 0, rowIdText.Length);
@@ -742,7 +742,7 @@ namespace Devart.Data.Oracle
                                                         }
                                                         break;
                                                     }
-                                                    length = this.cwi.a(this.scratch, 0, 256);
+                                                    length = this.InputReader.ReadInto(this.scratch, 0, 256);
                                                     if (length <= 0)
                                                     {
                                                         break;
@@ -858,7 +858,7 @@ namespace Devart.Data.Oracle
                                                         }
                                                         break;
                                                     }
-                                                    length = this.cwi.a(this.scratch, 0, 256);
+                                                    length = this.InputReader.ReadInto(this.scratch, 0, 256);
                                                     if (length <= 0)
                                                     {
                                                         break;
@@ -922,7 +922,7 @@ namespace Devart.Data.Oracle
                                                         System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, 8);
                                                         break;
                                                     }
-                                                    length = this.cwi.a(this.scratch, 0, 256);
+                                                    length = this.InputReader.ReadInto(this.scratch, 0, 256);
                                                     if (length <= 0)
                                                     {
                                                         break;
@@ -945,7 +945,7 @@ namespace Devart.Data.Oracle
                                                     // The first byte at dataOffset holds the length, and
                                                     // the value starts at +1. A copy from the previous
                                                     // row therefore copies length + 1 bytes.
-                                                    length = this.cwi.a(this.rowBuffer, dataOffset + 1, 256);
+                                                    length = this.InputReader.ReadInto(this.rowBuffer, dataOffset + 1, 256);
                                                     if (length > 0)
                                                     {
                                                         this.rowBuffer[dataOffset] = (byte)length;
@@ -959,7 +959,7 @@ namespace Devart.Data.Oracle
                                                         System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, 4);
                                                         break;
                                                     }
-                                                    length = this.cwi.a(this.scratch, 0, 256);
+                                                    length = this.InputReader.ReadInto(this.scratch, 0, 256);
                                                     if (length > 0)
                                                     {
                                                         System.Buffer.BlockCopy(BigEndianConverter.a(DataValueConverter.ReadBinaryFloat(this.scratch, 0)), 0, this.rowBuffer, dataOffset, 4);
@@ -973,7 +973,7 @@ namespace Devart.Data.Oracle
                                                         System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, 8);
                                                         break;
                                                     }
-                                                    length = this.cwi.a(this.scratch, 0, 256);
+                                                    length = this.InputReader.ReadInto(this.scratch, 0, 256);
                                                     if (length > 0)
                                                     {
                                                         System.Buffer.BlockCopy(BigEndianConverter.a(DataValueConverter.ReadBinaryDouble(this.scratch, 0)), 0, this.rowBuffer, dataOffset, 8);
@@ -994,7 +994,7 @@ namespace Devart.Data.Oracle
                                                         }
                                                         break;
                                                     }
-                                                    length = this.cwi.a(this.rowBuffer, dataOffset, 256);
+                                                    length = this.InputReader.ReadInto(this.rowBuffer, dataOffset, 256);
                                                     if (length > 0)
                                                     {
                                                         // The first two bytes arrive as century and
@@ -1024,7 +1024,7 @@ namespace Devart.Data.Oracle
                                                         System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, length + 1);
                                                         break;
                                                     }
-                                                    length = this.cwi.a(this.rowBuffer, dataOffset + 1, 256);
+                                                    length = this.InputReader.ReadInto(this.rowBuffer, dataOffset + 1, 256);
                                                     if (length > 0)
                                                     {
                                                         // A short value of this kind (11 bytes or fewer) is
@@ -1064,7 +1064,7 @@ namespace Devart.Data.Oracle
                                                         }
                                                         break;
                                                     }
-                                                    length = this.cwi.a(this.rowBuffer, dataOffset, 256);
+                                                    length = this.InputReader.ReadInto(this.rowBuffer, dataOffset, 256);
                                                     break;
                                                 }
                                             default:
@@ -1082,7 +1082,7 @@ namespace Devart.Data.Oracle
                                                     }
                                                     else
                                                     {
-                                                        byte[] raw = this.cwi.i();
+                                                        byte[] raw = this.InputReader.ReadChunkedBytes();
                                                         if (raw == null)
                                                         {
                                                             length = 0;
@@ -1112,9 +1112,9 @@ namespace Devart.Data.Oracle
                             // nothing more is read from the wire for them.
                             if (readsIndicator && !copyPrevious)
                             {
-                                if (!this.cwh.IsFastAuthAllowed || !this.batchMode || !this.streaming)
+                                if (!this.ProtocolInfo.IsFastAuthAllowed || !this.batchMode || !this.streaming)
                                 {
-                                    indicator = this.cwi.d();
+                                    indicator = this.InputReader.ReadInt16();
                                 }
                                 else if (length > 0)
                                 {
@@ -1124,9 +1124,9 @@ namespace Devart.Data.Oracle
                                 {
                                     indicator = -1;
                                 }
-                                if (!this.cwh.IsFastAuthAllowed && this.batchMode && this.streaming)
+                                if (!this.ProtocolInfo.IsFastAuthAllowed && this.batchMode && this.streaming)
                                 {
-                                    this.cwi.d();
+                                    this.InputReader.ReadInt16();
                                 }
                                 // A present value of zero length is reported as null. Indicator
                                 // 3105 is exempt and passes through unchanged.
@@ -1168,48 +1168,48 @@ namespace Devart.Data.Oracle
         /// </summary>
         private void SkipCursorDescription(byte[] target, int offset)
         {
-            this.cwi.b();
-            this.cwi.c();
-            short columnCount = this.cwi.d();
+            this.InputReader.ReadSByte();
+            this.InputReader.ReadUInt16();
+            short columnCount = this.InputReader.ReadInt16();
             if (columnCount > 0)
             {
-                this.cwi.b();
+                this.InputReader.ReadSByte();
                 for (short index = 0; index < columnCount; index++)
                 {
                     BindParameterInfo fieldDescriptor = default(BindParameterInfo);
                     // Each descriptor is parsed only to advance the stream, and the result is
                     // discarded.
-                    OracleBindMessage message = new OracleBindMessage(this.cwh);
+                    OracleBindMessage message = new OracleBindMessage(this.ProtocolInfo);
                     message.ReadBind(ref fieldDescriptor);
-                    this.cwi.a();
-                    this.cwi.a();
-                    this.cwi.k();
-                    this.cwi.j();
-                    this.cwi.j();
+                    this.InputReader.ReadByte();
+                    this.InputReader.ReadByte();
+                    this.InputReader.ReadOptionalBlob();
+                    this.InputReader.ReadBlob();
+                    this.InputReader.ReadBlob();
                     // Some trailing fields exist only from protocol 9, 10, 11 or 12 onward. These
                     // checks gate those reads.
-                    if (this.cwh.ProtocolVersion >= 9)
+                    if (this.ProtocolInfo.ProtocolVersion >= 9)
                     {
-                        this.cwi.c();
-                        if (this.cwh.ProtocolVersion >= 12)
+                        this.InputReader.ReadUInt16();
+                        if (this.ProtocolInfo.ProtocolVersion >= 12)
                         {
-                            this.cwi.e();
+                            this.InputReader.ReadUInt32();
                         }
                     }
                 }
             }
-            this.cwi.j();
-            if (this.cwh.ProtocolVersion >= 9)
+            this.InputReader.ReadBlob();
+            if (this.ProtocolInfo.ProtocolVersion >= 9)
             {
-                this.cwi.f();
-                this.cwi.f();
-                if (this.cwh.ProtocolVersion >= 10)
+                this.InputReader.ReadInt32();
+                this.InputReader.ReadInt32();
+                if (this.ProtocolInfo.ProtocolVersion >= 10)
                 {
-                    this.cwi.f();
-                    this.cwi.f();
-                    if (this.cwh.ProtocolVersion >= 11)
+                    this.InputReader.ReadInt32();
+                    this.InputReader.ReadInt32();
+                    if (this.ProtocolInfo.ProtocolVersion >= 11)
                     {
-                        this.cwi.j();
+                        this.InputReader.ReadBlob();
                     }
                 }
             }
@@ -1228,9 +1228,9 @@ namespace Devart.Data.Oracle
             }
             // The scaling applies only when h is not 2 and the national charset differs from the
             // server charset. In every other case only the raw size counts.
-            if (parameter.h != 2 && this.cwh.ClientNCharsetId != this.cwh.ServerCharsetId)
+            if (parameter.h != 2 && this.ProtocolInfo.ClientNCharsetId != this.ProtocolInfo.ServerCharsetId)
             {
-                int maxCharLength = OracleHelper.GetMaxCharLength(this.cwh.ServerCharsetId);
+                int maxCharLength = OracleHelper.GetMaxCharLength(this.ProtocolInfo.ServerCharsetId);
                 if (maxCharLength > 3)
                 {
                     maxCharLength = 3;
@@ -1262,23 +1262,23 @@ namespace Devart.Data.Oracle
                     {
                         // From protocol 15 onward, character values are compared by raw size only,
                         // with no charset scaling.
-                        if (this.cwh.ProtocolVersion >= 15)
+                        if (this.ProtocolInfo.ProtocolVersion >= 15)
                         {
-                            return parameter.n > this.cwh.SerialNumber;
+                            return parameter.n > this.ProtocolInfo.SerialNumber;
                         }
-                        return this.ExceedsLimit(ref parameter, this.cwh.SerialNumber);
+                        return this.ExceedsLimit(ref parameter, this.ProtocolInfo.SerialNumber);
                     }
                 case 8:
                     {
                         // For code 8, charset scaling applies only when n equals d.
                         if (parameter.n == parameter.d)
                         {
-                            return this.ExceedsLimit(ref parameter, this.cwh.SessionId);
+                            return this.ExceedsLimit(ref parameter, this.ProtocolInfo.SessionId);
                         }
-                        return parameter.n > this.cwh.SessionId;
+                        return parameter.n > this.ProtocolInfo.SessionId;
                     }
                 case 24:
-                    return parameter.n > this.cwh.SessionId;
+                    return parameter.n > this.ProtocolInfo.SessionId;
             }
             return false;
         }
@@ -1287,7 +1287,7 @@ namespace Devart.Data.Oracle
         {
             List<DeferredColumn> deferred = new List<DeferredColumn>();
             // This leading byte opens the row data and must come before any column.
-            this.cwj.WriteByte((byte)7);
+            this.OutputWriter.WriteByte((byte)7);
             int columnCount;
             if (this.columnFlags == null)
             {
@@ -1307,7 +1307,7 @@ namespace Devart.Data.Oracle
                     // elements. Code 0 without an array sends nothing.
                     if (parameter.aa > 0)
                     {
-                        this.cwj.WriteInt32(parameter.ab);
+                        this.OutputWriter.WriteInt32(parameter.ab);
                         elementCount = parameter.aa;
                     }
                     else if (parameter.c == 0)
@@ -1362,7 +1362,7 @@ namespace Devart.Data.Oracle
                                         data[2] = this.rowBuffer[dataOffset];
                                     }
                                     length = data.Length;
-                                    this.cwj.WriteSegment(data, offset, length);
+                                    this.OutputWriter.WriteSegment(data, offset, length);
                                     // These cases write their own output and skip the common
                                     // indicator and defer handling below.
                                     continue;
@@ -1388,15 +1388,15 @@ namespace Devart.Data.Oracle
                                 {
                                     data = (byte[])this.objectValues[dataOffset];
                                     length = ((data == null) ? 0 : data.Length);
-                                    this.cwj.WriteSizedBytes(null);
-                                    this.cwj.WriteSizedBytes(null);
-                                    this.cwj.WriteSizedBytes(null);
-                                    this.cwj.WriteUInt16((ushort)0);
-                                    this.cwj.WriteUInt32((uint)length);
-                                    this.cwj.WriteUInt16((ushort)1);
+                                    this.OutputWriter.WriteSizedBytes(null);
+                                    this.OutputWriter.WriteSizedBytes(null);
+                                    this.OutputWriter.WriteSizedBytes(null);
+                                    this.OutputWriter.WriteUInt16((ushort)0);
+                                    this.OutputWriter.WriteUInt32((uint)length);
+                                    this.OutputWriter.WriteUInt16((ushort)1);
                                     if (length > 0)
                                     {
-                                        this.cwj.WriteSegment(data, 0, length);
+                                        this.OutputWriter.WriteSegment(data, 0, length);
                                     }
                                     continue;
                                 }
@@ -1430,11 +1430,11 @@ namespace Devart.Data.Oracle
                                         Encoding encoding;
                                         if (parameter.h == 2)
                                         {
-                                            encoding = this.cwh.ClientEncoding;
+                                            encoding = this.ProtocolInfo.ClientEncoding;
                                         }
                                         else
                                         {
-                                            encoding = this.cwh.ClientNEncoding;
+                                            encoding = this.ProtocolInfo.ClientNEncoding;
                                         }
                                         string text = (string)this.objectValues[dataOffset];
                                         // A null string is sent as an empty one, so the wire never
@@ -1585,10 +1585,10 @@ namespace Devart.Data.Oracle
                                         // From protocol 6 onward, the inner length (first two data
                                         // bytes plus 2) is written ahead of the segment and
                                         // replaces the stored received length.
-                                        if (this.cwh.ProtocolVersion >= 6)
+                                        if (this.ProtocolInfo.ProtocolVersion >= 6)
                                         {
                                             length = this.rowBuffer[offset] * 256 + this.rowBuffer[offset + 1] + 2;
-                                            this.cwj.WriteUInt32((uint)length);
+                                            this.OutputWriter.WriteUInt32((uint)length);
                                         }
                                         break;
                                     }
@@ -1692,7 +1692,7 @@ namespace Devart.Data.Oracle
                         }
                         if (!this.IsDeferred(ref parameter))
                         {
-                            this.cwj.WriteSegment(data, offset, length);
+                            this.OutputWriter.WriteSegment(data, offset, length);
                         }
                         else
                         {
@@ -1718,7 +1718,7 @@ namespace Devart.Data.Oracle
                     case 97:
                         // A deferred character value sends its whole encoded array. A null value
                         // is sent as zero length.
-                        this.cwj.WriteSegment(entry.Data, entry.Offset, entry.Data == null ? 0 : entry.Data.Length);
+                        this.OutputWriter.WriteSegment(entry.Data, entry.Offset, entry.Data == null ? 0 : entry.Data.Length);
                         break;
                     case 8:
                     case 24:
