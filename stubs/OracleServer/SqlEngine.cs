@@ -31,6 +31,11 @@ namespace OracleServer
     public Column[] Columns;
     public List<object[]> Rows;
     public long RowCount;
+    // A PL/SQL block: its bind names (one per value sent), their values after the run and the
+    // names it assigned (out binds); an OPEN ... FOR cursor's value is its Result.
+    public List<string> Binds;
+    public Dictionary<string, object> Vars;
+    public HashSet<string> Outputs;
   }
 
   /// <summary>The database all sessions share, its users and its sequences.</summary>
@@ -44,7 +49,7 @@ namespace OracleServer
 
     public SqlEngine(string databasePath, IEnumerable<KeyValuePair<string, string>> logins)
     {
-      connectionString = new SqliteConnectionStringBuilder { DataSource = databasePath, DefaultTimeout = 30 }.ToString();
+      connectionString = new SqliteConnectionStringBuilder { DataSource = databasePath, DefaultTimeout = 10 }.ToString();
       foreach (KeyValuePair<string, string> login in logins) users[login.Key] = login.Value;
       using (SqliteConnection conn = new SqliteConnection(connectionString))
       {
@@ -140,6 +145,16 @@ namespace OracleServer
       conn.CreateFunction("TO_DATE", (string text, string format) => text == null ? null : FormatDate(ParseDate(text)));
       conn.CreateFunction("TO_CHAR", (object value) => value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture));
       conn.CreateFunction("ORA_USER", () => User.ToUpperInvariant());
+      conn.CreateFunction("SYS_CONTEXT", (string space, string key) => Regex.IsMatch(key ?? "", "^(CURRENT_SCHEMA|CURRENT_USER|SESSION_USER)$", RegexOptions.IgnoreCase) ? User.ToUpperInvariant() : null);
+      conn.CreateFunction("SYS_GUID", () => Guid.NewGuid().ToByteArray());
+      conn.CreateFunction("TO_NUMBER", (object value) => value == null ? null : (object) OraValue.Decode(OraValue.Encode(value, 2), 2));
+      conn.CreateFunction("DECODE", (object[] args) =>
+      {
+        // DECODE(expr, search1, result1, ..., [default]); NULL matches NULL.
+        for (int i = 1; i + 1 < args.Length; i += 2)
+          if (SameValue(args[0], args[i])) return args[i + 1];
+        return args.Length % 2 == 0 ? args[args.Length - 1] : null;
+      });
       conn.CreateFunction("ORA_TYPE", (string type, long part) => TypePart(type, (int) part));
       Exec(Dictionary);
       using (SqliteCommand cmd = conn.CreateCommand())
@@ -173,6 +188,13 @@ namespace OracleServer
       "CREATE TEMP VIEW ALL_INDEXES AS SELECT ORA_USER() OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || upper(m.name) ELSE upper(i.name) END INDEX_NAME, ORA_USER() TABLE_OWNER, upper(m.name) TABLE_NAME, CASE WHEN i.\"unique\" THEN 'UNIQUE' ELSE 'NONUNIQUE' END UNIQUENESS " +
       "FROM main.sqlite_master m JOIN pragma_index_list(m.name) i WHERE m.type = 'table';" +
       "CREATE TEMP VIEW USER_INDEXES AS SELECT * FROM ALL_INDEXES;";
+
+    private static bool SameValue(object a, object b)
+    {
+      if (a == null || b == null) return a == null && b == null;
+      if ((a is long || a is double) && (b is long || b is double)) return Convert.ToDouble(a) == Convert.ToDouble(b);
+      return string.Equals(Convert.ToString(a, CultureInfo.InvariantCulture), Convert.ToString(b, CultureInfo.InvariantCulture), StringComparison.Ordinal);
+    }
 
     /// <summary>Part of a declared type: 0 the name, 1 the byte length, 2 the precision, 3 the scale.</summary>
     private static object TypePart(string type, int part)
@@ -237,8 +259,16 @@ namespace OracleServer
       string word = FirstWord(sql);
       if (word == "BEGIN" || word == "DECLARE")
       {
-        RunBlock(sql);
-        return new Result { RowCount = 1 };
+        List<string> occurrences;
+        Translate(sql, out occurrences);
+        List<string> binds = new List<string>();
+        foreach (string n in occurrences) if (!binds.Exists(b => string.Equals(b, n, StringComparison.OrdinalIgnoreCase))) binds.Add(n);
+        object[] row = bindRows != null && bindRows.Count > 0 ? bindRows[0] : new object[0];
+        if (row.Length == occurrences.Count && row.Length != binds.Count) binds = occurrences;
+        Result block = new Result { RowCount = 1, Binds = binds, Vars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase), Outputs = new HashSet<string>(StringComparer.OrdinalIgnoreCase) };
+        for (int i = 0; i < binds.Count; i++) block.Vars[binds[i]] = i < row.Length ? row[i] : null;
+        RunBlock(sql, block.Vars, block.Outputs);
+        return block;
       }
       sql = sql.TrimEnd(';', ' ', '\r', '\n', '\t', '/');
       string upper = sql.ToUpperInvariant();
@@ -250,7 +280,7 @@ namespace OracleServer
           Rollback();
           return new Result();
         case "SAVEPOINT":
-          if (!inTransaction) { Exec("BEGIN"); inTransaction = true; }
+          if (!inTransaction) { Exec("BEGIN IMMEDIATE"); inTransaction = true; }
           Exec(sql);
           return new Result();
         case "SET":
@@ -288,7 +318,7 @@ namespace OracleServer
       string translated = Translate(sql, out names);
       bool ddl = word == "CREATE" || word == "DROP" || word == "ALTER" || word == "TRUNCATE" || word == "RENAME";
       if (ddl) Commit(); // DDL ends the open transaction, as on the server
-      else if (!IsQuery(sql) && !inTransaction) { Exec("BEGIN"); inTransaction = true; }
+      else if (!IsQuery(sql) && !inTransaction) { Exec("BEGIN IMMEDIATE"); inTransaction = true; }
       if (bindRows == null || bindRows.Count == 0) bindRows = new List<object[]> { new object[0] };
       Result result = new Result();
       foreach (object[] row in bindRows)
@@ -448,7 +478,7 @@ namespace OracleServer
     /// A small PL/SQL runner: BEGIN ... [EXCEPTION WHEN OTHERS THEN NULL;] END; with nested blocks,
     /// NULL; and EXECUTE IMMEDIATE 'text'; other statements run as SQL.
     /// </summary>
-    private void RunBlock(string block)
+    private void RunBlock(string block, Dictionary<string, object> vars, HashSet<string> outputs)
     {
       string body = block.Trim().TrimEnd('/', ' ', '\r', '\n', '\t');
       Match m = Regex.Match(body, @"^BEGIN\b(.*)\bEND\s*;?$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -465,15 +495,44 @@ namespace OracleServer
       {
         foreach (string statement in statements)
         {
-          Match exec = Regex.Match(statement, @"^EXECUTE\s+IMMEDIATE\s+'((?:[^']|'')*)'$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+          const RegexOptions options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
+          Match exec = Regex.Match(statement, @"^EXECUTE\s+IMMEDIATE\s+'((?:[^']|'')*)'$", options);
+          Match assign = Regex.Match(statement, @"^:(\w+)\s*:=\s*(.+)$", options);
+          Match into = Regex.Match(statement, @"^SELECT\s+(.*?)\s+INTO\s+(:\w+(?:\s*,\s*:\w+)*)\s+(FROM\b.*)$", options);
+          Match open = Regex.Match(statement, @"^OPEN\s+:(\w+)\s+FOR\s+(.+)$", options);
           if (Regex.IsMatch(statement, @"^NULL$", RegexOptions.IgnoreCase)) continue;
           if (exec.Success) RunCore(exec.Groups[1].Value.Replace("''", "'"), null);
-          else RunCore(statement, null);
+          else if (FirstWord(statement) == "BEGIN") RunBlock(statement, vars, outputs);
+          else if (open.Success) Assign(vars, outputs, open.Groups[1].Value, RunWith(open.Groups[2].Value, vars));
+          else if (assign.Success || into.Success)
+          {
+            Result r = RunWith(assign.Success ? "SELECT " + assign.Groups[2].Value + " FROM DUAL" : "SELECT " + into.Groups[1].Value + " " + into.Groups[3].Value, vars);
+            if (r.Rows.Count == 0) throw new OraException(1403, "no data found");
+            string[] targets = assign.Success ? new[] { assign.Groups[1].Value } : Regex.Split(into.Groups[2].Value.Replace(":", ""), @"\s*,\s*");
+            for (int i = 0; i < targets.Length; i++) Assign(vars, outputs, targets[i].Trim(), i < r.Rows[0].Length ? r.Rows[0][i] : null);
+          }
+          else RunWith(statement, vars);
         }
       }
       catch (Exception ex) when (swallow && (ex is OraException || ex is SqliteException))
       {
       }
+    }
+
+    private static void Assign(Dictionary<string, object> vars, HashSet<string> outputs, string name, object value)
+    {
+      vars[name] = value;
+      outputs.Add(name);
+    }
+
+    /// <summary>A statement inside a block, its :names bound from the block's variables.</summary>
+    private Result RunWith(string statement, Dictionary<string, object> vars)
+    {
+      List<string> names;
+      Translate(statement, out names);
+      object[] row = new object[names.Count];
+      for (int i = 0; i < row.Length; i++) vars.TryGetValue(names[i], out row[i]);
+      return RunCore(statement, new List<object[]> { row });
     }
 
     /// <summary>Splits on top-level semicolons; a nested BEGIN ... END; stays one statement.</summary>
@@ -518,6 +577,7 @@ namespace OracleServer
       if ((m = Regex.Match(message, @"no such column: (\S+)")).Success) return new OraException(904, "\"" + m.Groups[1].Value.ToUpperInvariant() + "\": invalid identifier");
       if (message.Contains("UNIQUE constraint failed") || message.Contains("PRIMARY KEY")) return new OraException(1, "unique constraint violated");
       if ((m = Regex.Match(message, @"NOT NULL constraint failed: (\S+)")).Success) return new OraException(1400, "cannot insert NULL into (" + m.Groups[1].Value.ToUpperInvariant() + ")");
+      if (message.Contains("database is locked") || message.Contains("database table is locked")) return new OraException(54, "resource busy and acquire with NOWAIT specified or timeout expired");
       if (message.Contains("already exists")) return new OraException(955, "name is already used by an existing object");
       if (message.Contains("syntax error") || message.Contains("incomplete input")) return new OraException(900, "invalid SQL statement");
       return new OraException(604, "error occurred at recursive SQL level 1: " + message);
