@@ -12,7 +12,7 @@ namespace Devart.Common
   /// builder when not given). With CachedUpdates off each row change is written as it is made;
   /// with it on, Commit (or Update) writes them all.
   /// </summary>
-  public abstract class DbDataTable : DataTable
+  public abstract partial class DbDataTable : DataTable
   {
     private DbConnection connection;
     private DbCommand selectCommand;
@@ -188,6 +188,7 @@ namespace Devart.Common
         adapter.UpdateCommand = updateCommand;
         adapter.DeleteCommand = deleteCommand;
         adapter.MissingSchemaAction = MissingSchemaAction.AddWithKey;
+        adapter.ReturnProviderSpecificTypes = returnProviderSpecificTypes;
         if (insertCommand == null || updateCommand == null || deleteCommand == null)
         {
           builder = CreateCommandBuilder(adapter);
@@ -208,7 +209,7 @@ namespace Devart.Common
       try
       {
         Clear();
-        GetDataAdapter().Fill(this);
+        GetDataAdapter().Fill(startRecord, maxRecords, this);
         opened = true;
       }
       finally

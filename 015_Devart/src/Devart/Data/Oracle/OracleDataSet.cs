@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle
   [DesignTimeVisible(true)]
   [Designer("Devart.Data.Oracle.Design.OracleDataSetDesigner, Devart.Data.Oracle.Design")]
   [DesignerSerializer( "Devart.Data.Oracle.Design.OracleDataSetSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design" )]
-  internal class OracleDataSet : DbDataSet
+  public class OracleDataSet : DbDataSet
   {
     /// <summary>
     /// Marks a changed connection so the designer writes it even when it is cleared.
@@ -37,7 +37,7 @@ namespace Devart.Data.Oracle
 
     private bool ShouldSerializeConnection()
     {
-      return innerConnection || GetConnection() != null;
+      return innerConnection || Connection != null;
     }
 
     /// <summary>
@@ -55,7 +55,7 @@ namespace Devart.Data.Oracle
     /// </summary>
     /// <returns>A new DataTable.</returns>
     /// <filterpriority>2</filterpriority>
-    public override DbDataTable CreateDataTable()
+    public override DbDataTable CreateTable()
     {
       return new OracleDataTable();
     }
@@ -66,14 +66,10 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// The base connection is cast, so it must be an OracleConnection or null.
     /// </summary>
-    public OracleConnection GetConnection()
+    public new OracleConnection Connection
     {
-      return (OracleConnection)GetBaseConnection();
-    }
-
-    public void SetConnection(OracleConnection value)
-    {
-      base.SetBaseConnection(value);
+      get { return (OracleConnection)base.Connection; }
+      set { innerConnection = true; base.Connection = value; }
     }
 
     public DataTableCollection GetTables()

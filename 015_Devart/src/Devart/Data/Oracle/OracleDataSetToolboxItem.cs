@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle
   [ToolboxItemFilter("Devart.Data.Oracle.OracleDataSet", ToolboxItemFilterType.Allow)]
   [ToolboxItem(typeof(OracleDataSetToolboxItem))]
   [Serializable]
-  internal class OracleDataSetToolboxItem : DbDataSetToolboxItem
+  public class OracleDataSetToolboxItem : DbDataSetToolboxItem
   {
     public OracleDataSetToolboxItem() : base(typeof (OracleDataSet))
     {
