@@ -545,7 +545,7 @@ namespace CrmDemo {
 
             [DebuggerNonUserCode()]
             public CompanyDataTable() :
-                    this(null) {
+                    this((OracleConnection)null) {
             }
             
             [DebuggerNonUserCode()]

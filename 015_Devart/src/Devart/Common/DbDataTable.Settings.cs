@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Data;
 
 namespace Devart.Common
 {
@@ -14,6 +15,25 @@ namespace Devart.Common
     private string updatingFields = string.Empty;
     private string updatingKeyFields = string.Empty;
     private string refreshingFields = string.Empty;
+    private string name = string.Empty;
+
+    /// <summary>The component name of the table: its site's name when sited.</summary>
+    [Browsable(false)]
+    public string Name
+    {
+      get { return Site != null ? Site.Name : name; }
+      set { name = value ?? string.Empty; }
+    }
+
+    /// <summary>
+    /// Makes the table's columns from the select's schema before Open reads rows; a table with
+    /// columns of its own (a typed table) overrides it to keep them.
+    /// </summary>
+    protected virtual void CreateColumns()
+    {
+      if (Columns.Count == 0)
+        GetDataAdapter().FillSchema(this, SchemaType.Mapped);
+    }
 
     /// <summary>The first row of the select's result that Open reads, from 0.</summary>
     [DefaultValue(0)]

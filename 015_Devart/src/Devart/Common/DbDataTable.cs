@@ -209,6 +209,7 @@ namespace Devart.Common
       try
       {
         Clear();
+        CreateColumns();
         GetDataAdapter().Fill(startRecord, maxRecords, this);
         opened = true;
       }

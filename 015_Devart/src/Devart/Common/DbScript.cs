@@ -51,6 +51,15 @@ namespace Devart.Common
     private DbConnection connection;
     private static readonly object ErrorEvent = new object();
     private uint version;
+    private string name = string.Empty;
+
+    /// <summary>The component name of the script: its site's name when sited.</summary>
+    [Browsable(false)]
+    public string Name
+    {
+      get { return Site != null ? Site.Name : name; }
+      set { name = value ?? string.Empty; }
+    }
 
     /// <summary>Changes with each new ScriptText, so that statements of an older text are refused.</summary>
     internal uint Version

@@ -6,26 +6,40 @@ using System.Windows.Forms;
 namespace Devart.Data
 {
   /// <summary>
-  /// Binds controls to a table or data set. Synchronized links over the same DataSource and
-  /// DataMember share one current row: moving one moves the others, and a link that joins takes
-  /// the current row of those already there (so an edit form opened from a list edits the list's
-  /// current row).
+  /// Binds controls to a table or data set. Synchronized links over the same table share one
+  /// current row: moving one moves the others, and a link that joins takes the current row of
+  /// those already there (so an edit panel opened from a list edits the list's current row). A
+  /// synchronized link with a DataMember (a relation) lists the child rows of that shared current
+  /// row.
   /// </summary>
   [ToolboxItem(true)]
   [DesignTimeVisible(true)]
   public class DataLink : BindingSource
   {
     private static readonly List<DataLink> links = new List<DataLink>();
-    private bool synchronized = true;
+    private bool synchronized;
     private bool moving;
+    private bool rerouting;
+    private object source;
     private object owner;
+    private string name = string.Empty;
 
     public DataLink()
     {
+      ((ISupportInitializeNotification)this).Initialized += delegate { Join(); };
     }
 
     public DataLink(IContainer container) : base(container)
     {
+      ((ISupportInitializeNotification)this).Initialized += delegate { Join(); };
+    }
+
+    /// <summary>The component name of the link: its site's name when sited.</summary>
+    [Browsable(false)]
+    public string Name
+    {
+      get { return Site != null ? Site.Name : name; }
+      set { name = value ?? string.Empty; }
     }
 
     /// <summary>The form or control the link belongs to.</summary>
@@ -34,18 +48,18 @@ namespace Devart.Data
     public object Owner
     {
       get { return owner; }
-      set { owner = value; }
+      set { owner = value; Join(); }
     }
 
-    /// <summary>Whether the link shares its position with the other links over its data source.</summary>
-    [DefaultValue(true)]
+    /// <summary>Whether the link shares its current row with the other synchronized links over its table.</summary>
+    [DefaultValue(false)]
     public bool Synchronized
     {
       get { return synchronized; }
       set { synchronized = value; Join(); }
     }
 
-    /// <summary>Whether the link's edits stay apart from the other links (not synchronized).</summary>
+    /// <summary>Whether the link keeps a current row of its own (not synchronized).</summary>
     [Browsable(false)]
     public bool SeparateEditing
     {
@@ -53,9 +67,19 @@ namespace Devart.Data
       set { Synchronized = !value; }
     }
 
-    private bool SameSource(DataLink other)
+    private bool IsMaster(DataLink other)
     {
-      return other != this && other.synchronized && other.DataSource != null && other.DataSource == DataSource && other.DataMember == DataMember;
+      return other != this && other.synchronized && other.source != null && other.source == source && string.IsNullOrEmpty(other.DataMember);
+    }
+
+    /// <summary>The master link over the same table, one of the same owner first.</summary>
+    private DataLink FindMaster()
+    {
+      DataLink found = null;
+      foreach (DataLink other in links)
+        if (IsMaster(other) && (found == null || (other.owner == owner && found.owner != owner)))
+          found = other;
+      return found;
     }
 
     private void Join()
@@ -63,15 +87,32 @@ namespace Devart.Data
       lock (links)
       {
         links.Remove(this);
-        if (!synchronized || DataSource == null)
+        if (!synchronized || source == null)
           return;
         links.Add(this);
-        foreach (DataLink other in links)
-          if (SameSource(other) && other.Position >= 0 && other.Position < Count)
+        DataLink master = FindMaster();
+        if (master == null)
+          return;
+        if (!string.IsNullOrEmpty(DataMember))
+        {
+          // Chained to the master, the relation lists the children of the master's current row.
+          if (DataSource != master)
           {
-            Move(other.Position);
-            break;
+            rerouting = true;
+            try
+            {
+              string member = DataMember;
+              DataSource = master;
+              DataMember = member;
+            }
+            finally
+            {
+              rerouting = false;
+            }
           }
+        }
+        else if (master.Position >= 0 && master.Position < Count)
+          Move(master.Position);
       }
     }
 
@@ -91,25 +132,22 @@ namespace Devart.Data
     protected override void OnDataSourceChanged(EventArgs e)
     {
       base.OnDataSourceChanged(e);
-      Join();
-    }
-
-    protected override void OnDataMemberChanged(EventArgs e)
-    {
-      base.OnDataMemberChanged(e);
+      if (rerouting)
+        return;
+      source = DataSource;
       Join();
     }
 
     protected override void OnPositionChanged(EventArgs e)
     {
       base.OnPositionChanged(e);
-      if (moving || !synchronized)
+      if (moving || !synchronized || !string.IsNullOrEmpty(DataMember))
         return;
       DataLink[] others;
       lock (links)
         others = links.ToArray();
       foreach (DataLink other in others)
-        if (SameSource(other) && other.Count > Position && other.Position != Position)
+        if (other.IsMaster(this) && string.IsNullOrEmpty(other.DataMember) && other.Count > Position && other.Position != Position)
           other.Move(Position);
     }
 

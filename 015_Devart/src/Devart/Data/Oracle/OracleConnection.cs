@@ -162,6 +162,18 @@ namespace Devart.Data.Oracle
       base.CheckOpen();
     }
 
+    /// <summary>Rolls back the pending transaction, or the session's uncommitted work when none was begun.</summary>
+    public void Rollback()
+    {
+      if (transaction != null)
+      {
+        transaction.Rollback();
+        return;
+      }
+      using (OracleCommand command = new OracleCommand("ROLLBACK", this))
+        command.ExecuteNonQuery();
+    }
+
     internal OracleTransaction Transaction
     {
       get { return transaction; }

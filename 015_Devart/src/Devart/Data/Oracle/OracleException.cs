@@ -45,6 +45,12 @@ namespace Devart.Data.Oracle
 			get { return code; }
 		}
 
+		/// <summary>The Oracle error number (942 for ORA-00942).</summary>
+		public int Code
+		{
+			get { return code; }
+		}
+
 		public int ErrorOffset
 		{
 			get { return offset; }

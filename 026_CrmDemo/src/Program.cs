@@ -1,0 +1,12 @@
+using System;
+using System.Windows.Forms;
+
+namespace CrmDemo {
+  internal static class Program {
+    [STAThread]
+    private static void Main() {
+      Application.EnableVisualStyles();
+      Application.Run(new MainForm());
+    }
+  }
+}
