@@ -20,41 +20,26 @@ namespace EntityDeveloper
     public object Tag { get; set; }
   }
 
-  public class EdProductInfo
+  /// <summary>The designer's product; no licence store exists here, so its licence check always fails.</summary>
+  public class EdProductInfo : Devart.Shell.IProductInfo, Devart.Shell.ILaysenseInfo
   {
     public static EdProductInfo Instance { get; } = new EdProductInfo();
+
+    public void ValidateLaysense(int code) => throw new EDApplicationException("Entity Developer is not licensed on this machine: the trial is finished.");
   }
 
   /// <summary>
-  /// Trial state of one ORM edition. No licence store exists here, so the edition runs as a trial of
-  /// TrialDays days from its first use on this machine (the date is kept in the user's data folder).
-  /// LaysenseStatus: 0 = licensed; otherwise TrialFlag in the high word and the days left in the low word,
-  /// so a finished trial has the low word 0.
+  /// Trial state of one ORM edition. No licence store exists here, so no edition is licensed and every
+  /// trial is over: LaysenseStatus has TrialFlag in the high word and no days left in the low word.
   /// </summary>
   public class OrmEvalInfo
   {
-    public const int TrialDays = 30;
     public const int TrialFlag = 0x10000;
 
     public OrmEvalInfo(string ormSuffix) { OrmSuffix = ormSuffix; }
     public string OrmSuffix { get; }
 
-    public int LaysenseStatus
-    {
-      get
-      {
-        string file = Path.Combine(OptionsService.DataFolder, OrmSuffix.Replace(' ', '_') + ".trial");
-        DateTime start;
-        if (!File.Exists(file) || !DateTime.TryParse(File.ReadAllText(file).Trim(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out start))
-        {
-          start = DateTime.UtcNow;
-          Directory.CreateDirectory(OptionsService.DataFolder);
-          File.WriteAllText(file, start.ToString("o", CultureInfo.InvariantCulture));
-        }
-        int left = TrialDays - (int)(DateTime.UtcNow - start.ToUniversalTime()).TotalDays;
-        return TrialFlag | Math.Max(0, Math.Min(left, TrialDays));
-      }
-    }
+    public int LaysenseStatus => TrialFlag;
   }
 
   public class TemplateInfo
@@ -125,6 +110,13 @@ namespace EntityDeveloper
   {
     /// <summary>The value with each double quote doubled, as a quoted connection-string value needs.</summary>
     public static string GetQuotedString(string value) => value?.Replace("\"", "\"\"");
+
+    /// <summary>Clears the read-only attribute of an existing file so that generated code can overwrite it.</summary>
+    public static void CleanReadOnlyAttribute(string fileName)
+    {
+      if (File.Exists(fileName) && (File.GetAttributes(fileName) & FileAttributes.ReadOnly) != 0)
+        File.SetAttributes(fileName, File.GetAttributes(fileName) & ~FileAttributes.ReadOnly);
+    }
   }
 
   public class TargetServerInfo
@@ -410,5 +402,34 @@ namespace EntityDeveloper.EntityModel
       }
       return "string";
     }
+  }
+}
+
+namespace EntityDeveloper.SourceControl
+{
+  /// <summary>Asks the host (Visual Studio's source control) whether files may be changed or saved.</summary>
+  public interface IRequestHandler
+  {
+    bool CanSave(string[] files);
+    bool CanModify(string[] files);
+  }
+
+  public class EdSourceControlException : EDApplicationException
+  {
+    public EdSourceControlException(string message) : base(message) { }
+  }
+
+  /// <summary>The host's request handler, once the host has set one up; without one, Instance is null.</summary>
+  public class RequestManager
+  {
+    readonly IRequestHandler handler;
+
+    RequestManager(IRequestHandler handler) { this.handler = handler; }
+
+    public static RequestManager Instance { get; private set; }
+
+    public static void Initialize(IRequestHandler handler) => Instance = new RequestManager(handler);
+
+    public bool CanModify(params string[] files) => handler.CanModify(files);
   }
 }

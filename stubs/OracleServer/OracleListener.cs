@@ -104,6 +104,8 @@ namespace OracleServer
     private const int VerifierType = 6949; // 11g: SHA-1 of password and salt
     private const int BindRow = 7, RowHeader = 6, IoVector = 11, Describe = 16, Status = 4, Parameters = 8, EndOfCall = 9;
 
+    private static readonly string Banner = "Oracle stand-in on SQLite " + SQLitePCL.raw.sqlite3_libversion().utf8_to_string() + " Release 10.2.0.1.0 - Production";
+
     private readonly SqlEngine engine;
     private readonly Stream stream;
     private readonly WireReader input;
@@ -194,7 +196,7 @@ namespace OracleServer
       output.Byte(1);
       output.Byte(6);          // response version: charsets and capabilities follow
       output.Byte(0);
-      output.CString("Oracle stand-in (SQLite)");
+      output.CString(Banner);
       output.UB2(ServerCharset);
       output.Byte(1);          // server flags
       output.UB2(0);           // no extra elements
@@ -244,7 +246,17 @@ namespace OracleServer
           case 5: FetchCall(); return;
           case 2: // open a cursor
             input.SkipRest();
-            output.Byte(Parameters); output.Byte(0); output.UB4(NewCursor()); output.Byte(EndOfCall);
+            output.Byte(Parameters); output.UB4(NewCursor()); output.Byte(EndOfCall);
+            break;
+          case 98: DescribeCall(); break;
+          case 119: // describe a stored object: there are none
+            input.SkipRest();
+            throw new OraException(4043, "object does not exist");
+          case 59: // server version
+            input.SkipRest();
+            output.Byte(Parameters);
+            output.LengthString(Banner);
+            StatusBlock(0, null, 0, 0);
             break;
           case 8: // close a cursor
             cursors.Remove(input.UB4());
@@ -556,8 +568,15 @@ namespace OracleServer
       int rowSize = 0;
       foreach (Column c in columns) rowSize += c.Length;
       output.UB4(rowSize);
+      ColumnList(columns, true);
+      output.UB4(0);
+    }
+
+    /// <summary>ExecuteRequest.ReadColumns: the count, a byte when asked for, then each column.</summary>
+    private void ColumnList(Column[] columns, bool prefix)
+    {
       output.UB2(columns.Length);
-      if (columns.Length > 0) output.Byte(0);
+      if (prefix && columns.Length > 0) output.Byte(0);
       foreach (Column c in columns)
       {
         bool text = c.Type == 1 || c.Type == 96;
@@ -577,7 +596,28 @@ namespace OracleServer
         output.LengthString(c.Name);
         output.UB4(0); output.UB4(0);  // no schema, no type name
       }
-      output.UB4(0);
+    }
+
+    /// <summary>
+    /// The describe call (code 98, ExecuteRequest): the columns of a cursor's query, running it
+    /// when it has not run yet (a query changes nothing); the tag 8, the list, then the tag 9.
+    /// </summary>
+    private void DescribeCall()
+    {
+      input.Byte();
+      int cursorId = input.UB4();
+      input.SkipRest();
+      Cursor cursor;
+      if (!cursors.TryGetValue(cursorId, out cursor) || cursor.Sql == null) throw new OraException(1001, "invalid cursor");
+      Result result = cursor.Result;
+      if (result == null)
+      {
+        if (!SqlSession.IsQuery(cursor.Sql)) throw new OraException(24333, "zero iteration count");
+        result = Session().Run(cursor.Sql, null);
+      }
+      output.Byte(Parameters);
+      ColumnList(result.Columns, false);
+      output.Byte(EndOfCall);
     }
 
     /// <summary>

@@ -104,12 +104,6 @@ namespace Devart.Common
       set { refreshingFields = value ?? string.Empty; }
     }
 
-    /// <summary>The properties of the bound rows, or of the list that listAccessors lead to.</summary>
-    public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
-    {
-      return ((ITypedList)DefaultView).GetItemProperties(listAccessors);
-    }
-
     /// <summary>Whether the table is open; setting it opens or closes the table.</summary>
     [Browsable(false)]
     [DefaultValue(false)]

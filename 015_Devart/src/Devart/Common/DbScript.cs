@@ -1,209 +1,125 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
+using System.Diagnostics;
 using System.Text;
 
 namespace Devart.Common
 {
-  /// <summary>Passed to Error when a statement of a script fails; Ignore = true goes on with the next statement.</summary>
-  public class ScriptErrorEventArgs : EventArgs
-  {
-    private readonly Exception exception;
-    private readonly string text;
-    private readonly int lineNumber;
-    private bool ignore;
-
-    public ScriptErrorEventArgs(Exception exception, string text, int lineNumber)
-    {
-      this.exception = exception;
-      this.text = text;
-      this.lineNumber = lineNumber;
-    }
-
-    public Exception Exception { get { return exception; } }
-
-    /// <summary>The text of the statement that failed.</summary>
-    public string Text { get { return text; } }
-
-    /// <summary>The line of the script on which the statement starts, from 1.</summary>
-    public int LineNumber { get { return lineNumber; } }
-
-    public bool Ignore
-    {
-      get { return ignore; }
-      set { ignore = value; }
-    }
-  }
-
-  public delegate void ScriptErrorEventHandler(object sender, ScriptErrorEventArgs e);
-
   /// <summary>
-  /// A script of several SQL statements run one after another on a connection. A statement ends
-  /// with ';' outside quotes and comments, or with a line that holds only '/'; a PL/SQL block
-  /// (DECLARE, BEGIN, CREATE ... PROCEDURE/FUNCTION/PACKAGE/TRIGGER/TYPE) ends only with the '/' line.
+  /// A script of SQL statements and PL/SQL blocks run one after the other on a connection.
+  /// A statement ends at a ';' outside quotes and comments; a block (a statement that starts with
+  /// BEGIN or DECLARE, or creates a procedure, function, package, trigger or type) ends at a line
+  /// that holds a '/' alone, which also ends a plain statement. The ';' that ends a plain
+  /// statement is not sent; a block keeps its text up to the '/'.
   /// </summary>
-  [DesignTimeVisible(true)]
   public abstract class DbScript : Component
   {
-    private string scriptText = string.Empty;
-    private DbConnection connection;
-    private static readonly object ErrorEvent = new object();
+    private string text = string.Empty;
     private uint version;
-    private string name = string.Empty;
+    private SqlStatementCollection statements;
+    private DbConnection connection;
+    private bool breakRequested;
 
-    /// <summary>The component name of the script: its site's name when sited.</summary>
-    [Browsable(false)]
-    public string Name
-    {
-      get { return Site != null ? Site.Name : name; }
-      set { name = value ?? string.Empty; }
-    }
+    internal event ExecuteErrorEventHandler Error;
+    internal event StatementEventHandler StatementExecuted;
 
-    /// <summary>Changes with each new ScriptText, so that statements of an older text are refused.</summary>
-    internal uint Version
+    [DefaultValue("")]
+    public string ScriptText
     {
-      get { return version; }
+      get { return GetText(); }
+      set { SetText(value); }
     }
 
     [DefaultValue(null)]
-    public DbConnection BaseConnection
+    public DbConnection Connection
     {
       get { return connection; }
       set { connection = value; }
     }
 
-    [DefaultValue("")]
-    public string ScriptText
+    /// <summary>Changes with each new text; statements parsed from an older text refuse to run.</summary>
+    internal uint Version
     {
-      get { return scriptText; }
-      set { scriptText = value ?? string.Empty; version++; }
+      get { return version; }
     }
 
-    public event ScriptErrorEventHandler Error
+    public string GetText()
     {
-      add { Events.AddHandler(ErrorEvent, value); }
-      remove { Events.RemoveHandler(ErrorEvent, value); }
+      return text;
     }
 
-    /// <summary>The statements of the script, each with the line it starts on.</summary>
-    public IList<KeyValuePair<int, string>> GetStatements()
+    public void SetText(string value)
     {
-      List<KeyValuePair<int, string>> result = new List<KeyValuePair<int, string>>();
-      string[] lines = scriptText.Replace("\r\n", "\n").Split('\n');
-      StringBuilder current = new StringBuilder();
-      int startLine = 0;
-      bool block = false;
-      bool inComment = false;
-      for (int n = 0; n < lines.Length; n++)
+      text = value ?? string.Empty;
+      version++;
+      statements = null;
+    }
+
+    public void SetConnection(DbConnection value)
+    {
+      connection = value;
+    }
+
+    public DbConnection GetDbConnection()
+    {
+      return connection;
+    }
+
+    /// <summary>The statements of the current text.</summary>
+    internal SqlStatementCollection Statements
+    {
+      get
       {
-        string line = lines[n];
-        if (!inComment && line.Trim() == "/")
-        {
-          Flush(result, current, startLine);
-          block = false;
-          continue;
-        }
-        if (current.Length == 0 && !inComment)
-        {
-          string trimmed = line.Trim();
-          if (trimmed.Length == 0 || trimmed.StartsWith("--"))
-            continue;
-          startLine = n + 1;
-          block = IsBlockStart(trimmed);
-        }
-        char quote = '\0';
-        for (int i = 0; i < line.Length; i++)
-        {
-          char c = line[i];
-          if (inComment)
-          {
-            current.Append(c);
-            if (c == '*' && i + 1 < line.Length && line[i + 1] == '/')
-            {
-              current.Append('/');
-              i++;
-              inComment = false;
-            }
-          }
-          else if (quote != '\0')
-          {
-            current.Append(c);
-            if (c == quote)
-              quote = '\0';
-          }
-          else if (c == '\'' || c == '"')
-          {
-            quote = c;
-            current.Append(c);
-          }
-          else if (c == '-' && i + 1 < line.Length && line[i + 1] == '-')
-            break;
-          else if (c == '/' && i + 1 < line.Length && line[i + 1] == '*')
-          {
-            inComment = true;
-            current.Append("/*");
-            i++;
-          }
-          else if (c == ';' && !block)
-          {
-            Flush(result, current, startLine);
-            startLine = n + 1;
-          }
-          else
-            current.Append(c);
-        }
-        if (current.Length > 0)
-          current.Append('\n');
+        if (statements == null)
+          statements = Parse();
+        return statements;
       }
-      Flush(result, current, startLine);
-      return result;
-    }
-
-    private static bool IsBlockStart(string text)
-    {
-      string upper = " " + System.Text.RegularExpressions.Regex.Replace(text.ToUpperInvariant(), @"\s+", " ") + " ";
-      if (upper.StartsWith(" DECLARE ") || upper.StartsWith(" BEGIN "))
-        return true;
-      if (!upper.StartsWith(" CREATE "))
-        return false;
-      foreach (string kind in new string[] { " PROCEDURE ", " FUNCTION ", " PACKAGE ", " TRIGGER ", " TYPE " })
-        if (upper.Contains(kind))
-          return true;
-      return false;
-    }
-
-    private static void Flush(List<KeyValuePair<int, string>> result, StringBuilder current, int line)
-    {
-      string text = current.ToString().Trim();
-      current.Length = 0;
-      if (text.Length > 0)
-        result.Add(new KeyValuePair<int, string>(line, text));
     }
 
     internal string GetStmtText(SqlStatement statement)
     {
-      return scriptText.Substring(statement.GetStartPosition(), statement.GetEndPosition() - statement.GetStartPosition());
+      return text.Substring(statement.GetStartPosition(), statement.GetEndPosition() - statement.GetStartPosition());
     }
 
-    /// <summary>Runs one statement; a reader of its rows unless nonQuery.</summary>
-    internal IDataReader Execute(SqlStatement statement, bool nonQuery)
+    /// <summary>Stops Execute after the statement now running.</summary>
+    public void Break()
     {
-      DbCommand command = connection.CreateCommand();
-      command.CommandText = statement.GetText();
-      if (!nonQuery)
-        return command.ExecuteReader();
-      using (command)
-        command.ExecuteNonQuery();
-      return null;
+      breakRequested = true;
     }
 
-    /// <summary>
-    /// Runs the statements in order. A failing statement raises Error; unless a handler sets
-    /// Ignore, the exception ends the script.
-    /// </summary>
+    /// <summary>Runs every statement; an error a handler of Error does not mark handled stops the script.</summary>
     public void Execute()
+    {
+      breakRequested = false;
+      foreach (SqlStatement statement in Statements)
+      {
+        if (breakRequested)
+          break;
+        long start = Stopwatch.GetTimestamp();
+        try
+        {
+          Execute(statement, true);
+        }
+        catch (Exception ex)
+        {
+          ExecuteErrorEventArgs args = new ExecuteErrorEventArgs(ex, statement.GetText(), start, Stopwatch.GetTimestamp(), statement.GetLine(), statement.GetLine(), statement.GetKind());
+          ExecuteErrorEventHandler handler = Error;
+          if (handler != null)
+            handler(this, args);
+          if (!args.IsHandled())
+            throw;
+          continue;
+        }
+        StatementEventHandler executed = StatementExecuted;
+        if (executed != null)
+          executed(this, new StatementEventArgs(statement.GetText(), start, Stopwatch.GetTimestamp(), statement.GetLine(), statement.GetLine(), statement.GetKind()));
+      }
+    }
+
+    /// <summary>Runs one statement; with nonQuery it returns null, otherwise the statement's reader.</summary>
+    internal IDataReader Execute(SqlStatement statement, bool nonQuery)
     {
       if (connection == null)
         throw new InvalidOperationException("The Connection property has not been set.");
@@ -213,34 +129,142 @@ namespace Devart.Common
         connection.Open();
         opened = true;
       }
+      DbCommand command = connection.CreateCommand();
+      command.CommandText = statement.GetText();
       try
       {
-        foreach (KeyValuePair<int, string> statement in GetStatements())
+        if (nonQuery)
         {
-          try
-          {
-            using (DbCommand command = connection.CreateCommand())
-            {
-              command.CommandText = statement.Value;
-              command.ExecuteNonQuery();
-            }
-          }
-          catch (Exception ex)
-          {
-            ScriptErrorEventArgs args = new ScriptErrorEventArgs(ex, statement.Value, statement.Key);
-            ScriptErrorEventHandler handler = (ScriptErrorEventHandler)Events[ErrorEvent];
-            if (handler != null)
-              handler(this, args);
-            if (!args.Ignore)
-              throw;
-          }
+          command.ExecuteNonQuery();
+          return null;
         }
+        return command.ExecuteReader(opened ? CommandBehavior.CloseConnection : CommandBehavior.Default);
       }
       finally
       {
-        if (opened)
+        if (nonQuery && opened)
           connection.Close();
       }
+    }
+
+    private static readonly string[] blockStarts = { "BEGIN", "DECLARE", "CREATE PROCEDURE", "CREATE FUNCTION", "CREATE PACKAGE", "CREATE TRIGGER", "CREATE TYPE",
+      "CREATE OR REPLACE PROCEDURE", "CREATE OR REPLACE FUNCTION", "CREATE OR REPLACE PACKAGE", "CREATE OR REPLACE TRIGGER", "CREATE OR REPLACE TYPE" };
+
+    private static bool IsBlock(string statementStart)
+    {
+      string head = System.Text.RegularExpressions.Regex.Replace(statementStart, @"\s+", " ").ToUpperInvariant();
+      foreach (string start in blockStarts)
+        if (head.StartsWith(start + " ") || head == start || head.StartsWith(start + "\n"))
+          return true;
+      return false;
+    }
+
+    private SqlStatementCollection Parse()
+    {
+      SqlStatementCollection result = new SqlStatementCollection();
+      int position = 0, line = 1, start = -1, startLine = 1;
+      bool block = false;
+      while (position < text.Length)
+      {
+        char c = text[position];
+        // A '/' alone on its line ends the current statement or block.
+        if (c == '/' && AtLineStart(position) && RestOfLineBlank(position + 1))
+        {
+          if (start >= 0)
+            Add(result, start, position, startLine, block);
+          start = -1;
+          block = false;
+          position = SkipLine(position);
+          line++;
+          continue;
+        }
+        if (c == '\n')
+          line++;
+        if (char.IsWhiteSpace(c))
+        {
+          position++;
+          continue;
+        }
+        if (c == '-' && position + 1 < text.Length && text[position + 1] == '-')
+        {
+          position = SkipLine(position);
+          line++;
+          continue;
+        }
+        if (c == '/' && position + 1 < text.Length && text[position + 1] == '*')
+        {
+          int end = text.IndexOf("*/", position + 2, StringComparison.Ordinal);
+          end = end < 0 ? text.Length : end + 2;
+          line += CountLines(position, end);
+          position = end;
+          continue;
+        }
+        if (start < 0)
+        {
+          start = position;
+          startLine = line;
+          int lineEnd = text.IndexOf('\n', position);
+          block = IsBlock(text.Substring(position, Math.Min(60, (lineEnd < 0 ? text.Length : lineEnd) - position)));
+        }
+        if (c == '\'' || c == '"')
+        {
+          int end = text.IndexOf(c, position + 1);
+          while (end >= 0 && end + 1 < text.Length && text[end + 1] == c)
+            end = text.IndexOf(c, end + 2);
+          end = end < 0 ? text.Length : end + 1;
+          line += CountLines(position, end);
+          position = end;
+          continue;
+        }
+        if (c == ';' && !block)
+        {
+          Add(result, start, position, startLine, false);
+          start = -1;
+        }
+        position++;
+      }
+      if (start >= 0)
+        Add(result, start, text.Length, startLine, block);
+      return result;
+    }
+
+    private void Add(SqlStatementCollection result, int start, int end, int line, bool block)
+    {
+      string statement = text.Substring(start, end - start).TrimEnd();
+      if (statement.Length == 0)
+        return;
+      result.Add(new SqlStatement(this, result.Count, start, start + statement.Length, line, statement, block ? StatementKind.Kind1 : StatementKind.Kind0));
+    }
+
+    private bool AtLineStart(int position)
+    {
+      for (int i = position - 1; i >= 0 && text[i] != '\n'; i--)
+        if (!char.IsWhiteSpace(text[i]))
+          return false;
+      return true;
+    }
+
+    private bool RestOfLineBlank(int position)
+    {
+      for (int i = position; i < text.Length && text[i] != '\n'; i++)
+        if (!char.IsWhiteSpace(text[i]))
+          return false;
+      return true;
+    }
+
+    private int SkipLine(int position)
+    {
+      int end = text.IndexOf('\n', position);
+      return end < 0 ? text.Length : end + 1;
+    }
+
+    private int CountLines(int from, int to)
+    {
+      int count = 0;
+      for (int i = from; i < to; i++)
+        if (text[i] == '\n')
+          count++;
+      return count;
     }
   }
 }
