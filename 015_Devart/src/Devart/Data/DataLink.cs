@@ -138,6 +138,19 @@ namespace Devart.Data
       Join();
     }
 
+    /// <summary>A reset list (bound late, refilled) takes the shared current row again.</summary>
+    protected override void OnListChanged(ListChangedEventArgs e)
+    {
+      base.OnListChanged(e);
+      if (e.ListChangedType != ListChangedType.Reset || moving || !synchronized || !string.IsNullOrEmpty(DataMember))
+        return;
+      DataLink master;
+      lock (links)
+        master = FindMaster();
+      if (master != null && master.Position >= 0 && master.Position < Count && master.Position != Position)
+        Move(master.Position);
+    }
+
     protected override void OnPositionChanged(EventArgs e)
     {
       base.OnPositionChanged(e);

@@ -1,0 +1,142 @@
+using System;
+using System.Data;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using CrmDemo;
+using Devart.Common;
+using Devart.Data.Oracle;
+using Xunit;
+
+namespace Security.Tests.P026
+{
+  // The CRM demo's forms under xvfb-run. The stand-in server's wire path does not run yet, so these
+  // drive what runs without one: the start, the connect error, the typed data set and the pages
+  // over it.
+  public class CrmDemoTests
+  {
+    private static void Pump()
+    {
+      for (int i = 0; i < 20; i++)
+        Application.DoEvents();
+    }
+
+    /// <summary>
+    /// The data set registers under its owner MainForm, which does not dispose it; the next test's
+    /// MainForm must find its own set by the same name, so the old one leaves the registry.
+    /// </summary>
+    private static void Unregister()
+    {
+      DbDataSet data = (DbDataSet)GlobalComponentsCache.GetObjectByName("MainForm.crmDemoDataSet");
+      if (data != null)
+        data.Owner = null;
+    }
+
+    private static int FreePort()
+    {
+      TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+      listener.Stop();
+      return port;
+    }
+
+    [Fact]
+    public void StartsOnTheOrderListAndConnectFormShowsTheConnectError()
+    {
+      using (MainForm main = new MainForm())
+      {
+        main.Show();
+        Pump();
+        Unregister();
+        Control page = main.Controls.Find("pnPage", true)[0];
+        Assert.IsType<OrderListControl>(page.Controls[0]);
+        Assert.Equal(MainForm.SampleName + " - Order", main.Text);
+
+        OracleConnection connection = new OracleConnection("User Id=crm_demo;Password=wrong;Server=127.0.0.1;Port=" + FreePort() + ";SID=orcl");
+        using (ConnectForm dialog = new ConnectForm(connection))
+        {
+          string raised = null;
+          dialog.ConnectionError += message => raised = message;
+          dialog.Show();
+          dialog.btConnect_Click(dialog, EventArgs.Empty);
+          Assert.False(string.IsNullOrEmpty(raised));
+          Assert.Equal(raised, dialog.lbError.Text);
+          Assert.NotEqual(DialogResult.OK, dialog.DialogResult);
+          Assert.Equal(ConnectionState.Closed, connection.State);
+          Assert.Contains("Direct=True", connection.ConnectionString, StringComparison.OrdinalIgnoreCase);
+        }
+      }
+    }
+
+    [Fact]
+    public void TypedRowsFollowTheDataSetRelations()
+    {
+      CrmDemoDataSet data = new CrmDemoDataSet();
+      CrmDemoDataSet.CompanyRow company = data.Company.NewCompanyRow();
+      company.CompanyID = 1;
+      company.CompanyName = "Acme";
+      data.Company.AddCompanyRow(company);
+      CrmDemoDataSet.Person_ContactRow contact = data.Person_Contact.AddPerson_ContactRow(5, "Mr", "Ann", null, "Lee", company,
+        null, null, null, null, null, null, null, null, null, null);
+      DataRowAction added = DataRowAction.Nothing;
+      data.Orders.OrdersRowChanged += (sender, e) => added = e.Action;
+      CrmDemoDataSet.OrdersRow order = data.Orders.AddOrdersRow(10, company, contact, new DateTime(2026, 1, 2), 5.5, DateTime.MinValue, company, 0);
+      Assert.Equal(DataRowAction.Add, added);
+      order.SetShipDateNull();
+
+      Assert.Same(order, data.Orders.FindByOrderID(10));
+      Assert.Same(company, order.CompanyRowByOrders_Company);
+      Assert.Same(contact, order.Person_ContactRow);
+      Assert.Equal(new[] { order }, company.GetOrdersRowsByOrders_Company());
+      Assert.Equal(new[] { contact }, company.GetPerson_ContactRows());
+      Assert.True(order.IsShipDateNull());
+      Assert.Throws<StrongTypingException>(() => order.ShipDate);
+      Assert.Equal(1, data.Orders.Count);
+      Assert.Equal("Person Contact", data.Person_Contact.TableName);
+    }
+
+    [Fact]
+    public void EditPanelShowsTheRowCurrentInTheList()
+    {
+      using (MainForm main = new MainForm())
+      {
+        main.Show();
+        Pump();
+        CrmDemoDataSet data = (CrmDemoDataSet)GlobalComponentsCache.GetObjectByName("MainForm.crmDemoDataSet");
+        Assert.NotNull(data);
+        CrmDemoDataSet.CompanyRow company = data.Company.NewCompanyRow();
+        company.CompanyID = 1;
+        company.CompanyName = "Acme";
+        data.Company.AddCompanyRow(company);
+        for (int id = 10; id < 13; id++)
+        {
+          CrmDemoDataSet.OrdersRow order = data.Orders.NewOrdersRow();
+          order.OrderID = id;
+          order.CompanyID = 1;
+          order.OrderDate = new DateTime(2026, 1, id);
+          order.ShipDate = new DateTime(2026, 2, id);
+          data.Orders.AddOrdersRow(order);
+        }
+        data.AcceptChanges();
+
+        OrderListControl list = (OrderListControl)main.Controls.Find("pnPage", true)[0].Controls[0];
+        list.dataLink.Position = 2;
+        using (EditForm edit = new EditForm())
+        {
+          OrderFormControl panel = new OrderFormControl();
+          edit.SetEditControl(panel);
+          edit.Show();
+          Pump();
+          Assert.Equal(2, panel.dataLink.Position);
+          Assert.Equal("12", panel.Controls.Find("orderIDTextBox", true)[0].Text);
+
+          // Moving in the panel moves the list: they show one current row.
+          panel.dataLink.Position = 0;
+          Assert.Equal(0, list.dataLink.Position);
+        }
+        Unregister();
+      }
+    }
+  }
+}
