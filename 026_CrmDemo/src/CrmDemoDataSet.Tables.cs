@@ -1212,7 +1212,7 @@ namespace CrmDemo {
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public Person_ContactDataTable(global::Devart.Data.Oracle.OracleConnection connection) {
                 this.TableName = "Person Contact";
-                this.Name = "PersonContact";
+                this.Name = "Person_Contact";
                 this.Connection = connection;
                 BeginInit();
                 this.InitClass();
@@ -2161,7 +2161,7 @@ namespace CrmDemo {
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public Order_DetailsDataTable(global::Devart.Data.Oracle.OracleConnection connection) {
                 this.TableName = "Order Details";
-                this.Name = "OrderDetails";
+                this.Name = "Order_Details";
                 this.Connection = connection;
                 BeginInit();
                 this.InitClass();
@@ -2317,7 +2317,7 @@ namespace CrmDemo {
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public Product_CategoriesDataTable(global::Devart.Data.Oracle.OracleConnection connection) {
                 this.TableName = "Product Categories";
-                this.Name = "ProductCategories";
+                this.Name = "Product_Categories";
                 this.Connection = connection;
                 BeginInit();
                 this.InitClass();

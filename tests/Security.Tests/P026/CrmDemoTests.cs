@@ -48,10 +48,18 @@ namespace Security.Tests.P026
       {
         main.Show();
         Pump();
-        Unregister();
         Control page = main.Controls.Find("pnPage", true)[0];
         Assert.IsType<OrderListControl>(page.Controls[0]);
         Assert.Equal(MainForm.SampleName + " - Order", main.Text);
+        // Each page of the entity list binds its table of MainForm's set, found by name.
+        ListView entities = (ListView)main.Controls.Find("lvEntityList", true)[0];
+        string[] tables = { "Person Contact", "Company", "Orders", "Products" };
+        for (int i = 0; i < tables.Length; i++)
+        {
+          entities.Items[i].Selected = true;
+          Pump();
+          Assert.Equal(tables[i], ((DataTable)((BaseControl)page.Controls[0]).dataLink.DataSource).TableName);
+        }
 
         OracleConnection connection = new OracleConnection("User Id=crm_demo;Password=wrong;Server=127.0.0.1;Port=" + FreePort() + ";SID=orcl");
         using (ConnectForm dialog = new ConnectForm(connection))
@@ -66,6 +74,7 @@ namespace Security.Tests.P026
           Assert.Equal(ConnectionState.Closed, connection.State);
           Assert.Contains("Direct=True", connection.ConnectionString, StringComparison.OrdinalIgnoreCase);
         }
+        Unregister();
       }
     }
 

@@ -83,7 +83,7 @@ namespace Devart.Common
       return owner != null ? NameOf(owner) + "." + name : name;
     }
 
-    /// <summary>The registered component, or the table of a registered DataSet, with this key; null if none.</summary>
+    /// <summary>The registered component, or the table (by table or component name) of a registered DataSet, with this key; null if none.</summary>
     public static object GetObjectByName(string key)
     {
       lock (components)
@@ -99,6 +99,14 @@ namespace Devart.Common
             string tableName = key.Substring(componentKey.Length + 1);
             if (dataSet.Tables.Contains(tableName))
               return dataSet.Tables[tableName];
+            // A typed set's table is also known by its component name ("Person_Contact" for
+            // the table "Person Contact").
+            foreach (DataTable table in dataSet.Tables)
+            {
+              DbDataTable named = table as DbDataTable;
+              if (named != null && string.Equals(named.Name, tableName, StringComparison.OrdinalIgnoreCase))
+                return table;
+            }
           }
         }
       }
