@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using CrmDemo;
 using Devart.Common;
@@ -144,6 +145,25 @@ namespace Security.Tests.P026
           panel.dataLink.Position = 0;
           Assert.Equal(0, list.dataLink.Position);
         }
+        Unregister();
+      }
+    }
+  
+    [Fact]
+    public void DropScriptGoesOnPastErrorsAndTableScriptStopsAtTheFirst()
+    {
+      using (MainForm main = new MainForm())
+      {
+        // MainForm's scripts, with their resource texts and its Ignore handler on the drop script;
+        // the connection has no server, so every statement fails.
+        OracleScript drop = (OracleScript)typeof(MainForm).GetField("scriptDrop", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+        OracleScript tables = (OracleScript)typeof(MainForm).GetField("scriptTables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+        int failed = 0;
+        drop.Error += (sender, e) => { failed++; Assert.StartsWith("DROP TABLE \"CRM_DEMO\".", e.Text); };
+        drop.Execute();
+        Assert.Equal(6, failed);
+        Assert.Contains("CREATE TABLE \"CRM_DEMO\".\"Order Details\"", tables.ScriptText);
+        Assert.ThrowsAny<Exception>(() => tables.Execute());
         Unregister();
       }
     }
