@@ -192,8 +192,10 @@ namespace CrmDemo
 
     private void ResetFilterCombo(ComboBox combo)
     {
-      // Setting DBNull clears the selection, and the filter is rebuilt right away.
+      // Setting DBNull clears the selection (under Mono a bound combo keeps its item for a value it
+      // does not list, so the index is cleared too), and the filter is rebuilt right away.
       combo.SelectedValue = System.DBNull.Value;
+      combo.SelectedIndex = -1;
       UpdateFilter();
     }
 

@@ -34,6 +34,7 @@ namespace CrmDemo {
     /// <summary>Clears the category filter.</summary>
     public void FilterClear() {
       categoryComboBox.SelectedValue = DBNull.Value;
+      categoryComboBox.SelectedIndex = -1;
       UpdateFilter();
     }
 

@@ -107,7 +107,7 @@ namespace Security.Tests.P026
     }
 
     [Fact]
-    public void EditPanelShowsTheRowCurrentInTheList()
+    public void EditPanelShowsTheListsCurrentRowAndTheListFiltersByCompany()
     {
       using (MainForm main = new MainForm())
       {
@@ -145,6 +145,24 @@ namespace Security.Tests.P026
           panel.dataLink.Position = 0;
           Assert.Equal(0, list.dataLink.Position);
         }
+
+        // The company filter of the list (job 3): another company's order drops out until cleared.
+        CrmDemoDataSet.CompanyRow other = data.Company.NewCompanyRow();
+        other.CompanyID = 2;
+        other.CompanyName = "Other";
+        data.Company.AddCompanyRow(other);
+        CrmDemoDataSet.OrdersRow otherOrder = data.Orders.NewOrdersRow();
+        otherOrder.OrderID = 20;
+        otherOrder.CompanyID = 2;
+        otherOrder.OrderDate = otherOrder.ShipDate = new DateTime(2026, 3, 1);
+        data.Orders.AddOrdersRow(otherOrder);
+        ComboBox companies = (ComboBox)list.Controls.Find("companyComboBox", true)[0];
+        companies.SelectedValue = 2;
+        Pump();
+        Assert.Equal(1, list.dataLink.Count);
+        Assert.Equal(20, ((DataRowView)list.dataLink.Current)["OrderID"]);
+        list.FilterClear("Company");
+        Assert.Equal(4, list.dataLink.Count);
         Unregister();
       }
     }
