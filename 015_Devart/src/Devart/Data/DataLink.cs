@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace Devart.Data
+{
+  /// <summary>
+  /// Binds controls to a table or data set. Synchronized links over the same table share one
+  /// current row: moving one moves the others, and a link that joins takes the current row of
+  /// those already there (so an edit panel opened from a list edits the list's current row). A
+  /// synchronized link with a DataMember (a relation) lists the child rows of that shared current
+  /// row.
+  /// </summary>
+  [ToolboxItem(true)]
+  [DesignTimeVisible(true)]
+  public class DataLink : BindingSource
+  {
+    private static readonly List<DataLink> links = new List<DataLink>();
+    private bool synchronized;
+    private bool moving;
+    private bool rerouting;
+    private object source;
+    private object owner;
+    private string name = string.Empty;
+
+    public DataLink()
+    {
+      ((ISupportInitializeNotification)this).Initialized += delegate { Join(); };
+    }
+
+    public DataLink(IContainer container) : base(container)
+    {
+      ((ISupportInitializeNotification)this).Initialized += delegate { Join(); };
+    }
+
+    /// <summary>The component name of the link: its site's name when sited.</summary>
+    [Browsable(false)]
+    public string Name
+    {
+      get { return Site != null ? Site.Name : name; }
+      set { name = value ?? string.Empty; }
+    }
+
+    /// <summary>The form or control the link belongs to.</summary>
+    [Browsable(false)]
+    [DefaultValue(null)]
+    public object Owner
+    {
+      get { return owner; }
+      set { owner = value; Join(); }
+    }
+
+    /// <summary>Whether the link shares its current row with the other synchronized links over its table.</summary>
+    [DefaultValue(false)]
+    public bool Synchronized
+    {
+      get { return synchronized; }
+      set { synchronized = value; Join(); }
+    }
+
+    /// <summary>Whether the link keeps a current row of its own (not synchronized).</summary>
+    [Browsable(false)]
+    public bool SeparateEditing
+    {
+      get { return !synchronized; }
+      set { Synchronized = !value; }
+    }
+
+    private bool IsMaster(DataLink other)
+    {
+      return other != this && other.synchronized && other.source != null && other.source == source && string.IsNullOrEmpty(other.DataMember);
+    }
+
+    /// <summary>The master link over the same table, one of the same owner first.</summary>
+    private DataLink FindMaster()
+    {
+      DataLink found = null;
+      foreach (DataLink other in links)
+        if (IsMaster(other) && (found == null || (other.owner == owner && found.owner != owner)))
+          found = other;
+      return found;
+    }
+
+    private void Join()
+    {
+      lock (links)
+      {
+        links.Remove(this);
+        if (!synchronized || source == null)
+          return;
+        links.Add(this);
+        DataLink master = FindMaster();
+        if (master == null)
+          return;
+        if (!string.IsNullOrEmpty(DataMember))
+        {
+          // Chained to the master, the relation lists the children of the master's current row.
+          if (DataSource != master)
+          {
+            rerouting = true;
+            try
+            {
+              string member = DataMember;
+              DataSource = master;
+              DataMember = member;
+            }
+            finally
+            {
+              rerouting = false;
+            }
+          }
+        }
+        else if (master.Position >= 0 && master.Position < Count)
+          Move(master.Position);
+      }
+    }
+
+    private void Move(int position)
+    {
+      moving = true;
+      try
+      {
+        Position = position;
+      }
+      finally
+      {
+        moving = false;
+      }
+    }
+
+    protected override void OnDataSourceChanged(EventArgs e)
+    {
+      base.OnDataSourceChanged(e);
+      if (rerouting)
+        return;
+      source = DataSource;
+      Join();
+    }
+
+    /// <summary>A reset list (bound late, refilled) takes the shared current row again.</summary>
+    protected override void OnListChanged(ListChangedEventArgs e)
+    {
+      base.OnListChanged(e);
+      if (e.ListChangedType != ListChangedType.Reset || moving || !synchronized || !string.IsNullOrEmpty(DataMember))
+        return;
+      DataLink master;
+      lock (links)
+        master = FindMaster();
+      if (master != null && master.Position >= 0 && master.Position < Count && master.Position != Position)
+        Move(master.Position);
+    }
+
+    protected override void OnPositionChanged(EventArgs e)
+    {
+      base.OnPositionChanged(e);
+      if (moving || !synchronized || !string.IsNullOrEmpty(DataMember))
+        return;
+      DataLink[] others;
+      lock (links)
+        others = links.ToArray();
+      foreach (DataLink other in others)
+        if (other.IsMaster(this) && string.IsNullOrEmpty(other.DataMember) && other.Count > Position && other.Position != Position)
+          other.Move(Position);
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing)
+        lock (links)
+          links.Remove(this);
+      base.Dispose(disposing);
+    }
+  }
+}
