@@ -194,8 +194,8 @@ namespace Samples
 			this.oraCommandIns.CommandText = @"INSERT INTO EMP(EMPNO, ENAME, JOB, MGR, HIREDATE, SAL, COMM, DEPTNO) VALUES (:p1, :p2, :p3, :p4, :p5, :p6, :p7, :p8)";
 			this.oraCommandIns.Name = "oraCommandIns";
 			this.oraCommandIns.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p1", Devart.Data.Oracle.OracleDbType.Number, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "EMPNO", DataRowVersion.Current, null));
-			this.oraCommandIns.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p2", Devart.Data.Oracle.OracleDbType.VarChar2, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "ENAME", DataRowVersion.Current, null));
-			this.oraCommandIns.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p3", Devart.Data.Oracle.OracleDbType.VarChar2, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "JOB", DataRowVersion.Current, null));
+			this.oraCommandIns.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p2", Devart.Data.Oracle.OracleDbType.VarChar, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "ENAME", DataRowVersion.Current, null));
+			this.oraCommandIns.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p3", Devart.Data.Oracle.OracleDbType.VarChar, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "JOB", DataRowVersion.Current, null));
 			this.oraCommandIns.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p4", Devart.Data.Oracle.OracleDbType.Number, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "MGR", DataRowVersion.Current, null));
 			this.oraCommandIns.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p5", Devart.Data.Oracle.OracleDbType.Date, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "HIREDATE", DataRowVersion.Current, null));
 			this.oraCommandIns.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p6", Devart.Data.Oracle.OracleDbType.Float, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "SAL", DataRowVersion.Current, null));
@@ -209,8 +209,8 @@ namespace Samples
 			this.oraCommandUpd.CommandText = @"UPDATE EMP SET EMPNO = :p1, ENAME = :p2, JOB = :p3, MGR = :p4, HIREDATE = :p5, SAL = :p6, COMM = :p7, DEPTNO = :p8 WHERE EMPNO = :p9";
 			this.oraCommandUpd.Name = "oraCommandUpd";
 			this.oraCommandUpd.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p1", Devart.Data.Oracle.OracleDbType.Number, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "EMPNO", DataRowVersion.Current, null));
-			this.oraCommandUpd.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p2", Devart.Data.Oracle.OracleDbType.VarChar2, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "ENAME", DataRowVersion.Current, null));
-			this.oraCommandUpd.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p3", Devart.Data.Oracle.OracleDbType.VarChar2, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "JOB", DataRowVersion.Current, null));
+			this.oraCommandUpd.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p2", Devart.Data.Oracle.OracleDbType.VarChar, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "ENAME", DataRowVersion.Current, null));
+			this.oraCommandUpd.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p3", Devart.Data.Oracle.OracleDbType.VarChar, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "JOB", DataRowVersion.Current, null));
 			this.oraCommandUpd.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p4", Devart.Data.Oracle.OracleDbType.Number, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "MGR", DataRowVersion.Current, null));
 			this.oraCommandUpd.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p5", Devart.Data.Oracle.OracleDbType.Date, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "HIREDATE", DataRowVersion.Current, null));
 			this.oraCommandUpd.Parameters.Add(new Devart.Data.Oracle.OracleParameter("p6", Devart.Data.Oracle.OracleDbType.Float, 0, ParameterDirection.Input, false, ((System.Byte)(0)), ((System.Byte)(0)), "SAL", DataRowVersion.Current, null));
