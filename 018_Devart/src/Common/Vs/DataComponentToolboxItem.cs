@@ -9,6 +9,8 @@ using Devart.Data;
 using Devart.Data.Design;
 
 namespace Devart.Common.Vs {
+  // 015 holds a namespace Devart.Common.Devart, which would hide the root Devart here.
+  using Devart = global::Devart;
 
   /// <summary>
   /// Toolbox item built from dragged dataset nodes. The four arrays are parallel, one slot per
@@ -231,7 +233,7 @@ namespace Devart.Common.Vs {
                   string relationName;
                   // The expression is parsed into a column and an optional relation name. A null
                   // column means the expression cannot be parsed, and the node is skipped.
-                  DesignHelpers.TryParseCallExpr(dc.Expression, out column, out relationName);
+                  DesignHelpers.ParseParentExpression(dc.Expression, out column, out relationName);
                   if (column == null) {
                     continue;
                   }

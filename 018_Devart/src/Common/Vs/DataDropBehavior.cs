@@ -12,6 +12,8 @@ using System.Windows.Forms.Design.Behavior;
 #nullable disable
 namespace Devart.Common.Vs
 {
+  // 015 holds a namespace Devart.Common.Devart, which would hide the root Devart here.
+  using Devart = global::Devart;
   /// <summary>
   /// This class represents ControlDesigner actions.
   /// Used for real-time data binding populated in DataSet Manager

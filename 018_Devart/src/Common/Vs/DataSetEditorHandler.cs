@@ -12,6 +12,8 @@ using Devart.Common.Design;
 
 namespace Devart.Common.Vs
 {
+  // 015 holds a namespace Devart.Common.Devart, which would hide the root Devart here.
+  using Devart = global::Devart;
   /// <summary>
   /// Hosts the shared dataset editor inside the tool window, adding the toolbar and table context
   /// menu and keeping their enabled state in step with the editor's callbacks.

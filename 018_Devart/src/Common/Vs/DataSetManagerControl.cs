@@ -16,6 +16,8 @@ using System.Reflection;
 
 namespace Devart.Common.Vs
 {
+  // 015 holds a namespace Devart.Common.Devart, which would hide the root Devart here.
+  using Devart = global::Devart;
   class DataSetManagerControl : UserControl
   {
     System.Windows.Forms.ContextMenuStrip contextMenu;
@@ -208,7 +210,7 @@ namespace Devart.Common.Vs
             Devart.Common.Vs.NameTypeMap _undataColumnEditor = this.GetColumnEditors("System.Collections.IList");
             if (_undataColumnEditor != null && _undataColumnEditor.Count > 0)
             {
-              _undataColumnEditorType = _undataColumnEditor.TypeAt(0);
+              _undataColumnEditorType = _undataColumnEditor[0];
               _undataColumnEditorName = (string)_undataColumnEditor.Names[0];
             }
             this.treeView.BeginUpdate();
@@ -251,7 +253,7 @@ namespace Devart.Common.Vs
             Devart.Common.Vs.NameTypeMap _undColumnEditor = this.GetColumnEditors("System.Collections.IList");
             if (_undColumnEditor != null && _undColumnEditor.Count > 0)
             {
-              _undColumnEditorType = _undColumnEditor.TypeAt(0);
+              _undColumnEditorType = _undColumnEditor[0];
               _undColumnEditorName = (string)_undColumnEditor.Names[0];
             }
             _undTable.Tag = new Devart.Common.Vs.DataSetNodeTag(e.Element, _undColumnEditorType, _undColumnEditorName);
@@ -340,7 +342,7 @@ namespace Devart.Common.Vs
                 Devart.Common.Vs.NameTypeMap _undColumnEditor = this.GetColumnEditors("System.Collections.IList");
                 if (_undColumnEditor != null && _undColumnEditor.Count > 0)
                 {
-                  _undColumnEditorType = _undColumnEditor.TypeAt(0);
+                  _undColumnEditorType = _undColumnEditor[0];
                   _undColumnEditorName = (string)_undColumnEditor.Names[0];
                 }
                 TreeNode tableNode = new TreeNode(ds.Tables[j].TableName);
@@ -397,7 +399,7 @@ namespace Devart.Common.Vs
                   }
                   if (_unaColumnEditor != null && _unaColumnEditor.Count > 0)
                   {
-                    _unaColumnEditorType = _unaColumnEditor.TypeAt(0);
+                    _unaColumnEditorType = _unaColumnEditor[0];
                     _unaColumnEditorName = (string)_unaColumnEditor.Names[0];
                   }
                 }
@@ -473,7 +475,7 @@ namespace Devart.Common.Vs
                 Devart.Common.Vs.NameTypeMap _undColumnEditor = this.GetColumnEditors("System.Collections.IList");
                 if (_undColumnEditor != null && _undColumnEditor.Count > 0)
                 {
-                  _undColumnEditorType = _undColumnEditor.TypeAt(0);
+                  _undColumnEditorType = _undColumnEditor[0];
                   _undColumnEditorName = (string)_undColumnEditor.Names[0];
                 }
                 TreeNode childNode = new TreeNode(childRelation.ChildTable.TableName);
@@ -540,7 +542,7 @@ namespace Devart.Common.Vs
               }
               if (_unaColumnEditor != null && _unaColumnEditor.Count > 0)
               {
-                _unaColumnEditorType = _unaColumnEditor.TypeAt(0);
+                _unaColumnEditorType = _unaColumnEditor[0];
                 _unaColumnEditorName = (string)_unaColumnEditor.Names[0];
               }
               if (_undataNode.Kind == "ExpressionColumn" || (_undataNode.Kind != "[None]" && _unaColumnEditor.TypeFor(_undataNode.Kind) == null))
@@ -610,7 +612,7 @@ namespace Devart.Common.Vs
         Devart.Common.Vs.NameTypeMap _undataColumnEditor = this.GetColumnEditors("System.Collections.IList");
         if (_undataColumnEditor != null && _undataColumnEditor.Count > 0)
         {
-          _undataColumnEditorType = _undataColumnEditor.TypeAt(0);
+          _undataColumnEditorType = _undataColumnEditor[0];
           _undataColumnEditorName = (string)_undataColumnEditor.Names[0];
         }
         foreach (DataTable _undataTable in _undataTableList)
@@ -987,7 +989,7 @@ namespace Devart.Common.Vs
           Devart.Common.Vs.NameTypeMap _columnEditor = this.GetColumnEditors("System.Collections.IList");
           if (_columnEditor != null && _columnEditor.Count > 0)
           {
-            _dataColumnEditorType = _columnEditor.TypeAt(0);
+            _dataColumnEditorType = _columnEditor[0];
             _dataColumnEditorName = (string)_columnEditor.Names[0];
           }
           bool _dsExist = false;
@@ -1313,7 +1315,7 @@ namespace Devart.Common.Vs
             {
               if (_undColumnEditor != null && _undColumnEditor.Count > 0)
               {
-                _undColumnEditorType = _undColumnEditor.TypeAt(0);
+                _undColumnEditorType = _undColumnEditor[0];
                 _undColumnEditorName = (string)_undColumnEditor.Names[0];
               }
             }
@@ -1853,7 +1855,7 @@ namespace Devart.Common.Vs
                 for (; i < _unColumnEditor.Count; i++)
                 {
                   System.Windows.Forms.ToolStripMenuItem menuItem = new
-                    System.Windows.Forms.ToolStripMenuItem((string)_unColumnEditor.Names[i], MsUtils.GetControlImage(_unColumnEditor.TypeAt(i)));
+                    System.Windows.Forms.ToolStripMenuItem((string)_unColumnEditor.Names[i], MsUtils.GetControlImage(_unColumnEditor[i]));
                   menuItem.ImageTransparentColor = System.Drawing.Color.Transparent;
                   if ((string)_unColumnEditor.Names[i] == currentKind && currentKind != "Details")
                   {
@@ -2048,7 +2050,7 @@ namespace Devart.Common.Vs
         if (e.ClickedItem.Text == (string)_undColumnEditor.Names[i])
         {
           _unnodeTag.Kind = (string)_undColumnEditor.Names[i];
-          _unnodeTag.ColumnType = _undColumnEditor.TypeAt(i);
+          _unnodeTag.ColumnType = _undColumnEditor[i];
           var clickedItem = e.ClickedItem as ToolStripMenuItem;
           if (clickedItem != null)
           {
@@ -2065,7 +2067,7 @@ namespace Devart.Common.Vs
               {
                 this.SaveColumnUISetting(this.GetDataSetFilePath(dataSet, currentProject), ((DataColumn)_unnodeTag.Source).Table.TableName,
                     ((DataColumn)_unnodeTag.Source).ColumnName, (string)_undColumnEditor.Names[i],
-                     _undColumnEditor.TypeAt(i), (string)_undColumnEditor.Names[0], _undColumnEditor.TypeAt(0));
+                     _undColumnEditor[i], (string)_undColumnEditor.Names[0], _undColumnEditor[0]);
               }
             }
             catch
@@ -2113,7 +2115,7 @@ namespace Devart.Common.Vs
             Devart.Common.Vs.NameTypeMap _undColumnEditor = this.GetColumnEditors("System.Collections.IList");
             if (_undColumnEditor != null && _undColumnEditor.Count > 0)
             {
-              _undColumnEditorType = _undColumnEditor.TypeAt(0);
+              _undColumnEditorType = _undColumnEditor[0];
               _undColumnEditorName = (string)_undColumnEditor.Names[0];
             }
             e.Node.Nodes.Clear();

@@ -30,7 +30,7 @@ namespace Devart.Common.Vs {
       // The control is created inside a system-aware DPI scope when a provider exists, so it
       // scales correctly. The scope is always disposed, even if creation throws.
       IDisposable dpiScope = null;
-      IDpiScopeProvider dpiAware = DesignHelpers.Dpi();
+      IDpiScopeProvider dpiAware = DesignHelpers.GetUpdateScope();
       if (dpiAware != null) {
         dpiScope = dpiAware.EnterDpiScope();
       }

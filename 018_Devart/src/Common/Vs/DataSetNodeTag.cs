@@ -7,6 +7,8 @@ using System.Reflection;
 #nullable disable
 namespace Devart.Common.Vs
 {
+  // 015 holds a namespace Devart.Common.Devart, which would hide the root Devart here.
+  using Devart = global::Devart;
   /// <summary>
   /// Node that contains in TreeView corresponding with DataSet object.
   /// </summary>
@@ -41,7 +43,7 @@ namespace Devart.Common.Vs
       if (Type == "ParentRelation")
         this.m_Image = this.LoadRelationImage();
       else
-        this.m_Image = DesignHelpers.GetTypeImage(OriginalType);
+        this.m_Image = DesignHelpers.GetControlImage(OriginalType);
     }
 
     public DataSetNodeTag(object Data, Type OriginalType, string Type)
@@ -53,7 +55,7 @@ namespace Devart.Common.Vs
       if (Type == "ParentRelation")
         this.m_Image = this.LoadRelationImage();
       else
-        this.m_Image = DesignHelpers.GetTypeImage(OriginalType);
+        this.m_Image = DesignHelpers.GetControlImage(OriginalType);
     }
 
     /// <summary>
@@ -108,7 +110,7 @@ namespace Devart.Common.Vs
         if (!(this.m_OriginalType != value))
           return;
         this.m_OriginalType = value;
-        this.m_Image = DesignHelpers.GetTypeImage(this.m_OriginalType);
+        this.m_Image = DesignHelpers.GetControlImage(this.m_OriginalType);
       }
     }
 

@@ -12,6 +12,8 @@ using Devart.Common.Design;
 using Devart.Data.Vs;
 
 namespace Devart.Common.Vs {
+  // 015 holds a namespace Devart.Common.Devart, which would hide the root Devart here.
+  using Devart = global::Devart;
   internal class DesignHelpers {
     [DllImport("user32.DLL")] private static extern IntPtr SendMessage(IntPtr hWnd, int msg, uint wParam, uint lParam);
 
@@ -36,7 +38,7 @@ namespace Devart.Common.Vs {
     /// Returns an empty string for a null element. Falls back to FullName when there is no code
     /// model, when conversion throws, or when it yields an empty string.
     /// </summary>
-    internal static string GetDotNetName(CodeElement codeElement) {
+    internal static string FullName(CodeElement codeElement) {
       string str = string.Empty;
       if (codeElement != null) {
         if ((codeElement.ProjectItem != null) && (codeElement.ProjectItem.ContainingProject != null)) {
@@ -60,7 +62,7 @@ namespace Devart.Common.Vs {
     /// whose code model throws FileNotFoundException is skipped. Any other exception ends the walk,
     /// keeping what was collected so far.
     /// </summary>
-    internal static ArrayList CollectFromProjectItems(ProjectItems projectItems, ArrayList arrayList, ICodeElementFilter serachMethod) {
+    internal static ArrayList FindProjectItems(ProjectItems projectItems, ArrayList arrayList, ICodeElementFilter serachMethod) {
       try {
         // EnvDTE collections are indexed from 1.
         for (int i = 1; i <= projectItems.Count; i++) {
@@ -76,14 +78,14 @@ namespace Devart.Common.Vs {
             CodeElements codeElements = fileCodeModel.CodeElements;
             if (codeElements != null) {
               CollectFromCodeElements(codeElements, arrayList, serachMethod);
-              if (!serachMethod.IsPending())
+              if (!serachMethod.IsPending)
                 return arrayList;
             }
           }
           ProjectItems subProjectItems = projectItem.ProjectItems;
           if(subProjectItems != null) {
-            CollectFromProjectItems(subProjectItems, arrayList, serachMethod);
-            if(!serachMethod.IsPending())
+            FindProjectItems(subProjectItems, arrayList, serachMethod);
+            if(!serachMethod.IsPending)
               return arrayList;
           }
         }
@@ -101,7 +103,7 @@ namespace Devart.Common.Vs {
         CodeElement ce = codeElements.Item(i);
         if(ce != null && serachMethod.Matches(ce)) {
           arrayList.Add(serachMethod.GetProjectItem(ce));
-          if(!serachMethod.IsPending())
+          if(!serachMethod.IsPending)
             return;
         }
         CodeElements codeElementChildren = null;
@@ -112,7 +114,7 @@ namespace Devart.Common.Vs {
         catch {}
         if ((codeElementChildren != null)) {
           CollectFromCodeElements(codeElementChildren, arrayList, serachMethod);
-          if (!serachMethod.IsPending())
+          if (!serachMethod.IsPending)
             return;
         }
       }
@@ -144,7 +146,7 @@ namespace Devart.Common.Vs {
     /// C# and VB, "my-set" becomes "My_set", then "My_set1" if that is taken. Null or empty input
     /// returns "_" without the uniqueness check.
     /// </summary>
-    internal static string MakeUniqueComponentName(IDesignerHost changeService, string suggested) {
+    internal static string GetUniqueName(IDesignerHost changeService, string suggested) {
       int index = 0;
       object component;
 
@@ -205,7 +207,7 @@ namespace Devart.Common.Vs {
     /// brackets quoting identifiers and single quotes for strings. "Parent(Rel).Col" gives filter
     /// "Rel" and xyz "Col". Any other shape, or any token after the name, leaves both outputs null.
     /// </summary>
-    internal static void ParseParentReference(string kind, out string xyz, out string filter) {
+    internal static void ParseParentExpression(string kind, out string xyz, out string filter) {
       Lexer lexer = new Lexer(kind, LexerBehavior.FullTokenWithoutQuote);
       lexer.IdentQuoteBegin = "[";
       lexer.IdentQuoteEnd = "]";
@@ -240,7 +242,7 @@ namespace Devart.Common.Vs {
     /// Falls back to the embedded None.bmp with white made transparent. Returns null if that
     /// resource is missing too.
     /// </summary>
-    public static Bitmap GetToolboxBitmap(Type type) {
+    public static Bitmap GetControlImage(Type type) {
       System.Drawing.Design.ToolboxItem toolboxItem = null;
       if (type != null) {
         toolboxItem = System.Drawing.Design.ToolboxService.GetToolboxItem(type);
@@ -304,7 +306,7 @@ namespace Devart.Common.Vs {
       }
     }
 
-    public static void SetTreeNodeIntegralHeight(TreeNode node, bool enable) {
+    public static void SetExpandable(TreeNode node, bool enable) {
       // A node without a handle has no native item to update yet.
       if(node != null && node.Handle != IntPtr.Zero) {
         TreeViewItemEx updown;
