@@ -1374,16 +1374,16 @@ namespace Devart.Common.Vs
       {
         if ((string)lexer.GetNextToken().ToString() == ".")
         {
-          if (lexer.GetNextToken().Type == TokenType.ClientId &&
-            lexer.GetNextToken().Type == TokenType.Space)
+          if (lexer.GetNextToken().Type == TokenType.Name &&
+            lexer.GetNextToken().Type == TokenType.Invalid)
           {
             return true;
           }
         }
         else if (lexer.Current.ToString() == "(" &&
-          lexer.GetNextToken().Type == TokenType.ClientId && lexer.GetNextToken().ToString() == ")" &&
+          lexer.GetNextToken().Type == TokenType.Name && lexer.GetNextToken().ToString() == ")" &&
           lexer.GetNextToken().ToString() == "." &&
-          lexer.GetNextToken().Type == TokenType.ClientId && lexer.GetNextToken().Type == TokenType.Space)
+          lexer.GetNextToken().Type == TokenType.Name && lexer.GetNextToken().Type == TokenType.Invalid)
         {
           return true;
         }
