@@ -10,7 +10,7 @@ namespace Samples
 		private static void Main(string[] args)
 		{
 			Application.EnableVisualStyles();
-			Application.Run(new MainForm(args.Length > 0 ? args[0] : "User Id=scott;Password=tiger;Server=127.0.0.1"));
+			Application.Run(new MainForm(args.Length > 0 ? args[0] : "Direct=true;Server=127.0.0.1;Port=1521;SID=orcl;User Id=scott;Password=tiger"));
 		}
 	}
 }

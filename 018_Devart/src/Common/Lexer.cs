@@ -28,12 +28,12 @@ namespace Devart.Common
     Symbol,
   }
 
-  internal class Token
+  internal class LexerToken
   {
     private readonly TokenType type;
     private readonly string text;
 
-    public Token(TokenType type, string text)
+    public LexerToken(TokenType type, string text)
     {
       this.type = type;
       this.text = text;
@@ -59,7 +59,7 @@ namespace Devart.Common
     private readonly string text;
     private readonly LexerBehavior behavior;
     private int position;
-    private Token current = new Token(TokenType.Invalid, string.Empty);
+    private LexerToken current = new LexerToken(TokenType.Invalid, string.Empty);
 
     public Lexer(string text, LexerBehavior behavior)
     {
@@ -71,14 +71,14 @@ namespace Devart.Common
     public string IdentQuoteEnd = "\"";
     public string StringQuote = "'";
 
-    public Token Current { get { return current; } }
+    public LexerToken Current { get { return current; } }
 
-    public Token GetNextToken()
+    public LexerToken GetNextToken()
     {
       while (position < text.Length && char.IsWhiteSpace(text[position]))
         position++;
       if (position >= text.Length)
-        return current = new Token(TokenType.Invalid, string.Empty);
+        return current = new LexerToken(TokenType.Invalid, string.Empty);
       int start = position;
       char ch = text[position];
       if (IsAt(IdentQuoteBegin))
@@ -88,7 +88,7 @@ namespace Devart.Common
         string name = (behavior & LexerBehavior.FullTokenWithoutQuote) != 0
           ? text.Substring(start + IdentQuoteBegin.Length, (end < 0 ? text.Length : end) - start - IdentQuoteBegin.Length)
           : text.Substring(start, position - start);
-        return current = new Token(TokenType.Name, name);
+        return current = new LexerToken(TokenType.Name, name);
       }
       if (IsAt(StringQuote))
       {
@@ -104,22 +104,22 @@ namespace Devart.Common
           }
           value.Append(text[position++]);
         }
-        return current = new Token(TokenType.String, value.ToString());
+        return current = new LexerToken(TokenType.String, value.ToString());
       }
       if (char.IsLetter(ch) || ch == '_')
       {
         while (position < text.Length && (char.IsLetterOrDigit(text[position]) || text[position] == '_'))
           position++;
-        return current = new Token(TokenType.Name, text.Substring(start, position - start));
+        return current = new LexerToken(TokenType.Name, text.Substring(start, position - start));
       }
       if (char.IsDigit(ch))
       {
         while (position < text.Length && (char.IsDigit(text[position]) || text[position] == '.'))
           position++;
-        return current = new Token(TokenType.Number, text.Substring(start, position - start));
+        return current = new LexerToken(TokenType.Number, text.Substring(start, position - start));
       }
       position++;
-      return current = new Token(TokenType.Symbol, ch.ToString());
+      return current = new LexerToken(TokenType.Symbol, ch.ToString());
     }
 
     private bool IsAt(string mark)

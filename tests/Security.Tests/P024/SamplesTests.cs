@@ -36,7 +36,7 @@ namespace Security.Tests.P024
     [Fact]
     public void BrowserListsTheDemosAndShowsTheSelectedOnesControl()
     {
-      using (MainForm main = new MainForm("User Id=scott;Password=tiger;Server=127.0.0.1"))
+      using (MainForm main = new MainForm("Direct=true;Server=127.0.0.1;Port=1521;SID=orcl;User Id=scott;Password=tiger"))
       {
         main.Show();
         Pump();
