@@ -73,21 +73,21 @@ namespace Security.Tests.P015
     public void ComponentsWithAnOwnerAreFoundByOwnerAndName()
     {
       // Any object with a Name can own components; a form is the usual owner.
-      using (OracleConnection form = new OracleConnection { Name = "MainForm" })
+      using (OracleConnection form = new OracleConnection { Name = "OwnerForm" })
       {
         OracleConnection connection = new OracleConnection { Name = "connection" };
         connection.Owner = form;
         try
         {
-          Assert.Equal("MainForm.connection", Devart.Common.GlobalComponentsCache.GetKeyString(connection));
-          Assert.Same(connection, Devart.Common.GlobalComponentsCache.GetObjectByName("MainForm.connection"));
+          Assert.Equal("OwnerForm.connection", Devart.Common.GlobalComponentsCache.GetKeyString(connection));
+          Assert.Same(connection, Devart.Common.GlobalComponentsCache.GetObjectByName("OwnerForm.connection"));
           Assert.Contains(connection, Devart.Common.GlobalComponentsCache.GetObjects(typeof(OracleConnection)).Cast<object>());
         }
         finally
         {
           connection.Owner = null;
         }
-        Assert.Null(Devart.Common.GlobalComponentsCache.GetObjectByName("MainForm.connection"));
+        Assert.Null(Devart.Common.GlobalComponentsCache.GetObjectByName("OwnerForm.connection"));
       }
     }
 
