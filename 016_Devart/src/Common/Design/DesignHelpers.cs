@@ -24,7 +24,7 @@ using Microsoft.Win32;
 
 namespace Devart.Common.Design
 {
-	using UnsafeNativeMethods = Devart.Common.UnsafeNativeMethods;
+	using UnsafeNativeMethods = global::Devart.Common.UnsafeNativeMethods;
 
 	/// <summary>
 	/// Static design-time helpers. Several results are cached in static fields for the life of the
