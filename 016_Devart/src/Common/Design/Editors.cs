@@ -211,13 +211,9 @@ namespace Devart.Common.Design
 					container = host.Container;
 			}
 			treeView.Fill(container, parentComponentType, value);
+			TreeNode before = treeView.SelectedNode;
 			TreeViewEventHandler picked = delegate { edSvc.CloseDropDown(); };
 			treeView.AfterSelect += picked;
-			treeView.SelectedNode = null;
-			foreach (TreeNode node in treeView.Nodes)
-				if (node.Tag == value && value != null)
-					treeView.SelectedNode = node;
-			TreeNode before = treeView.SelectedNode;
 			edSvc.DropDownControl(treeView);
 			treeView.AfterSelect -= picked;
 			TreeNode selected = treeView.SelectedNode;

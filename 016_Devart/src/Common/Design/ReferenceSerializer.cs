@@ -120,12 +120,21 @@ namespace Devart.Common.Design
 
 		public override void Serialize(IDesignerSerializationManager manager, ReferenceSerializer owner, object value, CodeExpression target, CodeStatementCollection statements)
 		{
-			IComponent child = property.GetValue(value, null) as IComponent;
+			object reference = property.GetValue(value, null);
+			IComponent child = reference as IComponent;
+			if (reference == null)
+			{
+				// An unset reference writes no code.
+				int i = ReferenceSerializer.FindAssignment(statements, property.Name);
+				if (i >= 0)
+					statements.RemoveAt(i);
+				return;
+			}
 			if (child == null || child.Site == null || target == null)
 				return;
-			CodeExpression reference = owner.GetExpression(manager, child);
-			if (reference != null)
-				SetAssignment(statements, target, reference);
+			CodeExpression expression = owner.GetExpression(manager, child);
+			if (expression != null)
+				SetAssignment(statements, target, expression);
 		}
 	}
 
@@ -147,12 +156,13 @@ namespace Devart.Common.Design
 		}
 	}
 
-	/// <summary>A command: its connection and transaction are references to components of the design.</summary>
+	/// <summary>A command: its connection and transaction are references to objects of the design.</summary>
 	public abstract class DbCommandSerializer : ReferenceSerializer
 	{
 		protected override void Initialize()
 		{
 			serializers.Add(new ChildSerializer(GetSerializedType().GetProperty("Connection", DesignerUtils.FlagsProperties)));
+			serializers.Add(new ChildSerializer(GetSerializedType().GetProperty("Transaction", DesignerUtils.FlagsProperties)));
 		}
 	}
 
@@ -178,7 +188,7 @@ namespace Devart.Common.Design
 			if (i <= 0)
 				return;
 			int first = 0;
-			while (first < i && !(statements[first] is CodeAssignStatement))
+			while (first < i && !(statements[first] is CodeAssignStatement && ((CodeAssignStatement)statements[first]).Left is CodePropertyReferenceExpression))
 				first++;
 			CodeStatement assign = statements[i];
 			statements.RemoveAt(i);
