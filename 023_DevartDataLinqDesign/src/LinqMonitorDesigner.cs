@@ -62,6 +62,7 @@ namespace Devart.Data.Linq.Design
 			/// </summary>
 			public bool IsActive
 			{
+				get { return (bool)TypeDescriptor.GetProperties(this.Component)["IsActive"].GetValue(this.Component); }
 				set
 				{
 					try

@@ -1,6 +1,6 @@
-// Stand-in for the LINQ runtime's types that 023's DbLinqDataSourceDesigner names: the base of
-// generated data contexts, the table type their properties have, and the ASP.NET data source
-// control the designer is attached to.
+// Stand-in for the LINQ runtime's types that 023's designers name: the base of generated data
+// contexts, the table type their properties have, the ASP.NET data source control and the
+// monitor component the designers are attached to.
 using System.ComponentModel;
 using System.Web.UI.WebControls;
 
@@ -23,5 +23,25 @@ namespace Devart.Data.Linq.Web
 	[Designer("Devart.Data.Linq.Design.DbLinqDataSourceDesigner, Devart.Data.Linq.Design")]
 	public class DbLinqDataSource : LinqDataSource
 	{
+	}
+}
+
+namespace Devart.Data.Linq.Monitoring
+{
+	/// <summary>The component that sends the runtime's SQL to the dbMonitor tool while IsActive; designed by LinqMonitorDesigner.</summary>
+	[Designer("Devart.Data.Linq.Design.LinqMonitorDesigner, Devart.Data.Linq.Design")]
+	public class LinqMonitor : Component
+	{
+		private bool isActive;
+
+		[DefaultValue(false)]
+		public bool IsActive
+		{
+			get { return isActive; }
+			set { isActive = value; }
+		}
+
+		/// <summary>Whether this edition may start the dbMonitor application (read by the designer through reflection).</summary>
+		internal bool DbMonitorAppAvailable { get; set; } = true;
 	}
 }

@@ -17,6 +17,7 @@ namespace Security.Tests.P016
   /// 016's design-time classes on System.Design's DesignSurface, the host that stands for the
   /// IDE's form designer here.
   /// </summary>
+  [Collection("Windows")]
   public class DesignTimeTests
   {
     static DesignTimeTests()
