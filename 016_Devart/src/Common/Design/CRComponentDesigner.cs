@@ -131,8 +131,8 @@ namespace Devart.Common.Design
 
 	/// <summary>
 	/// Watches one component type on a design surface: when a component that instances of the
-	/// type hold in the given properties is removed, the property is cleared; when an instance
-	/// is removed and ownsChildren is set, the components it holds there are destroyed with it.
+	/// type hold in the given properties is removed, the property is cleared. With
+	/// includeDerived, instances of derived types (typed data sets and tables) are watched too.
 	/// One monitor serves each change service and type.
 	/// </summary>
 	public class ComponentEventMonitor
@@ -141,76 +141,58 @@ namespace Devart.Common.Design
 		private readonly IComponentChangeService ccs;
 		private readonly IDesignerHost host;
 		private readonly Type componentType;
-		private readonly bool ownsChildren;
+		private readonly bool includeDerived;
 		private readonly PropertyInfo[] properties;
 
-		private ComponentEventMonitor(IComponentChangeService ccs, IDesignerHost host, Type componentType, bool ownsChildren, PropertyInfo[] properties)
+		private ComponentEventMonitor(IComponentChangeService ccs, IDesignerHost host, Type componentType, bool includeDerived, PropertyInfo[] properties)
 		{
 			this.ccs = ccs;
 			this.host = host;
 			this.componentType = componentType;
-			this.ownsChildren = ownsChildren;
+			this.includeDerived = includeDerived;
 			this.properties = properties;
 			ccs.ComponentRemoving += new ComponentEventHandler(OnComponentRemoving);
 		}
 
-		public static ComponentEventMonitor RegisterEvent(IComponentChangeService ccs, Type componentType, bool ownsChildren, params PropertyInfo[] properties)
+		public static ComponentEventMonitor RegisterEvent(IComponentChangeService ccs, Type componentType, bool includeDerived, params PropertyInfo[] properties)
 		{
-			return Register(ccs, ccs as IDesignerHost, componentType, ownsChildren, properties);
+			return Register(ccs, ccs as IDesignerHost, componentType, includeDerived, properties);
 		}
 
-		public static ComponentEventMonitor RegisterEvent(IDesignerHost host, Type componentType, bool ownsChildren, params PropertyInfo[] properties)
+		public static ComponentEventMonitor RegisterEvent(IDesignerHost host, Type componentType, bool includeDerived, params PropertyInfo[] properties)
 		{
-			return Register((IComponentChangeService)host.GetService(typeof(IComponentChangeService)), host, componentType, ownsChildren, properties);
+			return Register((IComponentChangeService)host.GetService(typeof(IComponentChangeService)), host, componentType, includeDerived, properties);
 		}
 
-		private static ComponentEventMonitor Register(IComponentChangeService ccs, IDesignerHost host, Type componentType, bool ownsChildren, PropertyInfo[] properties)
+		private static ComponentEventMonitor Register(IComponentChangeService ccs, IDesignerHost host, Type componentType, bool includeDerived, PropertyInfo[] properties)
 		{
 			if (ccs == null)
 				return null;
 			lock (monitors)
 			{
-				string key = componentType.FullName;
 				Hashtable byType = (Hashtable)monitors[ccs];
 				if (byType == null)
 					monitors[ccs] = byType = new Hashtable();
-				ComponentEventMonitor monitor = (ComponentEventMonitor)byType[key];
+				ComponentEventMonitor monitor = (ComponentEventMonitor)byType[componentType];
 				if (monitor == null)
-					byType[key] = monitor = new ComponentEventMonitor(ccs, host, componentType, ownsChildren, properties);
+					byType[componentType] = monitor = new ComponentEventMonitor(ccs, host, componentType, includeDerived, properties);
 				return monitor;
 			}
 		}
 
-		private IContainer Container(IComponent component)
+		private bool Watches(IComponent component)
 		{
-			if (host != null)
-				return host.Container;
-			return component.Site == null ? null : component.Site.Container;
+			return includeDerived ? componentType.IsInstanceOfType(component) : component.GetType() == componentType;
 		}
 
 		private void OnComponentRemoving(object sender, ComponentEventArgs e)
 		{
-			IContainer container = Container(e.Component);
+			IContainer container = host != null ? host.Container : e.Component.Site == null ? null : e.Component.Site.Container;
 			if (container == null)
 				return;
-			if (ownsChildren && componentType.IsInstanceOfType(e.Component))
-			{
-				foreach (PropertyInfo prop in properties)
-				{
-					IComponent child = prop == null ? null : prop.GetValue(e.Component, null) as IComponent;
-					if (child != null && child != e.Component && child.Site != null && child.Site.Container == container)
-					{
-						if (host != null)
-							host.DestroyComponent(child);
-						else
-							container.Remove(child);
-					}
-				}
-				return;
-			}
 			foreach (IComponent component in container.Components)
 			{
-				if (component == e.Component || !componentType.IsInstanceOfType(component))
+				if (component == e.Component || !Watches(component))
 					continue;
 				foreach (PropertyInfo prop in properties)
 				{
