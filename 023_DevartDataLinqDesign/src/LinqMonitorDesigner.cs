@@ -7,6 +7,7 @@ using System.Windows.Forms;
 
 using Microsoft.Win32;
 using System.ComponentModel.Design;
+using Devart.Common.Design;
 
 namespace Devart.Data.Linq.Design
 {

@@ -85,13 +85,14 @@ namespace Devart.Common.Design
 		{
 		}
 
-		protected IWin32Window DialogOwner
+		/// <summary>Destroys component where its DesignTimeVisible property is false (the hidden commands a component creates for itself).</summary>
+		protected void DestroyInvisibleComponent(Component component)
 		{
-			get
-			{
-				IUIService ui = (IUIService)GetService(typeof(IUIService));
-				return ui == null ? null : ui.GetDialogOwnerWindow();
-			}
+			if (component == null)
+				return;
+			PropertyDescriptor isVisible = TypeDescriptor.GetProperties(component.GetType()).Find("DesignTimeVisible", false);
+			if (isVisible != null && !Convert.ToBoolean(isVisible.GetValue(component)))
+				DesignerHost.DestroyComponent(component);
 		}
 
 		/// <summary>Tells the host that the whole component changed.</summary>
@@ -116,11 +117,6 @@ namespace Devart.Common.Design
 				if (prop != null && !prop.IsReadOnly && prop.GetValue(Component) == ce.Component)
 					prop.SetValue(Component, null);
 			}
-		}
-
-		public new bool Inherited
-		{
-			get { return base.Inherited; }
 		}
 
 		public IDesignerHost DesignerHost
