@@ -97,7 +97,7 @@ namespace Devart.Common.Design.WizardBase
 
 		public void Next()
 		{
-			if (CurrentPage != null && !CurrentPage.DeactivatePage(true))
+			if (CurrentPage != null && !CurrentPage.Deactivate(true))
 				return;
 			if (current == pages.Count - 1)
 				Finish();
@@ -107,7 +107,7 @@ namespace Devart.Common.Design.WizardBase
 
 		public void Back()
 		{
-			if (current <= 0 || !CurrentPage.DeactivatePage(false))
+			if (current <= 0 || !CurrentPage.Deactivate(false))
 				return;
 			Show(current - 1, false);
 		}
@@ -120,7 +120,7 @@ namespace Devart.Common.Design.WizardBase
 			ButtonNext.Text = index == pages.Count - 1 ? "Finish" : "Next >";
 			ButtonNext.Enabled = true;
 			ButtonCancel.Enabled = true;
-			if (!CurrentPage.ActivatePage(forward) && old != null)
+			if (!CurrentPage.Activate(forward) && old != null)
 			{
 				current = pages.IndexOf(old);
 				return;
@@ -236,14 +236,24 @@ namespace Devart.Common.Design.WizardBase
 		}
 
 		/// <summary>What the wizard calls when it shows the page.</summary>
-		protected internal virtual bool ActivatePage(bool forward)
+		protected virtual bool ActivatePage(bool forward)
 		{
 			return OnActivate(forward);
 		}
 
-		protected internal virtual bool DeactivatePage(bool forward)
+		protected virtual bool DeactivatePage(bool forward)
 		{
 			return OnDeactivate(forward);
+		}
+
+		internal bool Activate(bool forward)
+		{
+			return ActivatePage(forward);
+		}
+
+		internal bool Deactivate(bool forward)
+		{
+			return DeactivatePage(forward);
 		}
 	}
 

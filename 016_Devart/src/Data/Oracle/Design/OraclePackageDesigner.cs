@@ -18,7 +18,7 @@ namespace Devart.Data.Oracle.Design
     {
       // In the 2005 standard host the package is created through an add dialog, otherwise created
       // directly.
-      if (DesignHelpers.HostKind() == DesignerMode._2005_Standard)
+      if (DesignHelpers.HostKind == DesignerMode._2005_Standard)
         return AddOraclePackageForm.ShowAddDialog(host);
       else
         return host.CreateComponent(typeof(OraclePackage));
