@@ -18,8 +18,8 @@ namespace Devart.Common.Design
 		Delphi = Oxygene,
 	}
 
-	/// <summary>The development environment the designers run in.</summary>
-	public interface IIde
+	/// <summary>The development environment the designers run in: a source of its services.</summary>
+	public interface IIde : IServiceProvider
 	{
 		/// <summary>A package service of the environment by its GUID text, or null.</summary>
 		object GetService(string serviceGuid);
@@ -33,6 +33,8 @@ namespace Devart.Common.Design
 		DotNetLanguage Language { get; }
 		string DefaultNamespace { get; }
 		IEnumerable Items { get; }
+		/// <summary>Full paths of the files the project holds, folders included.</summary>
+		string[] GetFiles();
 		void AddReference(string assemblyName);
 	}
 
@@ -51,27 +53,27 @@ namespace Devart.Common.Design
 		public static IIde CreateIde(IServiceProvider provider)
 		{
 			EnvDTE.DTE dte = provider == null ? null : provider.GetService(typeof(EnvDTE.DTE)) as EnvDTE.DTE;
-			return dte == null ? null : new VsIde(dte);
+			return dte == null ? null : new DteIde(dte);
 		}
 
 		public static IIdeProjectItem CreateProjectItem(IDesignerHost host)
 		{
 			EnvDTE.ProjectItem item = host == null ? null : host.GetService(typeof(EnvDTE.ProjectItem)) as EnvDTE.ProjectItem;
-			return item == null ? null : new VsIdeProjectItem(item);
+			return item == null ? null : new DteIdeProjectItem(item);
 		}
 
 		public static IIdeProject CreateProject(IDesignerHost host)
 		{
 			EnvDTE.ProjectItem item = host == null ? null : host.GetService(typeof(EnvDTE.ProjectItem)) as EnvDTE.ProjectItem;
-			return item == null || item.ContainingProject == null ? null : new VsIdeProject(item.ContainingProject);
+			return item == null || item.ContainingProject == null ? null : new DteIdeProject(item.ContainingProject);
 		}
 	}
 
-	internal class VsIde : IIde
+	internal class DteIde : IIde
 	{
 		private readonly EnvDTE.DTE dte;
 
-		public VsIde(EnvDTE.DTE dte)
+		public DteIde(EnvDTE.DTE dte)
 		{
 			this.dte = dte;
 		}
@@ -100,15 +102,23 @@ namespace Devart.Common.Design
 		{
 			get { return dte.Solution; }
 		}
+
+		object IServiceProvider.GetService(Type serviceType)
+		{
+			if (serviceType == typeof(IIde))
+				return this;
+			IServiceProvider provider = dte as IServiceProvider;
+			return provider == null ? null : provider.GetService(serviceType);
+		}
 	}
 
-	internal class VsIdeProject : IIdeProject
+	internal class DteIdeProject : IIdeProject
 	{
 		private const string VbProjectKind = "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}";
 		private const string CsProjectKind = "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}";
 		private readonly EnvDTE.Project project;
 
-		public VsIdeProject(EnvDTE.Project project)
+		public DteIdeProject(EnvDTE.Project project)
 		{
 			this.project = project;
 		}
@@ -142,8 +152,27 @@ namespace Devart.Common.Design
 			{
 				ArrayList items = new ArrayList();
 				foreach (EnvDTE.ProjectItem item in project.ProjectItems)
-					items.Add(new VsIdeProjectItem(item));
+					items.Add(new DteIdeProjectItem(item));
 				return items;
+			}
+		}
+
+		public string[] GetFiles()
+		{
+			ArrayList files = new ArrayList();
+			AddFiles(project.ProjectItems, files);
+			return (string[])files.ToArray(typeof(string));
+		}
+
+		private static void AddFiles(EnvDTE.ProjectItems items, ArrayList files)
+		{
+			if (items == null)
+				return;
+			foreach (EnvDTE.ProjectItem item in items)
+			{
+				if (item.Kind == EnvDTE.Constants.vsProjectItemKindPhysicalFile)
+					files.Add(item.get_FileNames(1));
+				AddFiles(item.ProjectItems, files);
 			}
 		}
 
@@ -155,11 +184,11 @@ namespace Devart.Common.Design
 		}
 	}
 
-	internal class VsIdeProjectItem : IIdeProjectItem
+	internal class DteIdeProjectItem : IIdeProjectItem
 	{
 		private readonly EnvDTE.ProjectItem item;
 
-		public VsIdeProjectItem(EnvDTE.ProjectItem item)
+		public DteIdeProjectItem(EnvDTE.ProjectItem item)
 		{
 			this.item = item;
 		}
