@@ -23,7 +23,6 @@ namespace Devart.Common.Design
 	{
 		/// <summary>A package service of the environment by its GUID text, or null.</summary>
 		object GetService(string serviceGuid);
-		object Solution { get; }
 	}
 
 	/// <summary>The project that holds the designed document.</summary>
@@ -96,11 +95,6 @@ namespace Devart.Common.Design
 			{
 				System.Runtime.InteropServices.Marshal.Release(ptr);
 			}
-		}
-
-		public object Solution
-		{
-			get { return dte.Solution; }
 		}
 
 		object IServiceProvider.GetService(Type serviceType)
