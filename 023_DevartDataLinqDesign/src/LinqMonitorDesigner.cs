@@ -7,6 +7,7 @@ using System.Windows.Forms;
 
 using Microsoft.Win32;
 using System.ComponentModel.Design;
+using Devart.Common.Design;
 
 namespace Devart.Data.Linq.Design
 {
@@ -62,6 +63,7 @@ namespace Devart.Data.Linq.Design
 			/// </summary>
 			public bool IsActive
 			{
+				get { return (bool)TypeDescriptor.GetProperties(this.Component)["IsActive"].GetValue(this.Component); }
 				set
 				{
 					try

@@ -15,6 +15,9 @@ namespace Security.Tests.P009
       public string Folder;
       public List<string> References = new List<string>();
       public string Name { get { return "Sample"; } }
+      public DotNetLanguage Language { get { return DotNetLanguage.CSharp; } }
+      public string DefaultNamespace { get { return "Sample"; } }
+      public System.Collections.IEnumerable Items { get { return new object[0]; } }
       public string[] GetFiles() { return Directory.GetFiles(Folder, "*", SearchOption.AllDirectories); }
       public void AddReference(string assemblyName) { References.Add(assemblyName); }
     }

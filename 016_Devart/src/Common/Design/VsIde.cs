@@ -25,6 +25,26 @@ namespace Devart.Common.Design
 
     public _DTE Dte { get { return dte; } }
 
+    public object GetService(string serviceGuid)
+    {
+      Microsoft.VisualStudio.OLE.Interop.IServiceProvider sp = dte as Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
+      if (sp == null)
+        return null;
+      Guid guid = new Guid(serviceGuid);
+      Guid iunknown = new Guid("00000000-0000-0000-C000-000000000046");
+      IntPtr ptr;
+      if (sp.QueryService(ref guid, ref iunknown, out ptr) != 0 || ptr == IntPtr.Zero)
+        return null;
+      try
+      {
+        return System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(ptr);
+      }
+      finally
+      {
+        System.Runtime.InteropServices.Marshal.Release(ptr);
+      }
+    }
+
     public object GetService(Type serviceType)
     {
       if (serviceType == typeof(IIde))

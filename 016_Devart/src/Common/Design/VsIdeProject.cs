@@ -9,6 +9,8 @@ namespace Devart.Common.Design
   /// </summary>
   public class VsIdeProject : IIdeProject
   {
+    private const string VbProjectKind = "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}";
+    private const string CsProjectKind = "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}";
     private readonly Project project;
 
     public VsIdeProject(Project project)
@@ -19,6 +21,35 @@ namespace Devart.Common.Design
     public Project Project { get { return project; } }
 
     public string Name { get { return project.Name; } }
+
+    public DotNetLanguage Language
+    {
+      get
+      {
+        string kind = project.Kind == null ? "" : project.Kind.ToUpperInvariant();
+        if (kind == CsProjectKind)
+          return DotNetLanguage.CSharp;
+        if (kind == VbProjectKind)
+          return DotNetLanguage.VisualBasic;
+        return DotNetLanguage.Unknown;
+      }
+    }
+
+    public string DefaultNamespace
+    {
+      get { return (string)project.Properties.Item("DefaultNamespace").Value; }
+    }
+
+    public System.Collections.IEnumerable Items
+    {
+      get
+      {
+        List<IIdeProjectItem> items = new List<IIdeProjectItem>();
+        foreach (ProjectItem item in project.ProjectItems)
+          items.Add(new VsIdeProjectItem(item));
+        return items;
+      }
+    }
 
     public string[] GetFiles()
     {
