@@ -31,16 +31,16 @@ namespace Devart.Common.Entity
         private string ResolveName(Version version)
         {
             this.Initialize(version);
-            if (ComponentRegistry.SqlDialect().HideVersion())
+            if (ComponentRegistry.SqlDialect.HideVersion())
             {
-                return this.GetProviderName();
+                return this.GetProviderName;
             }
             return this.FormatVersion(version);
         }
 
         protected abstract string FormatVersion(Version version);
 
-        protected abstract string GetProviderName();
+        protected abstract string GetProviderName { get; }
 
         public Version Version
         {

@@ -47,10 +47,10 @@ namespace Devart.Data.Oracle.Entity
         // throws.
         switch (connectionInfo.ServerType)
         {
-          case OracleServerType.ORACLE_NORMAL_SERVER:
+          case OracleServerType.Oracle:
             command.CommandText = Resources.SqlSystemPrivileges;
             break;
-          case OracleServerType.ORACLE_TIMESTEN_SERVER:
+          case OracleServerType.TimesTen:
             command.CommandText = Resources.TTSqlSystemPrivileges;
             break;
           default:
@@ -85,10 +85,10 @@ namespace Devart.Data.Oracle.Entity
       {
         switch (connectionInfo.ServerType)
         {
-          case OracleServerType.ORACLE_NORMAL_SERVER:
+          case OracleServerType.Oracle:
             command.CommandText = Resources.SqlGrants;
             break;
-          case OracleServerType.ORACLE_TIMESTEN_SERVER:
+          case OracleServerType.TimesTen:
             command.CommandText = Resources.TTSqlGrants;
             break;
           default:
@@ -284,7 +284,7 @@ namespace Devart.Data.Oracle.Entity
           foreach (string tableName in tableNames)
           {
             if (namesPart.Length > 0)
-              namesPart.Append(ComponentRegistry.ContextSettings.ListSeparator);
+              namesPart.Append(ComponentRegistry.ContextSettings.GetSeparator());
             namesPart.AppendFormat("'{0}'", tableName == null ? null : tableName.Replace("'", "''"));
           }
           resWhere.AppendFormat("({0} = '{1}' AND {2} IN ({3}))", "{0}", schema == null ? null : schema.Replace("'", "''"), "{1}", namesPart.ToString());

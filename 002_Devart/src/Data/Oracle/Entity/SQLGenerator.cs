@@ -26,7 +26,7 @@ namespace Devart.Data.Oracle.Entity
       commandText.Append(" VALUES");
 
       commandText.Append(" (DEFAULT) ");
-      if (statement.HasFilter)
+      if (statement.Filter != null)
       {
         AppendReturningClause(commandText, statement, generator, statement.Filter);
       }
@@ -54,7 +54,7 @@ namespace Devart.Data.Oracle.Entity
     /// </summary>
     protected override void AppendLineBreak(StringBuilder commandText)
     {
-      if (ComponentRegistry.ContextSettings.NewLines)
+      if (ComponentRegistry.ContextSettings.GetQuoteIdentifiers())
       {
         if (IsNestedCommand)
           commandText.Append('\n');
@@ -133,7 +133,7 @@ namespace Devart.Data.Oracle.Entity
         throw new InvalidOperationException(String.Format("DbDmlScanExpression waiting, but '{0}' found.", context.Expression.Expression.GetType().FullName));
 
       List<PropertyReference> returnedColumns = GetReturnedColumns(returning, table);
-      ReturnMode mode = context.ReturnMode;
+      ReturnMode mode = context.Kind;
       List<string> columnNames = returnedColumns.Select(column => GetColumnName(column)).ToList();
       // When the option is on, the row is always located by ROWID; otherwise key columns are used
       // unless a store-generated key forces ROWID.
@@ -187,7 +187,7 @@ namespace Devart.Data.Oracle.Entity
         if (mode == ReturnMode.RowCount)
         {
           commandText.Append("rowsAffected");
-          commandText.Append(ComponentRegistry.ContextSettings.AssignmentOperator);
+          commandText.Append(ComponentRegistry.ContextSettings.GetAssign());
           commandText.Append("SQL%ROWCOUNT;\n");
         }
       }
@@ -218,7 +218,7 @@ namespace Devart.Data.Oracle.Entity
             commandText.Append(aliasName);
           }
         }
-        delimiter = ComponentRegistry.ContextSettings.ListSeparator;
+        delimiter = ComponentRegistry.ContextSettings.GetSeparator();
       }
 
       string tableName = OracleSqlGenerator.GetInstance().GenerateTableName((TableDefinition)table);
@@ -237,7 +237,7 @@ namespace Devart.Data.Oracle.Entity
           commandText.Append(separator);
           string quotedKey = NameQuoting.QuoteIdentifier(keyColumn);
           commandText.Append(quotedKey);
-          commandText.Append(ComponentRegistry.ContextSettings.EqualsOperator);
+          commandText.Append(ComponentRegistry.ContextSettings.GetEqual());
           DbParameter keyParameter = null;
           if (!generator.ParameterMap.TryGetValue(keyColumn, out keyParameter))
             throw new InvalidOperationException("Key member parameter not found.");
@@ -320,11 +320,11 @@ namespace Devart.Data.Oracle.Entity
       }
     }
 
-    public override object DbValue
+    public override object Value
     {
       get
       {
-        return Value;
+        return base.Value;
       }
       set
       {
@@ -386,6 +386,7 @@ namespace Devart.Data.Oracle.Entity
     int ColumnMapping.DatabaseSpecificType
     {
       get { return (int)GetOwner(); }
+      set { SetOwner((OracleStoreType)value); }
     }
     
     /// <summary>

@@ -101,7 +101,7 @@ namespace System.Data.Common.CommandTrees
 
         protected ProviderVersionBase ProviderSettings
         {
-            get { return ProviderInfo.VersionInfo; }
+            get { return ProviderInfo.GetStorage(); }
         }
 
         protected bool IsInPredicate
@@ -142,7 +142,7 @@ namespace System.Data.Common.CommandTrees
             OnExpressionVisited(result);
             // Simplification runs after OnExpressionVisited, so derived post-processing sees the
             // tree before any DISTINCT projection is removed.
-            if (ComponentRegistry.GenerationOptions.IsEnabled(OptionFlags.SimplifyDistinctProjection))
+            if (ComponentRegistry.GenerationOptions.HasFlag(OptionFlags.SimplifyDistinctProjection))
             {
                 result = SimplifyDistinctProjection(result);
             }
@@ -534,7 +534,7 @@ namespace System.Data.Common.CommandTrees
                 // When a custom history table is configured, the default history table name is
                 // replaced by the configured prefix. This applies only in environments reported as
                 // version 4.3 or higher.
-                if (ComponentRegistry.SqlDialect.UseCustomHistoryTable && EntityFrameworkEnvironment.IsVersion43OrHigher && scanExpression.GetName() == EntityFrameworkEnvironment.HistoryTableName)
+                if (ComponentRegistry.SqlDialect.UseCustomHistoryTable && EntityFrameworkEnvironment.IsVersion43OrHigher() && scanExpression.GetName() == EntityFrameworkEnvironment.HistoryTableName)
                 {
                     scanExpression.SetName(EntityFrameworkEnvironment.HistoryTablePrefix);
                 }
@@ -1358,11 +1358,11 @@ namespace System.Data.Common.CommandTrees
         protected virtual BetweenExpression CreatePredicate(DbExpression2 argument, DbExpression2 pattern, DbExpression2 escape)
         {
             BetweenExpression like = BetweenExpression.Create(argument, pattern, escape);
-            if (ComponentRegistry.GenerationOptions.CaseInsensitiveLike)
+            if (ComponentRegistry.GenerationOptions.QuoteNames())
             {
                 like = NormalizeCaseSensitivity(like);
             }
-            if (ComponentRegistry.GenerationOptions.IgnoreLikeEscape)
+            if (ComponentRegistry.GenerationOptions.UseAliases())
             {
                 // With IgnoreLikeEscape the escape is replaced with an empty ParameterReference,
                 // so any escape expression from the query is discarded.
@@ -1405,10 +1405,10 @@ namespace System.Data.Common.CommandTrees
             // for later deduplication.
             if (collector.TryNormalize(expression))
             {
-                result = collector.RootExpression;
+                result = collector.RootExpression();
                 return;
             }
-            if (collector.IsGroupingEnabled)
+            if (collector.IsGroupingEnabled())
             {
                 CollectConstants((BinaryExpression2)expression);
             }
@@ -1424,7 +1424,7 @@ namespace System.Data.Common.CommandTrees
             if (expression.GetLeft().IsKind(ExpressionKind2.ConstantGroup))
             {
                 ConditionNormalizer collector = Collector;
-                if (collector.IsGroupingEnabled)
+                if (collector.IsGroupingEnabled())
                 {
                     collector.RegisterPending(expression, (ConstantGroup)expression.GetLeft());
                 }
@@ -1432,7 +1432,7 @@ namespace System.Data.Common.CommandTrees
             if (expression.GetRight().IsKind(ExpressionKind2.ConstantGroup))
             {
                 ConditionNormalizer collector = Collector;
-                if (collector.IsGroupingEnabled)
+                if (collector.IsGroupingEnabled())
                 {
                     collector.RegisterPending(expression, (ConstantGroup)expression.GetRight());
                 }
@@ -1444,7 +1444,7 @@ namespace System.Data.Common.CommandTrees
             if (expression.GetOperand().IsKind(ExpressionKind2.ConstantGroup))
             {
                 ConditionNormalizer collector = Collector;
-                if (collector.IsGroupingEnabled)
+                if (collector.IsGroupingEnabled())
                 {
                     collector.RegisterPending(expression, (ConstantGroup)expression.GetOperand());
                 }
@@ -1456,7 +1456,7 @@ namespace System.Data.Common.CommandTrees
             if (expression.GetValue().IsKind(ExpressionKind2.ConstantGroup))
             {
                 ConditionNormalizer collector = Collector;
-                if (collector.IsGroupingEnabled)
+                if (collector.IsGroupingEnabled())
                 {
                     collector.RegisterPending(expression, (ConstantGroup)expression.GetValue());
                 }
@@ -1483,7 +1483,7 @@ namespace System.Data.Common.CommandTrees
             List<int> hashes = new List<int>(1024);
             List<object> values = new List<object>(1024);
             List<ConstantExpression> duplicates = new List<ConstantExpression>(32);
-            foreach (ConstantGroup group in _collector.ConditionList)
+            foreach (ConstantGroup group in _collector.ConditionList())
             {
                 hashes.Clear();
                 duplicates.Clear();
@@ -1516,12 +1516,12 @@ namespace System.Data.Common.CommandTrees
                 // enumerator.
                 foreach (ConstantExpression duplicate in duplicates)
                 {
-                    group.GetConstants().Remove(duplicate);
+                    group.GetValues().Remove(duplicate);
                 }
             }
             // Groups are rewritten only after deduplication, so the rewritten conditions contain
             // each constant once.
-            if (_collector.IsGroupingEnabled)
+            if (_collector.IsGroupingEnabled())
             {
                 _collector.RewriteGroups();
             }
@@ -1578,25 +1578,25 @@ namespace System.Data.Common.CommandTrees
         /// <summary>
         /// Finds the typed value among the results of a CASE expression.
         /// </summary>
-        protected static IBoundValue FindCommonType(CaseExpression caseExpression)
+        protected static ColumnMapping FindCommonType(CaseExpression caseExpression)
         {
             // The search order is a property in ELSE, a property in any THEN, then values with a
             // non-default database type, then values with a known primitive kind. ELSE is checked
             // before the THEN values at each step.
             if (caseExpression.GetElse() != null && caseExpression.GetElse().IsKind(ExpressionKind2.Property))
             {
-                return (IBoundValue)caseExpression.GetElse();
+                return (ColumnMapping)caseExpression.GetElse();
             }
             foreach (DbExpression2 value in caseExpression.GetThens())
             {
                 if (value.IsKind(ExpressionKind2.Property))
                 {
-                    return (IBoundValue)value;
+                    return (ColumnMapping)value;
                 }
             }
             if (caseExpression.GetElse() != null)
             {
-                IBoundValue elseValue = caseExpression.GetElse() as IBoundValue;
+                ColumnMapping elseValue = caseExpression.GetElse() as ColumnMapping;
                 if (elseValue != null && elseValue.DatabaseSpecificType != ValueNodeBase.DefaultFlags)
                 {
                     return elseValue;
@@ -1604,7 +1604,7 @@ namespace System.Data.Common.CommandTrees
             }
             foreach (DbExpression2 value in caseExpression.GetThens())
             {
-                IBoundValue boundValue = value as IBoundValue;
+                ColumnMapping boundValue = value as ColumnMapping;
                 if (boundValue != null && boundValue.DatabaseSpecificType != ValueNodeBase.DefaultFlags)
                 {
                     return boundValue;
@@ -1612,7 +1612,7 @@ namespace System.Data.Common.CommandTrees
             }
             if (caseExpression.GetElse() != null)
             {
-                IBoundValue elseValue = caseExpression.GetElse() as IBoundValue;
+                ColumnMapping elseValue = caseExpression.GetElse() as ColumnMapping;
                 if (elseValue != null && elseValue.PrimitiveTypeKind != PrimitiveKind.Unknown)
                 {
                     return elseValue;
@@ -1620,7 +1620,7 @@ namespace System.Data.Common.CommandTrees
             }
             foreach (DbExpression2 value in caseExpression.GetThens())
             {
-                IBoundValue boundValue = value as IBoundValue;
+                ColumnMapping boundValue = value as ColumnMapping;
                 if (boundValue != null && boundValue.PrimitiveTypeKind != PrimitiveKind.Unknown)
                 {
                     return boundValue;
@@ -1693,13 +1693,13 @@ namespace System.Data.Common.CommandTrees
             if (leftParam.IsKind(ExpressionKind2.Function))
             {
                 NamedFunctionCall function = leftParam as NamedFunctionCall;
-                if (function != null && function.GetNamespace() == "Edm" && function.GetName() == "ToLower")
+                if (function != null && function.GetQualifier() == "Edm" && function.GetName() == "ToLower")
                     return false;
             }
             if (rightParam.IsKind(ExpressionKind2.Function))
             {
                 NamedFunctionCall function = rightParam as NamedFunctionCall;
-                if (function != null && function.GetNamespace() == "Edm" && function.GetName() == "ToLower")
+                if (function != null && function.GetQualifier() == "Edm" && function.GetName() == "ToLower")
                     return false;
             }
             return true;
@@ -1714,12 +1714,12 @@ namespace System.Data.Common.CommandTrees
             // and <> between two string-typed sides.
             if (TargetDialect != ReturnMode.None)
                 return;
-            if (!ComponentRegistry.GenerationOptions.CaseInsensitiveComparison)
+            if (!ComponentRegistry.GenerationOptions.Parameterized())
                 return;
             if (!comparison.IsAnyKind(new ExpressionKind2[] { ExpressionKind2.Equals, ExpressionKind2.NotEquals }))
                 return;
-            IBoundValue leftType = comparison.GetLeft().ToSql();
-            IBoundValue rightType = comparison.GetRight().ToSql();
+            ColumnMapping leftType = comparison.GetLeft().ToSql();
+            ColumnMapping rightType = comparison.GetRight().ToSql();
             if (leftType == null || rightType == null)
                 return;
             if (leftType.PrimitiveTypeKind != PrimitiveKind.String || rightType.PrimitiveTypeKind != PrimitiveKind.String)
@@ -1739,14 +1739,14 @@ namespace System.Data.Common.CommandTrees
                 NamedFunctionCall function = expression as NamedFunctionCall;
                 // An expression that already is the same canonical case conversion is returned as
                 // it is, so no double wrapping occurs.
-                if (function != null && function.GetNamespace() == "Edm" && function.GetName() == functionName)
+                if (function != null && function.GetQualifier() == "Edm" && function.GetName() == functionName)
                 {
                     return (FunctionCall)function;
                 }
             }
             FunctionCall result = FunctionCall.Create("Edm", functionName, PrimitiveKind.String);
             result.GetArguments().Add(expression);
-            IBoundValue boundValue = expression as IBoundValue;
+            ColumnMapping boundValue = expression as ColumnMapping;
             if (boundValue != null)
             {
                 // The wrapper takes the database specific type of the wrapped value, so the
@@ -1795,7 +1795,7 @@ namespace System.Data.Common.CommandTrees
         /// </summary>
         protected void RewriteNullComparison(ComparisonExpression2 comparison, ref DbExpression2 result)
         {
-            if (!ComponentRegistry.GenerationOptions.RewriteNullComparisons)
+            if (!ComponentRegistry.GenerationOptions.FullyQualified())
                 return;
             if (!comparison.IsKind(ExpressionKind2.Equals))
                 return;
@@ -1854,10 +1854,10 @@ namespace System.Data.Common.CommandTrees
             {
                 // Binary arithmetic or a two-argument function is looked through only when one
                 // side is a constant. Otherwise the expression itself is the operand.
-                if (arithmetic.Items.Count == 2)
+                if (arithmetic.Items().Count == 2)
                 {
-                    DbExpression2 first = arithmetic.Items[0];
-                    DbExpression2 second = arithmetic.Items[1];
+                    DbExpression2 first = arithmetic.Items()[0];
+                    DbExpression2 second = arithmetic.Items()[1];
                     if (first.IsKind(ExpressionKind2.Constant))
                     {
                         return UnwrapOperand(second, kind);
@@ -1867,9 +1867,9 @@ namespace System.Data.Common.CommandTrees
                         return UnwrapOperand(first, kind);
                     }
                 }
-                else if (arithmetic.Items.Count == 1)
+                else if (arithmetic.Items().Count == 1)
                 {
-                    return UnwrapOperand(arithmetic.Items[0], kind);
+                    return UnwrapOperand(arithmetic.Items()[0], kind);
                 }
             }
             FunctionCall function = expression as FunctionCall;
@@ -1896,7 +1896,7 @@ namespace System.Data.Common.CommandTrees
             return expression;
         }
 
-        protected IBoundValue ResolveCommonType(DbExpression2 target, DbExpression2 source)
+        protected ColumnMapping ResolveCommonType(DbExpression2 target, DbExpression2 source)
         {
             // A common type is returned only when both sides are strings. The source's typed value
             // is then used.
@@ -1905,7 +1905,7 @@ namespace System.Data.Common.CommandTrees
             return source.ToSql();
         }
 
-        protected bool HasValidType(IBoundValue value)
+        protected bool HasValidType(ColumnMapping value)
         {
             if (value == null)
                 return false;
@@ -1917,14 +1917,14 @@ namespace System.Data.Common.CommandTrees
         /// <summary>
         /// This check is met only when both values have the Binary primitive kind.
         /// </summary>
-        protected IBoundValue ResolveBooleanType(DbExpression2 target, DbExpression2 source)
+        protected ColumnMapping ResolveBooleanType(DbExpression2 target, DbExpression2 source)
         {
             if (!IsBooleanType(target.ToSql()) || !IsBooleanType(source.ToSql()))
                 return null;
             return source.ToSql();
         }
 
-        protected bool IsBooleanType(IBoundValue value)
+        protected bool IsBooleanType(ColumnMapping value)
         {
             if (value == null)
                 return false;
@@ -1977,7 +1977,7 @@ namespace System.Data.Common.CommandTrees
                         }
                         else if (value.IsKind(ExpressionKind2.Case))
                         {
-                            DbExpression2 source = ExpressionSource.Find(value) as DbExpression2;
+                            DbExpression2 source = FindCommonType((CaseExpression)value) as DbExpression2;
                             if (source != null)
                             {
                                 sources.Add(source);
@@ -2009,10 +2009,10 @@ namespace System.Data.Common.CommandTrees
 
         protected virtual void ApplyDatabaseType(DbExpression2 source, DbExpression2 target)
         {
-            IBoundValue commonType = ResolveCommonType(target, source);
+            ColumnMapping commonType = ResolveCommonType(target, source);
             if (commonType != null)
             {
-                ((IBoundValue)target).DatabaseSpecificType = commonType.DatabaseSpecificType;
+                ((ColumnMapping)target).DatabaseSpecificType = commonType.DatabaseSpecificType;
             }
         }
 
@@ -2099,7 +2099,7 @@ namespace System.Data.Common.CommandTrees
                         expression = ((NestedSelectExpression)expression).GetInput().Expression;
                         break;
                     case ExpressionKind2.NestedAccess:
-                        expression = ((NestedAccess)expression).GetSource().GetBinding().Expression;
+                        expression = ((NestedAccess)expression).Instance;
                         break;
                     case ExpressionKind2.Limit:
                         expression = ((BinaryExpression)expression).GetLeft();
@@ -2161,7 +2161,7 @@ namespace System.Data.Common.CommandTrees
             // node's own flags are used, as with any other value node.
             if (value is CaseExpression)
             {
-                IBoundValue commonType = FindCommonType((CaseExpression)value);
+                ColumnMapping commonType = FindCommonType((CaseExpression)value);
                 if (commonType != null)
                 {
                     property.SetFlags(commonType.DatabaseSpecificType);
