@@ -40,7 +40,7 @@ namespace Devart.Data.Oracle
             // 0x7FF8.
             if ((options & 0x8000U) != 0)
             {
-                if (this.cvo == BindKind.b)
+                if (this.cvo == BindKind.Kind1)
                 {
                     OutputWriter.a(this.cvr);
                 }
@@ -114,7 +114,7 @@ namespace Devart.Data.Oracle
             OutputWriter.b(this.cvn);
             OutputWriter.b((options & 1) == 0 ? 0 : 1);
             // Bind kinds i and j always send an iteration count of 1.
-            if (this.cvo != BindKind.i && this.cvo != BindKind.j)
+            if (this.cvo != BindKind.Kind8 && this.cvo != BindKind.Kind9)
             {
                 OutputWriter.b((int) this.cvr);
             }
@@ -123,7 +123,7 @@ namespace Devart.Data.Oracle
                 OutputWriter.b(1);
             }
             OutputWriter.c(5);
-            if (this.cvo == BindKind.b)
+            if (this.cvo == BindKind.Kind1)
             {
                 OutputWriter.a((uint) 1);
                 OutputWriter.a((uint) 0);

@@ -129,7 +129,7 @@ namespace Devart.Data.Oracle
                 InputReader.ReadByte();
                 byte[] nameBytes = InputReader.ReadBlob();
                 // The column name is decoded without a null check, unlike schema and type name.
-                this.columns[index].cwf = this.ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
+                this.columns[index].Name = this.ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
                 byte[] schemaBytes = InputReader.ReadBlob();
                 string schema = null;
                 if (schemaBytes != null)
@@ -143,42 +143,42 @@ namespace Devart.Data.Oracle
                     typeName = this.ProtocolInfo.ClientNEncoding.GetString(typeNameBytes, 0, typeNameBytes.Length);
                 }
                 // The qualified type name is set only when a schema is present. The type name may
-                // still be null, in which case it is passed to NameUtil.e as null.
+                // still be null, in which case it is passed to OracleUtils.QuoteIfNeed as null.
                 if (schema != null)
                 {
-                    this.columns[index].v = NameUtil.e(schema) + "." + NameUtil.e(typeName);
+                    this.columns[index].ObjectTypeName = OracleUtils.QuoteIfNeed(schema) + "." + OracleUtils.QuoteIfNeed(typeName);
                 }
-                this.columns[index].j = nullable != 0;
+                this.columns[index].IsNullable = nullable != 0;
                 if (this.ProtocolInfo.ProtocolVersion >= 9)
                 {
                     InputReader.ReadUInt16();
                     if (this.ProtocolInfo.ProtocolVersion >= 12)
                     {
                         // From protocol version 12 a code selects the column data kind. Unknown
-                        // codes fall back to ColumnDataType.a.
+                        // codes fall back to ColumnDataType.Type0.
                         switch (InputReader.ReadUInt32())
                         {
                             case 16:
                                 {
-                                    this.columns[index].ae = ColumnDataType.b;
+                                    this.columns[index].ColumnDataType = ColumnDataType.Type1;
                                     break;
                                 }
 
                             case 48:
                                 {
-                                    this.columns[index].ae = ColumnDataType.d;
+                                    this.columns[index].ColumnDataType = ColumnDataType.Type3;
                                     break;
                                 }
 
                             case 80:
                                 {
-                                    this.columns[index].ae = ColumnDataType.c;
+                                    this.columns[index].ColumnDataType = ColumnDataType.Type2;
                                     break;
                                 }
 
                             default:
                                 {
-                                    this.columns[index].ae = ColumnDataType.a;
+                                    this.columns[index].ColumnDataType = ColumnDataType.Type0;
                                     break;
                                 }
                         }

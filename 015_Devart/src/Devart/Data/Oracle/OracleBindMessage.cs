@@ -23,9 +23,9 @@ namespace Devart.Data.Oracle
         public void WriteBind(ref BindParameterInfo info, BindKind kind, bool limitLength, int prefetchSize)
         {
             // Types with no case below keep info.n as the wire length and their own type code.
-            int length = info.n;
+            int length = info.BufferSize;
             int prefetch = 0;
-            byte typeCode = (byte) info.c;
+            byte typeCode = (byte) info.TypeCode;
             byte flags = 1;
             int options = 0;
             switch (typeCode)
@@ -52,7 +52,7 @@ namespace Devart.Data.Oracle
                         {
                             typeCode = 1;
                         }
-                        length = info.d;
+                        length = info.CharLength;
                         // A zero declared size is sent as 1 so the descriptor never carries a zero
                         // length.
                         if (length == 0)
@@ -75,8 +75,8 @@ namespace Devart.Data.Oracle
                             // times the maximum bytes per character. For example, 100 characters
                             // in a 3-byte charset gives 300 bytes. The value of h picks the client
                             // charset or the server charset.
-                            length = info.d;
-                            if (info.h == 2)
+                            length = info.CharLength;
+                            if (info.CharsetForm == 2)
                             {
                                 length *= OracleHelper.GetMaxCharLength(ProtocolInfo.ClientCharsetId);
                             }
@@ -87,7 +87,7 @@ namespace Devart.Data.Oracle
                             // For bind kinds i and h the ceiling depends on protocol version:
                             // 65534 from version 11, 32512 before. Other kinds use
                             // ProtocolInfo.SerialNumber as the ceiling.
-                            if (kind == BindKind.i || kind == BindKind.h)
+                            if (kind == BindKind.Kind8 || kind == BindKind.Kind7)
                             {
                                 if (ProtocolInfo.ProtocolVersion >= 11)
                                 {
@@ -107,7 +107,7 @@ namespace Devart.Data.Oracle
                                 length = maxLength;
                             }
                         }
-                        info.n = length;
+                        info.BufferSize = length;
                         break;
                     }
 
@@ -147,7 +147,7 @@ namespace Devart.Data.Oracle
                     {
                         // Keeps the original character count in info.d before info.n becomes a
                         // byte length.
-                        info.d = info.n;
+                        info.CharLength = info.BufferSize;
                         if (OracleHelper.IsUnicodeCharsetId((int) ProtocolInfo.ClientNCharsetId))
                         {
                             // 536870912 times 3 would overflow int, so larger counts saturate to
@@ -165,7 +165,7 @@ namespace Devart.Data.Oracle
                         {
                             // With a non-Unicode national charset, only bind kinds i and h are
                             // widened, by at most 3. Other kinds keep the length unchanged.
-                            if (kind == BindKind.i || kind == BindKind.h)
+                            if (kind == BindKind.Kind8 || kind == BindKind.Kind7)
                             {
                                 if (length < 536870912)
                                 {
@@ -184,7 +184,7 @@ namespace Devart.Data.Oracle
                                 }
                             }
                         }
-                        info.n = length;
+                        info.BufferSize = length;
                         break;
                     }
 
@@ -212,7 +212,7 @@ namespace Devart.Data.Oracle
                         if (ProtocolInfo.ProtocolVersion >= 11 && prefetchSize > 0)
                         {
                             options = 33554432;
-                            info.i = prefetchSize;
+                            info.PrefetchSize = prefetchSize;
                             prefetch = prefetchSize;
                         }
                         break;
@@ -261,7 +261,7 @@ namespace Devart.Data.Oracle
                         break;
                     }
             }
-            int arrayLength = info.ab;
+            int arrayLength = info.ArrayLength;
             // Flag bit 64 marks an array bind. arrayLength is written whether it is zero or not.
             if (arrayLength > 0)
             {
@@ -280,9 +280,9 @@ namespace Devart.Data.Oracle
             {
                 // Object types send their shape bytes and record length; other types send a null
                 // block and 0.
-                if (info.t != null)
+                if (info.TypeInfo != null)
                 {
-                    ObjectTypeInfo2 typeInfo = (ObjectTypeInfo2) info.t;
+                    ObjectTypeInfo2 typeInfo = (ObjectTypeInfo2) info.TypeInfo;
                     OutputWriter.e(typeInfo.ShapeBytes);
                     OutputWriter.WriteUInt16((ushort) typeInfo.RecordLength2);
                 }
@@ -294,14 +294,14 @@ namespace Devart.Data.Oracle
                 // A form value other than 2 sends charset 0 and form 1. Form 2 sends the client
                 // charset unless the type is 112 or the client code is 108, then writes the form
                 // itself.
-                if (info.h != 2)
+                if (info.CharsetForm != 2)
                 {
                     OutputWriter.WriteInt32(0);
                     OutputWriter.WriteByte((byte) 1);
                 }
                 else
                 {
-                    if (typeCode != 112 && info.c != 108)
+                    if (typeCode != 112 && info.TypeCode != 108)
                     {
                         OutputWriter.WriteInt32((int) ProtocolInfo.ClientCharsetId);
                     }
@@ -309,7 +309,7 @@ namespace Devart.Data.Oracle
                     {
                         OutputWriter.WriteInt32(0);
                     }
-                    OutputWriter.WriteByte((byte) info.h);
+                    OutputWriter.WriteByte((byte) info.CharsetForm);
                 }
                 if (ProtocolInfo.ProtocolVersion >= 7)
                 {
@@ -422,23 +422,23 @@ namespace Devart.Data.Oracle
                 InputReader.ReadBlob();
                 InputReader.ReadUInt16();
                 InputReader.ReadUInt16();
-                info.h = InputReader.ReadByte();
+                info.CharsetForm = InputReader.ReadByte();
                 if (ProtocolInfo.ProtocolVersion >= 7)
                 {
-                    info.i = (int) InputReader.ReadUInt32();
+                    info.PrefetchSize = (int) InputReader.ReadUInt32();
                 }
             }
             else
             {
-                info.h = 0;
-                info.i = 0;
+                info.CharsetForm = 0;
+                info.PrefetchSize = 0;
             }
-            info.c = typeCode;
-            info.d = length;
-            info.e = precisionFlag;
-            info.f = scale;
+            info.TypeCode = typeCode;
+            info.CharLength = length;
+            info.Precision = precisionFlag;
+            info.Scale = scale;
             // reserved is always 0 here.
-            info.g = reserved;
+            info.Reserved = reserved;
         }
     }
 }

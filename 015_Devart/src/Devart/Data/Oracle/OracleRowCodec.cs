@@ -91,7 +91,7 @@ namespace Devart.Data.Oracle
             int total = 0;
             byte[] collected = null;
             LobBuffer chunk;
-            if (parameter.y != null && parameter.y.Invoke(parameter.w, (IntPtr)parameterIndex, row, out chunk) == -24200 && chunk != null && chunk.h() == 0 && chunk.c())
+            if (parameter.BindCallback != null && parameter.BindCallback.Invoke(parameter.BindContext, (IntPtr)parameterIndex, row, out chunk) == -24200 && chunk != null && chunk.h() == 0 && chunk.c())
             {
                 do
                 {
@@ -114,7 +114,7 @@ namespace Devart.Data.Oracle
             }
             // Only code 8 values are re-encoded, from UTF-16 or the default encoding into the
             // client national encoding. Other codes are sent as raw bytes.
-            if (collected != null && collected.Length != 0 && parameter.c == 8)
+            if (collected != null && collected.Length != 0 && parameter.TypeCode == 8)
             {
                 Encoding sourceEncoding;
                 if (!this.ProtocolInfo.IsNCharUtf16)
@@ -192,7 +192,7 @@ namespace Devart.Data.Oracle
                 // 202 then clears it.
                 if (this.ProtocolInfo.ProtocolVersion < 8 && !this.streaming)
                 {
-                    if (parameter.n > 4000)
+                    if (parameter.BufferSize > 4000)
                     {
                         splitState = 1;
                     }
@@ -204,14 +204,14 @@ namespace Devart.Data.Oracle
                 if (this.columnFlags == null || (this.columnFlags[column] & 16u) != 0u)
                 {
                     int elementCount;
-                    if (this.readElementCount || parameter.ab > 0)
+                    if (this.readElementCount || parameter.ArrayLength > 0)
                     {
                         // The element count is read from the wire for array binds. If parameter.ac
                         // is non-zero, the count is also stored big-endian at that buffer offset.
                         elementCount = this.InputReader.ReadInt32();
-                        if (parameter.ac != 0)
+                        if (parameter.ElementCountOffset != 0)
                         {
-                            System.Buffer.BlockCopy(BigEndianConverter.a(elementCount), 0, this.rowBuffer, parameter.ac, 4);
+                            System.Buffer.BlockCopy(BigEndianConverter.a(elementCount), 0, this.rowBuffer, parameter.ElementCountOffset, 4);
                         }
                     }
                     else
@@ -234,28 +234,28 @@ namespace Devart.Data.Oracle
                         int dataOffset;
                         int indicatorOffset;
                         int lengthOffset;
-                        if (parameter.ab == 0)
+                        if (parameter.ArrayLength == 0)
                         {
                             // Scalar binds are placed by row (rowIndex times the stride). Array
                             // binds are placed by element, and the row index is ignored.
-                            dataOffset = parameter.m + this.rowIndex * parameter.q;
-                            indicatorOffset = parameter.o + this.rowIndex * parameter.r;
-                            lengthOffset = parameter.p + this.rowIndex * parameter.s;
+                            dataOffset = parameter.Offset + this.rowIndex * parameter.ValueStride;
+                            indicatorOffset = parameter.Indicator + this.rowIndex * parameter.IndicatorStride;
+                            lengthOffset = parameter.LengthOffset + this.rowIndex * parameter.LengthStride;
                             // The source offsets are refreshed only when a previous row exists.
                             // Otherwise they keep whatever values were last set in this call,
                             // which start at 0.
                             if (copyPrevious && this.lastRowIndex >= 0)
                             {
-                                sourceDataOffset = parameter.m + this.lastRowIndex * parameter.q;
-                                sourceIndicatorOffset = parameter.o + this.lastRowIndex * parameter.r;
-                                sourceLengthOffset = parameter.p + this.lastRowIndex * parameter.s;
+                                sourceDataOffset = parameter.Offset + this.lastRowIndex * parameter.ValueStride;
+                                sourceIndicatorOffset = parameter.Indicator + this.lastRowIndex * parameter.IndicatorStride;
+                                sourceLengthOffset = parameter.LengthOffset + this.lastRowIndex * parameter.LengthStride;
                             }
                         }
                         else
                         {
-                            dataOffset = parameter.m + element * parameter.q;
-                            indicatorOffset = parameter.o + element * parameter.r;
-                            lengthOffset = parameter.p + element * parameter.s;
+                            dataOffset = parameter.Offset + element * parameter.ValueStride;
+                            indicatorOffset = parameter.Indicator + element * parameter.IndicatorStride;
+                            lengthOffset = parameter.LengthOffset + element * parameter.LengthStride;
                         }
                         short indicator;
                         if (copyPrevious)
@@ -281,13 +281,13 @@ namespace Devart.Data.Oracle
                         if (!copyPrevious || indicator == 0)
                         {
                             bool readsIndicator = false;
-                            switch (parameter.c)
+                            switch (parameter.TypeCode)
                             {
                                 case 8:
                                 case 24:
                                     {
                                         length = 0;
-                                        if (parameter.z != null)
+                                        if (parameter.DefineCallback != null)
                                         {
                                             int readState = 0;
                                             int chunkState = 0;
@@ -299,7 +299,7 @@ namespace Devart.Data.Oracle
                                                 // The callback must return -24200 with a non-null
                                                 // buffer, or the loop stops. In that case length
                                                 // keeps only what was read so far.
-                                                if (parameter.z.Invoke(parameter.x, (IntPtr)column, this.rowIndex, out lob) != -24200 || lob == null)
+                                                if (parameter.DefineCallback.Invoke(parameter.DefineContext, (IntPtr)column, this.rowIndex, out lob) != -24200 || lob == null)
                                                 {
                                                     break;
                                                 }
@@ -362,7 +362,7 @@ namespace Devart.Data.Oracle
                                             // arrive as UTF-8. They are re-encoded as UTF-16 or as
                                             // the client national encoding before the caller sees
                                             // them.
-                                            if (OracleHelper.IsUnicodeCharsetId((int)this.ProtocolInfo.ClientNCharsetId) && parameter.c == 8 && lob != null)
+                                            if (OracleHelper.IsUnicodeCharsetId((int)this.ProtocolInfo.ClientNCharsetId) && parameter.TypeCode == 8 && lob != null)
                                             {
                                                 byte[] utf8Bytes = lob.f();
                                                 string text = Encoding.UTF8.GetString(utf8Bytes, 0, utf8Bytes.Length);
@@ -404,7 +404,7 @@ namespace Devart.Data.Oracle
                                         {
                                             if (sourceLengthOffset == 0)
                                             {
-                                                System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.n);
+                                                System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.BufferSize);
                                             }
                                             else
                                             {
@@ -485,7 +485,7 @@ namespace Devart.Data.Oracle
                                         {
                                             if (sourceLengthOffset == 0)
                                             {
-                                                System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.n);
+                                                System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.BufferSize);
                                             }
                                             else
                                             {
@@ -498,13 +498,13 @@ namespace Devart.Data.Oracle
                                         {
                                             if (this.ProtocolInfo.ProtocolVersion >= 11 && this.collectionOption > 0)
                                             {
-                                                this.objectValues[dataOffset] = ByteBufferWriter.a(this.InputReader, this.collectionOption, parameter.c);
+                                                this.objectValues[dataOffset] = ByteBufferWriter.a(this.InputReader, this.collectionOption, parameter.TypeCode);
                                             }
                                             // Layout at dataOffset: 2 bytes of type code, 2 bytes
                                             // of received length (both big-endian), then the raw
                                             // data starting at +4, with up to 512 bytes read.
                                             length = this.InputReader.ReadInto(this.rowBuffer, dataOffset + 4, 512);
-                                            System.Buffer.BlockCopy(BigEndianConverter.a(parameter.c), 0, this.rowBuffer, dataOffset, 2);
+                                            System.Buffer.BlockCopy(BigEndianConverter.a(parameter.TypeCode), 0, this.rowBuffer, dataOffset, 2);
                                             System.Buffer.BlockCopy(BigEndianConverter.a(length), 0, this.rowBuffer, dataOffset + 2, 2);
                                             // The first two data bytes give a big-endian inner
                                             // length, and 2 is added for those bytes themselves.
@@ -610,13 +610,13 @@ namespace Devart.Data.Oracle
                                     // In batch streaming mode, a parameter with no positive size
                                     // reads nothing for its value. Only the indicator is taken
                                     // afterwards.
-                                    if (this.batchMode && this.streaming && parameter.d <= 0)
+                                    if (this.batchMode && this.streaming && parameter.CharLength <= 0)
                                     {
                                         length = 0;
                                     }
                                     else
                                     {
-                                        switch (parameter.c)
+                                        switch (parameter.TypeCode)
                                         {
                                             case 1:
                                             case 5:
@@ -645,7 +645,7 @@ namespace Devart.Data.Oracle
                                                     // h == 2 selects the client encoding. Otherwise the
                                                     // national path decodes as UTF-8 when NChar is
                                                     // UTF-16 and as Encoding.Default when it is not.
-                                                    if (parameter.h == 2)
+                                                    if (parameter.CharsetForm == 2)
                                                     {
                                                         encoding = this.ProtocolInfo.ClientEncoding;
                                                     }
@@ -663,9 +663,9 @@ namespace Devart.Data.Oracle
                                                     // the reported length follows the cut. For example,
                                                     // with d = 10, a 14-character value becomes its
                                                     // first 10 characters.
-                                                    if (length > parameter.d)
+                                                    if (length > parameter.CharLength)
                                                     {
-                                                        length = parameter.d;
+                                                        length = parameter.CharLength;
                                                         text = text.Substring(0, length);
                                                     }
                                                     this.objectValues[dataOffset] = text;
@@ -686,7 +686,7 @@ namespace Devart.Data.Oracle
                                                     // they arrive as text and are only decoded.
                                                     if (this.batchMode)
                                                     {
-                                                        if (parameter.c == 104 || parameter.c == 208)
+                                                        if (parameter.TypeCode == 104 || parameter.TypeCode == 208)
                                                         {
                                                             IdFormatter.RawGuid rawId = default(IdFormatter.RawGuid);
                                                             rawId.Tag = 255;
@@ -734,7 +734,7 @@ namespace Devart.Data.Oracle
                                                     {
                                                         if (sourceLengthOffset == 0)
                                                         {
-                                                            System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.n);
+                                                            System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.BufferSize);
                                                         }
                                                         else
                                                         {
@@ -748,7 +748,7 @@ namespace Devart.Data.Oracle
                                                         break;
                                                     }
                                                     int sign;
-                                                    if (parameter.n >= 8)
+                                                    if (parameter.BufferSize >= 8)
                                                     {
                                                         ulong magnitude = OracleNumber2.a(this.scratch, 0, length, out sign);
                                                         // The magnitude and sign are decoded separately. A
@@ -781,7 +781,7 @@ namespace Devart.Data.Oracle
                                                         this.rowBuffer[dataOffset + 1] = (byte)(value >> 8);
                                                         this.rowBuffer[dataOffset] = (byte)value;
                                                     }
-                                                    else if (parameter.n >= 4)
+                                                    else if (parameter.BufferSize >= 4)
                                                     {
                                                         uint magnitude = OracleNumber2.b(this.scratch, 0, length, out sign);
                                                         if (magnitude > 2147483647u)
@@ -802,7 +802,7 @@ namespace Devart.Data.Oracle
                                                         this.rowBuffer[dataOffset + 1] = (byte)(value >> 8);
                                                         this.rowBuffer[dataOffset] = (byte)value;
                                                     }
-                                                    else if (parameter.n >= 2)
+                                                    else if (parameter.BufferSize >= 2)
                                                     {
                                                         // The decoded value is cut to 16 bits before the
                                                         // range check, so a larger magnitude wraps instead
@@ -850,7 +850,7 @@ namespace Devart.Data.Oracle
                                                     {
                                                         if (sourceLengthOffset == 0)
                                                         {
-                                                            System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.n);
+                                                            System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.BufferSize);
                                                         }
                                                         else
                                                         {
@@ -864,7 +864,7 @@ namespace Devart.Data.Oracle
                                                         break;
                                                     }
                                                     int sign;
-                                                    if (parameter.n >= 8)
+                                                    if (parameter.BufferSize >= 8)
                                                     {
                                                         ulong value = OracleNumber2.a(this.scratch, 0, length, out sign);
                                                         // An unsigned target refuses any negative sign, even
@@ -882,7 +882,7 @@ namespace Devart.Data.Oracle
                                                         this.rowBuffer[dataOffset + 1] = (byte)(value >> 8);
                                                         this.rowBuffer[dataOffset] = (byte)value;
                                                     }
-                                                    else if (parameter.n >= 4)
+                                                    else if (parameter.BufferSize >= 4)
                                                     {
                                                         uint value = OracleNumber2.b(this.scratch, 0, length, out sign);
                                                         if (sign < 0)
@@ -894,7 +894,7 @@ namespace Devart.Data.Oracle
                                                         this.rowBuffer[dataOffset + 1] = (byte)(value >> 8);
                                                         this.rowBuffer[dataOffset] = (byte)value;
                                                     }
-                                                    else if (parameter.n >= 2)
+                                                    else if (parameter.BufferSize >= 2)
                                                     {
                                                         uint value = (ushort)OracleNumber2.b(this.scratch, 0, length, out sign);
                                                         if (sign < 0)
@@ -986,7 +986,7 @@ namespace Devart.Data.Oracle
                                                     {
                                                         if (sourceLengthOffset == 0)
                                                         {
-                                                            System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.n);
+                                                            System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.BufferSize);
                                                         }
                                                         else
                                                         {
@@ -1032,7 +1032,7 @@ namespace Devart.Data.Oracle
                                                         // are appended, giving a length of 13. If the marker
                                                         // already holds exactly 20, 60, the value is left at
                                                         // its received length.
-                                                        if (parameter.c == 232 && length <= 11)
+                                                        if (parameter.TypeCode == 232 && length <= 11)
                                                         {
                                                             if (this.marker[0] != 20 || this.marker[1] != 60)
                                                             {
@@ -1056,7 +1056,7 @@ namespace Devart.Data.Oracle
                                                     {
                                                         if (sourceLengthOffset == 0)
                                                         {
-                                                            System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.n);
+                                                            System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.BufferSize);
                                                         }
                                                         else
                                                         {
@@ -1073,7 +1073,7 @@ namespace Devart.Data.Oracle
                                                     {
                                                         if (sourceLengthOffset == 0)
                                                         {
-                                                            System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.n);
+                                                            System.Buffer.BlockCopy(this.rowBuffer, sourceDataOffset, this.rowBuffer, dataOffset, parameter.BufferSize);
                                                         }
                                                         else
                                                         {
@@ -1093,9 +1093,9 @@ namespace Devart.Data.Oracle
                                                         }
                                                         // The raw bytes are cut to parameter.n. For example,
                                                         // 300 received bytes into a 256-byte slot keep 256.
-                                                        if (length >= parameter.n)
+                                                        if (length >= parameter.BufferSize)
                                                         {
-                                                            length = parameter.n;
+                                                            length = parameter.BufferSize;
                                                         }
                                                         if (raw != null)
                                                         {
@@ -1142,12 +1142,12 @@ namespace Devart.Data.Oracle
                         {
                             // A negative indicator offset means the parameter has no indicator
                             // slot. A length offset of zero or less means it has no length slot.
-                            if (parameter.o >= 0)
+                            if (parameter.Indicator >= 0)
                             {
                                 this.rowBuffer[indicatorOffset] = (byte)indicator;
                                 this.rowBuffer[indicatorOffset + 1] = (byte)(indicator >> 8);
                             }
-                            if (parameter.p > 0)
+                            if (parameter.LengthOffset > 0)
                             {
                                 this.rowBuffer[lengthOffset] = (byte)length;
                                 this.rowBuffer[lengthOffset + 1] = (byte)(length >> 8);
@@ -1222,20 +1222,20 @@ namespace Devart.Data.Oracle
         /// </summary>
         private bool ExceedsLimit(ref BindParameterInfo parameter, int limit)
         {
-            if (parameter.n > limit)
+            if (parameter.BufferSize > limit)
             {
                 return true;
             }
             // The scaling applies only when h is not 2 and the national charset differs from the
             // server charset. In every other case only the raw size counts.
-            if (parameter.h != 2 && this.ProtocolInfo.ClientNCharsetId != this.ProtocolInfo.ServerCharsetId)
+            if (parameter.CharsetForm != 2 && this.ProtocolInfo.ClientNCharsetId != this.ProtocolInfo.ServerCharsetId)
             {
                 int maxCharLength = OracleHelper.GetMaxCharLength(this.ProtocolInfo.ServerCharsetId);
                 if (maxCharLength > 3)
                 {
                     maxCharLength = 3;
                 }
-                if (parameter.n * maxCharLength > limit)
+                if (parameter.BufferSize * maxCharLength > limit)
                 {
                     return true;
                 }
@@ -1249,11 +1249,11 @@ namespace Devart.Data.Oracle
         /// </summary>
         private bool IsDeferred(ref BindParameterInfo parameter)
         {
-            if (this.bindKind == BindKind.j || this.bindKind == BindKind.i)
+            if (this.bindKind == BindKind.Kind9 || this.bindKind == BindKind.Kind8)
             {
                 return false;
             }
-            switch (parameter.c)
+            switch (parameter.TypeCode)
             {
                 case 1:
                 case 5:
@@ -1264,21 +1264,21 @@ namespace Devart.Data.Oracle
                         // with no charset scaling.
                         if (this.ProtocolInfo.ProtocolVersion >= 15)
                         {
-                            return parameter.n > this.ProtocolInfo.SerialNumber;
+                            return parameter.BufferSize > this.ProtocolInfo.SerialNumber;
                         }
                         return this.ExceedsLimit(ref parameter, this.ProtocolInfo.SerialNumber);
                     }
                 case 8:
                     {
                         // For code 8, charset scaling applies only when n equals d.
-                        if (parameter.n == parameter.d)
+                        if (parameter.BufferSize == parameter.CharLength)
                         {
                             return this.ExceedsLimit(ref parameter, this.ProtocolInfo.SessionId);
                         }
-                        return parameter.n > this.ProtocolInfo.SessionId;
+                        return parameter.BufferSize > this.ProtocolInfo.SessionId;
                     }
                 case 24:
-                    return parameter.n > this.ProtocolInfo.SessionId;
+                    return parameter.BufferSize > this.ProtocolInfo.SessionId;
             }
             return false;
         }
@@ -1305,12 +1305,12 @@ namespace Devart.Data.Oracle
                     int elementCount;
                     // Array binds send parameter.ab as the element count and then write aa
                     // elements. Code 0 without an array sends nothing.
-                    if (parameter.aa > 0)
+                    if (parameter.ElementCount > 0)
                     {
-                        this.OutputWriter.WriteInt32(parameter.ab);
-                        elementCount = parameter.aa;
+                        this.OutputWriter.WriteInt32(parameter.ArrayLength);
+                        elementCount = parameter.ElementCount;
                     }
-                    else if (parameter.c == 0)
+                    else if (parameter.TypeCode == 0)
                     {
                         elementCount = 0;
                     }
@@ -1322,20 +1322,20 @@ namespace Devart.Data.Oracle
                     {
                         int dataOffset;
                         int indicatorOffset;
-                        if (parameter.ab == 0)
+                        if (parameter.ArrayLength == 0)
                         {
-                            dataOffset = parameter.m + this.rowIndex * parameter.q;
-                            indicatorOffset = parameter.o + this.rowIndex * parameter.r;
+                            dataOffset = parameter.Offset + this.rowIndex * parameter.ValueStride;
+                            indicatorOffset = parameter.Indicator + this.rowIndex * parameter.IndicatorStride;
                         }
                         else
                         {
-                            dataOffset = parameter.m + element * parameter.q;
-                            indicatorOffset = parameter.o + element * parameter.r;
+                            dataOffset = parameter.Offset + element * parameter.ValueStride;
+                            indicatorOffset = parameter.Indicator + element * parameter.IndicatorStride;
                         }
                         int length = 0;
                         int offset = 0;
                         byte[] data;
-                        switch (parameter.c)
+                        switch (parameter.TypeCode)
                         {
                             case 102:
                             case 116:
@@ -1403,9 +1403,9 @@ namespace Devart.Data.Oracle
                         }
                         // The value is sent only when there is no indicator slot or the indicator
                         // is zero. Any other indicator sends an empty segment.
-                        if (parameter.o < 0 || (this.rowBuffer[indicatorOffset] == 0 && this.rowBuffer[indicatorOffset + 1] == 0))
+                        if (parameter.Indicator < 0 || (this.rowBuffer[indicatorOffset] == 0 && this.rowBuffer[indicatorOffset + 1] == 0))
                         {
-                            switch (parameter.c)
+                            switch (parameter.TypeCode)
                             {
                                 case 1:
                                 case 5:
@@ -1414,21 +1414,21 @@ namespace Devart.Data.Oracle
                                 case 97:
                                 case 104:
                                     {
-                                        if (parameter.p != 0)
+                                        if (parameter.LengthOffset != 0)
                                         {
                                             int lengthOffset;
-                                            if (parameter.ab == 0)
+                                            if (parameter.ArrayLength == 0)
                                             {
-                                                lengthOffset = parameter.p + this.rowIndex * parameter.s;
+                                                lengthOffset = parameter.LengthOffset + this.rowIndex * parameter.LengthStride;
                                             }
                                             else
                                             {
-                                                lengthOffset = parameter.p + element * parameter.s;
+                                                lengthOffset = parameter.LengthOffset + element * parameter.LengthStride;
                                             }
                                             BigEndianConverter.h(this.rowBuffer, lengthOffset);
                                         }
                                         Encoding encoding;
-                                        if (parameter.h == 2)
+                                        if (parameter.CharsetForm == 2)
                                         {
                                             encoding = this.ProtocolInfo.ClientEncoding;
                                         }
@@ -1453,7 +1453,7 @@ namespace Devart.Data.Oracle
                                 case 3:
                                     {
                                         data = this.scratch;
-                                        if (parameter.n < 2)
+                                        if (parameter.BufferSize < 2)
                                         {
                                             sbyte value = (sbyte)this.rowBuffer[dataOffset];
                                             if (value >= 0)
@@ -1465,7 +1465,7 @@ namespace Devart.Data.Oracle
                                                 length = OracleNumber2.a((uint)(-value), data, 0, false);
                                             }
                                         }
-                                        else if (parameter.n < 4)
+                                        else if (parameter.BufferSize < 4)
                                         {
                                             short value = BigEndianConverter.h(this.rowBuffer, dataOffset);
                                             if (value >= 0)
@@ -1477,7 +1477,7 @@ namespace Devart.Data.Oracle
                                                 length = OracleNumber2.a((uint)(-value), data, 0, false);
                                             }
                                         }
-                                        else if (parameter.n < 8)
+                                        else if (parameter.BufferSize < 8)
                                         {
                                             int value = BigEndianConverter.g(this.rowBuffer, dataOffset);
                                             if (value > 0)
@@ -1525,15 +1525,15 @@ namespace Devart.Data.Oracle
                                 case 68:
                                     {
                                         data = this.scratch;
-                                        if (parameter.n < 2)
+                                        if (parameter.BufferSize < 2)
                                         {
                                             length = OracleNumber2.a((uint)this.rowBuffer[dataOffset], data, 0, true);
                                         }
-                                        else if (parameter.n < 4)
+                                        else if (parameter.BufferSize < 4)
                                         {
                                             length = OracleNumber2.a((uint)BigEndianConverter.c(this.rowBuffer, dataOffset), data, 0, true);
                                         }
-                                        else if (parameter.n < 8)
+                                        else if (parameter.BufferSize < 8)
                                         {
                                             length = OracleNumber2.a(BigEndianConverter.b(this.rowBuffer, dataOffset), data, 0, true);
                                         }
@@ -1604,7 +1604,7 @@ namespace Devart.Data.Oracle
                                 case 188:
                                 case 232:
                                     {
-                                        length = parameter.n;
+                                        length = parameter.BufferSize;
                                         if (length == 0)
                                         {
                                             data = null;
@@ -1614,7 +1614,7 @@ namespace Devart.Data.Oracle
                                         // For every code in this group except 188, anything past
                                         // 11 bytes is dropped on send. That includes the marker
                                         // bytes appended at 913.
-                                        if (parameter.c != 188 && length > 11)
+                                        if (parameter.TypeCode != 188 && length > 11)
                                         {
                                             length = 11;
                                         }
@@ -1625,7 +1625,7 @@ namespace Devart.Data.Oracle
                                 case 189:
                                 case 190:
                                     {
-                                        length = parameter.n;
+                                        length = parameter.BufferSize;
                                         if (length == 0)
                                         {
                                             data = null;
@@ -1660,16 +1660,16 @@ namespace Devart.Data.Oracle
                                     }
                                 default:
                                     {
-                                        if (parameter.p != 0)
+                                        if (parameter.LengthOffset != 0)
                                         {
                                             int lengthOffset;
-                                            if (parameter.ab == 0)
+                                            if (parameter.ArrayLength == 0)
                                             {
-                                                lengthOffset = parameter.p + this.rowIndex * parameter.s;
+                                                lengthOffset = parameter.LengthOffset + this.rowIndex * parameter.LengthStride;
                                             }
                                             else
                                             {
-                                                lengthOffset = parameter.p + element * parameter.s;
+                                                lengthOffset = parameter.LengthOffset + element * parameter.LengthStride;
                                             }
                                             length = BigEndianConverter.h(this.rowBuffer, lengthOffset);
                                         }
@@ -1677,7 +1677,7 @@ namespace Devart.Data.Oracle
                                         {
                                             // Without a length slot, the whole declared size
                                             // parameter.n is sent.
-                                            length = parameter.n;
+                                            length = parameter.BufferSize;
                                         }
                                         data = this.rowBuffer;
                                         offset = dataOffset;
@@ -1710,7 +1710,7 @@ namespace Devart.Data.Oracle
             for (int i = 0; i < deferred.Count; i++)
             {
                 DeferredColumn entry = deferred[i];
-                switch (this.parameters[entry.ColumnIndex].c)
+                switch (this.parameters[entry.ColumnIndex].TypeCode)
                 {
                     case 1:
                     case 5:

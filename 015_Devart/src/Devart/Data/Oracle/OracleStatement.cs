@@ -162,7 +162,7 @@ namespace Devart.Data.Oracle
                     case ':':
                         // While the statement kind is f (CREATE), colons are never treated as
                         // binds, so nothing in that text is collected as a parameter.
-                        if (dec != BindKind.f && !(lineComment || blockComment || quote || dquote))
+                        if (dec != BindKind.Kind5 && !(lineComment || blockComment || quote || dquote))
                         {
                             tokenStart = position++;
                             bool escaped = false;
@@ -202,7 +202,7 @@ namespace Devart.Data.Oracle
                         break;
                     default:
                         if (!(lineComment || blockComment || quote || dquote))
-                            if (dec == BindKind.a || dec == BindKind.e || dec == BindKind.c || dec == BindKind.d)
+                            if (dec == BindKind.Kind0 || dec == BindKind.Kind4 || dec == BindKind.Kind2 || dec == BindKind.Kind3)
                                 if ('0' <= ch && ch <= '9' || ('A' <= ch && ch <= 'Z') || ('a' <= ch && ch <= 'z') || ch == '_' || ch == '$')
                                 {
                                     tokenStart = position;
@@ -290,7 +290,7 @@ namespace Devart.Data.Oracle
             this.w = c8.b;
             // The kind starts at a so the first word is returned by NextToken and can be
             // classified.
-            this.dec = BindKind.a;
+            this.dec = BindKind.Kind0;
             this.ded = false;
             this.deg = null;
             int position = 0;
@@ -312,7 +312,7 @@ namespace Devart.Data.Oracle
                 switch (chFirst)
                 {
                     case ':':
-                        if (!(this.dec == BindKind.f || position <= tokenStart))
+                        if (!(this.dec == BindKind.Kind5 || position <= tokenStart))
                         {
                             string name;
                             // A quoted bind keeps its case and is matched without the quotes. An
@@ -345,7 +345,7 @@ namespace Devart.Data.Oracle
                                 this.ddy.Add(new KeyValuePair<int, bool>(this.ddx.Count, true));
                                 this.ddx.Add(new KeyValuePair<string, string>(name, word));
                             }
-                            else if (isMerge || this.dec != BindKind.i && this.dec != BindKind.j)
+                            else if (isMerge || this.dec != BindKind.Kind8 && this.dec != BindKind.Kind9)
                                 this.ddy.Add(new KeyValuePair<int, bool>(index, false));
                         }
 
@@ -370,11 +370,11 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "ALTER")
                                     {
-                                        this.dec = BindKind.h; kindFound = true;
+                                        this.dec = BindKind.Kind7; kindFound = true;
                                     }
                                     else if (word == "AUDIT")
                                     {
-                                        this.dec = BindKind.a; kindFound = true;
+                                        this.dec = BindKind.Kind0; kindFound = true;
                                     }
                                     break;
                                 case 'B':
@@ -382,7 +382,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "BEGIN")
                                     {
-                                        this.dec = BindKind.i; kindFound = true;
+                                        this.dec = BindKind.Kind8; kindFound = true;
                                     }
 
                                     break;
@@ -391,11 +391,11 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "CREATE")
                                     {
-                                        this.dec = BindKind.f; kindFound = true;
+                                        this.dec = BindKind.Kind5; kindFound = true;
                                     }
                                     else if (word == "CALL")
                                     {
-                                        this.dec = BindKind.j; kindFound = true;
+                                        this.dec = BindKind.Kind9; kindFound = true;
                                     }
 
                                     break;
@@ -404,15 +404,15 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "DECLARE")
                                     {
-                                        this.dec = BindKind.j; kindFound = true;
+                                        this.dec = BindKind.Kind9; kindFound = true;
                                     }
                                     else if (word == "DELETE")
                                     {
-                                        this.dec = BindKind.d; kindFound = true; check = true;
+                                        this.dec = BindKind.Kind3; kindFound = true; check = true;
                                     }
                                     else if (word == "DROP")
                                     {
-                                        this.dec = BindKind.g; kindFound = true;
+                                        this.dec = BindKind.Kind6; kindFound = true;
                                     }
 
                                     break;
@@ -421,7 +421,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "EXPLAIN")
                                     {
-                                        this.dec = BindKind.a; kindFound = true;
+                                        this.dec = BindKind.Kind0; kindFound = true;
                                     }
 
                                     break;
@@ -430,7 +430,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "GRANT")
                                     {
-                                        this.dec = BindKind.h; kindFound = true;
+                                        this.dec = BindKind.Kind7; kindFound = true;
                                     }
 
                                     break;
@@ -439,7 +439,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "INSERT")
                                     {
-                                        this.dec = BindKind.e; kindFound = true; check = true;
+                                        this.dec = BindKind.Kind4; kindFound = true; check = true;
                                     }
 
                                     break;
@@ -450,7 +450,7 @@ namespace Devart.Data.Oracle
                                     {
                                         // MERGE is treated as kind j, but isMerge keeps its
                                         // repeated binds (see the occurrence rule above).
-                                        this.dec = BindKind.j; kindFound = true; isMerge = true;
+                                        this.dec = BindKind.Kind9; kindFound = true; isMerge = true;
                                     }
 
                                     break;
@@ -459,7 +459,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "NOAUDIT")
                                     {
-                                        this.dec = BindKind.a; kindFound = true;
+                                        this.dec = BindKind.Kind0; kindFound = true;
                                     }
 
                                     break;
@@ -468,7 +468,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "REVOKE")
                                     {
-                                        this.dec = BindKind.h; kindFound = true;
+                                        this.dec = BindKind.Kind7; kindFound = true;
                                     }
 
                                     break;
@@ -477,7 +477,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "SELECT")
                                     {
-                                        this.dec = BindKind.b; kindFound = true;
+                                        this.dec = BindKind.Kind1; kindFound = true;
                                     }
 
                                     break;
@@ -486,7 +486,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "UPDATE")
                                     {
-                                        this.dec = BindKind.c; kindFound = true; check = true;
+                                        this.dec = BindKind.Kind2; kindFound = true; check = true;
                                     }
                                     break;
                                 case 'W':
@@ -494,7 +494,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "WITH")
                                     {
-                                        this.dec = BindKind.b; kindFound = true;
+                                        this.dec = BindKind.Kind1; kindFound = true;
                                     }
 
                                     break;
@@ -518,7 +518,7 @@ namespace Devart.Data.Oracle
                                             // run as a PL/SQL block (kind i, wrapped below).
                                             // Otherwise ded marks it for returning handling.
                                             if (!this.SupportsV8Protocol())
-                                                this.dec = BindKind.i;
+                                                this.dec = BindKind.Kind8;
                                             else
                                                 this.ded = true;
                                             hasReturning = true;
@@ -760,7 +760,7 @@ namespace Devart.Data.Oracle
                     try
                     {
                         request.v();
-                        if (this.dec == BindKind.b && (request.q() && this.ddw == null))
+                        if (this.dec == BindKind.Kind1 && (request.q() && this.ddw == null))
                             this.ddw = request.h();
                         this.x = request.t();
                     }
@@ -850,7 +850,7 @@ namespace Devart.Data.Oracle
                 iterations = 1;
             bool onlyOraCmd = !this.SupportsV8Protocol();
             ExecuteRequestBase request = this.v;
-            if (!onlyOraCmd && (this.dec != BindKind.b || this.UseQueryRequest()))
+            if (!onlyOraCmd && (this.dec != BindKind.Kind1 || this.UseQueryRequest()))
             {
                 // With no cursor yet, a pending cursor is taken from the connection.
                 if (this.dee.Id == 0)
@@ -863,12 +863,12 @@ namespace Devart.Data.Oracle
                 // PL/SQL kinds (i, j) cannot be array executed, so they make one round trip per
                 // iteration with one iteration each. A query executes with 0 iterations, and its
                 // rows come from ExecuteBatch.
-                if (this.dec == BindKind.i || this.dec == BindKind.j)
+                if (this.dec == BindKind.Kind8 || this.dec == BindKind.Kind9)
                 {
                     passes = iterations;
                     iterations = 1;
                 }
-                else if (this.dec == BindKind.b)
+                else if (this.dec == BindKind.Kind1)
                 {
                     passes = 1;
                     iterations = 0;
@@ -883,7 +883,7 @@ namespace Devart.Data.Oracle
                     uint passFlags = flags | 32U;
                     // Statement bytes and flag 1 are sent for every query, and for other kinds
                     // only when the cursor last ran different text.
-                    if (this.dec == BindKind.b || this.dee.SqlText != this.r)
+                    if (this.dec == BindKind.Kind1 || this.dee.SqlText != this.r)
                     {
                         passFlags |= 1U;
                         statementBytes = this.dek;
@@ -925,7 +925,7 @@ namespace Devart.Data.Oracle
                 // Older protocol path: the pending cursor is cleared and, when needed, a cursor is
                 // opened with a handshake before the execute.
                 this.ddv.ClearPendingCursor();
-                if (this.dee.Id == 0 && this.dec == BindKind.b | onlyOraCmd)
+                if (this.dee.Id == 0 && this.dec == BindKind.Kind1 | onlyOraCmd)
                 {
                     lock (this.ddu)
                     {
@@ -945,7 +945,7 @@ namespace Devart.Data.Oracle
 
                 uint requestFlags = flags | 32U;
                 // Flag 64 is added for a query with more than one iteration.
-                if (this.dec == BindKind.b && iterations > 1)
+                if (this.dec == BindKind.Kind1 && iterations > 1)
                     requestFlags |= 64U;
                 if (request == null)
                 {
@@ -1078,7 +1078,7 @@ namespace Devart.Data.Oracle
             if (request == null)
             {
                 // A new request carries no statement text or binds, only flag 64 and the defines.
-                if (this.dec == BindKind.b && this.UseQueryRequest())
+                if (this.dec == BindKind.Kind1 && this.UseQueryRequest())
                     this.v = new ExecuteQueryRequest(this.dee.Id, this.dec, this.ded, 64U, (byte[])null, (BindParameterInfo[])null, (int[])null, this.ddj, this.ddk, this.ddw, this.dea, this.deb, true, this.ddq, this.ddu);
                 else
                     this.v = new ExecuteRequestBase(this.dee.Id, this.dec, this.ded, 64U, (byte[])null, (BindParameterInfo[])null, (int[])null, this.ddj, this.ddk, this.ddw, this.dea, this.deb, true, this.ddq, this.ddu);

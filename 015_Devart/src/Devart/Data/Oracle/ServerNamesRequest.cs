@@ -62,9 +62,9 @@ namespace Devart.Data.Oracle
 								nameBytes = InputReader.ReadOptionalBlob();
 								InputReader.ReadBlob();
 								InputReader.ReadBlob();
-								this.parameters[i].cwf = ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
+								this.parameters[i].Name = ProtocolInfo.ClientNEncoding.GetString(nameBytes, 0, nameBytes.Length);
 							}
-							this.parameters[i].j = (flag != 0);
+							this.parameters[i].IsNullable = (flag != 0);
 						}
 						int bufferLength = InputReader.ReadUInt16();
 						if (bufferLength > 960)
@@ -84,7 +84,7 @@ namespace Devart.Data.Oracle
 						int offset = 0;
 						for (int j = 0; j < count; j++)
 						{
-							this.parameters[j].cwf = ProtocolInfo.ClientNEncoding.GetString(namesBuffer, offset, (int)nameLengths[j]);
+							this.parameters[j].Name = ProtocolInfo.ClientNEncoding.GetString(namesBuffer, offset, (int)nameLengths[j]);
 							// The names are packed with one separator byte each: lengths 3 and 5
 							// begin at offsets 0 and 4.
 							offset += (int)(nameLengths[j] + 1);
