@@ -104,8 +104,8 @@ namespace Devart.Data.Oracle
         // The object image is re-wrapped with the length-prefixed header keyed by the value
         // offset, which is where the bind looks it up.
         objects[parameters[0].ValueOffset] = codec.Serialize(valueBytes);
-        statement.BindValues(parameters, buffer, objects);
-        statement.Execute(1, BindModes.Default);
+        statement.BindParameters(parameters, buffer, objects);
+        statement.ExecuteStatement(1, BindModes.None);
 
         OracleValueConverter converter = connection.CreateConverter(112, 0, null);
         converter.SetObjects(objects);
@@ -166,8 +166,8 @@ namespace Devart.Data.Oracle
         // buffer.
         converter.SetLob(buffer, parameters[0].ValueOffset, lob);
 
-        statement.BindValues(parameters, buffer, objects);
-        statement.Execute(1, BindModes.Default);
+        statement.BindParameters(parameters, buffer, objects);
+        statement.ExecuteStatement(1, BindModes.None);
 
         LengthPrefixedCodec codec = new LengthPrefixedCodec(null, xmlType);
         // The server returns the object with the length-prefixed header, which is stripped so

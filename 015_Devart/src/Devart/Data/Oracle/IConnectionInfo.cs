@@ -1,3 +1,4 @@
+using System;
 using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
@@ -8,9 +9,88 @@ namespace Devart.Data.Oracle
   /// </summary>
   internal abstract class IConnectionInfo
   {
+    private readonly System.Collections.Hashtable objects = new System.Collections.Hashtable();
+    private ConnectionSettings settings;
+    private IConnectionInfo owner;
+
+    public ConnectionSettings Settings
+    {
+      get { return settings; }
+    }
+
+    /// <summary>The session this one was opened for (a proxy session's parent), or null.</summary>
+    public IConnectionInfo Owner
+    {
+      get { return owner; }
+    }
+
     public abstract void Open(ConnectionSettings settings, IConnectionInfo owner);
 
-    public abstract void Close();
+    /// <summary>Keeps what the open was asked with; the session's Open calls it first.</summary>
+    protected void BeginOpen(ConnectionSettings settings, IConnectionInfo owner)
+    {
+      this.settings = settings;
+      this.owner = owner;
+    }
+
+    /// <summary>Drops the object types described on this session; the session's Close calls it first.</summary>
+    public virtual void Close()
+    {
+      lock (objects)
+      {
+        foreach (object value in objects.Values)
+          ReleaseObject(value);
+        objects.Clear();
+      }
+    }
+
+    /// <summary>The session's description of an object type, made once per type and session.</summary>
+    public object GetOrCreateObject(ObjectTypeInfo typeInfo)
+    {
+      string key = typeInfo.d();
+      lock (objects)
+      {
+        object value = objects[key];
+        if (value == null)
+        {
+          value = CreateCachedObject(typeInfo);
+          objects[key] = value;
+        }
+        return value;
+      }
+    }
+
+    protected abstract object CreateCachedObject(ObjectTypeInfo typeInfo);
+
+    internal abstract void ReleaseObject(object value);
+
+    /// <summary>Ends the call now running on the server and clears its state (rollback of the call).</summary>
+    public abstract void ResetCall();
+
+    /// <summary>Interrupts a call running on another thread.</summary>
+    public abstract void Abort();
+
+    public abstract void ChangePassword(ConnectionSettings settings, string newPassword);
+
+    public abstract BindParameterInfo[] DescribeProcedureArguments(string objectName, int overload, OracleConnection connection);
+
+    public abstract OracleValueConverter CreateCursor(int position, int length, Type type, ObjectTypeInfo typeInfo);
+
+    public abstract int PacketSize();
+
+    public abstract void SetPacketSize(int value);
+
+    public abstract int CallTimeoutValue();
+
+    public abstract void SetCallTimeout(int value);
+
+    public abstract int StatusCode();
+
+    public abstract void ConnectionTag(int value);
+
+    public abstract bool SupportsBatching();
+
+    public abstract bool IsReadOnly();
 
     public abstract bool IsClosed();
 

@@ -76,7 +76,7 @@ namespace Devart.Data.Oracle
 		{
 			using (OracleStatement statement = new OracleStatement(cnb))
 			{
-				statement.b("begin :1 := sys.dbms_pickler.get_type_shape(:2,:3,:4,:5,:6,:7); end;");
+				statement.SetCommandText("begin :1 := sys.dbms_pickler.get_type_shape(:2,:3,:4,:5,:6,:7); end;");
 				BindParameterInfo[] binds = new BindParameterInfo[7];
 				// Every in-bind shares this 1024-byte buffer. Each slot is a 2-byte indicator at o
 				// followed by data at m, and the string values are placed through the strings
@@ -143,8 +143,8 @@ namespace Devart.Data.Oracle
 				binds[6].n = int.MaxValue;
 				binds[6].z = OracleParameter.a;
 				binds[6].x = extraBuffer;
-				statement.c(binds, buffer, strings);
-				statement.b(1, BindModes.a);
+				statement.BindParameters(binds, buffer, strings);
+				statement.ExecuteStatement(1, BindModes.None);
 				// A nonzero function result means the type could not be pickled, and this is
 				// reported as the object not existing.
 				if (BigEndianConverter.g(buffer, binds[0].m) != 0)
@@ -163,7 +163,7 @@ namespace Devart.Data.Oracle
 		{
 			using (OracleStatement statement = new OracleStatement(cnb))
 			{
-				statement.b("SELECT ATTR_NAME, ATTR_TYPE_OWNER, ATTR_TYPE_NAME, CHARACTER_SET_NAME FROM SYS.ALL_TYPE_ATTRS WHERE OWNER = :1 AND TYPE_NAME = :2 ORDER BY ATTR_NO");
+				statement.SetCommandText("SELECT ATTR_NAME, ATTR_TYPE_OWNER, ATTR_TYPE_NAME, CHARACTER_SET_NAME FROM SYS.ALL_TYPE_ATTRS WHERE OWNER = :1 AND TYPE_NAME = :2 ORDER BY ATTR_NO");
 				BindParameterInfo[] binds = new BindParameterInfo[2];
 				byte[] buffer = new byte[1024];
 				Hashtable strings = new Hashtable();
@@ -186,8 +186,8 @@ namespace Devart.Data.Oracle
 				binds[1].d = 64;
 				strings[offset] = descriptor.b();
 				offset += binds[1].n;
-				statement.c(binds, buffer, strings);
-				statement.b(1, BindModes.a);
+				statement.BindParameters(binds, buffer, strings);
+				statement.ExecuteStatement(1, BindModes.None);
 				BindParameterInfo[] columns = new BindParameterInfo[4];
 				offset = 0;
 				columns[0].cwf = "ATTR_NAME";
@@ -235,8 +235,8 @@ namespace Devart.Data.Oracle
 				// lines up with field i from the shape.
 				byte[] rows = new byte[rowSize * descriptor.e().Count];
 				strings = new Hashtable();
-				statement.d(columns, rows, strings);
-				statement.e(descriptor.e().Count);
+				statement.StoreBindings(columns, rows, strings);
+				statement.FetchRows(descriptor.e().Count);
 				OracleValueConverter converter = cnb.b(5, 0, typeof(string));
 				converter.b(strings);
 				for (int i = 0; i < descriptor.e().Count; i++)
@@ -287,7 +287,7 @@ namespace Devart.Data.Oracle
 		{
 			using (OracleStatement statement = new OracleStatement(cnb))
 			{
-				statement.b("BEGIN SELECT ELEM_TYPE_OWNER, ELEM_TYPE_NAME INTO :1, :2 FROM SYS.ALL_COLL_TYPES WHERE OWNER = :1 AND TYPE_NAME = :2; END;");
+				statement.SetCommandText("BEGIN SELECT ELEM_TYPE_OWNER, ELEM_TYPE_NAME INTO :1, :2 FROM SYS.ALL_COLL_TYPES WHERE OWNER = :1 AND TYPE_NAME = :2; END;");
 				BindParameterInfo[] binds = new BindParameterInfo[2];
 				byte[] buffer = new byte[1024];
 				Hashtable strings = new Hashtable();
@@ -310,10 +310,10 @@ namespace Devart.Data.Oracle
 				binds[1].d = 64;
 				strings[offset] = descriptor.b();
 				offset += binds[1].n;
-				statement.c(binds, buffer, strings);
+				statement.BindParameters(binds, buffer, strings);
 				try
 				{
-					statement.b(1, BindModes.a);
+					statement.ExecuteStatement(1, BindModes.None);
 				}
 				catch (OracleException ex)
 				{
@@ -343,7 +343,7 @@ namespace Devart.Data.Oracle
 		{
 			using (OracleStatement statement = new OracleStatement(connection))
 			{
-				statement.b("SELECT OWNER, TYPE_NAME FROM SYS.ALL_TYPES WHERE TYPE_OID = :1");
+				statement.SetCommandText("SELECT OWNER, TYPE_NAME FROM SYS.ALL_TYPES WHERE TYPE_OID = :1");
 				BindParameterInfo[] binds = new BindParameterInfo[1];
 				byte[] buffer = new byte[1024];
 				Hashtable strings = new Hashtable();
@@ -361,8 +361,8 @@ namespace Devart.Data.Oracle
 				binds[0].n = typeId.Length;
 				Array.Copy(typeId, 0, buffer, offset, typeId.Length);
 				offset += binds[0].n;
-				statement.c(binds, buffer, strings);
-				statement.b(1, BindModes.a);
+				statement.BindParameters(binds, buffer, strings);
+				statement.ExecuteStatement(1, BindModes.None);
 				BindParameterInfo[] columns = new BindParameterInfo[2];
 				offset = 0;
 				columns[0].cwf = "OWNER";
@@ -383,8 +383,8 @@ namespace Devart.Data.Oracle
 				offset += columns[1].n;
 				byte[] row = new byte[offset];
 				strings = new Hashtable();
-				statement.d(columns, row, strings);
-				statement.e(1);
+				statement.StoreBindings(columns, row, strings);
+				statement.FetchRows(1);
 				// If no row was fetched, both names come back null, and the constructor then
 				// throws type-not-found.
 				if (statement.GetLastRowId() > 0)

@@ -813,12 +813,12 @@ namespace Devart.Data.Oracle
       var statement = new OracleStatement(this);
       try
       {
-        statement.Parse(script);
+        statement.SetCommandText(script);
         if(parameters != null)
         {
-          statement.BindValues(parameters, buffer, null);
+          statement.BindParameters(parameters, buffer, null);
         }
-        statement.Execute(1, BindModes.Default);
+        statement.ExecuteStatement(1, BindModes.None);
         if(buffer != null)
         {
           // The query returns the length of a 32767-character RPAD. The result is clamped to

@@ -92,7 +92,7 @@ namespace Devart.Data.Oracle
       // A handle is stored as two bytes, low byte first; both zero means no open cursor, so an
       // empty statement is returned instead of one bound to handle zero.
       if (data[offset] != 0 || data[offset + 1] != 0)
-        return new OracleStatement((OracleConnectionCore)j(), (short)((data[offset + 1] << 8) | data[offset]), 3, c8.c);
+        return new OracleStatement((OracleConnectionCore)j(), (short)((data[offset + 1] << 8) | data[offset]), 3, RowDescriptor.Kind2);
       return new OracleStatement((OracleConnectionCore)j());
     }
 

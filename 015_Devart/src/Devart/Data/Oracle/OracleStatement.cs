@@ -10,7 +10,7 @@ namespace Devart.Data.Oracle
 
     internal class OracleStatement : StringValue
     {
-        private static da[] ServerFunctions;
+        private static ResultSetInfo[] ServerFunctions;
 
         public OracleStatement(IConnectionInfo connection)
             : base(connection)
@@ -38,14 +38,14 @@ namespace Devart.Data.Oracle
             };
             this.ddv = (OracleConnectionCore)connection;
             this.ddu = this.ddv.cok;
-            this.w = c8.a;
+            this.w = RowDescriptor.Kind0;
         }
 
         /// <summary>
         /// Wraps a cursor that already exists on the server, such as an implicit result, so it can
-        /// be fetched without Prepare.
+        /// be fetched without SetCommandText.
         /// </summary>
-        internal OracleStatement(IConnectionInfo connection, short cursor, ushort functionCode, c8 state)
+        internal OracleStatement(IConnectionInfo connection, short cursor, ushort functionCode, RowDescriptor state)
             : this(connection)
         {
             this.dee = new CursorHandle(cursor);
@@ -57,7 +57,7 @@ namespace Devart.Data.Oracle
         /// The binds, columns and occurrence data are cleared and the cursor is set back to 0 even
         /// if releasing the cursor throws.
         /// </summary>
-        public override void ExecuteAndReset()
+        public override void Close()
         {
             try
             {
@@ -70,12 +70,12 @@ namespace Devart.Data.Oracle
                 this.ddy = null;
                 this.ddz = null;
                 this.ddw = null;
-                this.w = c8.a;
+                this.w = RowDescriptor.Kind0;
                 this.dee = new CursorHandle(0);
             }
         }
 
-        public override void ReleaseResources()
+        public override void Reset()
         {
         }
 
@@ -276,9 +276,9 @@ namespace Devart.Data.Oracle
         /// occurrence list (ddy), the first-occurrence map (ddz), the optimizer hint (deg) and the
         /// encoded text (dek). It resets the previous binding and column state first.
         /// </summary>
-        public override void Prepare(string sql)
+        public override void SetCommandText(string sql)
         {
-            base.b(sql);
+            base.SetCommandText(sql);
             this.ddw = null;
             this.ddi = null;
             // ddx holds one entry per distinct bind name: the key used for matching and the
@@ -287,7 +287,7 @@ namespace Devart.Data.Oracle
             // ddy holds one entry per bind occurrence: the index into ddx, and true for the first
             // occurrence of that name.
             this.ddy = new List<KeyValuePair<int, bool>>();
-            this.w = c8.b;
+            this.w = RowDescriptor.Kind1;
             // The kind starts at a so the first word is returned by NextToken and can be
             // classified.
             this.dec = BindKind.Kind0;
@@ -575,7 +575,7 @@ namespace Devart.Data.Oracle
 
         /// <summary>
         /// Matches each supplied parameter to the parsed names and fills ddi with one slot per bind
-        /// occurrence, in the order of ddy. Throws ORA-01036 if Prepare has not run, if a name is
+        /// occurrence, in the order of ddy. Throws ORA-01036 if SetCommandText has not run, if a name is
         /// not in the SQL, or if fewer occurrences are covered than exist. Null parameters leave
         /// ddi null.
         /// </summary>
@@ -594,7 +594,7 @@ namespace Devart.Data.Oracle
                 {
                     BindParameterInfo parameter = parameters[parameterIndex];
                     string name = parameter.cwf;
-                    // Names are normalised the same way as in Prepare: the leading colon is
+                    // Names are normalised the same way as in SetCommandText: the leading colon is
                     // dropped, a quoted name keeps its case, and others are uppercased.
                     if (name.Length >= 1 && name[0] == ':')
                         name = name.Substring(1);
@@ -649,7 +649,7 @@ namespace Devart.Data.Oracle
         /// statements. Any other code clears ddw and returns null. The command timeout is switched
         /// to ddp and always restored.
         /// </summary>
-        public override BindParameterInfo[] FetchAll()
+        public override BindParameterInfo[] GetColumns()
         {
             if (this.def == 3)
             {
@@ -976,38 +976,38 @@ namespace Devart.Data.Oracle
             this.ddm = false;
             this.ddn = "";
             // Results are read according to the server function for the code the reply returned.
-            da function = this.GetServerFunction();
+            ResultSetInfo function = this.GetServerFunction();
             switch (function)
             {
-                case da.d:
-                case da.f:
-                case da.j:
-                case da.c1:
+                case ResultSetInfo.Code2:
+                case ResultSetInfo.Code6:
+                case ResultSetInfo.Code7:
+                case ResultSetInfo.Code189:
                     this.s = request.i();
                     this.t = request.j();
                     break;
-                case da.e:
+                case ResultSetInfo.Code3:
                     if (iterations > 0)
                         this.dej = request.i();
                     this.s = -1;
                     this.t = null;
                     break;
-                case da.x:
-                case da.y:
-                case da.ad:
-                case da.a6:
-                case da.a7:
-                case da.bn:
-                case da.bq:
-                case da.br:
-                case da.bs:
-                case da.b1:
-                case da.b2:
-                case da.b4:
-                case da.b5:
-                case da.b7:
-                case da.b8:
-                case da.c2:
+                case ResultSetInfo.Code24:
+                case ResultSetInfo.Code25:
+                case ResultSetInfo.Code21:
+                case ResultSetInfo.Code59:
+                case ResultSetInfo.Code60:
+                case ResultSetInfo.Code77:
+                case ResultSetInfo.Code80:
+                case ResultSetInfo.Code81:
+                case ResultSetInfo.Code82:
+                case ResultSetInfo.Code91:
+                case ResultSetInfo.Code92:
+                case ResultSetInfo.Code94:
+                case ResultSetInfo.Code95:
+                case ResultSetInfo.Code97:
+                case ResultSetInfo.Code98:
+                case ResultSetInfo.Code192:
                     // For these functions a version text of "10" or above, compared as strings,
                     // reports warning 24439.
                     if (string.Compare(NameUtil.h(this.y().ai()), "10") >= 0)
@@ -1033,7 +1033,7 @@ namespace Devart.Data.Oracle
             this.u = request.l();
             this.deh = request.n();
             this.dei = request.o();
-            this.w = c8.c;
+            this.w = RowDescriptor.Kind2;
             return !request.k();
         }
 
@@ -1070,9 +1070,9 @@ namespace Devart.Data.Oracle
         /// has not reached state c. Uses the same timeout and worker thread scheme as Execute.
         /// Returns the negation of request.k().
         /// </summary>
-        public override bool ExecuteBatch(int rowCount)
+        public override bool FetchRows(int rowCount)
         {
-            if (this.w < c8.c)
+            if (this.w < RowDescriptor.Kind2)
                 throw new OracleException(24338, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA24338"));
             ExecuteRequestBase request = this.v;
             if (request == null)
@@ -1165,7 +1165,7 @@ namespace Devart.Data.Oracle
         {
         }
 
-        public override c8 GetState()
+        public override RowDescriptor GetState()
         {
             return this.w;
         }
@@ -1175,11 +1175,11 @@ namespace Devart.Data.Oracle
             return this.dec;
         }
 
-        public override da GetServerFunction()
+        public override ResultSetInfo GetServerFunction()
         {
-            // Codes beyond the table map to da.a.
+            // Codes beyond the table map to ResultSetInfo.Code0.
             if (this.def >= OracleStatement.ServerFunctions.Length)
-                return da.a;
+                return ResultSetInfo.Code0;
             return OracleStatement.ServerFunctions[this.def];
         }
 
@@ -1211,7 +1211,7 @@ namespace Devart.Data.Oracle
             return statement.GetCursorHandle() == this.GetCursorHandle();
         }
 
-        public override int GetHashCode6()
+        public override int GetHashCode()
         {
             return this.GetCursorHandle().GetHashCode();
         }
@@ -1228,7 +1228,7 @@ namespace Devart.Data.Oracle
             StringValue[] results = new StringValue[this.x.Count];
             for (int index = 0; index < this.x.Count; ++index)
             {
-                OracleStatement statement = new OracleStatement((IConnectionInfo)this.y(), this.x[index].a, 3, c8.c)
+                OracleStatement statement = new OracleStatement((IConnectionInfo)this.y(), this.x[index].a, 3, RowDescriptor.Kind2)
                 {
                     ddw = this.x[index].b
                 };
@@ -1240,207 +1240,207 @@ namespace Devart.Data.Oracle
 
         static OracleStatement()
         {
-            // Indexed by the function code in def. Every code not listed maps to da.a.
-            OracleStatement.ServerFunctions = new da[]
+            // Indexed by the function code in def. Every code not listed maps to ResultSetInfo.Code0.
+            OracleStatement.ServerFunctions = new ResultSetInfo[]
             {
-                da.a,
-                da.b,
-                da.d,
-                da.e,
-                da.a,
-                da.a,
-                da.f,
-                da.j,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.i,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.ab,
-                da.ac,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.x,
-                da.y,
-                da.ai,
-                da.a,
-                da.ak,
-                da.al,
-                da.am,
-                da.an,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a1,
-                da.a2,
-                da.a3,
-                da.ah,
-                da.ag,
-                da.a,
-                da.a,
-                da.aa,
-                da.a,
-                da.a,
-                da.a,
-                da.c,
-                da.a,
-                da.a,
-                da.a,
-                da.a6,
-                da.a7,
-                da.a,
-                da.a9,
-                da.ba,
-                da.bb,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.bn,
-                da.a,
-                da.bp,
-                da.bq,
-                da.br,
-                da.bs,
-                da.a,
-                da.a,
-                da.bv,
-                da.bw,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.b1,
-                da.b2,
-                da.a,
-                da.b4,
-                da.b5,
-                da.a,
-                da.b7,
-                da.b8,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.cn,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.c1,
-                da.a,
-                da.a,
-                da.c2,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code1,
+                ResultSetInfo.Code2,
+                ResultSetInfo.Code3,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code6,
+                ResultSetInfo.Code7,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code12,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code17,
+                ResultSetInfo.Code18,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code24,
+                ResultSetInfo.Code25,
+                ResultSetInfo.Code26,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code28,
+                ResultSetInfo.Code29,
+                ResultSetInfo.Code30,
+                ResultSetInfo.Code31,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code44,
+                ResultSetInfo.Code45,
+                ResultSetInfo.Code46,
+                ResultSetInfo.Code47,
+                ResultSetInfo.Code48,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code51,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code55,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code59,
+                ResultSetInfo.Code60,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code62,
+                ResultSetInfo.Code63,
+                ResultSetInfo.Code64,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code77,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code79,
+                ResultSetInfo.Code80,
+                ResultSetInfo.Code81,
+                ResultSetInfo.Code82,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code85,
+                ResultSetInfo.Code86,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code91,
+                ResultSetInfo.Code92,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code94,
+                ResultSetInfo.Code95,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code97,
+                ResultSetInfo.Code98,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code170,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code189,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code192,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0
             };
         }
     }

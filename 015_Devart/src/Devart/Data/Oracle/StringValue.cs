@@ -28,21 +28,21 @@ namespace Devart.Data.Oracle
         #region factory methods
         public abstract void Close();
         public abstract void Reset();
-        public abstract void FillRows(BindParameterInfo[] parameters, byte[] data, Hashtable table);
-        public abstract void RefreshRows(BindParameterInfo[] parameters, byte[] data, Hashtable table);
+        public abstract void BindParameters(BindParameterInfo[] parameters, byte[] data, Hashtable table);
+        public abstract void StoreBindings(BindParameterInfo[] parameters, byte[] data, Hashtable table);
         public abstract BindParameterInfo[] GetColumns();
-        public abstract bool TryReadRow(int index, BindModes mode);
-        public abstract bool IsRowCached(int index);
-        public abstract void ApplyState(OracleException exception);
-        public abstract bool HasMoreRows();
-        public abstract int GetFieldCount();
-        public abstract int GetRecordCount();
+        public abstract bool ExecuteStatement(int iterations, BindModes mode);
+        public abstract bool FetchRows(int rowCount);
+        public abstract void AdjustErrorOffset(OracleException error);
+        public abstract bool HasNoCursor();
+        public abstract int GetUpdateCount();
+        public abstract int GetFetchSize();
         public abstract void SetFetchSize(int value);
-        public abstract RowDescriptor GetDescriptor();
-        public abstract BindKind GetParameters();
-        public abstract ResultSetInfo GetResultSet();
-        public abstract int GetStatus();
-        public abstract string GetName();
+        public abstract RowDescriptor GetState();
+        public abstract BindKind GetStatementKind();
+        public abstract ResultSetInfo GetServerFunction();
+        public abstract int GetLastRowId();
+        public abstract string GetServerVersionText();
         #endregion
 
         #region constructors
@@ -126,7 +126,7 @@ namespace Devart.Data.Oracle
         }
 
         [SpecialName]
-        public virtual long[] GetRowIds()
+        public virtual long[] GetBatchCounts()
         {
             // By default there are no row ids, and callers receive null.
             return null;
@@ -205,7 +205,7 @@ namespace Devart.Data.Oracle
         }
 
         [SpecialName]
-        public virtual StringValue[] GetChildReaders()
+        public virtual StringValue[] GetImplicitResults()
         {
             // By default there are no child readers, and callers receive null rather than an empty
             // array.
