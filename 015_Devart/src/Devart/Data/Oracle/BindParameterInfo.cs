@@ -48,6 +48,12 @@ namespace Devart.Data.Oracle
     public int ArrayLength;
     public int ElementCountOffset;
     public ColumnDataType ColumnDataType;
+    // A described procedure argument: its direction code (3 the return value), whether it has a
+    // default, the record type a field came from ("TYPE.OWNER"), 1 for a PL/SQL table.
+    public int Direction;
+    public bool HasDefault;
+    public string RecordTypeName;
+    public int CollectionKind;
 
     public BindParameterInfo(string name)
     {

@@ -11,6 +11,21 @@ namespace Devart.Data.Oracle
 {
   internal partial class OracleConnectionCore : IConnectionInfo
   {
+    private readonly OracleNetSession netSession;
+    private ConnectionRequestBase authenticator;
+    private OracleInfoMessageEventArgs serverSessionKey;
+    private int serverVersion;
+    private bool isConnected;
+    private int connectionTimeout;
+    private int callTimeout;
+    private int lobChunkSize;
+    // A reusable cursor kept for the next statement, and the cursors to close with the next call.
+    private CursorHandle pendingCursor;
+    private readonly List<CursorHandle> cursorsToClose;
+    // Object types described on this session, by the bytes of their shape.
+    private readonly Hashtable objectCache;
+    private IDisposable cursorStore;
+    private IDisposable typeCache;
     public OracleConnectionCore(OracleValueConverter2 converter) : base(converter)
     {
       lobChunkSize = 30;
@@ -1149,7 +1164,7 @@ namespace Devart.Data.Oracle
         {
           if(described.Group != null && secondDot != -1)
           {
-            List<ColumnInfo2> members = described.Group.Items;
+            List<ColumnInfo2> members = described.Group.Columns;
             string memberName = objectName.Substring(secondDot + 1, objectName.Length - secondDot - 1);
             if(memberName.Length > 2 && memberName[0] == '"' && memberName[memberName.Length - 1] == '"')
             {
@@ -1158,7 +1173,7 @@ namespace Devart.Data.Oracle
             overloadIndex = 0;
             for(int i = 0; i < members.Count; i++)
             {
-              if(members[i].DataType != 0 && NameUtil.Compare(memberName, members[i].SchemaName, true, CultureInfo.InvariantCulture) == 0)
+              if(members[i].DataType != 0 && string.Compare(memberName, members[i].SchemaName, true, CultureInfo.InvariantCulture) == 0)
               {
                 // With a nonzero overload, the matching members are counted 1, 2, ... and the one
                 // whose count equals the requested overload is chosen. With overload 0, the first
@@ -1189,14 +1204,14 @@ namespace Devart.Data.Oracle
         {
           objectName = string.Empty;
         }
-        objectName = NameUtil.QuoteName(described.ColumnName) + objectName;
+        objectName = OracleUtils.QuoteIfNeed(described.ColumnName) + objectName;
         if(described.TableName != null && described.TableName != "")
         {
-          objectName = NameUtil.QuoteName(described.TableName) + "." + objectName;
+          objectName = OracleUtils.QuoteIfNeed(described.TableName) + "." + objectName;
         }
         else if(described.Name != null && described.Name != "")
         {
-          objectName = NameUtil.QuoteName(described.Name) + "." + objectName;
+          objectName = OracleUtils.QuoteIfNeed(described.Name) + "." + objectName;
         }
       }
       if(procedure == null)
@@ -1207,7 +1222,7 @@ namespace Devart.Data.Oracle
       BindParameterInfo parameter = default(BindParameterInfo);
       if(procedure.Group != null)
       {
-        List<ColumnInfo2> arguments = procedure.Group.Items;
+        List<ColumnInfo2> arguments = procedure.Group.Columns;
         List<ColumnInfo2> elements = null;
         int argumentCount = 0;
         int index = 0;
@@ -1257,7 +1272,7 @@ namespace Devart.Data.Oracle
             parameter.TypeCode = argument.Precision;
             if(argument.MaxSize > 0)
             {
-              parameter.Size = argument.MaxSize;
+              parameter.CharLength = argument.MaxSize;
             }
             switch(argument.Precision)
             {
@@ -1297,11 +1312,11 @@ namespace Devart.Data.Oracle
                   string subTypeName = argument.TypeOwner;
                   if(subTypeName != null && subTypeName.Length > 0)
                   {
-                    parameter.ObjectTypeName = NameUtil.QuoteName(schemaName) + "." + NameUtil.QuoteName(typeName) + "." + NameUtil.QuoteName(subTypeName);
+                    parameter.ObjectTypeName = OracleUtils.QuoteIfNeed(schemaName) + "." + OracleUtils.QuoteIfNeed(typeName) + "." + OracleUtils.QuoteIfNeed(subTypeName);
                   }
                   else
                   {
-                    parameter.ObjectTypeName = NameUtil.QuoteName(schemaName) + "." + NameUtil.QuoteName(typeName);
+                    parameter.ObjectTypeName = OracleUtils.QuoteIfNeed(schemaName) + "." + OracleUtils.QuoteIfNeed(typeName);
                   }
                 }
                 break;
@@ -1320,7 +1335,7 @@ namespace Devart.Data.Oracle
                 }
                 if(argument.Group != null)
                 {
-                  List<ColumnInfo2> fields = argument.Group.Items;
+                  List<ColumnInfo2> fields = argument.Group.Columns;
                   for(int i = 0; i < fields.Count; i++)
                   {
                     ColumnInfo2 field = fields[i];
@@ -1332,11 +1347,11 @@ namespace Devart.Data.Oracle
                       string subTypeName = field.TypeOwner;
                       if(subTypeName != null && subTypeName.Length > 0)
                       {
-                        fieldParameter.ObjectTypeName = NameUtil.QuoteName(schemaName) + "." + NameUtil.QuoteName(typeName) + "." + NameUtil.QuoteName(subTypeName);
+                        fieldParameter.ObjectTypeName = OracleUtils.QuoteIfNeed(schemaName) + "." + OracleUtils.QuoteIfNeed(typeName) + "." + OracleUtils.QuoteIfNeed(subTypeName);
                       }
                       else
                       {
-                        fieldParameter.ObjectTypeName = NameUtil.QuoteName(schemaName) + "." + NameUtil.QuoteName(typeName);
+                        fieldParameter.ObjectTypeName = OracleUtils.QuoteIfNeed(schemaName) + "." + OracleUtils.QuoteIfNeed(typeName);
                       }
                     }
                     // Record fields become separate parameters named "arg$field". Names longer
@@ -1350,7 +1365,7 @@ namespace Devart.Data.Oracle
                     fieldParameter.Name = fieldName;
                     fieldParameter.RecordTypeName = argument.ColumnName + "." + argument.TypeOwner;
                     fieldParameter.TypeCode = field.Precision;
-                    fieldParameter.Size = field.MaxSize;
+                    fieldParameter.CharLength = field.MaxSize;
                     fieldParameter.Scale = field.Scale;
                     fieldParameter.Precision = field.Length;
                     fieldParameter.Direction = parameter.Direction;
@@ -1370,7 +1385,7 @@ namespace Devart.Data.Oracle
                 parameter.CollectionKind = 1;
                 if(argument.Group != null)
                 {
-                  elements = argument.Group.Items;
+                  elements = argument.Group.Columns;
                   continue;
                 }
                 throw new DescribeException("Cannot describe stored procedure arguments.");
@@ -1397,7 +1412,7 @@ namespace Devart.Data.Oracle
       ByteArrayKey key;
       // Object types are cached by the bytes of their shape. Two byte arrays with equal contents
       // map to the same entry.
-      key = new ByteArrayKey(objectType.ShapeBytes);
+      key = new ByteArrayKey(objectType.ShapeBytes());
       this.objectCache[key] = objectType;
       return objectType;
     }
@@ -1608,6 +1623,8 @@ namespace Devart.Data.Oracle
 
     private partial class ByteArrayKey
     {
+      private readonly byte[] keyBytes;
+
       public ByteArrayKey(byte[] bytes)
       {
         keyBytes = bytes;
