@@ -1,6 +1,3 @@
-#if ORACLE_ENTITY_MIGRATIONS
-// Joins the build with 004's migration SQL chain (CommandContext, g, q, OracleScriptDialect), which
-// needs 015's public OracleServerType and OracleException; then drop this #if.
 using System;
 using System.Data.Entity.Migrations.Model;
 using System.Data.Entity.Core.Common.CommandTrees;
@@ -9,18 +6,19 @@ using System.Data.Entity.Core.Metadata.Edm;
 using System.Linq;
 using Devart.Common.Entity;
 using Devart.Data.Oracle.Entity;
+using Devart.Data.Oracle.Entity.Configuration;
 using Devart.Data.Oracle.Entity.Migrations;
 using Xunit;
 using PrimitiveTypeKind = System.Data.Entity.Core.Metadata.Edm.PrimitiveTypeKind;
 
 namespace Security.Tests.P004
 {
+  [Collection("ProviderSettings")]
   public class MigrationSqlGeneratorTests
   {
     static string[] Generate(params MigrationOperation[] operations)
     {
-      var generator = new OracleMigrationStatementGenerator(DateTime.MinValue);
-      return generator.GenerateStatements(operations, new TimesTenProviderManifest(new Version(11, 2, 2), null)).Select(s => s.Sql).ToArray();
+      return new OracleEntityMigrationSqlGenerator().Generate(operations, "Oracle, 11.2.0.2").Select(s => s.Sql).ToArray();
     }
 
     static CreateTableOperation Orders()
@@ -129,6 +127,26 @@ namespace Security.Tests.P004
     }
 
     [Fact]
+    public void ManifestTokenAndMaxStringSizeSetTheStringLimit()
+    {
+      var column = new AddColumnOperation("T", new ColumnModel(PrimitiveTypeKind.String) { Name = "Notes", MaxLength = 6000, IsUnicode = false });
+      Func<string, string> sql = token => new OracleEntityMigrationSqlGenerator().Generate(new[] { column }, token).Single().Sql;
+      Assert.Equal("ALTER TABLE \"T\" ADD (\"Notes\" CLOB)", sql("Oracle, 12.1.0.1"));
+      Assert.EndsWith("(\"Notes\" VARCHAR2(6000))", sql("TimesTen, 11.2.2"));
+      OracleEntityProviderConfig.Instance.DatabaseScript.Column.MaxStringSize = OracleMaxStringSize.Extended;
+      try
+      {
+        Assert.EndsWith("(\"Notes\" VARCHAR2(6000))", sql("Oracle, 12.1.0.1"));
+        Assert.EndsWith("(\"Notes\" CLOB)", sql("Oracle, 11.2.0.2"));
+      }
+      finally
+      {
+        OracleEntityProviderConfig.Instance.DatabaseScript.Column.MaxStringSize = OracleMaxStringSize.Standard;
+      }
+      Assert.Throws<ArgumentException>(() => sql("Sybase, 15"));
+    }
+
+    [Fact]
     public void TwoIdentityColumnsAreRejected()
     {
       var create = Orders();
@@ -138,18 +156,22 @@ namespace Security.Tests.P004
     }
 
     [Fact]
-    public void ForeignKeysAreLeftOutWhenTurnedOff()
+    public void ConfigurationTurnsOffForeignKeysAndTableNamesInIndexNames()
     {
-      ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys(false);
+      var config = OracleEntityProviderConfig.Instance;
+      config.DatabaseScript.ForeignKey.Enabled = false;
+      config.CodeFirstOptions.AddTableNameInDefaultIndexName = false;
       try
       {
-        Assert.Empty(Generate(new AddForeignKeyOperation { Name = "FK", DependentTable = "L", PrincipalTable = "O", DependentColumns = { "A" }, PrincipalColumns = { "B" } }));
+        Assert.Equal(new[] { "CREATE INDEX \"IX_Customer\" ON \"Orders\" (\"Customer\")" }, Generate(
+          new AddForeignKeyOperation { Name = "FK", DependentTable = "L", PrincipalTable = "O", DependentColumns = { "A" }, PrincipalColumns = { "B" } },
+          new CreateIndexOperation { Table = "Orders", Columns = { "Customer" } }));
       }
       finally
       {
-        ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys(true);
+        config.DatabaseScript.ForeignKey.Enabled = true;
+        config.CodeFirstOptions.AddTableNameInDefaultIndexName = true;
       }
     }
   }
 }
-#endif

@@ -52,9 +52,10 @@ namespace Devart.Common.Entity
 			return GetFirstArgument().GetTypeKind();
 		}
 
-		PrimitiveTypeKind TypedExpression.GetTypeKind()
+		PrimitiveTypeKind TypedExpression.PrimitiveTypeKind
 		{
-			return this.GetTypeKind();
+			get { return this.GetTypeKind(); }
+			set { this.SetTypeKind(value); }
 		}
 
 		/// <summary>
@@ -75,9 +76,10 @@ namespace Devart.Common.Entity
 			return GetFirstArgument().GetSize();
 		}
 
-		int TypedExpression.GetSize()
+		int TypedExpression.DatabaseSpecificType
 		{
-			return this.GetSize();
+			get { return this.GetSize(); }
+			set { this.SetSize(value); }
 		}
 
 		/// <summary>
@@ -184,7 +186,7 @@ namespace Devart.Common.Entity
 			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -355,7 +357,7 @@ namespace Devart.Common.Entity
 			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -427,7 +429,7 @@ namespace Devart.Common.Entity
 			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -488,7 +490,7 @@ namespace Devart.Common.Entity
 			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}
@@ -617,7 +619,7 @@ namespace Devart.Common.Entity
 			return visitor.Visit(this);
 		}
 
-		public override ExpressionNode Rewrite(DbExpressionVisitor2 visitor)
+		public override ExpressionNode Accept(DbExpressionVisitor2 visitor)
 		{
 			return visitor.Visit(this);
 		}

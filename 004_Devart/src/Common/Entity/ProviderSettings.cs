@@ -1,3 +1,5 @@
+using Devart.Data.Oracle.Entity.Configuration;
+
 namespace Devart.Common.Entity
 {
   /// <summary>
@@ -9,6 +11,70 @@ namespace Devart.Common.Entity
     private static readonly WorkaroundSettings workarounds = new WorkaroundSettings();
     private static readonly ScriptSettings scriptOptions = new ScriptSettings();
     private static readonly InstanceSettings instance = new InstanceSettings();
+    private static readonly CodeFirstSettings codeFirstOptions = new CodeFirstSettings();
+    private static readonly MigrationHandlerSettings migrationHandler = new MigrationHandlerSettings();
+    private static readonly QuerySettings queryOptions = new QuerySettings();
+    private static readonly FormattingSettings formatting = new FormattingSettings();
+
+    /// <summary>
+    /// How generated SQL is laid out (OracleEntityProviderSqlFormattingConfig reads and writes it).
+    /// </summary>
+    public static FormattingSettings Formatting()
+    {
+      return formatting;
+    }
+
+    public static FormattingSettings SqlFormatting
+    {
+      get { return formatting; }
+    }
+
+    /// <summary>
+    /// The operator and separator tokens of generated SQL, spaced as the formatting says.
+    /// </summary>
+    public static FormattingSettings Syntax
+    {
+      get { return formatting; }
+    }
+
+    public static FormattingSettings Current
+    {
+      get { return formatting; }
+    }
+
+    public static FormattingSettings GetSyntax()
+    {
+      return formatting;
+    }
+
+    /// <summary>
+    /// How queries are written (OracleEntityProviderQueryConfig reads and writes them).
+    /// </summary>
+    public static QuerySettings QueryOptions
+    {
+      get { return queryOptions; }
+    }
+
+    public static QuerySettings GetQueryOptions()
+    {
+      return queryOptions;
+    }
+
+    /// <summary>
+    /// The Code-First naming switches (OracleEntityProviderCodeFirstConfig reads and writes them).
+    /// </summary>
+    public static CodeFirstSettings CodeFirstOptions
+    {
+      get { return codeFirstOptions; }
+    }
+
+    /// <summary>
+    /// What database deletion drops, and whether Code-First runs through the EF provider.
+    /// </summary>
+    public static MigrationHandlerSettings MigrationHandler
+    {
+      get { return migrationHandler; }
+    }
 
     public static WorkaroundSettings Workarounds()
     {
@@ -101,6 +167,150 @@ namespace Devart.Common.Entity
 
       public bool UseInvariantProviderManifestToken() { return useInvariantProviderManifestToken; }
       public void UseInvariantProviderManifestToken(bool value) { useInvariantProviderManifestToken = value; }
+    }
+
+    internal sealed class FormattingSettings
+    {
+      private bool enabled = true;
+      private bool extraSpaces = true;
+      private bool multiLine = true;
+      private bool indent = true;
+      private bool columnsOnNewLines;
+
+      /// <summary>
+      /// Formatting as a whole; when off, every option below reads false.
+      /// </summary>
+      public void Enable(bool value) { enabled = value; }
+
+      public bool ExtraSpaces() { return enabled && extraSpaces; }
+      public void ExtraSpaces(bool value) { extraSpaces = value; }
+
+      /// <summary>
+      /// Clauses and statements on lines of their own; otherwise one line.
+      /// </summary>
+      public bool MultiLine() { return enabled && multiLine; }
+      public void MultiLine(bool value) { multiLine = value; }
+
+      public bool Indent() { return enabled && indent; }
+      public void Indent(bool value) { indent = value; }
+
+      /// <summary>
+      /// Each select-list column on its own line.
+      /// </summary>
+      public bool ColumnsOnNewLines
+      {
+        get { return enabled && columnsOnNewLines; }
+        set { columnsOnNewLines = value; }
+      }
+
+      private string Op(string token)
+      {
+        return ExtraSpaces() ? " " + token + " " : token;
+      }
+
+      public string ListSeparator { get { return ExtraSpaces() ? ", " : ","; } }
+      public string Comma { get { return ListSeparator; } }
+      public bool SpaceAfterNot { get { return ExtraSpaces(); } }
+      public string AssignmentOperator { get { return Op(":="); } }
+      public string EqualsOperator { get { return Op("="); } }
+      public string Equal { get { return EqualsOperator; } }
+      public string NotEqualsOperator { get { return Op("<>"); } }
+      public string LessThanOperator { get { return Op("<"); } }
+      public string LessThanOrEqualsOperator { get { return Op("<="); } }
+      public string LessOrEqual { get { return LessThanOrEqualsOperator; } }
+      public string GreaterThanOperator { get { return Op(">"); } }
+      public string GreaterThan { get { return GreaterThanOperator; } }
+      public string Greater { get { return GreaterThanOperator; } }
+      public string GreaterThanOrEqualsOperator { get { return Op(">="); } }
+      public string GreaterOrEqual { get { return GreaterThanOrEqualsOperator; } }
+      public string AddOperator { get { return Op("+"); } }
+      public string Plus { get { return AddOperator; } }
+      /// <summary>
+      /// Always spaced: "a--1" would start a comment.
+      /// </summary>
+      public string SubtractOperator { get { return " - "; } }
+      public string Minus { get { return SubtractOperator; } }
+      public string Multiply { get { return Op("*"); } }
+      public string Divide { get { return Op("/"); } }
+      public string ConcatOperator { get { return Op("||"); } }
+      public string Concat { get { return ConcatOperator; } }
+    }
+
+    internal sealed class QuerySettings
+    {
+      private bool nullEscape;
+      private bool caseInsensitiveLike;
+      private bool caseInsensitiveComparison;
+      private bool nullComparison;
+      private bool columnAliases = true;
+      private QueryOptimizations optimizations = QueryOptimizations.Default;
+
+      /// <summary>
+      /// NULLS FIRST (true), NULLS LAST (false) or the server's order (null) in ORDER BY.
+      /// </summary>
+      public bool? NullsFirst;
+
+      /// <summary>
+      /// LIKE gets a NULL escape instead of the generated one.
+      /// </summary>
+      public bool UseNullEscape() { return nullEscape; }
+      public void UseNullEscape(bool value) { nullEscape = value; }
+
+      public bool IsCaseInsensitiveLike() { return caseInsensitiveLike; }
+      public void IsCaseInsensitiveLike(bool value) { caseInsensitiveLike = value; }
+
+      public bool IsCaseInsensitiveComparison() { return caseInsensitiveComparison; }
+      public void IsCaseInsensitiveComparison(bool value) { caseInsensitiveComparison = value; }
+
+      /// <summary>
+      /// Equality with a nullable parameter follows C# (null == null is true).
+      /// </summary>
+      public bool UseNullComparison() { return nullComparison; }
+      public void UseNullComparison(bool value) { nullComparison = value; }
+
+      public bool UseColumnAliases() { return columnAliases; }
+
+      public QueryOptimizations Optimizations() { return optimizations; }
+      public void Optimizations(QueryOptimizations value) { optimizations = value; }
+    }
+
+    internal sealed class CodeFirstSettings
+    {
+      private bool quotedIdentifiers;
+      private bool generateDefaultNames = true;
+      private bool implicitCasts = true;
+      private bool skipSchemaCheck;
+
+      public bool GetQuotedIdentifiers() { return quotedIdentifiers; }
+      public void SetQuotedIdentifiers(bool value) { quotedIdentifiers = value; }
+
+      public bool GetGenerateDefaultNames() { return generateDefaultNames; }
+      public void SetGenerateDefaultNames(bool value) { generateDefaultNames = value; }
+
+      /// <summary>
+      /// When set (the default), an index name EF made up gets the table name after its prefix.
+      /// </summary>
+      public bool GetImplicitCasts() { return implicitCasts; }
+      public void SetImplicitCasts(bool value) { implicitCasts = value; }
+
+      public bool GetSkipSchemaCheck() { return skipSchemaCheck; }
+      public void SetSkipSchemaCheck(bool value) { skipSchemaCheck = value; }
+    }
+
+    internal sealed class MigrationHandlerSettings
+    {
+      public readonly HandlerConfig Config = new HandlerConfig();
+      public readonly CompatibilitySettings CodeFirstCompatibility = new CompatibilitySettings();
+
+      internal sealed class HandlerConfig
+      {
+        public DeleteDatabaseBehaviour DeleteDatabaseBehaviour;
+      }
+
+      internal sealed class CompatibilitySettings
+      {
+        public bool IsUsingEFProvider = true;
+      }
     }
 
     internal sealed class ScriptSettings

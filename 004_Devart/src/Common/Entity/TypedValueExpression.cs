@@ -26,9 +26,10 @@ namespace Devart.Common.Entity
 			return this.typeKind;
 		}
 
-		PrimitiveTypeKind TypedExpression.GetTypeKind()
+		public PrimitiveTypeKind PrimitiveTypeKind
 		{
-			return this.GetTypeKind();
+			get { return this.GetTypeKind(); }
+			set { this.SetTypeKind(value); }
 		}
 
 		public void SetTypeKind(PrimitiveTypeKind value)
@@ -41,9 +42,10 @@ namespace Devart.Common.Entity
 			return this.size;
 		}
 
-		int TypedExpression.GetSize()
+		public int DatabaseSpecificType
 		{
-			return this.GetSize();
+			get { return this.GetSize(); }
+			set { this.SetSize(value); }
 		}
 
 		public void SetSize(int value)
@@ -53,12 +55,12 @@ namespace Devart.Common.Entity
 
 		public override void Accept(VoidExpressionVisitor visitor)
 		{
-			visitor.VisitName(this);
+			visitor.Visit(this);
 		}
 
 		public override T Accept<T>(ExpressionVisitor<T> visitor)
 		{
-			return visitor.VisitName(this);
+			return visitor.Visit(this);
 		}
 	}
 }

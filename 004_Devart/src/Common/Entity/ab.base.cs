@@ -45,6 +45,11 @@ namespace Devart.Common.Entity
       name = value;
     }
 
+    string INamed.Name
+    {
+      get { return this.Name(); }
+    }
+
     void INamed.SetName(string value)
     {
       this.SetName(value);
@@ -84,12 +89,12 @@ namespace Devart.Common.Entity
     /// </summary>
     public override void Accept(VoidExpressionVisitor visitor)
     {
-      visitor.VisitFunction(this);
+      visitor.Visit(this);
     }
 
     public override T Accept<T>(ExpressionVisitor<T> visitor)
     {
-      return visitor.VisitFunction(this);
+      return visitor.Visit(this);
     }
   }
 }

@@ -10,7 +10,7 @@ namespace Devart.Data.Oracle
 
     internal class OracleStatement : StringValue
     {
-        private static da[] ServerFunctions;
+        private static ResultSetInfo[] ServerFunctions;
 
         public OracleStatement(IConnectionInfo connection)
             : base(connection)
@@ -38,14 +38,14 @@ namespace Devart.Data.Oracle
             };
             this.ddv = (OracleConnectionCore)connection;
             this.ddu = this.ddv.cok;
-            this.w = c8.a;
+            this.w = RowDescriptor.Kind0;
         }
 
         /// <summary>
         /// Wraps a cursor that already exists on the server, such as an implicit result, so it can
-        /// be fetched without Prepare.
+        /// be fetched without SetCommandText.
         /// </summary>
-        internal OracleStatement(IConnectionInfo connection, short cursor, ushort functionCode, c8 state)
+        internal OracleStatement(IConnectionInfo connection, short cursor, ushort functionCode, RowDescriptor state)
             : this(connection)
         {
             this.dee = new CursorHandle(cursor);
@@ -57,7 +57,7 @@ namespace Devart.Data.Oracle
         /// The binds, columns and occurrence data are cleared and the cursor is set back to 0 even
         /// if releasing the cursor throws.
         /// </summary>
-        public override void ExecuteAndReset()
+        public override void Close()
         {
             try
             {
@@ -70,12 +70,12 @@ namespace Devart.Data.Oracle
                 this.ddy = null;
                 this.ddz = null;
                 this.ddw = null;
-                this.w = c8.a;
+                this.w = RowDescriptor.Kind0;
                 this.dee = new CursorHandle(0);
             }
         }
 
-        public override void ReleaseResources()
+        public override void Reset()
         {
         }
 
@@ -162,7 +162,7 @@ namespace Devart.Data.Oracle
                     case ':':
                         // While the statement kind is f (CREATE), colons are never treated as
                         // binds, so nothing in that text is collected as a parameter.
-                        if (dec != BindKind.f && !(lineComment || blockComment || quote || dquote))
+                        if (dec != BindKind.Kind5 && !(lineComment || blockComment || quote || dquote))
                         {
                             tokenStart = position++;
                             bool escaped = false;
@@ -202,7 +202,7 @@ namespace Devart.Data.Oracle
                         break;
                     default:
                         if (!(lineComment || blockComment || quote || dquote))
-                            if (dec == BindKind.a || dec == BindKind.e || dec == BindKind.c || dec == BindKind.d)
+                            if (dec == BindKind.Kind0 || dec == BindKind.Kind4 || dec == BindKind.Kind2 || dec == BindKind.Kind3)
                                 if ('0' <= ch && ch <= '9' || ('A' <= ch && ch <= 'Z') || ('a' <= ch && ch <= 'z') || ch == '_' || ch == '$')
                                 {
                                     tokenStart = position;
@@ -276,9 +276,9 @@ namespace Devart.Data.Oracle
         /// occurrence list (ddy), the first-occurrence map (ddz), the optimizer hint (deg) and the
         /// encoded text (dek). It resets the previous binding and column state first.
         /// </summary>
-        public override void Prepare(string sql)
+        public override void SetCommandText(string sql)
         {
-            base.b(sql);
+            base.SetCommandText(sql);
             this.ddw = null;
             this.ddi = null;
             // ddx holds one entry per distinct bind name: the key used for matching and the
@@ -287,10 +287,10 @@ namespace Devart.Data.Oracle
             // ddy holds one entry per bind occurrence: the index into ddx, and true for the first
             // occurrence of that name.
             this.ddy = new List<KeyValuePair<int, bool>>();
-            this.w = c8.b;
+            this.w = RowDescriptor.Kind1;
             // The kind starts at a so the first word is returned by NextToken and can be
             // classified.
-            this.dec = BindKind.a;
+            this.dec = BindKind.Kind0;
             this.ded = false;
             this.deg = null;
             int position = 0;
@@ -312,7 +312,7 @@ namespace Devart.Data.Oracle
                 switch (chFirst)
                 {
                     case ':':
-                        if (!(this.dec == BindKind.f || position <= tokenStart))
+                        if (!(this.dec == BindKind.Kind5 || position <= tokenStart))
                         {
                             string name;
                             // A quoted bind keeps its case and is matched without the quotes. An
@@ -345,7 +345,7 @@ namespace Devart.Data.Oracle
                                 this.ddy.Add(new KeyValuePair<int, bool>(this.ddx.Count, true));
                                 this.ddx.Add(new KeyValuePair<string, string>(name, word));
                             }
-                            else if (isMerge || this.dec != BindKind.i && this.dec != BindKind.j)
+                            else if (isMerge || this.dec != BindKind.Kind8 && this.dec != BindKind.Kind9)
                                 this.ddy.Add(new KeyValuePair<int, bool>(index, false));
                         }
 
@@ -370,11 +370,11 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "ALTER")
                                     {
-                                        this.dec = BindKind.h; kindFound = true;
+                                        this.dec = BindKind.Kind7; kindFound = true;
                                     }
                                     else if (word == "AUDIT")
                                     {
-                                        this.dec = BindKind.a; kindFound = true;
+                                        this.dec = BindKind.Kind0; kindFound = true;
                                     }
                                     break;
                                 case 'B':
@@ -382,7 +382,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "BEGIN")
                                     {
-                                        this.dec = BindKind.i; kindFound = true;
+                                        this.dec = BindKind.Kind8; kindFound = true;
                                     }
 
                                     break;
@@ -391,11 +391,11 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "CREATE")
                                     {
-                                        this.dec = BindKind.f; kindFound = true;
+                                        this.dec = BindKind.Kind5; kindFound = true;
                                     }
                                     else if (word == "CALL")
                                     {
-                                        this.dec = BindKind.j; kindFound = true;
+                                        this.dec = BindKind.Kind9; kindFound = true;
                                     }
 
                                     break;
@@ -404,15 +404,15 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "DECLARE")
                                     {
-                                        this.dec = BindKind.j; kindFound = true;
+                                        this.dec = BindKind.Kind9; kindFound = true;
                                     }
                                     else if (word == "DELETE")
                                     {
-                                        this.dec = BindKind.d; kindFound = true; check = true;
+                                        this.dec = BindKind.Kind3; kindFound = true; check = true;
                                     }
                                     else if (word == "DROP")
                                     {
-                                        this.dec = BindKind.g; kindFound = true;
+                                        this.dec = BindKind.Kind6; kindFound = true;
                                     }
 
                                     break;
@@ -421,7 +421,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "EXPLAIN")
                                     {
-                                        this.dec = BindKind.a; kindFound = true;
+                                        this.dec = BindKind.Kind0; kindFound = true;
                                     }
 
                                     break;
@@ -430,7 +430,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "GRANT")
                                     {
-                                        this.dec = BindKind.h; kindFound = true;
+                                        this.dec = BindKind.Kind7; kindFound = true;
                                     }
 
                                     break;
@@ -439,7 +439,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "INSERT")
                                     {
-                                        this.dec = BindKind.e; kindFound = true; check = true;
+                                        this.dec = BindKind.Kind4; kindFound = true; check = true;
                                     }
 
                                     break;
@@ -450,7 +450,7 @@ namespace Devart.Data.Oracle
                                     {
                                         // MERGE is treated as kind j, but isMerge keeps its
                                         // repeated binds (see the occurrence rule above).
-                                        this.dec = BindKind.j; kindFound = true; isMerge = true;
+                                        this.dec = BindKind.Kind9; kindFound = true; isMerge = true;
                                     }
 
                                     break;
@@ -459,7 +459,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "NOAUDIT")
                                     {
-                                        this.dec = BindKind.a; kindFound = true;
+                                        this.dec = BindKind.Kind0; kindFound = true;
                                     }
 
                                     break;
@@ -468,7 +468,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "REVOKE")
                                     {
-                                        this.dec = BindKind.h; kindFound = true;
+                                        this.dec = BindKind.Kind7; kindFound = true;
                                     }
 
                                     break;
@@ -477,7 +477,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "SELECT")
                                     {
-                                        this.dec = BindKind.b; kindFound = true;
+                                        this.dec = BindKind.Kind1; kindFound = true;
                                     }
 
                                     break;
@@ -486,7 +486,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "UPDATE")
                                     {
-                                        this.dec = BindKind.c; kindFound = true; check = true;
+                                        this.dec = BindKind.Kind2; kindFound = true; check = true;
                                     }
                                     break;
                                 case 'W':
@@ -494,7 +494,7 @@ namespace Devart.Data.Oracle
                                     word = original.Substring(tokenStart, position - tokenStart).ToUpper(CultureInfo.InvariantCulture);
                                     if (word == "WITH")
                                     {
-                                        this.dec = BindKind.b; kindFound = true;
+                                        this.dec = BindKind.Kind1; kindFound = true;
                                     }
 
                                     break;
@@ -518,7 +518,7 @@ namespace Devart.Data.Oracle
                                             // run as a PL/SQL block (kind i, wrapped below).
                                             // Otherwise ded marks it for returning handling.
                                             if (!this.SupportsV8Protocol())
-                                                this.dec = BindKind.i;
+                                                this.dec = BindKind.Kind8;
                                             else
                                                 this.ded = true;
                                             hasReturning = true;
@@ -575,7 +575,7 @@ namespace Devart.Data.Oracle
 
         /// <summary>
         /// Matches each supplied parameter to the parsed names and fills ddi with one slot per bind
-        /// occurrence, in the order of ddy. Throws ORA-01036 if Prepare has not run, if a name is
+        /// occurrence, in the order of ddy. Throws ORA-01036 if SetCommandText has not run, if a name is
         /// not in the SQL, or if fewer occurrences are covered than exist. Null parameters leave
         /// ddi null.
         /// </summary>
@@ -594,7 +594,7 @@ namespace Devart.Data.Oracle
                 {
                     BindParameterInfo parameter = parameters[parameterIndex];
                     string name = parameter.cwf;
-                    // Names are normalised the same way as in Prepare: the leading colon is
+                    // Names are normalised the same way as in SetCommandText: the leading colon is
                     // dropped, a quoted name keeps its case, and others are uppercased.
                     if (name.Length >= 1 && name[0] == ':')
                         name = name.Substring(1);
@@ -649,7 +649,7 @@ namespace Devart.Data.Oracle
         /// statements. Any other code clears ddw and returns null. The command timeout is switched
         /// to ddp and always restored.
         /// </summary>
-        public override BindParameterInfo[] FetchAll()
+        public override BindParameterInfo[] GetColumns()
         {
             if (this.def == 3)
             {
@@ -760,7 +760,7 @@ namespace Devart.Data.Oracle
                     try
                     {
                         request.v();
-                        if (this.dec == BindKind.b && (request.q() && this.ddw == null))
+                        if (this.dec == BindKind.Kind1 && (request.q() && this.ddw == null))
                             this.ddw = request.h();
                         this.x = request.t();
                     }
@@ -850,7 +850,7 @@ namespace Devart.Data.Oracle
                 iterations = 1;
             bool onlyOraCmd = !this.SupportsV8Protocol();
             ExecuteRequestBase request = this.v;
-            if (!onlyOraCmd && (this.dec != BindKind.b || this.UseQueryRequest()))
+            if (!onlyOraCmd && (this.dec != BindKind.Kind1 || this.UseQueryRequest()))
             {
                 // With no cursor yet, a pending cursor is taken from the connection.
                 if (this.dee.Id == 0)
@@ -863,12 +863,12 @@ namespace Devart.Data.Oracle
                 // PL/SQL kinds (i, j) cannot be array executed, so they make one round trip per
                 // iteration with one iteration each. A query executes with 0 iterations, and its
                 // rows come from ExecuteBatch.
-                if (this.dec == BindKind.i || this.dec == BindKind.j)
+                if (this.dec == BindKind.Kind8 || this.dec == BindKind.Kind9)
                 {
                     passes = iterations;
                     iterations = 1;
                 }
-                else if (this.dec == BindKind.b)
+                else if (this.dec == BindKind.Kind1)
                 {
                     passes = 1;
                     iterations = 0;
@@ -883,7 +883,7 @@ namespace Devart.Data.Oracle
                     uint passFlags = flags | 32U;
                     // Statement bytes and flag 1 are sent for every query, and for other kinds
                     // only when the cursor last ran different text.
-                    if (this.dec == BindKind.b || this.dee.SqlText != this.r)
+                    if (this.dec == BindKind.Kind1 || this.dee.SqlText != this.r)
                     {
                         passFlags |= 1U;
                         statementBytes = this.dek;
@@ -925,7 +925,7 @@ namespace Devart.Data.Oracle
                 // Older protocol path: the pending cursor is cleared and, when needed, a cursor is
                 // opened with a handshake before the execute.
                 this.ddv.ClearPendingCursor();
-                if (this.dee.Id == 0 && this.dec == BindKind.b | onlyOraCmd)
+                if (this.dee.Id == 0 && this.dec == BindKind.Kind1 | onlyOraCmd)
                 {
                     lock (this.ddu)
                     {
@@ -945,7 +945,7 @@ namespace Devart.Data.Oracle
 
                 uint requestFlags = flags | 32U;
                 // Flag 64 is added for a query with more than one iteration.
-                if (this.dec == BindKind.b && iterations > 1)
+                if (this.dec == BindKind.Kind1 && iterations > 1)
                     requestFlags |= 64U;
                 if (request == null)
                 {
@@ -976,38 +976,38 @@ namespace Devart.Data.Oracle
             this.ddm = false;
             this.ddn = "";
             // Results are read according to the server function for the code the reply returned.
-            da function = this.GetServerFunction();
+            ResultSetInfo function = this.GetServerFunction();
             switch (function)
             {
-                case da.d:
-                case da.f:
-                case da.j:
-                case da.c1:
+                case ResultSetInfo.Code2:
+                case ResultSetInfo.Code6:
+                case ResultSetInfo.Code7:
+                case ResultSetInfo.Code189:
                     this.s = request.i();
                     this.t = request.j();
                     break;
-                case da.e:
+                case ResultSetInfo.Code3:
                     if (iterations > 0)
                         this.dej = request.i();
                     this.s = -1;
                     this.t = null;
                     break;
-                case da.x:
-                case da.y:
-                case da.ad:
-                case da.a6:
-                case da.a7:
-                case da.bn:
-                case da.bq:
-                case da.br:
-                case da.bs:
-                case da.b1:
-                case da.b2:
-                case da.b4:
-                case da.b5:
-                case da.b7:
-                case da.b8:
-                case da.c2:
+                case ResultSetInfo.Code24:
+                case ResultSetInfo.Code25:
+                case ResultSetInfo.Code21:
+                case ResultSetInfo.Code59:
+                case ResultSetInfo.Code60:
+                case ResultSetInfo.Code77:
+                case ResultSetInfo.Code80:
+                case ResultSetInfo.Code81:
+                case ResultSetInfo.Code82:
+                case ResultSetInfo.Code91:
+                case ResultSetInfo.Code92:
+                case ResultSetInfo.Code94:
+                case ResultSetInfo.Code95:
+                case ResultSetInfo.Code97:
+                case ResultSetInfo.Code98:
+                case ResultSetInfo.Code192:
                     // For these functions a version text of "10" or above, compared as strings,
                     // reports warning 24439.
                     if (string.Compare(NameUtil.h(this.y().ai()), "10") >= 0)
@@ -1033,7 +1033,7 @@ namespace Devart.Data.Oracle
             this.u = request.l();
             this.deh = request.n();
             this.dei = request.o();
-            this.w = c8.c;
+            this.w = RowDescriptor.Kind2;
             return !request.k();
         }
 
@@ -1070,15 +1070,15 @@ namespace Devart.Data.Oracle
         /// has not reached state c. Uses the same timeout and worker thread scheme as Execute.
         /// Returns the negation of request.k().
         /// </summary>
-        public override bool ExecuteBatch(int rowCount)
+        public override bool FetchRows(int rowCount)
         {
-            if (this.w < c8.c)
+            if (this.w < RowDescriptor.Kind2)
                 throw new OracleException(24338, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA24338"));
             ExecuteRequestBase request = this.v;
             if (request == null)
             {
                 // A new request carries no statement text or binds, only flag 64 and the defines.
-                if (this.dec == BindKind.b && this.UseQueryRequest())
+                if (this.dec == BindKind.Kind1 && this.UseQueryRequest())
                     this.v = new ExecuteQueryRequest(this.dee.Id, this.dec, this.ded, 64U, (byte[])null, (BindParameterInfo[])null, (int[])null, this.ddj, this.ddk, this.ddw, this.dea, this.deb, true, this.ddq, this.ddu);
                 else
                     this.v = new ExecuteRequestBase(this.dee.Id, this.dec, this.ded, 64U, (byte[])null, (BindParameterInfo[])null, (int[])null, this.ddj, this.ddk, this.ddw, this.dea, this.deb, true, this.ddq, this.ddu);
@@ -1165,7 +1165,7 @@ namespace Devart.Data.Oracle
         {
         }
 
-        public override c8 GetState()
+        public override RowDescriptor GetState()
         {
             return this.w;
         }
@@ -1175,11 +1175,11 @@ namespace Devart.Data.Oracle
             return this.dec;
         }
 
-        public override da GetServerFunction()
+        public override ResultSetInfo GetServerFunction()
         {
-            // Codes beyond the table map to da.a.
+            // Codes beyond the table map to ResultSetInfo.Code0.
             if (this.def >= OracleStatement.ServerFunctions.Length)
-                return da.a;
+                return ResultSetInfo.Code0;
             return OracleStatement.ServerFunctions[this.def];
         }
 
@@ -1211,7 +1211,7 @@ namespace Devart.Data.Oracle
             return statement.GetCursorHandle() == this.GetCursorHandle();
         }
 
-        public override int GetHashCode6()
+        public override int GetHashCode()
         {
             return this.GetCursorHandle().GetHashCode();
         }
@@ -1228,7 +1228,7 @@ namespace Devart.Data.Oracle
             StringValue[] results = new StringValue[this.x.Count];
             for (int index = 0; index < this.x.Count; ++index)
             {
-                OracleStatement statement = new OracleStatement((IConnectionInfo)this.y(), this.x[index].a, 3, c8.c)
+                OracleStatement statement = new OracleStatement((IConnectionInfo)this.y(), this.x[index].a, 3, RowDescriptor.Kind2)
                 {
                     ddw = this.x[index].b
                 };
@@ -1240,207 +1240,207 @@ namespace Devart.Data.Oracle
 
         static OracleStatement()
         {
-            // Indexed by the function code in def. Every code not listed maps to da.a.
-            OracleStatement.ServerFunctions = new da[]
+            // Indexed by the function code in def. Every code not listed maps to ResultSetInfo.Code0.
+            OracleStatement.ServerFunctions = new ResultSetInfo[]
             {
-                da.a,
-                da.b,
-                da.d,
-                da.e,
-                da.a,
-                da.a,
-                da.f,
-                da.j,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.i,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.ab,
-                da.ac,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.x,
-                da.y,
-                da.ai,
-                da.a,
-                da.ak,
-                da.al,
-                da.am,
-                da.an,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a1,
-                da.a2,
-                da.a3,
-                da.ah,
-                da.ag,
-                da.a,
-                da.a,
-                da.aa,
-                da.a,
-                da.a,
-                da.a,
-                da.c,
-                da.a,
-                da.a,
-                da.a,
-                da.a6,
-                da.a7,
-                da.a,
-                da.a9,
-                da.ba,
-                da.bb,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.bn,
-                da.a,
-                da.bp,
-                da.bq,
-                da.br,
-                da.bs,
-                da.a,
-                da.a,
-                da.bv,
-                da.bw,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.b1,
-                da.b2,
-                da.a,
-                da.b4,
-                da.b5,
-                da.a,
-                da.b7,
-                da.b8,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.cn,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.c1,
-                da.a,
-                da.a,
-                da.c2,
-                da.a,
-                da.a,
-                da.a,
-                da.a,
-                da.a
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code1,
+                ResultSetInfo.Code2,
+                ResultSetInfo.Code3,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code6,
+                ResultSetInfo.Code7,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code12,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code17,
+                ResultSetInfo.Code18,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code24,
+                ResultSetInfo.Code25,
+                ResultSetInfo.Code26,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code28,
+                ResultSetInfo.Code29,
+                ResultSetInfo.Code30,
+                ResultSetInfo.Code31,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code44,
+                ResultSetInfo.Code45,
+                ResultSetInfo.Code46,
+                ResultSetInfo.Code47,
+                ResultSetInfo.Code48,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code51,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code55,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code59,
+                ResultSetInfo.Code60,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code62,
+                ResultSetInfo.Code63,
+                ResultSetInfo.Code64,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code77,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code79,
+                ResultSetInfo.Code80,
+                ResultSetInfo.Code81,
+                ResultSetInfo.Code82,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code85,
+                ResultSetInfo.Code86,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code91,
+                ResultSetInfo.Code92,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code94,
+                ResultSetInfo.Code95,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code97,
+                ResultSetInfo.Code98,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code170,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code189,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code192,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0,
+                ResultSetInfo.Code0
             };
         }
     }
