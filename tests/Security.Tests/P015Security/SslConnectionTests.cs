@@ -67,12 +67,12 @@ namespace Security.Tests.P015Security
       catch { }
     }
 
-    Stream Open(string serverCertDn, string cert = null, string key = null)
+    Stream Open(string serverCertDn, string cert = null, string key = null, string host = "127.0.0.1")
     {
       var options = new SslOptions(cert, key, serverCertDn, null);
       var connection = new SslConnection(WalletCertificateValidator.Create(options, options.ServerCertDN));
       connection.SetStatus(5000);
-      connection.Connect(5000, "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+      connection.Connect(5000, host, ((IPEndPoint)listener.LocalEndpoint).Port);
       return connection.GetStream();
     }
 
@@ -94,7 +94,8 @@ namespace Security.Tests.P015Security
     [Fact]
     public void OffersTheClientCertificateOfTheCertAndKeyFiles()
     {
-      using (Stream stream = Open("", Path.Combine(certDir, "cert.pem"), Path.Combine(certDir, "key.pem")))
+      // Its own host name, so that no TLS session of the other tests is resumed without a client certificate.
+      using (Stream stream = Open("", Path.Combine(certDir, "cert.pem"), Path.Combine(certDir, "key.pem"), "localhost"))
       {
         stream.Write(new byte[] { 1 }, 0, 1);
         Assert.Equal(1, stream.ReadByte());
