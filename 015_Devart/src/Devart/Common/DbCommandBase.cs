@@ -17,6 +17,8 @@ namespace Devart.Common
     private UpdateRowSource updatedRowSource = UpdateRowSource.Both;
     private DbConnection connection;
     private DbTransaction transaction;
+    private object owner;
+    private string name = string.Empty;
 
     [DefaultValue("")]
     public override string CommandText
@@ -63,6 +65,34 @@ namespace Devart.Common
     {
       get { return updatedRowSource; }
       set { updatedRowSource = value; }
+    }
+
+    /// <summary>The component's name: its site name when sited, else the name given here.</summary>
+    [Browsable(false)]
+    [DefaultValue("")]
+    public string Name
+    {
+      get { return Site != null ? Site.Name : name; }
+      set { name = value ?? string.Empty; }
+    }
+
+    /// <summary>
+    /// The form or control the command belongs to. Outside the designer a command with an owner
+    /// is listed in GlobalComponentsCache under "OwnerName.CommandName".
+    /// </summary>
+    [Browsable(false)]
+    [DefaultValue(null)]
+    public object Owner
+    {
+      get { return owner; }
+      set
+      {
+        if (owner != null && !DesignMode)
+          GlobalComponentsCache.Remove(this);
+        owner = value;
+        if (owner != null && !DesignMode)
+          GlobalComponentsCache.Add(this);
+      }
     }
 
     protected override DbConnection DbConnection

@@ -61,7 +61,7 @@ namespace Devart.Data.Oracle
       return adapter;
     }
 
-    protected override DbCommandBuilder CreateCommandBuilder(DbDataAdapter adapter)
+    protected override Devart.Common.DbCommandBuilder CreateCommandBuilder(DbDataAdapter adapter)
     {
       return new OracleCommandBuilder((OracleDataAdapter)adapter);
     }

@@ -52,7 +52,7 @@ namespace Devart.Data.Oracle
       return new OracleConnectionStringBuilder();
     }
 
-    public override DbCommandBuilder CreateCommandBuilder()
+    public override System.Data.Common.DbCommandBuilder CreateCommandBuilder()
     {
       OracleCommandBuilder builder = new OracleCommandBuilder();
       // Quoting identifiers is switched on so generated statements keep names with mixed case or
