@@ -9,21 +9,21 @@ namespace Devart.Common.Design
   /// </summary>
   public class VsIde : IIde
   {
-    private readonly _DTE dte;
+    private readonly DTE dte;
     private readonly ServiceProvider serviceProvider;
 
-    public VsIde(_DTE dte)
+    public VsIde(DTE dte)
     {
       this.dte = dte;
       serviceProvider = new ServiceProvider((Microsoft.VisualStudio.OLE.Interop.IServiceProvider)dte);
     }
 
-    public static VsIde Create(_DTE dte)
+    public static VsIde Create(DTE dte)
     {
       return new VsIde(dte);
     }
 
-    public _DTE Dte { get { return dte; } }
+    public DTE Dte { get { return dte; } }
 
     public object GetService(Type serviceType)
     {

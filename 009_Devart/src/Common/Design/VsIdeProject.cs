@@ -50,7 +50,7 @@ namespace Devart.Common.Design
     /// The project selected in the IDE (the first of the active solution projects), the designer
     /// host of the active window when it is a designer, and the active document's name.
     /// </summary>
-    public static void GetCurrentProject(_DTE dte, out IDesignerHost designerHost, out IIdeProject project, out string documentName)
+    public static void GetCurrentProject(DTE dte, out IDesignerHost designerHost, out IIdeProject project, out string documentName)
     {
       designerHost = null;
       project = null;
