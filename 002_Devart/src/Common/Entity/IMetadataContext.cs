@@ -54,6 +54,18 @@ namespace Devart.Common.Entity
             get { return GetTypeMap(); }
         }
 
+        /// <summary>
+        /// Quoted name of a table for FROM and for the DML statements: schema.table, or the table
+        /// alone when no schema is set.
+        /// </summary>
+        internal string GenerateTableName(TableDefinition table)
+        {
+            string name = Quoter.QuoteIdentifier(table.GetName());
+            if (string.IsNullOrEmpty(table.GetSchema()))
+                return name;
+            return Quoter.QuoteIdentifier(table.GetSchema()) + "." + name;
+        }
+
         protected abstract IdentifierFormatter GetTypeMap();
 
         protected abstract LiteralFormatter GetFunctionMap();

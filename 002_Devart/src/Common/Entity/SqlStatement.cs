@@ -11,6 +11,7 @@ namespace Devart.Common.Entity
   {
     private List<TableAlias> columns;
     private SqlFragmentList from;
+    private List<TableAlias> fromSymbols;
     private List<TableAlias> fallbackColumns;
     private SqlFragmentList groupBy;
     private bool isDistinct;
@@ -191,6 +192,14 @@ namespace Devart.Common.Entity
     {
       get { return this.columns; }
       set { this.columns = value; }
+    }
+
+    /// <summary>
+    /// Symbols of the FROM items in the order they were added (the generator's AddFromItem).
+    /// </summary>
+    internal List<TableAlias> FromSymbols
+    {
+      get { return this.fromSymbols ?? (this.fromSymbols = new List<TableAlias>()); }
     }
 
     internal SqlFragmentList From

@@ -18,7 +18,7 @@ namespace Devart.Data.Oracle.Entity
     {
       // Table text comes entirely from the shared Oracle generator and does not pass through this
       // builder's formatters.
-      sqlBuilder.Append(OracleSqlGenerator.GetInstance().GenerateTable(expression));
+      sqlBuilder.Append(OracleSqlGenerator.GetInstance().GenerateTableName(expression));
     }
 
     public override void Visit(ConstantExpression expression)

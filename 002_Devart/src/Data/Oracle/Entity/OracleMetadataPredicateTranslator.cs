@@ -80,7 +80,7 @@ namespace Devart.Data.Oracle.Entity
       return result;
     }
 
-    public override ISqlNode GetParameterSql(DbParameter2 expression)
+    public override ISqlNode Visit(DbParameter2 expression)
     {
       DbParameter parameter = _parameters[expression.ParameterName];
       // Parameter values are written as VarChar literals instead of bind parameters.
@@ -130,7 +130,7 @@ namespace Devart.Data.Oracle.Entity
       throw new NotSupportedException(String.Format("The specified metadata query predicate expression is of an unsupported type: '{0}'.", expression.GetType().FullName));
     }
 
-    public override ISqlNode GenerateApply(RangeExpression expression)
+    public override ISqlNode Visit(RangeExpression expression)
     {
       throw this.NotSupported(expression);
     }
@@ -154,7 +154,7 @@ namespace Devart.Data.Oracle.Entity
     {
       throw this.NotSupported(expression);
     }
-    public override ISqlNode GenerateExcept(ComparisonExpression expression)
+    public override ISqlNode Visit(ComparisonExpression expression)
     {
       throw this.NotSupported(expression);
     }
@@ -186,7 +186,7 @@ namespace Devart.Data.Oracle.Entity
     {
       throw this.NotSupported(expression);
     }
-    public override ISqlNode GenerateLimit(BinaryExpression expression)
+    public override ISqlNode Visit(BinaryExpression expression)
     {
       throw this.NotSupported(expression);
     }
@@ -194,7 +194,7 @@ namespace Devart.Data.Oracle.Entity
     {
       throw this.NotSupported(expression);
     }
-    public override ISqlNode Visit(FunctionCallExpression expression)
+    public override ISqlNode Visit(FunctionDefinition2 expression)
     {
       throw this.NotSupported(expression);
     }
@@ -222,7 +222,7 @@ namespace Devart.Data.Oracle.Entity
     {
       throw this.NotSupported(expression);
     }
-    public override ISqlNode GenerateNestedSelect(NestedSelectExpression expression)
+    public override ISqlNode Visit(NestedSelectExpression expression)
     {
       throw this.NotSupported(expression);
     }
@@ -246,7 +246,7 @@ namespace Devart.Data.Oracle.Entity
     {
       throw this.NotSupported(expression);
     }
-    public override ISqlNode GenerateProjection(NestedAccess expression)
+    public override ISqlNode Visit(NestedAccess expression)
     {
       throw this.NotSupported(expression);
     }

@@ -22,14 +22,11 @@ namespace Devart.Data.Oracle.Entity
         /// This lazily creates one shared instance for the default server version. The check is
         /// unsynchronized, so concurrent first calls can each create a separate instance.
         /// </summary>
-        internal static OracleSqlGenerator GetInstance
+        internal static OracleSqlGenerator GetInstance()
         {
-            get
-            {
-                if (_instance == null)
-                    _instance = new OracleSqlGenerator(OracleServerVersionFactory.Default.Create("Oracle"));
-                return _instance;
-            }
+            if (_instance == null)
+                _instance = new OracleSqlGenerator(OracleProviderServices.Instance.GetProviderManifest("Oracle"));
+            return _instance;
         }
         #region System.Data.Entity compatible
 
@@ -50,7 +47,7 @@ namespace Devart.Data.Oracle.Entity
         /// Visits the specified parameter reference expression.
         /// </summary>
         /// <param name="parameter">The parameter expression.</param>
-        public override ISqlNode GetParameterSql(DbParameter2 parameter)
+        public override ISqlNode Visit(DbParameter2 parameter)
         {
             // Names longer than 30 characters are truncated to 30, and in that case no quotes are
             // added.
@@ -71,8 +68,8 @@ namespace Devart.Data.Oracle.Entity
             if (result.FromSymbols.Count == 0 || symbol != result.FromSymbols[0])
             {
                 result.FromSymbols.Add(symbol);
-                result.FromClause.AppendFragment(" ");
-                result.FromClause.AppendFragment(symbol);
+                result.From.AppendFragment(" ");
+                result.From.AppendFragment(symbol);
                 allExtentNames[symbol.Name] = 0;
             }
             if (addColumns)
@@ -88,12 +85,12 @@ namespace Devart.Data.Oracle.Entity
             if (constantExpr.Bindings.Count == 1 && constantExpr.Bindings[0].Expression.ExpressionKind == ExpressionKind2.Element)
             {
                 ElementExpression dbCollectionex = (constantExpr.Bindings[0].Expression) as ElementExpression;
-                SqlStatement result = ExpressionResolution(dbCollectionex.Argument);
+                SqlStatement result = ExpressionResolution(dbCollectionex.GetOperand());
 
                 if (!this.CanOmitProjection(result, ExpressionKind2.Element))
                 {
                     TableAlias newSymbol;
-                    result = PushSelectStatement(result, "element", dbCollectionex.Argument, out newSymbol);
+                    result = PushSelectStatement(result, "element", dbCollectionex.GetOperand(), out newSymbol);
                     this.AddFromItem(result, "element", newSymbol, false);
                 }
                 return result;
@@ -124,7 +121,7 @@ namespace Devart.Data.Oracle.Entity
             return query;
         }
 
-        public override ISqlNode GenerateApply(RangeExpression expression)
+        public override ISqlNode Visit(RangeExpression expression)
         {
             string txt;
             if (expression.ExpressionKind == ExpressionKind2.OuterApply)
@@ -143,7 +140,7 @@ namespace Devart.Data.Oracle.Entity
             return VisitJoinExpression(inputs, ExpressionKind2.CrossJoin, txt, null);
         }
 
-        public override ISqlNode GenerateModulo(InListExpression expression)
+        public override ISqlNode Visit(InListExpression expression)
         {
             ExpressionKind2 kind = expression.ExpressionKind;
             // Oracle has no % operator, so modulo is written as MOD(a, b). Every other kind is
@@ -158,7 +155,7 @@ namespace Devart.Data.Oracle.Entity
                 result.AppendFragment(")");
                 return result;
             }
-            return base.GenerateModulo(expression);
+            return base.Visit(expression);
 
         }
 
@@ -168,13 +165,13 @@ namespace Devart.Data.Oracle.Entity
         }
 
 
-        public override ISqlNode GenerateLimit(BinaryExpression limitExpr)
+        public override ISqlNode Visit(BinaryExpression limitExpr)
         {
             OracleSelectStatement source = (OracleSelectStatement)VisitInputExpression(limitExpr.GetLeft(), false);
 
             if (this.GetServerInfo.IsOracle12OrLater)
             {
-                OracleRowLimit result;
+                OracleLimitClause result;
                 if (!CanOmitProjection(source, limitExpr.ExpressionKind))
                 {
                     TableAlias newSymbol;
@@ -183,17 +180,17 @@ namespace Devart.Data.Oracle.Entity
                 }
                 // When a row limit already exists, its offset is kept and only the fetch count is
                 // replaced, so a skip applied earlier still takes effect.
-                if (source.RowLimit == null)
+                if (source.Limit == null)
                 {
-                    result = new OracleRowLimit(null, GetNameListString(limitExpr.GetRight()));
+                    result = new OracleLimitClause(null, GetNameListString(limitExpr.GetRight()));
                 }
                 else
                 {
-                    result = new OracleRowLimit(source.RowLimit.Offset, GetNameListString(limitExpr.GetRight()));
+                    result = new OracleLimitClause(source.Limit.Offset, GetNameListString(limitExpr.GetRight()));
                 }
                 // A negated limit expression is emitted as FETCH ... WITH TIES.
                 result.WithTies = limitExpr.GetIsNegated();
-                source.RowLimit = result;
+                source.Limit = result;
                 return source;
             }
 
@@ -211,29 +208,29 @@ namespace Devart.Data.Oracle.Entity
             // The existing filter is parenthesized so that an OR inside it cannot bind looser than
             // the appended ROWNUM condition. For example, "a OR b" becomes "(a OR b) AND ROWNUM <=
             // n".
-            if (!source.WhereClause.IsEmpty)
+            if (!source.Where.IsEmpty)
             {
-                source.WhereClause.PrependFragment("(");
-                source.WhereClause.AppendFragment(") AND");
+                source.Where.PrependFragment("(");
+                source.Where.AppendFragment(") AND");
             }
 
-            source.WhereClause.AppendFragment(" ROWNUM");
-            source.WhereClause.AppendFragment(ComponentRegistry.ContextSettings.GetLessOrEqual());
+            source.Where.AppendFragment(" ROWNUM");
+            source.Where.AppendFragment(ComponentRegistry.ContextSettings.GetLessOrEqual());
 
             // A nullable limit operand is wrapped in parentheses so that it is read as a single
             // value after the comparison operator.
             bool needParentheses = IsNullableOperand(limitExpr.GetRight());
             if (needParentheses)
-                source.WhereClause.AppendFragment("(");
+                source.Where.AppendFragment("(");
 
-            source.WhereClause.AppendFragment(GetNameListString(limitExpr.GetRight()));
+            source.Where.AppendFragment(GetNameListString(limitExpr.GetRight()));
 
             if (needParentheses)
-                source.WhereClause.AppendFragment(") ");
+                source.Where.AppendFragment(") ");
             return source;
         }
 
-        public override ISqlNode GenerateNestedSelect(NestedSelectExpression expression)
+        public override ISqlNode Visit(NestedSelectExpression expression)
         {
             return GenerateNestedSelect(expression, null);
         }
@@ -245,34 +242,34 @@ namespace Devart.Data.Oracle.Entity
         private ISqlNode GenerateNestedSelect(NestedSelectExpression expression, DbExpression2 keyExpr)
         {
             TableAlias newSymbol;
-            OracleSelectStatement result = (OracleSelectStatement)this.PushSelectStatement(expression.Argument.Expression, expression.Argument.VariableName, expression.Argument.Expression, out newSymbol);
+            OracleSelectStatement result = (OracleSelectStatement)this.PushSelectStatement(expression.Input.Expression, expression.Input.VariableName, expression.Input.Expression, out newSymbol);
             if (!this.CanOmitProjection(result, expression.ExpressionKind))
             {
-                result = (OracleSelectStatement)this.PushSelectStatement(result, expression.Argument.VariableName, expression.Argument.Expression, out newSymbol);
+                result = (OracleSelectStatement)this.PushSelectStatement(result, expression.Input.VariableName, expression.Input.Expression, out newSymbol);
             }
-            // On 12c and later the skip becomes the OFFSET of the RowLimit, and any existing fetch
+            // On 12c and later the skip becomes the OFFSET of the Limit, and any existing fetch
             // count is preserved. Older servers instead number the rows in an inner select and
             // filter on that number in an outer one.
             if (this.GetServerInfo.IsOracle12OrLater)
             {
-                OracleRowLimit sqlResult;
-                if (result.RowLimit == null)
+                OracleLimitClause sqlResult;
+                if (result.Limit == null)
                 {
-                    sqlResult = new OracleRowLimit(GetNameListString(expression.Arguments), null);
+                    sqlResult = new OracleLimitClause(GetNameListString(expression.Count), null);
                 }
                 else
                 {
-                    sqlResult = new OracleRowLimit(GetNameListString(expression.Arguments), result.RowLimit.Fetch);
+                    sqlResult = new OracleLimitClause(GetNameListString(expression.Count), result.Limit.Fetch);
                 }
-                result.RowLimit = sqlResult;
+                result.Limit = sqlResult;
                 // The sort keys are visited inside a scope that holds the current statement, so
                 // column references resolve against it.
-                if (expression.Keys.Count > 0)
+                if (expression.SortClauses.Count > 0)
                 {
                     selectStatementStack.Push(result);
                     symbolTable.BeginScope();
-                    this.AddFromItem(result, expression.Argument.VariableName, newSymbol);
-                    this.Visit(result.OrderBy, expression.Keys);
+                    this.AddFromItem(result, expression.Input.VariableName, newSymbol);
+                    this.Visit(result.OrderBy, expression.SortClauses);
                     symbolTable.EndScope();
                     selectStatementStack.Pop();
                 }
@@ -280,7 +277,7 @@ namespace Devart.Data.Oracle.Entity
             }
             selectStatementStack.Push(result);
             symbolTable.BeginScope();
-            this.AddFromItem(result, expression.Argument.VariableName, newSymbol);
+            this.AddFromItem(result, expression.Input.VariableName, newSymbol);
             List<TableAlias> columnList = this.GetColumns(result);
 
             result.SelectClause.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
@@ -288,7 +285,7 @@ namespace Devart.Data.Oracle.Entity
 
             // Without sort keys, ROWNUM numbers the rows in fetch order. With keys, row_number()
             // OVER (ORDER BY keys) gives numbering that follows the sort.
-            if (expression.Keys.Count == 0)
+            if (expression.SortClauses.Count == 0)
             {
                 result.SelectClause.AppendFragment("ROWNUM");
             }
@@ -296,11 +293,11 @@ namespace Devart.Data.Oracle.Entity
             {
                 result.SelectClause.AppendFragment("row_number()");
                 result.SelectClause.AppendFragment(" OVER (ORDER BY ");
-                Visit(result.SelectClause, expression.Keys, true);
+                Visit(result.SelectClause, expression.SortClauses, true);
                 // When keyExpr is given, the inner ORDER BY is not filled here; ordering is
                 // applied to the outer statement further down.
                 if (keyExpr == null)
-                    Visit(result.OrderBy, expression.Keys);
+                    Visit(result.OrderBy, expression.SortClauses);
                 result.SelectClause.AppendFragment(")");
             }
 
@@ -312,11 +309,11 @@ namespace Devart.Data.Oracle.Entity
             symbolTable.EndScope();
             selectStatementStack.Pop();
             SqlStatement projectStatement = CreateStatement();
-            projectStatement.FromClause.AppendFragment("(");
-            projectStatement.FromClause.AppendSpace();
-            projectStatement.FromClause.AppendFragment(result);
-            projectStatement.FromClause.AppendSpace();
-            projectStatement.FromClause.AppendFragment(")");
+            projectStatement.From.AppendFragment("(");
+            projectStatement.From.AppendSpace();
+            projectStatement.From.AppendFragment(result);
+            projectStatement.From.AppendSpace();
+            projectStatement.From.AppendFragment(")");
 
             TableAlias projectSymbol = null;
             // When the inner select reads from exactly one extent, the outer symbol reuses that
@@ -326,7 +323,7 @@ namespace Devart.Data.Oracle.Entity
                 ExtentAlias visitFrom = result.FromSymbols[0] as ExtentAlias;
                 if (visitFrom != null)
                 {
-                    ExtentAlias projectFrom = new ExtentAlias(expression.Argument.VariableName, expression.Argument.Expression, visitFrom.Target)
+                    ExtentAlias projectFrom = new ExtentAlias(expression.Input.VariableName, expression.Input.Expression, visitFrom.Target)
                     {
                         IsFromExtent = true
                     };
@@ -337,45 +334,45 @@ namespace Devart.Data.Oracle.Entity
             }
             if (projectSymbol == null)
             {
-                projectSymbol = new TableAlias(expression.Argument.VariableName, expression.Argument.Expression);
+                projectSymbol = new TableAlias(expression.Input.VariableName, expression.Input.Expression);
             }
 
             selectStatementStack.Push(projectStatement);
             symbolTable.BeginScope();
-            this.AddFromItem(projectStatement, expression.Argument.VariableName, projectSymbol);
+            this.AddFromItem(projectStatement, expression.Input.VariableName, projectSymbol);
 
             // Keeps only rows numbered above the skip count. For example, a skip of 10 produces
             // row_number > 10.
-            projectStatement.WhereClause.AppendFragment(projectSymbol);
-            projectStatement.WhereClause.AppendFragment(".");
-            projectStatement.WhereClause.AppendFragment(rowNumAlias);
-            projectStatement.WhereClause.AppendFragment(ComponentRegistry.ContextSettings.GetGreater());
-            projectStatement.WhereClause.AppendFragment(GetNameListString(expression.Arguments));
+            projectStatement.Where.AppendFragment(projectSymbol);
+            projectStatement.Where.AppendFragment(".");
+            projectStatement.Where.AppendFragment(rowNumAlias);
+            projectStatement.Where.AppendFragment(ComponentRegistry.ContextSettings.GetGreater());
+            projectStatement.Where.AppendFragment(GetNameListString(expression.Count));
 
             // This adds the upper bound row_number <= (skip + take). For example, a skip of 10 and
             // a take of 5 keep rows 11 through 15.
             if (keyExpr != null)
             {
-                projectStatement.WhereClause.AppendFragment(" AND ");
-                projectStatement.WhereClause.AppendFragment(projectSymbol);
-                projectStatement.WhereClause.AppendFragment(".");
-                projectStatement.WhereClause.AppendFragment(rowNumAlias);
-                projectStatement.WhereClause.AppendFragment(ComponentRegistry.ContextSettings.GetLessOrEqual());
-                projectStatement.WhereClause.AppendFragment("(");
-                projectStatement.WhereClause.AppendFragment(GetNameListString(expression.Arguments));
-                projectStatement.WhereClause.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
+                projectStatement.Where.AppendFragment(" AND ");
+                projectStatement.Where.AppendFragment(projectSymbol);
+                projectStatement.Where.AppendFragment(".");
+                projectStatement.Where.AppendFragment(rowNumAlias);
+                projectStatement.Where.AppendFragment(ComponentRegistry.ContextSettings.GetLessOrEqual());
+                projectStatement.Where.AppendFragment("(");
+                projectStatement.Where.AppendFragment(GetNameListString(expression.Count));
+                projectStatement.Where.AppendFragment(ComponentRegistry.ContextSettings.GetPlus());
 
                 bool parenthesis = IsNullableOperand(keyExpr);
-                if (parenthesis) projectStatement.WhereClause.AppendFragment("(");
-                projectStatement.WhereClause.AppendFragment(GetNameListString(keyExpr));
-                if (parenthesis) projectStatement.WhereClause.AppendFragment(")");
-                projectStatement.WhereClause.AppendFragment(")");
+                if (parenthesis) projectStatement.Where.AppendFragment("(");
+                projectStatement.Where.AppendFragment(GetNameListString(keyExpr));
+                if (parenthesis) projectStatement.Where.AppendFragment(")");
+                projectStatement.Where.AppendFragment(")");
             }
 
 
             // The outer select must be ordered again, because ordering inside a derived table is
             // not guaranteed to carry through to its outer select.
-            Visit(projectStatement.OrderBy, expression.Keys);
+            Visit(projectStatement.OrderBy, expression.SortClauses);
 
 
             symbolTable.EndScope();
@@ -384,22 +381,22 @@ namespace Devart.Data.Oracle.Entity
             return projectStatement;
         }
 
-        public override ISqlNode GenerateProjection(NestedAccess limitExpr)
+        public override ISqlNode Visit(NestedAccess limitExpr)
         {
             OracleSelectStatement source = (OracleSelectStatement)VisitLimitInput(limitExpr.Input, limitExpr.Limit.Value);
             if (this.GetServerInfo.IsOracle12OrLater)
             {
-                OracleRowLimit limitResult;
-                if (source.RowLimit == null)
+                OracleLimitClause limitResult;
+                if (source.Limit == null)
                 {
-                    limitResult = new OracleRowLimit(null, GetNameListString(limitExpr.Limit.Value));
+                    limitResult = new OracleLimitClause(null, GetNameListString(limitExpr.Limit.Value));
                 }
                 else
                 {
-                    limitResult = new OracleRowLimit(source.RowLimit.Offset, GetNameListString(limitExpr.Limit.Value));
+                    limitResult = new OracleLimitClause(source.Limit.Offset, GetNameListString(limitExpr.Limit.Value));
                 }
                 limitResult.WithTies = limitExpr.Limit.WithTies;
-                source.RowLimit = limitResult;
+                source.Limit = limitResult;
                 return source;
             }
             return source;
@@ -408,12 +405,12 @@ namespace Devart.Data.Oracle.Entity
         /// <summary>
         /// Oracle spells EXCEPT as MINUS.
         /// </summary>
-        public override ISqlNode GenerateExcept(ComparisonExpression expression)
+        public override ISqlNode Visit(ComparisonExpression expression)
         {
-            return VisitSetOperation(expression.Left, expression.Right, "MINUS");
+            return VisitSetOperation(expression.GetLeft(), expression.GetRight(), "MINUS");
         }
 
-        public override ISqlNode GenerateNullConstant(ParameterReference expression)
+        public override ISqlNode Visit(ParameterReference expression)
         {
             SqlFragmentList result = NewStringBuilder();
             // A string null with this flag value is emitted as bare NULL. Any other null is
@@ -429,7 +426,7 @@ namespace Devart.Data.Oracle.Entity
             return result;
         }
 
-        public override ISqlNode GenerateTypedExpression(CastExpression2 expression)
+        public override ISqlNode Visit(CastExpression2 expression)
         {
             SqlFragmentList result = NewStringBuilder();
             if (expression.IsUnary && expression.GetValueType() == PrimitiveKind.String)
@@ -466,9 +463,9 @@ namespace Devart.Data.Oracle.Entity
             if (isComp && expressionKind == ExpressionKind2.Filter && this.GetServerInfo.IsOracle12OrLater)
             {
                 OracleSelectStatement selectStatement = (OracleSelectStatement)source;
-                // This assumes RowLimit is non-null whenever the base check succeeds for a filter
+                // This assumes Limit is non-null whenever the base check succeeds for a filter
                 // on 12c.
-                return selectStatement.RowLimit.Fetch == null && selectStatement.RowLimit.Offset == null;
+                return selectStatement.Limit.Fetch == null && selectStatement.Limit.Offset == null;
             }
             return isComp;
         }
@@ -500,7 +497,7 @@ namespace Devart.Data.Oracle.Entity
             {
                 case PrimitiveKind.Binary:
                     // This is a reference comparison, so it matches only the exact "NULL" string
-                    // instance passed in by GenerateNullConstant, not an equal string built
+                    // instance passed in by Visit(ParameterReference), not an equal string built
                     // elsewhere.
                     bool isNull = value is string && object.ReferenceEquals(value, "NULL");
                     if (kind == OracleStoreType.Raw && isNull)
