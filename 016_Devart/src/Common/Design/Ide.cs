@@ -52,7 +52,7 @@ namespace Devart.Common.Design
 		public static IIde CreateIde(IServiceProvider provider)
 		{
 			EnvDTE.DTE dte = provider == null ? null : provider.GetService(typeof(EnvDTE.DTE)) as EnvDTE.DTE;
-			return dte == null ? null : new VsIde((EnvDTE._DTE)dte);
+			return dte == null ? null : new VsIde(dte);
 		}
 
 		public static IIdeProjectItem CreateProjectItem(IDesignerHost host)
