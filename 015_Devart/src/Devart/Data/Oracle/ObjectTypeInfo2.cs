@@ -78,8 +78,8 @@ namespace Devart.Data.Oracle
 			{
 				statement.SetCommandText("begin :1 := sys.dbms_pickler.get_type_shape(:2,:3,:4,:5,:6,:7); end;");
 				BindParameterInfo[] binds = new BindParameterInfo[7];
-				// Every in-bind shares this 1024-byte buffer. Each slot is a 2-byte indicator at o
-				// followed by data at m, and the string values are placed through the strings
+				// Every in-bind shares this 1024-byte buffer. Each slot is a 2-byte indicator at Indicator
+				// followed by data at Offset, and the string values are placed through the strings
 				// table keyed by data offset.
 				byte[] buffer = new byte[1024];
 				Hashtable strings = new Hashtable();
@@ -87,73 +87,73 @@ namespace Devart.Data.Oracle
 				LobBuffer shapeBuffer = new LobBuffer(false);
 				LobBuffer extraBuffer = new LobBuffer(false);
 				int offset = 0;
-				binds[0].cwf = "1";
-				binds[0].c = 3;
-				binds[0].o = offset;
+				binds[0].Name = "1";
+				binds[0].TypeCode = 3;
+				binds[0].Indicator = offset;
 				offset += 2;
-				binds[0].m = offset;
-				binds[0].n = 4;
-				offset += binds[0].n;
-				binds[1].cwf = "2";
-				binds[1].c = 5;
-				binds[1].o = offset;
+				binds[0].Offset = offset;
+				binds[0].BufferSize = 4;
+				offset += binds[0].BufferSize;
+				binds[1].Name = "2";
+				binds[1].TypeCode = 5;
+				binds[1].Indicator = offset;
 				offset += 2;
-				binds[1].m = offset;
-				binds[1].n = 64;
-				binds[1].d = 64;
+				binds[1].Offset = offset;
+				binds[1].BufferSize = 64;
+				binds[1].CharLength = 64;
 				strings[offset] = descriptor.c();
-				offset += binds[1].n;
-				binds[2].cwf = "3";
-				binds[2].c = 5;
-				binds[2].o = offset;
+				offset += binds[1].BufferSize;
+				binds[2].Name = "3";
+				binds[2].TypeCode = 5;
+				binds[2].Indicator = offset;
 				offset += 2;
-				binds[2].m = offset;
-				binds[2].n = 64;
-				binds[2].d = 64;
+				binds[2].Offset = offset;
+				binds[2].BufferSize = 64;
+				binds[2].CharLength = 64;
 				strings[offset] = descriptor.b();
-				offset += binds[2].n;
-				binds[3].cwf = "4";
-				binds[3].c = 23;
-				binds[3].o = offset;
+				offset += binds[2].BufferSize;
+				binds[3].Name = "4";
+				binds[3].TypeCode = 23;
+				binds[3].Indicator = offset;
 				// Setting the indicator bytes to 0xFF presets this 16-byte out-bind as null before
 				// the call.
 				buffer[offset] = (buffer[offset + 1] = byte.MaxValue);
 				offset += 2;
-				binds[3].m = offset;
-				binds[3].n = 16;
-				offset += binds[3].n;
-				binds[4].cwf = "5";
-				binds[4].c = 3;
-				binds[4].o = offset;
+				binds[3].Offset = offset;
+				binds[3].BufferSize = 16;
+				offset += binds[3].BufferSize;
+				binds[4].Name = "5";
+				binds[4].TypeCode = 3;
+				binds[4].Indicator = offset;
 				offset += 2;
-				binds[4].m = offset;
-				binds[4].n = 4;
-				offset += binds[4].n;
-				binds[5].cwf = "6";
-				binds[5].c = 24;
-				binds[5].o = -1;
-				binds[5].m = offset;
-				binds[5].n = int.MaxValue;
-				binds[5].z = OracleParameter.a;
-				binds[5].x = shapeBuffer;
-				binds[6].cwf = "7";
-				binds[6].c = 24;
-				binds[6].o = -1;
-				binds[6].m = offset;
-				binds[6].n = int.MaxValue;
-				binds[6].z = OracleParameter.a;
-				binds[6].x = extraBuffer;
+				binds[4].Offset = offset;
+				binds[4].BufferSize = 4;
+				offset += binds[4].BufferSize;
+				binds[5].Name = "6";
+				binds[5].TypeCode = 24;
+				binds[5].Indicator = -1;
+				binds[5].Offset = offset;
+				binds[5].BufferSize = int.MaxValue;
+				binds[5].DefineCallback = OracleParameter.a;
+				binds[5].DefineContext = shapeBuffer;
+				binds[6].Name = "7";
+				binds[6].TypeCode = 24;
+				binds[6].Indicator = -1;
+				binds[6].Offset = offset;
+				binds[6].BufferSize = int.MaxValue;
+				binds[6].DefineCallback = OracleParameter.a;
+				binds[6].DefineContext = extraBuffer;
 				statement.BindParameters(binds, buffer, strings);
 				statement.ExecuteStatement(1, BindModes.None);
 				// A nonzero function result means the type could not be pickled, and this is
 				// reported as the object not existing.
-				if (BigEndianConverter.g(buffer, binds[0].m) != 0)
+				if (BigEndianConverter.g(buffer, binds[0].Offset) != 0)
 				{
 					throw new OracleException(4043, string.Format(ErrorMessages.GetString("ObjectDoesNotExist"), descriptor.d()));
 				}
 				shapeBytes = new byte[16];
-				Array.Copy(buffer, binds[3].m, shapeBytes, 0, shapeBytes.Length);
-				recordLength = BigEndianConverter.g(buffer, binds[4].m);
+				Array.Copy(buffer, binds[3].Offset, shapeBytes, 0, shapeBytes.Length);
+				recordLength = BigEndianConverter.g(buffer, binds[4].Offset);
 				byte[] shape = shapeBuffer.f();
 				ParseTypeShape(shape);
 			}
@@ -168,69 +168,69 @@ namespace Devart.Data.Oracle
 				byte[] buffer = new byte[1024];
 				Hashtable strings = new Hashtable();
 				int offset = 0;
-				binds[0].cwf = "1";
-				binds[0].c = 5;
-				binds[0].o = offset;
+				binds[0].Name = "1";
+				binds[0].TypeCode = 5;
+				binds[0].Indicator = offset;
 				offset += 2;
-				binds[0].m = offset;
-				binds[0].n = 64;
-				binds[0].d = 64;
+				binds[0].Offset = offset;
+				binds[0].BufferSize = 64;
+				binds[0].CharLength = 64;
 				strings[offset] = descriptor.c();
-				offset += binds[0].n;
-				binds[1].cwf = "2";
-				binds[1].c = 5;
-				binds[1].o = offset;
+				offset += binds[0].BufferSize;
+				binds[1].Name = "2";
+				binds[1].TypeCode = 5;
+				binds[1].Indicator = offset;
 				offset += 2;
-				binds[1].m = offset;
-				binds[1].n = 64;
-				binds[1].d = 64;
+				binds[1].Offset = offset;
+				binds[1].BufferSize = 64;
+				binds[1].CharLength = 64;
 				strings[offset] = descriptor.b();
-				offset += binds[1].n;
+				offset += binds[1].BufferSize;
 				statement.BindParameters(binds, buffer, strings);
 				statement.ExecuteStatement(1, BindModes.None);
 				BindParameterInfo[] columns = new BindParameterInfo[4];
 				offset = 0;
-				columns[0].cwf = "ATTR_NAME";
-				columns[0].c = 5;
-				columns[0].o = offset;
+				columns[0].Name = "ATTR_NAME";
+				columns[0].TypeCode = 5;
+				columns[0].Indicator = offset;
 				offset += 2;
-				columns[0].m = offset;
-				columns[0].n = cnb.LobChunkSize();
-				columns[0].d = cnb.LobChunkSize();
-				offset += columns[0].n;
-				columns[1].cwf = "ATTR_TYPE_OWNER";
-				columns[1].c = 5;
-				columns[1].o = offset;
+				columns[0].Offset = offset;
+				columns[0].BufferSize = cnb.LobChunkSize();
+				columns[0].CharLength = cnb.LobChunkSize();
+				offset += columns[0].BufferSize;
+				columns[1].Name = "ATTR_TYPE_OWNER";
+				columns[1].TypeCode = 5;
+				columns[1].Indicator = offset;
 				offset += 2;
-				columns[1].m = offset;
-				columns[1].n = cnb.LobChunkSize();
-				columns[1].d = cnb.LobChunkSize();
-				offset += columns[1].n;
-				columns[2].cwf = "ATTR_TYPE_NAME";
-				columns[2].c = 5;
-				columns[2].o = offset;
+				columns[1].Offset = offset;
+				columns[1].BufferSize = cnb.LobChunkSize();
+				columns[1].CharLength = cnb.LobChunkSize();
+				offset += columns[1].BufferSize;
+				columns[2].Name = "ATTR_TYPE_NAME";
+				columns[2].TypeCode = 5;
+				columns[2].Indicator = offset;
 				offset += 2;
-				columns[2].m = offset;
-				columns[2].n = cnb.LobChunkSize();
-				columns[2].d = cnb.LobChunkSize();
-				offset += columns[2].n;
-				columns[3].cwf = "CHARACTER_SET_NAME";
-				columns[3].c = 5;
-				columns[3].o = offset;
+				columns[2].Offset = offset;
+				columns[2].BufferSize = cnb.LobChunkSize();
+				columns[2].CharLength = cnb.LobChunkSize();
+				offset += columns[2].BufferSize;
+				columns[3].Name = "CHARACTER_SET_NAME";
+				columns[3].TypeCode = 5;
+				columns[3].Indicator = offset;
 				offset += 2;
-				columns[3].m = offset;
-				columns[3].n = 30;
-				columns[3].d = 30;
-				offset += columns[3].n;
+				columns[3].Offset = offset;
+				columns[3].BufferSize = 30;
+				columns[3].CharLength = 30;
+				offset += columns[3].BufferSize;
 				int rowSize = offset;
-				columns[0].r = rowSize;
-				columns[0].q = rowSize;
-				columns[1].r = rowSize;
-				columns[1].q = rowSize;
-				columns[2].r = rowSize;
-				columns[2].q = rowSize;
-				columns[3].r = rowSize;
-				columns[3].q = rowSize;
+				columns[0].IndicatorStride = rowSize;
+				columns[0].ValueStride = rowSize;
+				columns[1].IndicatorStride = rowSize;
+				columns[1].ValueStride = rowSize;
+				columns[2].IndicatorStride = rowSize;
+				columns[2].ValueStride = rowSize;
+				columns[3].IndicatorStride = rowSize;
+				columns[3].ValueStride = rowSize;
 				// One fixed-width row per attribute. Rows are fetched in ATTR_NO order, so row i
 				// lines up with field i from the shape.
 				byte[] rows = new byte[rowSize * descriptor.e().Count];
@@ -242,7 +242,7 @@ namespace Devart.Data.Oracle
 				for (int i = 0; i < descriptor.e().Count; i++)
 				{
 					ColumnInfo3 field = descriptor.e().a(i);
-					field.name = converter.a4(rows, i * rowSize + columns[0].m, cnb.LobChunkSize());
+					field.name = converter.a4(rows, i * rowSize + columns[0].Offset, cnb.LobChunkSize());
 					switch (field.position)
 					{
 					case 109:
@@ -254,8 +254,8 @@ namespace Devart.Data.Oracle
 					case 108:
 					case 110:
 					{
-						string owner = converter.a4(rows, i * rowSize + columns[1].m, cnb.LobChunkSize());
-						string name = converter.a4(rows, i * rowSize + columns[2].m, cnb.LobChunkSize());
+						string owner = converter.a4(rows, i * rowSize + columns[1].Offset, cnb.LobChunkSize());
+						string name = converter.a4(rows, i * rowSize + columns[2].Offset, cnb.LobChunkSize());
 						ObjectTypeInfo nested = ObjectTypeInfo.a(owner, name, cnb);
 						field.nestedSchema = nested;
 						if (field.position != 110)
@@ -274,7 +274,7 @@ namespace Devart.Data.Oracle
 					}
 					// Only code 112 reaches here; an NCHAR_CS character set switches it to the
 					// national-charset handler.
-					if (converter.a4(rows, i * rowSize + columns[3].m, 30) == "NCHAR_CS")
+					if (converter.a4(rows, i * rowSize + columns[3].Offset, 30) == "NCHAR_CS")
 					{
 						field.typeHandler = cnb.a(field.position, 2, null);
 						field.dbType = field.typeHandler.f();
@@ -292,24 +292,24 @@ namespace Devart.Data.Oracle
 				byte[] buffer = new byte[1024];
 				Hashtable strings = new Hashtable();
 				int offset = 0;
-				binds[0].cwf = "1";
-				binds[0].c = 5;
-				binds[0].o = offset;
+				binds[0].Name = "1";
+				binds[0].TypeCode = 5;
+				binds[0].Indicator = offset;
 				offset += 2;
-				binds[0].m = offset;
-				binds[0].n = 64;
-				binds[0].d = 64;
+				binds[0].Offset = offset;
+				binds[0].BufferSize = 64;
+				binds[0].CharLength = 64;
 				strings[offset] = descriptor.c();
-				offset += binds[0].n;
-				binds[1].cwf = "2";
-				binds[1].c = 5;
-				binds[1].o = offset;
+				offset += binds[0].BufferSize;
+				binds[1].Name = "2";
+				binds[1].TypeCode = 5;
+				binds[1].Indicator = offset;
 				offset += 2;
-				binds[1].m = offset;
-				binds[1].n = 64;
-				binds[1].d = 64;
+				binds[1].Offset = offset;
+				binds[1].BufferSize = 64;
+				binds[1].CharLength = 64;
 				strings[offset] = descriptor.b();
-				offset += binds[1].n;
+				offset += binds[1].BufferSize;
 				statement.BindParameters(binds, buffer, strings);
 				try
 				{
@@ -330,8 +330,8 @@ namespace Devart.Data.Oracle
 				}
 				OracleValueConverter converter = cnb.b(5, 0, typeof(string));
 				converter.b(strings);
-				string owner = converter.a4(buffer, binds[0].m, cnb.LobChunkSize());
-				string name = converter.a4(buffer, binds[1].m, cnb.LobChunkSize());
+				string owner = converter.a4(buffer, binds[0].Offset, cnb.LobChunkSize());
+				string name = converter.a4(buffer, binds[1].Offset, cnb.LobChunkSize());
 				ObjectTypeInfo elementType = ObjectTypeInfo.a(owner, name, cnb);
 				descriptor.cgj.nestedSchema = elementType;
 				descriptor.cgj.dbType = elementType.cgk;
@@ -348,39 +348,39 @@ namespace Devart.Data.Oracle
 				byte[] buffer = new byte[1024];
 				Hashtable strings = new Hashtable();
 				int offset = 0;
-				binds[0].cwf = "1";
-				binds[0].c = 23;
-				binds[0].o = offset;
+				binds[0].Name = "1";
+				binds[0].TypeCode = 23;
+				binds[0].Indicator = offset;
 				offset += 2;
-				binds[0].p = offset;
+				binds[0].LengthOffset = offset;
 				// The RAW bind carries its actual length in the slot at p, so the id is not
 				// padded.
 				buffer[offset] = (byte)typeId.Length;
 				offset += 2;
-				binds[0].m = offset;
-				binds[0].n = typeId.Length;
+				binds[0].Offset = offset;
+				binds[0].BufferSize = typeId.Length;
 				Array.Copy(typeId, 0, buffer, offset, typeId.Length);
-				offset += binds[0].n;
+				offset += binds[0].BufferSize;
 				statement.BindParameters(binds, buffer, strings);
 				statement.ExecuteStatement(1, BindModes.None);
 				BindParameterInfo[] columns = new BindParameterInfo[2];
 				offset = 0;
-				columns[0].cwf = "OWNER";
-				columns[0].c = 5;
-				columns[0].o = 0;
+				columns[0].Name = "OWNER";
+				columns[0].TypeCode = 5;
+				columns[0].Indicator = 0;
 				offset += 2;
-				columns[0].m = offset;
-				columns[0].n = connection.LobChunkSize();
-				columns[0].d = connection.LobChunkSize();
-				offset += columns[0].n;
-				columns[1].cwf = "TYPE_NAME";
-				columns[1].c = 5;
-				columns[1].o = offset;
+				columns[0].Offset = offset;
+				columns[0].BufferSize = connection.LobChunkSize();
+				columns[0].CharLength = connection.LobChunkSize();
+				offset += columns[0].BufferSize;
+				columns[1].Name = "TYPE_NAME";
+				columns[1].TypeCode = 5;
+				columns[1].Indicator = offset;
 				offset += 2;
-				columns[1].m = offset;
-				columns[1].n = connection.LobChunkSize();
-				columns[1].d = connection.LobChunkSize();
-				offset += columns[1].n;
+				columns[1].Offset = offset;
+				columns[1].BufferSize = connection.LobChunkSize();
+				columns[1].CharLength = connection.LobChunkSize();
+				offset += columns[1].BufferSize;
 				byte[] row = new byte[offset];
 				strings = new Hashtable();
 				statement.StoreBindings(columns, row, strings);
@@ -391,8 +391,8 @@ namespace Devart.Data.Oracle
 				{
 					OracleValueConverter converter = connection.b(5, 0, typeof(string));
 					converter.b(strings);
-					owner = converter.a4(row, columns[0].m, connection.LobChunkSize());
-					name = converter.a4(row, columns[1].m, connection.LobChunkSize());
+					owner = converter.a4(row, columns[0].Offset, connection.LobChunkSize());
+					name = converter.a4(row, columns[1].Offset, connection.LobChunkSize());
 				}
 				else
 				{

@@ -593,7 +593,7 @@ namespace Devart.Data.Oracle
                 for (int parameterIndex = 0; parameterIndex < parameters.Length; ++parameterIndex)
                 {
                     BindParameterInfo parameter = parameters[parameterIndex];
-                    string name = parameter.cwf;
+                    string name = parameter.Name;
                     // Names are normalised the same way as in SetCommandText: the leading colon is
                     // dropped, a quoted name keeps its case, and others are uppercased.
                     if (name.Length >= 1 && name[0] == ':')
@@ -620,11 +620,11 @@ namespace Devart.Data.Oracle
                         {
                             // The parameter's name is replaced with the spelling found in the SQL,
                             // for example :"mixed" or :UPPER.
-                            parameter.cwf = this.ddx[this.ddy[index].Key].Value;
+                            parameter.Name = this.ddx[this.ddy[index].Key].Value;
                             if (this.ddy[index].Value)
                                 this.ddi[index] = parameter;
                             else
-                                this.ddi[index].c = 0;
+                                this.ddi[index].TypeCode = 0;
                             ++boundCount;
                         }
                     }
