@@ -37,6 +37,8 @@ namespace Devart.Data.Oracle
     /// <summary>The 2 bytes at offset as an unsigned number.</summary>
     public static ushort c(byte[] buffer, int offset) { return BitConverter.ToUInt16(Slice(buffer, offset, 2), 0); }
 
+    public static short ToInt16(byte[] buffer, int offset) { return BitConverter.ToInt16(Slice(buffer, offset, 2), 0); }
+    public static long ToInt64(byte[] buffer, int offset) { return BitConverter.ToInt64(Slice(buffer, offset, 8), 0); }
     public static int ToInt32(byte[] buffer, int offset) { return BitConverter.ToInt32(Slice(buffer, offset, 4), 0); }
     public static float ToSingle(byte[] buffer, int offset) { return BitConverter.ToSingle(Slice(buffer, offset, 4), 0); }
     public static double ToDouble(byte[] buffer, int offset) { return BitConverter.ToDouble(Slice(buffer, offset, 8), 0); }

@@ -134,26 +134,26 @@ namespace Devart.Data.Oracle
 				binds[5].Indicator = -1;
 				binds[5].Offset = offset;
 				binds[5].BufferSize = int.MaxValue;
-				binds[5].DefineCallback = OracleParameter.a;
+				binds[5].DefineCallback = LobBuffer.ProvidePiece;
 				binds[5].DefineContext = shapeBuffer;
 				binds[6].Name = "7";
 				binds[6].TypeCode = 24;
 				binds[6].Indicator = -1;
 				binds[6].Offset = offset;
 				binds[6].BufferSize = int.MaxValue;
-				binds[6].DefineCallback = OracleParameter.a;
+				binds[6].DefineCallback = LobBuffer.ProvidePiece;
 				binds[6].DefineContext = extraBuffer;
 				statement.BindParameters(binds, buffer, strings);
 				statement.ExecuteStatement(1, BindModes.None);
 				// A nonzero function result means the type could not be pickled, and this is
 				// reported as the object not existing.
-				if (BigEndianConverter.g(buffer, binds[0].Offset) != 0)
+				if (BigEndianConverter.ToInt32(buffer, binds[0].Offset) != 0)
 				{
 					throw new OracleException(4043, string.Format(ErrorMessages.GetString("ObjectDoesNotExist"), descriptor.d()));
 				}
 				shapeBytes = new byte[16];
 				Array.Copy(buffer, binds[3].Offset, shapeBytes, 0, shapeBytes.Length);
-				recordLength = BigEndianConverter.g(buffer, binds[4].Offset);
+				recordLength = BigEndianConverter.ToInt32(buffer, binds[4].Offset);
 				byte[] shape = shapeBuffer.f();
 				ParseTypeShape(shape);
 			}

@@ -113,6 +113,15 @@ namespace Devart.Data.Oracle
       return a((ulong)magnitude, data, offset, positive);
     }
 
+    /// <summary>
+    /// Writes the NUMBER of a double (kept to the 15 significant digits a double holds, within
+    /// decimal's range); returns its length.
+    /// </summary>
+    public static int a(double value, byte[] data, int offset)
+    {
+      return FromDecimal((decimal)value, data, offset);
+    }
+
     /// <summary>Writes the NUMBER of value (up to 38 significant digits are kept); returns its length.</summary>
     public static int FromDecimal(decimal value, byte[] data, int offset)
     {

@@ -71,8 +71,8 @@ namespace Devart.Data.Oracle
             {
               // Layout at offset: two big-endian bytes, then a two-byte length, then that many
               // identifier bytes starting at offset + 4.
-              short connId = BigEndianConverter.h(data, offset);
-              int length = BigEndianConverter.h(data, offset + 2);
+              short connId = BigEndianConverter.ToInt16(data, offset);
+              int length = BigEndianConverter.ToInt16(data, offset + 2);
               byte[] transactionID = new byte[length];
               Buffer.BlockCopy(data, offset + 4, transactionID, 0, length);
               return new ByteBufferWriter((OracleConnectionCore)j(), connId, transactionID, objectBuffer != null ? (OracleBufferEntry)objectBuffer[offset] : null, i());

@@ -706,7 +706,7 @@ namespace Devart.Data.Oracle
                                                         }
                                                         else if (this.InputReader.ReadByte() > 0)
                                                         {
-                                                            rowId = IdFormatter.FormatGuid(this.InputReader.ReadDescriptor());
+                                                            rowId = IdFormatter.FormatRawGuid(this.InputReader.ReadDescriptor());
                                                         }
                                                     }
                                                     else
@@ -1425,7 +1425,7 @@ namespace Devart.Data.Oracle
                                             {
                                                 lengthOffset = parameter.LengthOffset + element * parameter.LengthStride;
                                             }
-                                            BigEndianConverter.h(this.rowBuffer, lengthOffset);
+                                            BigEndianConverter.ToInt16(this.rowBuffer, lengthOffset);
                                         }
                                         Encoding encoding;
                                         if (parameter.CharsetForm == 2)
@@ -1467,7 +1467,7 @@ namespace Devart.Data.Oracle
                                         }
                                         else if (parameter.BufferSize < 4)
                                         {
-                                            short value = BigEndianConverter.h(this.rowBuffer, dataOffset);
+                                            short value = BigEndianConverter.ToInt16(this.rowBuffer, dataOffset);
                                             if (value >= 0)
                                             {
                                                 length = OracleNumber2.a((uint)value, data, 0, true);
@@ -1479,7 +1479,7 @@ namespace Devart.Data.Oracle
                                         }
                                         else if (parameter.BufferSize < 8)
                                         {
-                                            int value = BigEndianConverter.g(this.rowBuffer, dataOffset);
+                                            int value = BigEndianConverter.ToInt32(this.rowBuffer, dataOffset);
                                             if (value > 0)
                                             {
                                                 length = OracleNumber2.a((uint)value, data, 0, true);
@@ -1501,7 +1501,7 @@ namespace Devart.Data.Oracle
                                         }
                                         else
                                         {
-                                            long value = BigEndianConverter.f(this.rowBuffer, dataOffset);
+                                            long value = BigEndianConverter.ToInt64(this.rowBuffer, dataOffset);
                                             if (value > 0L)
                                             {
                                                 length = OracleNumber2.a((ulong)value, data, 0, true);
@@ -1546,7 +1546,7 @@ namespace Devart.Data.Oracle
                                 case 4:
                                     {
                                         data = this.scratch;
-                                        length = OracleNumber2.a(BigEndianConverter.i(this.rowBuffer, dataOffset), data, 0);
+                                        length = OracleNumber2.a(BigEndianConverter.ToDouble(this.rowBuffer, dataOffset), data, 0);
                                         break;
                                     }
                                 case 6:
@@ -1558,14 +1558,14 @@ namespace Devart.Data.Oracle
                                     }
                                 case 21:
                                     {
-                                        DataValueConverter.WriteBinaryFloat(this.scratch, 0, BigEndianConverter.e(this.rowBuffer, dataOffset));
+                                        DataValueConverter.WriteBinaryFloat(this.scratch, 0, BigEndianConverter.ToSingle(this.rowBuffer, dataOffset));
                                         data = this.scratch;
                                         length = 4;
                                         break;
                                     }
                                 case 22:
                                     {
-                                        DataValueConverter.WriteBinaryDouble(this.scratch, 0, BigEndianConverter.i(this.rowBuffer, dataOffset));
+                                        DataValueConverter.WriteBinaryDouble(this.scratch, 0, BigEndianConverter.ToDouble(this.rowBuffer, dataOffset));
                                         data = this.scratch;
                                         length = 8;
                                         break;
@@ -1574,7 +1574,7 @@ namespace Devart.Data.Oracle
                                 case 113:
                                 case 114:
                                     {
-                                        length = BigEndianConverter.h(this.rowBuffer, dataOffset + 2);
+                                        length = BigEndianConverter.ToInt16(this.rowBuffer, dataOffset + 2);
                                         if (length == 0)
                                         {
                                             data = null;
@@ -1671,7 +1671,7 @@ namespace Devart.Data.Oracle
                                             {
                                                 lengthOffset = parameter.LengthOffset + element * parameter.LengthStride;
                                             }
-                                            length = BigEndianConverter.h(this.rowBuffer, lengthOffset);
+                                            length = BigEndianConverter.ToInt16(this.rowBuffer, lengthOffset);
                                         }
                                         else
                                         {
