@@ -36,7 +36,8 @@ namespace Devart.Data.Oracle
     public int ValueStride;
     public int IndicatorStride;
     public int LengthStride;
-    public ObjectTypeInfo TypeInfo;
+    /// <summary>The described object type (ObjectTypeInfo2) of an object bind or column.</summary>
+    public object TypeInfo;
     public string ObjectTypeName;
     /// <summary>Supplies an in-bind's value piece by piece (with BindContext).</summary>
     public LobCallback BindCallback;

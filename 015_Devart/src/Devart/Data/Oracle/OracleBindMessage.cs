@@ -283,8 +283,8 @@ namespace Devart.Data.Oracle
                 if (info.TypeInfo != null)
                 {
                     ObjectTypeInfo2 typeInfo = (ObjectTypeInfo2) info.TypeInfo;
-                    OutputWriter.e(typeInfo.ShapeBytes);
-                    OutputWriter.WriteUInt16((ushort) typeInfo.RecordLength2);
+                    OutputWriter.WriteSizedBytes(typeInfo.ShapeBytes());
+                    OutputWriter.WriteUInt16((ushort) typeInfo.RecordLength2());
                 }
                 else
                 {
