@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle
     private readonly OracleNetSession netSession;
     private ConnectionRequestBase authenticator;
     private OracleInfoMessageEventArgs serverSessionKey;
-    private int serverVersion;
+    private byte serverVersion;
     private bool isConnected;
     private int connectionTimeout;
     private int callTimeout;
@@ -922,14 +922,14 @@ namespace Devart.Data.Oracle
             this.authenticator.Write();
             this.authenticator.Read();
             this.serverSessionKey = this.authenticator.GetLastInfoMessage();
-            // The encryption key is taken from the auth data only on protocol 5 or later with an
-            // AuthRequest, and only when the data is not empty.
-            if(this.netSession.SessionInfo.HasEncryption() && this.netSession.ProtocolVersion >= 5 && this.authenticator is AuthRequest)
+            // With a negotiated key (the nonce), the auth data re-keys the encryption and integrity
+            // layers, only on protocol 5 or later with an AuthRequest and non-empty data.
+            if(this.netSession.SessionInfo.GetNonce() != null && this.netSession.ProtocolVersion >= 5 && this.authenticator is AuthRequest)
             {
               byte[] authData = ((AuthRequest)this.authenticator).GetAuthData();
               if(authData != null && authData.Length != 0)
               {
-                this.netSession.SessionInfo.SetEncryptionKey(authData);
+                this.netSession.SessionInfo.ApplyNonceXor(authData);
               }
             }
           }
