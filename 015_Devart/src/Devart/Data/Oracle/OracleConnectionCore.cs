@@ -432,11 +432,11 @@ namespace Devart.Data.Oracle
     }
     private SshOptions CreateSshOptions()
     {
-      return new SshOptions(this.Settings.SshHost, this.Settings.SshPort, this.Settings.SshUser, this.Settings.SshPassword, this.Settings.SshPrivateKey, this.Settings.SshPassphrase, this.Settings.SshAuthenticationType, this.Settings.SshHostKey, this.Settings.SshStrictHostKeyChecking, this.Settings.SshCipherList);
+      return new SshOptions(this.Settings.SshHost, this.Settings.SshPort, this.Settings.SshUser, this.Settings.SshPassword, this.Settings.SshCipherList, this.Settings.SshPrivateKey, this.Settings.SshPassphrase, this.Settings.SshAuthenticationType, this.Settings.SshHostKey, this.Settings.SshStrictHostKeyChecking);
     }
     private SslOptions CreateSslOptions()
     {
-      return new SslOptions(this.Settings.SslCipherList, this.Settings.SslCaCert, this.Settings.SslServerCertDn, this.Settings.SslClientCert);
+      return new SslOptions(this.Settings.SslCert, this.Settings.SslKey, this.Settings.SslServerCertDn, this.Settings.SslWalletPath);
     }
     private void Connect(ConnectionSettings settings, bool asyncMode)
     {

@@ -22,6 +22,12 @@ namespace Devart.Data.Oracle
       { "Home", "Home" }, { "Pooling", "Pooling" }, { "Connection Timeout", "Connection Timeout" }, { "Connect Timeout", "Connection Timeout" },
       { "Unicode", "Unicode" }, { "Persist Security Info", "Persist Security Info" }, { "Connect Mode", "Connect Mode" },
       { "Min Pool Size", "Min Pool Size" }, { "Max Pool Size", "Max Pool Size" }, { "Default Command Timeout", "Default Command Timeout" },
+      // The tunnel and TLS keys, as SshOptions and SslOptions name them.
+      { "SSH Host", "SSH Host" }, { "SSH Port", "SSH Port" }, { "SSH User", "SSH User" }, { "SSH Password", "SSH Password" },
+      { "SSH Cipher List", "SSH Cipher List" }, { "SSH Private Key", "SSH Private Key" }, { "SSH Passphrase", "SSH Passphrase" },
+      { "SSH Authentication Type", "SSH Authentication Type" }, { "SSH Host Key", "SSH Host Key" },
+      { "SSH Strict Host Key Checking", "SSH Strict Host Key Checking" },
+      { "SSL Cert", "SSL Cert" }, { "SSL Key", "SSL Key" }, { "SSL ServerCertDN", "SSL ServerCertDN" }, { "SSL WalletPath", "SSL WalletPath" },
     };
 
     public OracleConnectionStringBuilder()
@@ -70,19 +76,19 @@ namespace Devart.Data.Oracle
       return keyword != null && synonyms.TryGetValue(keyword.Trim(), out name) && base.TryGetValue(name, out value);
     }
 
-    private string GetString(string key, string defaultValue)
+    internal string GetString(string key, string defaultValue)
     {
       object value = this[key];
       return value == null ? defaultValue : Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
-    private int GetInt(string key, int defaultValue)
+    internal int GetInt(string key, int defaultValue)
     {
       object value = this[key];
       return value == null ? defaultValue : Convert.ToInt32(value, CultureInfo.InvariantCulture);
     }
 
-    private bool GetBool(string key, bool defaultValue)
+    internal bool GetBool(string key, bool defaultValue)
     {
       object value = this[key];
       if (value == null)
