@@ -1503,7 +1503,7 @@ namespace Devart.Data.Oracle
     public void ClearPendingCursor()
     {
       if(pendingCursor != null)
-        pendingCursor.Statement = null;
+        pendingCursor.SqlText = null;
     }
     /// <summary>
     /// A reusable cursor is kept for the next statement unless it is invalid. An invalid one is
