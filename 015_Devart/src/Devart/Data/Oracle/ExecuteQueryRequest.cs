@@ -11,7 +11,7 @@ namespace Devart.Data.Oracle
         public ExecuteQueryRequest(short cursorId, BindKind kind, bool flag, uint options, byte[] statement, BindParameterInfo[] bindInfos, int[] bindLengths, byte[] bindData, Hashtable bindTable, BindParameterInfo[] defineInfos, byte[] defineData, Hashtable defineTable, bool fetchFlag, int prefetch, OracleNetSession session) : base(cursorId,
  kind, flag, options, statement, bindInfos, bindLengths, bindData, bindTable, defineInfos, defineData, defineTable, fetchFlag, prefetch, session)
         {
-            ((OracleMessage) this).a(94);
+            SetFunctionCode(94);
         }
 
         /// <summary>

@@ -1478,6 +1478,11 @@ namespace Devart.Data.Oracle
     {
       return netSession.ServerCharsetId;
     }
+    /// <summary>The session's TNS/TTC connection.</summary>
+    internal OracleNetSession NetSession
+    {
+      get { return netSession; }
+    }
     public int LobChunkSize()
     {
       return lobChunkSize;

@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle
   internal class OracleObjectValueConverter : OracleValueConverter
   {
     public OracleObjectValueConverter(OracleConnectionCore connection, int index, int size, Type type, ObjectTypeInfo typeInfo)
-      : base(connection, index, size, type, connection.ab().u() ? Encoding.Unicode : connection.cok.p(), typeInfo)
+      : base(connection, index, size, type, connection.ab().u() ? Encoding.Unicode : connection.NetSession.p(), typeInfo)
     {
     }
 
@@ -129,7 +129,7 @@ namespace Devart.Data.Oracle
               // The type byte goes first because the reader treats data[offset] as the length and
               // reads the payload from offset + 1.
               data[offset] = DataValueConverter.GetTimeStampType(npLob, g());
-              DataValueConverter.WriteTimeStamp(data, offset + 1, npLob, g(), ((OracleConnectionCore)j()).cok.x());
+              DataValueConverter.WriteTimeStamp(data, offset + 1, npLob, g(), ((OracleConnectionCore)j()).NetSession.x());
               break;
             }
           case 190:

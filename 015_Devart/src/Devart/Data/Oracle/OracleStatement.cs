@@ -12,6 +12,44 @@ namespace Devart.Data.Oracle
     {
         private static ResultSetInfo[] ServerFunctions;
 
+        private readonly OracleConnectionCore ddv;
+        private readonly OracleNetSession ddu;
+        // The cursor, the server function code of its statement, its state and statement kind.
+        private CursorHandle dee;
+        private ushort def;
+        private RowDescriptor w;
+        private BindKind dec;
+        private bool ded;
+        // The SQL as sent (r, encoded in dek), its optimizer hint, bind names (ddx: key and
+        // spelling), bind occurrences (ddy: name index, first occurrence) and first-occurrence map.
+        private string r;
+        private byte[] dek;
+        private string deg;
+        private List<KeyValuePair<string, string>> ddx;
+        private List<KeyValuePair<int, bool>> ddy;
+        private int[] ddz;
+        // Binds (one per occurrence) with their buffer and value table; columns likewise.
+        private BindParameterInfo[] ddi;
+        private byte[] ddj;
+        private Hashtable ddk;
+        private BindParameterInfo[] ddw;
+        private byte[] dea;
+        private Hashtable deb;
+        private int ddp;
+        private int ddq;
+        private ExecuteRequestBase v;
+        // Results of the last call: update count, batch counts, last row id, row id bytes, the
+        // warning it raised, end of fetch.
+        private int s;
+        private long[] t;
+        private int dej;
+        private IdFormatter.GuidStruct deh;
+        private byte[] dei;
+        private bool ddm;
+        private string ddn;
+        private bool ddo;
+        private readonly char[] y;
+
         public OracleStatement(IConnectionInfo connection)
             : base(connection)
         {
@@ -37,7 +75,7 @@ namespace Devart.Data.Oracle
                 'F'
             };
             this.ddv = (OracleConnectionCore)connection;
-            this.ddu = this.ddv.cok;
+            this.ddu = this.ddv.NetSession;
             this.w = RowDescriptor.Kind0;
         }
 
@@ -354,7 +392,7 @@ namespace Devart.Data.Oracle
                         // An N prefix directly before a literal is only rewritten when the
                         // national charset is UTF-16 and its id is 10000 or above. tokenStart - 1
                         // is the prefix character.
-                        if (afterNationalPrefix && this.ddu.IsNCharUtf16() && this.ddu.ServerNCharsetId() >= 10000)
+                        if (afterNationalPrefix && this.ddu.IsNCharUtf16 && this.ddu.ServerNCharsetId >= 10000)
                             this.EscapeNationalString(text, tokenStart - 1, position - tokenStart + 1);
                         break;
                     default:
@@ -558,7 +596,7 @@ namespace Devart.Data.Oracle
                 this.r = text.ToString();
             // The statement bytes are encoded once here and resent only when the cursor's cached
             // text differs (see ExecuteStatement).
-            this.dek = this.ddu.ClientNEncoding().GetBytes(this.r);
+            this.dek = this.ddu.ClientNEncoding.GetBytes(this.r);
             // ddz[n] is the occurrence index of the first use of name n. With the example above,
             // ddz is [0, 1].
             this.ddz = new int[this.ddx.Count];
@@ -655,14 +693,14 @@ namespace Devart.Data.Oracle
             {
                 lock (this.ddu)
                 {
-                    int savedTimeout = this.ddu.CurrentTimeout();
+                    int savedTimeout = this.ddu.CurrentTimeout;
                     try
                     {
-                        this.ddu.CommandTimeout(this.ddp);
+                        this.ddu.CommandTimeout = this.ddp;
                         // Below charset id 8000, column names arrive in pages. Each reply gives
                         // the next cursor position, and 0 ends the loop. Pages are appended in
                         // order.
-                        if (this.ddu.ServerNCharsetId() < 8000)
+                        if (this.ddu.ServerNCharsetId < 8000)
                         {
                             this.ddw = null;
                             ushort cursorPosition = 1;
@@ -711,7 +749,7 @@ namespace Devart.Data.Oracle
                     }
                     finally
                     {
-                        this.ddu.CommandTimeout(savedTimeout);
+                        this.ddu.CommandTimeout = savedTimeout;
                     }
                 }
             }
@@ -722,7 +760,7 @@ namespace Devart.Data.Oracle
 
         private bool SupportsV8Protocol()
         {
-            return this.ddu.ProtocolVersion() >= 8;
+            return this.ddu.ProtocolVersion >= 8;
         }
 
         private bool UseQueryRequest()
@@ -800,12 +838,12 @@ namespace Devart.Data.Oracle
         {
             request.b((uint)iterations);
             Thread worker = new Thread(() => this.RunExecute(request));
-            int savedTimeout = this.ddu.CurrentTimeout();
+            int savedTimeout = this.ddu.CurrentTimeout;
             try
             {
                 if (this.ddp > 0)
                 {
-                    this.ddu.CommandTimeout(0);
+                    this.ddu.CommandTimeout = 0;
                     worker.Start();
                     if (!worker.Join(this.ddp * 1000))
                     {
@@ -815,13 +853,13 @@ namespace Devart.Data.Oracle
                 }
                 else
                 {
-                    this.ddu.CommandTimeout(this.ddp);
+                    this.ddu.CommandTimeout = this.ddp;
                     this.RunExecute(request);
                 }
             }
             finally
             {
-                this.ddu.CommandTimeout(savedTimeout);
+                this.ddu.CommandTimeout = savedTimeout;
             }
 
             if (request.s() != null)
@@ -1010,7 +1048,7 @@ namespace Devart.Data.Oracle
                 case ResultSetInfo.Code192:
                     // For these functions a version text of "10" or above, compared as strings,
                     // reports warning 24439.
-                    if (string.Compare(NameUtil.h(this.y().ai()), "10") >= 0)
+                    if (string.Compare(OracleUtils.NormalizeServerVersion(this.GetConnection().ServerVersion()), "10") >= 0)
                     {
                         this.ddm = true;
                         this.ddn = "24439";
@@ -1049,7 +1087,7 @@ namespace Devart.Data.Oracle
                     if (request.q() && this.ddq == 0)
                     {
                         ProtocolSetupMessage message = new ProtocolSetupMessage(this.dee.Id, request.i(), this.ddu);
-                        message.a(5);
+                        message.SetFunctionCode(5);
                         message.Write();
                     }
                     else
@@ -1102,12 +1140,12 @@ namespace Devart.Data.Oracle
 
             request.b((uint)rowCount);
             request.c(rowCount);
-            int savedTimeout = this.ddu.CurrentTimeout();
+            int savedTimeout = this.ddu.CurrentTimeout;
             try
             {
                 if (this.ddp > 0)
                 {
-                    this.ddu.CommandTimeout(0);
+                    this.ddu.CommandTimeout = 0;
                     Thread worker = new Thread(() => this.RunFetch(request));
                     worker.Start();
                     if (!worker.Join(this.ddp * 1000))
@@ -1118,13 +1156,13 @@ namespace Devart.Data.Oracle
                 }
                 else
                 {
-                    this.ddu.CommandTimeout(this.ddp);
+                    this.ddu.CommandTimeout = this.ddp;
                     this.RunFetch(request);
                 }
             }
             finally
             {
-                this.ddu.CommandTimeout(savedTimeout);
+                this.ddu.CommandTimeout = savedTimeout;
             }
 
             if (request.s() != null)
@@ -1137,8 +1175,8 @@ namespace Devart.Data.Oracle
             // The server offset can point past the end of the text sent, for example with the
             // wrapped RETURNING block. It is clamped to the last index. Example: length 10 and
             // offset 15 give 9.
-            if (this.aa().Length > 0 && error.ErrorOffset() > this.aa().Length - 1)
-                error.ErrorOffset(this.aa().Length - 1);
+            if (this.GetCommandText().Length > 0 && error.ErrorOffset > this.GetCommandText().Length - 1)
+                error.ErrorOffset = this.GetCommandText().Length - 1;
         }
 
         public override bool HasNoCursor()
@@ -1228,7 +1266,7 @@ namespace Devart.Data.Oracle
             StringValue[] results = new StringValue[this.x.Count];
             for (int index = 0; index < this.x.Count; ++index)
             {
-                OracleStatement statement = new OracleStatement((IConnectionInfo)this.y(), this.x[index].a, 3, RowDescriptor.Kind2)
+                OracleStatement statement = new OracleStatement(this.GetConnection(), this.x[index].a, 3, RowDescriptor.Kind2)
                 {
                     ddw = this.x[index].b
                 };
