@@ -19,120 +19,120 @@ namespace Devart.Data.Oracle
         /// </summary>
         protected override void WriteHeader(uint options, ushort secondaryCount, ushort primaryCount)
         {
-            OutputWriter.a(options);
-            OutputWriter.b((int) this.cvk);
+            OutputWriter.WriteUInt32(options);
+            OutputWriter.WriteInt32((int) this.cvk);
             if (this.cvn == null || this.cvn.Length == 0)
             {
-                OutputWriter.b();
-                OutputWriter.b(0);
+                OutputWriter.WriteFalse();
+                OutputWriter.WriteInt32(0);
             }
             else
             {
-                OutputWriter.a();
-                OutputWriter.b(this.cvn.Length);
+                OutputWriter.WriteTrue();
+                OutputWriter.WriteInt32(this.cvn.Length);
             }
-            OutputWriter.a();
-            OutputWriter.a((uint) 13);
-            OutputWriter.b();
-            OutputWriter.b();
-            OutputWriter.a((uint) 0);
+            OutputWriter.WriteTrue();
+            OutputWriter.WriteUInt32((uint) 13);
+            OutputWriter.WriteFalse();
+            OutputWriter.WriteFalse();
+            OutputWriter.WriteUInt32((uint) 0);
             // With option bit 0x8000, the count field and Int32.MaxValue are sent; otherwise 0 and
             // 0x7FF8.
             if ((options & 0x8000U) != 0)
             {
                 if (this.cvo == BindKind.Kind1)
                 {
-                    OutputWriter.a(this.cvr);
+                    OutputWriter.WriteUInt32(this.cvr);
                 }
                 else
                 {
-                    OutputWriter.a((uint) 0);
+                    OutputWriter.WriteUInt32((uint) 0);
                 }
-                OutputWriter.a((uint) Int32.MaxValue);
+                OutputWriter.WriteUInt32((uint) Int32.MaxValue);
             }
             else
             {
-                OutputWriter.a((uint) 0);
-                OutputWriter.a((uint) 0x7FF8);
+                OutputWriter.WriteUInt32((uint) 0);
+                OutputWriter.WriteUInt32((uint) 0x7FF8);
             }
             if (primaryCount > 0)
             {
-                OutputWriter.a();
+                OutputWriter.WriteTrue();
             }
             else
             {
-                OutputWriter.b();
+                OutputWriter.WriteFalse();
             }
-            OutputWriter.b((int) primaryCount);
-            OutputWriter.c(5);
+            OutputWriter.WriteInt32((int) primaryCount);
+            OutputWriter.WritePadding(5);
 
             if (this.ProtocolInfo.ProtocolVersion >= 7)
             {
                 if (secondaryCount > 0)
                 {
-                    OutputWriter.a();
+                    OutputWriter.WriteTrue();
                 }
                 else
                 {
-                    OutputWriter.b();
+                    OutputWriter.WriteFalse();
                 }
-                OutputWriter.b((int) secondaryCount);
+                OutputWriter.WriteInt32((int) secondaryCount);
                 if (this.ProtocolInfo.ProtocolVersion >= 10)
                 {
-                    OutputWriter.a((uint) 0);
-                    OutputWriter.b();
-                    OutputWriter.a();
+                    OutputWriter.WriteUInt32((uint) 0);
+                    OutputWriter.WriteFalse();
+                    OutputWriter.WriteTrue();
                     if (this.ProtocolInfo.ProtocolVersion >= 11)
                     {
-                        OutputWriter.c(5);
+                        OutputWriter.WritePadding(5);
                         if (this.ProtocolInfo.ProtocolVersion >= 13)
                         {
                             // From version 13, option bit 0x4000 writes 1 followed by the count
                             // when the count is above 1; otherwise 0.
                             if ((options & 0x4000U) != 0)
                             {
-                                OutputWriter.a((byte) 1);
+                                OutputWriter.WriteByte((byte) 1);
                                 if (this.cvr > 1)
                                 {
-                                    OutputWriter.a(this.cvr);
+                                    OutputWriter.WriteUInt32(this.cvr);
                                 }
                                 else
                                 {
-                                    OutputWriter.a((byte) 0);
+                                    OutputWriter.WriteByte((byte) 0);
                                 }
                             }
                             else
                             {
-                                OutputWriter.a((byte) 0);
-                                OutputWriter.a((byte) 0);
+                                OutputWriter.WriteByte((byte) 0);
+                                OutputWriter.WriteByte((byte) 0);
                             }
-                            OutputWriter.a((byte) 0);
+                            OutputWriter.WriteByte((byte) 0);
                         }
                     }
                 }
             }
-            OutputWriter.b(this.cvn);
-            OutputWriter.b((options & 1) == 0 ? 0 : 1);
+            OutputWriter.WriteBytes(this.cvn);
+            OutputWriter.WriteInt32((options & 1) == 0 ? 0 : 1);
             // Bind kinds i and j always send an iteration count of 1.
             if (this.cvo != BindKind.Kind8 && this.cvo != BindKind.Kind9)
             {
-                OutputWriter.b((int) this.cvr);
+                OutputWriter.WriteInt32((int) this.cvr);
             }
             else
             {
-                OutputWriter.b(1);
+                OutputWriter.WriteInt32(1);
             }
-            OutputWriter.c(5);
+            OutputWriter.WritePadding(5);
             if (this.cvo == BindKind.Kind1)
             {
-                OutputWriter.a((uint) 1);
-                OutputWriter.a((uint) 0);
-                OutputWriter.a((uint) 0x8000);
+                OutputWriter.WriteUInt32((uint) 1);
+                OutputWriter.WriteUInt32((uint) 0);
+                OutputWriter.WriteUInt32((uint) 0x8000);
             }
             else
             {
-                OutputWriter.a((uint) 0);
-                OutputWriter.a((uint) 0);
+                OutputWriter.WriteUInt32((uint) 0);
+                OutputWriter.WriteUInt32((uint) 0);
                 if (this.ProtocolInfo.ProtocolVersion >= 13)
                 {
                     // From version 13 the 0x4000 option is mirrored into this flags word alongside
@@ -142,16 +142,16 @@ namespace Devart.Data.Oracle
                     {
                         flags |= 0x4000;
                     }
-                    this.OutputWriter.a((uint) flags);
+                    this.OutputWriter.WriteUInt32((uint) flags);
                 }
                 else
                 {
-                    OutputWriter.a((uint) 0);
+                    OutputWriter.WriteUInt32((uint) 0);
                 }
             }
-            OutputWriter.a((uint) 0);
-            OutputWriter.a((uint) 0);
-            OutputWriter.a((uint) 0);
+            OutputWriter.WriteUInt32((uint) 0);
+            OutputWriter.WriteUInt32((uint) 0);
+            OutputWriter.WriteUInt32((uint) 0);
         }
 
         public override void Prepare()
