@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle
     private readonly OracleNetSession netSession;
     private ConnectionRequestBase authenticator;
     private OracleInfoMessageEventArgs serverSessionKey;
-    private int serverVersion;
+    private byte serverVersion;
     private bool isConnected;
     private int connectionTimeout;
     private int callTimeout;
@@ -432,11 +432,11 @@ namespace Devart.Data.Oracle
     }
     private SshOptions CreateSshOptions()
     {
-      return new SshOptions(this.Settings.SshHost, this.Settings.SshPort, this.Settings.SshUser, this.Settings.SshPassword, this.Settings.SshPrivateKey, this.Settings.SshPassphrase, this.Settings.SshAuthenticationType, this.Settings.SshHostKey, this.Settings.SshStrictHostKeyChecking, this.Settings.SshCipherList);
+      return new SshOptions(this.Settings.SshHost, this.Settings.SshPort, this.Settings.SshUser, this.Settings.SshPassword, this.Settings.SshCipherList, this.Settings.SshPrivateKey, this.Settings.SshPassphrase, this.Settings.SshAuthenticationType, this.Settings.SshHostKey, this.Settings.SshStrictHostKeyChecking);
     }
     private SslOptions CreateSslOptions()
     {
-      return new SslOptions(this.Settings.SslCipherList, this.Settings.SslCaCert, this.Settings.SslServerCertDn, this.Settings.SslClientCert);
+      return new SslOptions(this.Settings.SslCert, this.Settings.SslKey, this.Settings.SslServerCertDn, this.Settings.SslWalletPath);
     }
     private void Connect(ConnectionSettings settings, bool asyncMode)
     {
@@ -922,14 +922,14 @@ namespace Devart.Data.Oracle
             this.authenticator.Write();
             this.authenticator.Read();
             this.serverSessionKey = this.authenticator.GetLastInfoMessage();
-            // The encryption key is taken from the auth data only on protocol 5 or later with an
-            // AuthRequest, and only when the data is not empty.
-            if(this.netSession.SessionInfo.HasEncryption() && this.netSession.ProtocolVersion >= 5 && this.authenticator is AuthRequest)
+            // With a negotiated key (the nonce), the auth data re-keys the encryption and integrity
+            // layers, only on protocol 5 or later with an AuthRequest and non-empty data.
+            if(this.netSession.SessionInfo.GetNonce() != null && this.netSession.ProtocolVersion >= 5 && this.authenticator is AuthRequest)
             {
               byte[] authData = ((AuthRequest)this.authenticator).GetAuthData();
               if(authData != null && authData.Length != 0)
               {
-                this.netSession.SessionInfo.SetEncryptionKey(authData);
+                this.netSession.SessionInfo.ApplyNonceXor(authData);
               }
             }
           }
@@ -1478,6 +1478,11 @@ namespace Devart.Data.Oracle
     {
       return netSession.ServerCharsetId;
     }
+    /// <summary>The session's TNS/TTC connection.</summary>
+    internal OracleNetSession NetSession
+    {
+      get { return netSession; }
+    }
     public int LobChunkSize()
     {
       return lobChunkSize;
@@ -1503,7 +1508,7 @@ namespace Devart.Data.Oracle
     public void ClearPendingCursor()
     {
       if(pendingCursor != null)
-        pendingCursor.Statement = null;
+        pendingCursor.SqlText = null;
     }
     /// <summary>
     /// A reusable cursor is kept for the next statement unless it is invalid. An invalid one is

@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle
   internal class OracleObjectValueConverter : OracleValueConverter
   {
     public OracleObjectValueConverter(OracleConnectionCore connection, int index, int size, Type type, ObjectTypeInfo typeInfo)
-      : base(connection, index, size, type, connection.ab().u() ? Encoding.Unicode : connection.cok.p(), typeInfo)
+      : base(connection, index, size, type, connection.ab().u() ? Encoding.Unicode : connection.NetSession.p(), typeInfo)
     {
     }
 
@@ -71,8 +71,8 @@ namespace Devart.Data.Oracle
             {
               // Layout at offset: two big-endian bytes, then a two-byte length, then that many
               // identifier bytes starting at offset + 4.
-              short connId = BigEndianConverter.h(data, offset);
-              int length = BigEndianConverter.h(data, offset + 2);
+              short connId = BigEndianConverter.ToInt16(data, offset);
+              int length = BigEndianConverter.ToInt16(data, offset + 2);
               byte[] transactionID = new byte[length];
               Buffer.BlockCopy(data, offset + 4, transactionID, 0, length);
               return new ByteBufferWriter((OracleConnectionCore)j(), connId, transactionID, objectBuffer != null ? (OracleBufferEntry)objectBuffer[offset] : null, i());
@@ -129,7 +129,7 @@ namespace Devart.Data.Oracle
               // The type byte goes first because the reader treats data[offset] as the length and
               // reads the payload from offset + 1.
               data[offset] = DataValueConverter.GetTimeStampType(npLob, g());
-              DataValueConverter.WriteTimeStamp(data, offset + 1, npLob, g(), ((OracleConnectionCore)j()).cok.x());
+              DataValueConverter.WriteTimeStamp(data, offset + 1, npLob, g(), ((OracleConnectionCore)j()).NetSession.x());
               break;
             }
           case 190:
