@@ -79,11 +79,11 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
     editPanel = null;
   }
 
-  protected internal override bool set_Parent(Control control)
+  protected internal override bool IsMyChild(Control control)
   {
     // True for this box's own controls and for the edit panel, its panel, edit box and button.
     // Once editPanel is null, the panel parts no longer count.
-    return base.IsOwnControl(control) || editPanel != null && (control == editPanel || control == editPanel.GetPanel() || control == editPanel.GetPanel().GetEditBox() || control == editPanel.GetPanel().GetButton());
+    return base.IsMyChild(control) || editPanel != null && (control == editPanel || control == editPanel.GetPanel() || control == editPanel.GetPanel().GetEditBox() || control == editPanel.GetPanel().GetButton());
   }
 
   protected override void WndProc(ref Message msg)

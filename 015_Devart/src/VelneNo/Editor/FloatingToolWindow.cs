@@ -39,7 +39,7 @@ namespace VelneNo.Editor
         {
             if (owner!=null)
             {
-                owner.ak();
+                owner.ReleaseDropDown();
             }
             base.Dispose(boolean0);
         }
@@ -48,21 +48,21 @@ namespace VelneNo.Editor
         /// Treats the owner and its control as part of this window, for example when deciding
         /// whether focus left the window.
         /// </summary>
-        protected internal override bool c(Control control0)
+        protected internal override bool IsMyChild(Control control0)
         {
-            return base.c(control0) 
+            return base.IsMyChild(control0) 
                 || (control0!=null && owner!=null
-                        && (control0==owner || control0==owner.a7()));
+                        && (control0==owner || control0==owner.GetDropDownControl()));
         }
 
-        protected override Control ap()
+        protected override Control CreateListBox()
         {
             return new LabeledTextBox();
         }
 
         protected internal LabeledTextBox GetPanel()
         {
-            return (LabeledTextBox)a7();
+            return (LabeledTextBox)GetDropDownControl();
         }
 
         protected override void WndProc(ref Message message0)
@@ -99,7 +99,7 @@ namespace VelneNo.Editor
         {
             if (owner!=null)
             {
-                owner.au();
+                owner.UpdateFromText();
             }
         }
 
@@ -112,7 +112,7 @@ namespace VelneNo.Editor
 
         protected override bool ProcessKeyPreview(ref Message message0)
         {
-            if (d(ref message0))
+            if (ProcessHotKeysForControls(ref message0))
             {
                 return true;
             }
@@ -135,9 +135,9 @@ namespace VelneNo.Editor
                         // Enter, Esc, paging and arrow keys go to the owner's control so it can
                         // move its list while typing continues here; they stay local when the
                         // owner has no handle.
-                        if (owner!=null && owner.a7().IsHandleCreated)
+                        if (owner!=null && owner.GetDropDownControl().IsHandleCreated)
                         {
-                            WindowHelper.SendWindowMessage(owner.a7().Handle, 
+                            WindowHelper.SendWindowMessage(owner.GetDropDownControl().Handle, 
                                 message0.Msg, message0.WParam, message0.LParam);
 							return true;
                         }

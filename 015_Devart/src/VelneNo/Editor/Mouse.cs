@@ -68,9 +68,9 @@ namespace VelneNo.Editor
 					{
 						// On mouse move, Flag3 drop-downs unlock only when the pointer is outside
 						// both the drop-down and its parent's client area.
-						if (moving && itemControl.get_Parent() != null && (itemControl.get_Alignment() & DisplayFlags.Flag3) != 0)
+						if (moving && dlg.get_Parent() != null && (dlg.get_Alignment() & DisplayFlags.Flag3) != 0)
 						{
-							Control myContainer = itemControl.get_Parent();
+							Control myContainer = dlg.get_Parent();
 							Rectangle ctlRect = new Rectangle(0,0,myContainer.Width,myContainer.Height);
 							Rectangle rect = itemControl.Bounds;
 
@@ -190,8 +190,8 @@ namespace VelneNo.Editor
 
 		internal static void Register(IEditableItem c)
 		{
-			// The cast throws unless the item is a ToolWindowBase with a parent.
-			_DialogList.Add(new PopupRegistration(c, ((ToolWindowBase)c).get_Parent().FindForm()));
+			// Throws unless the item has a parent control.
+			_DialogList.Add(new PopupRegistration(c, c.get_Parent().FindForm()));
 			if (MouseHookHandle == IntPtr.Zero)
 				InstallHook();
 		}
