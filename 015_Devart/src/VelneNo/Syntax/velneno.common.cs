@@ -158,19 +158,14 @@ namespace VelneNo.Syntax
     /// </summary>
     internal interface IStyleCollection : ICloneable
     {
-        string get_Name();
-        void set_Name(string value);
-        bool get_IsBuiltIn();
-        void set_IsBuiltIn(bool value);
-        Font get_Font();
-        void set_Font(Font value);
-        SyntaxStyle[] get_FontFamily();
-        void set_Styles(SyntaxStyle[] value);
-        
+        string Name { get; set; }
+        bool IsBuiltIn { get; set; }
+        Font Font { get; set; }
+        SyntaxStyle[] Styles { get; set; }
 
-        bool set_FontFamily(string pattern);
-        IStyle ContainsStyle(string pattern);
-        void SetStyle(string pattern, IStyle state);
+        bool ContainsStyle(string styleName);
+        IStyle GetStyle(string styleName);
+        void SetStyle(string styleName, IStyle style);
     }
 
     internal interface IStyle
@@ -180,28 +175,22 @@ namespace VelneNo.Syntax
         void ResetBackground();
         void ResetForeground();
         void ResetFontStyle();
+        void ResetDefined();
+        bool HasForeground();
 
-        string ResetDefined();
-        void set_Name(string value);
-        string HasForeground();
-        void set_Description(string value);
-
-
-        Color get_Color();
-        void set_ForeColor(Color value);
-        void set_BackColor(Color value);
-        void set_FontStyle(FontStyle style);
-        bool get_Name();
-        void set_DefinedFlag(bool value);
-        bool get_Description();
-        void set_AllowBold(bool value);
-        bool get_ForeColor();
-        void set_AllowItalic(bool value);
-        void set_AllowUnderline(bool value);
-        bool get_ForeColorName();
-        void set_AllowStrikethrough(bool value);
-        bool get_BackColorName();
-        void set_AllowBackground(bool value);
+        string Name { get; set; }
+        string Description { get; set; }
+        Color ForeColor { get; set; }
+        Color BackColor { get; set; }
+        string ForeColorName { get; set; }
+        string BackColorName { get; set; }
+        FontStyle FontStyle { get; set; }
+        bool DefinedFlag { get; set; }
+        bool AllowBold { get; set; }
+        bool AllowItalic { get; set; }
+        bool AllowUnderline { get; set; }
+        bool AllowStrikethrough { get; set; }
+        bool AllowBackground { get; set; }
     }
 
     internal interface IStyleSet
