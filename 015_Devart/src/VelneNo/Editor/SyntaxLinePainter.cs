@@ -35,9 +35,9 @@ namespace VelneNo.Editor
 			TextEditor ctrl = (TextEditor)_ColoringEditor.Source();
 			foreach (ISyntaxRange mark in ctrl.IsVisible())
 			{
-				Point position = mark.Location();
-				if (position.X >= ctrl.MarkSaved().GetLineLength(mark.Location().Y))
-					_separatorMarks[mark.Location().Y] = true;
+				Point position = mark.Location;
+				if (position.X >= ctrl.MarkSaved().GetLineLength(mark.Location.Y))
+					_separatorMarks[mark.Location.Y] = true;
 			}
 		}
 

@@ -221,9 +221,9 @@ namespace VelneNo.Editor
 			for (int i = ranges.Count - 1; i >= 0; i--)
 			{
 				ISyntaxRange range = (ISyntaxRange)ranges[i];
-				if (range.Location().Y == line)
+				if (range.Location.Y == line)
 				{
-					InvalidateRegion(new Rectangle(range.Location(), range.Extent()), LayoutFlags.Flag7, false);
+					InvalidateRegion(new Rectangle(range.Location, range.Extent), LayoutFlags.Flag7, false);
 					ranges.RemoveAt(i);
 				}
 			}
@@ -233,7 +233,7 @@ namespace VelneNo.Editor
 		{
 			foreach (ISyntaxRange range in ranges)
 			{
-				InvalidateRegion(new Rectangle(range.Location(), range.Extent()), LayoutFlags.Flag7, false);
+				InvalidateRegion(new Rectangle(range.Location, range.Extent), LayoutFlags.Flag7, false);
 			}
 		}
 
@@ -252,10 +252,10 @@ namespace VelneNo.Editor
 			foreach (ISyntaxRange range in ranges)
 			{
 				int index;
-				if (outlineSpans.FindContaining(range.Location(), true, out index))
+				if (outlineSpans.FindContaining(range.Location, true, out index))
 				{
-					Point end = ((ISyntaxRange)outlineSpans[index]).Bounds().End();
-					if (end.Equals(range.Bounds().End()))
+					Point end = ((ISyntaxRange)outlineSpans[index]).Bounds.b();
+					if (end.Equals(range.Bounds.b()))
 					{
 						outlineSpans.RemoveAt(index);
 					}
@@ -263,18 +263,18 @@ namespace VelneNo.Editor
 			}
 			if (ranges.Count > 0)
 			{
-				HasOptionFlag(Math.Min(((ISyntaxRange)ranges[ranges.Count - 1]).Location().Y, buffer.LineCount() - 1));
+				HasOptionFlag(Math.Min(((ISyntaxRange)ranges[ranges.Count - 1]).Location.Y, buffer.LineCount() - 1));
 			}
 			InvalidateRanges(outlineSpans);
 			foreach (ISyntaxRange range in ranges)
 			{
-				InvalidateRegion(new Rectangle(range.Location(), range.Extent()), LayoutFlags.Flag7, true);
+				InvalidateRegion(new Rectangle(range.Location, range.Extent), LayoutFlags.Flag7, true);
 			}
 			outlineSpans.Clear();
 			foreach (ISyntaxRange range in ranges)
 			{
-				ISyntaxRange copy = new TextToken(range.Location(), range.get_Text(), range.Text());
-				copy.Bounds().End(range.Bounds().End());
+				ISyntaxRange copy = new TextToken(range.Location, range.Text, range.Tooltip);
+				copy.Bounds.b(range.Bounds.b());
 				outlineSpans.Add(copy);
 			}
 		}

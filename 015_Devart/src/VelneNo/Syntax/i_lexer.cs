@@ -357,14 +357,11 @@ namespace VelneNo.Syntax
 
     internal interface ISyntaxRange
     {
-        string get_Text();
-        void Text(string value);
-        string Text();
-        void Tooltip(string value);
-        void Location(Point value);
-        Size Extent();
-        void Extent(Size value);
-        void Bounds(VelneNo.Common.Extent value);
+        string Text { get; set; }
+        string Tooltip { get; set; }
+        Point Location { get; set; }
+        Size Extent { get; set; }
+        VelneNo.Common.Extent Bounds { get; set; }
     }
 
     internal interface ISyntaxView
