@@ -32,17 +32,17 @@ namespace VelneNo.Syntax
 			nameArgs = new NameEventArgs(null, string.Empty);
 		}
 
-		void ISyntaxEditor.a(bool A_0)
+		void ISyntaxEditor.SetEnabled(bool A_0)
 		{
 			this.SetEnabled(A_0);
 		}
 
-		bool ISyntaxEditor.a()
+		bool ISyntaxEditor.IsEnabled()
 		{
 			return this.GetEnabled();
 		}
 
-		bool ISyntaxEditor.b()
+		bool ISyntaxEditor.IsActive()
 		{
 			return this.GetStrict();
 		}
@@ -162,7 +162,7 @@ namespace VelneNo.Syntax
 			return null;
 		}
 
-		object ISyntaxEditor.b(String A_0, ISyntaxToken A_1, Point A_2)
+		object ISyntaxEditor.Resolve(String A_0, ISyntaxToken A_1, Point A_2)
 		{
 			return this.ResolveValue(A_0, A_1, A_2);
 		}
@@ -267,12 +267,17 @@ namespace VelneNo.Syntax
 
 		void ISyntaxEditor.Collect(ISyntaxToken A_0, Point A_1, INodeList A_2, object A_3, String A_4, ParseFlags A_5, ref int A_6)
 		{
+			this.FillCompletion(A_0, A_1, A_2, A_3, A_4, A_5, ref A_6);
+		}
+
+		public virtual void FillCompletion(ISyntaxToken A_0, Point A_1, INodeList A_2, object A_3, String A_4, ParseFlags A_5, ref int A_6)
+		{
 			registeredNodes.Clear();
 			IList nodes = new ArrayList();
 			this.AppendNodes(A_0, A_1, A_2, nodes, A_3, A_4, A_5, ref A_6);
 		}
 
-		object ISyntaxEditor.a(String A_0, ISyntaxToken A_1, Point A_2)
+		object ISyntaxEditor.ResolveAt(String A_0, ISyntaxToken A_1, Point A_2)
 		{
 			return this.ResolveNodeValue(A_0, A_1, A_2, 0);
 		}
@@ -281,7 +286,12 @@ namespace VelneNo.Syntax
 		/// One shared args object is reused for every request, so handlers must not keep it; with
 		/// no handler the result is an empty string.
 		/// </summary>
-		String ISyntaxEditor.a(INodeList A_0, ISyntaxToken A_1, object A_2, String A_3, bool A_4)
+		String ISyntaxEditor.Format(INodeList A_0, ISyntaxToken A_1, object A_2, String A_3, bool A_4)
+		{
+			return this.GetMemberDescription(A_0, A_1, A_2, A_3, A_4);
+		}
+
+		public virtual String GetMemberDescription(INodeList A_0, ISyntaxToken A_1, object A_2, String A_3, bool A_4)
 		{
 			if (textRequested != null)
 			{
@@ -298,6 +308,11 @@ namespace VelneNo.Syntax
 		}
 
 		object ISyntaxEditor.Evaluate(ISyntaxToken A_0, Point A_1, object A_2, String A_3, out ParseFlags A_4)
+		{
+			return this.ResolveMemberKind(A_0, A_1, A_2, A_3, out A_4);
+		}
+
+		public virtual object ResolveMemberKind(ISyntaxToken A_0, Point A_1, object A_2, String A_3, out ParseFlags A_4)
 		{
 			// A handler that leaves Value null counts as no answer, and the flags fall back to
 			// ParseFlags.a.
@@ -318,13 +333,18 @@ namespace VelneNo.Syntax
 			return null;
 		}
 
-		object ISyntaxEditor.a(String A_0, ISyntaxToken A_1, ref String A_2, ref Point A_3, ref Point A_4, out ParseFlags A_5)
+		object ISyntaxEditor.ResolveRange(String A_0, ISyntaxToken A_1, ref String A_2, ref Point A_3, ref Point A_4, out ParseFlags A_5)
+		{
+			return this.ResolveSymbol(A_0, A_1, ref A_2, ref A_3, ref A_4, out A_5);
+		}
+
+		public virtual object ResolveSymbol(String A_0, ISyntaxToken A_1, ref String A_2, ref Point A_3, ref Point A_4, out ParseFlags A_5)
 		{
 			A_5 = ParseFlags.a;
 			return null;
 		}
 
-		object ISyntaxEditor.b(String A_0, ISyntaxToken A_1, ref String A_2, ref Point A_3, ref Point A_4, out ParseFlags A_5)
+		object ISyntaxEditor.ResolveNextRange(String A_0, ISyntaxToken A_1, ref String A_2, ref Point A_3, ref Point A_4, out ParseFlags A_5)
 		{
 			A_5 = ParseFlags.a;
 			return null;

@@ -748,21 +748,21 @@ namespace VelneNo.Syntax
 							if (stage == ParseStage.ParameterInfo)
 							{
 								int paramIndex, paramCount;
-								object info = Provider.GetParameterInfo(strBuffer, node, ref text, ref point, ref endPoint, out paramIndex, out paramCount, out flags);
+								object info = Provider.ResolveRange(strBuffer, node, ref text, ref point, ref endPoint, out paramIndex, out paramCount, out flags);
 								if (info != null)
 								{
 									list = CreateTokenList();
 									list.AllowEdit = true;
 									list.SetCanInsert(false);
-									Provider.FillParameterList(list, info, text, paramIndex, flags);
+									Provider.Collect(list, info, text, paramIndex, flags);
 								}
 								request.IsTooltip = true;
 							}
 							else
 							{
 								object members = stage == ParseStage.ListAlternatives
-									? Provider.GetAlternatives(strBuffer, node, ref text, ref point, ref endPoint, out flags)
-									: Provider.GetMembers(strBuffer, node, ref text, ref point, ref endPoint, out flags);
+									? Provider.ResolveNextRange(strBuffer, node, ref text, ref point, ref endPoint, out flags)
+									: Provider.ResolveRange(strBuffer, node, ref text, ref point, ref endPoint, out flags);
 								bool bTooltip = false;
 								if (members != null)
 								{
@@ -785,7 +785,7 @@ namespace VelneNo.Syntax
 									}
 
 									int nSelected = -1;
-									Provider.FillMemberList(node, point, list, members, text, flags, ref nSelected);
+									Provider.Collect(node, point, list, members, text, flags, ref nSelected);
 									// Sorting runs after FillMemberList, so FindMatch searches the
 									// sorted list.
 									SortKeyList(list);
@@ -833,10 +833,10 @@ namespace VelneNo.Syntax
 
 						if (node != null)
 						{
-							object value = Provider.ResolveValue(strBuffer, node, point);
+							object value = Provider.Resolve(strBuffer, node, point);
 							if (value != null)
 							{
-								string strText = Provider.FormatValue(CreateTokenCollection(), value is ISyntaxToken ? node : null, value, LexerConstants.OutputKey, true);
+								string strText = Provider.Format(CreateTokenCollection(), value is ISyntaxToken ? node : null, value, LexerConstants.OutputKey, true);
 
 								// Quick info is shown only for a non-empty formatted text.
 								if (strText != null && strText != string.Empty)
@@ -919,13 +919,13 @@ namespace VelneNo.Syntax
 				return null;
 			}
 
-			return Provider.ResolveValue(text, node, point);
+			return Provider.Resolve(text, node, point);
 		}
 
 
 		public virtual int FillItems(ISyntaxToken node, ISyntaxItemList2 items)
 		{
-			return Provider.FillItems(node, items);
+			return Provider.CollectChildren(node, items);
 		}
 
 
@@ -1136,7 +1136,7 @@ namespace VelneNo.Syntax
 		{
 			get
 			{
-				return Provider.GetTemplates(Settings.BlockCommentStart);
+				return Provider.GetState(Settings.BlockCommentStart);
 			}
 		}
 

@@ -42,17 +42,30 @@ namespace VelneNo.Syntax
         /// None is zero, so a HasFlag(None) check is always true; test the other bits instead.
         /// </summary>
         None,
-        Flag1 = 1,
-        Flag2 = 2,
-        Flag4 = 4,
-        Flag8 = 8,
-        Flag16 = 0x10,
-        Flag32 = 0x20,
-        Flag64 = 0x40,
-        Flag128 = 0x80,
-        Flag256 = 0x100,
-        Flag512 = 0x200,
-        Flag1024 = 0x400
+        Instance = 1,
+        Static = 2,
+        NonPublic = 4,
+        Private = 8,
+        Field = 0x10,
+        Property = 0x20,
+        Method = 0x40,
+        Qualified = 0x80,
+        FullName = 0x100,
+        Imports = 0x200,
+        Snippet = 0x400,
+        /// <summary>
+        /// b and c tell how a completion word was read: b a plain name, c a qualified one.
+        /// </summary>
+        b = 0x800,
+        c = 0x1000,
+        /// <summary>
+        /// The members found are shown as a tooltip list rather than a completion list.
+        /// </summary>
+        Tooltip = 0x2000,
+        /// <summary>
+        /// The reading a parser reports when it gives no answer of its own.
+        /// </summary>
+        a = 0x4000
     }
 
     /// <summary>
@@ -309,6 +322,14 @@ namespace VelneNo.Syntax
         void SortChildren(IComparer comparer);
 
         int AdjustLength(int index, int count);
+
+        ISyntaxToken GetParent();
+        VelneNo.Common.Extent GetBounds();
+        Point GetLocation();
+        Size GetSize();
+        string GetText();
+        int GetDepth();
+        ModifierFlags GetOptions();
 
         void SetBounds(VelneNo.Common.Extent value);
         void SetLocation(Point value);

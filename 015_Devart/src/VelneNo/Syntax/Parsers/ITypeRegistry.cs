@@ -5,10 +5,10 @@ namespace VelneNo.Syntax.Parsers
   using System.Reflection;
 
   /// <summary>
-  /// Adds name-keyed registration, assembly loading and cache control to ITypeSource. TypeCache and
+  /// Adds name-keyed registration, assembly loading and cache control to ISyntaxEditor. TypeCache and
   /// NameIndex are non-generic Hashtables, so lookups return object and need casts.
   /// </summary>
-  internal interface ITypeRegistry : ITypeSource
+  internal interface ITypeRegistry : ISyntaxEditor
   {
     void RemoveValue(string name);
 

@@ -6,9 +6,9 @@ using System.Windows.Forms;
 
 namespace VelneNo.Syntax.Parsers
 {
-	internal class SqlCompletionSource : CompletionSourceBase
+	internal class SqlCompletionSource : SyntaxParser
 	{
-		public SqlCompletionSource(bool caseSensitive, ParserContext context) : base(caseSensitive, context)
+		public SqlCompletionSource(bool caseSensitive, ISyntaxView context) : base(caseSensitive, context)
 		{
 			this.c = new ArrayList();
 			this.images = new ImageList();
@@ -83,11 +83,11 @@ namespace VelneNo.Syntax.Parsers
 			return null;
 		}
 
-		protected virtual DocNode FindNodeByName(DocNode node, string name)
+		protected virtual ISyntaxToken FindNodeByName(ISyntaxToken node, string name)
 		{
 			if (node.i() == 86)
 			{
-				DocNode alias = node.a(87);
+				ISyntaxToken alias = node.a(87);
 				if (alias != null && alias.s() && alias.p().a(0).i() == 80 && string.Compare(alias.p().a(0).h(), name, true) == 0)
 				{
 					return alias.j();
@@ -95,9 +95,9 @@ namespace VelneNo.Syntax.Parsers
 			}
 			if (node.s())
 			{
-				foreach (DocNode child in node.p())
+				foreach (ISyntaxToken child in node.p())
 				{
-					DocNode found = this.FindNodeByName(child, name);
+					ISyntaxToken found = this.FindNodeByName(child, name);
 					if (found != null)
 					{
 						return found;
@@ -107,7 +107,7 @@ namespace VelneNo.Syntax.Parsers
 			return null;
 		}
 
-		protected virtual DocNode FindScopedNode(DocNode node, string name)
+		protected virtual ISyntaxToken FindScopedNode(ISyntaxToken node, string name)
 		{
 			while (node != null)
 			{
@@ -118,7 +118,7 @@ namespace VelneNo.Syntax.Parsers
 				{
 					break;
 				}
-				DocNode found = this.FindNodeByName(node, name);
+				ISyntaxToken found = this.FindNodeByName(node, name);
 				if (found != null)
 				{
 					return found;
@@ -128,7 +128,7 @@ namespace VelneNo.Syntax.Parsers
 			return null;
 		}
 
-		protected virtual DocNode FindClause(DocNode node, int kind)
+		protected virtual ISyntaxToken FindClause(ISyntaxToken node, int kind)
 		{
 			while (node != null)
 			{
@@ -152,35 +152,35 @@ namespace VelneNo.Syntax.Parsers
 			return null;
 		}
 
-		protected virtual void AddItemNames(CompletionItem item, CompletionList list)
+		protected virtual void AddItemNames(CompletionItem item, INodeList list)
 		{
 			foreach (object obj in item.b())
 			{
 				string text = (string)obj;
-				CompletionListItem listItem = list.q();
+				INode listItem = list.q();
 				listItem.c(1);
 				listItem.a(text);
 			}
 		}
 
-		protected virtual void AddTableNames(CompletionList list)
+		protected virtual void AddTableNames(INodeList list)
 		{
 			foreach (object obj in this.c)
 			{
 				CompletionItem item = (CompletionItem)obj;
-				CompletionListItem listItem = list.q();
+				INode listItem = list.q();
 				listItem.a(item.a());
 				listItem.c(0);
 			}
 		}
 
-		public override object ResolveSymbol(string line, DocNode node, ref string name, ref Point position, ref Point endPosition, out LookupFlags flags)
+		public override object ResolveSymbol(string line, ISyntaxToken node, ref string name, ref Point position, ref Point endPosition, out ParseFlags flags)
 		{
 			string empty = string.Empty;
 			Point start = position;
 			if (this.GetWordAt(line, ref empty, ref start) && empty != string.Empty)
 			{
-				flags = LookupFlags.c;
+				flags = ParseFlags.c;
 				// With "a.b" the part before the dot is a table or alias and the part after is the
 				// member being typed.
 				int num = empty.IndexOf('.');
@@ -194,7 +194,7 @@ namespace VelneNo.Syntax.Parsers
 						empty = empty.Substring(0, num);
 						// Aliases are resolved to the real table name before looking up its
 						// completion item.
-						DocNode scoped = this.FindScopedNode(node, empty);
+						ISyntaxToken scoped = this.FindScopedNode(node, empty);
 						if (scoped != null)
 						{
 							empty = scoped.h();
@@ -209,7 +209,7 @@ namespace VelneNo.Syntax.Parsers
 				}
 				position = start;
 			}
-			flags = LookupFlags.b;
+			flags = ParseFlags.b;
 			// Table names are offered only when a name exists or the caret is at whitespace or the
 			// line end.
 			if (name != string.Empty || position.X >= line.Length || line[position.X] == ' ' || line[position.X] == '\t')
@@ -219,9 +219,9 @@ namespace VelneNo.Syntax.Parsers
 			return null;
 		}
 
-		public override void FillCompletion(DocNode node, Point position, CompletionList list, object target, string name, LookupFlags flags, ref int index)
+		public override void FillCompletion(ISyntaxToken node, Point position, INodeList list, object target, string name, ParseFlags flags, ref int index)
 		{
-			if (target is DocNode)
+			if (target is ISyntaxToken)
 			{
 				this.AddTableNames(list);
 			}

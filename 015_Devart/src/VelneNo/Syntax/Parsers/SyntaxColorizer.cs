@@ -218,7 +218,7 @@ namespace VelneNo.Syntax.Parsers
             }
             return editorBuffer;
         }
-        public override ITypeSource CreateDocumentProvider()
+        public override ISyntaxEditor CreateDocumentProvider()
         {
             TypeNameResolver resolver = new TypeNameResolver(eg(), Tokens());
             resolver.LoadDefaultAssemblies();

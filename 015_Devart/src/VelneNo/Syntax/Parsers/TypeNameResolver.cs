@@ -13,7 +13,7 @@ namespace VelneNo.Syntax.Parsers
 	/// .NET parser.
 	/// </summary>
 	// **************************************************************************
-	internal class TypeNameResolver : ParserBase, ITypeRegistry, ITypeSource
+	internal class TypeNameResolver : ParserBase, ITypeRegistry, ISyntaxEditor
 	{
 		private ArrayList assemblies;
 		private Hashtable types;
@@ -25,7 +25,7 @@ namespace VelneNo.Syntax.Parsers
 		/// <summary>
 		/// Creates a new parser.
 		/// </summary>
-		public TypeNameResolver(bool optionsApplyIgnoresCase, ParserContext config)
+		public TypeNameResolver(bool optionsApplyIgnoresCase, ISyntaxView config)
 			: base(optionsApplyIgnoresCase, config)
 		{
 			assemblies = new ArrayList();
@@ -43,18 +43,18 @@ namespace VelneNo.Syntax.Parsers
 		/// </summary>
 		/// <param name="flags"></param>
 		/// <returns>The binding flags.</returns>
-		protected BindingFlags ToBindingFlags(LookupFlags flags)
+		protected BindingFlags ToBindingFlags(ParseFlags flags)
 		{
 			BindingFlags f = BindingFlags.Default;
 
 			// Each lookup flag adds its matching visibility. Note that NonPublic adds Static
 			// together with NonPublic, so non-public instance members are reached only if Instance
 			// is also requested.
-			if ((flags & LookupFlags.Instance) != 0)
+			if ((flags & ParseFlags.Instance) != 0)
 				f |= BindingFlags.Instance | BindingFlags.Public;
-			if ((flags & LookupFlags.Static) != 0)
+			if ((flags & ParseFlags.Static) != 0)
 				f |= BindingFlags.Static | BindingFlags.Public;
-			if ((flags & LookupFlags.NonPublic) != 0)
+			if ((flags & ParseFlags.NonPublic) != 0)
 				f |= BindingFlags.Static | BindingFlags.NonPublic;
 			if (!this.IsCaseSensitive())
 				f |= BindingFlags.IgnoreCase;
@@ -382,16 +382,16 @@ namespace VelneNo.Syntax.Parsers
 			object variable = base.ResolveDefaultMemberCore(data);
 			if (variable == null)
 			{
-				if (data is DocNode)
+				if (data is ISyntaxToken)
 				{
-					DocNode editor = (DocNode)data;
+					ISyntaxToken editor = (ISyntaxToken)data;
 					if (ParserBase.IsTypedNode(editor))
 					{
 						string scheme = this.GetNodeTypeName(editor);
 						if (scheme != String.Empty)
 						{
-							LookupFlags flags;
-							data = this.ResolveMember(editor, editor.GetPosition(), null, scheme, out flags);
+							ParseFlags flags;
+							data = this.ResolveMember(editor, editor.GetLocation(), null, scheme, out flags);
 						}
 					}
 				}
@@ -427,7 +427,7 @@ namespace VelneNo.Syntax.Parsers
 		// **************************************************************************
 
 		// **************************************************************************
-		protected override object ResolveMemberAt(string symbol, Point virtualPoint, DocNode editor, string member, int index)
+		protected override object ResolveMemberAt(string symbol, Point virtualPoint, ISyntaxToken editor, string member, int index)
 		{
 			object variable = base.ResolveMemberAtCore(symbol, virtualPoint, editor, member, index);
 			if (variable != null)
@@ -436,7 +436,7 @@ namespace VelneNo.Syntax.Parsers
 			string mbr = member;
 			Point offset = virtualPoint;
 
-			LookupFlags flags;
+			ParseFlags flags;
 			// ResolveSymbol takes copies of member and position through ref, so the switch below
 			// still sees the original member name.
 			variable = this.ResolveSymbol(symbol, editor, ref mbr, ref virtualPoint, ref offset, out flags);
@@ -499,7 +499,7 @@ namespace VelneNo.Syntax.Parsers
 		/// <param name="baseType"></param>
 		/// <param name="name"></param>
 		/// <param name="scope"></param>
-		protected virtual void AddNamedMembers(CompletionList context, Type baseType, string name, LookupFlags scope)
+		protected virtual void AddNamedMembers(INodeList context, Type baseType, string name, ParseFlags scope)
 		{
 			if (name == ".ctor")
 				this.AddMemberGroup(context, baseType.GetConstructors(), baseType, this.FormatTypeName(baseType, ((ListViewBinder)(context)).QualifyNames()), scope);
@@ -522,7 +522,7 @@ namespace VelneNo.Syntax.Parsers
 					}
 				}
 
-				this.AddFilteredMembers(context, members, baseType, (scope & LookupFlags.Qualified) != 0 ? this.FormatQualifiedTypeName(baseType, (scope & LookupFlags.FullName) != 0, ((ListViewBinder)(context)).QualifyNames()) : String.Empty, name, scope);
+				this.AddFilteredMembers(context, members, baseType, (scope & ParseFlags.Qualified) != 0 ? this.FormatQualifiedTypeName(baseType, (scope & ParseFlags.FullName) != 0, ((ListViewBinder)(context)).QualifyNames()) : String.Empty, name, scope);
 			}
 		}
 
@@ -533,13 +533,13 @@ namespace VelneNo.Syntax.Parsers
 		}
 
 		// **************************************************************************
-		protected virtual void AddAllMembers(CompletionList context, Type baseType, LookupFlags scope)
+		protected virtual void AddAllMembers(INodeList context, Type baseType, ParseFlags scope)
 		{
 			BindingFlags flags = this.ToBindingFlags(scope);
 			// The boolean marker type is listed without a type-name prefix. For it,
 			// AddFilteredMembers lowercases the names in case-sensitive mode, so true and false
 			// appear as keywords.
-			string addName = (scope & LookupFlags.Qualified) != 0 && baseType != typeof(ParserBase.BooleanMarker) ? this.FormatTypeName(baseType, true) : String.Empty;
+			string addName = (scope & ParseFlags.Qualified) != 0 && baseType != typeof(ParserBase.BooleanMarker) ? this.FormatTypeName(baseType, true) : String.Empty;
 
 			MemberInfo[] property = baseType.GetProperties(flags);
 			this.AddFilteredMembers(context, property, baseType, addName, String.Empty, scope);
@@ -567,20 +567,20 @@ namespace VelneNo.Syntax.Parsers
 		}
 
 		// **************************************************************************
-		protected virtual void AddMemberGroup(CompletionList context, MemberInfo[] list, Type baseType, string addName, LookupFlags scope)
+		protected virtual void AddMemberGroup(INodeList context, MemberInfo[] list, Type baseType, string addName, ParseFlags scope)
 		{
 			this.AddFilteredMembers(context, list, baseType, String.Empty, addName, scope);
 		}
 
 		// **************************************************************************
-		protected virtual void AddFilteredMembers(CompletionList context, MemberInfo[] list, Type baseType, string addName, string name, LookupFlags scope)
+		protected virtual void AddFilteredMembers(INodeList context, MemberInfo[] list, Type baseType, string addName, string name, ParseFlags scope)
 		{
 			for (int i = 0; i < list.Length; i++)
 			{
 				MemberInfo member = list[i];
 				// Private members are listed only when they are declared on baseType itself and
 				// the Private scope was requested.
-				if (!this.IsPrivateMember(member) || member.DeclaringType == baseType && (scope & LookupFlags.Private) != 0)
+				if (!this.IsPrivateMember(member) || member.DeclaringType == baseType && (scope & ParseFlags.Private) != 0)
 				{
 					// Inherited members whose declaring type is in excludedTypes are hidden.
 					// Members declared directly on the queried type are always kept.
@@ -608,14 +608,14 @@ namespace VelneNo.Syntax.Parsers
 		/// <param name="context"></param>
 		/// <param name="member"></param>
 		/// <param name="name"></param>
-		protected virtual void AddMember(CompletionList context, MemberInfo member, string name)
+		protected virtual void AddMember(INodeList context, MemberInfo member, string name)
 		{
 			int ico = this.GetMemberKindCode(member);
 			// Nested types and namespace types pass false as the last argument. All other members
 			// pass true.
 			if (this.CanAddItem(context, name, ico, !(member is Type)))
 			{
-				CompletionListItem value = this.AddItem(context, name, ico, true);
+				INode value = this.AddItem(context, name, ico, true);
 				value.SetModifiers(this.GetVisibilityName(member));
 
 				value.SetDataType(this.FormatMemberType(member, ((ListViewBinder)(context)).QualifyNames()));
@@ -630,12 +630,12 @@ namespace VelneNo.Syntax.Parsers
 		}
 
 		// **************************************************************************
-		protected override void AddNodeMembers(DocNode focus, Point vp, CompletionList context, IList subjects, object variable, string name, LookupFlags scope, ref int index)
+		protected override void AddNodeMembers(ISyntaxToken focus, Point vp, INodeList context, IList subjects, object variable, string name, ParseFlags scope, ref int index)
 		{
 			base.AddNodeMembersCore(focus, vp, context, subjects, variable, name, scope, ref index);
 			if (variable is Type)
 			{
-				if ((scope & LookupFlags.Snippet) != 0)
+				if ((scope & ParseFlags.Snippet) != 0)
 					this.AddUnresolvedTypeEntry(context, (Type)variable, name);
 				else
 					this.AddAllMembers(context, (Type)variable, scope);
@@ -643,9 +643,9 @@ namespace VelneNo.Syntax.Parsers
 		}
 
 		// **************************************************************************
-		protected virtual void AddUnresolvedTypeEntry(CompletionList context, Type type, string command)
+		protected virtual void AddUnresolvedTypeEntry(INodeList context, Type type, string command)
 		{
-			CompletionListItem cmd = this.AddItem(context, string.Format(LocalizedStrings.SnippetTemplate, type.Name, command), -1, true);
+			INode cmd = this.AddItem(context, string.Format(LocalizedStrings.SnippetTemplate, type.Name, command), -1, true);
 			cmd.SetHint(string.Format(LocalizedStrings.SnippetTemplateHint, type.Name, command));
 		}
 		#endregion
@@ -655,7 +655,7 @@ namespace VelneNo.Syntax.Parsers
 		// **************************************************************************
 
 		// **************************************************************************
-		protected override void AddImportedTypes(CompletionList context, IList list)
+		protected override void AddImportedTypes(INodeList context, IList list)
 		{
 			base.AddImportedTypes(context, list);
 
@@ -665,7 +665,7 @@ namespace VelneNo.Syntax.Parsers
 				if (AssemblyTypeIndex.CollectTypes(uses, dataItem.GetNamespace(), this.IsCaseSensitive()) > 0)
 				{
 					foreach (Type type in uses)
-						this.AddAllMembers(context, type, LookupFlags.Static);
+						this.AddAllMembers(context, type, ParseFlags.Static);
 				}
 			}
 
@@ -673,7 +673,7 @@ namespace VelneNo.Syntax.Parsers
 		}
 
 		// **************************************************************************
-		protected virtual void AddRegisteredNames(CompletionList context)
+		protected virtual void AddRegisteredNames(INodeList context)
 		{
 			IDictionaryEnumerator enumerator = this.typeNames.GetEnumerator();
 			// Registered aliases are offered as completion items. Names starting with "__", such
@@ -693,7 +693,7 @@ namespace VelneNo.Syntax.Parsers
 		/// <param name="context"></param>
 		/// <param name="subject"></param>
 		/// <param name="focus"></param>
-		protected override void AddNamespaceTypes(CompletionList context, NamespaceReference subject, DocNode focus)
+		protected override void AddNamespaceTypes(INodeList context, NamespaceReference subject, ISyntaxToken focus)
 		{
 			base.AddNamespaceTypesCore(context, subject, focus);
 			string name = subject.GetName();
@@ -748,7 +748,7 @@ namespace VelneNo.Syntax.Parsers
 		// **************************************************************************
 
 		// **************************************************************************
-		protected override void AddNamespaceEntries(CompletionList context, IList subjects)
+		protected override void AddNamespaceEntries(INodeList context, IList subjects)
 		{
 			base.AddNamespaceEntriesCore(context, subjects);
 
@@ -769,7 +769,7 @@ namespace VelneNo.Syntax.Parsers
 		/// </summary>
 		/// <param name="name"></param>
 		/// <returns>The type or field, null otherwise.</returns>
-		protected virtual object FindMemberOfType(Type baseType, string name, LookupFlags scope)
+		protected virtual object FindMemberOfType(Type baseType, string name, ParseFlags scope)
 		{
 			MemberInfo[] members = baseType.GetMember(name, this.ToBindingFlags(scope));
 			object val = members != null && members.Length > 0 ? members[0] : null;
@@ -792,7 +792,7 @@ namespace VelneNo.Syntax.Parsers
 		/// </summary>
 		/// <param name="name"></param>
 		/// <returns>The type or field, null otherwise.</returns>
-		protected virtual object ResolveQualifiedName(NamespaceReference subject, DocNode scope, string name)
+		protected virtual object ResolveQualifiedName(NamespaceReference subject, ISyntaxToken scope, string name)
 		{
 			string scheme = subject != null ? subject.GetName() + '.' + name : name;
 			foreach (NamespaceReference dataItem in this.GetImports(null, true))
@@ -818,20 +818,20 @@ namespace VelneNo.Syntax.Parsers
 		/// <param name="name"></param>
 		/// <param name="scope"></param>
 		/// <returns>A variable data of the word, null otherwise.</returns>
-		protected override object ResolveNodeMember(DocNode data, Point virtualPoint, string name, out LookupFlags scope)
+		protected override object ResolveNodeMember(ISyntaxToken data, Point virtualPoint, string name, out ParseFlags scope)
 		{
 			object value = base.ResolveNodeMemberCore(data, virtualPoint, name, out scope);
 			if (value != null)
 				return value;
 
-			DocNode root = ParserBase.GetEnclosingTypeNode(data);
+			ISyntaxToken root = ParserBase.GetEnclosingTypeNode(data);
 
 			if (root != null)
 			{
 				string scheme = this.GetNodeTypeName(root);
 				if (scheme != String.Empty)
 				{
-					value = this.ResolveMember(root, root.GetPosition(), null, scheme, out scope);
+					value = this.ResolveMember(root, root.GetLocation(), null, scheme, out scope);
 					if (value is Type)
 					{
 						// The name is looked up on the enclosing type of the node, covering public
@@ -845,7 +845,7 @@ namespace VelneNo.Syntax.Parsers
 
 						if (members != null && members.Length > 0)
 						{
-							scope = LookupFlags.Instance;
+							scope = ParseFlags.Instance;
 							return this.GetMemberType(members[0]);
 						}
 					}
@@ -856,14 +856,14 @@ namespace VelneNo.Syntax.Parsers
 		}
 
 		// **************************************************************************
-		protected override object ResolveWithImports(object subject, IList subjects, Point virtualPoint, string name, LookupFlags scope, int index)
+		protected override object ResolveWithImports(object subject, IList subjects, Point virtualPoint, string name, ParseFlags scope, int index)
 		{
 			object value = base.ResolveWithImportsCore(subject, subjects, virtualPoint, name, scope, index);
 			if (value == null)
 			{
-				if (subject is DocNode)
+				if (subject is ISyntaxToken)
 				{
-					DocNode dataItem = (DocNode)subject;
+					ISyntaxToken dataItem = (ISyntaxToken)subject;
 					if (!ParserBase.IsTypedNode(dataItem) && !ParserBase.IsMemberAccessNode(dataItem))
 						value = this.ResolveQualifiedName(null, dataItem, name);
 				}
@@ -884,20 +884,20 @@ namespace VelneNo.Syntax.Parsers
 		// **************************************************************************
 		/// <param name="context"></param>
 		/// <param name="subject"></param>
-		protected virtual void AddIndexerEntry(CompletionList context, DocNode subject)
+		protected virtual void AddIndexerEntry(INodeList context, ISyntaxToken subject)
 		{
-			if (this.CanAddItem(context, subject.GetName(), 10, false))
+			if (this.CanAddItem(context, subject.GetText(), 10, false))
 			{
-				CompletionListItem value = this.AddItem(context, subject.GetName(), 10, false);
+				INode value = this.AddItem(context, subject.GetText(), 10, false);
 				value.SetModifiers("public");
 
-				NodeAttribute data = subject.GetAttribute("Type");
+				ISyntaxPair data = subject.FindToken("Type");
 				if (data != null)
-					value.SetDataType((string)data.GetValue());
+					value.SetDataType((string)data.Value);
 
 				// For kind 146 the item is given only an index parameter. Any other kind gets a
 				// second value parameter as well.
-				value.SetParameters(new ParameterEntry[subject.GetKind() == 146 ? 1 : 2]);
+				value.SetParameters(new ParameterEntry[subject.GetDepth() == 146 ? 1 : 2]);
 
 				IParameterEntry param = new ParameterEntry();
 				param.SetDataType(typeof(object).Name);
@@ -916,7 +916,7 @@ namespace VelneNo.Syntax.Parsers
 		}
 
 		// **************************************************************************
-		public override object ResolveMemberKind(DocNode editor, Point virtualPoint, object value, string name, out LookupFlags flags)
+		public override object ResolveMemberKind(ISyntaxToken editor, Point virtualPoint, object value, string name, out ParseFlags flags)
 		{
 			object obj = base.ResolveMemberKindCore(editor, virtualPoint, value, name, out flags);
 			if (obj == null && value is Type)
@@ -937,13 +937,13 @@ namespace VelneNo.Syntax.Parsers
 					MemberInfo mbr = members[0];
 					// Nested types are reached statically, and every other member through an
 					// instance.
-					flags = mbr is Type ? LookupFlags.Static : LookupFlags.Instance;
+					flags = mbr is Type ? ParseFlags.Static : ParseFlags.Instance;
 					if (mbr is MethodBase)
-						flags = flags | LookupFlags.Method;
+						flags = flags | ParseFlags.Method;
 					if (mbr is PropertyInfo)
-						flags = flags | LookupFlags.Property;
+						flags = flags | ParseFlags.Property;
 					if (mbr is FieldInfo)
-						flags = flags | LookupFlags.Field;
+						flags = flags | ParseFlags.Field;
 					obj = this.GetMemberType(mbr);
 				}
 			}
@@ -958,14 +958,14 @@ namespace VelneNo.Syntax.Parsers
 		/// <param name="data"></param>
 		/// <param name="prefix"></param>
 		/// <param name="flags"></param>
-		public override void AddObjectMembers(CompletionList focus, object data, string prefix, LookupFlags flags)
+		public override void AddObjectMembers(INodeList focus, object data, string prefix, ParseFlags flags)
 		{
 			base.AddObjectMembersCore(focus, data, prefix, flags);
-			if (data is DocNode)
+			if (data is ISyntaxToken)
 			{
-				DocNode editor = data as DocNode;
+				ISyntaxToken editor = data as ISyntaxToken;
 
-				if ((flags & LookupFlags.Imports) != 0)
+				if ((flags & ParseFlags.Imports) != 0)
 				{
 					ArrayList pool = new ArrayList();
 					foreach (NamespaceReference dataItem in this.GetImports(editor, false))
@@ -978,7 +978,7 @@ namespace VelneNo.Syntax.Parsers
 
 				// Node kinds 145 and 146 are indexer-like nodes and get a synthetic entry built by
 				// AddIndexerEntry.
-				if (editor.GetKind() == 146 || editor.GetKind() == 145)
+				if (editor.GetDepth() == 146 || editor.GetDepth() == 145)
 					this.AddIndexerEntry(focus, editor);
 			}
 
@@ -987,7 +987,7 @@ namespace VelneNo.Syntax.Parsers
 		}
 
 		// **************************************************************************
-		public override string GetMemberDescription(CompletionList context, DocNode data, object item, string prefix, bool param)
+		public override string GetMemberDescription(INodeList context, ISyntaxToken data, object item, string prefix, bool param)
 		{
 			string str = base.GetMemberDescriptionCore(context, data, item, prefix, param);
 
@@ -1035,7 +1035,7 @@ namespace VelneNo.Syntax.Parsers
 			return typeName;
 		}
 
-		protected override object ResolveNamedObject(DocNode data, string word)
+		protected override object ResolveNamedObject(ISyntaxToken data, string word)
 		{
 			object type = this.LookupName(word);
 			if (type == null)

@@ -2,48 +2,48 @@ namespace VelneNo.Syntax.Parsers
 {
 	internal class VBScriptParser : TypeNameResolver
 	{
-		public VBScriptParser(bool caseSensitive, ParserContext context) : base(caseSensitive, context)
+		public VBScriptParser(bool caseSensitive, ISyntaxView context) : base(caseSensitive, context)
 		{
 		}
 
-		protected override bool IsSkippable(DocNode node)
+		protected override bool IsSkippable(ISyntaxToken node)
 		{
 			// Nodes without a declaration are also skipped.
 			return base.IsSkippable(node) || node.GetDeclaration() == null;
 		}
 
-		protected override DocNode ResolveRoot(ParserContext context, DocNode node)
+		protected override ISyntaxToken ResolveRoot(ISyntaxView context, ISyntaxToken node)
 		{
 			// Only the parser's own root is remapped to the given context's root; every other node
 			// goes to the base resolution.
-			if (node == base.GetContext().GetRoot())
+			if (node == base.GetContext().Root())
 			{
-				return context.GetRoot();
+				return context.Root();
 			}
 			return base.ResolveRoot(context, node);
 		}
 
-		protected override void VisitNode(CompletionList list, DocNode node, string name, LookupFlags flags)
+		protected override void VisitNode(INodeList list, ISyntaxToken node, string name, ParseFlags flags)
 		{
 			base.VisitNode(list, node, name, flags);
-			if ((node.GetModifiers() & ModifierFlags.Module) != 0)
+			if ((node.GetOptions() & ModifierFlags.Module) != 0)
 			{
 				this.VisitMembers(list, node, name, flags);
 			}
 			// Kind 8 nodes pass their children back through VisitNode, so each child also gets the
 			// module-member and kind checks; the recursion stops only at childless nodes.
-			if (node.GetKind() == 8 && node.HasChildren())
+			if (node.GetDepth() == 8 && node.HasChildren())
 			{
-				foreach (DocNode child in node.GetChildren())
+				foreach (ISyntaxToken child in node.GetChildList())
 				{
 					this.VisitNode(list, child, name, flags);
 				}
 			}
 		}
 
-		protected override bool ShouldVisitChildren(DocNode node)
+		protected override bool ShouldVisitChildren(ISyntaxToken node)
 		{
-			return base.ShouldVisitChildren(node) && node != base.GetContext().GetRoot();
+			return base.ShouldVisitChildren(node) && node != base.GetContext().Root();
 		}
 
 		protected override bool MatchesLanguage(string language)
