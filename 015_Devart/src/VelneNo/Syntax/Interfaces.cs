@@ -241,51 +241,19 @@ internal interface ISyntaxOptions
 
   void Reset();
 
-  [SpecialName]
-  string Prefix();
+  string Prefix { get; }
 
-  [SpecialName]
-  void Prefix(string value);
+  string Suffix { get; }
 
-  [SpecialName]
-  string Suffix();
+  string Separator { get; }
 
-  [SpecialName]
-  void Suffix(string value);
+  string Terminator { get; }
 
-  [SpecialName]
-  string Separator();
+  string Quote { get; }
 
-  [SpecialName]
-  void Separator(string value);
+  string BlockCommentStart { get; }
 
-  [SpecialName]
-  string Terminator();
-
-  [SpecialName]
-  void Terminator(string value);
-
-  [SpecialName]
-  string Quote();
-
-  [SpecialName]
-  void Quote(string value);
-
-  /// <summary>
-  /// The getter is named BlockCommentStart, and the setter beside it is Quote2(string). These do
-  /// not form a same-name pair.
-  /// </summary>
-  [SpecialName]
-  string BlockCommentStart();
-
-  [SpecialName]
-  void Quote2(string value);
-
-  [SpecialName]
-  string Escape();
-
-  [SpecialName]
-  void Escape(string value);
+  string Escape { get; }
 }
 
 [DefaultMember("Item")]

@@ -212,24 +212,20 @@ namespace VelneNo.Syntax
     
     internal interface IStyleProvider
     {
-    int IndexOfSubPattern(string pattern);
+        int IndexOfSubPattern(string pattern);
         int AddAlternative(string pattern);
-
-        string get_Theme();
-        void OpenPattern(string value);
-        string HasSubPatterns();
-        void ClosePattern(string value);
-        IStyle OpenPattern();
-        void TokenRule(IStyle value);
-        IHighlightRule ClosePattern();
-        void LineRule(IHighlightRule value);
-        IUnitList Enabled();
-        void SubPatterns(IUnitList value);
-        string[] TokenRule();
-        void AlternativeArray(string[] value);
-
-        string LineRule();
-        int TokenIndex();
+        bool Theme { get; }
+        bool HasSubPatterns();
+        string OpenPattern { get; }
+        string ClosePattern { get; }
+        IStyle TokenRule { get; }
+        IHighlightRule LineRule { get; }
+        IUnitList SubPatterns { get; }
+        string[] AlternativeArray { get; }
+        string CombinedPattern { get; }
+        int ParentIndex { get; }
+        bool Enabled { get; set; }
+        int TokenIndex { get; set; }
     }
 
     /// <summary>
