@@ -483,53 +483,27 @@ internal interface IDrawingSurface
 
   void Offset(int pos, int len);
 
-  [SpecialName]
-  void Width(int value);
+  int Width { get; set; }
 
-  [SpecialName]
-  void Dashes(int[] value);
+  int[] Dashes { get; set; }
 
-  [SpecialName]
-  void Pen(Pen value);
+  Pen Pen { get; set; }
 
-  [SpecialName]
-  Color FillColor();
+  Color FillColor { get; set; }
 
-  [SpecialName]
-  void FillColor(Color value);
+  Pen StrokePen { get; set; }
 
-  [SpecialName]
-  Pen StrokePen();
+  Color TextColor { get; set; }
 
-  [SpecialName]
-  void StrokePen(Pen value);
+  bool IsAntialiased { get; set; }
 
-  [SpecialName]
-  Color TextColor();
+  bool IsVisible { get; set; }
 
-  [SpecialName]
-  void TextColor(Color value);
+  bool IsBold { get; set; }
 
-  [SpecialName]
-  bool IsAntialiased();
+  bool IsItalic { get; set; }
 
-  [SpecialName]
-  void IsAntialiased(bool value);
-
-  [SpecialName]
-  bool IsVisible();
-
-  [SpecialName]
-  void IsVisible(bool value);
-
-  [SpecialName]
-  void IsBold(bool value);
-
-  [SpecialName]
-  void IsItalic(bool value);
-
-  [SpecialName]
-  void IsUnderlined(bool value);
+  bool IsUnderlined { get; set; }
 }
 
 /// <summary>
