@@ -54,7 +54,7 @@ namespace VelneNo.Editor {
 			return this.view != null && ((IFindable) this.view.ae()).b();
 		}
 
-		bool IFindable.b() {
+		bool IFindable.IsStatusVisible() {
 			return this.IsFindEnabled();
 		}
 

@@ -31,5 +31,9 @@ namespace VelneNo.Editor
 		/// Adds a node collection to the view.
 		/// </summary>
 		void AddItem(IDocumentNodes item);
+
+		int k();
+
+		IDocumentNodes j();
 	}
 }

@@ -482,6 +482,8 @@ namespace VelneNo.Editor {
 		void SetStatusVisible(bool value);
 		void AddStatusListener(RowChangedHandler handler);
 		void RemoveStatusListener(RowChangedHandler handler);
+
+		bool IsStatusVisible();
 	}
 
 	internal interface IFindable {
@@ -490,6 +492,8 @@ namespace VelneNo.Editor {
 		void SetStatusVisible(bool value);
 		void AddFindListener(NodeChangedHandler handler);
 		void RemoveFindListener(NodeChangedHandler handler);
+
+		bool IsStatusVisible();
 	}
 
 	internal interface ISelectionProvider {
@@ -509,6 +513,12 @@ namespace VelneNo.Editor {
 		void SetSelectionFlags(TextFlags value);
 		void SetWordSeparators(char[] value);
 		void SetBreakCharacters(char[] value);
+
+		void ClearHighlights();
+
+		char[] OpenBrackets();
+
+		char[] CloseBrackets();
 	}
 
 	/// <summary>
@@ -556,6 +566,8 @@ namespace VelneNo.Editor {
 		IParseContext DocumentMetadata();
 		void SetDocumentMetadata(IParseContext value);
 		int DocumentRevision();
+
+		void ReparseNow();
 	}
 
 	internal interface ICommandSink {
@@ -677,6 +689,12 @@ namespace VelneNo.Editor {
 		void SetPaintFontStyle(FontStyle value);
 		bool IsPaintAntialiased();
 		void SetPaintAntialiased(bool value);
+
+		void i();
+
+		void k();
+
+		void j();
 	}
 
 	/// <summary>

@@ -195,7 +195,7 @@ namespace VelneNo.Editor {
 			return ((IStatusBar) this.view.ae()).b();
 		}
 
-		bool IStatusBar.b() {
+		bool IStatusBar.IsStatusVisible() {
 			return this.IsEnabled();
 		}
 

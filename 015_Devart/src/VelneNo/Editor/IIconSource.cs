@@ -28,5 +28,9 @@ namespace VelneNo.Editor
 		/// Despite its name, Source takes a TextAlignment value.
 		/// </summary>
 		void set_Source(TextAlignment value);
+
+		string get_Caption();
+
+		int get_Index();
 	}
 }

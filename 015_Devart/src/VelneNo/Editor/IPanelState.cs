@@ -33,5 +33,11 @@ namespace VelneNo.Editor
 		Color Border { set; }
 
 		Color Tint { get; set; }
+
+		void ResetForeground();
+
+		void ResetBorder();
+
+		void ResetPrintOptions();
 	}
 }

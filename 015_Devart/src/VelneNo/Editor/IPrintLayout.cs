@@ -77,5 +77,11 @@ namespace VelneNo.Editor
 		void set_ShowMargins(bool value);
 
 		void set_ShowHeaders(bool value);
+
+		Size get_PaperSize();
+
+		Margins get_Margins();
+
+		PaperKind get_PaperKind();
 	}
 }

@@ -184,11 +184,11 @@ namespace VelneNo.Editor {
 		
 		public void RefreshSelection() {
 			if (this.view != null) {
-				((ISelectionProvider) this.view.ae()).a();
+				((ISelectionProvider) this.view.ae()).ClearHighlights();
 			}
 		}
 
-		void ISelectionProvider.a() {
+		void ISelectionProvider.ClearHighlights() {
 			this.RefreshSelection();
 		}
 		
@@ -197,18 +197,18 @@ namespace VelneNo.Editor {
 		/// defaults. The PaintFontStyle method below does the same for the close brackets.
 		/// </summary>
 		public bool PaintColor() {
-			return ((ChartModel) (object) this.view).e8() && !this.CharArraysEqual(this.f(), EditorDefaults.OpenBrackets);
+			return ((ChartModel) (object) this.view).e8() && !this.CharArraysEqual(this.OpenBrackets(), EditorDefaults.OpenBrackets);
 		}
 
 		public bool PaintFontStyle() {
-			return ((ChartModel) (object) this.view).e8() && !this.CharArraysEqual(this.g(), EditorDefaults.CloseBrackets);
+			return ((ChartModel) (object) this.view).e8() && !this.CharArraysEqual(this.CloseBrackets(), EditorDefaults.CloseBrackets);
 		}
 		
 		/// <summary>
 		/// Returns null when there is no view.
 		/// </summary>
-		public char[] f() {
-			return this.view == null ? null : ((ISelectionProvider) this.view.ae()).f();
+		public char[] OpenBrackets() {
+			return this.view == null ? null : ((ISelectionProvider) this.view.ae()).OpenBrackets();
 		}
 
 		public void SetWordSeparators(char[] chars) {
@@ -217,8 +217,8 @@ namespace VelneNo.Editor {
 			}
 		}
 		
-		public char[] g() {
-			return this.view == null ? null : ((ISelectionProvider) this.view.ae()).g();
+		public char[] CloseBrackets() {
+			return this.view == null ? null : ((ISelectionProvider) this.view.ae()).CloseBrackets();
 		}
 
 		public void SetBreakCharacters(char[] chars) {

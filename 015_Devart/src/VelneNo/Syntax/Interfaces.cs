@@ -112,6 +112,8 @@ internal interface ISyntaxBlock : IComparable
 
   [SpecialName]
   void Next(ISyntaxBlockList value);
+
+  int d();
 }
 
 /// <summary>

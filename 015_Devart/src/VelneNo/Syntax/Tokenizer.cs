@@ -124,7 +124,7 @@ namespace VelneNo.Syntax
             return l_nState;
 		}
 
-		int ISyntaxState.NextTokenWithText(out string A_0)
+		int ISyntaxState.NextToken(out string A_0)
 		{
             return this.NextTokenWithText(out A_0);
 		}
@@ -160,7 +160,7 @@ namespace VelneNo.Syntax
 			return l_nState;
 		}
 
-		int ISyntaxState.PeekTokenWithText(out string A_0)
+		int ISyntaxState.PeekToken(out string A_0)
 		{
 			return this.PeekTokenWithText(out A_0);
 		}
@@ -193,7 +193,7 @@ namespace VelneNo.Syntax
 			}
 		}
 
-		int ISyntaxState.PeekAcceptedTokenWithText(out string A_0)
+		int ISyntaxState.PeekAcceptedToken(out string A_0)
 		{
 			return this.PeekAcceptedTokenWithText(out A_0);
 		}
@@ -228,7 +228,7 @@ namespace VelneNo.Syntax
 			return l_nState;
 		}
 
-		int ISyntaxState.NextAcceptedTokenWithText(out string A_0)
+		int ISyntaxState.NextAcceptedToken(out string A_0)
 		{
 			return NextAcceptedTokenWithText(out A_0);
 		}

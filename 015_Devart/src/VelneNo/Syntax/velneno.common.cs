@@ -22,6 +22,7 @@ namespace VelneNo.Syntax
 
         string get_FileName();
         void set_FileName(string value);
+        string g();
     }
 
     internal interface ITextSource
