@@ -26,7 +26,7 @@ namespace VelneNo.Editor {
 		private bool wordWrap;
 		private bool bracketMatch;
 		private int maxLength;
-		private VelneNo.Syntax.c0 syntaxState;
+		private VelneNo.Syntax.ComponentState syntaxState;
 		private EditorOptions options;
 		private TextFlags bracketMode;
 		private char[] openBrackets;
@@ -396,21 +396,21 @@ namespace VelneNo.Editor {
 			}
 		}
 		
-		public VelneNo.Syntax.c0 SyntaxState() {
+		public VelneNo.Syntax.ComponentState SyntaxState() {
 			// With no syntax component on the editor, the stored value is returned instead of a
 			// new state.
-			return this.owner == null || this.owner.SelectLine() == null ? this.syntaxState : (VelneNo.Syntax.c0) ((SyntaxComponent) (object) this.owner.SelectLine()).CreateState();
+			return this.owner == null || this.owner.SelectLine() == null ? this.syntaxState : (VelneNo.Syntax.ComponentState) ((SyntaxComponent) (object) this.owner.SelectLine()).CreateState;
 		}
 	
 		/// <summary>
 		/// The field always takes the value. The editor is changed only when a syntax component
 		/// exists and the value is non-null, so passing null never clears the editor's state.
 		/// </summary>
-		public void SyntaxState(VelneNo.Syntax.c0 value) {
+		public void SyntaxState(VelneNo.Syntax.ComponentState value) {
 			this.syntaxState = value;
 
 			if (this.owner != null && this.owner.SelectLine() != null && value != null) {
-				((SyntaxComponent) (object) this.owner.SelectLine()).a((object) value);
+				((SyntaxComponent) (object) this.owner.SelectLine()).CreateState = value;
 			}
 		}
 		

@@ -59,8 +59,7 @@ namespace VelneNo.Syntax
         ISyntaxOptions Settings();
         [System.Runtime.CompilerServices.SpecialName]
         void SetSettings(ISyntaxOptions value);
-        [System.Runtime.CompilerServices.SpecialName]
-        string get_Source();
+        string Source { get; }
         [System.Runtime.CompilerServices.SpecialName]
         void ContainsSymbol(string value);
         [System.Runtime.CompilerServices.SpecialName]
