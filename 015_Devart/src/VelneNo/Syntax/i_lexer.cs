@@ -112,15 +112,17 @@ namespace VelneNo.Syntax
     }
 
     /// <summary>
-    /// Bit values allow a character to belong to more than one class at once.
+    /// Flags of a parameter in a signature hint (TypeDeclaration.Style); bits combine.
     /// </summary>
+    [Flags()]
     internal enum CharClass
     {
         None = 0x0,
-        Flag1 = 0x1,
-        Flag2 = 0x2,
-        Flag4 = 0x4,
-        Flag8 = 0x8
+        Optional = 0x1,
+        In = 0x2,
+        Out = 0x4,
+        ByRef = 0x8,
+        Retval = 0x10
     }
 
     internal interface IParseListener

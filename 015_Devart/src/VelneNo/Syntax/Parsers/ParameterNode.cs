@@ -25,15 +25,15 @@ namespace VelneNo.Syntax.Parsers
                     CharClass flags = parameter.Style();
                     if (modifiers.IndexOf("byval") >= 0)
                     {
-                        flags |= CharClass.c;
+                        flags |= CharClass.In;
                     }
                     if (modifiers.IndexOf("byref") >= 0)
                     {
-                        flags |= CharClass.e;
+                        flags |= CharClass.ByRef;
                     }
                     if (modifiers.IndexOf("optional") >= 0)
                     {
-                        flags |= CharClass.b;
+                        flags |= CharClass.Optional;
                     }
                     string text = parameter.Keyword();
                     string type = parameter.Type();
@@ -44,19 +44,19 @@ namespace VelneNo.Syntax.Parsers
                         if (type[type.Length - 1] == '&')
                         {
                             type = type.Substring(0, type.Length - 1);
-                            flags |= CharClass.e;
+                            flags |= CharClass.ByRef;
                         }
                         text = text + " As " + type;
                     }
-                    if ((flags & CharClass.c) != 0)
+                    if ((flags & CharClass.In) != 0)
                     {
                         text = "ByVal " + text;
                     }
-                    else if ((flags & CharClass.d) != 0 || (flags & CharClass.e) != 0)
+                    else if ((flags & CharClass.Out) != 0 || (flags & CharClass.ByRef) != 0)
                     {
                         text = "ByRef " + text;
                     }
-                    if ((flags & CharClass.b) != 0)
+                    if ((flags & CharClass.Optional) != 0)
                     {
                         text = "[" + text + "]";
                     }

@@ -336,31 +336,31 @@ namespace VelneNo.Syntax.Parsers
 		/// Gets the parameters of a method.
 		/// </summary>
 		/// <returns>The parameters of the method.</returns>
-		protected virtual IParameterEntry[] BuildParameterEntries(MemberInfo member, bool appendNamespace)
+		protected virtual ISyntaxStyle[] BuildParameterEntries(MemberInfo member, bool appendNamespace)
 		{
 			ParameterInfo[] parameters = this.GetParameterInfos(member);
 			if (parameters != null)
 			{
-				IParameterEntry[] list = new ParameterEntry[parameters.Length];
+				ISyntaxStyle[] list = new TypeDeclaration[parameters.Length];
 
 				for (int i = 0; i < parameters.Length; i++)
 				{
 					ParameterInfo element = parameters[i];
-					IParameterEntry param = new ParameterEntry();
-					param.SetName(element.Name);
-					param.SetDataType(this.FormatTypeName(element.ParameterType, appendNamespace));
-					param.SetModifier(this.GetParameterModifier(element));
-					param.SetDescription(this.GetDescription(null, null, element, XmlCommentType.Param.ToString(), false));
+					ISyntaxStyle param = new TypeDeclaration();
+					param.Keyword(element.Name);
+					param.Type(this.FormatTypeName(element.ParameterType, appendNamespace));
+					param.Comment(this.GetParameterModifier(element));
+					param.String(this.GetDescription(null, null, element, XmlCommentType.Param.ToString(), false));
 
-					param.SetFlags(ParameterFlags.None);
+					param.Style(CharClass.None);
 					if (element.IsOptional)
-						param.SetFlags(param.GetFlags() | ParameterFlags.Optional);
+						param.Style(param.Style() | CharClass.Optional);
 					if (element.IsIn)
-						param.SetFlags(param.GetFlags() | ParameterFlags.In);
+						param.Style(param.Style() | CharClass.In);
 					if (element.IsOut)
-						param.SetFlags(param.GetFlags() | ParameterFlags.Out);
+						param.Style(param.Style() | CharClass.Out);
 					if (element.IsRetval)
-						param.SetFlags(param.GetFlags() | ParameterFlags.Retval);
+						param.Style(param.Style() | CharClass.Retval);
 
 					list[i] = param;
 				}
@@ -897,17 +897,17 @@ namespace VelneNo.Syntax.Parsers
 
 				// For kind 146 the item is given only an index parameter. Any other kind gets a
 				// second value parameter as well.
-				value.SetParameters(new ParameterEntry[subject.GetDepth() == 146 ? 1 : 2]);
+				value.SetParameters(new TypeDeclaration[subject.GetDepth() == 146 ? 1 : 2]);
 
-				IParameterEntry param = new ParameterEntry();
-				param.SetDataType(typeof(object).Name);
-				param.SetName(DocStrings.IndexParam);
+				ISyntaxStyle param = new TypeDeclaration();
+				param.Type(typeof(object).Name);
+				param.Keyword(DocStrings.IndexParam);
 				value.GetParameters()[0] = param;
 				if (value.GetParameters().Length == 2)
 				{
-					param = new ParameterEntry();
-					param.SetDataType(typeof(object).Name);
-					param.SetName(DocStrings.ValueParam);
+					param = new TypeDeclaration();
+					param.Type(typeof(object).Name);
+					param.Keyword(DocStrings.ValueParam);
 					value.GetParameters()[1] = param;
 				}
 
