@@ -1068,12 +1068,9 @@ namespace VelneNo.Syntax
 		}
 
 
-		bool ISyntaxDocument.ScanCData
+		bool ISyntaxDocument.ScanCData()
 		{
-			get
-			{
-				return false;
-			}
+			return false;
 		}
 
 
@@ -1220,6 +1217,78 @@ namespace VelneNo.Syntax
 		void ISyntaxDocument.SetComments(char[] value)
 		{
 			Comments = value;
+		}
+
+
+		char[] ISyntaxDocument.Comments()
+		{
+			return Comments;
+		}
+
+
+		char[] ISyntaxDocument.Delimiters()
+		{
+			return Delimiters;
+		}
+
+
+		void ISyntaxDocument.SetTextChars(char[] value)
+		{
+			Keywords = value;
+		}
+
+
+		void ISyntaxDocument.SetTagChars(char[] value)
+		{
+			Operators = value;
+		}
+
+
+		void ISyntaxDocument.SetFlags(ScanFlags value)
+		{
+			Parser = value;
+		}
+
+
+		void ISyntaxDocument.SetView(ISyntaxView value)
+		{
+			Tokens = value;
+		}
+
+
+		void ISyntaxDocument.SetEditor(ISyntaxEditor value)
+		{
+			Provider = value;
+		}
+
+
+		void ISyntaxDocument.Attach(string text, Point position, CompletionRequest request)
+		{
+			ListHint(text, position, request);
+		}
+
+
+		int ISyntaxDocument.CollectChildren(ISyntaxToken token, ISyntaxItemList2 items)
+		{
+			return FillItems(token, items);
+		}
+
+
+		object ISyntaxDocument.Evaluate(string text, Point position)
+		{
+			return GetValueAt(text, position);
+		}
+
+
+		bool ISyntaxDocument.TryGetToken(Point position, out ISyntaxToken token, ParseStage stage)
+		{
+			return FindNode(position, out token, stage);
+		}
+
+
+		int ISyntaxDocument.Locate(int index, bool first)
+		{
+			return NextInputHint(index, first);
 		}
 
 

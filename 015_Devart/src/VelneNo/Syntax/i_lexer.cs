@@ -162,11 +162,11 @@ namespace VelneNo.Syntax
         object Evaluate(string text, Point position);
         int CollectChildren(ISyntaxToken token, ISyntaxItemList2 items);
 
-        void Update();
-        void Validate();
+        void ResetParser();
+        void ClearKeywords();
         void LoadReservedWords();
-        void Refresh();
-        void Invalidate();
+        void ClearComments();
+        void ClearDelimiters();
         bool IsValidLine(int index);
         
         ScanFlags GetFlags();
