@@ -1292,6 +1292,18 @@ namespace VelneNo.Syntax
 		}
 
 
+		void ISyntaxDocument.AddChanged(EventHandler handler)
+		{
+			Changed += handler;
+		}
+
+
+		void ISyntaxDocument.RemoveChanged(EventHandler handler)
+		{
+			Changed -= handler;
+		}
+
+
 		public override string Text
 		{
 			get

@@ -144,13 +144,13 @@ namespace VelneNo.Syntax
         /// </summary>
         bool ApplyEditAt(Point position);
         bool TryGetToken(Point position, out ISyntaxToken token, ParseStage stage);
-        int AddItems(IList items);
+        int MakeInputHintList(IList items);
         int Locate(int index, bool exact);
         /// <summary>
         /// The styles array runs parallel to the characters of text, one entry for each character.
         /// </summary>
         string Format(int index, string text, short[] styles);
-        int RemoveItems(IList items);
+        int MakeBlockList(IList items);
 
         void Attach(string name, Point position, CompletionRequest callback);
         bool TryGetText(Point position, out string text);
