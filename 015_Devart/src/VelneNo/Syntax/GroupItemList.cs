@@ -86,7 +86,7 @@ namespace VelneNo.Syntax
             return Indexer(number0).d();
         }
 
-        public override string b(int number0, int number1)
+        public override string SubstringAt(int number0, int number1)
         {
             if (number1!=0)
             {
@@ -95,12 +95,12 @@ namespace VelneNo.Syntax
             return GetKeyAt(number0);
         }
 
-        public override bool IsSelectable(int number0)
+        public override bool IsColumnVisible(int number0)
         {
             return true;
         }
         
-        public override ISyntaxCollection Indexes()
+        public override ISyntaxCollection GetChildList()
         {
 			if (owner==null)
 			{
@@ -138,12 +138,12 @@ namespace VelneNo.Syntax
             return IndexOfLabel(string0, boolean1);
         }
 
-        public override int Labels()
+        public override int ColumnCount()
         {
             return 1;
         }
 		
-		public override string IsReadOnly()
+		public override string Key()
 		{
 			if (owner==null)
 			{
@@ -188,9 +188,9 @@ namespace VelneNo.Syntax
             Clone();
         }
 		
-		public override System.Windows.Forms.ImageList ShowImages()
+		public override System.Windows.Forms.ImageList GetImages()
 		{
-			if (x()==null)
+			if (base.GetImages()==null)
 			{
 				if (GetChildList()==null)
 				{
@@ -198,7 +198,7 @@ namespace VelneNo.Syntax
 				}
 				return GetChildList().Images();
 			}
-			return x();
+			return base.GetImages();
 		}
 		
 		public override void SetImages(System.Windows.Forms.ImageList list0)

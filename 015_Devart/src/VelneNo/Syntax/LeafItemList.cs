@@ -48,7 +48,7 @@ namespace VelneNo.Syntax
 			return interface0;
 		}
 
-        public override ISyntaxCollection Names()
+        public override ISyntaxCollection GetChildList()
         {
 			if (parentList==null)
 			{
@@ -71,7 +71,7 @@ namespace VelneNo.Syntax
             return GetItemAt(number0).Parent().a();
         }
 
-        public override string Capacity(int number0)
+        public override string GetValueAt(int number0)
         {
             return GetItemAt(number0).Rule().d();
         }
@@ -81,7 +81,7 @@ namespace VelneNo.Syntax
             return GetItemAt(number0).Depth();
         }
 
-        public override string b(int number0, int number1)
+        public override string SubstringAt(int number0, int number1)
         {
             if (number1!=0)
             {
@@ -90,7 +90,7 @@ namespace VelneNo.Syntax
             return GetKeyAt(number0);
         }
 
-        public override bool Indexer(int number0)
+        public override bool IsColumnVisible(int number0)
         {
             return true;
         }
@@ -116,7 +116,7 @@ namespace VelneNo.Syntax
             return IndexOfLabel(string0, boolean1);
         }
 
-        public override int Indexes()
+        public override int ColumnCount()
         {
             return 1;
         }
@@ -131,7 +131,7 @@ namespace VelneNo.Syntax
             return GetItemAt(number0);
         }
 
-        public override string Labels()
+        public override string Key()
         {
 			if (parentList==null)
 			{
@@ -143,9 +143,9 @@ namespace VelneNo.Syntax
 		/// <summary>
 		/// Uses this list's images, else the parent's, else null.
 		/// </summary>
-		public override System.Windows.Forms.ImageList IsReadOnly()
+		public override System.Windows.Forms.ImageList GetImages()
 		{
-			if (x()==null)
+			if (base.GetImages()==null)
 			{
 				if (GetChildList()==null)
 				{
@@ -153,7 +153,7 @@ namespace VelneNo.Syntax
 				}
 				return GetChildList().Images();
 			}
-			return x();
+			return base.GetImages();
 		}
 		
 		public override void SetImages(System.Windows.Forms.ImageList list0)

@@ -103,7 +103,7 @@ namespace VelneNo.Syntax
         /// <summary>
         /// Only column 0 has text; other columns are empty.
         /// </summary>
-        public override string b(int number0, int number1)
+        public override string SubstringAt(int number0, int number1)
         {
             if (number1!=0)
             {
@@ -112,7 +112,7 @@ namespace VelneNo.Syntax
             return GetKeyAt(number0);
         }
 
-        public override bool IsSelectable(int number0)
+        public override bool IsColumnVisible(int number0)
         {
             return true;
         }
@@ -159,12 +159,12 @@ namespace VelneNo.Syntax
             return IndexOfLabel(string0, boolean1);
         }
 
-        public override int Depth()
+        public override int ColumnCount()
         {
             return 1;
         }
 		
-		public override string Names()
+		public override string Key()
 		{
 			if (parentList==null)
 			{
@@ -177,9 +177,9 @@ namespace VelneNo.Syntax
 		/// Falls back to the parent's image list when none is set here; null if there is no parent
 		/// list either.
 		/// </summary>
-		public override System.Windows.Forms.ImageList Indexes()
+		public override System.Windows.Forms.ImageList GetImages()
 		{
-			if (x()==null)
+			if (base.GetImages()==null)
 			{
 				if (GetChildList()==null)
 				{
@@ -187,7 +187,7 @@ namespace VelneNo.Syntax
 				}
 				return GetChildList().Images();
 			}
-			return x();
+			return base.GetImages();
 		}
 		
 		public override void SetImages(System.Windows.Forms.ImageList list0)

@@ -50,12 +50,12 @@ namespace VelneNo.Syntax
         }
         #endregion
 
-        string ISyntaxCollection.GetLabel(int number0)
+        public virtual string GetLabel(int number0)
         {
             return string.Empty;
         }
 
-        string ISyntaxCollection.GetName(int number0)
+        public virtual string GetName(int number0)
         {
             return string.Empty;
         }
@@ -91,19 +91,42 @@ namespace VelneNo.Syntax
             return string.Empty;
         }
 
-        string ISyntaxCollection.SubstringAt(int number0, int number1)
+        public virtual string SubstringAt(int number0, int number1)
         {
             return string.Empty;
         }
 
         bool ISyntaxCollection.IsValidIndex(int number0)
         {
+            return IsColumnVisible(number0);
+        }
+
+        public virtual bool IsColumnVisible(int number0)
+        {
             return false;
+        }
+
+        public virtual string GetKeyAt(int number0)
+        {
+            return string.Empty;
+        }
+
+        public virtual string GetValueAt(int number0)
+        {
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// The list this one was opened from, null at the top.
+        /// </summary>
+        public virtual ISyntaxCollection GetChildList()
+        {
+            return null;
         }
 
         ISyntaxCollection ISyntaxCollection.Clone()
         {
-            return null;
+            return GetChildList();
         }
 
         /// <summary>
@@ -318,7 +341,7 @@ namespace VelneNo.Syntax
 			string[] array = new string[Count];
 			for (int index = 0; index < Count; ++index)
 			{
-				array[index] = i(index);
+				array[index] = GetValueAt(index);
 			}
 			return array;
 		}
@@ -329,6 +352,13 @@ namespace VelneNo.Syntax
 		}
 
 		int ISyntaxCollection.Count()
+		{
+			return ColumnCount();
+		}
+		/// <summary>
+		/// Number of text columns an entry shows.
+		/// </summary>
+		public virtual int ColumnCount()
 		{
 			return 0;
 		}
@@ -358,6 +388,10 @@ namespace VelneNo.Syntax
 		}
 		
 		ImageList ISyntaxCollection.Images()
+		{
+			return GetImages();
+		}
+		public virtual ImageList GetImages()
 		{
 			return imageList;
 		}

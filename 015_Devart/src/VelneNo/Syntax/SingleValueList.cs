@@ -25,7 +25,7 @@ namespace VelneNo.Syntax
 		/// <summary>
 		/// Ignores the index and always returns the single value.
 		/// </summary>
-		public override string IsValidIndex(int index)
+		public override string GetKeyAt(int index)
 		{
 			return this.get_Label();
 		}

@@ -419,12 +419,12 @@ namespace VelneNo.Syntax
 			return typeof(ListMemberOptions);
 		}
 
-		public override String IsValidIndex(int A_0)
+		public override String GetKeyAt(int A_0)
 		{
 			return this.GetNodeAt(A_0).get_Name();
 		}
 
-		public override String GetAt(int A_0)
+		public override String GetValueAt(int A_0)
 		{
 			return this.GetNodeAt(A_0).get_Name();
 		}
@@ -488,7 +488,7 @@ namespace VelneNo.Syntax
 			return new ListMemberOptions(this);
 		}
 
-		public override void RestoreState(Object A_0)
+		public override void LoadData(Object A_0)
 		{
 			((ListMemberOptions)A_0).a(this);
 		}
@@ -559,7 +559,7 @@ namespace VelneNo.Syntax
 		/// <summary>
 		/// This is the number of columns in the list.
 		/// </summary>
-		public override int IsSorted()
+		public override int ColumnCount()
 		{
 			return 4;
 		}
