@@ -652,6 +652,12 @@ namespace VelneNo.Editor {
 		void CommandMacroClear();
 		int CommandSequence();
 		bool IsCommandRecording();
+		void SelectLine();
+		void SelectWordAtCaret();
+		void SelectAll();
+		void SelectToLineEndRaw();
+		void ToggleOutlining();
+		void ToggleAllOutlining();
 		int CommandStatus();
 		void SetCommandStatus(int value);
 		int CommandLevel();

@@ -1882,7 +1882,7 @@ namespace VelneNo.Editor
 			}
 		}
 
-		void ICommandSink.o()
+		void ICommandSink.SelectLine()
 		{
 			this.SelectLine();
 		}
@@ -1910,7 +1910,7 @@ namespace VelneNo.Editor
 			}
 		}
 
-		void ICommandSink.p()
+		void ICommandSink.SelectWordAtCaret()
 		{
 			this.SelectWordAtCaret();
 		}
@@ -1972,7 +1972,7 @@ namespace VelneNo.Editor
 			}
 		}
 
-		void ICommandSink.q()
+		void ICommandSink.SelectAll()
 		{
 			this.SelectAll();
 		}
@@ -2052,7 +2052,7 @@ namespace VelneNo.Editor
 			this.RunSelectionCommand((this.CommandSelectionType() != SelectionType.None) ? this.CommandSelectionType() : SelectionType.Stream, this.Commands().CommandSlot72);
 		}
 
-		void ICommandSink.r()
+		void ICommandSink.SelectToLineEndRaw()
 		{
 			this.SelectToLineEndRaw();
 		}
@@ -2405,7 +2405,7 @@ namespace VelneNo.Editor
 			}
 		}
 
-		void ICommandSink.ai()
+		void ICommandSink.ToggleOutlining()
 		{
 			this.ToggleOutlining();
 		}
@@ -2415,7 +2415,7 @@ namespace VelneNo.Editor
 			this.view.ag().InvertSelection();
 		}
 
-		void ICommandSink.aj()
+		void ICommandSink.ToggleAllOutlining()
 		{
 			this.ToggleAllOutlining();
 		}

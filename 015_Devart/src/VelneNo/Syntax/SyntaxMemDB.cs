@@ -341,7 +341,7 @@ namespace VelneNo.Syntax
 			return this.GetTag();
 		}
 
-		String INode.e()
+		String INode.GetTooltip()
 		{
 			return this.get_Depth();
 		}
@@ -504,7 +504,7 @@ namespace VelneNo.Syntax
 				case 0:
 					return this.GetNodeAt(A_0).GetCaption();
 				case 1:
-					return this.GetNodeAt(A_0).e();
+					return this.GetNodeAt(A_0).GetTooltip();
 				case 2:
 					return this.GetNodeAt(A_0).GetFullSignature();
 				case 3:
