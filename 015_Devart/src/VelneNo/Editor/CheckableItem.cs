@@ -21,7 +21,7 @@ namespace VelneNo.Editor
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public override bool Checked()
+		public override bool Start()
 		{
 			return base.Start();
 		}
@@ -31,11 +31,11 @@ namespace VelneNo.Editor
 		/// raises no redundant update.
 		/// </summary>
 		[System.Runtime.CompilerServices.SpecialName]
-		public override void Checked(bool value)
+		public override void Start(bool value)
 		{
 			if (base.Start() != value)
 			{
-				base.b(value);
+				base.Start(value);
 				if (this.host != null)
 				{
 					this.host.a(this, true);
@@ -48,7 +48,7 @@ namespace VelneNo.Editor
 		/// label is always shown.
 		/// </summary>
 		[System.Runtime.CompilerServices.SpecialName]
-		public override string DisplayText()
+		public override string Prefix()
 		{
 			if (this.host != null && (this.host.c().a5() & EditFlags.Flag3) == 0)
 			{

@@ -52,8 +52,7 @@ namespace VelneNo.Syntax
 		}
 
 		/// <summary>
-		/// Reports the enabled flag; CheckableItem overrides Checked to read it through this
-		/// member.
+		/// Reports the enabled flag; CheckableItem overrides it and the setter to notify its host.
 		/// </summary>
 		[System.Runtime.CompilerServices.SpecialName]
 		public virtual bool Start()
@@ -62,9 +61,14 @@ namespace VelneNo.Syntax
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		void ITokenInfo.Start(bool value)
+		public virtual void Start(bool value)
 		{
 			this.enabled = value;
+		}
+
+		void ITokenInfo.End(int value)
+		{
+			this.Level(value);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
