@@ -37,6 +37,8 @@ namespace VelneNo.Editor
 		int aw();
 		Color ax();
 		Color ay();
+
+		Color @as();
 		string az();
 		void b();
 		void b(bool A_0);

@@ -547,6 +547,42 @@ namespace VelneNo.Syntax
 		}
 
 
+		int IParseContext.Revision()
+		{
+			return Revision;
+		}
+
+
+		ISyntaxOptions IParseContext.Settings()
+		{
+			return Settings;
+		}
+
+
+		void IParseContext.SetSettings(ISyntaxOptions value)
+		{
+			Settings = value;
+		}
+
+
+		void IParseContext.AddParseHandler(ParseEventHandler value)
+		{
+			Parsed += value;
+		}
+
+
+		void IParseContext.RemoveParseHandler(ParseEventHandler value)
+		{
+			Parsed -= value;
+		}
+
+
+		int IParseEvents.UpdateDepth()
+		{
+			return UpdateDepth;
+		}
+
+
 		public virtual object CreateState
 		{
 			get
