@@ -192,6 +192,12 @@ namespace VelneNo.Syntax
 
 		int IParseContext.Parse(int nStyle, int nLanguage, string range, ref int index, ref int length, ref int token)
 		{
+			return BeginParsing(nStyle, nLanguage, range, ref index, ref length, ref token);
+		}
+
+
+		public virtual int BeginParsing(int nStyle, int nLanguage, string range, ref int index, ref int length, ref int token)
+		{
 			length = 0;
 			token = 0;
 			if (range == null)
@@ -258,6 +264,12 @@ namespace VelneNo.Syntax
 
 
 		int IParseContext.Parse(int nStyle, int nLanguage, string range, ref short[] aToken)
+		{
+			return BeginParsing(nStyle, nLanguage, range, ref aToken);
+		}
+
+
+		public virtual int BeginParsing(int nStyle, int nLanguage, string range, ref short[] aToken)
 		{
 			if (range == null || range == string.Empty)
 			{

@@ -289,7 +289,7 @@ namespace VelneNo.Syntax
 			// rules are skipped.
 			if (readOnly)
 			{
-				return base.DefaultParsing(nStyle, nLanguage, range, ref index, ref length, ref token);
+				return base.BeginParsing(nStyle, nLanguage, range, ref index, ref length, ref token);
 			}
 
 			SetCurrentOffset(nStyle);
@@ -331,7 +331,7 @@ namespace VelneNo.Syntax
 		{
 			if (readOnly)
 			{
-				return base.DefaultParsing(nStyle, nLanguage, range, ref aToken);
+				return base.BeginParsing(nStyle, nLanguage, range, ref aToken);
 			}
 			
 			SetCurrentOffset(nStyle);
