@@ -346,7 +346,7 @@ namespace VelneNo.Syntax
 			return this.get_Depth();
 		}
 
-		String INode.GetFullSignature()
+		public virtual String GetFullSignature()
 		{
 			return this.GetCaption();
 		}
@@ -357,9 +357,9 @@ namespace VelneNo.Syntax
 		}
 
 		/// <summary>
-		/// Reset is a deliberate no-op on this node.
+		/// Reset is a no-op on a plain node; nodes with parameters rebuild their display texts.
 		/// </summary>
-		void INode.Reset()
+		public virtual void Reset()
 		{
 		}
 
@@ -373,7 +373,7 @@ namespace VelneNo.Syntax
 			return this.GetDisplayText(A_0);
 		}
 
-		String INode.GetText2()
+		public virtual String GetText2()
 		{
 			return hint;
 		}

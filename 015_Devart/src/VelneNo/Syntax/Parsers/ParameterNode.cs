@@ -15,7 +15,7 @@ namespace VelneNo.Syntax.Parsers
         /// parameters are wrapped in brackets. For example, "x" with type "Int32&amp;" becomes
         /// "ByRef x As Int32".
         /// </summary>
-        public override void GetText2()
+        public override void Reset()
         {
             if (this.GetChildren() != null)
             {
@@ -64,7 +64,7 @@ namespace VelneNo.Syntax.Parsers
                 }
             }
         }
-        public override string Reset()
+        public override string GetText2()
         {
             string text = this.GetHint();
             if (text == null || text == string.Empty)

@@ -13,7 +13,7 @@ namespace VelneNo.Syntax.Parsers
         /// Builds each parameter's display text as its comment and keyword, followed by " : type"
         /// when a type is present.
         /// </summary>
-        public override void GetText2()
+        public override void Reset()
         {
             if (this.GetChildren() != null)
             {
@@ -28,7 +28,7 @@ namespace VelneNo.Syntax.Parsers
                 }
             }
         }
-        public override string Reset()
+        public override string GetText2()
         {
             string text = this.GetHint();
             if (text == null || text == string.Empty)
