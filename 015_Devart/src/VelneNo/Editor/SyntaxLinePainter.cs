@@ -765,12 +765,12 @@ namespace VelneNo.Editor
 			return _SelectionForeColor;
 		}
 
-		protected override void ReadLineText(int line, ref string text, ref short[] syntaxArr)
+		protected override void LoadLineText(int line, ref string text, ref short[] syntaxArr)
 		{
 			((TextBuffer)_DisplayLines).GetLineTextForEdit(line, ref text, ref syntaxArr, true);
 		}
 
-		public override FontStyle ApplyFontStyle(FontStyle style, LayoutFlags flags)
+		public override FontStyle GetFontStyle(FontStyle style, LayoutFlags flags)
 		{
 			if ((flags & LayoutFlags.Flag5) != 0)
 				return style | _HyperText.TextStyle();
@@ -779,7 +779,7 @@ namespace VelneNo.Editor
 			return style;
 		}
 
-		public override Color ResolveTextColor(Color color, LayoutFlags flags)
+		public override Color GetForeColor(Color color, LayoutFlags flags)
 		{
 			// While rendering is enabled every token uses the control's fore colour, ignoring
 			// hyperlink, whitespace, outline and brace colours.
@@ -813,7 +813,7 @@ namespace VelneNo.Editor
 			return color;
 		}
 
-		public override Color ResolveBackColor(Color color, LayoutFlags flags)
+		public override Color GetBackColor(Color color, LayoutFlags flags)
 		{
 			if ((flags & LayoutFlags.Flag8) != 0)
 			{
@@ -1011,7 +1011,7 @@ namespace VelneNo.Editor
 			return this._ColoringEditor;
 		}
 
-		public override IParseContext GetLayout()
+		public override IParseContext RenderMode()
 		{
 			return this._ColoringEditor.Lexer();
 		}
