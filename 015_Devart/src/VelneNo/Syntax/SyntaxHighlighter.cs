@@ -886,16 +886,28 @@ namespace VelneNo.Syntax
 		}
 
 
-		ISyntaxToken ISyntaxDocument.GetNodeAt(Point point, out Point location)
+		public virtual ISyntaxToken GetNodeAt(Point point, out Point location)
 		{
 			location = Point.Empty;
 			return null;
 		}
 
 
-		bool ISyntaxDocument.ShiftBlock(ISyntaxToken node)
+		ISyntaxToken ISyntaxDocument.GetNodeAt(Point point, out Point location)
+		{
+			return GetNodeAt(point, out location);
+		}
+
+
+		public virtual bool IsValidNode(ISyntaxToken node)
 		{
 			return false;
+		}
+
+
+		bool ISyntaxDocument.ShiftBlock(ISyntaxToken node)
+		{
+			return IsValidNode(node);
 		}
 
 
@@ -929,9 +941,15 @@ namespace VelneNo.Syntax
 		}
 
 
-		bool ISyntaxDocument.ApplyEditAt(Point point)
+		public virtual bool ApplyEditAt(Point point)
 		{
 			return false;
+		}
+
+
+		bool ISyntaxDocument.ApplyEditAt(Point point)
+		{
+			return ApplyEditAt(point);
 		}
 
 
@@ -960,9 +978,15 @@ namespace VelneNo.Syntax
 		}
 
 
-		bool ISyntaxDocument.IsValidLine(int line)
+		public virtual bool HasNodeOnLine(int line)
 		{
 			return false;
+		}
+
+
+		bool ISyntaxDocument.IsValidLine(int line)
+		{
+			return HasNodeOnLine(line);
 		}
 
 

@@ -257,7 +257,7 @@ namespace VelneNo.Syntax
 			((ISyntaxState)this).RestoreCursorPosition(true);
 		}
 
-		void ISyntaxState.RestoreCursorPosition(bool A_0)
+		public virtual void RestoreCursorPosition(bool A_0)
 		{
 			// Restoring when the stack is empty does nothing; with A_0 false the top snapshot is
 			// dropped without being restored.

@@ -837,14 +837,14 @@ namespace VelneNo.Syntax.Parsers
             }
             return false;
         }
-        public override void SaveCursorPosition()
+        public override void SaveState()
         {
             base.SaveState();
             savedPoint = currentPoint;
         }
         public override void RestoreCursorPosition(bool restore)
         {
-            base.f(restore);
+            base.RestoreCursorPosition(restore);
             if (restore)
             {
                 currentPoint = savedPoint;
