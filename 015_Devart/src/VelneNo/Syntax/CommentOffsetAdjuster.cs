@@ -151,7 +151,7 @@ namespace VelneNo.Syntax
 		/// <summary>
 		/// Clears the stored offsets and resets the state
 		/// </summary>
-		public override void Load()
+		public override void ClearState()
 		{
 			// Offsets are keyed by line number, so stale entries from earlier text would shift
 			// tokens on the wrong lines.

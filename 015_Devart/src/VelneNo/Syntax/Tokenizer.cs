@@ -99,6 +99,15 @@ namespace VelneNo.Syntax
 			SetPosition(0,0,this.Revision());
 		}
 
+		/// <summary>
+		/// Drops what the tokenizer has read and starts again at the top; subclasses also clear
+		/// what they built from it.
+		/// </summary>
+		public virtual void ClearState()
+		{
+			Reset3();
+		}
+
 		public virtual int NextToken()
 		{
 			m_nTokenStart = m_nTokenEnd;

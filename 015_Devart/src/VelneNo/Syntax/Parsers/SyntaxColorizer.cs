@@ -6,7 +6,7 @@ namespace VelneNo.Syntax.Parsers
     internal partial class SyntaxColorizer : SyntaxHighlighter
     {
         /// <summary>
-        /// The deferred list is created here so ResetParser and ApplyEditAt can clear it before any
+        /// The deferred list is created here so ClearState and ApplyEditAt can clear it before any
         /// parse has run.
         /// </summary>
         public SyntaxColorizer()
@@ -850,7 +850,7 @@ namespace VelneNo.Syntax.Parsers
                 currentPoint = savedPoint;
             }
         }
-        public override void ResetParser()
+        public override void ClearState()
         {
             base.ClearState();
             deferredNodes.Clear();
