@@ -722,15 +722,15 @@ namespace VelneNo.Syntax
 
 		#region Tree Builder
 
-		public override void SaveState()
+		public override void ReparseDocument()
 		{
 			((Tokenizer)this).Reset3();
 			this.GetCurrentOffset();
 			this.GetLinesArray();
-			base.d4();
+			base.ReparseDocument();
 		}
 
-		public override void EndState()
+		public override void ApplyCommentStyle()
 		{
 			this.a(ScanFlags.b | ScanFlags.c);
 		}

@@ -64,7 +64,7 @@ namespace VelneNo.Syntax
                 return base.AdjustState(A_0);
         }
 
-        public override void LoadReservedWords()
+        public override void AddSeparators()
         {
             this.IsItemAt(LexerConstants.HtmlDelimiters.ToCharArray());
         }

@@ -963,12 +963,22 @@ namespace VelneNo.Syntax
 		}
 
 
-		void ISyntaxDocument.Load()
+		/// <summary>
+		/// Parses the document again; a plain highlighter keeps no tree, so it only tells the
+		/// listeners that the document changed.
+		/// </summary>
+		public virtual void ReparseDocument()
 		{
 			if (Changed != null)
 			{
 				Changed(this, EventArgs.Empty);
 			}
+		}
+
+
+		void ISyntaxDocument.Load()
+		{
+			ReparseDocument();
 		}
 
 
@@ -990,21 +1000,39 @@ namespace VelneNo.Syntax
 		}
 
 
-		void ISyntaxDocument.ResetParser()
+		public virtual void ApplyCommentStyle()
 		{
 			Parser = ScanFlags.None;
 		}
 
 
-		void ISyntaxDocument.ClearKeywords()
+		void ISyntaxDocument.ResetParser()
+		{
+			ApplyCommentStyle();
+		}
+
+
+		public virtual void AddOpenDelimiters()
 		{
 			Keywords = new char[0];
 		}
 
 
-		void ISyntaxDocument.LoadReservedWords()
+		void ISyntaxDocument.ClearKeywords()
+		{
+			AddOpenDelimiters();
+		}
+
+
+		public virtual void AddCloseDelimiters()
 		{
 			Operators = new char[0];
+		}
+
+
+		void ISyntaxDocument.LoadReservedWords()
+		{
+			AddCloseDelimiters();
 		}
 
 
@@ -1014,9 +1042,15 @@ namespace VelneNo.Syntax
 		}
 
 
-		void ISyntaxDocument.ClearDelimiters()
+		public virtual void AddSeparators()
 		{
 			Delimiters = new char[0];
+		}
+
+
+		void ISyntaxDocument.ClearDelimiters()
+		{
+			AddSeparators();
 		}
 
 

@@ -163,7 +163,7 @@ namespace VelneNo.Syntax.Parsers
                 ((LineCollection)(object)((Tokenizer)buffer).GetLines()).Add(line == node.e().a().Y ? this.GetLines().NameAt(line).Substring(node.e().a().X) : this.GetLines().NameAt(line));
                 line++;
             }
-            buffer.d4();
+            buffer.ReparseDocument();
             if (buffer.Tokens().c().HasChildren())
             {
                 foreach (ISyntaxToken child in buffer.Tokens().c().GetChildList())
@@ -861,7 +861,7 @@ namespace VelneNo.Syntax.Parsers
             this.ParseNextToken();
             this.FinalizeParse();
             this.ResolveDeferredNodes();
-            base.d4();
+            base.ReparseDocument();
         }
         /// <summary>
         /// Picks the narrowest reparse for the kind of node at the edit position. Deferred nodes
