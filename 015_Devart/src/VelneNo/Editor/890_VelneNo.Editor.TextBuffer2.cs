@@ -961,6 +961,11 @@ namespace VelneNo.Editor
 			return this.LoadFile(path);
 		}
 
+		bool ITextSource.Load(string path, Encoding encoding)
+		{
+			return LoadFile(path, encoding);
+		}
+
 		public bool LoadFile(string path, Encoding encoding)
 		{
 			bool result;

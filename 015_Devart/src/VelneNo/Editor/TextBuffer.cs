@@ -1768,6 +1768,16 @@ namespace VelneNo.Editor
             return this.WriteLine(path);
         }
 
+        bool ITextSource.Load(string path, Encoding code)
+        {
+            return this.LoadFromPath(path, code);
+        }
+
+        bool ITextSource.Load(Stream stream)
+        {
+            return this.LoadFromStream(stream);
+        }
+
         /// <summary>
         /// Read text from file. 
         /// Returns result of reading (true - read completed, false - not completed).

@@ -3356,6 +3356,14 @@ namespace VelneNo.Editor
 		{
 			return Load(stream, (Encoding)null);
 		}
+		bool ITextSource.Load(Stream stream)
+		{
+			return ReadFromStream(stream);
+		}
+		bool ITextSource.Load(string fileName, Encoding encoding)
+		{
+			return ReadFromFileWithEncoding(fileName, encoding);
+		}
 
 		/// <summary>
 		/// The reader is closed afterwards, which also closes the stream passed in.

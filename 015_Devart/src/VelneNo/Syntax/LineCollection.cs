@@ -60,6 +60,17 @@ namespace VelneNo.Syntax
 			return true;
 		}
 
+		public bool Load(string file, Encoding encoding)
+		{
+			using (StreamReader reader = encoding != null ? new StreamReader(file, encoding) : new StreamReader(file, true))
+				return LoadFromReader(reader);
+		}
+
+		public bool Load(Stream stream)
+		{
+			return Load(stream, null);
+		}
+
 		public bool Load(Stream stream, Encoding encoding)
 		{
 			return LoadFromReader(encoding != null ? new StreamReader(stream, encoding) : new StreamReader(stream, true));

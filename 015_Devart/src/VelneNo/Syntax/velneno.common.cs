@@ -30,6 +30,8 @@ namespace VelneNo.Syntax
         bool ReadLine(string name);
         bool LoadFromReader(System.IO.TextReader reader);
         bool Load(Stream stream, Encoding encoding);
+        bool Load(string file, Encoding encoding);
+        bool Load(Stream stream);
     }
     internal interface ITextSink
     {
