@@ -9,7 +9,7 @@ namespace VelneNo.Editor.Dialogs
 // Базовый класс с реализацией ITextPersistence, сохраняющий и восстанавливающий данные дочернего класса через XmlSerializer
 internal class EditorSettingsBase : ITextPersistence
 {
-  void ITextPersistence.CopyFrom(ITextPersistence source)
+  public virtual void CopyFrom(ITextPersistence source)
   {
   }
   

@@ -689,6 +689,11 @@ namespace VelneNo.Editor.Dialogs
 			this.showTabs = value;
 		}
 
+		void IDocumentSettings.ShowTabs(bool value)
+		{
+			this.SetShowTabs(value);
+		}
+
 		[System.Runtime.CompilerServices.SpecialName]
 		public bool Keywords()
 		{
