@@ -35,7 +35,7 @@ namespace VelneNo.Syntax
         
         /// <summary>
         /// The flags map to list members with unrelated names; keep each getter paired with its
-        /// setter: IsSorted3 with IsSorted2, GetCanInsert with SetCanInsert, get_IsReadOnly with
+        /// setter: IsSorted3 with IsSorted2, GetCanInsert with SetCanInsert, GetReadOnly with
         /// IsReadOnly, SelectedIndex with ShowHeader, and GetCanMove with AllowEdit.
         /// </summary>
         public bool ShowMethods()
@@ -80,7 +80,7 @@ namespace VelneNo.Syntax
             {
                 return this.showEvents;
             }
-            return this.fol.get_IsReadOnly();
+            return this.fol.GetReadOnly();
         }
         
         public void ShowEvents(bool value)

@@ -564,7 +564,7 @@ namespace VelneNo.Syntax
 			return 4;
 		}
 
-		public bool get_IsReadOnly()
+		public bool GetReadOnly()
 		{
 			return readOnly;
 		}

@@ -23,7 +23,7 @@ namespace VelneNo.Syntax
         [System.Runtime.CompilerServices.SpecialName]
         INode GetLevelAt(int index);
         [System.Runtime.CompilerServices.SpecialName]
-        bool get_IsReadOnly();
+        bool GetReadOnly();
         [System.Runtime.CompilerServices.SpecialName]
         void SetCanInsert(bool value);
         [System.Runtime.CompilerServices.SpecialName]
