@@ -1126,9 +1126,18 @@ namespace VelneNo.Syntax
 		}
 
 
-		bool ISyntaxDocument.ScanCData()
+		/// <summary>
+		/// Whether names compare case-sensitively, as in the sorting of completion lists.
+		/// </summary>
+		public virtual bool IsCaseSensitive()
 		{
 			return false;
+		}
+
+
+		bool ISyntaxDocument.ScanCData()
+		{
+			return IsCaseSensitive();
 		}
 
 
@@ -1540,7 +1549,7 @@ namespace VelneNo.Syntax
 
 			public int Compare(object left, object right)
 			{
-			    return string.Compare(((INode) left).Name, ((INode) right).Name, !provider.ScanCData);
+			    return string.Compare(((INode) left).Name, ((INode) right).Name, !provider.ScanCData());
 			}
 		}
 
