@@ -5,8 +5,8 @@ namespace VelneNo.Syntax.Parsers
   using System.Reflection;
 
   /// <summary>
-  /// Adds name-keyed registration, assembly loading and cache control to ISyntaxEditor. TypeCache and
-  /// NameIndex are non-generic Hashtables, so lookups return object and need casts.
+  /// Adds name-keyed registration, assembly loading and cache control to ISyntaxEditor. RegisteredTypes
+  /// and NameIndex are non-generic Hashtables, so lookups return object and need casts.
   /// </summary>
   internal interface ITypeRegistry : ISyntaxEditor
   {
@@ -20,27 +20,27 @@ namespace VelneNo.Syntax.Parsers
 
     void RegisterType(string name, Type type);
 
-    void RegisterTypeWithFlag(string name, Type type, bool flag);
+    void RegisterTypeWithImport(string name, Type type, bool usens);
 
-    bool IsRegistered(string name);
+    bool UnregisterType(string name);
 
-    void LoadAssembly(Assembly assembly);
+    void RegisterAssembly(Assembly assembly);
 
-    bool HasTypeName(string name);
+    bool LoadAssembly(string name);
 
-    bool ScanAssembly(Assembly assembly, bool flag);
+    bool UnregisterAssembly(Assembly assembly, bool disposeTypes);
 
-    bool TryResolve(string name, bool flag);
+    bool UnregisterAssemblyByName(string name, bool disposeTypes);
 
-    void Clear();
+    void RegisterLoadedAssemblies();
 
-    void Reset();
+    void LoadDefaultAssemblies();
 
-    void AddType(Type type);
+    void ExcludeType(Type type);
 
-    void RemoveType(Type type);
+    void IncludeType(Type type);
 
-    void ClearCache();
+    void ClearAssemblies();
 
     void ClearTypes();
 
@@ -48,12 +48,12 @@ namespace VelneNo.Syntax.Parsers
 
     void Flush();
 
-    Hashtable TypeCache { get; }
+    Hashtable RegisteredTypes { get; }
 
     Hashtable NameIndex { get; }
 
     IList TypeList { get; }
 
-    IList AssemblyList { get; }
+    IList Assemblies { get; }
   }
 }

@@ -253,55 +253,55 @@ namespace VelneNo.Syntax.Parsers
         }
         public void AddSymbol(string name)
         {
-            ((ITypeRegistry)(object)Provider()).w(name);
+            ((ITypeRegistry)(object)Provider()).RemoveValue(name);
         }
         public bool ContainsSymbol(string name)
         {
-            return ((ITypeRegistry)(object)Provider()).x(name);
+            return ((ITypeRegistry)(object)Provider()).ContainsValue(name);
         }
         public void SetProperty(string name, object value)
         {
-            ((ITypeRegistry)(object)Provider()).y(name, value);
+            ((ITypeRegistry)(object)Provider()).SetValue(name, value);
         }
         public bool HasProperty(string name)
         {
-            return ((ITypeRegistry)(object)Provider()).z(name);
+            return ((ITypeRegistry)(object)Provider()).ContainsKey(name);
         }
         public void RegisterType(string name, Type type)
         {
-            ((ITypeRegistry)(object)Provider()).a(name, type);
+            ((ITypeRegistry)(object)Provider()).RegisterType(name, type);
         }
         public void RegisterTypeScoped(string name, Type type, bool scoped)
         {
-            ((ITypeRegistry)(object)Provider()).a(name, type, scoped);
+            ((ITypeRegistry)(object)Provider()).RegisterTypeWithImport(name, type, scoped);
         }
         public bool ReadLine(string name)
         {
-            return ((ITypeRegistry)(object)Provider()).c(name);
+            return ((ITypeRegistry)(object)Provider()).UnregisterType(name);
         }
         public void LoadAssembly(System.Reflection.Assembly assembly)
         {
-            ((ITypeRegistry)(object)Provider()).a(assembly);
+            ((ITypeRegistry)(object)Provider()).RegisterAssembly(assembly);
         }
         public bool ContainsNamespace(string name)
         {
-            return ((ITypeRegistry)(object)Provider()).d(name);
+            return ((ITypeRegistry)(object)Provider()).LoadAssembly(name);
         }
         public bool LoadAssemblyTypes(System.Reflection.Assembly assembly, bool flag)
         {
-            return ((ITypeRegistry)(object)Provider()).a(assembly, flag);
+            return ((ITypeRegistry)(object)Provider()).UnregisterAssembly(assembly, flag);
         }
         public bool ImportNamespace(string name, bool flag)
         {
-            return ((ITypeRegistry)(object)Provider()).b(name, flag);
+            return ((ITypeRegistry)(object)Provider()).UnregisterAssemblyByName(name, flag);
         }
         public void BeginUpdate()
         {
-            ((ITypeRegistry)(object)Provider()).e();
+            ((ITypeRegistry)(object)Provider()).RegisterLoadedAssemblies();
         }
         public void EndUpdate2()
         {
-            ((ITypeRegistry)(object)Provider()).f();
+            ((ITypeRegistry)(object)Provider()).LoadDefaultAssemblies();
         }
         /// <summary>
         /// Follows the last child at each level down to a leaf; a node with no children is returned

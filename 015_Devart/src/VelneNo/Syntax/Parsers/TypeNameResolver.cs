@@ -1246,7 +1246,7 @@ namespace VelneNo.Syntax.Parsers
 
 			return this.UnregisterAssembly(assembly, disposeTypes);
 		}
-		bool ITypeRegistry.TryResolve(string name, bool flag)
+		bool ITypeRegistry.UnregisterAssemblyByName(string name, bool flag)
 		{
 			return this.UnregisterAssemblyByName(name, flag);
 		}
