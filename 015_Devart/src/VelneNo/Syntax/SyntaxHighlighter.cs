@@ -289,7 +289,7 @@ namespace VelneNo.Syntax
 			// rules are skipped.
 			if (readOnly)
 			{
-				return base.DefaultParsing(nStyle, nLanguage, range, ref index, ref length, ref token);
+				return base.BeginParsing(nStyle, nLanguage, range, ref index, ref length, ref token);
 			}
 
 			SetCurrentOffset(nStyle);
@@ -331,7 +331,7 @@ namespace VelneNo.Syntax
 		{
 			if (readOnly)
 			{
-				return base.DefaultParsing(nStyle, nLanguage, range, ref aToken);
+				return base.BeginParsing(nStyle, nLanguage, range, ref aToken);
 			}
 			
 			SetCurrentOffset(nStyle);
@@ -748,21 +748,21 @@ namespace VelneNo.Syntax
 							if (stage == ParseStage.ParameterInfo)
 							{
 								int paramIndex, paramCount;
-								object info = Provider.GetParameterInfo(strBuffer, node, ref text, ref point, ref endPoint, out paramIndex, out paramCount, out flags);
+								object info = Provider.ResolveRange(strBuffer, node, ref text, ref point, ref endPoint, out paramIndex, out paramCount, out flags);
 								if (info != null)
 								{
 									list = CreateTokenList();
 									list.AllowEdit = true;
 									list.SetCanInsert(false);
-									Provider.FillParameterList(list, info, text, paramIndex, flags);
+									Provider.Collect(list, info, text, paramIndex, flags);
 								}
 								request.IsTooltip = true;
 							}
 							else
 							{
 								object members = stage == ParseStage.ListAlternatives
-									? Provider.GetAlternatives(strBuffer, node, ref text, ref point, ref endPoint, out flags)
-									: Provider.GetMembers(strBuffer, node, ref text, ref point, ref endPoint, out flags);
+									? Provider.ResolveNextRange(strBuffer, node, ref text, ref point, ref endPoint, out flags)
+									: Provider.ResolveRange(strBuffer, node, ref text, ref point, ref endPoint, out flags);
 								bool bTooltip = false;
 								if (members != null)
 								{
@@ -785,7 +785,7 @@ namespace VelneNo.Syntax
 									}
 
 									int nSelected = -1;
-									Provider.FillMemberList(node, point, list, members, text, flags, ref nSelected);
+									Provider.Collect(node, point, list, members, text, flags, ref nSelected);
 									// Sorting runs after FillMemberList, so FindMatch searches the
 									// sorted list.
 									SortKeyList(list);
@@ -833,10 +833,10 @@ namespace VelneNo.Syntax
 
 						if (node != null)
 						{
-							object value = Provider.ResolveValue(strBuffer, node, point);
+							object value = Provider.Resolve(strBuffer, node, point);
 							if (value != null)
 							{
-								string strText = Provider.FormatValue(CreateTokenCollection(), value is ISyntaxToken ? node : null, value, LexerConstants.OutputKey, true);
+								string strText = Provider.Format(CreateTokenCollection(), value is ISyntaxToken ? node : null, value, LexerConstants.OutputKey, true);
 
 								// Quick info is shown only for a non-empty formatted text.
 								if (strText != null && strText != string.Empty)
@@ -886,16 +886,28 @@ namespace VelneNo.Syntax
 		}
 
 
-		ISyntaxToken ISyntaxDocument.GetNodeAt(Point point, out Point location)
+		public virtual ISyntaxToken GetNodeAt(Point point, out Point location)
 		{
 			location = Point.Empty;
 			return null;
 		}
 
 
-		bool ISyntaxDocument.ShiftBlock(ISyntaxToken node)
+		ISyntaxToken ISyntaxDocument.GetNodeAt(Point point, out Point location)
+		{
+			return GetNodeAt(point, out location);
+		}
+
+
+		public virtual bool IsValidNode(ISyntaxToken node)
 		{
 			return false;
+		}
+
+
+		bool ISyntaxDocument.ShiftBlock(ISyntaxToken node)
+		{
+			return IsValidNode(node);
 		}
 
 
@@ -919,19 +931,25 @@ namespace VelneNo.Syntax
 				return null;
 			}
 
-			return Provider.ResolveValue(text, node, point);
+			return Provider.Resolve(text, node, point);
 		}
 
 
 		public virtual int FillItems(ISyntaxToken node, ISyntaxItemList2 items)
 		{
-			return Provider.FillItems(node, items);
+			return Provider.CollectChildren(node, items);
+		}
+
+
+		public virtual bool ApplyEditAt(Point point)
+		{
+			return false;
 		}
 
 
 		bool ISyntaxDocument.ApplyEditAt(Point point)
 		{
-			return false;
+			return ApplyEditAt(point);
 		}
 
 
@@ -945,12 +963,22 @@ namespace VelneNo.Syntax
 		}
 
 
-		void ISyntaxDocument.Load()
+		/// <summary>
+		/// Parses the document again; a plain highlighter keeps no tree, so it only tells the
+		/// listeners that the document changed.
+		/// </summary>
+		public virtual void ReparseDocument()
 		{
 			if (Changed != null)
 			{
 				Changed(this, EventArgs.Empty);
 			}
+		}
+
+
+		void ISyntaxDocument.Load()
+		{
+			ReparseDocument();
 		}
 
 
@@ -960,27 +988,51 @@ namespace VelneNo.Syntax
 		}
 
 
-		bool ISyntaxDocument.IsValidLine(int line)
+		public virtual bool HasNodeOnLine(int line)
 		{
 			return false;
 		}
 
 
-		void ISyntaxDocument.ResetParser()
+		bool ISyntaxDocument.IsValidLine(int line)
+		{
+			return HasNodeOnLine(line);
+		}
+
+
+		public virtual void ApplyCommentStyle()
 		{
 			Parser = ScanFlags.None;
 		}
 
 
-		void ISyntaxDocument.ClearKeywords()
+		void ISyntaxDocument.ResetParser()
+		{
+			ApplyCommentStyle();
+		}
+
+
+		public virtual void AddOpenDelimiters()
 		{
 			Keywords = new char[0];
 		}
 
 
-		void ISyntaxDocument.LoadReservedWords()
+		void ISyntaxDocument.ClearKeywords()
+		{
+			AddOpenDelimiters();
+		}
+
+
+		public virtual void AddCloseDelimiters()
 		{
 			Operators = new char[0];
+		}
+
+
+		void ISyntaxDocument.LoadReservedWords()
+		{
+			AddCloseDelimiters();
 		}
 
 
@@ -990,9 +1042,15 @@ namespace VelneNo.Syntax
 		}
 
 
-		void ISyntaxDocument.ClearDelimiters()
+		public virtual void AddSeparators()
 		{
 			Delimiters = new char[0];
+		}
+
+
+		void ISyntaxDocument.ClearDelimiters()
+		{
+			AddSeparators();
 		}
 
 
@@ -1068,12 +1126,18 @@ namespace VelneNo.Syntax
 		}
 
 
-		bool ISyntaxDocument.ScanCData
+		/// <summary>
+		/// Whether names compare case-sensitively, as in the sorting of completion lists.
+		/// </summary>
+		public virtual bool IsCaseSensitive()
 		{
-			get
-			{
-				return false;
-			}
+			return false;
+		}
+
+
+		bool ISyntaxDocument.ScanCData()
+		{
+			return IsCaseSensitive();
 		}
 
 
@@ -1136,7 +1200,7 @@ namespace VelneNo.Syntax
 		{
 			get
 			{
-				return Provider.GetTemplates(Settings.BlockCommentStart);
+				return Provider.GetState(Settings.BlockCommentStart);
 			}
 		}
 
@@ -1220,6 +1284,90 @@ namespace VelneNo.Syntax
 		void ISyntaxDocument.SetComments(char[] value)
 		{
 			Comments = value;
+		}
+
+
+		char[] ISyntaxDocument.Comments()
+		{
+			return Comments;
+		}
+
+
+		char[] ISyntaxDocument.Delimiters()
+		{
+			return Delimiters;
+		}
+
+
+		void ISyntaxDocument.SetTextChars(char[] value)
+		{
+			Keywords = value;
+		}
+
+
+		void ISyntaxDocument.SetTagChars(char[] value)
+		{
+			Operators = value;
+		}
+
+
+		void ISyntaxDocument.SetFlags(ScanFlags value)
+		{
+			Parser = value;
+		}
+
+
+		void ISyntaxDocument.SetView(ISyntaxView value)
+		{
+			Tokens = value;
+		}
+
+
+		void ISyntaxDocument.SetEditor(ISyntaxEditor value)
+		{
+			Provider = value;
+		}
+
+
+		void ISyntaxDocument.Attach(string text, Point position, CompletionRequest request)
+		{
+			ListHint(text, position, request);
+		}
+
+
+		int ISyntaxDocument.CollectChildren(ISyntaxToken token, ISyntaxItemList2 items)
+		{
+			return FillItems(token, items);
+		}
+
+
+		object ISyntaxDocument.Evaluate(string text, Point position)
+		{
+			return GetValueAt(text, position);
+		}
+
+
+		bool ISyntaxDocument.TryGetToken(Point position, out ISyntaxToken token, ParseStage stage)
+		{
+			return FindNode(position, out token, stage);
+		}
+
+
+		int ISyntaxDocument.Locate(int index, bool first)
+		{
+			return NextInputHint(index, first);
+		}
+
+
+		void ISyntaxDocument.AddChanged(EventHandler handler)
+		{
+			Changed += handler;
+		}
+
+
+		void ISyntaxDocument.RemoveChanged(EventHandler handler)
+		{
+			Changed -= handler;
 		}
 
 
@@ -1401,7 +1549,7 @@ namespace VelneNo.Syntax
 
 			public int Compare(object left, object right)
 			{
-			    return string.Compare(((INode) left).Name, ((INode) right).Name, !provider.ScanCData);
+			    return string.Compare(((INode) left).Name, ((INode) right).Name, !provider.ScanCData());
 			}
 		}
 

@@ -341,12 +341,12 @@ namespace VelneNo.Syntax
 			return this.GetTag();
 		}
 
-		String INode.e()
+		String INode.GetTooltip()
 		{
 			return this.get_Depth();
 		}
 
-		String INode.GetFullSignature()
+		public virtual String GetFullSignature()
 		{
 			return this.GetCaption();
 		}
@@ -357,9 +357,9 @@ namespace VelneNo.Syntax
 		}
 
 		/// <summary>
-		/// Reset is a deliberate no-op on this node.
+		/// Reset is a no-op on a plain node; nodes with parameters rebuild their display texts.
 		/// </summary>
-		void INode.Reset()
+		public virtual void Reset()
 		{
 		}
 
@@ -373,7 +373,7 @@ namespace VelneNo.Syntax
 			return this.GetDisplayText(A_0);
 		}
 
-		String INode.GetText2()
+		public virtual String GetText2()
 		{
 			return hint;
 		}
@@ -419,12 +419,12 @@ namespace VelneNo.Syntax
 			return typeof(ListMemberOptions);
 		}
 
-		public override String IsValidIndex(int A_0)
+		public override String GetKeyAt(int A_0)
 		{
 			return this.GetNodeAt(A_0).get_Name();
 		}
 
-		public override String GetAt(int A_0)
+		public override String GetValueAt(int A_0)
 		{
 			return this.GetNodeAt(A_0).get_Name();
 		}
@@ -488,7 +488,7 @@ namespace VelneNo.Syntax
 			return new ListMemberOptions(this);
 		}
 
-		public override void RestoreState(Object A_0)
+		public override void LoadData(Object A_0)
 		{
 			((ListMemberOptions)A_0).a(this);
 		}
@@ -504,7 +504,7 @@ namespace VelneNo.Syntax
 				case 0:
 					return this.GetNodeAt(A_0).GetCaption();
 				case 1:
-					return this.GetNodeAt(A_0).e();
+					return this.GetNodeAt(A_0).GetTooltip();
 				case 2:
 					return this.GetNodeAt(A_0).GetFullSignature();
 				case 3:
@@ -559,12 +559,12 @@ namespace VelneNo.Syntax
 		/// <summary>
 		/// This is the number of columns in the list.
 		/// </summary>
-		public override int IsSorted()
+		public override int ColumnCount()
 		{
 			return 4;
 		}
 
-		public bool get_IsReadOnly()
+		public bool GetReadOnly()
 		{
 			return readOnly;
 		}

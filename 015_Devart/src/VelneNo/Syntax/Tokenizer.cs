@@ -99,6 +99,15 @@ namespace VelneNo.Syntax
 			SetPosition(0,0,this.Revision());
 		}
 
+		/// <summary>
+		/// Drops what the tokenizer has read and starts again at the top; subclasses also clear
+		/// what they built from it.
+		/// </summary>
+		public virtual void ClearState()
+		{
+			Reset3();
+		}
+
 		public virtual int NextToken()
 		{
 			m_nTokenStart = m_nTokenEnd;
@@ -124,7 +133,7 @@ namespace VelneNo.Syntax
             return l_nState;
 		}
 
-		int ISyntaxState.NextTokenWithText(out string A_0)
+		int ISyntaxState.NextToken(out string A_0)
 		{
             return this.NextTokenWithText(out A_0);
 		}
@@ -160,7 +169,7 @@ namespace VelneNo.Syntax
 			return l_nState;
 		}
 
-		int ISyntaxState.PeekTokenWithText(out string A_0)
+		int ISyntaxState.PeekToken(out string A_0)
 		{
 			return this.PeekTokenWithText(out A_0);
 		}
@@ -193,7 +202,7 @@ namespace VelneNo.Syntax
 			}
 		}
 
-		int ISyntaxState.PeekAcceptedTokenWithText(out string A_0)
+		int ISyntaxState.PeekAcceptedToken(out string A_0)
 		{
 			return this.PeekAcceptedTokenWithText(out A_0);
 		}
@@ -228,7 +237,7 @@ namespace VelneNo.Syntax
 			return l_nState;
 		}
 
-		int ISyntaxState.NextAcceptedTokenWithText(out string A_0)
+		int ISyntaxState.NextAcceptedToken(out string A_0)
 		{
 			return NextAcceptedTokenWithText(out A_0);
 		}
@@ -257,7 +266,7 @@ namespace VelneNo.Syntax
 			((ISyntaxState)this).RestoreCursorPosition(true);
 		}
 
-		void ISyntaxState.RestoreCursorPosition(bool A_0)
+		public virtual void RestoreCursorPosition(bool A_0)
 		{
 			// Restoring when the stack is empty does nothing; with A_0 false the top snapshot is
 			// dropped without being restored.

@@ -42,17 +42,30 @@ namespace VelneNo.Syntax
         /// None is zero, so a HasFlag(None) check is always true; test the other bits instead.
         /// </summary>
         None,
-        Flag1 = 1,
-        Flag2 = 2,
-        Flag4 = 4,
-        Flag8 = 8,
-        Flag16 = 0x10,
-        Flag32 = 0x20,
-        Flag64 = 0x40,
-        Flag128 = 0x80,
-        Flag256 = 0x100,
-        Flag512 = 0x200,
-        Flag1024 = 0x400
+        Instance = 1,
+        Static = 2,
+        NonPublic = 4,
+        Private = 8,
+        Field = 0x10,
+        Property = 0x20,
+        Method = 0x40,
+        Qualified = 0x80,
+        FullName = 0x100,
+        Imports = 0x200,
+        Snippet = 0x400,
+        /// <summary>
+        /// b and c tell how a completion word was read: b a plain name, c a qualified one.
+        /// </summary>
+        b = 0x800,
+        c = 0x1000,
+        /// <summary>
+        /// The members found are shown as a tooltip list rather than a completion list.
+        /// </summary>
+        Tooltip = 0x2000,
+        /// <summary>
+        /// The reading a parser reports when it gives no answer of its own.
+        /// </summary>
+        a = 0x4000
     }
 
     /// <summary>
@@ -99,15 +112,17 @@ namespace VelneNo.Syntax
     }
 
     /// <summary>
-    /// Bit values allow a character to belong to more than one class at once.
+    /// Flags of a parameter in a signature hint (TypeDeclaration.Style); bits combine.
     /// </summary>
+    [Flags()]
     internal enum CharClass
     {
         None = 0x0,
-        Flag1 = 0x1,
-        Flag2 = 0x2,
-        Flag4 = 0x4,
-        Flag8 = 0x8
+        Optional = 0x1,
+        In = 0x2,
+        Out = 0x4,
+        ByRef = 0x8,
+        Retval = 0x10
     }
 
     internal interface IParseListener
@@ -129,13 +144,13 @@ namespace VelneNo.Syntax
         /// </summary>
         bool ApplyEditAt(Point position);
         bool TryGetToken(Point position, out ISyntaxToken token, ParseStage stage);
-        int AddItems(IList items);
+        int MakeInputHintList(IList items);
         int Locate(int index, bool exact);
         /// <summary>
         /// The styles array runs parallel to the characters of text, one entry for each character.
         /// </summary>
         string Format(int index, string text, short[] styles);
-        int RemoveItems(IList items);
+        int MakeBlockList(IList items);
 
         void Attach(string name, Point position, CompletionRequest callback);
         bool TryGetText(Point position, out string text);
@@ -147,11 +162,11 @@ namespace VelneNo.Syntax
         object Evaluate(string text, Point position);
         int CollectChildren(ISyntaxToken token, ISyntaxItemList2 items);
 
-        void Update();
-        void Validate();
+        void ResetParser();
+        void ClearKeywords();
         void LoadReservedWords();
-        void Refresh();
-        void Invalidate();
+        void ClearComments();
+        void ClearDelimiters();
         bool IsValidLine(int index);
         
         ScanFlags GetFlags();
@@ -310,6 +325,14 @@ namespace VelneNo.Syntax
 
         int AdjustLength(int index, int count);
 
+        ISyntaxToken GetParent();
+        VelneNo.Common.Extent GetBounds();
+        Point GetLocation();
+        Size GetSize();
+        string GetText();
+        int GetDepth();
+        ModifierFlags GetOptions();
+
         void SetBounds(VelneNo.Common.Extent value);
         void SetLocation(Point value);
         void SetSize(Size value);
@@ -357,14 +380,11 @@ namespace VelneNo.Syntax
 
     internal interface ISyntaxRange
     {
-        string get_Text();
-        void Text(string value);
-        string Text();
-        void Tooltip(string value);
-        void Location(Point value);
-        Size Extent();
-        void Extent(Size value);
-        void Bounds(VelneNo.Common.Extent value);
+        string Text { get; set; }
+        string Tooltip { get; set; }
+        Point Location { get; set; }
+        Size Extent { get; set; }
+        VelneNo.Common.Extent Bounds { get; set; }
     }
 
     internal interface ISyntaxView
