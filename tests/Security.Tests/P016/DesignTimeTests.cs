@@ -4,6 +4,7 @@ using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
+using System.Drawing.Design;
 using System.IO;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
@@ -20,19 +21,6 @@ namespace Security.Tests.P016
   [Collection("Windows")]
   public class DesignTimeTests
   {
-    static DesignTimeTests()
-    {
-      // The provider classes do not carry their [DesignerSerializer] attributes yet; these are the ones 016's serializers are written for.
-      Attach(typeof(OracleConnection), typeof(OracleConnectionSerializer));
-      Attach(typeof(OracleCommand), typeof(OracleCommandSerializer));
-      Attach(typeof(OracleDataAdapter), typeof(OracleDataAdapterSerializer));
-    }
-
-    static void Attach(Type component, Type serializer)
-    {
-      TypeDescriptor.AddAttributes(component, new DesignerSerializerAttribute(serializer, typeof(CodeDomSerializer)));
-    }
-
     /// <summary>Writes InitializeComponent's statements for every component of the surface, as C#.</summary>
     static string Serialize(IDesignerHost host)
     {
@@ -101,7 +89,9 @@ namespace Security.Tests.P016
         OracleCommand first = (OracleCommand)host.CreateComponent(typeof(OracleCommand), "oracleCommand1");
         OracleCommand second = (OracleCommand)host.CreateComponent(typeof(OracleCommand), "oracleCommand2");
         EditorService editor = new EditorService(surface);
-        OracleCommandEditor commandEditor = new OracleCommandEditor();
+        // The adapter's command properties name their editor.
+        UITypeEditor commandEditor = (UITypeEditor)TypeDescriptor.GetProperties(typeof(OracleDataAdapter))["SelectCommand"].GetEditor(typeof(UITypeEditor));
+        Assert.IsType<OracleCommandEditor>(commandEditor);
 
         // The drop-down offers "(none)" and the two commands, not the connection.
         editor.Pick = "oracleCommand2";

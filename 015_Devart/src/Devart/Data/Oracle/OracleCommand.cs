@@ -11,6 +11,7 @@ namespace Devart.Data.Oracle
   /// bind by name (":name") or, with PassParametersByName off, by position.
   /// </summary>
   [ToolboxItem(true)]
+  [System.ComponentModel.Design.Serialization.DesignerSerializer("Devart.Data.Oracle.Design.OracleCommandSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   public class OracleCommand : DbCommandBase, ICloneable
   {
     private readonly OracleParameterCollection parameters;
@@ -37,6 +38,7 @@ namespace Devart.Data.Oracle
       Transaction = transaction;
     }
 
+    [Editor("Devart.Data.Oracle.Design.OracleConnectionEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public new OracleConnection Connection
     {
       get { return (OracleConnection)DbConnection; }

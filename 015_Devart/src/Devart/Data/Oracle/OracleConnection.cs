@@ -13,6 +13,8 @@ namespace Devart.Data.Oracle
   /// otherwise the OCI client of Home is used.
   /// </summary>
   [ToolboxItem(true)]
+  [System.ComponentModel.Design.Serialization.DesignerSerializer("Devart.Data.Oracle.Design.OracleConnectionSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
+  [System.ComponentModel.Designer("Devart.Data.Oracle.Design.OracleConnectionDesigner, Devart.Data.Oracle.Design")]
   [DefaultEvent("InfoMessage")]
   public class OracleConnection : DbConnectionBase, ICloneable
   {

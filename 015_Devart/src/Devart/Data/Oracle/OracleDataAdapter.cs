@@ -36,6 +36,8 @@ namespace Devart.Data.Oracle
 
   /// <summary>Fills DataSets from an OracleCommand and writes their changes back with the other three.</summary>
   [ToolboxItem(true)]
+  [System.ComponentModel.Design.Serialization.DesignerSerializer("Devart.Data.Oracle.Design.OracleDataAdapterSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
+  [System.ComponentModel.Designer("Devart.Data.Oracle.Design.OracleDataAdapterDesigner, Devart.Data.Oracle.Design")]
   [DefaultEvent("RowUpdated")]
   public class OracleDataAdapter : DbDataAdapter
   {
@@ -61,24 +63,28 @@ namespace Devart.Data.Oracle
     {
     }
 
+    [Editor("Devart.Data.Oracle.Design.OracleCommandEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public new OracleCommand SelectCommand
     {
       get { return (OracleCommand)base.SelectCommand; }
       set { base.SelectCommand = value; }
     }
 
+    [Editor("Devart.Data.Oracle.Design.OracleCommandEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public new OracleCommand InsertCommand
     {
       get { return (OracleCommand)base.InsertCommand; }
       set { base.InsertCommand = value; }
     }
 
+    [Editor("Devart.Data.Oracle.Design.OracleCommandEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public new OracleCommand UpdateCommand
     {
       get { return (OracleCommand)base.UpdateCommand; }
       set { base.UpdateCommand = value; }
     }
 
+    [Editor("Devart.Data.Oracle.Design.OracleCommandEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public new OracleCommand DeleteCommand
     {
       get { return (OracleCommand)base.DeleteCommand; }
