@@ -142,6 +142,29 @@ namespace Devart.Data.Oracle
       }
     }
 
+    /// <summary>Element index of an array-bound value: the ArrayLength elements of Value; setting one makes Value an object array of that length.</summary>
+    public object this[int index]
+    {
+      get
+      {
+        Array values = Value as Array;
+        return values == null || values is byte[] || index >= values.Length ? null : values.GetValue(index);
+      }
+      set
+      {
+        object[] values = Value as object[];
+        if (values == null || values.Length != arrayLength)
+        {
+          Array old = Value as Array;
+          values = new object[arrayLength];
+          if (old != null && !(old is byte[]))
+            Array.Copy(old, values, Math.Min(old.Length, arrayLength));
+          Value = values;
+        }
+        values[index] = value;
+      }
+    }
+
     [DefaultValue(0)]
     public int Offset
     {

@@ -403,7 +403,7 @@ namespace Devart.Data.Oracle.Design
 			// Array-bound and collection parameters are edited element by element instead of
 			// through the scalar editor.
 			if(CurrentParameter.ArrayLength > 0 || type == OracleDbType.Array || type == OracleDbType.Table)
-				return new ArrayValueEditor(this);
+				return new OracleParameterArrayEditorForm(this);
 			else
 				return base.CreateParamValueEditor();
 		}

@@ -1,0 +1,18 @@
+using System;
+
+namespace Devart.Common
+{
+	/// <summary>Small helpers the design-time classes share.</summary>
+	public static class Utils
+	{
+		/// <summary>Set by the component designers when they initialize: the process is hosting a designer.</summary>
+		public static bool DesignMode { get; set; }
+
+		/// <summary>True for null and DBNull (and INullable values that are null).</summary>
+		public static bool IsNull(object value)
+		{
+			System.Data.SqlTypes.INullable nullable = value as System.Data.SqlTypes.INullable;
+			return value == null || value == DBNull.Value || (nullable != null && nullable.IsNull);
+		}
+	}
+}
