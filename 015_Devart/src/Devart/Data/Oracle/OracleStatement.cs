@@ -48,6 +48,9 @@ namespace Devart.Data.Oracle
         private bool ddm;
         private string ddn;
         private bool ddo;
+        // Status flags of the last reply and the implicit results it returned.
+        private byte u;
+        private List<ExecuteRequestBase.ImplicitResult> x;
         private readonly char[] y;
 
         public OracleStatement(IConnectionInfo connection)
@@ -743,7 +746,7 @@ namespace Devart.Data.Oracle
                                 ExecuteRequest request = new ExecuteRequest(this.dee.Id, null, this.ddu);
                                 request.Write();
                                 request.Read();
-                                this.ddw = request.Columns();
+                                this.ddw = request.Columns;
                             }
                         }
                     }
