@@ -245,6 +245,7 @@ namespace Devart.Data.Oracle
                             // Row header: flags, count, iteration, rows in this reply, then three
                             // fields not kept.
                             InputReader.ReadByte();
+                            InputReader.ReadByte();
                             InputReader.ReadUInt16();
                             InputReader.ReadUInt32();
                             InputReader.ReadUInt32();
@@ -259,7 +260,10 @@ namespace Devart.Data.Oracle
                             if (this.ab < 0 || (this.fetchLimit > 0 && rowsRead >= this.fetchLimit))
                                 OracleHelper.ThrowUnknownError(1);
                             if (rowReader == null)
+                            {
                                 rowReader = new OracleRowCodec(this.ProtocolInfo, this.defines, null, this.cvw, this.defineTable, this.cvo, this.SupportsBatch, false, null, null, startRow, 0);
+                                rowReader.BatchMode = this.SupportsBatch;
+                            }
                             rowReader.Read();
                             rowsRead++;
                             break;
@@ -281,7 +285,9 @@ namespace Devart.Data.Oracle
                             uint[] directions = new uint[sent.Length];
                             for (int index = 0; index < sent.Length; index++)
                                 directions[index] = InputReader.ReadByte();
-                            new OracleRowCodec(this.ProtocolInfo, this.binds, sent, this.bindData, this.bindTable, this.cvo, this.SupportsBatch, this.returning, directions, null, this.rowOffset, 0).Read();
+                            OracleRowCodec outReader = new OracleRowCodec(this.ProtocolInfo, this.binds, sent, this.bindData, this.bindTable, this.cvo, this.SupportsBatch, this.returning, directions, null, this.rowOffset, 0);
+                            outReader.BatchMode = this.SupportsBatch;
+                            outReader.Read();
                             break;
                         }
 
