@@ -110,6 +110,7 @@ namespace OracleServer
     private readonly Stream stream;
     private readonly WireReader input;
     private readonly WireWriter output;
+    private byte commandType;   // the executed statement's command type, for its status block
     private readonly TextWriter log;
     private readonly Dictionary<int, Cursor> cursors = new Dictionary<int, Cursor>();
     private int nextCursor = 1;
@@ -440,6 +441,7 @@ namespace OracleServer
         if (sqlBytes != null) { cursor.Sql = Encoding.UTF8.GetString(sqlBytes); cursor.Described = false; }
         if (cursor.Sql == null) throw new OraException(1001, "invalid cursor");
         bool query = SqlSession.IsQuery(cursor.Sql);
+        commandType = SqlSession.CommandType(cursor.Sql);
         if ((options & 0x20) != 0)
         {
           Result result = Session().Run(cursor.Sql, rows);
@@ -633,7 +635,8 @@ namespace OracleServer
       output.UB2(0); output.UB2(0);
       output.UB2(cursorId);
       output.Compressed(0);            // error offset
-      output.Byte(0); output.Byte(0);
+      output.Byte(commandType); output.Byte(0);
+      commandType = 0;
       output.Compressed(0); output.Compressed(0);
       output.Byte(0); output.Byte(0);
       output.UB4(0); output.UB2(0); output.Byte(0); output.UB4(0); output.UB2(0); // row id

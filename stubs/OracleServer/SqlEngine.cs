@@ -233,6 +233,24 @@ namespace OracleServer
       return word == "SELECT" || word == "WITH";
     }
 
+    /// <summary>
+    /// Oracle's command type of a statement, which the status block carries (the client counts
+    /// rows for DML only): 2 INSERT, 3 SELECT, 6 UPDATE, 7 DELETE, 189 MERGE, 47 PL/SQL, 0 other.
+    /// </summary>
+    public static byte CommandType(string sql)
+    {
+      switch (FirstWord(sql))
+      {
+        case "INSERT": return 2;
+        case "SELECT": case "WITH": return 3;
+        case "UPDATE": return 6;
+        case "DELETE": return 7;
+        case "MERGE": return 189;
+        case "BEGIN": case "DECLARE": case "CALL": return 47;
+        default: return 0;
+      }
+    }
+
     private static string FirstWord(string sql)
     {
       Match m = Regex.Match(sql, @"^[\s(]*(\w+)");
