@@ -3,6 +3,23 @@ namespace Devart.Data.Oracle
   /// <summary>The SQL names of the Oracle types.</summary>
   internal static class NameUtil
   {
+    /// <summary>
+    /// A dotted name as the server stores it: each part outside double quotes is upper-cased,
+    /// quoted parts keep their quotes and case, as scott."Emp".x gives SCOTT."Emp".X.
+    /// </summary>
+    internal static string NormalizeName(string name)
+    {
+      var result = new System.Text.StringBuilder(name.Length);
+      bool quoted = false;
+      foreach (char c in name)
+      {
+        if (c == '"')
+          quoted = !quoted;
+        result.Append(quoted || c == '"' ? c : char.ToUpperInvariant(c));
+      }
+      return result.ToString();
+    }
+
     /// <summary>The name a column of this type shows in a describe, as "VARCHAR2" or "TIMESTAMP WITH TIME ZONE".</summary>
     internal static string a(OracleDbType type)
     {
