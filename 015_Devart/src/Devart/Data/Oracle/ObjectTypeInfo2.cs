@@ -15,6 +15,8 @@ namespace Devart.Data.Oracle
 
 		private int typeFlags;
 
+		private OracleConnectionCore cnb;
+
 		/// <summary>
 		/// Loads the shape and type id from the server and then renames the descriptor to the owner
 		/// and name found by that id. Attribute and element lookups run only the first time, while
@@ -319,7 +321,7 @@ namespace Devart.Data.Oracle
 				{
 					// 1403 (no data found) means the collection type is absent from ALL_COLL_TYPES
 					// and is reported as a missing type.
-					if (ex.ErrorCode() == 1403)
+					if (ex.ErrorCode == 1403)
 					{
 						ThrowTypeNotFound(descriptor);
 					}
