@@ -222,7 +222,7 @@ namespace Devart.SSIS.Common
       DataTable metadataTable = null;
       try
       {
-        metadataTable = Helper.GetMetadataTable(Table, connection, true);
+        metadataTable = Helper.LoadTableSchema(Table, connection, true);
         // Uses the base table name reported by the schema when one is present, otherwise the
         // configured name.
         this.tableName = (metadataTable.Rows.Count > 0 && metadataTable.Rows[0][SchemaTableColumn.BaseTableName] != DBNull.Value) ? ((string) metadataTable.Rows[0][SchemaTableColumn.BaseTableName]) : Table;
@@ -243,7 +243,7 @@ namespace Devart.SSIS.Common
       Hashtable externalMetadataIDs = new Hashtable();
       for (int row = 0; row < metadataTable.Rows.Count; row++)
       {
-        Helper.GetColumnTypeInfo(out columnName, out dataType, out length, out scale, out precision,
+        Helper.ReadColumnDefinition(out columnName, out dataType, out length, out scale, out precision,
                                         out codePage, metadataTable.Rows[row]);
         if (metaColumns.ContainsKey(columnName))
         {
@@ -452,7 +452,7 @@ namespace Devart.SSIS.Common
       DataTable metadataTable = null;
       try
       {
-        metadataTable = Helper.GetMetadataTable(Table, connection, true);
+        metadataTable = Helper.LoadTableSchema(Table, connection, true);
         // Keeps a name already resolved during validation or refresh.
         if (string.IsNullOrEmpty(tableName))
           this.tableName = (metadataTable.Rows.Count > 0 && metadataTable.Rows[0][SchemaTableColumn.BaseTableName] != DBNull.Value) ? (string)metadataTable.Rows[0][SchemaTableColumn.BaseTableName] : Table;
@@ -528,9 +528,9 @@ namespace Devart.SSIS.Common
             // Non-key columns go into one list and key columns into the other, so key values
             // identify the row.
             if (!columnsInfo[i].PrimaryKey)
-                columns.Append((SuppressDuplicateQuotingByCommandBuilder ? columnsInfo[i].ColumnName : Helper.MakeQuoted(columnsInfo[i].ColumnName)) + ';');
+                columns.Append((SuppressDuplicateQuotingByCommandBuilder ? columnsInfo[i].ColumnName : Helper.QuoteName(columnsInfo[i].ColumnName)) + ';');
             else
-                keys.Append((SuppressDuplicateQuotingByCommandBuilder ? columnsInfo[i].ColumnName : Helper.MakeQuoted(columnsInfo[i].ColumnName)) + ';');
+                keys.Append((SuppressDuplicateQuotingByCommandBuilder ? columnsInfo[i].ColumnName : Helper.QuoteName(columnsInfo[i].ColumnName)) + ';');
           }
 
           builder.SetSpecificWhereColumns(columns.ToString().TrimEnd(';'));
@@ -553,7 +553,7 @@ namespace Devart.SSIS.Common
             // Delete needs only the key columns. Rows with no key column mapped give an empty key
             // list.
             if (columnsInfo[i].PrimaryKey)
-                keys.Append((SuppressDuplicateQuotingByCommandBuilder ? columnsInfo[i].ColumnName : Helper.MakeQuoted(columnsInfo[i].ColumnName)) + ';');
+                keys.Append((SuppressDuplicateQuotingByCommandBuilder ? columnsInfo[i].ColumnName : Helper.QuoteName(columnsInfo[i].ColumnName)) + ';');
           }
 
           builder.SetSpecificKeyColumns(keys.ToString().TrimEnd(';'));
@@ -572,7 +572,7 @@ namespace Devart.SSIS.Common
         case DestinationOperation.Insert:
           for (int i = 0; i < columnsInfo.Length; i++)
           {
-            columns.Append((SuppressDuplicateQuotingByCommandBuilder ? columnsInfo[i].ColumnName : Helper.MakeQuoted(columnsInfo[i].ColumnName)) + ';');
+            columns.Append((SuppressDuplicateQuotingByCommandBuilder ? columnsInfo[i].ColumnName : Helper.QuoteName(columnsInfo[i].ColumnName)) + ';');
           }
 
           builder.SetSpecificWhereColumns(columns.ToString().TrimEnd(';'));
@@ -581,7 +581,7 @@ namespace Devart.SSIS.Common
           if (Operation == DestinationOperation.Insert && keysInfo != null)
           {
             foreach (var key in keysInfo)
-              keys.Append((SuppressDuplicateQuotingByCommandBuilder ? key.ColumnName : Helper.MakeQuoted(key.ColumnName)) + ';');
+              keys.Append((SuppressDuplicateQuotingByCommandBuilder ? key.ColumnName : Helper.QuoteName(key.ColumnName)) + ';');
             builder.SetSpecificReturningColumns(keys.ToString().TrimEnd(';'));
           }
 
@@ -653,7 +653,7 @@ namespace Devart.SSIS.Common
                   {
                     // Non-fatal errors redirect just this row when the input is set to redirect.
                     // Anything else aborts the buffer.
-                    if (!Helper.IsFatal(ex) && (input.ErrorRowDisposition == DTSRowDisposition.RD_RedirectRow))
+                    if (!Helper.IsTransientError(ex) && (input.ErrorRowDisposition == DTSRowDisposition.RD_RedirectRow))
                     {
                       // Redirect data to the error output
                       var errOutputId = ComponentMetaData.OutputCollection[0].ID;
@@ -716,7 +716,7 @@ namespace Devart.SSIS.Common
                   // Reset so the rows are not directed a second time. The single-insert fallback
                   // replays the whole buffer from row 0 and directs each row itself.
                   lastSuccessfullyProcessedRow = -1;
-                  if (!Helper.IsFatal(ex) && (input.ErrorRowDisposition == DTSRowDisposition.RD_RedirectRow))
+                  if (!Helper.IsTransientError(ex) && (input.ErrorRowDisposition == DTSRowDisposition.RD_RedirectRow))
                   {
                     ProcessBufferUsingSingleInsert(buffer);
                   }
@@ -751,7 +751,7 @@ namespace Devart.SSIS.Common
                 }
                 catch (Exception ex)
                 {
-                  if (!Helper.IsFatal(ex) && (input.ErrorRowDisposition == DTSRowDisposition.RD_RedirectRow))
+                  if (!Helper.IsTransientError(ex) && (input.ErrorRowDisposition == DTSRowDisposition.RD_RedirectRow))
                   {
                     // Redirect data to the error output
                     int errOutputId = ComponentMetaData.OutputCollection[0].ID;
@@ -788,7 +788,7 @@ namespace Devart.SSIS.Common
                 }
                 catch (Exception ex)
                 {
-                  if (!Helper.IsFatal(ex) && (input.ErrorRowDisposition == DTSRowDisposition.RD_RedirectRow))
+                  if (!Helper.IsTransientError(ex) && (input.ErrorRowDisposition == DTSRowDisposition.RD_RedirectRow))
                   {
                     // Redirect data to the error output
                     int errOutputId = ComponentMetaData.OutputCollection[0].ID;
@@ -895,7 +895,7 @@ namespace Devart.SSIS.Common
           // Reset so the fallback pass is the only place that directs rows.
           lastSuccessfullyProcessedRow = -1;
 
-          if (UseSingleInsertsIfBulkFailed && !Helper.IsFatal(ex) && (input.ErrorRowDisposition == DTSRowDisposition.RD_RedirectRow))
+          if (UseSingleInsertsIfBulkFailed && !Helper.IsTransientError(ex) && (input.ErrorRowDisposition == DTSRowDisposition.RD_RedirectRow))
           {
               ProcessBufferUsingSingleInsert(buffer);
           }
@@ -995,7 +995,7 @@ namespace Devart.SSIS.Common
         {
           // Here every non-fatal error is redirected regardless of ErrorRowDisposition, because
           // this path is entered only when redirection is set.
-          if (!Helper.IsFatal(ex))
+          if (!Helper.IsTransientError(ex))
           {
             // Redirect data to the error output
             RedirectRow(buffer, errOutput.ID, errorDescIdx, ex, true);
@@ -1028,7 +1028,7 @@ namespace Devart.SSIS.Common
     
     internal string[] GetTableNames()
     {
-      return Helper.GetMetadataTables(connection);
+      return Helper.GetTableNames(connection);
     }
     
     protected void SetParameterValue(PipelineBuffer buffer, DbCommand cmd, ColumnInfo colInfo)
@@ -1070,7 +1070,7 @@ namespace Devart.SSIS.Common
 
       try
       {
-        metadataTable = Helper.GetMetadataTable(Table, connection, true);
+        metadataTable = Helper.LoadTableSchema(Table, connection, true);
         this.tableName = (metadataTable.Rows.Count > 0 && metadataTable.Rows[0][SchemaTableColumn.BaseTableName] != DBNull.Value) ? ((string)metadataTable.Rows[0][SchemaTableColumn.BaseTableName]) : Table;
       }
       catch (Exception ex)
@@ -1111,7 +1111,7 @@ namespace Devart.SSIS.Common
         if (rowSchemaOffset > -1)
         {
           // matching row found in db schema
-          Helper.GetColumnTypeInfo(out columnName, out dataType, out length, out scale, out precision,
+          Helper.ReadColumnDefinition(out columnName, out dataType, out length, out scale, out precision,
                                           out codePage, metadataTable.Rows[rowSchemaOffset]);
 
           // A false return means the stored column differs from the live one, and mappingSting

@@ -284,7 +284,7 @@ namespace Devart.SSIS.Common
 					int length = 0;
 					int precision = 0;
 					int scale = 0;
-					Helper.b(out text, out type, out length, out scale, out precision, out codePage, this.schema.Rows[num]);
+					Helper.ReadColumnDefinition(out text, out type, out length, out scale, out precision, out codePage, this.schema.Rows[num]);
 					objectByID.SetDataTypeProperties(type, length, precision, scale, codePage);
 				}
 				else
@@ -417,7 +417,7 @@ namespace Devart.SSIS.Common
 							{
 								int num5 = 0;
 								stringBuilder = new StringBuilder(string.Format("{0} IN ({1})", 
-									Helper.c(this.referenceColumnInfo[0].ColumnName), 
+									Helper.QuoteName(this.referenceColumnInfo[0].ColumnName), 
 									string.Join(",", 
 									list.Select<object, string>((object value) => this.GetNewParameterName(num5++)).ToArray<string>())));
 							}
@@ -527,10 +527,10 @@ namespace Devart.SSIS.Common
 			}
 			catch (DbException ex)
 			{
-				// Errors for which Helper.b(ex) returns true are rethrown. Other database errors
+				// Errors for which Helper.IsTransientError(ex) returns true are rethrown. Other database errors
 				// are handled as error rows for the current row, following the input's error
 				// disposition.
-				if (!Helper.b(ex))
+				if (!Helper.IsTransientError(ex))
 				{
 					AddErrorRow(buffer, errorOutput.ID, this.ComponentMetaData.InputCollection[0].ErrorRowDisposition, ex.Message, -1, ex);
 				}
@@ -597,15 +597,15 @@ namespace Devart.SSIS.Common
 			// no parameter is added for it.
 			if (value == null || value is DBNull)
 			{
-				return string.Format("{0} IS NULL", Helper.c(cInfo.ColumnName));
+				return string.Format("{0} IS NULL", Helper.QuoteName(cInfo.ColumnName));
 			}
 			// Case-insensitive matching uses LIKE. The buffer key is lowercased, and the reader
 			// key is lowercased too, so both sides agree in the cache.
 			if (caseInsensitiveLookup && Type.GetTypeCode(cInfo.RecordType) == TypeCode.String)
 			{
-				return string.Format("{0} LIKE {1}", Helper.c(cInfo.ColumnName), this.AddParameter(command, cInfo.DtsDataType, value));
+				return string.Format("{0} LIKE {1}", Helper.QuoteName(cInfo.ColumnName), this.AddParameter(command, cInfo.DtsDataType, value));
 			}
-			return string.Format("{0}={1}", Helper.c(cInfo.ColumnName), this.AddParameter(command, cInfo.DtsDataType, value));
+			return string.Format("{0}={1}", Helper.QuoteName(cInfo.ColumnName), this.AddParameter(command, cInfo.DtsDataType, value));
 		}
 
 		protected virtual bool UseInOperatorIfPossible
@@ -689,7 +689,7 @@ namespace Devart.SSIS.Common
 					});
 					return false;
 				}
-				Helper.b(out text, out type, out length, out scale, out precision, out codePage, this.schema.Rows[num]);
+				Helper.ReadColumnDefinition(out text, out type, out length, out scale, out precision, out codePage, this.schema.Rows[num]);
 				if (!LookupComponent.AreDataTypesCompatible(type, idtsinputColumn.DataType))
 				{
 					this.OnError("The input column named {0} and reference key column named '{1}' have incompatible data types: '{2}' and '{3}' respectively.", new object[]
@@ -735,14 +735,14 @@ namespace Devart.SSIS.Common
 
 		private string BuildLookupQuery()
 		{
-			string text = Helper.c(this.referenceColumnInfo[0].ColumnName);
+			string text = Helper.QuoteName(this.referenceColumnInfo[0].ColumnName);
 			for (int i = 1; i < this.referenceColumnInfo.Count; i++)
 			{
-				text = text + "," + Helper.c(this.referenceColumnInfo[i].ColumnName);
+				text = text + "," + Helper.QuoteName(this.referenceColumnInfo[i].ColumnName);
 			}
 			for (int j = 0; j < this.inputColumnInfo.Count; j++)
 			{
-				text = text + "," + Helper.c(this.inputColumnInfo[j].ColumnName);
+				text = text + "," + Helper.QuoteName(this.inputColumnInfo[j].ColumnName);
 			}
 			return string.Format("SELECT {0} FROM {1}", text, this.LookupObjectName);
 		}
@@ -1039,7 +1039,7 @@ namespace Devart.SSIS.Common
 
 		internal string[] GetAvailableTables()
 		{
-			return Helper.b(this.connection);
+			return Helper.GetTableNames(this.connection);
 		}
 
 		internal class LookupConstants
@@ -1359,8 +1359,8 @@ namespace Devart.SSIS.Common
 		{
 			public override TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
 			{
-				IDTSComponentMetaData100 idtscomponentMetaData = DesignServices.c(context);
-				IDesignerHost idesignerHost = DesignServices.d(context);
+				IDTSComponentMetaData100 idtscomponentMetaData = DesignServices.GetComponentMetaData(context);
+				IDesignerHost idesignerHost = DesignServices.GetDesignerHost(context);
 				string[] array = new string[0];
 				if (idtscomponentMetaData != null)
 				{
@@ -1371,7 +1371,7 @@ namespace Devart.SSIS.Common
 						// list empty.
 						LookupComponent designerLookupComponent = (LookupComponent)idtscomponentMetaData.CustomPropertyCollection["DesignObject"].Value;
 						Connections connections = ((IDtsConnectionService)idesignerHost.GetService(typeof(IDtsConnectionService))).GetConnections();
-						DesignServices.bks(idtscomponentMetaData, connections);
+						DesignServices.SetConnections(idtscomponentMetaData, connections);
 						array = designerLookupComponent.GetSourceColumns();
 					}
 					catch (Exception)

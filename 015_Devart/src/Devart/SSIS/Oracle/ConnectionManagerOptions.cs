@@ -25,18 +25,24 @@ namespace Devart.SSIS.Oracle
   {
     public static readonly ConnectionManagerOptions ConnectionHelper;
 
+    // The connection manager's creation name (its DtsConnection type), the name of a component's
+    // runtime connection, and the connection manager's icon.
+    internal const string ProgId = "DevartOracle";
+    internal const string DesignId = "OracleConnection";
+    internal const string ResIconConnection = OracleConnectionManager.IconResourceName;
+
     static ConnectionManagerOptions()
     {
       ConnectionHelper = new ConnectionManagerOptions();
     }
 
-    public override string Id { get { return "Oracle"; } }
-    public override string DefaultIdentifier { get { return ProgId; } }
-    public override string DefaultSchema { get { return DesignId; } }
-    public override string DisplayName { get { return "Devart Oracle Connection Manager"; } }
-    public override int SortOrder { get { return 30; } }
+    public override string EditorCaption { get { return "Oracle"; } }
+    public override string ProviderName { get { return ProgId; } }
+    public override string ComponentName { get { return DesignId; } }
+    public override string ConnectionTypeName { get { return "Devart Oracle Connection Manager"; } }
+    public override int ExpectedInputCount { get { return 30; } }
 
-    public override SourceEditorForm ConnectionManagerDesignerCreate(IServiceProvider provider, DTSWrap.IDTSComponentMetaData100 metaData, DTSRuntime.Variables variables, DTSRuntime.Connections connections, bool isDataSource)
+    public override SourceEditorForm CreateEditor(IServiceProvider provider, DTSWrap.IDTSComponentMetaData100 metaData, DTSRuntime.Variables variables, DTSRuntime.Connections connections, bool isDataSource)
     {
       return new OracleSourceDesigner(provider, metaData, variables, connections, isDataSource);
     }
@@ -46,7 +52,7 @@ namespace Devart.SSIS.Oracle
     /// otherwise it runs as a query. SchemaOnly returns only the column metadata, and KeyInfo adds
     /// key details to it.
     /// </summary>
-    public override DataTable SchemaGetTable(string commandText, IDbConnection connection, bool isTable)
+    public override DataTable LoadTableSchema(string commandText, IDbConnection connection, bool isTable)
     {
       DataTable result = null;
 
@@ -62,7 +68,7 @@ namespace Devart.SSIS.Oracle
     /// Length, precision, scale and sourceLength start at 0 and keep that value unless a branch
     /// sets them; an unmapped provider type throws.
     /// </summary>
-    public override void SchemaGetColumn(out string columnName, out DTSRWrap.DataType columnType, out int length, out int scale, out int precision, out int sourceLength, DataRow row)
+    public override void ReadColumnDefinition(out string columnName, out DTSRWrap.DataType columnType, out int length, out int scale, out int precision, out int sourceLength, DataRow row)
     {
       columnName = (string)row[SchemaTableColumn.ColumnName];
       length = 0;
@@ -172,17 +178,17 @@ namespace Devart.SSIS.Oracle
       }
     }
 
-    public override string SchemaQuoteIdentifier(string identifier)
+    public override string QuoteName(string identifier)
     {
       return NameUtil.QuoteIdentifier(identifier);
     }
 
-    public override string UnquoteIdentifier(string identifier)
+    public override string UnquoteName(string identifier)
     {
       return NameUtil.UnquoteIdentifier(identifier);
     }
 
-    public override string[] SchemaGetAvaliableTables(IDbConnection connection)
+    public override string[] GetTableNames(IDbConnection connection)
     {
       List<string> result = new List<string>();
       // Any failure, and a connection that is not an OracleConnection, both yield an empty array
@@ -208,7 +214,7 @@ namespace Devart.SSIS.Oracle
     /// The base transient check runs first. After it, only the Oracle error codes listed count as a
     /// lost connection; every other exception returns false.
     /// </summary>
-    public override bool IsConnectionException(Exception exception)
+    public override bool IsTransientError(Exception exception)
     {
       if (base.IsTransientError(exception))
         return true;

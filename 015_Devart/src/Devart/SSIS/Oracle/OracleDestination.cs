@@ -57,7 +57,7 @@ namespace Devart.SSIS.Oracle
     /// <summary>
     /// Creates and initializes a new bulk copy object.
     /// </summary>
-    protected override BulkLoader initializeLoader()
+    protected override Loader initializeLoader()
     {
       // Bulk copy writes into Table over the component's open connection, and BeginLoad runs
       // before the loader is returned.

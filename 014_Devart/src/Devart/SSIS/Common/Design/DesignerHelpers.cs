@@ -9,7 +9,7 @@ using System.ComponentModel;
 
 namespace Devart.SSIS.Common.Design
 {
-  class DesignerHelpers
+  static class DesignServices
   {
 
     /// <summary>
@@ -30,7 +30,7 @@ namespace Devart.SSIS.Common.Design
       return conn;
     }
 
-    public static void BindConnectionManagers(IDTSComponentMetaData100 mc, Connections cs)
+    public static void SetConnections(IDTSComponentMetaData100 mc, Connections cs)
     {
       foreach (IDTSRuntimeConnection100 c in mc.RuntimeConnectionCollection)
       {
@@ -46,14 +46,14 @@ namespace Devart.SSIS.Common.Design
       }
     }
 
-    public static void ClearConnectionManagers(IDTSComponentMetaData100 mc)
+    public static void ResetConnections(IDTSComponentMetaData100 mc)
     {
       foreach (IDTSRuntimeConnection100 c in mc.RuntimeConnectionCollection) {
         c.ConnectionManager = null;
       }
     }
 
-    public static IDesignerHost GetDesignerHost( ITypeDescriptorContext context )
+    public static IDesignerHost GetDesignerHost(this ITypeDescriptorContext context )
     {
       IDesignerHost host = context.Container as IDesignerHost;
 
@@ -86,7 +86,7 @@ namespace Devart.SSIS.Common.Design
     /// DtsComponentMetadata, then that property on BrowsableObject and then on SelectedObject;
     /// returns null when all fail.
     /// </summary>
-    public static IDTSComponentMetaData100 GetComponentMetadata( ITypeDescriptorContext context )
+    public static IDTSComponentMetaData100 GetComponentMetaData(this ITypeDescriptorContext context )
     {
       IDTSComponentMetaData100 mc = null;
 

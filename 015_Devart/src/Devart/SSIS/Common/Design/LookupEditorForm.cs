@@ -54,7 +54,7 @@ namespace Devart.SSIS.Common.Design
       this.LoadColumnMappings();
       this.component = ComponentUtils.GetHelper(metadata);
       this.Text = "Devart " + this.component.ComponentDescription + " Lookup Editor";
-      this.Icon = this.component.LargeIcon;
+      this.Icon = this.component.LargeIcon();
     }
 
     private void cbConnection_DropDown(object sender, EventArgs e)
@@ -63,8 +63,8 @@ namespace Devart.SSIS.Common.Design
         return;
       ComboBox comboBox = (ComboBox) sender;
       List<ConnectionItem> items = new List<ConnectionItem>();
-      items.Add(ConnectionItem.NotSelected);
-      items.Add(ConnectionItem.CreateNew);
+      items.Add(ConnectionItem.NotSelectedItem);
+      items.Add(ConnectionItem.CreateNewItem);
       ConnectionEnumerator enumerator = this.connections.GetEnumerator();
       while (enumerator.MoveNext())
       {
@@ -92,7 +92,7 @@ namespace Devart.SSIS.Common.Design
           comboBox.SelectedIndex = index;
         }
         else
-          comboBox.SelectedItem = ConnectionItem.NotSelected;
+          comboBox.SelectedItem = ConnectionItem.NotSelectedItem;
       }
       else
       {
@@ -155,7 +155,7 @@ namespace Devart.SSIS.Common.Design
       this.colInputColumns.Items.Add(string.Empty);
       foreach (IDTSVirtualInputColumn100 virtualColumn in this.metadata.InputCollection[0].GetVirtualInput().VirtualInputColumnCollection)
       {
-        ColumnChoice choice = new ColumnChoice(virtualColumn.LineageID, virtualColumn.NewName, virtualColumn.SourceComponent, virtualColumn.DataType);
+        ColumnChoice choice = new ColumnChoice(virtualColumn.LineageID, virtualColumn.Name, virtualColumn.SourceComponent, virtualColumn.DataType);
         // ColumnChoice.Equals compares display text, so IndexOf finds an earlier upstream column
         // that has the same bare name.
         int index = this.colInputColumns.Items.IndexOf(choice);

@@ -13,6 +13,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using System.Data.Common;
 using System.Drawing;
 using System.Linq;
 using System.Text;
@@ -95,6 +96,11 @@ internal class SourceEditorForm : System.Windows.Forms.Form
   public string QueryText => this.syntaxtEdit.Text;
 
   public virtual DataTable CreatePreviewTable() => new DataTable();
+
+  /// <summary>
+  /// An adapter whose SELECT is the editor's query on the given connection; the preview fills from it.
+  /// </summary>
+  public virtual DbDataAdapter LoadSchemaData(IDbConnection cnn) => throw new NotSupportedException();
 
   /// <summary>
   /// 得到对象列表
@@ -257,7 +263,7 @@ internal class SourceEditorForm : System.Windows.Forms.Form
       // The designer's connection service creates a manager for the product's provider. If exactly
       // one comes back it is added and selected, and setting SelectedIndex re-enters this handler,
       // which loads the tree. Any other result reverts to the not-selected item.
-      ArrayList arrayList = ((IDtsConnectionBaseService) (IDtsConnectionService) this.serviceProvider.GetService(typeof (IDtsConnectionService))).CreateConnection(this.product.ProviderName());
+      ArrayList arrayList = ((IDtsConnectionBaseService) (IDtsConnectionService) this.serviceProvider.GetService(typeof (IDtsConnectionService))).CreateConnection(this.product.ProviderName);
       if (arrayList.Count == 1)
       {
         ConnectionManager connection = (ConnectionManager) arrayList[0];
@@ -299,7 +305,7 @@ internal class SourceEditorForm : System.Windows.Forms.Form
     }
     catch (Exception ex)
     {
-      int num1 = (int) MessageBox.Show(ex.Message, ComponentBase.FormatMessage("Devart {0} Source Editor", this.product.EditorCaption()), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+      int num1 = (int) MessageBox.Show(ex.Message, ComponentBase.FormatMessage("Devart {0} Source Editor", this.product.EditorCaption), MessageBoxButtons.OK, MessageBoxIcon.Hand);
     }
     finally
     {
@@ -314,7 +320,7 @@ internal class SourceEditorForm : System.Windows.Forms.Form
     ConnectionItem selectedItem = this.cbConnection.SelectedItem as ConnectionItem;
     if (selectedItem == null || selectedItem.IsNotSelected)
     {
-      int num = (int) MessageBox.Show(ComponentBase.FormatMessage("Please select а {0} connection manager.", this.product.EditorCaption()), ComponentBase.FormatMessage("Devart {0} Source Editor", this.product.EditorCaption()), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+      int num = (int) MessageBox.Show(ComponentBase.FormatMessage("Please select а {0} connection manager.", this.product.EditorCaption), ComponentBase.FormatMessage("Devart {0} Source Editor", this.product.EditorCaption), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
     }
     else
     {
@@ -451,7 +457,7 @@ internal class SourceEditorForm : System.Windows.Forms.Form
     }
     catch (Exception ex)
     {
-      int num = (int) MessageBox.Show(ex.Message, ComponentBase.FormatMessage("Devart {0} Source Editor", this.product.EditorCaption()), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+      int num = (int) MessageBox.Show(ex.Message, ComponentBase.FormatMessage("Devart {0} Source Editor", this.product.EditorCaption), MessageBoxButtons.OK, MessageBoxIcon.Hand);
     }
     finally
     {
@@ -467,7 +473,7 @@ internal class SourceEditorForm : System.Windows.Forms.Form
     {
       // Lookup by component name may throw when the connection is missing. The exception is
       // swallowed and the connection is left null.
-      connection = this.mdComponentMetaData.RuntimeConnectionCollection[(object) this.product.ComponentName()];
+      connection = this.mdComponentMetaData.RuntimeConnectionCollection[(object) this.product.ComponentName];
     }
     catch
     {
@@ -500,8 +506,8 @@ internal class SourceEditorForm : System.Windows.Forms.Form
     // MemoryStatement must run after the stored statement is loaded, because it records the
     // baseline that IsStatementChanged compares against.
     this.syntaxtEdit.Text = (string) this.mdComponentMetaData.CustomPropertyCollection[(object) "SelectStatement"].Value;
-    this.Text = string.Format("Devart {0} Source Editor", (object) this.product.EditorCaption());
-    this.lbConnection.Text = string.Format("{0} &Connection:", (object) this.product.EditorCaption());
+    this.Text = string.Format("Devart {0} Source Editor", (object) this.product.EditorCaption);
+    this.lbConnection.Text = string.Format("{0} &Connection:", (object) this.product.EditorCaption);
     this.InitVariables();
     this.MemoryStatement();
   }

@@ -23,7 +23,7 @@ namespace Devart.SSIS.Common.Design
     public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
     {
       IDTSComponentMetaData100 metaData = context.GetComponentMetaData();
-      IDesignerHost designer = context.GetDesigner();
+      IDesignerHost designer = context.GetDesignerHost();
 
       IDtsConnectionService connectionService = (IDtsConnectionService)designer.GetService(typeof(IDtsConnectionService));
 

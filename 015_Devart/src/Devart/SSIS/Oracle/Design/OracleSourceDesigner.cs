@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.Common;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
@@ -124,7 +125,7 @@ namespace Devart.SSIS.Oracle.Design
     }
 
     //overriden
-    protected override bool IsValidConnection(ConnectionManager connectionManager)
+    protected override bool IsSupportedConnection(ConnectionManager connectionManager)
     {
       // A null manager counts as invalid rather than throwing.
       if (connectionManager == null)
@@ -133,7 +134,7 @@ namespace Devart.SSIS.Oracle.Design
     }
 
     //overriden
-    protected override string BuildSelectQuery(TableNode table)
+    protected override string BuildTableSelect(TableNode table)
     {
       // The schema prefix is added only when all schemas are listed. Otherwise the bare name
       // resolves in the current user's schema, the only one shown.
@@ -142,7 +143,7 @@ namespace Devart.SSIS.Oracle.Design
     }
 
     //overriden
-    protected override string BuildSelectQuery(ViewNode view)
+    protected override string BuildViewSelect(ViewNode view)
     {
       string ownerStr = showAllSchemasButton.Checked ? (view.Schema + ".") : string.Empty;
       return String.Format(SelectQueryFormat, ownerStr, view.Name);
