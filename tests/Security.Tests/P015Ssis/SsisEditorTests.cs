@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Devart.SSIS.Oracle;
+using Microsoft.SqlServer.Dts.Pipeline;
+using Microsoft.SqlServer.Dts.Pipeline.Design;
+using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
+using Microsoft.SqlServer.Dts.Runtime;
+using Microsoft.SqlServer.Dts.Runtime.Design;
+using Xunit;
+
+namespace Security.Tests.P015Ssis
+{
+  /// <summary>015's SSIS editor dialogs, created by type name as the designer does (run under xvfb-run).</summary>
+  public class SsisEditorTests
+  {
+    private static T Find<T>(Control parent, string name) where T : Control
+    {
+      return (T)parent.Controls.Find(name, true).Single();
+    }
+
+    [Fact(Skip = "OracleConnectionStringBuilder's indexer gives null/strings where CommonConnectionManager casts (bool) 'Persist Security Info' (provider core)")]
+    public void ConnectionManagerEditorTakesServerAndUserOnOk()
+    {
+      OracleConnectionManager manager = new OracleConnectionManager();
+      manager.ConnectionString = "Server=old;User Id=scott;Password=tiger;Direct=true;SID=orcl";
+      manager.PersistSecurityInfo = false;
+      ConnectionManager wrapper = new Package().Connections.Add("Oracle", manager);
+      IDtsConnectionManagerUI ui = (IDtsConnectionManagerUI)Activator.CreateInstance(
+        typeof(OracleConnectionManager).Assembly.GetType("Devart.SSIS.Oracle.Design.OracleConnectionManagerUI", true), true);
+      ui.Initialize(wrapper, new System.ComponentModel.Design.ServiceContainer());
+
+      string shownServer = null;
+      EventHandler idle = null;
+      idle = delegate
+      {
+        Form editor = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible);
+        if (editor == null)
+          return;
+        Application.Idle -= idle;
+        shownServer = Find<ComboBox>(editor, "cbDataSource").Text;
+        Find<ComboBox>(editor, "cbDataSource").Text = "127.0.0.1";
+        Find<TextBox>(editor, "tbUserName").Text = "hr";
+        Find<Button>(editor, "btOk").PerformClick();
+      };
+      Application.Idle += idle;
+      try
+      {
+        Assert.True(ui.Edit(null, null, null));
+      }
+      finally
+      {
+        Application.Idle -= idle;
+      }
+      Assert.Equal("old", shownServer);
+      Assert.Equal("127.0.0.1", manager.Server);
+      Assert.Equal("hr", manager.User);
+      Assert.DoesNotContain("tiger", manager.ConnectionString);
+    }
+
+    [Fact]
+    public void LookupEditorOpensOnTheComponentWithItsUpstreamColumns()
+    {
+      DataFlow flow = new DataFlow();
+      IDTSComponentMetaData100 source = flow.Add(new OracleSource());
+      IDTSOutputColumn100 deptno = source.OutputCollection[0].OutputColumnCollection.New();
+      deptno.Name = "DEPTNO";
+      IDTSComponentMetaData100 lookup = flow.Add(new OracleLookup());
+      flow.Connect(source.OutputCollection[0], lookup.InputCollection[0]);
+      IDtsComponentUI ui = (IDtsComponentUI)Activator.CreateInstance(
+        typeof(OracleLookup).Assembly.GetType("Devart.SSIS.Common.Design.LookupComponentUI", true), true);
+      ui.Initialize(lookup, new System.ComponentModel.Design.ServiceContainer());
+
+      string[] choices = null;
+      string title = null;
+      EventHandler idle = null;
+      idle = delegate
+      {
+        Form editor = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible);
+        if (editor == null)
+          return;
+        Application.Idle -= idle;
+        title = editor.Text;
+        DataGridView grid = Find<DataGridView>(editor, "dgViewConstraint");
+        choices = ((DataGridViewComboBoxColumn)grid.Columns[0]).Items.Cast<object>().Select(o => o.ToString()).ToArray();
+        editor.DialogResult = DialogResult.Cancel;
+      };
+      Application.Idle += idle;
+      try
+      {
+        Assert.False(ui.Edit(null, flow.Package.Variables, flow.Package.Connections));
+      }
+      finally
+      {
+        Application.Idle -= idle;
+      }
+      Assert.Equal("Devart Oracle Lookup Editor", title);
+      Assert.Contains("DEPTNO", choices);
+    }
+  }
+}
