@@ -38,7 +38,7 @@ namespace Devart.Data.Oracle
 			errors.CopyTo(array, index);
 		}
 
-		int ICollection.Count
+		public int Count
 		{
 			get { return errors.Length; }
 		}
