@@ -720,13 +720,13 @@ namespace Devart.Common.Design
 
     internal void ShowPropertiesWindow(object sender, EventArgs e)
     {
-      DesignHelpers.ActivateDesigner();
+      Vs.DesignHelpers.ShowToolWindow();
       // Re-selects the current table so the property browser shows it and not the set.
       TableListView_SelectedIndexChanged(sender, e);
       if (uiService != null)
       {
         uiService.ShowToolWindow(StandardToolWindows.PropertyBrowser);
-        DesignHelpers.ActivateToolWindow(StandardToolWindows.PropertyBrowser, true);
+        Vs.DesignHelpers.SetToolWindowVisible(StandardToolWindows.PropertyBrowser, true);
       }
     }
 

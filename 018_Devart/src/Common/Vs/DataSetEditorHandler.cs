@@ -578,7 +578,7 @@ namespace Devart.Common.Vs
         DataSetEditorToolWindow.Instance.ControlEditor.GetItemView().SetDataSet(dataSet, tableImage, uiSvc, onConfigureDataTable,
           onPreviewDataTable, onCreateColumns);
         if (activateWindow)
-          DesignHelpers.ShowToolWindow(DataSetEditorToolWindow.Instance.GetType().GUID, true);
+          DesignHelpers.SetToolWindowVisible(DataSetEditorToolWindow.Instance.GetType().GUID, true);
 
         // A dataset with no Site keeps whatever caption the window already had.
         if (dataSet == null)

@@ -54,6 +54,12 @@ namespace Devart.Common.Vs {
       }
     }
 
+    internal DataSetEditorControl ControlEditor {
+      get {
+        return editorControl;
+      }
+    }
+
     public static DataSetEditorToolWindow Instance {
       get {
         return instance;
