@@ -136,7 +136,7 @@ namespace Devart.Common.Vs {
                 dmProp.SetValue(component, relations[i].RelationName, null);
 
               SetReference(host, component);
-              host.Container.Add(component, DesignHelpers.GetUniqueName(host, dt2.TableName.Replace(" ", "_") + ctrlTypes[i].Name));
+              host.Container.Add((IComponent)component, DesignHelpers.GetUniqueName(host, dt2.TableName.Replace(" ", "_") + ctrlTypes[i].Name));
 
               return new System.ComponentModel.IComponent[1] { (System.ComponentModel.IComponent)component };
             }

@@ -245,7 +245,10 @@ namespace Devart.Common.Vs {
     public static Bitmap GetControlImage(Type type) {
       System.Drawing.Design.ToolboxItem toolboxItem = null;
       if (type != null) {
-        toolboxItem = System.Drawing.Design.ToolboxService.GetToolboxItem(type);
+        try {
+          toolboxItem = System.Drawing.Design.ToolboxService.GetToolboxItem(type);
+        }
+        catch (NotImplementedException) {} // Mono's System.Design has no GetToolboxItem: the fallback image is used
       }
       if (toolboxItem != null) {
         return toolboxItem.Bitmap;
