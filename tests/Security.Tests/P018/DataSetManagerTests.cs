@@ -87,8 +87,6 @@ namespace Security.Tests.P018
           if (shot != null)
             using (Bitmap bitmap = new Bitmap(form.ClientSize.Width, form.ClientSize.Height))
             {
-            {
-              form.Refresh();
               for (int i = 0; i < 20; i++)
               {
                 System.Threading.Thread.Sleep(20);
@@ -97,7 +95,6 @@ namespace Security.Tests.P018
               using (Graphics graphics = Graphics.FromImage(bitmap))
                 graphics.CopyFromScreen(form.PointToScreen(Point.Empty), Point.Empty, form.ClientSize);
               bitmap.Save(shot);
-            }
             }
         }
         finally
