@@ -48,12 +48,35 @@ namespace Devart.Data.Oracle
       return name;
     }
 
+    /// <summary>
+    /// The value of keyword typed as its property gives it (bool, int, string, OracleConnectMode),
+    /// the property's default when not set; the tunnel and TLS keys read as stored, null when not set.
+    /// </summary>
     public override object this[string keyword]
     {
       get
       {
-        object value;
-        return base.TryGetValue(KeyName(keyword), out value) ? value : null;
+        string name = KeyName(keyword);
+        switch (name)
+        {
+          case "Server": return Server;
+          case "User Id": return UserId;
+          case "Password": return Password;
+          case "Direct": return Direct;
+          case "Port": return Port;
+          case "SID": return Sid;
+          case "Service Name": return ServiceName;
+          case "Home": return Home;
+          case "Pooling": return Pooling;
+          case "Min Pool Size": return MinPoolSize;
+          case "Max Pool Size": return MaxPoolSize;
+          case "Connection Timeout": return ConnectionTimeout;
+          case "Default Command Timeout": return DefaultCommandTimeout;
+          case "Unicode": return Unicode;
+          case "Persist Security Info": return PersistSecurityInfo;
+          case "Connect Mode": return ConnectMode;
+        }
+        return Raw(name);
       }
       set { base[KeyName(keyword)] = value; }
     }
@@ -69,28 +92,38 @@ namespace Devart.Data.Oracle
       return base.Remove(KeyName(keyword));
     }
 
+    /// <summary>False for a key not set; a set key's value is typed as the indexer reads it.</summary>
     public override bool TryGetValue(string keyword, out object value)
     {
       value = null;
-      string name;
-      return keyword != null && synonyms.TryGetValue(keyword.Trim(), out name) && base.TryGetValue(name, out value);
+      if (!ContainsKey(keyword))
+        return false;
+      value = this[keyword];
+      return true;
+    }
+
+    /// <summary>The value stored under key as set, null when not set.</summary>
+    private object Raw(string key)
+    {
+      object value;
+      return base.TryGetValue(KeyName(key), out value) ? value : null;
     }
 
     internal string GetString(string key, string defaultValue)
     {
-      object value = this[key];
+      object value = Raw(key);
       return value == null ? defaultValue : Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
     internal int GetInt(string key, int defaultValue)
     {
-      object value = this[key];
+      object value = Raw(key);
       return value == null ? defaultValue : Convert.ToInt32(value, CultureInfo.InvariantCulture);
     }
 
     internal bool GetBool(string key, bool defaultValue)
     {
-      object value = this[key];
+      object value = Raw(key);
       if (value == null)
         return defaultValue;
       string text = Convert.ToString(value, CultureInfo.InvariantCulture).Trim();
