@@ -6,6 +6,8 @@ namespace VelneNo.Editor
 {
 	internal partial class CheckableItem : LabeledRegion
 	{
+		private IHighlightHost host;
+
 		/// <summary>
 		/// The host may be null; the item still works but sends no change notice and always shows
 		/// its label.
@@ -50,7 +52,7 @@ namespace VelneNo.Editor
 		[System.Runtime.CompilerServices.SpecialName]
 		public override string Prefix()
 		{
-			if (this.host != null && (this.host.c().a5() & EditFlags.Flag3) == 0)
+			if (this.host != null && (this.host.c().LayoutGrid() & EditFlags.Flag3) == 0)
 			{
 				return string.Empty;
 			}

@@ -6,6 +6,9 @@ namespace VelneNo.Editor
 {
 	internal partial class PositionedItem : CheckableItem
 	{
+		private int firstIndex;
+		private int secondIndex;
+
 		/// <summary>
 		/// The two indexes are only stored here; the host, range, level and text go to the base
 		/// class.

@@ -1057,7 +1057,7 @@ namespace VelneNo.Editor
             }
         }
 
-        private void ResetCalculation()
+        internal void ResetCalculation()
         {
             lastCalculatedLine = -1;
             lastCalculatedVisibleRow = -1;
