@@ -492,7 +492,14 @@ namespace VelneNo.Syntax
 		}
 
 
-		void IParseContext.ContainsSymbol(string text)
+		/// <summary>The scheme as text: reading saves it, writing loads it.</summary>
+		public virtual string Text
+		{
+			get { return Source; }
+			set { SetSource(value); }
+		}
+
+		protected void SetSource(string text)
 		{
 			try
 			{
@@ -502,6 +509,11 @@ namespace VelneNo.Syntax
 			catch
 			{
 			}
+		}
+
+		void IParseContext.ContainsSymbol(string text)
+		{
+			SetSource(text);
 		}
 
 
