@@ -3480,6 +3480,12 @@ namespace VelneNo.Editor
 			return this.updateCount;
 		}
 
+		/// <summary>True while an update is open (between BeginUpdate and EndUpdate).</summary>
+		public bool IsCommandRecording()
+		{
+			return this.updateCount > 0;
+		}
+
 		public Color CommandForeColor()
 		{
 			return this.foreColor;
