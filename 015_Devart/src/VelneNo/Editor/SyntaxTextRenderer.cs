@@ -187,7 +187,7 @@ namespace VelneNo.Editor
 				(!A_2 || m_bDisableHighlighter || (l_oLeftState.Color == l_oRightState.Color && l_oLeftState.BackColor == l_oRightState.BackColor)))));
 		}
 
-		void IRenderHost.RenderSurface(IGraphicsContext A_0, int A_1, int A_2, Point A_3, Rectangle A_4, bool A_5)
+		public virtual void RenderSurface(IGraphicsContext A_0, int A_1, int A_2, Point A_3, Rectangle A_4, bool A_5)
 		{
 			int hgt = A_0.RowHeight;
 
@@ -207,7 +207,7 @@ namespace VelneNo.Editor
 			}
 		}
 
-		void IRenderHost.RenderAt(int A_0, Point A_1, Rectangle A_2)
+		public virtual void RenderAt(int A_0, Point A_1, Rectangle A_2)
 		{
 			string l_sStates = string.Empty;
 			short[] l_nStates = null;
@@ -215,7 +215,7 @@ namespace VelneNo.Editor
 			((IRenderHost)this).RenderText(A_0, l_sStates, l_nStates, A_1, A_2);
 		}
 
-		void IRenderHost.RenderText(int A_0, string A_1, short[] A_2, Point A_3, Rectangle A_4)
+		public virtual void RenderText(int A_0, string A_1, short[] A_2, Point A_3, Rectangle A_4)
 		{
 			int l_nTreshold = A_4.Right;
 			int l_nLength = A_1.Length;
