@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Drawing;
 using VelneNo.Common;
+using VelneNo.Syntax;
 
 namespace VelneNo.Editor
 {
@@ -30,40 +31,126 @@ namespace VelneNo.Editor
 				this.buffer.ResetCalculation();
 		}
 
+		/// <summary>The collapsed markers.</summary>
+		public IList d()
+		{
+			ArrayList list = new ArrayList();
+			foreach (ITokenInfo token in this)
+				if (!token.Start())
+					list.Add(token);
+			return list;
+		}
+
+		/// <summary>The line ranges hidden by collapsed markers, merged, in line order.</summary>
+		private ArrayList HiddenRanges()
+		{
+			ArrayList ranges = new ArrayList();
+			foreach (ITokenInfo token in this.d())
+			{
+				int from = ((Extent)token).a().Y + 1, to = ((Extent)token).b().Y;
+				if (to < from)
+					continue;
+				int i = 0;
+				while (i < ranges.Count && ((Point)ranges[i]).X <= from)
+					i++;
+				ranges.Insert(i, new Point(from, to));
+			}
+			for (int i = ranges.Count - 1; i > 0; i--)
+			{
+				Point prev = (Point)ranges[i - 1], cur = (Point)ranges[i];
+				if (cur.X <= prev.Y + 1)
+				{
+					ranges[i - 1] = new Point(prev.X, System.Math.Max(prev.Y, cur.Y));
+					ranges.RemoveAt(i);
+				}
+			}
+			return ranges;
+		}
+
 		/// <summary>The number of lines hidden by collapsed markers; nested ones count once.</summary>
 		public int e()
 		{
 			int hidden = 0;
-			int lastHidden = -1;
-			foreach (ITokenInfo token in this)
-			{
-				if (token.Start())
-					continue;
-				Point start = ((Extent)token).a();
-				Point end = ((Extent)token).b();
-				int from = System.Math.Max(start.Y + 1, lastHidden + 1);
-				if (end.Y >= from)
-				{
-					hidden += end.Y - from + 1;
-					lastHidden = end.Y;
-				}
-			}
+			foreach (Point range in this.HiddenRanges())
+				hidden += range.Y - range.X + 1;
 			return hidden;
+		}
+
+		/// <summary>Real line to visible row: the hidden lines above it are taken off.</summary>
+		public int c(int line)
+		{
+			int row = line;
+			foreach (Point range in this.HiddenRanges())
+			{
+				if (range.X > line)
+					break;
+				row -= System.Math.Min(line, range.Y) - range.X + 1;
+			}
+			return row;
+		}
+
+		/// <summary>Visible row to real line: the hidden lines up to it are added back.</summary>
+		public int d(int row)
+		{
+			int line = row;
+			foreach (Point range in this.HiddenRanges())
+				if (range.X <= line)
+					line += range.Y - range.X + 1;
+			return line;
+		}
+
+		/// <summary>The collapsed marker that hides the position, or null.</summary>
+		public ITokenInfo b(Point position)
+		{
+			foreach (ITokenInfo token in this.d())
+				if (this.Hides((Extent)token, position.Y))
+					return token;
+			return null;
 		}
 
 		/// <summary>True when the position lies in the hidden part of a collapsed marker.</summary>
 		public bool a(Point position)
 		{
-			foreach (ITokenInfo token in this)
-				if (!token.Start() && this.Hides((Extent)token, position.Y) )
-					return true;
-			return false;
+			return this.b(position) != null;
 		}
 
 		/// <summary>True when the line is hidden by a collapsed marker.</summary>
 		public bool a(int line)
 		{
 			return this.a(new Point(0, line));
+		}
+
+		/// <summary>A hidden line moves up to the first line of the outermost collapsed marker.</summary>
+		public void a(ref int line)
+		{
+			ITokenInfo token;
+			while ((token = this.b(new Point(0, line))) != null)
+				line = ((Extent)token).a().Y;
+		}
+
+		/// <summary>Fills the list with the collapsed markers that begin on the line.</summary>
+		public int a(int line, IList list)
+		{
+			list.Clear();
+			foreach (ITokenInfo token in this.d())
+				if (((Extent)token).a().Y == line)
+					list.Add(token);
+			return list.Count;
+		}
+
+		/// <summary>Real point to visible point; a hidden point goes to its marker's start.</summary>
+		public void a(ref Point point)
+		{
+			ITokenInfo token;
+			while ((token = this.b(point)) != null)
+				point = ((Extent)token).a();
+			point.Y = this.c(point.Y);
+		}
+
+		/// <summary>Visible point to real point.</summary>
+		public void a(ref Point point, bool atStart)
+		{
+			point.Y = this.d(point.Y);
 		}
 
 		private bool Hides(Extent extent, int line)
