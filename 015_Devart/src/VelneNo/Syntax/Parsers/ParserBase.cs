@@ -99,7 +99,7 @@ namespace VelneNo.Syntax.Parsers
 
 		protected virtual bool MatchesLanguage(string language)
 		{
-			return String.Compare(language, this.GetType().Name.Replace("Parser", String.Empty), true) == 0;
+			return String.Compare(language, "csharp", true) == 0;
 		}
 
 		/// <summary>Adds one declaration whose name starts with the typed prefix.</summary>
