@@ -242,8 +242,11 @@ namespace VelneNo.Syntax.Parsers
 			IList subjects = this.GetImports(token, true);
 			object value = null;
 			ParseFlags flags = ParseFlags.a;
-			foreach (string part in text.Split('.'))
+			foreach (string item in text.Split('.'))
 			{
+				// "name[...]" stands for the element (the default member) of what name resolves to.
+				int bracket = item.IndexOf('[');
+				string part = bracket > 0 ? item.Substring(0, bracket) : item;
 				if (value == null)
 				{
 					value = this.ResolveNodeMember(token, position, part, out flags);
@@ -254,9 +257,19 @@ namespace VelneNo.Syntax.Parsers
 				{
 					value = this.ResolveWithImports(value, subjects, position, part, flags, index);
 				}
+				if (value != null && bracket > 0)
+					value = this.ResolveDefaultMember(value);
 				if (value == null)
 					return null;
 			}
+			return value;
+		}
+
+		/// <summary>What the expression before the caret stands for, as ResolveMemberAt asks it.</summary>
+		public override object ResolveSymbol(string text, ISyntaxToken token, ref string pattern, ref Point start, ref Point end, out ParseFlags flags)
+		{
+			object value = this.ResolveNodeValue(text, token, start, 0);
+			flags = value == null ? ParseFlags.a : value is Type ? ParseFlags.Static : ParseFlags.Instance;
 			return value;
 		}
 
