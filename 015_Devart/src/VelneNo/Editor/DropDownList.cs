@@ -30,6 +30,7 @@ namespace VelneNo.Editor
     private ArrayList sizes;
     private int fullWidth;
     private IGraphicsContext canvas;
+    private TextEditorBase textMetrics;
     private EventHandler notification;
     private ImageList prependWith;
     private Keys[] keys;
@@ -75,7 +76,7 @@ namespace VelneNo.Editor
       canvas.Style = style;
       short[] lexems = null;
       textMetrics.GetStructure(0, style, ref text, ref lexems);
-      textMetrics.RenderString(0, text, lexems, bounds.Location, bounds);
+      textMetrics.RenderText(0, text, lexems, bounds.Location, bounds);
     }
 
 

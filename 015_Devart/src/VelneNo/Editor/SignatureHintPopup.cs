@@ -30,7 +30,7 @@ namespace VelneNo.Editor
 		{
 			if (HasMultipleHints())
 			{
-				string string0=string.Format(LocalizedStrings.NofFormat, i+1, i().Count);
+				string string0=string.Format(LocalizedStrings.NofFormat, index+1, i().Count);
 				return PopupDrawing.a(string0)+18+8;
 			}
 			return 0;
@@ -42,7 +42,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		private void DrawCounter()
 		{
-			string string0=string.Format(LocalizedStrings.NofFormat, i+1, i().Count);
+			string string0=string.Format(LocalizedStrings.NofFormat, index+1, i().Count);
 			int count0=PopupDrawing.a(string0);
 			PopupDrawing.i(EditorDefaults.GutterColor);
 			PopupDrawing.a(2, 3, 9, 11);
@@ -73,11 +73,11 @@ namespace VelneNo.Editor
 		protected internal string GetCurrentHintText()
 		{
 			string string0=string.Empty;
-			if (i()!=null && i >= 0 && i < i().Count)
+			if (i()!=null && index >= 0 && index < i().Count)
 			{
 				if (i().Count()==0)
 				{
-                    string0=((SerialItemList)i()).GetKeyAt(i);
+                    string0=((SerialItemList)i()).GetKeyAt(index);
 				}
 				else
 				{
@@ -86,7 +86,7 @@ namespace VelneNo.Editor
                     {
 						if (!i().IsValidIndex(i0)) continue;
 
-                        string string1=i().SubstringAt(i, i0);
+                        string string1=i().SubstringAt(index, i0);
 						if (string1==null || string1==string.Empty) continue;
                                 
 						if (string0==string.Empty)
@@ -126,7 +126,7 @@ namespace VelneNo.Editor
             while (start0 < length0)
             {
                 int count0;
-                int extent0=a(string0, array0, start0, length0, width0, out count0, true, false, true);
+                int extent0=MeasureText(string0, array0, start0, length0, width0, out count0, true, false, true);
                 // When the piece doesn't reach the end, back up to the last break position so
                 // words are not split.
                 if (start0+count0 < length0)
@@ -195,8 +195,8 @@ namespace VelneNo.Editor
 
         protected internal void Bind(ISyntaxCollection x0, int number1)
         {
-            a(x0);
-            i=number1;
+            CopySource(x0);
+            index=number1;
         }
 
         /// <summary>
@@ -220,10 +220,10 @@ namespace VelneNo.Editor
 		protected virtual void RefreshHints()
 		{
             hints.Clear();
-            if (i()!=null && (i >= 0 && i < i().Count))
+            if (i()!=null && (index >= 0 && index < i().Count))
             {                                                    
                 a(GetCurrentHintText(), RenderMode()!=null ? RenderMode().aj() : 0, true);
-                string string0=((SerialItemList)i()).GetNameAt(i);
+                string string0=((SerialItemList)i()).GetNameAt(index);
                 if (string0!=null && string0!=string.Empty)
                 {
                     a(string0, RenderMode()!=null ? RenderMode().aj() : 0, true);
@@ -239,7 +239,7 @@ namespace VelneNo.Editor
             {
                 DrawCounter();
             }
-            b(number0, string0, array0, point1, rect2);
+            base.RenderText(number0, string0, array0, point1, rect2);
 		}
 		
 		public override void RenderSurface(IGraphicsContext x0, 
@@ -267,7 +267,7 @@ namespace VelneNo.Editor
                     {
                         x=2;
                     }
-                    this.b(i1, new Point(x, 1+y), rect4);
+                    this.RenderAt(i1, new Point(x, 1+y), rect4);
                 }
             }
 		}
@@ -279,6 +279,8 @@ namespace VelneNo.Editor
 
 		private class HintItem:EditorBuffer
         {
+            public int a;   // width of the line in pixels
+
             public HintItem(string string0):base(string0)
             {
             }
