@@ -24,8 +24,8 @@ namespace Devart.DbMonitor
     public override void Write(MonitorWriter writer)
     {
       base.Write(writer);
-      writer.Write((int) this.EventType);
-      writer.Write(this.ClientName);
+      writer.WriteInt32((int) this.EventType);
+      writer.WriteString(this.ClientName);
     }
 
     public override void Read(MonitorReader reader)

@@ -18,7 +18,7 @@ namespace Devart.DbMonitor
     public override void Write(MonitorWriter writer)
     {
       base.Write(writer);
-      writer.Write(this.detail);
+      writer.WriteString(this.detail);
     }
 
     public override void Read(MonitorReader reader)

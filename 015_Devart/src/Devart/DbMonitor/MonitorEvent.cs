@@ -10,7 +10,7 @@ namespace Devart.DbMonitor
 
     public MonitorEvent(MonitorSource source) => this.source = source;
 
-    public virtual void Write(MonitorWriter writer) => writer.Write(this.code);
+    public virtual void Write(MonitorWriter writer) => writer.WriteInt32(this.code);
 
     public virtual void Read(MonitorReader reader) => this.code = reader.ReadInt32();
 

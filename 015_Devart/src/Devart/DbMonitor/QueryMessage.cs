@@ -33,12 +33,12 @@ namespace Devart.DbMonitor
         }
 
         /// <summary>
-        /// The field order here is the wire format and must match Read3 exactly; the base header
+        /// The field order here is the wire format and must match Read exactly; the base header
         /// goes first, then the fixed fields, then the two counted lists.
         /// </summary>
-        public override void Write3(MonitorWriter writer)
+        public override void Write(MonitorWriter writer)
         {
-            base.Write2(writer);
+            base.Write(writer);
             writer.WriteInt32(ObjectId);
             writer.WriteInt32(ParentId);
             writer.WriteInt32(ConnectionId);
@@ -67,11 +67,11 @@ namespace Devart.DbMonitor
         }
 
         /// <summary>
-        /// Reads in the same order Write3 writes; any change to one must be mirrored in the other.
+        /// Reads in the same order Write writes; any change to one must be mirrored in the other.
         /// </summary>
-        public override void Read3(MonitorReader reader)
+        public override void Read(MonitorReader reader)
         {
-            base.Read2(reader);
+            base.Read(reader);
             ObjectId = reader.ReadInt32();
             ParentId = reader.ReadInt32();
             ConnectionId = reader.ReadInt32();

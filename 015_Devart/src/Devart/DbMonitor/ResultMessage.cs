@@ -22,11 +22,11 @@ namespace Devart.DbMonitor
         }
 
         /// <summary>
-        /// Order must match Read4: base header, ids, text, counted items, then Checksum last.
+        /// Order must match Read: base header, ids, text, counted items, then Checksum last.
         /// </summary>
-        public override void Write4(MonitorWriter writer)
+        public override void Write(MonitorWriter writer)
         {
-            base.Write2(writer);
+            base.Write(writer);
             writer.WriteInt32(ObjectId);
             writer.WriteInt32(ParentId);
             writer.WriteInt32(ConnectionId);
@@ -42,9 +42,9 @@ namespace Devart.DbMonitor
             writer.WriteInt32(Checksum);
         }
 
-        public override void Read4(MonitorReader reader)
+        public override void Read(MonitorReader reader)
         {
-            base.Read2(reader);
+            base.Read(reader);
             ObjectId = reader.ReadInt32();
             ParentId = reader.ReadInt32();
             ConnectionId = reader.ReadInt32();

@@ -67,7 +67,7 @@ namespace Devart.DbMonitor
                 tcpClient.NoDelay = true;
                 tcpClient.SendTimeout = SendTimeout;
 
-                if (StringUtil.IsIpAddress(Host))
+                if (address != null)
                 {
                     IPAddress ipAddress = IPAddress.Parse(Host);
                     tcpClient.Connect(ipAddress, port);

@@ -20,13 +20,13 @@ namespace Devart.Data.Oracle
         [SpecialName]
         internal static OracleMonitor GetCurrent()
         {
-            return (OracleMonitor)StringUtil.GetTarget(currentMonitor);
+            return (OracleMonitor)currentMonitor?.Target;
         }
 
         [SpecialName]
         internal static void SetCurrent(OracleMonitor value)
         {
-            StringUtil.SetTarget(ref currentMonitor, (object)value);
+            currentMonitor = value == null ? null : new WeakReference(value);
         }
         /// <summary>
         /// Gets a value indicating whether the monitor is currently active.
@@ -78,7 +78,7 @@ namespace Devart.Data.Oracle
             // InvalidCastException.
             OracleParameter oracleParameter = (OracleParameter)parameter;
             // Reports the Oracle-specific type name in place of the one the base produced.
-            typeName = oracleParameter.GetOracleDbType().ToString();
+            typeName = oracleParameter.OracleDbType.ToString();
         }
 
         /// <summary>
