@@ -243,7 +243,7 @@ namespace Devart.Data.Oracle
 				converter.b(strings);
 				for (int i = 0; i < descriptor.e().Count; i++)
 				{
-					ColumnInfo3 field = descriptor.e().a(i);
+					ColumnInfo3 field = descriptor.e()[i];
 					field.name = converter.a4(rows, i * rowSize + columns[0].Offset, cnb.LobChunkSize());
 					switch (field.position)
 					{
@@ -432,7 +432,7 @@ namespace Devart.Data.Oracle
 				// descriptor takes the field's code.
 				if (descriptor.e().Count == 1)
 				{
-					ColumnInfo3 field = descriptor.e().a(0);
+					ColumnInfo3 field = descriptor.e()[0];
 					if (field.position == 58 && (typeFlags & 0x80) != 0)
 					{
 						descriptor.cgh = field.position;
