@@ -76,6 +76,12 @@ namespace Devart.Data.Oracle
 
     public abstract OracleValueConverter CreateCursor(int position, int length, Type type, ObjectTypeInfo typeInfo);
 
+    /// <summary>A converter for values of this type code and charset form (2 national), read as type.</summary>
+    public OracleValueConverter CreateConverter(int typeCode, int charsetForm, Type type)
+    {
+      return CreateCursor(typeCode, charsetForm, type, null);
+    }
+
     public abstract int PacketSize();
 
     public abstract void SetPacketSize(int value);

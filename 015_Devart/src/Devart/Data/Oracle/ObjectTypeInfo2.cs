@@ -239,8 +239,8 @@ namespace Devart.Data.Oracle
 				strings = new Hashtable();
 				statement.StoreBindings(columns, rows, strings);
 				statement.FetchRows(descriptor.e().Count);
-				OracleValueConverter converter = cnb.b(5, 0, typeof(string));
-				converter.b(strings);
+				OracleValueConverter converter = cnb.CreateConverter(5, 0, typeof(string));
+				converter.a(strings);
 				for (int i = 0; i < descriptor.e().Count; i++)
 				{
 					ColumnInfo3 field = descriptor.e()[i];
@@ -278,7 +278,7 @@ namespace Devart.Data.Oracle
 					// national-charset handler.
 					if (converter.a4(rows, i * rowSize + columns[3].Offset, 30) == "NCHAR_CS")
 					{
-						field.typeHandler = cnb.a(field.position, 2, null);
+						field.typeHandler = cnb.CreateConverter(field.position, 2, null);
 						field.dbType = field.typeHandler.f();
 					}
 				}
@@ -330,8 +330,8 @@ namespace Devart.Data.Oracle
 						throw;
 					}
 				}
-				OracleValueConverter converter = cnb.b(5, 0, typeof(string));
-				converter.b(strings);
+				OracleValueConverter converter = cnb.CreateConverter(5, 0, typeof(string));
+				converter.a(strings);
 				string owner = converter.a4(buffer, binds[0].Offset, cnb.LobChunkSize());
 				string name = converter.a4(buffer, binds[1].Offset, cnb.LobChunkSize());
 				ObjectTypeInfo elementType = ObjectTypeInfo.a(owner, name, cnb);
@@ -391,8 +391,8 @@ namespace Devart.Data.Oracle
 				// throws type-not-found.
 				if (statement.GetLastRowId() > 0)
 				{
-					OracleValueConverter converter = connection.b(5, 0, typeof(string));
-					converter.b(strings);
+					OracleValueConverter converter = connection.CreateConverter(5, 0, typeof(string));
+					converter.a(strings);
 					owner = converter.a4(row, columns[0].Offset, connection.LobChunkSize());
 					name = converter.a4(row, columns[1].Offset, connection.LobChunkSize());
 				}
@@ -648,7 +648,7 @@ namespace Devart.Data.Oracle
 			}
 			if (field != null)
 			{
-				field.typeHandler = cnb.a(field.position, charsetForm, null);
+				field.typeHandler = cnb.CreateConverter(field.position, charsetForm, null);
 				if (field.position == 2)
 				{
 					// Precision 0 is treated as unconstrained and becomes Number(38). Precision up
