@@ -161,7 +161,7 @@ namespace Devart.Data.Oracle
 			// A leading non-nullable object attribute is written inline. A null chain is written
 			// as 252 plus its depth, or as 253 at the top, so the reader can rebuild the empty
 			// levels.
-			ColumnInfo3 field = value.d().e().a(0);
+			ColumnInfo3 field = value.d().e()[0];
 			object fieldValue = value.c(field);
 			int index = 0;
 			if (field.GetDbType() == OracleDbType.Object && !field.isNullable)
@@ -188,7 +188,7 @@ namespace Devart.Data.Oracle
 			}
 			while (index < value.d().e().Count)
 			{
-				field = value.d().e().a(index);
+				field = value.d().e()[index];
 				fieldValue = value.c(field);
 				if (fieldValue == null || fieldValue == DBNull.Value)
 				{
@@ -261,7 +261,7 @@ namespace Devart.Data.Oracle
 			case 247:
 			case 248:
 			{
-				UdtSerializer serializer = ((ObjectTypeInfo2)TypeInfo.ConnectionInfo().b(column.GetNestedSchema())).CreateSerializer(Context);
+				UdtSerializer serializer = ((ObjectTypeInfo2)TypeInfo.ConnectionInfo().GetOrCreateObject(column.GetNestedSchema())).CreateSerializer(Context);
 				// 246 forces the five-byte length form. The nested image is written right after
 				// it, and WriteLongLength at start - 5 then fills in the real size.
 				WriteLength(246);
@@ -343,7 +343,7 @@ namespace Devart.Data.Oracle
 				{
 					return null;
 				}
-				value = ((ObjectTypeInfo2)TypeInfo.ConnectionInfo().b(column.GetNestedSchema())).CreateSerializer(Context).Deserialize(Reader);
+				value = ((ObjectTypeInfo2)TypeInfo.ConnectionInfo().GetOrCreateObject(column.GetNestedSchema())).CreateSerializer(Context).Deserialize(Reader);
 				break;
 			default:
 			{
@@ -403,7 +403,7 @@ namespace Devart.Data.Oracle
 		private ObjectValue ReadObjectCore(ObjectTypeInfo type, byte marker, byte depth)
 		{
 			ObjectValue result = new ObjectValue(type);
-			ColumnInfo3 field = type.e().a(0);
+			ColumnInfo3 field = type.e()[0];
 			object value = null;
 			if (marker == 252)
 			{
@@ -421,7 +421,7 @@ namespace Devart.Data.Oracle
 			result.a(field, value);
 			for (int i = 1; i < type.e().Count; i++)
 			{
-				field = type.e().a(i);
+				field = type.e()[i];
 				result.a(field, ReadAttribute(field));
 			}
 			return result;
