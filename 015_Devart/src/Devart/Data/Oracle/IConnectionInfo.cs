@@ -7,7 +7,7 @@ namespace Devart.Data.Oracle
   /// The base of a session with the server, whatever the client: the managed direct client
   /// (OracleConnectionCore) or the OCI client. OracleConnection holds one while open.
   /// </summary>
-  internal abstract class IConnectionInfo
+  internal abstract partial class IConnectionInfo
   {
     private readonly System.Collections.Hashtable objects = new System.Collections.Hashtable();
     private ConnectionSettings settings;
