@@ -26,6 +26,11 @@ namespace Devart.Common.Entity
             name = value;
         }
 
+        public string Name
+        {
+            get { return name; }
+        }
+
         public List<DbExpression2> Arguments
         {
             get { return arguments; }

@@ -13,7 +13,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Adds a new mapping to the current scope
     /// </summary>
-    internal void Define(string inputVar, TableAlias s)
+    internal void Add(string inputVar, TableAlias s)
     {
       // Requires at least one pushed scope, or the index is -1. Defining an existing name in the
       // same scope replaces it.
@@ -23,7 +23,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Opens a new scope by adding a new dictionary datastructure
     /// </summary>
-    internal void PushScope()
+    internal void BeginScope()
     {
       // Names match ignoring case under the current culture.
       this.scopes.Add(new Dictionary<string, TableAlias>(StringComparer.CurrentCultureIgnoreCase));
@@ -32,7 +32,7 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Closes the current scope by deleting the last dictionary..
     /// </summary>
-    internal void PopScope()
+    internal void EndScope()
     {
       // Popping with no scope left throws.
       this.scopes.RemoveAt(this.scopes.Count - 1);

@@ -149,9 +149,9 @@ namespace Devart.Data.Oracle.Entity
             {
                 SqlFragmentList result = NewStringBuilder();
                 result.AppendFragment("MOD(");
-                result.AppendFragment(expression.Items[0].Accept<ISqlNode>(this));
+                result.AppendFragment(expression.Items()[0].Accept<ISqlNode>(this));
                 result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
-                result.AppendFragment(expression.Items[1].Accept<ISqlNode>(this));
+                result.AppendFragment(expression.Items()[1].Accept<ISqlNode>(this));
                 result.AppendFragment(")");
                 return result;
             }
