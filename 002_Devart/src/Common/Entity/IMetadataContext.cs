@@ -288,20 +288,16 @@ namespace Devart.Common.Entity
                 case ExpressionKind2.Sort:
                     return source.SelectClause.IsEmpty && source.GroupBy.IsEmpty && source.OrderBy.IsEmpty;
                 case ExpressionKind2.Project:
-                case ExpressionKind2.Assignment:
                     return source.SelectClause.IsEmpty && source.GroupBy.IsEmpty;
                 case ExpressionKind2.Element:
                 case ExpressionKind2.Limit:
-                case ExpressionKind2.Binary:
                 case ExpressionKind2.NestedAccess:
                     return true;
                 case ExpressionKind2.Distinct:
                     return source.OrderBy.IsEmpty;
                 case ExpressionKind2.Filter:
-                case ExpressionKind2.Set:
                     return source.SelectClause.IsEmpty && source.Where.IsEmpty && source.GroupBy.IsEmpty;
                 case ExpressionKind2.GroupBy:
-                case ExpressionKind2.Select:
                     return source.SelectClause.IsEmpty && source.GroupBy.IsEmpty && source.OrderBy.IsEmpty;
                 default:
                     throw new InvalidOperationException(string.Format("Unexpected expression kind '{0}'.", expressionKind));
@@ -719,11 +715,12 @@ namespace Devart.Common.Entity
         }
 
         /// <summary>
-        /// NewInstance outside a projection: its column list.
+        /// NewInstance outside a projection (where a row is written as the select list) is a
+        /// collection.
         /// </summary>
         public override ISqlNode Visit(BindingListExpression expression)
         {
-            return VisitNewInstance(expression, null);
+            return GenerateCollection(expression);
         }
 
         /// <summary>
@@ -800,7 +797,6 @@ namespace Devart.Common.Entity
             switch (expression.ExpressionKind)
             {
                 case ExpressionKind2.Equals:
-                case ExpressionKind2.Equal:
                     return GenerateFunction(" = ", expression.GetLeft(), expression.GetRight());
                 case ExpressionKind2.NotEquals:
                     return GenerateFunction(" <> ", expression.GetLeft(), expression.GetRight());
@@ -882,7 +878,6 @@ namespace Devart.Common.Entity
                 case ExpressionKind2.Modulo:
                     return GenerateFunction(" % ", expression.Items()[0], expression.Items()[1]);
                 case ExpressionKind2.UnaryMinus:
-                case ExpressionKind2.Negate:
                     SqlFragmentList result = NewStringBuilder();
                     // The space and parentheses keep "- -x" from becoming a "--" comment.
                     result.AppendFragment(" -(");
@@ -948,6 +943,276 @@ namespace Devart.Common.Entity
         public override ISqlNode Visit(FunctionDefinition2 expression)
         {
             return ClauseWriter.TranslateFunction(expression);
+        }
+
+        /// <summary>
+        /// Nodes with no overload of their own; none of them has SQL here.
+        /// </summary>
+        public override ISqlNode Visit(DbExpression2 expression)
+        {
+            throw new NotSupportedException(string.Format("The expression kind '{0}' is not supported.", expression.ExpressionKind));
+        }
+
+        public override ISqlNode Visit(DerefExpression expression)
+        {
+            throw new NotSupportedException(string.Format("The expression kind '{0}' is not supported.", expression.ExpressionKind));
+        }
+
+        public override ISqlNode Visit(EntityRefExpression expression)
+        {
+            throw new NotSupportedException(string.Format("The expression kind '{0}' is not supported.", expression.ExpressionKind));
+        }
+
+        /// <summary>
+        /// A grouped input stands in SQL only through the aggregates over it.
+        /// </summary>
+        public override ISqlNode Visit(GroupByExpression expression)
+        {
+            throw new NotSupportedException(string.Format("The expression kind '{0}' is not supported.", expression.ExpressionKind));
+        }
+
+        public override ISqlNode Visit(CaseExpression expression)
+        {
+            SqlFragmentList result = NewStringBuilder();
+            result.AppendFragment("CASE");
+            for (int i = 0; i < expression.GetWhens().Count; i++)
+            {
+                result.AppendFragment(" WHEN (");
+                result.AppendFragment(expression.GetWhens()[i].Accept<ISqlNode>(this));
+                result.AppendFragment(") THEN ");
+                result.AppendFragment(expression.GetThens()[i].Accept<ISqlNode>(this));
+            }
+            if (expression.GetElse() != null)
+            {
+                result.AppendFragment(" ELSE ");
+                result.AppendFragment(expression.GetElse().Accept<ISqlNode>(this));
+            }
+            result.AppendFragment(" END");
+            return result;
+        }
+
+        /// <summary>
+        /// Like: "value [NOT] LIKE pattern [ESCAPE escape]".
+        /// </summary>
+        public override ISqlNode Visit(BetweenExpression expression)
+        {
+            SqlFragmentList result = NewStringBuilder();
+            result.AppendFragment(expression.GetValue().Accept<ISqlNode>(this));
+            result.AppendFragment(expression.IsNegated() ? " NOT LIKE " : " LIKE ");
+            result.AppendFragment(expression.GetLower().Accept<ISqlNode>(this));
+            if (expression.GetUpper() != null && !expression.GetUpper().IsKind(ExpressionKind2.Null))
+            {
+                result.AppendFragment(" ESCAPE ");
+                AppendTypedParameter(result, expression);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The escape character of a LIKE.
+        /// </summary>
+        protected virtual void AppendTypedParameter(SqlFragmentList result, BetweenExpression parameter)
+        {
+            result.AppendFragment(parameter.GetUpper().Accept<ISqlNode>(this));
+        }
+
+        public override ISqlNode Visit(DistinctExpression expression)
+        {
+            SqlStatement result = VisitInputExpression(expression.GetOperand(), false);
+            if (!CanOmitProjection(result, ExpressionKind2.Distinct))
+            {
+                TableAlias fromSymbol;
+                result = PushSelectStatement(result, "distinct", expression.GetOperand(), out fromSymbol);
+                AddFromItem(result, "distinct", fromSymbol, false);
+            }
+            result.IsDistinct = true;
+            if (result.SelectClause.IsEmpty)
+                GetColumns(result);
+            return result;
+        }
+
+        /// <summary>
+        /// Element: the single row of a query, as a scalar subquery.
+        /// </summary>
+        public override ISqlNode Visit(ElementExpression expression)
+        {
+            SqlFragmentList result = NewStringBuilder();
+            result.AppendFragment("(");
+            result.AppendFragment(ExpressionResolution(expression.GetOperand()));
+            result.AppendFragment(")");
+            return result;
+        }
+
+        /// <summary>
+        /// IsEmpty: NOT EXISTS (query).
+        /// </summary>
+        public override ISqlNode Visit(IsEmptyExpression expression)
+        {
+            return VisitIsEmpty(expression, false);
+        }
+
+        private SqlFragmentList VisitIsEmpty(IsEmptyExpression expression, bool negate)
+        {
+            SqlFragmentList result = NewStringBuilder();
+            result.AppendFragment(negate ? "EXISTS (" : "NOT EXISTS (");
+            result.AppendFragment(ExpressionResolution(expression.GetOperand()));
+            result.AppendSpace();
+            result.AppendFragment(")");
+            return result;
+        }
+
+        /// <summary>
+        /// Quantifier: Any is EXISTS over the rows that pass the predicate, All is NOT EXISTS
+        /// over the rows that fail it.
+        /// </summary>
+        public override ISqlNode Visit(JoinExpression expression)
+        {
+            bool negatePredicate = expression.ExpressionKind == ExpressionKind2.All;
+            SqlFragmentList result = NewStringBuilder();
+            result.AppendFragment(negatePredicate ? "NOT EXISTS (" : "EXISTS (");
+            SqlStatement filter = VisitFilter(expression.GetTable(), expression.GetCondition(), negatePredicate);
+            if (filter.SelectClause.IsEmpty)
+                GetColumns(filter);
+            result.AppendFragment(filter);
+            result.AppendFragment(")");
+            return result;
+        }
+
+        /// <summary>
+        /// Negate.
+        /// </summary>
+        public override ISqlNode Visit(UnaryExpression expression)
+        {
+            SqlFragmentList result = NewStringBuilder();
+            result.AppendFragment(" -(");
+            result.AppendFragment(expression.GetOperand().Accept<ISqlNode>(this));
+            result.AppendFragment(")");
+            return result;
+        }
+
+        public override ISqlNode Visit(NotExpression expression)
+        {
+            IsEmptyExpression isEmpty = expression.GetOperand() as IsEmptyExpression;
+            if (isEmpty != null)
+                return VisitIsEmpty(isEmpty, true);
+            SqlFragmentList result = NewStringBuilder();
+            result.AppendFragment("NOT (");
+            result.AppendFragment(expression.GetOperand().Accept<ISqlNode>(this));
+            result.AppendFragment(")");
+            return result;
+        }
+
+        /// <summary>
+        /// Convert keeps the operand's SQL; the value converts on reading.
+        /// </summary>
+        public override ISqlNode Visit(CastExpression expression)
+        {
+            return expression.GetOperand().Accept<ISqlNode>(this);
+        }
+
+        public override ISqlNode Visit(ReturnExpression expression)
+        {
+            return expression.GetOperand().Accept<ISqlNode>(this);
+        }
+
+        public override ISqlNode Visit(OperandExpression expression)
+        {
+            return expression.Operand.Accept<ISqlNode>(this);
+        }
+
+        public override ISqlNode Visit(ParameterNameExpression expression)
+        {
+            SqlFragmentList result = NewStringBuilder();
+            result.AppendFragment(":" + expression.ParameterName);
+            return result;
+        }
+
+        /// <summary>
+        /// "item IN (value, ...)".
+        /// </summary>
+        public override ISqlNode Visit(ConstantGroup expression)
+        {
+            SqlFragmentList result = NewStringBuilder();
+            result.AppendFragment(expression.Item.Accept<ISqlNode>(this));
+            result.AppendFragment(" IN (");
+            string separator = "";
+            foreach (DbExpression2 value in expression.GetValues())
+            {
+                result.AppendFragment(separator);
+                result.AppendFragment(value.Accept<ISqlNode>(this));
+                separator = ComponentRegistry.ContextSettings.GetSeparator();
+            }
+            result.AppendFragment(")");
+            return result;
+        }
+
+        /// <summary>
+        /// GroupBy: the keys go to GROUP BY and, with the aggregates, to the select list under
+        /// their names; the group variable names the same input as the input variable.
+        /// </summary>
+        public override ISqlNode Visit(SelectExpression expression)
+        {
+            JoinDefinition binding = expression.GetJoin();
+            DbExpression2 input = binding.GetCondition();
+            string varName = binding.GetRightAlias();
+            TableAlias fromSymbol;
+            SqlStatement result = PushSelectStatement(input, varName, input, out fromSymbol);
+            if (!CanOmitProjection(result, ExpressionKind2.GroupBy))
+                result = PushSelectStatement(result, varName, input, out fromSymbol);
+            selectStatementStack.Push(result);
+            symbolTable.BeginScope();
+            AddFromItem(result, varName, fromSymbol);
+            symbolTable.Add(binding.GetLeftAlias(), fromSymbol);
+            string separator = "";
+            foreach (VariableBinding key in expression.GetProjections())
+            {
+                ISqlNode keySql = key.Expression.Accept<ISqlNode>(this);
+                result.GroupBy.AppendFragment(separator);
+                result.GroupBy.AppendFragment(keySql);
+                result.SelectClause.AppendFragment(separator);
+                result.SelectClause.AppendFragment(keySql);
+                result.SelectClause.AppendFragment(" AS ");
+                result.SelectClause.AppendFragment(Quoter.QuoteIdentifier(key.VariableName));
+                separator = ComponentRegistry.ContextSettings.GetSeparator();
+            }
+            foreach (NamedExpressionList aggregate in expression.GetSources())
+            {
+                result.SelectClause.AppendFragment(separator);
+                FunctionAggregate function = aggregate as FunctionAggregate;
+                if (function != null)
+                    result.SelectClause.AppendFragment(ClauseWriter.TranslateAggregate(function));
+                else
+                    result.SelectClause.AppendFragment(aggregate.GetExpressions()[0].Accept<ISqlNode>(this));
+                result.SelectClause.AppendFragment(" AS ");
+                result.SelectClause.AppendFragment(Quoter.QuoteIdentifier(aggregate.GetAlias()));
+                separator = ComponentRegistry.ContextSettings.GetSeparator();
+            }
+            symbolTable.EndScope();
+            selectStatementStack.Pop();
+            return result;
+        }
+
+        /// <summary>
+        /// A collection of values: the query of a single Element, else one "SELECT value" row per
+        /// item joined by UNION ALL.
+        /// </summary>
+        protected virtual ISqlNode GenerateCollection(BindingListExpression constantExpr)
+        {
+            if (constantExpr.Bindings.Count == 1 && constantExpr.Bindings[0].Expression.ExpressionKind == ExpressionKind2.Element)
+                return ExpressionResolution(((ElementExpression)constantExpr.Bindings[0].Expression).GetOperand());
+            if (constantExpr.Bindings.Count == 0)
+                throw new NotSupportedException("Unexpected empty collection.");
+            SqlFragmentList query = NewStringBuilder();
+            string separator = "";
+            foreach (VariableBinding item in constantExpr.Bindings)
+            {
+                query.AppendFragment(separator);
+                query.AppendFragment("SELECT ");
+                query.AppendFragment(item.Expression.Accept<ISqlNode>(this));
+                query.AppendFragment(" AS X");
+                separator = " UNION ALL ";
+            }
+            return query;
         }
 
         #endregion
