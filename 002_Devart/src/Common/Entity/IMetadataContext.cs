@@ -3,6 +3,7 @@ namespace Devart.Common.Entity
     using System;
     using System.Collections.Generic;
     using System.Globalization;
+    using System.Text;
 
     /// <summary>
     /// Base of the SQL generators that turn a translated command (DbStatement and its
@@ -20,6 +21,8 @@ namespace Devart.Common.Entity
         protected Stack<SqlStatement> selectStatementStack = new Stack<SqlStatement>();
         private readonly Stack<bool> isParentAJoinStack = new Stack<bool>();
         private SqlFunctionTranslator clauseWriter;
+        private readonly List<string> dropParameters = new List<string>();
+        private readonly List<string> removeParameters = new List<string>();
 
         protected IMetadataContext(ProviderVersionBase serverVersion)
         {
@@ -134,6 +137,32 @@ namespace Devart.Common.Entity
             SqlStatement result = ExpressionResolution(statement.Expression);
             resultAlreadyBuilt = result.Parameters;
             return result;
+        }
+
+        /// <summary>
+        /// Quoted identifiers the executor renames in the text (to R1, R2...), and parameter names
+        /// it removes from the command, after GenerateSql.
+        /// </summary>
+        internal List<string> DropParameters
+        {
+            get { return dropParameters; }
+        }
+
+        internal List<string> RemoveParameters
+        {
+            get { return removeParameters; }
+        }
+
+        /// <summary>
+        /// The SQL text of the statement; columns receives the types of the result columns.
+        /// </summary>
+        internal string GenerateSql(DbStatement statement, out List<ColumnMapping> columns)
+        {
+            SqlStatement result = CreateSqlSelectStatement(statement, out columns);
+            StringBuilder builder = new StringBuilder(1024);
+            using (IndentedSqlWriter writer = new IndentedSqlWriter(builder))
+                result.WriteSelect(writer, this);
+            return builder.ToString();
         }
 
         #region Statement building

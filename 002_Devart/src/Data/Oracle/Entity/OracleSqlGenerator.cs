@@ -136,7 +136,7 @@ namespace Devart.Data.Oracle.Entity
             if (!this.GetServerInfo.IsOracle12OrLater)
                 throw new NotSupportedException(txt + " is not supported by Oracle Database 11g and lower. Oracle 12c or higher is required to run this LINQ statement correctly. If you need to run this statement with Oracle Database 11g or lower, rewrite it so that it can be converted to SQL, supported by the version of Oracle you use.");
 
-            List<VariableBinding> inputs = new List<VariableBinding>() { expression.LeftOperand, expression.RightOperand };
+            List<VariableBinding> inputs = new List<VariableBinding>() { expression.LeftOperand(), expression.RightOperand() };
             return VisitJoinExpression(inputs, ExpressionKind2.CrossJoin, txt, null);
         }
 
