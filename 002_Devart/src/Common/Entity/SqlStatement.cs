@@ -73,8 +73,8 @@ namespace Devart.Common.Entity
         }
       }
 
-      // Columns takes priority, and FallbackColumns is used only when Columns is null.
-      List<TableAlias> selectedColumns = this.Columns ?? this.fallbackColumns;
+      // Columns (the extents of a join) takes priority; otherwise the FROM symbols are checked.
+      List<TableAlias> selectedColumns = this.Columns ?? this.fromSymbols;
       if (selectedColumns != null)
       {
         foreach (TableAlias column in selectedColumns)
