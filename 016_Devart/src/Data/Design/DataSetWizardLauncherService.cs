@@ -1,0 +1,34 @@
+using System;
+using System.ComponentModel.Design;
+using System.Data;
+using Devart.Common.Design;
+using Devart.Common.Design.WizardBase;
+
+namespace Devart.Data.Design
+{
+  /// <summary>
+  /// Entry point that opens the DataSet wizard. The callers name the wizard's service by an
+  /// assembly-qualified type name (a provider's DSW helper service, or a registry value); the
+  /// service the designer host or the IDE offers for that type is used, else a new one is made.
+  /// </summary>
+  public class DataSetWizardLauncherService
+  {
+    public static void ActivateDataSetWizard(IDesignerHost designerHost, IIdeProject project, IIde ide, string resourceFileName, IDbDataAdapter dataAdapter, DataSet dataSet, string path)
+    {
+      Type serviceType = string.IsNullOrEmpty(path) ? null : Type.GetType(path, false);
+      if (serviceType == null)
+        throw new InvalidOperationException("DataSet Wizard is not installed" + (string.IsNullOrEmpty(path) ? "." : ": " + path + " is not found."));
+      object service = designerHost == null ? null : designerHost.GetService(serviceType);
+      if (service == null && ide != null)
+        service = ide.GetService(serviceType);
+      if (service == null)
+        service = Activator.CreateInstance(serviceType);
+      DesignWizard wizard = service as DesignWizard;
+      if (wizard == null)
+        throw new NotSupportedException("DataSet Wizard cannot be started by " + serviceType.FullName + ".");
+      if (project == null)
+        project = IdeFactory.CreateProject(designerHost);
+      wizard.ShowWizard(designerHost, project, resourceFileName);
+    }
+  }
+}
