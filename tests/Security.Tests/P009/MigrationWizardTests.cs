@@ -17,6 +17,7 @@ namespace Security.Tests.P009
       public string Name { get { return "Sample"; } }
       public DotNetLanguage Language { get { return DotNetLanguage.CSharp; } }
       public string DefaultNamespace { get { return "Sample"; } }
+      public string Path { get { return System.IO.Path.Combine(Folder, "Sample.csproj"); } }
       public System.Collections.IEnumerable Items { get { return new object[0]; } }
       public string[] GetFiles() { return Directory.GetFiles(Folder, "*", SearchOption.AllDirectories); }
       public void AddReference(string assemblyName) { References.Add(assemblyName); }

@@ -31,6 +31,8 @@ namespace Devart.Common.Design
 		string Name { get; }
 		DotNetLanguage Language { get; }
 		string DefaultNamespace { get; }
+		/// <summary>Full path of the project file.</summary>
+		string Path { get; }
 		IEnumerable Items { get; }
 		/// <summary>Full paths of the files the project holds, folders included.</summary>
 		string[] GetFiles();
@@ -41,6 +43,10 @@ namespace Devart.Common.Design
 	{
 		string Name { get; }
 		string FileName { get; }
+		/// <summary>Full path of the item's file.</summary>
+		string Path { get; }
+		/// <summary>Runs the item's custom tool (code generator).</summary>
+		void RunCustomTool();
 	}
 
 	/// <summary>
@@ -85,6 +91,18 @@ namespace Devart.Common.Design
 		public string FileName
 		{
 			get { return item.get_FileNames(1); }
+		}
+
+		public string Path
+		{
+			get { return item.get_FileNames(1); }
+		}
+
+		public void RunCustomTool()
+		{
+			VSLangProj.VSProjectItem vsItem = item.Object as VSLangProj.VSProjectItem;
+			if (vsItem != null)
+				vsItem.RunCustomTool();
 		}
 	}
 }

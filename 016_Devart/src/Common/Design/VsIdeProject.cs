@@ -40,6 +40,8 @@ namespace Devart.Common.Design
       get { return (string)project.Properties.Item("DefaultNamespace").Value; }
     }
 
+    public string Path { get { return project.FullName; } }
+
     public System.Collections.IEnumerable Items
     {
       get

@@ -377,7 +377,7 @@ namespace Devart.Common.Design
         return;
 
       string tableName = GetUniqueTableName("Table");
-      DbDataTable table = EditedDataSet.CreateDataTable();
+      DbDataTable table = EditedDataSet.CreateTable();
       table.TableName = tableName;
       IDesignerHost designerHost = (IDesignerHost)EditedDataSet.Site.GetService(typeof(IDesignerHost));
       EditedDataSet.Tables.Add(table);
