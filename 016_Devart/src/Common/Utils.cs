@@ -14,5 +14,11 @@ namespace Devart.Common
 			System.Data.SqlTypes.INullable nullable = value as System.Data.SqlTypes.INullable;
 			return value == null || value == DBNull.Value || (nullable != null && nullable.IsNull);
 		}
+
+		/// <summary>True for a null or empty string.</summary>
+		public static bool IsEmpty(string value)
+		{
+			return string.IsNullOrEmpty(value);
+		}
 	}
 }
