@@ -14,7 +14,7 @@ namespace Devart.Data
   /// </summary>
   [ToolboxItem(true)]
   [DesignTimeVisible(true)]
-  public class DataLink : BindingSource
+  public class DataLink : BindingSource, IListSource
   {
     private static readonly List<DataLink> links = new List<DataLink>();
     private bool synchronized;
@@ -170,6 +170,17 @@ namespace Devart.Data
         lock (links)
           links.Remove(this);
       base.Dispose(disposing);
+    }
+
+    // The designers bind to a link as a list source: the link itself is the list.
+    bool IListSource.ContainsListCollection
+    {
+      get { return false; }
+    }
+
+    System.Collections.IList IListSource.GetList()
+    {
+      return this;
     }
   }
 }
