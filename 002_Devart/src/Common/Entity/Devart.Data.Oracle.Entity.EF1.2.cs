@@ -499,7 +499,13 @@ internal enum PrivilegeFlags
 	/// Every member is a distinct power of two so they can be combined, for example Select | Update
 	/// = 5. The next member must be 32.
 	/// </summary>
-	Execute = 16
+	Execute = 16,
+	// Held by the model wizard's user: the ANY system privileges, and grants on some tables, views, procedures.
+	SelectAnyTable = 32,
+	ExecuteAnyProcedure = 64,
+	SelectTable = 128,
+	SelectView = 256,
+	ExecuteProcedure = 512
 }
 internal static class JsonFunctionNames
 {

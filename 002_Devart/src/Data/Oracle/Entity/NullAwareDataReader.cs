@@ -20,7 +20,7 @@ namespace Devart.Data.Oracle.Entity
 
     public override string GetString(int i)
     {
-      if (reader.IsDBNull(i) && HandleNullStringAsEmptyString(i))
+      if (InnerReader.IsDBNull(i) && HandleNullStringAsEmptyString(i))
         return string.Empty;
 
       return base.GetString(i);
@@ -28,21 +28,21 @@ namespace Devart.Data.Oracle.Entity
 
     public override bool IsDBNull(int i)
     {
-      return (reader.IsDBNull(i) && !HandleNullStringAsEmptyString(i));
+      return (InnerReader.IsDBNull(i) && !HandleNullStringAsEmptyString(i));
     }
 
     private bool HandleNullStringAsEmptyString(int index)
     {
       // Applies only to columns with a mapping of kind String. An index past the mapping list, or
       // a null mapping, keeps normal null handling.
-      return OracleEntityProviderServices.HandleNullStringsAsEmptyStrings && properties != null
-        && index < properties.Count && properties[index] != null &&
-        properties[index].PrimitiveTypeKind == PrimitiveKind.String;
+      return OracleEntityProviderServices.HandleNullStringsAsEmptyStrings && ColumnMappings != null
+        && index < ColumnMappings.Count && ColumnMappings[index] != null &&
+        ColumnMappings[index].PrimitiveTypeKind == PrimitiveKind.String;
     }
 
     protected override object ReadMappedValue(int i)
     {
-      if (reader.IsDBNull(i))
+      if (InnerReader.IsDBNull(i))
       {
         if (HandleNullStringAsEmptyString(i))
           return string.Empty;

@@ -75,7 +75,7 @@ namespace Devart.Data.Oracle.Entity
       if (visitString == null)
         throw new InvalidOperationException(String.Format("Unexpected property '{0}' in metadata query predicate.", expression.PropertyName));
 
-      SqlFragmentList result = CreateFragmentList();
+      SqlFragmentList result = NewStringBuilder();
       result.AppendFragment(visitString);
       return result;
     }
@@ -84,8 +84,8 @@ namespace Devart.Data.Oracle.Entity
     {
       DbParameter parameter = _parameters[expression.ParameterName];
       // Parameter values are written as VarChar literals instead of bind parameters.
-      string value = Formatter.FormatConstant(parameter.Value, (int)OracleDbType.VarChar);
-      SqlFragmentList result = CreateFragmentList();
+      string value = Formatter.FormatValue(parameter.Value, PrimitiveKind.String, (int)OracleDbType.VarChar);
+      SqlFragmentList result = NewStringBuilder();
       result.AppendFragment(value);
       return result;
     }
@@ -114,7 +114,7 @@ namespace Devart.Data.Oracle.Entity
       // Oracle has no catalogs, so any condition on CatalogName becomes always false.
       if (property.PropertyName == "CatalogName")
       {
-        SqlFragmentList result = CreateFragmentList();
+        SqlFragmentList result = NewStringBuilder();
         result.AppendFragment("0=1");
         return result;
       }

@@ -443,11 +443,11 @@ namespace Devart.Data.Oracle.Entity
         }
         else if (oracleParameter.GetOwner() == OracleStoreType.YesNoBoolean)
         {
-          if (oracleParameter.OracleValue is OracleString)
+          if (oracleParameter.OracleValue is string)
           {
             // Only an exact "Y" reads back as true; "y", "N" or any other text reads back as
             // false.
-            oracleParameter.OracleValue = (((OracleString)oracleParameter.OracleValue).Value == "Y");
+            oracleParameter.OracleValue = ((string)oracleParameter.OracleValue == "Y");
             oracleParameter.OracleDbType = OracleDbType.Boolean;
           }
         }

@@ -383,23 +383,8 @@ namespace Devart.Data.Oracle.Entity
 
         public override ISqlNode Visit(NestedAccess limitExpr)
         {
-            OracleSelectStatement source = (OracleSelectStatement)VisitLimitInput(limitExpr.Input, limitExpr.Limit.Value);
-            if (this.GetServerInfo.IsOracle12OrLater)
-            {
-                OracleLimitClause limitResult;
-                if (source.Limit == null)
-                {
-                    limitResult = new OracleLimitClause(null, GetNameListString(limitExpr.Limit.Value));
-                }
-                else
-                {
-                    limitResult = new OracleLimitClause(source.Limit.Offset, GetNameListString(limitExpr.Limit.Value));
-                }
-                limitResult.WithTies = limitExpr.Limit.WithTies;
-                source.Limit = limitResult;
-                return source;
-            }
-            return source;
+            // Member limits the rows of Instance (the translator walks Instance as the input).
+            return Visit(new BinaryExpression(limitExpr.Instance, limitExpr.Member, false));
         }
 
         /// <summary>

@@ -1331,7 +1331,7 @@ namespace System.Data.Common.CommandTrees
             }
 
             FunctionCall concat = FunctionCall.Create("Edm", "Concat", PrimitiveKind.String);
-            ConstantExpression wildcard = ConstantExpression.Create("%", PrimitiveKind.String, ProviderInfo.StringTypeFlags, typeof(string));
+            ConstantExpression wildcard = ConstantExpression.Create("%", PrimitiveKind.String, ValueNodeBase.DefaultFlags, typeof(string));
             switch (kind)
             {
                 case StringFunctionKind.StartsWith:
