@@ -1,3 +1,4 @@
+extern alias EF4;
 using System.Collections.Generic;
 using System.Data.Objects.DataClasses;
 using System.Linq;
@@ -14,7 +15,7 @@ namespace Security.Tests.P002
   {
     static XElement LoadManifest()
     {
-      Assembly provider = typeof(Devart.Data.Oracle.Entity.OracleStoreType).Assembly;
+      Assembly provider = typeof(EF4::Devart.Data.Oracle.Entity.OracleStoreType).Assembly;
       using (var stream = provider.GetManifestResourceStream("Devart.Data.Oracle.Entity.ProviderManifest.ProviderManifest.xml"))
         return XElement.Load(stream);
     }

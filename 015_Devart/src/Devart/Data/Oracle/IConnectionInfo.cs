@@ -105,6 +105,9 @@ namespace Devart.Data.Oracle
 
     protected abstract string GetServerVersion();
 
+    /// <summary>The kind of server this session talks to.</summary>
+    public abstract OracleServerType ServerType();
+
     public string ServerVersion()
     {
       return GetServerVersion();

@@ -152,6 +152,17 @@ namespace Devart.Data.Oracle
       }
     }
 
+    /// <summary>The kind of server the open connection talks to, as its session reports it.</summary>
+    [Browsable(false)]
+    public OracleServerType ServerType
+    {
+      get
+      {
+        CheckOpen();
+        return core.ServerType();
+      }
+    }
+
     internal string ClientId()
     {
       return clientId;
