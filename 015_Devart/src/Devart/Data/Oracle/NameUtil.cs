@@ -3,6 +3,9 @@ namespace Devart.Data.Oracle
   /// <summary>The SQL names of the Oracle types.</summary>
   internal static class NameUtil
   {
+    /// <summary>Names a function's return value "RETURN_VALUE" when describing it, instead of "RESULT"; off by default.</summary>
+    internal static bool UseReturnValueName;
+
     /// <summary>
     /// A dotted name as the server stores it: each part outside double quotes is upper-cased,
     /// quoted parts keep their quotes and case, as scott."Emp".x gives SCOTT."Emp".X.

@@ -1437,6 +1437,31 @@ namespace Devart.Data.Oracle
     {
     }
 
+    /// <summary>After logon: no types described and no cursors queued to close yet on the new session.</summary>
+    private void InitializeState()
+    {
+      objectCache.Clear();
+      cursorsToClose.Clear();
+    }
+
+    /// <summary>After logoff: the session's cursors and described types are gone with it.</summary>
+    private void ResetState()
+    {
+      pendingCursor = null;
+      objectCache.Clear();
+    }
+
+    public override IResultSource Execute(OracleCommand command, System.Data.CommandBehavior behavior)
+    {
+      return new OracleStatementResult(this, command, behavior);
+    }
+
+    /// <summary>The direct client talks to Oracle servers only.</summary>
+    public override OracleServerType ServerType()
+    {
+      return OracleServerType.Oracle;
+    }
+
     public override bool IsClosed()
     {
       return !netSession.IsOpen;

@@ -1089,6 +1089,9 @@ namespace Devart.Data.Oracle
                     // instead of request.x().
                     if (request.q() && this.ddq == 0)
                     {
+                        // The reply's rows go to the defines set for this fetch; x() counts them
+                        // otherwise.
+                        request.Prepare();
                         ProtocolSetupMessage message = new ProtocolSetupMessage(this.dee.Id, request.i(), this.ddu);
                         message.SetFunctionCode(5);
                         message.Write();
@@ -1234,6 +1237,15 @@ namespace Devart.Data.Oracle
             if (this.dei != null && this.dei.Length != 0)
                 return IdFormatter.FormatPrefixed(this.dei, this.dei.Length);
             return IdFormatter.FormatGuid(this.deh);
+        }
+
+        /// <summary>The bind names in order of first use, as the SQL spells them (":NAME"), for binding by position.</summary>
+        internal string[] GetBindNames()
+        {
+            string[] names = new string[this.ddx == null ? 0 : this.ddx.Count];
+            for (int index = 0; index < names.Length; ++index)
+                names[index] = this.ddx[index].Value;
+            return names;
         }
 
         public short GetCursorHandle()

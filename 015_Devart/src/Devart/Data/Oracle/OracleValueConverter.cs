@@ -50,6 +50,11 @@ namespace Devart.Data.Oracle
     /// <summary>The provider type of the values, from the type code and the charset form.</summary>
     public OracleDbType f()
     {
+      return ToOracleDbType(typeCode, charsetForm, typeInfo);
+    }
+
+    internal static OracleDbType ToOracleDbType(int typeCode, int charsetForm, ObjectTypeInfo typeInfo)
+    {
       bool national = charsetForm == 2;
       switch (typeCode)
       {

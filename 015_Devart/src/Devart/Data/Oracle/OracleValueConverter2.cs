@@ -19,19 +19,19 @@ namespace Devart.Data.Oracle
 
     public abstract IConnectionInfo GetContext();
 
-    public abstract StringValue CreateReader(IConnectionInfo connection, bool flag);
+    public abstract StringValue CreateStatementHandle(IConnectionInfo connection, bool flag);
 
-    public abstract LobStream CreateWriter(IConnectionInfo connection, BindFlags flags, bool flag);
+    public abstract LobStream CreateLobAccessor(IConnectionInfo connection, BindFlags flags, bool flag);
 
     public abstract LobStream GetWriter(IConnectionInfo connection);
 
-    public abstract IObjectInstance CreateParameter(IConnectionInfo connection, ObjectTypeInfo typeInfo);
+    public abstract IObjectInstance CreateUdtValue(IConnectionInfo connection, ObjectTypeInfo typeInfo);
 
-    public abstract IXmlValue CreateName(IConnectionInfo connection, string name);
+    public abstract IXmlValue CreateStringValue(IConnectionInfo connection, string name);
 
-    public abstract AnyDataValue CreateValue(IConnectionInfo connection, OracleDbType dbType, object value, OracleConnection oracleConnection);
+    public abstract AnyDataValue CreateParameter(IConnectionInfo connection, OracleDbType dbType, object value, OracleConnection oracleConnection);
 
-    public abstract RefValue CreateBlob(IConnectionInfo connection, ObjectTypeInfo typeInfo, byte[] data);
+    public abstract RefValue CreateRawValue(IConnectionInfo connection, ObjectTypeInfo typeInfo, byte[] data);
 
     public abstract int MapCharset(int charsetId);
 

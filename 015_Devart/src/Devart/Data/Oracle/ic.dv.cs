@@ -5,6 +5,10 @@ namespace Devart.Data.Oracle
 {
   internal partial class OracleHandleFactory : OracleValueConverter2
   {
+    private static OracleHandleFactory defaultInstance;
+    private static OracleHandleFactory alternateInstance;
+    private readonly bool unicode;
+
     #region Constructors
 
     public OracleHandleFactory(bool useUnicode,
@@ -62,7 +66,7 @@ namespace Devart.Data.Oracle
     public override IObjectInstance CreateUdtValue(IConnectionInfo connection,
       ObjectTypeInfo typeInfo)
     {
-      switch (typeInfo.DbType())
+      switch (typeInfo.g())
       {
         case OracleDbType.Object:
           return new ObjectValue(typeInfo);
