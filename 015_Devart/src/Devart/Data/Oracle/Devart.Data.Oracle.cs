@@ -104,13 +104,13 @@ namespace Devart.Data.Oracle
 		Kind3 = 3,
 	}
 	/// <summary>
-	/// All is State1 | State2, that is 3.
+	/// All is Persistent | Buffered, that is 3.
 	/// </summary>
 	[System.Flags]
 	internal enum MessageState
 	{
-		State1 = 1,
-		State2 = 2,
+		Persistent = 1,
+		Buffered = 2,
 		All = 3,
 	}
 	internal enum QueueMode
@@ -401,8 +401,8 @@ namespace Devart.Data.Oracle
 	internal enum CommandState
 	{
 		State0 = 0,
-		State1 = 1,
-		State2 = 2,
+		Persistent = 1,
+		Buffered = 2,
 		State3 = 3,
 		State4 = 4,
 		State5 = 5,

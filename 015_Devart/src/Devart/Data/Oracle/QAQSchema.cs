@@ -5,7 +5,7 @@ namespace Devart.Data.Oracle
 {
   /// <summary>
   /// Holds the properties of one queue message. Priority defaults to 1, RetryCount to -1 and
-  /// MessageState to Ready; Expiration and Attempts default to 0.
+  /// MessageState to Persistent; Expiration and Attempts default to 0.
   /// </summary>
   [TypeConverter(typeof(PartitionOptionsConverter))]
   internal class MessageProperties
@@ -16,7 +16,7 @@ namespace Devart.Data.Oracle
     private int              _Attempts;
     private string           _ExceptionQueue          = null;
     private DateTime         _EnqueueTime;
-    private MessageSignature _Signature               = null;
+    private MessageSignature _Signature;
     private MessageAgent     _Agent                   = null;
     private RawPayload       _Payload                 = null;
     private string           _OriginalMessageId       = null;
@@ -27,7 +27,7 @@ namespace Devart.Data.Oracle
     /// callers never see null.
     /// </summary>
     private AgentList        _Recipients              = new AgentList();
-    private MessageState     _MessageState            = MessageState.Ready;
+    private MessageState     _MessageState            = MessageState.Persistent;
     
     // Constructors
     public MessageProperties()
@@ -421,7 +421,7 @@ namespace Devart.Data.Oracle
     /// -1 is the default wait value; the shown code gives it no other meaning.
     /// </summary>
     private int            _Wait                  = -1;
-    private MessageState   _MessageState          = MessageState.Ready;
+    private MessageState   _MessageState          = MessageState.Persistent;
     
     // Constructors
     public DequeueOptions()
@@ -661,7 +661,7 @@ namespace Devart.Data.Oracle
     private DeliveryMode _DeliveryMode;
     private string       _Correlation             = null;
     private Visibility   _Visibility              = Visibility.OnCommit;
-    private MessageState _MessageState            = MessageState.Ready;
+    private MessageState _MessageState            = MessageState.Persistent;
     
     // Constructors
     public EnqueueOptions()

@@ -1,0 +1,231 @@
+using System;
+using System.Collections;
+
+namespace Devart.Data.Oracle
+{
+  /// <summary>
+  /// An object-type value of the direct (managed) path: its type and one value per attribute.
+  /// UdtSerializer reads and writes it in the pickled form; a null object keeps its type.
+  /// </summary>
+  internal class ObjectValue : IObjectAccessor
+  {
+    private static readonly object marker = new object();
+
+    private readonly ObjectTypeInfo type;
+    private readonly Hashtable values = new Hashtable();
+    private bool isNull;
+
+    public ObjectValue(ObjectTypeInfo type)
+    {
+      this.type = type;
+    }
+
+    /// <summary>The placeholder a data row holds for an object column not yet read.</summary>
+    public static object GetMarker()
+    {
+      return marker;
+    }
+
+    /// <summary>Sets an attribute; the object is no longer null.</summary>
+    public void a(ColumnInfo3 field, object value)
+    {
+      values[field] = value;
+      isNull = false;
+    }
+
+    public void b(string name, object value)
+    {
+      a(Field(name), value);
+    }
+
+    public object b(string name)
+    {
+      return c(Field(name));
+    }
+
+    public object b(ColumnInfo3 field)
+    {
+      return c(field);
+    }
+
+    /// <summary>An attribute's value; DBNull for one never set.</summary>
+    public object c(ColumnInfo3 field)
+    {
+      if (!values.ContainsKey(field))
+        return DBNull.Value;
+      object value = values[field];
+      return value ?? DBNull.Value;
+    }
+
+    public object c(string name)
+    {
+      return c(Field(name));
+    }
+
+    public object GetFieldValue(ColumnInfo3 field)
+    {
+      return c(field);
+    }
+
+    public ObjectTypeInfo d()
+    {
+      return type;
+    }
+
+    public ObjectFieldCollection e()
+    {
+      return type.e();
+    }
+
+    public bool f()
+    {
+      return isNull;
+    }
+
+    public object this[string name]
+    {
+      get { return c(name); }
+      set { b(name, value); }
+    }
+
+    private ColumnInfo3 Field(string name)
+    {
+      ColumnInfo3 field = type.e().FindField(name);
+      if (field == null)
+        throw new ArgumentException(string.Format("Attribute \"{0}\" is not found in type {1}.", name, type.d()));
+      return field;
+    }
+
+    ObjectTypeInfo IObjectInstance.ObjectType
+    {
+      get { return type; }
+    }
+
+    bool IObjectInstance.IsReadOnly
+    {
+      get { return false; }
+    }
+
+    /// <summary>A null object drops its attribute values.</summary>
+    public void SetNull(bool value)
+    {
+      isNull = value;
+      if (value)
+        values.Clear();
+    }
+
+    void IObjectAccessor.SetAttribute(ColumnInfo3 attribute, object value)
+    {
+      a(attribute, value);
+    }
+
+    void IObjectAccessor.ResetAttribute(ColumnInfo3 attribute)
+    {
+      values.Remove(attribute);
+    }
+  }
+
+  /// <summary>
+  /// A VARRAY or nested-table value of the direct path: its collection type and the elements in
+  /// order. CollectionSerializer reads and writes it in the pickled form.
+  /// </summary>
+  internal class OracleArray : CollectionBase, CollectionValue
+  {
+    private static readonly object marker = new object();
+
+    private readonly ObjectTypeInfo type;
+    private bool isNull;
+
+    public OracleArray(ObjectTypeInfo type)
+    {
+      this.type = type;
+    }
+
+    public static object GetMarker()
+    {
+      return marker;
+    }
+
+    public ObjectTypeInfo ObjectType
+    {
+      get { return type; }
+    }
+
+    public bool IsReadOnly
+    {
+      get { return false; }
+    }
+
+    public bool IsNull
+    {
+      get { return isNull; }
+    }
+
+    public void SetNull(bool value)
+    {
+      isNull = value;
+      if (value)
+        InnerList.Clear();
+    }
+
+    public int Add(object value)
+    {
+      isNull = false;
+      return List.Add(value);
+    }
+
+    public object this[int index]
+    {
+      get { return List[index]; }
+      set { List[index] = value; }
+    }
+
+    public object GetElement(int index)
+    {
+      object value = InnerList[index];
+      return value ?? DBNull.Value;
+    }
+
+    public int IndexOf(object value)
+    {
+      return List.IndexOf(value);
+    }
+
+    public void Insert(int index, object value)
+    {
+      isNull = false;
+      List.Insert(index, value);
+    }
+
+    public void Remove(object value)
+    {
+      List.Remove(value);
+    }
+
+    public bool Contains(object value)
+    {
+      return List.Contains(value);
+    }
+
+    /// <summary>The element type of the collection.</summary>
+    public ColumnInfo3 ElementType()
+    {
+      return type.cgj;
+    }
+  }
+
+  /// <summary>A nested table (PL/SQL TABLE OF) value: an OracleArray whose elements may be deleted.</summary>
+  internal class TableValue : OracleArray
+  {
+    private static readonly object marker = new object();
+
+    public TableValue(ObjectTypeInfo type) : base(type)
+    {
+    }
+
+    public new static object GetMarker()
+    {
+      return marker;
+    }
+  }
+}
