@@ -151,14 +151,17 @@ namespace Devart.Data.Oracle
 	internal delegate void SslOptionsChangedHandler(string name, object value);
 	internal interface IObjectInstance
 	{
-		ObjectTypeInfo ObjectType { get; }
-		bool IsReadOnly { get; }
+		ObjectTypeInfo GetObjectType();
+		bool IsReadOnly();
 		void SetNull(bool value);
 	}
+	/// <summary>Attribute access of an object value, as DbObjectAccessor calls it.</summary>
 	internal interface IObjectAccessor : IObjectInstance
 	{
-		void SetAttribute(ColumnInfo3 attribute, object value);
-		void ResetAttribute(ColumnInfo3 attribute);
+		object ReadAttribute(ColumnInfo3 attribute);
+		void WriteAttribute(ColumnInfo3 attribute, object value);
+		object ReadAttributeValue(ColumnInfo3 attribute);
+		void RemoveAttribute(ColumnInfo3 attribute);
 	}
 	internal enum RowDescriptor
 	{

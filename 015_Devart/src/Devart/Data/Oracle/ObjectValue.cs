@@ -96,14 +96,14 @@ namespace Devart.Data.Oracle
       return field;
     }
 
-    ObjectTypeInfo IObjectInstance.ObjectType
+    public ObjectTypeInfo GetObjectType()
     {
-      get { return type; }
+      return type;
     }
 
-    bool IObjectInstance.IsReadOnly
+    public bool IsReadOnly()
     {
-      get { return false; }
+      return false;
     }
 
     /// <summary>A null object drops its attribute values.</summary>
@@ -114,12 +114,22 @@ namespace Devart.Data.Oracle
         values.Clear();
     }
 
-    void IObjectAccessor.SetAttribute(ColumnInfo3 attribute, object value)
+    object IObjectAccessor.ReadAttribute(ColumnInfo3 attribute)
+    {
+      return isNull ? DBNull.Value : c(attribute);
+    }
+
+    void IObjectAccessor.WriteAttribute(ColumnInfo3 attribute, object value)
     {
       a(attribute, value);
     }
 
-    void IObjectAccessor.ResetAttribute(ColumnInfo3 attribute)
+    object IObjectAccessor.ReadAttributeValue(ColumnInfo3 attribute)
+    {
+      return isNull ? DBNull.Value : c(attribute);
+    }
+
+    void IObjectAccessor.RemoveAttribute(ColumnInfo3 attribute)
     {
       values.Remove(attribute);
     }
@@ -129,14 +139,14 @@ namespace Devart.Data.Oracle
   /// A VARRAY or nested-table value of the direct path: its collection type and the elements in
   /// order. CollectionSerializer reads and writes it in the pickled form.
   /// </summary>
-  internal class OracleArray : CollectionBase, CollectionValue
+  internal class ArrayValue : CollectionBase, CollectionValue
   {
     private static readonly object marker = new object();
 
     private readonly ObjectTypeInfo type;
     private bool isNull;
 
-    public OracleArray(ObjectTypeInfo type)
+    public ArrayValue(ObjectTypeInfo type)
     {
       this.type = type;
     }
@@ -146,14 +156,14 @@ namespace Devart.Data.Oracle
       return marker;
     }
 
-    public ObjectTypeInfo ObjectType
+    public ObjectTypeInfo GetObjectType()
     {
-      get { return type; }
+      return type;
     }
 
-    public bool IsReadOnly
+    public bool IsReadOnly()
     {
-      get { return false; }
+      return false;
     }
 
     public bool IsNull
@@ -214,8 +224,8 @@ namespace Devart.Data.Oracle
     }
   }
 
-  /// <summary>A nested table (PL/SQL TABLE OF) value: an OracleArray whose elements may be deleted.</summary>
-  internal class TableValue : OracleArray
+  /// <summary>A nested table (PL/SQL TABLE OF) value: an ArrayValue whose elements may be deleted.</summary>
+  internal class TableValue : ArrayValue
   {
     private static readonly object marker = new object();
 

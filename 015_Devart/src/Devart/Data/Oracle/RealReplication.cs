@@ -20,7 +20,7 @@ namespace Devart.Data.Oracle
 		public abstract void Assign(LobStream source);
 		public abstract long CopyTo(LobStream target, int i, int j, int k);
 		public abstract long CopyFrom(LobStream source, int i, int j, int k);
-		public abstract void Bind(gh target);
+		public abstract void Bind(OracleLob target);
 		public abstract void Trim();
 		public abstract int Seek(int i, int j);
 		public abstract void SetLength(int i);

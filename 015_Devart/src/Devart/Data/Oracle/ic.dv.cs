@@ -67,7 +67,7 @@ namespace Devart.Data.Oracle
         case OracleDbType.Object:
           return new ObjectValue(typeInfo);
         case OracleDbType.Array:
-          return new OracleArray(typeInfo);
+          return new ArrayValue(typeInfo);
         case OracleDbType.Table:
           return new TableValue(typeInfo);
         default:
