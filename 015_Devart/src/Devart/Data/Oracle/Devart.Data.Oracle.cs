@@ -366,8 +366,8 @@ namespace Devart.Data.Oracle
 	/// </summary>
 	internal interface AnyDataValue : System.IDisposable
 	{
-		object GetValue(OracleConnection connection, out OracleDbType dbType);
-		IConnectionInfo ConnectionInfo { get; }
+		object DecodeValue(OracleConnection connection, out OracleDbType dbType);
+		IConnectionInfo GetConnection();
 	}
 	internal interface IObjectMapper
 	{

@@ -23,9 +23,9 @@ namespace Devart.Data.Oracle
     {
       // The length read back covers the 2-byte prefix and the length field itself, so the bytes
       // consumed so far are subtracted to get the payload size.
-      int BeginPosition = (int)Reader.Position;
+      int BeginPosition = (int)Reader.Position();
       int Size = ReadLength2();
-      int ReadSize = (int)Reader.Position - BeginPosition;
+      int ReadSize = (int)Reader.Position() - BeginPosition;
       Size -= ReadSize;
       return Reader.ReadBytes(Size);
     }
@@ -107,7 +107,7 @@ namespace Devart.Data.Oracle
         int Length = Reader.ReadInt32();
         Value = Reader.ReadBytes(Length);
       }
-      return new OracleParameterValue(TypeInfo.ConnectionInfo, type, objectType, Value);
+      return new OracleParameterValue(TypeInfo.ConnectionInfo(), type, objectType, Value);
     }
 
     void ReadBdt(out int type, out ObjectTypeInfo2 objectType)
@@ -132,7 +132,7 @@ namespace Devart.Data.Oracle
 
           Reader.ReadInt16();
 
-          objectType = (ObjectTypeInfo2)TypeInfo.ConnectionInfo.GetCachedObject(typeId);
+          objectType = TypeInfo.ConnectionInfo().GetCachedObject(typeId);
 
           if (objectType == null)
             throw new OracleException(3115, (string)Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("NetUnsupportedDataType"));
@@ -182,7 +182,7 @@ namespace Devart.Data.Oracle
       {
         // Shape bytes plus a 16-bit 1 mirror the 16-byte id and 2-byte field that ReadBdt
         // consumes.
-        outStream.WriteBytes(objectType.ShapeBytes);
+        outStream.WriteBytes(objectType.ShapeBytes());
         outStream.WriteInt16((short)1);
       }
     }

@@ -11,6 +11,7 @@ namespace Devart.Data.Oracle
     private byte[] encodedValue;
     private int typeCode;
     private ObjectTypeInfo2 objectType;
+    private readonly OracleConnectionCore connection;
 
     public OracleParameterValue(OracleConnectionCore connection, OracleDbType dbType, object value, OracleConnection oracleConnection)
     {
@@ -190,7 +191,7 @@ namespace Devart.Data.Oracle
           // Object, XML and collection values must implement IObjectInstance; their serialized
           // image comes from the resolved type's own serializer.
           ObjectTypeInfo typeName = ((IObjectInstance)value).GetObjectType();
-          objectType = (ObjectTypeInfo2)connection.ResolveObjectType(typeName);
+          objectType = (ObjectTypeInfo2)connection.GetOrCreateObject(typeName);
           return objectType.CreateSerializer(oracleConnection).Serialize(value);
         case 1:
         case 9:
@@ -204,7 +205,7 @@ namespace Devart.Data.Oracle
         case 95:
           // Raw values are converted to bytes with the connection's encoding before binary
           // conversion.
-          return DataValueConverter.ConvertToBytes((object)OracleParameter.ToBinaryValue(value, connection.GetOptions().GetEncoding()), code, isNational, connection);
+          return DataValueConverter.ConvertToBytes((object)OracleParameter.ToBinaryValue(value, connection.GetConverter().GetEncoding()), code, isNational, connection);
         default:
           objectType = null;
           return DataValueConverter.ConvertToBytes(value, code, isNational, connection);
