@@ -1,7 +1,7 @@
 namespace Devart.Data.Oracle
 {
   /// <summary>Reads and writes the server's date and time value forms.</summary>
-  internal static class DataValueConverter
+  internal static partial class DataValueConverter
   {
     /// <summary>
     /// BINARY_FLOAT on the wire: the IEEE bits big-endian, with the sign bit set for a value

@@ -54,7 +54,7 @@ namespace Devart.Data.Oracle
     public object GetAttributeByName(string name)
     {
       // Unlike the name indexer, this goes through ReadAttributeValue rather than ReadAttribute.
-      return ReadAttributeValue(GetObjectType().Metadata.GetEntry(name));
+      return ReadAttributeValue(GetObjectType().e()[name]);
     }
 
     public void RemoveAttribute(ColumnInfo3 reference)
@@ -75,12 +75,12 @@ namespace Devart.Data.Oracle
 
     protected override object GetItemByName(string name)
     {
-      return ReadAttribute(GetObjectType().Metadata.GetEntry(name));
+      return ReadAttribute(GetObjectType().e()[name]);
     }
 
     protected override void SetItemByName(object value, string name)
     {
-      WriteAttribute(GetObjectType().Metadata.GetEntry(name), value);
+      WriteAttribute(GetObjectType().e()[name], value);
     }
   }
 }

@@ -201,15 +201,32 @@ namespace Devart.Data.Oracle
           // Scalar paths clear objectType so a later object encoding on the same instance cannot
           // leak a stale type.
           objectType = null;
-          return DataValueConverter.ConvertToBytes((object)OracleParameter.ToStringValue(value), code, isNational, connection);
+          return DataValueConverter.ConvertToBytes((object)ToStringValue(value), code, isNational, connection);
         case 95:
           // Raw values are converted to bytes with the connection's encoding before binary
           // conversion.
-          return DataValueConverter.ConvertToBytes((object)OracleParameter.ToBinaryValue(value, connection.GetConverter().GetEncoding()), code, isNational, connection);
+          return DataValueConverter.ConvertToBytes((object)ToBinaryValue(value, connection.GetConverter().GetEncoding()), code, isNational, connection);
         default:
           objectType = null;
           return DataValueConverter.ConvertToBytes(value, code, isNational, connection);
       }
+    }
+
+    private static string ToStringValue(object value)
+    {
+      if (value is CursorValue)
+        return ((CursorValue)value).Value;
+      return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>RAW from bytes, a BinaryValue, or text in the session's encoding.</summary>
+    private static byte[] ToBinaryValue(object value, System.Text.Encoding encoding)
+    {
+      if (value is BinaryValue)
+        return ((BinaryValue)value).Value;
+      if (value is string)
+        return encoding.GetBytes((string)value);
+      return (byte[])value;
     }
 
     public bool IsNull

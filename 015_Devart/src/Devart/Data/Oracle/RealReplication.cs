@@ -127,7 +127,7 @@ namespace Devart.Data.Oracle
 				if (bytes == null)
 					return null;
 				else
-					cachedValue = OracleValueConverter.a(Handle().a(connection), dataType, connection);
+					cachedValue = GetObject();
 			}
 			return cachedValue;
 		}
@@ -142,9 +142,9 @@ namespace Devart.Data.Oracle
 				case OracleDbType.Object:
 					return new DbObjectAccessor((IObjectAccessor)o, connection, false);
 				case OracleDbType.Array:
-					return new cz((CollectionValue)o, connection, false);
+					return new OracleArray((CollectionValue)o, connection, false);
 				case OracleDbType.Table:
-					return new c0((CollectionValue)o, connection, false);
+					return new OracleTable((CollectionValue)o, connection, false);
 				default:
 					throw new InvalidOperationException();
 			}
@@ -181,14 +181,15 @@ namespace Devart.Data.Oracle
 		}
 
 		internal RefValue Handle() {
-			StringUtil.a(connection, "connection");
-			IConnectionInfo stream = connection.l().u();
+			if (connection == null)
+				throw new ArgumentNullException("connection");
+			IConnectionInfo stream = connection.GetInternalConnection();
 			// The handle belongs to one session, so it is rebuilt whenever the connection now uses
 			// a different session object. The old handle is released first so only one is held at
 			// a time.
 			if (handle == null || (object)handle.b() != (object)stream) {
 				ReleaseHandle();
-				handle = stream.ab().b(stream, dataType, bytes);
+				handle = stream.GetConverter().CreateRawValue(stream, dataType, bytes);
 			}
 			return handle;
 		}
@@ -271,7 +272,7 @@ namespace Devart.Data.Oracle
 		internal DbValue(AnyDataValue arrayBind, OracleConnection connection) {
 			this.connection = connection;
 			this.handle = arrayBind;
-			value = arrayBind.a(connection, out oracleType);
+			value = arrayBind.DecodeValue(connection, out oracleType);
 		}
 
 		public DbValue(OracleDbType type, object value) {
@@ -304,23 +305,22 @@ namespace Devart.Data.Oracle
 		}
 
 		internal AnyDataValue GetHandle() {
-			StringUtil.a(connection, "connection");
+			if (connection == null)
+				throw new ArgumentNullException("connection");
 
-			IConnectionInfo stream = connection.l().u();
+			IConnectionInfo stream = connection.GetInternalConnection();
 			// As with the binary reference, the handle is tied to the session it was made on and
 			// is rebuilt when that session changes.
-			if(handle == null || (object)handle.a() != (object)stream) {
+			if(handle == null || (object)handle.GetConnection() != (object)stream) {
 
 				object value;
 				if (this.value is ObjectHandleSource)
 					value = ((ObjectHandleSource)this.value).a(this.connection);
-				else if (this.value is dy)
-					value = ((dy)this.value).a(this.connection);
-				else
+								else
 					value = this.value;
 
 				try {
-					handle = stream.ab().b(stream, oracleType, value, this.connection);
+					handle = stream.GetConverter().CreateParameter(stream, oracleType, value, this.connection);
 				} finally {
 					// Only a value that was produced here for the call is disposed; the caller's
 					// own value is left untouched.
@@ -358,11 +358,20 @@ namespace Devart.Data.Oracle
 					return null;
 				else
 					return convertedValue;
-			else if (value is es || value is dz || value is ObjectValue || value is OracleRaw || value is TableValue)
+			else if (value is DbObjectBase || value is ArrayValue || value is ObjectValue || value is OracleRaw || value is TableValue)
 				return value;
 			else
-				convertedValue = NameUtil.a(Value(), oracleType, true);
+				convertedValue = ToDotNetValue(Value());
 			return convertedValue;
+		}
+
+		/// <summary>The .NET value of a provider value: nulls as DBNull, OracleNumber as decimal.</summary>
+		private static object ToDotNetValue(object value) {
+			if (value == null || (value is System.Data.SqlTypes.INullable && ((System.Data.SqlTypes.INullable)value).IsNull))
+				return System.DBNull.Value;
+			if (value is OracleNumber)
+				return ((OracleNumber)value).Value;
+			return value;
 		}
 
 		/// <summary>

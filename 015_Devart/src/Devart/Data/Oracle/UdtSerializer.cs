@@ -104,12 +104,18 @@ namespace Devart.Data.Oracle
 			int start = (int)Writer.Position();
 			WriteBool(NeedsTypeHeader());
 			WriteTypeHeader();
-			WriteObject(ToObjectValue(value), 0);
+			WriteBody(value);
 			// start + 2 skips the flag byte and the 1 written by WriteBool. WriteBool wrote 246
 			// there through WriteLength, so the slot is already five bytes wide and can take the
 			// 254 marker plus an Int32. The length counts from start, so it includes the header
 			// bytes.
 			WriteLongLength(start + 2, (int)((long)Writer.Position() - (long)start));
+		}
+
+		/// <summary>The value after the header: an object's attributes (a collection's elements in CollectionSerializer).</summary>
+		protected virtual void WriteBody(object value)
+		{
+			WriteObject(ToObjectValue(value), 0);
 		}
 
 		private void WriteTypeHeader()
@@ -272,7 +278,7 @@ namespace Devart.Data.Oracle
 			}
 			default:
 			{
-				byte[] bytes = DataValueConverter.ConvertToBytes(value, column.position, column.typeHandler.i() == 2, TypeInfo.ConnectionInfo());
+				byte[] bytes = DataValueConverter.ConvertToBytes(value, column.position, IsNational(column), TypeInfo.ConnectionInfo());
 				WriteLength(bytes.Length);
 				Writer.WriteBytes(bytes);
 				break;
@@ -300,7 +306,12 @@ namespace Devart.Data.Oracle
 			{
 				typeInfo = TypeInfo;
 			}
-			ObjectTypeInfo descriptor = typeInfo.Descriptor();
+			return ReadBody(typeInfo.Descriptor());
+		}
+
+		/// <summary>The value after the header, as WriteBody wrote it.</summary>
+		protected virtual object ReadBody(ObjectTypeInfo descriptor)
+		{
 			ObjectValue result = new ObjectValue(descriptor);
 			foreach (ColumnInfo3 field in descriptor.e())
 			{
@@ -352,7 +363,7 @@ namespace Devart.Data.Oracle
 				{
 					return null;
 				}
-				value = DataValueConverter.ConvertFromBytes(bytes, column.position, column.typeHandler.i() == 2, TypeInfo.ConnectionInfo());
+				value = DataValueConverter.ConvertFromBytes(bytes, column.position, IsNational(column), TypeInfo.ConnectionInfo());
 				break;
 			}
 			}
@@ -365,7 +376,7 @@ namespace Devart.Data.Oracle
 			case 112:
 			case 113:
 			case 114:
-				return new OracleLob(Context, (e1)null, 0, (LobStream)value, column.dbType);
+				return new OracleLob(Context, (LobStream)value, column.dbType);
 			case 110:
 				return new OracleRaw((RefValue)value, column.GetNestedSchema(), Context);
 			case 58:
@@ -433,8 +444,15 @@ namespace Devart.Data.Oracle
 			{
 				return result;
 			}
-			DbObjectAccessor accessor = ((value is DbObjectAccessor) ? ((DbObjectAccessor)value) : ((ObjectHandleSource)value).a(Context));
+			DbObjectAccessor accessor = ((value is DbObjectAccessor) ? ((DbObjectAccessor)value) : (DbObjectAccessor)((ObjectHandleSource)value).a(Context));
 			return (ObjectValue)(object)accessor.GetInterfaceView();
+		}
+
+		/// <summary>True for an attribute of the national character set (NCHAR, NVARCHAR2, NCLOB).</summary>
+		private static bool IsNational(ColumnInfo3 column)
+		{
+			OracleDbType type = column.typeHandler.f();
+			return type == OracleDbType.NChar || type == OracleDbType.NVarChar || type == OracleDbType.NClob;
 		}
 
 		protected void WriteLongLength(int position, int length)

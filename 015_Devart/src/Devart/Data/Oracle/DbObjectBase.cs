@@ -1,0 +1,236 @@
+using System;
+using System.Collections;
+
+namespace Devart.Data.Oracle
+{
+  /// <summary>
+  /// The application's face of an object or collection value: it holds the session-level value
+  /// (ObjectValue/ArrayValue on the direct path, the OCI handles otherwise) and hands out and
+  /// takes in attribute and element values as .NET and provider types (GetDotNetValue,
+  /// GetCommonValue).
+  /// </summary>
+  internal abstract class DbObjectBase : IDisposable
+  {
+    private IObjectInstance assoc;
+    private OracleConnection connection;
+
+    /// <summary>A new value of the type named "OWNER.NAME", or "NAME" in the user's schema.</summary>
+    protected DbObjectBase(string typeName, OracleConnection connection)
+      : this(FindType(typeName, connection), connection)
+    {
+    }
+
+    protected DbObjectBase(ObjectTypeInfo objectType, OracleConnection connection)
+    {
+      this.connection = connection;
+      IConnectionInfo session = connection.GetInternalConnection();
+      assoc = session.GetConverter().CreateUdtValue(session, objectType);
+    }
+
+    /// <summary>Wraps a value read from the server; with copy the scalar attributes or elements are copied into a new value.</summary>
+    protected DbObjectBase(IObjectInstance source, OracleConnection connection, bool copy)
+    {
+      this.connection = connection;
+      assoc = source;
+      if (copy)
+      {
+        DbObjectBase original = Wrap(source, connection);
+        assoc = connection.GetInternalConnection().GetConverter().CreateUdtValue(connection.GetInternalConnection(), source.GetObjectType());
+        original.CopyTo(this);
+      }
+    }
+
+    private static ObjectTypeInfo FindType(string typeName, OracleConnection connection)
+    {
+      int dot = typeName.IndexOf('.');
+      string owner = dot < 0 ? (connection.UserId ?? "").ToUpperInvariant() : typeName.Substring(0, dot);
+      string name = dot < 0 ? typeName : typeName.Substring(dot + 1);
+      return ObjectTypeInfo.a(owner, name.ToUpperInvariant(), connection.GetInternalConnection());
+    }
+
+    internal IObjectInstance GetAssoc()
+    {
+      return assoc;
+    }
+
+    public ObjectTypeInfo GetObjectType()
+    {
+      return assoc.GetObjectType();
+    }
+
+    public bool IsReadOnly()
+    {
+      return assoc.IsReadOnly();
+    }
+
+    public void SetNull(bool value)
+    {
+      assoc.SetNull(value);
+    }
+
+    public OracleConnection Connection
+    {
+      get { return connection; }
+    }
+
+    public bool IsNull
+    {
+      get { return assoc is ObjectValue ? ((ObjectValue)assoc).f() : assoc is ArrayValue && ((ArrayValue)assoc).IsNull; }
+    }
+
+    public object this[string name]
+    {
+      get { return GetItemByName(name); }
+      set { SetItemByName(value, name); }
+    }
+
+    public object this[int index]
+    {
+      get { return GetItemByIndex(index); }
+      set { SetItemByIndex(value, index); }
+    }
+
+    protected abstract object GetItemByIndex(int number);
+
+    protected abstract void SetItemByIndex(object value, int number);
+
+    protected abstract object GetItemByName(string name);
+
+    protected abstract void SetItemByName(object value, string name);
+
+    /// <summary>Copies this value's attributes or elements into target (of the same type).</summary>
+    protected virtual void CopyTo(DbObjectBase target)
+    {
+      IObjectAccessor source = (IObjectAccessor)assoc;
+      foreach (ColumnInfo3 field in GetObjectType().e())
+        ((IObjectAccessor)target.assoc).WriteAttribute(field, source.ReadAttributeValue(field));
+    }
+
+    /// <summary>A session value as the application sees it: objects and collections wrapped, nulls as DBNull.</summary>
+    protected object GetDotNetValue(object value, ColumnInfo3 column)
+    {
+      if (value == null)
+        return DBNull.Value;
+      if (value is IObjectInstance)
+        return Wrap((IObjectInstance)value, connection);
+      if (value is LobStream)
+        return new OracleLob(connection, (LobStream)value, column.GetDbType());
+      if (value is IXmlValue)
+        return new OracleXml((IXmlValue)value, connection);
+      if (value is RefValue)
+        return new OracleRaw((RefValue)value, column.GetNestedSchema(), connection);
+      return value;
+    }
+
+    /// <summary>An application value as the session value stores it.</summary>
+    protected object GetCommonValue(object value, OracleDbType dbType)
+    {
+      if (value == null || value == DBNull.Value)
+        return null;
+      if (value is DbObjectBase)
+        return ((DbObjectBase)value).assoc;
+      if (value is ObjectHandleSource)
+        return ((ObjectHandleSource)value).a(connection).assoc;
+      return value;
+    }
+
+    internal static DbObjectBase Wrap(IObjectInstance value, OracleConnection connection)
+    {
+      if (value is IObjectAccessor)
+        return new DbObjectAccessor((IObjectAccessor)value, connection, false);
+      if (value.GetObjectType().g() == OracleDbType.Table)
+        return new OracleTable((CollectionValue)value, connection, false);
+      return new OracleArray((CollectionValue)value, connection, false);
+    }
+
+    public void Dispose()
+    {
+      assoc = null;
+    }
+  }
+
+  /// <summary>A VARRAY value as the application sees it: a list of .NET values.</summary>
+  internal class OracleArray : DbObjectBase, IEnumerable
+  {
+    public OracleArray(string typeName, OracleConnection connection) : base(typeName, connection)
+    {
+    }
+
+    public OracleArray(ObjectTypeInfo objectType, OracleConnection connection) : base(objectType, connection)
+    {
+    }
+
+    internal OracleArray(CollectionValue source, OracleConnection connection, bool copy) : base(source, connection, copy)
+    {
+    }
+
+    private CollectionValue Items
+    {
+      get { return (CollectionValue)GetAssoc(); }
+    }
+
+    public int Count
+    {
+      get { return Items.Count; }
+    }
+
+    public int Add(object value)
+    {
+      return Items.Add(GetCommonValue(value, GetObjectType().cgj.GetDbType()));
+    }
+
+    public void RemoveAt(int index)
+    {
+      Items.RemoveAt(index);
+    }
+
+    public IEnumerator GetEnumerator()
+    {
+      for (int i = 0; i < Count; i++)
+        yield return GetItemByIndex(i);
+    }
+
+    protected override object GetItemByIndex(int number)
+    {
+      object value = Items.GetElement(number);
+      return GetDotNetValue(value == DBNull.Value ? null : value, GetObjectType().cgj);
+    }
+
+    protected override void SetItemByIndex(object value, int number)
+    {
+      Items[number] = GetCommonValue(value, GetObjectType().cgj.GetDbType());
+    }
+
+    protected override object GetItemByName(string name)
+    {
+      throw new InvalidOperationException();
+    }
+
+    protected override void SetItemByName(object value, string name)
+    {
+      throw new InvalidOperationException();
+    }
+
+    protected override void CopyTo(DbObjectBase target)
+    {
+      foreach (object item in Items)
+        ((CollectionValue)target.GetAssoc()).Add(item);
+    }
+  }
+
+  /// <summary>A nested table value as the application sees it.</summary>
+  internal class OracleTable : OracleArray
+  {
+    public OracleTable(string typeName, OracleConnection connection) : base(typeName, connection)
+    {
+    }
+
+    public OracleTable(ObjectTypeInfo objectType, OracleConnection connection) : base(objectType, connection)
+    {
+    }
+
+    internal OracleTable(CollectionValue source, OracleConnection connection, bool copy) : base(source, connection, copy)
+    {
+    }
+  }
+}
