@@ -18,8 +18,8 @@ namespace Devart.Common
     /// Shared instances. Empty has an empty-string value, while NullSegment has a null value, which
     /// ToString turns into an empty string.
     /// </summary>
-    public static SegmentInfo Empty = new SegmentInfo(SegmentKind.i, "", 0, 0, 0, 0, 0);
-    public static SegmentInfo NullSegment = new SegmentInfo(SegmentKind.j, null, 0, 0, 0, 0, 0);
+    public static SegmentInfo Empty = new SegmentInfo(SegmentKind.Kind8, "", 0, 0, 0, 0, 0);
+    public static SegmentInfo NullSegment = new SegmentInfo(SegmentKind.Kind9, null, 0, 0, 0, 0, 0);
 
     public SegmentInfo(SegmentKind kind, object value, int index, int extent, int capacity, int startOffset, int endOffset)
     {

@@ -41,13 +41,13 @@ namespace Devart.Data.Oracle
           udtName = "OracleNumber";
         else if (type == typeof(OracleTimeStamp))
           udtName = "OracleTimeStamp";
-        else if (type == typeof(ObjectRefValue))
+        else if (type == typeof(OracleDate))
           udtName = "OracleDate";
-        else if (type == typeof(IntervalYearMonthValue))
+        else if (type == typeof(OracleIntervalDS))
           udtName = "OracleIntervalDS";
-        else if (type == typeof(IntervalDaySecondValue))
+        else if (type == typeof(OracleIntervalYM))
           udtName = "OracleIntervalYM";
-        else if (type == typeof(OracleLob))
+        else if (type.Name == "OracleLob")
           udtName = "OracleLob";
         else if (type == typeof(BinaryValue))
           udtName = "OracleBinary";

@@ -33,7 +33,7 @@ namespace Devart.Data.Oracle
       return base.ReadIntervalValue(data, offset, length);
     }
 
-    public override IntervalYearMonthValue ReadRefValue(byte[] data, int offset, int length)
+    public override OracleIntervalDS ReadRefValue(byte[] data, int offset, int length)
     {
       int typeCode = this.g();
       if (typeCode == 190)
@@ -41,7 +41,7 @@ namespace Devart.Data.Oracle
       return base.ReadRefValue(data, offset, length);
     }
 
-    public override IntervalDaySecondValue ReadObjectValue(byte[] data, int offset, int length)
+    public override OracleIntervalYM ReadObjectValue(byte[] data, int offset, int length)
     {
       try
       {
@@ -54,7 +54,7 @@ namespace Devart.Data.Oracle
       {
         // Any read failure is reported as a single conversion error, so the original exception is
         // not passed on.
-        throw new InvalidOperationException(string.Format(ErrorMessages.GetString("ConvertFailed"), q(), typeof(IntervalDaySecondValue)));
+        throw new InvalidOperationException(string.Format(ErrorMessages.GetString("ConvertFailed"), q(), typeof(OracleIntervalYM)));
       }
     }
 
@@ -83,7 +83,7 @@ namespace Devart.Data.Oracle
       }
       catch
       {
-        throw new InvalidOperationException(string.Format(ErrorMessages.GetString("ConvertFailed"), q(), typeof(IntervalDaySecondValue)));
+        throw new InvalidOperationException(string.Format(ErrorMessages.GetString("ConvertFailed"), q(), typeof(OracleIntervalYM)));
       }
     }
 
@@ -136,7 +136,7 @@ namespace Devart.Data.Oracle
             {
               if (value == null || value == DBNull.Value)
                 return;
-              IntervalYearMonthValue npTimeStamp = (IntervalYearMonthValue)value;
+              OracleIntervalDS npTimeStamp = (OracleIntervalDS)value;
               DataValueConverter.WriteIntervalDS(data, offset, npTimeStamp);
               break;
             }
@@ -144,7 +144,7 @@ namespace Devart.Data.Oracle
             {
               if (value == null || value == DBNull.Value)
                 return;
-              IntervalDaySecondValue npTimeStampTZ = (IntervalDaySecondValue)value;
+              OracleIntervalYM npTimeStampTZ = (OracleIntervalYM)value;
               DataValueConverter.WriteIntervalYM(data, offset, npTimeStampTZ);
               break;
             }

@@ -172,7 +172,7 @@ namespace Devart.Data.Oracle
     {
       return base.ReadBytesValue(bufferData, bufferOffset, size);
     }
-    public override ObjectRefValue ReadRawValue(byte[] bufferData, int bufferOffset, int size)
+    public override OracleDate ReadRawValue(byte[] bufferData, int bufferOffset, int size)
     {
       return base.ReadRawValue(bufferData, bufferOffset, size);
     }
@@ -185,21 +185,21 @@ namespace Devart.Data.Oracle
       }
       return base.ReadTimestamp(bufferData, bufferOffset, size);
     }
-    public override IntervalYearMonthValue ReadIntervalYearMonth(byte[] bufferData, int bufferOffset, int size)
+    public override OracleIntervalDS ReadIntervalYearMonth(byte[] bufferData, int bufferOffset, int size)
     {
       int fieldKind = base.FieldKind;
       if (fieldKind == 190)
       {
-        return new IntervalYearMonthValue(MemoryUtils.ReadPointer(bufferData, bufferOffset), Connection);
+        return new OracleIntervalDS(MemoryUtils.ReadPointer(bufferData, bufferOffset), Connection);
       }
       return base.ReadIntervalYearMonth(bufferData, bufferOffset, size);
     }
-    public override IntervalDaySecondValue ReadIntervalDaySecond(byte[] bufferData, int bufferOffset, int size)
+    public override OracleIntervalYM ReadIntervalDaySecond(byte[] bufferData, int bufferOffset, int size)
     {
       int fieldKind = base.FieldKind;
       if (fieldKind == 189)
       {
-        return new IntervalDaySecondValue(MemoryUtils.ReadPointer(bufferData, bufferOffset), Connection);
+        return new OracleIntervalYM(MemoryUtils.ReadPointer(bufferData, bufferOffset), Connection);
       }
       return base.ReadIntervalDaySecond(bufferData, bufferOffset, size);
     }
@@ -371,7 +371,7 @@ namespace Devart.Data.Oracle
           }
           if (value != null)
           {
-            IntervalDaySecondValue interval = (IntervalDaySecondValue)value;
+            OracleIntervalYM interval = (OracleIntervalYM)value;
             IntPtr descriptor;
             Check(oci.OCIDescriptorAlloc(environmentHandle, out descriptor, 62, 0u, 0u));
             // The descriptor is first set from a zero number so every field starts at zero before
@@ -395,7 +395,7 @@ namespace Devart.Data.Oracle
           }
           if (value != null)
           {
-            IntervalYearMonthValue interval = (IntervalYearMonthValue)value;
+            OracleIntervalDS interval = (OracleIntervalDS)value;
             IntPtr descriptor;
             Check(oci.OCIDescriptorAlloc(environmentHandle, out descriptor, 63, 0u, 0u));
             int zero = 0;
