@@ -104,13 +104,13 @@ namespace Devart.Data.Oracle
 		Kind3 = 3,
 	}
 	/// <summary>
-	/// All is State1 | State2, that is 3.
+	/// All is Persistent | Buffered, that is 3.
 	/// </summary>
 	[System.Flags]
 	internal enum MessageState
 	{
-		State1 = 1,
-		State2 = 2,
+		Persistent = 1,
+		Buffered = 2,
 		All = 3,
 	}
 	internal enum QueueMode
@@ -151,14 +151,17 @@ namespace Devart.Data.Oracle
 	internal delegate void SslOptionsChangedHandler(string name, object value);
 	internal interface IObjectInstance
 	{
-		ObjectTypeInfo ObjectType { get; }
-		bool IsReadOnly { get; }
+		ObjectTypeInfo GetObjectType();
+		bool IsReadOnly();
 		void SetNull(bool value);
 	}
+	/// <summary>Attribute access of an object value, as DbObjectAccessor calls it.</summary>
 	internal interface IObjectAccessor : IObjectInstance
 	{
-		void SetAttribute(ColumnInfo3 attribute, object value);
-		void ResetAttribute(ColumnInfo3 attribute);
+		object ReadAttribute(ColumnInfo3 attribute);
+		void WriteAttribute(ColumnInfo3 attribute, object value);
+		object ReadAttributeValue(ColumnInfo3 attribute);
+		void RemoveAttribute(ColumnInfo3 attribute);
 	}
 	internal enum RowDescriptor
 	{
@@ -363,8 +366,8 @@ namespace Devart.Data.Oracle
 	/// </summary>
 	internal interface AnyDataValue : System.IDisposable
 	{
-		object GetValue(OracleConnection connection, out OracleDbType dbType);
-		IConnectionInfo ConnectionInfo { get; }
+		object DecodeValue(OracleConnection connection, out OracleDbType dbType);
+		IConnectionInfo GetConnection();
 	}
 	internal interface IObjectMapper
 	{
@@ -401,8 +404,8 @@ namespace Devart.Data.Oracle
 	internal enum CommandState
 	{
 		State0 = 0,
-		State1 = 1,
-		State2 = 2,
+		Persistent = 1,
+		Buffered = 2,
 		State3 = 3,
 		State4 = 4,
 		State5 = 5,
