@@ -33,5 +33,18 @@ namespace Devart.Common
     {
       return handle.WaitOne(timeout, exitContext);
     }
+
+    /// <summary>True when both arrays hold the same bytes (or both are null).</summary>
+    public static bool a(byte[] x, byte[] y)
+    {
+      if (x == null || y == null)
+        return x == y;
+      if (x.Length != y.Length)
+        return false;
+      for (int i = 0; i < x.Length; i++)
+        if (x[i] != y[i])
+          return false;
+      return true;
+    }
   }
 }

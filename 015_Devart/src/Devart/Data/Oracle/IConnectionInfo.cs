@@ -117,15 +117,16 @@ namespace Devart.Data.Oracle
     public abstract IResultSource Execute(OracleCommand command, System.Data.CommandBehavior behavior);
 
     /// <summary>
-    /// The session for the settings: the direct client for Direct=true, the OCI client otherwise.
-    /// Neither client's core is in the build yet (see the csproj's NotYetBuilt list), and the OCI
-    /// client library can't be had on this machine.
+    /// The session for the settings: the direct client (OracleConnectionCore, made by its
+    /// converter for the Unicode setting) for Direct=true, the OCI client otherwise, whose client
+    /// library can't be had on this machine.
     /// </summary>
     internal static IConnectionInfo Create(ConnectionSettings settings)
     {
       if (!settings.Direct)
         throw new OracleException(12538, ErrorMessages.GetString("ORA12538"));
-      throw new System.NotSupportedException("The direct client (OracleConnectionCore) is not in this build yet.");
+      OracleHandleFactory factory = settings.Unicode ? OracleHandleFactory.AlternateInstance() : OracleHandleFactory.DefaultInstance();
+      return factory.GetContext();
     }
   }
 }

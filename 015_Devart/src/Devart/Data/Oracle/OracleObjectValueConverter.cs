@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle
   internal class OracleObjectValueConverter : OracleValueConverter
   {
     public OracleObjectValueConverter(OracleConnectionCore connection, int index, int size, Type type, ObjectTypeInfo typeInfo)
-      : base(connection, index, size, type, connection.ab().u() ? Encoding.Unicode : connection.NetSession.p(), typeInfo)
+      : base(connection, index, size, type, connection.GetConverter().UseUnicode() ? Encoding.Unicode : connection.NetSession.ClientEncoding, typeInfo)
     {
     }
 
@@ -27,7 +27,7 @@ namespace Devart.Data.Oracle
         // First byte is the stored length; zero means no value, so the empty timestamp is returned
         // and the payload is not read.
         if (data[offset] == 0)
-          return OracleTimeStamp.crd;
+          return OracleTimeStamp.Null;
         return DataValueConverter.ReadTimeStamp(data, offset + 1, data[offset], this.f());
       }
       return base.ReadIntervalValue(data, offset, length);
@@ -115,7 +115,7 @@ namespace Devart.Data.Oracle
               // up to 65535.
               Buffer.BlockCopy(BigEndianConverter.a(localXid.v()), 0, data, offset, 2);
               byte[] tt = localXid.t();
-              Buffer.BlockCopy(BigEndianConverter.a(tt.Length), 0, data, offset + 2, 2);
+              Buffer.BlockCopy(BigEndianConverter.a((short)tt.Length), 0, data, offset + 2, 2);
               Buffer.BlockCopy(localXid.t(), 0, data, offset + 4, tt.Length);
               break;
             }
@@ -129,7 +129,7 @@ namespace Devart.Data.Oracle
               // The type byte goes first because the reader treats data[offset] as the length and
               // reads the payload from offset + 1.
               data[offset] = DataValueConverter.GetTimeStampType(npLob, g());
-              DataValueConverter.WriteTimeStamp(data, offset + 1, npLob, g(), ((OracleConnectionCore)j()).NetSession.x());
+              DataValueConverter.WriteTimeStamp(data, offset + 1, npLob, g(), ((OracleConnectionCore)j()).NetSession.SizeLimits);
               break;
             }
           case 190:
@@ -202,8 +202,8 @@ namespace Devart.Data.Oracle
               }
               // Object, collection, XML and generic typed values are serialized to bytes now and
               // kept in objectBuffer for ReadObject to turn back into objects.
-              ObjectTypeInfo2 type = (ObjectTypeInfo2)j().b(l());
-              objectBuffer[offset] = type.CreateSerializer(m()).c(value);
+              ObjectTypeInfo2 type = (ObjectTypeInfo2)j().GetOrCreateObject(l());
+              objectBuffer[offset] = type.CreateSerializer(m()).Serialize(value);
               break;
             }
           case 110:
@@ -362,8 +362,8 @@ namespace Devart.Data.Oracle
           // These bytes are the ones stored by the write path for the same codes. A missing entry
           // is passed to the serializer as null.
           byte[] numArray = (byte[])objectBuffer[offset];
-          var objectType = ((ObjectTypeInfo2)j().b(l())).CreateSerializer(m());
-          return objectType.a(numArray);
+          var objectType = ((ObjectTypeInfo2)j().GetOrCreateObject(l())).CreateSerializer(m());
+          return objectType.Deserialize(numArray);
         default:
           return f(data, offset, option);
       }

@@ -102,5 +102,210 @@ namespace Devart.Data.Oracle
     {
       return encoding.GetString(data, offset, length).TrimEnd(' ', '\0');
     }
+
+    /// <summary>The session the values belong to.</summary>
+    protected IConnectionInfo j()
+    {
+      return connection as IConnectionInfo;
+    }
+
+    /// <summary>The charset form: 2 national.</summary>
+    public int i()
+    {
+      return charsetForm;
+    }
+
+    /// <summary>The object type of object, collection and REF values, else null.</summary>
+    protected ObjectTypeInfo l()
+    {
+      return typeInfo;
+    }
+
+    private OracleConnection owner;
+
+    /// <summary>The application's connection that values made here (LOBs, objects) are bound to; null until one is set.</summary>
+    protected OracleConnection m()
+    {
+      return owner;
+    }
+
+    internal void a(OracleConnection connection)
+    {
+      owner = connection;
+    }
+
+    /// <summary>The .NET type the values are read as.</summary>
+    protected Type q()
+    {
+      return clrType;
+    }
+
+    /// <summary>The DbType of the values' provider type.</summary>
+    protected System.Data.DbType baq
+    {
+      get { return OracleUtils.OracleDbTypeToDbType(f()); }
+    }
+
+    /// <summary>The text encoding of the values.</summary>
+    protected Encoding bar
+    {
+      get { return encoding; }
+    }
+
+    /// <summary>The error for a value of this converter's type read or written as another.</summary>
+    protected InvalidCastException ConvertError(Type from, Type to)
+    {
+      return new InvalidCastException(string.Format(Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ConvertFailed"), from, to));
+    }
+
+    /// <summary>A DATE (7 bytes) or TIMESTAMP (11) value at offset as a timestamp.</summary>
+    public virtual OracleTimeStamp ReadIntervalValue(byte[] data, int offset, int length)
+    {
+      if (typeCode == 12 || typeCode == 180)
+        return DataValueConverter.ReadTimeStamp(data, offset, typeCode == 12 ? 7 : length, OracleDbType.TimeStamp);
+      throw ConvertError(clrType, typeof(OracleTimeStamp));
+    }
+
+    public virtual OracleIntervalDS ReadRefValue(byte[] data, int offset, int length)
+    {
+      throw ConvertError(clrType, typeof(OracleIntervalDS));
+    }
+
+    public virtual OracleIntervalYM ReadObjectValue(byte[] data, int offset, int length)
+    {
+      throw ConvertError(clrType, typeof(OracleIntervalYM));
+    }
+
+    public virtual LobStream a(byte[] data, int offset, bool isNullable, bool notNull)
+    {
+      return b(data, offset, isNullable, notNull);
+    }
+
+    protected LobStream b(byte[] data, int offset, bool isNullable, bool notNull)
+    {
+      throw ConvertError(clrType, typeof(LobStream));
+    }
+
+    /// <summary>A REF CURSOR value: the statement on the cursor.</summary>
+    public virtual StringValue ReadNumberValue(byte[] data, int offset, bool isNullable)
+    {
+      throw ConvertError(clrType, typeof(StringValue));
+    }
+
+    /// <summary>Puts value in the buffer at offset in this converter's form.</summary>
+    public virtual void a(byte[] data, int offset, object value)
+    {
+      b(data, offset, value);
+    }
+
+    /// <summary>
+    /// The forms every converter writes: NUMBER as its length byte then Oracle's digits, DATE as
+    /// 7 bytes, BINARY_FLOAT/DOUBLE in their wire form. Null writes nothing (the indicator says it).
+    /// </summary>
+    protected void b(byte[] data, int offset, object value)
+    {
+      if (value == null || value is DBNull)
+        return;
+      switch (typeCode)
+      {
+        case 2:
+        case 6:
+          data[offset] = (byte)(value is double || value is float
+            ? OracleNumber2.a(Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture), data, offset + 1)
+            : OracleNumber2.FromDecimal(Convert.ToDecimal(value, System.Globalization.CultureInfo.InvariantCulture), data, offset + 1));
+          break;
+        case 12:
+          DataValueConverter.WriteTimeStamp(data, offset, value is OracleTimeStamp ? (OracleTimeStamp)value : new OracleTimeStamp(Convert.ToDateTime(value, System.Globalization.CultureInfo.InvariantCulture)), 12, null);
+          break;
+        case 100:
+          DataValueConverter.WriteBinaryFloat(data, offset, Convert.ToSingle(value, System.Globalization.CultureInfo.InvariantCulture));
+          break;
+        case 101:
+          DataValueConverter.WriteBinaryDouble(data, offset, Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture));
+          break;
+        default:
+          throw ConvertError(value.GetType(), clrType);
+      }
+    }
+
+    /// <summary>The text of length bytes at offset in the given encoding.</summary>
+    protected virtual string a(byte[] data, int offset, int length, Encoding encoding)
+    {
+      return encoding.GetString(data, offset, length);
+    }
+
+    /// <summary>The text of length bytes at offset, trailing blanks kept.</summary>
+    protected virtual string ReadString(byte[] data, int offset, int length)
+    {
+      return encoding.GetString(data, offset, length);
+    }
+
+    public virtual char ReadCharValue(byte[] data, int offset, int length)
+    {
+      throw ConvertError(clrType, typeof(char));
+    }
+
+    public virtual byte[] ReadBytesValue(byte[] data, int offset, int length)
+    {
+      byte[] bytes = new byte[length];
+      Buffer.BlockCopy(data, offset, bytes, 0, length);
+      return bytes;
+    }
+
+    public virtual IObjectAccessor a(byte[] data, int offset, bool isNullable, IObjectAccessor previous)
+    {
+      return b(data, offset, isNullable, previous);
+    }
+
+    protected IObjectAccessor b(byte[] data, int offset, bool isNullable, IObjectAccessor previous)
+    {
+      throw ConvertError(clrType, typeof(IObjectAccessor));
+    }
+
+    public virtual CollectionValue a(byte[] data, int offset, bool isNullable, CollectionValue previous)
+    {
+      return b(data, offset, isNullable, previous);
+    }
+
+    protected CollectionValue b(byte[] data, int offset, bool isNullable, CollectionValue previous)
+    {
+      throw ConvertError(clrType, typeof(CollectionValue));
+    }
+
+    public virtual IXmlValue a(byte[] data, int offset, bool isNullable, IXmlValue previous)
+    {
+      return b(data, offset, isNullable, previous);
+    }
+
+    protected IXmlValue b(byte[] data, int offset, bool isNullable, IXmlValue previous)
+    {
+      throw ConvertError(clrType, typeof(IXmlValue));
+    }
+
+    public virtual AnyDataValue a(byte[] data, int offset, bool isNullable, AnyDataValue previous)
+    {
+      return b(data, offset, isNullable, previous);
+    }
+
+    protected AnyDataValue b(byte[] data, int offset, bool isNullable, AnyDataValue previous)
+    {
+      throw ConvertError(clrType, typeof(AnyDataValue));
+    }
+
+    public virtual RefValue a(byte[] data, int offset, bool isNullable, RefValue previous)
+    {
+      return b(data, offset, isNullable, previous);
+    }
+
+    protected RefValue b(byte[] data, int offset, bool isNullable, RefValue previous)
+    {
+      throw ConvertError(clrType, typeof(RefValue));
+    }
+
+    /// <summary>The value kept beside the buffer at offset (objects, strings), null when none.</summary>
+    protected object f(byte[] data, int offset, bool isNullable)
+    {
+      return objectBuffer == null ? null : objectBuffer[offset];
+    }
   }
 }

@@ -4,8 +4,7 @@ using Xunit;
 namespace Security.Tests.P015
 {
   /// <summary>
-  /// Job 1 over 015's own TNS client against the stand-in server. Pending (not compiled) until
-  /// OracleNetSession and OracleConnectionCore join the build: rename to .cs then.
+  /// Job 1 over 015's own TNS client (OracleConnectionCore) against the stand-in server.
   /// </summary>
   public class DirectConnectionTests : IClassFixture<OracleServerFixture>
   {

@@ -8,7 +8,6 @@ namespace Security.Tests.P015
   /// <summary>
   /// The execute call (ExecuteQueryRequest over ExecuteRequestBase) against the stand-in, as
   /// OracleStatement drives it: array-bound DML, describe, fetch into the define buffer, errors.
-  /// Pending until the wire-path cluster (OracleBindMessage, OracleRowCodec, ...) joins the build.
   /// </summary>
   public class ExecuteRequestTests : IClassFixture<OracleServerFixture>
   {
