@@ -1,0 +1,126 @@
+using System;
+using System.Data;
+using Devart.Data.Oracle;
+using Xunit;
+
+namespace Security.Tests.P015
+{
+  /// <summary>
+  /// Jobs 2 to 4 through the public classes over the direct client (OracleConnectionCore.Execute,
+  /// OracleStatementResult) against the stand-in server: statements with parameters, readers,
+  /// transactions, a DataAdapter.
+  /// </summary>
+  public class DirectCommandTests : IClassFixture<OracleServerFixture>
+  {
+    private readonly OracleServerFixture server;
+
+    public DirectCommandTests(OracleServerFixture server)
+    {
+      this.server = server;
+    }
+
+    private OracleConnection Open(string table)
+    {
+      var connection = new OracleConnection(server.ConnectionString());
+      connection.Open();
+      new OracleCommand("CREATE TABLE " + table + " (ID NUMBER(10), NAME VARCHAR2(20), CREATED DATE, DATA RAW(16))", connection).ExecuteNonQuery();
+      return connection;
+    }
+
+    [Fact]
+    public void StatementsBindParametersByNamePositionAndArrayAndReadTypedValues()
+    {
+      using (OracleConnection connection = Open("T_STMT"))
+      {
+        var insert = new OracleCommand("INSERT INTO T_STMT VALUES (:id, :name, :created, :data)", connection);
+        insert.Parameters.Add(new OracleParameter("id", 1));
+        insert.Parameters.Add(new OracleParameter("name", "one"));
+        insert.Parameters.Add(new OracleParameter("created", new DateTime(2020, 1, 2, 3, 4, 5)));
+        insert.Parameters.Add(new OracleParameter("data", new byte[] { 1, 2, 3 }));
+        Assert.Equal(1, insert.ExecuteNonQuery());
+
+        var array = new OracleCommand("INSERT INTO T_STMT (ID, NAME) VALUES (:id, :name)", connection);
+        array.Parameters.Add(new OracleParameter("id", new object[] { 2, 3 }));
+        array.Parameters.Add(new OracleParameter("name", new object[] { "two", null }));
+        Assert.Equal(2, array.ExecuteArray(2));
+        Assert.Equal(2, new OracleCommand("UPDATE T_STMT SET NAME = UPPER(NAME) WHERE ID < 3", connection).ExecuteNonQuery());
+
+        var query = new OracleCommand("SELECT ID, NAME, CREATED, DATA FROM T_STMT ORDER BY ID", connection) { FetchSize = 2 };
+        using (OracleDataReader reader = query.ExecuteReader())
+        {
+          Assert.Equal(new[] { "ID", "NAME", "CREATED", "DATA" }, new[] { reader.GetName(0), reader.GetName(1), reader.GetName(2), reader.GetName(3) });
+          Assert.True(reader.Read());
+          Assert.Equal(1, reader.GetInt32(0));
+          Assert.Equal("ONE", reader.GetString(1));
+          Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), reader.GetDateTime(2));
+          Assert.Equal(new byte[] { 1, 2, 3 }, (byte[])reader.GetValue(3));
+          Assert.True(reader.Read());
+          Assert.True(reader.IsDBNull(2));
+          Assert.True(reader.Read());   // the third row comes with the second fetch
+          Assert.True(reader.IsDBNull(1));
+          Assert.False(reader.Read());
+        }
+
+        var positional = new OracleCommand("SELECT NAME FROM T_STMT WHERE ID = :anything", connection) { PassParametersByName = false };
+        positional.Parameters.Add(new OracleParameter("p1", 2));
+        Assert.Equal("TWO", positional.ExecuteScalar());
+        Assert.Equal(3m, new OracleCommand("SELECT COUNT(*) FROM T_STMT", connection).ExecuteScalar());
+      }
+    }
+
+    [Fact]
+    public void OutParametersComeBackAndServerErrorsAreOracleExceptions()
+    {
+      using (OracleConnection connection = Open("T_OUT"))
+      {
+        new OracleCommand("INSERT INTO T_OUT (ID, NAME) VALUES (7, 'seven')", connection).ExecuteNonQuery();
+        var block = new OracleCommand("BEGIN SELECT NAME INTO :name FROM T_OUT WHERE ID = :id; END;", connection);
+        var name = new OracleParameter("name", OracleDbType.VarChar, 20, ParameterDirection.Output);
+        block.Parameters.Add(name);
+        block.Parameters.Add(new OracleParameter("id", 7));
+        block.ExecuteNonQuery();
+        Assert.Equal("seven", name.Value);
+
+        var error = Assert.Throws<OracleException>(() => new OracleCommand("SELECT * FROM NO_SUCH_TABLE", connection).ExecuteReader());
+        Assert.Equal(942, error.ErrorCode);
+        Assert.Equal(1m, new OracleCommand("SELECT COUNT(*) FROM T_OUT", connection).ExecuteScalar());
+      }
+    }
+
+    [Fact]
+    public void TransactionsRollBackAndCommitWhileOtherStatementsCommitAsTheyRun()
+    {
+      using (OracleConnection connection = Open("T_TX"))
+      {
+        new OracleCommand("INSERT INTO T_TX (ID) VALUES (1)", connection).ExecuteNonQuery();
+        OracleTransaction transaction = connection.BeginTransaction();
+        new OracleCommand("DELETE FROM T_TX", connection).ExecuteNonQuery();
+        transaction.Rollback();
+        Assert.Equal(1m, new OracleCommand("SELECT COUNT(*) FROM T_TX", connection).ExecuteScalar());
+
+        transaction = connection.BeginTransaction();
+        new OracleCommand("INSERT INTO T_TX (ID) VALUES (2)", connection).ExecuteNonQuery();
+        transaction.Commit();
+      }
+      using (var other = new OracleConnection(server.ConnectionString()))
+      {
+        other.Open();
+        Assert.Equal(2m, new OracleCommand("SELECT COUNT(*) FROM T_TX", other).ExecuteScalar());
+      }
+    }
+
+    [Fact]
+    public void DataAdapterFillsATable()
+    {
+      using (OracleConnection connection = Open("T_FILL"))
+      {
+        new OracleCommand("INSERT INTO T_FILL (ID, NAME) VALUES (1, 'a')", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO T_FILL (ID, NAME) VALUES (2, 'b')", connection).ExecuteNonQuery();
+        var table = new DataTable();
+        Assert.Equal(2, new OracleDataAdapter("SELECT ID, NAME FROM T_FILL ORDER BY ID", connection).Fill(table));
+        Assert.Equal(typeof(decimal), table.Columns["ID"].DataType);
+        Assert.Equal("b", table.Rows[1]["NAME"]);
+      }
+    }
+  }
+}
