@@ -439,9 +439,10 @@ namespace OracleServer
       try
       {
         if (sqlBytes != null) { cursor.Sql = Encoding.UTF8.GetString(sqlBytes); cursor.Described = false; }
-        if (cursor.Sql == null) throw new OraException(1001, "invalid cursor");
-        bool query = SqlSession.IsQuery(cursor.Sql);
-        commandType = SqlSession.CommandType(cursor.Sql);
+        // A cursor an OPEN ... FOR made has its rows and no SQL: a query to fetch from.
+        if (cursor.Sql == null && cursor.Result == null) throw new OraException(1001, "invalid cursor");
+        bool query = cursor.Sql == null || SqlSession.IsQuery(cursor.Sql);
+        commandType = cursor.Sql == null ? (byte)3 : SqlSession.CommandType(cursor.Sql);
         if ((options & 0x20) != 0)
         {
           Result result = Session().Run(cursor.Sql, rows);
@@ -610,7 +611,7 @@ namespace OracleServer
       int cursorId = input.UB4();
       input.SkipRest();
       Cursor cursor;
-      if (!cursors.TryGetValue(cursorId, out cursor) || cursor.Sql == null) throw new OraException(1001, "invalid cursor");
+      if (!cursors.TryGetValue(cursorId, out cursor) || cursor.Sql == null && cursor.Result == null) throw new OraException(1001, "invalid cursor");
       Result result = cursor.Result;
       if (result == null)
       {

@@ -69,7 +69,7 @@ namespace Security.Tests.P015
     }
 
     [Fact]
-    public void OutParametersComeBackAndServerErrorsAreOracleExceptions()
+    public void OutParametersAndRefCursorsComeBackAndServerErrorsAreOracleExceptions()
     {
       using (OracleConnection connection = Open("T_OUT"))
       {
@@ -80,6 +80,13 @@ namespace Security.Tests.P015
         block.Parameters.Add(new OracleParameter("id", 7));
         block.ExecuteNonQuery();
         Assert.Equal("seven", name.Value);
+        var open = new OracleCommand("BEGIN OPEN :c FOR SELECT ID FROM T_OUT; END;", connection);
+        open.Parameters.Add(new OracleParameter("c", OracleDbType.Cursor) { Direction = ParameterDirection.Output });
+        using (OracleDataReader cursor = open.ExecuteReader())
+        {
+          Assert.True(cursor.Read());
+          Assert.Equal(7, cursor.GetInt32(0));
+        }
 
         var error = Assert.Throws<OracleException>(() => new OracleCommand("SELECT * FROM NO_SUCH_TABLE", connection).ExecuteReader());
         Assert.Equal(942, error.ErrorCode);

@@ -92,6 +92,8 @@ namespace Devart.Data.Oracle
             this.dee = new CursorHandle(cursor);
             this.def = functionCode;
             this.w = state;
+            // The cursor holds a query's rows, fetched as a query's are.
+            this.dec = BindKind.Kind1;
         }
 
         /// <summary>

@@ -323,6 +323,11 @@ namespace Devart.Data.Oracle
         case 12:
         case 180:
           return length == 0 ? null : (object)ReadDate(data, offset, length);
+        case 187:
+        case 232:
+          return data[offset] == 0 ? null : (object)ReadDate(data, offset + 1, data[offset]);
+        case 188:
+          return data[offset] == 0 ? null : (object)DataValueConverter.ReadTimeStamp(data, offset + 1, data[offset], OracleDbType.TimeStampTZ);
         case 100:
           return DataValueConverter.ReadBinaryFloat(data, offset);
         case 101:
@@ -355,6 +360,11 @@ namespace Devart.Data.Oracle
           case 231:
             columns[i].TypeCode = 180;
             slot = 11;
+            break;
+          case 187:
+          case 188:
+          case 232:
+            slot = 14;
             break;
           case 100:
             slot = 4;
@@ -412,7 +422,11 @@ namespace Devart.Data.Oracle
           return typeof(decimal);
         case 12:
         case 180:
+        case 187:
+        case 232:
           return typeof(DateTime);
+        case 188:
+          return typeof(OracleTimeStamp);
         case 100:
           return typeof(float);
         case 101:
