@@ -117,16 +117,27 @@ namespace Security.Tests.P015
     }
 
     [Fact]
-    public void DataAdapterFillsATable()
+    public void DataAdapterFillsATableAndTheCommandBuilderWritesItsChangesBack()
     {
-      using (OracleConnection connection = Open("T_FILL"))
+      using (var connection = new OracleConnection(server.ConnectionString()))
       {
-        new OracleCommand("INSERT INTO T_FILL (ID, NAME) VALUES (1, 'a')", connection).ExecuteNonQuery();
-        new OracleCommand("INSERT INTO T_FILL (ID, NAME) VALUES (2, 'b')", connection).ExecuteNonQuery();
+        connection.Open();
+        new OracleCommand("CREATE TABLE T_FILL (ID NUMBER(10) PRIMARY KEY, NAME VARCHAR2(20))", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO T_FILL VALUES (1, 'a')", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO T_FILL VALUES (2, 'b')", connection).ExecuteNonQuery();
+        var adapter = new OracleDataAdapter("SELECT ID, NAME FROM T_FILL ORDER BY ID", connection);
+        new OracleCommandBuilder(adapter);
         var table = new DataTable();
-        Assert.Equal(2, new OracleDataAdapter("SELECT ID, NAME FROM T_FILL ORDER BY ID", connection).Fill(table));
+        Assert.Equal(2, adapter.Fill(table));
         Assert.Equal(typeof(decimal), table.Columns["ID"].DataType);
-        Assert.Equal("b", table.Rows[1]["NAME"]);
+        table.Rows[0]["NAME"] = "changed";
+        table.Rows[1].Delete();
+        table.Rows.Add(3, "added");
+        Assert.Equal(3, adapter.Update(table));
+
+        var read = new DataTable();
+        adapter.Fill(read);
+        Assert.Equal(new object[] { 1m, "changed", 3m, "added" }, new[] { read.Rows[0][0], read.Rows[0][1], read.Rows[1][0], read.Rows[1][1] });
       }
     }
   }

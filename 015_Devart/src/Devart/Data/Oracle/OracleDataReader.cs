@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Data.Common;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
@@ -16,12 +17,14 @@ namespace Devart.Data.Oracle
     private object[] values;
     private bool closed;
     private bool hasRow;
+    private readonly string commandText;
 
-    internal OracleDataReader(IResultSource source, OracleConnection connection, CommandBehavior behavior)
+    internal OracleDataReader(IResultSource source, OracleConnection connection, CommandBehavior behavior, string commandText)
     {
       this.source = source;
       this.connection = connection;
       this.behavior = behavior;
+      this.commandText = commandText;
     }
 
     public override int FieldCount
@@ -211,17 +214,95 @@ namespace Devart.Data.Oracle
       return new DbEnumerator(this, (behavior & CommandBehavior.CloseConnection) != 0);
     }
 
+    // A query of one table: its select list (group 1) and the table, owner-qualified or not (2).
+    private static readonly Regex singleTable = new Regex(@"^\s*SELECT\s+(.+?)\s+FROM\s+((?:""[^""]+""|[\w$#]+)(?:\.(?:""[^""]+""|[\w$#]+))?)(?:\s+(?!WHERE\b|ORDER\b|GROUP\b|FOR\b)[\w$#]+)?\s*(?:$|WHERE\b|ORDER\b|FOR\b)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+    private static readonly Regex plainColumn = new Regex(@"^(?:(?:""[^""]+""|[\w$#]+)\.)*(""[^""]+""|[\w$#]+)$");
+
+    /// <summary>
+    /// The columns' descriptions; for a query of one table (as a DataAdapter's select) each plain
+    /// column also names its base table and column, and with KeyInfo the primary key's columns are
+    /// marked IsKey (read from ALL_CONSTRAINTS on the connection).
+    /// </summary>
     public override DataTable GetSchemaTable()
     {
       DataTable table = new DataTable("SchemaTable");
-      table.Columns.Add("ColumnName", typeof(string));
-      table.Columns.Add("ColumnOrdinal", typeof(int));
-      table.Columns.Add("DataType", typeof(Type));
-      table.Columns.Add("ProviderType", typeof(int));
-      table.Columns.Add("AllowDBNull", typeof(bool));
+      table.Columns.Add(SchemaTableColumn.ColumnName, typeof(string));
+      table.Columns.Add(SchemaTableColumn.ColumnOrdinal, typeof(int));
+      table.Columns.Add(SchemaTableColumn.DataType, typeof(Type));
+      table.Columns.Add(SchemaTableColumn.ProviderType, typeof(int));
+      table.Columns.Add(SchemaTableColumn.AllowDBNull, typeof(bool));
+      table.Columns.Add(SchemaTableColumn.BaseSchemaName, typeof(string));
+      table.Columns.Add(SchemaTableColumn.BaseTableName, typeof(string));
+      table.Columns.Add(SchemaTableColumn.BaseColumnName, typeof(string));
+      table.Columns.Add(SchemaTableColumn.IsKey, typeof(bool));
+      table.Columns.Add(SchemaTableColumn.IsExpression, typeof(bool));
+      Match query = commandText == null ? Match.Empty : singleTable.Match(commandText);
+      string owner = null, baseTable = null;
+      string[] items = null;
+      ArrayList keys = new ArrayList();
+      if (query.Success)
+      {
+        string[] name = Regex.Split(query.Groups[2].Value, @"\.(?=(?:[^""]*""[^""]*"")*[^""]*$)");
+        baseTable = Normalize(name[name.Length - 1]);
+        owner = name.Length > 1 ? Normalize(name[0]) : null;
+        string list = query.Groups[1].Value.Trim();
+        items = list == "*" ? null : SplitList(list);
+        if ((behavior & CommandBehavior.KeyInfo) != 0 && connection != null)
+          using (OracleCommand command = new OracleCommand("SELECT c.COLUMN_NAME FROM ALL_CONS_COLUMNS c, ALL_CONSTRAINTS k WHERE k.OWNER = c.OWNER AND k.CONSTRAINT_NAME = c.CONSTRAINT_NAME"
+            + " AND k.CONSTRAINT_TYPE = 'P' AND k.TABLE_NAME = :name AND k.OWNER = " + (owner != null ? ":owner" : "USER"), connection))
+          {
+            command.Parameters.Add("name", baseTable);
+            if (owner != null)
+              command.Parameters.Add("owner", owner);
+            using (OracleDataReader reader = command.ExecuteReader())
+              while (reader.Read())
+                keys.Add(reader.GetString(0));
+          }
+      }
       for (int i = 0; i < FieldCount; i++)
-        table.Rows.Add(source.GetName(i), i, source.GetFieldType(i), (int)source.GetOracleDbType(i), true);
+      {
+        string column = null;
+        if (baseTable != null)
+        {
+          Match plain = items == null ? null : i < items.Length ? plainColumn.Match(items[i]) : Match.Empty;
+          column = plain == null ? source.GetName(i) : plain.Success ? Normalize(plain.Groups[1].Value) : null;
+        }
+        table.Rows.Add(source.GetName(i), i, source.GetFieldType(i), (int)source.GetOracleDbType(i), !keys.Contains(column), column == null ? null : owner,
+          column == null ? null : baseTable, column, column != null && keys.Contains(column), baseTable != null && column == null);
+      }
       return table;
+    }
+
+    // A name as the dictionary keeps it: unquoted names upper-cased, quoted ones as written.
+    private static string Normalize(string name)
+    {
+      name = name.Trim();
+      return name.StartsWith("\"") ? OracleUtils.UnQuote(name) : name.ToUpperInvariant();
+    }
+
+    // The select list's items, split at the commas outside parentheses and quotes.
+    private static string[] SplitList(string list)
+    {
+      ArrayList items = new ArrayList();
+      int depth = 0, start = 0;
+      bool quoted = false;
+      for (int i = 0; i < list.Length; i++)
+      {
+        char c = list[i];
+        if (c == '\'' || c == '"')
+          quoted = !quoted;
+        else if (!quoted && c == '(')
+          depth++;
+        else if (!quoted && c == ')')
+          depth--;
+        else if (!quoted && depth == 0 && c == ',')
+        {
+          items.Add(list.Substring(start, i - start).Trim());
+          start = i + 1;
+        }
+      }
+      items.Add(list.Substring(start).Trim());
+      return (string[])items.ToArray(typeof(string));
     }
   }
 }
