@@ -140,5 +140,16 @@ namespace Security.Tests.P015
         Assert.Equal(new object[] { 1m, "changed", 3m, "added" }, new[] { read.Rows[0][0], read.Rows[0][1], read.Rows[1][0], read.Rows[1][1] });
       }
     }
+
+    [Fact]
+    public void ScriptRunsItsStatementsAndSlashEndedBlocksInOrder()
+    {
+      using (var connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleScript("CREATE TABLE T_SCRIPT (A NUMBER);\nINSERT INTO T_SCRIPT VALUES (1);\nBEGIN\n  INSERT INTO T_SCRIPT VALUES (2);\nEND;\n/\nUPDATE T_SCRIPT SET A = A * 10;\n", connection).Execute();
+        Assert.Equal(30m, new OracleCommand("SELECT SUM(A) FROM T_SCRIPT", connection).ExecuteScalar());
+      }
+    }
   }
 }
