@@ -188,7 +188,9 @@ namespace OracleServer
       "CREATE TEMP VIEW USER_CONS_COLUMNS AS SELECT * FROM ALL_CONS_COLUMNS;" +
       "CREATE TEMP VIEW ALL_INDEXES AS SELECT ORA_USER() OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || upper(m.name) ELSE upper(i.name) END INDEX_NAME, ORA_USER() TABLE_OWNER, upper(m.name) TABLE_NAME, CASE WHEN i.\"unique\" THEN 'UNIQUE' ELSE 'NONUNIQUE' END UNIQUENESS " +
       "FROM main.sqlite_master m JOIN pragma_index_list(m.name) i WHERE m.type = 'table';" +
-      "CREATE TEMP VIEW USER_INDEXES AS SELECT * FROM ALL_INDEXES;";
+      "CREATE TEMP VIEW USER_INDEXES AS SELECT * FROM ALL_INDEXES;" +
+      "CREATE TEMP VIEW ALL_IND_COLUMNS AS SELECT ORA_USER() INDEX_OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || upper(m.name) ELSE upper(i.name) END INDEX_NAME, ORA_USER() TABLE_OWNER, upper(m.name) TABLE_NAME, upper(c.name) COLUMN_NAME, c.seqno + 1 COLUMN_POSITION " +
+      "FROM main.sqlite_master m JOIN pragma_index_list(m.name) i JOIN pragma_index_info(i.name) c WHERE m.type = 'table';";
 
     private static bool SameValue(object a, object b)
     {

@@ -151,5 +151,22 @@ namespace Security.Tests.P015
         Assert.Equal(30m, new OracleCommand("SELECT SUM(A) FROM T_SCRIPT", connection).ExecuteScalar());
       }
     }
+
+    [Fact]
+    public void SchemaCollectionsComeFromTheDataDictionaryByRestriction()
+    {
+      using (var connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleCommand("CREATE TABLE T_SCHEMA (ID NUMBER(5) PRIMARY KEY, NAME VARCHAR2(30) NOT NULL)", connection).ExecuteNonQuery();
+        Assert.Single(connection.GetSchema("Tables", new[] { null, "T_SCHEMA" }).Rows);
+        Assert.Empty(connection.GetSchema("Tables", new[] { null, "NO_SUCH" }).Rows);
+        DataTable columns = connection.GetSchema("Columns", new[] { OracleServerFixture.User.ToUpperInvariant(), "T_SCHEMA" });
+        Assert.Equal(new object[] { "ID", "NAME" }, new[] { columns.Rows[0]["Name"], columns.Rows[1]["Name"] });
+        Assert.Equal(new object[] { "VARCHAR2", 30, "N" }, new[] { columns.Rows[1]["DataType"], Convert.ToInt32(columns.Rows[1]["Length"]), columns.Rows[1]["Nullable"] });
+        Assert.Equal("ID", ((DataRow)Assert.Single(connection.GetSchema("PrimaryKeyColumns", new[] { null, "T_SCHEMA" }).Rows))["Name"]);
+        Assert.Equal("Yes", ((DataRow)Assert.Single(connection.GetSchema("Indexes", new[] { null, null, null, "T_SCHEMA" }).Rows))["IsUnique"]);
+      }
+    }
   }
 }

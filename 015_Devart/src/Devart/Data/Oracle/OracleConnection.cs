@@ -271,6 +271,76 @@ namespace Devart.Data.Oracle
       throw new NotSupportedException("An Oracle connection has no database to change to.");
     }
 
+    // The schema collections: name, the dictionary query, then the columns the restrictions
+    // compare (LIKE patterns) in their order.
+    private static readonly string[][] schemaCollections =
+    {
+      new[] { MetaDataCollectionNames.Users, "SELECT USERNAME \"Name\", USER_ID \"Id\" FROM ALL_USERS", "USERNAME" },
+      new[] { MetaDataCollectionNames.Tables, "SELECT OWNER \"Owner\", TABLE_NAME \"Name\", TABLESPACE_NAME \"Tablespace\" FROM ALL_TABLES", "OWNER", "TABLE_NAME" },
+      new[] { MetaDataCollectionNames.Views, "SELECT OWNER \"Owner\", VIEW_NAME \"Name\" FROM ALL_VIEWS", "OWNER", "VIEW_NAME" },
+      new[] { MetaDataCollectionNames.Columns, "SELECT OWNER \"Owner\", TABLE_NAME \"Table\", COLUMN_NAME \"Name\", COLUMN_ID \"Position\", DATA_TYPE \"DataType\", DATA_LENGTH \"Length\", DATA_PRECISION \"Precision\", DATA_SCALE \"Scale\", NULLABLE \"Nullable\", DATA_DEFAULT \"Default\" FROM ALL_TAB_COLUMNS",
+        "OWNER", "TABLE_NAME", "COLUMN_NAME" },
+      new[] { MetaDataCollectionNames.Indexes, "SELECT OWNER \"Owner\", INDEX_NAME \"Name\", TABLE_OWNER \"TableOwner\", TABLE_NAME \"Table\", DECODE(UNIQUENESS, 'UNIQUE', 'Yes', 'No') \"IsUnique\" FROM ALL_INDEXES",
+        "OWNER", "INDEX_NAME", "TABLE_OWNER", "TABLE_NAME" },
+      new[] { MetaDataCollectionNames.IndexColumns, "SELECT INDEX_OWNER \"Owner\", INDEX_NAME \"Index\", TABLE_OWNER \"TableOwner\", TABLE_NAME \"Table\", COLUMN_NAME \"Name\", COLUMN_POSITION \"Position\" FROM ALL_IND_COLUMNS",
+        "INDEX_OWNER", "INDEX_NAME", "TABLE_OWNER", "TABLE_NAME", "COLUMN_NAME" },
+      new[] { MetaDataCollectionNames.PrimaryKeys, "SELECT OWNER \"Owner\", TABLE_NAME \"Table\", CONSTRAINT_NAME \"Name\" FROM ALL_CONSTRAINTS WHERE CONSTRAINT_TYPE = 'P'", "OWNER", "TABLE_NAME", "CONSTRAINT_NAME" },
+      new[] { MetaDataCollectionNames.PrimaryKeyColumns, "SELECT c.OWNER \"Owner\", c.TABLE_NAME \"Table\", c.CONSTRAINT_NAME \"ConstraintName\", c.COLUMN_NAME \"Name\", c.POSITION \"Position\" FROM ALL_CONS_COLUMNS c, ALL_CONSTRAINTS k"
+        + " WHERE k.OWNER = c.OWNER AND k.CONSTRAINT_NAME = c.CONSTRAINT_NAME AND k.CONSTRAINT_TYPE = 'P'", "c.OWNER", "c.TABLE_NAME", "c.CONSTRAINT_NAME" },
+    };
+
+    public override DataTable GetSchema()
+    {
+      return GetSchema(MetaDataCollectionNames.MetaDataCollections, null);
+    }
+
+    public override DataTable GetSchema(string collectionName)
+    {
+      return GetSchema(collectionName, null);
+    }
+
+    /// <summary>
+    /// A schema collection read from the data dictionary; each non-null restriction is a LIKE
+    /// pattern for the collection's next restriction column (Tables: owner, name; Columns: owner,
+    /// table, column; Indexes: owner, index, table owner, table; ...).
+    /// </summary>
+    public override DataTable GetSchema(string collectionName, string[] restrictionValues)
+    {
+      CheckOpen();
+      if (string.Equals(collectionName, MetaDataCollectionNames.MetaDataCollections, StringComparison.OrdinalIgnoreCase))
+      {
+        DataTable collections = new DataTable(MetaDataCollectionNames.MetaDataCollections);
+        collections.Columns.Add("CollectionName", typeof(string));
+        collections.Columns.Add("NumberOfRestrictions", typeof(int));
+        collections.Rows.Add(MetaDataCollectionNames.MetaDataCollections, 0);
+        foreach (string[] collection in schemaCollections)
+          collections.Rows.Add(collection[0], collection.Length - 2);
+        return collections;
+      }
+      foreach (string[] collection in schemaCollections)
+      {
+        if (!string.Equals(collection[0], collectionName, StringComparison.OrdinalIgnoreCase))
+          continue;
+        OracleCommand command = new OracleCommand(string.Empty, this);
+        System.Text.StringBuilder sql = new System.Text.StringBuilder(collection[1]);
+        string joiner = collection[1].Contains(" WHERE ") ? " AND " : " WHERE ";
+        for (int i = 0; restrictionValues != null && i < restrictionValues.Length && i < collection.Length - 2; i++)
+        {
+          if (restrictionValues[i] == null)
+            continue;
+          sql.Append(joiner).Append(collection[i + 2]).Append(" LIKE :r").Append(i);
+          joiner = " AND ";
+          command.Parameters.Add("r" + i, restrictionValues[i]);
+        }
+        command.CommandText = sql.ToString();
+        DataTable result = new DataTable(collection[0]);
+        using (command)
+          new OracleDataAdapter(command).Fill(result);
+        return result;
+      }
+      throw new ArgumentException("The requested collection (" + collectionName + ") is not defined.");
+    }
+
     public new OracleCommand CreateCommand()
     {
       return new OracleCommand(string.Empty, this);
