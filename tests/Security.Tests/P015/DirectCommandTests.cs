@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Devart.Data.Oracle;
 using Xunit;
 
@@ -138,6 +139,24 @@ namespace Security.Tests.P015
         var read = new DataTable();
         adapter.Fill(read);
         Assert.Equal(new object[] { 1m, "changed", 3m, "added" }, new[] { read.Rows[0][0], read.Rows[0][1], read.Rows[1][0], read.Rows[1][1] });
+      }
+    }
+
+    [Fact]
+    public void OracleDataTableOpensAndWritesItsChangesBack()
+    {
+      using (var connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleCommand("CREATE TABLE T_ODT (ID NUMBER(10) PRIMARY KEY, NAME VARCHAR2(20))", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO T_ODT VALUES (1, 'a')", connection).ExecuteNonQuery();
+        var table = new OracleDataTable("SELECT ID, NAME FROM T_ODT", connection);
+        table.Open();
+        Assert.Equal("a", Assert.Single(table.Rows.Cast<DataRow>())["NAME"]);
+        table.Rows[0]["NAME"] = "b";
+        table.Rows.Add(2, "c");
+        Assert.Equal(2, table.Update());
+        Assert.Equal("b,c", string.Join(",", new OracleCommand("SELECT NAME FROM T_ODT ORDER BY ID", connection).ExecuteScalar(), new OracleCommand("SELECT NAME FROM T_ODT WHERE ID = 2", connection).ExecuteScalar()));
       }
     }
 

@@ -228,6 +228,7 @@ namespace Devart.Data.Oracle
       DataTable table = new DataTable("SchemaTable");
       table.Columns.Add(SchemaTableColumn.ColumnName, typeof(string));
       table.Columns.Add(SchemaTableColumn.ColumnOrdinal, typeof(int));
+      table.Columns.Add(SchemaTableColumn.ColumnSize, typeof(int));
       table.Columns.Add(SchemaTableColumn.DataType, typeof(Type));
       table.Columns.Add(SchemaTableColumn.ProviderType, typeof(int));
       table.Columns.Add(SchemaTableColumn.AllowDBNull, typeof(bool));
@@ -267,7 +268,7 @@ namespace Devart.Data.Oracle
           Match plain = items == null ? null : i < items.Length ? plainColumn.Match(items[i]) : Match.Empty;
           column = plain == null ? source.GetName(i) : plain.Success ? Normalize(plain.Groups[1].Value) : null;
         }
-        table.Rows.Add(source.GetName(i), i, source.GetFieldType(i), (int)source.GetOracleDbType(i), !keys.Contains(column), column == null ? null : owner,
+        table.Rows.Add(source.GetName(i), i, DBNull.Value, source.GetFieldType(i), (int)source.GetOracleDbType(i), !keys.Contains(column), column == null ? null : owner,
           column == null ? null : baseTable, column, column != null && keys.Contains(column), baseTable != null && column == null);
       }
       return table;
