@@ -16,6 +16,8 @@ namespace Devart.Data.Oracle
     bool Read(object[] values);
     bool NextResult();
     int RecordsAffected { get; }
+    /// <summary>The SQL of a text command, null for a stored procedure.</summary>
+    string CommandText { get; }
     void Close();
   }
 }

@@ -127,7 +127,7 @@ namespace Devart.Data.Oracle
     public new OracleDataReader ExecuteReader(CommandBehavior behavior)
     {
       IConnectionInfo session = CheckConnection();
-      return new OracleDataReader(session.Execute(this, behavior), Connection, behavior, CommandType == CommandType.Text ? CommandText : null);
+      return new OracleDataReader(session.Execute(this, behavior), Connection, behavior);
     }
 
     protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)

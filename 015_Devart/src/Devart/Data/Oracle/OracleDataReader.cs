@@ -17,14 +17,12 @@ namespace Devart.Data.Oracle
     private object[] values;
     private bool closed;
     private bool hasRow;
-    private readonly string commandText;
 
-    internal OracleDataReader(IResultSource source, OracleConnection connection, CommandBehavior behavior, string commandText)
+    internal OracleDataReader(IResultSource source, OracleConnection connection, CommandBehavior behavior)
     {
       this.source = source;
       this.connection = connection;
       this.behavior = behavior;
-      this.commandText = commandText;
     }
 
     public override int FieldCount
@@ -237,7 +235,7 @@ namespace Devart.Data.Oracle
       table.Columns.Add(SchemaTableColumn.BaseColumnName, typeof(string));
       table.Columns.Add(SchemaTableColumn.IsKey, typeof(bool));
       table.Columns.Add(SchemaTableColumn.IsExpression, typeof(bool));
-      Match query = commandText == null ? Match.Empty : singleTable.Match(commandText);
+      Match query = source.CommandText == null ? Match.Empty : singleTable.Match(source.CommandText);
       string owner = null, baseTable = null;
       string[] items = null;
       ArrayList keys = new ArrayList();

@@ -32,10 +32,12 @@ namespace Devart.Data.Oracle
     private int rowIndex;
     private bool more;
     private int recordsAffected = -1;
+    private readonly string commandText;
 
     public OracleStatementResult(OracleConnectionCore connection, OracleCommand command, CommandBehavior behavior)
     {
       this.connection = connection;
+      commandText = command.CommandType == CommandType.Text ? command.CommandText : null;
       fetchSize = command.FetchSize > 0 ? command.FetchSize : ((behavior & CommandBehavior.SingleRow) != 0 ? 1 : DefaultFetchSize);
       StringValue executed = connection.GetConverter().CreateStatementHandle(connection, false);
       try
@@ -477,6 +479,11 @@ namespace Devart.Data.Oracle
     public int RecordsAffected
     {
       get { return recordsAffected; }
+    }
+
+    public string CommandText
+    {
+      get { return commandText; }
     }
 
     public void Close()
