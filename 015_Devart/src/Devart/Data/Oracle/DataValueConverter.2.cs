@@ -103,37 +103,6 @@ namespace Devart.Data.Oracle
       return connection == null || (connection.Settings != null && connection.Settings.Unicode) ? Encoding.UTF8 : CharsetMapper.GetDefaultEncoding();
     }
 
-    /// <summary>INTERVAL DAY TO SECOND (11 bytes): days and nanoseconds big-endian biased by 2^31, hours, minutes and seconds biased by 60.</summary>
-    public static OracleIntervalDS ReadIntervalDS(byte[] data, int offset)
-    {
-      int days = (int)(BigEndianConverter.b(data, offset) - 0x80000000u);
-      int nanoseconds = (int)(BigEndianConverter.b(data, offset + 7) - 0x80000000u);
-      return new OracleIntervalDS(days, data[offset + 4] - 60, data[offset + 5] - 60, data[offset + 6] - 60, nanoseconds);
-    }
-
-    public static void WriteIntervalDS(byte[] data, int offset, OracleIntervalDS value)
-    {
-      TimeSpan span = value.Value;
-      Buffer.BlockCopy(BigEndianConverter.a((uint)(span.Days + 0x80000000L)), 0, data, offset, 4);
-      data[offset + 4] = (byte)(span.Hours + 60);
-      data[offset + 5] = (byte)(span.Minutes + 60);
-      data[offset + 6] = (byte)(span.Seconds + 60);
-      Buffer.BlockCopy(BigEndianConverter.a((uint)(value.Nanoseconds + 0x80000000L)), 0, data, offset + 7, 4);
-    }
-
-    /// <summary>INTERVAL YEAR TO MONTH (5 bytes): years big-endian biased by 2^31, months biased by 60.</summary>
-    public static OracleIntervalYM ReadIntervalYM(byte[] data, int offset)
-    {
-      int years = (int)(BigEndianConverter.b(data, offset) - 0x80000000u);
-      return new OracleIntervalYM(years, data[offset + 4] - 60);
-    }
-
-    public static void WriteIntervalYM(byte[] data, int offset, OracleIntervalYM value)
-    {
-      Buffer.BlockCopy(BigEndianConverter.a((uint)(value.Years + 0x80000000L)), 0, data, offset, 4);
-      data[offset + 4] = (byte)(value.Months + 60);
-    }
-
     /// <summary>DATE: century and year biased by 100, month, day, hour, minute and second biased by 1; TIMESTAMP adds the nanoseconds big-endian.</summary>
     private static byte[] DateBytes(DateTime value, int length)
     {

@@ -45,7 +45,8 @@ namespace Devart.Data.Oracle
       int dot = typeName.IndexOf('.');
       string owner = dot < 0 ? (connection.UserId ?? "").ToUpperInvariant() : typeName.Substring(0, dot);
       string name = dot < 0 ? typeName : typeName.Substring(dot + 1);
-      return ObjectTypeInfo.a(owner, name.ToUpperInvariant(), connection.GetInternalConnection());
+      IConnectionInfo session = connection.GetInternalConnection();
+      return ((ITypeDescriptor)session.GetOrCreateObject(ObjectTypeInfo.Create(owner, name.ToUpperInvariant(), session))).Descriptor();
     }
 
     internal IObjectInstance GetAssoc()

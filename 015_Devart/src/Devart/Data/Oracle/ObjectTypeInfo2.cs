@@ -5,7 +5,7 @@ using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {
-	internal partial class ObjectTypeInfo2
+	internal partial class ObjectTypeInfo2 : ITypeDescriptor
 	{
 		private ObjectTypeInfo descriptor;
 

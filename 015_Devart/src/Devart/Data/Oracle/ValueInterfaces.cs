@@ -31,4 +31,10 @@ namespace Devart.Data.Oracle
     /// <summary>The object the REF points to.</summary>
     object a(OracleConnection connection);
   }
+
+  /// <summary>A session's description of an object type (ObjectTypeInfo2): the described type.</summary>
+  internal interface ITypeDescriptor
+  {
+    ObjectTypeInfo Descriptor();
+  }
 }
