@@ -10,19 +10,19 @@ namespace Devart.Data.Oracle
   /// by the index overrides below.
   /// </summary>
   [DefaultMember("Item")]
-  internal class DbObjectAccessor : DbObjectBase, IObjectAccessor, IObjectInstance
+  public class OracleObject : DbObjectBase, IObjectAccessor, IObjectInstance
   {
-    public DbObjectAccessor(string schema, OracleConnection connection)
+    public OracleObject(string schema, OracleConnection connection)
       : base(schema, connection)
     {
     }
 
-    public DbObjectAccessor(ObjectTypeInfo objectType, OracleConnection connection)
+    internal OracleObject(ObjectTypeInfo objectType, OracleConnection connection)
       : base(objectType, connection)
     {
     }
 
-    internal DbObjectAccessor(IObjectAccessor source, OracleConnection connection, bool copy)
+    internal OracleObject(IObjectAccessor source, OracleConnection connection, bool copy)
       : base((IObjectInstance)source, connection, copy)
     {
     }
@@ -34,19 +34,19 @@ namespace Devart.Data.Oracle
       return (IObjectAccessor)GetAssoc();
     }
 
-    public object ReadAttribute(ColumnInfo3 reference)
+    internal object ReadAttribute(ColumnInfo3 reference)
     {
       return GetDotNetValue(GetInterfaceView().ReadAttribute(reference), reference);
     }
 
-    public void WriteAttribute(ColumnInfo3 reference, object oraValue)
+    internal void WriteAttribute(ColumnInfo3 reference, object oraValue)
     {
       // The value is converted to the common representation using the attribute's own database
       // type before it is stored.
       GetInterfaceView().WriteAttribute(reference, GetCommonValue(oraValue, reference.GetDbType()));
     }
 
-    public object ReadAttributeValue(ColumnInfo3 reference)
+    internal object ReadAttributeValue(ColumnInfo3 reference)
     {
       return GetDotNetValue(GetInterfaceView().ReadAttributeValue(reference), reference);
     }
@@ -57,9 +57,29 @@ namespace Devart.Data.Oracle
       return ReadAttributeValue(GetObjectType().e()[name]);
     }
 
-    public void RemoveAttribute(ColumnInfo3 reference)
+    internal void RemoveAttribute(ColumnInfo3 reference)
     {
       GetInterfaceView().RemoveAttribute(reference);
+    }
+
+    object IObjectAccessor.ReadAttribute(ColumnInfo3 reference)
+    {
+      return ReadAttribute(reference);
+    }
+
+    void IObjectAccessor.WriteAttribute(ColumnInfo3 reference, object value)
+    {
+      WriteAttribute(reference, value);
+    }
+
+    object IObjectAccessor.ReadAttributeValue(ColumnInfo3 reference)
+    {
+      return ReadAttributeValue(reference);
+    }
+
+    void IObjectAccessor.RemoveAttribute(ColumnInfo3 reference)
+    {
+      RemoveAttribute(reference);
     }
 
     protected override object GetItemByIndex(int number)

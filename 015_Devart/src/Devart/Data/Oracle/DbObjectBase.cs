@@ -9,7 +9,7 @@ namespace Devart.Data.Oracle
   /// takes in attribute and element values as .NET and provider types (GetDotNetValue,
   /// GetCommonValue).
   /// </summary>
-  internal abstract class DbObjectBase : IDisposable
+  public abstract class DbObjectBase : IObjectInstance, IDisposable
   {
     private IObjectInstance assoc;
     private OracleConnection connection;
@@ -20,7 +20,7 @@ namespace Devart.Data.Oracle
     {
     }
 
-    protected DbObjectBase(ObjectTypeInfo objectType, OracleConnection connection)
+    private protected DbObjectBase(ObjectTypeInfo objectType, OracleConnection connection)
     {
       this.connection = connection;
       IConnectionInfo session = connection.GetInternalConnection();
@@ -28,7 +28,7 @@ namespace Devart.Data.Oracle
     }
 
     /// <summary>Wraps a value read from the server; with copy the scalar attributes or elements are copied into a new value.</summary>
-    protected DbObjectBase(IObjectInstance source, OracleConnection connection, bool copy)
+    private protected DbObjectBase(IObjectInstance source, OracleConnection connection, bool copy)
     {
       this.connection = connection;
       assoc = source;
@@ -54,19 +54,30 @@ namespace Devart.Data.Oracle
       return assoc;
     }
 
-    public ObjectTypeInfo GetObjectType()
+    internal ObjectTypeInfo GetObjectType()
     {
       return assoc.GetObjectType();
     }
 
-    public bool IsReadOnly()
+    ObjectTypeInfo IObjectInstance.GetObjectType()
+    {
+      return GetObjectType();
+    }
+
+    bool IObjectInstance.IsReadOnly()
     {
       return assoc.IsReadOnly();
     }
 
-    public void SetNull(bool value)
+    void IObjectInstance.SetNull(bool value)
     {
       assoc.SetNull(value);
+    }
+
+    /// <summary>The type's name, as "OWNER.NAME".</summary>
+    public string ObjectTypeName
+    {
+      get { return GetObjectType().d(); }
     }
 
     public OracleConnection Connection
@@ -100,7 +111,7 @@ namespace Devart.Data.Oracle
     protected abstract void SetItemByName(object value, string name);
 
     /// <summary>Copies this value's attributes or elements into target (of the same type).</summary>
-    protected virtual void CopyTo(DbObjectBase target)
+    private protected virtual void CopyTo(DbObjectBase target)
     {
       IObjectAccessor source = (IObjectAccessor)assoc;
       foreach (ColumnInfo3 field in GetObjectType().e())
@@ -108,7 +119,7 @@ namespace Devart.Data.Oracle
     }
 
     /// <summary>A session value as the application sees it: objects and collections wrapped, nulls as DBNull.</summary>
-    protected object GetDotNetValue(object value, ColumnInfo3 column)
+    private protected object GetDotNetValue(object value, ColumnInfo3 column)
     {
       if (value == null)
         return DBNull.Value;
@@ -138,7 +149,7 @@ namespace Devart.Data.Oracle
     internal static DbObjectBase Wrap(IObjectInstance value, OracleConnection connection)
     {
       if (value is IObjectAccessor)
-        return new DbObjectAccessor((IObjectAccessor)value, connection, false);
+        return new OracleObject((IObjectAccessor)value, connection, false);
       if (value.GetObjectType().g() == OracleDbType.Table)
         return new OracleTable((CollectionValue)value, connection, false);
       return new OracleArray((CollectionValue)value, connection, false);
@@ -151,13 +162,13 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>A VARRAY value as the application sees it: a list of .NET values.</summary>
-  internal class OracleArray : DbObjectBase, IEnumerable
+  public class OracleArray : DbObjectBase, IEnumerable
   {
     public OracleArray(string typeName, OracleConnection connection) : base(typeName, connection)
     {
     }
 
-    public OracleArray(ObjectTypeInfo objectType, OracleConnection connection) : base(objectType, connection)
+    internal OracleArray(ObjectTypeInfo objectType, OracleConnection connection) : base(objectType, connection)
     {
     }
 
@@ -212,7 +223,7 @@ namespace Devart.Data.Oracle
       throw new InvalidOperationException();
     }
 
-    protected override void CopyTo(DbObjectBase target)
+    private protected override void CopyTo(DbObjectBase target)
     {
       foreach (object item in Items)
         ((CollectionValue)target.GetAssoc()).Add(item);
@@ -220,13 +231,13 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>A nested table value as the application sees it.</summary>
-  internal class OracleTable : OracleArray
+  public class OracleTable : OracleArray
   {
     public OracleTable(string typeName, OracleConnection connection) : base(typeName, connection)
     {
     }
 
-    public OracleTable(ObjectTypeInfo objectType, OracleConnection connection) : base(objectType, connection)
+    internal OracleTable(ObjectTypeInfo objectType, OracleConnection connection) : base(objectType, connection)
     {
     }
 

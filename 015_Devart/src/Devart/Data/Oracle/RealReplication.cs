@@ -140,7 +140,7 @@ namespace Devart.Data.Oracle
 			// data type fails here before the switch.
 			switch (dataType.g()) {
 				case OracleDbType.Object:
-					return new DbObjectAccessor((IObjectAccessor)o, connection, false);
+					return new OracleObject((IObjectAccessor)o, connection, false);
 				case OracleDbType.Array:
 					return new OracleArray((CollectionValue)o, connection, false);
 				case OracleDbType.Table:

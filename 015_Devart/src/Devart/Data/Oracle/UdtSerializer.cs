@@ -444,7 +444,7 @@ namespace Devart.Data.Oracle
 			{
 				return result;
 			}
-			DbObjectAccessor accessor = ((value is DbObjectAccessor) ? ((DbObjectAccessor)value) : (DbObjectAccessor)((ObjectHandleSource)value).a(Context));
+			OracleObject accessor = ((value is OracleObject) ? ((OracleObject)value) : (OracleObject)((ObjectHandleSource)value).a(Context));
 			return (ObjectValue)(object)accessor.GetInterfaceView();
 		}
 
