@@ -27,6 +27,20 @@ namespace Devart.Data.Oracle
     public System.Security.SecureString Password { get { return password; } }
   }
 
+  /// <summary>One part of a sharding key: its type and its value in the form Add leaves it.</summary>
+  internal sealed class ShardingKeyValue
+  {
+    public ShardingKeyValue(OracleDbType type, object value)
+    {
+      Type = type;
+      Value = value;
+    }
+
+    public OracleDbType Type { get; private set; }
+
+    public object Value { get; private set; }
+  }
+
   internal class ShardingKey
   {
     private List<ShardingKeyValue> keyValues;
@@ -52,7 +66,7 @@ namespace Devart.Data.Oracle
           if (keyPart is OracleNumber)
             v = (OracleNumber)keyPart;
           else if (keyPart is string || keyPart is CursorValue)
-            v = OracleNumber.BuildFromInvariantString(OracleParameter.CoerceToString(keyPart));
+            v = OracleNumber.BuildFromInvariantString(keyPart is CursorValue ? ((CursorValue)keyPart).Value : (string)keyPart);
           else
             v = new OracleNumber(System.Convert.ToDecimal(keyPart));
           keyPart = v;
@@ -71,20 +85,20 @@ namespace Devart.Data.Oracle
           break;
 
         case OracleDbType.Date:
-          ObjectRefValue d;
-          if (keyPart is ObjectRefValue)
-            d = (ObjectRefValue)keyPart;
+          OracleDate d;
+          if (keyPart is OracleDate)
+            d = (OracleDate)keyPart;
           else if (keyPart is OracleTimeStamp)
-            d = ((OracleTimeStamp)keyPart).ToOracleDateTime();
+            d = new OracleDate(((OracleTimeStamp)keyPart).Value);
           else if (keyPart is string)
           {
             System.DateTime dt = System.DateTime.Parse((string)keyPart);
-            d = new ObjectRefValue(dt);
+            d = new OracleDate(dt);
           } 
           else 
           {
             System.DateTime dt = System.Convert.ToDateTime(keyPart);
-            d = new ObjectRefValue(dt);
+            d = new OracleDate(dt);
           }
           keyPart = d;
 
@@ -99,7 +113,7 @@ namespace Devart.Data.Oracle
           else
           {
             System.DateTime dt = System.Convert.ToDateTime(keyPart);
-            ts = new OracleTimeStamp(dt, OracleDbType.TimeStamp);
+            ts = new OracleTimeStamp(dt);
             keyPart = ts;
           }
 
