@@ -325,10 +325,12 @@ namespace Devart.Data.Oracle
 			int length = ReadLength();
 			long start = Reader.Position();
 			// The type id is read only when the low flag bits equal 4. Any other descriptor is
-			// skipped by its length, and the current TypeInfo is used instead.
+			// skipped by its length, and the current TypeInfo is used instead. After the id the
+			// reader also skips to the descriptor's end, past the record length that may follow.
 			if ((Reader.ReadByte() & 0xC) == 4)
 			{
 				byte[] typeId = Reader.ReadBytes(16);
+				Reader.Position(start + length);
 				return TypeInfo.ConnectionInfo().GetCachedObject(typeId);
 			}
 			Reader.Position(start + length);
