@@ -47,7 +47,7 @@ namespace Devart.Data.Oracle
           return result;
         }
         case 12:
-          return DateBytes(Convert.ToDateTime(value), 7);
+          return DateBytes(value is OracleDate ? ((OracleDate)value).Value : Convert.ToDateTime(value), 7);
         case 180:
         case 187:
           return DateBytes(Convert.ToDateTime(value), 11);
@@ -99,7 +99,8 @@ namespace Devart.Data.Oracle
     {
       if (national)
         return Encoding.BigEndianUnicode;
-      return connection == null ? Encoding.UTF8 : connection.GetConverter().GetUtf8Encoding();
+      // As the session's converter gives it: UTF-8 on a Unicode session, else the default code page.
+      return connection == null || (connection.Settings != null && connection.Settings.Unicode) ? Encoding.UTF8 : CharsetMapper.GetDefaultEncoding();
     }
 
     /// <summary>DATE: century and year biased by 100, month, day, hour, minute and second biased by 1; TIMESTAMP adds the nanoseconds big-endian.</summary>
