@@ -11,7 +11,7 @@ namespace Devart.Data.Oracle
     /// WAITANY returns when any alert registered on the session is signaled, or after the timeout.
     /// </summary>
     private const string cSQLStatementDBMSAlertWaitAny = "BEGIN DBMS_ALERT.WAITANY(:alertName, :message, :status, :timeout); END;";
-    private const string cSQLStatementDBMSAlertRemoveAll = "BEGIN DBMS_ALERT.REMOVEALL END;";
+    private const string cSQLStatementDBMSAlertRemoveAll = "BEGIN DBMS_ALERT.REMOVEALL; END;";
     private const string cSQLStatementDBMSAlertSignal = "BEGIN DBMS_ALERT.SIGNAL(:alert, :message); END;";
 
     private void PrepareWaitForCommand(OracleCommand command)
@@ -181,7 +181,7 @@ namespace Devart.Data.Oracle
         command.Parameters["message"].Value = message;
         command.ExecuteNonQuery();
 
-        if (!command.Connection.IsOpen)
+        if (command.Connection.State != System.Data.ConnectionState.Open)
           command.Connection.Open();
       }
       catch (OracleException)
@@ -212,7 +212,7 @@ namespace Devart.Data.Oracle
       try
       {
         // Reopens a connection that was closed, so the wait can proceed on a reused command.
-        if (!command.Connection.IsOpen)
+        if (command.Connection.State != System.Data.ConnectionState.Open)
           command.Connection.Open();
 
         PrepareWaitForCommand(command);

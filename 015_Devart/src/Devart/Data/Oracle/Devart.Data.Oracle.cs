@@ -113,32 +113,39 @@ namespace Devart.Data.Oracle
 		State2 = 2,
 		All = 3,
 	}
-	internal enum QueueMode
+	/// <summary>
+	/// Normal and ExceptionQueue are DBMS_AQADM's queue_type values (NORMAL_QUEUE 0, EXCEPTION_QUEUE 1);
+	/// the non-persistent kinds are made by create_np_queue instead.
+	/// </summary>
+	internal enum OracleQueueType
 	{
-		Mode0 = 0,
-		Mode1 = 1,
-		Mode2 = 2,
-		Mode3 = 3,
+		Normal = 0,
+		ExceptionQueue = 1,
+		NonPersistentSingleConsumer = 2,
+		NonPersistentMultipleConsumers = 3,
 	}
 	[System.Flags]
-	internal enum QueueType
+	internal enum OracleQueueMessageGrouping
 	{
 		None = 0,
 		Transactional = 1,
 	}
-	internal enum SortOrder
+	/// <summary>
+	/// The queue table's sort_list; EnqueueTime, the server's own default order, is the default.
+	/// </summary>
+	internal enum OracleQueueSortOrder
 	{
-		Order0 = 0,
-		Order1 = 1,
-		Order2 = 2,
-		Order3 = 3,
+		EnqueueTime = 0,
+		Priority = 1,
+		PriorityEnqueueTime = 2,
+		EnqueueTimePriority = 3,
 	}
-	internal enum ApiVersion
+	internal enum OracleQueueCompatible
 	{
-		Version0 = 0,
-		Version1 = 1,
-		Version2 = 2,
-		Version3 = 3,
+		None = 0,
+		Oracle80 = 1,
+		Oracle81 = 2,
+		Oracle100 = 3,
 	}
 	internal enum ObjectMode
 	{

@@ -165,17 +165,17 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// An unknown value gives an empty string.
     /// </summary>
-    public static string FormatSortOrder(SortOrder sortOrder)
+    public static string FormatSortOrder(OracleQueueSortOrder sortOrder)
     {
       switch (sortOrder)
       {
-        case SortOrder.Priority:
+        case OracleQueueSortOrder.Priority:
           return "PRIORITY";
-        case SortOrder.EnqueueTime:
+        case OracleQueueSortOrder.EnqueueTime:
           return "ENQ_TIME";
-        case SortOrder.PriorityThenEnqueueTime:
+        case OracleQueueSortOrder.PriorityEnqueueTime:
           return "PRIORITY,ENQ_TIME";
-        case SortOrder.EnqueueTimeThenPriority:
+        case OracleQueueSortOrder.EnqueueTimePriority:
           return "ENQ_TIME,PRIORITY";
         default:
           return "";
@@ -187,64 +187,64 @@ namespace Devart.Data.Oracle
     /// "ENQ_TIME", and a comma followed by a space. Any unrecognised value falls back to
     /// EnqueueTime. A null value throws.
     /// </summary>
-    public static SortOrder ParseSortOrder(string value)
+    public static OracleQueueSortOrder ParseSortOrder(string value)
     {
       switch (value.ToUpper(CultureInfo.InvariantCulture))
       {
         case "PRIORITY":
-          return SortOrder.Priority;
+          return OracleQueueSortOrder.Priority;
         case "ENQUEUE_TIME":
-          return SortOrder.EnqueueTime;
+          return OracleQueueSortOrder.EnqueueTime;
         case "PRIORITY, ENQUEUE_TIME":
-          return SortOrder.PriorityThenEnqueueTime;
+          return OracleQueueSortOrder.PriorityEnqueueTime;
         case "ENQUEUE_TIME, PRIORITY":
-          return SortOrder.EnqueueTimeThenPriority;
+          return OracleQueueSortOrder.EnqueueTimePriority;
         default:
-          return SortOrder.EnqueueTime;
+          return OracleQueueSortOrder.EnqueueTime;
       }
     }
 
-    public static string FormatApiVersion(ApiVersion version)
+    public static string FormatApiVersion(OracleQueueCompatible version)
     {
       switch (version)
       {
-        case ApiVersion.Default:
+        case OracleQueueCompatible.None:
           return "";
-        case ApiVersion.Version80:
+        case OracleQueueCompatible.Oracle80:
           return "8.0";
-        case ApiVersion.Version81:
+        case OracleQueueCompatible.Oracle81:
           return "8.1";
-        case ApiVersion.Version100:
+        case OracleQueueCompatible.Oracle100:
           return "10.0";
         default:
           return "";
       }
     }
 
-    public static string FormatQueueOperation(QueueOperation operation)
+    public static string FormatQueueOperation(OracleQueuePrivilege operation)
     {
       switch (operation)
       {
-        case QueueOperation.Enqueue:
+        case OracleQueuePrivilege.Enqueue:
           return "ENQUEUE";
-        case QueueOperation.Dequeue:
+        case OracleQueuePrivilege.Dequeue:
           return "DEQUEUE";
-        case QueueOperation.All:
+        case OracleQueuePrivilege.All:
           return "ALL";
         default:
           return "ALL";
       }
     }
 
-    public static string FormatPrivilege(QueuePrivilege privilege)
+    public static string FormatPrivilege(OracleQueueSystemPrivilege privilege)
     {
       switch (privilege)
       {
-        case QueuePrivilege.EnqueueAny:
+        case OracleQueueSystemPrivilege.Enqueue:
           return "ENQUEUE_ANY";
-        case QueuePrivilege.DequeueAny:
+        case OracleQueueSystemPrivilege.Dequeue:
           return "DEQUEUE_ANY";
-        case QueuePrivilege.ManageAny:
+        case OracleQueueSystemPrivilege.Manager:
           return "MANAGE_ANY";
         default:
           return "MANAGE_ANY";
@@ -255,17 +255,17 @@ namespace Devart.Data.Oracle
     /// Only "TRANSACTIONAL" maps to Transactional, ignoring case; everything else, including "",
     /// gives None.
     /// </summary>
-    public static QueueType ParseQueueType(string value)
+    public static OracleQueueMessageGrouping ParseQueueType(string value)
     {
       switch (value.ToUpper(CultureInfo.InvariantCulture))
       {
         case "":
         case "NONE":
-          return QueueType.None;
+          return OracleQueueMessageGrouping.None;
         case "TRANSACTIONAL":
-          return QueueType.Transactional;
+          return OracleQueueMessageGrouping.Transactional;
         default:
-          return QueueType.None;
+          return OracleQueueMessageGrouping.None;
       }
     }
 
@@ -273,15 +273,15 @@ namespace Devart.Data.Oracle
     /// This is a prefix match using culture-sensitive StartsWith, so "10.0.2" gives Version100.
     /// Anything unmatched gives Default.
     /// </summary>
-    public static ApiVersion ParseApiVersion(string value)
+    public static OracleQueueCompatible ParseApiVersion(string value)
     {
       if (value.StartsWith("10.0"))
-        return ApiVersion.Version100;
+        return OracleQueueCompatible.Oracle100;
       if (value.StartsWith("8.0"))
-        return ApiVersion.Version80;
+        return OracleQueueCompatible.Oracle80;
       if (value.StartsWith("8.1"))
-        return ApiVersion.Version81;
-      return ApiVersion.Default;
+        return OracleQueueCompatible.Oracle81;
+      return OracleQueueCompatible.None;
     }
   }
 }

@@ -67,7 +67,7 @@ namespace Devart.Data.Oracle
 
     private bool fWaitRequested;
 
-    private event AlertMessageHandler messageReceived;
+    private event AlertReceivedEventHandler messageReceived;
     private event WaitEventHandler timeout;
     private event WaitEventHandler stopped;
     private event AlertErrorEventHandler error;
@@ -635,7 +635,7 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Adds a handler that is called when an alert is received.
     /// </summary>
-    public void AddMessageReceived(AlertMessageHandler value)
+    public void AddMessageReceived(AlertReceivedEventHandler value)
     {
       messageReceived += value;
     }
@@ -643,7 +643,7 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Removes a handler that is called when an alert is received.
     /// </summary>
-    public void RemoveMessageReceived(AlertMessageHandler value)
+    public void RemoveMessageReceived(AlertReceivedEventHandler value)
     {
       messageReceived -= value;
     }

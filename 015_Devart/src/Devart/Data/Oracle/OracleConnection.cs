@@ -16,7 +16,7 @@ namespace Devart.Data.Oracle
   [System.ComponentModel.Design.Serialization.DesignerSerializer("Devart.Data.Oracle.Design.OracleConnectionSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [System.ComponentModel.Designer("Devart.Data.Oracle.Design.OracleConnectionDesigner, Devart.Data.Oracle.Design")]
   [DefaultEvent("InfoMessage")]
-  public class OracleConnection : DbConnectionBase, ICloneable
+  public partial class OracleConnection : DbConnectionBase, ICloneable
   {
     private OracleConnectionStringBuilder settings = new OracleConnectionStringBuilder();
     private IConnectionInfo core;

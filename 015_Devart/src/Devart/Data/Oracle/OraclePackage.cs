@@ -70,7 +70,7 @@ namespace Devart.Data.Oracle
             {
                 // An empty name falls back to the component's site name, so a component dropped in
                 // a designer uses its designer name.
-                if (StringUtil.IsNullOrEmpty(objectName))
+                if (StringUtil.isNull(objectName))
                 {
                     if (Site != null)
                          return Site.Name;
@@ -100,15 +100,15 @@ namespace Devart.Data.Oracle
         public object CallProcedure(string storedProcName, params object[] args)
         {
             CheckEstablishPackageName();
-            CheckOraclePackageName();
             Connection.CheckOpen();
             
             if (storedProcName == null)
                 throw new ArgumentException(ErrorMessages.GetString("ProcNameNotDef"));
             using (OracleCommand command = new OracleCommand(string.Concat(PackageName, ".", storedProcName), Connection))
             {
+                CheckOraclePackageName(command);
                 command.CommandType = CommandType.StoredProcedure;
-                command.DeriveParameters();
+                OracleCommandBuilder.DeriveParameters(command);
                 int num;
                 int num2;
                 if (args != null)
@@ -157,7 +157,6 @@ namespace Devart.Data.Oracle
         public object CallFunctionTyped(string storedProcName, Type resType, params object[] args)
         {
             CheckEstablishPackageName();
-            CheckOraclePackageName();
             Connection.CheckOpen();
 
             if (storedProcName == null)
@@ -165,6 +164,7 @@ namespace Devart.Data.Oracle
 
             using (OracleCommand command = new OracleCommand(PackageName + "." + storedProcName, Connection))
             {
+                CheckOraclePackageName(command);
                 command.CommandType = System.Data.CommandType.StoredProcedure;
                 if (args != null)
                     for (int index = 0; index < args.Length; index++)
@@ -172,7 +172,7 @@ namespace Devart.Data.Oracle
                 OracleParameter parameter;
 				if (resType != null)
 				{                    
-					parameter = new OracleParameter("RESULT", NameUtil.GetOracleDbType(resType));
+					parameter = new OracleParameter("RESULT", OracleUtils.TypeToOracleDbType(resType));
 					parameter.Direction = ParameterDirection.ReturnValue;					
 					// The result parameter is inserted at index 0, so it comes before the
 					// positional arguments.
@@ -227,16 +227,18 @@ namespace Devart.Data.Oracle
         public object CallWithParameterCollection(string storedProcName, OracleParameterCollection parameters, bool inheritTransaction)
         {
             CheckEstablishPackageName();
-            CheckOraclePackageName();
             Connection.CheckOpen();
 
             if (storedProcName == null)
                 throw new ArgumentException(ErrorMessages.GetString("ProcNameNotDef"));
             using (OracleCommand command = new OracleCommand(PackageName + "." + storedProcName, Connection))
             {
+                CheckOraclePackageName(command);
                 command.CommandType = System.Data.CommandType.StoredProcedure;
-				command.InheritTransaction = inheritTransaction;
-				command.SetParameters(parameters);
+				if (inheritTransaction)
+					command.Transaction = Connection.Transaction;
+				foreach (OracleParameter p in parameters)
+					command.Parameters.AddParameter(p);
                 command.ExecuteNonQuery();
                 OracleParameter parameter = null;
                 // Only a parameter named exactly "result" is returned, whatever its direction.
@@ -259,15 +261,15 @@ namespace Devart.Data.Oracle
         public OracleParameterCollection GetProcedureParameters(string storedProcName)
         {
             CheckEstablishPackageName();
-            CheckOraclePackageName();
             Connection.CheckOpen();
             
             if (storedProcName == null)
                 throw new ArgumentException(ErrorMessages.GetString("ProcNameNotDef"));
             using (OracleCommand command = new OracleCommand(PackageName + "." + storedProcName, Connection))
             {
+                CheckOraclePackageName(command);
                 command.CommandType = System.Data.CommandType.StoredProcedure;
-                command.DeriveParameters();
+                OracleCommandBuilder.DeriveParameters(command);
                 return command.Parameters;
             }
         }
@@ -296,7 +298,6 @@ namespace Devart.Data.Oracle
         public object GetVariableValue(string varName, OracleDbType dbType)
         {
             CheckEstablishPackageName();
-            CheckOraclePackageName();
 
             if (varName == null)
                 throw new ArgumentException(ErrorMessages.GetString("VarNameNotDef"));
@@ -305,7 +306,8 @@ namespace Devart.Data.Oracle
             // value travels through the :value bind.
             using (OracleCommand command = new OracleCommand(string.Format("begin :value := {0}; end;", PackageName + "." + varName), Connection))
             {
-                command.DeriveParameters();
+                CheckOraclePackageName(command);
+                OracleCommandBuilder.DeriveParameters(command);
                 // DeriveParameters exposes :value. Its type and its Output direction come from the
                 // caller because the block cannot describe them.
                 command.Parameters["value"].OracleDbType = dbType;
@@ -323,14 +325,14 @@ namespace Devart.Data.Oracle
         public void SetVariableValue(string varName, object value)
         {
             CheckEstablishPackageName();
-            CheckOraclePackageName();
 
             if (varName == null)
                 throw new ArgumentException(ErrorMessages.GetString("VarNameNotDef"));
 
             using (OracleCommand command = new OracleCommand(string.Format("begin {0} := :value; end;", PackageName + "." + varName), Connection))
             {
-                command.DeriveParameters();
+                CheckOraclePackageName(command);
+                OracleCommandBuilder.DeriveParameters(command);
                 command.Parameters["value"].Value = value;
                 command.ExecuteNonQuery();
             }
@@ -346,9 +348,9 @@ namespace Devart.Data.Oracle
         {
             // With no object name, a per-instance name is formed from the hash code, for example
             // "OraPackage12345".
-            if (StringUtil.IsNullOrEmpty(ObjectName))
-                oraCmd.OraclePackageName = "OraPackage" + GetHashCode();
-            else oraCmd.OraclePackageName = ObjectName;
+            if (StringUtil.isNull(ObjectName))
+                oraCmd.Name = "OraPackage" + GetHashCode();
+            else oraCmd.Name = ObjectName;
         }
     }
 }

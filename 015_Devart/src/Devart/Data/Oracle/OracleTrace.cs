@@ -276,6 +276,12 @@ namespace Devart.Data.Oracle
       }
     }
 
+    internal void StartTracing()
+    {
+      EnableTrace();
+      EnablePlsqlTrace();
+    }
+
     internal void StopTracing()
     {
       DisableTrace();
@@ -345,7 +351,7 @@ namespace Devart.Data.Oracle
       {
         CheckConnection();
         OracleCommand cmd = new OracleCommand("DBMS_TRACE.SET_PLSQL_TRACE", connection);
-        cmd.OracleParameters.Add("trace_level", (int)plsqlTraceLevel);
+        cmd.Parameters.Add("trace_level", (int)plsqlTraceLevel);
         cmd.CommandType = CommandType.StoredProcedure;
         cmd.ExecuteNonQuery();
         traceFlags |= TraceFlags.Plsql;
@@ -389,7 +395,7 @@ namespace Devart.Data.Oracle
     {
       CheckConnection();
       OracleCommand cmd = new OracleCommand("DBMS_TRACE.comment_plsql_trace", connection) { CommandType = CommandType.StoredProcedure };
-      cmd.OracleParameters.Add("comment", comment);
+      cmd.Parameters.Add("comment", comment);
       cmd.ExecuteNonQuery();
     }
 
@@ -408,7 +414,7 @@ namespace Devart.Data.Oracle
     {
       CheckConnection();
       OracleCommand cmd = new OracleCommand("DBMS_TRACE.limit_plsql_trace", connection) { CommandType = CommandType.StoredProcedure };
-      cmd.OracleParameters.Add("limit", size);
+      cmd.Parameters.Add("limit", size);
       cmd.ExecuteNonQuery();
     }
 
@@ -421,10 +427,10 @@ namespace Devart.Data.Oracle
       OracleCommand cmd = new OracleCommand("DBMS_TRACE.get_plsql_trace_runnumber", connection) { CommandType = CommandType.StoredProcedure };
       var returnValueParameter = new OracleParameter("result", OracleDbType.Integer);
       returnValueParameter.Direction = ParameterDirection.ReturnValue;
-      cmd.OracleParameters.Add(returnValueParameter);
+      cmd.Parameters.Add(returnValueParameter);
 
       cmd.ExecuteNonQuery();
-      return (int)cmd.OracleParameters["result"].Value;
+      return (int)cmd.Parameters["result"].Value;
     }
 
     private void CheckConnection()

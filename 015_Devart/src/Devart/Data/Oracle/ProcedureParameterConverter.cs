@@ -54,11 +54,11 @@ namespace Devart.Data.Oracle
                                     param.SourceVersion, 
                                     param.SourceColumnNullMapping,
 									iValue,
-                                    param.ArrayLength, 
-                                    param.EncodingSource
+                                    param.Offset, 
+                                    param.ObjectTypeName
                                 });						
 					}
-					else if (param.ArrayLength != 0 || !StringUtil.IsNullOrEmpty(param.EncodingSource))
+					else if (param.Offset != 0 || !StringUtil.isNull(param.ObjectTypeName))
 					{
 						ConstructorInfo info2 = typeof(OracleParameter).GetConstructor(new Type[] { typeof(string), typeof(OracleDbType), typeof(int), 
                                         typeof(ParameterDirection), typeof(bool), typeof(byte), typeof(byte), typeof(string), typeof(DataRowVersion), typeof(object), 
@@ -76,12 +76,12 @@ namespace Devart.Data.Oracle
                                     param.SourceColumn, 
                                     param.SourceVersion, 
 									iValue,
-                                    param.ArrayLength, 
-                                    param.EncodingSource
+                                    param.Offset, 
+                                    param.ObjectTypeName
                                 });							
 					}
-					else if (param.SourceVersion != DataRowVersion.Current || param.PrecisionInternal != 0 ||
-						param.ScaleInternal != 0 || !param.IsNullable || param.Direction != ParameterDirection.Input ||
+					else if (param.SourceVersion != DataRowVersion.Current || param.Precision != 0 ||
+						param.Scale != 0 || !param.IsNullable || param.Direction != ParameterDirection.Input ||
 						iValue != null && param.OracleDbType != OracleDbType.VarChar ||
 						param.SourceColumn != string.Empty && iValue != null || param.Size != 0 && iValue != null)
 					{

@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle
   [DesignerSerializer("Devart.Data.Oracle.Design.OracleQueueSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [ToolboxItem(true)]
   [Designer("Devart.Data.Oracle.Design.OracleQueueDesigner, Devart.Data.Oracle.Design")]
-  internal class Queue2 : Component, ISupportInitialize
+  internal class OracleQueue : Component, ISupportInitialize
   {
     private const uint OciHandleEnvironment = 1;
     private const uint OciHandleSubscription = 13;
@@ -45,22 +45,22 @@ namespace Devart.Data.Oracle
     private const uint OciAttrMessageDeliveryMode = 407;
     private const short OciContinue = -24200;
 
-    public Queue2()
+    public OracleQueue()
     {
     }
 
-    public Queue2(string queueName)
+    public OracleQueue(string queueName)
     {
       QueueName = queueName;
     }
 
-    public Queue2(string queueName, OracleConnection connection)
+    public OracleQueue(string queueName, OracleConnection connection)
     {
       QueueName = queueName;
       Connection = connection;
     }
 
-    ~Queue2()
+    ~OracleQueue()
     {
       if (asyncEventCollector != null)
       {
@@ -1723,8 +1723,8 @@ namespace Devart.Data.Oracle
     {
       // Static entry point for native subscription callbacks. The context pointer is the GCHandle
       // allocated for this instance when notifications were enabled, so casting it back through
-      // GCHandle yields the owning Queue2 and routes the call to that instance.
-      return ((Queue2)(((GCHandle)context).Target)).OnNotifyProc(context, subscrHndl, payload, payloadl, descriptor, mode);
+      // GCHandle yields the owning OracleQueue and routes the call to that instance.
+      return ((OracleQueue)(((GCHandle)context).Target)).OnNotifyProc(context, subscrHndl, payload, payloadl, descriptor, mode);
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {
-	#region QueueAdmin
+	#region OracleQueueAdmin
 
 	/// <summary>
 	/// 
@@ -22,25 +22,25 @@ namespace Devart.Data.Oracle
 	DesignerSerializer("Devart.Data.Oracle.Design.OracleQueueAdminSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design"),
 	DesignTimeVisible(true)
 	]
-	internal class QueueAdmin : Component, ISupportInitialize
+	internal class OracleQueueAdmin : Component, ISupportInitialize
 	{
 		#region Constructors
 		/// <summary>
 		/// 
-		/// Create a new instance of the QueueAdmin class.
+		/// Create a new instance of the OracleQueueAdmin class.
 		/// 
 		/// </summary>
-		public QueueAdmin() 
+		public OracleQueueAdmin() 
 		{
 			_disposed = false;
 		}
 
 		/// <summary>
 		/// 
-		/// Create a new instance of the QueueAdmin class.
+		/// Create a new instance of the OracleQueueAdmin class.
 		/// 
 		/// </summary>
-		public QueueAdmin(
+		public OracleQueueAdmin(
 			string queueName)
 		{
 			QueueName = queueName;
@@ -48,10 +48,10 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Create a new instance of the QueueAdmin class.
+		/// Create a new instance of the OracleQueueAdmin class.
 		/// 
 		/// </summary>
-		public QueueAdmin(
+		public OracleQueueAdmin(
 			string queueName,
 			string queueTableName)
 		{
@@ -61,10 +61,10 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Create a new instance of the QueueAdmin class.
+		/// Create a new instance of the OracleQueueAdmin class.
 		/// 
 		/// </summary>
-		public QueueAdmin(
+		public OracleQueueAdmin(
 			string queueName,
 			OracleConnection connection)
 		{
@@ -74,10 +74,10 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Create a new instance of the QueueAdmin class.
+		/// Create a new instance of the OracleQueueAdmin class.
 		/// 
 		/// </summary>
-		public QueueAdmin(
+		public OracleQueueAdmin(
 			string queueName,
 			string queueTableName,
 			OracleConnection connection)
@@ -89,10 +89,10 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Create a new instance of the QueueAdmin class.
+		/// Create a new instance of the OracleQueueAdmin class.
 		/// 
 		/// </summary>
-		public QueueAdmin(
+		public OracleQueueAdmin(
 			string queueName,
 			string queueTableName,
 			QueueOptions queueOptions,
@@ -160,7 +160,7 @@ namespace Devart.Data.Oracle
 		/// Create a new Queue Instance
 		/// 
 		/// </summary>
-		public Queue2 Create()
+		public OracleQueue Create()
 		{
 			CheckConnection();
 			CheckQueueName();
@@ -178,7 +178,7 @@ namespace Devart.Data.Oracle
 		/// Create a new Queue in the associated database
 		/// 
 		/// </summary>
-		static public Queue2 CreateQueue(
+		static public OracleQueue CreateQueue(
 			string queueName,
 			bool multipleConsumers,
 			string comment,
@@ -196,7 +196,7 @@ namespace Devart.Data.Oracle
 			queueOptions.Label = comment;
 			// Non-persistent queues are created without a table, so null is passed for the table
 			// name.
-			return QueueAdmin.CreateQueueCore(queueName, null, queueOptions, connection);
+			return OracleQueueAdmin.CreateQueueCore(queueName, null, queueOptions, connection);
 		}
 
 		/// <summary>
@@ -204,12 +204,12 @@ namespace Devart.Data.Oracle
 		/// Create a new Queue in the associated database
 		/// 
 		/// </summary>
-		static public Queue2 CreateQueue(
+		static public OracleQueue CreateQueue(
 			string queueName,
 			string queueTableName,
 			OracleConnection connection)
 		{
-			return QueueAdmin.CreateQueueCore(queueName, queueTableName, new QueueOptions(), connection);
+			return OracleQueueAdmin.CreateQueueCore(queueName, queueTableName, new QueueOptions(), connection);
 		}
 
 		/// <summary>
@@ -217,7 +217,7 @@ namespace Devart.Data.Oracle
 		/// Create a new Queue in the associated database
 		/// 
 		/// </summary>
-		static public Queue2 CreateQueue(
+		static public OracleQueue CreateQueue(
 			string queueName,
 			string queueTableName,
 			QueueOptions queueOptions,
@@ -227,13 +227,13 @@ namespace Devart.Data.Oracle
 			// A null options argument falls back to defaults, which create a persistent Normal
 			// queue. For that reason, a table name is then required.
 			if (queueOptions == null)
-				return QueueAdmin.CreateQueueCore(queueName, queueTableName, new QueueOptions(), connection);
+				return OracleQueueAdmin.CreateQueueCore(queueName, queueTableName, new QueueOptions(), connection);
 			else
-				return QueueAdmin.CreateQueueCore(queueName, queueTableName, queueOptions, connection);
+				return OracleQueueAdmin.CreateQueueCore(queueName, queueTableName, queueOptions, connection);
 		}
 
 		// CREATE QUEUE IMPLEMENTATION
-		static private Queue2 CreateQueueCore(
+		static private OracleQueue CreateQueueCore(
 			string queueName,
 			string queueTableName,
 			QueueOptions queueOptions,
@@ -320,9 +320,9 @@ namespace Devart.Data.Oracle
 				cmd.ExecuteNonQuery();
 			}
 			
-			// The returned Queue2 holds only the name and connection. No server state is read back
+			// The returned OracleQueue holds only the name and connection. No server state is read back
 			// after creation.
-			return new Queue2(queueName, connection);
+			return new OracleQueue(queueName, connection);
 		}
 
 		#endregion Create Queue
@@ -331,7 +331,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Populates <see cref="QueueAdmin.QueueOptions"/> with Queue attributes retrieved from the associated database
+		/// Populates <see cref="OracleQueueAdmin.QueueOptions"/> with Queue attributes retrieved from the associated database
 		/// 
 		/// </summary>
 		public void LoadProperties()
@@ -409,7 +409,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Drops the queue that the QueueAdmin is associated with
+		/// Drops the queue that the OracleQueueAdmin is associated with
 		/// 
 		/// </summary>
 		public void Drop()
@@ -453,7 +453,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Alters the queue that the QueueAdmin instance is associated with 
+		/// Alters the queue that the OracleQueueAdmin instance is associated with 
 		/// setting MaxRetries with the specified value
 		/// 
 		/// </summary>
@@ -466,7 +466,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Alters the queue that the QueueAdmin instance is associated with 
+		/// Alters the queue that the OracleQueueAdmin instance is associated with 
 		/// setting RetryDelay with the specified value.
 		/// 
 		/// </summary>
@@ -477,7 +477,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Alters the queue that the QueueAdmin instance is associated with 
+		/// Alters the queue that the OracleQueueAdmin instance is associated with 
 		/// setting RetentionTime with the specified value
 		/// 
 		/// </summary>
@@ -488,7 +488,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Alters the queue that the QueueAdmin instance is associated with
+		/// Alters the queue that the OracleQueueAdmin instance is associated with
 		/// setting its comment with the specified value
 		/// 
 		/// </summary>
@@ -499,7 +499,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Alters the queue that the QueueAdmin instance is associated with
+		/// Alters the queue that the OracleQueueAdmin instance is associated with
 		/// setting the options with the specified value
 		/// 
 		/// </summary>
@@ -565,7 +565,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Starts the reception of messages into the queue that the QueueAdmin 
+		/// Starts the reception of messages into the queue that the OracleQueueAdmin 
 		/// instance is associated with
 		/// 
 		/// </summary>
@@ -576,7 +576,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Starts the propagation of messages out of the queue that the QueueAdmin
+		/// Starts the propagation of messages out of the queue that the OracleQueueAdmin
 		/// instance is associated with
 		/// 
 		/// </summary>
@@ -588,7 +588,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Starts message enqueue and message dequeue operations on the queue that the
-		/// QueueAdmin instance is associated with
+		/// OracleQueueAdmin instance is associated with
 		/// 
 		/// </summary>
 		public void Start()
@@ -627,7 +627,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Stops the reception of messages into the
-		/// queue that the QueueAdmin instance is associated with
+		/// queue that the OracleQueueAdmin instance is associated with
 		/// 
 		/// </summary>
 		public void StopEnqueue()
@@ -639,7 +639,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Stops the reception of messages into the
-		/// queue that the QueueAdmin instance is associated with
+		/// queue that the OracleQueueAdmin instance is associated with
 		/// 
 		/// </summary>
 		public void StopEnqueue(bool wait)
@@ -650,7 +650,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Stops the propagation of messages out of the
-		/// queue that the QueueAdmin instance is associated with
+		/// queue that the OracleQueueAdmin instance is associated with
 		/// 
 		/// </summary>
 		public void StopDequeue()
@@ -661,7 +661,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Stops the propagation of messages out of the
-		/// queue that the QueueAdmin instance is associated with
+		/// queue that the OracleQueueAdmin instance is associated with
 		/// 
 		/// </summary>
 		public void StopDequeue(bool wait)
@@ -672,7 +672,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Stops the reception and propagation of messages into and out of the
-		/// queue that the QueueAdmin instance is associated with
+		/// queue that the OracleQueueAdmin instance is associated with
 		/// 
 		/// </summary>
 		public void StopAll()
@@ -683,7 +683,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Stops the reception and propagation of messages into and out of the
-		/// queue that the QueueAdmin instance is associated with
+		/// queue that the OracleQueueAdmin instance is associated with
 		/// 
 		/// </summary>
 		public void StopAll(bool wait)
@@ -694,7 +694,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Stops the reception and propagation of messages into and out of the
-		/// queue that the QueueAdmin instance is associated with
+		/// queue that the OracleQueueAdmin instance is associated with
 		/// 
 		/// </summary>
 		public void StopQueue(
@@ -729,7 +729,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Gets a list of all subscribers to the queue 
-		/// that the QueueAdmin object is associated with.
+		/// that the OracleQueueAdmin object is associated with.
 		/// 
 		/// </summary>
 		/// <remarks>
@@ -797,7 +797,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Add a subscriber to the queue that
-		/// the QueueAdmin object is associated with
+		/// the OracleQueueAdmin object is associated with
 		/// 
 		/// </summary>
 		public void AddSubscriber(MessageAgent subscriber)
@@ -810,7 +810,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Add a subscriber to the queue that
-		/// the QueueAdmin object is associated with
+		/// the OracleQueueAdmin object is associated with
 		/// 
 		/// </summary>
 		public void AddSubscriber(MessageAgent subscriber, string rule)
@@ -821,7 +821,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Add a subscriber to the queue that
-		/// the QueueAdmin object is associated with
+		/// the OracleQueueAdmin object is associated with
 		/// 
 		/// </summary>
 		public void AddSubscriber(MessageAgent subscriber,
@@ -844,7 +844,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Add a subscriber to the queue that
-		/// the QueueAdmin object is associated with
+		/// the OracleQueueAdmin object is associated with
 		/// 
 		/// </summary>
 		public void AddSubscriberCore(MessageAgent subscriber,
@@ -903,7 +903,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Add a subscriber to the queue that
-		/// the QueueAdmin object is associated with
+		/// the OracleQueueAdmin object is associated with
 		/// 
 		/// </summary>
 		public void AddSubscriber(string subscriberName, string subscriberAddress)
@@ -916,7 +916,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Remove a subscriber from the queue that
-		/// the QueueAdmin object is associated with
+		/// the OracleQueueAdmin object is associated with
 		/// 
 		/// </summary>
 		public void RemoveSubscriber(MessageAgent subscriber)
@@ -944,7 +944,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Associates a different rule and transformation with the specified
-		/// subscriber in the queue that the QueueAdmin object is
+		/// subscriber in the queue that the OracleQueueAdmin object is
 		/// associated with
 		/// 
 		/// </summary>
@@ -957,7 +957,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Associates a different rule and transformation with the specified
-		/// subscriber in the queue that the QueueAdmin object is
+		/// subscriber in the queue that the OracleQueueAdmin object is
 		/// associated with
 		/// 
 		/// </summary>
@@ -997,7 +997,7 @@ namespace Devart.Data.Oracle
 		/// Grants queue privilege
 		/// </summary>
 		public void GrantQueuePrivilege(
-			QueueOperation privilege,
+			OracleQueuePrivilege privilege,
 			string grantee)
 		{
 			// The default is no grant option.
@@ -1009,7 +1009,7 @@ namespace Devart.Data.Oracle
 		/// Grants queue privilege with grant option
 		/// </summary>
 		public void GrantQueuePrivilege(
-			QueueOperation privilege,
+			OracleQueuePrivilege privilege,
 			string grantee,
 			bool grantOption)
 		{
@@ -1023,7 +1023,7 @@ namespace Devart.Data.Oracle
 				"  sys.dbms_aqadm.grant_queue_privilege(:privilege, :queue_name, :grantee, grant_option);\n" +
 				"END;", _connection))
 			{
-				// The QueueOperation value is turned into the privilege name that the server
+				// The OracleQueuePrivilege value is turned into the privilege name that the server
 				// procedure expects.
 				cmd.Parameters.Add("privilege", IdentifierHelper.FormatQueueOperation(privilege));
 				cmd.Parameters.Add("queue_name", _queueName);
@@ -1039,7 +1039,7 @@ namespace Devart.Data.Oracle
 		/// Revokes queue privilege
 		/// </summary>
 		public void RevokeQueuePrivilege(
-			QueueOperation privilege,
+			OracleQueuePrivilege privilege,
 			string grantee)
 		{
 			CheckConnection();
@@ -1063,7 +1063,7 @@ namespace Devart.Data.Oracle
 		/// Grants system privilege
 		/// </summary>
 		public void GrantSystemPrivilege(
-			QueuePrivilege privilege,
+			OracleQueueSystemPrivilege privilege,
 			string grantee)
 		{
 			GrantSystemPrivilege(privilege, grantee, false);
@@ -1074,7 +1074,7 @@ namespace Devart.Data.Oracle
 		/// Grants system privilege with admin option
 		/// </summary>
 		public void GrantSystemPrivilege(
-			QueuePrivilege privilege,
+			OracleQueueSystemPrivilege privilege,
 			string grantee,
 			bool adminOption)
 		{
@@ -1091,7 +1091,7 @@ namespace Devart.Data.Oracle
 		/// Revokes system privilege
 		/// </summary>
 		public void RevokeSystemPrivilege(
-			QueuePrivilege privilege,
+			OracleQueueSystemPrivilege privilege,
 			string grantee)
 		{
 			CheckConnection();
@@ -1103,7 +1103,7 @@ namespace Devart.Data.Oracle
 		/// Grants system privilege without admin option
 		/// </summary>
 		static public void GrantPrivilege(
-			QueuePrivilege privilege,
+			OracleQueueSystemPrivilege privilege,
 			string grantee,
 			OracleConnection connection)
 		{
@@ -1116,7 +1116,7 @@ namespace Devart.Data.Oracle
 		/// Grants system privilege with admin option
 		/// </summary>
 		static public void GrantPrivilege(
-			QueuePrivilege privilege,
+			OracleQueueSystemPrivilege privilege,
 			string grantee,
 			bool adminOption,
 			OracleConnection connection)
@@ -1138,16 +1138,16 @@ namespace Devart.Data.Oracle
 				// grant calls, because one call takes one privilege name. Both calls reuse the
 				// same command, and only the privilege value changes between them. If the first
 				// call throws, the second privilege is never granted.
-				if (privilege == (QueuePrivilege.EnqueueAnyQueue | QueuePrivilege.DequeueAnyQueue))
+				if (privilege == (OracleQueueSystemPrivilege.Enqueue | OracleQueueSystemPrivilege.Dequeue))
 				{
-					cmd.Parameters.Add("privilege", IdentifierHelper.FormatPrivilege(QueuePrivilege.EnqueueAnyQueue));
+					cmd.Parameters.Add("privilege", IdentifierHelper.FormatPrivilege(OracleQueueSystemPrivilege.Enqueue));
 					cmd.Parameters.Add("grantee", grantee);
 					cmd.Parameters.Add("admin_option", Convert.ToInt32(adminOption));
 					cmd.ExecuteNonQuery();
 
 					// The grantee and admin_option parameters from the first call stay bound, so
 					// only the privilege name needs replacing before the second execution.
-					cmd.Parameters["privilege"].Value = IdentifierHelper.FormatPrivilege(QueuePrivilege.DequeueAnyQueue);
+					cmd.Parameters["privilege"].Value = IdentifierHelper.FormatPrivilege(OracleQueueSystemPrivilege.Dequeue);
 					cmd.ExecuteNonQuery();
 				}
 				else
@@ -1165,7 +1165,7 @@ namespace Devart.Data.Oracle
 		/// Revokes system privilege
 		/// </summary>
 		static public void RevokePrivilege(
-			QueuePrivilege privilege,
+			OracleQueueSystemPrivilege privilege,
 			string grantee,
 			OracleConnection connection)
 		{
@@ -1183,13 +1183,13 @@ namespace Devart.Data.Oracle
 				// This mirrors the grant path. The combined flag value is revoked as two calls,
 				// enqueue first and then dequeue, on one command with only the privilege value
 				// changed. Any other combination of flags is passed as a whole to FormatPrivilege.
-				if (privilege == (QueuePrivilege.EnqueueAnyQueue | QueuePrivilege.DequeueAnyQueue))
+				if (privilege == (OracleQueueSystemPrivilege.Enqueue | OracleQueueSystemPrivilege.Dequeue))
 				{
-					cmd.Parameters.Add("privilege", IdentifierHelper.FormatPrivilege(QueuePrivilege.EnqueueAnyQueue));
+					cmd.Parameters.Add("privilege", IdentifierHelper.FormatPrivilege(OracleQueueSystemPrivilege.Enqueue));
 					cmd.Parameters.Add("grantee", grantee);
 					cmd.ExecuteNonQuery();
 
-					cmd.Parameters["privilege"].Value = IdentifierHelper.FormatPrivilege(QueuePrivilege.DequeueAnyQueue);
+					cmd.Parameters["privilege"].Value = IdentifierHelper.FormatPrivilege(OracleQueueSystemPrivilege.Dequeue);
 					cmd.ExecuteNonQuery();
 				}
 				else
@@ -1205,7 +1205,7 @@ namespace Devart.Data.Oracle
 		#region Propagation of messages
 		/// <summary>
 		/// 
-		/// Schedules message propagation for the queue that the QueueAdmin
+		/// Schedules message propagation for the queue that the OracleQueueAdmin
 		/// instance is associated with 
 		/// 
 		/// </summary>
@@ -1218,7 +1218,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Schedules message propagation for the queue that the QueueAdmin 
+		/// Schedules message propagation for the queue that the OracleQueueAdmin 
 		/// instance is associated with 
 		/// 
 		/// </summary>
@@ -1229,7 +1229,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Schedules message propagation for the queue that the QueueAdmin 
+		/// Schedules message propagation for the queue that the OracleQueueAdmin 
 		/// instance is associated with 
 		/// 
 		/// </summary>
@@ -1242,7 +1242,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Schedules message propagation for the queue that the QueueAdmin 
+		/// Schedules message propagation for the queue that the OracleQueueAdmin 
 		/// instance is associated with 
 		/// 
 		/// </summary>
@@ -1256,7 +1256,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Schedules message propagation for the queue that the QueueAdmin 
+		/// Schedules message propagation for the queue that the OracleQueueAdmin 
 		/// instance is associated with 
 		/// 
 		/// </summary>
@@ -1271,7 +1271,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Schedules message propagation for the queue that the QueueAdmin 
+		/// Schedules message propagation for the queue that the OracleQueueAdmin 
 		/// instance is associated with 
 		/// 
 		/// </summary>
@@ -1289,7 +1289,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Schedules message propagation for the queue that the QueueAdmin 
+		/// Schedules message propagation for the queue that the OracleQueueAdmin 
 		/// instance is associated with 
 		/// 
 		/// </summary>
@@ -1363,7 +1363,7 @@ namespace Devart.Data.Oracle
 		/// <summary> 
 		/// 
 		/// Unschedules the propagation of messages from the queue that the
-		/// QueueAdmin instance is associated with 
+		/// OracleQueueAdmin instance is associated with 
 		/// 
 		/// </summary>
 		public void UnschedulePropagation()
@@ -1374,7 +1374,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Unschedules the propagation of messages from the queue that the
-		/// QueueAdmin instance is associated with 
+		/// OracleQueueAdmin instance is associated with 
 		/// 
 		/// </summary>
 		public void UnschedulePropagation(string destination)
@@ -1385,7 +1385,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// 
 		/// Unschedules the propagation of messages from the queue that the
-		/// QueueAdmin instance is associated with 
+		/// OracleQueueAdmin instance is associated with 
 		/// 
 		/// </summary>
 		public void UnschedulePropagation(
@@ -1508,7 +1508,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Enables the propagation schedule that the QueueAdmin instance is
+		/// Enables the propagation schedule that the OracleQueueAdmin instance is
 		/// associated with
 		/// 
 		/// </summary>
@@ -1519,7 +1519,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Enables the propagation schedule that the QueueAdmin instance is
+		/// Enables the propagation schedule that the OracleQueueAdmin instance is
 		/// associated with
 		/// 
 		/// </summary>
@@ -1530,7 +1530,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Enables the propagation schedule that the QueueAdmin instance is
+		/// Enables the propagation schedule that the OracleQueueAdmin instance is
 		/// associated with
 		/// 
 		/// </summary>
@@ -1567,7 +1567,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Disables the propagation schedule that the QueueAdmin instance
+		/// Disables the propagation schedule that the OracleQueueAdmin instance
 		/// is associated with
 		/// 
 		/// </summary>
@@ -1578,7 +1578,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Disables the propagation schedule that the QueueAdmin instance
+		/// Disables the propagation schedule that the OracleQueueAdmin instance
 		/// is associated with
 		/// 
 		/// </summary>
@@ -1589,7 +1589,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Disables the propagation schedule that the QueueAdmin instance
+		/// Disables the propagation schedule that the OracleQueueAdmin instance
 		/// is associated with
 		/// 
 		/// </summary>
@@ -1624,7 +1624,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Verifies that the types of the queue that the QueueAdmin instance
+		/// Verifies that the types of the queue that the OracleQueueAdmin instance
 		/// is associated with and the specified queue match
 		/// 
 		/// </summary>
@@ -1635,7 +1635,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Verifies that the types of the queue that the QueueAdmin instance
+		/// Verifies that the types of the queue that the OracleQueueAdmin instance
 		/// is associated with and the specified queue match
 		/// 
 		/// </summary>
@@ -1673,7 +1673,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// 
-		/// Begins the initialization of a QueueAdmin instance that is used on a form or used by another component.
+		/// Begins the initialization of a OracleQueueAdmin instance that is used on a form or used by another component.
 		/// 
 		/// </summary>
 		public void BeginInit()
@@ -1685,7 +1685,7 @@ namespace Devart.Data.Oracle
 
 		/// <summary> 
 		/// 
-		/// Finishes the initialization of a QueueAdmin instance that is used on a form or used by another component.
+		/// Finishes the initialization of a OracleQueueAdmin instance that is used on a form or used by another component.
 		/// 
 		/// </summary>
 		public void EndInit()
@@ -1704,8 +1704,8 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		/// <remarks>
 		/// 
-		/// <b>QueueName</b> is the name of a queue a QueueAdmin instance is
-		/// associated with. See <see cref="QueueAdmin"/>
+		/// <b>QueueName</b> is the name of a queue a OracleQueueAdmin instance is
+		/// associated with. See <see cref="OracleQueueAdmin"/>
 		/// for details.
 		/// 
 		/// </remarks>
@@ -1806,8 +1806,8 @@ namespace Devart.Data.Oracle
 		/// <remarks>
 		/// 
 		/// <b>QueueOptions</b> is a set of Queue properties a
-		/// QueueAdmin instance is associated with.
-		/// See <see cref="QueueAdmin"/> for details.
+		/// OracleQueueAdmin instance is associated with.
+		/// See <see cref="OracleQueueAdmin"/> for details.
 		/// 
 		/// </remarks>
 		public QueueOptions QueueOptions
@@ -1832,8 +1832,8 @@ namespace Devart.Data.Oracle
 		/// <remarks>
 		/// 
 		/// <b>Connection</b> is a connection to an Oracle data source a
-		/// QueueAdmin instance is associated with.
-		/// See <see cref="QueueAdmin"/> for details.
+		/// OracleQueueAdmin instance is associated with.
+		/// See <see cref="OracleQueueAdmin"/> for details.
 		/// 
 		/// </remarks>
 		public OracleConnection Connection
@@ -1843,5 +1843,5 @@ namespace Devart.Data.Oracle
 		}
 		#endregion Properties
 	}
-	#endregion QueueAdmin
+	#endregion OracleQueueAdmin
 }

@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle
 	internal class QueueOptions
 	{
 		#region Fields
-		private QueueMode _mode;
+		private OracleQueueType _mode;
 		private double _minValue;
 		private double _maxValue;
 		private double _step;
@@ -26,13 +26,13 @@ namespace Devart.Data.Oracle
 		public QueueOptions()
 		{}
 
-		public QueueOptions(QueueMode mode, string label)
+		public QueueOptions(OracleQueueType mode, string label)
 		{
 			_mode = mode;
 			_label = label;
 		}
 
-		public QueueOptions(QueueMode mode, double minValue, double maxValue, double step, string label)
+		public QueueOptions(OracleQueueType mode, double minValue, double maxValue, double step, string label)
 		{
 			_mode = mode;
 			_minValue = minValue;
@@ -43,7 +43,7 @@ namespace Devart.Data.Oracle
 		#endregion
 
 		#region Properties
-		public QueueMode Mode
+		public OracleQueueType Mode
 		{
 			set { _mode = value; }
 			get { return _mode; }

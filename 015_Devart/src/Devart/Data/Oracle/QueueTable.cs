@@ -19,7 +19,7 @@ namespace Devart.Data.Oracle
 	Devart.Common.Devart.Data.Oracle197064.ResourceDescription("QueueTable_Description"),
 	ToolboxItem(true)
 	]
-	internal class QueueTable : System.ComponentModel.Component, System.ComponentModel.ISupportInitialize
+	internal class OracleQueueTable : System.ComponentModel.Component, System.ComponentModel.ISupportInitialize
 	{
 		#region private members
 
@@ -33,23 +33,23 @@ namespace Devart.Data.Oracle
 
 		#region constructors
 
-		public QueueTable()
+		public OracleQueueTable()
 		{
 			_isDesignTimeCreatable = false;
 		}
 
-		public QueueTable(string queueTableName)
+		public OracleQueueTable(string queueTableName)
 		{
 			this.Name = queueTableName;
 		}
 
-		public QueueTable(string queueTableName, OracleConnection connection)
+		public OracleQueueTable(string queueTableName, OracleConnection connection)
 		{
 			this.Name = queueTableName;
 			_connection = connection;
 		}
 
-		public QueueTable(string queueTableName, QueueTableOptions queueOptions, OracleConnection connection)
+		public OracleQueueTable(string queueTableName, QueueTableOptions queueOptions, OracleConnection connection)
 		{
 			this.Name = queueTableName;
 			_queueOptions = queueOptions;
@@ -90,10 +90,10 @@ namespace Devart.Data.Oracle
 			if (Options == null)
 				throw new ArgumentNullException("options");
 
-			QueueTable.Create(_queueTableName, _queueOptions, _connection);
+			OracleQueueTable.Create(_queueTableName, _queueOptions, _connection);
 		}
 
-		public static QueueTable Create(string name, QueueTableOptions options, OracleConnection connection)
+		public static OracleQueueTable Create(string name, QueueTableOptions options, OracleConnection connection)
 		{
 			// Note that an empty name raises ArgumentNullException, not ArgumentException.
 			if (name == null || name == String.Empty)
@@ -149,10 +149,10 @@ namespace Devart.Data.Oracle
 				cmd.Parameters.Add("secure", Convert.ToInt32(options.Secure));
 				cmd.ExecuteNonQuery();
 			}
-			return new QueueTable(name, options, connection);
+			return new OracleQueueTable(name, options, connection);
 		}
 
-		public static QueueTable Load(string name, OracleConnection connection)
+		public static OracleQueueTable Load(string name, OracleConnection connection)
 		{
 			if (name == null || name == String.Empty)
 				throw new ArgumentNullException("name");
@@ -173,7 +173,7 @@ namespace Devart.Data.Oracle
 				cmd.Parameters.Add("owner", (object)ownerName);
 				cmd.Parameters.Add("queue_table_name", (object)queueTableName);
 
-				QueueTable queueProps = null;
+				OracleQueueTable queueProps = null;
 
 				// The reader is closed in finally, so it is released even if a GetString call
 				// fails.
@@ -184,7 +184,7 @@ namespace Devart.Data.Oracle
 					// exception.
 					if (reader.Read())
 					{
-						queueProps = new QueueTable(name, connection);
+						queueProps = new OracleQueueTable(name, connection);
 						string payload = reader.GetString(3);
 						// An empty payload column is read as the RAW payload type.
 						if (payload == null || payload == String.Empty)
@@ -244,7 +244,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckTableNameSpecified();
 
-			QueueTable queueProps = Load(_queueTableName, _connection);
+			OracleQueueTable queueProps = Load(_queueTableName, _connection);
 			if (queueProps == null)
 				throw new Exception("Cannot read queue table properties.");
 
@@ -392,7 +392,7 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		public void Migrate(ApiVersion compatible)
+		public void Migrate(OracleQueueCompatible compatible)
 		{
 			CheckConnection();
 			CheckTableNameSpecified();
@@ -410,12 +410,12 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		public Queue2 CreateQueue(string name, QueueOptions options)
+		public OracleQueue CreateQueue(string name, QueueOptions options)
 		{
 			CheckConnection();
 			CheckTableNameSpecified();
 
-			return QueueAdmin.CreateQueue(name, _queueTableName, options, _connection);
+			return OracleQueueAdmin.CreateQueue(name, _queueTableName, options, _connection);
 		}
 
 		public string[] GetQueueNames()

@@ -131,7 +131,7 @@ namespace Devart.Data.Oracle
 
 	#region QueueOptionsConverter
 	/// <summary>
-	/// Saves QueueOptions through its (QueueMode, double, double, double, string) constructor.
+	/// Saves QueueOptions through its (OracleQueueType, double, double, double, string) constructor.
 	/// Argument order: mode, min, max, step, label.
 	/// </summary>
 	internal class QueueOptionsConverter : ExpandableObjectConverter
@@ -152,7 +152,7 @@ namespace Devart.Data.Oracle
 			if (destinationType == typeof(InstanceDescriptor) && value is QueueOptions)
 			{
 				QueueOptions o = (QueueOptions)value;
-				Type[] typeArr = new Type[] { typeof(QueueMode), typeof(double), typeof(double), typeof(double), typeof(string) };
+				Type[] typeArr = new Type[] { typeof(OracleQueueType), typeof(double), typeof(double), typeof(double), typeof(string) };
 				System.Reflection.ConstructorInfo ci = typeof(QueueOptions).GetConstructor(typeArr);
 				if (ci != null)
 					return new InstanceDescriptor(ci, new object[] { o.Mode, o.MinValue, o.MaxValue, o.Step, o.Label });

@@ -22,11 +22,11 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		private string _payloadTypeName = "";
 		private string _comment = "";
-		private QueueType _queueType;
+		private OracleQueueMessageGrouping _queueType;
 		private bool _multipleConsumers;
-		private SortOrder _sortOrder;
+		private OracleQueueSortOrder _sortOrder;
 		private string _storageClause;
-		private ApiVersion _compatible;
+		private OracleQueueCompatible _compatible;
 		private int _primaryInstance;
 		private int _secondaryInstance;
 		private bool _secure;
@@ -43,9 +43,9 @@ namespace Devart.Data.Oracle
 			_payloadTypeName = payloadTypeName;
 		}
 
-		public QueueTableOptions(string payloadTypeName, string storageClause, SortOrder sortOrder,
-			bool multipleConsumers, QueueType queueType, string comment,
-			ApiVersion compatible, int primaryInstance, int secondaryInstance, bool secure)
+		public QueueTableOptions(string payloadTypeName, string storageClause, OracleQueueSortOrder sortOrder,
+			bool multipleConsumers, OracleQueueMessageGrouping queueType, string comment,
+			OracleQueueCompatible compatible, int primaryInstance, int secondaryInstance, bool secure)
 		{
 			_payloadTypeName = payloadTypeName;
 			_storageClause = storageClause;
@@ -69,7 +69,7 @@ namespace Devart.Data.Oracle
 					return "";
 				return _payloadTypeName;
 			}
-			// The name is normalized the same way as QueueTable.Name. Unquoted owner and type are
+			// The name is normalized the same way as OracleQueueTable.Name. Unquoted owner and type are
 			// upper-cased, so "scott.msg" is stored as "SCOTT.MSG".
 			set
 			{
@@ -102,7 +102,7 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		public SortOrder SortList
+		public OracleQueueSortOrder SortList
 		{
 			set { _sortOrder = value; }
 			get { return _sortOrder; }
@@ -114,7 +114,7 @@ namespace Devart.Data.Oracle
 			get { return _multipleConsumers; }
 		}
 
-		public QueueType MessageGrouping
+		public OracleQueueMessageGrouping MessageGrouping
 		{
 			set { _queueType = value; }
 			get { return _queueType; }
@@ -130,7 +130,7 @@ namespace Devart.Data.Oracle
 			get { return _comment; }
 		}
 
-		public ApiVersion Compatible
+		public OracleQueueCompatible Compatible
 		{
 			set { _compatible = value; }
 			get { return _compatible; }
@@ -218,8 +218,8 @@ namespace Devart.Data.Oracle
 				QueueTableOptions o = (QueueTableOptions)value;
 				// The types must follow the ten-argument constructor order: payload, storage,
 				// sort, consumers, grouping, comment, compatible, primary, secondary, secure.
-				System.Type[] typeArr = new Type[] { typeof(string), typeof(string), typeof(SortOrder), typeof(bool),
-					typeof(QueueType), typeof(string), typeof(ApiVersion), typeof(int), typeof(int), 
+				System.Type[] typeArr = new Type[] { typeof(string), typeof(string), typeof(OracleQueueSortOrder), typeof(bool),
+					typeof(OracleQueueMessageGrouping), typeof(string), typeof(OracleQueueCompatible), typeof(int), typeof(int), 
 					typeof(bool) };
 				System.Reflection.ConstructorInfo ci = typeof(QueueTableOptions).GetConstructor(typeArr);
 				if (ci != null)
