@@ -123,35 +123,30 @@ namespace Devart.Data.Oracle
       if (wrapper != null)
         return;
 
-      bool useArrayBinderByDefault = true;
-      if ((Options & OracleLoaderOptions.Conventional) == OracleLoaderOptions.Conventional)
-        useArrayBinderByDefault = false;
-      else
-        if (Connection.IsOracleAutonomous ||
-            Connection.UsesOci &&
-            (string.Compare(Connection.ClientVersion, "10.2.0.1") < 0 ||
-             string.Compare(Connection.ServerVersion.OSVersion, "10.02") < 0))
-          useArrayBinderByDefault = false;
-        else
-          foreach (object col in Columns)
-          {
-            if (!DirectPathLoader.IsSupportedType(((LoaderColumn)col).DbType))
-            {
-              useArrayBinderByDefault = false;
-              break;
-            }
-          }
-
-      if (useArrayBinderByDefault)
-        wrapper = new DirectPathLoader(this, Events);
-      else
-        wrapper = new BulkInsertWriter(this, Events);
+      // The OCI direct path (DirectPathLoader.cs) needs the native Oracle client, which this build
+      // does not have; every load goes through the array-bound INSERT of BulkInsertWriter.
+      wrapper = new BulkInsertWriter(this, Events);
     }
 
-    protected void RegisterWithConnection()
+    /// <summary>Starts a load at the first value: a new writer prepares the table and the INSERT.</summary>
+    private void CheckWrapper()
     {
-      ((ConnectionBase)Connection).Enlist(this);
+      if (dataLoaded)
+        return;
+      CheckProperties();
+      CheckConnection();
+      wrapper = null;
+      CreateWrapper();
+      wrapper.Initialize();
+      dataLoaded = true;
     }
+
+    protected override DbConnection CreateConnection()
+    {
+      _newConnection = true;
+      return new OracleConnection();
+    }
+
     #endregion
 
     #region public methods
@@ -159,8 +154,9 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Requires a wrapper that has already been created; before that, wrapper is null.
     /// </summary>
-    public override void CancelLoad()
+    public override void NextRow()
     {
+      CheckWrapper();
       wrapper.Flush();
     }
 
@@ -170,32 +166,27 @@ namespace Devart.Data.Oracle
     /// </summary>
     public override void EndLoad(bool failed)
     {
-      DisposeReader();
       if (dataLoaded)
       {
         dataLoaded = false;
-        wrapper.SetDirectPath(failed);
+        // The writer's argument means commit.
+        wrapper.SetDirectPath(!failed);
       }
     }
 
     /// <summary>
     /// Counterpart of RegisterWithConnection: removes this loader from the connection's enlistment.
     /// </summary>
-    private void DisposeReader()
-    {
-      if (Connection != null)
-        Connection.Unenlist(this);
-    }
-
     /// <summary>
     /// Properties and connection are validated before the connection is opened. The column list is
     /// then rebuilt from the table's schema, discarding any columns already defined.
     /// </summary>
-    public override void RefreshColumns()
+    public override void CreateColumns()
     {
       CheckProperties();
       CheckConnection();
-      Connection.Open();
+      if (Connection.State != ConnectionState.Open)
+        Connection.Open();
 
       PrepareDataMeta(Connection, Columns, TableName);
     }
@@ -259,8 +250,8 @@ namespace Devart.Data.Oracle
                   else
                   {
                     ldrColumn.DataTypeName =
-                      NameUtil.QuoteIdentifier((string)columnSchemaName) + "." +
-                      NameUtil.QuoteIdentifier((string)columnTypeName);
+                      OracleUtils.QuoteIfNeed((string)columnSchemaName) + "." +
+                      OracleUtils.QuoteIfNeed((string)columnTypeName);
                   }
                 }
 
@@ -313,8 +304,8 @@ namespace Devart.Data.Oracle
 
     protected override LoaderColumnBase CreateColumn(string columnName, Type type)
     {
-      return new LoaderColumn(GetColumnOrdinal(columnName),
-        NameUtil.ConvertType(type));
+      return new LoaderColumn(UnquoteIdentifier(columnName),
+        OracleUtils.TypeToOracleDbType(type));
     }
     #endregion
 
@@ -411,7 +402,7 @@ namespace Devart.Data.Oracle
     public void SetParameterValue(int columnIndex, ObjectValue value)
     {
       CheckWrapper();
-      wrapper.SetValue(columnIndex, value, Columns);
+      wrapper.SetObject(columnIndex, value, Columns);
     }
 
     /// <summary>
@@ -628,12 +619,12 @@ namespace Devart.Data.Oracle
     /// </summary>
     protected override string QuoteIdentifier(string identifier)
     {
-      return NameUtil.QuoteIdentifier(identifier);
+      return OracleUtils.QuoteIfNeed(identifier);
     }
 
     protected override string UnquoteIdentifier(string identifier)
     {
-      return NameUtil.UnquoteIdentifier(identifier);
+      return OracleUtils.UnQuote(identifier);
     }
   }
 }

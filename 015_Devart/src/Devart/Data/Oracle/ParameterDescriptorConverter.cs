@@ -24,27 +24,27 @@ namespace Devart.Data.Oracle
 
 			if (destinationType == typeof(InstanceDescriptor))
 			{
-				if (value is ParameterDescriptor)
+				if (value is LoaderColumn)
 				{
-					ParameterDescriptor descriptor = (ParameterDescriptor)value;
+					LoaderColumn descriptor = (LoaderColumn)value;
 
 					// The two byte arguments are always passed as zero, so precision and scale of
 					// the descriptor are never written to generated code.
-					ConstructorInfo info1 = typeof(ParameterDescriptor).GetConstructor(new Type[] { typeof(string), typeof(OracleDbType), typeof(int), typeof(byte), typeof(byte), typeof(string) });
+					ConstructorInfo info1 = typeof(LoaderColumn).GetConstructor(new Type[] { typeof(string), typeof(OracleDbType), typeof(int), typeof(int), typeof(int), typeof(string) });
 					if (info1 != null)
 						return new InstanceDescriptor(info1, new object[]
                                 { 
                                     descriptor.Name, 
-                                    descriptor.OracleDbType, 
+                                    descriptor.DbType, 
                                     descriptor.Size,
-                                    (byte)0, 
-                                    (byte)0, 
-                                    descriptor.DateFormat
+                                    0, 
+                                    0, 
+                                    descriptor.FormatString
                                 });
 				}
 			}
 
-			// Values that are not a ParameterDescriptor, or have no matching constructor, fall
+			// Values that are not a LoaderColumn, or have no matching constructor, fall
 			// back to the default expandable-object conversion.
 			return base.ConvertTo(context, culture, value, destinationType);
 		}

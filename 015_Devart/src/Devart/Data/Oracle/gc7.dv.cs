@@ -40,20 +40,20 @@ namespace Devart.Data.Oracle
     private void BuildInsertCommand()
     {
       command = new OracleCommand();
-      command.SetConnection(Connection());
+      command.Connection = Connection();
       StringBuilder sb = new StringBuilder(1024);
       sb.Append("INSERT");
       // The APPEND_VALUES hint is added only for server 11.2 or later. Example: 11.1 gets none,
       // while 11.2 and 12.0 get it.
-      if (Connection().ServerVersion().Major > 11 || Connection().ServerVersion().Major == 11 && Connection().ServerVersion().Minor >= 2)
+      if (ServerVersion().Major > 11 || ServerVersion().Major == 11 && ServerVersion().Minor >= 2)
         sb.Append(" /*+ APPEND_VALUES */ ");
       sb.Append(" INTO ");
       sb.Append(TableName());
       // A non-empty tag targets a partition, as in "INSERT INTO T PARTITION (P1) (...)".
-      if (!string.IsNullOrEmpty(Owner().Tag()))
+      if (!string.IsNullOrEmpty(Owner().Tag))
       {
         sb.Append(" PARTITION (");
-        sb.Append(Owner().Tag());
+        sb.Append(Owner().Tag);
         sb.Append(")");
       }
       sb.Append(" (");
@@ -64,7 +64,7 @@ namespace Devart.Data.Oracle
           first = false;
         else
           sb.Append(", ");
-        string name = NameUtil.QuoteName(column.Name());
+        string name = OracleUtils.QuoteIfNeed(column.Name);
         sb.Append(name);
       }
       sb.Append(" ) VALUES (");
@@ -79,10 +79,10 @@ namespace Devart.Data.Oracle
         string pName = "p" + num.ToString(CultureInfo.InvariantCulture);
         sb.Append(":");
         sb.Append(pName);
-        OracleParameter oracleParameter = new OracleParameter(pName, column.DbType());
-        oracleParameter.SetTypeName(column.DataTypeName());
-        oracleParameter.Size = column.Size();
-        command.GetParameters().Add(oracleParameter);
+        OracleParameter oracleParameter = new OracleParameter(pName, column.DbType);
+        oracleParameter.ObjectTypeName = column.DataTypeName;
+        oracleParameter.Size = column.Size;
+        command.Parameters.Add(oracleParameter);
       }
       sb.Append(")");
       command.CommandText = sb.ToString();
@@ -106,13 +106,12 @@ namespace Devart.Data.Oracle
         SetBatchSize(UInt16.MaxValue - 1);
         return;
       }
-      OracleValueConverter2 converter = Connection().Session().Core().ValueConverter();
       int i = 0;
       int num = 0;
-      foreach (OracleParameter parameter in command.GetParameters())
+      foreach (OracleParameter parameter in command.Parameters)
       {
-        LoaderColumn column = Columns().GetColumn(i);
-        switch (parameter.GetOracleDbType())
+        LoaderColumn column = Columns()[i];
+        switch (parameter.OracleDbType)
         {
           case OracleDbType.Char:
           case OracleDbType.NChar:
@@ -121,8 +120,8 @@ namespace Devart.Data.Oracle
           case OracleDbType.VarChar:
             // For character and raw types a positive Ordinal() is used as the size. Zero or less
             // falls back to 4000.
-            if (column.Ordinal() > 0)
-              num += column.Ordinal();
+            if (column.Ordinal > 0)
+              num += column.Ordinal;
             else
               num += 4000;
             break;
@@ -142,7 +141,7 @@ namespace Devart.Data.Oracle
             num += 4;
             break;
           case OracleDbType.RowId:
-            if (converter.UseUnicode())
+            if (Connection().Settings.Unicode)
               num += 38;
             else
               num += 19;
@@ -187,15 +186,15 @@ namespace Devart.Data.Oracle
     {
       // An internal transaction is started only once, only when the option is set, and only when
       // the connection has neither a local nor a distributed transaction.
-      if (transaction == null && HasOption(OracleLoaderOptions.InternalTransaction) && !Connection().HasTransaction() && !Connection().InDistributedTransaction())
-        transaction = Connection().StartTransaction();
+      if (transaction == null && HasOption(OracleLoaderOptions.InternalTransaction) && Connection().Transaction == null && !Connection().InDistributedTransaction)
+        transaction = Connection().BeginTransaction();
       // Rows are turned into one array per column, because parameter i is bound to column i.
       for (int i = 0; i < Columns().Count; i++)
       {
         object[] values = new object[rows.Count];
         for (int j = 0; j < rows.Count; j++)
           values[j] = rows[j][i];
-        command.GetParameters().GetParameter(i).Value = values;
+        command.Parameters[i].Value = values;
       }
       int count = rows.Count;
       // The rows are cleared before ExecuteArray, so a failed execute still discards this batch.

@@ -13,7 +13,7 @@ namespace Devart.Data.Oracle
     public BulkRowWriterBase(OracleLoader loader, EventHandlerList events)
       : base(loader, events)
     {
-      // The index starts at -1, so the AdvanceRow in Finish brings it to 0 before any row is
+      // The index starts at -1, so the AdvanceRow in Initialize brings it to 0 before any row is
       // added.
       SetRowIndex(-1);
     }
@@ -22,7 +22,7 @@ namespace Devart.Data.Oracle
 
     #region Overrides
 
-    public override void Finish()
+    public override void Initialize()
     {
       Initialize2();
       AdvanceRow();
@@ -50,7 +50,7 @@ namespace Devart.Data.Oracle
           // are not resent.
           OracleErrorEventArgs args = new OracleErrorEventArgs(exception, -1, -1);
           ErrorEvent()(Owner(), args);
-          if (args.IsHandled())
+          if (args.IsHandled)
             return;
         }
         throw;
@@ -82,7 +82,7 @@ namespace Devart.Data.Oracle
         {
           OracleErrorEventArgs args = new OracleErrorEventArgs(exception, -1, -1);
           ErrorEvent()(Owner(), args);
-          if (args.IsHandled())
+          if (args.IsHandled)
             return;
         }
         throw;
@@ -126,7 +126,7 @@ namespace Devart.Data.Oracle
       inBatch = value;
     }
 
-    public override void SetInt(int index,
+    public override void SetValue(int index,
       int value,
       LoaderColumnSet columns)
     {
@@ -135,35 +135,35 @@ namespace Devart.Data.Oracle
       SetValueOrNull(index, value, columns);
     }
 
-    public override void SetDouble(int index,
+    public override void SetValue(int index,
       double value,
       LoaderColumnSet columns)
     {
       SetValueOrNull(index, value, columns);
     }
 
-    public override void SetNumber(int index,
+    public override void SetValue(int index,
       OracleNumber value,
       LoaderColumnSet columns)
     {
       SetValueOrNull(index, value, columns);
     }
 
-    public override void SetString(int index,
+    public override void SetValue(int index,
       string value,
       LoaderColumnSet columns)
     {
       SetValueOrNull(index, value, columns);
     }
 
-    public override void SetDateTime(int index,
+    public override void SetValue(int index,
       DateTime value,
       LoaderColumnSet columns)
     {
       SetValueOrNull(index, value, columns);
     }
 
-    public override void SetInterval(int index,
+    public override void SetValue(int index,
       OracleTimeStamp value,
       LoaderColumnSet columns)
     {
@@ -190,17 +190,17 @@ namespace Devart.Data.Oracle
     {
       if (index > columns.Count)
         throw new IndexOutOfRangeException(string.Format(ErrorMessages.GetString("ColumnWithIndexDoesNotExist"), index));
-      SetColumnValue(index, value);
+      SetRowValue(index, value);
       // Marking the row as in batch is what lets SetDirectPath(true) queue a row that was never
       // advanced.
       SetInBatch(true);
     }
 
-    public override void Initialize()
+    public override void Finish()
     {
     }
 
-    protected override bool IsColumnSupported2(LoaderColumn column)
+    protected override bool IsColumnSupported(LoaderColumn column)
     {
       return true;
     }
