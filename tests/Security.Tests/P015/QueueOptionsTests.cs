@@ -1,0 +1,38 @@
+using System.ComponentModel;
+using System.ComponentModel.Design.Serialization;
+using Devart.Data.Oracle;
+using Xunit;
+
+namespace Security.Tests.P015
+{
+  /// <summary>The name and option rules the AQ classes build their DBMS_AQADM calls from.</summary>
+  public class QueueOptionsTests
+  {
+    [Fact]
+    public void QualifiedNamesSplitAndQuoteAsTheDictionaryStoresThem()
+    {
+      string schema, name;
+      IdentifierHelper.SplitQualifiedName("scott.\"My.Queue\"", out schema, out name, true);
+      Assert.Equal(new[] { "scott", "My.Queue" }, new[] { schema, name });
+      IdentifierHelper.SplitQualifiedName("msg_queue", out schema, out name, true);
+      Assert.Null(schema);
+      Assert.Equal("\"msg_queue\"", IdentifierHelper.QuoteIfNeeded(name));
+      Assert.Equal("MSG$1", IdentifierHelper.QuoteIfNeeded("MSG$1"));
+      Assert.Equal("\"SELECT\"", IdentifierHelper.QuoteIfNeeded("SELECT"));
+      Assert.Equal("PRIORITY,ENQ_TIME", IdentifierHelper.FormatSortOrder(OracleQueueSortOrder.PriorityEnqueueTime));
+      Assert.Equal(OracleQueueSortOrder.EnqueueTimePriority, IdentifierHelper.ParseSortOrder("enqueue_time, priority"));
+      Assert.Equal("ALL", IdentifierHelper.FormatQueueOperation(OracleQueuePrivilege.All));
+      Assert.Equal("DEQUEUE_ANY", IdentifierHelper.FormatPrivilege(OracleQueueSystemPrivilege.Dequeue));
+      Assert.Equal(OracleQueueCompatible.Oracle100, IdentifierHelper.ParseApiVersion("10.0.0"));
+    }
+
+    [Fact]
+    public void QueueTableOptionsNormalizeThePayloadTypeAndSerializeThroughTheirConstructor()
+    {
+      QueueTableOptions options = new QueueTableOptions { Name = "scott.\"Msg\"", SortList = OracleQueueSortOrder.Priority, MultipleConsumers = true, Comment = "c" };
+      Assert.Equal("SCOTT.\"Msg\"", options.Name);
+      InstanceDescriptor descriptor = (InstanceDescriptor)TypeDescriptor.GetConverter(options).ConvertTo(options, typeof(InstanceDescriptor));
+      Assert.Equal(options, descriptor.Invoke());
+    }
+  }
+}
