@@ -186,15 +186,16 @@ namespace Devart.Data.Oracle
         }
 
         /// <summary>
-        /// Reads all messages from the local buffer.
+        /// Receives the pipe's next message into the local buffer and reads all its items; empty
+        /// when none came within ReceiveTimeout.
         /// </summary>
-        /// <returns>Messages from the local buffer</returns>
+        /// <returns>The items of the message received</returns>
         public OraclePipeMessageCollection ReceiveMessages()
         {
             OraclePipeMessageCollection messages = null;
             lock(this)
             {
-                messages = ReadMessages();
+                messages = ReceivePipe() ? ReadMessages() : new OraclePipeMessageCollection();
             }
             return messages;
         }
