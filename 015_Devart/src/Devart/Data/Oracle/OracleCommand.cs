@@ -127,7 +127,16 @@ namespace Devart.Data.Oracle
     public new OracleDataReader ExecuteReader(CommandBehavior behavior)
     {
       IConnectionInfo session = CheckConnection();
-      return new OracleDataReader(session.Execute(this, behavior), Connection, behavior);
+      OracleMonitor.TraceCommandText(MonitorTracePoint.BeforeEvent, this, CommandText);
+      try
+      {
+        return new OracleDataReader(session.Execute(this, behavior), Connection, behavior);
+      }
+      catch (Exception e)
+      {
+        OracleMonitor.TraceException(e, this);
+        throw;
+      }
     }
 
     protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
