@@ -29,7 +29,7 @@ namespace Security.Tests.P015
     [Fact]
     public void QueueTableOptionsNormalizeThePayloadTypeAndSerializeThroughTheirConstructor()
     {
-      QueueTableOptions options = new QueueTableOptions { Name = "scott.\"Msg\"", SortList = OracleQueueSortOrder.Priority, MultipleConsumers = true, Comment = "c" };
+      OracleQueueTableOptions options = new OracleQueueTableOptions { Name = "scott.\"Msg\"", SortList = OracleQueueSortOrder.Priority, MultipleConsumers = true, Comment = "c" };
       Assert.Equal("SCOTT.\"Msg\"", options.Name);
       InstanceDescriptor descriptor = (InstanceDescriptor)TypeDescriptor.GetConverter(options).ConvertTo(options, typeof(InstanceDescriptor));
       Assert.Equal(options, descriptor.Invoke());

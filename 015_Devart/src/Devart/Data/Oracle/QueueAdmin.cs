@@ -95,7 +95,7 @@ namespace Devart.Data.Oracle
 		public OracleQueueAdmin(
 			string queueName,
 			string queueTableName,
-			QueueOptions queueOptions,
+			OracleQueueOptions queueOptions,
 			OracleConnection connection
 			)
 		{
@@ -115,7 +115,7 @@ namespace Devart.Data.Oracle
 		/// The options start out non-null. The QueueName setter can later set them to null, and the
 		/// property getter rebuilds them.
 		/// </summary>
-		private QueueOptions _queueOptions = new QueueOptions();
+		private OracleQueueOptions _queueOptions = new OracleQueueOptions();
 		private OracleConnection _connection;
 
 		private bool _implicitInit;
@@ -184,7 +184,7 @@ namespace Devart.Data.Oracle
 			string comment,
 			OracleConnection connection)
 		{
-			QueueOptions queueOptions = new QueueOptions();
+			OracleQueueOptions queueOptions = new OracleQueueOptions();
 			if (multipleConsumers == true)
 			{
 				queueOptions.Mode = OracleQueueType.NonPersistentMultipleConsumers;
@@ -209,7 +209,7 @@ namespace Devart.Data.Oracle
 			string queueTableName,
 			OracleConnection connection)
 		{
-			return OracleQueueAdmin.CreateQueueCore(queueName, queueTableName, new QueueOptions(), connection);
+			return OracleQueueAdmin.CreateQueueCore(queueName, queueTableName, new OracleQueueOptions(), connection);
 		}
 
 		/// <summary>
@@ -220,14 +220,14 @@ namespace Devart.Data.Oracle
 		static public OracleQueue CreateQueue(
 			string queueName,
 			string queueTableName,
-			QueueOptions queueOptions,
+			OracleQueueOptions queueOptions,
 			OracleConnection connection
 			)
 		{
 			// A null options argument falls back to defaults, which create a persistent Normal
 			// queue. For that reason, a table name is then required.
 			if (queueOptions == null)
-				return OracleQueueAdmin.CreateQueueCore(queueName, queueTableName, new QueueOptions(), connection);
+				return OracleQueueAdmin.CreateQueueCore(queueName, queueTableName, new OracleQueueOptions(), connection);
 			else
 				return OracleQueueAdmin.CreateQueueCore(queueName, queueTableName, queueOptions, connection);
 		}
@@ -236,7 +236,7 @@ namespace Devart.Data.Oracle
 		static private OracleQueue CreateQueueCore(
 			string queueName,
 			string queueTableName,
-			QueueOptions queueOptions,
+			OracleQueueOptions queueOptions,
 			OracleConnection connection
 			)
 		{
@@ -1810,7 +1810,7 @@ namespace Devart.Data.Oracle
 		/// See <see cref="OracleQueueAdmin"/> for details.
 		/// 
 		/// </remarks>
-		public QueueOptions QueueOptions
+		public OracleQueueOptions QueueOptions
 		{
 			get 
 			{ 
@@ -1818,7 +1818,7 @@ namespace Devart.Data.Oracle
 				// null.
 				if (_queueOptions == null)
 				{
-					_queueOptions = new QueueOptions();
+					_queueOptions = new OracleQueueOptions();
 				}
 				return _queueOptions;
 			}

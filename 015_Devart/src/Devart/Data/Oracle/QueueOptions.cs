@@ -12,7 +12,7 @@ namespace Devart.Data.Oracle
 	/// QueueOptionsConverter.
 	/// </summary>
 	[TypeConverter(typeof(QueueOptionsConverter))]
-	internal class QueueOptions
+	internal class OracleQueueOptions
 	{
 		#region Fields
 		private OracleQueueType _mode;
@@ -23,16 +23,16 @@ namespace Devart.Data.Oracle
 		#endregion
 
 		#region Constructors
-		public QueueOptions()
+		public OracleQueueOptions()
 		{}
 
-		public QueueOptions(OracleQueueType mode, string label)
+		public OracleQueueOptions(OracleQueueType mode, string label)
 		{
 			_mode = mode;
 			_label = label;
 		}
 
-		public QueueOptions(OracleQueueType mode, double minValue, double maxValue, double step, string label)
+		public OracleQueueOptions(OracleQueueType mode, double minValue, double maxValue, double step, string label)
 		{
 			_mode = mode;
 			_minValue = minValue;
@@ -86,12 +86,12 @@ namespace Devart.Data.Oracle
 		{
 			// The non-short-circuit & evaluates every comparison. With doubles, a NaN in any
 			// numeric field makes two otherwise identical instances unequal.
-			if (obj is QueueOptions)
-				return Mode == ((QueueOptions)obj).Mode &
-					MinValue == ((QueueOptions)obj).MinValue &
-					MaxValue == ((QueueOptions)obj).MaxValue &
-					Step == ((QueueOptions)obj).Step &
-					Label == ((QueueOptions)obj).Label;
+			if (obj is OracleQueueOptions)
+				return Mode == ((OracleQueueOptions)obj).Mode &
+					MinValue == ((OracleQueueOptions)obj).MinValue &
+					MaxValue == ((OracleQueueOptions)obj).MaxValue &
+					Step == ((OracleQueueOptions)obj).Step &
+					Label == ((OracleQueueOptions)obj).Label;
 			else
 				return base.Equals(obj);
 		}

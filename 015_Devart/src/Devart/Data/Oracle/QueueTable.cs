@@ -24,7 +24,7 @@ namespace Devart.Data.Oracle
 		#region private members
 
 		private string _queueTableName = null;
-		private QueueTableOptions _queueOptions = null;
+		private OracleQueueTableOptions _queueOptions = null;
 		private OracleConnection _connection = null;
 		private bool _initializing = false;
 		private bool _isDesignTimeCreatable = false;
@@ -49,7 +49,7 @@ namespace Devart.Data.Oracle
 			_connection = connection;
 		}
 
-		public OracleQueueTable(string queueTableName, QueueTableOptions queueOptions, OracleConnection connection)
+		public OracleQueueTable(string queueTableName, OracleQueueTableOptions queueOptions, OracleConnection connection)
 		{
 			this.Name = queueTableName;
 			_queueOptions = queueOptions;
@@ -93,7 +93,7 @@ namespace Devart.Data.Oracle
 			OracleQueueTable.Create(_queueTableName, _queueOptions, _connection);
 		}
 
-		public static OracleQueueTable Create(string name, QueueTableOptions options, OracleConnection connection)
+		public static OracleQueueTable Create(string name, OracleQueueTableOptions options, OracleConnection connection)
 		{
 			// Note that an empty name raises ArgumentNullException, not ArgumentException.
 			if (name == null || name == String.Empty)
@@ -410,7 +410,7 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		public OracleQueue CreateQueue(string name, QueueOptions options)
+		public OracleQueue CreateQueue(string name, OracleQueueOptions options)
 		{
 			CheckConnection();
 			CheckTableNameSpecified();
@@ -475,16 +475,16 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// Options are written to designer code only when they differ from a default
-		/// QueueTableOptions.
+		/// OracleQueueTableOptions.
 		/// </summary>
 		private bool ShouldSerializeOptions()
 		{
-			return !this.Options.Equals(new QueueTableOptions());
+			return !this.Options.Equals(new OracleQueueTableOptions());
 		}
 
 		private void ResetOptions()
 		{
-			this.Options = new QueueTableOptions();
+			this.Options = new OracleQueueTableOptions();
 		}
 		#endregion
 
@@ -536,13 +536,13 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		public QueueTableOptions Options
+		public OracleQueueTableOptions Options
 		{
 			get
 			{
 				// Options are created on first read, so this getter never returns null.
 				if (_queueOptions == null)
-					_queueOptions = new QueueTableOptions();
+					_queueOptions = new OracleQueueTableOptions();
 				return _queueOptions;
 			}
 			set { _queueOptions = value; }

@@ -131,7 +131,7 @@ namespace Devart.Data.Oracle
 
 	#region QueueOptionsConverter
 	/// <summary>
-	/// Saves QueueOptions through its (OracleQueueType, double, double, double, string) constructor.
+	/// Saves OracleQueueOptions through its (OracleQueueType, double, double, double, string) constructor.
 	/// Argument order: mode, min, max, step, label.
 	/// </summary>
 	internal class QueueOptionsConverter : ExpandableObjectConverter
@@ -149,11 +149,11 @@ namespace Devart.Data.Oracle
 			if (destinationType == null)
 				throw new ArgumentException("Invalid destination type");
 
-			if (destinationType == typeof(InstanceDescriptor) && value is QueueOptions)
+			if (destinationType == typeof(InstanceDescriptor) && value is OracleQueueOptions)
 			{
-				QueueOptions o = (QueueOptions)value;
+				OracleQueueOptions o = (OracleQueueOptions)value;
 				Type[] typeArr = new Type[] { typeof(OracleQueueType), typeof(double), typeof(double), typeof(double), typeof(string) };
-				System.Reflection.ConstructorInfo ci = typeof(QueueOptions).GetConstructor(typeArr);
+				System.Reflection.ConstructorInfo ci = typeof(OracleQueueOptions).GetConstructor(typeArr);
 				if (ci != null)
 					return new InstanceDescriptor(ci, new object[] { o.Mode, o.MinValue, o.MaxValue, o.Step, o.Label });
 			}

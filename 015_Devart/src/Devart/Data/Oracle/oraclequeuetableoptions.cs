@@ -13,7 +13,7 @@ namespace Devart.Data.Oracle
 	/// whose order must match QueueTableOptionsConverter.
 	/// </summary>
 	[TypeConverter(typeof(QueueTableOptionsConverter))]
-	internal sealed class QueueTableOptions
+	internal sealed class OracleQueueTableOptions
 	{
 		#region Fields
 		/// <summary>
@@ -35,15 +35,15 @@ namespace Devart.Data.Oracle
 
 		#region Constructors
 
-		public QueueTableOptions()
+		public OracleQueueTableOptions()
 		{}
 
-		public QueueTableOptions(string payloadTypeName)
+		public OracleQueueTableOptions(string payloadTypeName)
 		{
 			_payloadTypeName = payloadTypeName;
 		}
 
-		public QueueTableOptions(string payloadTypeName, string storageClause, OracleQueueSortOrder sortOrder,
+		public OracleQueueTableOptions(string payloadTypeName, string storageClause, OracleQueueSortOrder sortOrder,
 			bool multipleConsumers, OracleQueueMessageGrouping queueType, string comment,
 			OracleQueueCompatible compatible, int primaryInstance, int secondaryInstance, bool secure)
 		{
@@ -161,17 +161,17 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		public override bool Equals(Object obj)
 		{
-			if (obj is QueueTableOptions)
-				return Name == ((QueueTableOptions)obj).Name &
-					   StorageClause == ((QueueTableOptions)obj).StorageClause &
-					   SortList == ((QueueTableOptions)obj).SortList &
-					   MultipleConsumers == ((QueueTableOptions)obj).MultipleConsumers &
-					   MessageGrouping == ((QueueTableOptions)obj).MessageGrouping &
-					   Comment == ((QueueTableOptions)obj).Comment &
-					   Compatible == ((QueueTableOptions)obj).Compatible &
-					   PrimaryInstance == ((QueueTableOptions)obj).PrimaryInstance &
-					   SecondaryInstance == ((QueueTableOptions)obj).SecondaryInstance &
-					   Secure == ((QueueTableOptions)obj).Secure;
+			if (obj is OracleQueueTableOptions)
+				return Name == ((OracleQueueTableOptions)obj).Name &
+					   StorageClause == ((OracleQueueTableOptions)obj).StorageClause &
+					   SortList == ((OracleQueueTableOptions)obj).SortList &
+					   MultipleConsumers == ((OracleQueueTableOptions)obj).MultipleConsumers &
+					   MessageGrouping == ((OracleQueueTableOptions)obj).MessageGrouping &
+					   Comment == ((OracleQueueTableOptions)obj).Comment &
+					   Compatible == ((OracleQueueTableOptions)obj).Compatible &
+					   PrimaryInstance == ((OracleQueueTableOptions)obj).PrimaryInstance &
+					   SecondaryInstance == ((OracleQueueTableOptions)obj).SecondaryInstance &
+					   Secure == ((OracleQueueTableOptions)obj).Secure;
 			else
 				return base.Equals(obj);
 		}
@@ -213,15 +213,15 @@ namespace Devart.Data.Oracle
 			if (destinationType == null)
 				throw new ArgumentException("Invalid destination type");
 
-			if (destinationType == typeof(System.ComponentModel.Design.Serialization.InstanceDescriptor) && value is QueueTableOptions)
+			if (destinationType == typeof(System.ComponentModel.Design.Serialization.InstanceDescriptor) && value is OracleQueueTableOptions)
 			{
-				QueueTableOptions o = (QueueTableOptions)value;
+				OracleQueueTableOptions o = (OracleQueueTableOptions)value;
 				// The types must follow the ten-argument constructor order: payload, storage,
 				// sort, consumers, grouping, comment, compatible, primary, secondary, secure.
 				System.Type[] typeArr = new Type[] { typeof(string), typeof(string), typeof(OracleQueueSortOrder), typeof(bool),
 					typeof(OracleQueueMessageGrouping), typeof(string), typeof(OracleQueueCompatible), typeof(int), typeof(int), 
 					typeof(bool) };
-				System.Reflection.ConstructorInfo ci = typeof(QueueTableOptions).GetConstructor(typeArr);
+				System.Reflection.ConstructorInfo ci = typeof(OracleQueueTableOptions).GetConstructor(typeArr);
 				if (ci != null)
 					return new System.ComponentModel.Design.Serialization.InstanceDescriptor(ci, new object[] { o.Name, o.StorageClause, o.SortList, 
 						o.MultipleConsumers, o.MessageGrouping, o.Comment, o.Compatible, o.PrimaryInstance, o.SecondaryInstance, 
