@@ -98,8 +98,8 @@ namespace Devart.Data.Oracle
       IdentifierHelper.SplitQualifiedName(queueName, out queueOwner, out localQueueName, true);
       // The owner defaults to the connected user in upper case. A SYSDBA session is treated as SYS
       // because objects it creates belong to SYS.
-      string connUsername = Connection.Username.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
-      if (Connection.ConnectMode == OracleConnectMode.SysDba)
+      string connUsername = Connection.UserId.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+      if (Connection.Settings.ConnectMode == OracleConnectMode.SysDba)
         connUsername = "SYS";
       if (queueOwner == null)
         queueOwner = connUsername;
@@ -420,7 +420,7 @@ namespace Devart.Data.Oracle
         else
         {
           oraclePara.OracleDbType = OracleDbType.Object;
-          oraclePara.UdtTypeName = PayloadTypeName;
+          oraclePara.ObjectTypeName = PayloadTypeName;
         }
         oraclePara.Direction = ParameterDirection.Output;
         cmd.Parameters.AddParameter(oraclePara);
@@ -916,7 +916,7 @@ namespace Devart.Data.Oracle
         string payloadOwner, payloadName;
         IdentifierHelper.SplitQualifiedName(payloadTypeName, out payloadOwner, out payloadName, true);
         if (payloadOwner == null)
-          payloadOwner = Connection.Username.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+          payloadOwner = Connection.UserId.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
         command.CommandText = "SELECT type_name, owner FROM ALL_COLL_TYPES WHERE ELEM_TYPE_NAME = :elem_type_name";
         command.Parameters.AddParameter("elem_type_name", payloadName);
         // For RAW the match is on element length 32767 instead of owner, because RAW has no owning
@@ -936,8 +936,8 @@ namespace Devart.Data.Oracle
               retVal = IdentifierHelper.QuoteIfNeeded(reader.GetString(1)) + "." + IdentifierHelper.QuoteIfNeeded(reader.GetString(0));
             // The owner is compared both as given and in upper case, because the username may be
             // stored in a different case than the dictionary.
-            if (reader.GetString(1) == Connection.Username ||
-                reader.GetString(1) == Connection.Username.ToUpper(System.Globalization.CultureInfo.InvariantCulture))
+            if (reader.GetString(1) == Connection.UserId ||
+                reader.GetString(1) == Connection.UserId.ToUpper(System.Globalization.CultureInfo.InvariantCulture))
             {
               retVal = IdentifierHelper.QuoteIfNeeded(reader.GetString(0));
               break;
@@ -1101,7 +1101,7 @@ namespace Devart.Data.Oracle
           else
           {
             OracleParameter oraclePara = new OracleParameter("payload" + (i + 1), OracleDbType.Object);
-            oraclePara.UdtTypeName = PayloadTypeName;
+            oraclePara.ObjectTypeName = PayloadTypeName;
             oraclePara.Direction = ParameterDirection.Output;
             cmd.Parameters.AddParameter(oraclePara);
           }
@@ -1314,7 +1314,7 @@ namespace Devart.Data.Oracle
           else
           {
             payloadPara.OracleDbType = OracleDbType.Object;
-            payloadPara.UdtTypeName = PayloadTypeName;
+            payloadPara.ObjectTypeName = PayloadTypeName;
           }
           payloadPara.Direction = ParameterDirection.Output;
           cmd.Parameters.AddParameter(payloadPara);

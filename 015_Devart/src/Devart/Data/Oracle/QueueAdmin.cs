@@ -787,8 +787,8 @@ namespace Devart.Data.Oracle
 				AgentList subscribers = new AgentList();
 				for (int i = 0; i < count; ++i)
 				{
-					subscribers.Add(((string[])cmd.Parameters["names"].Value)[i],
-						((string[])cmd.Parameters["addresses"].Value)[i]);
+					subscribers.Add(new MessageAgent(((string[])cmd.Parameters["names"].Value)[i],
+						((string[])cmd.Parameters["addresses"].Value)[i]));
 				}
 				return subscribers;
 			}
@@ -861,7 +861,7 @@ namespace Devart.Data.Oracle
 			// equal to "10.02". This only works while both parts are two-digit and zero-padded. On
 			// older servers, the queue_to_queue and delivery_mode arguments are left out of both
 			// the text and the parameters.
-			if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
+			if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 				builder.Append(
 					"  queue_to_queue BOOLEAN := sys.DIUTIL.INT_TO_BOOL(:queue_to_queue);\n" +
 					"BEGIN\n" +
@@ -888,7 +888,7 @@ namespace Devart.Data.Oracle
 				cmd.Parameters.Add("transformation", transform);
 				// The parameters must match the text chosen above. Binding queue_to_queue or
 				// delivery_mode against the older command text would leave unmatched binds.
-				if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 				{
 					cmd.Parameters.Add("queue_to_queue", Convert.ToInt32(queueToQueue));
 					// The enum's integer value is passed as delivery_mode, so MessageState values
@@ -1310,7 +1310,7 @@ namespace Devart.Data.Oracle
 
 				// On servers before 10.02, destination_queue is omitted from both the command text
 				// and the binds. On those servers, the destinationQueue argument has no effect.
-				if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 					cmd.CommandText =
 						"BEGIN\n" +
 						"  sys.dbms_aqadm.schedule_propagation(\n" +
@@ -1353,7 +1353,7 @@ namespace Devart.Data.Oracle
 					cmd.Parameters.Add("latency", latency);
 				// This must test the same version condition as the command text, so that the binds
 				// match the placeholders.
-				if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 					cmd.Parameters.Add("destination_queue", destinationQueue);
 
 				cmd.ExecuteNonQuery();
@@ -1401,7 +1401,7 @@ namespace Devart.Data.Oracle
 			{
 				cmd.Connection = _connection;
 
-				if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 					cmd.CommandText =
 						"BEGIN\n" +
 						"  sys.dbms_aqadm.unschedule_propagation(:queue_name, :destination, :destination_queue);\n" +
@@ -1413,7 +1413,7 @@ namespace Devart.Data.Oracle
 						"END;";
 				cmd.Parameters.Add("queue_name", _queueName);
 				cmd.Parameters.Add("destination", destination);
-				if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 					cmd.Parameters.Add("destination_queue", destinationQueue);
 
 				cmd.ExecuteNonQuery();
@@ -1464,7 +1464,7 @@ namespace Devart.Data.Oracle
 			using (OracleCommand alterSchedule = new OracleCommand())
 			{
 				alterSchedule.Connection = _connection;
-				if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 					alterSchedule.CommandText =
 						"BEGIN\n" +
 						"  sys.dbms_aqadm.alter_propagation_schedule(\n" +
@@ -1499,7 +1499,7 @@ namespace Devart.Data.Oracle
 					alterSchedule.Parameters.Add("latency", DBNull.Value);
 				else
 					alterSchedule.Parameters.Add("latency", latency);
-				if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 					alterSchedule.Parameters.Add("destination_queue", destinationQueue);
 
 				alterSchedule.ExecuteNonQuery();
@@ -1545,7 +1545,7 @@ namespace Devart.Data.Oracle
 			{
 				cmd.Connection = _connection;
 
-				if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 					cmd.CommandText = 
 						"BEGIN\n" +
 						"  sys.dbms_aqadm.enable_propagation_schedule(:queue_name, :destination, :destination_queue);\n" +
@@ -1558,7 +1558,7 @@ namespace Devart.Data.Oracle
 
 				cmd.Parameters.Add("queue_name", _queueName);
 				cmd.Parameters.Add("destination", destination);
-				if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 					cmd.Parameters.Add("destination_queue", destinationQueue);
 
 				cmd.ExecuteNonQuery();
@@ -1602,7 +1602,7 @@ namespace Devart.Data.Oracle
 			{
 				cmd.Connection = _connection;
 
-				if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 					cmd.CommandText =
 						"BEGIN\n" +
 						"  sys.dbms_aqadm.disable_propagation_schedule(:queue_name, :destination, :destination_queue);\n" +
@@ -1615,7 +1615,7 @@ namespace Devart.Data.Oracle
 
 				cmd.Parameters.Add("queue_name", _queueName);
 				cmd.Parameters.Add("destination", destination);
-				if (NameUtil.GetServerVersion(_connection.ConnectionString).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 					cmd.Parameters.Add("destination_queue", destinationQueue);
 
 				cmd.ExecuteNonQuery();

@@ -166,7 +166,7 @@ namespace Devart.Data.Oracle
 			// example, "QT1" on user scott is searched as owner SCOTT.
 			IdentifierHelper.SplitQualifiedName(name, out ownerName, out queueTableName, true);
 			if (ownerName == null)
-				ownerName = connection.UserName.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+				ownerName = connection.UserId.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
 
 			using (OracleCommand cmd = new OracleCommand("SELECT * FROM sys.all_queue_tables WHERE owner = :owner AND queue_table = :queue_table_name", connection))
 			{
@@ -201,7 +201,7 @@ namespace Devart.Data.Oracle
 							// user. For example, SYS.MSG_T becomes "SYS.MSG_T", while SCOTT.MSG_T
 							// on user scott becomes "MSG_T".
 							if (payloadOwner != null && payloadOwner != String.Empty &&
-								payloadOwner != connection.UserName.ToUpper(System.Globalization.CultureInfo.InvariantCulture))
+								payloadOwner != connection.UserId.ToUpper(System.Globalization.CultureInfo.InvariantCulture))
 								queueProps.Options.Name = payloadOwner + "." + payloadName;
 							else
 								queueProps.Options.Name = payloadName;
@@ -364,9 +364,9 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckTableNameSpecified();
 
-			// The version check runs before any SQL is built. GetNumericalVersion results are
+			// The version check runs before any SQL is built. NormalizeVersion results are
 			// compared as strings against "10.00" and "10.02".
-			if (NameUtil.GetNumericalVersion(_connection.ServerVersion).CompareTo("10.00") < 0)
+			if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.00") < 0)
 				throw new NotSupportedException("PurgeQueueTable is supported since version 10 of Oracle.");
 
 			StringBuilder text = new StringBuilder();
@@ -376,7 +376,7 @@ namespace Devart.Data.Oracle
 			text.Append("  purge_options.block := sys.DIUTIL.INT_TO_BOOL(:block);\n");
 			// delivery_mode is set only on 10.2 and later. The same check must guard both the
 			// block text and the parameter, or the bind names will not match.
-			if (NameUtil.GetNumericalVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
+			if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 				text.Append("  purge_options.delivery_mode := :delivery_mode;\n");
 			text.Append("  sys.dbms_aqadm.purge_queue_table(:queue_table, :purge_condition, purge_options);\n");
 			text.Append(" END;");
@@ -386,7 +386,7 @@ namespace Devart.Data.Oracle
 				cmd.Parameters.Add("queue_table", (object)_queueTableName);
 				cmd.Parameters.Add("purge_condition", (object)purgeCondition);
 				cmd.Parameters.Add("block", Convert.ToInt32(block));
-				if (NameUtil.GetNumericalVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 					cmd.Parameters.Add("delivery_mode", (int)deliveryMode);
 				cmd.ExecuteNonQuery();
 			}
@@ -427,7 +427,7 @@ namespace Devart.Data.Oracle
 			// Unqualified names resolve to the connection user, as in Load.
 			IdentifierHelper.SplitQualifiedName(_queueTableName, out owner, out name, true);
 			if (owner == null)
-				owner = _connection.UserName.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+				owner = _connection.UserId.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
 
 			using (OracleCommand cmd = new OracleCommand("SELECT name FROM sys.all_queues WHERE queue_table = :queue_table AND owner = :owner", _connection))
 			{
@@ -446,7 +446,7 @@ namespace Devart.Data.Oracle
 				{
 					// Queues in the user's own schema are returned unqualified. Queues in other
 					// schemas get an owner prefix, with both parts quoted if needed.
-					if (owner == _connection.UserName.ToUpper(System.Globalization.CultureInfo.InvariantCulture))
+					if (owner == _connection.UserId.ToUpper(System.Globalization.CultureInfo.InvariantCulture))
 						res[i] = IdentifierHelper.QuoteIfNeeded((string)queues[i]);
 					else
 						res[i] = IdentifierHelper.QuoteIfNeeded(owner) + "." + IdentifierHelper.QuoteIfNeeded((string)queues[i]);
