@@ -79,13 +79,15 @@ namespace Devart.Data.Oracle
     }
 
     /// <summary>
-    /// Stops the SQL trace and detaches this OracleTrace object from the OracleConnection.
+    /// Stops the SQL trace and detaches this OracleTrace object from the OracleConnection. A closed
+    /// session's trace ended with it, so only an open connection is told to stop (Dispose also runs
+    /// from the finalizer, after the connection may be gone).
     /// </summary>
     private void Close()
     {
       try
       {
-        if ((traceFlags & TraceFlags.Sql) == TraceFlags.Sql)
+        if ((traceFlags & TraceFlags.Sql) == TraceFlags.Sql && connection != null && connection.State == ConnectionState.Open)
           DisableTrace();
       }
       finally
