@@ -55,6 +55,31 @@ namespace Devart.Common.Entity
       get { return ServerType == OracleServerType.Oracle && Version.Major >= 12 && Version.Major != UnknownVersionPart; }
     }
 
+    /// <summary>
+    /// The SQL dialect the generator writes casts for: Oracle8I before 9i (TO_CHAR/TO_NUMBER),
+    /// otherwise the server type itself (CAST ... AS).
+    /// </summary>
+    public OracleServerType VersionTypesEnum
+    {
+      get { return ServerType == OracleServerType.Oracle && Version.Major < 9 ? OracleServerType.Oracle8I : ServerType; }
+    }
+
+    /// <summary>
+    /// OFFSET/FETCH row limiting exists from Oracle 12c on.
+    /// </summary>
+    public bool SupportsWindowFunctions
+    {
+      get { return ServerType == OracleServerType.Oracle && Version.Major >= 12 && Version.Major != UnknownVersionPart; }
+    }
+
+    /// <summary>
+    /// Identifiers of up to 128 bytes exist from Oracle 12.2 on; before, 30.
+    /// </summary>
+    public bool SupportsLongIdentifiers
+    {
+      get { return ServerType == OracleServerType.Oracle && Version.Major != UnknownVersionPart && Version >= new Version(12, 2); }
+    }
+
     protected override void ValidateVersion(Version version)
     {
       if (version.Major != UnknownVersionPart)

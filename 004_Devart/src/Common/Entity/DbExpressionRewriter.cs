@@ -120,11 +120,11 @@ namespace Devart.Common.Entity
         public override ExpressionNode Visit(FunctionExpression expression)
         {
             this.CheckArgument(expression, "expression");
-            this.VisitList(expression.Arguments());
-            if (expression.ResultType() != null)
+            this.VisitList(expression.Arguments);
+            if (expression.ResultType != null)
             {
                 // The result must still be a NewInstanceExpression, or this cast throws.
-                expression.SetResultType((NewInstanceExpression)this.VisitExpression(expression.ResultType()));
+                expression.SetResultType((NewInstanceExpression)this.VisitExpression(expression.ResultType));
             }
             return expression;
         }

@@ -90,7 +90,7 @@ namespace Devart.Common.Entity
 
     List<ExpressionNode> IMetadataWriter.Arguments
     {
-      get { return Arguments(); }
+      get { return Arguments; }
     }
 
     void IMetadataWriter.SetSchema(string value)
@@ -104,7 +104,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public IEnumerable<ParameterReferenceExpression> GetArguments()
     {
-      return Arguments().Select(argument => (ParameterReferenceExpression)argument);
+      return Arguments.Select(argument => (ParameterReferenceExpression)argument);
     }
 
     /// <summary>

@@ -167,11 +167,11 @@ namespace Devart.Common.Entity
       {
         // The schema prefix is written only when a schema is present and schema names are not
         // globally omitted. The default schema can also be suppressed on its own.
-        if (!string.IsNullOrEmpty(storeFunction.ResultType) && !ProviderSettings.Options.OmitSchemaName)
+        if (!string.IsNullOrEmpty(storeFunction.GetSize()) && !ProviderSettings.Options.OmitSchemaName)
         {
-          if (!ProviderSettings.Options.OmitDefaultSchemaName || !(storeFunction.ResultType == MigrationDefaults.DefaultSchema))
+          if (!ProviderSettings.Options.OmitDefaultSchemaName || !(storeFunction.GetSize() == MigrationDefaults.DefaultSchema))
           {
-            fragments.AppendFragment(_maker.GetTypeHelper().QuoteIdentifier(storeFunction.ResultType));
+            fragments.AppendFragment(_maker.GetTypeHelper().QuoteIdentifier(storeFunction.GetSize()));
             fragments.AppendFragment(".");
           }
         }

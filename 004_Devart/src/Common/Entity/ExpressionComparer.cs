@@ -230,11 +230,11 @@ namespace Devart.Common.Entity
 		private static bool Differ(FunctionExpression left, FunctionExpression right)
 		{
 			// Functions must share a name before their arguments are compared.
-			if (left.Name() != right.Name())
+			if (left.Name != right.Name)
 			{
 				return true;
 			}
-			return ExpressionComparer.Differ(left.Arguments(), right.Arguments());
+			return ExpressionComparer.Differ(left.Arguments, right.Arguments);
 		}
 
 		private static bool Differ(ArithmeticExpression left, ArithmeticExpression right)

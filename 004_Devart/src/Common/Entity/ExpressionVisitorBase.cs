@@ -124,7 +124,7 @@ namespace Devart.Common.Entity
 		public override void Visit(FunctionExpression expression)
 		{
 			this.Trace(expression, "expression");
-			this.VisitExpressionList(expression.Arguments());
+			this.VisitExpressionList(expression.Arguments);
 		}
 
 		public override void Visit(GroupByExpression expression)

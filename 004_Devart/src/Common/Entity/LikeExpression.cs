@@ -18,11 +18,11 @@ namespace Devart.Common.Entity
     private LikeExpression(ExpressionNode aExp, ExpressionNode aPattern, ExpressionNode aEscape, LikeEscapeKind aMatchMode, bool aNotLike)
       : base(DbExpressionKind.Like)
     {
-      this.Argument = aExp;
-      this.Pattern = aPattern;
-      this.Escape = aEscape;
-      this.IsNegated = aNotLike;
-      this.MatchMode = aMatchMode;
+      SetArgument(aExp);
+      SetPattern(aPattern);
+      SetEscape(aEscape);
+      SetIsNegated(aNotLike);
+      SetMatchMode(aMatchMode);
     }
 
     public static LikeExpression Create(ExpressionNode aExp, ExpressionNode aPattern, ExpressionNode aEscape)
@@ -33,23 +33,38 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Matched expression.
     /// </summary>
-    public ExpressionNode Argument { get; set; }
+    private ExpressionNode _argument;
+    public ExpressionNode Argument() { return this._argument; }
+    public void SetArgument(ExpressionNode value) { this._argument = value; }
+    public void Argument(ExpressionNode value) { this._argument = value; }
     /// <summary>
     /// Pattern expression.
     /// </summary>
-    public ExpressionNode Pattern { get; set; }
+    private ExpressionNode _pattern;
+    public ExpressionNode Pattern() { return this._pattern; }
+    public void SetPattern(ExpressionNode value) { this._pattern = value; }
+    public void Pattern(ExpressionNode value) { this._pattern = value; }
     /// <summary>
     /// Escape character expression.
     /// </summary>
-    public ExpressionNode Escape { get; set; }
+    private ExpressionNode _escape;
+    public ExpressionNode Escape() { return this._escape; }
+    public void SetEscape(ExpressionNode value) { this._escape = value; }
+    public void Escape(ExpressionNode value) { this._escape = value; }
     /// <summary>
     /// NOT LIKE flag.
     /// </summary>
-    public bool IsNegated { get; set; }
+    private bool _isNegated;
+    public bool IsNegated() { return this._isNegated; }
+    public void SetIsNegated(bool value) { this._isNegated = value; }
+    public void IsNegated(bool value) { this._isNegated = value; }
     /// <summary>
     /// Match mode.
     /// </summary>
-    public LikeEscapeKind MatchMode { get; set; }
+    private LikeEscapeKind _matchMode;
+    public LikeEscapeKind MatchMode() { return this._matchMode; }
+    public void SetMatchMode(LikeEscapeKind value) { this._matchMode = value; }
+    public void MatchMode(LikeEscapeKind value) { this._matchMode = value; }
 
     /// <summary>
     /// The visitor hooks all dispatch to VisitLike, so every visitor handles this node as a LIKE
@@ -175,7 +190,7 @@ namespace Devart.Common.Entity
 
     List<ExpressionNode> FunctionCall.Arguments
     {
-      get { return this.Arguments(); }
+      get { return this.Arguments; }
     }
 
     /// <summary>
@@ -211,19 +226,25 @@ namespace Devart.Common.Entity
     public SkipTakeExpression(SkipExpression aSkip, LimitExpression aLimit)
       : base(DbExpressionKind.SkipTake)
     {
-      this.Source = aSkip;
-      this.Paging = aLimit;
+      SetSource(aSkip);
+      SetPaging(aLimit);
     }
 
     /// <summary>
     /// Skip expression property
     /// </summary>
-    public SkipExpression Source { get; set; }
+    private SkipExpression _source;
+    public SkipExpression Source() { return this._source; }
+    public void SetSource(SkipExpression value) { this._source = value; }
+    public void Source(SkipExpression value) { this._source = value; }
 
     /// <summary>
     /// Limit expression property
     /// </summary>
-    public LimitExpression Paging { get; set; }
+    private LimitExpression _paging;
+    public LimitExpression Paging() { return this._paging; }
+    public void SetPaging(LimitExpression value) { this._paging = value; }
+    public void Paging(LimitExpression value) { this._paging = value; }
 
     public override void Accept(VoidExpressionVisitor visitor)
     {

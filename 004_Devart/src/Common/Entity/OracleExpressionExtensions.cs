@@ -518,7 +518,7 @@ namespace Devart.Data.Oracle.Entity
 		/// <summary>
 		/// Gives the base flattener a rewriter that handles only the String primitive kind.
 		/// </summary>
-		protected override Devart.Common.Entity.UnionAllFlattener.UnionAllRewriter CreateKindFactory()
+		protected override Devart.Common.Entity.UnionAllFlattener.UnionAllRewriter GetRewriter()
 		{
 			return new OracleStringTypeProvider.StringKindFactory();
 		}

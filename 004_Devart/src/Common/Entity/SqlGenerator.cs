@@ -251,19 +251,19 @@ namespace Devart.Common.Entity
 				switch (current.ExpressionKind)
 				{
 					case DbExpressionKind.Skip:
-						current = ((SkipExpression)current).Source.Expression;
+						current = ((SkipExpression)current).Source().Expression;
 						break;
 					case DbExpressionKind.SkipTake:
-						current = ((SkipTakeExpression)current).Source.Source.Expression;
+						current = ((SkipTakeExpression)current).Source().Source.Expression;
 						break;
 					case DbExpressionKind.Limit:
-						current = ((LimitExpression)current).Argument;
+						current = ((LimitExpression)current).Argument();
 						break;
 					case DbExpressionKind.Filter:
 						current = ((FilterExpression)current).GetBinding().Expression;
 						break;
 					case DbExpressionKind.Sort:
-						current = ((SortExpression)current).Source.Expression;
+						current = ((SortExpression)current).Source().Expression;
 						break;
 					case DbExpressionKind.Project:
 						current = ((ProjectExpression)current).GetProjection();
@@ -294,9 +294,9 @@ namespace Devart.Common.Entity
 				case DbExpressionKind.GroupBy:
 					{
 						GroupByExpression groupBy = (GroupByExpression)current;
-						foreach (VariableReference key in groupBy.Keys)
+						foreach (VariableReference key in groupBy.Keys())
 							AddColumn(select, symbol, columnList, columnDictionary, ref separator, key.VariableName, ExpressionCaster.Convert(key.Expression));
-						foreach (ExpressionCollectionBase aggregate in groupBy.Aggregates)
+						foreach (ExpressionCollectionBase aggregate in groupBy.Aggregates())
 						{
 							TypedExpressionContainer functionAggregate = aggregate as TypedExpressionContainer;
 							if (functionAggregate == null)
@@ -482,11 +482,11 @@ namespace Devart.Common.Entity
 				return "(" + scan.GetAliasName() + ")";
 
 			StringBuilder name = new StringBuilder(64);
-			if (!string.IsNullOrEmpty(scan.GetSchemaName()) && !ProviderSettings.Workarounds.IgnoreSchemaName)
+			if (!string.IsNullOrEmpty(scan.GetSchemaName()) && !ProviderSettings.Workarounds().IgnoreSchemaName)
 			{
 				// The schema is omitted when schema names are globally ignored, or when it equals
 				// the migrations default schema and that option is on.
-				if (!ProviderSettings.Workarounds.IgnoreDefaultSchemaName || !(scan.GetSchemaName() == MigrationDefaults.DefaultSchema))
+				if (!ProviderSettings.Workarounds().IgnoreDefaultSchemaName || !(scan.GetSchemaName() == MigrationDefaults.DefaultSchema))
 				{
 					name.Append(GetTypeHelper().QuoteIdentifier(scan.GetSchemaName()));
 					name.Append('.');
@@ -652,7 +652,7 @@ namespace Devart.Common.Entity
 
 		public override SqlFragment Visit(BinaryExpression2 expression)
 		{
-			List<VariableReference> inputs = new List<VariableReference> { expression.Left, expression.Right };
+			List<VariableReference> inputs = new List<VariableReference> { expression.Left(), expression.Right() };
 			switch (expression.ExpressionKind)
 			{
 				case DbExpressionKind.CrossApply:
@@ -696,19 +696,19 @@ namespace Devart.Common.Entity
 		{
 			SqlBuilder builder = CreateBuilder();
 			builder.AppendFragment("CASE");
-			for (int i = 0; i < expression.WhenExpressions.Count; i++)
+			for (int i = 0; i < expression.WhenExpressions().Count; i++)
 			{
 				builder.AppendFragment(" WHEN ");
-				builder.AppendFragment(expression.WhenExpressions[i].Accept<SqlFragment>(this));
+				builder.AppendFragment(expression.WhenExpressions()[i].Accept<SqlFragment>(this));
 				builder.AppendFragment(" THEN ");
-				builder.AppendFragment(expression.ThenExpressions[i].Accept<SqlFragment>(this));
+				builder.AppendFragment(expression.ThenExpressions()[i].Accept<SqlFragment>(this));
 			}
 			// An explicit NULL else branch is left out, since CASE without ELSE already yields
 			// NULL.
-			if (expression.ElseExpression != null && !(expression.ElseExpression is NullExpression))
+			if (expression.ElseExpression() != null && !(expression.ElseExpression() is NullExpression))
 			{
 				builder.AppendFragment(" ELSE ");
-				builder.AppendFragment(expression.ElseExpression.Accept<SqlFragment>(this));
+				builder.AppendFragment(expression.ElseExpression().Accept<SqlFragment>(this));
 			}
 			builder.AppendFragment(" END");
 			return builder;
@@ -751,7 +751,7 @@ namespace Devart.Common.Entity
 
 		public override SqlFragment Visit(CrossJoinExpression expression)
 		{
-			return JoinExpressions(expression.JoinInputs, expression.ExpressionKind, "CROSS JOIN", null);
+			return JoinExpressions(expression.JoinInputs(), expression.ExpressionKind, "CROSS JOIN", null);
 		}
 
 		public override SqlFragment Visit(DistinctExpression expression)
@@ -794,20 +794,20 @@ namespace Devart.Common.Entity
 		public override SqlFragment Visit(GroupByExpression expression)
 		{
 			SymbolRef fromSymbol;
-			SqlSelect result = AddProjection(expression.Input.Expression, expression.Input.VariableName, expression.Input.Expression, out fromSymbol);
+			SqlSelect result = AddProjection(expression.Input().Expression, expression.Input().VariableName, expression.Input().Expression, out fromSymbol);
 			if (!CanFlattenInto(result, expression.ExpressionKind))
-				result = WrapSubquery(result, expression.Input.VariableName, expression.Input.Expression, out fromSymbol);
+				result = WrapSubquery(result, expression.Input().VariableName, expression.Input().Expression, out fromSymbol);
 
 			SelectStack.Push(result);
 			Symbols.EnterScope();
 
-			AddSymbol(result, expression.Input.VariableName, fromSymbol);
+			AddSymbol(result, expression.Input().VariableName, fromSymbol);
 			// The group variable is bound to the same symbol as the input variable, so aggregate
 			// arguments resolve against the grouped source.
-			Symbols.Add(expression.Input.GroupVariableName, fromSymbol);
+			Symbols.Add(expression.Input().GroupVariableName, fromSymbol);
 
 			string separator = "";
-			foreach (VariableReference key in expression.Keys)
+			foreach (VariableReference key in expression.Keys())
 			{
 				result.GroupBy.AppendFragment(separator);
 				result.Select.AppendFragment(separator);
@@ -819,7 +819,7 @@ namespace Devart.Common.Entity
 				separator = ProviderSettings.SqlFormatting.ListSeparator;
 			}
 
-			foreach (ExpressionCollectionBase aggregate in expression.Aggregates)
+			foreach (ExpressionCollectionBase aggregate in expression.Aggregates())
 			{
 				result.Select.AppendFragment(separator);
 				result.Select.AppendFragment(TranslateAggregate(aggregate));
@@ -828,9 +828,9 @@ namespace Devart.Common.Entity
 				separator = ProviderSettings.SqlFormatting.ListSeparator;
 			}
 
-			if (expression.Having != null)
+			if (expression.Having() != null)
 			{
-				SqlFragment having = expression.Having.Accept<SqlFragment>(this);
+				SqlFragment having = expression.Having().Accept<SqlFragment>(this);
 				result.Having.AppendFragment(having);
 			}
 
@@ -857,7 +857,7 @@ namespace Devart.Common.Entity
 		public override SqlFragment Visit(BoundedExpression expression)
 		{
 			string joinString;
-			ExpressionNode joinCondition = expression.Input;
+			ExpressionNode joinCondition = expression.Input();
 			DbExpressionKind kind = expression.ExpressionKind;
 			if (kind == DbExpressionKind.FullOuterJoin)
 			{
@@ -883,7 +883,7 @@ namespace Devart.Common.Entity
 				joinCondition = null;
 			}
 
-			List<VariableReference> inputs = new List<VariableReference>(2) { expression.Lower, expression.Upper };
+			List<VariableReference> inputs = new List<VariableReference>(2) { expression.Lower(), expression.Upper() };
 			return JoinExpressions(inputs, expression.ExpressionKind, joinString, joinCondition);
 		}
 
@@ -1083,7 +1083,7 @@ namespace Devart.Common.Entity
 			else
 				builder.AppendFragment("NOT EXISTS (");
 
-			SqlSelect filter = VisitFilter(expression.Variable, expression.Body, negatePredicate);
+			SqlSelect filter = VisitFilter(expression.Variable(), expression.Body(), negatePredicate);
 			// Fills in the select list when it is empty, so the EXISTS subquery has columns.
 			if (filter.Select.IsEmpty)
 				GetSymbols(filter);
@@ -1112,15 +1112,15 @@ namespace Devart.Common.Entity
 		public override SqlFragment Visit(SortExpression expression)
 		{
 			SymbolRef fromSymbol;
-			SqlSelect result = AddProjection(expression.Source.Expression, expression.Source.VariableName, expression.Source.Expression, out fromSymbol);
+			SqlSelect result = AddProjection(expression.Source().Expression, expression.Source().VariableName, expression.Source().Expression, out fromSymbol);
 			if (!CanFlattenInto(result, expression.ExpressionKind))
-				result = WrapSubquery(result, expression.Source.VariableName, expression.Source.Expression, out fromSymbol);
+				result = WrapSubquery(result, expression.Source().VariableName, expression.Source().Expression, out fromSymbol);
 
 			SelectStack.Push(result);
 			Symbols.EnterScope();
 
-			AddSymbol(result, expression.Source.VariableName, fromSymbol);
-			AppendSortKeys(result.OrderBy, expression.SortClauses);
+			AddSymbol(result, expression.Source().VariableName, fromSymbol);
+			AppendSortKeys(result.OrderBy, expression.SortClauses());
 
 			Symbols.ExitScope();
 			SelectStack.Pop();
@@ -1223,14 +1223,14 @@ namespace Devart.Common.Entity
 		public override SqlFragment Visit(LikeExpression expression)
 		{
 			SqlBuilder builder = CreateBuilder();
-			AppendExpression(expression.Argument, builder);
-			if (expression.IsNegated)
+			AppendExpression(expression.Argument(), builder);
+			if (expression.IsNegated())
 				builder.AppendFragment(" NOT");
 			WriteLikeOperator(builder, expression);
-			AppendExpression(expression.Pattern, builder);
+			AppendExpression(expression.Pattern(), builder);
 			// The ESCAPE clause is written only when an escape expression is given and is not
 			// NULL.
-			if (expression.Escape != null && !expression.Escape.IsKind(DbExpressionKind.Null))
+			if (expression.Escape() != null && !expression.Escape().IsKind(DbExpressionKind.Null))
 				WriteTypeSpecifier(builder, expression);
 			return builder;
 		}
@@ -1657,7 +1657,7 @@ namespace Devart.Common.Entity
 		{
 			// Only the plain LIKE match mode is accepted here. Other modes are left to derived
 			// generators.
-			if (expression.MatchMode != LikeMatchMode.Like)
+			if (expression.MatchMode() != LikeEscapeKind.Default)
 				throw new InvalidOperationException("Unexpected LikeKind in SQL tree.");
 			builder.AppendFragment(" LIKE ");
 		}
@@ -1665,7 +1665,7 @@ namespace Devart.Common.Entity
 		protected virtual void WriteTypeSpecifier(SqlBuilder builder, LikeExpression expression)
 		{
 			builder.AppendFragment(" ESCAPE ");
-			AppendExpression(expression.Escape, builder);
+			AppendExpression(expression.Escape(), builder);
 		}
 
 		protected SqlBuilder CreateBuilder()

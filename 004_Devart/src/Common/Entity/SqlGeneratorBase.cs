@@ -73,8 +73,8 @@ namespace Devart.Common.Entity
         FunctionExpression function = target as FunctionExpression;
         // A function wrapping exactly one property is accepted, so UPPER(col) = value still maps
         // to col.
-        if (function != null && function.Arguments().Count == 1 && function.Arguments()[0] is PropertyExpression)
-          property = (PropertyExpression) function.Arguments()[0];
+        if (function != null && function.Arguments.Count == 1 && function.Arguments[0] is PropertyExpression)
+          property = (PropertyExpression) function.Arguments[0];
         else
           throw new InvalidOperationException("Unexpected SQL generation argument found.");
       }
@@ -143,7 +143,7 @@ namespace Devart.Common.Entity
     protected virtual void WriteLikeOperator(LikeExpression like)
     {
       // Only the built-in LIKE matching mode is accepted.
-      if (like.MatchMode() != LikeKind.BuiltIn)
+      if (like.MatchMode() != LikeEscapeKind.Default)
         throw new InvalidOperationException("Unexpected LikeKind in DML tree.");
       this.sqlBuilder.Append(" LIKE ");
     }
@@ -253,10 +253,10 @@ namespace Devart.Common.Entity
 
     public override void Visit(FunctionExpression function)
     {
-      this.sqlBuilder.Append(function.Name());
+      this.sqlBuilder.Append(function.Name);
       this.sqlBuilder.Append('(');
       bool flag = true;
-      foreach (ExpressionNode argument in function.Arguments())
+      foreach (ExpressionNode argument in function.Arguments)
       {
         if (flag)
           flag = false;

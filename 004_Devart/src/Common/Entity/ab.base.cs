@@ -35,9 +35,9 @@ namespace Devart.Common.Entity
       this.SetArguments(arguments);
     }
 
-    public string Name()
+    public string Name
     {
-      return name;
+      get { return name; }
     }
 
     public void SetName(string value)
@@ -47,7 +47,7 @@ namespace Devart.Common.Entity
 
     string INamed.Name
     {
-      get { return this.Name(); }
+      get { return this.Name; }
     }
 
     void INamed.SetName(string value)
@@ -55,9 +55,9 @@ namespace Devart.Common.Entity
       this.SetName(value);
     }
 
-    public List<ExpressionNode> Arguments()
+    public List<ExpressionNode> Arguments
     {
-      return arguments;
+      get { return arguments; }
     }
 
     private void SetArguments(List<ExpressionNode> value)
@@ -68,9 +68,9 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Null until SetResultType is called; no constructor sets it.
     /// </summary>
-    public NewInstanceExpression ResultType()
+    public NewInstanceExpression ResultType
     {
-      return this.resultType;
+      get { return this.resultType; }
     }
 
     public void SetResultType(NewInstanceExpression value)

@@ -126,13 +126,13 @@ namespace Devart.Data.Oracle.Entity
 			// Filters are matched by Category against the property name; the first filter that
 			// applies wins and ends the loop.
 			foreach (DbIdentifier targetColumnFilter in metadataMappings)
-				if (column.PropertyName == targetColumnFilter.Category)
+				if (column.PropertyName == targetColumnFilter.Category())
 				{
 					// A negative Ordinal means the filter applies to any owner, so its text is
 					// used without checking ownerCache.
-					if (targetColumnFilter.Ordinal < 0)
+					if (targetColumnFilter.Ordinal() < 0)
 					{
-						parameterValue = targetColumnFilter.Text;
+						parameterValue = targetColumnFilter.Text();
 						break;
 					}
 					string catalogName = null;
@@ -140,14 +140,14 @@ namespace Devart.Data.Oracle.Entity
 					// Ordinal; later properties with the same name and Ordinal match only if their
 					// Owner equals the cached one. For example, if Ordinal 2 is first met with
 					// Owner "A", a later property with Owner "B" skips that filter.
-					if (!ownerCache.TryGetValue(targetColumnFilter.Ordinal, out catalogName))
+					if (!ownerCache.TryGetValue(targetColumnFilter.Ordinal(), out catalogName))
 					{
 						catalogName = column.Owner;
-						ownerCache.Add(targetColumnFilter.Ordinal, catalogName);
+						ownerCache.Add(targetColumnFilter.Ordinal(), catalogName);
 					}
 					if (column.Owner == catalogName)
 					{
-						parameterValue = targetColumnFilter.Text;
+						parameterValue = targetColumnFilter.Text();
 						break;
 					}
 				}
@@ -397,8 +397,8 @@ namespace Devart.Common.Entity
 		public BinaryExpression2(DbExpressionKind expressionType, VariableReference left, VariableReference right)
 			: base(expressionType)
 		{
-			Left = left;
-			Right = right;
+			SetLeft(left);
+			SetRight(right);
 		}
 
 		#endregion
@@ -431,17 +431,17 @@ namespace Devart.Common.Entity
 
 		#region accessors.public
 
-		public VariableReference Left
-		{
-			get { return left; }
-			set { left = value; }
-		}
+		public VariableReference Left() { return left; }
 
-		public VariableReference Right
-		{
-			get { return right; }
-			set { right = value; }
-		}
+		public void SetLeft(VariableReference value) { left = value; }
+
+		public void Left(VariableReference value) { left = value; }
+
+		public VariableReference Right() { return right; }
+
+		public void SetRight(VariableReference value) { right = value; }
+
+		public void Right(VariableReference value) { right = value; }
 
 		#endregion
 	}
@@ -461,9 +461,9 @@ namespace Devart.Common.Entity
 		public GroupByExpression(RelationshipEndpoints groupKey, List<VariableReference> groupKeys, List<ExpressionCollectionBase> groupExpressions)
 			: base(DbExpressionKind.GroupBy)
 		{
-			Input = groupKey;
-			Keys = groupKeys;
-			Aggregates = groupExpressions;
+			SetInput(groupKey);
+			SetKeys(groupKeys);
+			SetAggregates(groupExpressions);
 		}
 
 		#endregion
@@ -498,29 +498,29 @@ namespace Devart.Common.Entity
 
 		#region accessors.public
 
-		public RelationshipEndpoints Input
-		{
-			get { return input; }
-			set { input = value; }
-		}
+		public RelationshipEndpoints Input() { return input; }
 
-		public List<VariableReference> Keys
-		{
-			get { return keys; }
-			private set { keys = value; }
-		}
+		public void SetInput(RelationshipEndpoints value) { input = value; }
 
-		public List<ExpressionCollectionBase> Aggregates
-		{
-			get { return aggregates; }
-			private set { aggregates = value; }
-		}
+		public void Input(RelationshipEndpoints value) { input = value; }
 
-		public ExpressionNode Having
-		{
-			get { return having; }
-			set { having = value; }
-		}
+		public List<VariableReference> Keys() { return keys; }
+
+		private void SetKeys(List<VariableReference> value) { keys = value; }
+
+		private void Keys(List<VariableReference> value) { keys = value; }
+
+		public List<ExpressionCollectionBase> Aggregates() { return aggregates; }
+
+		private void SetAggregates(List<ExpressionCollectionBase> value) { aggregates = value; }
+
+		private void Aggregates(List<ExpressionCollectionBase> value) { aggregates = value; }
+
+		public ExpressionNode Having() { return having; }
+
+		public void SetHaving(ExpressionNode value) { having = value; }
+
+		public void Having(ExpressionNode value) { having = value; }
 		#endregion
 	}
 
@@ -538,9 +538,9 @@ namespace Devart.Common.Entity
 		public BoundedExpression(DbExpressionKind expressionKind, VariableReference lower, VariableReference upper, ExpressionNode input)
 			: base(expressionKind)
 		{
-			Lower = lower;
-			Upper = upper;
-			Input = input;
+			SetLower(lower);
+			SetUpper(upper);
+			SetInput(input);
 		}
 
 		#endregion
@@ -574,23 +574,23 @@ namespace Devart.Common.Entity
 
 		#region accessors.public
 
-		public VariableReference Lower
-		{
-			get { return lower; }
-			set { lower = value; }
-		}
+		public VariableReference Lower() { return lower; }
 
-		public VariableReference Upper
-		{
-			get { return upper; }
-			set { upper = value; }
-		}
+		public void SetLower(VariableReference value) { lower = value; }
 
-		public ExpressionNode Input
-		{
-			get { return input; }
-			set { input = value; }
-		}
+		public void Lower(VariableReference value) { lower = value; }
+
+		public VariableReference Upper() { return upper; }
+
+		public void SetUpper(VariableReference value) { upper = value; }
+
+		public void Upper(VariableReference value) { upper = value; }
+
+		public ExpressionNode Input() { return input; }
+
+		public void SetInput(ExpressionNode value) { input = value; }
+
+		public void Input(ExpressionNode value) { input = value; }
 
 		#endregion
 
@@ -610,8 +610,8 @@ namespace Devart.Common.Entity
 		public BindingExpression(DbExpressionKind expressionType, VariableReference variable, ExpressionNode body)
 			: base(expressionType)
 		{
-			Variable = variable;
-			Body = body;
+			SetVariable(variable);
+			SetBody(body);
 		}
 
 		#endregion
@@ -644,17 +644,17 @@ namespace Devart.Common.Entity
 
 		#region accessors.public
 
-		public VariableReference Variable
-		{
-			get { return variable; }
-			set { variable = value; }
-		}
+		public VariableReference Variable() { return variable; }
 
-		public ExpressionNode Body
-		{
-			get { return body; }
-			set { body = value; }
-		}
+		public void SetVariable(VariableReference value) { variable = value; }
+
+		public void Variable(VariableReference value) { variable = value; }
+
+		public ExpressionNode Body() { return body; }
+
+		public void SetBody(ExpressionNode value) { body = value; }
+
+		public void Body(ExpressionNode value) { body = value; }
 
 		#endregion
 
@@ -674,9 +674,9 @@ namespace Devart.Common.Entity
 		public SkipExpression(VariableReference query, List<SortClause> sortOrder, ExpressionNode targetNode)
 			: base(DbExpressionKind.Skip)
 		{
-			Source = query;
-			SortClauses = sortOrder;
-			Count = targetNode;
+			SetSource(query);
+			SetSortClauses(sortOrder);
+			SetCount(targetNode);
 		}
 
 		#endregion
@@ -710,23 +710,23 @@ namespace Devart.Common.Entity
 
 		#region accessors.public
 
-		public VariableReference Source
-		{
-			get { return source; }
-			set { source = value; }
-		}
+		public VariableReference Source() { return source; }
 
-		public List<SortClause> SortClauses
-		{
-			get { return sortClauses; }
-			private set { sortClauses = value; }
-		}
+		public void SetSource(VariableReference value) { source = value; }
 
-		public ExpressionNode Count
-		{
-			get { return count; }
-			set { count = value; }
-		}
+		public void Source(VariableReference value) { source = value; }
+
+		public List<SortClause> SortClauses() { return sortClauses; }
+
+		private void SetSortClauses(List<SortClause> value) { sortClauses = value; }
+
+		private void SortClauses(List<SortClause> value) { sortClauses = value; }
+
+		public ExpressionNode Count() { return count; }
+
+		public void SetCount(ExpressionNode value) { count = value; }
+
+		public void Count(ExpressionNode value) { count = value; }
 
 		#endregion
 	}
@@ -745,8 +745,8 @@ namespace Devart.Common.Entity
 		public SortExpression(VariableReference query, List<SortClause> sortOrder)
 			: base(DbExpressionKind.Sort)
 		{
-			Source = query;
-			SortClauses = sortOrder;
+			SetSource(query);
+			SetSortClauses(sortOrder);
 		}
 
 		#endregion
@@ -779,17 +779,17 @@ namespace Devart.Common.Entity
 
 		#region accessors.public
 
-		public VariableReference Source
-		{
-			get { return source; }
-			set { source = value; }
-		}
+		public VariableReference Source() { return source; }
 
-		public List<SortClause> SortClauses
-		{
-			get { return sortClauses; }
-			private set { sortClauses = value; }
-		}
+		public void SetSource(VariableReference value) { source = value; }
+
+		public void Source(VariableReference value) { source = value; }
+
+		public List<SortClause> SortClauses() { return sortClauses; }
+
+		private void SetSortClauses(List<SortClause> value) { sortClauses = value; }
+
+		private void SortClauses(List<SortClause> value) { sortClauses = value; }
 
 		#endregion
 	}
@@ -808,9 +808,9 @@ namespace Devart.Common.Entity
 		public LimitExpression(ExpressionNode node, ExpressionNode countValue, bool isPercent)
 			: base(DbExpressionKind.Limit)
 		{
-			Argument = node;
-			Count = countValue;
-			IsPercent = isPercent;
+			SetArgument(node);
+			SetCount(countValue);
+			SetIsPercent(isPercent);
 		}
 
 		#endregion
@@ -844,23 +844,23 @@ namespace Devart.Common.Entity
 
 		#region accessors.public
 
-		public ExpressionNode Argument
-		{
-			get { return input; }
-			set { input = value; }
-		}
+		public ExpressionNode Argument() { return input; }
 
-		public ExpressionNode Count
-		{
-			get { return count; }
-			set { count = value; }
-		}
+		public void SetArgument(ExpressionNode value) { input = value; }
 
-		public bool IsPercent
-		{
-			get { return isPercent; }
-			set { isPercent = value; }
-		}
+		public void Argument(ExpressionNode value) { input = value; }
+
+		public ExpressionNode Count() { return count; }
+
+		public void SetCount(ExpressionNode value) { count = value; }
+
+		public void Count(ExpressionNode value) { count = value; }
+
+		public bool IsPercent() { return isPercent; }
+
+		public void SetIsPercent(bool value) { isPercent = value; }
+
+		public void IsPercent(bool value) { isPercent = value; }
 
 		#endregion
 	}

@@ -94,7 +94,8 @@ namespace Devart.Common.Entity
   {
     None,
     Compact,
-    Full
+    Full,
+    Default
   }
 
   /// <summary>

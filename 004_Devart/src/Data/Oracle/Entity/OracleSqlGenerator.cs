@@ -173,7 +173,7 @@ namespace Devart.Data.Oracle.Entity
       if (!Provider.SupportsWindowFunctions)
         throw new NotSupportedException(str_cross_apply_name + " is not supported by Oracle Database 11g and lower. Oracle 12c or higher is required to run this LINQ statement correctly. If you need to run this statement with Oracle Database 11g or lower, rewrite it so that it can be converted to SQL, supported by the version of Oracle you use.");
 
-      List<VariableReference> args = new List<VariableReference> { expression.Left, expression.Right };
+      List<VariableReference> args = new List<VariableReference> { expression.Left(), expression.Right() };
       return JoinExpressions(args, DbExpressionKind.CrossJoin, str_cross_apply_name, null);
     }
 
@@ -211,7 +211,7 @@ namespace Devart.Data.Oracle.Entity
     /// </summary>
     public override SqlFragment Visit(LimitExpression expression)
     {
-      OracleSelectStatement result = (OracleSelectStatement)ToSelectStatement(expression.Argument, false);
+      OracleSelectStatement result = (OracleSelectStatement)ToSelectStatement(expression.Argument(), false);
 
       // On servers with window functions, the limit becomes an OFFSET/FETCH clause. Any offset
       // already set on the statement is kept, and only the fetch count is replaced.
@@ -221,15 +221,15 @@ namespace Devart.Data.Oracle.Entity
         if (!CanFlattenInto(result, expression.ExpressionKind))
         {
           SymbolRef prop;
-          result = (OracleSelectStatement)WrapSubquery(result, "top", expression.Argument, out prop);
+          result = (OracleSelectStatement)WrapSubquery(result, "top", expression.Argument(), out prop);
           RegisterSymbol(result, "top", prop, false);
         }
 
         if (result.Paging == null)
-          orderByFragment = new OffsetFetchClause(null, ToFragment(expression.Count));
+          orderByFragment = new OffsetFetchClause(null, ToFragment(expression.Count()));
         else
-          orderByFragment = new OffsetFetchClause(result.Paging.Offset, ToFragment(expression.Count));
-        orderByFragment.IsPercent = expression.IsPercent;
+          orderByFragment = new OffsetFetchClause(result.Paging.Offset, ToFragment(expression.Count()));
+        orderByFragment.IsPercent = expression.IsPercent();
         result.Paging = orderByFragment;
 
         return result;
@@ -241,7 +241,7 @@ namespace Devart.Data.Oracle.Entity
       if (!result.OrderBy.IsEmpty || result.IsDistinct)
       {
         SymbolRef prop;
-        OracleSelectStatement newResult = (OracleSelectStatement)WrapSubquery(result, "top", expression.Argument, out prop);
+        OracleSelectStatement newResult = (OracleSelectStatement)WrapSubquery(result, "top", expression.Argument(), out prop);
         RegisterSymbol(newResult, "top", prop, false);
         result = newResult;
       }
@@ -258,10 +258,10 @@ namespace Devart.Data.Oracle.Entity
       result.Where.AppendFragment(ProviderSettings.Current.LessOrEqual);
       // A count expression that is not a simple operand is bracketed, so the comparison applies to
       // the whole expression.
-      bool appendBrackets = NeedsWrapping(expression.Count);
+      bool appendBrackets = NeedsWrapping(expression.Count());
       if (appendBrackets)
         result.Where.AppendFragment("(");
-      result.Where.AppendFragment(ToFragment(expression.Count));
+      result.Where.AppendFragment(ToFragment(expression.Count()));
       if (appendBrackets)
         result.Where.AppendFragment(") ");
 
@@ -284,10 +284,10 @@ namespace Devart.Data.Oracle.Entity
     private SqlFragment WriteSkip(SkipExpression expression, ExpressionNode endSizeExpr)
     {
       SymbolRef source;
-      OracleSelectStatement left = (OracleSelectStatement)AddProjection(expression.Source.Expression, expression.Source.VariableName, expression.Source.Expression, out source);
+      OracleSelectStatement left = (OracleSelectStatement)AddProjection(expression.Source().Expression, expression.Source().VariableName, expression.Source().Expression, out source);
 
       if (!CanFlattenInto(left, expression.ExpressionKind))
-        left = (OracleSelectStatement)WrapSubquery(left, expression.Source.VariableName, expression.Source.Expression, out source);
+        left = (OracleSelectStatement)WrapSubquery(left, expression.Source().VariableName, expression.Source().Expression, out source);
 
       List<SymbolRef> symbols;
       SymbolRef cast;
@@ -300,17 +300,17 @@ namespace Devart.Data.Oracle.Entity
       {
         OffsetFetchClause paging;
         if (left.Paging == null)
-          paging = new OffsetFetchClause(ToFragment(expression.Count), null);
+          paging = new OffsetFetchClause(ToFragment(expression.Count()), null);
         else
-          paging = new OffsetFetchClause(ToFragment(expression.Count), left.Paging.Fetch);
+          paging = new OffsetFetchClause(ToFragment(expression.Count()), left.Paging.Fetch);
         left.Paging = paging;
 
-        if (expression.SortClauses.Count > 0)
+        if (expression.SortClauses().Count > 0)
         {
           this.SelectStack.Push(left);
           this.Symbols.EnterScope();
-          AddSymbol(left, expression.Source.VariableName, source);
-          AppendSortKeys(left.OrderBy, expression.SortClauses);
+          AddSymbol(left, expression.Source().VariableName, source);
+          AppendSortKeys(left.OrderBy, expression.SortClauses());
           this.Symbols.ExitScope();
           this.SelectStack.Pop();
         }
@@ -322,7 +322,7 @@ namespace Devart.Data.Oracle.Entity
       // further down.
       this.SelectStack.Push(left);
       this.Symbols.EnterScope();
-      AddSymbol(left, expression.Source.VariableName, source);
+      AddSymbol(left, expression.Source().VariableName, source);
 
       symbols = GetSymbols(left);
 
@@ -331,7 +331,7 @@ namespace Devart.Data.Oracle.Entity
 
       // Without sort clauses, ROWNUM numbers rows in whatever order they are returned. With sort
       // clauses, row_number() OVER (ORDER BY ...) gives a deterministic numbering.
-      if (expression.SortClauses.Count == 0)
+      if (expression.SortClauses().Count == 0)
       {
         left.Select.AppendFragment("ROWNUM");
       }
@@ -341,12 +341,12 @@ namespace Devart.Data.Oracle.Entity
 
         left.Select.AppendFragment(" OVER (ORDER BY ");
 
-        base.AppendSortKeys(left.Select, expression.SortClauses, true);
+        base.AppendSortKeys(left.Select, expression.SortClauses(), true);
 
         // The inner ORDER BY is only needed when there is no upper bound. The outer select
         // re-applies the sort keys in either case.
         if (endSizeExpr == null)
-          AppendSortKeys(left.OrderBy, expression.SortClauses);
+          AppendSortKeys(left.OrderBy, expression.SortClauses());
 
         left.Select.AppendFragment(")");
       }
@@ -375,7 +375,7 @@ namespace Devart.Data.Oracle.Entity
         NestedTableSource prop = left.FromExtents[0] as NestedTableSource;
         if (prop != null)
         {
-          NestedTableSource propr = new NestedTableSource(expression.Source.VariableName, expression.Source.Expression, prop.Columns);
+          NestedTableSource propr = new NestedTableSource(expression.Source().VariableName, expression.Source().Expression, prop.Columns);
           propr.IsJoin = true;
           propr.NestedSources = symbols;
           propr.ColumnMap = prop.ColumnMap;
@@ -385,12 +385,12 @@ namespace Devart.Data.Oracle.Entity
       }
 
       if (appendixCast == null)
-        appendixCast = new SymbolRef(expression.Source.VariableName, expression.Source.Expression);
+        appendixCast = new SymbolRef(expression.Source().VariableName, expression.Source().Expression);
 
       this.SelectStack.Push(appendix);
       this.Symbols.EnterScope();
 
-      AddSymbol(appendix, expression.Source.VariableName, appendixCast);
+      AddSymbol(appendix, expression.Source().VariableName, appendixCast);
 
       appendix.Where.AppendFragment(appendixCast);
       appendix.Where.AppendFragment(".");
@@ -398,7 +398,7 @@ namespace Devart.Data.Oracle.Entity
       // Rows numbered up to the skip count are dropped. With a skip of 10, row_number > 10 keeps
       // rows from the 11th onward.
       appendix.Where.AppendFragment(ProviderSettings.Current.GreaterThan);
-      appendix.Where.AppendFragment(ToFragment(expression.Count));
+      appendix.Where.AppendFragment(ToFragment(expression.Count()));
 
       // The upper bound is skip + take. With skip 10 and take 5, the condition is row_number <=
       // (10 + 5), which keeps rows 11 through 15.
@@ -411,7 +411,7 @@ namespace Devart.Data.Oracle.Entity
         appendix.Where.AppendFragment(ProviderSettings.Current.LessOrEqual);
 
         appendix.Where.AppendFragment("(");
-        appendix.Where.AppendFragment(ToFragment(expression.Count));
+        appendix.Where.AppendFragment(ToFragment(expression.Count()));
         appendix.Where.AppendFragment(ProviderSettings.Current.Plus);
         bool endSizeExprBrackets = NeedsWrapping(endSizeExpr);
         if (endSizeExprBrackets)
@@ -422,7 +422,7 @@ namespace Devart.Data.Oracle.Entity
         appendix.Where.AppendFragment(")");
       }
 
-      AppendSortKeys(appendix.OrderBy, expression.SortClauses);
+      AppendSortKeys(appendix.OrderBy, expression.SortClauses());
 
       this.Symbols.ExitScope();
       this.SelectStack.Pop();
@@ -437,16 +437,16 @@ namespace Devart.Data.Oracle.Entity
     {
       // The take count is passed into WriteSkip so the legacy path can build both bounds in a
       // single filter. For that reason, only the window-function path adjusts the result here.
-      OracleSelectStatement result = (OracleSelectStatement)WriteSkip(expression.Source, expression.Paging.Count);
+      OracleSelectStatement result = (OracleSelectStatement)WriteSkip(expression.Source, expression.Paging().Count);
 
       if (Provider.SupportsWindowFunctions)
       {
         OffsetFetchClause paging;
         if (result.Paging == null)
-          paging = new OffsetFetchClause(null, ToFragment(expression.Paging.Count));
+          paging = new OffsetFetchClause(null, ToFragment(expression.Paging().Count));
         else
-          paging = new OffsetFetchClause(result.Paging.Offset, ToFragment(expression.Paging.Count));
-        paging.IsPercent = expression.Paging.IsPercent;
+          paging = new OffsetFetchClause(result.Paging.Offset, ToFragment(expression.Paging().Count));
+        paging.IsPercent = expression.Paging().IsPercent;
         result.Paging = paging;
         return result;
       }
@@ -522,7 +522,7 @@ namespace Devart.Data.Oracle.Entity
 
     protected override void WriteTypeSpecifier(SqlBuilder builder, LikeExpression expression)
     {
-      TypedExpression escape = expression.Escape as TypedExpression;
+      TypedExpression escape = expression.Escape() as TypedExpression;
       if (escape != null)
       {
         OracleEntityDbType oracleType = (OracleEntityDbType)escape.DatabaseSpecificType;
@@ -606,17 +606,17 @@ namespace Devart.Data.Oracle.Entity
         case PrimitiveTypeKind.Int64:
           // Numeric casts depend on the server type. 8i uses TO_NUMBER, 9i uses CAST AS NUMBER,
           // and any other server type throws.
-          if (Provider.VersionTypesEnum == OracleServerType.Oracle8i)
+          if (Provider.VersionTypesEnum == OracleServerType.Oracle8I)
           {
             builder.AppendFragment("TO_NUMBER(");
             AppendRaw(builder, CastExpression);
             builder.AppendFragment(")");
             return;
           }
-          else if (Provider.VersionTypesEnum == OracleServerType.Oracle9i)
+          else if (Provider.VersionTypesEnum == OracleServerType.Oracle)
             targetTypeName = " AS NUMBER)";
           else
-            throw OracleErrorFactory.CreateNotSupportedException(Provider.VersionTypesEnum);
+            throw OracleErrorFactory.NotSupported(Provider.VersionTypesEnum);
           break;
         case PrimitiveTypeKind.Guid:
           targetTypeName = " AS RAW(16))";
@@ -647,81 +647,81 @@ namespace Devart.Data.Oracle.Entity
       switch (oracleType)
       {
         case OracleEntityDbType.Char:
-          if (Provider.VersionTypesEnum == OracleServerType.Oracle8i)
+          if (Provider.VersionTypesEnum == OracleServerType.Oracle8I)
           {
             builder.AppendFragment("TO_CHAR(");
             AppendRaw(builder, CastExpression);
             builder.AppendFragment(")");
             return;
           }
-          else if (Provider.VersionTypesEnum == OracleServerType.Oracle9i)
+          else if (Provider.VersionTypesEnum == OracleServerType.Oracle)
           {
             builder.AppendFragment("CAST(");
             AppendRaw(builder, CastExpression);
             builder.AppendFragment(" AS VARCHAR2(");
-            builder.AppendFragment(Provider.MaxFixedStringLength.ToString(CultureInfo.InvariantCulture));
+            builder.AppendFragment(Provider.MaxVarcharLength.ToString(CultureInfo.InvariantCulture));
             builder.AppendFragment("))");
             return;
           }
           else
-            throw OracleErrorFactory.CreateNotSupportedException(Provider.VersionTypesEnum);
+            throw OracleErrorFactory.NotSupported(Provider.VersionTypesEnum);
         case OracleEntityDbType.VarChar:
-          if (Provider.VersionTypesEnum == OracleServerType.Oracle8i)
+          if (Provider.VersionTypesEnum == OracleServerType.Oracle8I)
           {
             builder.AppendFragment("TO_CHAR(");
             AppendRaw(builder, CastExpression);
             builder.AppendFragment(")");
             return;
           }
-          else if (Provider.VersionTypesEnum == OracleServerType.Oracle9i)
+          else if (Provider.VersionTypesEnum == OracleServerType.Oracle)
           {
             builder.AppendFragment("CAST(");
             AppendRaw(builder, CastExpression);
             builder.AppendFragment(" AS VARCHAR2(");
-            builder.AppendFragment(Provider.MaxVariableStringLength.ToString(CultureInfo.InvariantCulture));
+            builder.AppendFragment(Provider.MaxStringLength.ToString(CultureInfo.InvariantCulture));
             builder.AppendFragment("))");
             return;
           }
           else
-            throw OracleErrorFactory.CreateNotSupportedException(Provider.VersionTypesEnum);
+            throw OracleErrorFactory.NotSupported(Provider.VersionTypesEnum);
         case OracleEntityDbType.NChar:
-          if (Provider.VersionTypesEnum == OracleServerType.Oracle8i)
+          if (Provider.VersionTypesEnum == OracleServerType.Oracle8I)
           {
             builder.AppendFragment("TO_NCHAR(");
             AppendRaw(builder, CastExpression);
             builder.AppendFragment(")");
             return;
           }
-          else if (Provider.VersionTypesEnum == OracleServerType.Oracle9i)
+          else if (Provider.VersionTypesEnum == OracleServerType.Oracle)
           {
             builder.AppendFragment("CAST(");
             AppendRaw(builder, CastExpression);
             builder.AppendFragment(" AS NVARCHAR2(");
-            builder.AppendFragment(Provider.MaxFixedNStringLength.ToString(CultureInfo.InvariantCulture));
+            builder.AppendFragment(Provider.MaxNVarcharLength.ToString(CultureInfo.InvariantCulture));
             builder.AppendFragment("))");
             return;
           }
           else
-            throw OracleErrorFactory.CreateNotSupportedException(Provider.VersionTypesEnum);
+            throw OracleErrorFactory.NotSupported(Provider.VersionTypesEnum);
         case OracleEntityDbType.NVarChar:
-          if (Provider.VersionTypesEnum == OracleServerType.Oracle8i)
+          if (Provider.VersionTypesEnum == OracleServerType.Oracle8I)
           {
             builder.AppendFragment("TO_NCHAR(");
             AppendRaw(builder, CastExpression);
             builder.AppendFragment(")");
             return;
           }
-          else if (Provider.VersionTypesEnum == OracleServerType.Oracle9i)
+          else if (Provider.VersionTypesEnum == OracleServerType.Oracle)
           {
             builder.AppendFragment("CAST(");
             AppendRaw(builder, CastExpression);
             builder.AppendFragment(" AS NVARCHAR2(");
-            builder.AppendFragment(Provider.MaxVariableNStringLength.ToString(CultureInfo.InvariantCulture));
+            builder.AppendFragment(Provider.MaxNCharLength.ToString(CultureInfo.InvariantCulture));
             builder.AppendFragment("))");
             return;
           }
           else
-            throw OracleErrorFactory.CreateNotSupportedException(Provider.VersionTypesEnum);
+            throw OracleErrorFactory.NotSupported(Provider.VersionTypesEnum);
         case OracleEntityDbType.Clob:
           builder.AppendFragment("TO_CLOB(");
           AppendRaw(builder, CastExpression);

@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle.Entity
     {
       // The table name is taken from the shared OracleSqlGenerator, so both generators write table
       // names the same way.
-      this.sqlBuilder.Append(OracleSqlGenerator.Instance().GetTableName(scan));
+      this.sqlBuilder.Append(OracleSqlGenerator.Instance.GetTableName(scan));
     }
 
     public override void Visit(ConstantExpression constant)
@@ -47,9 +47,9 @@ namespace Devart.Data.Oracle.Entity
       TypedMemberInfo member = function as TypedMemberInfo;
       // Only functions in the "Edm" namespace are renamed; other functions are written under their
       // own name.
-      if (member != null && member.Name2() == "Edm")
+      if (member != null && member.Name2 == "Edm")
       {
-        switch (member.Name())
+        switch (member.Name)
         {
           case "ToUpper":
             member.SetName("UPPER");

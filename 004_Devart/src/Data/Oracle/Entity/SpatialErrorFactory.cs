@@ -16,14 +16,14 @@ namespace Devart.Data.Oracle.Entity
     /// </summary>
     internal static Exception CreateUnexpectedEngineException() => (Exception) new InvalidOperationException(string.Format("Unexpected SpatialEngine '{0}'.", (object) SpatialErrorFactory.GetEngineName()));
 
-    internal static Exception CreateUnexpectedEngineFunctionException(FunctionExpression function) => (Exception) new InvalidOperationException(string.Format("Unexpected SpatialEngine '{0}' (function '{1}').", (object) SpatialErrorFactory.GetEngineName(), (object) function.Name()));
+    internal static Exception CreateUnexpectedEngineFunctionException(FunctionExpression function) => (Exception) new InvalidOperationException(string.Format("Unexpected SpatialEngine '{0}' (function '{1}').", (object) SpatialErrorFactory.GetEngineName(), (object) function.Name));
 
-    internal static NotSupportedException CreateEdmFunctionNotSupportedException(FunctionExpression function) => SpatialErrorFactory.CreateNotSupportedException(SpatialErrorFactory.GetEngineName(), "Edm function", function.Name());
+    internal static NotSupportedException CreateEdmFunctionNotSupportedException(FunctionExpression function) => SpatialErrorFactory.CreateNotSupportedException(SpatialErrorFactory.GetEngineName(), "Edm function", function.Name);
 
     /// <summary>
     /// The engine name is fixed to "Oracle Spatial" here, whatever engine is configured.
     /// </summary>
-    internal static NotSupportedException CreateOracleSpatialFunctionNotSupportedException(FunctionExpression function) => SpatialErrorFactory.CreateNotSupportedException("Oracle Spatial", "Edm function", function.Name());
+    internal static NotSupportedException CreateOracleSpatialFunctionNotSupportedException(FunctionExpression function) => SpatialErrorFactory.CreateNotSupportedException("Oracle Spatial", "Edm function", function.Name);
 
     internal static NotSupportedException CreateOracleFunctionNotSupportedException(string functionName) => SpatialErrorFactory.CreateNotSupportedException(SpatialErrorFactory.GetEngineName(), "Oracle function", functionName);
 

@@ -21,7 +21,7 @@ namespace System.Data.Common.CommandTrees
 
     protected override SqlExpressionTranslator CreateContext()
     {
-      return new OracleCommandTreeRewriter(this.ProviderManifest());
+      return new OracleCommandTreeRewriter(this.ProviderManifest);
     }
 
     protected override CommandTreeBase TranslateQueryTree(DbQueryCommandTree tree)

@@ -434,7 +434,7 @@ namespace System.Data.Common.CommandTrees
 
         // When custom history tables are configured and history is enabled, the default migration
         // history table name is replaced by the configured prefix value.
-        if (ProviderSettings.GetCodeFirstOptions().UseCustomHistoryTable() && MigrationDefaults.IsHistoryEnabled() && x.GetTableName() == MigrationDefaults.MigrationHistoryTable)
+        if (ProviderSettings.GetCodeFirstOptions().UseCustomHistoryTable() && MigrationDefaults.IsHistoryEnabled && x.GetTableName() == MigrationDefaults.MigrationHistoryTable)
           x.SetTableName(MigrationDefaults.MigrationHistoryPrefix);
       }
     }
@@ -765,7 +765,7 @@ namespace System.Data.Common.CommandTrees
       // SqlServer functions get a prefixed name so they cannot collide with provider functions of
       // the same name.
       if (function.NamespaceName == "SqlServer")
-        x.SetName("SqlServer_" + x.Name());
+        x.SetName("SqlServer_" + x.Name);
 
       return x;
     }
@@ -903,10 +903,10 @@ namespace System.Data.Common.CommandTrees
         return;
 
       TypedMemberInfo func = expr.GetLeft() as TypedMemberInfo;
-      if (func == null || func.Name2() != GetProviderNamespace())
+      if (func == null || func.Name2 != GetProviderNamespace())
         return;
 
-      string funcName = func.Name().ToUpperInvariant();
+      string funcName = func.Name.ToUpperInvariant();
       LikeEscapeKind escapeKind;
       if (!TryGetLikeEscape(funcName, out escapeKind))
         return;
@@ -916,12 +916,12 @@ namespace System.Data.Common.CommandTrees
         return;
 
       ExpressionNode escape;
-      if (func.Arguments().Count == 3)
-        escape = func.Arguments()[2];
+      if (func.Arguments.Count == 3)
+        escape = func.Arguments[2];
       else
         escape = new NullExpression();
 
-      LikeExpression like = CreateLikeExpression(func.Arguments()[0], func.Arguments()[1], escape);
+      LikeExpression like = CreateLikeExpression(func.Arguments[0], func.Arguments[1], escape);
       like.SetMatchMode(escapeKind);
       expression = like;
     }
@@ -1271,7 +1271,7 @@ namespace System.Data.Common.CommandTrees
           }
 
           TypedMemberInfo function = TypedMemberInfo.Create("Edm", functionName, typed.PrimitiveTypeKind);
-          function.Arguments().Add(value);
+          function.Arguments.Add(value);
           field.Expression = function;
         }
       }
@@ -1372,9 +1372,9 @@ namespace System.Data.Common.CommandTrees
       }
 
       TypedMemberInfo function = TypedMemberInfo.Create("Edm", functionName, value.GetTypeKind());
-      function.Arguments().Add(value);
+      function.Arguments.Add(value);
       if (srid != null)
-        function.Arguments().Add(srid);
+        function.Arguments.Add(srid);
 
       return function;
     }
@@ -1885,7 +1885,7 @@ namespace System.Data.Common.CommandTrees
       }
 
       TypedMemberInfo x = TypedMemberInfo.Create("Edm", funcName, PrimitiveTypeKind.String);
-      x.Arguments().Add(expression);
+      x.Arguments.Add(expression);
 
       TypedExpression typed = expression as TypedExpression;
       if (typed != null)
@@ -1955,8 +1955,8 @@ namespace System.Data.Common.CommandTrees
 
       List<ExpressionNode> args = TranslateExpressions(e.Arguments);
       FunctionExpression x = TranslateFunction(e.Function);
-      x.Arguments().Clear();
-      x.Arguments().AddRange(args);
+      x.Arguments.Clear();
+      x.Arguments.AddRange(args);
       x.SetResultType(CreateRowSetFromType(e.ResultType));
       x.SetTypeKind(type);
       x.SetSize(size);
@@ -2016,7 +2016,7 @@ namespace System.Data.Common.CommandTrees
         return;
 
       FunctionExpression function = expr.GetLeft() as FunctionExpression;
-      if (function == null || function.Arguments().Count != 2)
+      if (function == null || function.Arguments.Count != 2)
         return;
 
       LikeType like = LikeType.None;
@@ -2024,12 +2024,12 @@ namespace System.Data.Common.CommandTrees
       switch (expr.ExpressionKind)
       {
         case DbExpressionKind.Equals:
-          if (function.Name() == "IndexOf")
+          if (function.Name == "IndexOf")
           {
             like = LikeType.StartsWith;
             break;
           }
-          else if (function.Name() == "Right")
+          else if (function.Name == "Right")
           {
             like = LikeType.EndsWith;
             break;
@@ -2038,7 +2038,7 @@ namespace System.Data.Common.CommandTrees
           return;
 
         case DbExpressionKind.GreaterThan:
-          if (function.Name() == "IndexOf")
+          if (function.Name == "IndexOf")
           {
             like = LikeType.Contains;
             break;
@@ -2067,8 +2067,8 @@ namespace System.Data.Common.CommandTrees
           return;
       }
 
-      ExpressionNode arg1 = function.Arguments()[0];
-      ExpressionNode arg2 = function.Arguments()[1];
+      ExpressionNode arg1 = function.Arguments[0];
+      ExpressionNode arg2 = function.Arguments[1];
 
       if (like == LikeType.StartsWith && arg1.IsKind(DbExpressionKind.Function) && arg2.IsKind(DbExpressionKind.Function))
       {
@@ -2076,11 +2076,11 @@ namespace System.Data.Common.CommandTrees
         TypedMemberInfo func2 = arg2 as TypedMemberInfo;
         // func1 and func2 come from "as" casts and are dereferenced without a null check, so both
         // arguments must be TypedMemberInfo here.
-        if (func1.Name() == "Reverse" && func2.Name() == "Reverse")
+        if (func1.Name == "Reverse" && func2.Name == "Reverse")
         {
           like = LikeType.EndsWith;
-          arg1 = func1.Arguments()[0];
-          arg2 = func2.Arguments()[0];
+          arg1 = func1.Arguments[0];
+          arg2 = func2.Arguments[0];
 
           // Reverse(a) at position 1 of Reverse(b) means b ends with a; the operands are swapped
           // to match.
@@ -2103,9 +2103,9 @@ namespace System.Data.Common.CommandTrees
           {
             // remove constant parameter for like expression
             FunctionExpression parameterExpr = arg2 as FunctionExpression;
-            if (parameterExpr != null && parameterExpr.Arguments().Count > 0)
+            if (parameterExpr != null && parameterExpr.Arguments.Count > 0)
             {
-              ParameterReferenceExpression param = parameterExpr.Arguments()[0] as ParameterReferenceExpression;
+              ParameterReferenceExpression param = parameterExpr.Arguments[0] as ParameterReferenceExpression;
               if (param != null)
               {
                 // The parameter used as the Right length argument is dropped from Parameters by
@@ -2158,26 +2158,26 @@ namespace System.Data.Common.CommandTrees
       }
 
       TypedMemberInfo concat = TypedMemberInfo.Create("Edm", "Concat", PrimitiveTypeKind.String);
-      ConstantExpression like = ConstantExpression.Create("%", PrimitiveTypeKind.String, GetProviderServices().DefaultSize(), typeof(string));
+      ConstantExpression like = ConstantExpression.Create("%", PrimitiveTypeKind.String, GetProviderServices().DefaultSize, typeof(string));
 
       switch (likeType)
       {
         case LikeType.StartsWith:
-          concat.Arguments().Add(rexpr);
-          concat.Arguments().Add(like);
+          concat.Arguments.Add(rexpr);
+          concat.Arguments.Add(like);
           break;
 
         case LikeType.Contains:
-          concat.Arguments().Add(like);
+          concat.Arguments.Add(like);
           TypedMemberInfo func = TypedMemberInfo.Create("Edm", "Concat", PrimitiveTypeKind.String);
-          func.Arguments().Add(rexpr);
-          func.Arguments().Add(like);
-          concat.Arguments().Add(func);
+          func.Arguments.Add(rexpr);
+          func.Arguments.Add(like);
+          concat.Arguments.Add(func);
           break;
 
         case LikeType.EndsWith:
-          concat.Arguments().Add(like);
-          concat.Arguments().Add(rexpr);
+          concat.Arguments.Add(like);
+          concat.Arguments.Add(rexpr);
           break;
       }
 
@@ -2215,7 +2215,7 @@ namespace System.Data.Common.CommandTrees
         return false;
 
       TypedMemberInfo func = expr.GetLeft() as TypedMemberInfo;
-      if (func == null || func.Name2() != GetProviderNamespace())
+      if (func == null || func.Name2 != GetProviderNamespace())
         return false;
 
       if (func.GetTypeKind() != PrimitiveTypeKind.Boolean)
@@ -2323,13 +2323,13 @@ namespace System.Data.Common.CommandTrees
       TypedMemberInfo function = expr as TypedMemberInfo;
       if (function != null)
       {
-        if (function.Arguments().Count == 1)
-          return FindOperand(function.Arguments()[0], expressionKind);
+        if (function.Arguments.Count == 1)
+          return FindOperand(function.Arguments[0], expressionKind);
 
-        if (function.Arguments().Count == 2)
+        if (function.Arguments.Count == 2)
         {
-          ExpressionNode first = function.Arguments()[0];
-          ExpressionNode second = function.Arguments()[1];
+          ExpressionNode first = function.Arguments[0];
+          ExpressionNode second = function.Arguments[1];
           if (first.IsKind(DbExpressionKind.Constant))
             return FindOperand(second, expressionKind);
 
