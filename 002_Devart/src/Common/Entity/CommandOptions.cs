@@ -15,6 +15,7 @@ namespace Devart.Common.Entity
   {
     private readonly ProviderVersionBase options;
     private ParameterBuilder sharedParameters;
+    private List<ColumnMapping> resultColumns;
 
     protected CommandOptions(ProviderVersionBase options)
     {
@@ -33,6 +34,15 @@ namespace Devart.Common.Entity
     protected bool IsNestedCommand
     {
       get { return sharedParameters != null; }
+    }
+
+    /// <summary>
+    /// The columns the last applied statement returns (its RETURNING row), in the order the result
+    /// cursor selects them; null when it returns none.
+    /// </summary>
+    public List<ColumnMapping> GetResultColumns()
+    {
+      return resultColumns;
     }
 
     public void MergeParameters(ParameterBuilder builder)
@@ -149,6 +159,32 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
+    /// A function call runs as a stored procedure: the (schema-qualified) name is the command text
+    /// and each argument becomes a parameter typed from its mapping.
+    /// </summary>
+    public void ApplyTo(StoredProcedureCall call, DbCommand command)
+    {
+      StoredProcedure2 procedure = call.Procedure;
+      command.CommandText = string.IsNullOrEmpty(procedure.Schema)
+        ? QuoteIdentifier(procedure.Name)
+        : QuoteIdentifier(procedure.Schema) + "." + QuoteIdentifier(procedure.Name);
+      command.CommandType = System.Data.CommandType.StoredProcedure;
+      ParameterBuilder builder = sharedParameters ?? CreateStatementContext();
+      foreach (DbParameter2 argument in procedure.Parameters)
+      {
+        DbParameterBase parameter = CreateParameter();
+        parameter.ParameterName = argument.ParameterName;
+        parameter.Direction = argument.Mode == ParameterMode.Out ? System.Data.ParameterDirection.Output
+          : argument.Mode == ParameterMode.InOut ? System.Data.ParameterDirection.InputOutput
+          : argument.Mode == ParameterMode.ReturnValue ? System.Data.ParameterDirection.ReturnValue
+          : System.Data.ParameterDirection.Input;
+        builder.SetParameterType(parameter, argument);
+        command.Parameters.Add(parameter);
+      }
+      resultColumns = null;
+    }
+
+    /// <summary>
     /// Columns of the target table that the returning row expression reads, in table order.
     /// </summary>
     protected List<PropertyReference> GetReturnedColumns(DbExpression2 returning, EntityTableDefinition table)
@@ -211,6 +247,8 @@ namespace Devart.Common.Entity
 
     private void Finish(StringBuilder commandText, SqlContextBase statement, SqlGeneratorBase generator, DbExpression2 returning, DbCommand command)
     {
+      EntityTableDefinition table = statement.Expression.Expression as EntityTableDefinition;
+      resultColumns = returning == null || table == null ? null : GetReturnedColumns(returning, table).Cast<ColumnMapping>().ToList();
       if (SupportsReturningClause)
         AppendReturningClause(commandText, statement, generator, returning);
       else if (returning != null)

@@ -79,13 +79,13 @@ namespace Devart.Common.Entity
       CommandOptions options = CreateCommandBuilder();
       bool isBatch = command is BatchCommand;
       if (command is BatchCommand)
-        options.AppendToBatch(statement, command);
+        options.ApplyTo(statement, command);
       else
-        options.Build(statement, command);
+        options.ApplyTo(statement, command);
 
       EntityCommand result = CreateResult(statement, command, options);
       if (isBatch)
-        result.AttachBatch(options);
+        result.ResultSink = options;
 
       return result;
     }
@@ -95,13 +95,13 @@ namespace Devart.Common.Entity
       CommandOptions options = CreateCommandBuilder();
       bool isBatch = command is BatchCommand;
       if (command is BatchCommand)
-        options.AppendToBatch(statement, command);
+        options.ApplyTo(statement, command);
       else
-        options.Build(statement, command);
+        options.ApplyTo(statement, command);
 
       EntityCommand result = CreateResult(statement, command, options);
       if (isBatch)
-        result.AttachBatch(options);
+        result.ResultSink = options;
 
       return result;
     }
@@ -111,13 +111,13 @@ namespace Devart.Common.Entity
       CommandOptions options = CreateCommandBuilder();
       bool isBatch = command is BatchCommand;
       if (command is BatchCommand)
-        options.AppendToBatch(statement, command);
+        options.ApplyTo(statement, command);
       else
-        options.Build(statement, command);
+        options.ApplyTo(statement, command);
 
       EntityCommand result = CreateResult(statement, command, options);
       if (isBatch)
-        result.AttachBatch(options);
+        result.ResultSink = options;
 
       return result;
     }
@@ -127,13 +127,13 @@ namespace Devart.Common.Entity
       CommandOptions options = CreateCommandBuilder();
       bool isBatch = command is BatchCommand;
       if (command is BatchCommand)
-        options.AppendToBatch(call, command);
+        options.ApplyTo(call, command);
       else
-        options.Build(call, command);
+        options.ApplyTo(call, command);
 
       EntityCommand result = CreateResult(call, command, options);
       if (isBatch)
-        result.AttachBatch(options);
+        result.ResultSink = options;
 
       return result;
     }

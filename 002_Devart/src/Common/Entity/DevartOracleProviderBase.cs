@@ -136,6 +136,14 @@ namespace Devart.Common.Entity
       prepared = true;
     }
 
+    /// <summary>
+    /// The command that carries the prepared batch text and parameters.
+    /// </summary>
+    public DbCommandBase GetCommand()
+    {
+      return (DbCommandBase)command;
+    }
+
     public void ExecuteCommand()
     {
       if (!prepared)

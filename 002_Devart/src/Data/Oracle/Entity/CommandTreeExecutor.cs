@@ -50,7 +50,7 @@ namespace Devart.Data.Oracle.Entity
         OracleTypedParameter oracleParameter = new OracleTypedParameter();
         oracleParameter.ParameterName = parameter.ParameterName;
         oracleParameter.SetManaged(parameter.IsQuoted);
-        OracleParameterBuilder.Instance.AttachParameter(oracleParameter, parameter);
+        OracleParameterBuilder.Instance.SetParameterType(oracleParameter, parameter);
 
         command.Parameters.Add(oracleParameter);
       }

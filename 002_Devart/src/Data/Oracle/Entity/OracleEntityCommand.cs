@@ -27,7 +27,7 @@ namespace Devart.Data.Oracle.Entity
 			// The context must be set before the options call, because parameter conversion later
 			// reads Context().
 			SetContext(__paramContext);
-			a(__paramOptions);
+			ResultSink = __paramOptions;
 		}
 
 		#endregion Constructors
@@ -51,11 +51,11 @@ namespace Devart.Data.Oracle.Entity
 			}
 			// Values are converted before execution, even when the metadata reader has already
 			// run.
-			if (WrappedCommand().Parameters.Count > 0)
+			if (WrappedCommand.Parameters.Count > 0)
 				ApplyParameterValues();
 			if (__dataReader == null)
 			{
-				__dataReader = WrappedCommand().ExecuteReader(System.Data.CommandBehavior.Default);
+				__dataReader = WrappedCommand.ExecuteReader(System.Data.CommandBehavior.Default);
 				// A function's scalar result arrives in a ReturnValue parameter, not as rows, so
 				// it is wrapped in a one-row reader.
 				if (HasScalarReturnValue())
@@ -66,9 +66,9 @@ namespace Devart.Data.Oracle.Entity
 
 			// This global setting decides whether null strings are read back as empty strings.
 			if (OracleEntityProviderServices.HandleNullStringsAsEmptyStrings)
-				return new NullAwareDataReader(__dataReader, this.TypeUsages());
+				return new NullAwareDataReader(__dataReader, this.TypeUsages);
 			else
-				return new OracleMappedDataReader(__dataReader, this.TypeUsages());
+				return new OracleMappedDataReader(__dataReader, this.TypeUsages);
 		}
 
 		protected override System.Data.Common.DbDataReader ExecuteDbDataReader(System.Data.CommandBehavior __paramBehavior)
@@ -96,7 +96,7 @@ namespace Devart.Data.Oracle.Entity
 			// A cursor parameter seen first means the results come as rows, so the search stops
 			// with false.
 			if (CommandType == System.Data.CommandType.StoredProcedure)
-				foreach (OracleParameter _Param in WrappedCommand().Parameters)
+				foreach (OracleParameter _Param in WrappedCommand.Parameters)
 				{
 					if (_Param.OracleDbType == OracleDbType.Cursor)
 						return false;
@@ -109,7 +109,7 @@ namespace Devart.Data.Oracle.Entity
 		private System.Data.Common.DbDataReader CreateReturnValueReader()
 		{
 			OracleParameter _ReturnParam = null;
-			foreach (OracleParameter _Param in WrappedCommand().Parameters)
+			foreach (OracleParameter _Param in WrappedCommand.Parameters)
 			{
 				if (_Param.Direction == System.Data.ParameterDirection.ReturnValue)
 				{
@@ -132,7 +132,7 @@ namespace Devart.Data.Oracle.Entity
 
 		public override object ExecuteScalar()
 		{
-			if (WrappedCommand().Parameters.Count > 0)
+			if (WrappedCommand.Parameters.Count > 0)
 				ApplyParameterValues();
 			// Here values are applied before names are shortened; ExecuteDbDataReader leaves that
 			// step to ExecuteReaderCore.
@@ -147,7 +147,7 @@ namespace Devart.Data.Oracle.Entity
 
 		public override int ExecuteNonQuery()
 		{
-			if (WrappedCommand().Parameters.Count > 0)
+			if (WrappedCommand.Parameters.Count > 0)
 				ApplyParameterValues();
 			Dictionary<string, string> __originParamNames = ShortenParameterNames();
 
@@ -206,22 +206,22 @@ namespace Devart.Data.Oracle.Entity
 
 		private void ApplyParameterValues()
 		{
-			if (WrappedCommand().Parameters.Count > 0)
-				OracleParameterBuilder.Instance.ApplyParameters(WrappedCommand().Parameters.Cast<System.Data.Common.DbParameter>(), Context());
+			if (WrappedCommand.Parameters.Count > 0)
+				OracleParameterBuilder.Instance.ApplyParameters(WrappedCommand.Parameters.Cast<System.Data.Common.DbParameter>(), Context());
 		}
 
 		private void AttachParameterValues()
 		{
-			if (WrappedCommand().Parameters.Count > 0)
-				OracleParameterBuilder.Instance.AttachParameters(WrappedCommand().Parameters.Cast<System.Data.Common.DbParameter>(), Context());
+			if (WrappedCommand.Parameters.Count > 0)
+				OracleParameterBuilder.Instance.AttachParameters(WrappedCommand.Parameters.Cast<System.Data.Common.DbParameter>(), Context());
 		}
 
 		public override object Clone()
 		{
 			// Only a command that can be cloned is supported; any other type throws.
-			if (!(WrappedCommand() is System.ICloneable))
+			if (!(WrappedCommand is System.ICloneable))
 				throw new InvalidOperationException("Clonable command waiting.");
-			System.ICloneable __clonableCmd = WrappedCommand() as System.ICloneable;
+			System.ICloneable __clonableCmd = WrappedCommand as System.ICloneable;
 			DbCommandBase __clonedCmd = (DbCommandBase)__clonableCmd.Clone();
 			if (__clonedCmd is OracleCommand)
 			{
@@ -233,7 +233,7 @@ namespace Devart.Data.Oracle.Entity
 				foreach (OracleTypedParameter _Param in Parameters)
 					__ocmd.Parameters.Add(_Param.Clone());
 			}
-			return new OracleEntityCommand(__clonedCmd, Entry(), TypeUsages(), Context(), ResultSink());
+			return new OracleEntityCommand(__clonedCmd, Entry, TypeUsages, Context(), ResultSink);
 		}
 
 		#endregion Methods
@@ -256,7 +256,7 @@ namespace Devart.Data.Oracle.Entity
 
 		protected override MappingProvider CreateRewriter()
 		{
-			return OracleEntityRegistry.yw;
+			return new OracleCommandRewriter();
 		}
 
 		public override ProviderVersionBase GetSettings()

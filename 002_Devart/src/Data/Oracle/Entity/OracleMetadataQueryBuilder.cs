@@ -100,7 +100,7 @@ namespace Devart.Data.Oracle.Entity
       // The text has already been replaced with a generated query, so it is not rebuilt.
       if (command.CommandText.IndexOf(generatedQueryPrefix) == 0)
         return;
-      OracleConnection connection = (OracleConnection)command.EntityConnection();
+      OracleConnection connection = (OracleConnection)command.EntityConnection;
       // The privilege cache is cleared only when the table list is requested, so later requests
       // for the same session see fresh grants.
       OraclePrivileges.ClearCache();
@@ -112,7 +112,7 @@ namespace Devart.Data.Oracle.Entity
     {
       if (command.CommandText.IndexOf(generatedQueryPrefix) == 0)
         return;
-      OracleConnection connection = (OracleConnection)command.EntityConnection();
+      OracleConnection connection = (OracleConnection)command.EntityConnection;
       OraclePrivileges privileges = OraclePrivileges.GetDefaultInstance().GetOrCreate(connection, serverVersion);
       command.CommandText = BuildViewListQuery(privileges, null);
     }
@@ -123,7 +123,7 @@ namespace Devart.Data.Oracle.Entity
       // unchanged.
       if (!MetadataCatalog.ContainsAll(command.CommandText, MetadataCatalog.FunctionLookupTypes))
         return;
-      OracleConnection connection = (OracleConnection)command.EntityConnection();
+      OracleConnection connection = (OracleConnection)command.EntityConnection;
       OraclePrivileges privileges = OraclePrivileges.GetDefaultInstance().GetOrCreate(connection, serverVersion);
       StringBuilder objectConditions = new StringBuilder();
       bool stringBuilderXtimesTwo = false;
@@ -313,7 +313,7 @@ namespace Devart.Data.Oracle.Entity
     {
       if (!MetadataCatalog.ContainsAll(command.CommandText, MetadataCatalog.TableDependencyTypes))
         return null;
-      OraclePrivileges privileges = OraclePrivileges.GetDefaultInstance().GetOrCreate((OracleConnection)command.EntityConnection(), serverVersion);
+      OraclePrivileges privileges = OraclePrivileges.GetDefaultInstance().GetOrCreate((OracleConnection)command.EntityConnection, serverVersion);
       command.CommandText = BuildTableDetailsQuery(privileges, null);
       return ExecuteColumnDetails();
     }
@@ -336,7 +336,7 @@ namespace Devart.Data.Oracle.Entity
 
     private DbDataReader GenerateQueryType1Parameterize(string fieldCatObject)
     {
-      OraclePrivileges privileges = OraclePrivileges.GetDefaultInstance().GetOrCreate((OracleConnection)command.EntityConnection(), serverVersion);
+      OraclePrivileges privileges = OraclePrivileges.GetDefaultInstance().GetOrCreate((OracleConnection)command.EntityConnection, serverVersion);
       command.CommandText = BuildViewDetailsQuery(privileges, fieldCatObject, null);
       return ExecuteColumnDetails();
     }
@@ -368,7 +368,7 @@ namespace Devart.Data.Oracle.Entity
         }
         else
         {
-          OracleConnection connection = (OracleConnection)command.EntityConnection();
+          OracleConnection connection = (OracleConnection)command.EntityConnection;
           OraclePrivileges privileges = OraclePrivileges.GetDefaultInstance().GetOrCreate(connection, serverVersion);
           if (privileges.CanExecuteAnyProcedure())
           {
@@ -452,7 +452,7 @@ namespace Devart.Data.Oracle.Entity
         name = Resources.TTSqlProcedureDetails;
         command.CommandText = string.Format(name, where1.ToString(), where1.Replace(" arg.", " ret.").ToString(), type1, type2, where2.ToString());
       }
-      OracleDataTable oracleDataTable = new OracleDataTable((OracleCommand)command.WrappedCommand(), (OracleConnection)command.EntityConnection());
+      OracleDataTable oracleDataTable = new OracleDataTable((OracleCommand)command.WrappedCommand, (OracleConnection)command.EntityConnection);
       oracleDataTable.FetchAll = true;
       oracleDataTable.Open();
       // Clone copies the schema only, so the column types can be changed before any rows are
@@ -504,7 +504,7 @@ namespace Devart.Data.Oracle.Entity
             builderType2Where.Append("0=1");
           else
           {
-            OraclePrivileges privileges3 = OraclePrivileges.GetDefaultInstance().GetOrCreate((OracleConnection)command.EntityConnection(), serverVersion);
+            OraclePrivileges privileges3 = OraclePrivileges.GetDefaultInstance().GetOrCreate((OracleConnection)command.EntityConnection, serverVersion);
             if (privileges3.CanSelectAnyTable())
               builderType2Where.Append("1=1");
             else if (!privileges3.CanSelectTables())
@@ -528,7 +528,7 @@ namespace Devart.Data.Oracle.Entity
           builderType2Where.Append("(");
           if (cmd)
           {
-            OraclePrivileges privileges1 = OraclePrivileges.GetDefaultInstance().GetOrCreate((OracleConnection)command.EntityConnection(), serverVersion);
+            OraclePrivileges privileges1 = OraclePrivileges.GetDefaultInstance().GetOrCreate((OracleConnection)command.EntityConnection, serverVersion);
             if (privileges1.CanSelectAnyTable())
               builderType2Where.Append("1=1");
             else if (!privileges1.CanSelectTables())
@@ -587,7 +587,7 @@ namespace Devart.Data.Oracle.Entity
         dataTable.Columns.Add("Id", typeof(string));
         dataTable.Columns.Add("C11", typeof(bool));
         dataTable.Columns["C11"].DefaultValue = false;
-        OracleConnection connState = (OracleConnection)command.EntityConnection();
+        OracleConnection connState = (OracleConnection)command.EntityConnection;
         DataTable tableColumns;
         Dictionary<string, SelectTable> restrSchToTable = null;
         Dictionary<string, SelectTable> filterSchToTable = null;
@@ -607,7 +607,7 @@ namespace Devart.Data.Oracle.Entity
           {
             // The current user is read first so that, without ANY rights, the base load is limited
             // to the user's own schema.
-            using (OracleCommand oracleCommand = connState.CreateCommand("SELECT " + RestrictionsSupportedBuilder() + " FROM DUAL"))
+            using (OracleCommand oracleCommand = new OracleCommand("SELECT " + RestrictionsSupportedBuilder() + " FROM DUAL", connState))
               dbSchema = (string)oracleCommand.ExecuteScalar();
             tableColumns = connState.GetSchema("FullForeignKeyColumns", new string[]
             {
@@ -832,22 +832,22 @@ namespace Devart.Data.Oracle.Entity
         // Schema and name are joined with '.' to match the 'schema.name' literals in the IN list.
         return string.Format(template, item.GetFilterValue() + " || '.' || " + item2.GetFilterValue());
       }
-      if (command.Entry() == null)
+      if (command.Entry == null)
         throw new ArgumentNullException("Command.Tree");
-      DbStatement statement = command.Entry() as DbStatement;
+      DbStatement statement = command.Entry as DbStatement;
       if (statement == null)
         throw new InvalidOperationException("Unexpected command tree type.");
       SetClause setClause = null;
       // The predicate is expected either directly under the assignment or one level below a sort
       // expression.
-      AssignmentExpression assignment = statement.Expression() as AssignmentExpression;
+      AssignmentExpression assignment = statement.Expression as AssignmentExpression;
       if (assignment != null)
       {
-        SortExpression sortExpression = assignment.Target().Expression as SortExpression;
+        SortExpression sortExpression = assignment.Target.Expression as SortExpression;
         if (sortExpression != null)
-          assignment = sortExpression.Input().Expression as AssignmentExpression;
+          assignment = sortExpression.Input.Expression as AssignmentExpression;
         if (assignment != null)
-          setClause = assignment.Target().Expression as SetClause;
+          setClause = assignment.Target.Expression as SetClause;
       }
       if (setClause == null)
         throw new InvalidOperationException("Unexpected metadata query predicate expression.");
@@ -910,7 +910,7 @@ namespace Devart.Data.Oracle.Entity
 
     private OracleConnection GetConnection()
     {
-      return (OracleConnection)command.EntityConnection();
+      return (OracleConnection)command.EntityConnection;
     }
 
     public string BuildTableListQuery(OraclePrivileges privileges, Action<StringBuilder, string, string> appendCondition)
@@ -953,7 +953,7 @@ namespace Devart.Data.Oracle.Entity
         stringBuilder.AppendFormat("{0} OR\r\n{1})", RestrictionsSupportedBuilder(), privileges.BuildTableFilter(fieldCatObject, fieldObject));
       }
       // On 10g and later, tables that were dropped into the recycle bin are left out.
-      if (serverVersion.IsOracle10OrLater())
+      if (serverVersion.IsOracle10OrLater)
         stringBuilder.Append("\r\nAND DROPPED != 'YES'");
       if (appendCondition != null)
         appendCondition(stringBuilder, fieldCatObject, fieldObject);
@@ -1092,7 +1092,7 @@ namespace Devart.Data.Oracle.Entity
           stringBuilder.Append(")");
         stringBuilder.Append(")");
       }
-      if (serverVersion.IsOracle10OrLater())
+      if (serverVersion.IsOracle10OrLater)
         stringBuilder.Append("\r\nAND TAB.DROPPED != 'YES'");
       if (appendCondition != null)
         appendCondition(stringBuilder, fieldTable, fieldCatalog);
@@ -1120,7 +1120,7 @@ namespace Devart.Data.Oracle.Entity
           default:
             throw new InvalidOperationException();
         }
-        if (serverVersion.IsOracle12OrLater())
+        if (serverVersion.IsOracle12OrLater)
         {
           identityJoin = " LEFT OUTER JOIN ALL_TAB_IDENTITY_COLS IDCOL\r\n    ON (TAB.OWNER = IDCOL.OWNER\r\n       AND TAB.TABLE_NAME = IDCOL.TABLE_NAME\r\n       AND COLS.COLUMN_NAME = IDCOL.COLUMN_NAME)";
           // Both identity generation types count as generated on 12c and later; earlier versions
@@ -1307,18 +1307,18 @@ namespace Devart.Data.Oracle.Entity
       return new OracleNumberMappingCollection
       {
         {
-          OracleNumberType.Decimal,
+          OracleNumberType.Number,
           1,
           typeof(bool)
         },
         {
-          OracleNumberType.Decimal,
+          OracleNumberType.Number,
           2,
           9,
           typeof(int)
         },
         {
-          OracleNumberType.Decimal,
+          OracleNumberType.Number,
           10,
           18,
           typeof(long)
@@ -1334,7 +1334,7 @@ namespace Devart.Data.Oracle.Entity
 
     private static bool IsPrimitiveMapping(OracleNumberMapping mapping)
     {
-      if (mapping.NumberType == OracleNumberType.Decimal || mapping.NumberType == OracleNumberType.Float)
+      if (mapping.NumberType == OracleNumberType.Number || mapping.NumberType == OracleNumberType.Float)
       {
         if (mapping.ValueType != null)
           return mapping.ValueType == typeof(bool) || mapping.ValueType == typeof(sbyte) || mapping.ValueType == typeof(byte) || mapping.ValueType == typeof(short) || mapping.ValueType == typeof(int) || mapping.ValueType == typeof(long) || mapping.ValueType == typeof(float) || mapping.ValueType == typeof(double) || mapping.ValueType == typeof(decimal);
@@ -1365,7 +1365,7 @@ namespace Devart.Data.Oracle.Entity
       List<Type> floatTypes = new List<Type>(new Type[39]);
       foreach (OracleNumberMapping oom in oracleNumberMappingCollection)
       {
-        List<Type> mapList = oom.NumberType == OracleNumberType.Decimal ? decimalTypes : floatTypes;
+        List<Type> mapList = oom.NumberType == OracleNumberType.Number ? decimalTypes : floatTypes;
         // Precision above 38 is clamped so the loop stays inside the 39 slots; a mapping from 10
         // to 50 fills slots 10 to 38 only.
         int toPrecision = Math.Min(oom.ToPrecision, 38);
@@ -1379,7 +1379,7 @@ namespace Devart.Data.Oracle.Entity
         }
       }
       oracleNumberMappingCollection.Clear();
-      oracleNumberMappingCollection.AddRange(GetNumberMappinds(OracleNumberType.Decimal, decimalTypes));
+      oracleNumberMappingCollection.AddRange(GetNumberMappinds(OracleNumberType.Number, decimalTypes));
       oracleNumberMappingCollection.AddRange(GetNumberMappinds(OracleNumberType.Float, floatTypes));
       return oracleNumberMappingCollection;
     }
@@ -1451,7 +1451,7 @@ namespace Devart.Data.Oracle.Entity
       stringBuilder.Append(" AND ");
       // WHEN form: scale 0 with precision in range. THEN form: negative scale, found by ABS(scale)
       // > scale, with precision at least ABS(scale).
-      if (numberMapping.NumberType == OracleNumberType.Decimal)
+      if (numberMapping.NumberType == OracleNumberType.Number)
       {
         if (isWhen)
         {
@@ -1589,7 +1589,7 @@ namespace Devart.Data.Oracle.Entity
     private string RestrictionsSupportedBuilder()
     {
       // From 12c the session user is read through SYS_CONTEXT; older versions use USER.
-      if (serverVersion.IsOracle12OrLater())
+      if (serverVersion.IsOracle12OrLater)
         return "SYS_CONTEXT ('USERENV', 'SESSION_USER')";
       return "USER";
     }

@@ -1,0 +1,63 @@
+namespace Devart.Common.Entity
+{
+  using System;
+  using System.Collections.Generic;
+  using System.Data.Common;
+  using System.Linq;
+  using global::Devart.Common;
+
+  /// <summary>
+  /// The command a modification gets while batching is on (CommandTreeExecutorBase): it only holds
+  /// the statement's text and parameters until CommandBatch merges them into one block, or until
+  /// EntityCommand replaces it with a provider command on the same connection. It never runs itself.
+  /// </summary>
+  internal sealed class BatchCommand : DbEntityCommand
+  {
+    private readonly ParameterCollection parameters = new ParameterCollection();
+
+    public override IEnumerable<DbParameter> SourceParameters
+    {
+      get { return parameters.Cast<DbParameter>(); }
+    }
+
+    protected override DbParameterCollection DbParameterCollection
+    {
+      get { return parameters; }
+    }
+
+    protected override DbParameter CreateDbParameter()
+    {
+      throw new NotSupportedException("A batched command takes the provider's parameters.");
+    }
+
+    public override void Prepare()
+    {
+      // The batch prepares the combined text; a single batched statement has nothing to prepare.
+    }
+
+    public override void Cancel()
+    {
+      throw NotRunnable();
+    }
+
+    public override int ExecuteNonQuery()
+    {
+      throw NotRunnable();
+    }
+
+    public override object ExecuteScalar()
+    {
+      throw NotRunnable();
+    }
+
+    protected override DbDataReader ExecuteDbDataReader(System.Data.CommandBehavior behavior)
+    {
+      throw NotRunnable();
+    }
+
+    private static Exception NotRunnable()
+    {
+      return new InvalidOperationException("A batched command runs through its command batch.");
+    }
+  }
+}

@@ -1,0 +1,57 @@
+namespace System.Data.Common.CommandTrees
+{
+    using System;
+    using Devart.Common.Entity;
+
+    /// <summary>
+    /// The Oracle translator of query trees: store functions live in the namespace "Devart.Data.Oracle",
+    /// and the hint pseudo-functions HINTS(text) and INDEX_HINT(text, column) are collected into the
+    /// hint text that OracleSqlGenerator writes after SELECT; the call itself becomes the constant true.
+    /// </summary>
+    internal class QueryPlan : CommandTreeTranslator
+    {
+        private string hint;
+
+        public QueryPlan(ProviderInfo providerInfo) : base(providerInfo)
+        {
+        }
+
+        protected override string StoreNamespace
+        {
+            get { return "Devart.Data.Oracle"; }
+        }
+
+        /// <summary>
+        /// The collected hint text (several hints separated by a space), or null.
+        /// </summary>
+        public string GetSchemaName()
+        {
+            return hint;
+        }
+
+        public override DbExpression2 Visit(DbFunctionExpression expression)
+        {
+            string name = expression.Function.Name;
+            if (expression.Function.NamespaceName != StoreNamespace
+                || !(name == "HINTS" && expression.Arguments.Count == 1 || name == "INDEX_HINT" && expression.Arguments.Count == 2))
+                return base.Visit(expression);
+
+            DbConstantExpression constant = expression.Arguments[0] as DbConstantExpression;
+            if (constant == null)
+                throw new InvalidOperationException(string.Concat("Invalid first parameter value of Devart.Data.Oracle.", name, ": constant string argument waiting."));
+            string text = constant.Value as string;
+            if (!string.IsNullOrEmpty(text))
+            {
+                if (name == "INDEX_HINT")
+                {
+                    PropertyReference column = VisitExpression(expression.Arguments[1]) as PropertyReference;
+                    if (column == null)
+                        throw new InvalidOperationException("Invalid second argument value of Devart.Data.Oracle.INDEX_HINT: table column argument waiting.");
+                    text = string.Format("INDEX(\"{0}\" {1})", column.Owner, text);
+                }
+                hint = hint == null ? text : string.Concat(hint, " ", text);
+            }
+            return new ConstantExpression(true, PrimitiveKind.Boolean);
+        }
+    }
+}
