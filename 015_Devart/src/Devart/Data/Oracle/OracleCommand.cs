@@ -77,6 +77,11 @@ namespace Devart.Data.Oracle
       set { fetchSize = value; }
     }
 
+    /// <summary>Whether the command is meant to be kept and reused with its parsed statement; the
+    /// Entity Framework provider sets it from OracleEntityProviderServices.CachedCommands.</summary>
+    [DefaultValue(false)]
+    public bool Cached { get; set; }
+
     public new OracleParameter CreateParameter()
     {
       return new OracleParameter();
