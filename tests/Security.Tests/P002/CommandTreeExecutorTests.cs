@@ -1,0 +1,37 @@
+extern alias EF4;
+using System;
+using System.Collections.Generic;
+using EF4::Devart.Common.Entity;
+using EF4::Devart.Data.Oracle.Entity;
+using Xunit;
+
+namespace Security.Tests.P002
+{
+  // EF's own trees need System.Data.Entity's metadata, which Mono can't load; the provider's query
+  // path is driven from its translated form, as QueryCommandTreeBuilder hands it to the executor.
+  public class CommandTreeExecutorTests
+  {
+    [Fact]
+    public void QueryStatementBecomesOracleCommandWithTypedParameter()
+    {
+      // SELECT DNAME FROM DEPT WHERE DEPTNO = :p0, with the optimizer hint of a HINTS() call
+      DbParameter2 p0 = new DbParameter2("p0", PrimitiveKind.Int32);
+      SetClause filter = new SetClause(new VariableBinding(new TableDefinition("DEPT"), "Extent1"),
+        new ComparisonExpression2(ExpressionKind2.Equals, new PropertyReference("DEPTNO", new VariableReference("Extent1"), PrimitiveKind.Int32), p0));
+      AssignmentExpression project = new AssignmentExpression(new VariableBinding(filter, "Filter1"),
+        new BindingListExpression(new List<VariableBinding> { new VariableBinding(new PropertyReference("DNAME", new VariableReference("Filter1"), PrimitiveKind.String), "DNAME") }));
+      EntityDescriptor statement = new EntityDescriptor(project, new List<DbParameter2> { p0 });
+      statement.SetSchemaName("FIRST_ROWS");
+
+      EntityCommand command = new CommandTreeExecutor(statement, new OracleStorageManifest(new Version(11, 2, 0, 1), null, null)).Execute();
+
+      string sql = command.WrappedCommand.CommandText;
+      Assert.StartsWith("SELECT /*+ FIRST_ROWS */", sql);
+      Assert.Matches(@"FROM\s+""?DEPT""?\s+""?Extent1""?", sql);
+      Assert.Matches(@"WHERE\s+""?Extent1""?\.""?DEPTNO""? = :p0", sql);
+      Assert.Equal(1, command.WrappedCommand.Parameters.Count);
+      Assert.Equal("p0", command.WrappedCommand.Parameters[0].ParameterName);
+      Assert.Equal(System.Data.DbType.Int32, command.WrappedCommand.Parameters[0].DbType);
+    }
+  }
+}
