@@ -24,11 +24,11 @@ namespace Devart.Data.Oracle.Entity
           // precision falls to the second.
           if (MetadataHelper.TryGetPrecision(sValue, out precision2) && (int)precision2 == 0)
           {
-            return OracleStoreType.i;
+            return OracleStoreType.Date;
           }
           else
           {
-            return OracleStoreType.z;
+            return OracleStoreType.TimeStamp;
           }
 
         case PrimitiveTypeKind.String:
@@ -48,26 +48,26 @@ namespace Devart.Data.Oracle.Entity
             {
               if (isUnicode == true)
               {
-                return OracleStoreType.q;
+                return OracleStoreType.NChar;
               }
               else
               {
-                return OracleStoreType.f;
+                return OracleStoreType.NVarChar;
               }
             }
           }
           else
           {
             // Variable strings use the server's own limit from settings.
-            if (length1 <= settings.MaxVarcharLength())
+            if (length1 <= settings.MaxVarcharLength)
             {
               if (isUnicode == true)
               {
-                return OracleStoreType.s;
+                return OracleStoreType.Char;
               }
               else
               {
-                return OracleStoreType.ac;
+                return OracleStoreType.VarChar;
               }
             }
           }
@@ -76,22 +76,22 @@ namespace Devart.Data.Oracle.Entity
           switch ((unchecked(length1 - (System.Int32.MaxValue - 6))))
           {
             case 0x02:
-              return OracleStoreType.g;
+              return OracleStoreType.Clob;
 
             case 0x05:
-              return OracleStoreType.r;
+              return OracleStoreType.NClob;
 
             case 0x01:
-              return OracleStoreType.ad;
+              return OracleStoreType.XmlType;
 
             case 0x04:
-              return OracleStoreType.o;
+              return OracleStoreType.Long;
 
             case 0x00:
-              return OracleStoreType.af;
+              return OracleStoreType.Guid;
 
             default:
-              return OracleStoreType.ac;
+              return OracleStoreType.VarChar;
           }
 
         case PrimitiveTypeKind.Binary:
@@ -101,20 +101,20 @@ namespace Devart.Data.Oracle.Entity
           string name = sValue.EdmType.Name.ToLowerInvariant();
           if (name == "raw")
           {
-            return OracleStoreType.w;
+            return OracleStoreType.Raw;
           }
           else
           {
-            if ((settings.ServerType() == OracleServerType.TimesTen) && (name == "varbinary"))
+            if ((settings.ServerType == OracleServerType.TimesTen) && (name == "varbinary"))
             {
-              return OracleStoreType.w;
+              return OracleStoreType.Raw;
             }
           }
           // Lengths from 1 to the server binary limit keep the first binary type; 0 or unset goes
           // to the switch.
-          if ((1 <= length) && (length <= settings.MaxBinaryLength()))
+          if ((1 <= length) && (length <= settings.MaxBinaryLength))
           {
-            return OracleStoreType.w;
+            return OracleStoreType.Raw;
           }
           else
           {
@@ -122,27 +122,27 @@ namespace Devart.Data.Oracle.Entity
             {
               // These large lengths act as markers for specific types rather than real sizes.
               case System.Int32.MaxValue:
-                return OracleStoreType.p;
+                return OracleStoreType.LongRaw;
 
               case System.Int32.MaxValue - 3:
-                return OracleStoreType.d;
+                return OracleStoreType.Blob;
 
               case System.Int32.MaxValue - 7:
-                return OracleStoreType.h;
+                return OracleStoreType.RefCursor;
 
               case System.Int32.MaxValue - 8:
-                return OracleStoreType.ah;
+                return OracleStoreType.SubRefCursor;
 
               default:
                 // TimesTen below 11.2.2 falls back to the first binary type; others get the same
                 // type as MaxValue-3.
-                if ((settings.ServerType() == OracleServerType.TimesTen) && !settings.IsTimesTenAtLeast11_2_2())
+                if ((settings.ServerType == OracleServerType.TimesTen) && !settings.IsTimesTenAtLeast11_2_2)
                 {
-                  return OracleStoreType.w;
+                  return OracleStoreType.Raw;
                 }
                 else
                 {
-                  return OracleStoreType.d;
+                  return OracleStoreType.Blob;
                 }
             }
           }
@@ -151,18 +151,18 @@ namespace Devart.Data.Oracle.Entity
           // Name match is exact and case-sensitive, unlike the binary name check.
           if (sValue.EdmType.Name == "yes no char as boolean")
           {
-            return OracleStoreType.ai;
+            return OracleStoreType.YesNoBoolean;
           }
           else
           {
-            return OracleStoreType.a;
+            return OracleStoreType.Default;
           }
 
         case PrimitiveTypeKind.Byte:
-          return OracleStoreType.a;
+          return OracleStoreType.Default;
 
         default:
-          return OracleStoreType.a;
+          return OracleStoreType.Default;
       }
     }
   }
