@@ -73,6 +73,43 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
+    /// Oracle 10g and later keep dropped tables in the recycle bin (DROPPED = 'YES' in the
+    /// dictionary views).
+    /// </summary>
+    public bool SupportsRecycleBin
+    {
+      get { return ServerType == OracleServerType.Oracle && Version.Major >= 10; }
+    }
+
+    /// <summary>
+    /// BINARY_FLOAT and BINARY_DOUBLE exist from Oracle 10g on; code-first float and double columns
+    /// take them there.
+    /// </summary>
+    public bool UseBinaryFloatingPointTypes
+    {
+      get { return ServerType == OracleServerType.Oracle && Version.Major >= 10; }
+    }
+
+    /// <summary>
+    /// LOB columns exist on Oracle and on TimesTen from 11.2.1 on.
+    /// </summary>
+    public bool SupportsLobTypes
+    {
+      get { return ServerType == OracleServerType.Oracle || Version >= new Version(11, 2, 1); }
+    }
+
+    /// <summary>
+    /// The column type casing convention chosen for this server, when one was stored; null leaves
+    /// the choice to the configuration.
+    /// </summary>
+    public bool? ThreadColumnTypeCasingConventionCompatibilityServer { get; set; }
+
+    public bool IsVersion12OrHigher
+    {
+      get { return ServerType == OracleServerType.Oracle && Version.Major >= 12; }
+    }
+
+    /// <summary>
     /// Identifiers of up to 128 bytes exist from Oracle 12.2 on; before, 30.
     /// </summary>
     public bool SupportsLongIdentifiers

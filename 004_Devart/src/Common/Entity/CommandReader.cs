@@ -43,6 +43,21 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
+    /// The provider's table type that ToDataTable fills.
+    /// </summary>
+    protected abstract DbDataTable CreateDataTable();
+
+    /// <summary>
+    /// Reads the remaining rows into a new table of the provider's type.
+    /// </summary>
+    public DbDataTable ToDataTable()
+    {
+      DbDataTable table = CreateDataTable();
+      table.Load(this);
+      return table;
+    }
+
+    /// <summary>
     /// Reads a column; by default as the provider's reader gives it.
     /// </summary>
     protected virtual object ReadValue(int ordinal)

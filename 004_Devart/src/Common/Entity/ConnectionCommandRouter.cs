@@ -14,7 +14,7 @@ namespace Devart.Common.Entity
     private static Dictionary<DbConnectionBase, ICommandBatch> handlers = new Dictionary<DbConnectionBase, ICommandBatch>();
     private static object syncRoot = new object();
 
-    protected abstract DbCommandBatch CreateHandler();
+    protected abstract DbCommandBatch CreateHandler(DbConnectionBase connection);
 
     public DbCommandBase PrepareCommand(EntityDbCommand command)
     {
@@ -34,7 +34,7 @@ namespace Devart.Common.Entity
         {
           // The first command seen on a connection creates its handler, and later commands on that
           // connection reuse it.
-          handler = this.CreateHandler();
+          handler = this.CreateHandler(connection);
           handlers.Add(connection, handler);
         }
         else

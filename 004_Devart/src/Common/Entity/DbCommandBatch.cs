@@ -41,7 +41,7 @@ namespace Devart.Common.Entity
       _connection = connection;
       batchCommands = commands;
       parameterBuilder = CreateParameterBuilder();
-      if (ProviderSettings.ConnectionHandler.CloneParametersEnabled)
+      if (ProviderSettings.DmlOptions().ParametersAsLiterals())
         _literalFormatter = CreateValueRenderer();
     }
 
@@ -53,7 +53,7 @@ namespace Devart.Common.Entity
         return false;
       if (System.Transactions.Transaction.Current != null)
         return false;
-      if (HostToolDetector.Current == HostToolKind.Unsupported || HostToolDetector.Current == HostToolKind.Uninitialized)
+      if (HostToolDetector.Current == HostToolKind.Unknown || HostToolDetector.Current == HostToolKind.Uninitialized)
         return false;
       if (command.Kind == DbCommandTreeKind.Insert ||
           command.Kind == DbCommandTreeKind.Update ||
@@ -61,7 +61,7 @@ namespace Devart.Common.Entity
         return true;
       // A function call is batched only in procedure batch mode, and only when its definition has
       // no alias.
-      if (command.Kind == DbCommandTreeKind.Function && ProviderSettings.ConnectionHandler.Config.ProceduresBatchMode && string.IsNullOrEmpty(((FunctionCommandTree)command).Definition.GetAlias()))
+      if (command.Kind == DbCommandTreeKind.Function && ProviderSettings.GetInstance().GetCommandOptions().GetBatching() && string.IsNullOrEmpty(((FunctionCommandTree)command).Definition.GetAlias()))
         return true;
       return false;
     }
@@ -112,7 +112,7 @@ namespace Devart.Common.Entity
       currentCommand.CommandText = sqlBuilder.ToString();
       // In clone mode, values are written into the text as literals, so no shared parameters are
       // bound.
-      if (!ProviderSettings.ConnectionHandler.CloneParametersEnabled)
+      if (!ProviderSettings.DmlOptions().ParametersAsLiterals())
       {
         var parameters = parameterBuilder.GetParameters().ToArray();
         if (parameters.Length > 0)
@@ -134,7 +134,7 @@ namespace Devart.Common.Entity
 
     public void LogCommandResult()
     {
-      if (ProviderSettings.ConnectionHandler.Config.VerifyConcurrency)
+      if (ProviderSettings.GetInstance().GetCommandOptions().GetValidate())
         CheckConcurrency(currentCommand, _recordsAffected);
     }
 
@@ -183,7 +183,7 @@ namespace Devart.Common.Entity
         case DbCommandTreeKind.Query:
           throw new InvalidOperationException("Unexpected query batch command.");
         default:
-          throw ErrorFactory.NotSupported(command.GetCommandTreeKind());
+          throw ErrorFactory.Unexpected(command.GetCommandTreeKind());
       }
     }
 
@@ -209,7 +209,7 @@ namespace Devart.Common.Entity
 
       // Without cloning, parameters are registered in the shared builder so their names stay
       // unique across the batch.
-      if (!ProviderSettings.ConnectionHandler.CloneParametersEnabled)
+      if (!ProviderSettings.DmlOptions().ParametersAsLiterals())
         command.GetContext().SetParent(parameterBuilder);
 
       command.GetContext().Build((DmlCommandState)command.GetCommandTree(), command.GetCommand());
@@ -224,10 +224,10 @@ namespace Devart.Common.Entity
       if (!command.HasContext())
         throw new InvalidOperationException();
 
-      if (!ProviderSettings.ConnectionHandler.CloneParametersEnabled)
+      if (!ProviderSettings.DmlOptions().ParametersAsLiterals())
         command.GetContext().SetParent(parameterBuilder);
 
-      command.GetContext().Build((UpdateTranslator)command.GetCommandTree(), command.GetCommand());
+      command.GetContext().Build((UpdateCommandTree)command.GetCommandTree(), command.GetCommand());
       command.SetContext(null);
 
       AddCommand(command);
@@ -250,7 +250,7 @@ namespace Devart.Common.Entity
       else
       {
         var firstCommand = pendingDeletes[0];
-        var firstCommandTree = (DeleteTree)firstCommand.GetCommandTree();
+        var firstCommandTree = (DeleteCommandTree)firstCommand.GetCommandTree();
         ExpressionNode firstExpression = firstCommandTree.Predicate;
 
         var firstEqualsExpression  = firstExpression as EqualityExpression;
@@ -266,7 +266,7 @@ namespace Devart.Common.Entity
           {
             var estimatingCommand = pendingDeletes[i];
 
-            firstEqualsExpression = ((DeleteTree)estimatingCommand.GetCommandTree()).Predicate as EqualityExpression;
+            firstEqualsExpression = ((DeleteCommandTree)estimatingCommand.GetCommandTree()).Predicate as EqualityExpression;
             if (firstEqualsExpression != null && firstEqualsExpression.IsKind(DbExpressionKind.Equals) && firstEqualsExpression.GetLeft().IsKind(DbExpressionKind.Property) && firstEqualsExpression.GetRight().IsKind(DbExpressionKind.Constant))
             {
               PropertyExpression leftInExpression = (PropertyExpression)firstEqualsExpression.GetLeft();
@@ -294,7 +294,7 @@ namespace Devart.Common.Entity
             {
               TypeArgumentExpression inExpression = new TypeArgumentExpression();
               inExpression.SetPropertyArgument(leftExpression);
-              inExpression.List.AddRange(batchValues);
+              inExpression.GetArguments().AddRange(batchValues);
 
               firstCommandTree.Predicate = inExpression;
               AppendDelete(firstCommand);
@@ -314,12 +314,12 @@ namespace Devart.Common.Entity
               for (int i = 0; i < batchValues.Count; i++)
               {
                 ConstantExpression currentValue = batchValues[i];
-                currentInExpression.List.Add(currentValue);
+                currentInExpression.GetArguments().Add(currentValue);
                 valuesInBatch++;
                 if (valuesInBatch >= GetBatchSize())
                 {
                   var currentCommand = pendingDeletes[currentEstimatingCommandIndex];
-                  ((DeleteTree)currentCommand.GetCommandTree()).Predicate = currentInExpression;
+                  ((DeleteCommandTree)currentCommand.GetCommandTree()).Predicate = currentInExpression;
                   AppendDelete(currentCommand);
 
                   currentInExpression = new TypeArgumentExpression();
@@ -330,10 +330,10 @@ namespace Devart.Common.Entity
                 }
               }
 
-              if (currentInExpression.List.Count > 0)
+              if (currentInExpression.GetArguments().Count > 0)
               {
                 var currentCommand = pendingDeletes[currentEstimatingCommandIndex];
-                ((DeleteTree)currentCommand.GetCommandTree()).Predicate = currentInExpression;
+                ((DeleteCommandTree)currentCommand.GetCommandTree()).Predicate = currentInExpression;
                 AppendDelete(currentCommand);
               }
             }
@@ -349,7 +349,7 @@ namespace Devart.Common.Entity
         {
           foreach (EntityDbCommand command2 in pendingDeletes)
           {
-            DeleteTree tree2 = (DeleteTree)command2.GetCommandTree();
+            DeleteCommandTree tree2 = (DeleteCommandTree)command2.GetCommandTree();
             // The first predicate is the starting point of the OR chain, so it is not added a
             // second time.
             if (tree2 != firstCommandTree)
@@ -368,10 +368,10 @@ namespace Devart.Common.Entity
       if (!command.HasContext())
         throw new InvalidOperationException();
 
-      if (!ProviderSettings.ConnectionHandler.CloneParametersEnabled)
+      if (!ProviderSettings.DmlOptions().ParametersAsLiterals())
         command.GetContext().SetParent(parameterBuilder);
 
-      command.GetContext().Build((DeleteTree)command.GetCommandTree(), command.GetCommand());
+      command.GetContext().Build((DeleteCommandTree)command.GetCommandTree(), command.GetCommand());
       command.SetContext(null);
 
       AddCommand(command);
@@ -392,7 +392,7 @@ namespace Devart.Common.Entity
 
       DbFunctionExpression function = ((FunctionCommandTree)command.GetCommandTree()).Definition;
       List<TypedExpression> functionParameters = null;
-      if (ProviderSettings.ConnectionHandler.CloneParametersEnabled)
+      if (ProviderSettings.DmlOptions().ParametersAsLiterals())
         functionParameters = function.GetArguments().OfType<TypedExpression>().ToList();
       // Renames the command's parameters so they stay unique in the combined text.
       List<string> parameterNames = parameterBuilder.RenameCommandParameters(command.GetCommand(), functionParameters);
@@ -420,13 +420,13 @@ namespace Devart.Common.Entity
         return command.ToString();
       }
       command.Append('(');
-      string comma = ProviderSettings.MetadataManager.GetQueryDelimiter();
+      string comma = ProviderSettings.Formatting().ListSeparator;
       for (int i = 0; i < parameters.Count; i++)
       {
         DbParameterBase p = (DbParameterBase)parameters[i];
         if (i != 0)
           command.Append(comma);
-        if (ProviderSettings.ConnectionHandler.CloneParametersEnabled)
+        if (ProviderSettings.DmlOptions().ParametersAsLiterals())
           command.Append(ParseFunctionParameter(esqlParameters[i], p));
         else
           command.Append(FormatParameter(parameterNames[i], p.ParameterName));

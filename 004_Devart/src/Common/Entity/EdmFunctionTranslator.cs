@@ -136,7 +136,7 @@ namespace Devart.Common.Entity
             return fragments;
 
           // validation step.
-          throw new InvalidOperationException(string.Format("Niladic function '{0}' cannot have parameters.", function.FullName));
+          throw new InvalidOperationException(string.Format("Niladic function '{0}' cannot have parameters.", function.QualifiedName));
         }
       }
 
@@ -167,9 +167,9 @@ namespace Devart.Common.Entity
       {
         // The schema prefix is written only when a schema is present and schema names are not
         // globally omitted. The default schema can also be suppressed on its own.
-        if (!string.IsNullOrEmpty(storeFunction.GetSize()) && !ProviderSettings.Options.OmitSchemaName)
+        if (!string.IsNullOrEmpty(storeFunction.GetSize()) && !ProviderSettings.Workarounds().IgnoreSchemaName())
         {
-          if (!ProviderSettings.Options.OmitDefaultSchemaName || !(storeFunction.GetSize() == MigrationDefaults.DefaultSchema))
+          if (!ProviderSettings.Workarounds().IgnoreDboSchemaName() || !(storeFunction.GetSize() == MigrationDefaults.DefaultSchema))
           {
             fragments.AppendFragment(_maker.GetTypeHelper().QuoteIdentifier(storeFunction.GetSize()));
             fragments.AppendFragment(".");
@@ -177,7 +177,7 @@ namespace Devart.Common.Entity
         }
 
         // Store functions return here and never reach the client-name mapping below.
-        fragments.AppendFragment(_maker.GetTypeHelper().QuoteFunctionName(storeFunction.Name));
+        fragments.AppendFragment(_maker.GetTypeHelper().FormatName(storeFunction.Name));
         return;
       }
 
@@ -212,7 +212,7 @@ namespace Devart.Common.Entity
 
     protected NotSupportedException NotSupportedError(TypedMemberInfo function)
     {
-      return new NotSupportedException(string.Format("The EDM function '{0}' is not supported.", function.FullName));
+      return new NotSupportedException(string.Format("The EDM function '{0}' is not supported.", function.QualifiedName));
     }
 
     private bool HandleCanonicalFunctionName(FunctionExpression node)

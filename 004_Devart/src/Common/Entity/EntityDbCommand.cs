@@ -17,7 +17,7 @@ namespace Devart.Common.Entity
     private List<TypedExpression> FProperties;
     private CommandTreeBase FCommandTree;
     private bool FPendingDispose;
-    private CommandContext FContext;
+    private DmlCommandWriter FContext;
     private ConnectionCommandRouter FCommandProvider;
 
     protected abstract CommandReader CreateReader(CommandBehavior behavior);
@@ -107,12 +107,12 @@ namespace Devart.Common.Entity
       FPendingDispose = value;
     }
 
-    public CommandContext GetContext()
+    public DmlCommandWriter GetContext()
     {
       return FContext;
     }
 
-    public void SetContext(CommandContext value)
+    public void SetContext(DmlCommandWriter value)
     {
       FContext = value;
     }
@@ -488,7 +488,7 @@ namespace Devart.Common.Entity
       SetParameters(new List<DbParameterBase>());
       // The per-type pool exists only when reuse is enabled; the acquire method must not be
       // reached otherwise, because it reads the pool without a null check.
-      if (ProviderSettings.GetInstance().GetReuseParameters())
+      if (ProviderSettings.DmlOptions().ReuseParameters())
         GenericParameters = new Dictionary<DbType, List<DbParameterBase>>();
     }
 
@@ -528,7 +528,7 @@ namespace Devart.Common.Entity
     /// </summary>
     private void EntityParameterCollectionAdd(DbParameterBase parameter)
     {
-      if (ProviderSettings.GetInstance().GetReuseParameters())
+      if (ProviderSettings.DmlOptions().ReuseParameters())
       {
         List<DbParameterBase> parameterCollection;
         if (!GenericParameters.TryGetValue(parameter.DbType, out parameterCollection))
@@ -674,7 +674,7 @@ namespace Devart.Common.Entity
       // Any primitive kind not handled above, including one that maps to nothing, is reported as
       // unsupported.
       if (type == DbType.DateTime2)
-        throw ErrorFactory.UnsupportedSqlDbType(property);
+        throw ErrorFactory.Unexpected(property);
 
       return type;
     }
@@ -730,7 +730,7 @@ namespace Devart.Common.Entity
 
       // With reuse enabled, an equivalent parameter already created is returned instead of the new
       // one, so identical values share one name in the command text.
-      if (ProviderSettings.GetInstance().GetReuseParameters())
+      if (ProviderSettings.DmlOptions().ReuseParameters())
       {
         DbParameterBase existingParameter = EntityParameterCollectionAcquire(dbParameter);
 
@@ -766,17 +766,17 @@ namespace Devart.Common.Entity
     /// <summary>
     /// Maps a function parameter mode to an ADO.NET direction; any unknown mode throws.
     /// </summary>
-    protected ParameterDirection ToParameterDirection(ParameterMode direction)
+    protected ParameterDirection ToParameterDirection(System.Data.Entity.Core.Metadata.Edm.ParameterMode direction)
     {
       switch (direction)
       {
-        case ParameterMode.In:
+        case System.Data.Entity.Core.Metadata.Edm.ParameterMode.In:
           return ParameterDirection.Input;
-        case ParameterMode.InOut:
+        case System.Data.Entity.Core.Metadata.Edm.ParameterMode.InOut:
           return ParameterDirection.InputOutput;
-        case ParameterMode.Out:
+        case System.Data.Entity.Core.Metadata.Edm.ParameterMode.Out:
           return ParameterDirection.Output;
-        case ParameterMode.ReturnValue:
+        case System.Data.Entity.Core.Metadata.Edm.ParameterMode.ReturnValue:
           return ParameterDirection.ReturnValue;
         default:
           throw new NotSupportedException();
@@ -807,7 +807,7 @@ namespace Devart.Common.Entity
           // The original name is recorded before renaming, so the returned list maps each new
           // generated name back to its source name by position.
           parameter.ParameterName = GenerateParameterName();
-          if (ProviderSettings.GetInstance().GetReuseParameters())
+          if (ProviderSettings.DmlOptions().ReuseParameters())
           {
             DbParameterBase existingParameter = EntityParameterCollectionAcquire(parameter);
 

@@ -20,6 +20,11 @@ namespace Devart.Common.Entity
 		public static readonly string Unicode;
 
 		public static readonly string StoreGeneratedPattern;
+
+		// Attributes of a facet description in the provider manifest.
+		public static readonly string Maximum = "Maximum";
+
+		public static readonly string DefaultValue = "DefaultValue";
 		static FacetNames()
 		{
             FacetNames.FixedLength = "FixedLength";

@@ -6,6 +6,7 @@ namespace Devart.Common.Entity
   /// </summary>
   internal enum HostToolKind
   {
+    Uninitialized = 0,
     Unknown = 1,
     VisualStudio,
     EdmGen,

@@ -164,6 +164,11 @@ namespace Devart.Common.Entity
     public bool IsNullable { get; set; }
 
     /// <summary>
+    /// Niladic flag: the function is called without an argument list (e.g. SYSDATE).
+    /// </summary>
+    public bool IsNiladic { get; set; }
+
+    /// <summary>
     /// Store generated flag
     /// </summary>
     public bool IsStoreGenerated { get; set; }

@@ -91,7 +91,7 @@ namespace Devart.Common.Entity
         default:
           // A kind with no case, for example one added to the model later, is rejected here rather
           // than formatted.
-          throw ErrorFactory.UnsupportedPrimitiveTypeKind(typeKind);
+          throw ErrorFactory.Unexpected(typeKind);
       }
 
       return literal;

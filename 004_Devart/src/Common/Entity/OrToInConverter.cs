@@ -11,6 +11,9 @@ namespace Devart.Common.Entity
 		/// constant has been taken yet.
 		/// </summary>
 		private PrimitiveTypeKind currentTypeKind;
+		private TypeArgumentExpression jd;
+		private List<TypeArgumentExpression> je;
+		private List<KeyValuePair<ExpressionNode, CollectionExpression>> jf;
 
 		public OrToInConverter()
 		{

@@ -10,7 +10,7 @@ namespace Devart.Common.Entity
     /// ParameterName.
     /// </summary>
     private string _parameter;
-    private ParameterMode _mode;
+    private System.Data.Entity.Core.Metadata.Edm.ParameterMode _mode;
     /// <summary>
     /// These flags start false and are set only through their properties.
     /// </summary>
@@ -37,7 +37,7 @@ namespace Devart.Common.Entity
 
     public string ParameterName { get { return _parameter; } set { _parameter = value; } }
 
-    public ParameterMode Mode { get { return _mode; } set { _mode = value; } }
+    public System.Data.Entity.Core.Metadata.Edm.ParameterMode Mode { get { return _mode; } set { _mode = value; } }
 
     public bool IsReplaceable { get { return _isReplaceable; } set { _isReplaceable = value; } }
 

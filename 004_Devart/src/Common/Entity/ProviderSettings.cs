@@ -132,6 +132,80 @@ namespace Devart.Common.Entity
       public void SetPrecisionModel(double value) { precisionModel = value; }
 
       public TableSettings GetTableSettings() { return tableSettings; }
+
+      // Spatial SQL options (OracleEntityProviderSpatialConfig reads and writes them; the spatial
+      // function translator reads them here).
+      private double geometryTolerance = 0.005;
+      private double geographyTolerance = 0.005;
+      private SpatialTypeNameRepresentation spatialTypeNameRepresentation = SpatialTypeNameRepresentation.OpenGisCompatibleName;
+
+      public double GeometryTolerance { get { return geometryTolerance; } set { geometryTolerance = value; } }
+      public double GeographyTolerance { get { return geographyTolerance; } set { geographyTolerance = value; } }
+      public bool PreferSpatialOperators { get; set; }
+      public SpatialComparisonMethod ComparisonMethod { get; set; } = SpatialComparisonMethod.Default;
+      public SpatialTypeNameRepresentation SpatialTypeNameRepresentation { get { return spatialTypeNameRepresentation; } set { spatialTypeNameRepresentation = value; } }
+      public OracleSpatialEngine OracleSpatialEngine { get; set; }
+      public DistanceMeasurementUnit GeometryDistanceUnit { get; set; }
+      public DistanceMeasurementUnit GeographyDistanceUnit { get; set; }
+      public AreaMeasurementUnit GeometryAreaUnit { get; set; }
+      public AreaMeasurementUnit GeographyAreaUnit { get; set; }
+      public bool ReadAs2D { get; set; }
+
+      // Batch updates and command options (OracleEntityProviderBatchUpdateConfig).
+      private readonly CommandOptions commandOptions = new CommandOptions();
+
+      public CommandOptions GetCommandOptions() { return commandOptions; }
+    }
+
+    private static readonly DmlSettings dmlOptions = new DmlSettings();
+
+    /// <summary>
+    /// How INSERT/UPDATE/DELETE commands are written (OracleEntityProviderDmlConfig).
+    /// </summary>
+    public static DmlSettings DmlOptions()
+    {
+      return dmlOptions;
+    }
+
+    internal sealed class DmlSettings
+    {
+      private bool parametersAsLiterals;
+      private InsertNullBehaviour insertNullBehaviour;
+      private bool reuseParameters;
+      private bool emptyUpdates;
+      private bool keepGuidConstants;
+
+      /// <summary>
+      /// When set, values are written into the SQL as literals instead of bind parameters.
+      /// </summary>
+      public bool ParametersAsLiterals() { return parametersAsLiterals; }
+      public void SetParametersAsLiterals(bool value) { parametersAsLiterals = value; }
+
+      public InsertNullBehaviour InsertNullBehaviour() { return insertNullBehaviour; }
+      public void SetInsertNullBehaviour(InsertNullBehaviour value) { insertNullBehaviour = value; }
+
+      /// <summary>
+      /// When set, parameters of equal type and value in one command share one name.
+      /// </summary>
+      public bool ReuseParameters() { return reuseParameters; }
+      public void SetReuseParameters(bool value) { reuseParameters = value; }
+
+      public bool EmptyUpdates() { return emptyUpdates; }
+      public void SetEmptyUpdates(bool value) { emptyUpdates = value; }
+
+      /// <summary>
+      /// When set, Guid constants stay literals instead of becoming parameters.
+      /// </summary>
+      public bool KeepGuidConstants() { return keepGuidConstants; }
+      public void SetKeepGuidConstants(bool value) { keepGuidConstants = value; }
+
+      /// <summary>
+      /// When set (the default), a row read back after INSERT/UPDATE is found by the ROWID that
+      /// RETURNING gives, otherwise by its key columns.
+      /// </summary>
+      public bool UseReturningClause() { return useReturningClause; }
+      public void SetUseReturningClause(bool value) { useReturningClause = value; }
+      private bool useReturningClause = true;
     }
 
     internal sealed class TableSettings
@@ -243,6 +317,7 @@ namespace Devart.Common.Entity
       private bool caseInsensitiveComparison;
       private bool nullComparison;
       private bool columnAliases = true;
+      private bool compareLobAsString;
       private QueryOptimizations optimizations = QueryOptimizations.Default;
 
       /// <summary>
@@ -270,6 +345,12 @@ namespace Devart.Common.Entity
 
       public bool UseColumnAliases() { return columnAliases; }
 
+      /// <summary>
+      /// When set, LOB operands of a comparison are compared as strings.
+      /// </summary>
+      public bool CompareLobAsString() { return compareLobAsString; }
+      public void CompareLobAsString(bool value) { compareLobAsString = value; }
+
       public QueryOptimizations Optimizations() { return optimizations; }
       public void Optimizations(QueryOptimizations value) { optimizations = value; }
     }
@@ -295,6 +376,13 @@ namespace Devart.Common.Entity
 
       public bool GetSkipSchemaCheck() { return skipSchemaCheck; }
       public void SetSkipSchemaCheck(bool value) { skipSchemaCheck = value; }
+
+      /// <summary>
+      /// When set, queries on the migration history table go to the MigrationHistoryPrefix table.
+      /// </summary>
+      public bool UseCustomHistoryTable() { return useCustomHistoryTable; }
+      public void SetUseCustomHistoryTable(bool value) { useCustomHistoryTable = value; }
+      private bool useCustomHistoryTable;
     }
 
     internal sealed class MigrationHandlerSettings

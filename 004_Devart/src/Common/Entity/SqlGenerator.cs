@@ -254,7 +254,7 @@ namespace Devart.Common.Entity
 						current = ((SkipExpression)current).Source().Expression;
 						break;
 					case DbExpressionKind.SkipTake:
-						current = ((SkipTakeExpression)current).Source().Source.Expression;
+						current = ((SkipTakeExpression)current).Source().Source().Expression;
 						break;
 					case DbExpressionKind.Limit:
 						current = ((LimitExpression)current).Argument();
@@ -482,11 +482,11 @@ namespace Devart.Common.Entity
 				return "(" + scan.GetAliasName() + ")";
 
 			StringBuilder name = new StringBuilder(64);
-			if (!string.IsNullOrEmpty(scan.GetSchemaName()) && !ProviderSettings.Workarounds().IgnoreSchemaName)
+			if (!string.IsNullOrEmpty(scan.GetSchemaName()) && !ProviderSettings.Workarounds().IgnoreSchemaName())
 			{
 				// The schema is omitted when schema names are globally ignored, or when it equals
 				// the migrations default schema and that option is on.
-				if (!ProviderSettings.Workarounds().IgnoreDefaultSchemaName || !(scan.GetSchemaName() == MigrationDefaults.DefaultSchema))
+				if (!ProviderSettings.Workarounds().IgnoreDboSchemaName() || !(scan.GetSchemaName() == MigrationDefaults.DefaultSchema))
 				{
 					name.Append(GetTypeHelper().QuoteIdentifier(scan.GetSchemaName()));
 					name.Append('.');
@@ -545,7 +545,7 @@ namespace Devart.Common.Entity
 					return select.Select.IsEmpty && select.GroupBy.IsEmpty && select.OrderBy.IsEmpty;
 				default:
 					// Only the kinds listed above are ever asked about; any other kind throws.
-					throw ErrorFactory.InvalidExpressionKind(kind);
+					throw ErrorFactory.Unexpected(kind);
 			}
 		}
 
@@ -688,7 +688,7 @@ namespace Devart.Common.Entity
 				case DbExpressionKind.Divide:
 					return BuildInfix(" / ", expression.Arguments[0], expression.Arguments[1]);
 				default:
-					throw ErrorFactory.InvalidExpressionKind(expression.ExpressionKind);
+					throw ErrorFactory.Unexpected(expression.ExpressionKind);
 			}
 		}
 
@@ -738,7 +738,7 @@ namespace Devart.Common.Entity
 				case DbExpressionKind.Equals:
 					return BuildInfix(" = ", expression.GetLeft(), expression.GetRight());
 				default:
-					throw ErrorFactory.InvalidExpressionKind(expression.ExpressionKind);
+					throw ErrorFactory.Unexpected(expression.ExpressionKind);
 			}
 		}
 
@@ -794,17 +794,17 @@ namespace Devart.Common.Entity
 		public override SqlFragment Visit(GroupByExpression expression)
 		{
 			SymbolRef fromSymbol;
-			SqlSelect result = AddProjection(expression.Input().Expression, expression.Input().VariableName, expression.Input().Expression, out fromSymbol);
+			SqlSelect result = AddProjection(expression.Input().GetCondition(), expression.Input().GetRightEndName(), expression.Input().GetCondition(), out fromSymbol);
 			if (!CanFlattenInto(result, expression.ExpressionKind))
-				result = WrapSubquery(result, expression.Input().VariableName, expression.Input().Expression, out fromSymbol);
+				result = WrapSubquery(result, expression.Input().GetRightEndName(), expression.Input().GetCondition(), out fromSymbol);
 
 			SelectStack.Push(result);
 			Symbols.EnterScope();
 
-			AddSymbol(result, expression.Input().VariableName, fromSymbol);
+			AddSymbol(result, expression.Input().GetRightEndName(), fromSymbol);
 			// The group variable is bound to the same symbol as the input variable, so aggregate
 			// arguments resolve against the grouped source.
-			Symbols.Add(expression.Input().GroupVariableName, fromSymbol);
+			Symbols.Add(expression.Input().GetLeftEndName(), fromSymbol);
 
 			string separator = "";
 			foreach (VariableReference key in expression.Keys())
@@ -941,7 +941,7 @@ namespace Devart.Common.Entity
 		private void FindNullComparand(ExpressionNode left, ExpressionNode right, out ExpressionNode nullableParameter)
 		{
 			nullableParameter = null;
-			if (!ProviderSettings.QueryOptions.CompareParametersWithNull)
+			if (!ProviderSettings.QueryOptions.UseNullComparison())
 				return;
 
 			if (left.IsKind(DbExpressionKind.Function) && right.IsKind(DbExpressionKind.Function))

@@ -119,7 +119,7 @@ namespace Devart.Common.Entity
           op = ProviderSettings.GetSyntax().GreaterThanOrEqualsOperator;
           break;
         default:
-          throw ErrorFactory.UnexpectedExpressionKind(expression.ExpressionKind);
+          throw ErrorFactory.Unexpected(expression.ExpressionKind);
       }
       // Only properties and constants are left bare; any other operand is wrapped, for example (a
       // + b) = :p0.
@@ -158,7 +158,7 @@ namespace Devart.Common.Entity
     {
       // When values are inlined, the constant is written as a literal and no parameter is added,
       // which MapParameter depends on.
-      if (ProviderSettings.GetParameterOptions().InlineValues())
+      if (ProviderSettings.DmlOptions().ParametersAsLiterals())
       {
         this.sqlBuilder.Append(this.literalFormatter.FormatValue(constant));
       }

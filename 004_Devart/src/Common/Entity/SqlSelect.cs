@@ -17,6 +17,7 @@ namespace Devart.Common.Entity
       Having = new SqlBuilder(generator);
       OrderBy = new SqlBuilder(generator);
       FromExtents = new List<SymbolRef>();
+      OuterExtents = new Dictionary<SymbolRef, bool>();
       ColumnTypes = new List<TypedExpression>();
     }
 
@@ -43,6 +44,11 @@ namespace Devart.Common.Entity
     /// The symbols of the FROM clause, in order.
     /// </summary>
     public List<SymbolRef> FromExtents { get; private set; }
+
+    /// <summary>
+    /// Symbols of enclosing queries that this statement references (correlated extents).
+    /// </summary>
+    public Dictionary<SymbolRef, bool> OuterExtents { get; private set; }
 
     /// <summary>
     /// Every extent of the joins flattened into this FROM clause; null until a join is.

@@ -49,14 +49,47 @@ namespace Devart.Common.Entity
       }
     }
 
-    public override int GetArrayBindCount()
+    public int GetArrayBindCount()
     {
       // Always reports a single row, so the placeholder never takes part in array binding.
       return 1;
     }
 
-    public override void PrepareInternal()
+    public override void Prepare()
     {
+    }
+
+    public override void Cancel()
+    {
+      throw NotRunnable();
+    }
+
+    public override int ExecuteNonQuery()
+    {
+      throw NotRunnable();
+    }
+
+    public override object ExecuteScalar()
+    {
+      throw NotRunnable();
+    }
+
+    protected override DbDataReader ExecuteDbDataReader(System.Data.CommandBehavior behavior)
+    {
+      throw NotRunnable();
+    }
+
+    protected override DbParameter CreateDbParameter()
+    {
+      throw new NotSupportedException("A placeholder command takes the provider's parameters.");
+    }
+
+    /// <summary>
+    /// The placeholder never runs: EntityDbCommand swaps it for a real command (or the batch) first.
+    /// </summary>
+    private static Exception NotRunnable()
+    {
+      return new InvalidOperationException("A placeholder command runs through its batch or the command that replaces it.");
     }
 
     protected override DbConnection DbConnection

@@ -168,7 +168,7 @@ namespace Devart.Data.Oracle.Entity
 			DbParameter sourceCommandParameter = parameters[parameter.ParameterName];
 			// The value is formatted as a literal by the provider manifest; 28 is passed through
 			// as the manifest's format argument.
-			string parameterValue = GetProviderManifest().FormatValue(sourceCommandParameter.Value, 28);
+			string parameterValue = GetProviderManifest().FormatValue(sourceCommandParameter.Value, PrimitiveTypeKind.String, 28);
 			SqlBuilder builder = CreateBuilder();
 			builder.AppendFragment(parameterValue);
 			return builder;
@@ -180,7 +180,7 @@ namespace Devart.Data.Oracle.Entity
 			// always-false condition; anything else goes to the normal comparison translation.
 			SqlFragment formNode = TryVisitSpecialExpression(predicate.GetLeft());
 			if (formNode == null)
-				formNode = base.VisitComparison(predicate);
+				formNode = base.Visit(predicate);
 			return formNode;
 		}
 
@@ -190,7 +190,7 @@ namespace Devart.Data.Oracle.Entity
 			// condition.
 			SqlFragment formNode = TryVisitSpecialExpression(function.Argument());
 			if (formNode == null)
-				formNode = base.VisitLikePredicate(function);
+				formNode = base.Visit(function);
 			return formNode;
 		}
 

@@ -37,11 +37,11 @@ namespace Devart.Data.Oracle.Entity
           string typeName = typeUsage.EdmType.Name.ToLowerInvariant();
           if (typeName == "raw")
             return OracleEntityDbType.Raw;
-          if (context.j() == OracleServerType.OracleLite && typeName == "varbinary")
+          if (context.ServerType == OracleServerType.OracleLite && typeName == "varbinary")
             return OracleEntityDbType.Raw;
-          // Lengths from 1 up to the limit from context.r() go to RAW. A length of 0, from a
+          // Lengths from 1 up to the limit from context.MaxRawLength go to RAW. A length of 0, from a
           // failed lookup, skips this branch.
-          if (1 <= binaryLength && binaryLength <= context.r())
+          if (1 <= binaryLength && binaryLength <= context.MaxRawLength)
             return OracleEntityDbType.Raw;
           // The values near int.MaxValue are marker lengths, not real sizes. Each one selects a
           // special type, for example 2147483644 selects Blob.
@@ -56,7 +56,7 @@ namespace Devart.Data.Oracle.Entity
             case 2147483639:
               return OracleEntityDbType.FuncRefCursor;
             default:
-              return context.j() == OracleServerType.OracleLite && !context.v() ? OracleEntityDbType.Raw : OracleEntityDbType.Blob;
+              return context.ServerType == OracleServerType.OracleLite && context.Version < new Version(11, 2, 2) ? OracleEntityDbType.Raw : OracleEntityDbType.Blob;
           }
         case PrimitiveTypeKind.String:
           bool fixedLength;
@@ -76,7 +76,7 @@ namespace Devart.Data.Oracle.Entity
               return OracleEntityDbType.Char;
             }
           }
-          else if (maxLength <= context.o())
+          else if (maxLength <= context.MaxStringLength)
           {
             if (fixedLength)
               return OracleEntityDbType.NVarChar;

@@ -23,6 +23,7 @@ namespace Devart.Data.Oracle.Entity
         private readonly CommandContext _serverInfo;
         private OracleNumberMappingCollection _numberMappings;
         private readonly SpatialMode _spatialMode;
+        private readonly OracleEntityCommand entityCommand;
 
         public MetadataCommandRewriter(OracleEntityCommand entityCommand, CommandContext serverInfo)
         {
@@ -43,8 +44,8 @@ namespace Devart.Data.Oracle.Entity
 
             HostToolKind hostTool = HostToolDetector.Current;
             return
-                hostTool == HostToolKind.Ef6 ||
-                hostTool == HostToolKind.Ef61;
+                hostTool == HostToolKind.EntityFramework6 ||
+                hostTool == HostToolKind.DotNetEntityFramework6;
         }
 
         /// <summary>
@@ -188,7 +189,7 @@ namespace Devart.Data.Oracle.Entity
             {
                 if (this._serverInfo.ServerType != OracleServerType.TimesTen)
                 {
-                    throw OracleErrorFactory.UnknownServerType(this._serverInfo.ServerType);
+                    throw OracleErrorFactory.NotSupported(this._serverInfo.ServerType);
                 }
                 if (!useMultipleTables)
                 {
@@ -330,10 +331,10 @@ namespace Devart.Data.Oracle.Entity
             OracleTypedDataReader result = this.entityCommand.ExecuteEntityReader();
             // When the reader yields one more field than it has column types, a string column type
             // is appended so that every field has a type when the table is built.
-            if (result.FieldCount == 15 && result.ColumnTypes.Count == 14)
+            if (result.FieldCount == 15 && result.Attributes().Count == 14)
             {
-                TypedExpression col = result.ColumnTypes.First(schemaColumnEntry => schemaColumnEntry != null && schemaColumnEntry.PrimitiveTypeKind == Devart.Common.Entity.PrimitiveTypeKind.String);
-                result.ColumnTypes.Add(col);
+                TypedExpression col = result.Attributes().First(schemaColumnEntry => schemaColumnEntry != null && schemaColumnEntry.PrimitiveTypeKind == Devart.Common.Entity.PrimitiveTypeKind.String);
+                result.Attributes().Add(col);
             }
 
             OracleDataTable dataTable = result.GetOracleTable();
@@ -617,7 +618,7 @@ namespace Devart.Data.Oracle.Entity
             }
             else
             {
-                throw OracleErrorFactory.UnknownServerType(this._serverInfo.ServerType);
+                throw OracleErrorFactory.NotSupported(this._serverInfo.ServerType);
             }
 
             // The query is read into a table here, instead of returning a live reader, so that its
@@ -702,12 +703,12 @@ namespace Devart.Data.Oracle.Entity
                     else
                     {
                         OracleConnection oracleConnection = (OracleConnection)this.entityCommand.GetConnection();
-                        PrivilegeMetadataLoader connectionInfoHelper = PrivilegeMetadataLoader.GetInstance().GetCached(oracleConnection, this._serverInfo);
-                        if (connectionInfoHelper.HasSelectAnyTable())
+                        PrivilegeMetadataLoader tablePrivileges = PrivilegeMetadataLoader.GetInstance().GetCached(oracleConnection, this._serverInfo);
+                        if (tablePrivileges.HasSelectAnyTable())
                         {
                             schemaQueryBuilder.Append("1=1");
                         }
-                        else if (!connectionInfoHelper.HasSelectOnTables())
+                        else if (!tablePrivileges.HasSelectOnTables())
                         {
                             schemaQueryBuilder.AppendFormat("FKCOLS.OWNER = {0} AND RCOLS.OWNER = {0}", this.ConnectedSchemaFunctionName);
                         }
@@ -716,7 +717,7 @@ namespace Devart.Data.Oracle.Entity
                             // Without SELECT ANY TABLE, a key is kept only if both the referencing
                             // table and the referenced table are the user's own, or both are
                             // tables the user may select from.
-                            schemaQueryBuilder.AppendFormat("((FKCOLS.OWNER = {0} AND RCOLS.OWNER = {0})\r\n   OR (\r\n   {1}\r\n   AND {2}))", this.ConnectedSchemaFunctionName, connectionInfoHelper.FormatTableFilter("FKCOLS.OWNER", "FKCOLS.TABLE_NAME"), connectionInfoHelper.FormatTableFilter("RCOLS.OWNER", "RCOLS.TABLE_NAME"));
+                            schemaQueryBuilder.AppendFormat("((FKCOLS.OWNER = {0} AND RCOLS.OWNER = {0})\r\n   OR (\r\n   {1}\r\n   AND {2}))", this.ConnectedSchemaFunctionName, tablePrivileges.FormatTableFilter("FKCOLS.OWNER", "FKCOLS.TABLE_NAME"), tablePrivileges.FormatTableFilter("RCOLS.OWNER", "RCOLS.TABLE_NAME"));
                         }
                     }
                 }
@@ -736,18 +737,18 @@ namespace Devart.Data.Oracle.Entity
                     if (notExist)
                     {
                         OracleConnection oracleConnection = (OracleConnection)this.entityCommand.GetConnection();
-                        PrivilegeMetadataLoader connectionInfoHelper = PrivilegeMetadataLoader.GetInstance().GetCached(oracleConnection, this._serverInfo);
-                        if (connectionInfoHelper.HasSelectAnyTable())
+                        PrivilegeMetadataLoader tablePrivileges = PrivilegeMetadataLoader.GetInstance().GetCached(oracleConnection, this._serverInfo);
+                        if (tablePrivileges.HasSelectAnyTable())
                         {
                             schemaQueryBuilder.Append("1=1");
                         }
-                        else if (!connectionInfoHelper.HasSelectOnTables())
+                        else if (!tablePrivileges.HasSelectOnTables())
                         {
                             schemaQueryBuilder.AppendFormat("FKCOLS.OWNER = {0} AND RCOLS.OWNER = {0}", this.ConnectedSchemaFunctionName);
                         }
                         else
                         {
-                            schemaQueryBuilder.AppendFormat("((FKCOLS.OWNER = {0} AND RCOLS.OWNER = {0})\r\n   OR (\r\n   {1}\r\n   AND {2}))", this.ConnectedSchemaFunctionName, connectionInfoHelper.FormatTableFilter("FKCOLS.OWNER", "FKCOLS.TABLE_NAME"), connectionInfoHelper.FormatTableFilter("RCOLS.OWNER", "RCOLS.TABLE_NAME"));
+                            schemaQueryBuilder.AppendFormat("((FKCOLS.OWNER = {0} AND RCOLS.OWNER = {0})\r\n   OR (\r\n   {1}\r\n   AND {2}))", this.ConnectedSchemaFunctionName, tablePrivileges.FormatTableFilter("FKCOLS.OWNER", "FKCOLS.TABLE_NAME"), tablePrivileges.FormatTableFilter("RCOLS.OWNER", "RCOLS.TABLE_NAME"));
                         }
 
                         // For an exclusion list, the privilege filter is kept, and the listed
@@ -782,7 +783,7 @@ namespace Devart.Data.Oracle.Entity
             }
             if (this._serverInfo.ServerType != OracleServerType.TimesTen)
             {
-                throw OracleErrorFactory.UnknownServerType(this._serverInfo.ServerType);
+                throw OracleErrorFactory.NotSupported(this._serverInfo.ServerType);
             }
 
             const string schemaColumnOrdinalName = "C1";
@@ -840,7 +841,7 @@ namespace Devart.Data.Oracle.Entity
                 {
                     // The current user's name is needed both as the GetSchema restriction and for
                     // the referenced-schema check further down.
-                    using (OracleCommand schemaUserCommand = mdConnection.CreateCommand("SELECT " + this.ConnectedSchemaFunctionName + " FROM DUAL"))
+                    using (OracleCommand schemaUserCommand = new OracleCommand("SELECT " + this.ConnectedSchemaFunctionName + " FROM DUAL", mdConnection))
                     {
                         currentUser = (string)schemaUserCommand.ExecuteScalar();
                     }
@@ -1095,16 +1096,16 @@ namespace Devart.Data.Oracle.Entity
                 DbIdentifier tableSchemaTable = null;
                 foreach (DbIdentifier t in schemaTables)
                 {
-                    if (catalogSchemaTable == null && t.IsSchema)
+                    if (catalogSchemaTable == null && t.IsSchema())
                     {
                         catalogSchemaTable = t;
                     }
-                    if (tableSchemaTable == null && !t.IsSchema)
+                    if (tableSchemaTable == null && !t.IsSchema())
                     {
                         tableSchemaTable = t;
                     }
                 }
-                return string.Format(inClause, catalogSchemaTable.Text + " || '.' || " + tableSchemaTable.Text);
+                return string.Format(inClause, catalogSchemaTable.Text() + " || '.' || " + tableSchemaTable.Text());
             }
             if (entityCommand.GetCommandTree() == null)
                 throw new ArgumentNullException("Command.Tree");
@@ -1121,7 +1122,7 @@ namespace Devart.Data.Oracle.Entity
                 SortExpression commandTreeSort = commandTreeProject.GetInput().Expression as SortExpression;
                 if (commandTreeSort != null)
                 {
-                    commandTreeProject = commandTreeSort.Source.Expression as ProjectExpression;
+                    commandTreeProject = commandTreeSort.Source().Expression as ProjectExpression;
                 }
                 if (commandTreeProject != null)
                 {
@@ -1247,7 +1248,7 @@ namespace Devart.Data.Oracle.Entity
             {
                 if (this._serverInfo.ServerType != OracleServerType.TimesTen)
                 {
-                    throw OracleErrorFactory.UnknownServerType(this._serverInfo.ServerType);
+                    throw OracleErrorFactory.NotSupported(this._serverInfo.ServerType);
                 }
                 tableColumns = Resources.TTSqlTableList;
                 // TimesTen owner and name columns are space-padded, so they are trimmed before
@@ -1304,7 +1305,7 @@ namespace Devart.Data.Oracle.Entity
             {
                 if (this._serverInfo.ServerType != OracleServerType.TimesTen)
                 {
-                    throw OracleErrorFactory.UnknownServerType(this._serverInfo.ServerType);
+                    throw OracleErrorFactory.NotSupported(this._serverInfo.ServerType);
                 }
                 viewColumns = Resources.TTSqlViewList;
                 viewNameColumns = "NAME";
@@ -1372,7 +1373,7 @@ namespace Devart.Data.Oracle.Entity
             }
             else
             {
-                throw OracleErrorFactory.UnknownServerType(this._serverInfo.ServerType);
+                throw OracleErrorFactory.NotSupported(this._serverInfo.ServerType);
             }
             if (this.entityCommand.Parameters.Count == 0 || (this.entityCommand.Parameters.Count == 1 || this.entityCommand.Parameters.Count == 3) && this.HasGenericSchemaQueryParameters())
             {
@@ -1499,7 +1500,7 @@ namespace Devart.Data.Oracle.Entity
             }
             else
             {
-                throw OracleErrorFactory.UnknownServerType(this._serverInfo.ServerType);
+                throw OracleErrorFactory.NotSupported(this._serverInfo.ServerType);
             }
             this.entityCommand.Parameters.Clear();
             return string.Format(detailsTemplate, new object[] { schemaQueryBuilder, typeCaseExpression + spatialCaseExpression, geometryJoin + identityJoin, identityColumn, computedColumn });
@@ -1582,7 +1583,7 @@ namespace Devart.Data.Oracle.Entity
             }
             if (this._serverInfo.ServerType != OracleServerType.TimesTen)
             {
-                throw OracleErrorFactory.UnknownServerType(this._serverInfo.ServerType);
+                throw OracleErrorFactory.NotSupported(this._serverInfo.ServerType);
             }
             this.entityCommand.Parameters.Clear();
             return Resources.TTSqlViewDetails;
@@ -1643,7 +1644,7 @@ namespace Devart.Data.Oracle.Entity
             {
                 if (this._serverInfo.ServerType != OracleServerType.TimesTen)
                 {
-                    throw OracleErrorFactory.UnknownServerType(this._serverInfo.ServerType);
+                    throw OracleErrorFactory.NotSupported(this._serverInfo.ServerType);
                 }
                 nonExistNumberTypesFilter = "25";
                 notNullTypeFilter = ProviderSettings.Current.EqualsOperator + "39";
@@ -1656,7 +1657,7 @@ namespace Devart.Data.Oracle.Entity
             // This branch exists only when some floating mapping reaches precision 38. It then
             // catches a number declared with neither precision nor scale, which none of the ranged
             // branches match.
-            var defaultNumberMappings = mappings.Where((OracleNumberMapping m) => m.NumberType == OracleNumberType.Floating && m.ToPrecision == 38).FirstOrDefault<OracleNumberMapping>();
+            var defaultNumberMappings = mappings.Where((OracleNumberMapping m) => m.NumberType == OracleNumberType.Float && m.ToPrecision == 38).FirstOrDefault<OracleNumberMapping>();
             if (precisionNumberMappings != null)
             {
                 stringBuilder.AppendLine(this.GetZeroScaleCaseExpression(precisionNumberMappings, typeColumn, precisionColumn, scaleColumn, nonExistNumberTypesFilter));
@@ -1708,10 +1709,10 @@ namespace Devart.Data.Oracle.Entity
         {
             var defaultMappings = new OracleNumberMappingCollection
             {
-                { OracleNumberType.Integral, 1, typeof(bool) },
-                { OracleNumberType.Integral, 2, 9, typeof(int) },
-                { OracleNumberType.Integral, 10, 18, typeof(long) },
-                { OracleNumberType.Floating, 1, 15, typeof(double) }
+                { OracleNumberType.Integer, 1, typeof(bool) },
+                { OracleNumberType.Integer, 2, 9, typeof(int) },
+                { OracleNumberType.Integer, 10, 18, typeof(long) },
+                { OracleNumberType.Float, 1, 15, typeof(double) }
             };
 
             return defaultMappings;
@@ -1736,7 +1737,7 @@ namespace Devart.Data.Oracle.Entity
                 // kept, since GetTableValueColumnName has a name only for these types. If none
                 // survive, the defaults are returned unmerged.
                 var validMappings = userMappings.Where(m =>
-                    (m.NumberType == OracleNumberType.Integral || m.NumberType == OracleNumberType.Floating) &&
+                    (m.NumberType == OracleNumberType.Integer || m.NumberType == OracleNumberType.Float) &&
                     m.ValueType != null && (
                     m.ValueType == typeof (bool) ||
                     m.ValueType == typeof (sbyte) || 
@@ -1769,7 +1770,7 @@ namespace Devart.Data.Oracle.Entity
             floatingMappings = new List<Type>(new Type[39]);
             foreach (OracleNumberMapping current in result)
             {
-                List<Type> targetMappings = (current.NumberType == OracleNumberType.Integral) ? 
+                List<Type> targetMappings = (current.NumberType == OracleNumberType.Integer) ? 
                     integralMappings : 
                     floatingMappings;
                 // Precision is capped at 38 so that a wider ToPrecision cannot index past the
@@ -1787,8 +1788,8 @@ namespace Devart.Data.Oracle.Entity
             }
 
             result.Clear();
-            result.AddRange(this.RebuildConfiguredMappings(OracleNumberType.Integral, integralMappings));
-            result.AddRange(this.RebuildConfiguredMappings(OracleNumberType.Floating, floatingMappings));
+            result.AddRange(this.RebuildConfiguredMappings(OracleNumberType.Integer, integralMappings));
+            result.AddRange(this.RebuildConfiguredMappings(OracleNumberType.Float, floatingMappings));
             return result;
         }
 
@@ -1870,7 +1871,7 @@ namespace Devart.Data.Oracle.Entity
             stringBuilder.Append(ProviderSettings.Current.EqualsOperator);
             stringBuilder.Append(nonExistNumberTypesFilter);
             stringBuilder.Append(" AND ");
-            if (mapping.NumberType == OracleNumberType.Integral)
+            if (mapping.NumberType == OracleNumberType.Integer)
             {
                 if (hasZeroScale)
                 {
@@ -1896,7 +1897,7 @@ namespace Devart.Data.Oracle.Entity
             }
             else
             {
-                if (mapping.NumberType != OracleNumberType.Floating)
+                if (mapping.NumberType != OracleNumberType.Float)
                 {
                     throw new InvalidOperationException();
                 }

@@ -23,10 +23,10 @@ namespace Devart.Data.Oracle.Entity
     {
       // When this is off no counter is declared and rowCountStatement stays null, so appended
       // counts add nothing and the block returns no total.
-      if (ProviderSettings.e().a().d())
+      if (ProviderSettings.GetInstance().GetCommandOptions().GetValidate())
       {
         // Both branches emit the same PL/SQL and differ only in spacing around the operators.
-        if (ProviderSettings.g().b())
+        if (ProviderSettings.Formatting().ExtraSpaces())
         {
           batchStart = "DECLARE n NUMBER;\nBEGIN\nn := 0;\n";
           batchEnd = ":ret := n;\nEND;";
@@ -66,11 +66,11 @@ namespace Devart.Data.Oracle.Entity
       return ":=";
     }
 
-    protected override string FormatNamedArgument(string dbParameterName, string paramName)
+    protected override string FormatParameter(string dbParameterName, string paramName)
     {
       // Builds Oracle named notation, e.g. "p_id => :p1" with spaces or "p_id=>:p1" without,
       // following the same spacing setting as the block text.
-      string result = dbParameterName + (ProviderSettings.g().b() ? " => " : "=>") + parameterBuilder.GetParameterPrefix() + paramName;
+      string result = dbParameterName + (ProviderSettings.Formatting().ExtraSpaces() ? " => " : "=>") + parameterBuilder.GetParameterPrefix() + paramName;
       return result;
     }
 
@@ -87,7 +87,7 @@ namespace Devart.Data.Oracle.Entity
     {
       OracleCommand cmd = (OracleCommand)base.CreateCommand2();
 
-      if (ProviderSettings.e().a().d())
+      if (ProviderSettings.GetInstance().GetCommandOptions().GetValidate())
         cmd.Parameters.Add("ret", (OracleDbType)19, ParameterDirection.Output);
       
       return cmd;
@@ -125,7 +125,7 @@ namespace Devart.Data.Oracle.Entity
     /// Oracle returns the NUMBER output as decimal, so it is unboxed as decimal before narrowing to
     /// int; any difference from the expected total raises a concurrency error.
     /// </summary>
-    protected override void VerifyRowCount(DbCommand cmd, int cnt)
+    protected override void CheckConcurrency(DbCommand cmd, int cnt)
     {
       int affectedRows = (int)(decimal)((OracleParameter)cmd.Parameters["ret"]).Value;
       if (affectedRows != affectedRowCount)
@@ -139,7 +139,7 @@ namespace Devart.Data.Oracle.Entity
       return new OracleParameterMapper();
     }
 
-    protected override LiteralFormatter GetOptions()
+    protected override LiteralFormatter CreateValueRenderer()
     {
       return OracleLiteralFormatter.Instance;
     }

@@ -28,7 +28,7 @@ namespace Devart.Data.Oracle.Entity
     /// TimeStampTZ has no own DbType, so it is reported as DateTimeOffset to keep the round trip
     /// symmetric with SetDbType.
     /// </summary>
-    public override DbType GetDbType()
+    protected override DbType GetDbType()
     {
       if (base.OracleDbType == OracleDbType.TimeStampTZ)
       {
@@ -38,7 +38,7 @@ namespace Devart.Data.Oracle.Entity
       return base.DbType;
     }
 
-    public override void SetDbType(DbType dbType)
+    protected override void SetDbType(DbType dbType)
     {
       if (dbType == DbType.DateTimeOffset)
       {
@@ -73,14 +73,10 @@ namespace Devart.Data.Oracle.Entity
       }
     }
 
-    public override object GetValue()
+    public override object Value
     {
-      return base.Value;
-    }
-
-    public override void SetValue(object value)
-    {
-      this.ApplyValue(value);
+      get { return base.Value; }
+      set { this.ApplyValue(value); }
     }
 
     private void ApplyValue(object value)

@@ -13,7 +13,7 @@ namespace Devart.Data.Oracle.Entity
   /// Oracle DML writer: adds a DEFAULT VALUES insert, the read-back PL/SQL block and
   /// Oracle-specific quoting and parameters.
   /// </summary>
-  internal class OracleDmlCommandWriter : Devart.Common.Entity.CommandContext
+  internal class OracleDmlCommandWriter : Devart.Common.Entity.DmlCommandWriter
   {
     public OracleDmlCommandWriter(CommandContext context) 
       : base(context)
@@ -26,7 +26,7 @@ namespace Devart.Data.Oracle.Entity
       builder.Append(" VALUES");
       builder.Append(" (DEFAULT) ");
 
-      if (state.HasBinding())
+      if (state.HasBinding)
       {
         this.WriteReturningBlock(builder, state, generator, state.Returning());
       }
@@ -140,18 +140,18 @@ namespace Devart.Data.Oracle.Entity
       // Always false here, so the SYS_REFCURSOR and DBMS_SQL.RETURN_RESULT branches never run.
       bool useRefCursor = false;
 
-      DbCommandTreeKind kind = context.Kind();
+      DbCommandTreeKind kind = context.Kind;
 
       List<string> columnNames = properties.Select(new Func<PropertyExpression, string>(this.GetPropertyColumnName)).ToList<string>();
       // When the setting is on, the row is found by ROWID and the key-column scan is skipped.
-      bool useRowId = Devart.Data.Oracle.Entity.Configuration.OracleEntityProviderConfig.Instance.DmlOptions.UseReturningClause;
+      bool useRowId = Devart.Common.Entity.ProviderSettings.DmlOptions().UseReturningClause();
       List<string> keyColumns = new List<string>();
 
       if (!useRowId)
       {
         // Key columns are collected to build the WHERE clause; a server-generated key on insert
         // has no known value, so ROWID is used instead.
-        foreach (ColumnMetadata column in table.Columns())
+        foreach (ColumnMetadata column in table.Columns)
         {
           if (base.IsKeyMember(column))
           {
@@ -247,7 +247,7 @@ namespace Devart.Data.Oracle.Entity
         string quotedName = OracleIdentifiers.QuoteIdentifier(columnName);
         builder.Append(quotedName);
 
-        if (Devart.Common.Entity.ProviderSettings.QueryOptions().UseColumnAliases())
+        if (Devart.Common.Entity.ProviderSettings.QueryOptions.UseColumnAliases())
         {
           string aliasName = OracleIdentifiers.ToAliasName(columnName);
 
@@ -263,7 +263,7 @@ namespace Devart.Data.Oracle.Entity
         separator = Devart.Common.Entity.ProviderSettings.Formatting().ListSeparator;
       }
 
-      string tableName = OracleSqlGenerator.Instance().GetTableName((ScanExpression) table);
+      string tableName = OracleSqlGenerator.Instance.GetTableName((ScanExpression) table);
 
       builder.Append(" FROM ");
       builder.Append(tableName);
@@ -330,7 +330,7 @@ namespace Devart.Data.Oracle.Entity
 
     internal CommandContext GetCommandContext()
     {
-      return (CommandContext) this.Context();
+      return this.Context();
     }
 
     private string GetPropertyColumnName(PropertyExpression property)

@@ -16,7 +16,7 @@ namespace Devart.Data.Oracle.Entity
   {
     private CommandContext entityContext;
 
-    public OracleEntityCommand(DbCommandBase command, CommandTreeBase commandTree, List<TypedExpression> parameterTypes, CommandContext entityContext, Devart.Common.Entity.CommandContext context)
+    public OracleEntityCommand(DbCommandBase command, CommandTreeBase commandTree, List<TypedExpression> parameterTypes, CommandContext entityContext, Devart.Common.Entity.DmlCommandWriter context)
       : base(command, commandTree, parameterTypes)
     {
       this.SetEntityContext(entityContext);
@@ -234,7 +234,7 @@ namespace Devart.Data.Oracle.Entity
 
     protected override ConnectionCommandRouter CreateCommandProvider()
     {
-      return OracleProviderServices3.CommandRouter;
+      return OracleCommandRouter.Instance;
     }
 
     public override ProviderManifestBase CreateExecutionContext()

@@ -193,7 +193,7 @@ namespace Devart.Data.Oracle.Entity
         // length.
         OracleEntityDbType dbType = (OracleEntityDbType) prm.GetSize();
 
-        if (prm.Mode == ParameterMode.Out)
+        if (prm.Mode == System.Data.Entity.Core.Metadata.Edm.ParameterMode.Out)
         {
           // An Out argument of a cursor type skips ConfigureParameter. FuncRefCursor becomes the
           // function's return value, while Cursor stays an ordinary output parameter.
@@ -388,16 +388,16 @@ namespace Devart.Data.Oracle.Entity
             if (paramEx.OracleValue is OracleNumber number)
             {
               // Any nonzero number reads as true, so 2 or -1 both become true.
-              paramEx.OracleValue = number != 0;
+              paramEx.OracleValue = number.Value != 0;
               paramEx.OracleDbType = OracleDbType.Boolean;
             }
           }
           else if (paramEx.GetEntityDbType() == OracleEntityDbType.YesNoCharAsBoolean)
           {
-            if (paramEx.OracleValue is OracleString str)
+            if (paramEx.OracleValue is string str)
             {
               // Only an exact "Y" reads as true. "y", "N" and any other text all read as false.
-              paramEx.OracleValue = str.Value == "Y";
+              paramEx.OracleValue = str == "Y";
               paramEx.OracleDbType = OracleDbType.Boolean;
             }
           }

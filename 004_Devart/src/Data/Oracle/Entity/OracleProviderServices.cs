@@ -104,7 +104,7 @@ namespace Devart.Data.Oracle.Entity
       bool executedFromVsEfDesignTimeCode = false;
 
       if (HostToolDetector.Current == HostToolKind.VisualStudio ||
-          HostToolDetector.Current == HostToolKind.PackageManagerConsole)
+          HostToolDetector.Current == HostToolKind.EntityFramework6)
       {
         // Building the stack trace text has a cost, so it is done only for the two design-time
         // hosts.
@@ -196,7 +196,7 @@ namespace Devart.Data.Oracle.Entity
           // let p be the public (client) value of the MaxLength facet of storeType,
           // otherwise let p = ConnInfo._maxAnsiStringSize.
           if (!EdmMetadataHelper.TryGetMaxLength(storeType, out p))
-            p = GetServerInfo.MaxAnsiStringSize;
+            p = GetServerInfo.MaxVarcharLength;
 
           isFl = true;
           isUnicode = false;
@@ -212,7 +212,7 @@ namespace Devart.Data.Oracle.Entity
           // let p the public (client) value of the MaxLength facet of storeType,
           // otherwise let p = ConnInfo._maxNationalStringSize.
           if (!EdmMetadataHelper.TryGetMaxLength(storeType, out p))
-            p = GetServerInfo.MaxNationalStringSize;
+            p = GetServerInfo.MaxNVarcharLength;
           
           isFl = true;
           isUnicode = true;
@@ -227,7 +227,7 @@ namespace Devart.Data.Oracle.Entity
           // let p be the public (client) value of the MaxLength facet of storeType,
           // otherwise let p = ConnInfo._maxAnsiVarcharSize.
           if (!EdmMetadataHelper.TryGetMaxLength(storeType, out p))
-            p = GetServerInfo.MaxAnsiVarcharSize;
+            p = GetServerInfo.MaxStringLength;
           
           isFl = false;
           isUnicode = false;
@@ -242,7 +242,7 @@ namespace Devart.Data.Oracle.Entity
           // let p be the public (client) value of the MaxLength facet of storeType,
           // otherwise let p = ConnInfo._maxNationalVarcharSize.
           if (!EdmMetadataHelper.TryGetMaxLength(storeType, out p))
-            p = GetServerInfo.MaxNationalVarcharSize;
+            p = GetServerInfo.MaxNCharLength;
           
           isFl = false;
           isUnicode = true;
@@ -347,7 +347,7 @@ namespace Devart.Data.Oracle.Entity
           // let p the public (client) value of the MaxLength facet of storeType,
           // otherwise let p = ConnInfo._maxRawSize 
           if (!EdmMetadataHelper.TryGetMaxLength(storeType, out p))
-            p = GetServerInfo.MaxRawSize; 
+            p = GetServerInfo.MaxRawLength; 
           
           isStoreTypeFixedSize = false;
           isFl = false;
@@ -372,7 +372,7 @@ namespace Devart.Data.Oracle.Entity
           // let p the public (client) value of the MaxLength facet of storeType,
           // otherwise let p = ConnInfo._maxRawSize 
           if (!EdmMetadataHelper.TryGetMaxLength(storeType, out p))
-            p = GetServerInfo.MaxRawSize; 
+            p = GetServerInfo.MaxRawLength; 
           
           isStoreTypeFixedSize = false;
           isFl = false; 
@@ -543,7 +543,7 @@ namespace Devart.Data.Oracle.Entity
           if (GetServerInfo.ServerType == OracleServerType.TimesTen)
             return TypeUsage.CreateTimeTypeUsage(StoreTypeNameToStorePrimitiveType["time"], null);        
 
-          throw OracleErrorFactory.GetUnknownServerTypeException(GetServerInfo.ServerType);
+          throw OracleErrorFactory.NotSupported(GetServerInfo.ServerType);
 
         case PrimitiveTypeKind.Decimal:
           // "decimal", "tt_decimal"
@@ -730,7 +730,7 @@ namespace Devart.Data.Oracle.Entity
         Facet facet;
         // Only a precision that was set on the property counts. A constant facet or a null value
         // leaves the default of 7.
-        if (edmType.Facets.TryGetValue(EdmFacetNames.Precision, false, out facet))
+        if (edmType.Facets.TryGetValue(FacetNames.Precision, false, out facet))
         {
           if (facet != null && !facet.Description.IsConstant && facet.Value != null)
             precision = (byte) facet.Value;
@@ -750,7 +750,7 @@ namespace Devart.Data.Oracle.Entity
               "TIMESTAMP({0})", precision);
           }
 
-          throw OracleErrorFactory.GetUnknownServerTypeException(GetServerInfo.ServerType);            
+          throw OracleErrorFactory.NotSupported(GetServerInfo.ServerType);            
         }
 
         // On Oracle a precision of 0 always produces DATE, whatever the store type name is. On
@@ -811,7 +811,7 @@ namespace Devart.Data.Oracle.Entity
           // on older servers.
           case NumericIdentityBehavior.Default:
             // set default value, supported by this database
-            numericIdentityBehavior = GetServerInfo.IsOracle12OrHigher
+            numericIdentityBehavior = GetServerInfo.IsVersion12OrHigher
               ? NumericIdentityBehavior.GeneratedByDefaultOnNullAsIdentity
               : NumericIdentityBehavior.None;
             break;
@@ -829,14 +829,14 @@ namespace Devart.Data.Oracle.Entity
             {
               // An explicit identity clause on Oracle below 12 throws. On TimesTen it always
               // throws, and an unknown server type throws as well.
-              if (GetServerInfo.IsOracle12OrHigher == false)
+              if (GetServerInfo.IsVersion12OrHigher == false)
                 throw GetNotSupportedIdentityException(numericIdentityBehavior);
             }
             else if (serverType == OracleServerType.TimesTen)
               throw BackendErrorWrapper.GetSyntaxErrorException(
                 NumericIdentityBehaviorUtils.GetAttributeValue(numericIdentityBehavior), numericIdentityBehavior);
             else
-              throw OracleErrorFactory.GetUnknownServerTypeException(GetServerInfo.ServerType);                  
+              throw OracleErrorFactory.NotSupported(GetServerInfo.ServerType);                  
             
             break;
         }
@@ -893,7 +893,7 @@ namespace Devart.Data.Oracle.Entity
           if (GetServerInfo.ServerType == OracleServerType.TimesTen)
             return "BINARY(16)";       
           
-          throw OracleErrorFactory.GetUnknownServerTypeException(GetServerInfo.ServerType);
+          throw OracleErrorFactory.NotSupported(GetServerInfo.ServerType);
 
         case "sdo_geometry":
         case "sdo_geography":
@@ -1089,7 +1089,7 @@ namespace Devart.Data.Oracle.Entity
       // An unbounded or unset MaxLength counts as int.MaxValue. Unless it is clamped, that makes
       // the default path below choose a LOB type.
       int maxLength = int.MaxValue;
-      Facet item = facets[EdmFacetNames.MaxLength];
+      Facet item = facets[FacetNames.MaxLength];
       if (!item.IsUnbounded && (item.Value != null))
       {
         maxLength = (int)item.Value;
@@ -1113,33 +1113,33 @@ namespace Devart.Data.Oracle.Entity
 
           case "nvarchar2":
             nchar = OracleEntityDbType.NVarChar;
-            if (maxLength > this.GetServerInfo.MaxNationalVarcharSize)
+            if (maxLength > this.GetServerInfo.MaxNCharLength)
             {
-              maxLength = this.GetServerInfo.MaxNationalVarcharLength;
+              maxLength = this.GetServerInfo.MaxNCharLength;
             }
             return this.CreateStringType("nvarchar2", true, false, maxLength, (int)nchar);
 
           case "varchar2":
             nchar = OracleEntityDbType.VarChar;
-            if (maxLength > this.GetServerInfo.MaxAnsiVarcharSize)
+            if (maxLength > this.GetServerInfo.MaxStringLength)
             {
-              maxLength = this.GetServerInfo.MaxAnsiVarcharSize;
+              maxLength = this.GetServerInfo.MaxStringLength;
             }
             return this.CreateStringType("varchar2", false, false, maxLength, (int)nchar);
 
           case "nchar":
             nchar = OracleEntityDbType.NChar;
-            if (maxLength > this.GetServerInfo.MaxNationalStringSize)
+            if (maxLength > this.GetServerInfo.MaxNVarcharLength)
             {
-              maxLength = this.GetServerInfo.MaxNationalStringSize;
+              maxLength = this.GetServerInfo.MaxNVarcharLength;
             }
             return this.CreateStringType("nchar", true, true, maxLength, (int)nchar);
 
           case "char":
             nchar = OracleEntityDbType.Char;
-            if (maxLength > this.GetServerInfo.MaxAnsiStringSize)
+            if (maxLength > this.GetServerInfo.MaxVarcharLength)
             {
-              maxLength = this.GetServerInfo.MaxAnsiStringSize;
+              maxLength = this.GetServerInfo.MaxVarcharLength;
             }
             return this.CreateStringType("char", false, true, maxLength, (int)nchar);
 
@@ -1173,8 +1173,8 @@ namespace Devart.Data.Oracle.Entity
       {
 
         bool isFixedLength = false;
-        isFixedLength = (((facets[EdmFacetNames.FixedLength].Value != null))
-          ? ((bool)(facets[EdmFacetNames.FixedLength].Value))
+        isFixedLength = (((facets[FacetNames.FixedLength].Value != null))
+          ? ((bool)(facets[FacetNames.FixedLength].Value))
           : false);
         bool isUnicode = true;
         // When the non-Unicode option is on, it overrides the Unicode facet. Without that option,
@@ -1183,8 +1183,8 @@ namespace Devart.Data.Oracle.Entity
           isUnicode = false;
         else
         {
-          isUnicode = ((facets[EdmFacetNames.Unicode].Value == null)
-            || ((bool)(facets[EdmFacetNames.Unicode].Value)));
+          isUnicode = ((facets[FacetNames.Unicode].Value == null)
+            || ((bool)(facets[FacetNames.Unicode].Value)));
         }
 
         if (isUnicode)
@@ -1195,13 +1195,13 @@ namespace Devart.Data.Oracle.Entity
               (this.GetServerInfo.ServerType == OracleServerType.TimesTen
                && !this.GetServerInfo.SupportsLobTypes))
           {
-            if (maxLength > GetServerInfo.MaxNationalVarcharSize)
-              maxLength = GetServerInfo.MaxNationalVarcharLength;
+            if (maxLength > GetServerInfo.MaxNCharLength)
+              maxLength = GetServerInfo.MaxNCharLength;
           }
 
           // A length above the varchar limit becomes a LOB. Otherwise a fixed-length string
           // becomes a char type and any other string becomes a varchar type.
-          if (maxLength > GetServerInfo.MaxNationalVarcharSize)
+          if (maxLength > GetServerInfo.MaxNCharLength)
             nchar = OracleEntityDbType.NClob;
           else if (isFixedLength)
             nchar = OracleEntityDbType.NChar;
@@ -1214,11 +1214,11 @@ namespace Devart.Data.Oracle.Entity
               (this.GetServerInfo.ServerType == OracleServerType.TimesTen
                && !this.GetServerInfo.SupportsLobTypes))
           {
-            if (maxLength > GetServerInfo.MaxAnsiVarcharSize)
-              maxLength = GetServerInfo.MaxAnsiVarcharSize;
+            if (maxLength > GetServerInfo.MaxStringLength)
+              maxLength = GetServerInfo.MaxStringLength;
           }
 
-          if (maxLength > GetServerInfo.MaxAnsiVarcharSize)
+          if (maxLength > GetServerInfo.MaxStringLength)
             nchar = OracleEntityDbType.Clob;
           else if (isFixedLength)
             nchar = OracleEntityDbType.Char;
@@ -1355,10 +1355,10 @@ namespace Devart.Data.Oracle.Entity
     TypeUsage GetBinaryUsageType(TypeUsage edmType, ReadOnlyMetadataCollection<Facet> facets, string storeTypeName)
     {
       int maxLength = int.MaxValue;
-      bool IS_FIXED_LENGTH = (((facets[EdmFacetNames.FixedLength].Value != null))
-        ? ((bool) (facets[EdmFacetNames.FixedLength].Value))
+      bool IS_FIXED_LENGTH = (((facets[FacetNames.FixedLength].Value != null))
+        ? ((bool) (facets[FacetNames.FixedLength].Value))
         : false);
-      Facet item = facets[EdmFacetNames.MaxLength];
+      Facet item = facets[FacetNames.MaxLength];
       if (!item.IsUnbounded && (item.Value != null))
       {
         maxLength = (int)item.Value;
@@ -1367,7 +1367,7 @@ namespace Devart.Data.Oracle.Entity
       {
         // A length above the server's raw limit drops the length facet instead of keeping a value
         // that is too large.
-        if (maxLength > this.GetServerInfo.MaxRawSize)
+        if (maxLength > this.GetServerInfo.MaxRawLength)
           return CreateBinaryType("raw", false, null, 22);
         
         return CreateBinaryType("raw", false, maxLength, 22);
@@ -1382,7 +1382,7 @@ namespace Devart.Data.Oracle.Entity
       {
         if (storeTypeName == "binary")
         {
-          if (maxLength > this.GetServerInfo.MaxRawSize)
+          if (maxLength > this.GetServerInfo.MaxRawLength)
             return CreateBinaryType("binary", false, null, 22);
 
           return CreateBinaryType("binary", false, maxLength, 22);
@@ -1412,7 +1412,7 @@ namespace Devart.Data.Oracle.Entity
         return CreateBinaryType("varbinary", false, null, 22);
       }
 
-      throw OracleErrorFactory.GetUnknownServerTypeException(GetServerInfo.ServerType);
+      throw OracleErrorFactory.NotSupported(GetServerInfo.ServerType);
     }
 
     TypeUsage GetDecimalUsageType(TypeUsage edmType, ReadOnlyMetadataCollection<Facet> facets, string storeTypeName)
@@ -1456,13 +1456,21 @@ namespace Devart.Data.Oracle.Entity
       }
     }
 
+    /// <summary>
+    /// The size code that marks a "raw guid as string" column (RawGuidAsString in the type mappers).
+    /// </summary>
+    private const int MaxLength_RawGuidAsString = Int32.MaxValue - 6;
+
     internal CommandContext GetServerInfo
     {
-      get { return (CommandContext)GetStorage; }
+      get { return (CommandContext)GetStorage(); }
     }
 
     private partial class ManifestRewriter : ProviderManifestBase2.ManifestPruner
     {
+      private readonly CommandContext serverInfo;
+      private readonly bool lowerCaseTypeNames;
+
       public ManifestRewriter(
         CommandContext storeConnectionInfo,
         bool threadColumnTypeCasingConventionCompatibility)
@@ -1489,19 +1497,19 @@ namespace Devart.Data.Oracle.Entity
 
           // On Oracle 12 or higher the maximum length of VARCHAR2, NVARCHAR2 and RAW is raised to
           // 32767. The default changes only when the extended string size option is on.
-          if (serverInfo.IsOracle12OrHigher
+          if (serverInfo.IsVersion12OrHigher
               && (storeTypeName == "VARCHAR2"
                   || storeTypeName == "NVARCHAR2"
                   || storeTypeName == "RAW"
               ))
           {
-            XmlNode maxLengthFacetXmlNode = primitiveTypeXmlNode["FacetDescriptions"][EdmFacetNames.MaxLength];
-            maxLengthFacetXmlNode.Attributes[EdmFacetNames.Maximum].Value = "32767";
+            XmlNode maxLengthFacetXmlNode = primitiveTypeXmlNode["FacetDescriptions"][FacetNames.MaxLength];
+            maxLengthFacetXmlNode.Attributes[FacetNames.Maximum].Value = "32767";
 
             if (OracleEntityProviderConfig.Instance.DatabaseScript.Column.MaxStringSize ==
                 OracleMaxStringSize.Extended)
             {
-              var defaultValueXmlAttr = maxLengthFacetXmlNode.Attributes[EdmFacetNames.DefaultValue];
+              var defaultValueXmlAttr = maxLengthFacetXmlNode.Attributes[FacetNames.DefaultValue];
               // default value is supposed to be 4000, expanded to 32767
               if (storeTypeName == "NVARCHAR2")
                 defaultValueXmlAttr.Value = "16383";
@@ -1522,23 +1530,23 @@ namespace Devart.Data.Oracle.Entity
           int maximumStringSize = -1;
 
           if (storeTypeName == "VARCHAR2")
-            maximumStringSize = serverInfo.MaxAnsiVarcharSize;
+            maximumStringSize = serverInfo.MaxStringLength;
           else if (storeTypeName == "NVARCHAR2")
-            maximumStringSize = serverInfo.MaxNationalVarcharSize;
+            maximumStringSize = serverInfo.MaxNCharLength;
           else if (storeTypeName == "CHAR")
-            maximumStringSize = serverInfo.MaxAnsiStringSize;
+            maximumStringSize = serverInfo.MaxVarcharLength;
           else if (storeTypeName == "NCHAR")
-            maximumStringSize = serverInfo.MaxNationalStringSize;
+            maximumStringSize = serverInfo.MaxNVarcharLength;
 
           // update max length facet value
           if (maximumStringSize > 0)
           {
-            XmlNode maxLengthFacetXmlNode = primitiveTypeXmlNode["FacetDescriptions"][EdmFacetNames.MaxLength];
-            maxLengthFacetXmlNode.Attributes[EdmFacetNames.Maximum].Value = maximumStringSize.ToString(CultureInfo.InvariantCulture);
+            XmlNode maxLengthFacetXmlNode = primitiveTypeXmlNode["FacetDescriptions"][FacetNames.MaxLength];
+            maxLengthFacetXmlNode.Attributes[FacetNames.Maximum].Value = maximumStringSize.ToString(CultureInfo.InvariantCulture);
           }
         }
         else
-          throw OracleErrorFactory.GetUnknownServerTypeException(serverInfo.ServerType);
+          throw OracleErrorFactory.NotSupported(serverInfo.ServerType);
 
         
         // Lowercasing comes last because the checks above compare against uppercase names.

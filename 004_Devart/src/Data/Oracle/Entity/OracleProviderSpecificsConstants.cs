@@ -23,10 +23,9 @@ namespace Devart.Data.Oracle.Entity
   /// </summary>
   internal enum SpatialMode
   {
-    Default,
-    Primary,
-    Secondary,
-    Temporary
+    None,
+    Geography,
+    GeometryMetadata
   }
 
   /// <summary>
@@ -37,11 +36,11 @@ namespace Devart.Data.Oracle.Entity
   internal enum PrivilegeFlags
   {
     None = 0,
-    Readable = 1,
-    Writable = 1 << 1,
-    Nullable = 1 << 2,
-    Unique = 1 << 3,
-    Hidden = 1 << 4
+    SelectAnyTable = 1,
+    ExecuteAnyProcedure = 1 << 1,
+    SelectOnTables = 1 << 2,
+    SelectOnViews = 1 << 3,
+    ExecuteOnProcedures = 1 << 4
   }
 
   /// <summary>

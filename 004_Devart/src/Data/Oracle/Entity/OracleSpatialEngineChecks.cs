@@ -12,7 +12,7 @@ namespace Devart.Data.Oracle.Entity
     /// The configuration value is cast straight to the version enum, so any value not listed below
     /// reaches the default branches.
     /// </summary>
-    internal static OracleSpatialEngineVersion GetSpatialEngine() => (OracleSpatialEngineVersion) OracleEntityProviderConfig.Instance.SpatialOptions.OracleSpatialEngine;
+    internal static OracleSpatialEngineVersion GetSpatialEngine() => (OracleSpatialEngineVersion) Devart.Common.Entity.ProviderSettings.GetInstance().OracleSpatialEngine;
 
     internal static bool IsModernSpatialEngine()
     {

@@ -1119,12 +1119,12 @@ namespace Devart.Data.Oracle.Entity
       // With ReadAs2D on, the geometry is wrapped in SDO_CS.MAKE_2D before export, so any Z or
       // measure values are dropped from the text. The opening and closing parentheses are added
       // under the same condition and must stay paired.
-      if (OracleEntityProviderConfig.Instance.SpatialOptions.ReadAs2D)
+      if (Devart.Common.Entity.ProviderSettings.GetInstance().ReadAs2D)
         result.AppendFragment("SDO_CS.MAKE_2D(");
 
       AppendOperand(argument, visitor, result);
 
-      if (OracleEntityProviderConfig.Instance.SpatialOptions.ReadAs2D)
+      if (Devart.Common.Entity.ProviderSettings.GetInstance().ReadAs2D)
         result.AppendFragment(")");
 
       result.AppendFragment(")");
@@ -1149,12 +1149,12 @@ namespace Devart.Data.Oracle.Entity
       }
 
       result.AppendFragment("SDO_UTIL.TO_WKBGEOMETRY(");
-      if (OracleEntityProviderConfig.Instance.SpatialOptions.ReadAs2D)
+      if (Devart.Common.Entity.ProviderSettings.GetInstance().ReadAs2D)
         result.AppendFragment("SDO_CS.MAKE_2D(");
 
       AppendOperand(argument, visitor, result);
 
-      if (OracleEntityProviderConfig.Instance.SpatialOptions.ReadAs2D)
+      if (Devart.Common.Entity.ProviderSettings.GetInstance().ReadAs2D)
         result.AppendFragment(")");
 
       result.AppendFragment(")");
@@ -1188,12 +1188,12 @@ namespace Devart.Data.Oracle.Entity
             }
 
             result.AppendFragment("SDO_UTIL.TO_GML311GEOMETRY(");
-            if (OracleEntityProviderConfig.Instance.SpatialOptions.ReadAs2D)
+            if (Devart.Common.Entity.ProviderSettings.GetInstance().ReadAs2D)
               result.AppendFragment("SDO_CS.MAKE_2D(");
 
             AppendOperand(argument, visitor, result);
 
-            if (OracleEntityProviderConfig.Instance.SpatialOptions.ReadAs2D)
+            if (Devart.Common.Entity.ProviderSettings.GetInstance().ReadAs2D)
               result.AppendFragment(")");
 
             result.AppendFragment(")");
@@ -1218,12 +1218,12 @@ namespace Devart.Data.Oracle.Entity
             }
 
             result.AppendFragment("SDO_UTIL.TO_GMLGEOMETRY(");
-            if (OracleEntityProviderConfig.Instance.SpatialOptions.ReadAs2D)
+            if (Devart.Common.Entity.ProviderSettings.GetInstance().ReadAs2D)
               result.AppendFragment("SDO_CS.MAKE_2D(");
 
             AppendOperand(argument, visitor, result);
 
-            if (OracleEntityProviderConfig.Instance.SpatialOptions.ReadAs2D)
+            if (Devart.Common.Entity.ProviderSettings.GetInstance().ReadAs2D)
               result.AppendFragment(")");
 
             result.AppendFragment(")");
@@ -1270,12 +1270,12 @@ namespace Devart.Data.Oracle.Entity
 
       AppendOperand(argument, visitor, result);
       result.AppendFragment(".SDO_SRID, '0') || ';' || SDO_UTIL.TO_WKTGEOMETRY(");
-      if (OracleEntityProviderConfig.Instance.SpatialOptions.ReadAs2D)
+      if (Devart.Common.Entity.ProviderSettings.GetInstance().ReadAs2D)
         result.AppendFragment("SDO_CS.MAKE_2D(");
 
       AppendOperand(argument, visitor, result);
 
-      if (OracleEntityProviderConfig.Instance.SpatialOptions.ReadAs2D)
+      if (Devart.Common.Entity.ProviderSettings.GetInstance().ReadAs2D)
         result.AppendFragment(")");
 
       result.AppendFragment(") END)");
@@ -1301,12 +1301,12 @@ namespace Devart.Data.Oracle.Entity
 
     private static SqlFragment HandleSpatialGeometryFromFunction(SqlGenerator visitor, FunctionExpression node)
     {
-      return HandleSpatialFrom(visitor, node, ProviderSettings.Defaults.GeometrySrid);
+      return HandleSpatialFrom(visitor, node, ProviderSettings.GetInstance().GetGeometryDefaultSrid());
     }
 
     private static SqlFragment HandleSpatialGeographyFromFunction(SqlGenerator visitor, FunctionExpression node)
     {
-      return HandleSpatialFrom(visitor, node, ProviderSettings.Defaults.GeographySrid);
+      return HandleSpatialFrom(visitor, node, ProviderSettings.GetInstance().GetGeographyDefaultSrid());
     }
 
     private static SqlFragment HandleSpatialFromExtendedTextFunction(SqlGenerator visitor, FunctionExpression node)
@@ -1409,7 +1409,7 @@ namespace Devart.Data.Oracle.Entity
       // The configured representation selects the output: the raw numeric SDO_GTYPE, quoted Oracle
       // type names, or quoted OpenGIS-compatible names. An unknown setting throws instead of
       // returning a default.
-      SpatialTypeNameRepresentation representation = OracleEntityProviderConfig.Instance.SpatialOptions.SpatialTypeNameRepresentation;
+      SpatialTypeNameRepresentation representation = Devart.Common.Entity.ProviderSettings.GetInstance().SpatialTypeNameRepresentation;
       switch (representation)
       {
         case SpatialTypeNameRepresentation.OracleNumeric:
@@ -1747,11 +1747,11 @@ namespace Devart.Data.Oracle.Entity
             switch (GetPrimitiveArgument(node.Arguments[0], node.Name).PrimitiveTypeKind)
             {
               case PrimitiveTypeKind.Geometry:
-                areaUnit = OracleEntityProviderConfig.Instance.SpatialOptions.GeometryAreaUnit;
+                areaUnit = Devart.Common.Entity.ProviderSettings.GetInstance().GeometryAreaUnit;
                 break;
 
               case PrimitiveTypeKind.Geography:
-                areaUnit = OracleEntityProviderConfig.Instance.SpatialOptions.GeographyAreaUnit;
+                areaUnit = Devart.Common.Entity.ProviderSettings.GetInstance().GeographyAreaUnit;
                 break;
 
               default:
@@ -1796,11 +1796,11 @@ namespace Devart.Data.Oracle.Entity
             switch (GetPrimitiveArgument(node.Arguments[0], node.Name).PrimitiveTypeKind)
             {
               case PrimitiveTypeKind.Geometry:
-                distanceUnit = OracleEntityProviderConfig.Instance.SpatialOptions.GeometryDistanceUnit;
+                distanceUnit = Devart.Common.Entity.ProviderSettings.GetInstance().GeometryDistanceUnit;
                 break;
 
               case PrimitiveTypeKind.Geography:
-                distanceUnit = OracleEntityProviderConfig.Instance.SpatialOptions.GeographyDistanceUnit;
+                distanceUnit = Devart.Common.Entity.ProviderSettings.GetInstance().GeographyDistanceUnit;
                 break;
 
               default:
@@ -2128,11 +2128,11 @@ namespace Devart.Data.Oracle.Entity
       switch (GetPrimitiveArgument(node.Arguments[0], node.Name).PrimitiveTypeKind)
       {
         case PrimitiveTypeKind.Geometry:
-          distanceUnit = OracleEntityProviderConfig.Instance.SpatialOptions.GeometryDistanceUnit;
+          distanceUnit = Devart.Common.Entity.ProviderSettings.GetInstance().GeometryDistanceUnit;
           break;
 
         case PrimitiveTypeKind.Geography:
-          distanceUnit = OracleEntityProviderConfig.Instance.SpatialOptions.GeographyDistanceUnit;
+          distanceUnit = Devart.Common.Entity.ProviderSettings.GetInstance().GeographyDistanceUnit;
           break;
 
         default:
@@ -2234,7 +2234,7 @@ namespace Devart.Data.Oracle.Entity
       // column property, and the mask is not DISJOINT. SDO_RELATE is an index-based operator, so
       // it is applied only to a column. Every other case uses SDO_GEOM.RELATE with an explicit
       // tolerance.
-      if (OracleEntityProviderConfig.Instance.SpatialOptions.PreferSpatialOperators && node.Arguments[0].IsKind(DbExpressionKind.Property) && !mask.Contains("DISJOINT"))
+      if (Devart.Common.Entity.ProviderSettings.GetInstance().PreferSpatialOperators && node.Arguments[0].IsKind(DbExpressionKind.Property) && !mask.Contains("DISJOINT"))
       {
         SqlBuilder result = NewBuilder(visitor);
         // The SDO_RELATE operator returns the string 'TRUE' when the mask matches; the CASE turns
@@ -2285,7 +2285,7 @@ namespace Devart.Data.Oracle.Entity
 
       // Unlike HandleSpatialRelate, this path does not exclude any mask. The non-operator branch
       // uses ST_Relate, which takes no tolerance argument.
-      if (OracleEntityProviderConfig.Instance.SpatialOptions.PreferSpatialOperators && node.Arguments[0].IsKind(DbExpressionKind.Property))
+      if (Devart.Common.Entity.ProviderSettings.GetInstance().PreferSpatialOperators && node.Arguments[0].IsKind(DbExpressionKind.Property))
       {
         SqlBuilder result = NewBuilder(visitor);
         result.AppendFragment("(CASE WHEN SDO_RELATE(");
@@ -2370,11 +2370,11 @@ namespace Devart.Data.Oracle.Entity
       switch (spatialType.PrimitiveTypeKind)
       {
         case PrimitiveTypeKind.Geometry:
-          result = OracleEntityProviderConfig.Instance.SpatialOptions.GeometryTolerance;
+          result = Devart.Common.Entity.ProviderSettings.GetInstance().GeometryTolerance;
           break;
 
         case PrimitiveTypeKind.Geography:
-          result = OracleEntityProviderConfig.Instance.SpatialOptions.GeographyTolerance;
+          result = Devart.Common.Entity.ProviderSettings.GetInstance().GeographyTolerance;
           break;
 
         default:

@@ -38,8 +38,8 @@ namespace Devart.Data.Oracle.Entity
       SqlSelect builder = base.BuildSelect(commandTree, out parameters);
 
       QueryPlan plan = (QueryPlan)commandTree;
-      if (!string.IsNullOrEmpty(plan.Hint))
-        builder.Select.PrependFragment("/*+ " + plan.Hint + " */");
+      if (!string.IsNullOrEmpty(plan.GetHintText()))
+        builder.Select.PrependFragment("/*+ " + plan.GetHintText() + " */");
 
       return builder;
     }
@@ -372,13 +372,13 @@ namespace Devart.Data.Oracle.Entity
       // names.
       if (left.FromExtents.Count == 1)
       {
-        NestedTableSource prop = left.FromExtents[0] as NestedTableSource;
+        JoinSymbol prop = left.FromExtents[0] as JoinSymbol;
         if (prop != null)
         {
-          NestedTableSource propr = new NestedTableSource(expression.Source().VariableName, expression.Source().Expression, prop.Columns);
-          propr.IsJoin = true;
-          propr.NestedSources = symbols;
-          propr.ColumnMap = prop.ColumnMap;
+          JoinSymbol propr = new JoinSymbol(expression.Source().VariableName, expression.Source().Expression, prop.ExtentList);
+          propr.IsNestedJoin = true;
+          propr.ColumnList = symbols;
+          propr.FlattenedExtentList = prop.FlattenedExtentList;
 
           appendixCast = propr;
         }
@@ -437,16 +437,16 @@ namespace Devart.Data.Oracle.Entity
     {
       // The take count is passed into WriteSkip so the legacy path can build both bounds in a
       // single filter. For that reason, only the window-function path adjusts the result here.
-      OracleSelectStatement result = (OracleSelectStatement)WriteSkip(expression.Source, expression.Paging().Count);
+      OracleSelectStatement result = (OracleSelectStatement)WriteSkip(expression.Source(), expression.Paging().Count());
 
       if (Provider.SupportsWindowFunctions)
       {
         OffsetFetchClause paging;
         if (result.Paging == null)
-          paging = new OffsetFetchClause(null, ToFragment(expression.Paging().Count));
+          paging = new OffsetFetchClause(null, ToFragment(expression.Paging().Count()));
         else
-          paging = new OffsetFetchClause(result.Paging.Offset, ToFragment(expression.Paging().Count));
-        paging.IsPercent = expression.Paging().IsPercent;
+          paging = new OffsetFetchClause(result.Paging.Offset, ToFragment(expression.Paging().Count()));
+        paging.IsPercent = expression.Paging().IsPercent();
         result.Paging = paging;
         return result;
       }

@@ -20,12 +20,12 @@ namespace Devart.Data.Oracle.Entity
 
     public override void Visit(ConstantExpression constant)
     {
-      base.VisitParameterReference(constant);
+      base.Visit(constant);
     }
 
     public override void Visit(ParameterReferenceExpression parameter)
     {
-      base.VisitParameter(parameter);
+      base.Visit(parameter);
     }
 
     protected override void WriteEscape(LikeExpression like)
@@ -66,7 +66,7 @@ namespace Devart.Data.Oracle.Entity
             break;
         }
       }
-      base.VisitFunction2(function);
+      base.Visit(function);
     }
 
     public override void Visit(CastExpression2 cast)

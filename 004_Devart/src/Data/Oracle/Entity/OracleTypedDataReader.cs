@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle.Entity
 
 		public OracleDataTable GetOracleTable()
 		{
-			return (OracleDataTable)this.f();
+			return (OracleDataTable)this.ToDataTable();
 		}
 
 		public OracleTypedDataReader(DbDataReader reader, List<TypedExpression> columns) : base(reader, columns)
@@ -77,7 +77,7 @@ namespace Devart.Data.Oracle.Entity
 						return this.acn.GetGuid(ordinal);
 					}
 					// Reached only for a primitive kind with no case above.
-					throw ErrorFactory.a(column.PrimitiveTypeKind);
+					throw ErrorFactory.Unexpected(column.PrimitiveTypeKind);
 				}
 			}
 			return this.acn.GetValue(ordinal);

@@ -53,31 +53,31 @@ namespace Devart.Data.Oracle.Entity
 		[SpecialName]
 		public bool HasSelectAnyTable()
 		{
-			return (this.privileges & PrivilegeFlags.b) == PrivilegeFlags.b;
+			return (this.privileges & PrivilegeFlags.SelectAnyTable) == PrivilegeFlags.SelectAnyTable;
 		}
 
 		[SpecialName]
 		public bool HasExecuteAnyProcedure()
 		{
-			return (this.privileges & PrivilegeFlags.c) == PrivilegeFlags.c;
+			return (this.privileges & PrivilegeFlags.ExecuteAnyProcedure) == PrivilegeFlags.ExecuteAnyProcedure;
 		}
 
 		[SpecialName]
 		public bool HasSelectOnTables()
 		{
-			return (this.privileges & PrivilegeFlags.d) == PrivilegeFlags.d;
+			return (this.privileges & PrivilegeFlags.SelectOnTables) == PrivilegeFlags.SelectOnTables;
 		}
 
 		[SpecialName]
 		public bool HasSelectOnViews()
 		{
-			return (this.privileges & PrivilegeFlags.e) == PrivilegeFlags.e;
+			return (this.privileges & PrivilegeFlags.SelectOnViews) == PrivilegeFlags.SelectOnViews;
 		}
 
 		[SpecialName]
 		public bool HasExecuteOnProcedures()
 		{
-			return (this.privileges & PrivilegeFlags.f) == PrivilegeFlags.f;
+			return (this.privileges & PrivilegeFlags.ExecuteOnProcedures) == PrivilegeFlags.ExecuteOnProcedures;
 		}
 
 		private PrivilegeMetadataLoader()
@@ -93,20 +93,20 @@ namespace Devart.Data.Oracle.Entity
 			ArgumentGuard.RequireNotNull(connection, "connection");
 			ArgumentGuard.RequireNotNull(storage, "storage");
 			connection.Open();
-			this.privileges = PrivilegeFlags.a;
+			this.privileges = PrivilegeFlags.None;
 			using (OracleCommand oracleCommand = connection.CreateCommand())
 			{
-				if (storage.j() == OracleServerType.OracleDatabase)
+				if (storage.ServerType == OracleServerType.Oracle)
 				{
 					oracleCommand.CommandText = Resources.SqlSystemPrivileges;
 				}
 				else
 				{
-					if (storage.j() != OracleServerType.TimesTen)
+					if (storage.ServerType != OracleServerType.TimesTen)
 					{
 						// Only the database and TimesTen server types have privilege queries; any
 						// other type throws.
-						throw OracleErrorFactory.a(storage.j());
+						throw OracleErrorFactory.NotSupported(storage.ServerType);
 					}
 					oracleCommand.CommandText = Resources.TTSqlSystemPrivileges;
 				}
@@ -121,11 +121,11 @@ namespace Devart.Data.Oracle.Entity
 							// privileges are ignored.
 							if (privilegeName == "SELECT ANY TABLE")
 							{
-								this.privileges |= PrivilegeFlags.b;
+								this.privileges |= PrivilegeFlags.SelectAnyTable;
 							}
 							else if (privilegeName == "EXECUTE ANY PROCEDURE")
 							{
-								this.privileges |= PrivilegeFlags.c;
+								this.privileges |= PrivilegeFlags.ExecuteAnyProcedure;
 							}
 						}
 					}
@@ -136,21 +136,21 @@ namespace Devart.Data.Oracle.Entity
 			this.executeProcedures = new List<SelectTable>();
 			using (OracleCommand oracleCommand2 = connection.CreateCommand())
 			{
-				if (storage.j() == OracleServerType.OracleDatabase)
+				if (storage.ServerType == OracleServerType.Oracle)
 				{
 					oracleCommand2.CommandText = Resources.SqlGrants;
 				}
 				else
 				{
-					if (storage.j() != OracleServerType.TimesTen)
+					if (storage.ServerType != OracleServerType.TimesTen)
 					{
-						throw OracleErrorFactory.a(storage.j());
+						throw OracleErrorFactory.NotSupported(storage.ServerType);
 					}
 					oracleCommand2.CommandText = Resources.TTSqlGrants;
 				}
 				// Per-object grants are read only when at least one of the two "ANY" privileges is
 				// missing.
-				if ((this.privileges & PrivilegeFlags.b) != PrivilegeFlags.b || (this.privileges & PrivilegeFlags.c) != PrivilegeFlags.c)
+				if ((this.privileges & PrivilegeFlags.SelectAnyTable) != PrivilegeFlags.SelectAnyTable || (this.privileges & PrivilegeFlags.ExecuteAnyProcedure) != PrivilegeFlags.ExecuteAnyProcedure)
 				{
 					using (OracleDataReader oracleDataReader2 = oracleCommand2.ExecuteReader())
 					{
@@ -167,22 +167,22 @@ namespace Devart.Data.Oracle.Entity
 							SelectTable selectTable = new SelectTable(owner, tableName, string.Empty);
 							// SELECT grants are recorded only without SELECT ANY TABLE, and
 							// EXECUTE grants only without EXECUTE ANY PROCEDURE.
-							if ((this.privileges & PrivilegeFlags.b) != PrivilegeFlags.b && privilege == "SELECT")
+							if ((this.privileges & PrivilegeFlags.SelectAnyTable) != PrivilegeFlags.SelectAnyTable && privilege == "SELECT")
 							{
 								if (isView)
 								{
-									this.privileges |= PrivilegeFlags.e;
+									this.privileges |= PrivilegeFlags.SelectOnViews;
 									this.selectViews.Add(selectTable);
 								}
 								else
 								{
-									this.privileges |= PrivilegeFlags.d;
+									this.privileges |= PrivilegeFlags.SelectOnTables;
 									this.selectTables.Add(selectTable);
 								}
 							}
-							else if ((this.privileges & PrivilegeFlags.c) != PrivilegeFlags.c && privilege == "EXECUTE")
+							else if ((this.privileges & PrivilegeFlags.ExecuteAnyProcedure) != PrivilegeFlags.ExecuteAnyProcedure && privilege == "EXECUTE")
 							{
-								this.privileges |= PrivilegeFlags.f;
+								this.privileges |= PrivilegeFlags.ExecuteOnProcedures;
 								this.executeProcedures.Add(selectTable);
 							}
 						}
@@ -257,7 +257,7 @@ namespace Devart.Data.Oracle.Entity
 					{
 						if (stringBuilder2.Length > 0)
 						{
-							stringBuilder2.Append(ProviderSettings.g().f());
+							stringBuilder2.Append(ProviderSettings.Formatting().ListSeparator);
 						}
 						// Single quotes are doubled so names embed as SQL string literals.
 						stringBuilder2.AppendFormat("'{0}'", text2.Replace("'", "''"));

@@ -8,7 +8,6 @@ namespace Devart.Data.Oracle.Entity.Configuration
   /// </summary>
   public class OracleEntityProviderDmlConfig : DbEntityProviderConfig
   {
-    private bool useReturningClause;
     private OracleEntityProviderBatchUpdateConfig batchUpdates;
 
     internal OracleEntityProviderDmlConfig()
@@ -49,8 +48,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool UseReturningClause
     {
-      get { return useReturningClause; }
-      set { useReturningClause = value; }
+      get { return Devart.Common.Entity.ProviderSettings.DmlOptions().UseReturningClause(); }
+      set { Devart.Common.Entity.ProviderSettings.DmlOptions().SetUseReturningClause(value); }
     }
 
     public OracleEntityProviderBatchUpdateConfig BatchUpdates

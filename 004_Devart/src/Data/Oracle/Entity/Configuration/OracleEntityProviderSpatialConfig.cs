@@ -5,23 +5,12 @@ using Devart.Common.Entity;
 namespace Devart.Data.Oracle.Entity.Configuration
 {
   /// <summary>
-  /// Public spatial settings for the provider. Some of them are kept in ProviderSettings and some
-  /// in fields of this object.
+  /// Public spatial settings for the provider. All but the service type are kept in ProviderSettings,
+  /// where the spatial SQL translator reads them.
   /// </summary>
   public class OracleEntityProviderSpatialConfig : DbEntityProviderConfig
   {
     private SpatialServiceType spatialServiceType;
-    private double geometryTolerance;
-    private double geographyTolerance;
-    private bool preferSpatialOperators;
-    private SpatialComparisonMethod comparisonMethod;
-    private SpatialTypeNameRepresentation spatialTypeNameRepresentation;
-    private OracleSpatialEngine oracleSpatialEngine;
-    private DistanceMeasurementUnit geometryDistanceUnit;
-    private DistanceMeasurementUnit geographyDistanceUnit;
-    private AreaMeasurementUnit geometryAreaUnit;
-    private AreaMeasurementUnit geographyAreaUnit;
-    private bool readAs2D;
 
     internal OracleEntityProviderSpatialConfig()
     {
@@ -118,68 +107,68 @@ namespace Devart.Data.Oracle.Entity.Configuration
 
     public double GeometryTolerance
     {
-      get => this.geometryTolerance;
-      set => this.geometryTolerance = value;
+      get => ProviderSettings.GetInstance().GeometryTolerance;
+      set => ProviderSettings.GetInstance().GeometryTolerance = value;
     }
 
     public double GeographyTolerance
     {
-      get => this.geographyTolerance;
-      set => this.geographyTolerance = value;
+      get => ProviderSettings.GetInstance().GeographyTolerance;
+      set => ProviderSettings.GetInstance().GeographyTolerance = value;
     }
 
     public bool PreferSpatialOperators
     {
-      get => this.preferSpatialOperators;
-      set => this.preferSpatialOperators = value;
+      get => ProviderSettings.GetInstance().PreferSpatialOperators;
+      set => ProviderSettings.GetInstance().PreferSpatialOperators = value;
     }
 
     public SpatialComparisonMethod ComparisonMethod
     {
-      get => this.comparisonMethod;
-      set => this.comparisonMethod = value;
+      get => ProviderSettings.GetInstance().ComparisonMethod;
+      set => ProviderSettings.GetInstance().ComparisonMethod = value;
     }
 
     public SpatialTypeNameRepresentation SpatialTypeNameRepresentation
     {
-      get => this.spatialTypeNameRepresentation;
-      set => this.spatialTypeNameRepresentation = value;
+      get => ProviderSettings.GetInstance().SpatialTypeNameRepresentation;
+      set => ProviderSettings.GetInstance().SpatialTypeNameRepresentation = value;
     }
 
     public OracleSpatialEngine OracleSpatialEngine
     {
-      get => this.oracleSpatialEngine;
-      set => this.oracleSpatialEngine = value;
+      get => ProviderSettings.GetInstance().OracleSpatialEngine;
+      set => ProviderSettings.GetInstance().OracleSpatialEngine = value;
     }
 
     public DistanceMeasurementUnit GeometryDistanceUnit
     {
-      get => this.geometryDistanceUnit;
-      set => this.geometryDistanceUnit = value;
+      get => ProviderSettings.GetInstance().GeometryDistanceUnit;
+      set => ProviderSettings.GetInstance().GeometryDistanceUnit = value;
     }
 
     public DistanceMeasurementUnit GeographyDistanceUnit
     {
-      get => this.geographyDistanceUnit;
-      set => this.geographyDistanceUnit = value;
+      get => ProviderSettings.GetInstance().GeographyDistanceUnit;
+      set => ProviderSettings.GetInstance().GeographyDistanceUnit = value;
     }
 
     public AreaMeasurementUnit GeometryAreaUnit
     {
-      get => this.geometryAreaUnit;
-      set => this.geometryAreaUnit = value;
+      get => ProviderSettings.GetInstance().GeometryAreaUnit;
+      set => ProviderSettings.GetInstance().GeometryAreaUnit = value;
     }
 
     public AreaMeasurementUnit GeographyAreaUnit
     {
-      get => this.geographyAreaUnit;
-      set => this.geographyAreaUnit = value;
+      get => ProviderSettings.GetInstance().GeographyAreaUnit;
+      set => ProviderSettings.GetInstance().GeographyAreaUnit = value;
     }
 
     public bool ReadAs2D
     {
-      get => this.readAs2D;
-      set => this.readAs2D = value;
+      get => ProviderSettings.GetInstance().ReadAs2D;
+      set => ProviderSettings.GetInstance().ReadAs2D = value;
     }
   }
 }

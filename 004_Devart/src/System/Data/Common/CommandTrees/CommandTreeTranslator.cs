@@ -98,7 +98,7 @@ namespace System.Data.Common.CommandTrees
       return new DmlCommandState
         (
           translator.CreateBinding(tree.Target),
-          translator.CreateAggregates(tree.SetClauses),
+          translator.CreateModificationClauses(tree.SetClauses),
           tree.Returning == null ? null : translator.TranslateExpression(tree.Returning)
         );
     }
@@ -115,7 +115,7 @@ namespace System.Data.Common.CommandTrees
         (
           translator.CreateBinding(tree.Target),
           translator.TranslateInMarkingPass(tree.Predicate),
-          translator.CreateAggregates(tree.SetClauses),
+          translator.CreateModificationClauses(tree.SetClauses),
           tree.Returning == null ? null : translator.TranslateExpression(tree.Returning)
         );
     }
@@ -138,7 +138,7 @@ namespace System.Data.Common.CommandTrees
       // A function without a result type gets a null row set.
       return new FunctionCommandTree
         (
-          translator.TranslateFunctionValue(tree.EdmFunction),
+          translator.TranslateStoreFunction(tree.EdmFunction),
           tree.ResultType == null ? null : translator.CreateRowSetFromType(tree.ResultType)
         );
     }

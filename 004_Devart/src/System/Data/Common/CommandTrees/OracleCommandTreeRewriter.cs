@@ -97,15 +97,15 @@ namespace System.Data.Common.CommandTrees
     /// <returns>An instance of System.Data.Common.CommandTrees equivalent.</returns>
     public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbLimitExpression expression)
     {
-      LimitExpression e = (LimitExpression)base.VisitLimit(expression);
-      if (!e.Argument.IsKind(DbExpressionKind.Skip))
+      LimitExpression e = (LimitExpression)base.Visit(expression);
+      if (!e.Argument().IsKind(DbExpressionKind.Skip))
       {
         return e;
       }
 
       // A LIMIT over a SKIP is merged into one node so that paging is produced as a single
       // construct.
-      return new SkipTakeExpression((SkipExpression)e.Argument, e);
+      return new SkipTakeExpression((SkipExpression)e.Argument(), e);
     }
 
     /// <summary>
@@ -116,7 +116,7 @@ namespace System.Data.Common.CommandTrees
     /// <returns>An instance of System.Data.Common.CommandTrees equivalent.</returns>
     public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbUnionAllExpression expression)
     {
-      UnionAllExpression e = (UnionAllExpression)base.VisitUnionAll(expression);
+      UnionAllExpression e = (UnionAllExpression)base.Visit(expression);
 
       base.BuildUnionAllRowSet(e, expression.ResultType);
 
@@ -146,10 +146,10 @@ namespace System.Data.Common.CommandTrees
     /// <returns>An instance of System.Data.Common.CommandTrees equivalent.</returns>
     public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbApplyExpression expression)
     {
-      BinaryExpression2 apply = (BinaryExpression2)base.VisitApply(expression);
+      BinaryExpression2 apply = (BinaryExpression2)base.Visit(expression);
 
-      base.RegisterSource(apply.Left);
-      base.RegisterSource(apply.Right);
+      base.RegisterSource(apply.Left());
+      base.RegisterSource(apply.Right());
 
       return apply;
     }
@@ -162,7 +162,7 @@ namespace System.Data.Common.CommandTrees
     /// <returns>An instance of System.Data.Common.CommandTrees equivalent.</returns>
     public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbPropertyExpression expression)
     {
-      PropertyExpression dbProperty = (PropertyExpression)base.VisitProperty(expression);
+      PropertyExpression dbProperty = (PropertyExpression)base.Visit(expression);
 
       base.PropagateSourceDatabaseType(dbProperty, expression);
 
@@ -259,7 +259,7 @@ namespace System.Data.Common.CommandTrees
 
     public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbParameterReferenceExpression expression)
     {
-      ExpressionNode result = base.VisitParameterReference(expression);
+      ExpressionNode result = base.Visit(expression);
       if (result.IsKind(DbExpressionKind.ParameterReference))
       {
         result = PrepareParameter((ParameterReferenceExpression)result);
@@ -314,7 +314,7 @@ namespace System.Data.Common.CommandTrees
     /// </summary>
     public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbConstantExpression expression)
     {
-      ExpressionNode result = base.VisitConstant(expression);
+      ExpressionNode result = base.Visit(expression);
       ConstantExpression constant = result as ConstantExpression;
       if (constant == null)
         return result;
@@ -325,7 +325,7 @@ namespace System.Data.Common.CommandTrees
       if (!IsInMarkingPass())
         return result;
 
-      if (ProviderSettings.DmlOptions.KeepGuidConstants)
+      if (ProviderSettings.DmlOptions().KeepGuidConstants())
         return result;
 
       if (constant.GetTypeKind() != PrimitiveTypeKind.Guid)
@@ -339,7 +339,7 @@ namespace System.Data.Common.CommandTrees
 
     public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbIsNullExpression expression)
     {
-      IsNullExpression isNull = (IsNullExpression)base.VisitIsNull(expression);
+      IsNullExpression isNull = (IsNullExpression)base.Visit(expression);
       // On server type 2 only, a parameter tested with IS NULL is wrapped in a cast carrying its
       // own type kind and size.
       if (GetOracleTypeContext().ServerType == (OracleServerType)2)
@@ -411,13 +411,13 @@ namespace System.Data.Common.CommandTrees
 
     public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbLikeExpression expression)
     {
-      LikeExpression like = (LikeExpression)base.VisitLike(expression);
-      TypedExpression argumentType = like.Argument.GetTypeUsage();
-      TypedExpression patternType = like.Pattern.GetTypeUsage();
+      LikeExpression like = (LikeExpression)base.Visit(expression);
+      TypedExpression argumentType = like.Argument().GetTypeUsage();
+      TypedExpression patternType = like.Pattern().GetTypeUsage();
       // When the argument is a national string type, a constant or parameter pattern is bound as
       // NVarChar, so both sides use the national character set.
       if (argumentType != null && patternType != null && argumentType.DatabaseSpecificType != (int)OracleEntityDbType.Default &&
-          like.Pattern.IsAnyKind(new DbExpressionKind[] { DbExpressionKind.Constant, DbExpressionKind.ParameterReference }))
+          like.Pattern().IsAnyKind(new DbExpressionKind[] { DbExpressionKind.Constant, DbExpressionKind.ParameterReference }))
       {
         OracleEntityDbType oracleType = (OracleEntityDbType)argumentType.DatabaseSpecificType;
         if (oracleType == OracleEntityDbType.NChar || oracleType == OracleEntityDbType.NClob || oracleType == OracleEntityDbType.NVarChar)
@@ -453,7 +453,7 @@ namespace System.Data.Common.CommandTrees
       }
       else
       {
-        RewriteDefaultComparison(comparison, ref target);
+        RewriteStringComparison(ref comparison, ref target);
       }
 
       RewriteEscapedLike(comparison, ref target);
@@ -487,11 +487,11 @@ namespace System.Data.Common.CommandTrees
     /// <returns>An instance of System.Data.Common.CommandTrees equivalent.</returns>
     public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbCaseExpression expression)
     {
-      CaseExpression before = (CaseExpression)base.VisitCase(expression);
+      CaseExpression before = (CaseExpression)base.Visit(expression);
 
       ExpressionNode constant = null;
-      if (before.ElseExpression != null && !(before.ElseExpression is NullExpression))
-        constant = before.ElseExpression;
+      if (before.ElseExpression() != null && !(before.ElseExpression() is NullExpression))
+        constant = before.ElseExpression();
 
       if (constant != null)
       {
@@ -499,10 +499,10 @@ namespace System.Data.Common.CommandTrees
 
         // Detects CASE WHEN p IS NULL THEN '' ELSE p END over one string parameter. Oracle treats
         // '' as NULL, so the whole CASE is the same as p and is replaced by it.
-        if (before.ThenExpressions.Count == 1 && IsStringType(ct) && constant.IsKind(DbExpressionKind.ParameterReference))
+        if (before.ThenExpressions().Count == 1 && IsStringType(ct) && constant.IsKind(DbExpressionKind.ParameterReference))
         {
-          ExpressionNode cond = before.WhenExpressions[0];
-          ExpressionNode r0 = before.ThenExpressions[0];
+          ExpressionNode cond = before.WhenExpressions()[0];
+          ExpressionNode r0 = before.ThenExpressions()[0];
           ParameterReferenceExpression pref = (ParameterReferenceExpression)constant;
           if (cond.IsKind(DbExpressionKind.IsNull) && r0.IsKind(DbExpressionKind.Constant))
           {
@@ -527,9 +527,9 @@ namespace System.Data.Common.CommandTrees
         // non-constant THEN branch. When there are several, the last one wins.
         if (IsStringType(ct) && constant.IsAnyKind(new DbExpressionKind[] { DbExpressionKind.ParameterReference, DbExpressionKind.Constant }))
         {
-          for (int i = 0; i < before.WhenExpressions.Count; i++)
+          for (int i = 0; i < before.WhenExpressions().Count; i++)
           {
-            ExpressionNode arg = before.ThenExpressions[i];
+            ExpressionNode arg = before.ThenExpressions()[i];
             TypedExpression aconstant = arg as TypedExpression;
             if (aconstant != null && !arg.IsKind(DbExpressionKind.Constant))
             {
@@ -541,9 +541,9 @@ namespace System.Data.Common.CommandTrees
 
         // For any other ELSE, each simple THEN branch is given the common string type it shares
         // with the ELSE.
-        for (int i = 0; i < before.WhenExpressions.Count; i++)
+        for (int i = 0; i < before.WhenExpressions().Count; i++)
         {
-          ExpressionNode arg = before.ThenExpressions[i];
+          ExpressionNode arg = before.ThenExpressions()[i];
           if (arg.IsAnyKind(new DbExpressionKind[] { DbExpressionKind.ParameterReference, DbExpressionKind.Constant, DbExpressionKind.Null }))
           {
             TypedExpression ac = GetCommonStringType(arg, constant);
@@ -575,7 +575,7 @@ namespace System.Data.Common.CommandTrees
                 {
                   CastExpression2 thenc = new CastExpression2(arg, eperty.PrimitiveTypeKind, eperty.DatabaseSpecificType);
                   thenc.SetIsExplicit(true);
-                  before.ThenExpressions[i] = thenc;
+                  before.ThenExpressions()[i] = thenc;
                 }
               }
             }
@@ -589,9 +589,9 @@ namespace System.Data.Common.CommandTrees
       // Any branch that is neither NULL nor a property sets the count to -1 and stops the loop.
       int nonNullCount = 0;
       PropertyExpression property = null;
-      for (int i = 0; i < before.WhenExpressions.Count; i++)
+      for (int i = 0; i < before.WhenExpressions().Count; i++)
       {
-        ExpressionNode _sthen = before.ThenExpressions[i];
+        ExpressionNode _sthen = before.ThenExpressions()[i];
         if (!_sthen.IsKind(DbExpressionKind.Null))
         {
           if (_sthen.IsKind(DbExpressionKind.Property))
@@ -615,9 +615,9 @@ namespace System.Data.Common.CommandTrees
       // string type.
       if (nonNullCount == 1)
       {
-        for (int i = 0; i < before.WhenExpressions.Count; i++)
+        for (int i = 0; i < before.WhenExpressions().Count; i++)
         {
-          ExpressionNode carg = before.ThenExpressions[i];
+          ExpressionNode carg = before.ThenExpressions()[i];
           TypedExpression cType = GetCommonStringType(carg, property);
           if (cType != null)
           {
@@ -692,7 +692,7 @@ namespace System.Data.Common.CommandTrees
         ExpressionNode lhs = apply.GetLeft();
         ExpressionNode rhs = apply.GetRight();
         // With CompareLobAsString set, both sides are first wrapped by WrapWithCaseFunction.
-        if (ProviderSettings.QueryOptions.CompareLobAsString)
+        if (ProviderSettings.QueryOptions.CompareLobAsString())
         {
           lhs = WrapWithCaseFunction(lhs, true);
           rhs = WrapWithCaseFunction(rhs, true);
@@ -824,7 +824,7 @@ namespace System.Data.Common.CommandTrees
     /// <returns>An instance of System.Data.Common.CommandTrees equivalent.</returns>
     public override ExpressionNode Visit(System.Data.Entity.Core.Common.CommandTrees.DbFunctionExpression expression)
     {
-      ExpressionNode before = base.VisitFunction(expression);
+      ExpressionNode before = base.Visit(expression);
 
       if (before.IsKind(DbExpressionKind.Function))
       {
@@ -868,7 +868,7 @@ namespace System.Data.Common.CommandTrees
           CaseExpression caseArg = arg as CaseExpression;
           if (caseArg != null)
           {
-            ExpressionNode argp = caseArg.ElseExpression;
+            ExpressionNode argp = caseArg.ElseExpression();
             if (argp != null && argp is TypedExpression && !argp.IsKind(DbExpressionKind.Null))
               cType = (TypedExpression)argp;
           }
@@ -1139,7 +1139,7 @@ namespace System.Data.Common.CommandTrees
 
       DbFunctionExpression function = DbFunctionExpression.Create();
       ConstantExpression expected;
-      SpatialComparisonMethod method = OracleEntityProviderConfig.Instance.SpatialOptions.ComparisonMethod;
+      SpatialComparisonMethod method = Devart.Common.Entity.ProviderSettings.GetInstance().ComparisonMethod;
       // With the Default method, the choice follows the detected engine. An unknown engine throws.
       if (method == SpatialComparisonMethod.Default)
       {
@@ -1303,10 +1303,10 @@ namespace System.Data.Common.CommandTrees
       switch (left.GetTypeUsage().PrimitiveTypeKind)
       {
         case PrimitiveTypeKind.Geometry:
-          tolerance = OracleEntityProviderConfig.Instance.SpatialOptions.GeometryTolerance;
+          tolerance = Devart.Common.Entity.ProviderSettings.GetInstance().GeometryTolerance;
           break;
         case PrimitiveTypeKind.Geography:
-          tolerance = OracleEntityProviderConfig.Instance.SpatialOptions.GeographyTolerance;
+          tolerance = Devart.Common.Entity.ProviderSettings.GetInstance().GeographyTolerance;
           break;
         default:
           throw new InvalidOperationException();

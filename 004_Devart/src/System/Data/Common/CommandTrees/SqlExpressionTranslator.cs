@@ -22,6 +22,8 @@ namespace System.Data.Common.CommandTrees
 
     private int depth;
     private Dictionary<DbVariableReferenceExpression, VariableReferenceExpression> mapVariableExpression;
+    private Dictionary<DbParameterReferenceExpression, ParameterReferenceExpression> mapParameterExpression;
+    private Dictionary<DbPropertyExpression, PropertyExpression> mapPropertyExpression;
     private OrToInConverter context;
     private Dictionary<string, NewInstanceExpression> ty_All;
     private NewInstanceExpression unionResultType;
@@ -61,7 +63,7 @@ namespace System.Data.Common.CommandTrees
     {
       ExpressionNode expr = TranslateExpression(expression);
       ProcessExpression(expr);
-      if (ProviderSettings.GetQueryOptions().HasFlag(ConfigurationFlags.RewriteDistinct))
+      if ((ProviderSettings.GetQueryOptions().Optimizations() & Devart.Data.Oracle.Entity.Configuration.QueryOptimizations.SubQueryElimination) != 0)
         expr = RewriteDistinctProjection(expr);
 
       return expr;
@@ -434,7 +436,7 @@ namespace System.Data.Common.CommandTrees
 
         // When custom history tables are configured and history is enabled, the default migration
         // history table name is replaced by the configured prefix value.
-        if (ProviderSettings.GetCodeFirstOptions().UseCustomHistoryTable() && MigrationDefaults.IsHistoryEnabled && x.GetTableName() == MigrationDefaults.MigrationHistoryTable)
+        if (ProviderSettings.CodeFirstOptions.UseCustomHistoryTable() && MigrationDefaults.IsHistoryEnabled && x.GetTableName() == MigrationDefaults.MigrationHistoryTable)
           x.SetTableName(MigrationDefaults.MigrationHistoryPrefix);
       }
     }
@@ -750,7 +752,24 @@ namespace System.Data.Common.CommandTrees
         return CreateCanonicalFunction(function);
 
       // custom functions
-      return BuildFunction(function);
+      return TranslateStoreFunction(function);
+    }
+
+    /// <summary>
+    /// A store (non-canonical) function call: its store name (StoreFunctionName, else its name) in
+    /// its schema.
+    /// </summary>
+    public virtual Devart.Common.Entity.DbFunctionExpression TranslateStoreFunction(EdmFunction function)
+    {
+      return CreateStoreFunction(function);
+    }
+
+    protected Devart.Common.Entity.DbFunctionExpression CreateStoreFunction(EdmFunction function)
+    {
+      Devart.Common.Entity.DbFunctionExpression result = Devart.Common.Entity.DbFunctionExpression.Create();
+      result.SetName(string.IsNullOrEmpty(function.StoreFunctionNameAttribute) ? function.Name : function.StoreFunctionNameAttribute);
+      result.SetSchema(function.Schema);
+      return result;
     }
 
     public TypedMemberInfo CreateCanonicalFunction(EdmFunction function)
@@ -761,6 +780,7 @@ namespace System.Data.Common.CommandTrees
       x.IsRequired = EdmMetadataHelper.IsBuiltInFunction(function);
       x.IsUnicode = EdmMetadataHelper.IsAggregate(function);
       x.IsStoreGenerated = EdmMetadataHelper.IsBuiltInAttribute(function);
+      x.IsNiladic = function.NiladicFunctionAttribute;
 
       // SqlServer functions get a prefixed name so they cannot collide with provider functions of
       // the same name.
@@ -950,11 +970,11 @@ namespace System.Data.Common.CommandTrees
       OrToInConverter converter = GetContext();
       if (converter.TryConvert(expr))
       {
-        expression = converter.Result();
+        expression = converter.GetCurrentIn();
         return;
       }
 
-      if (converter.IsActive())
+      if (converter.IsSplitEnabled())
         CollectInExpressions((BinaryExpression)expr);
     }
 
@@ -972,15 +992,15 @@ namespace System.Data.Common.CommandTrees
       if (expr.GetLeft().IsKind(DbExpressionKind.In))
       {
         OrToInConverter converter = GetContext();
-        if (converter.IsActive())
-          converter.Register(expr, (CollectionExpression)expr.GetLeft());
+        if (converter.IsSplitEnabled())
+          converter.RegisterCollection(expr, (CollectionExpression)expr.GetLeft());
       }
 
       if (expr.GetRight().IsKind(DbExpressionKind.In))
       {
         OrToInConverter converter = GetContext();
-        if (converter.IsActive())
-          converter.Register(expr, (CollectionExpression)expr.GetRight());
+        if (converter.IsSplitEnabled())
+          converter.RegisterCollection(expr, (CollectionExpression)expr.GetRight());
       }
     }
 
@@ -989,8 +1009,8 @@ namespace System.Data.Common.CommandTrees
       if (expr.GetOperand().IsKind(DbExpressionKind.In))
       {
         OrToInConverter converter = GetContext();
-        if (converter.IsActive())
-          converter.Register(expr, (CollectionExpression)expr.GetOperand());
+        if (converter.IsSplitEnabled())
+          converter.RegisterCollection(expr, (CollectionExpression)expr.GetOperand());
       }
     }
 
@@ -999,8 +1019,8 @@ namespace System.Data.Common.CommandTrees
       if (expr.GetPredicate().IsKind(DbExpressionKind.In))
       {
         OrToInConverter converter = GetContext();
-        if (converter.IsActive())
-          converter.Register(expr, (CollectionExpression)expr.GetPredicate());
+        if (converter.IsSplitEnabled())
+          converter.RegisterCollection(expr, (CollectionExpression)expr.GetPredicate());
       }
     }
 
@@ -1040,7 +1060,7 @@ namespace System.Data.Common.CommandTrees
       // Duplicates are collected first and removed afterwards because the argument list cannot
       // change while it is being enumerated.
       List<ConstantExpression> duplicateParams = new List<ConstantExpression>(capacity >> 5);
-      foreach (CollectionExpression inExpr in context.InExpressions())
+      foreach (CollectionExpression inExpr in context.GetInExpressions())
       {
         hashItems.Clear();
         duplicateParams.Clear();
@@ -1070,8 +1090,8 @@ namespace System.Data.Common.CommandTrees
           inExpr.GetArguments().Remove(duplicate);
       }
 
-      if (context.IsActive())
-        context.Apply();
+      if (context.IsSplitEnabled())
+        context.SplitLargeCollections();
     }
 
     /// <summary>
@@ -1340,10 +1360,10 @@ namespace System.Data.Common.CommandTrees
             switch (value.GetTypeKind())
             {
               case PrimitiveTypeKind.Geometry:
-                defaultSrid = ProviderSettings.GetSpatialOptions().GeometryDefaultSrid();
+                defaultSrid = ProviderSettings.GetInstance().GetGeometryDefaultSrid();
                 break;
               case PrimitiveTypeKind.Geography:
-                defaultSrid = ProviderSettings.GetSpatialOptions().GeographyDefaultSrid();
+                defaultSrid = ProviderSettings.GetInstance().GetGeographyDefaultSrid();
                 break;
               default:
                 throw new InvalidOperationException();
@@ -1395,11 +1415,11 @@ namespace System.Data.Common.CommandTrees
         switch (expr.PrimitiveTypeKind)
         {
           case PrimitiveTypeKind.Geometry:
-            if (ProviderSettings.GetSpatialOptions().UseGeometryDefaultSrid())
+            if (ProviderSettings.GetInstance().UseGeometryDefaultSrid())
               handling = SpatialHandling.ExplicitParameter;
             break;
           case PrimitiveTypeKind.Geography:
-            if (ProviderSettings.GetSpatialOptions().UseGeographyDefaultSrid())
+            if (ProviderSettings.GetInstance().UseGeographyDefaultSrid())
               handling = SpatialHandling.ExplicitParameter;
             break;
           default:
@@ -2436,7 +2456,7 @@ namespace System.Data.Common.CommandTrees
 
       public void ApplyProjection(ProjectExpression project)
       {
-        Rewrite(project);
+        Visit(project);
       }
 
       public override ExpressionNode Visit(PropertyExpression property)

@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.Common.CommandTrees;
+using System.Data.Entity.Core.Common;
+using System.Data.Entity.Core.Common.CommandTrees;
+using Devart.Common;
+using Devart.Common.Entity;
+using Devart.Data.Oracle.Entity.Configuration;
+using DbCommandTreeKind = Devart.Common.Entity.DbCommandTreeKind;
+
+namespace Devart.Data.Oracle.Entity
+{
+  /// <summary>
+  /// Provides an Entity Framework 6 database provider for Oracle.
+  /// </summary>
+  public sealed class OracleEntityProviderServices : DbEntityProviderServices
+  {
+    /// <summary>
+    /// Gets the shared <see cref="OracleEntityProviderServices"/> instance.
+    /// </summary>
+    public static readonly OracleEntityProviderServices Instance = new OracleEntityProviderServices();
+
+    private static bool cachedCommands;
+    private static bool handleNullStringsAsEmptyStrings;
+
+    static OracleEntityProviderServices()
+    {
+      // The configuration's static setup runs before any provider call.
+      OracleEntityProviderConfig dummy = OracleEntityProviderConfig.Instance;
+    }
+
+    /// <summary>
+    /// Specifies whether commands created by <see cref="OracleEntityProviderServices"/> should use cached <see cref="OracleCommand"/> instances.
+    /// </summary>
+    public static bool CachedCommands
+    {
+      get { return cachedCommands; }
+      set { cachedCommands = value; }
+    }
+
+    /// <summary>
+    /// When set, a database null in a string result column reads as an empty string.
+    /// </summary>
+    public static bool HandleNullStringsAsEmptyStrings
+    {
+      get { return handleNullStringsAsEmptyStrings; }
+      set { handleNullStringsAsEmptyStrings = value; }
+    }
+
+    /// <summary>
+    /// The server description (type limits, SQL dialect) that a provider manifest token names.
+    /// </summary>
+    internal CommandContext GetService(string manifestToken)
+    {
+      return ProviderManifestTokens.Parse(manifestToken);
+    }
+
+    protected override DbCommandDefinition CreateDbCommandDefinition(DbProviderManifest providerManifest, DbCommandTree commandTree)
+    {
+      if (providerManifest == null)
+        throw new ArgumentNullException("providerManifest");
+      OracleProviderServices manifest = providerManifest as OracleProviderServices;
+      if (manifest == null)
+        throw new ArgumentException(string.Format("DbProviderManifest argument: Waiting for OracleEntityProviderManifest, but {0} found.", providerManifest.GetType().FullName));
+      CommandTreeBase tree = new QueryCommandTreeConverter(manifest).Translate(commandTree);
+      return CreateCommandDefinition(CreateCommand(manifest.GetServerInfo, tree));
+    }
+
+    /// <summary>
+    /// Writes a translated tree into an Oracle command: a query through OracleSqlGenerator (its
+    /// parameters typed from the tree), a modification through OracleDmlCommandWriter; the
+    /// OracleEntityCommand around it reads the results as the model's types.
+    /// </summary>
+    private static DbCommand CreateCommand(CommandContext context, CommandTreeBase tree)
+    {
+      OracleCommand command = new OracleCommand() { Cached = CachedCommands };
+      OracleDmlCommandWriter writer = new OracleDmlCommandWriter(context);
+      List<TypedExpression> columns = null;
+      switch (tree.Kind)
+      {
+        case DbCommandTreeKind.Query:
+          QueryCommandTree query = (QueryCommandTree)tree;
+          command.CommandText = new OracleSqlGenerator(context).GenerateSql(query, out columns);
+          OracleParameterMapper parameters = new OracleParameterMapper();
+          foreach (ParameterReferenceExpression parameter in query.GetBindings())
+            command.Parameters.Add(parameters.CreateProcedureParameter(parameter));
+          break;
+        case DbCommandTreeKind.Insert:
+          writer.Build((DmlCommandState)tree, command);
+          break;
+        case DbCommandTreeKind.Update:
+          writer.Build((UpdateCommandTree)tree, command);
+          break;
+        case DbCommandTreeKind.Delete:
+          writer.Build((DeleteCommandTree)tree, command);
+          break;
+        default:
+          throw ErrorFactory.Unexpected(tree.Kind);
+      }
+      return new OracleEntityCommand(command, tree, columns, context, writer);
+    }
+
+    protected override string GetDbProviderManifestToken(DbConnection connection)
+    {
+      OracleConnection oracleConnection = connection as OracleConnection;
+      if (oracleConnection == null)
+        throw new ArgumentException("OracleConnection waiting.", "connection");
+      bool close = oracleConnection.State != System.Data.ConnectionState.Open;
+      if (close)
+        oracleConnection.Open();
+      try
+      {
+        string server = oracleConnection.ServerType == OracleServerType.TimesTen ? "TimesTen" : "Oracle";
+        return GetService(server + ", " + OracleUtils.NormalizeServerVersion(oracleConnection.ServerVersion)).Text;
+      }
+      finally
+      {
+        if (close)
+          oracleConnection.Close();
+      }
+    }
+
+    protected override DbProviderManifest GetDbProviderManifest(string manifestToken)
+    {
+      return new OracleProviderServices(GetService(manifestToken));
+    }
+  }
+}
