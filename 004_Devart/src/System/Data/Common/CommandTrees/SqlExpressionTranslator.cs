@@ -22,6 +22,8 @@ namespace System.Data.Common.CommandTrees
 
     private int depth;
     private Dictionary<DbVariableReferenceExpression, VariableReferenceExpression> mapVariableExpression;
+    private Dictionary<DbParameterReferenceExpression, ParameterReferenceExpression> mapParameterExpression;
+    private Dictionary<DbPropertyExpression, PropertyExpression> mapPropertyExpression;
     private OrToInConverter context;
     private Dictionary<string, NewInstanceExpression> ty_All;
     private NewInstanceExpression unionResultType;
@@ -61,7 +63,7 @@ namespace System.Data.Common.CommandTrees
     {
       ExpressionNode expr = TranslateExpression(expression);
       ProcessExpression(expr);
-      if (ProviderSettings.GetQueryOptions().HasFlag(ConfigurationFlags.RewriteDistinct))
+      if ((ProviderSettings.GetQueryOptions().Optimizations() & Devart.Data.Oracle.Entity.Configuration.QueryOptimizations.SubQueryElimination) != 0)
         expr = RewriteDistinctProjection(expr);
 
       return expr;
@@ -434,7 +436,7 @@ namespace System.Data.Common.CommandTrees
 
         // When custom history tables are configured and history is enabled, the default migration
         // history table name is replaced by the configured prefix value.
-        if (ProviderSettings.GetCodeFirstOptions().UseCustomHistoryTable() && MigrationDefaults.IsHistoryEnabled() && x.GetTableName() == MigrationDefaults.MigrationHistoryTable)
+        if (ProviderSettings.CodeFirstOptions.UseCustomHistoryTable() && MigrationDefaults.IsHistoryEnabled && x.GetTableName() == MigrationDefaults.MigrationHistoryTable)
           x.SetTableName(MigrationDefaults.MigrationHistoryPrefix);
       }
     }
@@ -750,7 +752,24 @@ namespace System.Data.Common.CommandTrees
         return CreateCanonicalFunction(function);
 
       // custom functions
-      return BuildFunction(function);
+      return TranslateStoreFunction(function);
+    }
+
+    /// <summary>
+    /// A store (non-canonical) function call: its store name (StoreFunctionName, else its name) in
+    /// its schema.
+    /// </summary>
+    public virtual Devart.Common.Entity.DbFunctionExpression TranslateStoreFunction(EdmFunction function)
+    {
+      return CreateStoreFunction(function);
+    }
+
+    protected Devart.Common.Entity.DbFunctionExpression CreateStoreFunction(EdmFunction function)
+    {
+      Devart.Common.Entity.DbFunctionExpression result = Devart.Common.Entity.DbFunctionExpression.Create();
+      result.SetName(string.IsNullOrEmpty(function.StoreFunctionNameAttribute) ? function.Name : function.StoreFunctionNameAttribute);
+      result.SetSchema(function.Schema);
+      return result;
     }
 
     public TypedMemberInfo CreateCanonicalFunction(EdmFunction function)
@@ -761,11 +780,12 @@ namespace System.Data.Common.CommandTrees
       x.IsRequired = EdmMetadataHelper.IsBuiltInFunction(function);
       x.IsUnicode = EdmMetadataHelper.IsAggregate(function);
       x.IsStoreGenerated = EdmMetadataHelper.IsBuiltInAttribute(function);
+      x.IsNiladic = function.NiladicFunctionAttribute;
 
       // SqlServer functions get a prefixed name so they cannot collide with provider functions of
       // the same name.
       if (function.NamespaceName == "SqlServer")
-        x.SetName("SqlServer_" + x.Name());
+        x.SetName("SqlServer_" + x.Name);
 
       return x;
     }
@@ -903,10 +923,10 @@ namespace System.Data.Common.CommandTrees
         return;
 
       TypedMemberInfo func = expr.GetLeft() as TypedMemberInfo;
-      if (func == null || func.Name2() != GetProviderNamespace())
+      if (func == null || func.Name2 != GetProviderNamespace())
         return;
 
-      string funcName = func.Name().ToUpperInvariant();
+      string funcName = func.Name.ToUpperInvariant();
       LikeEscapeKind escapeKind;
       if (!TryGetLikeEscape(funcName, out escapeKind))
         return;
@@ -916,12 +936,12 @@ namespace System.Data.Common.CommandTrees
         return;
 
       ExpressionNode escape;
-      if (func.Arguments().Count == 3)
-        escape = func.Arguments()[2];
+      if (func.Arguments.Count == 3)
+        escape = func.Arguments[2];
       else
         escape = new NullExpression();
 
-      LikeExpression like = CreateLikeExpression(func.Arguments()[0], func.Arguments()[1], escape);
+      LikeExpression like = CreateLikeExpression(func.Arguments[0], func.Arguments[1], escape);
       like.SetMatchMode(escapeKind);
       expression = like;
     }
@@ -950,11 +970,11 @@ namespace System.Data.Common.CommandTrees
       OrToInConverter converter = GetContext();
       if (converter.TryConvert(expr))
       {
-        expression = converter.Result();
+        expression = converter.GetCurrentIn();
         return;
       }
 
-      if (converter.IsActive())
+      if (converter.IsSplitEnabled())
         CollectInExpressions((BinaryExpression)expr);
     }
 
@@ -972,15 +992,15 @@ namespace System.Data.Common.CommandTrees
       if (expr.GetLeft().IsKind(DbExpressionKind.In))
       {
         OrToInConverter converter = GetContext();
-        if (converter.IsActive())
-          converter.Register(expr, (CollectionExpression)expr.GetLeft());
+        if (converter.IsSplitEnabled())
+          converter.RegisterCollection(expr, (CollectionExpression)expr.GetLeft());
       }
 
       if (expr.GetRight().IsKind(DbExpressionKind.In))
       {
         OrToInConverter converter = GetContext();
-        if (converter.IsActive())
-          converter.Register(expr, (CollectionExpression)expr.GetRight());
+        if (converter.IsSplitEnabled())
+          converter.RegisterCollection(expr, (CollectionExpression)expr.GetRight());
       }
     }
 
@@ -989,8 +1009,8 @@ namespace System.Data.Common.CommandTrees
       if (expr.GetOperand().IsKind(DbExpressionKind.In))
       {
         OrToInConverter converter = GetContext();
-        if (converter.IsActive())
-          converter.Register(expr, (CollectionExpression)expr.GetOperand());
+        if (converter.IsSplitEnabled())
+          converter.RegisterCollection(expr, (CollectionExpression)expr.GetOperand());
       }
     }
 
@@ -999,8 +1019,8 @@ namespace System.Data.Common.CommandTrees
       if (expr.GetPredicate().IsKind(DbExpressionKind.In))
       {
         OrToInConverter converter = GetContext();
-        if (converter.IsActive())
-          converter.Register(expr, (CollectionExpression)expr.GetPredicate());
+        if (converter.IsSplitEnabled())
+          converter.RegisterCollection(expr, (CollectionExpression)expr.GetPredicate());
       }
     }
 
@@ -1040,7 +1060,7 @@ namespace System.Data.Common.CommandTrees
       // Duplicates are collected first and removed afterwards because the argument list cannot
       // change while it is being enumerated.
       List<ConstantExpression> duplicateParams = new List<ConstantExpression>(capacity >> 5);
-      foreach (CollectionExpression inExpr in context.InExpressions())
+      foreach (CollectionExpression inExpr in context.GetInExpressions())
       {
         hashItems.Clear();
         duplicateParams.Clear();
@@ -1070,8 +1090,8 @@ namespace System.Data.Common.CommandTrees
           inExpr.GetArguments().Remove(duplicate);
       }
 
-      if (context.IsActive())
-        context.Apply();
+      if (context.IsSplitEnabled())
+        context.SplitLargeCollections();
     }
 
     /// <summary>
@@ -1271,7 +1291,7 @@ namespace System.Data.Common.CommandTrees
           }
 
           TypedMemberInfo function = TypedMemberInfo.Create("Edm", functionName, typed.PrimitiveTypeKind);
-          function.Arguments().Add(value);
+          function.Arguments.Add(value);
           field.Expression = function;
         }
       }
@@ -1340,10 +1360,10 @@ namespace System.Data.Common.CommandTrees
             switch (value.GetTypeKind())
             {
               case PrimitiveTypeKind.Geometry:
-                defaultSrid = ProviderSettings.GetSpatialOptions().GeometryDefaultSrid();
+                defaultSrid = ProviderSettings.GetInstance().GetGeometryDefaultSrid();
                 break;
               case PrimitiveTypeKind.Geography:
-                defaultSrid = ProviderSettings.GetSpatialOptions().GeographyDefaultSrid();
+                defaultSrid = ProviderSettings.GetInstance().GetGeographyDefaultSrid();
                 break;
               default:
                 throw new InvalidOperationException();
@@ -1372,9 +1392,9 @@ namespace System.Data.Common.CommandTrees
       }
 
       TypedMemberInfo function = TypedMemberInfo.Create("Edm", functionName, value.GetTypeKind());
-      function.Arguments().Add(value);
+      function.Arguments.Add(value);
       if (srid != null)
-        function.Arguments().Add(srid);
+        function.Arguments.Add(srid);
 
       return function;
     }
@@ -1395,11 +1415,11 @@ namespace System.Data.Common.CommandTrees
         switch (expr.PrimitiveTypeKind)
         {
           case PrimitiveTypeKind.Geometry:
-            if (ProviderSettings.GetSpatialOptions().UseGeometryDefaultSrid())
+            if (ProviderSettings.GetInstance().UseGeometryDefaultSrid())
               handling = SpatialHandling.ExplicitParameter;
             break;
           case PrimitiveTypeKind.Geography:
-            if (ProviderSettings.GetSpatialOptions().UseGeographyDefaultSrid())
+            if (ProviderSettings.GetInstance().UseGeographyDefaultSrid())
               handling = SpatialHandling.ExplicitParameter;
             break;
           default:
@@ -1885,7 +1905,7 @@ namespace System.Data.Common.CommandTrees
       }
 
       TypedMemberInfo x = TypedMemberInfo.Create("Edm", funcName, PrimitiveTypeKind.String);
-      x.Arguments().Add(expression);
+      x.Arguments.Add(expression);
 
       TypedExpression typed = expression as TypedExpression;
       if (typed != null)
@@ -1955,8 +1975,8 @@ namespace System.Data.Common.CommandTrees
 
       List<ExpressionNode> args = TranslateExpressions(e.Arguments);
       FunctionExpression x = TranslateFunction(e.Function);
-      x.Arguments().Clear();
-      x.Arguments().AddRange(args);
+      x.Arguments.Clear();
+      x.Arguments.AddRange(args);
       x.SetResultType(CreateRowSetFromType(e.ResultType));
       x.SetTypeKind(type);
       x.SetSize(size);
@@ -2016,7 +2036,7 @@ namespace System.Data.Common.CommandTrees
         return;
 
       FunctionExpression function = expr.GetLeft() as FunctionExpression;
-      if (function == null || function.Arguments().Count != 2)
+      if (function == null || function.Arguments.Count != 2)
         return;
 
       LikeType like = LikeType.None;
@@ -2024,12 +2044,12 @@ namespace System.Data.Common.CommandTrees
       switch (expr.ExpressionKind)
       {
         case DbExpressionKind.Equals:
-          if (function.Name() == "IndexOf")
+          if (function.Name == "IndexOf")
           {
             like = LikeType.StartsWith;
             break;
           }
-          else if (function.Name() == "Right")
+          else if (function.Name == "Right")
           {
             like = LikeType.EndsWith;
             break;
@@ -2038,7 +2058,7 @@ namespace System.Data.Common.CommandTrees
           return;
 
         case DbExpressionKind.GreaterThan:
-          if (function.Name() == "IndexOf")
+          if (function.Name == "IndexOf")
           {
             like = LikeType.Contains;
             break;
@@ -2067,8 +2087,8 @@ namespace System.Data.Common.CommandTrees
           return;
       }
 
-      ExpressionNode arg1 = function.Arguments()[0];
-      ExpressionNode arg2 = function.Arguments()[1];
+      ExpressionNode arg1 = function.Arguments[0];
+      ExpressionNode arg2 = function.Arguments[1];
 
       if (like == LikeType.StartsWith && arg1.IsKind(DbExpressionKind.Function) && arg2.IsKind(DbExpressionKind.Function))
       {
@@ -2076,11 +2096,11 @@ namespace System.Data.Common.CommandTrees
         TypedMemberInfo func2 = arg2 as TypedMemberInfo;
         // func1 and func2 come from "as" casts and are dereferenced without a null check, so both
         // arguments must be TypedMemberInfo here.
-        if (func1.Name() == "Reverse" && func2.Name() == "Reverse")
+        if (func1.Name == "Reverse" && func2.Name == "Reverse")
         {
           like = LikeType.EndsWith;
-          arg1 = func1.Arguments()[0];
-          arg2 = func2.Arguments()[0];
+          arg1 = func1.Arguments[0];
+          arg2 = func2.Arguments[0];
 
           // Reverse(a) at position 1 of Reverse(b) means b ends with a; the operands are swapped
           // to match.
@@ -2103,9 +2123,9 @@ namespace System.Data.Common.CommandTrees
           {
             // remove constant parameter for like expression
             FunctionExpression parameterExpr = arg2 as FunctionExpression;
-            if (parameterExpr != null && parameterExpr.Arguments().Count > 0)
+            if (parameterExpr != null && parameterExpr.Arguments.Count > 0)
             {
-              ParameterReferenceExpression param = parameterExpr.Arguments()[0] as ParameterReferenceExpression;
+              ParameterReferenceExpression param = parameterExpr.Arguments[0] as ParameterReferenceExpression;
               if (param != null)
               {
                 // The parameter used as the Right length argument is dropped from Parameters by
@@ -2158,26 +2178,26 @@ namespace System.Data.Common.CommandTrees
       }
 
       TypedMemberInfo concat = TypedMemberInfo.Create("Edm", "Concat", PrimitiveTypeKind.String);
-      ConstantExpression like = ConstantExpression.Create("%", PrimitiveTypeKind.String, GetProviderServices().DefaultSize(), typeof(string));
+      ConstantExpression like = ConstantExpression.Create("%", PrimitiveTypeKind.String, GetProviderServices().DefaultSize, typeof(string));
 
       switch (likeType)
       {
         case LikeType.StartsWith:
-          concat.Arguments().Add(rexpr);
-          concat.Arguments().Add(like);
+          concat.Arguments.Add(rexpr);
+          concat.Arguments.Add(like);
           break;
 
         case LikeType.Contains:
-          concat.Arguments().Add(like);
+          concat.Arguments.Add(like);
           TypedMemberInfo func = TypedMemberInfo.Create("Edm", "Concat", PrimitiveTypeKind.String);
-          func.Arguments().Add(rexpr);
-          func.Arguments().Add(like);
-          concat.Arguments().Add(func);
+          func.Arguments.Add(rexpr);
+          func.Arguments.Add(like);
+          concat.Arguments.Add(func);
           break;
 
         case LikeType.EndsWith:
-          concat.Arguments().Add(like);
-          concat.Arguments().Add(rexpr);
+          concat.Arguments.Add(like);
+          concat.Arguments.Add(rexpr);
           break;
       }
 
@@ -2215,7 +2235,7 @@ namespace System.Data.Common.CommandTrees
         return false;
 
       TypedMemberInfo func = expr.GetLeft() as TypedMemberInfo;
-      if (func == null || func.Name2() != GetProviderNamespace())
+      if (func == null || func.Name2 != GetProviderNamespace())
         return false;
 
       if (func.GetTypeKind() != PrimitiveTypeKind.Boolean)
@@ -2323,13 +2343,13 @@ namespace System.Data.Common.CommandTrees
       TypedMemberInfo function = expr as TypedMemberInfo;
       if (function != null)
       {
-        if (function.Arguments().Count == 1)
-          return FindOperand(function.Arguments()[0], expressionKind);
+        if (function.Arguments.Count == 1)
+          return FindOperand(function.Arguments[0], expressionKind);
 
-        if (function.Arguments().Count == 2)
+        if (function.Arguments.Count == 2)
         {
-          ExpressionNode first = function.Arguments()[0];
-          ExpressionNode second = function.Arguments()[1];
+          ExpressionNode first = function.Arguments[0];
+          ExpressionNode second = function.Arguments[1];
           if (first.IsKind(DbExpressionKind.Constant))
             return FindOperand(second, expressionKind);
 
@@ -2436,7 +2456,7 @@ namespace System.Data.Common.CommandTrees
 
       public void ApplyProjection(ProjectExpression project)
       {
-        Rewrite(project);
+        Visit(project);
       }
 
       public override ExpressionNode Visit(PropertyExpression property)
