@@ -178,6 +178,12 @@ namespace Devart.Data.Oracle
       return core;
     }
 
+    /// <summary>Whether the open session sends a group of rows in one batch (the SSIS destination's bulk path).</summary>
+    internal bool SupportsBufferGrouping
+    {
+      get { return core != null && core.SupportsBatching(); }
+    }
+
     internal new void CheckOpen()
     {
       base.CheckOpen();
