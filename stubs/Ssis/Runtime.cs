@@ -161,6 +161,7 @@ namespace Microsoft.SqlServer.Dts.Runtime
         public string QualifiedName { get { return Namespace + "::" + Name; } }
         public bool SystemVariable { get { return Namespace == "System"; } }
         public object Value { get; set; }
+        public string Description { get; set; }
         public TypeCode DataType { get { return Convert.GetTypeCode(Value); } }
         int IDTSVariable100.DataType { get { return Array.IndexOf(DtsConvert.VarTypes, DataType); } }
     }

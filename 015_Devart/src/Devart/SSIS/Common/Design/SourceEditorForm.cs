@@ -328,7 +328,7 @@ internal class SourceEditorForm : System.Windows.Forms.Form
       // existing binding unchanged.
       if (selectedItem.Connection != (DtsObject) null)
       {
-        this.mdComponentMetaData.RuntimeConnectionCollection[0].ConnectionManager = (DtsConvert.GetExtendedInterface(selectedItem.Connection) as IDTSConnectionManager100);
+        this.mdComponentMetaData.RuntimeConnectionCollection[0].ConnectionManager = (DtsConvert.GetExtendedInterface(selectedItem.Connection) as Microsoft.SqlServer.Dts.Runtime.Wrapper.IDTSConnectionManager100);
         this.mdComponentMetaData.RuntimeConnectionCollection[0].ConnectionManagerID = selectedItem.Connection.ID;
       }
       if (this.bWriteSelectStatement)
