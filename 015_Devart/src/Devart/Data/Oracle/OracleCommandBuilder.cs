@@ -11,7 +11,7 @@ namespace Devart.Data.Oracle
   /// with ":p1"-style named parameters and double-quoted names.
   /// </summary>
   [ToolboxItem(true)]
-  public sealed class OracleCommandBuilder : Devart.Common.DbCommandBuilder
+  public sealed class OracleCommandBuilder : Devart.Common.CommandBuilder
   {
     public OracleCommandBuilder()
     {

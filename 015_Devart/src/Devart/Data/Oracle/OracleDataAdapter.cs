@@ -39,7 +39,7 @@ namespace Devart.Data.Oracle
   [System.ComponentModel.Design.Serialization.DesignerSerializer("Devart.Data.Oracle.Design.OracleDataAdapterSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [System.ComponentModel.Designer("Devart.Data.Oracle.Design.OracleDataAdapterDesigner, Devart.Data.Oracle.Design")]
   [DefaultEvent("RowUpdated")]
-  public class OracleDataAdapter : DbDataAdapter
+  public class OracleDataAdapter : Devart.Common.DbDataAdapterWithParamLiterals
   {
     private static readonly object RowUpdatingEvent = new object();
     private static readonly object RowUpdatedEvent = new object();
