@@ -15,6 +15,12 @@ namespace Devart.Common
 			return value == null || value == DBNull.Value || (nullable != null && nullable.IsNull);
 		}
 
+		/// <summary>True where the two names are the same, ignoring case (database object names as the schema reports them).</summary>
+		public static bool Compare(string a, string b)
+		{
+			return string.Compare(a, b, StringComparison.OrdinalIgnoreCase) == 0;
+		}
+
 		/// <summary>True for a null or empty string.</summary>
 		public static bool IsEmpty(string value)
 		{

@@ -893,7 +893,7 @@ namespace Devart.Common.Design
             // SelectCommand is this component.
             if (!_InComponentChanged && _Notifier != null && (e.Component == Component ||
                (e.Component is DbDataTable && ((DbDataTable)e.Component).SelectCommand == Component) ||
-               (e.Component is Devart.Common.DbDataAdapter && ((System.Data.Common.DbDataAdapter)e.Component).SelectCommand == Component)))
+               (e.Component is System.Data.Common.DbDataAdapter && ((System.Data.Common.DbDataAdapter)e.Component).SelectCommand == Component)))
             {
               // Renames and tray moves are not reported as SQL changes; renames arrive through
               // ComponentRename instead.

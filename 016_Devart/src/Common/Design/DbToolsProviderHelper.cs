@@ -32,5 +32,7 @@ namespace Devart.Common.Design
 		public abstract int GetProviderSpecificType(IDataParameter param);
 		public abstract string QuoteName(string name);
 		public abstract string GetQuotedRoutineName(string commandText);
+		/// <summary>The schema that unqualified names resolve in on the open connection.</summary>
+		public abstract string GetDefaultSchema(IDbConnection connection);
 	}
 }

@@ -179,6 +179,14 @@ namespace Devart.Data.Oracle.Design
     }
 
     /// <summary>
+    /// The schema of the user the connection logged on as (unquoted user names are upper case).
+    /// </summary>
+    public override string GetDefaultSchema(IDbConnection connection)
+    {
+      return ((OracleConnection)connection).UserId.ToUpperInvariant();
+    }
+
+    /// <summary>
     ///  Returns provider name with edition
     /// </summary>
     public override string ProviderFullDescription
