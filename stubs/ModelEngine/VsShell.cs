@@ -48,7 +48,24 @@ namespace Devart.Shell
 
   public class WindowService
   {
+    readonly Dictionary<Guid, IToolWindow> toolWindows = new Dictionary<Guid, IToolWindow>();
+
     public IWin32Window DialogOwner => Form.ActiveForm;
+
+    /// <summary>Makes a tool window known to the shell under its id.</summary>
+    public void RegisterToolWindow(Guid id, IToolWindow window) => toolWindows[id] = window;
+
+    /// <summary>The tool window registered under the id, or null.</summary>
+    public IToolWindow FindToolWindow(Guid id)
+    {
+      IToolWindow window;
+      return toolWindows.TryGetValue(id, out window) ? window : null;
+    }
+  }
+
+  public interface IToolWindow
+  {
+    void Activate();
   }
 
   /// <summary>A Visual Studio options page that shows the shell's own options control.</summary>
