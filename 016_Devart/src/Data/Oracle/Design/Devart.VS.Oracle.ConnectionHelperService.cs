@@ -75,7 +75,7 @@ namespace Devart.Data.Oracle.Design
 			}
 		}
 
-		public override Devart.Common.DbConnectionStringBuilder CreateConnectionStringBuilder()
+		public override System.Data.Common.DbConnectionStringBuilder CreateConnectionStringBuilder()
 		{
 			return new OracleConnectionStringBuilder();
 		}
