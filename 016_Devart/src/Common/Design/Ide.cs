@@ -45,6 +45,8 @@ namespace Devart.Common.Design
 		string FileName { get; }
 		/// <summary>Full path of the item's file.</summary>
 		string Path { get; }
+		/// <summary>The project that holds the item.</summary>
+		IIdeProject Project { get; }
 		/// <summary>Runs the item's custom tool (code generator).</summary>
 		void RunCustomTool();
 	}
@@ -96,6 +98,11 @@ namespace Devart.Common.Design
 		public string Path
 		{
 			get { return item.get_FileNames(1); }
+		}
+
+		public IIdeProject Project
+		{
+			get { return item.ContainingProject == null ? null : new VsIdeProject(item.ContainingProject); }
 		}
 
 		public void RunCustomTool()

@@ -689,7 +689,7 @@ namespace Devart.Data.Oracle.Design {
       string tableQuery;
       // ORACLE servers are queried through the data dictionary views. Any other server type uses
       // the SYS.TABLES and SYS.VIEWS catalog instead.
-      if(con.ServerType == OracleServerType.ORACLE) {
+      if(con.ServerType == OracleServerType.Oracle) {
         if(useAllObjects) {
           // The owner is replaced by an empty string when it equals the current schema, so those
           // tables are listed without a prefix. Oracle treats '' as NULL, so NULLS FIRST puts them
