@@ -57,7 +57,14 @@ namespace Microsoft.SqlServer.Dts.Pipeline
         }
 
         public void RemoveAll() { items.Clear(); }
-        public T FindObjectByID(int id) { return items.Find(i => i.ID == id); }
+        /// <summary>As the pipeline's collections do, an unknown ID throws a COMException (callers detect stale mappings by it).</summary>
+        public T FindObjectByID(int id)
+        {
+            TImpl item = items.Find(i => i.ID == id);
+            if (item == null)
+                throw new System.Runtime.InteropServices.COMException(string.Format("The object with ID {0} was not found in the collection.", id), unchecked((int)0xC0010009));
+            return item;
+        }
 
         public T GetObjectByID(int id)
         {
@@ -169,7 +176,7 @@ namespace Microsoft.SqlServer.Dts.Pipeline
                 yield return c;
             if (SynchronousInputID != 0)
             {
-                Port input = (Port)Component.InputCollection.FindObjectByID(SynchronousInputID);
+                Port input = System.Linq.Enumerable.FirstOrDefault(((InputCollection)Component.InputCollection).Items, i => i.ID == SynchronousInputID);
                 if (input != null && input.Path != null)
                     foreach (Column c in input.Path.VisibleColumns())
                         yield return c;

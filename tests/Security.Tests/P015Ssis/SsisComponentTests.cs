@@ -107,5 +107,38 @@ namespace Security.Tests.P015Ssis
       source.OutputCollection[0].OutputColumnCollection.RemoveObjectByID(deptno.ID);
       Assert.Equal(DTSValidationStatus.VS_NEEDSNEWMETADATA, design.Validate());
     }
+
+    [Fact]
+    public void DestinationChecksTableColumnsAndTheirMappingInOrder()
+    {
+      DataFlow flow = new DataFlow();
+      ComponentMetaData source = (ComponentMetaData)flow.Add(new OracleSource());
+      IDTSOutputColumn100 ename = source.OutputCollection[0].OutputColumnCollection.New();
+      ename.Name = "ENAME";
+      ename.SetDataTypeProperties(Microsoft.SqlServer.Dts.Runtime.Wrapper.DataType.DT_WSTR, 10, 0, 0, 0);
+      ComponentMetaData destination = (ComponentMetaData)flow.Add(new OracleDestination());
+      Assert.Equal(new[] { "Error Output", "Output" }, destination.OutputCollection.Cast<IDTSOutput100>().Select(o => o.Name));
+      Assert.Equal(Devart.SSIS.Common.DestinationOperation.BulkInsert, destination.CustomPropertyCollection["Operation"].Value);
+      IDTSInput100 input = destination.InputCollection[0];
+      flow.Connect(source.OutputCollection[0], input);
+      CManagedComponentWrapper design = destination.Instantiate();
+
+      Assert.Equal(DTSValidationStatus.VS_NEEDSNEWMETADATA, design.Validate());
+      Assert.Contains("The name of the database object is not specified.", destination.Errors.Last());
+      design.SetComponentProperty("TableName", "EMP");
+      Assert.Equal(DTSValidationStatus.VS_ISBROKEN, design.Validate());
+      Assert.Contains("external metadata columns", destination.Errors.Last());
+      IDTSExternalMetadataColumn100 external = input.ExternalMetadataColumnCollection.New();
+      external.Name = "ENAME";
+      Assert.Equal(DTSValidationStatus.VS_NEEDSNEWMETADATA, design.Validate());
+      Assert.Contains("The number of input columns", destination.Errors.Last());
+
+      // An input column that points at no external column is a stale mapping; mapped, the input is valid.
+      IDTSInputColumn100 column = design.SetUsageType(input.ID, input.GetVirtualInput(), ename.LineageID, DTSUsageType.UT_READONLY);
+      Assert.Equal(DTSValidationStatus.VS_NEEDSNEWMETADATA, design.Validate());
+      Assert.Contains("is mapped to an external metadata column that does not exist.", destination.Errors.Last());
+      column.ExternalMetadataColumnID = external.ID;
+      Assert.Equal(DTSValidationStatus.VS_ISVALID, design.Validate());
+    }
   }
 }
