@@ -19,7 +19,7 @@ namespace Security.Tests.P015Ssis
       return (T)parent.Controls.Find(name, true).Single();
     }
 
-    [Fact(Skip = "OracleConnectionStringBuilder's indexer gives null/strings where CommonConnectionManager casts (bool) 'Persist Security Info' (provider core)")]
+    [Fact]
     public void ConnectionManagerEditorTakesServerAndUserOnOk()
     {
       OracleConnectionManager manager = new OracleConnectionManager();
