@@ -57,20 +57,14 @@ namespace Microsoft.SqlServer.Dts.Pipeline
         }
 
         public void RemoveAll() { items.Clear(); }
-        /// <summary>As the pipeline's collections do, an unknown ID throws a COMException (callers detect stale mappings by it).</summary>
-        public T FindObjectByID(int id)
-        {
-            TImpl item = items.Find(i => i.ID == id);
-            if (item == null)
-                throw new System.Runtime.InteropServices.COMException(string.Format("The object with ID {0} was not found in the collection.", id), unchecked((int)0xC0010009));
-            return item;
-        }
+        public T FindObjectByID(int id) { return GetObjectByID(id); }
 
+        /// <summary>As the pipeline's collections do, an unknown ID throws a COMException (callers detect stale mappings by it).</summary>
         public T GetObjectByID(int id)
         {
             TImpl item = items.Find(i => i.ID == id);
             if (item == null)
-                throw new ArgumentException(string.Format("The object with ID {0} was not found in the collection.", id));
+                throw new System.Runtime.InteropServices.COMException(string.Format("The object with ID {0} was not found in the collection.", id), unchecked((int)0xC0010009));
             return item;
         }
 
