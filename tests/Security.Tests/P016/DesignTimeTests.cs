@@ -142,6 +142,9 @@ namespace Security.Tests.P016
             tree.SelectedNode = tree.Nodes[i];
         }
       }
+      CheckedListBox checkedList = control as CheckedListBox;
+      if (checkedList != null && Pick != null)
+        checkedList.SetItemChecked(checkedList.Items.IndexOf(Pick), !checkedList.GetItemChecked(checkedList.Items.IndexOf(Pick)));
       ListBox list = control as ListBox;
       if (list != null)
       {
