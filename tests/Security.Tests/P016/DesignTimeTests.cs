@@ -78,6 +78,27 @@ namespace Security.Tests.P016
         Assert.StartsWith("this.oracleConnection1.ConnectionString = ", connectionCode);
       }
     }
+
+    [Fact]
+    public void DataSetSerializerAddsItsTableComponentsAndTheTablesTheirCommands()
+    {
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        OracleCommand command = (OracleCommand)host.CreateComponent(typeof(OracleCommand), "oracleCommand1");
+        OracleDataTable table = (OracleDataTable)host.CreateComponent(typeof(OracleDataTable), "oracleDataTable1");
+        OracleDataTable other = (OracleDataTable)host.CreateComponent(typeof(OracleDataTable), "oracleDataTable2");
+        OracleDataSet dataSet = (OracleDataSet)host.CreateComponent(typeof(OracleDataSet), "oracleDataSet1");
+        table.SelectCommand = command;
+        dataSet.Tables.Add(table);
+
+        string code = Serialize(host);
+
+        Assert.Contains("this.oracleDataTable1.SelectCommand = this.oracleCommand1;", code);
+        Assert.Contains("this.oracleDataSet1.Tables.Add(this.oracleDataTable1);", code);
+        Assert.DoesNotContain("Tables.Add(this.oracleDataTable2)", code);
+      }
+    }
   
     [Fact]
     public void CommandEditorPicksACommandOfTheDesign()

@@ -195,4 +195,45 @@ namespace Devart.Common.Design
 			statements.Insert(first, assign);
 		}
 	}
+
+	/// <summary>A data table component: its commands and connection are references, its owner the root component.</summary>
+	public abstract class DbDataTableSerializer : ReferenceSerializer
+	{
+		protected override void Initialize()
+		{
+			serializers.Add(new ParentSerializer(GetSerializedType().GetProperty("Owner")));
+			foreach (string name in new string[] { "SelectCommand", "UpdateCommand", "InsertCommand", "DeleteCommand", "Connection" })
+				serializers.Add(new ChildSerializer(GetSerializedType().GetProperty(name)));
+		}
+	}
+
+	/// <summary>
+	/// A data set: its connection is a reference, and the data table components of the design that
+	/// it holds (of the provider's table type) are added to its Tables in code.
+	/// </summary>
+	public abstract class DbDataSetSerializer : ReferenceSerializer
+	{
+		protected abstract Type GetDataTableSerializedType();
+
+		protected override void Initialize()
+		{
+			serializers.Add(new ChildSerializer(GetSerializedType().GetProperty("Connection", DesignerUtils.FlagsProperties)));
+		}
+
+		protected override void OnSerialized(IDesignerSerializationManager manager, object value, CodeStatementCollection statements)
+		{
+			CodeExpression target = GetExpression(manager, value);
+			if (target == null)
+				return;
+			foreach (System.Data.DataTable table in ((System.Data.DataSet)value).Tables)
+			{
+				IComponent component = table as IComponent;
+				if (!GetDataTableSerializedType().IsInstanceOfType(table) || component.Site == null)
+					continue;
+				CodeExpression tableExpression = GetExpression(manager, table);
+				if (tableExpression != null)
+					statements.Add(new CodeMethodInvokeExpression(new CodePropertyReferenceExpression(target, "Tables"), "Add", tableExpression));
+			}
+		}
+	}
 }
