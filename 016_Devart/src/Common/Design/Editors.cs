@@ -147,6 +147,77 @@ namespace Devart.Common.Design
 		}
 	}
 
+	/// <summary>
+	/// Drop-down checked list of database objects read through the component's connection (all
+	/// schemas' with the check box below checked), checked as GetCheckedItems says; gives back the
+	/// checked names joined by ';'.
+	/// </summary>
+	public abstract class DropDownDatabaseObjectMultiselectEditor : UITypeEditor
+	{
+		protected IWindowsFormsEditorService edSvc;
+		protected bool DynamicValueList;
+		private IList items;
+		private bool itemsAllSchemas;
+
+		protected abstract IList GetItems(bool allSchemas, object instance);
+
+		protected abstract string[] GetCheckedItems(object instance);
+
+		/// <summary>The caption of the all-schemas check box.</summary>
+		protected virtual string CheckText
+		{
+			get { return "All schemas"; }
+		}
+
+		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+		{
+			return UITypeEditorEditStyle.DropDown;
+		}
+
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+		{
+			edSvc = provider == null ? null : (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
+			if (edSvc == null || context == null || context.Instance == null)
+				return value;
+			object instance = context.Instance;
+			ArrayList checkedNames = new ArrayList(GetCheckedItems(instance));
+			Panel panel = new Panel();
+			CheckedListBox list = new CheckedListBox { Dock = DockStyle.Fill, BorderStyle = BorderStyle.None, CheckOnClick = true };
+			CheckBox all = new CheckBox { Text = CheckText, Dock = DockStyle.Bottom };
+			panel.Controls.Add(list);
+			panel.Controls.Add(all);
+			EventHandler fill = delegate
+			{
+				// The choices made in the list shown so far carry over to the refilled list.
+				for (int i = 0; i < list.Items.Count; i++)
+				{
+					checkedNames.Remove(list.Items[i]);
+					if (list.GetItemChecked(i))
+						checkedNames.Add(list.Items[i]);
+				}
+				if (items == null || DynamicValueList || itemsAllSchemas != all.Checked)
+				{
+					itemsAllSchemas = all.Checked;
+					items = GetItems(itemsAllSchemas, instance);
+				}
+				list.Items.Clear();
+				foreach (object item in items)
+					list.Items.Add(item, checkedNames.Contains(item));
+			};
+			fill(null, EventArgs.Empty);
+			all.CheckedChanged += fill;
+			edSvc.DropDownControl(panel);
+			string[] result = new string[list.CheckedItems.Count];
+			for (int i = 0; i < result.Length; i++)
+				result[i] = list.CheckedItems[i].ToString();
+			string newValue = string.Join(";", result);
+			if (newValue == value as string)
+				return value;
+			context.OnComponentChanged();
+			return newValue;
+		}
+	}
+
 	/// <summary>Tree of the design's components that a ParentTypeEditor offers.</summary>
 	public class TreeViewControl : TreeView
 	{
