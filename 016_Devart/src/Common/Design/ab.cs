@@ -40,7 +40,8 @@ namespace Devart.Common.Design {
 
     protected abstract IDbCommand CreateCommand();
 
-    protected abstract DbToolsProviderHelper GetProviderHelper();
+    protected abstract DbToolsProviderHelper DbToolsProviderHelper { get; }
+    protected DbToolsProviderHelper GetProviderHelper() { return DbToolsProviderHelper; }
 
     public override void Initialize(IComponent component) {
       base.Initialize(component);
