@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Data.Oracle;
+using Devart.SSIS.Common;
+using Devart.SSIS.Oracle;
+using Microsoft.SqlServer.Dts.Pipeline;
+using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
+using Microsoft.SqlServer.Dts.Runtime;
+using Security.Tests.P015;
+using Xunit;
+using DataType = Microsoft.SqlServer.Dts.Runtime.Wrapper.DataType;
+
+namespace Security.Tests.P015Ssis
+{
+  /// <summary>The SSIS jobs run through the stand-in data flow against the stand-in Oracle server.</summary>
+  public class SsisDataFlowTests : IClassFixture<OracleServerFixture>
+  {
+    private readonly OracleServerFixture server;
+
+    public SsisDataFlowTests(OracleServerFixture server)
+    {
+      this.server = server;
+    }
+
+    private void Execute(params string[] statements)
+    {
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        foreach (string sql in statements)
+          new OracleCommand(sql, connection).ExecuteNonQuery();
+      }
+    }
+
+    private List<object[]> Query(string sql)
+    {
+      List<object[]> rows = new List<object[]>();
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        using (OracleDataReader reader = new OracleCommand(sql, connection).ExecuteReader())
+          while (reader.Read())
+          {
+            object[] row = new object[reader.FieldCount];
+            reader.GetValues(row);
+            rows.Add(row);
+          }
+      }
+      return rows;
+    }
+
+    /// <summary>A source on the flow reading sql, with its output columns read from the server as the designer does.</summary>
+    private ComponentMetaData AddSource(DataFlow flow, string sql)
+    {
+      ComponentMetaData source = (ComponentMetaData)flow.Add(new OracleSource());
+      OracleConnectionManager manager = new OracleConnectionManager();
+      manager.ConnectionString = server.ConnectionString();
+      source.RuntimeConnectionCollection[0].ConnectionManager = DtsConvert.GetExtendedInterface(flow.Package.Connections.Add("Oracle" + flow.GetHashCode(), manager));
+      CManagedComponentWrapper design = source.Instantiate();
+      design.SetComponentProperty("SelectStatement", sql);
+      design.AcquireConnections(null);
+      try
+      {
+        design.ReinitializeMetaData();
+      }
+      finally
+      {
+        design.ReleaseConnections();
+      }
+      return source;
+    }
+
+    [Fact]
+    public void SourceRowsReachTheOutputWithTheirTypes()
+    {
+      Execute("CREATE TABLE SSIS_SRC (ID NUMBER(5), NAME VARCHAR2(20))",
+        "INSERT INTO SSIS_SRC VALUES (1, 'one')", "INSERT INTO SSIS_SRC VALUES (2, 'two')");
+      DataFlow flow = new DataFlow();
+      ComponentMetaData source = AddSource(flow, "SELECT ID, NAME FROM SSIS_SRC ORDER BY ID");
+      IDTSOutput100 output = source.OutputCollection[0];
+      Assert.Equal(new[] { "ID", "NAME" }, output.OutputColumnCollection.Cast<IDTSOutputColumn100>().Select(c => c.Name));
+      Assert.Equal(DataType.DT_WSTR, output.OutputColumnCollection[1].DataType);
+      Assert.Equal(20, output.OutputColumnCollection[1].Length);
+
+      flow.Execute();
+
+      List<Dictionary<string, object>> rows = flow.RowsAt(output);
+      Assert.Equal(2, rows.Count);
+      Assert.Equal("two", rows[1]["NAME"]);
+      Assert.Equal(2, Convert.ToInt32(rows[1]["ID"]));
+    }
+
+    /// <summary>A destination on the flow writing into table, each input column mapped to the table's column of its name.</summary>
+    private ComponentMetaData AddDestination(DataFlow flow, ComponentMetaData source, string table)
+    {
+      ComponentMetaData destination = (ComponentMetaData)flow.Add(new OracleDestination());
+      IDTSInput100 input = destination.InputCollection[0];
+      flow.Connect(source.OutputCollection[0], input);
+      destination.RuntimeConnectionCollection[0].ConnectionManager = source.RuntimeConnectionCollection[0].ConnectionManager;
+      CManagedComponentWrapper design = destination.Instantiate();
+      design.SetComponentProperty("TableName", table);
+      design.AcquireConnections(null);
+      try
+      {
+        design.ReinitializeMetaData();
+      }
+      finally
+      {
+        design.ReleaseConnections();
+      }
+      IDTSVirtualInput100 virtualInput = input.GetVirtualInput();
+      foreach (IDTSVirtualInputColumn100 column in virtualInput.VirtualInputColumnCollection)
+      {
+        IDTSInputColumn100 inputColumn = design.SetUsageType(input.ID, virtualInput, column.LineageID, DTSUsageType.UT_READONLY);
+        inputColumn.ExternalMetadataColumnID = input.ExternalMetadataColumnCollection.Cast<IDTSExternalMetadataColumn100>().Single(c => c.Name == column.Name).ID;
+      }
+      return destination;
+    }
+
+    [Fact]
+    public void DestinationWritesRowsByEachOperationAndRedirectsBadOnes()
+    {
+      Execute("CREATE TABLE SSIS_IN (ID NUMBER(5), NAME VARCHAR2(20))", "CREATE TABLE SSIS_DST (ID NUMBER(5) PRIMARY KEY, NAME VARCHAR2(20))",
+        "INSERT INTO SSIS_IN VALUES (1, 'one')", "INSERT INTO SSIS_IN VALUES (2, 'two')");
+      DataFlow flow = new DataFlow();
+      ComponentMetaData source = AddSource(flow, "SELECT ID, NAME FROM SSIS_IN");
+      ComponentMetaData destination = AddDestination(flow, source, "SSIS_DST");
+      CManagedComponentWrapper design = destination.Instantiate();
+      Func<string> contents = () => string.Join(",", Query("SELECT ID, NAME FROM SSIS_DST ORDER BY ID").Select(r => Convert.ToInt32(r[0]) + "=" + r[1]));
+
+      flow.Execute();
+      Assert.Equal("1=one,2=two", contents());
+
+      Execute("DELETE FROM SSIS_IN", "INSERT INTO SSIS_IN VALUES (3, 'three')");
+      design.SetComponentProperty("Operation", DestinationOperation.Insert);
+      flow.Execute();
+      Assert.Equal("1=one,2=two,3=three", contents());
+
+      Execute("UPDATE SSIS_IN SET NAME = 'THREE'");
+      design.SetComponentProperty("Operation", DestinationOperation.Update);
+      flow.Execute();
+      Assert.Equal("1=one,2=two,3=THREE", contents());
+
+      Execute("UPDATE SSIS_IN SET ID = 1");
+      design.SetComponentProperty("Operation", DestinationOperation.Delete);
+      flow.Execute();
+      Assert.Equal("2=two,3=THREE", contents());
+
+      // A row the table refuses (a second ID 2) goes to the error output with the server's code.
+      Execute("UPDATE SSIS_IN SET ID = 2");
+      design.SetComponentProperty("Operation", DestinationOperation.Insert);
+      destination.InputCollection[0].ErrorRowDisposition = DTSRowDisposition.RD_RedirectRow;
+      flow.Execute();
+      Dictionary<string, object> bad = Assert.Single(flow.RowsAt(destination.OutputCollection[0]));
+      Assert.Equal(1, bad["ErrorCode"]);
+      Assert.Equal("2=two,3=THREE", contents());
+    }
+  }
+}
