@@ -156,5 +156,43 @@ namespace Security.Tests.P015Ssis
       Assert.Equal(1, bad["ErrorCode"]);
       Assert.Equal("2=two,3=THREE", contents());
     }
+
+    [Fact]
+    public void LookupGivesMatchedRowsTheLookedUpColumnAndSendsTheRestToNoMatch()
+    {
+      Execute("CREATE TABLE SSIS_DEPT (DEPTNO NUMBER(2), DNAME VARCHAR2(14))", "CREATE TABLE SSIS_EMP (ENAME VARCHAR2(10), DEPTNO NUMBER(2))",
+        "INSERT INTO SSIS_DEPT VALUES (10, 'ACCOUNTING')", "INSERT INTO SSIS_DEPT VALUES (20, 'RESEARCH')",
+        "INSERT INTO SSIS_EMP VALUES ('KING', 10)", "INSERT INTO SSIS_EMP VALUES ('SMITH', 20)", "INSERT INTO SSIS_EMP VALUES ('NOBODY', 99)",
+        "INSERT INTO SSIS_EMP VALUES ('CLARK', 10)");
+      DataFlow flow = new DataFlow();
+      ComponentMetaData source = AddSource(flow, "SELECT ENAME, DEPTNO FROM SSIS_EMP ORDER BY ENAME");
+      ComponentMetaData lookup = (ComponentMetaData)flow.Add(new OracleLookup());
+      IDTSInput100 input = lookup.InputCollection[0];
+      flow.Connect(source.OutputCollection[0], input);
+      lookup.RuntimeConnectionCollection[0].ConnectionManager = source.RuntimeConnectionCollection[0].ConnectionManager;
+      CManagedComponentWrapper design = lookup.Instantiate();
+      design.SetComponentProperty("Lookup Object", "SSIS_DEPT");
+      IDTSVirtualInput100 virtualInput = input.GetVirtualInput();
+      IDTSVirtualInputColumn100 deptno = virtualInput.VirtualInputColumnCollection.Cast<IDTSVirtualInputColumn100>().Single(c => c.Name == "DEPTNO");
+      IDTSInputColumn100 key = design.SetUsageType(input.ID, virtualInput, deptno.LineageID, DTSUsageType.UT_READONLY);
+      design.SetInputColumnProperty(input.ID, key.ID, "ReferenceColumn", "DEPTNO");
+      IDTSOutput100 match = lookup.OutputCollection[0];
+      design.AcquireConnections(null);
+      try
+      {
+        IDTSOutputColumn100 dname = design.InsertOutputColumnAt(match.ID, 0, "DNAME", "");
+        design.SetOutputColumnProperty(match.ID, dname.ID, "SourceColumn", "DNAME");
+        Assert.Equal(DataType.DT_WSTR, dname.DataType);
+      }
+      finally
+      {
+        design.ReleaseConnections();
+      }
+
+      flow.Execute();
+
+      Assert.Equal(new[] { "CLARK=ACCOUNTING", "KING=ACCOUNTING", "SMITH=RESEARCH" }, flow.RowsAt(match).Select(r => r["ENAME"] + "=" + r["DNAME"]));
+      Assert.Equal("NOBODY", Assert.Single(flow.RowsAt(lookup.OutputCollection[1]))["ENAME"]);
+    }
   }
 }
