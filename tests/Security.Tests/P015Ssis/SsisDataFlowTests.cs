@@ -194,5 +194,48 @@ namespace Security.Tests.P015Ssis
       Assert.Equal(new[] { "CLARK=ACCOUNTING", "KING=ACCOUNTING", "SMITH=RESEARCH" }, flow.RowsAt(match).Select(r => r["ENAME"] + "=" + r["DNAME"]));
       Assert.Equal("NOBODY", Assert.Single(flow.RowsAt(lookup.OutputCollection[1]))["ENAME"]);
     }
+
+    [Fact]
+    public void LookupEditorTakesAKeyPairAndALookedUpColumnOnOk()
+    {
+      Execute("CREATE TABLE SSIS_LOC (DEPTNO NUMBER(2), LOC VARCHAR2(13))", "CREATE TABLE SSIS_STAFF (ENAME VARCHAR2(10), DEPTNO NUMBER(2))");
+      DataFlow flow = new DataFlow();
+      ComponentMetaData source = AddSource(flow, "SELECT ENAME, DEPTNO FROM SSIS_STAFF");
+      ComponentMetaData lookup = (ComponentMetaData)flow.Add(new OracleLookup());
+      flow.Connect(source.OutputCollection[0], lookup.InputCollection[0]);
+      lookup.RuntimeConnectionCollection[0].ConnectionManager = source.RuntimeConnectionCollection[0].ConnectionManager;
+      lookup.RuntimeConnectionCollection[0].ConnectionManagerID = flow.Package.Connections.Cast<ConnectionManager>().Single().ID;
+      lookup.CustomPropertyCollection["Lookup Object"].Value = "SSIS_LOC";
+      Microsoft.SqlServer.Dts.Pipeline.Design.IDtsComponentUI ui = (Microsoft.SqlServer.Dts.Pipeline.Design.IDtsComponentUI)Activator.CreateInstance(
+        typeof(OracleLookup).Assembly.GetType("Devart.SSIS.Common.Design.LookupComponentUI", true), true);
+      ui.Initialize(lookup, new System.ComponentModel.Design.ServiceContainer());
+
+      EventHandler idle = null;
+      idle = delegate
+      {
+        System.Windows.Forms.Form editor = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible);
+        if (editor == null)
+          return;
+        System.Windows.Forms.Application.Idle -= idle;
+        System.Windows.Forms.CheckedListBox columns = (System.Windows.Forms.CheckedListBox)editor.Controls.Find("clbLookup", true).Single();
+        columns.SetItemChecked(columns.Items.Cast<object>().Select(o => o.ToString()).ToList().IndexOf("LOC"), true);
+        ((System.Windows.Forms.DataGridView)editor.Controls.Find("dgViewConstraint", true).Single()).Rows.Add("DEPTNO", "DEPTNO");
+        ((System.Windows.Forms.Button)editor.Controls.Find("btOk", true).Single()).PerformClick();
+      };
+      System.Windows.Forms.Application.Idle += idle;
+      try
+      {
+        Assert.True(ui.Edit(null, flow.Package.Variables, flow.Package.Connections));
+      }
+      finally
+      {
+        System.Windows.Forms.Application.Idle -= idle;
+      }
+      IDTSInputColumn100 key = Assert.Single(lookup.InputCollection[0].InputColumnCollection.Cast<IDTSInputColumn100>());
+      Assert.Equal("DEPTNO", key.CustomPropertyCollection["ReferenceColumn"].Value);
+      IDTSOutputColumn100 loc = Assert.Single(lookup.OutputCollection[0].OutputColumnCollection.Cast<IDTSOutputColumn100>());
+      Assert.Equal("LOC", loc.CustomPropertyCollection["SourceColumn"].Value);
+      Assert.Equal(13, loc.Length);
+    }
   }
 }
