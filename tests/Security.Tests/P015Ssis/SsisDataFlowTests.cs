@@ -237,5 +237,46 @@ namespace Security.Tests.P015Ssis
       Assert.Equal("LOC", loc.CustomPropertyCollection["SourceColumn"].Value);
       Assert.Equal(13, loc.Length);
     }
+
+    [Fact]
+    public void SourceEditorWritesTheNewSqlAndRereadsTheColumnsOnOk()
+    {
+      Execute("CREATE TABLE SSIS_BONUS (ENAME VARCHAR2(10), COMM NUMBER(7,2))");
+      DataFlow flow = new DataFlow();
+      ComponentMetaData source = AddSource(flow, "SELECT ENAME FROM SSIS_BONUS");
+      source.RuntimeConnectionCollection[0].ConnectionManagerID = flow.Package.Connections.Cast<ConnectionManager>().Single().ID;
+      Microsoft.SqlServer.Dts.Pipeline.Design.IDtsComponentUI ui = (Microsoft.SqlServer.Dts.Pipeline.Design.IDtsComponentUI)Activator.CreateInstance(
+        typeof(OracleSource).Assembly.GetType("Devart.SSIS.Oracle.Design.OracleSourceComponentUI", true), true);
+      ui.Initialize(source, new System.ComponentModel.Design.ServiceContainer());
+
+      string shown = null;
+      EventHandler idle = null;
+      idle = delegate
+      {
+        System.Windows.Forms.Form editor = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible);
+        if (editor == null)
+          return;
+        System.Windows.Forms.Application.Idle -= idle;
+        System.Windows.Forms.Control sql = editor.Controls.Find("syntaxtEditQueryEditor", true).Single();
+        shown = sql.Text;
+        sql.Text = "SELECT ENAME, COMM FROM SSIS_BONUS";
+        ((System.Windows.Forms.Button)editor.Controls.Find("btOk", true).Single()).PerformClick();
+      };
+      System.Windows.Forms.Application.Idle += idle;
+      try
+      {
+        Assert.True(ui.Edit(null, flow.Package.Variables, flow.Package.Connections));
+      }
+      finally
+      {
+        System.Windows.Forms.Application.Idle -= idle;
+      }
+      Assert.Equal("SELECT ENAME FROM SSIS_BONUS", shown);
+      Assert.Equal("SELECT ENAME, COMM FROM SSIS_BONUS", source.CustomPropertyCollection["SelectStatement"].Value);
+      IDTSOutputColumn100 comm = source.OutputCollection[0].OutputColumnCollection[1];
+      Assert.Equal("COMM", comm.Name);
+      Assert.Equal(DataType.DT_NUMERIC, comm.DataType);
+      Assert.Equal(2, comm.Scale);
+    }
   }
 }
