@@ -1,0 +1,282 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Data.Oracle;
+using Devart.SSIS.Common;
+using Devart.SSIS.Oracle;
+using Microsoft.SqlServer.Dts.Pipeline;
+using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
+using Microsoft.SqlServer.Dts.Runtime;
+using Security.Tests.P015;
+using Xunit;
+using DataType = Microsoft.SqlServer.Dts.Runtime.Wrapper.DataType;
+
+namespace Security.Tests.P015Ssis
+{
+  /// <summary>The SSIS jobs run through the stand-in data flow against the stand-in Oracle server.</summary>
+  public class SsisDataFlowTests : IClassFixture<OracleServerFixture>
+  {
+    private readonly OracleServerFixture server;
+
+    public SsisDataFlowTests(OracleServerFixture server)
+    {
+      this.server = server;
+    }
+
+    private void Execute(params string[] statements)
+    {
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        foreach (string sql in statements)
+          new OracleCommand(sql, connection).ExecuteNonQuery();
+      }
+    }
+
+    private List<object[]> Query(string sql)
+    {
+      List<object[]> rows = new List<object[]>();
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        using (OracleDataReader reader = new OracleCommand(sql, connection).ExecuteReader())
+          while (reader.Read())
+          {
+            object[] row = new object[reader.FieldCount];
+            reader.GetValues(row);
+            rows.Add(row);
+          }
+      }
+      return rows;
+    }
+
+    /// <summary>A source on the flow reading sql, with its output columns read from the server as the designer does.</summary>
+    private ComponentMetaData AddSource(DataFlow flow, string sql)
+    {
+      ComponentMetaData source = (ComponentMetaData)flow.Add(new OracleSource());
+      OracleConnectionManager manager = new OracleConnectionManager();
+      manager.ConnectionString = server.ConnectionString();
+      source.RuntimeConnectionCollection[0].ConnectionManager = DtsConvert.GetExtendedInterface(flow.Package.Connections.Add("Oracle" + flow.GetHashCode(), manager));
+      CManagedComponentWrapper design = source.Instantiate();
+      design.SetComponentProperty("SelectStatement", sql);
+      design.AcquireConnections(null);
+      try
+      {
+        design.ReinitializeMetaData();
+      }
+      finally
+      {
+        design.ReleaseConnections();
+      }
+      return source;
+    }
+
+    [Fact]
+    public void SourceRowsReachTheOutputWithTheirTypes()
+    {
+      Execute("CREATE TABLE SSIS_SRC (ID NUMBER(5), NAME VARCHAR2(20))",
+        "INSERT INTO SSIS_SRC VALUES (1, 'one')", "INSERT INTO SSIS_SRC VALUES (2, 'two')");
+      DataFlow flow = new DataFlow();
+      ComponentMetaData source = AddSource(flow, "SELECT ID, NAME FROM SSIS_SRC ORDER BY ID");
+      IDTSOutput100 output = source.OutputCollection[0];
+      Assert.Equal(new[] { "ID", "NAME" }, output.OutputColumnCollection.Cast<IDTSOutputColumn100>().Select(c => c.Name));
+      Assert.Equal(DataType.DT_WSTR, output.OutputColumnCollection[1].DataType);
+      Assert.Equal(20, output.OutputColumnCollection[1].Length);
+
+      flow.Execute();
+
+      List<Dictionary<string, object>> rows = flow.RowsAt(output);
+      Assert.Equal(2, rows.Count);
+      Assert.Equal("two", rows[1]["NAME"]);
+      Assert.Equal(2, Convert.ToInt32(rows[1]["ID"]));
+    }
+
+    /// <summary>A destination on the flow writing into table, each input column mapped to the table's column of its name.</summary>
+    private ComponentMetaData AddDestination(DataFlow flow, ComponentMetaData source, string table)
+    {
+      ComponentMetaData destination = (ComponentMetaData)flow.Add(new OracleDestination());
+      IDTSInput100 input = destination.InputCollection[0];
+      flow.Connect(source.OutputCollection[0], input);
+      destination.RuntimeConnectionCollection[0].ConnectionManager = source.RuntimeConnectionCollection[0].ConnectionManager;
+      CManagedComponentWrapper design = destination.Instantiate();
+      design.SetComponentProperty("TableName", table);
+      design.AcquireConnections(null);
+      try
+      {
+        design.ReinitializeMetaData();
+      }
+      finally
+      {
+        design.ReleaseConnections();
+      }
+      IDTSVirtualInput100 virtualInput = input.GetVirtualInput();
+      foreach (IDTSVirtualInputColumn100 column in virtualInput.VirtualInputColumnCollection)
+      {
+        IDTSInputColumn100 inputColumn = design.SetUsageType(input.ID, virtualInput, column.LineageID, DTSUsageType.UT_READONLY);
+        inputColumn.ExternalMetadataColumnID = input.ExternalMetadataColumnCollection.Cast<IDTSExternalMetadataColumn100>().Single(c => c.Name == column.Name).ID;
+      }
+      return destination;
+    }
+
+    [Fact]
+    public void DestinationWritesRowsByEachOperationAndRedirectsBadOnes()
+    {
+      Execute("CREATE TABLE SSIS_IN (ID NUMBER(5), NAME VARCHAR2(20))", "CREATE TABLE SSIS_DST (ID NUMBER(5) PRIMARY KEY, NAME VARCHAR2(20))",
+        "INSERT INTO SSIS_IN VALUES (1, 'one')", "INSERT INTO SSIS_IN VALUES (2, 'two')");
+      DataFlow flow = new DataFlow();
+      ComponentMetaData source = AddSource(flow, "SELECT ID, NAME FROM SSIS_IN");
+      ComponentMetaData destination = AddDestination(flow, source, "SSIS_DST");
+      CManagedComponentWrapper design = destination.Instantiate();
+      Func<string> contents = () => string.Join(",", Query("SELECT ID, NAME FROM SSIS_DST ORDER BY ID").Select(r => Convert.ToInt32(r[0]) + "=" + r[1]));
+
+      flow.Execute();
+      Assert.Equal("1=one,2=two", contents());
+
+      Execute("DELETE FROM SSIS_IN", "INSERT INTO SSIS_IN VALUES (3, 'three')");
+      design.SetComponentProperty("Operation", DestinationOperation.Insert);
+      flow.Execute();
+      Assert.Equal("1=one,2=two,3=three", contents());
+
+      Execute("UPDATE SSIS_IN SET NAME = 'THREE'");
+      design.SetComponentProperty("Operation", DestinationOperation.Update);
+      flow.Execute();
+      Assert.Equal("1=one,2=two,3=THREE", contents());
+
+      Execute("UPDATE SSIS_IN SET ID = 1");
+      design.SetComponentProperty("Operation", DestinationOperation.Delete);
+      flow.Execute();
+      Assert.Equal("2=two,3=THREE", contents());
+
+      // A row the table refuses (a second ID 2) goes to the error output with the server's code.
+      Execute("UPDATE SSIS_IN SET ID = 2");
+      design.SetComponentProperty("Operation", DestinationOperation.Insert);
+      destination.InputCollection[0].ErrorRowDisposition = DTSRowDisposition.RD_RedirectRow;
+      flow.Execute();
+      Dictionary<string, object> bad = Assert.Single(flow.RowsAt(destination.OutputCollection[0]));
+      Assert.Equal(1, bad["ErrorCode"]);
+      Assert.Equal("2=two,3=THREE", contents());
+    }
+
+    [Fact]
+    public void LookupGivesMatchedRowsTheLookedUpColumnAndSendsTheRestToNoMatch()
+    {
+      Execute("CREATE TABLE SSIS_DEPT (DEPTNO NUMBER(2), DNAME VARCHAR2(14))", "CREATE TABLE SSIS_EMP (ENAME VARCHAR2(10), DEPTNO NUMBER(2))",
+        "INSERT INTO SSIS_DEPT VALUES (10, 'ACCOUNTING')", "INSERT INTO SSIS_DEPT VALUES (20, 'RESEARCH')",
+        "INSERT INTO SSIS_EMP VALUES ('KING', 10)", "INSERT INTO SSIS_EMP VALUES ('SMITH', 20)", "INSERT INTO SSIS_EMP VALUES ('NOBODY', 99)",
+        "INSERT INTO SSIS_EMP VALUES ('CLARK', 10)");
+      DataFlow flow = new DataFlow();
+      ComponentMetaData source = AddSource(flow, "SELECT ENAME, DEPTNO FROM SSIS_EMP ORDER BY ENAME");
+      ComponentMetaData lookup = (ComponentMetaData)flow.Add(new OracleLookup());
+      IDTSInput100 input = lookup.InputCollection[0];
+      flow.Connect(source.OutputCollection[0], input);
+      lookup.RuntimeConnectionCollection[0].ConnectionManager = source.RuntimeConnectionCollection[0].ConnectionManager;
+      CManagedComponentWrapper design = lookup.Instantiate();
+      design.SetComponentProperty("Lookup Object", "SSIS_DEPT");
+      IDTSVirtualInput100 virtualInput = input.GetVirtualInput();
+      IDTSVirtualInputColumn100 deptno = virtualInput.VirtualInputColumnCollection.Cast<IDTSVirtualInputColumn100>().Single(c => c.Name == "DEPTNO");
+      IDTSInputColumn100 key = design.SetUsageType(input.ID, virtualInput, deptno.LineageID, DTSUsageType.UT_READONLY);
+      design.SetInputColumnProperty(input.ID, key.ID, "ReferenceColumn", "DEPTNO");
+      IDTSOutput100 match = lookup.OutputCollection[0];
+      design.AcquireConnections(null);
+      try
+      {
+        IDTSOutputColumn100 dname = design.InsertOutputColumnAt(match.ID, 0, "DNAME", "");
+        design.SetOutputColumnProperty(match.ID, dname.ID, "SourceColumn", "DNAME");
+        Assert.Equal(DataType.DT_WSTR, dname.DataType);
+      }
+      finally
+      {
+        design.ReleaseConnections();
+      }
+
+      flow.Execute();
+
+      Assert.Equal(new[] { "CLARK=ACCOUNTING", "KING=ACCOUNTING", "SMITH=RESEARCH" }, flow.RowsAt(match).Select(r => r["ENAME"] + "=" + r["DNAME"]));
+      Assert.Equal("NOBODY", Assert.Single(flow.RowsAt(lookup.OutputCollection[1]))["ENAME"]);
+    }
+
+    [Fact]
+    public void LookupEditorTakesAKeyPairAndALookedUpColumnOnOk()
+    {
+      Execute("CREATE TABLE SSIS_LOC (DEPTNO NUMBER(2), LOC VARCHAR2(13))", "CREATE TABLE SSIS_STAFF (ENAME VARCHAR2(10), DEPTNO NUMBER(2))");
+      DataFlow flow = new DataFlow();
+      ComponentMetaData source = AddSource(flow, "SELECT ENAME, DEPTNO FROM SSIS_STAFF");
+      ComponentMetaData lookup = (ComponentMetaData)flow.Add(new OracleLookup());
+      flow.Connect(source.OutputCollection[0], lookup.InputCollection[0]);
+      lookup.RuntimeConnectionCollection[0].ConnectionManager = source.RuntimeConnectionCollection[0].ConnectionManager;
+      lookup.RuntimeConnectionCollection[0].ConnectionManagerID = flow.Package.Connections.Cast<ConnectionManager>().Single().ID;
+      lookup.CustomPropertyCollection["Lookup Object"].Value = "SSIS_LOC";
+      Microsoft.SqlServer.Dts.Pipeline.Design.IDtsComponentUI ui = (Microsoft.SqlServer.Dts.Pipeline.Design.IDtsComponentUI)Activator.CreateInstance(
+        typeof(OracleLookup).Assembly.GetType("Devart.SSIS.Common.Design.LookupComponentUI", true), true);
+      ui.Initialize(lookup, new System.ComponentModel.Design.ServiceContainer());
+
+      EventHandler idle = null;
+      idle = delegate
+      {
+        System.Windows.Forms.Form editor = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible);
+        if (editor == null)
+          return;
+        System.Windows.Forms.Application.Idle -= idle;
+        System.Windows.Forms.CheckedListBox columns = (System.Windows.Forms.CheckedListBox)editor.Controls.Find("clbLookup", true).Single();
+        columns.SetItemChecked(columns.Items.Cast<object>().Select(o => o.ToString()).ToList().IndexOf("LOC"), true);
+        ((System.Windows.Forms.DataGridView)editor.Controls.Find("dgViewConstraint", true).Single()).Rows.Add("DEPTNO", "DEPTNO");
+        ((System.Windows.Forms.Button)editor.Controls.Find("btOk", true).Single()).PerformClick();
+      };
+      System.Windows.Forms.Application.Idle += idle;
+      try
+      {
+        Assert.True(ui.Edit(null, flow.Package.Variables, flow.Package.Connections));
+      }
+      finally
+      {
+        System.Windows.Forms.Application.Idle -= idle;
+      }
+      IDTSInputColumn100 key = Assert.Single(lookup.InputCollection[0].InputColumnCollection.Cast<IDTSInputColumn100>());
+      Assert.Equal("DEPTNO", key.CustomPropertyCollection["ReferenceColumn"].Value);
+      IDTSOutputColumn100 loc = Assert.Single(lookup.OutputCollection[0].OutputColumnCollection.Cast<IDTSOutputColumn100>());
+      Assert.Equal("LOC", loc.CustomPropertyCollection["SourceColumn"].Value);
+      Assert.Equal(13, loc.Length);
+    }
+
+    [Fact]
+    public void SourceEditorWritesTheNewSqlAndRereadsTheColumnsOnOk()
+    {
+      Execute("CREATE TABLE SSIS_BONUS (ENAME VARCHAR2(10), COMM NUMBER(7,2))");
+      DataFlow flow = new DataFlow();
+      ComponentMetaData source = AddSource(flow, "SELECT ENAME FROM SSIS_BONUS");
+      source.RuntimeConnectionCollection[0].ConnectionManagerID = flow.Package.Connections.Cast<ConnectionManager>().Single().ID;
+      Microsoft.SqlServer.Dts.Pipeline.Design.IDtsComponentUI ui = (Microsoft.SqlServer.Dts.Pipeline.Design.IDtsComponentUI)Activator.CreateInstance(
+        typeof(OracleSource).Assembly.GetType("Devart.SSIS.Oracle.Design.OracleSourceComponentUI", true), true);
+      ui.Initialize(source, new System.ComponentModel.Design.ServiceContainer());
+
+      string shown = null;
+      EventHandler idle = null;
+      idle = delegate
+      {
+        System.Windows.Forms.Form editor = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible);
+        if (editor == null)
+          return;
+        System.Windows.Forms.Application.Idle -= idle;
+        System.Windows.Forms.Control sql = editor.Controls.Find("syntaxtEditQueryEditor", true).Single();
+        shown = sql.Text;
+        sql.Text = "SELECT ENAME, COMM FROM SSIS_BONUS";
+        ((System.Windows.Forms.Button)editor.Controls.Find("btOk", true).Single()).PerformClick();
+      };
+      System.Windows.Forms.Application.Idle += idle;
+      try
+      {
+        Assert.True(ui.Edit(null, flow.Package.Variables, flow.Package.Connections));
+      }
+      finally
+      {
+        System.Windows.Forms.Application.Idle -= idle;
+      }
+      Assert.Equal("SELECT ENAME FROM SSIS_BONUS", shown);
+      Assert.Equal("SELECT ENAME, COMM FROM SSIS_BONUS", source.CustomPropertyCollection["SelectStatement"].Value);
+      IDTSOutputColumn100 comm = source.OutputCollection[0].OutputColumnCollection[1];
+      Assert.Equal("COMM", comm.Name);
+      Assert.Equal(DataType.DT_NUMERIC, comm.DataType);
+      Assert.Equal(2, comm.Scale);
+    }
+  }
+}
