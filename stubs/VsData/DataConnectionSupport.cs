@@ -36,7 +36,7 @@ namespace Microsoft.VisualStudio.Data
   /// A connection as Server Explorer holds it: the connection support, the provider object it
   /// opens, and the services the provider gives.
   /// </summary>
-  public class DataConnection : IServiceProvider
+  public partial class DataConnection : IServiceProvider
   {
     private readonly DataConnectionSupport support;
 

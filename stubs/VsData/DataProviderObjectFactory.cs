@@ -50,6 +50,9 @@ namespace Microsoft.VisualStudio.Data
       return stream;
     }
 
+    /// <summary>The provider's assembly, which holds the XML and the handler classes it names.</summary>
+    public Assembly Assembly { get { return assembly; } }
+
     public Stream GetSupportStream()
     {
       return GetSupportStream(CultureInfo.CurrentUICulture);
