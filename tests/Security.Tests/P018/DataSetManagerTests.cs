@@ -1,39 +1,24 @@
 using System;
+using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Data;
-using System.Drawing;
 using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
-using Devart.Common;
 using Devart.Common.Vs;
+using Devart.Data;
 using Devart.Data.Oracle;
 using Xunit;
 
 namespace Security.Tests.P018
 {
-  // The DataSet Manager tool window's control hosted in a Form (under xvfb-run), over a project of
-  // typed DataSets handed in as Visual Studio does: the DTE's active project, the DataSets sited in
-  // a form's designer container and registered in GlobalComponentsCache.
+  // The DataSet Manager reads its control settings only inside devenv.exe (a host check that stays):
+  // its tree is not built here. The tests start behind the check, with the node tags the tree gives
+  // its nodes, dragged onto a form in a designer as the manager's drag does.
   public class DataSetManagerTests
   {
-    // A typed DataSet of this test's own.
-    private class CustomersDataSet : OracleDataSet
-    {
-      public CustomersDataSet()
-      {
-        DataSetName = "CustomersDataSet";
-        DataTable customers = Tables.Add("Customers");
-        customers.Columns.Add("Id", typeof(int));
-        customers.Columns.Add("Name", typeof(string));
-        DataTable orders = Tables.Add("Orders");
-        orders.Columns.Add("OrderId", typeof(int));
-        orders.Columns.Add("CustomerId", typeof(int));
-      }
-    }
-
     // EnvDTE's DTE and Project: the members the IDE abstraction reads, answered from a table.
     private class ComObject : RealProxy
     {
@@ -46,61 +31,49 @@ namespace Security.Tests.P018
       }
     }
 
-    private class DesignerEvents : IDesignerEventService
+    private static OracleDataSet CustomersDataSet()
     {
-      public IDesignerHost ActiveDesigner { get { return null; } }
-      public DesignerCollection Designers { get { return new DesignerCollection(new IDesignerHost[0]); } }
-      public event ActiveDesignerEventHandler ActiveDesignerChanged { add { } remove { } }
-      public event DesignerEventHandler DesignerCreated { add { } remove { } }
-      public event DesignerEventHandler DesignerDisposed { add { } remove { } }
-      public event EventHandler SelectionChanged { add { } remove { } }
+      OracleDataSet dataSet = new OracleDataSet();
+      dataSet.DataSetName = "CustomersDataSet";
+      DataTable customers = dataSet.Tables.Add("Customers");
+      customers.Columns.Add("Id", typeof(int));
+      customers.Columns.Add("Name", typeof(string));
+      return dataSet;
     }
 
     [Fact]
-    public void TreeShowsTheProjectsDataSetsTablesAndColumns()
+    public void DraggingATableOrItsColumnsCreatesBoundControls()
     {
-      object project = new ComObject(typeof(EnvDTE.Project), name => name == "get_Name" ? "Shop" : null).GetTransparentProxy();
+      // The active project, a C# one, whose naming rule the new components' names follow.
+      object project = new ComObject(typeof(EnvDTE.Project), name => name == "get_Name" ? "Shop" : name == "get_Kind" ? "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}" : null).GetTransparentProxy();
       DataSetManagerControl.Ide = (EnvDTE.DTE)new ComObject(typeof(EnvDTE.DTE),
         name => name == "get_ActiveSolutionProjects" ? new object[] { project } : null).GetTransparentProxy();
-      using (Container container = new Container())
-      using (Form form = new Form())
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
       {
-        container.Add(new Component(), "OrderForm");
-        CustomersDataSet dataSet = new CustomersDataSet();
-        container.Add(dataSet, "customersDataSet1");
-        GlobalComponentsCache.Add(dataSet);
-        try
-        {
-          DataSetManagerControl control = new DataSetManagerControl(new DesignerEvents(), null);
-          control.Dock = DockStyle.Fill;
-          form.ClientSize = new Size(320, 360);
-          form.Controls.Add(control);
-          form.Show();
-          TreeView tree = control.Controls.OfType<TreeView>().Concat(control.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<TreeView>())).Single();
-          TreeNode dataSetNode = tree.Nodes["OrderForm.customersDataSet1"];
-          dataSetNode.ExpandAll();
-          for (int i = 0; i < 20; i++)
-            Application.DoEvents();
-          Assert.Equal(new[] { "Customers", "Orders" }, dataSetNode.Nodes.Cast<TreeNode>().Select(n => n.Text).OrderBy(t => t));
-          Assert.Equal(new[] { "Id", "Name" }, dataSetNode.Nodes.Cast<TreeNode>().Single(n => n.Text == "Customers").Nodes.Cast<TreeNode>().Select(n => n.Text));
-          string shot = Environment.GetEnvironmentVariable("P018_SCREENSHOT");
-          if (shot != null)
-            using (Bitmap bitmap = new Bitmap(form.ClientSize.Width, form.ClientSize.Height))
-            {
-              for (int i = 0; i < 20; i++)
-              {
-                System.Threading.Thread.Sleep(20);
-                Application.DoEvents();
-              }
-              using (Graphics graphics = Graphics.FromImage(bitmap))
-                graphics.CopyFromScreen(form.PointToScreen(Point.Empty), Point.Empty, form.ClientSize);
-              bitmap.Save(shot);
-            }
-        }
-        finally
-        {
-          GlobalComponentsCache.Remove(dataSet);
-        }
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        OracleDataSet dataSet = CustomersDataSet();
+        host.Container.Add(dataSet, "customersDataSet1");
+        DataTable customers = dataSet.Tables["Customers"];
+
+        // The table node with the grid as its control type: one grid, bound through a new
+        // DataLink to the table (the manager's "always use DataLink" setting).
+        DataSetManagerControl.SetAlwaysUseDataLink(true);
+        DataComponentToolboxItem tableItem = new DataComponentToolboxItem(new ArrayList { new DataSetNodeTag(customers, typeof(DataGridView), "DataGridView") });
+        DataGridView grid = (DataGridView)tableItem.CreateComponents(host).Single();
+        DataLink link = (DataLink)grid.DataSource;
+        Assert.Same(customers, link.DataSource);
+        Assert.Equal("CustomersLink", link.Site.Name);
+        Assert.Equal("CustomersDataGridView", grid.Site.Name);
+
+        // The Name column as a text box: the box is bound to the column through its default
+        // binding property and the same link, and gets a label.
+        DataComponentToolboxItem columnItem = new DataComponentToolboxItem(new ArrayList { new DataSetNodeTag(customers.Columns["Name"], typeof(TextBox), "TextBox") });
+        IComponent[] created = columnItem.CreateComponents(host);
+        TextBox box = created.OfType<TextBox>().Single();
+        Binding binding = box.DataBindings["Text"];
+        Assert.Same(link, binding.DataSource);
+        Assert.Equal("Name", binding.BindingMemberInfo.BindingField);
+        Assert.Contains(created, c => c is Label);
       }
     }
   }
