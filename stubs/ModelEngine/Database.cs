@@ -11,11 +11,6 @@ using System.Text.RegularExpressions;
 
 namespace EntityDeveloper.Common
 {
-  public static class ProvidersManager
-  {
-    public static Vendor GetVendor(string providerName, string connectionString) => new Vendor(providerName, connectionString);
-  }
-
   public class Vendor
   {
     readonly DbProviderFactory factory;

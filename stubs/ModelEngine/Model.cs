@@ -70,7 +70,10 @@ namespace EntityDeveloper
     public bool IsMethodSupported { get; }
     public OrmEvalInfo OrmEvalInfo { get; }
 
-    public ContextModel CreateContextModel() => new ContextModel(this);
+    public ContextModel CreateContextModel() => createModel == null ? new ContextModel(this) : createModel(this);
+    internal Func<ModelDescriptor, ContextModel> createModel;
+    /// <summary>Whether the model's connection string goes into the application's configuration file.</summary>
+    public bool ConnectionStringInAppConfig { get; set; } = true;
     public IEnumerable<TemplateInfo> GetPredefinedTemplates() => templates;
     public ModelToDbObjectConverterBase CreateModelToDbObjectConverter(ContextModel model) => new ModelToDbObjectConverter(model);
     public ModelDifferenciesRejector CreateDifferenciesRejector() => new ModelDifferenciesRejector();
@@ -81,7 +84,7 @@ namespace EntityDeveloper
     static TemplateInfo T(string name, string description) => new TemplateInfo(name, name, description);
 
     static readonly ModelDescriptor ef = new ModelDescriptor("Entity Framework", ".edml", true, T("Entity Framework", "Entity classes and object context"));
-    static readonly ModelDescriptor efCore = new ModelDescriptor("EF Core", ".efml", true, T("EF Core", "Entity classes and DbContext"));
+    static readonly ModelDescriptor efCore = new ModelDescriptor("EF Core", ".efml", true, T("EF Core", "Entity classes and DbContext")) { createModel = d => new EntityFrameworkCore.EntityContextModel(d) };
     static readonly ModelDescriptor hibernate = new ModelDescriptor("NHibernate", ".hbml", true, T("NHibernate", "Entity classes and session factory"));
     static readonly ModelDescriptor linqConnect = new ModelDescriptor("LinqConnect", ".lqml", true, T("LinqConnect", "Entity classes and data context"));
     static readonly ModelDescriptor msLinq = new ModelDescriptor("LINQ to SQL", ".dbml", true, T("LINQ to SQL", "Entity classes and data context"));
@@ -108,6 +111,17 @@ namespace EntityDeveloper
 
   public static class ModelUtils
   {
+    /// <summary>The path of the folder relative to the base folder, its parts joined by the splitter
+    /// ("" when they are the same folder, e.g. "Data." for the subfolder Data and ".").</summary>
+    public static string GetRelationalDirectoryPath(string folder, string baseFolder, string splitter)
+    {
+      string full = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar);
+      string root = Path.GetFullPath(baseFolder).TrimEnd(Path.DirectorySeparatorChar);
+      if (!full.StartsWith(root, StringComparison.OrdinalIgnoreCase) || full.Length == root.Length)
+        return string.Empty;
+      return string.Join(splitter, full.Substring(root.Length + 1).Split(Path.DirectorySeparatorChar)) + splitter;
+    }
+
     /// <summary>The value with each double quote doubled, as a quoted connection-string value needs.</summary>
     public static string GetQuotedString(string value) => value?.Replace("\"", "\"\"");
 
@@ -139,6 +153,10 @@ namespace EntityDeveloper
   {
     public List<ModelTemplate> Templates { get; } = new List<ModelTemplate>();
     public List<string> GeneratedFiles { get; } = new List<string>();
+    public string AppConnectionStringName { get; set; }
+    public bool RegenareteConnectionStringInAppConfig { get; set; } = true;
+    public TargetFramework TargetFramework { get; set; } = TargetFramework.NetFramework4;
+    public static string GetDefaultAppConnectionStringName(string modelName) => modelName + "ConnectionString";
     public ModelFirstSettings ModelFirstSettings { get; } = new ModelFirstSettings();
     public bool UseDatabaseComments { get; set; }
     public void AddTemplate(ModelTemplate template) => Templates.Add(template);
@@ -168,8 +186,11 @@ namespace EntityDeveloper
     public ContextModel(ModelDescriptor descriptor)
     {
       Descriptor = descriptor;
+      Settings = CreateSettings();
       Validator = new Validator(this);
     }
+
+    protected virtual ModelSettings CreateSettings() => new ModelSettings();
 
     public ModelDescriptor Descriptor { get; }
     public string Name { get; set; } = "DataContext";
@@ -178,7 +199,7 @@ namespace EntityDeveloper
     public string FullFileName { get; set; }
     public string FileName => Path.GetFileNameWithoutExtension(FullFileName);
     public ModelConnection Connection { get; } = new ModelConnection();
-    public ModelSettings Settings { get; } = new ModelSettings();
+    public ModelSettings Settings { get; }
     public List<EntityClass> Entities { get; } = new List<EntityClass>();
     public List<ModelMethod> Methods { get; } = new List<ModelMethod>();
     public Validator Validator { get; }
@@ -227,7 +248,7 @@ namespace EntityDeveloper
     }
   }
 
-  public static class Services
+  public static partial class Services
   {
     public static ModelSerializer GetModelSerializer(ContextModel model) => new ModelSerializer(model);
     public static ModelDescriptor GetModelDescriptor(ContextModel model) => model.Descriptor;
@@ -280,6 +301,9 @@ namespace EntityDeveloper
     public bool Suspended { get; private set; }
     public bool UseErrorList { get; set; } = true;
     public ValidationErrorList Result { get; private set; } = new ValidationErrorList();
+
+    /// <summary>Validation runs synchronously here, so its result is there when Validate returns.</summary>
+    public void WaitResult() { }
 
     public void Suspend() => Suspended = true;
     public void Resume() => Suspended = false;

@@ -122,43 +122,124 @@ namespace EntityDeveloper.Serialization
 
 namespace EntityDeveloper.TemplateEngine
 {
+  public enum OverwriteMode { Overwrite, ForceOverwrite, Merge, Protect, Skip }
+
+  public enum CopyToOutputDirectory : uint { DoNotCopy, CopyAlways, CopyIfNewer }
+
+  /// <summary>Where a template puts its output: a project and folder of the solution, or beside the model.</summary>
+  public class OutputInfo
+  {
+    public string Project { get; set; }
+    public string ProjectFolder { get; set; }
+  }
+
   public class OutputFile
   {
     public OutputFile(string fileName, StringBuilder source) { FileName = fileName; Source = source; }
     public string FileName { get; }
     public StringBuilder Source { get; }
+    public OutputInfo OutputInfo { get; } = new OutputInfo();
+    public string ParentFileName { get; set; }
+    public List<string> References { get; } = new List<string>();
+    public CopyToOutputDirectory CopyToDirectory { get; set; }
+    public string BuildAction { get; set; }
+    public string CustomTool { get; set; }
+    public string CustomToolNamespace { get; set; }
+    public OverwriteMode OverwriteMode { get; set; } = OverwriteMode.Overwrite;
   }
 
-  /// <summary>Runs the model's enabled templates: each writes one C# file per entity and one for the context
-  /// class, next to the model file (or the current folder for an unsaved model).</summary>
-  public class StandaloneCodeGenerationService
+  /// <summary>A file that an earlier generation wrote (the model's settings keep their names).</summary>
+  public class GeneratedFile
   {
-    public StandaloneCodeGenerationService(ContextModel model) { Model = model; }
+    public GeneratedFile(string fileName) { FileName = fileName; }
+    public string FileName { get; }
+    public OutputInfo OutputInfo { get; } = new OutputInfo();
+  }
+
+  /// <summary>
+  /// Runs the model's enabled templates: each gives one C# file per entity and one for the context
+  /// class. Generate cleans up the files of the last run that this run no longer gives, saves the new
+  /// ones next to the model file (or the current folder for an unsaved model) and records their names.
+  /// </summary>
+  public class CodeGenerationService
+  {
+    public CodeGenerationService(ContextModel model) { Model = model; }
     public ContextModel Model { get; }
 
     string Folder => string.IsNullOrEmpty(Model.FullFileName) ? Directory.GetCurrentDirectory() : Path.GetDirectoryName(Model.FullFileName);
 
     public string GetFullFileName(string file) => Path.Combine(Folder, file);
 
-    public List<OutputFile> Generate(bool save)
+    public List<OutputFile> Generate(bool save) => Generate(save, Model.Settings.Templates.Where(t => t.Enabled));
+
+    public List<OutputFile> Generate(bool save, IEnumerable<ModelTemplate> templates)
+    {
+      BeforeGeneration();
+      List<OutputFile> files = InternalGenerate(templates);
+      List<GeneratedFile> generated = files.Select(f => { var g = new GeneratedFile(f.FileName); g.OutputInfo.Project = f.OutputInfo.Project; g.OutputInfo.ProjectFolder = f.OutputInfo.ProjectFolder; return g; }).ToList();
+      if (save)
+      {
+        foreach (string old in Model.Settings.GeneratedFiles)
+        {
+          var previous = new GeneratedFile(old);
+          if (!generated.Any(g => CompareGeneratedFiles(previous, g)))
+            CleanUp(previous);
+        }
+        Save(files);
+      }
+      Model.Settings.GeneratedFiles.Clear();
+      foreach (GeneratedFile g in generated)
+        if (!Model.Settings.GeneratedFiles.Contains(g.FileName))
+          Model.Settings.GeneratedFiles.Add(g.FileName);
+      AfterGeneration();
+      return files;
+    }
+
+    protected virtual void BeforeGeneration() { }
+
+    protected virtual void AfterGeneration() { }
+
+    protected virtual List<OutputFile> InternalGenerate(IEnumerable<ModelTemplate> templates)
     {
       var files = new List<OutputFile>();
-      foreach (ModelTemplate template in Model.Settings.Templates.Where(t => t.Enabled))
+      foreach (ModelTemplate template in templates)
       {
         string ns = Model.DefaultNamespace ?? Model.Name;
         foreach (EntityClass entity in Model.Entities)
           files.Add(new OutputFile(entity.Name + ".cs", Unit(template, ns, EntityCode(entity))));
         files.Add(new OutputFile(Model.Name + ".cs", Unit(template, Model.ContextNamespace ?? ns, ContextCode(ns))));
       }
-      Model.Settings.GeneratedFiles.Clear();
-      foreach (OutputFile f in files)
-      {
-        if (save)
-          File.WriteAllText(GetFullFileName(f.FileName), f.Source.ToString());
-        if (!Model.Settings.GeneratedFiles.Contains(f.FileName))
-          Model.Settings.GeneratedFiles.Add(f.FileName);
-      }
       return files;
+    }
+
+    protected virtual bool CompareGeneratedFiles(GeneratedFile file1, GeneratedFile file2) =>
+      string.Equals(file1.FileName, file2.FileName, StringComparison.OrdinalIgnoreCase);
+
+    /// <summary>Removes a file of the last run that this run does not give.</summary>
+    protected virtual void CleanUp(GeneratedFile file) => DeleteFile(GetFullFileName(file.FileName));
+
+    protected void DeleteFile(string fileName)
+    {
+      if (File.Exists(fileName))
+      {
+        ModelUtils.CleanReadOnlyAttribute(fileName);
+        File.Delete(fileName);
+      }
+    }
+
+    protected virtual void Save(List<OutputFile> outputFiles)
+    {
+      foreach (OutputFile f in outputFiles)
+        Save(GetFullFileName(f.FileName), f.Source, f.OverwriteMode);
+    }
+
+    /// <summary>Writes the file; Skip keeps an existing one, the other modes replace its text.</summary>
+    protected virtual void Save(string fileName, StringBuilder source, OverwriteMode overwriteMode)
+    {
+      if (overwriteMode == OverwriteMode.Skip && File.Exists(fileName))
+        return;
+      ModelUtils.CleanReadOnlyAttribute(fileName);
+      File.WriteAllText(fileName, source.ToString());
     }
 
     static StringBuilder Unit(ModelTemplate template, string ns, string body)
@@ -204,5 +285,11 @@ namespace EntityDeveloper.TemplateEngine
     }
 
     static string Literal(string s) => s == null ? "null" : "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+  }
+
+  /// <summary>Code generation outside the IDE (the console program): the base service as it is.</summary>
+  public class StandaloneCodeGenerationService : CodeGenerationService
+  {
+    public StandaloneCodeGenerationService(ContextModel model) : base(model) { }
   }
 }

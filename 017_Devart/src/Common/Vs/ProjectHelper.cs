@@ -41,29 +41,78 @@ namespace Devart.Common.Vs
       return false;
     }
 
+    /// <summary>True if the target framework moniker of the project starts with .NETFramework.</summary>
+    public static bool IsNetFrameworkProject(this EnvDTE.Project project)
+    {
+      return MonikerStartsWith(project, ".NETFramework");
+    }
+
+    /// <summary>True if the target framework moniker of the project starts with .NETStandard.</summary>
+    public static bool IsNetStandardProject(this EnvDTE.Project project)
+    {
+      return MonikerStartsWith(project, ".NETStandard");
+    }
+
+    /// <summary>True for a project of .NET 5 or later.</summary>
+    public static bool IsNetProject(this EnvDTE.Project project)
+    {
+      global::EntityDeveloper.TargetFramework target;
+      return TryGetTargetFramework(project, out target) &&
+        (target == global::EntityDeveloper.TargetFramework.Net50 || target == global::EntityDeveloper.TargetFramework.Net60);
+    }
+
+    /// <summary>True for a Universal Windows project (its project type GUIDs name the UAP flavor).</summary>
+    public static bool IsUniversalProject(this EnvDTE.Project project)
+    {
+      string projectTypeGuids = GetAggregateProjectTypeGuids2(project);
+      return projectTypeGuids != null && projectTypeGuids.IndexOf("{A5A43C5B-DE2A-4C0C-9213-0A381AF9435A}", StringComparison.OrdinalIgnoreCase) != -1;
+    }
+
+    /// <summary>
+    /// True for the Miscellaneous Files project, which holds files opened outside any project of
+    /// the solution: such an item has no build action.
+    /// </summary>
+    public static bool IsPersonal(this EnvDTE.Project project)
+    {
+      return string.Compare(project.Kind, EnvDTE.Constants.vsProjectKindMisc, StringComparison.OrdinalIgnoreCase) == 0;
+    }
+
+    private static bool MonikerStartsWith(EnvDTE.Project project, string prefix)
+    {
+      try
+      {
+        EnvDTE.Property moniker = project.Properties.Item(@"TargetFrameworkMoniker");
+        return moniker != null && moniker.Value is string && ((string)moniker.Value).StartsWith(prefix, StringComparison.InvariantCultureIgnoreCase);
+      }
+      catch
+      {
+        return false;
+      }
+    }
+
     /// <summary>
     /// Wraps a project instance into an ADO.NET Entity Data Model project abstraction wrapper object.
     /// </summary>
     /// <param name="project">Project instance.</param>
     /// <returns>Wrapped project.</returns>
-    public static t CreateProjectWrapper(EnvDTE.Project project)
+    public static ProjectPropertiesWrapper CreateProjectWrapper(EnvDTE.Project project)
     {
       // Order matters. The VSWebSite cast is valid only after the web site check. MVC is tested
       // only inside the web application branch, so an MVC flavor on any other kind falls through
       // to the CLR branch.
       if (IsWebSiteProject(project))
       {
-        return new af((VSWebSite)project.Object);
+        return new WebSitePropertiesWrapper((VSWebSite)project.Object);
       }
       else if (IsWebApplicationProject(project))
       {
         if (IsMvcProject(project))
         {
-          return new ac((VSProject)project.Object);
+          return new MvcProjectPropertiesWrapper((VSProject)project.Object);
         }
         else
         {
-          return new ae((VSProject)project.Object);
+          return new WebApplicationPropertiesWrapper((VSProject)project.Object);
         }
       }
       else
@@ -74,7 +123,7 @@ namespace Devart.Common.Vs
         if (_project != null)
         {
           // CLR Project
-          return new z(_project);
+          return new ClrProjectPropertiesWrapper(_project);
         }
       }
 
@@ -144,7 +193,7 @@ namespace Devart.Common.Vs
 
       // On hosts older than Dev11 the method always returns false without reading project
       // properties.
-      if (Devart.Common.Design.a.e() < Common.Design.VsVersion.Dev11)
+      if (Devart.Common.Design.DesignHelper.GetVsVersion() < Common.Design.VsVersion.Dev11)
       {
         return false;
       }
@@ -174,7 +223,7 @@ namespace Devart.Common.Vs
       return CheckTargetFramework(project, false, out target);
     }
 
-    public static bool TryGetTargetFramework(EnvDTE.Project project, out global::EntityDeveloper.TargetFramework target)
+    public static bool TryGetTargetFramework(this EnvDTE.Project project, out global::EntityDeveloper.TargetFramework target)
     {
       return CheckTargetFramework(project, true, out target);
     }
@@ -244,7 +293,7 @@ namespace Devart.Common.Vs
           {
             // Any failure here, whether converting the property or looking up the version, leaves
             // target at Core.
-            Version dotNetVersion = Devart.Common.Design.a.a(Convert.ToInt32(project.Properties.Item("TargetFramework").Value));
+            Version dotNetVersion = Devart.Common.Design.DesignHelper.GetFrameworkVersion(Convert.ToInt32(project.Properties.Item("TargetFramework").Value));
             if (isNetCoreApp)
             {
               // Thresholds are checked from highest down, so the first match wins. Example:

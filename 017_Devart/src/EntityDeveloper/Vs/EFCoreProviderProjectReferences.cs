@@ -55,7 +55,7 @@ namespace Devart.EntityDeveloper.Vs
             // The folder depends on the target framework and the EF Core version, and any other EF
             // Core version adds nothing from here on.
             string devartProviderEntityPath;
-            if ((DevartContainer.GetFrameworkVersion(Convert.ToInt32(modelProject.Properties.Item(@"TargetFramework").Value)) < new Version(0, 4, 6, 1)) ||
+            if ((DesignHelper.GetFrameworkVersion(Convert.ToInt32(modelProject.Properties.Item(@"TargetFramework").Value)) < new Version(0, 4, 6, 1)) ||
                 (settings.EntityFrameworkCoreVersion == EntityFrameworkCoreVersion.v1))
             {
                 devartProviderEntityPath = Path.Combine(devartProviderPath, @"Entity\EFCore");

@@ -17,7 +17,7 @@ namespace Devart.EntityDeveloper.Vs
       // .NET Core projects take only the provider references; the framework assemblies below are
       // skipped.
       if (ModelProject.IsNetCoreProject())
-        return new List<string>(EFCoreProviderProjectReferences.GetModelReferences(Model, ModelProject, isBclFramework: true));
+        return new List<string>(EFCoreProviderProjectReferences.GetModelReferences(Model, ModelProject, isNetCore: true));
       List<string> references = base.GetModelProjectReferences();
       references.Add("System.Data.Entity");
       var efCoreReferences = EFCoreProviderProjectReferences.GetModelReferences(Model, ModelProject, false);

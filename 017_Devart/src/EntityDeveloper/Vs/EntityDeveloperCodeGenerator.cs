@@ -14,6 +14,7 @@ using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Devart.Common.Vs;
 using Devart.Shell;
+using Devart.Shell.Studio;
 using ED = EntityDeveloper;
 
 namespace Devart.EntityDeveloper.Vs {

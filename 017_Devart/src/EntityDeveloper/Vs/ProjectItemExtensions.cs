@@ -52,7 +52,7 @@ namespace Devart.EntityDeveloper.Vs
     {
       // Only on Dev11 and Dev12 hosts is the new item marked as generated. Other versions use
       // plain AddFromFile.
-      if (Devart.Common.Design.a.e() == VsVersion.Dev12 || Devart.Common.Design.a.e() == VsVersion.Dev11)
+      if (DesignHelper.GetVsVersion() == VsVersion.Dev12 || DesignHelper.GetVsVersion() == VsVersion.Dev11)
       {
         ProjectItem parentProjectItem = projectItems.Parent as ProjectItem;
         if (parentProjectItem != null && ProjectHelper.SupportsGeneratePackageOnBuild(parentProjectItem.ContainingProject))

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using EnvDTE;
-using Constants = EnvDTE.Constants;
+using Constants = EnvDTE80.ProjectKinds;
 
 namespace Devart.EntityDeveloper.Vs
 {

@@ -363,7 +363,7 @@ namespace Devart.EntityDeveloper.Vs
         return SaveConnectionStringToAppSettingsJson(connStrSettings);
       }
       
-      ProjectPropertiesWrapper wrapper = StartupProject.GetProjectPropertiesWrapper();
+      ProjectPropertiesWrapper wrapper = ProjectHelper.CreateProjectWrapper(StartupProject);
 
       System.Configuration.Configuration appConfig = wrapper.GetAppConfig();
       Action saveConfig = () =>
@@ -425,7 +425,7 @@ namespace Devart.EntityDeveloper.Vs
 
       // The template supplies the file's content when appsettings.json has to be created; {0} and
       // {1} stand for the braces.
-      var actualFilePath = ModelProject.GetFileFullPath("appsettings.json",
+      var actualFilePath = ProjectFileHelper.GetOrCreateProjectFile(ModelProject, "appsettings.json",
         string.Format(@"
 {0}
   ""connectionStrings"": {0}
@@ -533,7 +533,7 @@ namespace Devart.EntityDeveloper.Vs
         {
           if (references.Count > 0)
           {
-            ReferencesWrapper referencesWrapper = targetProject.GetProjectPropertiesWrapper().GetReferencesWrapper();
+            ReferencesWrapper referencesWrapper = ProjectHelper.CreateProjectWrapper(targetProject).GetReferencesWrapper();
             foreach (string reference in references)
             {
               bool found = false;
