@@ -86,8 +86,8 @@ namespace EntityDeveloper
     static readonly ModelDescriptor ef = new ModelDescriptor("Entity Framework", ".edml", true, T("Entity Framework", "Entity classes and object context"));
     static readonly ModelDescriptor efCore = new ModelDescriptor("EF Core", ".efml", true, T("EF Core", "Entity classes and DbContext")) { createModel = d => new EntityFrameworkCore.EntityContextModel(d) };
     static readonly ModelDescriptor hibernate = new ModelDescriptor("NHibernate", ".hbml", true, T("NHibernate", "Entity classes and session factory"));
-    static readonly ModelDescriptor linqConnect = new ModelDescriptor("LinqConnect", ".lqml", true, T("LinqConnect", "Entity classes and data context"));
-    static readonly ModelDescriptor msLinq = new ModelDescriptor("LINQ to SQL", ".dbml", true, T("LINQ to SQL", "Entity classes and data context"));
+    static readonly ModelDescriptor linqConnect = new ModelDescriptor("LinqConnect", ".lqml", true, T("LinqConnect", "Entity classes and data context")) { createModel = d => new Linq.LinqConnectContextModel(d) };
+    static readonly ModelDescriptor msLinq = new ModelDescriptor("LINQ to SQL", ".dbml", true, T("LINQ to SQL", "Entity classes and data context")) { createModel = d => new Linq.LinqToSqlContextModel(d) };
     static readonly ModelDescriptor dataAccess = new ModelDescriptor("Telerik Data Access", ".daml", false, T("Telerik Data Access", "Entity classes and context"));
     static readonly ModelDescriptor entityDac = new ModelDescriptor("EntityDAC", ".enml", false, T("DacMappedEntity", "Mapped entity classes"));
 

@@ -97,6 +97,14 @@ namespace EntityDeveloper
       new ModelSerializer(model).Load(fileName);
       return model;
     }
+
+    /// <summary>The provider named in a model file's connection; null for a new (unsaved) model.</summary>
+    public static string GetProviderFromModelFile(string fileName)
+    {
+      if (string.IsNullOrEmpty(fileName) || !File.Exists(fileName))
+        return null;
+      return (string)System.Xml.Linq.XDocument.Load(fileName).Root?.Element("Connection")?.Attribute("Provider");
+    }
   }
 
   public static class AssemblyResolver
@@ -214,5 +222,27 @@ namespace EntityDeveloper.EntityFrameworkCore
     public new EntityModelSettings Settings => (EntityModelSettings)base.Settings;
 
     public bool HasSpatials => Entities.Any(e => e.Properties.Any(p => SpatialTypes.Contains((p.DbType ?? "").ToUpperInvariant())));
+  }
+}
+
+namespace EntityDeveloper.Linq
+{
+  public enum LinqSerializationMode { None, Unidirectional }
+
+  /// <summary>A LINQ model: its context may be made serializable.</summary>
+  public abstract class LinqContextModel : ContextModel
+  {
+    protected LinqContextModel(ModelDescriptor descriptor) : base(descriptor) { }
+    public LinqSerializationMode SerializationMode { get; set; }
+  }
+
+  public class LinqConnectContextModel : LinqContextModel
+  {
+    public LinqConnectContextModel(ModelDescriptor descriptor) : base(descriptor) { }
+  }
+
+  public class LinqToSqlContextModel : LinqContextModel
+  {
+    public LinqToSqlContextModel(ModelDescriptor descriptor) : base(descriptor) { }
   }
 }

@@ -68,6 +68,22 @@ namespace Devart.Common.Vs
       return projectTypeGuids != null && projectTypeGuids.IndexOf("{A5A43C5B-DE2A-4C0C-9213-0A381AF9435A}", StringComparison.OrdinalIgnoreCase) != -1;
     }
 
+    /// <summary>True for a .NET Core application or .NET 5+ project.</summary>
+    public static bool GetIsDotNetCore(this EnvDTE.Project project)
+    {
+      return MonikerStartsWith(project, ".NETCoreApp") || IsNetProject(project);
+    }
+
+    public static bool IsCSProject(this EnvDTE.Project project)
+    {
+      return string.Compare(project.Kind, "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}", StringComparison.OrdinalIgnoreCase) == 0;
+    }
+
+    public static bool IsVBProject(this EnvDTE.Project project)
+    {
+      return string.Compare(project.Kind, "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}", StringComparison.OrdinalIgnoreCase) == 0;
+    }
+
     /// <summary>
     /// True for the Miscellaneous Files project, which holds files opened outside any project of
     /// the solution: such an item has no build action.

@@ -58,7 +58,7 @@ namespace Devart.EntityDeveloper.Vs
 
       // System.Configuration is added only when the project is neither .NET Core nor .NET
       // Framework but the model targets .NET.
-      if (!ModelProject.GetIsDotNetCore() && !ModelProject.GetIsNetFramework() && Model.Settings.TargetFramework.IsDotNet())
+      if (!ModelProject.GetIsDotNetCore() && !ModelProject.IsNetFrameworkProject() && Model.Settings.TargetFramework.IsDotNet())
       {
         references.Add("System.Configuration");
       }
