@@ -76,5 +76,30 @@ namespace Security.Tests.P018
         Assert.Contains(created, c => c is Label);
       }
     }
+
+    [Fact]
+    public void TheDataSetEditorListsAndAddsTables()
+    {
+      // The surface is left undisposed: Mono's designer host fails to unload a data set whose
+      // tables are sited in it.
+      DesignSurface surface = new DesignSurface(typeof(Form));
+      using (Devart.Common.Design.DataSetEditorControl editor = new Devart.Common.Design.DataSetEditorControl())
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        OracleDataSet dataSet = CustomersDataSet();
+        host.Container.Add(dataSet, "customersDataSet1");
+        editor.SetDataSet(dataSet, new System.Drawing.Bitmap(16, 16), null, null, null, null);
+        Assert.Equal(new[] { "Customers" }, editor.TableListView.Items.Cast<ListViewItem>().Select(i => i.Text));
+
+        // A new table gets the first free name in the set, and the first free component name in
+        // the designer.
+        host.Container.Add(new Component(), "Table");
+        editor.AddTable();
+        Assert.Equal(new[] { "Customers", "Table" }, editor.TableListView.Items.Cast<ListViewItem>().Select(i => i.Text));
+        DataTable added = dataSet.Tables["Table"];
+        Assert.IsType<OracleDataTable>(added);
+        Assert.Equal("Table1", ((IComponent)added).Site.Name);
+      }
+    }
   }
 }
