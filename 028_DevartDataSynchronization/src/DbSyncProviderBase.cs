@@ -114,7 +114,7 @@ namespace Devart.Data.Synchronization
             if (found)
             {
               object id = reader.GetValue(0);
-              ScopeId = id is Guid ? (Guid)id : new Guid((byte[])id);
+              ScopeId = id is byte[] ? new Guid((byte[])id) : id is Guid ? (Guid)id : new Guid(id.ToString());
               ScopeLocalId = reader.IsDBNull(1) ? 0 : Convert.ToInt32(reader.GetValue(1));
               ScopeKnowledge = reader.IsDBNull(2) ? null : (byte[])reader.GetValue(2);
               ScopeForgottenKnowledge = reader.IsDBNull(3) ? null : (byte[])reader.GetValue(3);
