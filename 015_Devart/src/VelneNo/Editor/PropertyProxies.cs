@@ -721,6 +721,11 @@ namespace VelneNo.Syntax
         }
 
         #endregion
+
+        /// <summary>
+        /// Set on comment and string styles: brackets inside them are not matched.
+        /// </summary>
+        public bool IsBlock { get; set; }
     }
 }
 

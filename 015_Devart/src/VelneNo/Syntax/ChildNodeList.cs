@@ -23,8 +23,8 @@ namespace VelneNo.Syntax
         public VelneNo.Syntax.IStyleProvider Words()
         {
             VelneNo.Syntax.SyntaxPattern pattern = new VelneNo.Syntax.SyntaxPattern(this.document, this);
-            pattern.Enabled(((this.rule != null) 
-                        && this.rule.GetGroupMap()));
+            pattern.Enabled = ((this.rule != null) 
+                        && this.rule.GetGroupMap());
             this.Add(pattern);
             return pattern;
         }
@@ -50,7 +50,7 @@ namespace VelneNo.Syntax
             while (enumerator.MoveNext())
             {
                 VelneNo.Syntax.IStyleProvider provider = ((VelneNo.Syntax.IStyleProvider)enumerator.Current);
-                if ((provider.get_Theme() == name))
+                if ((provider.Name == name))
                 {
                     return provider;
                 }

@@ -397,7 +397,7 @@ namespace VelneNo.Syntax
 
 		protected override void OnDocumentReset()
 		{
-			Settings().f("xml");
+			Settings.f("xml");
 		}
 
 		protected override void OnInitialize()
@@ -732,7 +732,7 @@ namespace VelneNo.Syntax
 
 		public override void ApplyCommentStyle()
 		{
-			this.a(ScanFlags.b | ScanFlags.c);
+			this.Parser = ScanFlags.Brackets | ScanFlags.Folding;
 		}
 
 		public override ParseStage GetStyleOf(CompletionRequest A_0)
@@ -768,9 +768,9 @@ namespace VelneNo.Syntax
 			}
 			if (eij != startLine)
 			{
-				node.SetOptions(node.l() | ModifierFlags.e);
+				node.SetOptions(node.GetOptions() | ModifierFlags.Labeled);
 			}
-			node.e().b(end);
+			node.GetBounds().b(end);
 			return true;
 		}
 
@@ -799,7 +799,7 @@ namespace VelneNo.Syntax
 
 		protected virtual void PushNode(ISyntaxToken A_0)
 		{
-			Tokens().d().AddChild(A_0);
+			Tokens.d().AddChild(A_0);
 		}
 
 		protected virtual void GetCurrentText()
@@ -818,7 +818,7 @@ namespace VelneNo.Syntax
 		protected virtual bool GetStartPoint()
 		{
 			bool result = true;
-			ISyntaxToken node = Tokens().d();
+			ISyntaxToken node = Tokens.d();
 			bool isDirective = ((Tokenizer)this).GetCurrentText() == "!";
 			while (!((Tokenizer)this).IsAtEnd())
 			{
@@ -831,7 +831,7 @@ namespace VelneNo.Syntax
 						}
 						break;
 					case XmlLexerToken.TagName:
-						if (node.h() == string.Empty)
+						if (node.GetText() == string.Empty)
 						{
 							node.SetText(((Tokenizer)this).GetCurrentText());
 						}
@@ -864,7 +864,7 @@ namespace VelneNo.Syntax
 			bool result = true;
 			this.GetCurrentOffset();
 			bool isInstruction = ((Tokenizer)this).GetCurrentText() == "?";
-			Tokens().a(A_0);
+			Tokens.a(A_0);
 			// The pop sits in a finally so the token stack stays balanced if parsing throws.
 			try
 			{
@@ -875,15 +875,15 @@ namespace VelneNo.Syntax
 			}
 			finally
 			{
-				Tokens().b();
+				Tokens.b();
 			}
-			A_0.e().b(lastEndPoint);
+			A_0.GetBounds().b(lastEndPoint);
 			if (!isInstruction)
 			{
-				Point end = A_0.e().b();
-				if (end.Y != A_0.e().a().Y)
+				Point end = A_0.GetBounds().b();
+				if (end.Y != A_0.GetBounds().a().Y)
 				{
-					A_0.SetOptions(ModifierFlags.b | ModifierFlags.e);
+					A_0.SetOptions(ModifierFlags.Hint | ModifierFlags.Labeled);
 					A_0.AddToken(new DefaultToken(lastEndPoint, LexerConstants.x, null));
 				}
 			}
@@ -900,37 +900,37 @@ namespace VelneNo.Syntax
 		protected virtual bool IsAtEnd()
 		{
 			bool result = true;
-			ISyntaxToken parent = Tokens().d();
+			ISyntaxToken parent = Tokens.d();
 			while (!((Tokenizer)this).IsAtEnd())
 			{
 				XmlLexerToken token = (XmlLexerToken)((Tokenizer)this).GetResultCode();
 				switch (token)
 				{
 					case XmlLexerToken.OpenEndTag:
-						ISyntaxToken endTag = new TextNode(((Tokenizer)this).GetStartPoint(), string.Empty, 3, ModifierFlags.e);
+						ISyntaxToken endTag = new TextNode(((Tokenizer)this).GetStartPoint(), string.Empty, 3, ModifierFlags.Labeled);
 						((Tokenizer)this).GetStartPoint();
 						this.SaveState();
 						try
 						{
 							this.GetCurrentOffset();
-							if (((Tokenizer)this).GetResultCode() == 8 && ((Tokenizer)this).GetCurrentText() == parent.h())
+							if (((Tokenizer)this).GetResultCode() == 8 && ((Tokenizer)this).GetCurrentText() == parent.GetText())
 							{
 								parent.AddChild(endTag);
 							}
 						}
 						finally
 						{
-							this.f(((Tokenizer)this).GetCurrentText() != parent.h());
+							this.f(((Tokenizer)this).GetCurrentText() != parent.GetText());
 						}
 						// On a mismatch an expected-end-tag error is added to the parent and the
 						// end tag is not consumed.
-						if (((Tokenizer)this).GetCurrentText() != parent.h())
+						if (((Tokenizer)this).GetCurrentText() != parent.GetText())
 						{
-							parent.AddBlock(new TextToken(((Tokenizer)this).GetStartPoint(), parent.h(), String.Format("{0} end tag {1}", parent.h(), LocalizedStrings.ExpectedText)));
+							parent.AddBlock(new TextToken(((Tokenizer)this).GetStartPoint(), parent.GetText(), String.Format("{0} end tag {1}", parent.GetText(), LocalizedStrings.ExpectedText)));
 							return result;
 						}
 						this.GetCurrentText();
-						endTag.e().b(lastEndPoint);
+						endTag.GetBounds().b(lastEndPoint);
 						return result;
 					case XmlLexerToken.OpenTag:
 						if (!this.GetEndPoint())
@@ -954,7 +954,7 @@ namespace VelneNo.Syntax
 			Point paramStart = Point.Empty;
 			ISyntaxToken param = null;
 			ISyntaxToken paramList = new TextNode(((Tokenizer)this).GetStartPoint(), string.Empty, 5);
-			Tokens().a(paramList);
+			Tokens.a(paramList);
 			try
 			{
 				bool done = false;
@@ -972,7 +972,7 @@ namespace VelneNo.Syntax
 							{
 								param = new TextNode(paramStart, paramName, 4);
 								param.AddToken(new DefaultToken(((Tokenizer)this).GetStartPoint(), XmlNodeType.XmlParameter.ToString(), ((Tokenizer)this).GetCurrentText()));
-								param.e().b(((Tokenizer)this).GetEndPoint());
+								param.GetBounds().b(((Tokenizer)this).GetEndPoint());
 								paramList.AddChild(param);
 							}
 							paramName = string.Empty;
@@ -993,12 +993,12 @@ namespace VelneNo.Syntax
 			}
 			finally
 			{
-				Tokens().b();
+				Tokens.b();
 			}
-			paramList.e().b(lastEndPoint);
+			paramList.GetBounds().b(lastEndPoint);
 			if (paramList.HasChildren())
 			{
-				Tokens().d().AddChild(paramList);
+				Tokens.d().AddChild(paramList);
 			}
 			// A name with no value after it makes this return false.
 			return paramName == string.Empty;
@@ -1007,20 +1007,20 @@ namespace VelneNo.Syntax
 		protected virtual bool GetLinesArray()
 		{
 			bool result = true;
-			ISyntaxToken node = Tokens().c();
+			ISyntaxToken node = Tokens.c();
 			node.SetDepth(1);
 			node.SetLocation(Point.Empty);
 			result = this.IsAtEnd();
-			Tokens().c().e().b(lastEndPoint);
-			node = Tokens().d();
+			Tokens.c().e().b(lastEndPoint);
+			node = Tokens.d();
 			// Every element still open at end of input gets an end-of-file error and is popped, so
 			// the stack ends at the root.
-			while (node != Tokens().c())
+			while (node != Tokens.c())
 			{
-				node.AddBlock(new TextToken(node.f(), node.h(), LocalizedStrings.EndOfFileText));
-				node.e().b(lastEndPoint);
-				Tokens().b();
-				node = Tokens().d();
+				node.AddBlock(new TextToken(node.GetLocation(), node.GetText(), LocalizedStrings.EndOfFileText));
+				node.GetBounds().b(lastEndPoint);
+				Tokens.b();
+				node = Tokens.d();
 				result = false;
 			}
 			return result;

@@ -45,10 +45,10 @@ namespace VelneNo.Syntax
 			
 			foreach(SyntaxPattern kw in keyWords)
 			{
-				kw.Enabled(_caseSensitive);
-				string kwp = kw.CombinedPattern();
+				kw.Enabled = _caseSensitive;
+				string kwp = kw.CombinedPattern;
 				if ((kwp != null) && (kwp != ""))
-					pattern.Append(String.Format("(?<{0}>{1})","_" + kw.ParentIndex().ToString(),kwp) + "|");
+					pattern.Append(String.Format("(?<{0}>{1})","_" + kw.ParentIndex.ToString(),kwp) + "|");
 			}
 			
 			// Drops the trailing "|" left by the loop; with no usable patterns the result is an
@@ -125,7 +125,7 @@ namespace VelneNo.Syntax
 		{
 			foreach(IStyleProvider kw in keyWords)
 			{
-				if (kw.get_Theme() == keyWordName)
+				if (kw.Name == keyWordName)
 					return kw;
 			}
 

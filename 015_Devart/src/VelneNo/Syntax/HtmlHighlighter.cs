@@ -8,7 +8,7 @@ namespace VelneNo.Syntax
 
         protected override void OnDocumentReset()
         {
-            this.Settings().SetLanguage("html");
+            this.Settings.SetLanguage("html");
         }
 
         protected virtual int get_Title()

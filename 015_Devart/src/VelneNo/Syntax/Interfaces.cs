@@ -256,6 +256,10 @@ internal interface ISyntaxOptions
   string BlockCommentStart { get; }
 
   string Escape { get; }
+
+  ISyntaxNodeList Styles { get; }
+
+  ITokenList Filters();
 }
 
 [DefaultMember("Item")]

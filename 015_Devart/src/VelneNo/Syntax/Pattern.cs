@@ -185,6 +185,16 @@ namespace VelneNo.Syntax
       }
     }
 
+    ISyntaxNodeList ISyntaxOptions.Styles
+    {
+      get { return tokenRules; }
+    }
+
+    ITokenList ISyntaxOptions.Filters()
+    {
+      return lineRules;
+    }
+
     public ISyntaxNodeList TokenRules
     {
       get { return tokenRules; }
@@ -256,6 +266,7 @@ namespace VelneNo.Syntax
 
   internal class SyntaxPattern: IStyleProvider
   {
+    private string name = string.Empty;
     private string openPattern;
     private string closePattern;
     private IStyle tokenRule;
@@ -297,7 +308,7 @@ namespace VelneNo.Syntax
     {
       for (int i = 0; i < subPatterns.Count; i++)
       {
-        if (subPatterns[i].ContainsWord(text))
+        if (subPatterns.Indexer(i).ContainsWord(text))
           return i;
       }
       return -1;
@@ -308,9 +319,11 @@ namespace VelneNo.Syntax
       return alternatives.Add(text);
     }
 
-    public bool Theme
+    // The name the scheme gives the pattern; lookups by name compare it case-sensitively.
+    public string Name
     {
-      get { return false; }
+      get { return name; }
+      set { name = value; }
     }
 
     public bool HasSubPatterns()
@@ -405,7 +418,7 @@ namespace VelneNo.Syntax
       {
         if (lineRule == null)
           return lineIndex;
-        return lineRule.Index;
+        return lineRule.GetItems();
       }
       set
       {

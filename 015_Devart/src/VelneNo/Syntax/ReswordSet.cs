@@ -201,7 +201,7 @@ internal class ReswordSet : IStyleSet
 		{
 			return m_styleNumber;
 		}
-		return m_style.GetIndex();
+		return m_style.Index;
 	}
 
 	/// <summary>

@@ -165,7 +165,7 @@ namespace VelneNo.Syntax
             }
             catch(Exception except0)
             {
-                ErrorLog.a(except0);
+                ErrorLog.Write(except0);
                 return false;
             }
         }
@@ -199,7 +199,7 @@ namespace VelneNo.Syntax
                 // Flushes whatever was written before the failure so the caller's writer is left
                 // consistent.
                 writer0.Flush();
-                ErrorLog.a(exception0);
+                ErrorLog.Write(exception0);
                 return false;
             }
         }
@@ -254,7 +254,7 @@ namespace VelneNo.Syntax
             }
             catch(Exception except0)
             {
-                ErrorLog.a(except0);
+                ErrorLog.Write(except0);
                 return false;
             }
         }
@@ -282,7 +282,7 @@ namespace VelneNo.Syntax
             }
             catch (Exception exception0)
             {
-                ErrorLog.a(exception0);
+                ErrorLog.Write(exception0);
                 return false;
             }
         }

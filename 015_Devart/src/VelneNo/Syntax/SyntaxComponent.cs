@@ -36,7 +36,7 @@ namespace VelneNo.Syntax
 
 			scheme = CreateSettingsData();
 
-			ThemeLoader.Load();
+			ThemeLoader.Initialize();
 		}
 
 		#endregion
@@ -158,7 +158,7 @@ namespace VelneNo.Syntax
 				int index = pattern.IndexOfSubPattern(text);
 				if (index >= 0)
 				{
-					IStyle subStyle = pattern.SubPatterns.GetItem(index).Style;
+					IStyle subStyle = pattern.SubPatterns.Indexer(index).IsCaseSensitive();
 					if (subStyle != null)
 					{
 						style = subStyle.Index;
@@ -205,7 +205,7 @@ namespace VelneNo.Syntax
 				return nStyle;
 			}
 
-			PatternFilter filter = (PatternFilter) scheme.IsLevelEnabled(nStyle);
+			PatternFilter filter = (PatternFilter) scheme.GetLineRule(nStyle);
 			Match match = filter.GetRegex().Match(range, index);
 			if (match.Success)
 			{
@@ -223,7 +223,7 @@ namespace VelneNo.Syntax
 					if (nStyle != nNewStyle)
 					{
 						nStyle = nNewStyle;
-						filter = (PatternFilter) scheme.IsLevelEnabled(nStyle);
+						filter = (PatternFilter) scheme.GetLineRule(nStyle);
 						match = filter.GetRegex().Match(range, nStart);
 					}
 					else
@@ -280,7 +280,7 @@ namespace VelneNo.Syntax
 			int i;
 			// With no escape patterns, every character gets style 0 and the incoming style is
 			// returned unchanged.
-			if (scheme.EscapeSequence.Count == 0)
+			if (scheme.LineRules.Count == 0)
 			{
 				for (i = 0; i < nLength; i++)
 				{
@@ -290,7 +290,7 @@ namespace VelneNo.Syntax
 				return nStyle;
 			}
 
-			PatternFilter filter = (PatternFilter) scheme.IsLevelEnabled(nStyle);
+			PatternFilter filter = (PatternFilter) scheme.GetLineRule(nStyle);
 			Match match = filter.GetRegex().Match(range);
 			int nPos = 0;
 			// The style starts at 0, not nStyle; a match whose pattern sets no line rule therefore
@@ -321,7 +321,7 @@ namespace VelneNo.Syntax
 				if (nNewStyle != nStyle)
 				{
 					nStyle = nNewStyle;
-					filter = (PatternFilter) scheme.IsLevelEnabled(nNewStyle);
+					filter = (PatternFilter) scheme.GetLineRule(nNewStyle);
 					// After a style change the new scheme's regex restarts at the end of the
 					// match, so the rest of the line uses the new rules.
 					match = filter.GetRegex().Match(range, nPos);

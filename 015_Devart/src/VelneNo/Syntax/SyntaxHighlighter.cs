@@ -24,6 +24,12 @@ namespace VelneNo.Syntax
 		private PointRangeComparer pointComparer;
 		private TokenOrderComparer orderComparer;
 		private CaseSensitivityComparer caseComparer;
+		// The line being scanned, its language, and the scan position the character rules move
+		// (startIndex is where the current token began).
+		protected string range;
+		protected int nLanguage;
+		protected int index;
+		protected int startIndex;
 
 		public event EventHandler Changed;
 
@@ -42,11 +48,11 @@ namespace VelneNo.Syntax
 			caseComparer = new CaseSensitivityComparer(this);
 			orderComparer = new TokenOrderComparer();
 
-			RegisterClasses();
-			InitializeSet();
-			InitializeIndicator();
-			InitializeStyle();
-			InitializeAlias();
+			ApplyCommentStyle();
+			AddOpenDelimiters();
+			AddCloseDelimiters();
+			((ISyntaxDocument) this).ClearComments();
+			AddSeparators();
 			ResetState();
 		}
 
@@ -170,7 +176,7 @@ namespace VelneNo.Syntax
 
 		protected void ApplyStyle(string name, Color foregroundColor, Color backgroundColor, FontStyle style, bool allowBackground)
 		{
-			IStyle newStyle = Settings.Styles.New();
+			IStyle newStyle = Settings.Styles.Items();
 			newStyle.Name = name;
 			newStyle.FontStyle = style;
 
@@ -210,8 +216,8 @@ namespace VelneNo.Syntax
 
 		protected virtual void SetCopyrightInfo()
 		{
-			Settings.Prefix = "Example Software Ltd.";
-			Settings.Terminator = "Copyright (c) 2004, 2005 Example Software Ltd.";
+			SettingsData.Prefix = "Example Software Ltd.";
+			SettingsData.Terminator = "Copyright (c) 2004, 2005 Example Software Ltd.";
 		}
 
 
@@ -392,7 +398,7 @@ namespace VelneNo.Syntax
 
 		protected virtual void ReleaseHost()
 		{
-			ResetDocument();
+			ReparseDocument();
 		}
 
 
@@ -484,7 +490,7 @@ namespace VelneNo.Syntax
 			// nesting depth counts labeled ancestors only.
 			if ((node.GetOptions() & ModifierFlags.Labeled) != 0)
 			{
-				Point p = node.GetBounds().Start;
+				Point p = node.GetBounds().a();
 
 				ISyntaxPair property = node.FindToken(LexerConstants.PositionKey);
 				if (property != null)
@@ -494,7 +500,7 @@ namespace VelneNo.Syntax
 
 				property = node.FindToken(LexerConstants.CaptionKey);
 				// Regions with no caption token are shown as "...".
-				list.Add(new LabeledRegion(p, node.GetBounds().End, depth, (property != null ? (string) property.Value : "...")));
+				list.Add(new LabeledRegion(p, node.GetBounds().b(), depth, (property != null ? (string) property.Value : "...")));
 								
 				depth++;
 			}
@@ -527,9 +533,9 @@ namespace VelneNo.Syntax
 			}
 
 			EdgeList map = new EdgeList();
-			for (int i = 0; i < items.Count; i++)
+			for (int i = 0; i < ((ICollection) items).Count; i++)
 			{
-				map.Add(new MatchPosition(items.GetLevelAt(i).Name, i));
+				map.Add(new MatchPosition(items.GetLevelAt(i).get_Name(), i));
 			}
 
 			MatchPositionComparer comparer = new MatchPositionComparer();
@@ -635,7 +641,7 @@ namespace VelneNo.Syntax
 
 		public virtual int MakeInputHintList(IList list)
 		{
-			MakeFilteredNodes(list, tokens.Root, 0);
+			MakeFilteredNodes(list, tokens.Root(), 0);
 			return list.Count;
 		}
 
@@ -643,7 +649,7 @@ namespace VelneNo.Syntax
 		public virtual int NextInputHint(int i, bool first)
 		{
 			int nDepth = -1;
-			ISyntaxToken node = tokens.Root;
+			ISyntaxToken node = tokens.Root();
 			ISyntaxToken fnode = null;
 			while (node != null)
 			{
@@ -660,7 +666,7 @@ namespace VelneNo.Syntax
 
 				// Walks down the tree toward line i and stops at the first non-root node that
 				// starts on that line.
-				if (node.GetLocation().Y == i && node != tokens.Root)
+				if (node.GetLocation().Y == i && node != tokens.Root())
 				{
 					break;
 				}
@@ -694,7 +700,7 @@ namespace VelneNo.Syntax
 
 		public virtual ISyntaxEditor CreateDocumentProvider()
 		{
-			return new SyntaxParser(Lines, Tokens);
+			return new SyntaxParser(IsCaseSensitive(), Tokens);
 		}
 
 
@@ -752,7 +758,7 @@ namespace VelneNo.Syntax
 								if (info != null)
 								{
 									list = CreateTokenList();
-									list.AllowEdit = true;
+									list.AllowEdit(true);
 									list.SetCanInsert(false);
 									Provider.Collect(list, info, text, paramIndex, flags);
 								}
@@ -773,14 +779,14 @@ namespace VelneNo.Syntax
 									if (bTooltip)
 									{
 										list = CreateTokenList();
-										list.AllowEdit = true;
+										list.AllowEdit(true);
 										list.SetCanInsert(false);
 									}
 									else
 									{
 										list = CreateTokenCollection();
-										((ISyntaxCollection) list).IsReadOnly = true;
-										list.ShowHeader = false;
+										((ISyntaxCollection) list).IsReadOnly(true);
+										list.ShowHeader(false);
 										list.SetCanInsert(false);
 									}
 
@@ -789,7 +795,7 @@ namespace VelneNo.Syntax
 									// Sorting runs after FillMemberList, so FindMatch searches the
 									// sorted list.
 									SortKeyList(list);
-									if (!bTooltip && list.Count > 0)
+									if (!bTooltip && ((ICollection) list).Count > 0)
 									{
 										int nItemIndex = 0;
 										// A selection from the provider takes priority; otherwise
@@ -805,7 +811,7 @@ namespace VelneNo.Syntax
 												}
 											}
 										}
-										((ISyntaxCollection) list).Capacity = nSelected >= 0 ? nSelected : nItemIndex;
+										((ISyntaxCollection) list).Capacity(nSelected >= 0 ? nSelected : nItemIndex);
 									}
 								}
 								request.IsTooltip = bTooltip;
@@ -843,7 +849,7 @@ namespace VelneNo.Syntax
 								{
 									request.Items = new SingleValueList();
 									request.IsTooltip = true;
-									((SingleValueList) request.Items).Caption = strText;
+									((SingleValueList) request.Items).Caption(strText);
 								}
 							}
 						}
@@ -861,13 +867,13 @@ namespace VelneNo.Syntax
 			request.Delay = LexerConstants.DefaultDelay;
 			// HasItems is computed on every call, including stage None, so callers can always test
 			// it.
-			request.HasItems = request.Items != null && request.Items.Count > 0;
+			request.HasItems = request.Items != null && ((ICollection) request.Items).Count > 0;
 		}
 
 
 		public virtual int MakeBlockList(IList list)
 		{
-			MakeList(list, tokens.Root);
+			MakeList(list, tokens.Root());
 			return list.Count;
 		}
 
@@ -957,7 +963,7 @@ namespace VelneNo.Syntax
 		{
 			// The node is looked up even when the position is not valid; callers must check the
 			// returned flag before trusting it.
-			bool result = IsValidPosition(point);
+			bool result = ApplyEditAt(point);
 			node = GetItemAt(point);
 			return result;
 		}
@@ -1467,9 +1473,9 @@ namespace VelneNo.Syntax
 				// Compares a token against a line number: zero when the line falls after the start
 				// line and up to the end line. A token starting on that line counts as not
 				// containing it.
-				if (y <= range.Start.Y || y > range.End.Y)
+				if (y <= range.a().Y || y > range.b().Y)
 				{
-					return range.Start.Y - y;
+					return range.a().Y - y;
 				}
 
 				return 0;
@@ -1489,14 +1495,14 @@ namespace VelneNo.Syntax
 				Point right_range = (Point) right;
 				// Zero when the point lies inside the token bounds, ends included; otherwise
 				// ordered by start line, then start column.
-				if (right_range.Y <= range.Start.Y &&
-					(right_range.Y != range.Start.Y || right_range.X < range.Start.X) || 
-					right_range.Y >= range.End.Y && 
-					(right_range.Y != range.End.Y || right_range.X > range.End.X))
+				if (right_range.Y <= range.a().Y &&
+					(right_range.Y != range.a().Y || right_range.X < range.a().X) || 
+					right_range.Y >= range.b().Y && 
+					(right_range.Y != range.b().Y || right_range.X > range.b().X))
 				{
 					// A point exactly at the token start counts as lying before it, so the result
 					// is positive.
-					return !right_range.Equals(range.Start) ? (range.Start.Y != right_range.Y ? range.Start.Y - right_range.Y : range.Start.X - right_range.X) : 1;
+					return !right_range.Equals(range.a()) ? (range.a().Y != right_range.Y ? range.a().Y - right_range.Y : range.a().X - right_range.X) : 1;
 				}
 
 				return 0;
@@ -1515,25 +1521,95 @@ namespace VelneNo.Syntax
 
 				// Tokens are ordered by start, then end. Ties in all four values give zero, and
 				// the difference can overflow only for very large coordinates.
-				int nCompare = oLeftRange.Start.Y - oRightRange.Start.Y;
+				int nCompare = oLeftRange.a().Y - oRightRange.a().Y;
 				if (nCompare == 0)
 				{
-					nCompare = oLeftRange.Start.X - oRightRange.Start.X;
+					nCompare = oLeftRange.a().X - oRightRange.a().X;
 				}
 
 				if (nCompare == 0)
 				{
-					nCompare = oLeftRange.End.Y - oRightRange.End.Y;
+					nCompare = oLeftRange.b().Y - oRightRange.b().Y;
 				}
 
 				if (nCompare == 0)
 				{
-					nCompare = oLeftRange.End.X - oRightRange.End.X;
+					nCompare = oLeftRange.b().X - oRightRange.b().X;
 				}
 
 				return nCompare;
 			}
 		}
+
+		#region Inner class - MatchPosition
+
+		/// <summary>
+		/// A completion list name with its place in the unsorted list.
+		/// </summary>
+		private class MatchPosition
+		{
+			public readonly string Name;
+			public readonly int Index;
+
+			public MatchPosition(string name, int index)
+			{
+				Name = name ?? string.Empty;
+				Index = index;
+			}
+		}
+
+
+		/// <summary>
+		/// Orders names without regard to case and finds the first name that starts with the
+		/// typed text.
+		/// </summary>
+		private class MatchPositionComparer : IComparer
+		{
+			public int Compare(object left, object right)
+			{
+				return string.Compare(((MatchPosition) left).Name, ((MatchPosition) right).Name, true);
+			}
+
+
+			/// <summary>
+			/// Zero when the item's name starts with the input, otherwise the order of the input
+			/// against the name.
+			/// </summary>
+			public int Match(string input, object item)
+			{
+				string name = ((MatchPosition) item).Name;
+				return string.Compare(input, 0, name, 0, input.Length, true);
+			}
+
+
+			public bool Find(IList map, string input, out int index)
+			{
+				// Binary search for the first sorted name that starts with the input.
+				int lo = 0, hi = map.Count - 1;
+				index = -1;
+				while (lo <= hi)
+				{
+					int mid = (lo + hi) / 2;
+					int cmp = Match(input, map[mid]);
+					if (cmp == 0)
+					{
+						index = mid;
+						hi = mid - 1;
+					}
+					else if (cmp < 0)
+					{
+						hi = mid - 1;
+					}
+					else
+					{
+						lo = mid + 1;
+					}
+				}
+				return index >= 0;
+			}
+		}
+
+		#endregion
 
 		#region Inner class - CaseSensitivityComparer
 
@@ -1549,7 +1625,7 @@ namespace VelneNo.Syntax
 
 			public int Compare(object left, object right)
 			{
-			    return string.Compare(((INode) left).Name, ((INode) right).Name, !provider.ScanCData());
+			    return string.Compare(((INode) left).get_Name(), ((INode) right).get_Name(), !provider.ScanCData());
 			}
 		}
 

@@ -41,7 +41,7 @@ namespace VelneNo.Syntax
             while (enumerator.MoveNext())
             {
                 VelneNo.Syntax.IStyle style = ((VelneNo.Syntax.IStyle)enumerator.Current);
-                if ((style.ResetDefined() == name))
+                if ((style.Name == name))
                 {
                     return style;
                 }

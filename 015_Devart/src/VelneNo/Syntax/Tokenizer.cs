@@ -96,7 +96,7 @@ namespace VelneNo.Syntax
 
 		public virtual void Reset3()
 		{
-			SetPosition(0,0,this.Revision());
+			SetPosition(0,0,this.Revision);
 		}
 
 		/// <summary>
@@ -121,7 +121,7 @@ namespace VelneNo.Syntax
 			int l_nLength = 0;
 			// ParseToken may move the token start forward past skipped text, so the end is worked
 			// out from the start it returns plus the length.
-			this.SetCurrentOffset(this.ParseToken(m_nOffset, m_nRowIndex, m_sLine, ref m_nTokenStart, ref l_nLength, ref m_nState));
+			this.SetCurrentOffset(this.BeginParsing(m_nOffset, m_nRowIndex, m_sLine, ref m_nTokenStart, ref l_nLength, ref m_nState));
 			m_nTokenEnd = m_nTokenStart + l_nLength;
 			return m_nState;
         }

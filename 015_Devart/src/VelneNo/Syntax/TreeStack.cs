@@ -116,7 +116,7 @@ namespace VelneNo.Syntax
         {
             public int Compare(object x, object y)
             {
-                System.Drawing.Point first = ((VelneNo.Syntax.ISyntaxToken)(x)).e().a();
+                System.Drawing.Point first = ((VelneNo.Syntax.ISyntaxToken)(x)).GetBounds().a();
                 System.Drawing.Point second = ((System.Drawing.Point)(y));
                 int result = (first.Y - second.Y);
                 if ((result == 0))

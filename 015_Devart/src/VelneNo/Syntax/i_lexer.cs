@@ -75,13 +75,13 @@ namespace VelneNo.Syntax
     internal enum ScanFlags
     {
         None = 0,
-        Flag1 = 0x1,
-        Flag2 = 0x2,
-        Flag4 = 0x4,
-        Flag8 = 0x8,
-        Flag16 = 0x10,
-        Flag32 = 0x20,
-        Flag64 = 0x40
+        AutoIndent = 0x1,
+        Brackets = 0x2,
+        Folding = 0x4,
+        Highlight = 0x8,
+        Completion = 0x10,
+        Outline = 0x20,
+        Runnable = 0x40
     }
 
     internal delegate void NodeEventHandler2(object sender, ChangeEventArgs e);
@@ -201,11 +201,15 @@ namespace VelneNo.Syntax
     internal enum ModifierFlags
     {
         None = 0,
-        Flag1 = 1,
-        Flag2 = 2,
-        Flag4 = 0x4,
-        Flag8 = 8,
-        Flag16 = 0x10
+        a = 1,
+        /// <summary>Adds an indent level to the lines inside the node.</summary>
+        Hint = 2,
+        Token = 4,
+        Active = 8,
+        /// <summary>The node makes an outlining region (multi-line comments, bodies, elements).</summary>
+        Labeled = 0x10,
+        /// <summary>Its members are visited along with it (a VB module).</summary>
+        Expandable = 0x20
     }
 
     internal interface ISyntaxTokenList : IList, ICollection, IEnumerable

@@ -193,6 +193,8 @@ namespace VelneNo.Syntax
         bool AllowUnderline { get; set; }
         bool AllowStrikethrough { get; set; }
         bool AllowBackground { get; set; }
+        int Index { get; }
+        bool IsBlock { get; set; }
     }
 
     internal interface IStyleSet
@@ -216,7 +218,7 @@ namespace VelneNo.Syntax
     {
         int IndexOfSubPattern(string pattern);
         int AddAlternative(string pattern);
-        bool Theme { get; }
+        string Name { get; }
         bool HasSubPatterns();
         string OpenPattern { get; }
         string ClosePattern { get; }

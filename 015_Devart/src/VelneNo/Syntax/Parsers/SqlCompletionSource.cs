@@ -85,17 +85,17 @@ namespace VelneNo.Syntax.Parsers
 
 		protected virtual ISyntaxToken FindNodeByName(ISyntaxToken node, string name)
 		{
-			if (node.i() == 86)
+			if (node.GetDepth() == 86)
 			{
-				ISyntaxToken alias = node.a(87);
-				if (alias != null && alias.s() && alias.p().a(0).i() == 80 && string.Compare(alias.p().a(0).h(), name, true) == 0)
+				ISyntaxToken alias = node.FindChildByDepth(87);
+				if (alias != null && alias.HasChildren() && alias.GetChildList().a(0).i() == 80 && string.Compare(alias.GetChildList().a(0).h(), name, true) == 0)
 				{
-					return alias.j();
+					return alias.GetParent();
 				}
 			}
-			if (node.s())
+			if (node.HasChildren())
 			{
-				foreach (ISyntaxToken child in node.p())
+				foreach (ISyntaxToken child in node.GetChildList())
 				{
 					ISyntaxToken found = this.FindNodeByName(child, name);
 					if (found != null)
@@ -123,7 +123,7 @@ namespace VelneNo.Syntax.Parsers
 				{
 					return found;
 				}
-				node = this.FindClause(node.j(), 49);
+				node = this.FindClause(node.GetParent(), 49);
 			}
 			return null;
 		}
@@ -132,7 +132,7 @@ namespace VelneNo.Syntax.Parsers
 		{
 			while (node != null)
 			{
-				switch ((MsSqlNodeType)node.i())
+				switch ((MsSqlNodeType)node.GetDepth())
 				{
 				case MsSqlNodeType.SelectQuery:
 				case MsSqlNodeType.WhereStatement:
@@ -140,13 +140,13 @@ namespace VelneNo.Syntax.Parsers
 				case MsSqlNodeType.HavingStatement:
 				case MsSqlNodeType.OrderbyStatement:
 				case MsSqlNodeType.GroupbyStatement:
-					if (kind == 0 || kind == node.i())
+					if (kind == 0 || kind == node.GetDepth())
 					{
 						return node;
 					}
 					break;
 				}
-				node = node.j();
+				node = node.GetParent();
 			}
 			// The caret may sit past the line end, so the scan starts at the shorter of the two.
 			return null;
@@ -197,7 +197,7 @@ namespace VelneNo.Syntax.Parsers
 						ISyntaxToken scoped = this.FindScopedNode(node, empty);
 						if (scoped != null)
 						{
-							empty = scoped.h();
+							empty = scoped.GetText();
 						}
 						position = start;
 						// Replacement starts just past the dot, e.g. word at 10 with the dot at

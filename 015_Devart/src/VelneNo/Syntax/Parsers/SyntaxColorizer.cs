@@ -53,7 +53,7 @@ namespace VelneNo.Syntax.Parsers
         protected ISyntaxToken FindMatchingNode(ISyntaxToken node, string name, string parameterName, string parameterValue)
         {
             ISyntaxToken result = null;
-            if (node.i() == 57 && string.Compare(name, node.h(), true) == 0)
+            if (node.GetDepth() == 57 && string.Compare(name, node.GetText(), true) == 0)
             {
                 if (parameterName != string.Empty)
                 {
@@ -62,13 +62,13 @@ namespace VelneNo.Syntax.Parsers
                     {
                         foreach (ISyntaxToken parameter in parameters.GetChildList())
                         {
-                            if (string.Compare(parameter.h(), parameterName, true) == 0)
+                            if (string.Compare(parameter.GetText(), parameterName, true) == 0)
                             {
                                 ISyntaxPair attribute = parameter.FindToken(NetNodeType.XmlParameter.ToString());
                                 // The value is compared with ordinal equality after unquoting, so
                                 // case differences in the value still count as a mismatch, unlike
                                 // the name checks above.
-                                if (attribute != null && attribute.get_Value() is string && parameterValue == this.Unquote(((string)attribute.get_Value()).Trim()))
+                                if (attribute != null && attribute.Value is string && parameterValue == this.Unquote(((string)attribute.Value).Trim()))
                                 {
                                     result = node;
                                     break;
@@ -103,7 +103,7 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         protected virtual string GetNodeText(ISyntaxToken node)
         {
-            string text = node.i() == 60 ? node.h() : string.Empty;
+            string text = node.GetDepth() == 60 ? node.GetText() : string.Empty;
             if (node.HasChildren())
             {
                 foreach (ISyntaxToken child in node.GetChildList())
@@ -119,13 +119,13 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         protected virtual string GetPreviousMatchText(ISyntaxToken node, string name, string parameterName, string parameterValue)
         {
-            if (node.j() != null)
+            if (node.GetParent() != null)
             {
                 int index = node.IndexInParent() - 1;
                 if (index >= 0)
                 {
-                    node = node.j().GetChildList().a(index);
-                    if (node.i() == 55)
+                    node = node.GetParent().GetChildList().a(index);
+                    if (node.GetDepth() == 55)
                     {
                         node = this.FindMatchingNode(node, name, parameterName, parameterValue);
                         if (node != null)
@@ -153,22 +153,22 @@ namespace VelneNo.Syntax.Parsers
         {
             XmlSyntaxHighlighter buffer = this.EnsureEditorBuffer();
             ((LineCollection)(object)((Tokenizer)buffer).GetLines()).Clear();
-            Point start = node.e().a();
+            Point start = node.GetBounds().a();
             // Line numbers run from the node's start line to its end line inclusive. The first
             // line is cut at the start column so that buffer column 0 lines up with the node's
             // start.
             int line = start.Y;
-            while (line <= node.e().b().Y)
+            while (line <= node.GetBounds().b().Y)
             {
-                ((LineCollection)(object)((Tokenizer)buffer).GetLines()).Add(line == node.e().a().Y ? this.GetLines().NameAt(line).Substring(node.e().a().X) : this.GetLines().NameAt(line));
+                ((LineCollection)(object)((Tokenizer)buffer).GetLines()).Add(line == node.GetBounds().a().Y ? this.GetLines().NameAt(line).Substring(node.GetBounds().a().X) : this.GetLines().NameAt(line));
                 line++;
             }
             buffer.ReparseDocument();
-            if (buffer.Tokens().c().HasChildren())
+            if (buffer.Tokens.c().HasChildren())
             {
-                foreach (ISyntaxToken child in buffer.Tokens().c().GetChildList())
+                foreach (ISyntaxToken child in buffer.Tokens.c().GetChildList())
                 {
-                    this.CopyNodeTree(node, child, node.f());
+                    this.CopyNodeTree(node, child, node.GetLocation());
                 }
             }
             return true;
@@ -188,14 +188,14 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         protected virtual void CopyNodeTree(ISyntaxToken parent, ISyntaxToken source, Point offset)
         {
-            ISyntaxToken copy = new TextNode(this.ShiftPoint(source.f(), offset), source.h(), this.OffsetNodeCode(source.i()));
-            copy.e().b(this.ShiftPoint(source.e().b(), offset));
+            ISyntaxToken copy = new TextNode(this.ShiftPoint(source.GetLocation(), offset), source.GetText(), this.OffsetNodeCode(source.GetDepth()));
+            copy.GetBounds().b(this.ShiftPoint(source.GetBounds().b(), offset));
             parent.AddChild(copy);
             if (source.HasTokens())
             {
                 foreach (ISyntaxPair pair in source.GetTokenList())
                 {
-                    copy.AddToken(new DefaultToken(this.ShiftPoint(pair.c(), offset), pair.get_Key(), pair.get_Value()));
+                    copy.AddToken(new DefaultToken(this.ShiftPoint(pair.c(), offset), pair.Key, pair.Value));
                 }
             }
             if (source.HasChildren())
@@ -220,7 +220,7 @@ namespace VelneNo.Syntax.Parsers
         }
         public override ISyntaxEditor CreateDocumentProvider()
         {
-            TypeNameResolver resolver = new TypeNameResolver(eg(), Tokens());
+            TypeNameResolver resolver = new TypeNameResolver(eg(), Tokens);
             resolver.LoadDefaultAssemblies();
             return resolver;
         }
@@ -244,7 +244,7 @@ namespace VelneNo.Syntax.Parsers
                 {
                     return ParseStage.ParameterInfo;
                 }
-                if (Array.IndexOf(Keywords(), token.b) >= 0)
+                if (Array.IndexOf(Keywords, token.b) >= 0)
                 {
                     return ParseStage.ListMembers;
                 }
@@ -253,55 +253,55 @@ namespace VelneNo.Syntax.Parsers
         }
         public void AddSymbol(string name)
         {
-            ((ITypeRegistry)(object)Provider()).RemoveValue(name);
+            ((ITypeRegistry)(object)Provider).RemoveValue(name);
         }
         public bool ContainsSymbol(string name)
         {
-            return ((ITypeRegistry)(object)Provider()).ContainsValue(name);
+            return ((ITypeRegistry)(object)Provider).ContainsValue(name);
         }
         public void SetProperty(string name, object value)
         {
-            ((ITypeRegistry)(object)Provider()).SetValue(name, value);
+            ((ITypeRegistry)(object)Provider).SetValue(name, value);
         }
         public bool HasProperty(string name)
         {
-            return ((ITypeRegistry)(object)Provider()).ContainsKey(name);
+            return ((ITypeRegistry)(object)Provider).ContainsKey(name);
         }
         public void RegisterType(string name, Type type)
         {
-            ((ITypeRegistry)(object)Provider()).RegisterType(name, type);
+            ((ITypeRegistry)(object)Provider).RegisterType(name, type);
         }
         public void RegisterTypeScoped(string name, Type type, bool scoped)
         {
-            ((ITypeRegistry)(object)Provider()).RegisterTypeWithImport(name, type, scoped);
+            ((ITypeRegistry)(object)Provider).RegisterTypeWithImport(name, type, scoped);
         }
         public bool ReadLine(string name)
         {
-            return ((ITypeRegistry)(object)Provider()).UnregisterType(name);
+            return ((ITypeRegistry)(object)Provider).UnregisterType(name);
         }
         public void LoadAssembly(System.Reflection.Assembly assembly)
         {
-            ((ITypeRegistry)(object)Provider()).RegisterAssembly(assembly);
+            ((ITypeRegistry)(object)Provider).RegisterAssembly(assembly);
         }
         public bool ContainsNamespace(string name)
         {
-            return ((ITypeRegistry)(object)Provider()).LoadAssembly(name);
+            return ((ITypeRegistry)(object)Provider).LoadAssembly(name);
         }
         public bool LoadAssemblyTypes(System.Reflection.Assembly assembly, bool flag)
         {
-            return ((ITypeRegistry)(object)Provider()).UnregisterAssembly(assembly, flag);
+            return ((ITypeRegistry)(object)Provider).UnregisterAssembly(assembly, flag);
         }
         public bool ImportNamespace(string name, bool flag)
         {
-            return ((ITypeRegistry)(object)Provider()).UnregisterAssemblyByName(name, flag);
+            return ((ITypeRegistry)(object)Provider).UnregisterAssemblyByName(name, flag);
         }
         public void BeginUpdate()
         {
-            ((ITypeRegistry)(object)Provider()).RegisterLoadedAssemblies();
+            ((ITypeRegistry)(object)Provider).RegisterLoadedAssemblies();
         }
         public void EndUpdate2()
         {
-            ((ITypeRegistry)(object)Provider()).LoadDefaultAssemblies();
+            ((ITypeRegistry)(object)Provider).LoadDefaultAssemblies();
         }
         /// <summary>
         /// Follows the last child at each level down to a leaf; a node with no children is returned
@@ -317,18 +317,18 @@ namespace VelneNo.Syntax.Parsers
         }
         protected virtual void AddNode(ISyntaxToken node)
         {
-            ((SyntaxHighlighter)this).Tokens().d().AddChild(node);
+            ((SyntaxHighlighter)this).Tokens.d().AddChild(node);
         }
         protected virtual void AddAttribute(ISyntaxPair attribute)
         {
-            ((SyntaxHighlighter)this).Tokens().d().AddToken(attribute);
+            ((SyntaxHighlighter)this).Tokens.d().AddToken(attribute);
         }
         /// <summary>
         /// Climbs past nodes of kind 39 until it reaches a node of another kind or the root.
         /// </summary>
         protected virtual ISyntaxToken GetEnclosingNode(ISyntaxToken node)
         {
-            for (; node.j() != null && node.i() == 39; node = node.j())
+            for (; node.GetParent() != null && node.GetDepth() == 39; node = node.GetParent())
             {
             }
             return node;
@@ -344,7 +344,7 @@ namespace VelneNo.Syntax.Parsers
             {
                 ISyntaxRange error = new TextToken(start, text, message);
                 error.e().b(end);
-                ((SyntaxHighlighter)this).Tokens().d().AddBlock(error);
+                ((SyntaxHighlighter)this).Tokens.d().AddBlock(error);
             }
         }
         protected virtual void ReportMissingName()
@@ -358,7 +358,7 @@ namespace VelneNo.Syntax.Parsers
         {
             if (((SyntaxHighlighter)this).GetSavedStates().Count == 0)
             {
-                ((SyntaxHighlighter)this).Tokens().d().AddBlock(new TextToken(this.GetStartPoint(), this.GetCurrentText(), message));
+                ((SyntaxHighlighter)this).Tokens.d().AddBlock(new TextToken(this.GetStartPoint(), this.GetCurrentText(), message));
             }
         }
         /// <summary>
@@ -369,8 +369,8 @@ namespace VelneNo.Syntax.Parsers
         protected virtual bool ValidateNodeContext(ISyntaxToken node)
         {
             bool valid = true;
-            NetNodeType parentType = (NetNodeType)this.GetEnclosingNode(((SyntaxHighlighter)this).Tokens().d()).i();
-            switch ((NetNodeType)node.i())
+            NetNodeType parentType = (NetNodeType)this.GetEnclosingNode(((SyntaxHighlighter)this).Tokens.d()).i();
+            switch ((NetNodeType)node.GetDepth())
             {
             case NetNodeType.UsingList:
             case NetNodeType.Using:
@@ -389,9 +389,9 @@ namespace VelneNo.Syntax.Parsers
                     {
                         foreach (ISyntaxPair pair in node.GetTokenList())
                         {
-                            if (pair.get_Key() == NetNodeType.Modifier.ToString() && pair.get_Value() is string)
+                            if (pair.Key == NetNodeType.Modifier.ToString() && pair.Value is string)
                             {
-                                string modifier = (string)pair.get_Value();
+                                string modifier = (string)pair.Value;
                                 if (modifier == "internal" || modifier == "private" || modifier == "protected")
                                 {
                                     this.ReportError(LocalizedStrings.NamespaceAccessModifierError);
@@ -414,7 +414,7 @@ namespace VelneNo.Syntax.Parsers
             case NetNodeType.Operator:
                 if (parentType == NetNodeType.Interface)
                 {
-                    this.AddErrorAt(node.f(), this.GetStartPoint(), node.h(), LocalizedStrings.InterfaceMembersError);
+                    this.AddErrorAt(node.GetLocation(), this.GetStartPoint(), node.GetText(), LocalizedStrings.InterfaceMembersError);
                     valid = false;
                 }
                 break;
@@ -422,26 +422,26 @@ namespace VelneNo.Syntax.Parsers
             case NetNodeType.Destructor:
                 if (parentType == NetNodeType.Namespace || parentType == NetNodeType.Unit)
                 {
-                    this.AddErrorAt(node.f(), this.GetStartPoint(), node.h(), LocalizedStrings.NamespaceContentsError);
+                    this.AddErrorAt(node.GetLocation(), this.GetStartPoint(), node.GetText(), LocalizedStrings.NamespaceContentsError);
                     valid = false;
                 }
                 else if (parentType == NetNodeType.Interface)
                 {
-                    this.AddErrorAt(node.f(), this.GetStartPoint(), node.h(), LocalizedStrings.InterfaceMembersError);
+                    this.AddErrorAt(node.GetLocation(), this.GetStartPoint(), node.GetText(), LocalizedStrings.InterfaceMembersError);
                     valid = false;
                 }
                 break;
             case NetNodeType.Event:
                 if (parentType == NetNodeType.Namespace || parentType == NetNodeType.Unit)
                 {
-                    this.AddErrorAt(node.f(), this.GetStartPoint(), node.h(), LocalizedStrings.NamespaceContentsError);
+                    this.AddErrorAt(node.GetLocation(), this.GetStartPoint(), node.GetText(), LocalizedStrings.NamespaceContentsError);
                     valid = false;
                 }
                 break;
             case NetNodeType.Delegate:
                 if (parentType == NetNodeType.Interface)
                 {
-                    this.AddErrorAt(node.f(), this.GetStartPoint(), node.h(), LocalizedStrings.InterfaceMembersError);
+                    this.AddErrorAt(node.GetLocation(), this.GetStartPoint(), node.GetText(), LocalizedStrings.InterfaceMembersError);
                     valid = false;
                 }
                 else if (parentType == NetNodeType.Struct)
@@ -457,19 +457,19 @@ namespace VelneNo.Syntax.Parsers
                 {
                     // Methods, properties, indexers and fields end their error span at
                     // currentPoint, while the cases above end it at GetStartPoint().
-                    this.AddErrorAt(node.f(), currentPoint, node.h(), LocalizedStrings.NamespaceContentsError);
+                    this.AddErrorAt(node.GetLocation(), currentPoint, node.GetText(), LocalizedStrings.NamespaceContentsError);
                     valid = false;
                 }
                 break;
             case NetNodeType.Field:
                 if (parentType == NetNodeType.Namespace || parentType == NetNodeType.Unit)
                 {
-                    this.AddErrorAt(node.f(), currentPoint, node.h(), LocalizedStrings.NamespaceContentsError);
+                    this.AddErrorAt(node.GetLocation(), currentPoint, node.GetText(), LocalizedStrings.NamespaceContentsError);
                     valid = false;
                 }
                 else if (parentType == NetNodeType.Interface)
                 {
-                    this.AddErrorAt(node.f(), currentPoint, node.h(), LocalizedStrings.InterfaceMembersError);
+                    this.AddErrorAt(node.GetLocation(), currentPoint, node.GetText(), LocalizedStrings.InterfaceMembersError);
                     valid = false;
                 }
                 break;
@@ -477,14 +477,14 @@ namespace VelneNo.Syntax.Parsers
             return valid;
         }
         /// <summary>
-        /// Flags with ModifierFlags.e every declaration that has a body token, and rejects bodies
+        /// Flags with ModifierFlags.Labeled every declaration that has a body token, and rejects bodies
         /// inside interfaces. Children are checked only while valid is still true.
         /// </summary>
         protected virtual bool ValidateDeclarationModifiers(ISyntaxToken node)
         {
             bool valid = true;
-            NetNodeType parentType = (NetNodeType)this.GetEnclosingNode(((SyntaxHighlighter)this).Tokens().d()).i();
-            NetNodeType nodeType = (NetNodeType)node.i();
+            NetNodeType parentType = (NetNodeType)this.GetEnclosingNode(((SyntaxHighlighter)this).Tokens.d()).i();
+            NetNodeType nodeType = (NetNodeType)node.GetDepth();
             switch (nodeType)
             {
             case NetNodeType.Method:
@@ -495,10 +495,10 @@ namespace VelneNo.Syntax.Parsers
                 ISyntaxPair body = node.FindToken(LexerConstants.v);
                 if (body != null)
                 {
-                    node.SetOptions(node.l() | ModifierFlags.e);
+                    node.SetOptions(node.GetOptions() | ModifierFlags.Labeled);
                     if (parentType == NetNodeType.Interface)
                     {
-                        node.AddBlock(new TextToken(body.c(), body.get_Key(), LocalizedStrings.InterfaceDefinitionError));
+                        node.AddBlock(new TextToken(body.c(), body.Key, LocalizedStrings.InterfaceDefinitionError));
                         valid = false;
                     }
                 }
@@ -523,16 +523,16 @@ namespace VelneNo.Syntax.Parsers
         protected virtual bool FinalizeParse()
         {
             bool valid = true;
-            ISyntaxToken root = Tokens().c();
+            ISyntaxToken root = Tokens.c();
             root.SetDepth(1);
             root.SetLocation(Point.Empty);
             valid = this.HasPendingInput();
-            Tokens().c().e().b(currentPoint);
+            Tokens.c().e().b(currentPoint);
             if (!this.ReportUnclosedNodes())
             {
                 valid = false;
             }
-            if (!this.ResolveNodeNesting(Tokens().d()))
+            if (!this.ResolveNodeNesting(Tokens.d()))
             {
                 valid = false;
             }
@@ -545,13 +545,13 @@ namespace VelneNo.Syntax.Parsers
         protected virtual bool ReportUnclosedNodes()
         {
             bool valid = true;
-            ISyntaxToken node = Tokens().d();
-            while (node != Tokens().c())
+            ISyntaxToken node = Tokens.d();
+            while (node != Tokens.c())
             {
-                this.AddErrorAt(node.f(), new Point(node.f().X + 1, node.f().Y), node.h(), LocalizedStrings.EndOfFileText);
-                node.e().b(currentPoint);
-                Tokens().b();
-                node = Tokens().d();
+                this.AddErrorAt(node.GetLocation(), new Point(node.GetLocation().X + 1, node.GetLocation().Y), node.GetText(), LocalizedStrings.EndOfFileText);
+                node.GetBounds().b(currentPoint);
+                Tokens.b();
+                node = Tokens.d();
                 valid = false;
             }
             return valid;
@@ -574,17 +574,17 @@ namespace VelneNo.Syntax.Parsers
                     }
                 }
             }
-            if (node.i() == 39 && (node.l() & ModifierFlags.e) == 0 && node.j() != null)
+            if (node.GetDepth() == 39 && (node.GetOptions() & ModifierFlags.Labeled) == 0 && node.GetParent() != null)
             {
                 if (node.HasChildren())
                 {
                     foreach (ISyntaxToken child in node.GetChildList())
                     {
-                        node.j().AddChild(child);
+                        node.GetParent().AddChild(child);
                     }
                     node.GetChildList().Clear();
                 }
-                node.j().AddBlock(new TextToken(node.f(), node.h(), LocalizedStrings.EndOfFileText));
+                node.GetParent().AddBlock(new TextToken(node.GetLocation(), node.GetText(), LocalizedStrings.EndOfFileText));
             }
             return valid;
         }
@@ -624,7 +624,7 @@ namespace VelneNo.Syntax.Parsers
         }
         protected virtual bool IsTypeDeclarationNode(ISyntaxToken node)
         {
-            switch (node.i())
+            switch (node.GetDepth())
             {
             case 17:
             case 18:
@@ -640,19 +640,19 @@ namespace VelneNo.Syntax.Parsers
         }
         /// <summary>
         /// Inserts each deferred node into the node found at its position, marking it with
-        /// ModifierFlags.e when the target is a placeholder. Nodes with no target are dropped when
+        /// ModifierFlags.Labeled when the target is a placeholder. Nodes with no target are dropped when
         /// the list is cleared.
         /// </summary>
         protected virtual void ResolveDeferredNodes()
         {
             foreach (ISyntaxToken deferred in deferredNodes)
             {
-                ISyntaxToken target = Tokens().a((object)deferred.f(), bvj);
+                ISyntaxToken target = Tokens.a((object)deferred.GetLocation(), bvj);
                 if (target != null)
                 {
                     if (this.IsPlaceholderNode(target))
                     {
-                        deferred.SetOptions(deferred.l() | ModifierFlags.e);
+                        deferred.SetOptions(deferred.GetOptions() | ModifierFlags.Labeled);
                     }
                     target.InsertChild(deferred, bvk);
                 }
@@ -685,7 +685,7 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         protected virtual bool ParseDeclarationAt(ISyntaxToken node)
         {
-            ((Tokenizer)this).SetPosition(node.f().Y, node.f().X, 0);
+            ((Tokenizer)this).SetPosition(node.GetLocation().Y, node.GetLocation().X, 0);
             node.Clear();
             this.ParseNextToken();
             this.ParseSelection(node);
@@ -694,7 +694,7 @@ namespace VelneNo.Syntax.Parsers
         }
         protected virtual bool ParseBlockAt(ISyntaxToken node)
         {
-            ((Tokenizer)this).SetPosition(node.f().Y, node.f().X, 0);
+            ((Tokenizer)this).SetPosition(node.GetLocation().Y, node.GetLocation().X, 0);
             node.Clear();
             this.ParseNextToken();
             this.CanCloseBlock(node);
@@ -702,7 +702,7 @@ namespace VelneNo.Syntax.Parsers
         }
         protected virtual bool ParseHeaderAt(ISyntaxToken node)
         {
-            ((Tokenizer)this).SetPosition(node.f().Y, node.f().X, 0);
+            ((Tokenizer)this).SetPosition(node.GetLocation().Y, node.GetLocation().X, 0);
             node.Clear();
             this.ParseNextToken();
             this.CanOpenBlock(node);
@@ -710,7 +710,7 @@ namespace VelneNo.Syntax.Parsers
         }
         protected virtual bool ParseCommentAt(ISyntaxToken node)
         {
-            ((Tokenizer)this).SetPosition(node.f().Y, node.f().X, 0);
+            ((Tokenizer)this).SetPosition(node.GetLocation().Y, node.GetLocation().X, 0);
             node.Clear();
             this.ParseNextToken();
             this.IsHeaderNode(node);
@@ -729,7 +729,7 @@ namespace VelneNo.Syntax.Parsers
                 {
                     break;
                 }
-                node = NodeUtils.c(current.j());
+                node = NodeUtils.c(current.GetParent());
                 if (node == null)
                 {
                     break;
@@ -744,20 +744,20 @@ namespace VelneNo.Syntax.Parsers
             {
                 ((Tokenizer)this).SetPosition(start.c().Y, start.c().X, 0);
                 node.Clear();
-                ((SyntaxHighlighter)this).Tokens().a(node);
+                ((SyntaxHighlighter)this).Tokens.a(node);
                 try
                 {
                     this.ParseNextToken();
                     this.NodeAttributeEntry();
                     // After reparsing, the positions of the v and x tokens are copied onto the
                     // parent's matching tokens so the parent's span stays in step with the edit.
-                    if (node.j() != null)
+                    if (node.GetParent() != null)
                     {
                         start = node.FindToken(LexerConstants.v);
                         ISyntaxPair parentPair;
                         if (start != null)
                         {
-                            parentPair = node.j().FindToken(LexerConstants.v);
+                            parentPair = node.GetParent().FindToken(LexerConstants.v);
                             if (parentPair != null)
                             {
                                 parentPair.a(start.c());
@@ -766,7 +766,7 @@ namespace VelneNo.Syntax.Parsers
                         start = node.FindToken(LexerConstants.x);
                         if (start != null)
                         {
-                            parentPair = node.j().FindToken(LexerConstants.x);
+                            parentPair = node.GetParent().FindToken(LexerConstants.x);
                             if (parentPair != null)
                             {
                                 parentPair.a(start.c());
@@ -776,7 +776,7 @@ namespace VelneNo.Syntax.Parsers
                 }
                 finally
                 {
-                    ((SyntaxHighlighter)this).Tokens().b();
+                    ((SyntaxHighlighter)this).Tokens.b();
                 }
                 return true;
             }
@@ -785,20 +785,20 @@ namespace VelneNo.Syntax.Parsers
         public override ISyntaxToken GetNodeAt(Point position, out Point start)
         {
             start = Point.Empty;
-            ISyntaxToken node = ((SyntaxHighlighter)this).Tokens().a((object)position, bvj);
+            ISyntaxToken node = ((SyntaxHighlighter)this).Tokens.a((object)position, bvj);
             ISyntaxToken found = node != null ? NodeUtils.c(node) : null;
             if (found != null)
             {
-                start = found.f();
+                start = found.GetLocation();
                 // One column is added so the position falls just after the opening character.
                 start.X += 1;
-                return found.j();
+                return found.GetParent();
             }
             found = node != null ? NodeUtils.f(node) : null;
             if (found != null)
             {
                 ISyntaxPair body = found.FindToken(LexerConstants.v);
-                start = body != null ? body.c() : found.f();
+                start = body != null ? body.c() : found.GetLocation();
                 if (body != null)
                 {
                     start.X += 1;
@@ -818,18 +818,18 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         public override bool HasNodeOnLine(int line)
         {
-            ISyntaxToken node = ((SyntaxHighlighter)this).Tokens().c();
+            ISyntaxToken node = ((SyntaxHighlighter)this).Tokens.c();
             while (node != null)
             {
-                Point location = node.f();
-                if (location.Y == line && node != ((SyntaxHighlighter)this).Tokens().c())
+                Point location = node.GetLocation();
+                if (location.Y == line && node != ((SyntaxHighlighter)this).Tokens.c())
                 {
                     break;
                 }
                 node = node.FindChild((object)line, bvi);
                 if (node != null)
                 {
-                    if (node.e().b().Y == line && this.IsTypeDeclarationNode(node))
+                    if (node.GetBounds().b().Y == line && this.IsTypeDeclarationNode(node))
                     {
                         return true;
                     }
@@ -871,7 +871,7 @@ namespace VelneNo.Syntax.Parsers
         {
             bool result = false;
             deferredNodes.Clear();
-            ISyntaxToken node = Tokens().a((object)position, bvj);
+            ISyntaxToken node = Tokens.a((object)position, bvj);
             if (node != null)
             {
                 if (NodeUtils.i(node))
@@ -879,11 +879,11 @@ namespace VelneNo.Syntax.Parsers
                     node = NodeUtils.g(node);
                     result = node != null ? this.ParseDeclarationAt(node) : false;
                 }
-                else if (node.i() == 3)
+                else if (node.GetDepth() == 3)
                 {
                     result = this.ParseHeaderAt(node);
                 }
-                else if (node.i() == 2)
+                else if (node.GetDepth() == 2)
                 {
                     result = this.ParseBlockAt(node);
                 }
@@ -891,7 +891,7 @@ namespace VelneNo.Syntax.Parsers
                 {
                     result = this.ParseCommentAt(node);
                 }
-                else if (node.i() == 1)
+                else if (node.GetDepth() == 1)
                 {
                     ISyntaxToken block = node.FindChildByDepth(2);
                     if (block != null)
@@ -926,15 +926,15 @@ namespace VelneNo.Syntax.Parsers
         }
         public override bool HasKeywords()
         {
-            return !this.a(Keywords(), LexerConstants.ap.ToCharArray());
+            return !this.a(Keywords, LexerConstants.ap.ToCharArray());
         }
         public override bool HasOperators()
         {
-            return !this.a(Operators(), LexerConstants.ar.ToCharArray());
+            return !this.a(Operators, LexerConstants.ar.ToCharArray());
         }
         public override bool HasComments()
         {
-            return !this.a(this.Comments(), LexerConstants.@as.ToCharArray());
+            return !this.a(this.Comments, LexerConstants.@as.ToCharArray());
         }
         [System.Runtime.CompilerServices.SpecialName]
         public override bool IsCaseSensitive()

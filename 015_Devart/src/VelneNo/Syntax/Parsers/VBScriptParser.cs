@@ -26,7 +26,7 @@ namespace VelneNo.Syntax.Parsers
 		protected override void VisitNode(INodeList list, ISyntaxToken node, string name, ParseFlags flags)
 		{
 			base.VisitNode(list, node, name, flags);
-			if ((node.GetOptions() & ModifierFlags.Module) != 0)
+			if ((node.GetOptions() & ModifierFlags.Expandable) != 0)
 			{
 				this.VisitMembers(list, node, name, flags);
 			}
