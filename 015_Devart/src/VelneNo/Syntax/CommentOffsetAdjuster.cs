@@ -14,6 +14,9 @@ namespace VelneNo.Syntax
 	[ToolboxItem(false)]
 	internal class CommentOffsetAdjuster : XmlSyntaxHighlighter
 	{
+		// Characters stripped from each documentation comment line, by line number.
+		private Hashtable m_positions;
+
 		/// <summary>
 		/// Initilizes the scanner
 		/// </summary>
@@ -62,13 +65,13 @@ namespace VelneNo.Syntax
 			base.LoadLine(line);
 
 			// scan other lines
-			while(m_line != null)
+			while(m_sLine != null)
 			{
 				// Lines that are not documentation comments are skipped, so the loop only ends on
 				// a comment line or when the base leaves m_line null.
 				int chars;
 				// comment?
-				if(IsComment(ref m_line, out chars))
+				if(IsComment(ref m_sLine, out chars))
 				{
 					// store it
 					m_positions[line] = chars;
@@ -84,7 +87,7 @@ namespace VelneNo.Syntax
 				base.LoadLine(line);
 			}
 			// remembering
-			m_line_counter = line;
+			m_nRowIndex = line;
 		}
 		/// <summary>
 		/// Handles a single pair
@@ -92,10 +95,10 @@ namespace VelneNo.Syntax
 		protected virtual void ShiftAnchor(ISyntaxPair token)
 		{
 			// check if we have any offset
-			object offset = m_positions[token.Position.Y];
+			object offset = m_positions[token.Location.Y];
 			// offset the 
 			if(offset != null)
-				token.Position = new Point(token.Position.X + (int)offset, token.Position.Y);
+				token.Location = new Point(token.Location.X + (int)offset, token.Location.Y);
 		}
 
 		/// <summary>
@@ -119,17 +122,17 @@ namespace VelneNo.Syntax
 			token.SetOptions(ModifierFlags.None);
 
 			// check if we have any offset
-			object offset = m_positions[token.Range.StartPoint.Y];
+			object offset = m_positions[token.GetBounds().a().Y];
 			// offset the 
 			if(offset != null)
-				token.Range.StartPoint = new Point(token.Range.StartPoint.X + (int)offset, token.Range.StartPoint.Y);
+				token.GetBounds().a(new Point(token.GetBounds().a().X + (int)offset, token.GetBounds().a().Y));
 
 
 			// end token
-			offset = m_positions[token.Range.EndPoint.Y];
+			offset = m_positions[token.GetBounds().b().Y];
 			// offset the 
 			if(offset != null)
-				token.Range.EndPoint = new Point(token.Range.EndPoint.X + (int)offset, token.Range.EndPoint.Y);
+				token.GetBounds().b(new Point(token.GetBounds().b().X + (int)offset, token.GetBounds().b().Y));
 
 			// check inner pairs
 			if(token.HasTokens())
@@ -170,7 +173,7 @@ namespace VelneNo.Syntax
 
 
 			// the handle the root
-			ShiftBlock(Tokens.Root);
+			ShiftBlock(Tokens.Root());
 
 			// return
 			return res;

@@ -397,7 +397,7 @@ namespace VelneNo.Syntax
 
 		protected override void OnDocumentReset()
 		{
-			Settings.f("xml");
+			SettingsData.Suffix = "xml";
 		}
 
 		protected override void OnInitialize()
@@ -432,21 +432,21 @@ namespace VelneNo.Syntax
 			AddDefaultRule(0, textFunc);
 			// State 0 is text outside tags. State 1 is inside a tag before the first '='. State 2
 			// expects an attribute value. States 3 and 4 are comment and CDATA bodies.
-			a(0, '<', tagOpenFunc);
+			NewState(0, '<', tagOpenFunc);
 			AddDefaultRule(1, whitespaceFunc);
-			a(1, new char[] { '/', '>', '<' }, tagOpenFunc);
-			a(1, '=', equalFunc);
-			a(1, new char[] { '"', '\'' }, quotedFunc);
-			a(1, 'a', 'z', nameFunc);
-			a(1, 'A', 'Z', nameFunc);
+			NewState(1, new char[] { '/', '>', '<' }, tagOpenFunc);
+			NewState(1, '=', equalFunc);
+			NewState(1, new char[] { '"', '\'' }, quotedFunc);
+			NewState(1, 'a', 'z', nameFunc);
+			NewState(1, 'A', 'Z', nameFunc);
 			AddDefaultRule(2, whitespaceFunc);
-			a(2, new char[] { '/', '>' }, tagOpenFunc);
-			a(2, new char[] { '"', '\'' }, quotedValueFunc);
-			a(2, 'A', 'Z', identValueFunc);
-			a(2, 'a', 'z', identValueFunc);
-			a(2, '0', '9', numberValueFunc);
+			NewState(2, new char[] { '/', '>' }, tagOpenFunc);
+			NewState(2, new char[] { '"', '\'' }, quotedValueFunc);
+			NewState(2, 'A', 'Z', identValueFunc);
+			NewState(2, 'a', 'z', identValueFunc);
+			NewState(2, '0', '9', numberValueFunc);
 			AddDefaultRule(3, commentFunc);
-			a(4, ']', cdataEndFunc);
+			NewState(4, ']', cdataEndFunc);
 			AddDefaultRule(4, cdataFunc);
 		}
 

@@ -216,7 +216,7 @@ namespace VelneNo.Syntax
 		/// </summary>
 		public override void LoadData(object object0)
 		{
-			((NamespaceCollection)object0).a(this);
+			((NamespaceCollection)object0).SetList(this);
 		}
     }
 }

@@ -8,7 +8,7 @@ namespace VelneNo.Syntax
 
         protected override void OnDocumentReset()
         {
-            this.Settings.SetLanguage("html");
+            this.SettingsData.Suffix = "html";
         }
 
         protected virtual int get_Title()
@@ -36,7 +36,7 @@ namespace VelneNo.Syntax
             m_oPreProcessorState = new ProviderFunc(this.get_Title);
 
             // The hex scanner is bound to the '#' character in state 2.
-            this.AddState(2, '#', m_oPreProcessorState);
+            this.NewState(2, '#', m_oPreProcessorState);
         }
 
         protected override void OnInitialize()
@@ -66,7 +66,7 @@ namespace VelneNo.Syntax
 
         public override void AddSeparators()
         {
-            this.IsItemAt(LexerConstants.HtmlDelimiters.ToCharArray());
+            ((SyntaxHighlighter)this).Delimiters = LexerConstants.HtmlDelimiters.ToCharArray();
         }
     }
 

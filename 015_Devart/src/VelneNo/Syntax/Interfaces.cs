@@ -399,8 +399,7 @@ internal interface ISyntaxCollection : IList, ICollection, IEnumerable
   [SpecialName]
   void UnsubscribeRemoved(NodeEventHandler2 handler);
 
-  [SpecialName]
-  int Count();
+  int ColumnCount();
 
   [SpecialName]
   string[] Names();

@@ -5,6 +5,10 @@ namespace VelneNo.Syntax
 {
 	internal partial class LabeledRegion : Segment, ITokenInfo, Extent
 	{
+		private string text;
+		private int level;
+		private bool enabled;
+
 		/// <summary>
 		/// Leaves text null, level 0 and the flag false.
 		/// </summary>

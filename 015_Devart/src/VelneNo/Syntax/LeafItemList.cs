@@ -68,12 +68,12 @@ namespace VelneNo.Syntax
 		
         public override string GetKeyAt(int number0)
         {
-            return GetItemAt(number0).Parent().a();
+            return GetItemAt(number0).Parent().Id();
         }
 
         public override string GetValueAt(int number0)
         {
-            return GetItemAt(number0).Rule().d();
+            return GetItemAt(number0).Rule().Separator();
         }
 
         public override int GetLevelAt(int number0)
@@ -103,7 +103,7 @@ namespace VelneNo.Syntax
         {
             foreach (ISyntaxItem interface0 in this)
 			{
-                if (string.Compare(string0, interface0.Parent().d(), !boolean1)==0)
+                if (string.Compare(string0, interface0.Parent().Body(), !boolean1)==0)
                 {
                     return interface0;
                 }

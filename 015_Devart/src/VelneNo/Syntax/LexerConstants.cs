@@ -21,16 +21,16 @@ namespace VelneNo.Syntax
 		// Name asked for when a quick-info text is formatted.
 		public const string OutputKey = "QuickInfo";
 
-		// Markers around the current parameter in a parameter hint (read by the hint painter),
-		// the separator between a member's description lines in a sorted list, and the
-		// namespace separator.
+		// Markers around the current parameter in a hint and the line break between a member's
+		// signature and description, used where the list shows markup (ISyntaxCollection.IsSorted,
+		// which also HTML-escapes generic brackets); and the namespace separator.
 		public const string ay = "<b>";
 		public const string az = "</b>";
-		public const string a0 = "\r\n\r\n";
+		public const string a0 = "<br>";
 		public const string a2 = ".";
 
-		// Default text of a new snippet.
-		public const string a1 = "Snippet";
+		// Language of a snippet unless its settings name another.
+		public const string a1 = "csharp";
 
 		// Escape character of the pattern schemes.
 		public const string DefaultEscape = "\\";

@@ -8,6 +8,8 @@ namespace VelneNo.Syntax
         private bool showProperties;
         private bool showNamespaces;
         private bool showMethods;
+        private VelneNo.Syntax.SyntaxNodeList fol;
+        private VelneNo.Syntax.SyntaxNode[] fom;
         public ListMemberOptions()
         {
         }

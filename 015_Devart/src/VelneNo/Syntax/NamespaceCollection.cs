@@ -4,6 +4,7 @@ namespace VelneNo.Syntax
     internal partial class NamespaceCollection
     {
         private VelneNo.Syntax.NamespaceNode[] namespaces;
+        private VelneNo.Syntax.GroupItemList fnf;
         
         public NamespaceCollection()
         {

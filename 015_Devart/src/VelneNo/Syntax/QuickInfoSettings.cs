@@ -4,6 +4,7 @@ namespace VelneNo.Syntax
     internal partial class QuickInfoSettings
     {
         private string text;
+        private VelneNo.Syntax.SingleValueList fos;
         public QuickInfoSettings()
         {
         }

@@ -67,7 +67,7 @@ namespace VelneNo.Syntax
             object interface0=this[number0];
             if (interface0 is ISyntaxItem)
             {
-                return ((ISyntaxItem)interface0).Parent().a();
+                return ((ISyntaxItem)interface0).Parent().Id();
             }
             else if (interface0 is ISyntaxBlock)
             {
@@ -83,7 +83,7 @@ namespace VelneNo.Syntax
             {
                 return string.Empty;
             }
-            return ((ISyntaxItem)interface0).Rule().d();
+            return ((ISyntaxItem)interface0).Rule().Separator();
         }
 
         public override int GetLevelAt(int number0)
@@ -128,7 +128,7 @@ namespace VelneNo.Syntax
 				if (interface0 is ISyntaxItem)
 				{
 					ISyntaxItem interface1=(ISyntaxItem)interface0;
-                    if (string.Compare(string0, interface1.Parent().d(), !boolean1)==0)
+                    if (string.Compare(string0, interface1.Parent().Body(), !boolean1)==0)
                     {
                         return interface1;
                     }

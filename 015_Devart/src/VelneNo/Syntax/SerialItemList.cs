@@ -351,10 +351,6 @@ namespace VelneNo.Syntax
 			return GetValues();
 		}
 
-		int ISyntaxCollection.Count()
-		{
-			return ColumnCount();
-		}
 		/// <summary>
 		/// Number of text columns an entry shows.
 		/// </summary>

@@ -70,7 +70,7 @@ namespace VelneNo.Syntax
 		[System.Runtime.CompilerServices.SpecialName]
 		public override void LoadData(object data)
 		{
-			((QuickInfoSettings)data).a(this);
+			((QuickInfoSettings)data).SetList(this);
 		}
 	}
 }

@@ -4,6 +4,7 @@ namespace VelneNo.Syntax
     internal partial class SnippetCollection
     {
         private VelneNo.Syntax.Snippet[] snippets;
+        private VelneNo.Syntax.LeafItemList fmx;
         
         public SnippetCollection()
         {

@@ -461,7 +461,7 @@ namespace VelneNo.Syntax
 
 		public INode AddNode()
 		{
-			INode result = this.d();
+			INode result = ((INodeList)this).ItemType();
 			((IList)this).Add(result);
 			return result;
 		}
@@ -473,7 +473,7 @@ namespace VelneNo.Syntax
 
 		public virtual INode InsertNode(int A_0)
 		{
-			INode result = this.d();
+			INode result = ((INodeList)this).ItemType();
 			((IList)this).Insert(A_0, result);
 			return result;
 		}

@@ -75,9 +75,9 @@ namespace VelneNo.Syntax.Parsers
                 {
                     text = text + " As " + this.get_Depth();
                 }
-                if (this.get_Parent() > 0)
+                if (this.GetDepth() > 0)
                 {
-                    text = text + " " + string.Format(LocalizedStrings.OverloadsCountFormat, this.get_Parent());
+                    text = text + " " + string.Format(LocalizedStrings.OverloadsCountFormat, this.GetDepth());
                 }
             }
             return text.Trim();

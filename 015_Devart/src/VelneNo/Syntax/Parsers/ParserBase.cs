@@ -109,7 +109,7 @@ namespace VelneNo.Syntax.Parsers
 			{
 				INode item = this.CreateNode(list, node.GetText(), node.GetDepth(), false);
 				if (IsTypedNode(node))
-					item.SetDataType(this.GetNodeTypeName(node));
+					item.SetTooltip(this.GetNodeTypeName(node));
 			}
 		}
 

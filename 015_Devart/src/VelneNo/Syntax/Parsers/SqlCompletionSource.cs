@@ -10,7 +10,7 @@ namespace VelneNo.Syntax.Parsers
 	{
 		public SqlCompletionSource(bool caseSensitive, ISyntaxView context) : base(caseSensitive, context)
 		{
-			this.c = new ArrayList();
+			this.tables = new ArrayList();
 			this.images = new ImageList();
 			this.images.ImageSize = new Size(15, 15);
 			try
@@ -71,11 +71,11 @@ namespace VelneNo.Syntax.Parsers
 
 		protected virtual CompletionItem FindItem(string name)
 		{
-			foreach (object obj in this.c)
+			foreach (object obj in this.tables)
 			{
 				CompletionItem item = (CompletionItem)obj;
 				// Case is ignored unless the source was built case-sensitive.
-				if (string.Compare(item.a(), name, !this.o()) == 0)
+				if (string.Compare(item.Name, name, !this.GetStrict()) == 0)
 				{
 					return item;
 				}
@@ -88,7 +88,7 @@ namespace VelneNo.Syntax.Parsers
 			if (node.GetDepth() == 86)
 			{
 				ISyntaxToken alias = node.FindChildByDepth(87);
-				if (alias != null && alias.HasChildren() && alias.GetChildList().a(0).i() == 80 && string.Compare(alias.GetChildList().a(0).h(), name, true) == 0)
+				if (alias != null && alias.HasChildren() && alias.GetChildList().GetItem(0).GetDepth() == 80 && string.Compare(alias.GetChildList().GetItem(0).GetText(), name, true) == 0)
 				{
 					return alias.GetParent();
 				}
@@ -154,23 +154,23 @@ namespace VelneNo.Syntax.Parsers
 
 		protected virtual void AddItemNames(CompletionItem item, INodeList list)
 		{
-			foreach (object obj in item.b())
+			foreach (object obj in item.Items)
 			{
 				string text = (string)obj;
-				INode listItem = list.q();
-				listItem.c(1);
-				listItem.a(text);
+				INode listItem = list.CanEdit();
+				listItem.SetChildIndex(1);
+				listItem.set_Name(text);
 			}
 		}
 
 		protected virtual void AddTableNames(INodeList list)
 		{
-			foreach (object obj in this.c)
+			foreach (object obj in this.tables)
 			{
 				CompletionItem item = (CompletionItem)obj;
-				INode listItem = list.q();
-				listItem.a(item.a());
-				listItem.c(0);
+				INode listItem = list.CanEdit();
+				listItem.set_Name(item.Name);
+				listItem.SetChildIndex(0);
 			}
 		}
 
@@ -229,14 +229,17 @@ namespace VelneNo.Syntax.Parsers
 			{
 				this.AddItemNames((CompletionItem)target, list);
 			}
-			((ListViewBinder)list).a(this.images);
+			((ISyntaxCollection)list).Images(this.images);
 		}
 
 		public ArrayList Items()
 		{
-			return this.c;
+			return this.tables;
 		}
 
 		private ImageList images;
+
+		// The tables offered for completion, each with its column names.
+		private ArrayList tables;
 	}
 }

@@ -502,9 +502,9 @@ namespace VelneNo.Syntax.Parsers
 		protected virtual void AddNamedMembers(INodeList context, Type baseType, string name, ParseFlags scope)
 		{
 			if (name == ".ctor")
-				this.AddMemberGroup(context, baseType.GetConstructors(), baseType, this.FormatTypeName(baseType, ((ListViewBinder)(context)).QualifyNames()), scope);
+				this.AddMemberGroup(context, baseType.GetConstructors(), baseType, this.FormatTypeName(baseType, ((ISyntaxCollection)(context)).IsSorted()), scope);
 			else if (name == ".ElementAccess")
-				this.AddMemberGroup(context, baseType.GetDefaultMembers(), baseType, this.FormatTypeName(baseType, ((ListViewBinder)(context)).QualifyNames()), scope);
+				this.AddMemberGroup(context, baseType.GetDefaultMembers(), baseType, this.FormatTypeName(baseType, ((ISyntaxCollection)(context)).IsSorted()), scope);
 			else
 			{
 				MemberInfo[] members = baseType.GetMember(name, this.ToBindingFlags(scope));
@@ -522,7 +522,7 @@ namespace VelneNo.Syntax.Parsers
 					}
 				}
 
-				this.AddFilteredMembers(context, members, baseType, (scope & ParseFlags.Qualified) != 0 ? this.FormatQualifiedTypeName(baseType, (scope & ParseFlags.FullName) != 0, ((ListViewBinder)(context)).QualifyNames()) : String.Empty, name, scope);
+				this.AddFilteredMembers(context, members, baseType, (scope & ParseFlags.Qualified) != 0 ? this.FormatQualifiedTypeName(baseType, (scope & ParseFlags.FullName) != 0, ((ISyntaxCollection)(context)).IsSorted()) : String.Empty, name, scope);
 			}
 		}
 
@@ -618,11 +618,11 @@ namespace VelneNo.Syntax.Parsers
 				INode value = this.AddItem(context, name, ico, true);
 				value.SetModifiers(this.GetVisibilityName(member));
 
-				value.SetDataType(this.FormatMemberType(member, ((ListViewBinder)(context)).QualifyNames()));
+				value.SetDataType(this.FormatMemberType(member, ((ISyntaxCollection)(context)).IsSorted()));
 				if (member is Type)
 					value.SetKind(value.GetModifiers());
 
-				value.SetParameters(this.BuildParameterEntries(member, ((ListViewBinder)(context)).QualifyNames()));
+				value.SetParameters(this.BuildParameterEntries(member, ((ISyntaxCollection)(context)).IsSorted()));
 
 				value.SetDescription(this.GetDescription(null, null, member, XmlCommentType.Summary.ToString(), false));
 				value.Update();
@@ -759,7 +759,7 @@ namespace VelneNo.Syntax.Parsers
 				// Types from the global namespace are always offered, and the others only when
 				// their namespace is imported.
 				if (type.Namespace == null || type.Namespace == String.Empty || this.IndexOfNamespace(subjects, type.Namespace) >= 0)
-					this.AddMember(context, (MemberInfo)type, this.FormatGenericTypeName(type, true, false, ((ListViewBinder)(context)).QualifyNames()));
+					this.AddMember(context, (MemberInfo)type, this.FormatGenericTypeName(type, true, false, ((ISyntaxCollection)(context)).IsSorted()));
 			}
 		}
 

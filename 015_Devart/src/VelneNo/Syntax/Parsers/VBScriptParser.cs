@@ -9,7 +9,7 @@ namespace VelneNo.Syntax.Parsers
 		protected override bool IsSkippable(ISyntaxToken node)
 		{
 			// Nodes without a declaration are also skipped.
-			return base.IsSkippable(node) || node.GetDeclaration() == null;
+			return base.IsSkippable(node) || node.GetParent() == null;
 		}
 
 		protected override ISyntaxToken ResolveRoot(ISyntaxView context, ISyntaxToken node)
