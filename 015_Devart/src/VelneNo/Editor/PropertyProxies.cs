@@ -638,14 +638,14 @@ namespace VelneNo.Syntax
 
         public string ForeColorName
         {
-            get { return ColorCodec.ColorToString( ForeColor ); }
-            set { ForeColor = ColorCodec.StringToColor( value ); }
+            get { return ColorCodec.ToText( ForeColor ); }
+            set { ForeColor = ColorCodec.FromText( value ); }
         }
 
         public string BackColorName
         {
-            get { return ColorCodec.ColorToString( BackColor ); }
-            set { BackColor = ColorCodec.StringToColor( value ); }
+            get { return ColorCodec.ToText( BackColor ); }
+            set { BackColor = ColorCodec.FromText( value ); }
         }
 
         public FontStyle FontStyle

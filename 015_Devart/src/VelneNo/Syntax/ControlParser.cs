@@ -487,14 +487,14 @@ namespace VelneNo.Syntax
 		/// </summary>
 		protected override void ScanIdentifier()
 		{
-			eil++;
-			int len = eim.Length;
-			while (eil < len)
+			index++;
+			int len = range.Length;
+			while (index < len)
 			{
-				char ch = eim[eil];
+				char ch = range[index];
 				if (((ch < 'a' || ch > 'z') && (ch < 'A' || ch > 'Z') && (ch < '0' || ch > '9') && ch != '_' && ch != ':' && ch != '-'))
 					break;
-				eil++;
+				index++;
 			}
 		}
 
@@ -511,11 +511,11 @@ namespace VelneNo.Syntax
 		{
 			// "--" counts as a comment opener only right after '<'; in any other case the '!' is a
 			// plain tag character and the state is left unchanged.
-			bool afterOpen = eil > 0 && eim[eil - 1] == '<';
-			eil++;
-			if (afterOpen && eil < eim.Length - 1 && eim[eil] == '-' && eim[eil + 1] == '-')
+			bool afterOpen = index > 0 && range[index - 1] == '<';
+			index++;
+			if (afterOpen && index < range.Length - 1 && range[index] == '-' && range[index + 1] == '-')
 			{
-				eil += 2;
+				index += 2;
 				SetCurrentOffset(3);
 				return 11;
 			}
@@ -524,34 +524,34 @@ namespace VelneNo.Syntax
 
 		protected virtual int ScanComment()
 		{
-			int len = eim.Length;
+			int len = range.Length;
 			// At or past line end the position still advances by one so the scanner cannot stall;
 			// the comment state carries over to the next line.
-			if (eil >= len)
+			if (index >= len)
 			{
-				eil++;
+				index++;
 			}
 			else
-				while (eil < len)
+				while (index < len)
 				{
-					if (eil < len - 2 && eim[eil] == '-' && eim[eil + 1] == '-' && eim[eil + 2] == '>')
+					if (index < len - 2 && range[index] == '-' && range[index + 1] == '-' && range[index + 2] == '>')
 					{
-						eil += 3;
+						index += 3;
 						SetCurrentOffset(0);
 						break;
 					}
-					eil++;
+					index++;
 				}
 			return 11;
 		}
 
 		protected virtual int ScanCDataEnd()
 		{
-			int len = eim.Length;
+			int len = range.Length;
 			// A lone ']' that does not start "]]>" stays part of the CDATA body.
-			if (eil < len - 2 && eim[eil] == ']' && eim[eil + 1] == ']' && eim[eil + 2] == '>')
+			if (index < len - 2 && range[index] == ']' && range[index + 1] == ']' && range[index + 2] == '>')
 			{
-				eil += 3;
+				index += 3;
 				SetCurrentOffset(0);
 				return 12;
 			}
@@ -561,21 +561,21 @@ namespace VelneNo.Syntax
 
 		protected virtual int ScanCData()
 		{
-			int len = eim.Length;
-			if (eil >= len)
+			int len = range.Length;
+			if (index >= len)
 			{
-				eil++;
+				index++;
 			}
 			else
-				while (eil < len)
+				while (index < len)
 				{
 					// This stops before "]]>" so the ']' rule in state 4 produces the end token
 					// next time.
-					if (eil < len - 2 && eim[eil] == ']' && eim[eil + 1] == ']' && eim[eil + 2] == '>')
+					if (index < len - 2 && range[index] == ']' && range[index + 1] == ']' && range[index + 2] == '>')
 					{
 						return 13;
 					}
-					eil++;
+					index++;
 				}
 			return 13;
 		}
@@ -588,44 +588,44 @@ namespace VelneNo.Syntax
 
 		protected virtual int ScanText()
 		{
-			eil++;
-			int len = eim.Length;
-			while (eil < len && eim[eil] != '<')
+			index++;
+			int len = range.Length;
+			while (index < len && range[index] != '<')
 			{
-				eil++;
+				index++;
 			}
 			return 2;
 		}
 
 		protected virtual int ScanTagOpen()
 		{
-			int len = eim.Length;
-			char ch = eim[eil];
-			eil++;
+			int len = range.Length;
+			char ch = range[index];
+			index++;
 			if (ch == '<')
 			{
 				SetCurrentOffset(1);
-				if (eil < len)
+				if (index < len)
 				{
-					ch = eim[eil];
+					ch = range[index];
 					if (ch == '/')
 					{
-						eil++;
+						index++;
 						return 5; // end tag
 					}
 					if (ch == '!')
 					{
 						// The CDATA check must come before the comment check, because both start
 						// with '!'.
-						String rest = eim.Substring(eil);
+						String rest = range.Substring(index);
 						if (rest.StartsWith("![CDATA["))
 						{
 							SetCurrentOffset(4);
-							eil += "![CDATA[".Length;
+							index += "![CDATA[".Length;
 							return 12;
 						}
 					}
-					if (ch == '!' && eil < len - 2 && eim[eil + 1] == '-' && eim[eil + 2] == '-')
+					if (ch == '!' && index < len - 2 && range[index + 1] == '-' && range[index + 2] == '-')
 					{
 						return ScanCommentStart();
 					}
@@ -639,12 +639,12 @@ namespace VelneNo.Syntax
 				SetCurrentOffset(0);
 				return 4; // close tag
 			}
-			if (ch == '/' && eil < len)
+			if (ch == '/' && index < len)
 			{
-				ch = eim[eil];
+				ch = range[index];
 				if (ch == '>')
 				{
-					eil++;
+					index++;
 					SetCurrentOffset(0);
 					return 6; // close final tag
 				}
@@ -654,7 +654,7 @@ namespace VelneNo.Syntax
 
 		protected virtual int Comments()
 		{
-			eil++;
+			index++;
 			SetCurrentOffset(2);
 			return 7;
 		}
@@ -663,20 +663,20 @@ namespace VelneNo.Syntax
 		{
 			// An unclosed quote runs to end of line; the closing quote must match the opening one,
 			// so "a'b" stays a single value.
-			int len = eim.Length;
+			int len = range.Length;
 			char ch0;
 			char ch1;
-			ch0 = eim[eil];
-			eil++;
-			while (eil < len)
+			ch0 = range[index];
+			index++;
+			while (index < len)
 			{
-				ch1 = eim[eil];
+				ch1 = range[index];
 				if (ch1 == ch0)
 				{
-					eil++;
+					index++;
 					break;
 				}
-				eil++;
+				index++;
 			}
 			return 10;
 		}
@@ -706,8 +706,8 @@ namespace VelneNo.Syntax
 		{
 			int token;
 			// A name right after '<' or "</" is the element name; any other name is an attribute.
-			if ((eil > 0 && eim[eil - 1] == '<')
-				|| (eil > 1 && eim[eil - 1] == '/' && eim[eil - 2] == '<'))
+			if ((index > 0 && range[index - 1] == '<')
+				|| (index > 1 && range[index - 1] == '/' && range[index - 2] == '<'))
 			{
 				token = 8; // tag name
 			}
@@ -757,7 +757,7 @@ namespace VelneNo.Syntax
 		{
 			// Consecutive comment tokens fold into one node, marked multiline when they span more
 			// than one line.
-			int startLine = eij;
+			int startLine = m_nRowIndex;
 			ISyntaxToken node = new TextNode(((Tokenizer)this).GetStartPoint(), string.Empty, 7, ModifierFlags.a);
 			this.PushNode(node);
 			Point end = ((Tokenizer)this).GetEndPoint();
@@ -766,7 +766,7 @@ namespace VelneNo.Syntax
 				end = ((Tokenizer)this).GetEndPoint();
 				((Tokenizer)this).NextToken();
 			}
-			if (eij != startLine)
+			if (m_nRowIndex != startLine)
 			{
 				node.SetOptions(node.GetOptions() | ModifierFlags.Labeled);
 			}
@@ -799,7 +799,7 @@ namespace VelneNo.Syntax
 
 		protected virtual void PushNode(ISyntaxToken A_0)
 		{
-			Tokens.d().AddChild(A_0);
+			Tokens.Top().AddChild(A_0);
 		}
 
 		protected virtual void GetCurrentText()
@@ -818,7 +818,7 @@ namespace VelneNo.Syntax
 		protected virtual bool GetStartPoint()
 		{
 			bool result = true;
-			ISyntaxToken node = Tokens.d();
+			ISyntaxToken node = Tokens.Top();
 			bool isDirective = ((Tokenizer)this).GetCurrentText() == "!";
 			while (!((Tokenizer)this).IsAtEnd())
 			{
@@ -864,7 +864,7 @@ namespace VelneNo.Syntax
 			bool result = true;
 			this.GetCurrentOffset();
 			bool isInstruction = ((Tokenizer)this).GetCurrentText() == "?";
-			Tokens.a(A_0);
+			Tokens.Push(A_0);
 			// The pop sits in a finally so the token stack stays balanced if parsing throws.
 			try
 			{
@@ -875,7 +875,7 @@ namespace VelneNo.Syntax
 			}
 			finally
 			{
-				Tokens.b();
+				Tokens.Clear();
 			}
 			A_0.GetBounds().b(lastEndPoint);
 			if (!isInstruction)
@@ -900,7 +900,7 @@ namespace VelneNo.Syntax
 		protected virtual bool IsAtEnd()
 		{
 			bool result = true;
-			ISyntaxToken parent = Tokens.d();
+			ISyntaxToken parent = Tokens.Top();
 			while (!((Tokenizer)this).IsAtEnd())
 			{
 				XmlLexerToken token = (XmlLexerToken)((Tokenizer)this).GetResultCode();
@@ -920,7 +920,7 @@ namespace VelneNo.Syntax
 						}
 						finally
 						{
-							this.f(((Tokenizer)this).GetCurrentText() != parent.GetText());
+							this.RestoreCursorPosition(((Tokenizer)this).GetCurrentText() != parent.GetText());
 						}
 						// On a mismatch an expected-end-tag error is added to the parent and the
 						// end tag is not consumed.
@@ -954,7 +954,7 @@ namespace VelneNo.Syntax
 			Point paramStart = Point.Empty;
 			ISyntaxToken param = null;
 			ISyntaxToken paramList = new TextNode(((Tokenizer)this).GetStartPoint(), string.Empty, 5);
-			Tokens.a(paramList);
+			Tokens.Push(paramList);
 			try
 			{
 				bool done = false;
@@ -993,12 +993,12 @@ namespace VelneNo.Syntax
 			}
 			finally
 			{
-				Tokens.b();
+				Tokens.Clear();
 			}
 			paramList.GetBounds().b(lastEndPoint);
 			if (paramList.HasChildren())
 			{
-				Tokens.d().AddChild(paramList);
+				Tokens.Top().AddChild(paramList);
 			}
 			// A name with no value after it makes this return false.
 			return paramName == string.Empty;
@@ -1007,20 +1007,20 @@ namespace VelneNo.Syntax
 		protected virtual bool GetLinesArray()
 		{
 			bool result = true;
-			ISyntaxToken node = Tokens.c();
+			ISyntaxToken node = Tokens.Root();
 			node.SetDepth(1);
 			node.SetLocation(Point.Empty);
 			result = this.IsAtEnd();
-			Tokens.c().e().b(lastEndPoint);
-			node = Tokens.d();
+			Tokens.Root().GetBounds().b(lastEndPoint);
+			node = Tokens.Top();
 			// Every element still open at end of input gets an end-of-file error and is popped, so
 			// the stack ends at the root.
-			while (node != Tokens.c())
+			while (node != Tokens.Root())
 			{
 				node.AddBlock(new TextToken(node.GetLocation(), node.GetText(), LocalizedStrings.EndOfFileText));
 				node.GetBounds().b(lastEndPoint);
-				Tokens.b();
-				node = Tokens.d();
+				Tokens.Clear();
+				node = Tokens.Top();
 				result = false;
 			}
 			return result;

@@ -490,7 +490,7 @@ namespace VelneNo.Syntax
 
 		public override void LoadData(Object A_0)
 		{
-			((ListMemberOptions)A_0).a(this);
+			((ListMemberOptions)A_0).SetList(this);
 		}
 
 		/// <summary>
