@@ -20,9 +20,10 @@ namespace VelneNo.Syntax
 		private char[] delimiters;
 		private char[] comments;
 		private ISyntaxEditor provider;
-		private StartOffsetComparer startComparer;
-		private PointRangeComparer pointComparer;
-		private TokenOrderComparer orderComparer;
+		// Comparers for finding a node by line, by point, and for ordering nodes by position.
+		protected IComparer startComparer;
+		protected IComparer pointComparer;
+		protected IComparer orderComparer;
 		private CaseSensitivityComparer caseComparer;
 		// The line being scanned, its language, and the scan position the character rules move
 		// (startIndex is where the current token began).

@@ -5,6 +5,13 @@ namespace VelneNo.Syntax.Parsers
 {
     internal partial class SyntaxColorizer : SyntaxHighlighter
     {
+        // Nodes (such as comments) set aside during a parse and put into the tree after it; the
+        // XML buffer that documentation comments are parsed in; where the last token ended, and
+        // its saved copy.
+        private NodeCollection deferredNodes;
+        private XmlSyntaxHighlighter editorBuffer;
+        private Point currentPoint;
+        private Point savedPoint;
         /// <summary>
         /// The deferred list is created here so ClearState and ApplyEditAt can clear it before any
         /// parse has run.
@@ -124,7 +131,7 @@ namespace VelneNo.Syntax.Parsers
                 int index = node.IndexInParent() - 1;
                 if (index >= 0)
                 {
-                    node = node.GetParent().GetChildList().a(index);
+                    node = node.GetParent().GetChildList().GetItem(index);
                     if (node.GetDepth() == 55)
                     {
                         node = this.FindMatchingNode(node, name, parameterName, parameterValue);
@@ -164,9 +171,9 @@ namespace VelneNo.Syntax.Parsers
                 line++;
             }
             buffer.ReparseDocument();
-            if (buffer.Tokens.c().HasChildren())
+            if (buffer.Tokens.Root().HasChildren())
             {
-                foreach (ISyntaxToken child in buffer.Tokens.c().GetChildList())
+                foreach (ISyntaxToken child in buffer.Tokens.Root().GetChildList())
                 {
                     this.CopyNodeTree(node, child, node.GetLocation());
                 }
@@ -195,7 +202,7 @@ namespace VelneNo.Syntax.Parsers
             {
                 foreach (ISyntaxPair pair in source.GetTokenList())
                 {
-                    copy.AddToken(new DefaultToken(this.ShiftPoint(pair.c(), offset), pair.Key, pair.Value));
+                    copy.AddToken(new DefaultToken(this.ShiftPoint(pair.Location, offset), pair.Key, pair.Value));
                 }
             }
             if (source.HasChildren())
@@ -220,7 +227,7 @@ namespace VelneNo.Syntax.Parsers
         }
         public override ISyntaxEditor CreateDocumentProvider()
         {
-            TypeNameResolver resolver = new TypeNameResolver(eg(), Tokens);
+            TypeNameResolver resolver = new TypeNameResolver(IsCaseSensitive(), Tokens);
             resolver.LoadDefaultAssemblies();
             return resolver;
         }
@@ -311,17 +318,17 @@ namespace VelneNo.Syntax.Parsers
         {
             if (node.HasChildren())
             {
-                return this.GetLastDescendant(node.GetChildList().a(node.GetChildList().Count - 1));
+                return this.GetLastDescendant(node.GetChildList().GetItem(node.GetChildList().Count - 1));
             }
             return node;
         }
         protected virtual void AddNode(ISyntaxToken node)
         {
-            ((SyntaxHighlighter)this).Tokens.d().AddChild(node);
+            ((SyntaxHighlighter)this).Tokens.Top().AddChild(node);
         }
         protected virtual void AddAttribute(ISyntaxPair attribute)
         {
-            ((SyntaxHighlighter)this).Tokens.d().AddToken(attribute);
+            ((SyntaxHighlighter)this).Tokens.Top().AddToken(attribute);
         }
         /// <summary>
         /// Climbs past nodes of kind 39 until it reaches a node of another kind or the root.
@@ -340,25 +347,25 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         protected virtual void AddErrorAt(Point start, Point end, string text, string message)
         {
-            if (((SyntaxHighlighter)this).GetSavedStates().Count == 0)
+            if (this.GetSavedStates().Count == 0)
             {
                 ISyntaxRange error = new TextToken(start, text, message);
-                error.e().b(end);
-                ((SyntaxHighlighter)this).Tokens.d().AddBlock(error);
+                error.Bounds.b(end);
+                ((SyntaxHighlighter)this).Tokens.Top().AddBlock(error);
             }
         }
         protected virtual void ReportMissingName()
         {
-            if (((SyntaxHighlighter)this).GetSavedStates().Count == 0)
+            if (this.GetSavedStates().Count == 0)
             {
                 this.ReportError(LocalizedStrings.SyntaxErrorText);
             }
         }
         protected virtual void ReportError(string message)
         {
-            if (((SyntaxHighlighter)this).GetSavedStates().Count == 0)
+            if (this.GetSavedStates().Count == 0)
             {
-                ((SyntaxHighlighter)this).Tokens.d().AddBlock(new TextToken(this.GetStartPoint(), this.GetCurrentText(), message));
+                ((SyntaxHighlighter)this).Tokens.Top().AddBlock(new TextToken(this.GetStartPoint(), this.GetCurrentText(), message));
             }
         }
         /// <summary>
@@ -369,7 +376,7 @@ namespace VelneNo.Syntax.Parsers
         protected virtual bool ValidateNodeContext(ISyntaxToken node)
         {
             bool valid = true;
-            NetNodeType parentType = (NetNodeType)this.GetEnclosingNode(((SyntaxHighlighter)this).Tokens.d()).i();
+            NetNodeType parentType = (NetNodeType)this.GetEnclosingNode(((SyntaxHighlighter)this).Tokens.Top()).GetDepth();
             switch ((NetNodeType)node.GetDepth())
             {
             case NetNodeType.UsingList:
@@ -483,7 +490,7 @@ namespace VelneNo.Syntax.Parsers
         protected virtual bool ValidateDeclarationModifiers(ISyntaxToken node)
         {
             bool valid = true;
-            NetNodeType parentType = (NetNodeType)this.GetEnclosingNode(((SyntaxHighlighter)this).Tokens.d()).i();
+            NetNodeType parentType = (NetNodeType)this.GetEnclosingNode(((SyntaxHighlighter)this).Tokens.Top()).GetDepth();
             NetNodeType nodeType = (NetNodeType)node.GetDepth();
             switch (nodeType)
             {
@@ -498,7 +505,7 @@ namespace VelneNo.Syntax.Parsers
                     node.SetOptions(node.GetOptions() | ModifierFlags.Labeled);
                     if (parentType == NetNodeType.Interface)
                     {
-                        node.AddBlock(new TextToken(body.c(), body.Key, LocalizedStrings.InterfaceDefinitionError));
+                        node.AddBlock(new TextToken(body.Location, body.Key, LocalizedStrings.InterfaceDefinitionError));
                         valid = false;
                     }
                 }
@@ -523,16 +530,16 @@ namespace VelneNo.Syntax.Parsers
         protected virtual bool FinalizeParse()
         {
             bool valid = true;
-            ISyntaxToken root = Tokens.c();
+            ISyntaxToken root = Tokens.Root();
             root.SetDepth(1);
             root.SetLocation(Point.Empty);
             valid = this.HasPendingInput();
-            Tokens.c().e().b(currentPoint);
+            Tokens.Root().GetBounds().b(currentPoint);
             if (!this.ReportUnclosedNodes())
             {
                 valid = false;
             }
-            if (!this.ResolveNodeNesting(Tokens.d()))
+            if (!this.ResolveNodeNesting(Tokens.Top()))
             {
                 valid = false;
             }
@@ -545,13 +552,13 @@ namespace VelneNo.Syntax.Parsers
         protected virtual bool ReportUnclosedNodes()
         {
             bool valid = true;
-            ISyntaxToken node = Tokens.d();
-            while (node != Tokens.c())
+            ISyntaxToken node = Tokens.Top();
+            while (node != Tokens.Root())
             {
                 this.AddErrorAt(node.GetLocation(), new Point(node.GetLocation().X + 1, node.GetLocation().Y), node.GetText(), LocalizedStrings.EndOfFileText);
                 node.GetBounds().b(currentPoint);
-                Tokens.b();
-                node = Tokens.d();
+                Tokens.Clear();
+                node = Tokens.Top();
                 valid = false;
             }
             return valid;
@@ -568,7 +575,7 @@ namespace VelneNo.Syntax.Parsers
             {
                 for (int index = node.GetChildList().Count - 1; index >= 0; index--)
                 {
-                    if (!this.ResolveNodeNesting(node.GetChildList().a(index)))
+                    if (!this.ResolveNodeNesting(node.GetChildList().GetItem(index)))
                     {
                         valid = false;
                     }
@@ -647,14 +654,14 @@ namespace VelneNo.Syntax.Parsers
         {
             foreach (ISyntaxToken deferred in deferredNodes)
             {
-                ISyntaxToken target = Tokens.a((object)deferred.GetLocation(), bvj);
+                ISyntaxToken target = Tokens.Find((object)deferred.GetLocation(), pointComparer);
                 if (target != null)
                 {
                     if (this.IsPlaceholderNode(target))
                     {
                         deferred.SetOptions(deferred.GetOptions() | ModifierFlags.Labeled);
                     }
-                    target.InsertChild(deferred, bvk);
+                    target.InsertChild(deferred, orderComparer);
                 }
             }
             deferredNodes.Clear();
@@ -742,9 +749,9 @@ namespace VelneNo.Syntax.Parsers
             ISyntaxPair start = node.FindToken(LexerConstants.y);
             if (start != null)
             {
-                ((Tokenizer)this).SetPosition(start.c().Y, start.c().X, 0);
+                ((Tokenizer)this).SetPosition(start.Location.Y, start.Location.X, 0);
                 node.Clear();
-                ((SyntaxHighlighter)this).Tokens.a(node);
+                ((SyntaxHighlighter)this).Tokens.Push(node);
                 try
                 {
                     this.ParseNextToken();
@@ -760,7 +767,7 @@ namespace VelneNo.Syntax.Parsers
                             parentPair = node.GetParent().FindToken(LexerConstants.v);
                             if (parentPair != null)
                             {
-                                parentPair.a(start.c());
+                                parentPair.Location = start.Location;
                             }
                         }
                         start = node.FindToken(LexerConstants.x);
@@ -769,14 +776,14 @@ namespace VelneNo.Syntax.Parsers
                             parentPair = node.GetParent().FindToken(LexerConstants.x);
                             if (parentPair != null)
                             {
-                                parentPair.a(start.c());
+                                parentPair.Location = start.Location;
                             }
                         }
                     }
                 }
                 finally
                 {
-                    ((SyntaxHighlighter)this).Tokens.b();
+                    ((SyntaxHighlighter)this).Tokens.Clear();
                 }
                 return true;
             }
@@ -785,7 +792,7 @@ namespace VelneNo.Syntax.Parsers
         public override ISyntaxToken GetNodeAt(Point position, out Point start)
         {
             start = Point.Empty;
-            ISyntaxToken node = ((SyntaxHighlighter)this).Tokens.a((object)position, bvj);
+            ISyntaxToken node = ((SyntaxHighlighter)this).Tokens.Find((object)position, pointComparer);
             ISyntaxToken found = node != null ? NodeUtils.c(node) : null;
             if (found != null)
             {
@@ -798,7 +805,7 @@ namespace VelneNo.Syntax.Parsers
             if (found != null)
             {
                 ISyntaxPair body = found.FindToken(LexerConstants.v);
-                start = body != null ? body.c() : found.GetLocation();
+                start = body != null ? body.Location : found.GetLocation();
                 if (body != null)
                 {
                     start.X += 1;
@@ -818,15 +825,15 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         public override bool HasNodeOnLine(int line)
         {
-            ISyntaxToken node = ((SyntaxHighlighter)this).Tokens.c();
+            ISyntaxToken node = ((SyntaxHighlighter)this).Tokens.Root();
             while (node != null)
             {
                 Point location = node.GetLocation();
-                if (location.Y == line && node != ((SyntaxHighlighter)this).Tokens.c())
+                if (location.Y == line && node != ((SyntaxHighlighter)this).Tokens.Root())
                 {
                     break;
                 }
-                node = node.FindChild((object)line, bvi);
+                node = node.FindChild((object)line, startComparer);
                 if (node != null)
                 {
                     if (node.GetBounds().b().Y == line && this.IsTypeDeclarationNode(node))
@@ -871,7 +878,7 @@ namespace VelneNo.Syntax.Parsers
         {
             bool result = false;
             deferredNodes.Clear();
-            ISyntaxToken node = Tokens.a((object)position, bvj);
+            ISyntaxToken node = Tokens.Find((object)position, pointComparer);
             if (node != null)
             {
                 if (NodeUtils.i(node))
@@ -910,31 +917,31 @@ namespace VelneNo.Syntax.Parsers
         }
         public override void ApplyCommentStyle()
         {
-            ((SyntaxHighlighter)this).a(LexerConstants.t);
+            this.Parser = LexerConstants.t;
         }
         public override void AddOpenDelimiters()
         {
-            base.a(LexerConstants.ap.ToCharArray());
+            this.Keywords = LexerConstants.ap.ToCharArray();
         }
         public override void AddCloseDelimiters()
         {
-            this.b(LexerConstants.ar.ToCharArray());
+            this.Operators = LexerConstants.ar.ToCharArray();
         }
         public override void AddSeparators()
         {
-            this.IsItemAt(LexerConstants.@as.ToCharArray());
+            this.Delimiters = LexerConstants.@as.ToCharArray();
         }
         public override bool HasKeywords()
         {
-            return !this.a(Keywords, LexerConstants.ap.ToCharArray());
+            return !this.CharArray(Keywords, LexerConstants.ap.ToCharArray());
         }
         public override bool HasOperators()
         {
-            return !this.a(Operators, LexerConstants.ar.ToCharArray());
+            return !this.CharArray(Operators, LexerConstants.ar.ToCharArray());
         }
         public override bool HasComments()
         {
-            return !this.a(this.Comments, LexerConstants.@as.ToCharArray());
+            return !this.CharArray(this.Comments, LexerConstants.@as.ToCharArray());
         }
         [System.Runtime.CompilerServices.SpecialName]
         public override bool IsCaseSensitive()

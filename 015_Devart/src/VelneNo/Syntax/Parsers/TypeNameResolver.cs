@@ -56,7 +56,7 @@ namespace VelneNo.Syntax.Parsers
 				f |= BindingFlags.Static | BindingFlags.Public;
 			if ((flags & ParseFlags.NonPublic) != 0)
 				f |= BindingFlags.Static | BindingFlags.NonPublic;
-			if (!this.IsCaseSensitive())
+			if (!this.GetStrict())
 				f |= BindingFlags.IgnoreCase;
 
 			return f;
@@ -350,7 +350,7 @@ namespace VelneNo.Syntax.Parsers
 					param.Keyword(element.Name);
 					param.Type(this.FormatTypeName(element.ParameterType, appendNamespace));
 					param.Comment(this.GetParameterModifier(element));
-					param.String(this.GetDescription(null, null, element, XmlCommentType.Param.ToString(), false));
+					param.String(this.GetMemberDescription(null, null, element, XmlCommentType.Param.ToString(), false));
 
 					param.Style(CharClass.None);
 					if (element.IsOptional)
@@ -591,7 +591,7 @@ namespace VelneNo.Syntax.Parsers
 						if (name == String.Empty && this.IsSpecialMember(member))
 							continue;
 						string memberName = name != String.Empty ? name : member.Name;
-						if (baseType == typeof(ParserBase.BooleanMarker) && this.IsCaseSensitive())
+						if (baseType == typeof(ParserBase.BooleanMarker) && this.GetStrict())
 							memberName = memberName.ToLower();
 						if (addName != String.Empty)
 							memberName = addName + '.' + memberName;
@@ -613,19 +613,19 @@ namespace VelneNo.Syntax.Parsers
 			int ico = this.GetMemberKindCode(member);
 			// Nested types and namespace types pass false as the last argument. All other members
 			// pass true.
-			if (this.CanAddItem(context, name, ico, !(member is Type)))
+			if (this.TryRegisterNode(context, name, ico, !(member is Type)))
 			{
-				INode value = this.AddItem(context, name, ico, true);
-				value.SetModifiers(this.GetVisibilityName(member));
+				INode value = this.CreateNode(context, name, ico, true);
+				value.SetKey(this.GetVisibilityName(member));
 
-				value.SetDataType(this.FormatMemberType(member, ((ISyntaxCollection)(context)).IsSorted()));
+				value.SetTooltip(this.FormatMemberType(member, ((ISyntaxCollection)(context)).IsSorted()));
 				if (member is Type)
-					value.SetKind(value.GetModifiers());
+					value.SetTooltip(value.GetCaption());
 
-				value.SetParameters(this.BuildParameterEntries(member, ((ISyntaxCollection)(context)).IsSorted()));
+				value.SetChildren(this.BuildParameterEntries(member, ((ISyntaxCollection)(context)).IsSorted()));
 
-				value.SetDescription(this.GetDescription(null, null, member, XmlCommentType.Summary.ToString(), false));
-				value.Update();
+				value.SetDescription(this.GetMemberDescription(null, null, member, XmlCommentType.Summary.ToString(), false));
+				value.Reset();
 			}
 		}
 
@@ -645,7 +645,7 @@ namespace VelneNo.Syntax.Parsers
 		// **************************************************************************
 		protected virtual void AddUnresolvedTypeEntry(INodeList context, Type type, string command)
 		{
-			INode cmd = this.AddItem(context, string.Format(LocalizedStrings.SnippetTemplate, type.Name, command), -1, true);
+			INode cmd = this.CreateNode(context, string.Format(LocalizedStrings.SnippetTemplate, type.Name, command), -1, true);
 			cmd.SetHint(string.Format(LocalizedStrings.SnippetTemplateHint, type.Name, command));
 		}
 		#endregion
@@ -662,7 +662,7 @@ namespace VelneNo.Syntax.Parsers
 			ArrayList uses = new ArrayList();
 			foreach (NamespaceReference dataItem in list)
 			{
-				if (AssemblyTypeIndex.CollectTypes(uses, dataItem.GetNamespace(), this.IsCaseSensitive()) > 0)
+				if (AssemblyTypeIndex.CollectTypesInNamespace(uses, dataItem.Value(), this.GetStrict()) > 0)
 				{
 					foreach (Type type in uses)
 						this.AddAllMembers(context, type, ParseFlags.Static);
@@ -696,12 +696,12 @@ namespace VelneNo.Syntax.Parsers
 		protected override void AddNamespaceTypes(INodeList context, NamespaceReference subject, ISyntaxToken focus)
 		{
 			base.AddNamespaceTypesCore(context, subject, focus);
-			string name = subject.GetName();
-			IEnumerator enumerator = AssemblyTypeIndex.AllTypes().Values.GetEnumerator();
+			string name = subject.Name;
+			IEnumerator enumerator = AssemblyTypeIndex.TypesByName.Values.GetEnumerator();
 			while (enumerator.MoveNext())
 			{
 				Type type = (Type)enumerator.Current;
-				if (String.Compare(type.Namespace, name, !this.IsCaseSensitive()) == 0)
+				if (String.Compare(type.Namespace, name, !this.GetStrict()) == 0)
 					if (!type.IsNestedPublic && !type.IsNestedPrivate && !type.IsNestedAssembly && !type.IsNestedFamily)
 						this.AddMember(context, (MemberInfo)type, type.Name);
 			}
@@ -752,7 +752,7 @@ namespace VelneNo.Syntax.Parsers
 		{
 			base.AddNamespaceEntriesCore(context, subjects);
 
-			IEnumerator enumerator = AssemblyTypeIndex.AllTypes().Values.GetEnumerator();
+			IEnumerator enumerator = AssemblyTypeIndex.TypesByName.Values.GetEnumerator();
 			while (enumerator.MoveNext())
 			{
 				Type type = (Type)enumerator.Current;
@@ -794,19 +794,19 @@ namespace VelneNo.Syntax.Parsers
 		/// <returns>The type or field, null otherwise.</returns>
 		protected virtual object ResolveQualifiedName(NamespaceReference subject, ISyntaxToken scope, string name)
 		{
-			string scheme = subject != null ? subject.GetName() + '.' + name : name;
+			string scheme = subject != null ? subject.Name + '.' + name : name;
 			foreach (NamespaceReference dataItem in this.GetImports(null, true))
 			{
-				string value = dataItem.GetNamespace();
+				string value = dataItem.Value();
 				// A match must end at a namespace boundary, so "Sys" does not match "System" but
 				// "System" matches "System.IO". The ResolvedName result marks a namespace prefix
 				// rather than a type.
-				if (this.IsCaseSensitive() ? value.StartsWith(scheme) : value.ToLower().StartsWith(scheme.ToLower()))
+				if (this.GetStrict() ? value.StartsWith(scheme) : value.ToLower().StartsWith(scheme.ToLower()))
 					if (value.Length == scheme.Length || (value[scheme.Length] == '.'))
 						return new ResolvedName(scheme, true);
 			}
 
-			return this.FindDeclaration(scope, subject != null ? subject.GetName() + '.' + name : name);
+			return this.FindDeclaration(scope, subject != null ? subject.Name + '.' + name : name);
 		}
 
 		// **************************************************************************
@@ -841,7 +841,7 @@ namespace VelneNo.Syntax.Parsers
 							BindingFlags.Instance |
 							BindingFlags.Static |
 							BindingFlags.Public |
-							(this.IsCaseSensitive() ? BindingFlags.Default : BindingFlags.IgnoreCase));
+							(this.GetStrict() ? BindingFlags.Default : BindingFlags.IgnoreCase));
 
 						if (members != null && members.Length > 0)
 						{
@@ -886,32 +886,32 @@ namespace VelneNo.Syntax.Parsers
 		/// <param name="subject"></param>
 		protected virtual void AddIndexerEntry(INodeList context, ISyntaxToken subject)
 		{
-			if (this.CanAddItem(context, subject.GetText(), 10, false))
+			if (this.TryRegisterNode(context, subject.GetText(), 10, false))
 			{
-				INode value = this.AddItem(context, subject.GetText(), 10, false);
-				value.SetModifiers("public");
+				INode value = this.CreateNode(context, subject.GetText(), 10, false);
+				value.SetKey("public");
 
 				ISyntaxPair data = subject.FindToken("Type");
 				if (data != null)
-					value.SetDataType((string)data.Value);
+					value.SetTooltip((string)data.Value);
 
 				// For kind 146 the item is given only an index parameter. Any other kind gets a
 				// second value parameter as well.
-				value.SetParameters(new TypeDeclaration[subject.GetDepth() == 146 ? 1 : 2]);
+				value.SetChildren(new TypeDeclaration[subject.GetDepth() == 146 ? 1 : 2]);
 
 				ISyntaxStyle param = new TypeDeclaration();
 				param.Type(typeof(object).Name);
 				param.Keyword(DocStrings.IndexParam);
-				value.GetParameters()[0] = param;
-				if (value.GetParameters().Length == 2)
+				value.get_Children()[0] = param;
+				if (value.get_Children().Length == 2)
 				{
 					param = new TypeDeclaration();
 					param.Type(typeof(object).Name);
 					param.Keyword(DocStrings.ValueParam);
-					value.GetParameters()[1] = param;
+					value.get_Children()[1] = param;
 				}
 
-				value.Update();
+				value.Reset();
 			}
 		}
 
@@ -970,7 +970,7 @@ namespace VelneNo.Syntax.Parsers
 					ArrayList pool = new ArrayList();
 					foreach (NamespaceReference dataItem in this.GetImports(editor, false))
 					{
-						AssemblyTypeIndex.CollectTypes(pool, dataItem.GetNamespace(), this.IsCaseSensitive());
+						AssemblyTypeIndex.CollectTypesInNamespace(pool, dataItem.Value(), this.GetStrict());
 						foreach (Type type in pool)
 							this.AddNamedMembers(focus, type, prefix, flags);
 					}
@@ -1002,7 +1002,7 @@ namespace VelneNo.Syntax.Parsers
 			}
 			else if (item is NamespaceReference)
 			{
-				info = DocStrings.NamespaceLabel + " " + ((NamespaceReference)item).GetNamespace();
+				info = DocStrings.NamespaceLabel + " " + ((NamespaceReference)item).Value();
 			}
 
 			// The base description comes first, and the XML documentation text is appended after
@@ -1044,7 +1044,7 @@ namespace VelneNo.Syntax.Parsers
 				{
 					// Unqualified names are retried with each import prefix, and the first hit
 					// wins.
-					type = this.LookupName(dataItem.GetName() + '.' + word);
+					type = this.LookupName(dataItem.Name + '.' + word);
 					if (type != null)
 						break;
 				}
@@ -1082,7 +1082,7 @@ namespace VelneNo.Syntax.Parsers
 		protected override IList GetImportedNamespaces()
 		{
 			IList list = new ArrayList(this.ImportedNamespaces());
-			foreach (string name in AssemblyTypeIndex.GetNamespaces(assemblies))
+			foreach (string name in AssemblyTypeIndex.NamespacesIn(assemblies))
 				list.Add(name);
 			return list;
 		}
@@ -1120,7 +1120,7 @@ namespace VelneNo.Syntax.Parsers
 		{
 			// Registered names are lowercased on both store and lookup when case is ignored, so
 			// both paths must use the same rule.
-			return types[this.IsCaseSensitive() ? name : name.ToLower()];
+			return types[this.GetStrict() ? name : name.ToLower()];
 		}
 
 		// *************************************************************************
@@ -1132,7 +1132,7 @@ namespace VelneNo.Syntax.Parsers
 			object val = this.GetTypeByName(name);
 			if (val == null)
 				// look the assemblies
-				return AssemblyTypeIndex.FindType(this.ResolveBracketedType(name), assemblies, this.IsCaseSensitive());
+				return AssemblyTypeIndex.ResolveType(this.ResolveBracketedType(name), assemblies, this.GetStrict());
 			else
 				return val;
 		}
@@ -1148,18 +1148,18 @@ namespace VelneNo.Syntax.Parsers
 		{
 			// Re-registering a name replaces the type for that name, but typeNames keeps any entry
 			// for the old type.
-			types[this.IsCaseSensitive() ? name : name.ToLower()] = type;
+			types[this.GetStrict() ? name : name.ToLower()] = type;
 			typeNames[type] = name;
-			AssemblyTypeIndex.AddType(type, usens);
+			AssemblyTypeIndex.RegisterType(type, usens);
 			if (usens && type.Namespace != null && type.Namespace != String.Empty)
 				if (this.ImportedNamespaces().IndexOf(type.Namespace) < 0)
-					this.AddImportedNamespace(type.Namespace);
+					this.ImportedNamespaces().Add(type.Namespace);
 		}
 
 		// *************************************************************************
 		public bool UnregisterType(string name)
 		{
-			name = this.IsCaseSensitive() ? name : name.ToLower();
+			name = this.GetStrict() ? name : name.ToLower();
 			object o = types[name];
 			if (o != null)
 			{
@@ -1167,7 +1167,7 @@ namespace VelneNo.Syntax.Parsers
 				// The type-to-name map is keyed by the Type object, so the type is removed by
 				// object, not by name.
 				typeNames.Remove(o);
-				AssemblyTypeIndex.RemoveType((Type)o);
+				AssemblyTypeIndex.UnregisterType((Type)o);
 				return true;
 			}
 			else
@@ -1184,7 +1184,7 @@ namespace VelneNo.Syntax.Parsers
 		{
 			// Duplicates are not checked, so registering an assembly twice lists it twice.
 			assemblies.Add(value);
-			AssemblyTypeIndex.AddAssembly(value);
+			AssemblyTypeIndex.RegisterAssembly(value);
 		}
 
 		// *************************************************************************
@@ -1198,7 +1198,7 @@ namespace VelneNo.Syntax.Parsers
 				// place after it is removed from the search list.
 				if (disposeTypes)
 				{
-					AssemblyTypeIndex.RemoveAssembly(value);
+					AssemblyTypeIndex.UnregisterAssembly(value);
 					XmlDocCommentReader.ForgetAssemblyDocs(value);
 				}
 			}
