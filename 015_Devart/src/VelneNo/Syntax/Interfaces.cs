@@ -239,7 +239,7 @@ internal interface ISyntaxOptions
 {
   bool IsEnabled();
 
-  bool IsLevelEnabled(int i);
+  bool IsCommentStyle(int i);
 
   void Reset();
 

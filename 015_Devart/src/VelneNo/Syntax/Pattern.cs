@@ -84,7 +84,7 @@ namespace VelneNo.Syntax
       return aIndex >= 0 && aIndex < tokenRules.Count && GetTokenRule(aIndex).IsBlock;
     }
 
-    bool ISyntaxOptions.IsLevelEnabled(int aIndex)
+    bool ISyntaxOptions.IsCommentStyle(int aIndex)
     {
       return IsBlockEnabled(aIndex);
     }

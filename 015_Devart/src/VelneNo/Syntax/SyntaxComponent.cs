@@ -263,7 +263,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		int IParseContext.Parse(int nStyle, int nLanguage, string range, ref short[] aToken)
+		int IParseContext.ParseLine(int nStyle, int nLanguage, string range, ref short[] aToken)
 		{
 			return BeginParsing(nStyle, nLanguage, range, ref aToken);
 		}

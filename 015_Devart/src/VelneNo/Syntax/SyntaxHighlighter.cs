@@ -647,6 +647,12 @@ namespace VelneNo.Syntax
 		}
 
 
+		int ISyntaxDocument.GetOutlineRanges(IList list)
+		{
+			return MakeInputHintList(list);
+		}
+
+
 		public virtual int NextInputHint(int i, bool first)
 		{
 			int nDepth = -1;
@@ -711,7 +717,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		bool ISyntaxDocument.TryGetText(Point point, out string text)
+		bool ISyntaxDocument.GetWordAt(Point point, out string text)
 		{
 			text = string.Empty;
 			return false;
@@ -1001,7 +1007,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		bool ISyntaxDocument.IsValidLine(int line)
+		bool ISyntaxDocument.IsSeparatorLine(int line)
 		{
 			return HasNodeOnLine(line);
 		}
@@ -1108,7 +1114,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		ScanFlags ISyntaxDocument.GetFlags()
+		ScanFlags ISyntaxDocument.ScanOptions()
 		{
 			return Parser;
 		}
@@ -1360,7 +1366,7 @@ namespace VelneNo.Syntax
 		}
 
 
-		int ISyntaxDocument.Locate(int index, bool first)
+		int ISyntaxDocument.GetSmartIndent(int index, bool first)
 		{
 			return NextInputHint(index, first);
 		}

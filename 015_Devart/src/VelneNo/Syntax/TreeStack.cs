@@ -20,10 +20,10 @@ namespace VelneNo.Syntax
         }
         
         /// <summary>
-        /// Delegates to the root using the point comparer; both Fill overloads assume the root is a
+        /// Delegates to the root using the point comparer; both assume the root is a
         /// TextNode.
         /// </summary>
-        public void Fill(System.Drawing.Rectangle rect)
+        public void RemoveRegion(System.Drawing.Rectangle rect)
         {
             ((VelneNo.Syntax.TextNode)(this.root)).RemoveIntersecting(rect, this.comparer);
         }
@@ -31,7 +31,7 @@ namespace VelneNo.Syntax
         /// <summary>
         /// The kind argument is not passed on.
         /// </summary>
-        public void Fill(int startX, int startY, int endX, int endY, VelneNo.Syntax.TokenKind kind)
+        public void UpdatePositions(int startX, int startY, int endX, int endY, VelneNo.Syntax.TokenKind kind)
         {
             ((VelneNo.Syntax.TextNode)(this.root)).MoveWithin(startX, startY, endX, endY, this.comparer);
         }

@@ -19,16 +19,22 @@ namespace VelneNo.Syntax
         ListSnippets
     }
 
+    /// <summary>
+    /// The kind of an edit batch (TextEditor.FindBufferIndex / OnEditApplied): a caret move, text
+    /// inserted or deleted within a line, a block inserted or deleted, a line broken or joined,
+    /// or a change of state without text.
+    /// </summary>
     internal enum TokenKind
     {
         None,
-        Kind1,
-        Kind2,
-        Kind3,
-        Kind4,
-        Kind5,
-        Kind6,
-        Kind7
+        Navigate,
+        Insert,
+        Delete,
+        UnbreakLine,
+        BreakLine,
+        DeleteBlock,
+        InsertBlock,
+        Update
     }
 
     /// <summary>
@@ -144,8 +150,8 @@ namespace VelneNo.Syntax
         /// </summary>
         bool ApplyEditAt(Point position);
         bool TryGetToken(Point position, out ISyntaxToken token, ParseStage stage);
-        int MakeInputHintList(IList items);
-        int Locate(int index, bool exact);
+        int GetOutlineRanges(IList items);
+        int GetSmartIndent(int index, bool exact);
         /// <summary>
         /// The styles array runs parallel to the characters of text, one entry for each character.
         /// </summary>
@@ -153,7 +159,7 @@ namespace VelneNo.Syntax
         int MakeBlockList(IList items);
 
         void Attach(string name, Point position, CompletionRequest callback);
-        bool TryGetText(Point position, out string text);
+        bool GetWordAt(Point position, out string text);
 
         string get_Title();
         ISyntaxToken GetNodeAt(Point position, out Point location);
@@ -167,9 +173,9 @@ namespace VelneNo.Syntax
         void LoadReservedWords();
         void ClearComments();
         void ClearDelimiters();
-        bool IsValidLine(int index);
+        bool IsSeparatorLine(int index);
         
-        ScanFlags GetFlags();
+        ScanFlags ScanOptions();
         void SetFlags(ScanFlags value);
         ISyntaxView ScanCommentStart();
         void SetView(ISyntaxView value);
@@ -396,8 +402,8 @@ namespace VelneNo.Syntax
         void Refresh();
         void Push(ISyntaxToken value);
         ISyntaxToken Clear();
-        void Fill(Rectangle rect);
-        void Fill(int left, int top, int width, int height, TokenKind type);
+        void RemoveRegion(Rectangle rect);
+        void UpdatePositions(int left, int top, int width, int height, TokenKind type);
 
         ISyntaxToken Find(object value, IComparer comparer);
 

@@ -46,7 +46,7 @@ namespace VelneNo.Syntax
         /// styles is passed by ref so the parser can replace the array when its length does not
         /// match the text.
         /// </summary>
-        int Parse(int index, int state, string text, ref short[] styles);
+        int ParseLine(int index, int state, string text, ref short[] styles);
         /// <summary>
         /// This overload returns a single span through position, length and style instead of
         /// filling an array.
