@@ -647,12 +647,6 @@ namespace VelneNo.Syntax
 		}
 
 
-		int ISyntaxDocument.GetOutlineRanges(IList list)
-		{
-			return MakeInputHintList(list);
-		}
-
-
 		public virtual int NextInputHint(int i, bool first)
 		{
 			int nDepth = -1;
@@ -882,6 +876,12 @@ namespace VelneNo.Syntax
 		{
 			MakeList(list, tokens.Root());
 			return list.Count;
+		}
+
+
+		int ISyntaxDocument.GetOutlineRanges(IList list)
+		{
+			return MakeBlockList(list);
 		}
 
 

@@ -150,13 +150,16 @@ namespace VelneNo.Syntax
         /// </summary>
         bool ApplyEditAt(Point position);
         bool TryGetToken(Point position, out ISyntaxToken token, ParseStage stage);
-        int GetOutlineRanges(IList items);
+        int MakeInputHintList(IList items);
         int GetSmartIndent(int index, bool exact);
         /// <summary>
         /// The styles array runs parallel to the characters of text, one entry for each character.
         /// </summary>
         string Format(int index, string text, short[] styles);
-        int MakeBlockList(IList items);
+        /// <summary>
+        /// Fills the list with the ISyntaxRange blocks (error ranges with their messages) of the tree.
+        /// </summary>
+        int GetOutlineRanges(IList items);
 
         void Attach(string name, Point position, CompletionRequest callback);
         bool GetWordAt(Point position, out string text);
