@@ -73,6 +73,11 @@ namespace Security.Tests.P015Editor
             ISyntaxToken query = root.GetChildList().GetItem(0);
             Assert.Equal((int)MsSqlNodeType.SelectQuery, query.GetDepth());
             Assert.Equal(new Point(11, 3), query.GetBounds().b());
+            // One SelectItem per item of the select list, where SourceEditorForm drops columns.
+            ISyntaxToken list = query.FindChildByDepth((int)MsSqlNodeType.SelectList);
+            Assert.Equal(2, list.ChildCount());
+            Assert.Equal(new Point(7, 0), list.GetChildList().GetItem(0).GetLocation());
+            Assert.Equal(new Point(14, 0), list.GetChildList().GetItem(0).GetBounds().b());
             ISyntaxToken from = query.FindChildByDepth((int)MsSqlNodeType.FromStatement);
             Assert.Equal("scott.emp", from.GetChildList().GetItem(0).GetText());
             Assert.Equal("d", from.GetChildList().GetItem(1).FindChildByDepth((int)MsSqlNodeType.TableAlias).GetText());

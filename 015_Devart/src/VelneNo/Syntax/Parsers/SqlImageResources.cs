@@ -306,8 +306,9 @@ namespace VelneNo.Syntax.Parsers
 		}
 
 		/// <summary>
-		/// SELECT ... [FROM tables] [WHERE ...] [GROUP BY ...] [HAVING ...] [ORDER BY ...]; a
-		/// query in parentheses nests under the clause that holds it.
+		/// SELECT items [FROM tables] [WHERE ...] [GROUP BY ...] [HAVING ...] [ORDER BY ...]; the
+		/// select list holds one SelectItem per comma-separated item, and a query in parentheses
+		/// nests under the clause (or item) that holds it.
 		/// </summary>
 		protected virtual int ParseQuery(ISyntaxToken parent)
 		{
@@ -316,11 +317,23 @@ namespace VelneNo.Syntax.Parsers
 			ISyntaxToken clause = AddClause(query, MsSqlNodeType.SelectList);
 			int depth = parens;
 			bool expectTable = false;
+			ISyntaxToken item = null;
 			Point last = GetEndPoint();
 			int token = NextAcceptedToken();
 			while (!IsAtEnd())
 			{
 				string text = GetCurrentText();
+				bool inList = clause.GetDepth() == (int)MsSqlNodeType.SelectList && parens == depth;
+				if (inList && item == null && text != "," && text != ";" && !(token == KeywordToken && ClauseKind(text) != MsSqlNodeType.None))
+				{
+					item = new TextNode(GetStartPoint(), text, (int)MsSqlNodeType.SelectItem);
+					clause.AddChild(item);
+				}
+				else if (inList && item != null && token == SymbolToken && text == ",")
+				{
+					CloseNode(item, last);
+					item = null;
+				}
 				if (token == SymbolToken && text == ";" && parens == depth)
 				{
 					last = GetEndPoint();
@@ -342,12 +355,17 @@ namespace VelneNo.Syntax.Parsers
 							break;
 						}
 						last = GetEndPoint();
-						token = ParseQuery(clause);
+						token = ParseQuery(item != null && parens == depth + 1 ? item : clause);
 						continue;
 					}
 					MsSqlNodeType kind = ClauseKind(text);
 					if (kind != MsSqlNodeType.None && parens == depth)
 					{
+						if (item != null)
+						{
+							CloseNode(item, last);
+							item = null;
+						}
 						CloseNode(clause, last);
 						clause = AddClause(query, kind);
 						expectTable = kind == MsSqlNodeType.FromStatement;
@@ -397,6 +415,10 @@ namespace VelneNo.Syntax.Parsers
 				}
 				last = GetEndPoint();
 				token = NextAcceptedToken();
+			}
+			if (item != null)
+			{
+				CloseNode(item, last);
 			}
 			CloseNode(clause, last);
 			CloseNode(query, last);
