@@ -19,19 +19,13 @@ namespace VelneNo.Syntax
         ListSnippets
     }
 
-    /// <summary>
-    /// The kind of an edit batch (TextEditor.FindBufferIndex / OnEditApplied): a caret move, text
-    /// inserted or deleted within a line, a block inserted or deleted, a line broken or joined,
-    /// or a change of state without text.
-    /// </summary>
     internal enum TokenKind
     {
-        None,
         Navigate,
         Insert,
         Delete,
-        UnbreakLine,
         BreakLine,
+        UnbreakLine,
         DeleteBlock,
         InsertBlock,
         Update
