@@ -60,7 +60,7 @@ namespace Security.Tests.P015Editor
             Assert.Equal("22222", third.Substring(Text[2].IndexOf("WHERE"), 5)); // WHERE
             Assert.Equal("1111", third.Substring(Text[2].IndexOf("10.5"), 4));  // 10.5
             Assert.Equal(0, state);
-            Assert.Equal("reswords", lexer.Settings().Styles.Indexer(SqlImageResources.KeywordToken).Name);
+            Assert.Equal("reswords", lexer.Settings().Styles.GetStyle(SqlImageResources.KeywordToken).Name);
             Assert.True(lexer.Settings().IsCommentStyle(SqlImageResources.CommentToken));
         }
 

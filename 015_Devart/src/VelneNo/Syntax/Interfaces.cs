@@ -117,20 +117,19 @@ internal interface ISyntaxBlock : IComparable
 }
 
 /// <summary>
-/// This list has three typed accessors: Items(), ItemAt(int) and ItemNamed(string). Indexer(int) is
-/// the typed counterpart of IList's object indexer.
+/// The style list: New() appends a new style, ItemAt(int) inserts one, FindStyle(string) looks one
+/// up by name and GetStyle(int) is the typed counterpart of IList's object indexer.
 /// </summary>
 [DefaultMember("Item")]
 internal interface ISyntaxNodeList : IList, ICollection, IEnumerable
 {
-  IStyle Items();
+  IStyle New();
 
   IStyle ItemAt(int i);
 
-  IStyle ItemNamed(string i);
+  IStyle FindStyle(string i);
 
-  [SpecialName]
-  IStyle Indexer(int index);
+  IStyle GetStyle(int index);
 }
 
 internal interface ITagSet

@@ -177,7 +177,7 @@ namespace VelneNo.Syntax
 
 		protected void ApplyStyle(string name, Color foregroundColor, Color backgroundColor, FontStyle style, bool allowBackground)
 		{
-			IStyle newStyle = Settings.Styles.Items();
+			IStyle newStyle = Settings.Styles.New();
 			newStyle.Name = name;
 			newStyle.FontStyle = style;
 

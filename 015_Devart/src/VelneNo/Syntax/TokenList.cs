@@ -13,7 +13,7 @@ namespace VelneNo.Syntax
             this.owner = owner;
         }
         
-        public VelneNo.Syntax.IStyle Items()
+        public VelneNo.Syntax.IStyle New()
         {
             VelneNo.Syntax.SyntaxStyle style = new VelneNo.Syntax.SyntaxStyle(this.owner);
             this.Add(style);
@@ -35,7 +35,7 @@ namespace VelneNo.Syntax
         /// Matches on the value returned by ResetDefined using ordinal equality; the first match
         /// wins, and null is returned when none is found.
         /// </summary>
-        public VelneNo.Syntax.IStyle ItemNamed(string name)
+        public VelneNo.Syntax.IStyle FindStyle(string name)
         {
             System.Collections.IEnumerator enumerator = ((System.Collections.IEnumerator)this.GetEnumerator());
             while (enumerator.MoveNext())
@@ -49,7 +49,7 @@ namespace VelneNo.Syntax
             return null;
         }
         
-        public VelneNo.Syntax.IStyle Indexer(int index)
+        public VelneNo.Syntax.IStyle GetStyle(int index)
         {
             return ((VelneNo.Syntax.IStyle)(base[index]));
         }

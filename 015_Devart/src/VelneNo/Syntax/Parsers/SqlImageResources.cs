@@ -82,8 +82,8 @@ namespace VelneNo.Syntax.Parsers
 			ApplyStyle("whitespace", Color.Empty);
 			ApplyStyle("strings", Color.Red);
 			// Brackets in comments and strings are not matched.
-			Settings.Styles.Indexer(CommentToken).IsBlock = true;
-			Settings.Styles.Indexer(StringToken).IsBlock = true;
+			Settings.Styles.GetStyle(CommentToken).IsBlock = true;
+			Settings.Styles.GetStyle(StringToken).IsBlock = true;
 		}
 
 		protected override void ResetState()
