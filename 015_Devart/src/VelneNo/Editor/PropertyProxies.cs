@@ -638,14 +638,14 @@ namespace VelneNo.Syntax
 
         public string ForeColorName
         {
-            get { return ColorCodec.ColorToString( ForeColor ); }
-            set { ForeColor = ColorCodec.StringToColor( value ); }
+            get { return ColorCodec.ToText( ForeColor ); }
+            set { ForeColor = ColorCodec.FromText( value ); }
         }
 
         public string BackColorName
         {
-            get { return ColorCodec.ColorToString( BackColor ); }
-            set { BackColor = ColorCodec.StringToColor( value ); }
+            get { return ColorCodec.ToText( BackColor ); }
+            set { BackColor = ColorCodec.FromText( value ); }
         }
 
         public FontStyle FontStyle
@@ -721,6 +721,11 @@ namespace VelneNo.Syntax
         }
 
         #endregion
+
+        /// <summary>
+        /// Set on comment and string styles: brackets inside them are not matched.
+        /// </summary>
+        public bool IsBlock { get; set; }
     }
 }
 

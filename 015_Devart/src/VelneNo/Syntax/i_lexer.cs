@@ -21,14 +21,14 @@ namespace VelneNo.Syntax
 
     internal enum TokenKind
     {
-        None,
-        Kind1,
-        Kind2,
-        Kind3,
-        Kind4,
-        Kind5,
-        Kind6,
-        Kind7
+        Navigate,
+        Insert,
+        Delete,
+        BreakLine,
+        UnbreakLine,
+        DeleteBlock,
+        InsertBlock,
+        Update
     }
 
     /// <summary>
@@ -75,13 +75,13 @@ namespace VelneNo.Syntax
     internal enum ScanFlags
     {
         None = 0,
-        Flag1 = 0x1,
-        Flag2 = 0x2,
-        Flag4 = 0x4,
-        Flag8 = 0x8,
-        Flag16 = 0x10,
-        Flag32 = 0x20,
-        Flag64 = 0x40
+        AutoIndent = 0x1,
+        Brackets = 0x2,
+        Folding = 0x4,
+        Highlight = 0x8,
+        Completion = 0x10,
+        Outline = 0x20,
+        Runnable = 0x40
     }
 
     internal delegate void NodeEventHandler2(object sender, ChangeEventArgs e);
@@ -145,15 +145,18 @@ namespace VelneNo.Syntax
         bool ApplyEditAt(Point position);
         bool TryGetToken(Point position, out ISyntaxToken token, ParseStage stage);
         int MakeInputHintList(IList items);
-        int Locate(int index, bool exact);
+        int GetSmartIndent(int index, bool exact);
         /// <summary>
         /// The styles array runs parallel to the characters of text, one entry for each character.
         /// </summary>
         string Format(int index, string text, short[] styles);
-        int MakeBlockList(IList items);
+        /// <summary>
+        /// Fills the list with the ISyntaxRange blocks (error ranges with their messages) of the tree.
+        /// </summary>
+        int GetOutlineRanges(IList items);
 
         void Attach(string name, Point position, CompletionRequest callback);
-        bool TryGetText(Point position, out string text);
+        bool GetWordAt(Point position, out string text);
 
         string get_Title();
         ISyntaxToken GetNodeAt(Point position, out Point location);
@@ -167,9 +170,9 @@ namespace VelneNo.Syntax
         void LoadReservedWords();
         void ClearComments();
         void ClearDelimiters();
-        bool IsValidLine(int index);
+        bool IsSeparatorLine(int index);
         
-        ScanFlags GetFlags();
+        ScanFlags ScanOptions();
         void SetFlags(ScanFlags value);
         ISyntaxView ScanCommentStart();
         void SetView(ISyntaxView value);
@@ -201,11 +204,15 @@ namespace VelneNo.Syntax
     internal enum ModifierFlags
     {
         None = 0,
-        Flag1 = 1,
-        Flag2 = 2,
-        Flag4 = 0x4,
-        Flag8 = 8,
-        Flag16 = 0x10
+        a = 1,
+        /// <summary>Adds an indent level to the lines inside the node.</summary>
+        Hint = 2,
+        Token = 4,
+        Active = 8,
+        /// <summary>The node makes an outlining region (multi-line comments, bodies, elements).</summary>
+        Labeled = 0x10,
+        /// <summary>Its members are visited along with it (a VB module).</summary>
+        Expandable = 0x20
     }
 
     internal interface ISyntaxTokenList : IList, ICollection, IEnumerable
@@ -392,8 +399,8 @@ namespace VelneNo.Syntax
         void Refresh();
         void Push(ISyntaxToken value);
         ISyntaxToken Clear();
-        void Fill(Rectangle rect);
-        void Fill(int left, int top, int width, int height, TokenKind type);
+        void RemoveRegion(Rectangle rect);
+        void UpdatePositions(int left, int top, int width, int height, TokenKind type);
 
         ISyntaxToken Find(object value, IComparer comparer);
 
