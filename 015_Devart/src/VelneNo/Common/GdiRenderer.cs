@@ -154,7 +154,7 @@ namespace VelneNo.Common
             return this.MeasureString(font, text, start, fitCount);
         }
 
-        protected virtual bool IsFixedPitch()
+        public virtual bool IsFixedPitch()
         {
             return false;
         }

@@ -107,9 +107,9 @@ namespace VelneNo.Editor {
             float scaleY = e.Graphics.DpiY / 100.0f;
 
             IGraphicsContext context = this.printView.ak();
-            context.a( e.Graphics );
+            context.BeginDrawing( e.Graphics );
             try {
-                context.a( 0, 0, scaleX, scaleY );
+                context.ApplyScale( 0, 0, scaleX, scaleY );
                 try {
                     if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag7 ) != 0 ) {
                         // Placed above the top margin by font height plus Position.Y, and widened
@@ -133,7 +133,7 @@ namespace VelneNo.Editor {
                 finally {
                     // Ends the scaled state before the text is drawn, even if a header or footer
                     // throws.
-                    context.b();
+                    context.ClearWorldTransform();
                 }
 
                 ( (ChartModel)(object)this.printView ).a( context,
@@ -149,7 +149,7 @@ namespace VelneNo.Editor {
                 e.HasMorePages = this.printedPages < this.pageCount;
             }
             finally {
-                context.a();
+                context.EndDrawing();
             }
         }
 

@@ -156,12 +156,12 @@ internal class GutterControl : a5
 	/// </summary>
 	private void RenderLine(__.IGraphicsContext g, int x1, int y1, int x2, int y2)
 	{
-		g.c(x1, y1, x2, y2);
+		g.DrawLine(x1, y1, x2, y2);
 
 		if (!IsEditing())
 		{
-			if (x1 == x2) g.f(x1, y1, 1, y2 - y1);
-			else g.f(x1, y1, x2 - x1, 1);
+			if (x1 == x2) g.ExcludeClipRect(x1, y1, 1, y2 - y1);
+			else g.ExcludeClipRect(x1, y1, x2 - x1, 1);
 		}
 	}
 
@@ -176,39 +176,39 @@ internal class GutterControl : a5
 		// Set the rectangle backgroud
 		if (!IsEditing())
 		{
-			clrOld						= g.h();
+			clrOld						= g.BackColor;
 			try
 			{
 				// Fills with the gutter back color only when line numbers are shown and the Flag1
 				// gutter style is on. Otherwise it fills with the view's own background color, so
 				// the box blends with whatever lies underneath it.
-				g.i(showLineNumbers && ((view.aq().a5() & EditFlags.Flag1) != 0) ? GetBackColor() : ((ChartModel)view).e(false));
-				g.a(rc2);
+				g.BackColor = showLineNumbers && ((view.aq().a5() & EditFlags.Flag1) != 0) ? GetBackColor() : ((ChartModel)view).e(false);
+				g.FillRect(rc2);
 			}
 			finally
 			{
-				g.i(clrOld);
+				g.BackColor = clrOld;
 			}
 		}
 
 		int			size = EditorDefaults.BlockSize;
 
 		// Rectangle
-		g.b(rc.Left, rc.Top, rc.Width, rc.Height);
+		g.FrameRectOutline(rc.Left, rc.Top, rc.Width, rc.Height);
 
 		// Minus
-		g.c(rc.Left + 2, rc.Top + (size >> 1), rc.Left + size - 2, rc.Top + (size >> 1));
+		g.DrawLine(rc.Left + 2, rc.Top + (size >> 1), rc.Left + size - 2, rc.Top + (size >> 1));
 
 		// Plus
 		if (bUnderlined)
 		{
 			// The vertical stroke turns the minus into a plus. Callers pass !bIsFirst here, so the
 			// plus appears only when the region is not the first one found on the line.
-			g.c(rc.Left + (size >> 1), rc.Top + 2, rc.Left + (size >> 1), rc.Top + size - 2);
+			g.DrawLine(rc.Left + (size >> 1), rc.Top + 2, rc.Left + (size >> 1), rc.Top + size - 2);
 		}
 
 		// Update device
-		if (!IsEditing()) g.f(rc.Left, rc.Top, rc.Width + 1, rc.Height + 1);
+		if (!IsEditing()) g.ExcludeClipRect(rc.Left, rc.Top, rc.Width + 1, rc.Height + 1);
 	}
 
 	/// <summary>
@@ -231,11 +231,11 @@ internal class GutterControl : a5
 		tokenState.Reset();
 		tokenState.EndOffset	= nState;
 
-		Color			clrOld = g.j();
+		Color			clrOld = g.TextColor;
 
 		try
 		{
-			g.k(view.aq().d());
+			g.TextColor = view.aq().d();
 			if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag15), tokenState))
 			{
 				RenderLine(g, x + (size >> 1), indent, x + (size >> 1), indent + rowHeight);
@@ -244,7 +244,7 @@ internal class GutterControl : a5
 		}
 		finally
 		{
-			g.k(clrOld);
+			g.TextColor = clrOld;
 		}
 
 		((IRenderHost)view).HitTestRender(g, rc, ScrollMode.On, (StyleFlags.Flag11 | StyleFlags.Flag15), tokenState);
@@ -269,13 +269,13 @@ internal class GutterControl : a5
 
 		IHighlightLayout	layout = view.aq();
 
-		Color			clrOld = g.h();
-		Color			clrOldText = g.j();
+		Color			clrOld = g.BackColor;
+		Color			clrOldText = g.TextColor;
 
 		try
 		{
-			g.i(layout.d());
-			g.k(layout.d());
+			g.BackColor = layout.d();
+			g.TextColor = layout.d();
 			if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag16), tokenState))
 			{
 				RenderStyleCollapsed(g, rc, !bIsFirst);
@@ -300,8 +300,8 @@ internal class GutterControl : a5
 		}
 		finally
 		{
-			g.i(clrOld);
-			g.k(clrOldText);
+			g.BackColor = clrOld;
+			g.TextColor = clrOldText;
 		}
 	}
 
@@ -333,27 +333,27 @@ internal class GutterControl : a5
 		if (view != null)
 		{
 			// The text area is the line-number column minus both margins, one row high.
-			Rectangle			rc = new Rectangle(x, y, lineNumbersWidth - (leftMarginWidth + rightMarginWidth), g.t());
+			Rectangle			rc = new Rectangle(x, y, lineNumbersWidth - (leftMarginWidth + rightMarginWidth), g.LineHeight);
 
 			tokenState.Reset();
 			tokenState.EndOffset	= nLine;
 
-			Color				clrOldText = g.l();
-			Color				clrOld = g.h();
+			Color				clrOldText = g.BorderColor;
+			Color				clrOld = g.BackColor;
 			bool				isPrinting = IsEditing();
 
 			try
 			{
-				g.m(separatorColor);
+				g.BorderColor = separatorColor;
 				// bIsMaxLine here selects the gutter back color instead of numberColor, for the
 				// case where the number box merges with the padding area.
-				g.i(bIsMaxLine ? GetBackColor() : numberColor);
+				g.BackColor = bIsMaxLine ? GetBackColor() : numberColor;
 
 				// Font smoothing or an equivalent setting is switched off for the duration of this
 				// call when IsEditing is true, and is always restored in the finally block.
 				if (isPrinting)
 				{
-					g.q(false);
+					g.UseCachedMetrics = false;
 				}
 
 				// startLine shifts the displayed number. With the default start line added to a
@@ -365,22 +365,22 @@ internal class GutterControl : a5
 					switch (lineNumberAlignment)
 					{
 						case System.Drawing.StringAlignment.Near:
-							g.a(tokenState.Text, -1, rc, false, !isPrinting); // Default alignment
+							g.DrawTextInRectWrapped(tokenState.Text, -1, rc, false, !isPrinting); // Default alignment
 							break;
 						case StringAlignment.Far:
 						{
 							// Far and Center alignment measure the text and place it by hand. Near
 							// alignment lets the drawing call lay it out.
-							int			size = g.a(tokenState.Text);
+							int			size = g.MeasureText(tokenState.Text);
 
-							g.a(tokenState.Text, -1, rc, rc.Left + rc.Width - size, rc.Top, false, !isPrinting);
+							g.DrawTextAt(tokenState.Text, -1, rc, rc.Left + rc.Width - size, rc.Top, false, !isPrinting);
 							break;
 						}
 						case StringAlignment.Center:
 						{
-							int			size = g.a(tokenState.Text);
+							int			size = g.MeasureText(tokenState.Text);
 
-							g.a(tokenState.Text, -1, rc, rc.Left + (rc.Width - size) / 2, rc.Top, false, !isPrinting);
+							g.DrawTextAt(tokenState.Text, -1, rc, rc.Left + (rc.Width - size) / 2, rc.Top, false, !isPrinting);
 							break;
 						}
 					}
@@ -392,11 +392,11 @@ internal class GutterControl : a5
 			{
 				if (isPrinting)
 				{
-					g.q(true);
+					g.UseCachedMetrics = true;
 				}
 
-				g.m(clrOldText);
-				g.i(clrOld);
+				g.BorderColor = clrOldText;
+				g.BackColor = clrOld;
 			}
 		}
 	}
@@ -442,29 +442,29 @@ internal class GutterControl : a5
 	{
 		if (view != null)
 		{
-			Rectangle			rc = new Rectangle(x, y, markerWidth, g.t());
+			Rectangle			rc = new Rectangle(x, y, markerWidth, g.LineHeight);
 
 			tokenState.Reset();
 			tokenState.EndOffset	= nLine;
 
-			Color				clrOldText = g.l();
-			Color				clrOld = g.h();
+			Color				clrOldText = g.BorderColor;
+			Color				clrOld = g.BackColor;
 			bool				isPrinting = IsEditing();
 
 			try
 			{
-				g.m(markerBorderColor);
-				g.i(markerFillColor);
+				g.BorderColor = markerBorderColor;
+				g.BackColor = markerFillColor;
 
 				if (isPrinting)
 				{
-					g.q(false);
+					g.UseCachedMetrics = false;
 				}
 
 				tokenState.Text = (nState == 0) ? GetLineIndicator(lineNumberFormat, nLine, view.af().c(nLine)) : string.Empty;
 				if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag26), tokenState))
 				{
-					g.a(tokenState.Text, -1, rc, true, !isPrinting);
+					g.DrawTextInRectWrapped(tokenState.Text, -1, rc, true, !isPrinting);
 				}
 
 				((IRenderHost)view).HitTestRender(g, rc, ScrollMode.On, (StyleFlags.Flag11 | StyleFlags.Flag26), tokenState);
@@ -473,11 +473,11 @@ internal class GutterControl : a5
 			{
 				if (isPrinting)
 				{
-					g.q(true);
+					g.UseCachedMetrics = true;
 				}
 
-				g.m(clrOldText);
-				g.i(clrOld);
+				g.BorderColor = clrOldText;
+				g.BackColor = clrOld;
 			}
 		}
 	}
@@ -491,12 +491,12 @@ internal class GutterControl : a5
 	{
 		if (view != null)
 		{
-			Rectangle			rc = new Rectangle(x, y, GetLNW(false), g.t());
+			Rectangle			rc = new Rectangle(x, y, GetLNW(false), g.LineHeight);
 
 			tokenState.Reset();
 			tokenState.EndOffset	= nState;
 
-			Color				clrOld = g.h();
+			Color				clrOld = g.BackColor;
 
 			try
 			{
@@ -505,14 +505,14 @@ internal class GutterControl : a5
 
 				if (bIsUnrecorded)
 				{
-					g.i(bItemHasUnrecordedContent ? GetFoldBackgroundColor() : GetFoldLineColor());
+					g.BackColor = bItemHasUnrecordedContent ? GetFoldBackgroundColor() : GetFoldLineColor();
 				}
 				if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag18), tokenState))
 				{
 					if (bIsUnrecorded)
 					{
-						g.a(rc);
-						g.f(rc.Left, rc.Top, rc.Width, rc.Height);
+						g.FillRect(rc);
+						g.ExcludeClipRect(rc.Left, rc.Top, rc.Width, rc.Height);
 					}
 				}
 
@@ -520,7 +520,7 @@ internal class GutterControl : a5
 			}
 			finally
 			{
-				g.i(clrOld);
+				g.BackColor = clrOld;
 			}
 		}
 	}
@@ -653,7 +653,7 @@ internal class GutterControl : a5
 			// found from the image list.
 			if (!((IRenderHost)view).HitTestRender(g, r, ScrollMode.Off, StyleFlags.Flag11 | StyleFlags.Flag12 | (bIsMaxLine ? StyleFlags.Flag13 : 0), tokenState))
 			{
-				g.a(GetImages(), nState, r);
+				g.DrawImage(GetImages(), nState, r);
 			}
 
 			((IRenderHost)view).HitTestRender(g, r, ScrollMode.On, StyleFlags.Flag11 | StyleFlags.Flag12, tokenState);
@@ -766,7 +766,7 @@ internal class GutterControl : a5
 	private void GetRegionAtPoint(__.IGraphicsContext _g, Rectangle rcWorkarea, bool bCheckPosition, int nLine, int x, ref int nIndex, ref bool bIsMaxLine)
 	{
 		int				y = rcWorkarea.Top;
-		int				rowHeight = _g.t();
+		int				rowHeight = _g.LineHeight;
 
 		EditFlags		gutterStyle	= view.aq().a5();
 
@@ -808,16 +808,16 @@ internal class GutterControl : a5
 					RenderLineNumber(_g, grc.Y, LNXStart, y, bInvertUpper);
 				else if (!IsEditing())
 				{
-					Color		clrOld = _g.h();
+					Color		clrOld = _g.BackColor;
 
 					try
 					{
-						_g.i(bInvertUpper ? GetBackColor() : numberColor);
-						_g.a(LNXStart, y, LNXEnd - LNXStart, rowHeight);
+						_g.BackColor = bInvertUpper ? GetBackColor() : numberColor;
+						_g.FillRectangle(LNXStart, y, LNXEnd - LNXStart, rowHeight);
 					}
 					finally
 					{
-						_g.i(clrOld);
+						_g.BackColor = clrOld;
 					}
 				}
 			}
@@ -911,7 +911,7 @@ internal class GutterControl : a5
 							// past the image area. With 16-pixel images, LMW 40 and 5 images, 2
 							// slots are cleared.
 							rectUpdate = new Rectangle(px, y, (System.Math.Min(objMarginIDs.Count, LMW / imageSize.Width) * imageSize.Width), imageSize.Height);
-							_g.a(rectUpdate);
+							_g.FillRect(rectUpdate);
 						}
 
 						foreach (int n in objMarginIDs)
@@ -938,7 +938,7 @@ internal class GutterControl : a5
 
 						if (!IsEditing() && !rectUpdate.IsEmpty)
 						{
-							_g.f(rectUpdate.Left, rectUpdate.Top, rectUpdate.Width, rectUpdate.Height);
+							_g.ExcludeClipRect(rectUpdate.Left, rectUpdate.Top, rectUpdate.Width, rectUpdate.Height);
 						}
 					}
 				}
@@ -1024,12 +1024,12 @@ internal class GutterControl : a5
 			{
 				// The line-number and indicator columns are flushed once for all rows at the end,
 				// instead of once per row.
-				_g.f(LNXStart, rcWorkarea.Top, LNXEnd - LNXStart, y - rcWorkarea.Top);
+				_g.ExcludeClipRect(LNXStart, rcWorkarea.Top, LNXEnd - LNXStart, y - rcWorkarea.Top);
 			}
 			// Render indicator box
 			if (bShowLI && !IsEditing() && (y > rcWorkarea.Top))
 			{
-				_g.f(IndicatorX, rcWorkarea.Top, GetMW() - 1, y - rcWorkarea.Top);
+				_g.ExcludeClipRect(IndicatorX, rcWorkarea.Top, GetMW() - 1, y - rcWorkarea.Top);
 			}
 		}
 	}
@@ -1377,16 +1377,16 @@ internal class GutterControl : a5
 	{
 		if (Align(ref A_1))
 		{
-			Color			clrOld = A_0.h();
+			Color			clrOld = A_0.BackColor;
 
 			try
 			{
-				if (A_0.t() > 0)
+				if (A_0.LineHeight > 0)
 				{
-					A_2			+= A_1.Top / A_0.t();
+					A_2			+= A_1.Top / A_0.LineHeight;
 				}
 
-				A_0.i((backBrush is SolidBrush ? ((SolidBrush)backBrush).Color : EditorDefaults.ControlFaceColor));
+				A_0.BackColor = (backBrush is SolidBrush ? ((SolidBrush)backBrush).Color : EditorDefaults.ControlFaceColor);
 
 				tokenState.Reset();
 				// When the host handles the whole gutter in the Off phase, nothing else is drawn
@@ -1404,11 +1404,11 @@ internal class GutterControl : a5
 				{
 					if (!IsEditing())
 					{
-						A_0.a(0, A_1.Top, startX - 1, A_1.Height);
+						A_0.FillRectangle(0, A_1.Top, startX - 1, A_1.Height);
 					}
 					// The border sits one pixel left of the marker column, so the column keeps its
 					// full width.
-					A_0.a(startX - 1, 0, startX - 1, A_1.Bottom - 1, GetBorderPen().Color, (int)GetBorderPen().Width, GetBorderPen().DashStyle);
+					A_0.DrawDashedLine(startX - 1, 0, startX - 1, A_1.Bottom - 1, GetBorderPen().Color, (int)GetBorderPen().Width, GetBorderPen().DashStyle);
 				}
 
 				// Draw gutter divider
@@ -1419,10 +1419,10 @@ internal class GutterControl : a5
 
 					if (!IsEditing())
 					{
-						A_0.i(markerFillColor);
-						A_0.a(left, A_1.Top, width, A_1.Height);
+						A_0.BackColor = markerFillColor;
+						A_0.FillRectangle(left, A_1.Top, width, A_1.Height);
 					}
-					A_0.b(left + width - 1, 0, left + width - 1, A_1.Bottom, markerBorderColor);
+					A_0.DrawDottedLine(left + width - 1, 0, left + width - 1, A_1.Bottom, markerBorderColor);
 				}
 
 				// Draw right border
@@ -1439,10 +1439,10 @@ internal class GutterControl : a5
 						{
 							if (!IsEditing())
 							{
-								A_0.i(numberColor);
-								A_0.a(left, A_1.Top, right - left, A_1.Height);
+								A_0.BackColor = numberColor;
+								A_0.FillRectangle(left, A_1.Top, right - left, A_1.Height);
 							}
-							A_0.b(right - 1, 0, right - 1, A_1.Bottom, separatorColor);
+							A_0.DrawDottedLine(right - 1, 0, right - 1, A_1.Bottom, separatorColor);
 						}
 					}
 				}
@@ -1455,16 +1455,16 @@ internal class GutterControl : a5
 						width			= GetLIW();
 						if (width != 0)
 						{
-							A_0.i(((ChartModel)view).e(false));
-							A_0.a(GetMarginX(false), A_1.Top, width, A_1.Height);
+							A_0.BackColor = ((ChartModel)view).e(false);
+							A_0.FillRectangle(GetMarginX(false), A_1.Top, width, A_1.Height);
 						}
 					}
 
 					width		= GetLNW(true);
 					if (width != 0)
 					{
-						A_0.i(((ChartModel)view).e(false));
-						A_0.a(GetLNX(), A_1.Top, width, A_1.Height);
+						A_0.BackColor = ((ChartModel)view).e(false);
+						A_0.FillRectangle(GetLNX(), A_1.Top, width, A_1.Height);
 					}
 				}
 
@@ -1472,7 +1472,7 @@ internal class GutterControl : a5
 			}
 			finally
 			{
-				A_0.i(clrOld);
+				A_0.BackColor = clrOld;
 			}
 		}
 	}

@@ -28,8 +28,8 @@ namespace VelneNo.Editor
 		void set_Backup(bool value);
 
 		/// <summary>
-		/// Returns an array of z; callers should handle an empty result.
+		/// Returns an array of IPrintLayout; callers should handle an empty result.
 		/// </summary>
-		z[] GetPages();
+		IPrintLayout[] GetPages();
 	}
 }

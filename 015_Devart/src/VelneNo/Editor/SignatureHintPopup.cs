@@ -31,7 +31,7 @@ namespace VelneNo.Editor
 			if (HasMultipleHints())
 			{
 				string string0=string.Format(LocalizedStrings.NofFormat, index+1, i().Count);
-				return PopupDrawing.a(string0)+18+8;
+				return PopupDrawing.MeasureText(string0)+18+8;
 			}
 			return 0;
 		}
@@ -43,17 +43,17 @@ namespace VelneNo.Editor
 		private void DrawCounter()
 		{
 			string string0=string.Format(LocalizedStrings.NofFormat, index+1, i().Count);
-			int count0=PopupDrawing.a(string0);
-			PopupDrawing.i(EditorDefaults.GutterColor);
-			PopupDrawing.a(2, 3, 9, 11);
+			int count0=PopupDrawing.MeasureText(string0);
+			PopupDrawing.BackColor = EditorDefaults.GutterColor;
+			PopupDrawing.FillRectangle(2, 3, 9, 11);
 			int int0=6+count0+9;
-			PopupDrawing.a(int0, 3, 9, 11);
+			PopupDrawing.FillRectangle(int0, 3, 9, 11);
 			// Triangles inside the 9x11 boxes; the first points up and the second points down.
 			Point[] array0=new Point[] {new Point(3, 9), new Point(6, 6), new Point(9, 9)};
-			PopupDrawing.a(array0, EditorDefaults.CaretColor);
+			PopupDrawing.FillPolygon(EditorDefaults.CaretColor, array0);
 			array0=new Point[] {new Point(int0+1, 7), new Point(int0+4, 10), new Point(int0+9-2, 7)};
-			PopupDrawing.a(array0, EditorDefaults.CaretColor);
-			PopupDrawing.a(string0, string0.Length, 13, 2);
+			PopupDrawing.FillPolygon(EditorDefaults.CaretColor, array0);
+			PopupDrawing.DrawText(string0, string0.Length, 13, 2);
 		}
 		
 		protected internal bool HasMultipleHints()
@@ -190,7 +190,7 @@ namespace VelneNo.Editor
             }
             return new Size(
                 val0+4+2, 
-                ((PopupDrawing.t())+4)*Math.Max(hints.Count, 1)+1);
+                ((PopupDrawing.LineHeight)+4)*Math.Max(hints.Count, 1)+1);
         }
 
         protected internal void Bind(ISyntaxCollection x0, int number1)
@@ -246,17 +246,17 @@ namespace VelneNo.Editor
 			int number1, int number2, 
 			Point point3, Rectangle rect4, bool boolean5)
 		{
-			x0.i(EditorDefaults.TooltipColor);
-			x0.g(FontStyle.Regular);
-			x0.a(0, 0, rect4.Width, rect4.Height);
+			x0.BackColor = EditorDefaults.TooltipColor;
+			x0.Style = FontStyle.Regular;
+			x0.FillRectangle(0, 0, rect4.Width, rect4.Height);
 
             if (i()!=null)
             {
-                x0.m(egd.ForeColor);
-                x0.q(false);
+                x0.BorderColor = egd.ForeColor;
+                x0.UseCachedMetrics = false;
                 int x=0;
                 // Each row moves down by line height + 4, which matches GetPreferredSize.
-                for (int i1=0, y=0; (i1 < hints.Count); ++i1, y+=x0.t()+4)
+                for (int i1=0, y=0; (i1 < hints.Count); ++i1, y+=x0.LineHeight+4)
                 {
                     if (i1==0 && i().Count > 1)
                     {

@@ -355,17 +355,17 @@ namespace VelneNo.Editor
 						Point connDestPos = _ColoringEditor.TextToScreen(link.End());
 						// Height covers every text row from start to end plus one row, as screen
 						// points mark the top of a row.
-						Rectangle rect = new Rectangle(connSourcePos, new Size(connDestPos.X - connSourcePos.X, connDestPos.Y - connSourcePos.Y + pkg.GetCharHeight()));
+						Rectangle rect = new Rectangle(connSourcePos, new Size(connDestPos.X - connSourcePos.X, connDestPos.Y - connSourcePos.Y + pkg.LineHeight));
 						Color color = (_CodeSnippetStyle != null) ? _CodeSnippetStyle.Color : EditorDefaults.PlainTextColor;
 						if ((object)link == (object)editor.ActiveRange())
 						{
-							Color oldColor = pkg.GetBackColor();
-							pkg.SetBackColor(color);
-							pkg.DrawRectangle(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
-							pkg.SetBackColor(oldColor);
+							Color oldColor = pkg.BackColor;
+							pkg.BackColor = color;
+							pkg.FrameRectOutline(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
+							pkg.BackColor = oldColor;
 						}
 						else
-							pkg.DrawRectangle(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1, color);
+							pkg.DrawBox(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1, color);
 					}
 				}
 			}
@@ -876,7 +876,7 @@ namespace VelneNo.Editor
 			}
 			_SyntaxErrorStyle = this.RenderMode() != null ? this.RenderMode().Settings().Styles().FindStyle(LocalizedStrings.SyntaxErrorsInternalName) : null;
 			_CodeSnippetStyle = this.RenderMode() != null ? this.RenderMode().Settings().Styles().FindStyle(LocalizedStrings.CodeSnippetsInternalName) : null;
-			int lineHeight = graphics.GetCharHeight();
+			int lineHeight = graphics.LineHeight;
 			int indent = 0;
 			for (int i = beginPos; i < endPos; ++i)
 			{
@@ -888,7 +888,7 @@ namespace VelneNo.Editor
 					break;
 				if ((_ColoringEditor.LineSeparator().HighlightMode() & PrintFlags.Flag5) != 0 && this.RenderMode() != null && this.RenderMode() is ISyntaxDocument && ((ISyntaxDocument)this.RenderMode()).IsSeparatorLine(indent))
 				{
-					graphics.SetPenColor(_ColoringEditor.LineSeparator().Tint);
+					graphics.BorderColor = _ColoringEditor.LineSeparator().Tint;
 					graphics.DrawLine(Rect.Left, pointer.Y - 1, Rect.Right - 1, pointer.Y - 1);
 				}
 				else if ((_LineSeparator.HighlightMode() & PrintFlags.Flag3) != 0)
@@ -901,8 +901,8 @@ namespace VelneNo.Editor
 						if (curPosition.X != 0)
 							continue;
 					}
-					graphics.SetPenColor(_LineSeparator.BorderColor());
-					Rectangle recti = new Rectangle(Rect.Left, pointer.Y, Rect.Width, graphics.GetCharHeight());
+					graphics.BorderColor = _LineSeparator.BorderColor();
+					Rectangle recti = new Rectangle(Rect.Left, pointer.Y, Rect.Width, graphics.LineHeight);
 					_cdp.Reset();
 					_cdp.EndOffset = i;
 					if (!HitTestRender(graphics, recti, ScrollMode.Off, StyleFlags.Flag6, _cdp))
@@ -921,7 +921,7 @@ namespace VelneNo.Editor
 			}
 			if (pointer.Y < Rect.Bottom)
 			{
-				graphics.SetBackColor(_ColoringEditor.GetBackColor(false));
+				graphics.BackColor = _ColoringEditor.GetBackColor(false);
 				Rectangle backgroundRect = new Rectangle(0, pointer.Y, Rect.Right,
 						Rect.Bottom - pointer.Y);
 
@@ -931,15 +931,15 @@ namespace VelneNo.Editor
 				{
 					if (!HitTestRender(graphics, backgroundRect, ScrollMode.Off, StyleFlags.Flag10, _cdp))
 					{
-						graphics.FillRectangle(backgroundRect);
+						graphics.FillRect(backgroundRect);
 					}
 					HitTestRender(graphics, backgroundRect, ScrollMode.On, StyleFlags.Flag10, _cdp);
 				}
 				if ((_LineSeparator.HighlightMode() & PrintFlags.Flag3) != 0 && (_LineSeparator.HighlightMode() & PrintFlags.Flag6) != 0)
 				{
-					graphics.SetPenColor(_LineSeparator.BorderColor());
+					graphics.BorderColor = _LineSeparator.BorderColor();
 					backgroundRect = new Rectangle(Rect.Left, pointer.Y, Rect.Width,
-						graphics.GetCharHeight());
+						graphics.LineHeight);
 
 					_cdp.Reset();
 					_cdp.EndOffset = endPos;
@@ -980,7 +980,7 @@ namespace VelneNo.Editor
 				Point pnt = ((TextBuffer)_DisplayLines).GetVisiblePointNoWrap(Mark.ViewportHeight(), Mark.ViewportWidth(), false);
 				Point MarkPnt = _ColoringEditor.TextToScreen(pnt.X, pnt.Y);
 				// The mark sits on the bottom pixel of its row.
-				MarkPnt.Y += graphics.GetCharHeight() - 1;
+				MarkPnt.Y += graphics.LineHeight - 1;
 
 				if (MarkPnt.X + MarkerHalfSize >= ((GutterControl)_Gutter).GetContentWidth() && MarkPnt.X - MarkerHalfSize < Rect.Width &&
 					MarkPnt.Y > 0 && MarkPnt.Y - MarkerHalfSize < Rect.Height)
@@ -999,7 +999,7 @@ namespace VelneNo.Editor
 					_cdp.StartOffset = pnt.X;
 					if (!HitTestRender(graphics, markrect, ScrollMode.Off, StyleFlags.Flag7, _cdp))
 					{
-						graphics.FillPolygon(pnts, _Gutter.HasHighlightColor());
+						graphics.FillPolygon(_Gutter.HasHighlightColor(), pnts);
 					}
 					HitTestRender(graphics, markrect, ScrollMode.On, StyleFlags.Flag7, _cdp);
 				}

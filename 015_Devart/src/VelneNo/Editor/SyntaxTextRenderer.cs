@@ -40,9 +40,9 @@ namespace VelneNo.Editor
 			else if (m_oControl!=null)
 				m_oEditor.Font = GetFontStyle(m_oControl.Font.Style, l_nTokenType);
 			if (A_6)
-				return m_oEditor.MeasureText(A_0, A_2, A_3-A_2+1, A_4, out A_5, A_7);
+				return m_oEditor.MeasureTextFitFull(A_0, A_2, A_3-A_2+1, A_4, out A_5, A_7);
 			else
-				return m_oEditor.MeasureText(A_0, A_2, A_3-A_2+1);
+				return m_oEditor.MeasureTextRange(A_0, A_2, A_3-A_2+1);
 		}
 		private int PaintToken(Point A_0, string A_1, int A_2, int A_3, int A_4, int A_5)
 		{
@@ -58,7 +58,7 @@ namespace VelneNo.Editor
 			if (l_oState!=null)
 			{
 				m_oEditor.Font = GetFontStyle(l_oState.FontStyle, l_nTokenType);
-				m_oEditor.ForeColor = GetForeColor(l_oState.Color, l_nTokenType);
+				m_oEditor.TextColor = GetForeColor(l_oState.Color, l_nTokenType);
 				if (l_oState.BackColor != Color.Empty)
 					m_oEditor.BackColor = l_oState.BackColor;
 				else if (m_oControl != null)
@@ -67,12 +67,12 @@ namespace VelneNo.Editor
 			else if (m_oControl!=null)
 			{
 				m_oEditor.Font = GetFontStyle(m_oControl.Font.Style, l_nTokenType);
-				m_oEditor.ForeColor = GetForeColor(m_oControl.ForeColor, l_nTokenType);
+				m_oEditor.TextColor = GetForeColor(m_oControl.ForeColor, l_nTokenType);
 				m_oEditor.BackColor = m_oControl.BackColor;
 			}
 
 			int l_nWidth = m_oEditor.MeasureText(l_sToken);
-			Rectangle l_oRCClient = new Rectangle(A_0.X,A_0.Y,l_nWidth,m_oEditor.RowHeight);
+			Rectangle l_oRCClient = new Rectangle(A_0.X,A_0.Y,l_nWidth,m_oEditor.LineHeight);
 			StyleFlags l_nPhase = StyleFlags.Flag2;
 
 			m_oPaintTokenArgs.Reset();
@@ -87,7 +87,7 @@ namespace VelneNo.Editor
 			// default text painting, then with it on, where they draw over the painted run
 			// whatever the first pass returned.
 			if (!HitTestRender(m_oEditor,l_oRCClient,ScrollMode.Off,l_nPhase,m_oPaintTokenArgs))
-				m_oEditor.PaintText(l_sToken,-1,l_oRCClient,true,false);
+				m_oEditor.DrawTextInRectWrapped(l_sToken,-1,l_oRCClient,true,false);
 			
 			HitTestRender(m_oEditor,l_oRCClient,ScrollMode.On,l_nPhase,m_oPaintTokenArgs);
 			
@@ -156,7 +156,7 @@ namespace VelneNo.Editor
 			if (A_0 != System.Drawing.Color.Empty)
 				return A_0;
 			else
-				return this.m_oEditor.ForeColor;
+				return this.m_oEditor.TextColor;
 		}
 
         public virtual System.Drawing.Color GetBackColor(System.Drawing.Color A_0, LayoutFlags A_1)
@@ -189,7 +189,7 @@ namespace VelneNo.Editor
 
 		public virtual void RenderSurface(IGraphicsContext A_0, int A_1, int A_2, Point A_3, Rectangle A_4, bool A_5)
 		{
-			int hgt = A_0.RowHeight;
+			int hgt = A_0.LineHeight;
 
 			for (int row_i = A_1; row_i < A_2; row_i++)
 			{
@@ -277,9 +277,9 @@ namespace VelneNo.Editor
 			if (A_0 == string.Empty)
 			{
 				if (!A_6)
-					return m_oEditor.MeasureSpaces(' ', A_3);
+					return m_oEditor.MeasureChar(' ', A_3);
 				else
-					return m_oEditor.MeasureSpaces(' ', A_4, out A_5);
+					return m_oEditor.MeasureCharFit(' ', A_4, out A_5);
 			}
 
             int l_nWidth = 0;
@@ -291,22 +291,22 @@ namespace VelneNo.Editor
 
 			// With no parse context or in the block margin the whole text is measured in one font,
 			// with no runs.
-			if (this.RenderMode()==null || m_oEditor.IsBlockMargin)
+			if (this.RenderMode()==null || m_oEditor.IsFixedPitch())
 			{
 				if (!A_6)
 				{
 					if (l_nLength >= 0)
-						l_nWidth = m_oEditor.MeasureText(A_0, 0, l_nLength);
+						l_nWidth = m_oEditor.MeasureTextRange(A_0, 0, l_nLength);
 					else
 						l_nWidth = m_oEditor.MeasureText(A_0);
 
 					if (A_3 > l_nLength)
-						l_nWidth += this.m_oEditor.MeasureSpaces(' ', A_3-l_nLength);
+						l_nWidth += this.m_oEditor.MeasureChar(' ', A_3-l_nLength);
 
 					return l_nWidth;
 				}
 				else
-					l_nWidth = this.m_oEditor.MeasureText(A_0, A_4, out A_5, A_8);
+					l_nWidth = this.m_oEditor.MeasureTextFit(A_0, A_4, out A_5, A_8);
 			}
 			else
 			{
@@ -360,13 +360,13 @@ namespace VelneNo.Editor
 					if (l_oState != null)
 					{
 						m_oEditor.Font = this.GetFontStyle(l_oState.FontStyle, l_nType);
-						l_nWidth += m_oEditor.MeasureSpaces(' ', A_3 - l_nLength);
+						l_nWidth += m_oEditor.MeasureChar(' ', A_3 - l_nLength);
 					}
 					else
 					{
 						if (m_oControl != null)
 							this.m_oEditor.Font = this.GetFontStyle(m_oControl.Font.Style, l_nType);
-						l_nWidth += m_oEditor.MeasureSpaces(' ', A_3 - l_nLength);
+						l_nWidth += m_oEditor.MeasureChar(' ', A_3 - l_nLength);
 					}
 				}
 			}
@@ -375,7 +375,7 @@ namespace VelneNo.Editor
 			// their count is added to A_5.
 			if (A_6 && A_7 && A_4 > l_nWidth)
 			{
-                l_nWidth += m_oEditor.MeasureSpaces(' ', A_4 - l_nWidth, out l_nRowLength);
+                l_nWidth += m_oEditor.MeasureCharFit(' ', A_4 - l_nWidth, out l_nRowLength);
 				A_5 += l_nRowLength;
 			}
 

@@ -1,7 +1,7 @@
 namespace VelneNo.Editor
 {
 	/// <summary>
-	/// Handler shape carrying dj as its argument.
+	/// Handler shape carrying SyntaxChangeEventArgs as its argument.
 	/// </summary>
-	internal delegate void TokenChangedHandler(object sender, dj e);
+	internal delegate void TokenChangedHandler(object sender, SyntaxChangeEventArgs e);
 }

@@ -56,17 +56,17 @@ namespace VelneNo.Editor
 
         private void DrawPageFrame(IGraphicsContext graphics, ref Rectangle bounds, Color frameColor, Color shadowColor, bool drawShadow)
         {
-            Color color = graphics.GetBrushColor();
-            Color color2 = graphics.GetPenColor();
-            graphics.SetBrushColor(frameColor);
-            graphics.SetPenColor(frameColor);
+            Color color = graphics.BackColor;
+            Color color2 = graphics.BorderColor;
+            graphics.BackColor = frameColor;
+            graphics.BorderColor = frameColor;
             try
             {
                 // Width and height are reduced by one so the outline sits inside bounds; the right
                 // column is then drawn separately, starting one pixel lower.
-                graphics.DrawRectangle(new Rectangle(bounds.Location, new Size(bounds.Width - 1, bounds.Height - 1)));
+                graphics.FrameRect(new Rectangle(bounds.Location, new Size(bounds.Width - 1, bounds.Height - 1)));
                 graphics.DrawLine(bounds.Right, bounds.Top + 1, bounds.Right, bounds.Bottom);
-                graphics.SetPenColor(shadowColor);
+                graphics.BorderColor = shadowColor;
                 // A short segment in the shadow color at the top right softens the corner of the
                 // frame.
                 graphics.DrawLine(bounds.Right, bounds.Top, bounds.Right, bounds.Top + 1);
@@ -74,17 +74,17 @@ namespace VelneNo.Editor
                 // page, so stacked pages share one border instead of doubling it.
                 if (drawShadow || this.IsLastPage())
                 {
-                    graphics.SetPenColor(frameColor);
+                    graphics.BorderColor = frameColor;
                     graphics.DrawLine(bounds.Left + 1, bounds.Bottom, bounds.Right - 1, bounds.Bottom);
-                    graphics.SetPenColor(shadowColor);
+                    graphics.BorderColor = shadowColor;
                     graphics.DrawLine(bounds.Left, bounds.Bottom, bounds.Left + 1, bounds.Bottom);
                 }
                 if (drawShadow)
                 {
-                    graphics.SetPenColor(frameColor);
+                    graphics.BorderColor = frameColor;
                     graphics.DrawLine(bounds.Right + 1, bounds.Top + 1, bounds.Right + 1, bounds.Bottom + 1);
                     graphics.DrawLine(bounds.Left + 1, bounds.Bottom + 1, bounds.Right + 1, bounds.Bottom + 1);
-                    graphics.SetPenColor(shadowColor);
+                    graphics.BorderColor = shadowColor;
                     graphics.DrawLine(bounds.Right + 1, bounds.Top, bounds.Right + 1, bounds.Top + 1);
                     // The shadow starts one pixel in from each corner, giving the page a lifted
                     // look offset down and to the right.
@@ -106,8 +106,8 @@ namespace VelneNo.Editor
             }
             finally
             {
-                graphics.SetPenColor(color2);
-                graphics.SetBrushColor(color);
+                graphics.BorderColor = color2;
+                graphics.BackColor = color;
             }
         }
 
@@ -116,7 +116,7 @@ namespace VelneNo.Editor
             Rectangle rectangle = Rectangle.Intersect(bounds, area);
             if (!rectangle.IsEmpty)
             {
-                graphics.FillRectangle(rectangle);
+                graphics.FillRect(rectangle);
             }
         }
 
@@ -146,8 +146,8 @@ namespace VelneNo.Editor
             // width so the corners are not painted twice.
             if (((!skip && !page.IsEmpty) && !bounds.IsEmpty) && !page.IsEmpty)
             {
-                Color color2 = graphics.GetBrushColor();
-                graphics.SetBrushColor(color);
+                Color color2 = graphics.BackColor;
+                graphics.BackColor = color;
                 try
                 {
                     // Each strip is clipped to bounds, so a page that extends past bounds yields
@@ -159,7 +159,7 @@ namespace VelneNo.Editor
                 }
                 finally
                 {
-                    graphics.SetBrushColor(color2);
+                    graphics.BackColor = color2;
                 }
             }
         }
@@ -168,8 +168,8 @@ namespace VelneNo.Editor
         {
             if (!area.IsEmpty)
             {
-                Color color2 = graphics.GetPenColor();
-                graphics.SetPenColor(color);
+                Color color2 = graphics.BorderColor;
+                graphics.BorderColor = color;
                 try
                 {
                     // The mark length comes from the gutter width default. Each arm is clamped to
@@ -187,7 +187,7 @@ namespace VelneNo.Editor
                 }
                 finally
                 {
-                    graphics.SetPenColor(color2);
+                    graphics.BorderColor = color2;
                 }
             }
         }
@@ -219,7 +219,7 @@ namespace VelneNo.Editor
                         // ScrollMode.On pass run only when that call returns false.
                         if (!vBarRender.HitTestRender(graphics, rectangle, ScrollMode.Off, StyleFlags.Flag23, stackXFromQuery))
                         {
-                            graphics.DrawStyledLine(rectangle.Left, rectangle.Bottom - 1, rectangle.Right - 1, rectangle.Bottom - 1, this.settings.GetBorderColor(), 1, DashStyle.Dot);
+                            graphics.DrawDashedLine(rectangle.Left, rectangle.Bottom - 1, rectangle.Right - 1, rectangle.Bottom - 1, this.settings.GetBorderColor(), 1, DashStyle.Dot);
                             vBarRender.HitTestRender(graphics, rectangle, ScrollMode.On, StyleFlags.Flag23, stackXFromQuery);
                         }
                     }

@@ -838,5 +838,27 @@ namespace VelneNo.Editor.Dialogs
 		{
 			((FontAndColorSettings)state).Attach(this);
 		}
+
+		internal SyntaxState document;
+		internal bool wordWrap;
+		internal bool autoIndent;
+		internal bool highlightLine;
+		internal bool showLineNumbers;
+		internal bool showWhitespace;
+		internal bool showTabs;
+		internal bool showEndOfLine;
+		internal int tabSize;
+		internal int indentSize;
+		internal int[] keywords;
+		internal string[] comments;
+		internal FontOption[] regions;
+		internal DrawOptions drawOptions;
+		internal System.Windows.Forms.RichTextBoxScrollBars scrollBars;
+		internal ExportOptions exportOptions;
+		internal RenderFlags renderFlags;
+		internal PrintFlags printFlags;
+		internal EditFlags editFlags;
+		internal AlignMode alignMode;
+		internal IUndoHost undoHost;
 	}
 }
