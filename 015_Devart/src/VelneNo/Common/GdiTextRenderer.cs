@@ -395,9 +395,20 @@ namespace VelneNo.Common
 				{
 					return 0;
 				}
-				// Line height is taken from Ascent, and 0 is returned when no font entry exists
-				// yet.
-				return this.CurrentFontEntry.Ascent;
+				// 0 is returned when no font entry exists yet.
+				return this.CurrentFontEntry.Height;
+			}
+		}
+
+		/// <summary>
+		/// The average character width of the current font (the entry's Ascent holds the metric's
+		/// average width); 0 when no font entry exists yet.
+		/// </summary>
+		public int CharWidth
+		{
+			get
+			{
+				return this.CurrentFontEntry == null ? 0 : this.CurrentFontEntry.Ascent;
 			}
 		}
 

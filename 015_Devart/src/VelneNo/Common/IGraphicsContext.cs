@@ -36,6 +36,9 @@ namespace VelneNo.Common
         Color BackColor { get; set; }
         bool UseCachedMetrics { get; set; }
         int LineHeight { get; }
+        int CharWidth { get; }
+        void DrawZigzag(Rectangle rect, Color color);
+        void DrawTextFormatted(string text, int count, Rectangle rect, int x, int y, bool clipped, bool opaque, int charWidth);
         int VariantMaxGlyphHeight { get; }
         bool IsFixedPitch();
         void BeginDrawing(Graphics target);

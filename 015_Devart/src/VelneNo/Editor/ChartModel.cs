@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
+using VelneNo.Common;
 
 namespace VelneNo.Editor
 {
@@ -11,14 +12,140 @@ namespace VelneNo.Editor
 	[ToolboxItem(true)]
 	internal partial class ChartModel : Control
 	{
+		private ITextDocument source;
+		private IDocumentView displayLines;
+		private ICommandSink selection;
+		private IGraphicsContext painter;
+		private IHighlightLayout outlining;
+		private IScrollableText scrolling;
+		private IPageGrid pages;
+		private a5 gutter;
+		private IDrawingSurface margin;
+		private IPanelState lineSeparator;
+		private IPaintSettings braces;
+		private IRecordView hyperText;
+		private IFindHost spelling;
+		private ICharSettings whiteSpace;
+		private IKeyBindings keyBindings;
+		private ISeriesList lexStyles;
+		private IPrintJob printing;
+
 		public ChartModel()
 		{
 			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.Selectable, true);
+			painter = new GdiRenderer();
+			source = new TextEditor();
+			source.SetDocumentLanguage(this);
+			displayLines = new TextBuffer(this, source.MarkSaved());
+			selection = new SelectionController(this);
+			gutter = new GutterControl(this);
+			scrolling = new RichTextScrollManager(this);
+			margin = new RulerStyle(this);
+			lineSeparator = new LineHighlight(this);
+			braces = new BracketPaintSettings(this);
+			hyperText = new IFontStyleSource(this);
+			spelling = new FindHighlightSettings(this);
+			keyBindings = new IUndoHost(this);
+			lexStyles = new SeriesList(this);
+			printing = new EditorPrintService(this);
 		}
 
 		public ChartModel(IContainer container) : this()
 		{
 			container.Add(this);
+		}
+
+		/// <summary>The document shown, with its text, undo list and parser.</summary>
+		public ITextDocument Source()
+		{
+			return source;
+		}
+
+		/// <summary>The document's text lines.</summary>
+		public IDocumentNodes Lines()
+		{
+			return source.MarkSaved();
+		}
+
+		/// <summary>The lines as displayed (wrapped, folded).</summary>
+		public IDocumentView DisplayLines()
+		{
+			return displayLines;
+		}
+
+		public ICommandSink Selection()
+		{
+			return selection;
+		}
+
+		public IGraphicsContext Painter()
+		{
+			return painter;
+		}
+
+		public IHighlightLayout Outlining()
+		{
+			return outlining;
+		}
+
+		public IScrollableText Scrolling()
+		{
+			return scrolling;
+		}
+
+		public IPageGrid Pages()
+		{
+			return pages;
+		}
+
+		public a5 Gutter()
+		{
+			return gutter;
+		}
+
+		public IDrawingSurface Margin()
+		{
+			return margin;
+		}
+
+		public IPanelState LineSeparator()
+		{
+			return lineSeparator;
+		}
+
+		public IPaintSettings Braces()
+		{
+			return braces;
+		}
+
+		public IRecordView HyperText()
+		{
+			return hyperText;
+		}
+
+		public IFindHost Spelling()
+		{
+			return spelling;
+		}
+
+		public ICharSettings WhiteSpace()
+		{
+			return whiteSpace;
+		}
+
+		public IKeyBindings KeyBindings()
+		{
+			return keyBindings;
+		}
+
+		public ISeriesList LexStyles()
+		{
+			return lexStyles;
+		}
+
+		public IPrintJob Printing()
+		{
+			return printing;
 		}
 	}
 }

@@ -121,7 +121,7 @@ namespace VelneNo.Editor
 			// The sink is taken once here, so every delegate bound to it targets this instance. If
 			// the view later returns a different sink, these fields keep calling the old one,
 			// while the helper methods below call view.ah() again on each invocation.
-			ICommandSink commands = view.ah();
+			ICommandSink commands = view.Selection();
 			this.CommandSlot01 = new VoidAction(commands.CommandWordLeft);
 			this.CommandSlot02 = new VoidAction(commands.CommandWordRight);
 			this.CommandSlot03 = new VoidAction(commands.CommandDeleteLine);
@@ -179,9 +179,9 @@ namespace VelneNo.Editor
 			this.CommandSlot40 = new VoidAction(commands.CommandUnfoldAll);
 			// view.aq() is evaluated now, at construction, so these two delegates stay bound to
 			// whatever object it returned at that moment.
-			this.CommandSlot28 = new VoidAction(view.aq().aw);
+			this.CommandSlot28 = new VoidAction(view.Outlining().aw);
 			this.CommandSlot29 = new VoidAction(commands.ai);
-			this.CommandSlot30 = new VoidAction(view.aq().ax);
+			this.CommandSlot30 = new VoidAction(view.Outlining().ax);
 			this.CommandSlot31 = new VoidAction(commands.ak);
 			this.CommandSlot41 = new VoidAction(this.RefreshPrimaryView);
 			this.CommandSlot42 = new VoidAction(this.RefreshSecondaryView);
@@ -231,28 +231,28 @@ namespace VelneNo.Editor
 		}
 		public void RunPrimaryAction()
 		{
-			this.editorView.ae().i().a();
+			this.editorView.Source().i().a();
 		}
 		public void SetPrimaryValue(object value)
 		{
 			// The boxed value must be an int; a long, short or string throws on unboxing.
-			this.editorView.ae().i().c((int)value);
+			this.editorView.Source().i().c((int)value);
 		}
 		public void RunSecondaryAction()
 		{
-			this.editorView.ae().i().d();
+			this.editorView.Source().i().d();
 		}
 		public void RunTertiaryAction()
 		{
-			this.editorView.ae().i().e();
+			this.editorView.Source().i().e();
 		}
 		public void RunQuaternaryAction()
 		{
-			this.editorView.ae().i().b();
+			this.editorView.Source().i().b();
 		}
 		public void SetSecondaryValue(object value)
 		{
-			this.editorView.ae().i().f((int)value);
+			this.editorView.Source().i().f((int)value);
 		}
 		/// <summary>
 		/// A non-empty search pattern with search enabled takes priority: the current match is
@@ -267,16 +267,16 @@ namespace VelneNo.Editor
 			}
 			else
 			{
-				this.editorView.ah().av();
+				this.editorView.Selection().av();
 			}
 		}
 		public void RefreshPrimaryView()
 		{
-			this.editorView.ae().r();
+			this.editorView.Source().r();
 		}
 		public void RefreshSecondaryView()
 		{
-			this.editorView.ae().s();
+			this.editorView.Source().s();
 		}
 		public void RunEditorMain()
 		{
@@ -335,7 +335,7 @@ namespace VelneNo.Editor
 				this.editorView.ClearSearchResults();
 				return;
 			}
-			this.editorView.ah().CommandNextBookmark();
+			this.editorView.Selection().CommandNextBookmark();
 		}
 		/// <summary>
 		/// SearchDialogState() is called twice, so a state that becomes null between the check and
@@ -382,59 +382,59 @@ namespace VelneNo.Editor
 		/// </summary>
 		public void SetSelectionType(object value)
 		{
-			this.editorView.ah().CommandCutSelection((SelectionType)value);
+			this.editorView.Selection().CommandCutSelection((SelectionType)value);
 		}
 		public void SetSelectionType2(object value)
 		{
-			this.editorView.ah().CommandCopySelection((SelectionType)value);
+			this.editorView.Selection().CommandCopySelection((SelectionType)value);
 		}
 		public void SetSelectionType3(object value)
 		{
-			this.editorView.ah().CommandSelectAllOf((SelectionType)value);
+			this.editorView.Selection().CommandSelectAllOf((SelectionType)value);
 		}
 		public void SetSelectionType4(object value)
 		{
-			this.editorView.ah().CommandIndentSelection((SelectionType)value);
+			this.editorView.Selection().CommandIndentSelection((SelectionType)value);
 		}
 		public void SetSelectionType5(object value)
 		{
-			this.editorView.ah().CommandPasteSelection((SelectionType)value);
+			this.editorView.Selection().CommandPasteSelection((SelectionType)value);
 		}
 		public void SetSelectionType6(object value)
 		{
-			this.editorView.ah().CommandDeleteSelection((SelectionType)value);
+			this.editorView.Selection().CommandDeleteSelection((SelectionType)value);
 		}
 		public void SetSelectionType7(object value)
 		{
-			this.editorView.ah().CommandOutdentSelection((SelectionType)value);
+			this.editorView.Selection().CommandOutdentSelection((SelectionType)value);
 		}
 		public void SetSelectionType8(object value)
 		{
-			this.editorView.ah().CommandCommentSelection((SelectionType)value);
+			this.editorView.Selection().CommandCommentSelection((SelectionType)value);
 		}
 		public void SetSelectionType9(object value)
 		{
-			this.editorView.ah().CommandUncommentSelection((SelectionType)value);
+			this.editorView.Selection().CommandUncommentSelection((SelectionType)value);
 		}
 		public void SetSelectionType10(object value)
 		{
-			this.editorView.ah().CommandUpperCaseSelection((SelectionType)value);
+			this.editorView.Selection().CommandUpperCaseSelection((SelectionType)value);
 		}
 		public void SetSelectionType11(object value)
 		{
-			this.editorView.ah().CommandLowerCaseSelection((SelectionType)value);
+			this.editorView.Selection().CommandLowerCaseSelection((SelectionType)value);
 		}
 		public void SetSelectionType12(object value)
 		{
-			this.editorView.ah().CommandTitleCaseSelection((SelectionType)value);
+			this.editorView.Selection().CommandTitleCaseSelection((SelectionType)value);
 		}
 		public void SetSelectionType13(object value)
 		{
-			this.editorView.ah().CommandSortSelection((SelectionType)value);
+			this.editorView.Selection().CommandSortSelection((SelectionType)value);
 		}
 		public void SetSelectionType14(object value)
 		{
-			this.editorView.ah().CommandTrimSelection((SelectionType)value);
+			this.editorView.Selection().CommandTrimSelection((SelectionType)value);
 		}
 		/// <summary>
 		/// Moves to the previous bracket before calling q() on the sink, so q() sees the caret
@@ -443,7 +443,7 @@ namespace VelneNo.Editor
 		public void ResetEditorState()
 		{
 			this.editorView.MoveToPreviousBracket();
-			this.editorView.ah().q();
+			this.editorView.Selection().q();
 		}
 		/// <summary>
 		/// Casts the view to ISearchEngine; a view that does not implement it throws

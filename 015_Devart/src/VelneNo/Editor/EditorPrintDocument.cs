@@ -30,8 +30,8 @@ namespace VelneNo.Editor {
         
         int CalculatePageCount( IEditorView view, Rectangle bounds, out int linesPerPage ) {
             view.Bounds = bounds;
-            ( (TextBuffer)(object)view.ag() ).MoveCaretToEnd( true );
-            int lastLine = view.ag().i( ) - 1;
+            ( (TextBuffer)(object)view.DisplayLines() ).MoveCaretToEnd( true );
+            int lastLine = view.DisplayLines().i( ) - 1;
             // At least 1, so the division below never divides by zero.
             linesPerPage = Math.Max( view.r(), 1 );
             // Ceiling division: lastLine 100 at 40 lines per page gives 2 plus 1 for the
@@ -95,7 +95,7 @@ namespace VelneNo.Editor {
             }
 
             Rectangle textBounds = marginBounds;
-            int       lineHeight = this.printView.ak().t();
+            int       lineHeight = this.printView.Painter().LineHeight;
 
             // Whole lines only: 1000 high with 45-unit lines gives 990. A zero line height leaves
             // it unchanged.
@@ -106,7 +106,7 @@ namespace VelneNo.Editor {
             float scaleX = e.Graphics.DpiX / 100.0f;
             float scaleY = e.Graphics.DpiY / 100.0f;
 
-            IGraphicsContext context = this.printView.ak();
+            IGraphicsContext context = this.printView.Painter();
             context.BeginDrawing( e.Graphics );
             try {
                 context.ApplyScale( 0, 0, scaleX, scaleY );
@@ -167,12 +167,12 @@ namespace VelneNo.Editor {
 
             // With Flag4 set and bk() false the text is copied; otherwise the print view shares
             // the editor's document host.
-            if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.ah().bk() ) {
+            if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().bk() ) {
                 ( (IRenderHost)this.printView ).SetRenderMode( view.ba() );
-                ( (TextBuffer2)(object)this.printView.af() ).SetText( view.ah().bp(), view.ae().b( ) ? ( (SelectionController)(object)view.ah() ).SelectedTextRaw() : null );
+                ( (TextBuffer2)(object)this.printView.Lines() ).SetText( view.Selection().bp(), view.Source().b( ) ? ( (SelectionController)(object)view.Selection() ).SelectedTextRaw() : null );
             }
             else
-                this.printView.SetDocumentHost( view.ae() );
+                this.printView.SetDocumentHost( view.Source() );
 
             this.printView.SetViewTheme( TextAlignment.a );
             this.printView.Font = view.Font;
@@ -182,11 +182,11 @@ namespace VelneNo.Editor {
             this.printView.ai().a( false );
             this.printView.ai().a( ( this.printJob.HeaderFormat() & ScrollFlags.Flag1 ) == 0 ? RenderFlags.None : RenderFlags.Flag1 );
             this.printView.ai().d( this.printView.BackColor );
-            if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.ah().bk() )
-                this.printView.ai().b( this.printView.ai().af() + view.ah().bn().Top );
-            this.printView.aj().a( false );
+            if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().bk() )
+                this.printView.ai().b( this.printView.ai().af() + view.Selection().bn().Top );
+            this.printView.Margin().a( false );
 
-            ( (ISelectionProvider)this.printView.ar()).SetSelectionFlags( TextFlags.None );
+            ( (ISelectionProvider)this.printView.Braces()).SetSelectionFlags( TextFlags.None );
             
             if ( !( ( this.printJob.HeaderFormat() & ScrollFlags.Flag6 ) != 0 ) )
                 ( (IRenderHost)this.printView ).SetRenderDirty( true );
@@ -196,8 +196,8 @@ namespace VelneNo.Editor {
                 this.printView.ai().c( this.printView.ForeColor );
             }
 
-            this.printView.au().b( 0 );
-            this.printView.au().c( 0 );
+            this.printView.Scrolling().b( 0 );
+            this.printView.Scrolling().c( 0 );
             
             // Only StartPrint passes true, so its dialog offers the full page count as ToPage.
             if ( updatePageRange )

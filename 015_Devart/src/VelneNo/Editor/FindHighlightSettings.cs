@@ -14,7 +14,7 @@ namespace VelneNo.Editor {
 		/// With no view, this reports success without doing anything.
 		/// </summary>
 		public bool SetStatusText(string text) {
-			return this.view == null || ((IFindable) this.view.ae()).SetStatusText(text);
+			return this.view == null || ((IFindable) this.view.Source()).SetStatusText(text);
 		}
 
 		/// <summary>
@@ -51,7 +51,7 @@ namespace VelneNo.Editor {
 		}
 
 		public bool IsFindEnabled() {
-			return this.view != null && ((IFindable) this.view.ae()).b();
+			return this.view != null && ((IFindable) this.view.Source()).b();
 		}
 
 		bool IFindable.IsStatusVisible() {
@@ -60,19 +60,19 @@ namespace VelneNo.Editor {
 
 		public void SetStatusVisible(bool value) {
 			if (this.view != null) {
-				((IFindable) this.view.ae()).SetStatusVisible(value);
+				((IFindable) this.view.Source()).SetStatusVisible(value);
 			}
 		}
 
 		public void AddFindListener(NodeChangedHandler handler) {
 			if (this.view != null) {
-				((IFindable) this.view.ae()).AddFindListener(handler);
+				((IFindable) this.view.Source()).AddFindListener(handler);
 			}
 		}
 
 		public void RemoveFindListener(NodeChangedHandler handler) {
 			if (this.view != null) {
-				((IFindable) this.view.ae()).RemoveFindListener(handler);
+				((IFindable) this.view.Source()).RemoveFindListener(handler);
 			}
 		}
 

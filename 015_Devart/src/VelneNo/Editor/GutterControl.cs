@@ -115,7 +115,7 @@ internal class GutterControl : a5
 	{
 		if (view != null && !(rect.IsEmpty))
 		{
-			int		rowHeight = view.ak().t();
+			int		rowHeight = view.Painter().LineHeight;
 
 			if (rowHeight > 0)
 			{
@@ -182,7 +182,7 @@ internal class GutterControl : a5
 				// Fills with the gutter back color only when line numbers are shown and the Flag1
 				// gutter style is on. Otherwise it fills with the view's own background color, so
 				// the box blends with whatever lies underneath it.
-				g.BackColor = showLineNumbers && ((view.aq().a5() & EditFlags.Flag1) != 0) ? GetBackColor() : ((ChartModel)view).e(false);
+				g.BackColor = showLineNumbers && ((view.Outlining().a5() & EditFlags.Flag1) != 0) ? GetBackColor() : ((ChartModel)view).e(false);
 				g.FillRect(rc2);
 			}
 			finally
@@ -235,7 +235,7 @@ internal class GutterControl : a5
 
 		try
 		{
-			g.TextColor = view.aq().d();
+			g.TextColor = view.Outlining().d();
 			if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag15), tokenState))
 			{
 				RenderLine(g, x + (size >> 1), indent, x + (size >> 1), indent + rowHeight);
@@ -267,7 +267,7 @@ internal class GutterControl : a5
 		tokenState.Reset();
 		tokenState.EndOffset	= nState;
 
-		IHighlightLayout	layout = view.aq();
+		IHighlightLayout	layout = view.Outlining();
 
 		Color			clrOld = g.BackColor;
 		Color			clrOldText = g.TextColor;
@@ -461,7 +461,7 @@ internal class GutterControl : a5
 					g.UseCachedMetrics = false;
 				}
 
-				tokenState.Text = (nState == 0) ? GetLineIndicator(lineNumberFormat, nLine, view.af().c(nLine)) : string.Empty;
+				tokenState.Text = (nState == 0) ? GetLineIndicator(lineNumberFormat, nLine, view.Lines().c(nLine)) : string.Empty;
 				if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag26), tokenState))
 				{
 					g.DrawTextInRectWrapped(tokenState.Text, -1, rc, true, !isPrinting);
@@ -501,7 +501,7 @@ internal class GutterControl : a5
 			try
 			{
 				bool				bItemHasUnrecordedContent;
-				bool				bIsUnrecorded = ((IValidator)view.ae()).ValidateIndex(nState, out bItemHasUnrecordedContent);
+				bool				bIsUnrecorded = ((IValidator)view.Source()).ValidateIndex(nState, out bItemHasUnrecordedContent);
 
 				if (bIsUnrecorded)
 				{
@@ -554,7 +554,7 @@ internal class GutterControl : a5
 	{
 		// When line numbers sit inside the fold area (Flag1 gutter style), the fold box comes just
 		// before the marker column. Otherwise it is placed at the right edge of the content width.
-		if (view != null && (view.aq().a5() & EditFlags.Flag1) != 0 && GetShowLineNumbers())
+		if (view != null && (view.Outlining().a5() & EditFlags.Flag1) != 0 && GetShowLineNumbers())
 		{
 			return GetMac() - GetMW() - GetLIW() + (bSelected ? innerLeftPadding : 0);
 		}
@@ -569,7 +569,7 @@ internal class GutterControl : a5
 
 		// The fold column is one row high square plus both inner paddings, so it scales with the
 		// font.
-		return view.ak().t() + innerLeftPadding + innerRightPadding;
+		return view.Painter().LineHeight + innerLeftPadding + innerRightPadding;
 	}
 
 	private int GetMW()
@@ -592,7 +592,7 @@ internal class GutterControl : a5
 				// When checking visibility with outlining on, the change bar is hidden unless line
 				// numbers are shown in the Flag1 style, where it shares space with the fold
 				// column.
-				if (!GetShowLineNumbers() || ((view.aq().a5() & EditFlags.Flag1) == 0))
+				if (!GetShowLineNumbers() || ((view.Outlining().a5() & EditFlags.Flag1) == 0))
 				{
 					width		= 0;
 				}
@@ -606,7 +606,7 @@ internal class GutterControl : a5
 	{
 		// Starts from the right edge of the content area and steps back either one fold-column
 		// width or one change-bar width, matching the layout chosen in GetLNW.
-		return GetContentWidth() - ((IsOutliningEnabled() && view != null && (!GetShowLineNumbers() || ((view.aq().a5() & EditFlags.Flag1) == 0)) ? GetLIW() : GetLNW(false)));
+		return GetContentWidth() - ((IsOutliningEnabled() && view != null && (!GetShowLineNumbers() || ((view.Outlining().a5() & EditFlags.Flag1) == 0)) ? GetLIW() : GetLNW(false)));
 	}
 
 	private int GetMac()
@@ -630,7 +630,7 @@ internal class GutterControl : a5
 
 		width += GetMW();
 
-		if (bCheckVisibility && view != null && (view.aq().a5() & EditFlags.Flag1) != 0)
+		if (bCheckVisibility && view != null && (view.Outlining().a5() & EditFlags.Flag1) != 0)
 		{
 			width 		+= GetLIW();
 		}
@@ -669,7 +669,7 @@ internal class GutterControl : a5
 	{
 		if (view != null)
 		{
-			int				count = System.Math.Max(System.Math.Max(view.ag().i(), view.af().Count) + startLine - 1, 0);
+			int				count = System.Math.Max(System.Math.Max(view.DisplayLines().i(), view.Lines().Count) + startLine - 1, 0);
 
 			// Evaluate the widest visible line
 			if ((options & RenderFlags.Flag3) != 0)
@@ -677,18 +677,18 @@ internal class GutterControl : a5
 				IPrintLayout	line;
 				int				visibleItemCount;
 
-				if (view.av().s() == AlignMode.Right)
+				if (view.Pages().s() == AlignMode.Right)
 				{
 					// In right-aligned (page) mode, the last page's line count is taken. If there
 					// are no pages, a fallback page is used.
-					line		= view.av().y() > 0 ? view.av().a(view.av().y() - 1) : view.av().u();
+					line		= view.Pages().y() > 0 ? view.Pages().a(view.Pages().y() - 1) : view.Pages().u();
 					visibleItemCount	= line.u();
 				}
 				else
 				{
-					visibleItemCount = view.au().g();
+					visibleItemCount = view.Scrolling().g();
 
-					int				lineHeight = view.ak().t();
+					int				lineHeight = view.Painter().LineHeight;
 
 					if (lineHeight != 0)
 					{
@@ -701,7 +701,7 @@ internal class GutterControl : a5
 				}
 				// Converts the row count to a display line, so wrapped rows do not inflate the
 				// digit count.
-				visibleItemCount				= view.ag().d(0, visibleItemCount).Y;
+				visibleItemCount				= view.DisplayLines().d(0, visibleItemCount).Y;
 
 				count			= System.Math.Max(count, visibleItemCount);
 			}
@@ -715,13 +715,13 @@ internal class GutterControl : a5
 		{
 			// Width of a '9' times the digit count, plus both margins. With 4 digits, a '9' of
 			// width 7, and margins of 2 each, the result is 32.
-			lineNumbersWidth	= lineNumberDigits * view.ak().a("9") + leftMarginWidth + rightMarginWidth;
+			lineNumbersWidth	= lineNumberDigits * view.Painter().MeasureText("9") + leftMarginWidth + rightMarginWidth;
 		}
 	}
 
 	private bool IsOutliningEnabled()
 	{
-		return view != null && view.aq().a4();
+		return view != null && view.Outlining().a4();
 	}
 
 	/// <summary>
@@ -730,9 +730,9 @@ internal class GutterControl : a5
 	/// </summary>
 	private Point DecodePosition(int x, int y)
 	{
-		if (view != null && view.av().s() == AlignMode.Right)
+		if (view != null && view.Pages().s() == AlignMode.Right)
 		{
-			Rectangle			r = view.av().d(x, y).s();
+			Rectangle			r = view.Pages().d(x, y).s();
 
 			x				-= r.Left;
 			y				-= r.Top;
@@ -768,10 +768,10 @@ internal class GutterControl : a5
 		int				y = rcWorkarea.Top;
 		int				rowHeight = _g.LineHeight;
 
-		EditFlags		gutterStyle	= view.aq().a5();
+		EditFlags		gutterStyle	= view.Outlining().a5();
 
 		bool			bShowStyle 	= ((gutterStyle & EditFlags.Flag2) != 0);
-		bool			bShowExpand	= view.aq().a4();
+		bool			bShowExpand	= view.Outlining().a4();
 		bool			bShowLN		= ((options & RenderFlags.Flag3) != 0);
 		bool			bShowLB		= IsLineNumberAreaVisible();
 		bool			bShowBM		= ((options & RenderFlags.Flag4) != 0);
@@ -785,7 +785,7 @@ internal class GutterControl : a5
 		int				ChangesX	= GetLNX();
 		int				LMW			= rcWorkarea.Left + GetMac(false);
 		int				IndicatorX	= GetMac() - GetMW();
-		int				lines		= view.ag().i();
+		int				lines		= view.DisplayLines().i();
 
 		ArrayList		nav			= new ArrayList();
 		ArrayList		nav2		= new ArrayList();
@@ -793,7 +793,7 @@ internal class GutterControl : a5
 
 		while (y < rcWorkarea.Bottom || bCheckPosition)
 		{
-			Point			grc = view.ag().d(0, nLine);
+			Point			grc = view.DisplayLines().d(0, nLine);
 
 			// Past the last line, rows are still walked only while line numbers and the number box
 			// are both shown, so the number column keeps its fill down to the bottom.
@@ -843,15 +843,15 @@ internal class GutterControl : a5
 					// 1.2 check image list indicator
 					if (bShowBM)
 					{
-						Point			pt = ((TextBuffer)view.ag()).a(int.MaxValue, nLine, true, false, false);
-						view.ae().i().a(grc, pt, nav);
+						Point			pt = ((TextBuffer)view.DisplayLines()).a(int.MaxValue, nLine, true, false, false);
+						view.Source().i().a(grc, pt, nav);
 
 						// Takes only the first item with a valid image index. When outlining is
 						// on, items inside collapsed regions are skipped. int.MaxValue stands for
 						// "use the default image".
 						foreach (IViewportInfo _item in nav)
 						{
-							if (!view.aq().a4() || view.aq().f(new Point(_item.ViewportHeight(), _item.ViewportWidth())))
+							if (!view.Outlining().a4() || view.Outlining().f(new Point(_item.ViewportHeight(), _item.ViewportWidth())))
 							{
 								int			iIndex = _item.ViewportScroll();
 								if (iIndex == int.MaxValue)
@@ -872,9 +872,9 @@ internal class GutterControl : a5
 					// 1.3 check bookmark
 					if (y >= rcWorkarea.Top - GetImages().ImageSize.Height && grc.X == 0)
 					{
-						if (!view.aq().a4() || view.aq().m(grc.Y))
+						if (!view.Outlining().a4() || view.Outlining().m(grc.Y))
 						{
-							((RowCollection)view.ae().h()).InsertItems(grc.Y, nav2);
+							((RowCollection)view.Source().h()).InsertItems(grc.Y, nav2);
 
 							if (nav2.Count > 0)
 							{
@@ -882,7 +882,7 @@ internal class GutterControl : a5
 								// margin matches the order used when the list was built.
 								for (int i = nav2.Count - 1; i >= 0; i--)
 								{
-									ISeries			oBookmark = ((SeriesList)view.am()).TryGetSeries(((RangeStyle)nav2[i]).f());
+									ISeries			oBookmark = ((SeriesList)view.LexStyles()).TryGetSeries(((RangeStyle)nav2[i]).f());
 
 									if (oBookmark != null)
 									{
@@ -945,9 +945,9 @@ internal class GutterControl : a5
 
 				if (bShowExpand && !bCheckPosition)
 				{
-					((ILayoutModel)view.aq()).IndexOfItem(ranges, grc.Y);
+					((ILayoutModel)view.Outlining()).IndexOfItem(ranges, grc.Y);
 
-					TextBuffer	aal = (TextBuffer)view.ag();
+					TextBuffer	aal = (TextBuffer)view.DisplayLines();
 					Point		ptMax = aal.a(int.MaxValue, nLine, true, false, false);
 					bool		bDotted = false;
 					bool		bDashed = true;
@@ -1216,7 +1216,7 @@ internal class GutterControl : a5
 
 			// A zero-height work area together with bCheckPosition makes GetRegionAtPoint examine
 			// just the clicked line.
-			GetRegionAtPoint(view.ak(), new Rectangle(rc.Left, rc.Top, GetPadding(), 0), true, ptPosition.Y, px, ref nIndex, ref bIsMaxLine);
+			GetRegionAtPoint(view.Painter(), new Rectangle(rc.Left, rc.Top, GetPadding(), 0), true, ptPosition.Y, px, ref nIndex, ref bIsMaxLine);
 		}
 
 		return nIndex >= 0;
@@ -1226,14 +1226,14 @@ internal class GutterControl : a5
 	{
 		if (IsOutliningEnabled())
 		{
-			TextBuffer		aal = (TextBuffer)view.ag();
+			TextBuffer		aal = (TextBuffer)view.DisplayLines();
 			position		= view.ClampViewCoords(px, py);
 			// Regions are looked up from the start of the clicked line, whatever column was hit.
 			position.X		= 0;
 			int				line = position.Y;
 			position		= aal.ToRawPoint(position);
 
-			((ILayoutModel)view.aq()).IndexOfItem(ranges, position.Y);
+			((ILayoutModel)view.Outlining()).IndexOfItem(ranges, position.Y);
 
 			Point			ptMax = aal.a(int.MaxValue, line, true, false, false);
 			bool			firstDetect = false;
@@ -1250,7 +1250,7 @@ internal class GutterControl : a5
 			if (firstDetect)
 			{
 				int				markerXStart = GetMarginX(true) + GetTextBounds().Left;
-				int				rowHeight = view.ak().t();
+				int				rowHeight = view.Painter().LineHeight;
 				Point			mp = DecodePosition(px, py);
 				int				indent = GetTextBounds().Top;
 				// Snaps the point to its row top relative to the text area. A zero row height uses
@@ -1366,7 +1366,7 @@ internal class GutterControl : a5
 
 	public void Draw(__.IGraphicsContext A_0, Rectangle A_1)
 	{
-		DrawGutter(A_0, A_1, view != null ? view.au().g() : 0);
+		DrawGutter(A_0, A_1, view != null ? view.Scrolling().g() : 0);
 	}
 
 	/// <summary>
@@ -1450,7 +1450,7 @@ internal class GutterControl : a5
 				// Fill rectangles      
 				if (!IsEditing())
 				{
-					if (((view.aq().a5() & EditFlags.Flag1) == 0) || !GetShowLineNumbers())
+					if (((view.Outlining().a5() & EditFlags.Flag1) == 0) || !GetShowLineNumbers())
 					{
 						width			= GetLIW();
 						if (width != 0)
@@ -1843,7 +1843,7 @@ internal class GutterControl : a5
 	{
 		// Takes the view's text-area bounds but always replaces the width with the gutter's
 		// content width.
-		Rectangle			r = view != null ? ((ChartModel)view).af(true) : new Rectangle(0, 0, 0, 0);
+		Rectangle			r = view != null ? ((ChartModel)view).Lines(true) : new Rectangle(0, 0, 0, 0);
 
 		r.Width				= GetContentWidth();
 

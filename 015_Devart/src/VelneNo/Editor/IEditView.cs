@@ -317,6 +317,23 @@ namespace VelneNo.Editor {
 		void RemoveViewChanged(EventHandler handler);
 		void AddViewPaint(PaintEventHandler handler);
 		void RemoveViewPaint(PaintEventHandler handler);
+		ITextDocument Source();
+		IDocumentNodes Lines();
+		IDocumentView DisplayLines();
+		ICommandSink Selection();
+		IGraphicsContext Painter();
+		IHighlightLayout Outlining();
+		IScrollableText Scrolling();
+		IPageGrid Pages();
+		a5 Gutter();
+		IDrawingSurface Margin();
+		IPanelState LineSeparator();
+		IPaintSettings Braces();
+		IRecordView HyperText();
+		IFindHost Spelling();
+		ICharSettings WhiteSpace();
+		IKeyBindings KeyBindings();
+		ISeriesList LexStyles();
 	}
 
 	internal interface IFindHost : IFindable {

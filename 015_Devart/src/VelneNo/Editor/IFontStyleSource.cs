@@ -48,7 +48,7 @@ namespace VelneNo.Editor {
 			link = string.Empty;
 
 			if (this.IsEnabled()) {
-				a line = this.view.af().b(row);
+				a line = this.view.Lines().b(row);
 
 				if (line != null) {
 					short[] array = line.b();
@@ -94,7 +94,7 @@ namespace VelneNo.Editor {
 		}
 
 		public bool SetStatusText(string text) {
-			return ((IStatusBar) this.view.ae()).SetStatusText(text);
+			return ((IStatusBar) this.view.Source()).SetStatusText(text);
 		}
 
 		/// <summary>
@@ -192,7 +192,7 @@ namespace VelneNo.Editor {
 		/// <returns> Значение true, если включены внешние ссылки, в противном случае – значение false. </returns>
 		public bool IsEnabled() {
 			// Whether links are enabled is held by the view's provider, not by this object.
-			return ((IStatusBar) this.view.ae()).b();
+			return ((IStatusBar) this.view.Source()).b();
 		}
 
 		bool IStatusBar.IsStatusVisible() {
@@ -204,7 +204,7 @@ namespace VelneNo.Editor {
 		/// </summary>
 		/// <param name="value"> Значение true, если внешние ссылки следует включить, в противном случае - значение false. </param>
 		public void SetStatusVisible(bool value) {
-			((IStatusBar) this.view.ae()).SetStatusVisible(value);
+			((IStatusBar) this.view.Source()).SetStatusVisible(value);
 		}
 
 		/// <summary>
@@ -281,11 +281,11 @@ namespace VelneNo.Editor {
 		}
 		
 		public void AddStatusListener(RowChangedHandler handler) {
-			((IStatusBar) this.view.ae()).AddStatusListener(handler);
+			((IStatusBar) this.view.Source()).AddStatusListener(handler);
 		}
 
 		public void RemoveStatusListener(RowChangedHandler handler) {
-			((IStatusBar) this.view.ae()).RemoveStatusListener(handler);
+			((IStatusBar) this.view.Source()).RemoveStatusListener(handler);
 		}
 		
 		/// <summary>

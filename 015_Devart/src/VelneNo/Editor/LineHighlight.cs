@@ -75,7 +75,7 @@ namespace VelneNo.Editor
 					// row before comparing.
 					if (displayRow)
 					{
-						Point point = view.ag().d((lineIndex >= 0) ? new Point(0, lineIndex) : view.CaretPosition());
+						Point point = view.DisplayLines().d((lineIndex >= 0) ? new Point(0, lineIndex) : view.CaretPosition());
 						matches = point.Y == row;
 					}
 					else

@@ -57,13 +57,13 @@ namespace VelneNo.Editor
         {
             if (this.host != null)
             {
-                if (this.host.av().s() == AlignMode.Right)
+                if (this.host.Pages().s() == AlignMode.Right)
                 {
-                    return this.host.av().z();
+                    return this.host.Pages().z();
                 }
                 else
                 {
-                    return this.host.ag().i();
+                    return this.host.DisplayLines().i();
                 }
             }
             return 0;
@@ -76,13 +76,13 @@ namespace VelneNo.Editor
                 return 0;
             }
             AlignMode mode;
-            if ((mode = this.host.av().s()) == AlignMode.Center)
+            if ((mode = this.host.Pages().s()) == AlignMode.Center)
             {
-                return this.host.LineHeightAt(this.host.av().aa());
+                return this.host.LineHeightAt(this.host.Pages().aa());
             }
             else if (mode == AlignMode.Right)
             {
-                return this.host.av().aa();
+                return this.host.Pages().aa();
             }
             else
             {
@@ -94,7 +94,7 @@ namespace VelneNo.Editor
                 {
                     if (this.host.c5())
                     {
-                        return this.host.aj().j();
+                        return this.host.Margin().j();
                     }
                     else
                     {
@@ -103,13 +103,13 @@ namespace VelneNo.Editor
                 }
                 else
                 {
-                    int width = this.host.ag().k();
-                    if (this.host.ak().s() != 0)
+                    int width = this.host.DisplayLines().k();
+                    if (this.host.Painter().CharWidth != 0)
                     {
                         // Rounds up, so a partial column still counts. With width 250 and a unit
                         // of 100 this gives 3 columns. A unit of 0 falls back to fallbackExtent.
-                        int columns = width / this.host.ak().s();
-                        if (width % this.host.ak().s() != 0)
+                        int columns = width / this.host.Painter().CharWidth;
+                        if (width % this.host.Painter().CharWidth != 0)
                         {
                             ++columns;
                         }
@@ -225,7 +225,7 @@ namespace VelneNo.Editor
 
         protected bool get_ScrollBars()
         {
-            return (this.options & SelectionFlags.Flag7) != 0 && this.host.du();
+            return (this.options & SelectionFlags.Flag7) != 0 && this.host.KeyBindings();
         }
 
         protected bool get_Line()
@@ -285,7 +285,7 @@ namespace VelneNo.Editor
             if (showVertical)
             {
                 maximum = this.GetVerticalExtent();
-                largeChange = (this.host.av().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.r();
+                largeChange = (this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.r();
                 // Outside forced modes a bar is hidden, by passing a page of -1, when the extent
                 // fits in one page. For example, an extent of 15 with a page of 20 hides it.
                 if (!forced && maximum <= largeChange)
@@ -301,7 +301,7 @@ namespace VelneNo.Editor
             if (showHorizontal)
             {
                 maximum = this.GetHorizontalExtent();
-                largeChange = (this.host.av().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.q();
+                largeChange = (this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.q();
                 if (!forced && maximum <= largeChange)
                 {
                     largeChange = -1;
@@ -361,12 +361,12 @@ namespace VelneNo.Editor
             if (this.verticalSplitBar != null && sender == ((HelpTooltip)this.verticalSplitBar).GetControl())
             {
                 this.host.dy();
-                splitter = this.host.d3();
+                splitter = this.host.HyperText();
             }
             else if (this.horizontalSplitBar != null && sender == ((HelpTooltip)this.horizontalSplitBar).GetControl())
             {
                 this.host.dx();
-                splitter = this.host.d4();
+                splitter = this.host.Outlining();
             }
             if (splitter != null && splitter.IsHandleCreated)
             {
@@ -610,22 +610,22 @@ namespace VelneNo.Editor
                         // In Right mode steps are in pixels: a small step is one ak().t() unit and
                         // a large step is one view height. Otherwise steps are one line and one
                         // page of r() lines.
-                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.av().s() == AlignMode.Right) ? this.host.ak().t() : 1));
+                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.Pages().s() == AlignMode.Right) ? this.host.Painter().LineHeight : 1));
                         return;
                     }
                 case ScrollEventType.SmallIncrement:
                     {
-                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.av().s() == AlignMode.Right) ? this.host.ak().t() : 1));
+                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.Pages().s() == AlignMode.Right) ? this.host.Painter().LineHeight : 1));
                         return;
                     }
                 case ScrollEventType.LargeDecrement:
                     {
-                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.av().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.r()));
+                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.r()));
                         return;
                     }
                 case ScrollEventType.LargeIncrement:
                     {
-                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.av().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.r()));
+                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.r()));
                         return;
                     }
                 case ScrollEventType.ThumbPosition:
@@ -702,22 +702,22 @@ namespace VelneNo.Editor
                     {
                         // Same rule across: a small step is one ak().s() unit in Right mode,
                         // otherwise one column; a large step is one view width or q() columns.
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.av().s() == AlignMode.Right) ? this.host.ak().s() : 1));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.Pages().s() == AlignMode.Right) ? this.host.Painter().CharWidth : 1));
                         return;
                     }
                 case ScrollEventType.SmallIncrement:
                     {
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.av().s() == AlignMode.Right) ? this.host.ak().s() : 1));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.Pages().s() == AlignMode.Right) ? this.host.Painter().CharWidth : 1));
                         return;
                     }
                 case ScrollEventType.LargeDecrement:
                     {
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.av().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.q()));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.q()));
                         return;
                     }
                 case ScrollEventType.LargeIncrement:
                     {
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.av().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.q()));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.q()));
                         return;
                     }
                 case ScrollEventType.ThumbPosition:
@@ -962,9 +962,9 @@ namespace VelneNo.Editor
             value = Math.Max(value, 0);
             if (this.host != null)
             {
-                if (this.host.av().s() == AlignMode.Right)
+                if (this.host.Pages().s() == AlignMode.Right)
                 {
-                    int extent = this.host.av().z();
+                    int extent = this.host.Pages().z();
                     Rectangle viewBounds = this.host.ViewBounds();
                     int limit = extent - viewBounds.Height;
                     if (value >= limit && limit >= 0)
@@ -977,7 +977,7 @@ namespace VelneNo.Editor
                     // Otherwise, unless bit 2 of cm() allows overscroll, the first line is capped
                     // so the last page stays full. With 100 lines and a page of 20, the cap is 81.
                     // When the content is shorter than a page, the cap is 0.
-                    int lastLine = this.host.ag().i() - this.host.r() + 1;
+                    int lastLine = this.host.DisplayLines().i() - this.host.r() + 1;
                     if (value >= lastLine)
                     {
                         value = Math.Max(lastLine, 0);
@@ -1019,9 +1019,9 @@ namespace VelneNo.Editor
             value = Math.Max(value, 0);
             if (this.host != null)
             {
-                if (this.host.av().s() == AlignMode.Right)
+                if (this.host.Pages().s() == AlignMode.Right)
                 {
-                    int extent = this.host.av().aa();
+                    int extent = this.host.Pages().aa();
                     Rectangle viewBounds = this.host.ViewBounds();
                     int limit = extent - viewBounds.Width;
                     if (value >= limit && limit >= 0)
@@ -1029,12 +1029,12 @@ namespace VelneNo.Editor
                         value = limit;
                     }
                 }
-                else if ((1 & (int)this.host.cm()) == 0 && this.host.ak().r() && this.host.ak().s() != 0 && ((TextBuffer)this.host.ag()).HasScrollBars())
+                else if ((1 & (int)this.host.cm()) == 0 && this.host.Painter().IsFixedPitch() && this.host.Painter().CharWidth != 0 && ((TextBuffer)this.host.DisplayLines()).HasScrollBars())
                 {
                     // The column cap is the width in columns minus the page width. With width 800,
                     // a unit of 10 and a page of 30, the cap is 50. The cap applies only when all
                     // four conditions hold, and the unit test avoids dividing by zero.
-                    int lastColumn = this.host.ag().k() / this.host.ak().s() - this.host.q();
+                    int lastColumn = this.host.DisplayLines().k() / this.host.Painter().CharWidth - this.host.q();
                     if (value >= lastColumn)
                     {
                         value = Math.Max(lastColumn, 0);

@@ -91,9 +91,9 @@ namespace VelneNo.Editor
 			{
 				ChartModel myBox = (ChartModel)(object)_IEditor;
 				Rectangle rectangle;
-				if(myBox.PageGrid.Alignment == AlignMode.Right)
+				if(myBox.Pages().Alignment == AlignMode.Right)
 				{
-					IPrintLayout item = myBox.PageGrid.CellAtIndex(screenX, screenY);
+					IPrintLayout item = myBox.Pages().CellAtIndex(screenX, screenY);
 					if(item == null)
 					{
 						return;
@@ -194,9 +194,9 @@ namespace VelneNo.Editor
 		{
 			if(_IEditor != null)
 			{
-				if(_IEditor.Grid.Alignment == AlignMode.Right)
+				if(_IEditor.Pages().Alignment == AlignMode.Right)
 				{
-					IPrintLayout item = _IEditor.Grid.CellAtIndex(screenX, screenY);
+					IPrintLayout item = _IEditor.Pages().CellAtIndex(screenX, screenY);
 					// In right-aligned grid mode, a point outside every cell, or outside the cell
 					// returned, never counts as a hit.
 					if(item == null || !item.Bounds.Contains(screenX, screenY))

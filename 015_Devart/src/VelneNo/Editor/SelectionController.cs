@@ -121,7 +121,7 @@ namespace VelneNo.Editor
 			int y = anchorPoint.Y;
 			int x2 = x;
 			int y2 = y;
-			if (newType == SelectionType.Block && !this.view.ak().r())
+			if (newType == SelectionType.Block && !this.view.Painter().IsFixedPitch())
 			{
 				newType = SelectionType.Stream;
 			}
@@ -129,7 +129,7 @@ namespace VelneNo.Editor
 			this.BeginEdit();
 			try
 			{
-				TextBuffer buffer = (TextBuffer)this.view.ag();
+				TextBuffer buffer = (TextBuffer)this.view.DisplayLines();
 				// When there was no selection, or the anchor is not one of its ends, the old
 				// bounds collapse to the anchor so the extension starts fresh from there.
 				if (oldType == SelectionType.None || !this.CommandIsPointSelected(anchorPoint))
@@ -146,7 +146,7 @@ namespace VelneNo.Editor
 					// ends. The previous style is restored in finally even if the action throws.
 					if (newType == SelectionType.Block && !this.view.c4())
 					{
-						TextEditor editor = this.view.ae() as TextEditor;
+						TextEditor editor = this.view.Source() as TextEditor;
 						DrawOptions options = editor.MaxLength();
 						try
 						{
@@ -169,10 +169,10 @@ namespace VelneNo.Editor
 				// A caret at or beyond the line count is pinned to column 0 of the line past the
 				// last one, so the rectangle never points into a nonexistent line at a nonzero
 				// column.
-				if (y2 >= this.view.af().Count)
+				if (y2 >= this.view.Lines().Count)
 				{
 					x2 = 0;
-					y2 = this.view.af().Count;
+					y2 = this.view.Lines().Count;
 				}
 				// Block corners are ordered in visible coordinates, then mapped back to buffer
 				// points. The rectangle therefore always spans top-left to bottom-right, whichever
@@ -209,7 +209,7 @@ namespace VelneNo.Editor
 				}
 				// The current selection is repainted before SetSelection. SetSelection repaints
 				// only the old and new regions it computes itself.
-				if (this.view.ae().UpdateDepth() == 0 && !this.IsEmptySelection())
+				if (this.view.Source().UpdateDepth() == 0 && !this.IsEmptySelection())
 				{
 					Region region = this.GetSelectionRegion(this.CommandSelectionType(), this.CommandBounds());
 					if (region != null)
@@ -270,7 +270,7 @@ namespace VelneNo.Editor
 			Point result = point;
 			int num = 0;
 			int num2 = 0;
-			if ((this.CommandBinding() & ExportOptions.Option11) != 0 && ((ITextScanner)this.view.af()).FindSpanAt(point.Y, point.X, out num, out num2))
+			if ((this.CommandBinding() & ExportOptions.Option11) != 0 && ((ITextScanner)this.view.Lines()).FindSpanAt(point.Y, point.X, out num, out num2))
 			{
 				if (point.Y != this.anchor.Y || this.anchor.X < num || this.anchor.X > num2)
 				{
@@ -292,7 +292,7 @@ namespace VelneNo.Editor
 			{
 				if (this.selectionType == SelectionType.Block)
 				{
-					TextEditor editor = this.view.ae() as TextEditor;
+					TextEditor editor = this.view.Source() as TextEditor;
 					DrawOptions options = editor.MaxLength();
 					try
 					{
@@ -306,11 +306,11 @@ namespace VelneNo.Editor
 				}
 				else
 				{
-					((ICaretHost)this.view.ae()).ClampCaret(ref point);
+					((ICaretHost)this.view.Source()).ClampCaret(ref point);
 				}
 				int num;
 				int num2;
-				if (((ITextScanner)this.view.af()).FindSpanAt(point.Y, point.X, out num, out num2))
+				if (((ITextScanner)this.view.Lines()).FindSpanAt(point.Y, point.X, out num, out num2))
 				{
 					point.X = (toEnd ? (num2 + 1) : num);
 				}
@@ -323,7 +323,7 @@ namespace VelneNo.Editor
 			this.SnapDragPoint(ref point, this.dragForward);
 			if (this.selectionType == SelectionType.Block)
 			{
-				TextEditor editor = this.view.ae() as TextEditor;
+				TextEditor editor = this.view.Source() as TextEditor;
 				DrawOptions options = editor.MaxLength();
 				try
 				{
@@ -358,7 +358,7 @@ namespace VelneNo.Editor
 					for (j = i; j + 1 < text.Length && text[j + 1] == ' '; j++)
 					{
 					}
-					result += ((TextBuffer2)this.view.af()).CreateIndent(j - i + 1, ((ITextBuffer)this.view.af()).StartsWithAt(text, i), false);
+					result += ((TextBuffer2)this.view.Lines()).CreateIndent(j - i + 1, ((ITextBuffer)this.view.Lines()).StartsWithAt(text, i), false);
 					i = j + 1;
 				}
 				else
@@ -372,7 +372,7 @@ namespace VelneNo.Editor
 
 		private string UntabifyText(string text)
 		{
-			return ((ITextBuffer)this.view.af()).Extract(text);
+			return ((ITextBuffer)this.view.Lines()).Extract(text);
 		}
 
 		/// <summary>
@@ -381,7 +381,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		private string IndentText(string text)
 		{
-			IDocumentNodes lines = this.view.af();
+			IDocumentNodes lines = this.view.Lines();
 			string prefix;
 			if (!lines.o())
 			{
@@ -404,7 +404,7 @@ namespace VelneNo.Editor
 		{
 			if (text != string.Empty)
 			{
-				IDocumentNodes lines = this.view.af();
+				IDocumentNodes lines = this.view.Lines();
 				int num = lines.o() ? ((ITextBuffer)lines).IndexOfChar(0) : 1;
 				string head = text.Substring(0, Math.Min(num, text.Length));
 				num = head.Length;
@@ -435,7 +435,7 @@ namespace VelneNo.Editor
 		private string CapitalizeText(string text)
 		{
 			char[] array = text.ToLower().ToCharArray();
-			IDocumentNodes lines = this.view.af();
+			IDocumentNodes lines = this.view.Lines();
 			for (int j = 0; j < array.Length; j++)
 			{
 				bool flag = !((ITextScanner)lines).IsDelimiter(array[j]);
@@ -592,9 +592,9 @@ namespace VelneNo.Editor
 				// Block selections are measured in visible rows. Every visible row that this
 				// buffer line wraps onto is tested, and each row's selected columns are mapped
 				// back to buffer columns on this line.
-				TextBuffer buffer = (TextBuffer)this.view.ag();
+				TextBuffer buffer = (TextBuffer)this.view.DisplayLines();
 				Point point = buffer.ToVisiblePoint(0, line);
-				for (int i = point.Y; i <= buffer.ToVisiblePoint(this.view.af().CountAt(line), line).Y; i++)
+				for (int i = point.Y; i <= buffer.ToVisiblePoint(this.view.Lines().CountAt(line), line).Y; i++)
 				{
 					int start;
 					int end;
@@ -652,27 +652,27 @@ namespace VelneNo.Editor
 				}
 				else
 				{
-					((IDocumentOptions)this.view.ae()).IsReadOnly();
+					((IDocumentOptions)this.view.Source()).IsReadOnly();
 					((ICaretHost)this.view).ExtendCaretTo(0, this.view.CaretPosition().Y + 1);
 				}
 			}
-			((IDocumentOptions)this.view.ae()).ReadLine(text);
+			((IDocumentOptions)this.view.Source()).ReadLine(text);
 			return text.Length;
 		}
 
 		private EditorCommands Commands()
 		{
-			return ((IUndoHost)this.view.al()).m();
+			return ((IUndoHost)this.view.KeyBindings()).m();
 		}
 
 		private int IndentWidth(int level)
 		{
-			return ((ITextBuffer)this.view.af()).StartsWithAt(new string('\t', level), level);
+			return ((ITextBuffer)this.view.Lines()).StartsWithAt(new string('\t', level), level);
 		}
 
 		protected internal void OnSelectionChanged()
 		{
-			((ChartModel)this.view).ag();
+			((ChartModel)this.view).DisplayLines();
 			if (this.selectionChanged != null)
 			{
 				this.selectionChanged(this, EventArgs.Empty);
@@ -697,7 +697,7 @@ namespace VelneNo.Editor
 					buffer.Formatter(this.view);
 					// The raw per-character data is passed only when the document reports
 					// selection rects; otherwise null.
-					buffer.SetText(text, this.view.ae().ClearSelectionRects() ? this.SelectedTextRaw() : null);
+					buffer.SetText(text, this.view.Source().ClearSelectionRects() ? this.SelectedTextRaw() : null);
 					StringWriter stringWriter = new StringWriter();
 					try
 					{
@@ -745,7 +745,7 @@ namespace VelneNo.Editor
 			changed = false;
 			if (type != newType || rect != newRect)
 			{
-				bool flag = this.view.ae().UpdateDepth() == 0;
+				bool flag = this.view.Source().UpdateDepth() == 0;
 				Region region = flag ? this.GetSelectionRegion(type, rect) : null;
 				if ((this.options & ExportOptions.Option1) != 0)
 				{
@@ -794,19 +794,19 @@ namespace VelneNo.Editor
 		/// </summary>
 		protected void ReindentLines(bool clearModified, bool includeEmpty, int line)
 		{
-			if (!((TextEditor)this.view.ae()).IsAutoIndentLanguage())
+			if (!((TextEditor)this.view.Source()).IsAutoIndentLanguage())
 			{
 				return;
 			}
 			if (this.IsEmptySelection())
 			{
-				this.SetSelection(SelectionType.Stream, new Rectangle(0, line, this.view.af().NameAt(line).Length, 0));
+				this.SetSelection(SelectionType.Stream, new Rectangle(0, line, this.view.Lines().NameAt(line).Length, 0));
 			}
 			if (this.IsEmptySelection())
 			{
 				return;
 			}
-			TextEditor editor = (TextEditor)this.view.ae();
+			TextEditor editor = (TextEditor)this.view.Source();
 			this.BeginEdit();
 			editor.FindBufferIndex(TokenKind.g);
 			editor.SetBufferSource(editor.ChangeFlags() | PaintFlags.Flag21);
@@ -821,8 +821,8 @@ namespace VelneNo.Editor
 				{
 					editor.ClearModified();
 				}
-				ISyntaxDocument syntax = (ISyntaxDocument)this.view.ae().k();
-				TextBuffer2 lines = (TextBuffer2)this.view.af();
+				ISyntaxDocument syntax = (ISyntaxDocument)this.view.Source().k();
+				TextBuffer2 lines = (TextBuffer2)this.view.Lines();
 				for (int i = this.selectionRect.Top; i <= this.selectionRect.Bottom; i++)
 				{
 					IEditorSource source = lines.CountAt(i);
@@ -904,7 +904,7 @@ namespace VelneNo.Editor
 				int top = rectangle.Top;
 				while (top < this.CommandBounds().Bottom)
 				{
-					if (((IDocumentOptions)this.view.ae()).IsOptionFlagSet(top))
+					if (((IDocumentOptions)this.view.Source()).IsOptionFlagSet(top))
 					{
 						return true;
 					}
@@ -923,12 +923,12 @@ namespace VelneNo.Editor
 		{
 			Rectangle rectangle = this.view.ViewBounds();
 			Rectangle rectangle2 = rectangle;
-			rectangle2.Inflate(-this.view.ak().s(), -this.view.ak().t());
+			rectangle2.Inflate(-this.view.Painter().CharWidth, -this.view.Painter().LineHeight);
 			if (this.view.c4())
 			{
 				if (this.view.c5())
 				{
-					if (point.X >= this.view.SnapViewCoords(this.view.aj().j(), 0).X)
+					if (point.X >= this.view.SnapViewCoords(this.view.Margin().j(), 0).X)
 					{
 						return point.Y >= rectangle.Top && point.Y <= rectangle.Bottom && (point.Y < rectangle2.Top || point.Y > rectangle2.Bottom);
 					}
@@ -949,32 +949,32 @@ namespace VelneNo.Editor
 		protected internal bool CommandPointToColumn(Point point)
 		{
 			Rectangle rectangle = this.view.ViewBounds();
-			int num = this.view.au().get_Column();
-			int num2 = this.view.au().get_SelectionStart();
-			bool flag = this.view.av().s() == AlignMode.Right;
-			int t = this.view.ak().t();
-			int s = this.view.ak().s();
+			int num = this.view.Scrolling().get_Column();
+			int num2 = this.view.Scrolling().get_SelectionStart();
+			bool flag = this.view.Pages().s() == AlignMode.Right;
+			int t = this.view.Painter().LineHeight;
+			int s = this.view.Painter().CharWidth;
 			if (point.Y - t < rectangle.Top)
 			{
-				IScrollableText scroll = this.view.au();
+				IScrollableText scroll = this.view.Scrolling();
 				scroll.set_SelectionStart(scroll.get_SelectionStart() - (flag ? t : 1));
 			}
 			else if (point.Y + t > rectangle.Bottom)
 			{
-				IScrollableText scroll2 = this.view.au();
+				IScrollableText scroll2 = this.view.Scrolling();
 				scroll2.set_SelectionStart(scroll2.get_SelectionStart() + (flag ? t : 1));
 			}
 			else if (point.X - s < rectangle.Left)
 			{
-				IScrollableText scroll3 = this.view.au();
+				IScrollableText scroll3 = this.view.Scrolling();
 				scroll3.set_Column(scroll3.get_Column() - (flag ? s : 1));
 			}
 			else if (point.X + s > rectangle.Right)
 			{
-				IScrollableText scroll4 = this.view.au();
+				IScrollableText scroll4 = this.view.Scrolling();
 				scroll4.set_Column(scroll4.get_Column() + (flag ? s : 1));
 			}
-			return num != this.view.au().get_Column() || num2 != this.view.au().get_SelectionStart();
+			return num != this.view.Scrolling().get_Column() || num2 != this.view.Scrolling().get_SelectionStart();
 		}
 
 		protected internal Rectangle SelectionBounds()
@@ -985,7 +985,7 @@ namespace VelneNo.Editor
 				Point point2 = ((ChartModel)this.view).b(this.selectionRect.Location + this.selectionRect.Size, this.endWrapped);
 				// One line height is added so the bounds cover the last line's full row rather
 				// than just its top.
-				return new Rectangle(point.X, point.Y, point2.X - point.X, point2.Y - point.Y + this.view.ak().t());
+				return new Rectangle(point.X, point.Y, point2.X - point.X, point2.Y - point.Y + this.view.Painter().LineHeight);
 			}
 			return new Rectangle(0, 0, 0, 0);
 		}
@@ -998,14 +998,14 @@ namespace VelneNo.Editor
 		/// </summary>
 		protected internal void OnTimerTick(object sender, EventArgs e)
 		{
-			if (this.mouseState == ZoomLevel2.Zoom0 || this.view.ae().UpdateDepth() > 0)
+			if (this.mouseState == ZoomLevel2.Zoom0 || this.view.Source().UpdateDepth() > 0)
 			{
 				return;
 			}
 			Point point = this.view.PointToClient(Cursor.Position);
 			bool wrapped = false;
 			Point result = Point.Empty;
-			TextEditor editor = this.view.ae() as TextEditor;
+			TextEditor editor = this.view.Source() as TextEditor;
 			DrawOptions options = editor.MaxLength();
 			try
 			{
@@ -1020,7 +1020,7 @@ namespace VelneNo.Editor
 			{
 				return;
 			}
-			TextBuffer buffer = this.view.ag() as TextBuffer;
+			TextBuffer buffer = this.view.DisplayLines() as TextBuffer;
 			switch (this.mouseState)
 			{
 			case ZoomLevel2.Zoom1:
@@ -1136,7 +1136,7 @@ namespace VelneNo.Editor
 			end = 0;
 			if (!this.IsEmptySelection())
 			{
-				TextBuffer buffer = (TextBuffer)this.view.ag();
+				TextBuffer buffer = (TextBuffer)this.view.DisplayLines();
 				Point point = buffer.GetVisiblePointNoWrap(this.selectionRect.Left, this.selectionRect.Top, this.startWrapped);
 				Point point2 = buffer.GetVisiblePointNoWrap(this.selectionRect.Right, this.selectionRect.Bottom, this.endWrapped);
 				flag = (line >= point.Y && line <= point2.Y);
@@ -1191,7 +1191,7 @@ namespace VelneNo.Editor
 				return (this.selectionRect.Top == point.Y && this.selectionRect.Left == point.X) || (this.selectionRect.Bottom == point.Y && this.selectionRect.Right == point.X);
 			case SelectionType.Block:
 			{
-				TextBuffer buffer = (TextBuffer)this.view.ag();
+				TextBuffer buffer = (TextBuffer)this.view.DisplayLines();
 				Point point2 = buffer.GetVisiblePointNoWrap(this.selectionRect.Left, this.selectionRect.Top, this.startWrapped);
 				Point point3 = buffer.GetVisiblePointNoWrap(this.selectionRect.Right, this.selectionRect.Bottom, this.endWrapped);
 				Point point4 = buffer.SelectPoint(point);
@@ -1221,7 +1221,7 @@ namespace VelneNo.Editor
 				return rect.Height < 0 || (rect.Height == 0 && rect.Width <= 0);
 			case SelectionType.Block:
 			{
-				TextBuffer buffer = (TextBuffer)this.view.ag();
+				TextBuffer buffer = (TextBuffer)this.view.DisplayLines();
 				if (rect.Height >= 0)
 				{
 					Point point = buffer.GetVisiblePointNoWrap(rect.Left, rect.Top, this.startWrapped);
@@ -1241,7 +1241,7 @@ namespace VelneNo.Editor
 
 		protected internal void InvalidateSelection()
 		{
-			if (this.view.ae().UpdateDepth() == 0)
+			if (this.view.Source().UpdateDepth() == 0)
 			{
 				Region region = this.GetSelectionRegion(this.selectionType, this.selectionRect);
 				if (region != null)
@@ -1293,15 +1293,15 @@ namespace VelneNo.Editor
 				return;
 			}
 			Point point = this.view.CaretPosition();
-			if (point.X >= this.view.af().CountAt(this.view.CaretPosition().Y))
+			if (point.X >= this.view.Lines().CountAt(this.view.CaretPosition().Y))
 			{
-				((IDocumentOptions)this.view.ae()).IsDirty();
+				((IDocumentOptions)this.view.Source()).IsDirty();
 				return;
 			}
 			if (word)
 			{
 				bool flag = true;
-				((IBufferView)this.view.ae()).FindBufferIndex(TokenKind.c);
+				((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.c);
 				this.BeginEdit();
 				try
 				{
@@ -1311,7 +1311,7 @@ namespace VelneNo.Editor
 				finally
 				{
 					this.EndEdit();
-					this.view.ae().EndUpdate();
+					this.view.Source().EndUpdate();
 				}
 				if (!flag && !this.IsEmptySelection())
 				{
@@ -1321,7 +1321,7 @@ namespace VelneNo.Editor
 			}
 			else
 			{
-				((IDocumentOptions)this.view.ae()).HasOptionFlag(1);
+				((IDocumentOptions)this.view.Source()).HasOptionFlag(1);
 			}
 		}
 
@@ -1342,15 +1342,15 @@ namespace VelneNo.Editor
 				Point point2 = this.view.CaretPosition();
 				if (point2.Y > 0)
 				{
-					((IBufferView)this.view.ae()).FindBufferIndex(TokenKind.e);
+					((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.e);
 					try
 					{
-						((ICaretHost)this.view).ExtendCaretTo(this.view.af().CountAt(this.view.CaretPosition().Y - 1), this.view.CaretPosition().Y - 1);
-						((IDocumentOptions)this.view.ae()).IsDirty();
+						((ICaretHost)this.view).ExtendCaretTo(this.view.Lines().CountAt(this.view.CaretPosition().Y - 1), this.view.CaretPosition().Y - 1);
+						((IDocumentOptions)this.view.Source()).IsDirty();
 					}
 					finally
 					{
-						this.view.ae().EndUpdate();
+						this.view.Source().EndUpdate();
 					}
 				}
 			}
@@ -1358,7 +1358,7 @@ namespace VelneNo.Editor
 			{
 				bool flag = true;
 				this.BeginEdit();
-				((IBufferView)this.view.ae()).FindBufferIndex(TokenKind.c);
+				((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.c);
 				try
 				{
 					this.CommandMoveLeft();
@@ -1366,7 +1366,7 @@ namespace VelneNo.Editor
 				}
 				finally
 				{
-					this.view.ae().EndUpdate();
+					this.view.Source().EndUpdate();
 					this.EndEdit();
 				}
 				if (!flag && !this.IsEmptySelection())
@@ -1377,7 +1377,7 @@ namespace VelneNo.Editor
 			}
 			else
 			{
-				((IDocumentOptions)this.view.ae()).SetOptionFlag(1);
+				((IDocumentOptions)this.view.Source()).SetOptionFlag(1);
 			}
 		}
 
@@ -1483,7 +1483,7 @@ namespace VelneNo.Editor
 		{
 			if (!this.IsEmptySelection())
 			{
-				Point point = this.view.ag().IsInRange(x, y);
+				Point point = this.view.DisplayLines().IsInRange(x, y);
 				int num;
 				int num2;
 				if (this.TryGetSelectionLine(point.Y, out num, out num2))
@@ -1530,7 +1530,7 @@ namespace VelneNo.Editor
 				return;
 			}
 			int num = 0;
-			ITextDocument document = this.view.ae();
+			ITextDocument document = this.view.Source();
 			if (this.IsEmptySelection())
 			{
 				IDocumentNodes lines = document.DocumentEncoding();
@@ -1646,12 +1646,12 @@ namespace VelneNo.Editor
 			// the selection, the document reports IsFoldingLanguage, or nothing is selected. The
 			// target is converted to a character offset before deletion, so removing the source
 			// text does not shift it.
-			bool flag = !this.IsPointSelected(point) && !this.view.ae().IsFoldingLanguage() && !this.IsEmptySelection();
+			bool flag = !this.IsPointSelected(point) && !this.view.Source().IsFoldingLanguage() && !this.IsEmptySelection();
 			if (flag)
 			{
 				bool flag2 = true;
 				SelectionType type = this.selectionType;
-				ITextDocument document = this.view.ae();
+				ITextDocument document = this.view.Source();
 				this.BeginEdit();
 				((IBufferView)document).FindBufferIndex(TokenKind.h);
 				try
@@ -1864,16 +1864,16 @@ namespace VelneNo.Editor
 		/// </summary>
 		public void SelectLine()
 		{
-			TextEditor editor = this.view.ae() as TextEditor;
+			TextEditor editor = this.view.Source() as TextEditor;
 			DrawOptions options = editor.MaxLength();
 			try
 			{
 				editor.SetCaretStyle(options | DrawOptions.Rulers);
-				Point value = this.view.ag().MoveLayoutTo(this.view.CaretPosition());
+				Point value = this.view.DisplayLines().MoveLayoutTo(this.view.CaretPosition());
 				value.X = 0;
-				Point point = this.view.ag().LayoutAtPoint(value);
+				Point point = this.view.DisplayLines().LayoutAtPoint(value);
 				value.Y++;
-				Point point2 = this.view.ag().LayoutAtPoint(value);
+				Point point2 = this.view.DisplayLines().LayoutAtPoint(value);
 				this.CommandPointSelection(SelectionType.Stream, point, point2);
 			}
 			finally
@@ -1889,12 +1889,12 @@ namespace VelneNo.Editor
 
 		public void SelectWordAtCaret()
 		{
-			IDocumentNodes lines = this.view.af();
+			IDocumentNodes lines = this.view.Lines();
 			Point point = this.view.CaretPosition();
-			string text = this.view.af().NameAt(point.Y);
+			string text = this.view.Lines().NameAt(point.Y);
 			// When the caret is just after a word and on a non-word character, it steps back one
 			// column, so the word it ends is selected.
-			if (point.X > 0 && point.X < text.Length && ((ITextScanner)this.view.af()).StartsWithAt(text, point.X) && !((ITextScanner)this.view.af()).StartsWithAt(text, point.X - 1))
+			if (point.X > 0 && point.X < text.Length && ((ITextScanner)this.view.Lines()).StartsWithAt(text, point.X) && !((ITextScanner)this.view.Lines()).StartsWithAt(text, point.X - 1))
 			{
 				point.X--;
 			}
@@ -1922,7 +1922,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public bool MoveToNextWordStart()
 		{
-			IDocumentNodes lines = this.view.af();
+			IDocumentNodes lines = this.view.Lines();
 			Point point = this.view.CaretPosition();
 			while (point.Y < lines.Count)
 			{
@@ -1949,7 +1949,7 @@ namespace VelneNo.Editor
 
 		public bool MoveToNextWordEnd()
 		{
-			IDocumentNodes lines = this.view.af();
+			IDocumentNodes lines = this.view.Lines();
 			Point point = this.view.CaretPosition();
 			string text = lines.NameAt(point.Y);
 			while (point.X < text.Length && !((ITextScanner)lines).StartsWithAt(text, point.X))
@@ -1962,13 +1962,13 @@ namespace VelneNo.Editor
 
 		public void SelectAll()
 		{
-			if (this.view.af().Count > 0)
+			if (this.view.Lines().Count > 0)
 			{
 				this.anchor = this.view.CaretPosition();
 				// Ends at the end of the last line, with height Count - 1 rows. For example, a
 				// 3-line document gives (0,0) with width set to the last line's length and height
 				// 2.
-				this.SetSelection(SelectionType.Stream, new Rectangle(0, 0, this.view.af().CountAt(this.view.af().Count - 1), this.view.af().Count - 1));
+				this.SetSelection(SelectionType.Stream, new Rectangle(0, 0, this.view.Lines().CountAt(this.view.Lines().Count - 1), this.view.Lines().Count - 1));
 			}
 		}
 
@@ -2077,22 +2077,22 @@ namespace VelneNo.Editor
 			Point point = this.view.CaretPosition();
 			bool flag = false;
 			bool flag2 = false;
-			if (Array.IndexOf<char>(this.view.ar().f(), this.view.af().CharAtPoint(point)) >= 0)
+			if (Array.IndexOf<char>(this.view.Braces().f(), this.view.Lines().CharAtPoint(point)) >= 0)
 			{
 				flag = false;
 				flag2 = true;
 			}
-			else if (Array.IndexOf<char>(this.view.ar().g(), this.view.af().CharAtPoint(point)) >= 0)
+			else if (Array.IndexOf<char>(this.view.Braces().g(), this.view.Lines().CharAtPoint(point)) >= 0)
 			{
 				flag = false;
 				flag2 = true;
 			}
-			else if (point.X > 0 && Array.IndexOf<char>(this.view.ar().f(), this.view.af().CharAtPoint(new Point(point.X - 1, point.Y))) >= 0)
+			else if (point.X > 0 && Array.IndexOf<char>(this.view.Braces().f(), this.view.Lines().CharAtPoint(new Point(point.X - 1, point.Y))) >= 0)
 			{
 				flag = true;
 				flag2 = true;
 			}
-			else if (point.X > 0 && Array.IndexOf<char>(this.view.ar().g(), this.view.af().CharAtPoint(new Point(point.X - 1, point.Y))) >= 0)
+			else if (point.X > 0 && Array.IndexOf<char>(this.view.Braces().g(), this.view.Lines().CharAtPoint(new Point(point.X - 1, point.Y))) >= 0)
 			{
 				flag = false;
 				flag2 = false;
@@ -2160,9 +2160,9 @@ namespace VelneNo.Editor
 
 		public void FormatBlock()
 		{
-			if ((this.CommandBinding() & ExportOptions.Option10) != 0 && ((TextEditor)this.view.ae()).IsAutoIndentLanguage())
+			if ((this.CommandBinding() & ExportOptions.Option10) != 0 && ((TextEditor)this.view.Source()).IsAutoIndentLanguage())
 			{
-				TextEditor editor = (TextEditor)this.view.ae();
+				TextEditor editor = (TextEditor)this.view.Source();
 				ISyntaxDocument syntax = (ISyntaxDocument)editor.SelectLine();
 				Point point;
 				// Finds the syntax node at the caret, re-applies the edit there and re-indents
@@ -2198,9 +2198,9 @@ namespace VelneNo.Editor
 
 		public void FormatNode()
 		{
-			if ((this.CommandBinding() & ExportOptions.Option10) != 0 && ((TextEditor)this.view.ae()).IsAutoIndentLanguage())
+			if ((this.CommandBinding() & ExportOptions.Option10) != 0 && ((TextEditor)this.view.Source()).IsAutoIndentLanguage())
 			{
-				TextEditor editor = (TextEditor)this.view.ae();
+				TextEditor editor = (TextEditor)this.view.Source();
 				ISyntaxDocument syntax = (ISyntaxDocument)editor.SelectLine();
 				Point caret = editor.HistoryDepth();
 				editor.ClearModified();
@@ -2213,7 +2213,7 @@ namespace VelneNo.Editor
 					this.CommandPointSelection(SelectionType.Stream, extent.a(), extent.b());
 					int offset = editor.MoveCaretToPoint(editor.HistoryDepth());
 					this.ReindentLines(false, false, this.view.CaretPosition().Y);
-					if (this.view.ar().e() != 0 && !this.view.ar().o())
+					if (this.view.Braces().e() != 0 && !this.view.Braces().o())
 					{
 						// When ar().e() is non-zero and ar().o() is false, a rectangle from the
 						// node's start to the found point is handed to the editor's selection
@@ -2261,7 +2261,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public void ReindentAll()
 		{
-			TextEditor editor = this.view.ae() as TextEditor;
+			TextEditor editor = this.view.Source() as TextEditor;
 			if (!editor.IsAutoIndentLanguage())
 			{
 				return;
@@ -2362,7 +2362,7 @@ namespace VelneNo.Editor
 		{
 			if (this.IsEmptySelection())
 			{
-				IDocumentNodes lines = this.view.af();
+				IDocumentNodes lines = this.view.Lines();
 				Point point = this.view.CaretPosition();
 				string text = lines.NameAt(point.Y);
 				Point point2 = this.view.CaretPosition();
@@ -2385,7 +2385,7 @@ namespace VelneNo.Editor
 
 		public void ToggleOutlining()
 		{
-			TextBuffer buffer = (TextBuffer)this.view.ag();
+			TextBuffer buffer = (TextBuffer)this.view.DisplayLines();
 			ArrayList arrayList = new ArrayList();
 			if (!this.IsEmptySelection())
 			{
@@ -2412,7 +2412,7 @@ namespace VelneNo.Editor
 
 		public void ToggleAllOutlining()
 		{
-			this.view.ag().InvertSelection();
+			this.view.DisplayLines().InvertSelection();
 		}
 
 		void ICommandSink.ToggleAllOutlining()
@@ -2452,7 +2452,7 @@ namespace VelneNo.Editor
 
 		public bool CanCut()
 		{
-			return !this.view.ae().IsFoldingLanguage() && (!this.IsEmptySelection() || (this.options & ExportOptions.Option18) != 0) && !this.HasReadOnlyLines();
+			return !this.view.Source().IsFoldingLanguage() && (!this.IsEmptySelection() || (this.options & ExportOptions.Option18) != 0) && !this.HasReadOnlyLines();
 		}
 
 		/// <summary>
@@ -2465,7 +2465,7 @@ namespace VelneNo.Editor
 			{
 				return false;
 			}
-			ITextDocument document = this.view.ae();
+			ITextDocument document = this.view.Source();
 			Point point = this.view.CaretPosition();
 			if (((IDocumentOptions)document).IsOptionFlagSet(point.Y))
 			{
@@ -2534,7 +2534,7 @@ namespace VelneNo.Editor
 				// The type stored by CopyToClipboard decides whether this is a block or stream
 				// paste. Data from other programs lacks it and pastes as a stream.
 				this.InsertTextAs((string)obj, (data is SelectionType && (SelectionType)data != SelectionType.None) ? ((SelectionType)data) : SelectionType.Stream);
-				if ((this.options & ExportOptions.Option15) != 0 && this.view.af().o())
+				if ((this.options & ExportOptions.Option15) != 0 && this.view.Lines().o())
 				{
 					this.UntabifySelection();
 				}
@@ -2565,7 +2565,7 @@ namespace VelneNo.Editor
 			bool flag = true;
 			if (!this.IsEmptySelection())
 			{
-				ITextDocument document = this.view.ae();
+				ITextDocument document = this.view.Source();
 				((IBufferView)document).FindBufferIndex(TokenKind.c);
 				try
 				{
@@ -2641,7 +2641,7 @@ namespace VelneNo.Editor
 
 		public bool CanDropAt(Point point)
 		{
-			return !this.view.ae().IsFoldingLanguage() && (this.options & ExportOptions.Option2) == 0 && !this.IsPointSelected(point);
+			return !this.view.Source().IsFoldingLanguage() && (this.options & ExportOptions.Option2) == 0 && !this.IsPointSelected(point);
 		}
 
 		bool ICommandSink.CommandSelectAtPoint(Point point)
@@ -2716,7 +2716,7 @@ namespace VelneNo.Editor
 		public void InsertTextAs(string text, SelectionType type)
 		{
 			this.BeginEdit();
-			TextEditor editor = this.view.ae() as TextEditor;
+			TextEditor editor = this.view.Source() as TextEditor;
 			editor.FindBufferIndex(TokenKind.h);
 			DrawOptions options = editor.MaxLength();
 			try
@@ -2783,7 +2783,7 @@ namespace VelneNo.Editor
 							}
 							finally
 							{
-								this.view.ae().EndUpdate();
+								this.view.Source().EndUpdate();
 							}
 						}
 					}
@@ -2835,7 +2835,7 @@ namespace VelneNo.Editor
 				for (int i = 0; i < arrayList.Count; i++)
 				{
 					Extent extent = (Extent)arrayList[i];
-					stringBuilder.Append(this.SubstringRange(this.view.af().NameAt(extent.a().Y), extent.a().X, extent.b().X));
+					stringBuilder.Append(this.SubstringRange(this.view.Lines().NameAt(extent.a().Y), extent.a().X, extent.b().X));
 					if (i != arrayList.Count - 1)
 					{
 						stringBuilder.Append(this.view.c7());
@@ -2846,7 +2846,7 @@ namespace VelneNo.Editor
 			case SelectionType.Stream:
 			{
 				Extent extent2 = (Extent)arrayList[0];
-				return this.SubstringRange(this.view.af().NameAt(extent2.a().Y), extent2.a().X, extent2.b().X);
+				return this.SubstringRange(this.view.Lines().NameAt(extent2.a().Y), extent2.a().X, extent2.b().X);
 			}
 			}
 			return null;
@@ -2883,7 +2883,7 @@ namespace VelneNo.Editor
 				for (int i = 0; i < arrayList.Count; i++)
 				{
 					Extent extent = (Extent)arrayList[i];
-					IDocumentNodes lines = this.view.af();
+					IDocumentNodes lines = this.view.Lines();
 					Point point = extent.a();
 					IEditorSource source = lines.LastIndexOfChar(point.Y);
 					if (source != null)
@@ -2900,7 +2900,7 @@ namespace VelneNo.Editor
 			case SelectionType.Stream:
 			{
 				Extent extent2 = (Extent)arrayList[0];
-				IDocumentNodes lines2 = this.view.af();
+				IDocumentNodes lines2 = this.view.Lines();
 				Point point2 = extent2.a();
 				IEditorSource source2 = lines2.LastIndexOfChar(point2.Y);
 				if (source2 == null)
@@ -2945,7 +2945,7 @@ namespace VelneNo.Editor
 				return;
 			}
 			bool flag = true;
-			TextEditor editor = this.view.ae() as TextEditor;
+			TextEditor editor = this.view.Source() as TextEditor;
 			editor.FindBufferIndex(TokenKind.d);
 			try
 			{
@@ -3002,7 +3002,7 @@ namespace VelneNo.Editor
 		{
 			if (!((ChartModel)this.view).bw())
 			{
-				((IDocumentOptions)this.view.ae()).IsLocked();
+				((IDocumentOptions)this.view.Source()).IsLocked();
 			}
 		}
 
@@ -3010,7 +3010,7 @@ namespace VelneNo.Editor
 		{
 			if (!((ChartModel)this.view).bw())
 			{
-				this.view.ae().IsVisible();
+				this.view.Source().IsVisible();
 			}
 		}
 
@@ -3022,7 +3022,7 @@ namespace VelneNo.Editor
 		public void CommandRedoAll()
 		{
 			Point point = this.view.CaretPosition();
-			string text = this.view.af().NameAt(point.Y);
+			string text = this.view.Lines().NameAt(point.Y);
 			if (text.Length < 2)
 			{
 				return;
@@ -3031,7 +3031,7 @@ namespace VelneNo.Editor
 			// 1..Length-1, so a caret at column 0 swaps the first two characters and one at the
 			// end swaps the last two.
 			point.X = Math.Max(Math.Min(point.X, text.Length - 1), 1);
-			ITextDocument document = this.view.ae();
+			ITextDocument document = this.view.Source();
 			((IBufferView)document).FindBufferIndex(TokenKind.b);
 			try
 			{
@@ -3055,7 +3055,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public void CommandUndoAll()
 		{
-			((IBufferView)this.view.ae()).FindBufferIndex(TokenKind.b);
+			((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.b);
 			try
 			{
 				Point point = this.view.CaretPosition();
@@ -3072,7 +3072,7 @@ namespace VelneNo.Editor
 						this.DeleteSelection();
 						this.InsertText(text);
 						((ICaretHost)this.view).MoveCaretToPoint(rectangle.Location);
-						this.view.ah().a(type, rectangle);
+						this.view.Selection().a(type, rectangle);
 						this.DeleteSelection();
 						this.InsertText(text2);
 						return;
@@ -3082,7 +3082,7 @@ namespace VelneNo.Editor
 			}
 			finally
 			{
-				this.view.ae().EndUpdate();
+				this.view.Source().EndUpdate();
 			}
 		}
 
@@ -3094,15 +3094,15 @@ namespace VelneNo.Editor
 		public void CommandFormatDocument()
 		{
 			Point point = this.view.CaretPosition();
-			if (point.Y >= this.view.af().Count - 1)
+			if (point.Y >= this.view.Lines().Count - 1)
 			{
 				return;
 			}
-			ITextDocument document = this.view.ae();
+			ITextDocument document = this.view.Source();
 			((IBufferView)document).FindBufferIndex(TokenKind.b);
 			try
 			{
-				IDocumentNodes lines = this.view.af();
+				IDocumentNodes lines = this.view.Lines();
 				Point value = this.view.CaretPosition();
 				string text = lines.NameAt(value.Y);
 				this.view.b6();
@@ -3150,9 +3150,9 @@ namespace VelneNo.Editor
 			}
 			if (this.IsEmptySelection() || this.CommandCount() == 1)
 			{
-				if (this.view.af().o())
+				if (this.view.Lines().o())
 				{
-					IDocumentNodes lines = this.view.af();
+					IDocumentNodes lines = this.view.Lines();
 					Point point = this.view.CaretPosition();
 					point.X = ((ITextBuffer)lines).StartsWithAt(lines.NameAt(point.Y), point.X);
 					int num = ((ITextBuffer)lines).IndexOfChar(point.X) - point.X;
@@ -3168,7 +3168,7 @@ namespace VelneNo.Editor
 				}
 				return;
 			}
-			else if (!this.view.ae().IsFoldingLanguage() && !this.HasReadOnlyLines())
+			else if (!this.view.Source().IsFoldingLanguage() && !this.HasReadOnlyLines())
 			{
 				this.IndentSelection();
 			}
@@ -3182,7 +3182,7 @@ namespace VelneNo.Editor
 			}
 			if (this.IsEmptySelection())
 			{
-				((ICaretHost)this.view).SetCaretLine(((ITextBuffer)this.view.af()).LastIndexOfChar(this.view.CaretPosition().X));
+				((ICaretHost)this.view).SetCaretLine(((ITextBuffer)this.view.Lines()).LastIndexOfChar(this.view.CaretPosition().X));
 				return;
 			}
 			this.OutdentSelection();
@@ -3190,24 +3190,24 @@ namespace VelneNo.Editor
 
 		public void CommandUnfoldAll()
 		{
-			((IEditorModes)this.view.ae()).n(!this.view.ae().IsHighlightLanguage());
+			((IEditorModes)this.view.Source()).n(!this.view.Source().IsHighlightLanguage());
 		}
 
 		public void InsertText(string text)
 		{
 			bool flag = true;
-			((IBufferView)this.view.ae()).FindBufferIndex(TokenKind.b);
+			((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.b);
 			try
 			{
 				if (this.CanAutoScroll())
 				{
 					flag = this.DeleteSelection();
 				}
-				((IDocumentOptions)this.view.ae()).ReadLine(text);
+				((IDocumentOptions)this.view.Source()).ReadLine(text);
 			}
 			finally
 			{
-				this.view.ae().EndUpdate();
+				this.view.Source().EndUpdate();
 			}
 			if (!flag && !this.IsEmptySelection())
 			{
@@ -3307,7 +3307,7 @@ namespace VelneNo.Editor
 
 		public int CaretIndex()
 		{
-			return this.view.ae().a(this.SelectionStart());
+			return this.view.Source().a(this.SelectionStart());
 		}
 
 		int ICommandSink.CommandStatus()
@@ -3322,7 +3322,7 @@ namespace VelneNo.Editor
 		public void CaretIndex(int value)
 		{
 			this.selectionType = SelectionType.None;
-			((ICaretHost)this.view.ae()).MoveCaretToPoint(this.view.ae().LineAt(value));
+			((ICaretHost)this.view.Source()).MoveCaretToPoint(this.view.Source().LineAt(value));
 		}
 
 		void ICommandSink.SetCommandStatus(int value)
@@ -3341,7 +3341,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public void MoveCaretBy(int value)
 		{
-			this.CommandPointSelection(SelectionType.Stream, this.SelectionStart(), this.view.ae().LineAt(this.CaretIndex() + value));
+			this.CommandPointSelection(SelectionType.Stream, this.SelectionStart(), this.view.Source().LineAt(this.CaretIndex() + value));
 		}
 
 		void ICommandSink.SetCommandLevel(int value)

@@ -12,6 +12,7 @@ namespace VelneNo.Editor
 		public SyntaxLinePainter(IGraphicsContext graphics, ChartModel iEditor)
 			: base(graphics, iEditor)
 		{
+			_g = graphics;
 			_ColoringEditor = iEditor;
 			_DisplayLines = iEditor.DisplayLines();
 			_WhiteSpace = iEditor.WhiteSpace();
@@ -45,7 +46,7 @@ namespace VelneNo.Editor
 		{
 			if (_LineSeparator.BorderColor() != Color.Empty)
 			{
-				_g.SetPenColor(_LineSeparator.BorderColor());
+				_g.BorderColor = _LineSeparator.BorderColor();
 				Rectangle rect = new Rectangle(x, y, xRight - x, yBottom - y);
 				StyleFlags dtf = StyleFlags.Flag5;
 				if (!isBackground)
@@ -80,7 +81,7 @@ namespace VelneNo.Editor
 		{
 			if (lineColor.LineColor() != Color.Empty)
 			{
-				_g.SetPenColor(lineColor.LineColor());
+				_g.BorderColor = lineColor.LineColor();
 				Rectangle rect = new Rectangle(x, y, xRight - x, yBottom - y);
 				StyleFlags dtf = StyleFlags.Flag24;
 				if (!isBackground)
@@ -142,7 +143,7 @@ namespace VelneNo.Editor
 				// With a transparent control or back image the unselected background is skipped so
 				// the image stays visible, unless a highlight or range colour must be shown.
 				bool transparent = (_ColoringEditor.IsTransparent() || _ColoringEditor.HasBackImage()) && !isHighlighted && wordColor == null;
-				int height = _g.GetCharHeight();
+				int height = _g.LineHeight;
 				if (selected)
 				{
 					// A fully selected empty row gets a one-column selection so the band has
@@ -167,14 +168,14 @@ namespace VelneNo.Editor
 						startPos = Math.Max(startPos, point.X);
 						if (startPos > point.X && !transparent)
 						{
-							_g.SetBackColor(pColor);
+							_g.BackColor = pColor;
 							drawBackground(point.X, point.Y, startPos - point.X, height, currentLine, false, isHighlighted, (ISeries)wordColor);
 						}
-						_g.SetBackColor(_SelectionBackColor);
+						_g.BackColor = _SelectionBackColor;
 						drawBackground(startPos, point.Y, endPos - startPos, height, currentLine, true, isHighlighted, (ISeries)wordColor);
 						if (endPos < xRight && !transparent)
 						{
-							_g.SetBackColor(pColor);
+							_g.BackColor = pColor;
 							drawBackground(endPos, point.Y, xRight - endPos, height, currentLine, false, isHighlighted, (ISeries)wordColor);
 						}
 						// The selected case has already painted the whole trailing area, so guides
@@ -184,8 +185,8 @@ namespace VelneNo.Editor
 				}
 				if (!transparent)
 				{
-					_g.SetBackColor(pColor);
-					drawBackground(point.X, point.Y, xRight - point.X, _g.GetCharHeight(), currentLine, false, isHighlighted, (ISeries)wordColor);
+					_g.BackColor = pColor;
+					drawBackground(point.X, point.Y, xRight - point.X, _g.LineHeight, currentLine, false, isHighlighted, (ISeries)wordColor);
 				}
 
 				if (drawGuides)
@@ -198,7 +199,7 @@ namespace VelneNo.Editor
 						{
 							if (!hasSelection || i < selStart || i > selEnd)
 							{
-								int pos = _g.TextWidth(' ', i) + startX;
+								int pos = _g.MeasureChar(' ', i) + startX;
 								this.drawLine(pos, point.Y, point.Y + height);
 							}
 						}
@@ -215,8 +216,8 @@ namespace VelneNo.Editor
 		{
 			if (color != Color.Empty && style != 0 && rect.Width >= 0)
 			{
-				Color bkColor = _g.GetPenColor();
-				_g.SetPenColor(color);
+				Color bkColor = _g.BorderColor;
+				_g.BorderColor = color;
 				if ((style & Border3DSide.Left) != 0)
 				{
 					_g.DrawLine(rect.X, rect.Y, rect.X, rect.Y + rect.Height - 1);
@@ -233,7 +234,7 @@ namespace VelneNo.Editor
 				{
 					_g.DrawLine(rect.X, rect.Y + rect.Height - 1, rect.X + rect.Width - 1, rect.Y + rect.Height - 1);
 				}
-				_g.SetPenColor(bkColor);
+				_g.BorderColor = bkColor;
 			}
 		}
 
@@ -291,7 +292,7 @@ namespace VelneNo.Editor
 
 			if (visibleRIghtWidthRE > nonVisibleBeforeWidthRE)
 			{
-				this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.GetCharHeight()), Border3DSide.Left | Border3DSide.Right, _Selection.BorderColor());
+				this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Left | Border3DSide.Right, _Selection.BorderColor());
 
 				int visLineStart, visLineEnd;
 				if (_canColoringBlockLines(line - 1, out visLineStart, out visLineEnd))
@@ -301,34 +302,34 @@ namespace VelneNo.Editor
 					if (visLineStart > nonVisibleBeforeWidthRE)
 					{
 						visLineStart = Math.Min(visLineStart, visibleRIghtWidthRE);
-						this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, Math.Min(visLineStart, visLineEnd) - nonVisibleBeforeWidthRE, _g.GetCharHeight()), Border3DSide.Top, _Selection.BorderColor());
+						this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, Math.Min(visLineStart, visLineEnd) - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Top, _Selection.BorderColor());
 					}
 					// Where the row above ends earlier, the uncovered right part of the top edge
 					// is drawn.
 					if (visLineEnd < visibleRIghtWidthRE)
 					{
-						this._drawBounds(new Rectangle(visLineEnd, yPosY, visibleRIghtWidthRE - visLineEnd, _g.GetCharHeight()), Border3DSide.Top, _Selection.BorderColor());
+						this._drawBounds(new Rectangle(visLineEnd, yPosY, visibleRIghtWidthRE - visLineEnd, _g.LineHeight), Border3DSide.Top, _Selection.BorderColor());
 					}
 				}
 				else
 				{
-					this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.GetCharHeight()), Border3DSide.Top, _Selection.BorderColor());
+					this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Top, _Selection.BorderColor());
 				}
 				if (_canColoringBlockLines(line + 1, out visLineStart, out visLineEnd))
 				{
 					if (visLineStart > nonVisibleBeforeWidthRE)
 					{
 						visLineStart = Math.Min(visLineStart, visibleRIghtWidthRE);
-						this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visLineStart - nonVisibleBeforeWidthRE, _g.GetCharHeight()), Border3DSide.Bottom, _Selection.BorderColor());
+						this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visLineStart - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Bottom, _Selection.BorderColor());
 					}
 					if (visLineEnd < visibleRIghtWidthRE)
 					{
 						visLineEnd = Math.Max(visLineEnd, nonVisibleBeforeWidthRE);
-						this._drawBounds(new Rectangle(visLineEnd, yPosY, visibleRIghtWidthRE - visLineEnd, _g.GetCharHeight()), Border3DSide.Bottom, _Selection.BorderColor());
+						this._drawBounds(new Rectangle(visLineEnd, yPosY, visibleRIghtWidthRE - visLineEnd, _g.LineHeight), Border3DSide.Bottom, _Selection.BorderColor());
 					}
 				}
 				else
-					this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.GetCharHeight()), Border3DSide.Bottom, _Selection.BorderColor());
+					this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Bottom, _Selection.BorderColor());
 			}
 		}
 
@@ -373,10 +374,10 @@ namespace VelneNo.Editor
 
 		private void drawLine(int x, int yTop, int yBottom)
 		{
-			Color brushColor = _g.GetPenColor();
-			_g.SetPenColor(_ColoringEditor.IndentGuideColor());
+			Color brushColor = _g.BorderColor;
+			_g.BorderColor = _ColoringEditor.IndentGuideColor();
 			_g.DrawLine(x, yTop, x, yBottom);
-			_g.SetPenColor(brushColor);
+			_g.BorderColor = brushColor;
 		}
 
 		/// <summary>
@@ -396,42 +397,42 @@ namespace VelneNo.Editor
 			string tmpWord = (startPos == 0 && endPos == -1) ? word : word.Substring(startPos, endPos - startPos + 1);
 			if (fs != null)
 			{
-				_g.SetFontStyle(this.GetFontStyle(fs.FontStyle, tt));
+				_g.Style = this.GetFontStyle(fs.FontStyle, tt);
 				if (isSelected)
 				{
-					_g.SetForeColor(this.ResolveSelectionColor(this.GetForeColor(fs.Color, tt)));
-					_g.SetBackColor(_SelectionBackColor);
+					_g.TextColor = this.ResolveSelectionColor(this.GetForeColor(fs.Color, tt));
+					_g.BackColor = _SelectionBackColor;
 				}
 				else
 				{
 					if (isHighlighted && _LineSeparator.ResetAccentColor() != Color.Empty)
-						_g.SetForeColor(_LineSeparator.ResetAccentColor());
+						_g.TextColor = _LineSeparator.ResetAccentColor();
 					else
-						_g.SetForeColor(this.GetForeColor(fs.Color, tt));
+						_g.TextColor = this.GetForeColor(fs.Color, tt);
 					if (isHighlighted && _LineSeparator.FillColor() != Color.Empty)
-						_g.SetBackColor(_LineSeparator.FillColor());
+						_g.BackColor = _LineSeparator.FillColor();
 					else
-						_g.SetBackColor(this.GetBackColor(fs.BackColor != Color.Empty ? fs.BackColor : _ColoringEditor.GetBackColor(isReadOnly), tt));
+						_g.BackColor = this.GetBackColor(fs.BackColor != Color.Empty ? fs.BackColor : _ColoringEditor.GetBackColor(isReadOnly), tt);
 				}
 			}
 			else
 			{
-				_g.SetFontStyle(this.GetFontStyle(_ColoringEditor.Font.Style, tt));
+				_g.Style = this.GetFontStyle(_ColoringEditor.Font.Style, tt);
 				if (isSelected)
 				{
-					_g.SetForeColor(_SelectionForeColor);
-					_g.SetBackColor(_SelectionBackColor);
+					_g.TextColor = _SelectionForeColor;
+					_g.BackColor = _SelectionBackColor;
 				}
 				else
 				{
 					if (isHighlighted && _LineSeparator.ResetAccentColor() != Color.Empty)
-						_g.SetForeColor(_LineSeparator.ResetAccentColor());
+						_g.TextColor = _LineSeparator.ResetAccentColor();
 					else
-						_g.SetForeColor(this.GetForeColor(_ColoringEditor.ForeColor, tt));
+						_g.TextColor = this.GetForeColor(_ColoringEditor.ForeColor, tt);
 					if (isHighlighted && _LineSeparator.FillColor() != Color.Empty)
-						_g.SetBackColor(_LineSeparator.FillColor());
+						_g.BackColor = _LineSeparator.FillColor();
 					else
-						_g.SetBackColor(this.GetBackColor(_ColoringEditor.GetBackColor(isReadOnly), tt));
+						_g.BackColor = this.GetBackColor(_ColoringEditor.GetBackColor(isReadOnly), tt);
 				}
 			}
 
@@ -444,14 +445,14 @@ namespace VelneNo.Editor
 				{
 					if ((tt & LayoutFlags.Flag3) == 0 && (tt & LayoutFlags.Flag8) == 0)
 					{
-						_g.SetBackColor(wordColor.ResolveForeground(_g.GetBackColor()));
-						textForeColor = wordColor.ResolveBackground(_g.GetForeColor());
-						_g.SetForeColor(textForeColor);
+						_g.BackColor = wordColor.ResolveForeground(_g.BackColor);
+						textForeColor = wordColor.ResolveBackground(_g.TextColor);
+						_g.TextColor = textForeColor;
 					}
 				}
 			}
-			int spaceWidth = _g.TextWidth(tmpWord);
-			Rectangle rect = new Rectangle(point.X, point.Y, spaceWidth, _g.GetCharHeight());
+			int spaceWidth = _g.MeasureText(tmpWord);
+			Rectangle rect = new Rectangle(point.X, point.Y, spaceWidth, _g.LineHeight);
 
 			int spaceExt = -1;
 			// Visible tabs and spaces are replaced by their marker character once per character,
@@ -461,12 +462,12 @@ namespace VelneNo.Editor
 				if (_WhiteSpace.TabSymbol() != 0 && (tt & LayoutFlags.Flag1) != 0)
 				{
 					tmpWord = new string(_WhiteSpace.TabSymbol(), tmpWord.Length);
-					spaceExt = _g.TextWidth(' ', 1);
+					spaceExt = _g.MeasureChar(' ', 1);
 				}
 				else if (_WhiteSpace.SpaceSymbol() != 0 && (tt & LayoutFlags.Flag2) != 0)
 				{
 					tmpWord = new string(_WhiteSpace.SpaceSymbol(), tmpWord.Length);
-					spaceExt = _g.TextWidth(' ', 1);
+					spaceExt = _g.MeasureChar(' ', 1);
 				}
 			}
 
@@ -481,7 +482,7 @@ namespace VelneNo.Editor
 			// switched back on afterwards for later steps.
 			bool drawOnlyText = (_ColoringEditor.IsTransparent() || hasBackImage) && (!isSelected && !isHighlighted) && wordColor == null;
 			if (drawOnlyText)
-				_g.SetOpaque(false);
+				_g.UseCachedMetrics = false;
 			_cdp.Reset();
 			_cdp.Text = tmpWord;
 			_cdp.Kind = (short)pos;
@@ -493,7 +494,7 @@ namespace VelneNo.Editor
 			}
 			HitTestRender(_g, rect, ScrollMode.On, dtf, _cdp);
 			if (drawOnlyText)
-				_g.SetOpaque(true);
+				_g.UseCachedMetrics = true;
 
 			if (wordColor != null && wordColor.Outline != Color.Empty)
 				drawLineColor(rect.Left, rect.Top - 1, rect.Right, rect.Bottom - 1, pos, startPos, textLine, tmpWord, isSelected, false, (ISeries)wordColor);
@@ -502,17 +503,17 @@ namespace VelneNo.Editor
 
 			if ((tt & LayoutFlags.Flag3) != 0)
 			{
-				Color oldPen = _g.GetPenColor();
-				Color oldBack = _g.GetBackColor();
-				_g.SetBackColor(_Outlining.OutlineColor());
-				_g.SetPenColor(_Outlining.OutlineColor());
+				Color oldPen = _g.BorderColor;
+				Color oldBack = _g.BackColor;
+				_g.BackColor = _Outlining.OutlineColor();
+				_g.BorderColor = _Outlining.OutlineColor();
 				if (!HitTestRender(_g, rect, ScrollMode.Off, dtf | StyleFlags.Flag17, _cdp))
 				{
-					_g.DrawRectangle(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
+					_g.FrameRectOutline(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
 				}
 				HitTestRender(_g, rect, ScrollMode.On, dtf | StyleFlags.Flag17, _cdp);
-				_g.SetPenColor(oldPen);
-				_g.SetBackColor(oldBack);
+				_g.BorderColor = oldPen;
+				_g.BackColor = oldBack;
 			}
 
 			if (showGuide)
@@ -522,14 +523,14 @@ namespace VelneNo.Editor
 			// brace text.
 			if (_Braces.UseBorder() && (tt & LayoutFlags.Flag6) != 0 && (tt & LayoutFlags.Flag2) == 0 && (tt & LayoutFlags.Flag1) == 0 && tmpWord.Trim() != string.Empty)
 			{
-				Color oldBack = _g.GetBackColor();
-				_g.SetBackColor(_Braces.BackColor());
+				Color oldBack = _g.BackColor;
+				_g.BackColor = _Braces.BackColor();
 				if (!HitTestRender(_g, rect, ScrollMode.Off, dtf | StyleFlags.Flag8, _cdp))
 				{
-					_g.DrawRectangle(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
+					_g.FrameRectOutline(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
 				}
 				HitTestRender(_g, rect, ScrollMode.On, dtf | StyleFlags.Flag8, _cdp);
-				_g.SetBackColor(oldBack);
+				_g.BackColor = oldBack;
 			}
 			if (((IFindable)_Spelling).StatusVisible() && (tt & LayoutFlags.Flag4) != 0)
 			{
@@ -537,7 +538,7 @@ namespace VelneNo.Editor
 				{
 					// The wave uses the range text colour when there is one, so the underline
 					// stays visible on the range background.
-					_g.DrawWave(rect, textForeColor != Color.Empty ? textForeColor : _Spelling.SpellColor());
+					_g.DrawZigzag(rect, textForeColor != Color.Empty ? textForeColor : _Spelling.SpellColor());
 				}
 				HitTestRender(_g, rect, ScrollMode.On, dtf | StyleFlags.Flag19, _cdp);
 			}
@@ -545,7 +546,7 @@ namespace VelneNo.Editor
 			{
 				if (!HitTestRender(_g, rect, ScrollMode.Off, dtf | StyleFlags.Flag20, _cdp))
 				{
-					_g.DrawWave(rect, textForeColor != Color.Empty ? textForeColor : (_SyntaxErrorStyle != null ? _SyntaxErrorStyle.Color : EditorDefaults.RemovedTextColor));
+					_g.DrawZigzag(rect, textForeColor != Color.Empty ? textForeColor : (_SyntaxErrorStyle != null ? _SyntaxErrorStyle.Color : EditorDefaults.RemovedTextColor));
 				}
 				HitTestRender(_g, rect, ScrollMode.On, dtf | StyleFlags.Flag20, _cdp);
 			}
@@ -699,13 +700,13 @@ namespace VelneNo.Editor
 
 		private void drawMarkers(int xRight, Point point, int textLine, ColorStyle wordColor)
 		{
-			Rectangle rect = new Rectangle(point.X, point.Y, _g.GetCharWidth(), _g.GetCharHeight());
+			Rectangle rect = new Rectangle(point.X, point.Y, _g.CharWidth, _g.LineHeight);
 			_cdp.Reset();
 			_cdp.EndOffset = textLine;
 			if (!HitTestRender(_g, rect, ScrollMode.Off, StyleFlags.Flag9 | StyleFlags.Flag20, _cdp))
 			{
-				Color color = wordColor != null ? wordColor.ResolveBackground(_g.GetForeColor()) : Color.Empty;
-				_g.DrawWave(rect, color != Color.Empty ? color : (_SyntaxErrorStyle != null ? _SyntaxErrorStyle.Color : EditorDefaults.RemovedTextColor));
+				Color color = wordColor != null ? wordColor.ResolveBackground(_g.TextColor) : Color.Empty;
+				_g.DrawZigzag(rect, color != Color.Empty ? color : (_SyntaxErrorStyle != null ? _SyntaxErrorStyle.Color : EditorDefaults.RemovedTextColor));
 			}
 			HitTestRender(_g, rect, ScrollMode.On, StyleFlags.Flag9 | StyleFlags.Flag20, _cdp);
 		}
@@ -830,7 +831,7 @@ namespace VelneNo.Editor
 			// An empty colour falls back to the current back colour, so tokens without their own
 			// colour blend with the row.
 			if (color == Color.Empty)
-				return _g.GetBackColor();
+				return _g.BackColor;
 			return color;
 		}
 
@@ -1015,5 +1016,26 @@ namespace VelneNo.Editor
 		{
 			return this._ColoringEditor.Lexer();
 		}
+
+		private IGraphicsContext _g;
+		private TokenState _cdp;
+		private ChartModel _ColoringEditor;
+		private IDocumentView _DisplayLines;
+		private ICharSettings _WhiteSpace;
+		private ICommandSink _Selection;
+		private ISeriesList _LexStyles;
+		private IPanelState _LineSeparator;
+		private a5 _Gutter;
+		private IPaintSettings _Braces;
+		private IHighlightLayout _Outlining;
+		private IFindHost _Spelling;
+		private IRecordView _HyperText;
+		private ArrayList _overlaped_colorers;
+		private Hashtable _separatorMarks;
+		private IStyle _SyntaxErrorStyle;
+		private IStyle _CodeSnippetStyle;
+		private Color _SelectionBackColor;
+		private Color _SelectionForeColor;
+		private bool _SelectionVisible;
 	}
 }

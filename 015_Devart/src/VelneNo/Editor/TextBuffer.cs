@@ -784,7 +784,7 @@ namespace VelneNo.Editor
         {
             // Runs only for bracket languages; each marker's flag is set from the syntax node at
             // its start.
-            if (((TextEditor)(object)owner.ae()).IsBracketLanguage())
+            if (((TextEditor)(object)owner.Source()).IsBracketLanguage())
             {
                 ISyntaxDocument document = owner.ba() as ISyntaxDocument;
 
@@ -1026,7 +1026,7 @@ namespace VelneNo.Editor
                 }
                 else
                 {
-                    owner.aq().a();
+                    owner.Outlining().a();
                 }
             }
             // The view is repainted on every call, even when the value did not change.
@@ -1089,10 +1089,10 @@ namespace VelneNo.Editor
             // Wrap width is read again each pass, since view or margin may have changed.
             wrapWidth = this.get_Zoom();
 
-            bool b_exist_selection = owner.ae().k() != null &&
-                !owner.ak().r();
+            bool b_exist_selection = owner.Source().k() != null &&
+                !owner.Painter().IsFixedPitch();
             if (b_exist_selection)
-                owner.ae().d(last);
+                owner.Source().d(last);
 
             // normalize input
             int i_start = Math.Max(first, 0);
@@ -1112,7 +1112,7 @@ namespace VelneNo.Editor
             Rectangle clientRect = owner.ViewBounds();
             int clientHeight = clientRect.Height;
             int pageIndex = -1;
-            IPageGrid pageGrid = owner.av();
+            IPageGrid pageGrid = owner.Pages();
             // Nonzero alignment means page layout: width comes from the current page unless
             // wrapping at the margin.
             if ((int)pageGrid.Alignment() != 0)
@@ -1126,10 +1126,10 @@ namespace VelneNo.Editor
             }
             else
             {
-                int z = owner.ak().t();
+                int z = owner.Painter().LineHeight;
                 // Without pages the pass stops a screen plus MaxFileSize rows past the first shown
                 // row.
-                maxRow = owner.au().g() + (z != 0 ? (owner.get_Height() / z) : 0)
+                maxRow = owner.Scrolling().g() + (z != 0 ? (owner.get_Height() / z) : 0)
                     + EditorDefaults.MaxFileSize;
             }
 
@@ -1309,7 +1309,7 @@ namespace VelneNo.Editor
             // At margin, width is the column count times the char width; otherwise the view width
             // minus gutter.
             if (wrapAtMargin)
-                return owner.aj().j() * owner.ak().s();
+                return owner.Margin().j() * owner.Painter().CharWidth;
 
             return owner.ViewBounds().Width - ((GutterControl)(object)owner.ai()).GetContentWidth();
         }
@@ -2209,11 +2209,11 @@ namespace VelneNo.Editor
 
         protected internal bool HasScrollBars()
         {
-            return !owner.c4() && (owner.au().d() == RichTextBoxScrollBars.Both ||
-                owner.au().d() == RichTextBoxScrollBars.Horizontal ||
-                (owner.au().d() == RichTextBoxScrollBars.ForcedBoth ||
-                owner.au().d() == RichTextBoxScrollBars.ForcedHorizontal) &&
-                owner.au().e() <= 0);
+            return !owner.c4() && (owner.Scrolling().d() == RichTextBoxScrollBars.Both ||
+                owner.Scrolling().d() == RichTextBoxScrollBars.Horizontal ||
+                (owner.Scrolling().d() == RichTextBoxScrollBars.ForcedBoth ||
+                owner.Scrolling().d() == RichTextBoxScrollBars.ForcedHorizontal) &&
+                owner.Scrolling().e() <= 0);
         }
 
         protected internal bool TryGetLineText(int line, ref string s, ref short[] tokens, bool withTokens, bool expand)
@@ -2306,7 +2306,7 @@ namespace VelneNo.Editor
                 {
                     // With rulers drawn, a row past the end maps to the same overshoot below the
                     // last owner line.
-                    return new Point(x, Math.Max(owner.af().Count - 1, 0) + delta);
+                    return new Point(x, Math.Max(owner.Lines().Count - 1, 0) + delta);
                 }
             	
                 // do not change the coord of physical buffer
@@ -2377,7 +2377,7 @@ namespace VelneNo.Editor
                 this.EnsureCalculated(lines.Count - 1, false);
             }
             if (updateOwner)
-                owner.ae().d(owner.af().Count - 1);
+                owner.Source().d(owner.Lines().Count - 1);
         }
 
         protected internal void InvalidateRegion(Rectangle rect)

@@ -207,7 +207,7 @@ namespace VelneNo.Editor
                     Rectangle rectangle2 = vBarRender.GetClientBounds();
                     // The content starts just right of the gutter and runs to the client's right
                     // edge, ignoring the page margins.
-                    rectangle.X = rectangle2.Left + ((GutterControl) vBarRender.GetGutterControl()).GetContentWidth();
+                    rectangle.X = rectangle2.Left + ((GutterControl) vBarRender.Gutter()).GetContentWidth();
                     rectangle.Width = rectangle2.Right - rectangle.Left;
                     // The dotted separator goes under every page except the last, so nothing
                     // trails the final page.
@@ -563,7 +563,7 @@ namespace VelneNo.Editor
                     // in both cases.
                     width = this.paperSize.Width - (this.leftMargin + this.rightMargin);
                 }
-                width -= ((GutterControl) this.settings.GetEditorView().GetGutter()).GetContentWidth();
+                width -= ((GutterControl) this.settings.GetEditorView().Gutter()).GetContentWidth();
             }
             return width;
         }

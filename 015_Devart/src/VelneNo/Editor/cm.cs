@@ -149,7 +149,7 @@ namespace VelneNo.Editor {
 				return false;
 			}
 
-			return ((ISelectionProvider) this.view.ae()).ClampCaret(ref pos);
+			return ((ISelectionProvider) this.view.Source()).ClampCaret(ref pos);
 		}
 
 		public bool GetSelectionRange(ref int col, ref int row) {
@@ -157,7 +157,7 @@ namespace VelneNo.Editor {
 				return false;
 			}
 
-			return ((ISelectionProvider) this.view.ae()).GetSelectionRange(ref col, ref row);
+			return ((ISelectionProvider) this.view.Source()).GetSelectionRange(ref col, ref row);
 		}
 
 		public bool GetSelectionAnchorPoint(ref Point pos) {
@@ -165,7 +165,7 @@ namespace VelneNo.Editor {
 				return false;
 			}
 
-			return ((ISelectionProvider) this.view.ae()).GetSelectionAnchorPoint(ref pos);
+			return ((ISelectionProvider) this.view.Source()).GetSelectionAnchorPoint(ref pos);
 		}
 
 		public bool GetSelectionAnchor(ref int col, ref int row) {
@@ -173,18 +173,18 @@ namespace VelneNo.Editor {
 				return false;
 			}
 
-			return ((ISelectionProvider) this.view.ae()).GetSelectionAnchor(ref col, ref row);
+			return ((ISelectionProvider) this.view.Source()).GetSelectionAnchor(ref col, ref row);
 		}
 		
 		public void SetSelectionRects(Rectangle[] rects) {
 			if (this.view != null) {
-				((ISelectionProvider) this.view.ae()).SetSelectionRects(rects);
+				((ISelectionProvider) this.view.Source()).SetSelectionRects(rects);
 			}
 		}
 		
 		public void RefreshSelection() {
 			if (this.view != null) {
-				((ISelectionProvider) this.view.ae()).ClearHighlights();
+				((ISelectionProvider) this.view.Source()).ClearHighlights();
 			}
 		}
 
@@ -208,27 +208,27 @@ namespace VelneNo.Editor {
 		/// Returns null when there is no view.
 		/// </summary>
 		public char[] OpenBrackets() {
-			return this.view == null ? null : ((ISelectionProvider) this.view.ae()).OpenBrackets();
+			return this.view == null ? null : ((ISelectionProvider) this.view.Source()).OpenBrackets();
 		}
 
 		public void SetWordSeparators(char[] chars) {
 			if (this.view != null) {
-				((ISelectionProvider) this.view.ae()).SetWordSeparators(chars);
+				((ISelectionProvider) this.view.Source()).SetWordSeparators(chars);
 			}
 		}
 		
 		public char[] CloseBrackets() {
-			return this.view == null ? null : ((ISelectionProvider) this.view.ae()).CloseBrackets();
+			return this.view == null ? null : ((ISelectionProvider) this.view.Source()).CloseBrackets();
 		}
 
 		public void SetBreakCharacters(char[] chars) {
 			if (this.view != null) {
-				((ISelectionProvider) this.view.ae()).SetBreakCharacters(chars);
+				((ISelectionProvider) this.view.Source()).SetBreakCharacters(chars);
 			}
 		}
 		
 		public TextFlags CurrentSelectionFlags() {
-			return this.view == null ? TextFlags.None : ((ISelectionProvider) this.view.ae()).SelectionFlags();
+			return this.view == null ? TextFlags.None : ((ISelectionProvider) this.view.Source()).SelectionFlags();
 		}
 
 		TextFlags ISelectionProvider.SelectionFlags() {
@@ -237,7 +237,7 @@ namespace VelneNo.Editor {
 
 		public void SetSelectionFlags(TextFlags value) {
 			if (this.view != null) {
-				((ISelectionProvider) this.view.ae()).SetSelectionFlags(value);
+				((ISelectionProvider) this.view.Source()).SetSelectionFlags(value);
 			}
 		}
 		

@@ -135,11 +135,11 @@ namespace VelneNo.Editor.Dialogs
 		/// </summary>
 		private IStyle[] GetDocumentStyles(IEditorView view)
 		{
-			if (view.ae().k() == null)
+			if (view.Source().k() == null)
 			{
 				return null;
 			}
-			return ((SyntaxScheme)view.ae().k().ah()).TokenRuleArray();
+			return ((SyntaxScheme)view.Source().k().ah()).TokenRuleArray();
 		}
 
 		/// <summary>
@@ -185,26 +185,26 @@ namespace VelneNo.Editor.Dialogs
 		/// </summary>
 		public void AddProvider(ChartModel editor)
 		{
-			this.Breakpoints(editor.dr().an());
-			this.Margins(editor.d1().i());
-			this.TabSize(editor.dr().y());
-			this.AutoIndent(((IStatusBar)editor.d3()).b());
+			this.Breakpoints(editor.Gutter().an());
+			this.Margins(editor.LineSeparator().i());
+			this.TabSize(editor.Gutter().y());
+			this.AutoIndent(((IStatusBar)editor.HyperText()).b());
 			this.IndentSize(editor.ds().j());
 			this.Style(editor.a7());
-			this.HighlightLine(editor.d4().a4());
-			this.Ruler(editor.d4().a5());
-			this.ScrollBars(editor.d6().d());
-			this.Bookmarks(editor.dq().bq());
-			this.WordWrap(editor.dr().ad());
+			this.HighlightLine(editor.Outlining().a4());
+			this.Ruler(editor.Outlining().a5());
+			this.ScrollBars(editor.Scrolling().d());
+			this.Bookmarks(editor.Selection().bq());
+			this.WordWrap(editor.Gutter().ad());
 			this.ShowLineNumbers(editor.ds().p());
-			this.Keywords(editor.dm().f().n());
-			this.ShowWhitespace(editor.dm().f().o());
+			this.Keywords(editor.Source().f().n());
+			this.ShowWhitespace(editor.Source().f().o());
 			this.SetShowTabs(editor.bc());
-			this.ShowEndOfLine(editor.d0().h());
-			this.Theme(editor.dz().s());
-			this.Comments(((IUndoHost)editor.du()).m().w());
-			this.Regions(((IUndoHost)editor.du()).n());
-			this.Tag((IUndoHost)editor.du());
+			this.ShowEndOfLine(editor.WhiteSpace().h());
+			this.Theme(editor.Pages().s());
+			this.Comments(((IUndoHost)editor.KeyBindings()).m().w());
+			this.Regions(((IUndoHost)editor.KeyBindings()).n());
+			this.Tag((IUndoHost)editor.KeyBindings());
 			this.BaseFont(editor.Font);
 			// Each named style is looked up again on every use; a null result means the scheme has
 			// no such style and the editor value is not copied.
@@ -214,56 +214,56 @@ namespace VelneNo.Editor.Dialogs
 			}
 			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName).set_ForeColor(editor.d5().d());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName).set_ForeColor(editor.Spelling().d());
 			}
 			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).set_ForeColor(editor.d3().h());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).set_FontStyle(editor.d3().g());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).set_ForeColor(editor.HyperText().h());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).set_FontStyle(editor.HyperText().g());
 			}
 			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName).set_ForeColor(editor.dr().ai());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName).set_ForeColor(editor.Gutter().ai());
 			}
 			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).set_BackColor(editor.dr().ab());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).set_ForeColor(editor.dr().ac());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).set_BackColor(editor.Gutter().ab());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).set_ForeColor(editor.Gutter().ac());
 			}
 			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName).set_ForeColor(editor.d0().s());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName).set_ForeColor(editor.WhiteSpace().s());
 			}
 			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName).set_ForeColor(editor.dr().au());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName).set_ForeColor(editor.Gutter().au());
 			}
 			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName).set_ForeColor(editor.dr().av());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName).set_ForeColor(editor.Gutter().av());
 			}
 			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName).set_ForeColor(editor.d1().l());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName).set_ForeColor(editor.LineSeparator().l());
 			}
 			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).set_ForeColor(editor.d2().l());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).set_BackColor(editor.d2().m());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).set_ForeColor(editor.Braces().l());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).set_BackColor(editor.Braces().m());
 			}
 			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName).set_ForeColor(editor.d4().d());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName).set_ForeColor(editor.Outlining().d());
 			}
 			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).set_ForeColor(editor.dq().br());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).set_BackColor(editor.dq().bs());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).set_ForeColor(editor.Selection().br());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).set_BackColor(editor.Selection().bs());
 			}
 			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).set_ForeColor(editor.dq().bt());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).set_BackColor(editor.dq().bv());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).set_ForeColor(editor.Selection().bt());
+				this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).set_BackColor(editor.Selection().bv());
 			}
 		}
 
@@ -273,67 +273,67 @@ namespace VelneNo.Editor.Dialogs
 		/// </summary>
 		public void RemoveProvider(ChartModel editor)
 		{
-			((IBufferView)editor.dm()).FindBufferIndex(TokenKind.h);
+			((IBufferView)editor.Source()).FindBufferIndex(TokenKind.h);
 			try
 			{
-				((ILayoutModel)editor.d4()).SetLayoutValid(this.ShowEndOfLine());
-				((ILayoutModel)editor.d4()).SetLayoutGrid(this.AutoIndent());
+				((ILayoutModel)editor.Outlining()).SetLayoutValid(this.ShowEndOfLine());
+				((ILayoutModel)editor.Outlining()).SetLayoutGrid(this.AutoIndent());
 				editor.Font = this.Bookmarks();
-				editor.dr().a(this.ShowLineNumbers());
-				editor.d1().a(this.WordWrap());
-				editor.dr().a(this.Comments());
+				editor.Gutter().a(this.ShowLineNumbers());
+				editor.LineSeparator().a(this.WordWrap());
+				editor.Gutter().a(this.Comments());
 				editor.ds().a(this.Regions());
 				editor.b(this.Breakpoints());
-				editor.d6().a(this.Margins());
-				editor.dq().a(this.ExportSettings());
-				editor.dr().a(this.ShowWhitespace());
+				editor.Scrolling().a(this.Margins());
+				editor.Selection().a(this.ExportSettings());
+				editor.Gutter().a(this.ShowWhitespace());
 				editor.ds().a(this.HighlightLine());
-				((IIndexState)editor.dm().f()).Indexes(this.Margins2());
-				((IIndexState)editor.dm().f()).IsDirty(this.TabSize());
+				((IIndexState)editor.Source().f()).Indexes(this.Margins2());
+				((IIndexState)editor.Source().f()).IsDirty(this.TabSize());
 				editor.j(this.IndentSize());
-				editor.d0().a(this.Keywords());
-				editor.dz().a(this.Theme());
+				editor.WhiteSpace().a(this.Keywords());
+				editor.Pages().a(this.Theme());
 				// Styles are merged by name into the editor's own scheme; when the editor has no
 				// scheme, nothing is merged.
 				this.MergeStyles(this.BaseFont(), this.GetDocumentStyles(editor));
-				((IStatusBar)editor.d3()).SetStatusVisible(this.ShowTabs());
+				((IStatusBar)editor.HyperText()).SetStatusVisible(this.ShowTabs());
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName) != null)
 				{
-					editor.d5().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName).get_Color());
+					editor.Spelling().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName).get_Color());
 				}
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName) != null)
 				{
-					editor.d3().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).get_Color());
-					editor.d3().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).i());
+					editor.HyperText().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).get_Color());
+					editor.HyperText().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).i());
 				}
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName) != null)
 				{
-					editor.dr().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName).get_Color());
+					editor.Gutter().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName).get_Color());
 				}
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName) != null)
 				{
-					editor.dr().d(this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).h());
+					editor.Gutter().d(this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).h());
 				}
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName) != null)
 				{
-					editor.dr().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).h());
-					editor.dr().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).get_Color());
+					editor.Gutter().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).h());
+					editor.Gutter().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).get_Color());
 				}
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
 				{
-					editor.d0().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName).get_Color());
+					editor.WhiteSpace().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName).get_Color());
 				}
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
 				{
-					editor.dr().f(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName).get_Color());
+					editor.Gutter().f(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName).get_Color());
 				}
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
 				{
-					editor.dr().g(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName).get_Color());
+					editor.Gutter().g(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName).get_Color());
 				}
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName) != null)
 				{
-					editor.d1().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName).get_Color());
+					editor.LineSeparator().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName).get_Color());
 				}
 				// The back colour is only applied when it is set, so an empty colour keeps the
 				// editor's current background.
@@ -343,27 +343,27 @@ namespace VelneNo.Editor.Dialogs
 				}
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName) != null)
 				{
-					editor.d2().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).get_Color());
-					editor.d2().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).h());
+					editor.Braces().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).get_Color());
+					editor.Braces().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).h());
 				}
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
 				{
-					editor.d4().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName).get_Color());
+					editor.Outlining().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName).get_Color());
 				}
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
 				{
-					editor.dq().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).get_Color());
-					editor.dq().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).h());
+					editor.Selection().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).get_Color());
+					editor.Selection().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).h());
 				}
 				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
 				{
-					editor.dq().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).get_Color());
-					editor.dq().e(this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).h());
+					editor.Selection().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).get_Color());
+					editor.Selection().e(this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).h());
 				}
 			}
 			finally
 			{
-				editor.dm().am();
+				editor.Source().am();
 			}
 			// Repaints after all values are applied so the editor shows them together.
 			editor.Invalidate();
