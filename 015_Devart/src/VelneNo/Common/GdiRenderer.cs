@@ -442,7 +442,7 @@ namespace VelneNo.Common
         /// </summary>
         protected internal int[] GetWidthBuffer(int size, int width)
         {
-            // A negative width means "use LineHeight" and is only accepted in fixed-pitch mode;
+            // A negative width means "use CharWidth" and is only accepted in fixed-pitch mode;
             // otherwise there is no array.
             if (!this.IsFixedPitch() && width < 0)
                 return null;
@@ -452,7 +452,7 @@ namespace VelneNo.Common
                 this.widthBufferSize = size;
                 this.widthBuffer = new int[this.widthBufferSize];
                 for (int index = 0; index < this.widthBufferSize; ++index)
-                    this.widthBuffer[index] = width >= 0 ? width : this.LineHeight;
+                    this.widthBuffer[index] = width >= 0 ? width : this.CharWidth;
             }
             return this.widthBuffer;
         }

@@ -33,7 +33,7 @@ namespace VelneNo.Editor {
             ( (TextBuffer)(object)view.DisplayLines() ).MoveCaretToEnd( true );
             int lastLine = view.DisplayLines().i( ) - 1;
             // At least 1, so the division below never divides by zero.
-            linesPerPage = Math.Max( view.r(), 1 );
+            linesPerPage = Math.Max( view.VisibleLines(), 1 );
             // Ceiling division: lastLine 100 at 40 lines per page gives 2 plus 1 for the
             // remainder, so 3 pages. lastLine 0 gives 0, which callers raise to 1.
             this.pageCount = lastLine / linesPerPage;
@@ -142,7 +142,7 @@ namespace VelneNo.Editor {
                                                           marginBounds.Location,
                                                           scaleX, scaleY, true, true );
                 // Same step as the FromPage skip, at least 1 line.
-                this.lineOffset += Math.Max( this.printView.r(), 1 );
+                this.lineOffset += Math.Max( this.printView.VisibleLines(), 1 );
                 this.printedPages++;
                 this.pageIndex++;
 
@@ -168,7 +168,7 @@ namespace VelneNo.Editor {
             // With Flag4 set and bk() false the text is copied; otherwise the print view shares
             // the editor's document host.
             if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().bk() ) {
-                ( (IRenderHost)this.printView ).SetRenderMode( view.ba() );
+                ( (IRenderHost)this.printView ).SetRenderMode( view.Lexer() );
                 ( (TextBuffer2)(object)this.printView.Lines() ).SetText( view.Selection().bp(), view.Source().b( ) ? ( (SelectionController)(object)view.Selection() ).SelectedTextRaw() : null );
             }
             else
@@ -178,12 +178,12 @@ namespace VelneNo.Editor {
             this.printView.Font = view.Font;
             ( (ChartModel)(object)this.printView ).e9();
             ( (IGridState)this.printView ).set_IsDirty( !( ( this.printJob.HeaderFormat() & ScrollFlags.Flag3 ) == 0 ) );
-            this.printView.ai().a( view.ai() );
-            this.printView.ai().a( false );
-            this.printView.ai().a( ( this.printJob.HeaderFormat() & ScrollFlags.Flag1 ) == 0 ? RenderFlags.None : RenderFlags.Flag1 );
-            this.printView.ai().d( this.printView.BackColor );
+            this.printView.Gutter().a( view.Gutter() );
+            this.printView.Gutter().a( false );
+            this.printView.Gutter().a( ( this.printJob.HeaderFormat() & ScrollFlags.Flag1 ) == 0 ? RenderFlags.None : RenderFlags.Flag1 );
+            this.printView.Gutter().d( this.printView.BackColor );
             if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().bk() )
-                this.printView.ai().b( this.printView.ai().af() + view.Selection().bn().Top );
+                this.printView.Gutter().b( this.printView.Gutter().af() + view.Selection().bn().Top );
             this.printView.Margin().a( false );
 
             ( (ISelectionProvider)this.printView.Braces()).SetSelectionFlags( TextFlags.None );
@@ -193,7 +193,7 @@ namespace VelneNo.Editor {
 
             if ( !( ( this.printJob.HeaderFormat() & ScrollFlags.Flag5 ) != 0 ) ) {
                 ( (IRenderHost)this.printView ).SetRenderEnabled( true );
-                this.printView.ai().c( this.printView.ForeColor );
+                this.printView.Gutter().c( this.printView.ForeColor );
             }
 
             this.printView.Scrolling().b( 0 );

@@ -835,7 +835,7 @@ internal class GutterControl : a5
 
 					// The marker image goes first, so it takes the leftmost slot. It is added only
 					// for continuation rows when the view reports c4.
-					if (view.c4() && grc.X != 0 && markerImageIndex >= 0 && IsImageIndexInRange(markerImageIndex))
+					if (view.IsWordWrap() && grc.X != 0 && markerImageIndex >= 0 && IsImageIndexInRange(markerImageIndex))
 					{
 						objMarginIDs.Add(markerImageIndex);
 					}
@@ -1115,9 +1115,9 @@ internal class GutterControl : a5
 			if (bUpdate && view != null)
 			{
 				// Update caret position
-				if (view.c4())
+				if (view.IsWordWrap())
 				{
-					view.c0();
+					view.UpdateWordWrap();
 				}
 
 				// Update the view
@@ -1992,9 +1992,9 @@ internal class GutterControl : a5
 		{
 			showLineNumbers = A_0;
 			// Moving the caret is needed because showing or hiding numbers shifts the text origin.
-			if (view != null && view.c4())
+			if (view != null && view.IsWordWrap())
 			{
-				view.c0();
+				view.UpdateWordWrap();
 			}
 
 			RequestRedraw();

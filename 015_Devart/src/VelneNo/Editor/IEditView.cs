@@ -334,6 +334,25 @@ namespace VelneNo.Editor {
 		ICharSettings WhiteSpace();
 		IKeyBindings KeyBindings();
 		ISeriesList LexStyles();
+		IParseContext Lexer();
+		bool IsWrapAtMargin();
+		void UpdateWordWrap();
+		int VisibleLines();
+		int VisibleColumns();
+		string GetNewLineStr();
+		DrawOptions ViewOptions();
+		bool IsBookmarkLocked();
+		void UpdateBlockSelection();
+		void BeginUpdate();
+		void EndUpdate();
+		IntPtr Handle { get; }
+		Font Font { get; set; }
+		bool Focused { get; }
+		Color BackColor { get; set; }
+		Color ForeColor { get; set; }
+		void Update();
+		Point PointToClient(Point p);
+		Point PointToScreen(Point p);
 	}
 
 	internal interface IFindHost : IFindable {

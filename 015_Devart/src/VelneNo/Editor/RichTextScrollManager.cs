@@ -90,15 +90,15 @@ namespace VelneNo.Editor
                 // width, so the bar keeps a fixed range.
                 if ((this.scrollBars == RichTextBoxScrollBars.ForcedBoth || this.scrollBars == RichTextBoxScrollBars.ForcedHorizontal) && this.fallbackExtent > 0)
                     return this.fallbackExtent;
-                if (this.host.c4())
+                if (this.host.IsWordWrap())
                 {
-                    if (this.host.c5())
+                    if (this.host.IsWrapAtMargin())
                     {
                         return this.host.Margin().j();
                     }
                     else
                     {
-                        return this.host.q();
+                        return this.host.VisibleColumns();
                     }
                 }
                 else
@@ -171,7 +171,7 @@ namespace VelneNo.Editor
             {
                 // The native bar takes a zero-based last position, so the count becomes maximum -
                 // 1, and never less than 0 when the content is empty.
-                WindowHelper.ShowScrollBar(this.host.get_Handle(), this.flatScrollBars, Math.Max(maximum - 1, 0), largeChange, horizontal);
+                WindowHelper.ShowScrollBar(this.host.Handle, this.flatScrollBars, Math.Max(maximum - 1, 0), largeChange, horizontal);
                 return;
             }
             // A true flag selects the vertical bar, and callers pass true for vertical. A negative
@@ -211,7 +211,7 @@ namespace VelneNo.Editor
         {
             if ((this.options & SelectionFlags.Flag4) != 0)
             {
-                WindowHelper.EnableScrollBar(this.host.get_Handle(), this.flatScrollBars, value, vertical);
+                WindowHelper.EnableScrollBar(this.host.Handle, this.flatScrollBars, value, vertical);
                 return;
             }
             ScrollBar scrollBar = vertical ? this.verticalScrollBar : this.horizontalScrollBar;
@@ -225,7 +225,7 @@ namespace VelneNo.Editor
 
         protected bool get_ScrollBars()
         {
-            return (this.options & SelectionFlags.Flag7) != 0 && this.host.KeyBindings();
+            return (this.options & SelectionFlags.Flag7) != 0 && this.host.du();
         }
 
         protected bool get_Line()
@@ -285,7 +285,7 @@ namespace VelneNo.Editor
             if (showVertical)
             {
                 maximum = this.GetVerticalExtent();
-                largeChange = (this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.r();
+                largeChange = (this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.VisibleLines();
                 // Outside forced modes a bar is hidden, by passing a page of -1, when the extent
                 // fits in one page. For example, an extent of 15 with a page of 20 hides it.
                 if (!forced && maximum <= largeChange)
@@ -301,7 +301,7 @@ namespace VelneNo.Editor
             if (showHorizontal)
             {
                 maximum = this.GetHorizontalExtent();
-                largeChange = (this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.q();
+                largeChange = (this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.VisibleColumns();
                 if (!forced && maximum <= largeChange)
                 {
                     largeChange = -1;
@@ -361,12 +361,12 @@ namespace VelneNo.Editor
             if (this.verticalSplitBar != null && sender == ((HelpTooltip)this.verticalSplitBar).GetControl())
             {
                 this.host.dy();
-                splitter = this.host.HyperText();
+                splitter = this.host.d3();
             }
             else if (this.horizontalSplitBar != null && sender == ((HelpTooltip)this.horizontalSplitBar).GetControl())
             {
                 this.host.dx();
-                splitter = this.host.Outlining();
+                splitter = this.host.d4();
             }
             if (splitter != null && splitter.IsHandleCreated)
             {
@@ -576,10 +576,10 @@ namespace VelneNo.Editor
             {
                 // A true flag reads the native vertical bar and routes to the vertical handler.
                 // The position comes from the window, not from the message value.
-                this.HandleVerticalScroll(WindowHelper.ToScrollEventType(realValue), WindowHelper.GetScrollBarInfo(this.host.get_Handle(), this.flatScrollBars, true));
+                this.HandleVerticalScroll(WindowHelper.ToScrollEventType(realValue), WindowHelper.GetScrollBarInfo(this.host.Handle, this.flatScrollBars, true));
                 return;
             }
-            this.HandleHorizontalScroll(WindowHelper.ToScrollEventType(realValue), WindowHelper.GetScrollBarInfo(this.host.get_Handle(), this.flatScrollBars, false));
+            this.HandleHorizontalScroll(WindowHelper.ToScrollEventType(realValue), WindowHelper.GetScrollBarInfo(this.host.Handle, this.flatScrollBars, false));
         }
 
         protected internal void set_SelectionStart(int value)
@@ -620,12 +620,12 @@ namespace VelneNo.Editor
                     }
                 case ScrollEventType.LargeDecrement:
                     {
-                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.r()));
+                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.VisibleLines()));
                         return;
                     }
                 case ScrollEventType.LargeIncrement:
                     {
-                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.r()));
+                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.VisibleLines()));
                         return;
                     }
                 case ScrollEventType.ThumbPosition:
@@ -672,7 +672,7 @@ namespace VelneNo.Editor
                     {
                         // Layout waits until the drag ends, because c4() extents may change while
                         // scrolling.
-                        if (this.host.c4())
+                        if (this.host.IsWordWrap())
                         {
                             this.get_HorizontalBar();
                         }
@@ -712,12 +712,12 @@ namespace VelneNo.Editor
                     }
                 case ScrollEventType.LargeDecrement:
                     {
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.q()));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.VisibleColumns()));
                         return;
                     }
                 case ScrollEventType.LargeIncrement:
                     {
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.q()));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.VisibleColumns()));
                         return;
                     }
                 case ScrollEventType.ThumbPosition:
@@ -754,8 +754,8 @@ namespace VelneNo.Editor
                 {
                     // Passing a page of -1 hides both native bars. This is done only when the
                     // window handle exists.
-                    WindowHelper.ShowScrollBar(this.host.get_Handle(), this.flatScrollBars, 0, -1, false);
-                    WindowHelper.ShowScrollBar(this.host.get_Handle(), this.flatScrollBars, 0, -1, true);
+                    WindowHelper.ShowScrollBar(this.host.Handle, this.flatScrollBars, 0, -1, false);
+                    WindowHelper.ShowScrollBar(this.host.Handle, this.flatScrollBars, 0, -1, true);
                 }
                 return;
             }
@@ -786,12 +786,12 @@ namespace VelneNo.Editor
             {
                 // Remembers whether flat scroll bars were actually initialized, so that only an
                 // initialized window is later uninitialized.
-                this.flatScrollBars = WindowHelper.InitializeFlatScrollBars(this.host.get_Handle());
+                this.flatScrollBars = WindowHelper.InitializeFlatScrollBars(this.host.Handle);
                 return;
             }
             else if (this.flatScrollBars)
             {
-                WindowHelper.UninitializeFlatScrollBars(this.host.get_Handle());
+                WindowHelper.UninitializeFlatScrollBars(this.host.Handle);
                 this.flatScrollBars = false;
                 return;
             }
@@ -972,12 +972,12 @@ namespace VelneNo.Editor
                         value = limit;
                     }
                 }
-                else if ((2 & (int)this.host.cm()) == 0)
+                else if ((2 & (int)this.host.ViewOptions()) == 0)
                 {
                     // Otherwise, unless bit 2 of cm() allows overscroll, the first line is capped
                     // so the last page stays full. With 100 lines and a page of 20, the cap is 81.
                     // When the content is shorter than a page, the cap is 0.
-                    int lastLine = this.host.DisplayLines().i() - this.host.r() + 1;
+                    int lastLine = this.host.DisplayLines().i() - this.host.VisibleLines() + 1;
                     if (value >= lastLine)
                     {
                         value = Math.Max(lastLine, 0);
@@ -1029,12 +1029,12 @@ namespace VelneNo.Editor
                         value = limit;
                     }
                 }
-                else if ((1 & (int)this.host.cm()) == 0 && this.host.Painter().IsFixedPitch() && this.host.Painter().CharWidth != 0 && ((TextBuffer)this.host.DisplayLines()).HasScrollBars())
+                else if ((1 & (int)this.host.ViewOptions()) == 0 && this.host.Painter().IsFixedPitch() && this.host.Painter().CharWidth != 0 && ((TextBuffer)this.host.DisplayLines()).HasScrollBars())
                 {
                     // The column cap is the width in columns minus the page width. With width 800,
                     // a unit of 10 and a page of 30, the cap is 50. The cap applies only when all
                     // four conditions hold, and the unit test avoids dividing by zero.
-                    int lastColumn = this.host.DisplayLines().k() / this.host.Painter().CharWidth - this.host.q();
+                    int lastColumn = this.host.DisplayLines().k() / this.host.Painter().CharWidth - this.host.VisibleColumns();
                     if (value >= lastColumn)
                     {
                         value = Math.Max(lastColumn, 0);
@@ -1200,7 +1200,7 @@ namespace VelneNo.Editor
             {
                 // In native mode, visibility is asked from the window. The answer is false before
                 // the handle exists.
-                return this.host.get_IsHandleCreated() && WindowHelper.GetScrollBarFlags(this.host.get_Handle(), this.flatScrollBars, true) > 0;
+                return this.host.get_IsHandleCreated() && WindowHelper.GetScrollBarFlags(this.host.Handle, this.flatScrollBars, true) > 0;
             }
             return this.get_HasVerticalScrollBar();
         }
@@ -1215,7 +1215,7 @@ namespace VelneNo.Editor
         {
             if ((this.options & SelectionFlags.Flag4) != 0)
             {
-                return this.host.get_IsHandleCreated() && WindowHelper.GetScrollBarFlags(this.host.get_Handle(), this.flatScrollBars, false) > 0;
+                return this.host.get_IsHandleCreated() && WindowHelper.GetScrollBarFlags(this.host.Handle, this.flatScrollBars, false) > 0;
             }
             return this.get_HasHorizontalScrollBar();
         }

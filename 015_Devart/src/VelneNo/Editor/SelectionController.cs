@@ -144,7 +144,7 @@ namespace VelneNo.Editor
 				{
 					// Block moves run with the Grid caret style so the caret can sit past line
 					// ends. The previous style is restored in finally even if the action throws.
-					if (newType == SelectionType.Block && !this.view.c4())
+					if (newType == SelectionType.Block && !this.view.IsWordWrap())
 					{
 						TextEditor editor = this.view.Source() as TextEditor;
 						DrawOptions options = editor.MaxLength();
@@ -472,9 +472,9 @@ namespace VelneNo.Editor
 		/// </summary>
 		private string CommentText(string text)
 		{
-			if (this.view.ba() is ISyntaxDocument)
+			if (this.view.Lexer() is ISyntaxDocument)
 			{
-				string prefix = ((ISyntaxDocument)this.view.ba()).get_Title();
+				string prefix = ((ISyntaxDocument)this.view.Lexer()).get_Title();
 				if (prefix != string.Empty)
 				{
 					return prefix + text;
@@ -490,9 +490,9 @@ namespace VelneNo.Editor
 		/// </summary>
 		private string UncommentText(string text)
 		{
-			if (this.view.ba() is ISyntaxDocument)
+			if (this.view.Lexer() is ISyntaxDocument)
 			{
-				string prefix = ((ISyntaxDocument)this.view.ba()).get_Title();
+				string prefix = ((ISyntaxDocument)this.view.Lexer()).get_Title();
 				if (prefix != string.Empty)
 				{
 					int num = text.IndexOf(prefix);
@@ -648,7 +648,7 @@ namespace VelneNo.Editor
 			{
 				if (type == SelectionType.Block)
 				{
-					this.view.b5();
+					this.view.UpdateBlockSelection();
 				}
 				else
 				{
@@ -924,9 +924,9 @@ namespace VelneNo.Editor
 			Rectangle rectangle = this.view.ViewBounds();
 			Rectangle rectangle2 = rectangle;
 			rectangle2.Inflate(-this.view.Painter().CharWidth, -this.view.Painter().LineHeight);
-			if (this.view.c4())
+			if (this.view.IsWordWrap())
 			{
-				if (this.view.c5())
+				if (this.view.IsWrapAtMargin())
 				{
 					if (point.X >= this.view.SnapViewCoords(this.view.Margin().j(), 0).X)
 					{
@@ -2124,7 +2124,7 @@ namespace VelneNo.Editor
 
 		public void CommentLines()
 		{
-			if (this.view.ba() is ISyntaxDocument)
+			if (this.view.Lexer() is ISyntaxDocument)
 			{
 				if (this.IsEmptySelection())
 				{
@@ -2142,7 +2142,7 @@ namespace VelneNo.Editor
 
 		public void UncommentLines()
 		{
-			if (this.view.ba() is ISyntaxDocument)
+			if (this.view.Lexer() is ISyntaxDocument)
 			{
 				if (this.IsEmptySelection())
 				{
@@ -2461,7 +2461,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public bool CanPaste()
 		{
-			if (this.view.cu())
+			if (this.view.IsReadOnlyView())
 			{
 				return false;
 			}
@@ -2558,7 +2558,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public bool DeleteSelection()
 		{
-			if (this.view.cu())
+			if (this.view.IsReadOnlyView())
 			{
 				return false;
 			}
@@ -2838,7 +2838,7 @@ namespace VelneNo.Editor
 					stringBuilder.Append(this.SubstringRange(this.view.Lines().NameAt(extent.a().Y), extent.a().X, extent.b().X));
 					if (i != arrayList.Count - 1)
 					{
-						stringBuilder.Append(this.view.c7());
+						stringBuilder.Append(this.view.GetNewLineStr());
 					}
 				}
 				return stringBuilder.ToString();
@@ -2892,7 +2892,7 @@ namespace VelneNo.Editor
 					}
 					if (i != arrayList.Count - 1)
 					{
-						stringBuilder.Append(new string('\0', this.view.c7().Length));
+						stringBuilder.Append(new string('\0', this.view.GetNewLineStr().Length));
 					}
 				}
 				return stringBuilder.ToString();
@@ -2940,7 +2940,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public void CommandToggleBookmark()
 		{
-			if (this.view.cx())
+			if (this.view.IsBookmarkLocked())
 			{
 				return;
 			}
@@ -3105,10 +3105,10 @@ namespace VelneNo.Editor
 				IDocumentNodes lines = this.view.Lines();
 				Point value = this.view.CaretPosition();
 				string text = lines.NameAt(value.Y);
-				this.view.b6();
+				this.view.BeginUpdate();
 				((IDocumentOptions)document).HasOptionFlag(int.MaxValue);
 				((IDocumentOptions)document).IsDirty();
-				this.view.b7();
+				this.view.EndUpdate();
 				((IDocumentOptions)document).IsReadOnly();
 				((ICaretHost)document).ExtendCaretTo(0, document.CaretPosition().Y + 1);
 				((IDocumentOptions)document).ReadLine(text);
@@ -3364,7 +3364,7 @@ namespace VelneNo.Editor
 				{
 					if (!flag)
 					{
-						stringBuilder.Append(new string('\0', this.view.c7().Length));
+						stringBuilder.Append(new string('\0', this.view.GetNewLineStr().Length));
 					}
 					stringBuilder.Append(text);
 					flag = false;
@@ -3388,7 +3388,7 @@ namespace VelneNo.Editor
 				{
 					if (!flag)
 					{
-						stringBuilder.Append(this.view.c7());
+						stringBuilder.Append(this.view.GetNewLineStr());
 					}
 					stringBuilder.Append(text);
 					flag = false;

@@ -786,7 +786,7 @@ namespace VelneNo.Editor
             // its start.
             if (((TextEditor)(object)owner.Source()).IsBracketLanguage())
             {
-                ISyntaxDocument document = owner.ba() as ISyntaxDocument;
+                ISyntaxDocument document = owner.Lexer() as ISyntaxDocument;
 
                 markers.BeginUpdate();
                 try
@@ -1311,7 +1311,7 @@ namespace VelneNo.Editor
             if (wrapAtMargin)
                 return owner.Margin().j() * owner.Painter().CharWidth;
 
-            return owner.ViewBounds().Width - ((GutterControl)(object)owner.ai()).GetContentWidth();
+            return owner.ViewBounds().Width - ((GutterControl)(object)owner.Gutter()).GetContentWidth();
         }
 
         public virtual void Refresh()
@@ -2209,7 +2209,7 @@ namespace VelneNo.Editor
 
         protected internal bool HasScrollBars()
         {
-            return !owner.c4() && (owner.Scrolling().d() == RichTextBoxScrollBars.Both ||
+            return !owner.IsWordWrap() && (owner.Scrolling().d() == RichTextBoxScrollBars.Both ||
                 owner.Scrolling().d() == RichTextBoxScrollBars.Horizontal ||
                 (owner.Scrolling().d() == RichTextBoxScrollBars.ForcedBoth ||
                 owner.Scrolling().d() == RichTextBoxScrollBars.ForcedHorizontal) &&
@@ -2302,7 +2302,7 @@ namespace VelneNo.Editor
             int delta = pointA.Y - Math.Max(this.GetVisibleCount() - 1, 0);
             if (delta > 0)
             {
-                if ((owner.cm() & DrawOptions.Rulers) != 0)
+                if ((owner.ViewOptions() & DrawOptions.Rulers) != 0)
                 {
                     // With rulers drawn, a row past the end maps to the same overshoot below the
                     // last owner line.

@@ -134,7 +134,7 @@ namespace VelneNo.Editor
                 }
                 else
                 {
-                    bounds.Offset((-curRender.GetScrollPosition().GetHorizontal() * curRender.GetFontMetrics().GetCharWidth()), (-curRender.GetScrollPosition().GetVertical() * curRender.GetFontMetrics().GetLineHeight()));
+                    bounds.Offset((-curRender.GetScrollPosition().GetHorizontal() * curRender.Painter().CharWidth), (-curRender.GetScrollPosition().GetVertical() * curRender.Painter().LineHeight));
                 }
             }
         }
@@ -232,7 +232,7 @@ namespace VelneNo.Editor
                     if (!vBarRender.HitTestRender(graphics, rectangle3, ScrollMode.Off, StyleFlags.Flag23, stackXFromQuery))
                     {
                         bool flag = this.settings.GetShowMargins();
-                        int num2 = vBarRender.GetTextMetrics().GetLineHeight();
+                        int num2 = vBarRender.Painter().LineHeight;
                         if (num2 != 0)
                         {
                             // Content height is trimmed to a whole number of lines. For example,
@@ -401,7 +401,7 @@ namespace VelneNo.Editor
             if (this.settings != null)
             {
                 IEditorView curRender = this.settings.GetEditorView();
-                int num = curRender.GetFontMetrics().GetLineHeight();
+                int num = curRender.Painter().LineHeight;
                 if (this.settings.GetLayoutMode() == AlignMode.Right)
                 {
                     if (!this.settings.GetShowMargins())

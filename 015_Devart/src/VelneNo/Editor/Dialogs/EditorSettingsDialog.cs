@@ -49,9 +49,9 @@ namespace VelneNo.Editor.Dialogs
 				StyleDefinition definition = DefaultEntries.Defaults[i];
 				style.set_Name(definition.Description);
 				style.set_Description(definition.Name);
-				style.set_ForeColor(definition.ForeColor);
-				style.set_BackColor(definition.BackColor);
-				style.set_FontStyle(definition.FontStyle);
+				style.ForeColor = definition.ForeColor;
+				style.BackColor = definition.BackColor;
+				style.FontStyle = definition.FontStyle;
 				style.set_DefinedFlag(definition.IsEnabled);
 				// The first 18 entries always allow italic and bold; later entries allow them only
 				// when the matching colour is set. ToggleFlag uses the same limit of 18.
@@ -101,11 +101,11 @@ namespace VelneNo.Editor.Dialogs
 					if (index >= 0)
 					{
 						IStyle target = targets[index];
-						target.set_ForeColor(source.get_Color());
-						target.set_BackColor(source.h());
-						target.set_FontStyle(source.i());
+						target.ForeColor = source.ForeColor;
+						target.BackColor = source.h();
+						target.FontStyle = source.i();
 						target.set_Name(source.get_Name());
-						target.set_Description(source.get_Description());
+						target.set_Description(source.Description);
 						target.set_AllowItalic(source.get_ForeColor());
 						target.set_AllowUnderline(source.m());
 						target.set_AllowStrikethrough(source.get_ForeColorName());
@@ -162,7 +162,7 @@ namespace VelneNo.Editor.Dialogs
 		/// </summary>
 		public bool IsFlagSet(int index)
 		{
-			return index >= 0 && this.document.GetBlock().get_FontFamily()[index].get_Description() != string.Empty;
+			return index >= 0 && this.document.GetBlock().Styles[index].Description != string.Empty;
 		}
 
 		/// <summary>
@@ -176,7 +176,7 @@ namespace VelneNo.Editor.Dialogs
 
 		public bool ClearFlag(int index)
 		{
-			return index >= 0 && this.document.GetBlock().get_FontFamily()[index].get_AllowItalic();
+			return index >= 0 && this.document.GetBlock().Styles[index].AllowItalic;
 		}
 
 		/// <summary>
@@ -208,62 +208,62 @@ namespace VelneNo.Editor.Dialogs
 			this.BaseFont(editor.Font);
 			// Each named style is looked up again on every use; a null result means the scheme has
 			// no such style and the editor value is not copied.
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).set_BackColor(editor.BackColor);
+				this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName).BackColor = editor.BackColor;
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName).set_ForeColor(editor.Spelling().d());
+				this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName).ForeColor = editor.Spelling().d();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).set_ForeColor(editor.HyperText().h());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).set_FontStyle(editor.HyperText().g());
+				this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).ForeColor = editor.HyperText().h();
+				this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).FontStyle = editor.HyperText().g();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName).set_ForeColor(editor.Gutter().ai());
+				this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName).ForeColor = editor.Gutter().ai();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).set_BackColor(editor.Gutter().ab());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).set_ForeColor(editor.Gutter().ac());
+				this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).BackColor = editor.Gutter().ab();
+				this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).ForeColor = editor.Gutter().ac();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName).set_ForeColor(editor.WhiteSpace().s());
+				this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName).ForeColor = editor.WhiteSpace().s();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName).set_ForeColor(editor.Gutter().au());
+				this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName).ForeColor = editor.Gutter().au();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName).set_ForeColor(editor.Gutter().av());
+				this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName).ForeColor = editor.Gutter().av();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName).set_ForeColor(editor.LineSeparator().l());
+				this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName).ForeColor = editor.LineSeparator().l();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).set_ForeColor(editor.Braces().l());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).set_BackColor(editor.Braces().m());
+				this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).ForeColor = editor.Braces().l();
+				this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).BackColor = editor.Braces().m();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName).set_ForeColor(editor.Outlining().d());
+				this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName).ForeColor = editor.Outlining().d();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).set_ForeColor(editor.Selection().br());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).set_BackColor(editor.Selection().bs());
+				this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).ForeColor = editor.Selection().br();
+				this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).BackColor = editor.Selection().bs();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).set_ForeColor(editor.Selection().bt());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).set_BackColor(editor.Selection().bv());
+				this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).ForeColor = editor.Selection().bt();
+				this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).BackColor = editor.Selection().bv();
 			}
 		}
 
@@ -297,68 +297,68 @@ namespace VelneNo.Editor.Dialogs
 				// scheme, nothing is merged.
 				this.MergeStyles(this.BaseFont(), this.GetDocumentStyles(editor));
 				((IStatusBar)editor.HyperText()).SetStatusVisible(this.ShowTabs());
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName) != null)
 				{
-					editor.Spelling().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName).get_Color());
+					editor.Spelling().a(this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName) != null)
 				{
-					editor.HyperText().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).get_Color());
-					editor.HyperText().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).i());
+					editor.HyperText().a(this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).ForeColor);
+					editor.HyperText().a(this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).FontStyle);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName) != null)
 				{
-					editor.Gutter().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName).get_Color());
+					editor.Gutter().c(this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName) != null)
 				{
-					editor.Gutter().d(this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).h());
+					editor.Gutter().d(this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName).BackColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName) != null)
 				{
-					editor.Gutter().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).h());
-					editor.Gutter().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).get_Color());
+					editor.Gutter().a(this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).BackColor);
+					editor.Gutter().b(this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
 				{
-					editor.WhiteSpace().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName).get_Color());
+					editor.WhiteSpace().a(this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
 				{
-					editor.Gutter().f(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName).get_Color());
+					editor.Gutter().f(this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
 				{
-					editor.Gutter().g(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName).get_Color());
+					editor.Gutter().g(this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName) != null)
 				{
-					editor.LineSeparator().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName).get_Color());
+					editor.LineSeparator().c(this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName).ForeColor);
 				}
 				// The back colour is only applied when it is set, so an empty colour keeps the
 				// editor's current background.
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName) != null && this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).h() != Color.Empty)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName) != null && this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName).BackColor != Color.Empty)
 				{
-					editor.BackColor = this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).h();
+					editor.BackColor = this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName).BackColor;
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName) != null)
 				{
-					editor.Braces().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).get_Color());
-					editor.Braces().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).h());
+					editor.Braces().a(this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).ForeColor);
+					editor.Braces().b(this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).BackColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
 				{
-					editor.Outlining().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName).get_Color());
+					editor.Outlining().a(this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
 				{
-					editor.Selection().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).get_Color());
-					editor.Selection().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).h());
+					editor.Selection().a(this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).ForeColor);
+					editor.Selection().b(this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).BackColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
 				{
-					editor.Selection().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).get_Color());
-					editor.Selection().e(this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).h());
+					editor.Selection().c(this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).ForeColor);
+					editor.Selection().e(this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).BackColor);
 				}
 			}
 			finally
