@@ -123,7 +123,7 @@ namespace VelneNo.Editor
 
 		public int WriteLine(string text)
 		{
-			for (int i = 0; i < this.o(); i++)
+			for (int i = 0; i < this.Count; i++)
 			{
 				if (((EditorBuffer)this.lines[i]).GetText().Equals(text))
 				{
@@ -161,10 +161,10 @@ namespace VelneNo.Editor
 
 		public void LastIndexOfChar(int index)
 		{
-			if (index >= 0 && index < this.o())
+			if (index >= 0 && index < this.Count)
 			{
 				this.lines.RemoveAt(index);
-				if (index < this.o())
+				if (index < this.Count)
 				{
 					EditorBuffer line = (EditorBuffer)this.lines[index];
 					// Clears bit 0 of the style on the line that moved into the removed slot, the
@@ -182,7 +182,7 @@ namespace VelneNo.Editor
 
 		public IEditorSource CountAt(int index)
 		{
-			if (index < 0 || index >= this.o())
+			if (index < 0 || index >= this.Count)
 			{
 				// Out-of-range lines yield a fresh empty line rather than null, and the result is
 				// not stored.
@@ -198,7 +198,7 @@ namespace VelneNo.Editor
 
 		public int RemoveNode(int index)
 		{
-			if (index < 0 || index >= this.o())
+			if (index < 0 || index >= this.Count)
 			{
 				return 0;
 			}
@@ -238,7 +238,7 @@ namespace VelneNo.Editor
 
 		public IList Compact()
 		{
-			ArrayList list = new ArrayList(this.o());
+			ArrayList list = new ArrayList(this.Count);
 			foreach (object item in this.lines)
 			{
 				EditorBuffer line = (EditorBuffer)item;
@@ -254,8 +254,8 @@ namespace VelneNo.Editor
 
 		public string[] Document()
 		{
-			string[] result = new string[this.o()];
-			for (int i = 0; i < this.o(); i++)
+			string[] result = new string[this.Count];
+			for (int i = 0; i < this.Count; i++)
 			{
 				result[i] = this.GetLineText(i);
 			}
@@ -371,7 +371,7 @@ namespace VelneNo.Editor
 					((IBufferView)this.owner).SetBufferSource(this.owner.BufferSource() | PaintFlags.Flag2);
 					if (attributes != null)
 					{
-						((TextEditor)this.owner).SetDirtyFrom(this.o());
+						((TextEditor)this.owner).SetDirtyFrom(this.Count);
 					}
 				}
 				// The whole range is marked changed, so listeners redraw everything after a
@@ -464,7 +464,7 @@ namespace VelneNo.Editor
 		[SpecialName]
 		public string GetLineText(int index)
 		{
-			if (index < 0 || index >= this.o())
+			if (index < 0 || index >= this.Count)
 			{
 				return string.Empty;
 			}
@@ -515,7 +515,7 @@ namespace VelneNo.Editor
 		{
 			// Begin, End and Indexes form a manual cursor. Indexes must be called first, or
 			// enumIndex keeps its last value.
-			if (this.enumIndex >= 0 && this.enumIndex < this.o())
+			if (this.enumIndex >= 0 && this.enumIndex < this.Count)
 			{
 				return ((EditorBuffer)this.lines[this.enumIndex]).GetText();
 			}
@@ -525,7 +525,7 @@ namespace VelneNo.Editor
 		public bool End()
 		{
 			this.enumIndex++;
-			return this.enumIndex < this.o();
+			return this.enumIndex < this.Count;
 		}
 
 		public void Indexes()

@@ -36,7 +36,7 @@ namespace VelneNo.Editor
 			painter = new GdiRenderer();
 			source = new TextEditor();
 			source.SetDocumentLanguage(this);
-			displayLines = new TextBuffer(this, source.MarkSaved());
+			displayLines = new TextBuffer(this, source.DocumentEncoding());
 			selection = new SelectionController(this);
 			gutter = new GutterControl(this);
 			scrolling = new RichTextScrollManager(this);
@@ -64,7 +64,7 @@ namespace VelneNo.Editor
 		/// <summary>The document's text lines.</summary>
 		public IDocumentNodes Lines()
 		{
-			return source.MarkSaved();
+			return source.DocumentEncoding();
 		}
 
 		/// <summary>The lines as displayed (wrapped, folded).</summary>

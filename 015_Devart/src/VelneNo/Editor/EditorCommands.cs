@@ -169,9 +169,9 @@ namespace VelneNo.Editor
 			this.CommandGroup15 = new ObjectAction(this.SetPrimaryValue);
 			this.CommandGroup16 = new ObjectAction(this.SetSecondaryValue);
 			this.CommandSlot32 = new VoidAction(this.ConfirmOrCommit);
-			this.CommandSlot33 = new VoidAction(commands.ax);
-			this.CommandSlot34 = new VoidAction(commands.ay);
-			this.CommandSlot35 = new VoidAction(commands.aw);
+			this.CommandSlot33 = new VoidAction(commands.DeleteWordBack);
+			this.CommandSlot34 = new VoidAction(commands.DeleteWordForward);
+			this.CommandSlot35 = new VoidAction(commands.DeleteForward);
 			this.CommandSlot36 = new VoidAction(commands.CommandToggleBookmark);
 			this.CommandSlot37 = new VoidAction(this.NavigateBack);
 			this.CommandSlot38 = new VoidAction(commands.CommandPreviousBookmark);
@@ -179,10 +179,10 @@ namespace VelneNo.Editor
 			this.CommandSlot40 = new VoidAction(commands.CommandUnfoldAll);
 			// view.aq() is evaluated now, at construction, so these two delegates stay bound to
 			// whatever object it returned at that moment.
-			this.CommandSlot28 = new VoidAction(view.Outlining().aw);
-			this.CommandSlot29 = new VoidAction(commands.ai);
-			this.CommandSlot30 = new VoidAction(view.Outlining().ax);
-			this.CommandSlot31 = new VoidAction(commands.ak);
+			this.CommandSlot28 = new VoidAction(view.Outlining().InvertSelection);
+			this.CommandSlot29 = new VoidAction(commands.ToggleOutlining);
+			this.CommandSlot30 = new VoidAction(view.Outlining().SelectAll);
+			this.CommandSlot31 = new VoidAction(commands.ToggleAllOutlining);
 			this.CommandSlot41 = new VoidAction(this.RefreshPrimaryView);
 			this.CommandSlot42 = new VoidAction(this.RefreshSecondaryView);
 			this.CommandSlot43 = new VoidAction(this.RunEditorMain);
@@ -194,9 +194,9 @@ namespace VelneNo.Editor
 			this.CommandSlot49 = new VoidAction(this.ToggleRightPanel);
 			this.CommandSlot50 = new VoidAction(view.ResetSearch);
 			this.CommandSlot51 = new VoidAction(this.ShowSidebar);
-			this.CommandSlot52 = new VoidAction(commands.ap);
-			this.CommandSlot53 = new VoidAction(commands.ao);
-			this.CommandSlot54 = new VoidAction(commands.aq);
+			this.CommandSlot52 = new VoidAction(commands.CommandCut);
+			this.CommandSlot53 = new VoidAction(commands.CommandCopy);
+			this.CommandSlot54 = new VoidAction(commands.CommandPaste);
 			this.CommandSlot55 = new VoidAction(view.c8);
 			this.CommandSlot56 = new VoidAction(view.c9);
 			this.CommandSlot57 = new VoidAction(view.da);
@@ -222,37 +222,37 @@ namespace VelneNo.Editor
 			this.CommandSlot77 = new VoidAction(commands.CommandMoveDown);
 			this.CommandSlot78 = new VoidAction(commands.a2);
 			this.CommandSlot79 = new VoidAction(commands.a3);
-			this.CommandSlot80 = new VoidAction(commands.p);
+			this.CommandSlot80 = new VoidAction(commands.SelectWordAtCaret);
 			this.CommandSlot81 = new VoidAction(commands.CommandToggleOverwrite);
-			this.CommandSlot82 = new VoidAction(commands.az);
+			this.CommandSlot82 = new VoidAction(commands.DeleteLineOrSelection);
 			this.CommandSlot83 = new VoidAction(view.SaveAs);
 			this.CommandSlot84 = new VoidAction(view.Save);
 			this.CommandGroup17 = new ObjectAction(this.SendCharacter);
 		}
 		public void RunPrimaryAction()
 		{
-			this.editorView.Source().i().a();
+			this.editorView.Source().DocumentStyle().a();
 		}
 		public void SetPrimaryValue(object value)
 		{
 			// The boxed value must be an int; a long, short or string throws on unboxing.
-			this.editorView.Source().i().c((int)value);
+			this.editorView.Source().DocumentStyle().c((int)value);
 		}
 		public void RunSecondaryAction()
 		{
-			this.editorView.Source().i().d();
+			this.editorView.Source().DocumentStyle().d();
 		}
 		public void RunTertiaryAction()
 		{
-			this.editorView.Source().i().e();
+			this.editorView.Source().DocumentStyle().e();
 		}
 		public void RunQuaternaryAction()
 		{
-			this.editorView.Source().i().b();
+			this.editorView.Source().DocumentStyle().b();
 		}
 		public void SetSecondaryValue(object value)
 		{
-			this.editorView.Source().i().f((int)value);
+			this.editorView.Source().DocumentStyle().f((int)value);
 		}
 		/// <summary>
 		/// A non-empty search pattern with search enabled takes priority: the current match is
@@ -267,16 +267,16 @@ namespace VelneNo.Editor
 			}
 			else
 			{
-				this.editorView.Selection().av();
+				this.editorView.Selection().MoveCaretBack();
 			}
 		}
 		public void RefreshPrimaryView()
 		{
-			this.editorView.Source().r();
+			this.editorView.Source().Undo();
 		}
 		public void RefreshSecondaryView()
 		{
-			this.editorView.Source().s();
+			this.editorView.Source().Redo();
 		}
 		public void RunEditorMain()
 		{
@@ -443,7 +443,7 @@ namespace VelneNo.Editor
 		public void ResetEditorState()
 		{
 			this.editorView.MoveToPreviousBracket();
-			this.editorView.Selection().q();
+			this.editorView.Selection().SelectAll();
 		}
 		/// <summary>
 		/// Casts the view to ISearchEngine; a view that does not implement it throws

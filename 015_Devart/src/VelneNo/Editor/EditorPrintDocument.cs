@@ -167,9 +167,9 @@ namespace VelneNo.Editor {
 
             // With Flag4 set and bk() false the text is copied; otherwise the print view shares
             // the editor's document host.
-            if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().bk() ) {
+            if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().IsEmptySelection() ) {
                 ( (IRenderHost)this.printView ).SetRenderMode( view.Lexer() );
-                ( (TextBuffer2)(object)this.printView.Lines() ).SetText( view.Selection().bp(), view.Source().b( ) ? ( (SelectionController)(object)view.Selection() ).SelectedTextRaw() : null );
+                ( (TextBuffer2)(object)this.printView.Lines() ).SetText( view.Selection().SelectedTextRaw(), view.Source().b( ) ? ( (SelectionController)(object)view.Selection() ).SelectedTextRaw() : null );
             }
             else
                 this.printView.SetDocumentHost( view.Source() );
@@ -182,8 +182,8 @@ namespace VelneNo.Editor {
             this.printView.Gutter().a( false );
             this.printView.Gutter().a( ( this.printJob.HeaderFormat() & ScrollFlags.Flag1 ) == 0 ? RenderFlags.None : RenderFlags.Flag1 );
             this.printView.Gutter().d( this.printView.BackColor );
-            if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().bk() )
-                this.printView.Gutter().b( this.printView.Gutter().af() + view.Selection().bn().Top );
+            if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().IsEmptySelection() )
+                this.printView.Gutter().b( this.printView.Gutter().af() + view.Selection().CommandBounds().Top );
             this.printView.Margin().a( false );
 
             ( (ISelectionProvider)this.printView.Braces()).SetSelectionFlags( TextFlags.None );

@@ -36,8 +36,8 @@ namespace VelneNo.Editor {
 
         public EditorPrintService( IEditorView view ) {
             this.view        = view;
-            this.pageMargins = new MarginHandle( view.Pages().a( 0 ) );
-            this.pageRange   = new MarginHandle( view.Pages().a( 0 ) );
+            this.pageMargins = new MarginHandle( view.Pages().GetItem( 0 ) );
+            this.pageRange   = new MarginHandle( view.Pages().GetItem( 0 ) );
             this.document    = new EditorPrintDocument( this, this.printerSettings );
             this.document.PrinterSettings = this.printerSettings;
         }
@@ -207,7 +207,7 @@ namespace VelneNo.Editor {
 
             this.OptionsDialog().Options( this.PrintPreviewView() );
             this.OptionsDialog().Settings( this.DefaultPrintFlags() );
-            this.OptionsDialog().Caption( this.view.Source().d() );
+            this.OptionsDialog().Caption( this.view.Source().DocumentPath() );
             return this.OptionsDialog().ShowDialog();
         }
         DialogResult IPrintJob.ShowOptionsDialog() { return this.PrinterSettings(); }
@@ -315,7 +315,7 @@ namespace VelneNo.Editor {
         /// Flag4 is added to the footer flags whenever bk() is false.
         /// </summary>
         public ScrollFlags DefaultPrintFlags() {
-            if ( !this.view.Selection().bk() )
+            if ( !this.view.Selection().IsEmptySelection() )
                 return this.footerFormat | ScrollFlags.Flag4;
             return this.footerFormat;
         }

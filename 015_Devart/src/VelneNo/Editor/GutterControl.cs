@@ -182,7 +182,7 @@ internal class GutterControl : a5
 				// Fills with the gutter back color only when line numbers are shown and the Flag1
 				// gutter style is on. Otherwise it fills with the view's own background color, so
 				// the box blends with whatever lies underneath it.
-				g.BackColor = showLineNumbers && ((view.Outlining().a5() & EditFlags.Flag1) != 0) ? GetBackColor() : ((ChartModel)view).e(false);
+				g.BackColor = showLineNumbers && ((view.Outlining().LayoutGrid() & EditFlags.Flag1) != 0) ? GetBackColor() : ((ChartModel)view).e(false);
 				g.FillRect(rc2);
 			}
 			finally
@@ -235,7 +235,7 @@ internal class GutterControl : a5
 
 		try
 		{
-			g.TextColor = view.Outlining().d();
+			g.TextColor = view.Outlining().HighlightColor();
 			if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag15), tokenState))
 			{
 				RenderLine(g, x + (size >> 1), indent, x + (size >> 1), indent + rowHeight);
@@ -274,8 +274,8 @@ internal class GutterControl : a5
 
 		try
 		{
-			g.BackColor = layout.d();
-			g.TextColor = layout.d();
+			g.BackColor = layout.HighlightColor();
+			g.TextColor = layout.HighlightColor();
 			if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag16), tokenState))
 			{
 				RenderStyleCollapsed(g, rc, !bIsFirst);
@@ -554,7 +554,7 @@ internal class GutterControl : a5
 	{
 		// When line numbers sit inside the fold area (Flag1 gutter style), the fold box comes just
 		// before the marker column. Otherwise it is placed at the right edge of the content width.
-		if (view != null && (view.Outlining().a5() & EditFlags.Flag1) != 0 && GetShowLineNumbers())
+		if (view != null && (view.Outlining().LayoutGrid() & EditFlags.Flag1) != 0 && GetShowLineNumbers())
 		{
 			return GetMac() - GetMW() - GetLIW() + (bSelected ? innerLeftPadding : 0);
 		}
@@ -592,7 +592,7 @@ internal class GutterControl : a5
 				// When checking visibility with outlining on, the change bar is hidden unless line
 				// numbers are shown in the Flag1 style, where it shares space with the fold
 				// column.
-				if (!GetShowLineNumbers() || ((view.Outlining().a5() & EditFlags.Flag1) == 0))
+				if (!GetShowLineNumbers() || ((view.Outlining().LayoutGrid() & EditFlags.Flag1) == 0))
 				{
 					width		= 0;
 				}
@@ -606,7 +606,7 @@ internal class GutterControl : a5
 	{
 		// Starts from the right edge of the content area and steps back either one fold-column
 		// width or one change-bar width, matching the layout chosen in GetLNW.
-		return GetContentWidth() - ((IsOutliningEnabled() && view != null && (!GetShowLineNumbers() || ((view.Outlining().a5() & EditFlags.Flag1) == 0)) ? GetLIW() : GetLNW(false)));
+		return GetContentWidth() - ((IsOutliningEnabled() && view != null && (!GetShowLineNumbers() || ((view.Outlining().LayoutGrid() & EditFlags.Flag1) == 0)) ? GetLIW() : GetLNW(false)));
 	}
 
 	private int GetMac()
@@ -630,7 +630,7 @@ internal class GutterControl : a5
 
 		width += GetMW();
 
-		if (bCheckVisibility && view != null && (view.Outlining().a5() & EditFlags.Flag1) != 0)
+		if (bCheckVisibility && view != null && (view.Outlining().LayoutGrid() & EditFlags.Flag1) != 0)
 		{
 			width 		+= GetLIW();
 		}
@@ -677,11 +677,11 @@ internal class GutterControl : a5
 				IPrintLayout	line;
 				int				visibleItemCount;
 
-				if (view.Pages().s() == AlignMode.Right)
+				if (view.Pages().Alignment() == AlignMode.Right)
 				{
 					// In right-aligned (page) mode, the last page's line count is taken. If there
 					// are no pages, a fallback page is used.
-					line		= view.Pages().y() > 0 ? view.Pages().a(view.Pages().y() - 1) : view.Pages().u();
+					line		= view.Pages().ItemCount() > 0 ? view.Pages().GetItem(view.Pages().ItemCount() - 1) : view.Pages().CurrentItem();
 					visibleItemCount	= line.u();
 				}
 				else
@@ -721,7 +721,7 @@ internal class GutterControl : a5
 
 	private bool IsOutliningEnabled()
 	{
-		return view != null && view.Outlining().a4();
+		return view != null && view.Outlining().IsLayoutValid();
 	}
 
 	/// <summary>
@@ -730,9 +730,9 @@ internal class GutterControl : a5
 	/// </summary>
 	private Point DecodePosition(int x, int y)
 	{
-		if (view != null && view.Pages().s() == AlignMode.Right)
+		if (view != null && view.Pages().Alignment() == AlignMode.Right)
 		{
-			Rectangle			r = view.Pages().d(x, y).s();
+			Rectangle			r = view.Pages().CellAtIndex(x, y).s();
 
 			x				-= r.Left;
 			y				-= r.Top;
@@ -768,10 +768,10 @@ internal class GutterControl : a5
 		int				y = rcWorkarea.Top;
 		int				rowHeight = _g.LineHeight;
 
-		EditFlags		gutterStyle	= view.Outlining().a5();
+		EditFlags		gutterStyle	= view.Outlining().LayoutGrid();
 
 		bool			bShowStyle 	= ((gutterStyle & EditFlags.Flag2) != 0);
-		bool			bShowExpand	= view.Outlining().a4();
+		bool			bShowExpand	= view.Outlining().IsLayoutValid();
 		bool			bShowLN		= ((options & RenderFlags.Flag3) != 0);
 		bool			bShowLB		= IsLineNumberAreaVisible();
 		bool			bShowBM		= ((options & RenderFlags.Flag4) != 0);
@@ -844,14 +844,14 @@ internal class GutterControl : a5
 					if (bShowBM)
 					{
 						Point			pt = ((TextBuffer)view.DisplayLines()).a(int.MaxValue, nLine, true, false, false);
-						view.Source().i().a(grc, pt, nav);
+						view.Source().DocumentStyle().a(grc, pt, nav);
 
 						// Takes only the first item with a valid image index. When outlining is
 						// on, items inside collapsed regions are skipped. int.MaxValue stands for
 						// "use the default image".
 						foreach (IViewportInfo _item in nav)
 						{
-							if (!view.Outlining().a4() || view.Outlining().f(new Point(_item.ViewportHeight(), _item.ViewportWidth())))
+							if (!view.Outlining().IsLayoutValid() || view.Outlining().IsPointInLayout(new Point(_item.ViewportHeight(), _item.ViewportWidth())))
 							{
 								int			iIndex = _item.ViewportScroll();
 								if (iIndex == int.MaxValue)
@@ -872,9 +872,9 @@ internal class GutterControl : a5
 					// 1.3 check bookmark
 					if (y >= rcWorkarea.Top - GetImages().ImageSize.Height && grc.X == 0)
 					{
-						if (!view.Outlining().a4() || view.Outlining().m(grc.Y))
+						if (!view.Outlining().IsLayoutValid() || view.Outlining().IsIndexVisible(grc.Y))
 						{
-							((RowCollection)view.Source().h()).InsertItems(grc.Y, nav2);
+							((RowCollection)view.Source().DocumentFormat()).InsertItems(grc.Y, nav2);
 
 							if (nav2.Count > 0)
 							{
@@ -1450,7 +1450,7 @@ internal class GutterControl : a5
 				// Fill rectangles      
 				if (!IsEditing())
 				{
-					if (((view.Outlining().a5() & EditFlags.Flag1) == 0) || !GetShowLineNumbers())
+					if (((view.Outlining().LayoutGrid() & EditFlags.Flag1) == 0) || !GetShowLineNumbers())
 					{
 						width			= GetLIW();
 						if (width != 0)

@@ -180,6 +180,7 @@ namespace VelneNo.Editor {
 		void ClearHighlight();
 		void ApplyHighlight();
 		void SetHighlightColor(Color value);
+		Color HighlightColor();
 	}
 
 	internal interface IThemeSettings : EditorPanel {
@@ -604,6 +605,10 @@ namespace VelneNo.Editor {
 		int DocumentRevision();
 
 		void ReparseNow();
+		void Undo();
+		void Redo();
+		bool IsFoldingLanguage();
+		bool IsHighlightLanguage();
 	}
 
 	internal interface ICommandSink {
@@ -720,6 +725,13 @@ namespace VelneNo.Editor {
 		void SetCommandHistory(ViewMode value);
 		void AddCommandExecuted(EventHandler handler);
 		void RemoveCommandExecuted(EventHandler handler);
+		bool IsEmptySelection();
+		string SelectedTextRaw();
+		void MoveCaretBack();
+		void DeleteWordBack();
+		void DeleteForward();
+		void DeleteWordForward();
+		void DeleteLineOrSelection();
 	}
 
 	internal interface IPaintSettings : ISelectionProvider {

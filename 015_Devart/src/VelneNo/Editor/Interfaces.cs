@@ -192,6 +192,10 @@ internal interface IPageGrid : IEnumerable
   [MethodImpl(MethodImplOptions.Synchronized)]
   [SpecialName]
   void UnsubscribeChanged(LineChangedHandler handler);
+
+  int TotalHeight();
+
+  int PageWidth();
 }
 
 internal interface IStringSettings : IViewportInfo

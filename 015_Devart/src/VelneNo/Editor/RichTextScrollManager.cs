@@ -57,9 +57,9 @@ namespace VelneNo.Editor
         {
             if (this.host != null)
             {
-                if (this.host.Pages().s() == AlignMode.Right)
+                if (this.host.Pages().Alignment() == AlignMode.Right)
                 {
-                    return this.host.Pages().z();
+                    return this.host.Pages().TotalHeight();
                 }
                 else
                 {
@@ -76,13 +76,13 @@ namespace VelneNo.Editor
                 return 0;
             }
             AlignMode mode;
-            if ((mode = this.host.Pages().s()) == AlignMode.Center)
+            if ((mode = this.host.Pages().Alignment()) == AlignMode.Center)
             {
-                return this.host.LineHeightAt(this.host.Pages().aa());
+                return this.host.LineHeightAt(this.host.Pages().PageWidth());
             }
             else if (mode == AlignMode.Right)
             {
-                return this.host.Pages().aa();
+                return this.host.Pages().PageWidth();
             }
             else
             {
@@ -285,7 +285,7 @@ namespace VelneNo.Editor
             if (showVertical)
             {
                 maximum = this.GetVerticalExtent();
-                largeChange = (this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.VisibleLines();
+                largeChange = (this.host.Pages().Alignment() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.VisibleLines();
                 // Outside forced modes a bar is hidden, by passing a page of -1, when the extent
                 // fits in one page. For example, an extent of 15 with a page of 20 hides it.
                 if (!forced && maximum <= largeChange)
@@ -301,7 +301,7 @@ namespace VelneNo.Editor
             if (showHorizontal)
             {
                 maximum = this.GetHorizontalExtent();
-                largeChange = (this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.VisibleColumns();
+                largeChange = (this.host.Pages().Alignment() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.VisibleColumns();
                 if (!forced && maximum <= largeChange)
                 {
                     largeChange = -1;
@@ -610,22 +610,22 @@ namespace VelneNo.Editor
                         // In Right mode steps are in pixels: a small step is one ak().t() unit and
                         // a large step is one view height. Otherwise steps are one line and one
                         // page of r() lines.
-                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.Pages().s() == AlignMode.Right) ? this.host.Painter().LineHeight : 1));
+                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.Painter().LineHeight : 1));
                         return;
                     }
                 case ScrollEventType.SmallIncrement:
                     {
-                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.Pages().s() == AlignMode.Right) ? this.host.Painter().LineHeight : 1));
+                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.Painter().LineHeight : 1));
                         return;
                     }
                 case ScrollEventType.LargeDecrement:
                     {
-                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.VisibleLines()));
+                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.VisibleLines()));
                         return;
                     }
                 case ScrollEventType.LargeIncrement:
                     {
-                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.VisibleLines()));
+                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.VisibleLines()));
                         return;
                     }
                 case ScrollEventType.ThumbPosition:
@@ -702,22 +702,22 @@ namespace VelneNo.Editor
                     {
                         // Same rule across: a small step is one ak().s() unit in Right mode,
                         // otherwise one column; a large step is one view width or q() columns.
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.Pages().s() == AlignMode.Right) ? this.host.Painter().CharWidth : 1));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.Painter().CharWidth : 1));
                         return;
                     }
                 case ScrollEventType.SmallIncrement:
                     {
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.Pages().s() == AlignMode.Right) ? this.host.Painter().CharWidth : 1));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.Painter().CharWidth : 1));
                         return;
                     }
                 case ScrollEventType.LargeDecrement:
                     {
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.VisibleColumns()));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.VisibleColumns()));
                         return;
                     }
                 case ScrollEventType.LargeIncrement:
                     {
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.Pages().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.VisibleColumns()));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.VisibleColumns()));
                         return;
                     }
                 case ScrollEventType.ThumbPosition:
@@ -962,9 +962,9 @@ namespace VelneNo.Editor
             value = Math.Max(value, 0);
             if (this.host != null)
             {
-                if (this.host.Pages().s() == AlignMode.Right)
+                if (this.host.Pages().Alignment() == AlignMode.Right)
                 {
-                    int extent = this.host.Pages().z();
+                    int extent = this.host.Pages().TotalHeight();
                     Rectangle viewBounds = this.host.ViewBounds();
                     int limit = extent - viewBounds.Height;
                     if (value >= limit && limit >= 0)
@@ -1019,9 +1019,9 @@ namespace VelneNo.Editor
             value = Math.Max(value, 0);
             if (this.host != null)
             {
-                if (this.host.Pages().s() == AlignMode.Right)
+                if (this.host.Pages().Alignment() == AlignMode.Right)
                 {
-                    int extent = this.host.Pages().aa();
+                    int extent = this.host.Pages().PageWidth();
                     Rectangle viewBounds = this.host.ViewBounds();
                     int limit = extent - viewBounds.Width;
                     if (value >= limit && limit >= 0)

@@ -821,7 +821,7 @@ namespace VelneNo.Editor
 				{
 					editor.ClearModified();
 				}
-				ISyntaxDocument syntax = (ISyntaxDocument)this.view.Source().k();
+				ISyntaxDocument syntax = (ISyntaxDocument)this.view.Source().DocumentMetadata();
 				TextBuffer2 lines = (TextBuffer2)this.view.Lines();
 				for (int i = this.selectionRect.Top; i <= this.selectionRect.Bottom; i++)
 				{
@@ -951,7 +951,7 @@ namespace VelneNo.Editor
 			Rectangle rectangle = this.view.ViewBounds();
 			int num = this.view.Scrolling().get_Column();
 			int num2 = this.view.Scrolling().get_SelectionStart();
-			bool flag = this.view.Pages().s() == AlignMode.Right;
+			bool flag = this.view.Pages().Alignment() == AlignMode.Right;
 			int t = this.view.Painter().LineHeight;
 			int s = this.view.Painter().CharWidth;
 			if (point.Y - t < rectangle.Top)
@@ -3072,7 +3072,7 @@ namespace VelneNo.Editor
 						this.DeleteSelection();
 						this.InsertText(text);
 						((ICaretHost)this.view).MoveCaretToPoint(rectangle.Location);
-						this.view.Selection().a(type, rectangle);
+						this.view.Selection().CommandRectSelection(type, rectangle);
 						this.DeleteSelection();
 						this.InsertText(text2);
 						return;
@@ -3307,7 +3307,7 @@ namespace VelneNo.Editor
 
 		public int CaretIndex()
 		{
-			return this.view.Source().a(this.SelectionStart());
+			return this.view.Source().DocumentIndexAt(this.SelectionStart());
 		}
 
 		int ICommandSink.CommandStatus()

@@ -139,7 +139,7 @@ namespace VelneNo.Editor
 				Color pColor = (wordColor != null && (wordColor.Flags & MarkFlags.Flag1) != 0) ? wordColor.ResolveForeground(_ColoringEditor.GetBackColor(isReadOnly)) : ((isHighlighted && _LineSeparator.FillColor() != Color.Empty) ? _LineSeparator.FillColor() : _ColoringEditor.GetBackColor(isReadOnly));
 				// The trailing area counts as selected when a selection option extends it, in
 				// block mode, or when an empty row is fully selected.
-				bool selected = hasSelection && (4 & (int)_Selection.Options()) != 0 || _Selection.SelectionType() == SelectionType.Block || isFullySelected;
+				bool selected = hasSelection && (4 & (int)_Selection.CommandBinding()) != 0 || _Selection.CommandSelectionType() == SelectionType.Block || isFullySelected;
 				// With a transparent control or back image the unselected background is skipped so
 				// the image stays visible, unless a highlight or range colour must be shown.
 				bool transparent = (_ColoringEditor.IsTransparent() || _ColoringEditor.HasBackImage()) && !isHighlighted && wordColor == null;
@@ -246,7 +246,7 @@ namespace VelneNo.Editor
 		{
 			if (xPos == int.MaxValue)
 			{
-				if ((4 & (int)_ColoringEditor.Selection().Options()) != 0 || _Selection.SelectionType() == SelectionType.Block)
+				if ((4 & (int)_ColoringEditor.Selection().CommandBinding()) != 0 || _Selection.CommandSelectionType() == SelectionType.Block)
 				{
 					xPos = _ColoringEditor.DisplaySize().Width;
 				}
@@ -272,7 +272,7 @@ namespace VelneNo.Editor
 			x1 = 0; x2 = 0;
 			if (indexLine < 0 || indexLine >= _DisplayLines.GetCount())
 				return false;
-			if (!_Selection.GetSelectionBounds(indexLine, out x1, out x2))
+			if (!_Selection.TryGetSelectionLine(indexLine, out x1, out x2))
 				return false;
 			if (x2 <= x1)
 				return false;
@@ -292,7 +292,7 @@ namespace VelneNo.Editor
 
 			if (visibleRIghtWidthRE > nonVisibleBeforeWidthRE)
 			{
-				this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Left | Border3DSide.Right, _Selection.BorderColor());
+				this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Left | Border3DSide.Right, _Selection.CommandHighlightColor());
 
 				int visLineStart, visLineEnd;
 				if (_canColoringBlockLines(line - 1, out visLineStart, out visLineEnd))
@@ -302,34 +302,34 @@ namespace VelneNo.Editor
 					if (visLineStart > nonVisibleBeforeWidthRE)
 					{
 						visLineStart = Math.Min(visLineStart, visibleRIghtWidthRE);
-						this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, Math.Min(visLineStart, visLineEnd) - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Top, _Selection.BorderColor());
+						this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, Math.Min(visLineStart, visLineEnd) - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Top, _Selection.CommandHighlightColor());
 					}
 					// Where the row above ends earlier, the uncovered right part of the top edge
 					// is drawn.
 					if (visLineEnd < visibleRIghtWidthRE)
 					{
-						this._drawBounds(new Rectangle(visLineEnd, yPosY, visibleRIghtWidthRE - visLineEnd, _g.LineHeight), Border3DSide.Top, _Selection.BorderColor());
+						this._drawBounds(new Rectangle(visLineEnd, yPosY, visibleRIghtWidthRE - visLineEnd, _g.LineHeight), Border3DSide.Top, _Selection.CommandHighlightColor());
 					}
 				}
 				else
 				{
-					this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Top, _Selection.BorderColor());
+					this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Top, _Selection.CommandHighlightColor());
 				}
 				if (_canColoringBlockLines(line + 1, out visLineStart, out visLineEnd))
 				{
 					if (visLineStart > nonVisibleBeforeWidthRE)
 					{
 						visLineStart = Math.Min(visLineStart, visibleRIghtWidthRE);
-						this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visLineStart - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Bottom, _Selection.BorderColor());
+						this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visLineStart - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Bottom, _Selection.CommandHighlightColor());
 					}
 					if (visLineEnd < visibleRIghtWidthRE)
 					{
 						visLineEnd = Math.Max(visLineEnd, nonVisibleBeforeWidthRE);
-						this._drawBounds(new Rectangle(visLineEnd, yPosY, visibleRIghtWidthRE - visLineEnd, _g.LineHeight), Border3DSide.Bottom, _Selection.BorderColor());
+						this._drawBounds(new Rectangle(visLineEnd, yPosY, visibleRIghtWidthRE - visLineEnd, _g.LineHeight), Border3DSide.Bottom, _Selection.CommandHighlightColor());
 					}
 				}
 				else
-					this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Bottom, _Selection.BorderColor());
+					this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Bottom, _Selection.CommandHighlightColor());
 			}
 		}
 
@@ -505,8 +505,8 @@ namespace VelneNo.Editor
 			{
 				Color oldPen = _g.BorderColor;
 				Color oldBack = _g.BackColor;
-				_g.BackColor = _Outlining.OutlineColor();
-				_g.BorderColor = _Outlining.OutlineColor();
+				_g.BackColor = _Outlining.HighlightColor();
+				_g.BorderColor = _Outlining.HighlightColor();
 				if (!HitTestRender(_g, rect, ScrollMode.Off, dtf | StyleFlags.Flag17, _cdp))
 				{
 					_g.FrameRectOutline(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
@@ -563,7 +563,7 @@ namespace VelneNo.Editor
 			int columnTypePosX1 = 0;
 			int columnTypePosX2 = 0;
 			int indentX = point.X;
-			bool blockSelectionYPos = _SelectionVisible & !_Selection.IsEmpty() && _Selection.GetSelectionBounds(beginPos, out columnTypePosX1, out columnTypePosX2);
+			bool blockSelectionYPos = _SelectionVisible & !_Selection.IsEmptySelection() && _Selection.TryGetSelectionLine(beginPos, out columnTypePosX1, out columnTypePosX2);
 
 			bool isSelected = false;
 			bool isGuide = false;
@@ -678,18 +678,18 @@ namespace VelneNo.Editor
 					// The end-of-line mark counts as selected only if the selection reaches past
 					// the last column and extends beyond text.
 					isSelected = blockSelectionYPos
-						&& ((4 & (int)_ColoringEditor.Selection().Options()) != 0 || _Selection.SelectionType() == SelectionType.Block)
+						&& ((4 & (int)_ColoringEditor.Selection().CommandBinding()) != 0 || _Selection.CommandSelectionType() == SelectionType.Block)
 						&& columnTypePosX1 <= lineLength && columnTypePosX2 > lineLength;
 					point.X += drawText(point, symbol, 256, wordHiColor, isSelected, beginPos, 0, 0, true, isHighlighted, isReadOnly, isGuide);
 				}
 			}
 
 			this.drawSelection(rectTypePosRight, point, wordHiColor, blockSelectionYPos,
-				blockSelectionYPos && text == string.Empty && columnTypePosX1 == 0 && columnTypePosX2 == int.MaxValue && (4 & (int)_Selection.Options()) == 0,
+				blockSelectionYPos && text == string.Empty && columnTypePosX1 == 0 && columnTypePosX2 == int.MaxValue && (4 & (int)_Selection.CommandBinding()) == 0,
 				tabIndent, columnTypePosX1, columnTypePosX2, beginPos, isHighlighted, isReadOnly, showGuides, indentX,
 				text.TrimStart() == string.Empty ? guideCount : 0);
 
-			if (blockSelectionYPos && (_Selection.Options() & ExportOptions.Option12) != 0 && _Selection.BorderColor() != Color.Empty)
+			if (blockSelectionYPos && (_Selection.CommandBinding() & ExportOptions.Option12) != 0 && _Selection.CommandHighlightColor() != Color.Empty)
 				_drawBorderOfSelectionBlock(columnTypePosX1, columnTypePosX2, point.Y, beginPos, text.Length);
 
 			// The separator marker is shown after the text of source lines recorded by
@@ -761,7 +761,7 @@ namespace VelneNo.Editor
 		{
 			// A selection option keeps token colours in the selection; otherwise the selection
 			// fore colour is used.
-			if ((8 & (int)_Selection.Options()) != 0)
+			if ((8 & (int)_Selection.CommandBinding()) != 0)
 				return color;
 			return _SelectionForeColor;
 		}
@@ -801,7 +801,7 @@ namespace VelneNo.Editor
 			}
 			if ((flags & LayoutFlags.Flag3) != 0)
 			{
-				result = _Outlining.OutlineColor();
+				result = _Outlining.HighlightColor();
 				if (result != Color.Empty)
 					return result;
 			}
@@ -863,17 +863,17 @@ namespace VelneNo.Editor
 			_overlaped_colorers.Clear();
 			if (_ColoringEditor.IsFocused())
 			{
-				_SelectionBackColor = _Selection.BackColor();
-				_SelectionForeColor = _Selection.ForeColor();
+				_SelectionBackColor = _Selection.CommandBackColor();
+				_SelectionForeColor = _Selection.CommandForeColor();
 				_SelectionVisible = true;
 			}
 			else
 			{
 				// When unfocused, a selection option hides the selection and inactive colours are
 				// used.
-				_SelectionVisible = (16 & (int)_Selection.Options()) == 0;
-				_SelectionBackColor = _Selection.InactiveBackColor();
-				_SelectionForeColor = _Selection.InactiveForeColor();
+				_SelectionVisible = (16 & (int)_Selection.CommandBinding()) == 0;
+				_SelectionBackColor = _Selection.CommandErrorColor();
+				_SelectionForeColor = _Selection.CommandBorderColor();
 			}
 			_SyntaxErrorStyle = this.RenderMode() != null ? this.RenderMode().Settings().Styles().FindStyle(LocalizedStrings.SyntaxErrorsInternalName) : null;
 			_CodeSnippetStyle = this.RenderMode() != null ? this.RenderMode().Settings().Styles().FindStyle(LocalizedStrings.CodeSnippetsInternalName) : null;
@@ -963,7 +963,7 @@ namespace VelneNo.Editor
 
 		public void PaintCursors(IGraphicsContext graphics, Rectangle Rect)
 		{
-			IItemList2 lst = _ColoringEditor.Source().Cursors();
+			IItemList2 lst = _ColoringEditor.Source().DocumentStyle();
 			for (int i = 0; i < lst.Count; i++)
 				PaintCursor(graphics, lst.ItemAt(i), Rect);
 		}

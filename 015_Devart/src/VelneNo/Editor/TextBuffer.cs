@@ -1026,7 +1026,7 @@ namespace VelneNo.Editor
                 }
                 else
                 {
-                    owner.Outlining().a();
+                    owner.Outlining().RefreshLayout();
                 }
             }
             // The view is repainted on every call, even when the value did not change.
@@ -1089,10 +1089,10 @@ namespace VelneNo.Editor
             // Wrap width is read again each pass, since view or margin may have changed.
             wrapWidth = this.get_Zoom();
 
-            bool b_exist_selection = owner.Source().k() != null &&
+            bool b_exist_selection = owner.Source().DocumentMetadata() != null &&
                 !owner.Painter().IsFixedPitch();
             if (b_exist_selection)
-                owner.Source().d(last);
+                owner.Source().RemoveLine(last);
 
             // normalize input
             int i_start = Math.Max(first, 0);
@@ -2377,7 +2377,7 @@ namespace VelneNo.Editor
                 this.EnsureCalculated(lines.Count - 1, false);
             }
             if (updateOwner)
-                owner.Source().d(owner.Lines().Count - 1);
+                owner.Source().RemoveLine(owner.Lines().Count - 1);
         }
 
         protected internal void InvalidateRegion(Rectangle rect)

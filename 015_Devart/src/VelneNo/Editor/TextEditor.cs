@@ -263,7 +263,7 @@ namespace VelneNo.Editor
 			}
 			if (ranges.Count > 0)
 			{
-				HasOptionFlag(Math.Min(((ISyntaxRange)ranges[ranges.Count - 1]).Location.Y, buffer.LineCount() - 1));
+				HasOptionFlag(Math.Min(((ISyntaxRange)ranges[ranges.Count - 1]).Location.Y, buffer.Count - 1));
 			}
 			InvalidateRanges(outlineSpans);
 			foreach (ISyntaxRange range in ranges)
@@ -440,7 +440,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		protected internal Point MoveByColumns(Point start, int count)
 		{
-			int lineCount = buffer.LineCount();
+			int lineCount = buffer.Count;
 			int length = 0;
 			Point result = start;
 			while (count > 0)
@@ -548,9 +548,9 @@ namespace VelneNo.Editor
 			{
 				// The starting state is taken before first is clamped, so a negative first falls
 				// back to the lexer's initial state.
-				int state = first > 0 && first - 1 < buffer.LineCount() ? buffer.CountAt(first - 1).GetCaretLine() : lexer != null ? lexer.Revision() : 0;
+				int state = first > 0 && first - 1 < buffer.Count ? buffer.CountAt(first - 1).GetCaretLine() : lexer != null ? lexer.Revision() : 0;
 				first = Math.Max(first, 0);
-				last = Math.Min(last, buffer.LineCount() - 1);
+				last = Math.Min(last, buffer.Count - 1);
 				for (int i = first; i <= last; i++)
 				{
 					IEditorSource line = buffer.CountAt(i);
@@ -907,14 +907,14 @@ namespace VelneNo.Editor
 			}
 			if ((caretStyle & DrawOptions.Rulers) == 0 || singleLine)
 			{
-				if (position.Y >= buffer.LineCount())
+				if (position.Y >= buffer.Count)
 				{
-					position.Y = Math.Max(buffer.LineCount() - 1, 0);
+					position.Y = Math.Max(buffer.Count - 1, 0);
 				}
 			}
 			if ((caretStyle & DrawOptions.Grid) == 0)
 			{
-				int length = position.Y < buffer.LineCount() ? buffer.RemoveNode(position.Y) : 0;
+				int length = position.Y < buffer.Count ? buffer.RemoveNode(position.Y) : 0;
 				if (position.X >= length)
 				{
 					position.X = length;
@@ -1145,9 +1145,9 @@ namespace VelneNo.Editor
 
 		private void EnsureCaretLine()
 		{
-			if (caret.Y >= buffer.LineCount())
+			if (caret.Y >= buffer.Count)
 			{
-				while (caret.Y >= buffer.LineCount())
+				while (caret.Y >= buffer.Count)
 				{
 					buffer.HasName(string.Empty);
 				}
@@ -1212,10 +1212,10 @@ namespace VelneNo.Editor
 		/// </summary>
 		protected bool SetCaretLine(int line)
 		{
-			if (lexer != null && line >= 0 && line < buffer.LineCount())
+			if (lexer != null && line >= 0 && line < buffer.Count)
 			{
 				int state = buffer.CountAt(line).GetCaretLine();
-				int previous = line > 0 && line - 1 < buffer.LineCount() ? buffer.CountAt(line - 1).GetCaretLine() : lexer.Revision();
+				int previous = line > 0 && line - 1 < buffer.Count ? buffer.CountAt(line - 1).GetCaretLine() : lexer.Revision();
 				IEditorSource source = buffer.CountAt(line);
 				return ProcessLineContent(previous, source, line, true) != state;
 			}
@@ -1367,11 +1367,11 @@ namespace VelneNo.Editor
 					MoveCaretTo(first, last);
 					if ((caretStyle & DrawOptions.Labels) == 0)
 					{
-						SetHistoryDepth(Math.Max(Math.Min(first, buffer.LineCount() - 1), 0));
+						SetHistoryDepth(Math.Max(Math.Min(first, buffer.Count - 1), 0));
 					}
-					else if (HistoryDepth().Y >= buffer.LineCount() - 1)
+					else if (HistoryDepth().Y >= buffer.Count - 1)
 					{
-						SetHistoryDepth(Math.Max(buffer.LineCount() - 1, 0));
+						SetHistoryDepth(Math.Max(buffer.Count - 1, 0));
 					}
 				}
 				finally
@@ -1596,7 +1596,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public bool CaretPointAt(int count)
 		{
-			if (readOnly || SetCaretColumn(caret.Y) || count <= 0 || caret.Y >= buffer.LineCount() || caret.X >= buffer.RemoveNode(caret.Y))
+			if (readOnly || SetCaretColumn(caret.Y) || count <= 0 || caret.Y >= buffer.Count || caret.X >= buffer.RemoveNode(caret.Y))
 			{
 				return false;
 			}
@@ -1791,7 +1791,7 @@ namespace VelneNo.Editor
 			{
 				return false;
 			}
-			rect.Height = Math.Min(rect.Bottom, buffer.LineCount()) - rect.Top;
+			rect.Height = Math.Min(rect.Bottom, buffer.Count) - rect.Top;
 			if (rect.Height < 0)
 			{
 				return false;
@@ -1824,7 +1824,7 @@ namespace VelneNo.Editor
 				int last = rect.Bottom;
 				// When the range reaches one past the last line, that line does not exist, so it
 				// gets no slot in the removed-text record.
-				if (last == buffer.LineCount())
+				if (last == buffer.Count)
 				{
 					last--;
 				}
@@ -1853,7 +1853,7 @@ namespace VelneNo.Editor
 					{
 						removed[0] = line.Substring(rect.Left, length);
 					}
-					if (rect.Top < buffer.LineCount())
+					if (rect.Top < buffer.Count)
 					{
 						buffer.SetNameAt(rect.Top, line.Remove(rect.Left, length));
 					}
@@ -1870,13 +1870,13 @@ namespace VelneNo.Editor
 					{
 						removed[rect.Bottom - rect.Top] = line.Substring(0, length);
 					}
-					if (rect.Top < buffer.LineCount())
+					if (rect.Top < buffer.Count)
 					{
 						// The tail of the last line is joined to the head of the first line. When
 						// Left was in virtual space, spaces fill the gap so the tail lands at
 						// column Left.
 						buffer.SetNameAt(rect.Top, string.Concat(buffer.GetLineText(rect.Top), spaces > 0 ? new string(' ', spaces) : string.Empty, line.Remove(0, length)));
-						if (rect.Top + 1 < buffer.LineCount())
+						if (rect.Top + 1 < buffer.Count)
 						{
 							buffer.LastIndexOfChar(rect.Top + 1);
 						}
@@ -1917,7 +1917,7 @@ namespace VelneNo.Editor
 				}
 			}
 			// An empty buffer gets one empty line first, so a caret at (0,0) has a line to split.
-			if (caret.Y == 0 && buffer.LineCount() == 0)
+			if (caret.Y == 0 && buffer.Count == 0)
 			{
 				buffer.HasName(string.Empty);
 			}
@@ -1925,7 +1925,7 @@ namespace VelneNo.Editor
 			{
 				return false;
 			}
-			if (caret.Y >= buffer.LineCount())
+			if (caret.Y >= buffer.Count)
 			{
 				if ((caretStyle & DrawOptions.Rulers) != 0)
 				{
@@ -1980,7 +1980,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public bool get_TokenCount()
 		{
-			if (readOnly || caret.Y >= buffer.LineCount() - 1 || buffer.LineCount() <= 1 || SetCaretColumn(caret.Y) || SetCaretColumn(caret.Y + 1))
+			if (readOnly || caret.Y >= buffer.Count - 1 || buffer.Count <= 1 || SetCaretColumn(caret.Y) || SetCaretColumn(caret.Y + 1))
 			{
 				return false;
 			}
@@ -2258,9 +2258,9 @@ namespace VelneNo.Editor
 				if (singleLine != value)
 				{
 					singleLine = value;
-					if (value && buffer.LineCount() > 1)
+					if (value && buffer.Count > 1)
 					{
-						DeleteRange(new Rectangle(0, 1, 0, buffer.LineCount() - 1));
+						DeleteRange(new Rectangle(0, 1, 0, buffer.Count - 1));
 						SetHistoryDepth(0);
 					}
 				}
@@ -2360,7 +2360,7 @@ namespace VelneNo.Editor
 				insertedRect = Rectangle.Empty;
 				updateKind = kind;
 				editFlags = ToolFlags.Visible;
-				oldLineCount = buffer.LineCount();
+				oldLineCount = buffer.Count;
 			}
 			updateCount++;
 			return updateCount;
@@ -2409,7 +2409,7 @@ namespace VelneNo.Editor
 				{
 					ClearLineFlagCache();
 				}
-				if (buffer.LineCount() != oldLineCount)
+				if (buffer.Count != oldLineCount)
 				{
 					changes |= PaintFlags.Flag2;
 				}
@@ -3243,7 +3243,7 @@ namespace VelneNo.Editor
 			{
 				parsedLine = 0;
 				changes |= PaintFlags.Flag5;
-				MoveCaretTo(0, buffer.LineCount() - 1);
+				MoveCaretTo(0, buffer.Count - 1);
 				brackets.Clear();
 				InvalidateRanges(outlineSpans);
 				BeginEdit();
@@ -3256,7 +3256,7 @@ namespace VelneNo.Editor
 
 		protected void MoveCaretTo(int first, int last)
 		{
-			for (int i = first; i <= Math.Min(last, buffer.LineCount() - 1); i++)
+			for (int i = first; i <= Math.Min(last, buffer.Count - 1); i++)
 			{
 				IEditorSource line = buffer.CountAt(i);
 				line.SetStyle(line.GetStyle() & ~FileFlags.Read);
@@ -4088,7 +4088,7 @@ namespace VelneNo.Editor
 
 		public bool ShowCaret()
 		{
-			return buffer.LineCount() > 0;
+			return buffer.Count > 0;
 		}
 
 		public bool CaretStyle()
@@ -4176,8 +4176,8 @@ namespace VelneNo.Editor
 		{
 			get
 			{
-				string[] lines = new string[buffer.LineCount()];
-				for (int i = 0; i < buffer.LineCount(); i++)
+				string[] lines = new string[buffer.Count];
+				for (int i = 0; i < buffer.Count; i++)
 				{
 					lines[i] = buffer.GetLineText(i);
 				}

@@ -135,11 +135,11 @@ namespace VelneNo.Editor.Dialogs
 		/// </summary>
 		private IStyle[] GetDocumentStyles(IEditorView view)
 		{
-			if (view.Source().k() == null)
+			if (view.Source().DocumentMetadata() == null)
 			{
 				return null;
 			}
-			return ((SyntaxScheme)view.Source().k().ah()).TokenRuleArray();
+			return ((SyntaxScheme)view.Source().DocumentMetadata().ah()).TokenRuleArray();
 		}
 
 		/// <summary>
@@ -191,17 +191,17 @@ namespace VelneNo.Editor.Dialogs
 			this.AutoIndent(((IStatusBar)editor.HyperText()).b());
 			this.IndentSize(editor.ds().j());
 			this.Style(editor.a7());
-			this.HighlightLine(editor.Outlining().a4());
-			this.Ruler(editor.Outlining().a5());
+			this.HighlightLine(editor.Outlining().IsLayoutValid());
+			this.Ruler(editor.Outlining().LayoutGrid());
 			this.ScrollBars(editor.Scrolling().d());
-			this.Bookmarks(editor.Selection().bq());
+			this.Bookmarks(editor.Selection().CommandBinding());
 			this.WordWrap(editor.Gutter().ad());
 			this.ShowLineNumbers(editor.ds().p());
-			this.Keywords(editor.Source().f().n());
-			this.ShowWhitespace(editor.Source().f().o());
+			this.Keywords(editor.Source().DocumentEncoding().n());
+			this.ShowWhitespace(editor.Source().DocumentEncoding().o());
 			this.SetShowTabs(editor.bc());
 			this.ShowEndOfLine(editor.WhiteSpace().h());
-			this.Theme(editor.Pages().s());
+			this.Theme(editor.Pages().Alignment());
 			this.Comments(((IUndoHost)editor.KeyBindings()).m().w());
 			this.Regions(((IUndoHost)editor.KeyBindings()).n());
 			this.Tag((IUndoHost)editor.KeyBindings());
@@ -253,17 +253,17 @@ namespace VelneNo.Editor.Dialogs
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
 			{
-				this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName).ForeColor = editor.Outlining().d();
+				this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName).ForeColor = editor.Outlining().HighlightColor();
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
 			{
-				this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).ForeColor = editor.Selection().br();
-				this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).BackColor = editor.Selection().bs();
+				this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).ForeColor = editor.Selection().CommandForeColor();
+				this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).BackColor = editor.Selection().CommandBackColor();
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
 			{
-				this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).ForeColor = editor.Selection().bt();
-				this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).BackColor = editor.Selection().bv();
+				this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).ForeColor = editor.Selection().CommandBorderColor();
+				this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).BackColor = editor.Selection().CommandErrorColor();
 			}
 		}
 
@@ -285,14 +285,14 @@ namespace VelneNo.Editor.Dialogs
 				editor.ds().a(this.Regions());
 				editor.b(this.Breakpoints());
 				editor.Scrolling().a(this.Margins());
-				editor.Selection().a(this.ExportSettings());
+				editor.Selection().SetCommandBinding(this.ExportSettings());
 				editor.Gutter().a(this.ShowWhitespace());
 				editor.ds().a(this.HighlightLine());
-				((IIndexState)editor.Source().f()).Indexes(this.Margins2());
-				((IIndexState)editor.Source().f()).IsDirty(this.TabSize());
+				((IIndexState)editor.Source().DocumentEncoding()).Indexes(this.Margins2());
+				((IIndexState)editor.Source().DocumentEncoding()).IsDirty(this.TabSize());
 				editor.j(this.IndentSize());
 				editor.WhiteSpace().a(this.Keywords());
-				editor.Pages().a(this.Theme());
+				editor.Pages().Alignment(this.Theme());
 				// Styles are merged by name into the editor's own scheme; when the editor has no
 				// scheme, nothing is merged.
 				this.MergeStyles(this.BaseFont(), this.GetDocumentStyles(editor));
@@ -348,22 +348,22 @@ namespace VelneNo.Editor.Dialogs
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
 				{
-					editor.Outlining().a(this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName).ForeColor);
+					editor.Outlining().SetHighlightColor(this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName).ForeColor);
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
 				{
-					editor.Selection().a(this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).ForeColor);
-					editor.Selection().b(this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).BackColor);
+					editor.Selection().SetCommandForeColor(this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).ForeColor);
+					editor.Selection().SetCommandBackColor(this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).BackColor);
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
 				{
-					editor.Selection().c(this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).ForeColor);
-					editor.Selection().e(this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).BackColor);
+					editor.Selection().SetCommandBorderColor(this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).ForeColor);
+					editor.Selection().SetCommandHighlightColor(this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).BackColor);
 				}
 			}
 			finally
 			{
-				editor.Source().am();
+				editor.Source().ReparseNow();
 			}
 			// Repaints after all values are applied so the editor shows them together.
 			editor.Invalidate();
