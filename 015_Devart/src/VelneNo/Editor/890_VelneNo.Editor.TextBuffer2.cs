@@ -533,11 +533,19 @@ namespace VelneNo.Editor
 			this.enumIndex = 0;
 		}
 
-		int ICollection.Count
+		public int Count
 		{
 			get
 			{
 				return this.lines.Count;
+			}
+		}
+
+		int ICollection.Count
+		{
+			get
+			{
+				return this.Count;
 			}
 		}
 

@@ -196,8 +196,8 @@ namespace VelneNo.Editor {
                 this.printView.Gutter().c( this.printView.ForeColor );
             }
 
-            this.printView.Scrolling().b( 0 );
-            this.printView.Scrolling().c( 0 );
+            this.printView.Scrolling().set_Line( 0 );
+            this.printView.Scrolling().set_Column( 0 );
             
             // Only StartPrint passes true, so its dialog offers the full page count as ToPage.
             if ( updatePageRange )

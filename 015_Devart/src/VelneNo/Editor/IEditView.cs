@@ -749,6 +749,8 @@ namespace VelneNo.Editor {
 		void k();
 
 		void j();
+
+		Color ForeColor();
 	}
 
 	/// <summary>

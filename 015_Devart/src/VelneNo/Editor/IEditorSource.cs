@@ -21,5 +21,12 @@ namespace VelneNo.Editor
 		FileFlags GetStyle();
 
 		void SetStyle(FileFlags value);
+		short[] GetCells();
+		void SetCells(short[] value);
+		void SetAttributeRange(int start, int count, LayoutFlags flags, bool set);
+		int GetCaretLine();
+		void SetCaretLine(int value);
+		int GetCaretColumn();
+		void SetCaretColumn(int value);
 	}
 }

@@ -24,13 +24,13 @@ namespace VelneNo.Editor
 
 		void Activate();
 
-		PrintFlags PrintOptions { set; }
+		PrintFlags PrintOptions { get; set; }
 
-		Color Background { set; }
+		Color Background { get; set; }
 
-		Color Foreground { set; }
+		Color Foreground { get; set; }
 
-		Color Border { set; }
+		Color Border { get; set; }
 
 		Color Tint { get; set; }
 

@@ -451,6 +451,8 @@ internal interface IDocumentNodes : VelneNo.Syntax.IFileCollection, ICollection,
 
   [SpecialName]
   void IsLoaded(bool value);
+
+  Hashtable CharTable();
 }
 
 /// <summary>
@@ -563,6 +565,24 @@ internal interface ICharSettings
 
   [SpecialName]
   void Accent(Color value);
+
+  Color Accent();
+
+  char TabSymbol();
+
+  char SpaceSymbol();
+
+  char EolSymbol();
+
+  char EofSymbol();
+
+  char WrapSymbol();
+
+  string EolString();
+
+  string EofString();
+
+  string WrapString();
 }
 
 /// <summary>

@@ -383,7 +383,7 @@ namespace VelneNo.Editor
 		{
 			IDocumentNodes lines = this.view.Lines();
 			string prefix;
-			if (!lines.o())
+			if (!lines.IsDirty())
 			{
 				prefix = "\t";
 			}
@@ -405,7 +405,7 @@ namespace VelneNo.Editor
 			if (text != string.Empty)
 			{
 				IDocumentNodes lines = this.view.Lines();
-				int num = lines.o() ? ((ITextBuffer)lines).IndexOfChar(0) : 1;
+				int num = lines.IsDirty() ? ((ITextBuffer)lines).IndexOfChar(0) : 1;
 				string head = text.Substring(0, Math.Min(num, text.Length));
 				num = head.Length;
 				num -= head.TrimStart(null).Length;
@@ -2077,22 +2077,22 @@ namespace VelneNo.Editor
 			Point point = this.view.CaretPosition();
 			bool flag = false;
 			bool flag2 = false;
-			if (Array.IndexOf<char>(this.view.Braces().f(), this.view.Lines().CharAtPoint(point)) >= 0)
+			if (Array.IndexOf<char>(this.view.Braces().OpenBrackets(), this.view.Lines().CharAtPoint(point)) >= 0)
 			{
 				flag = false;
 				flag2 = true;
 			}
-			else if (Array.IndexOf<char>(this.view.Braces().g(), this.view.Lines().CharAtPoint(point)) >= 0)
+			else if (Array.IndexOf<char>(this.view.Braces().CloseBrackets(), this.view.Lines().CharAtPoint(point)) >= 0)
 			{
 				flag = false;
 				flag2 = true;
 			}
-			else if (point.X > 0 && Array.IndexOf<char>(this.view.Braces().f(), this.view.Lines().CharAtPoint(new Point(point.X - 1, point.Y))) >= 0)
+			else if (point.X > 0 && Array.IndexOf<char>(this.view.Braces().OpenBrackets(), this.view.Lines().CharAtPoint(new Point(point.X - 1, point.Y))) >= 0)
 			{
 				flag = true;
 				flag2 = true;
 			}
-			else if (point.X > 0 && Array.IndexOf<char>(this.view.Braces().g(), this.view.Lines().CharAtPoint(new Point(point.X - 1, point.Y))) >= 0)
+			else if (point.X > 0 && Array.IndexOf<char>(this.view.Braces().CloseBrackets(), this.view.Lines().CharAtPoint(new Point(point.X - 1, point.Y))) >= 0)
 			{
 				flag = false;
 				flag2 = false;
@@ -2213,7 +2213,7 @@ namespace VelneNo.Editor
 					this.CommandPointSelection(SelectionType.Stream, extent.a(), extent.b());
 					int offset = editor.MoveCaretToPoint(editor.HistoryDepth());
 					this.ReindentLines(false, false, this.view.CaretPosition().Y);
-					if (this.view.Braces().e() != 0 && !this.view.Braces().o())
+					if (this.view.Braces().SelectionFlags() != 0 && !this.view.Braces().o())
 					{
 						// When ar().e() is non-zero and ar().o() is false, a rectangle from the
 						// node's start to the found point is handed to the editor's selection
@@ -2534,7 +2534,7 @@ namespace VelneNo.Editor
 				// The type stored by CopyToClipboard decides whether this is a block or stream
 				// paste. Data from other programs lacks it and pastes as a stream.
 				this.InsertTextAs((string)obj, (data is SelectionType && (SelectionType)data != SelectionType.None) ? ((SelectionType)data) : SelectionType.Stream);
-				if ((this.options & ExportOptions.Option15) != 0 && this.view.Lines().o())
+				if ((this.options & ExportOptions.Option15) != 0 && this.view.Lines().IsDirty())
 				{
 					this.UntabifySelection();
 				}
@@ -2739,7 +2739,7 @@ namespace VelneNo.Editor
 				int num = line.Length;
 				// When the start lies past the line end and lines.o() is false, the column is
 				// recomputed from the width of the text Slice returns for the gap.
-				if (point.X > num && !editor.MarkSaved().o())
+				if (point.X > num && !editor.MarkSaved().IsDirty())
 				{
 					point.X = num + ((ITextBuffer)editor.MarkSaved()).Slice(point.X - num, ((ITextBuffer)editor.MarkSaved()).StartsWithAt(line, num)).Length;
 				}
@@ -3150,7 +3150,7 @@ namespace VelneNo.Editor
 			}
 			if (this.IsEmptySelection() || this.CommandCount() == 1)
 			{
-				if (this.view.Lines().o())
+				if (this.view.Lines().IsDirty())
 				{
 					IDocumentNodes lines = this.view.Lines();
 					Point point = this.view.CaretPosition();

@@ -37,16 +37,16 @@ namespace VelneNo.Editor
 			foreach (ISyntaxRange mark in ctrl.IsVisible())
 			{
 				Point position = mark.Location;
-				if (position.X >= ctrl.MarkSaved().GetLineLength(mark.Location.Y))
+				if (position.X >= ctrl.MarkSaved().CountAt(mark.Location.Y))
 					_separatorMarks[mark.Location.Y] = true;
 			}
 		}
 
 		private void drawSelectionLine(int x, int y, int xRight, int yBottom, int style, int linePos, int textLine, string word, bool isSelected, bool isBackground)
 		{
-			if (_LineSeparator.BorderColor() != Color.Empty)
+			if (_LineSeparator.Border != Color.Empty)
 			{
-				_g.BorderColor = _LineSeparator.BorderColor();
+				_g.BorderColor = _LineSeparator.Border;
 				Rectangle rect = new Rectangle(x, y, xRight - x, yBottom - y);
 				StyleFlags dtf = StyleFlags.Flag5;
 				if (!isBackground)
@@ -136,7 +136,7 @@ namespace VelneNo.Editor
 			{
 				// A range colour with its flag set wins over the highlighted-row fill, which wins
 				// over the plain back colour.
-				Color pColor = (wordColor != null && (wordColor.Flags & MarkFlags.Flag1) != 0) ? wordColor.ResolveForeground(_ColoringEditor.GetBackColor(isReadOnly)) : ((isHighlighted && _LineSeparator.FillColor() != Color.Empty) ? _LineSeparator.FillColor() : _ColoringEditor.GetBackColor(isReadOnly));
+				Color pColor = (wordColor != null && (wordColor.Flags & MarkFlags.Flag1) != 0) ? wordColor.ResolveForeground(_ColoringEditor.GetBackColor(isReadOnly)) : ((isHighlighted && _LineSeparator.Background != Color.Empty) ? _LineSeparator.Background : _ColoringEditor.GetBackColor(isReadOnly));
 				// The trailing area counts as selected when a selection option extends it, in
 				// block mode, or when an empty row is fully selected.
 				bool selected = hasSelection && (4 & (int)_Selection.CommandBinding()) != 0 || _Selection.CommandSelectionType() == SelectionType.Block || isFullySelected;
@@ -405,12 +405,12 @@ namespace VelneNo.Editor
 				}
 				else
 				{
-					if (isHighlighted && _LineSeparator.ResetAccentColor() != Color.Empty)
-						_g.TextColor = _LineSeparator.ResetAccentColor();
+					if (isHighlighted && _LineSeparator.Foreground != Color.Empty)
+						_g.TextColor = _LineSeparator.Foreground;
 					else
 						_g.TextColor = this.GetForeColor(fs.Color, tt);
-					if (isHighlighted && _LineSeparator.FillColor() != Color.Empty)
-						_g.BackColor = _LineSeparator.FillColor();
+					if (isHighlighted && _LineSeparator.Background != Color.Empty)
+						_g.BackColor = _LineSeparator.Background;
 					else
 						_g.BackColor = this.GetBackColor(fs.BackColor != Color.Empty ? fs.BackColor : _ColoringEditor.GetBackColor(isReadOnly), tt);
 				}
@@ -425,12 +425,12 @@ namespace VelneNo.Editor
 				}
 				else
 				{
-					if (isHighlighted && _LineSeparator.ResetAccentColor() != Color.Empty)
-						_g.TextColor = _LineSeparator.ResetAccentColor();
+					if (isHighlighted && _LineSeparator.Foreground != Color.Empty)
+						_g.TextColor = _LineSeparator.Foreground;
 					else
 						_g.TextColor = this.GetForeColor(_ColoringEditor.ForeColor, tt);
-					if (isHighlighted && _LineSeparator.FillColor() != Color.Empty)
-						_g.BackColor = _LineSeparator.FillColor();
+					if (isHighlighted && _LineSeparator.Background != Color.Empty)
+						_g.BackColor = _LineSeparator.Background;
 					else
 						_g.BackColor = this.GetBackColor(_ColoringEditor.GetBackColor(isReadOnly), tt);
 				}
@@ -457,7 +457,7 @@ namespace VelneNo.Editor
 			int spaceExt = -1;
 			// Visible tabs and spaces are replaced by their marker character once per character,
 			// with spaceExt set so each marker keeps the width of one space.
-			if (!isSymbol && _WhiteSpace.Visible())
+			if (!isSymbol && _WhiteSpace.IsEnabled())
 			{
 				if (_WhiteSpace.TabSymbol() != 0 && (tt & LayoutFlags.Flag1) != 0)
 				{
@@ -521,10 +521,10 @@ namespace VelneNo.Editor
 
 			// The brace box is not drawn for tab, space or blank runs, so it only frames visible
 			// brace text.
-			if (_Braces.UseBorder() && (tt & LayoutFlags.Flag6) != 0 && (tt & LayoutFlags.Flag2) == 0 && (tt & LayoutFlags.Flag1) == 0 && tmpWord.Trim() != string.Empty)
+			if (_Braces.IsPaintAntialiased() && (tt & LayoutFlags.Flag6) != 0 && (tt & LayoutFlags.Flag2) == 0 && (tt & LayoutFlags.Flag1) == 0 && tmpWord.Trim() != string.Empty)
 			{
 				Color oldBack = _g.BackColor;
-				_g.BackColor = _Braces.BackColor();
+				_g.BackColor = _Braces.PaintColor();
 				if (!HitTestRender(_g, rect, ScrollMode.Off, dtf | StyleFlags.Flag8, _cdp))
 				{
 					_g.FrameRectOutline(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
@@ -578,7 +578,7 @@ namespace VelneNo.Editor
 			bool isHighlighted = ((LineHighlight)_LineSeparator).ShouldHighlightRow(beginPos, true);
 			int tabIndent = ((GutterControl)_Gutter).GetContentWidth() - point.X;
 			bool isWrapped = false;
-			if (_WhiteSpace.Visible() || _separatorMarks.Count > 0 || showGuides)
+			if (_WhiteSpace.IsEnabled() || _separatorMarks.Count > 0 || showGuides)
 			{
 				// A row is a wrapped continuation when its first column maps to a non-zero x in
 				// its source line; such rows get no indent guides.
@@ -660,7 +660,7 @@ namespace VelneNo.Editor
 				return;
 			}
 
-			if (_WhiteSpace.Visible())
+			if (_WhiteSpace.IsEnabled())
 			{
 				string symbol = string.Empty;
 				if (isWrapped && _WhiteSpace.WrapSymbol() != 0)
@@ -717,7 +717,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		private bool _drawSimpleText(Rectangle rect, Point point, int textLine, bool isReadOnly, ColorStyle wordColor)
 		{
-			if (_WhiteSpace.Visible() && _WhiteSpace.EofSymbol() != 0)
+			if (_WhiteSpace.IsEnabled() && _WhiteSpace.EofSymbol() != 0)
 			{
 				int right = rect.Right;
 				int count = _ColoringEditor.Lines().Count;
@@ -775,8 +775,8 @@ namespace VelneNo.Editor
 		{
 			if ((flags & LayoutFlags.Flag5) != 0)
 				return style | _HyperText.TextStyle();
-			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.UseBorder())
-				return style | _Braces.TextStyle();
+			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.IsPaintAntialiased())
+				return style | _Braces.PaintFontStyle();
 			return style;
 		}
 
@@ -795,7 +795,7 @@ namespace VelneNo.Editor
 			}
 			if ((flags & LayoutFlags.Flag1) != 0 || (flags & LayoutFlags.Flag2) != 0)
 			{
-				result = _WhiteSpace.SymbolColor();
+				result = _WhiteSpace.Accent();
 				if (result != Color.Empty)
 					return result;
 			}
@@ -805,7 +805,7 @@ namespace VelneNo.Editor
 				if (result != Color.Empty)
 					return result;
 			}
-			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.UseBorder())
+			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.IsPaintAntialiased())
 			{
 				result = _Braces.ForeColor();
 				if (result != Color.Empty)
@@ -822,9 +822,9 @@ namespace VelneNo.Editor
 				if (snippetColor != Color.Empty)
 					return snippetColor;
 			}
-			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.UseBorder())
+			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.IsPaintAntialiased())
 			{
-				Color braceColor = _Braces.BackColor();
+				Color braceColor = _Braces.PaintColor();
 				if (braceColor != Color.Empty)
 					return braceColor;
 			}
@@ -887,14 +887,14 @@ namespace VelneNo.Editor
 				// not followed by another.
 				if (pointer.Y > Rect.Bottom || pointer.Y == Rect.Bottom && LastLine)
 					break;
-				if ((_ColoringEditor.LineSeparator().HighlightMode() & PrintFlags.Flag5) != 0 && this.RenderMode() != null && this.RenderMode() is ISyntaxDocument && ((ISyntaxDocument)this.RenderMode()).IsSeparatorLine(indent))
+				if ((_ColoringEditor.LineSeparator().PrintOptions & PrintFlags.Flag5) != 0 && this.RenderMode() != null && this.RenderMode() is ISyntaxDocument && ((ISyntaxDocument)this.RenderMode()).IsSeparatorLine(indent))
 				{
 					graphics.BorderColor = _ColoringEditor.LineSeparator().Tint;
 					graphics.DrawLine(Rect.Left, pointer.Y - 1, Rect.Right - 1, pointer.Y - 1);
 				}
-				else if ((_LineSeparator.HighlightMode() & PrintFlags.Flag3) != 0)
+				else if ((_LineSeparator.PrintOptions & PrintFlags.Flag3) != 0)
 				{
-					if ((_LineSeparator.HighlightMode() & PrintFlags.Flag4) == 0)
+					if ((_LineSeparator.PrintOptions & PrintFlags.Flag4) == 0)
 					{
 						Point curPosition = _DisplayLines.ReadRange(0, i + 1);
 						// Unless every row is separated, wrapped continuation rows get no
@@ -902,7 +902,7 @@ namespace VelneNo.Editor
 						if (curPosition.X != 0)
 							continue;
 					}
-					graphics.BorderColor = _LineSeparator.BorderColor();
+					graphics.BorderColor = _LineSeparator.Border;
 					Rectangle recti = new Rectangle(Rect.Left, pointer.Y, Rect.Width, graphics.LineHeight);
 					_cdp.Reset();
 					_cdp.EndOffset = i;
@@ -936,9 +936,9 @@ namespace VelneNo.Editor
 					}
 					HitTestRender(graphics, backgroundRect, ScrollMode.On, StyleFlags.Flag10, _cdp);
 				}
-				if ((_LineSeparator.HighlightMode() & PrintFlags.Flag3) != 0 && (_LineSeparator.HighlightMode() & PrintFlags.Flag6) != 0)
+				if ((_LineSeparator.PrintOptions & PrintFlags.Flag3) != 0 && (_LineSeparator.PrintOptions & PrintFlags.Flag6) != 0)
 				{
-					graphics.BorderColor = _LineSeparator.BorderColor();
+					graphics.BorderColor = _LineSeparator.Border;
 					backgroundRect = new Rectangle(Rect.Left, pointer.Y, Rect.Width,
 						graphics.LineHeight);
 

@@ -1129,7 +1129,7 @@ namespace VelneNo.Editor
                 int z = owner.Painter().LineHeight;
                 // Without pages the pass stops a screen plus MaxFileSize rows past the first shown
                 // row.
-                maxRow = owner.Scrolling().g() + (z != 0 ? (owner.get_Height() / z) : 0)
+                maxRow = owner.Scrolling().get_Line() + (z != 0 ? (owner.get_Height() / z) : 0)
                     + EditorDefaults.MaxFileSize;
             }
 
@@ -1499,7 +1499,7 @@ namespace VelneNo.Editor
 
         public Hashtable GetLineHashtable()
         {
-            return lines.@as();
+            return lines.CharTable();
         }
 
         #endregion Text search
@@ -2209,11 +2209,11 @@ namespace VelneNo.Editor
 
         protected internal bool HasScrollBars()
         {
-            return !owner.IsWordWrap() && (owner.Scrolling().d() == RichTextBoxScrollBars.Both ||
-                owner.Scrolling().d() == RichTextBoxScrollBars.Horizontal ||
-                (owner.Scrolling().d() == RichTextBoxScrollBars.ForcedBoth ||
-                owner.Scrolling().d() == RichTextBoxScrollBars.ForcedHorizontal) &&
-                owner.Scrolling().e() <= 0);
+            return !owner.IsWordWrap() && (owner.Scrolling().get_ScrollBars() == RichTextBoxScrollBars.Both ||
+                owner.Scrolling().get_ScrollBars() == RichTextBoxScrollBars.Horizontal ||
+                (owner.Scrolling().get_ScrollBars() == RichTextBoxScrollBars.ForcedBoth ||
+                owner.Scrolling().get_ScrollBars() == RichTextBoxScrollBars.ForcedHorizontal) &&
+                owner.Scrolling().get_Column() <= 0);
         }
 
         protected internal bool TryGetLineText(int line, ref string s, ref short[] tokens, bool withTokens, bool expand)
@@ -2584,7 +2584,7 @@ namespace VelneNo.Editor
         public bool MatchAt(string text, SearchOptions2 options, Regex expression, ref Point position, out int length,
             out Match match)
         {
-            return TextBuffer2.FindText((IFileCollection)this, lines.@as(), text, options, expression, ref position, out length, out match);
+            return TextBuffer2.FindText((IFileCollection)this, lines.CharTable(), text, options, expression, ref position, out length, out match);
         }
 
         public object ClearSelection()

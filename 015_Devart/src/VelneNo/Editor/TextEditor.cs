@@ -739,7 +739,7 @@ namespace VelneNo.Editor
 
 		public string CharCount()
 		{
-			return MarkSaved().GetText();
+			return MarkSaved().Text();
 		}
 		string ITextDocument.DocumentPath()
 		{

@@ -64,11 +64,11 @@ namespace VelneNo.Editor {
 		/// <param name="source">Принимаемый настройки объект.</param>
 		public void CopyPaintSettings(IPaintSettings source) {
 			// Copies every setting from the source. Setters that see no change skip the repaint.
-			this.SetPaintColor(source.l());
+			this.SetPaintColor(source.ForeColor());
 			this.SetPaintOutline(source.PaintColor());
 			this.SetPaintFontStyle(source.PaintFontStyle());
-			this.SetWordSeparators(source.f());
-			this.SetBreakCharacters(source.g());
+			this.SetWordSeparators(source.OpenBrackets());
+			this.SetBreakCharacters(source.CloseBrackets());
 			this.SetSelectionFlags(source.SelectionFlags());
 			this.SetPaintAntialiased(source.IsPaintAntialiased());
 		}
@@ -241,7 +241,7 @@ namespace VelneNo.Editor {
 			}
 		}
 		
-		public Color l() {
+		public Color ForeColor() {
 			return this.color;
 		}
 

@@ -186,21 +186,21 @@ namespace VelneNo.Editor.Dialogs
 		public void AddProvider(ChartModel editor)
 		{
 			this.Breakpoints(editor.Gutter().an());
-			this.Margins(editor.LineSeparator().i());
+			this.Margins(editor.LineSeparator().PrintOptions);
 			this.TabSize(editor.Gutter().y());
 			this.AutoIndent(((IStatusBar)editor.HyperText()).b());
 			this.IndentSize(editor.ds().j());
 			this.Style(editor.a7());
 			this.HighlightLine(editor.Outlining().IsLayoutValid());
 			this.Ruler(editor.Outlining().LayoutGrid());
-			this.ScrollBars(editor.Scrolling().d());
+			this.ScrollBars(editor.Scrolling().get_ScrollBars());
 			this.Bookmarks(editor.Selection().CommandBinding());
 			this.WordWrap(editor.Gutter().ad());
 			this.ShowLineNumbers(editor.ds().p());
-			this.Keywords(editor.Source().DocumentEncoding().n());
-			this.ShowWhitespace(editor.Source().DocumentEncoding().o());
+			this.Keywords(editor.Source().DocumentEncoding().Indexes());
+			this.ShowWhitespace(editor.Source().DocumentEncoding().IsDirty());
 			this.SetShowTabs(editor.bc());
-			this.ShowEndOfLine(editor.WhiteSpace().h());
+			this.ShowEndOfLine(editor.WhiteSpace().IsEnabled());
 			this.Theme(editor.Pages().Alignment());
 			this.Comments(((IUndoHost)editor.KeyBindings()).m().w());
 			this.Regions(((IUndoHost)editor.KeyBindings()).n());
@@ -232,7 +232,7 @@ namespace VelneNo.Editor.Dialogs
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
 			{
-				this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName).ForeColor = editor.WhiteSpace().s();
+				this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName).ForeColor = editor.WhiteSpace().Accent();
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
 			{
@@ -244,12 +244,12 @@ namespace VelneNo.Editor.Dialogs
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName) != null)
 			{
-				this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName).ForeColor = editor.LineSeparator().l();
+				this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName).ForeColor = editor.LineSeparator().Tint;
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName) != null)
 			{
-				this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).ForeColor = editor.Braces().l();
-				this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).BackColor = editor.Braces().m();
+				this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).ForeColor = editor.Braces().ForeColor();
+				this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).BackColor = editor.Braces().PaintColor();
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
 			{
@@ -280,11 +280,11 @@ namespace VelneNo.Editor.Dialogs
 				((ILayoutModel)editor.Outlining()).SetLayoutGrid(this.AutoIndent());
 				editor.Font = this.Bookmarks();
 				editor.Gutter().a(this.ShowLineNumbers());
-				editor.LineSeparator().a(this.WordWrap());
+				editor.LineSeparator().PrintOptions = this.WordWrap();
 				editor.Gutter().a(this.Comments());
 				editor.ds().a(this.Regions());
 				editor.b(this.Breakpoints());
-				editor.Scrolling().a(this.Margins());
+				editor.Scrolling().set_ScrollBars(this.Margins());
 				editor.Selection().SetCommandBinding(this.ExportSettings());
 				editor.Gutter().a(this.ShowWhitespace());
 				editor.ds().a(this.HighlightLine());
@@ -321,7 +321,7 @@ namespace VelneNo.Editor.Dialogs
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
 				{
-					editor.WhiteSpace().a(this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName).ForeColor);
+					editor.WhiteSpace().Accent(this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName).ForeColor);
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
 				{
@@ -333,7 +333,7 @@ namespace VelneNo.Editor.Dialogs
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName) != null)
 				{
-					editor.LineSeparator().c(this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName).ForeColor);
+					editor.LineSeparator().Tint = this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName).ForeColor;
 				}
 				// The back colour is only applied when it is set, so an empty colour keeps the
 				// editor's current background.
@@ -343,8 +343,8 @@ namespace VelneNo.Editor.Dialogs
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName) != null)
 				{
-					editor.Braces().a(this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).ForeColor);
-					editor.Braces().b(this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).BackColor);
+					editor.Braces().SetPaintColor(this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).ForeColor);
+					editor.Braces().SetPaintOutline(this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).BackColor);
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
 				{
