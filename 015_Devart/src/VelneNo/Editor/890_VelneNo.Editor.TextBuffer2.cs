@@ -322,7 +322,7 @@ namespace VelneNo.Editor
 		{
 			if (this.owner != null)
 			{
-				((IBufferView)this.owner).FindBufferIndex(TokenKind.h);
+				((IBufferView)this.owner).FindBufferIndex(TokenKind.Update);
 			}
 			// Updates are batched, so Changed fires once when EndUpdate runs in finally, even when
 			// loading throws.
@@ -1010,7 +1010,7 @@ namespace VelneNo.Editor
 		{
 			if (this.owner != null)
 			{
-				((IBufferView)this.owner).FindBufferIndex(TokenKind.h);
+				((IBufferView)this.owner).FindBufferIndex(TokenKind.Update);
 			}
 			this.get_TokenCount();
 			try

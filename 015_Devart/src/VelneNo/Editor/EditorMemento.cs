@@ -104,7 +104,7 @@ namespace VelneNo.Editor {
 			this.owner = editor;
 			// The whole transfer runs inside a FindBufferIndex/EndEdit pair, and the finally block
 			// ensures EndEdit is called even if one of the setters throws.
-			editor.FindBufferIndex(TokenKind.h);
+			editor.FindBufferIndex(TokenKind.Update);
 			try {
 				// Text goes in first so that the caret position, items and ranges applied
 				// afterwards refer to the new document.
@@ -313,38 +313,38 @@ namespace VelneNo.Editor {
 		}
 		
 		public bool ReadOnly() {
-			return this.owner == null ? this.readOnly : this.owner.ReadOnly();
+			return this.owner == null ? this.readOnly : this.owner.ReadOnly;
 		}
 
 		public void ReadOnly(bool value) {
 			this.readOnly = value;
 			
 			if (this.owner != null) {
-				this.owner.ReadOnly(value);
+				this.owner.ReadOnly = value;
 			}
 		}
 
 		public bool OverwriteMode() {
-			return this.owner == null ? this.overwriteMode : this.owner.OverwriteMode();
+			return this.owner == null ? this.overwriteMode : this.owner.OverwriteMode;
 		}
 
 		public void OverwriteMode(bool value) {
 			this.overwriteMode = value;
 			
 			if (this.owner != null) {
-				this.owner.OverwriteMode(value);
+				this.owner.OverwriteMode = value;
 			}
 		}
 
 		public SearchOptions TabMode() {
-			return this.owner == null ? this.tabMode : this.owner.TabMode();
+			return this.owner == null ? this.tabMode : this.owner.TabMode;
 		}
 
 		public void TabMode(SearchOptions value) {
 			this.tabMode = value;
 
 			if (this.owner != null) {
-				this.owner.TabMode(value);
+				this.owner.TabMode = value;
 			}
 		}
 		
@@ -361,38 +361,38 @@ namespace VelneNo.Editor {
 		}
 		
 		public int UndoLimit() {
-			return this.owner == null ? this.undoLimit : this.owner.UndoLimit();
+			return this.owner == null ? this.undoLimit : this.owner.UndoLimit;
 		}
 
 		public void UndoLimit(int value) {
 			this.undoLimit = value;
 
 			if (this.owner != null) {
-				this.owner.UndoLimit(value);
+				this.owner.UndoLimit = value;
 			}
 		}
 		
 		public bool WordWrap() {
-			return this.owner == null ? this.wordWrap : this.owner.WordWrap();
+			return this.owner == null ? this.wordWrap : this.owner.WordWrap;
 		}
 
 		public void WordWrap(bool value) {
 			this.wordWrap = value;
 
 			if (this.owner != null) {
-				this.owner.WordWrap(value);
+				this.owner.WordWrap = value;
 			}
 		}
 		
 		public bool BracketMatch() {
-			return this.owner == null ? this.bracketMatch : this.owner.BracketMatch();
+			return this.owner == null ? this.bracketMatch : this.owner.BracketMatch;
 		}
 
 		public void BracketMatch(bool value) {
 			this.bracketMatch = value;
 
 			if (this.owner != null) {
-				this.owner.BracketMatch(value);
+				this.owner.BracketMatch = value;
 			}
 		}
 		

@@ -84,7 +84,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         if ((num >= 0) && (num < base.Count))
         {
             IViewportInfo target = this.ItemAt(num);
-            ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.a);
+            ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.Navigate);
             try
             {
                 IBufferView view = (IBufferView) this.owner;
@@ -104,7 +104,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
     /// </summary>
     private void AddItem(int A_0, int A_1, int A_2)
     {
-        ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.h);
+        ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.Update);
         try
         {
             if (A_2 != 0x7fffffff)
@@ -124,7 +124,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
 
     public void AddRange(IItemList2 A_0)
     {
-        ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.h);
+        ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.Update);
         try
         {
             // Replaces the contents rather than merging with them. The whole document range (0 to
@@ -202,7 +202,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
 
     public void InsertNamed(Point A_0, int A_1, string A_2, string A_3, string A_4)
     {
-        ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.h);
+        ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.Update);
         try
         {
             if (A_1 != 0x7fffffff)
@@ -396,7 +396,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
     {
         if (A_0 >= 0)
         {
-            ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.h);
+            ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.Update);
             try
             {
                 int num = this.ItemAt(A_0).ViewportWidth;
@@ -417,7 +417,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         // An empty list skips the update pair and the redraw request.
         if (this.Count > 0)
         {
-            ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.h);
+            ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.Update);
             try
             {
                 base.Clear();
@@ -439,7 +439,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         int num;
         if (this.FindRightmost(A_0, out num, this.indexComparer))
         {
-            ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.h);
+            ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.Update);
             try
             {
                 // Walks backward so that RemoveAt does not shift the indexes still to be visited.
@@ -474,7 +474,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
 
     public void Commit()
     {
-        ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.h);
+        ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.Update);
         try
         {
             // Iterates from the end because items are removed while looping. Only entries without
@@ -522,7 +522,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         if (index >= 0)
         {
             IViewportInfo item = this.ItemAt(index);
-            ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.a);
+            ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.Navigate);
             try
             {
                 ITextDocument doc = this.owner;

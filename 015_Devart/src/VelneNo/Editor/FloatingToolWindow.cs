@@ -29,7 +29,7 @@ namespace VelneNo.Editor
             Alignment=Alignment & ~(DisplayFlags.Flag1 | DisplayFlags.Flag2 | DisplayFlags.Flag6 | DisplayFlags.Flag9);
             Alignment=Alignment | DisplayFlags.Flag8;
 
-			GetPanel().InputBox().TextChanged+=new EventHandler(this.OnOwnerTextChanged);
+			GetPanel().InputBox.TextChanged+=new EventHandler(this.OnOwnerTextChanged);
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace VelneNo.Editor
         public override bool c()
         {
             return Focused || GetPanel().Focused 
-                || GetPanel().InputBox().Focused || GetPanel().UnderlinedLabel().Focused;
+                || GetPanel().InputBox.Focused || GetPanel().UnderlinedLabel.Focused;
         }
 
         /// <summary>
@@ -161,11 +161,11 @@ namespace VelneNo.Editor
         {
             get
             {
-                return GetPanel().BoldLabel().Text;
+                return GetPanel().BoldLabel.Text;
             }
             set
             {				
-                GetPanel().BoldLabel().Text=value;
+                GetPanel().BoldLabel.Text=value;
             }
         }
 
@@ -173,11 +173,11 @@ namespace VelneNo.Editor
         {
             get
             {
-                return GetPanel().InputBox().Text;
+                return GetPanel().InputBox.Text;
             }
             set
             {
-                GetPanel().InputBox().Text=value;
+                GetPanel().InputBox.Text=value;
             }
         }
 		
@@ -185,12 +185,12 @@ namespace VelneNo.Editor
         {
             get
             {
-                return GetPanel().UnderlinedLabel().Text;
+                return GetPanel().UnderlinedLabel.Text;
             }
             set
             {
                 // Relayout after changing the label, because its size changes.
-                GetPanel().UnderlinedLabel().Text=value;
+                GetPanel().UnderlinedLabel.Text=value;
                 GetPanel().LayoutControls();
             }
         }

@@ -16,13 +16,13 @@ namespace VelneNo.Editor
 		public Point Location;
 
 		/// <summary>
-		/// Mode always starts as TokenKind.h; Index, Info and Location stay at defaults until set.
+		/// Mode always starts as TokenKind.Update; Index, Info and Location stay at defaults until set.
 		/// </summary>
 		public PendingDrag(ZoomLevel model, object data)
 		{
 			this.Model = model;
 			this.Data = data;
-			Mode = TokenKind.h;
+			Mode = TokenKind.Update;
 		}
 	}
 }

@@ -39,7 +39,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public void CopyItemList(IItemList source)
 		{
-			((IBufferView)document).FindBufferIndex(TokenKind.h);
+			((IBufferView)document).FindBufferIndex(TokenKind.Update);
 			try
 			{
 				Clear();
@@ -119,7 +119,7 @@ namespace VelneNo.Editor
 		{
 			if (document != null)
 			{
-				((IBufferView)document).FindBufferIndex(TokenKind.h);
+				((IBufferView)document).FindBufferIndex(TokenKind.Update);
 				try
 				{
 					RemoveAt(index);
@@ -147,7 +147,7 @@ namespace VelneNo.Editor
 		{
 			if (document != null)
 			{
-				((IBufferView)document).FindBufferIndex(TokenKind.h);
+				((IBufferView)document).FindBufferIndex(TokenKind.Update);
 			}
 			try
 			{

@@ -808,7 +808,7 @@ namespace VelneNo.Editor
 			}
 			TextEditor editor = (TextEditor)this.view.Source();
 			this.BeginEdit();
-			editor.FindBufferIndex(TokenKind.g);
+			editor.FindBufferIndex(TokenKind.InsertBlock);
 			editor.SetBufferSource(editor.ChangeFlags() | PaintFlags.Flag21);
 			SelectionType type;
 			int start;
@@ -1301,7 +1301,7 @@ namespace VelneNo.Editor
 			if (word)
 			{
 				bool flag = true;
-				((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.c);
+				((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.Delete);
 				this.BeginEdit();
 				try
 				{
@@ -1342,7 +1342,7 @@ namespace VelneNo.Editor
 				Point point2 = this.view.CaretPosition();
 				if (point2.Y > 0)
 				{
-					((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.e);
+					((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.UnbreakLine);
 					try
 					{
 						((ICaretHost)this.view).ExtendCaretTo(this.view.Lines().CountAt(this.view.CaretPosition().Y - 1), this.view.CaretPosition().Y - 1);
@@ -1358,7 +1358,7 @@ namespace VelneNo.Editor
 			{
 				bool flag = true;
 				this.BeginEdit();
-				((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.c);
+				((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.Delete);
 				try
 				{
 					this.CommandMoveLeft();
@@ -1544,7 +1544,7 @@ namespace VelneNo.Editor
 						return;
 					}
 				}
-				((IBufferView)document).FindBufferIndex(TokenKind.h);
+				((IBufferView)document).FindBufferIndex(TokenKind.Update);
 				try
 				{
 					if (wholeLines)
@@ -1653,7 +1653,7 @@ namespace VelneNo.Editor
 				SelectionType type = this.selectionType;
 				ITextDocument document = this.view.Source();
 				this.BeginEdit();
-				((IBufferView)document).FindBufferIndex(TokenKind.h);
+				((IBufferView)document).FindBufferIndex(TokenKind.Update);
 				try
 				{
 					int num = ((ICaretHost)document).CaretLineAt(point);
@@ -2173,7 +2173,7 @@ namespace VelneNo.Editor
 				{
 					token.e();
 					syntax.ApplyEditAt(point);
-					editor.FindBufferIndex(TokenKind.b);
+					editor.FindBufferIndex(TokenKind.Insert);
 					try
 					{
 						int offset = editor.MoveCaretToPoint(editor.HistoryDepth());
@@ -2266,7 +2266,7 @@ namespace VelneNo.Editor
 			{
 				return;
 			}
-			editor.FindBufferIndex(TokenKind.h);
+			editor.FindBufferIndex(TokenKind.Update);
 			try
 			{
 				SelectionType type;
@@ -2566,7 +2566,7 @@ namespace VelneNo.Editor
 			if (!this.IsEmptySelection())
 			{
 				ITextDocument document = this.view.Source();
-				((IBufferView)document).FindBufferIndex(TokenKind.c);
+				((IBufferView)document).FindBufferIndex(TokenKind.Delete);
 				try
 				{
 					this.BeginEdit();
@@ -2717,7 +2717,7 @@ namespace VelneNo.Editor
 		{
 			this.BeginEdit();
 			TextEditor editor = this.view.Source() as TextEditor;
-			editor.FindBufferIndex(TokenKind.h);
+			editor.FindBufferIndex(TokenKind.Update);
 			DrawOptions options = editor.MaxLength();
 			try
 			{
@@ -2759,7 +2759,7 @@ namespace VelneNo.Editor
 						else
 						{
 							editor.SetCaretPosition(point);
-							editor.FindBufferIndex(TokenKind.b);
+							editor.FindBufferIndex(TokenKind.Insert);
 							try
 							{
 								// Block text is inserted row by row. After each row the caret
@@ -2946,7 +2946,7 @@ namespace VelneNo.Editor
 			}
 			bool flag = true;
 			TextEditor editor = this.view.Source() as TextEditor;
-			editor.FindBufferIndex(TokenKind.d);
+			editor.FindBufferIndex(TokenKind.BreakLine);
 			try
 			{
 				if (!((ChartModel)this.view).bw())
@@ -2955,7 +2955,7 @@ namespace VelneNo.Editor
 					{
 						flag = this.DeleteSelection();
 					}
-					if (editor.EndUpdate() && (editor.TabMode() & SearchOptions.MatchCase) != 0)
+					if (editor.EndUpdate() && (editor.TabMode & SearchOptions.MatchCase) != 0)
 					{
 						string text = string.Empty;
 						bool expand;
@@ -3032,7 +3032,7 @@ namespace VelneNo.Editor
 			// end swaps the last two.
 			point.X = Math.Max(Math.Min(point.X, text.Length - 1), 1);
 			ITextDocument document = this.view.Source();
-			((IBufferView)document).FindBufferIndex(TokenKind.b);
+			((IBufferView)document).FindBufferIndex(TokenKind.Insert);
 			try
 			{
 				char c = text[point.X];
@@ -3055,7 +3055,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public void CommandUndoAll()
 		{
-			((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.b);
+			((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.Insert);
 			try
 			{
 				Point point = this.view.CaretPosition();
@@ -3099,7 +3099,7 @@ namespace VelneNo.Editor
 				return;
 			}
 			ITextDocument document = this.view.Source();
-			((IBufferView)document).FindBufferIndex(TokenKind.b);
+			((IBufferView)document).FindBufferIndex(TokenKind.Insert);
 			try
 			{
 				IDocumentNodes lines = this.view.Lines();
@@ -3196,7 +3196,7 @@ namespace VelneNo.Editor
 		public void InsertText(string text)
 		{
 			bool flag = true;
-			((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.b);
+			((IBufferView)this.view.Source()).FindBufferIndex(TokenKind.Insert);
 			try
 			{
 				if (this.CanAutoScroll())

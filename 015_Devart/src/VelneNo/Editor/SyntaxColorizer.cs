@@ -24,7 +24,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		protected int GetStyleIndex(Color foreColor0, Color backColor1, FontStyle fontstyle2)
 		{
-			foreach (IStyle s3 in this.Settings().j())
+			foreach (IStyle s3 in this.Settings.j())
 			{					
 				if (s3.Color==foreColor0 && s3.h()==backColor1 
 					&& s3.i()==fontstyle2)
@@ -33,7 +33,7 @@ namespace VelneNo.Editor
 				}
 			}
 			
-			IStyle style4=this.Settings().j().a();
+			IStyle style4=this.Settings.j().a();
 			style4.ForeColor=foreColor0;
 			style4.BackColor=backColor1;
 			style4.FontStyle=fontstyle2;

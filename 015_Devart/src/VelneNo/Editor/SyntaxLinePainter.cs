@@ -341,24 +341,24 @@ namespace VelneNo.Editor
 		private void drawActiveSpans(IGraphicsContext pkg)
 		{
 			TextEditor editor = (TextEditor)_ColoringEditor.Source();
-			if (editor.ActiveRange() != null && editor.CanUndo().Contains((Extent)editor.ActiveRange()))
+			if (editor.ActiveRange != null && editor.CanUndo().Contains((Extent)editor.ActiveRange))
 			{
 				foreach (MarkedSpan link in editor.CanUndo())
 				{
-					if (link.OpenTag() == editor.ActiveRange().OpenTag())
+					if (link.OpenTag == editor.ActiveRange.OpenTag())
 					{
-						Point sourcePos = link.End();
-						Point destPos = link.Start();
+						Point sourcePos = link.End;
+						Point destPos = link.Start;
 						// Empty spans are skipped because they would give a zero-size box.
 						if (sourcePos.Y == destPos.Y && sourcePos.X == destPos.X)
 							continue;
-						Point connSourcePos = _ColoringEditor.TextToScreen(link.Start());
-						Point connDestPos = _ColoringEditor.TextToScreen(link.End());
+						Point connSourcePos = _ColoringEditor.TextToScreen(link.Start);
+						Point connDestPos = _ColoringEditor.TextToScreen(link.End);
 						// Height covers every text row from start to end plus one row, as screen
 						// points mark the top of a row.
 						Rectangle rect = new Rectangle(connSourcePos, new Size(connDestPos.X - connSourcePos.X, connDestPos.Y - connSourcePos.Y + pkg.LineHeight));
 						Color color = (_CodeSnippetStyle != null) ? _CodeSnippetStyle.Color : EditorDefaults.PlainTextColor;
-						if ((object)link == (object)editor.ActiveRange())
+						if ((object)link == (object)editor.ActiveRange)
 						{
 							Color oldColor = pkg.BackColor;
 							pkg.BackColor = color;

@@ -1004,7 +1004,7 @@ namespace VelneNo.Editor
 
         public int LayoutHeight()
         {
-            return markers.UpdateDepth();
+            return markers.UpdateDepth;
         }
 
         public bool IsLayoutValid()
@@ -2071,7 +2071,7 @@ namespace VelneNo.Editor
             int ln = pointA.Y;
             switch (kind)
             {
-                case TokenKind.b:
+                case TokenKind.Insert:
                     // simple size changing
                     int compLength = this.MeasureLine(ln);
                     if (maxLineLength < compLength)
@@ -2080,7 +2080,7 @@ namespace VelneNo.Editor
                         maxLineIndex = ln;
                     }
                     break;
-                case TokenKind.g:
+                case TokenKind.InsertBlock:
                     Point pointB = this.ToVisiblePoint(x + deltaX, y + deltaY);
                     for (int i = pointA.Y, j = pointB.Y; i <= j; i++)
                     {
@@ -2092,7 +2092,7 @@ namespace VelneNo.Editor
                         }
                     }
                     break;
-                case TokenKind.c:
+                case TokenKind.Delete:
                     // Shortening the widest line forces a recount, since another line may now be
                     // widest.
                     if (pointA.Y == maxLineIndex)
@@ -2100,7 +2100,7 @@ namespace VelneNo.Editor
                         maxLineLengthInvalid = true;
                     }
                     break;
-                case TokenKind.f:
+                case TokenKind.DeleteBlock:
                     Point pointB2 = this.ToVisiblePoint(x - deltaX, y - deltaY);
                     int endLine = pointB2.Y;
                     if (maxLineIndex >= pointA.Y && maxLineIndex <= endLine)
@@ -2108,7 +2108,7 @@ namespace VelneNo.Editor
                         maxLineLengthInvalid = true;
                     }
                     break;
-                case TokenKind.e:
+                case TokenKind.UnbreakLine:
                     // insert
                     int insertedLength = this.MeasureLine(ln);
                     if (maxLineLength < insertedLength)
@@ -2124,7 +2124,7 @@ namespace VelneNo.Editor
                             maxLineLengthInvalid = true;
                     }
                     break;
-                case TokenKind.d:
+                case TokenKind.BreakLine:
                     // delete
                     if (ln == maxLineIndex)
                     {

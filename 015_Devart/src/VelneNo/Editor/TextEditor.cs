@@ -310,18 +310,18 @@ namespace VelneNo.Editor
 		private string GetSpanText(MarkedSpan span)
 		{
 			IDocumentNodes nodes = MarkSaved();
-			string line = nodes.NameAt(span.Start().Y);
-			if (span.Start().X >= 0 && span.Start().X < line.Length)
+			string line = nodes.NameAt(span.Start.Y);
+			if (span.Start.X >= 0 && span.Start.X < line.Length)
 			{
-				if (span.End().Y == span.Start().Y)
+				if (span.End.Y == span.Start.Y)
 				{
-					if (span.Start().X > span.End().X)
+					if (span.Start.X > span.End.X)
 					{
 						return string.Empty;
 					}
-					return line.Substring(span.Start().X, Math.Min(span.End().X, line.Length) - span.Start().X);
+					return line.Substring(span.Start.X, Math.Min(span.End.X, line.Length) - span.Start.X);
 				}
-				return line.Substring(span.Start().X);
+				return line.Substring(span.Start.X);
 			}
 			return string.Empty;
 		}
@@ -331,10 +331,10 @@ namespace VelneNo.Editor
 			FindBufferIndex(TokenKind.Insert);
 			try
 			{
-				CaretLineAt(span.Start());
+				CaretLineAt(span.Start);
 				// A span crossing lines deletes to the end of its first line, matching what
 				// GetSpanText reads.
-				CaretPointAt(span.End().Y == span.Start().Y ? span.End().X - span.Start().X : int.MaxValue);
+				CaretPointAt(span.End.Y == span.Start.Y ? span.End.X - span.Start.X : int.MaxValue);
 				WriteLine(text);
 			}
 			finally
@@ -358,7 +358,7 @@ namespace VelneNo.Editor
 				for (int i = linkedSpans.Count - 1; i >= 0; i--)
 				{
 					MarkedSpan other = (MarkedSpan)linkedSpans[i];
-					if (other != span && other.OpenTag() == span.OpenTag() && GetSpanText(other) != text)
+					if (other != span && other.OpenTag == span.OpenTag && GetSpanText(other) != text)
 					{
 						SetSpanText(other, text);
 					}

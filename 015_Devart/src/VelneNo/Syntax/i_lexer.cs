@@ -21,14 +21,14 @@ namespace VelneNo.Syntax
 
     internal enum TokenKind
     {
-        None,
-        Kind1,
-        Kind2,
-        Kind3,
-        Kind4,
-        Kind5,
-        Kind6,
-        Kind7
+        Navigate,
+        Insert,
+        Delete,
+        BreakLine,
+        UnbreakLine,
+        DeleteBlock,
+        InsertBlock,
+        Update
     }
 
     /// <summary>

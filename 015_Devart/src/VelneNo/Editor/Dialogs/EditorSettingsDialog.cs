@@ -273,7 +273,7 @@ namespace VelneNo.Editor.Dialogs
 		/// </summary>
 		public void RemoveProvider(ChartModel editor)
 		{
-			((IBufferView)editor.Source()).FindBufferIndex(TokenKind.h);
+			((IBufferView)editor.Source()).FindBufferIndex(TokenKind.Update);
 			try
 			{
 				((ILayoutModel)editor.Outlining()).SetLayoutValid(this.ShowEndOfLine());
