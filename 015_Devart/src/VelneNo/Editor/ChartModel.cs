@@ -48,6 +48,7 @@ namespace VelneNo.Editor
 			keyBindings = new IUndoHost(this);
 			lexStyles = new SeriesList(this);
 			printing = new EditorPrintService(this);
+			renderer = new SyntaxLinePainter(painter, this);
 		}
 
 		public ChartModel(IContainer container) : this()

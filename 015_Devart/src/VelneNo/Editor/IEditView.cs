@@ -732,6 +732,7 @@ namespace VelneNo.Editor {
 		void DeleteForward();
 		void DeleteWordForward();
 		void DeleteLineOrSelection();
+		void ClearSelection();
 	}
 
 	internal interface IPaintSettings : ISelectionProvider {

@@ -743,7 +743,7 @@ namespace VelneNo.Editor
 				foreach (RangeStyle range in ranges)
 				{
 					Point start = new Point(range.Column(), ((TokenPosition)range).ViewportOrigin());
-					Point end = range.ViewportWidth() != null ? range.ViewportWidth().EndPoint() : new Point(int.MaxValue, ((TokenPosition)range).ViewportOrigin());
+					Point end = range.ViewportWidth() != null ? range.ViewportWidth().b() : new Point(int.MaxValue, ((TokenPosition)range).ViewportOrigin());
 					if (point.Y > start.Y || point.Y == start.Y && point.X >= start.X)
 					{
 						if (point.Y < end.Y || point.Y == end.Y && point.X < end.X)

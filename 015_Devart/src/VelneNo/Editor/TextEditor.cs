@@ -378,7 +378,7 @@ namespace VelneNo.Editor
 				FindBufferIndex(TokenKind.Update);
 				try
 				{
-					SetBufferRangeFlag(((Extent)linkedSpans[0]).Start().Y, ((Extent)linkedSpans[linkedSpans.Count - 1]).End().Y, false);
+					SetBufferRangeFlag(((Extent)linkedSpans[0]).a().Y, ((Extent)linkedSpans[linkedSpans.Count - 1]).b().Y, false);
 					changes |= PaintFlags.Flag7;
 				}
 				finally
@@ -407,7 +407,7 @@ namespace VelneNo.Editor
 		{
 			foreach (Extent span in linkedSpans)
 			{
-				InvalidateRegion(new Rectangle(span.Start(), new Size(span.End().X - span.Start().X, span.End().Y - span.Start().Y)), LayoutFlags.Flag8, false);
+				InvalidateRegion(new Rectangle(span.a(), new Size(span.b().X - span.a().X, span.b().Y - span.a().Y)), LayoutFlags.Flag8, false);
 			}
 			linkedSpans.Clear();
 		}
@@ -3719,7 +3719,7 @@ namespace VelneNo.Editor
 				if (linkedSpans.IsFirstOccurrence(i))
 				{
 					Extent span = (Extent)linkedSpans[i];
-					InvalidateRegion(new Rectangle(span.Start(), new Size(span.End().X - span.Start().X, span.End().Y - span.Start().Y)), LayoutFlags.Flag8, true);
+					InvalidateRegion(new Rectangle(span.a(), new Size(span.b().X - span.a().X, span.b().Y - span.a().Y)), LayoutFlags.Flag8, true);
 				}
 			}
 		}

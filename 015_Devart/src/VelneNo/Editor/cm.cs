@@ -376,7 +376,7 @@ namespace VelneNo.Editor {
 		}
 		
 		public char[] OpenBrackets() {
-			return this.owner == null ? this.openBrackets : this.owner.f();
+			return this.owner == null ? this.openBrackets : this.owner.OpenBrackets();
 		}
 
 		public void OpenBrackets(char[] value) {
@@ -388,7 +388,7 @@ namespace VelneNo.Editor {
 		}
 		
 		public char[] CloseBrackets() {
-			return this.owner == null ? this.closeBrackets : this.owner.g();
+			return this.owner == null ? this.closeBrackets : this.owner.CloseBrackets();
 		}
 
 		public void CloseBrackets(char[] value) {
@@ -414,7 +414,7 @@ namespace VelneNo.Editor {
 		public string TextColor() {
 			// The color is stored by name through ColorCodec and converted back to a Color when
 			// applied.
-			return this.owner == null ? this.textColor : ColorCodec.a(this.owner.l());
+			return this.owner == null ? this.textColor : ColorCodec.a(this.owner.ForeColor());
 		}
 
 		public void TextColor(string value) {

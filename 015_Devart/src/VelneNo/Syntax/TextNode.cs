@@ -36,9 +36,9 @@ namespace VelneNo.Syntax
 
 		public TextNode(Point location, string text)
 		{
-			bounds.Start = location;
+			bounds.a = location;
 			// Single-line extent: a node at (4, 2) with text "select" ends at (10, 2).
-			bounds.End = new Point(location.X + text.Length, location.Y);
+			bounds.b = new Point(location.X + text.Length, location.Y);
 			this.text = text;
 		}
 
@@ -128,12 +128,12 @@ namespace VelneNo.Syntax
 				for (int i = blocks.Count - 1; i >= 0; i--)
 				{
 					Extent extent = blocks.GetItem(i).Bounds;
-					if (EdgeList.ContainsPoint(extent.Start, rect))
+					if (EdgeList.ContainsPoint(extent.a, rect))
 					{
-						Point end = extent.End;
+						Point end = extent.b;
 						// The end is exclusive, so the last character (End.X - 1, clamped at 0) is
 						// what must lie inside.
-						if (EdgeList.ContainsPoint(new Point(Math.Max(end.X - 1, 0), extent.End.Y), rect))
+						if (EdgeList.ContainsPoint(new Point(Math.Max(end.X - 1, 0), extent.b.Y), rect))
 						{
 							blocks.RemoveAt(i);
 							result = true;
@@ -154,17 +154,17 @@ namespace VelneNo.Syntax
 				{
 					ISyntaxToken child = children.GetItem(i);
 					Extent extent = child.GetBounds();
-					Point end = extent.End;
+					Point end = extent.b;
 					// Children are sorted by position, so once one ends above the rect none before
 					// it can touch it.
 					if (end.Y < rect.Top)
 					{
 						break;
 					}
-					if (EdgeList.ContainsPoint(extent.Start, rect))
+					if (EdgeList.ContainsPoint(extent.a, rect))
 					{
-						Point childEnd = extent.End;
-						if (EdgeList.ContainsPoint(new Point(Math.Max(childEnd.X - 1, 0), extent.End.Y), rect))
+						Point childEnd = extent.b;
+						if (EdgeList.ContainsPoint(new Point(Math.Max(childEnd.X - 1, 0), extent.b.Y), rect))
 						{
 							children.RemoveAt(i);
 							result = true;
@@ -208,22 +208,22 @@ namespace VelneNo.Syntax
 				foreach (ISyntaxRange block in blocks)
 				{
 					Extent extent = block.Bounds;
-					point = extent.Start;
+					point = extent.a;
 					if (deltaY == 0 && point.Y > y)
 					{
 						break;
 					}
 					if (EdgeList.ClipPoint(x, y, deltaX, deltaY, ref point, false))
 					{
-						extent.Start = point;
+						extent.a = point;
 						result = true;
 					}
-					point = extent.End;
+					point = extent.b;
 					// The last argument differs for start and end points so an end at the edit
 					// point is treated apart from a start.
 					if (EdgeList.ClipPoint(x, y, deltaX, deltaY, ref point, true))
 					{
-						extent.End = point;
+						extent.b = point;
 						result = true;
 					}
 				}
@@ -242,20 +242,20 @@ namespace VelneNo.Syntax
 				{
 					TextNode child = (TextNode)children.GetItem(i);
 					Extent extent = child.GetBounds();
-					point = extent.Start;
+					point = extent.a;
 					if (deltaY == 0 && point.Y > y)
 					{
 						break;
 					}
 					if (EdgeList.ClipPoint(x, y, deltaX, deltaY, ref point, false))
 					{
-						extent.Start = point;
+						extent.a = point;
 						result = true;
 					}
-					point = extent.End;
+					point = extent.b;
 					if (EdgeList.ClipPoint(x, y, deltaX, deltaY, ref point, true))
 					{
-						extent.End = point;
+						extent.b = point;
 						result = true;
 					}
 					if (child.MoveWithin(x, y, deltaX, deltaY, comparer))
@@ -512,7 +512,7 @@ namespace VelneNo.Syntax
 			}
 			else if (count > 0)
 			{
-				if (line == bounds.Start.Y)
+				if (line == bounds.a.Y)
 				{
 					if ((options & ModifierFlags.b) == 0 || (options & ModifierFlags.c) == 0)
 					{
@@ -576,7 +576,7 @@ namespace VelneNo.Syntax
 
 		public Point GetLocation()
 		{
-			return bounds.Start;
+			return bounds.a;
 		}
 
 		Point ISyntaxToken.GetLocation()
@@ -590,14 +590,14 @@ namespace VelneNo.Syntax
 		/// </summary>
 		public void SetLocation(Point value)
 		{
-			bounds.Start = value;
-			bounds.End = new Point(value.X + text.Length, value.Y);
+			bounds.a = value;
+			bounds.b = new Point(value.X + text.Length, value.Y);
 		}
 
 		public Size GetSize()
 		{
-			Point end = bounds.End;
-			return new Size(end.X - bounds.Start.X, bounds.End.Y - bounds.Start.Y);
+			Point end = bounds.b;
+			return new Size(end.X - bounds.a.X, bounds.b.Y - bounds.a.Y);
 		}
 
 		Size ISyntaxToken.GetSize()
@@ -607,7 +607,7 @@ namespace VelneNo.Syntax
 
 		public void SetSize(Size value)
 		{
-			bounds.End = new Point(bounds.Start.X + value.Width, bounds.Start.Y + value.Height);
+			bounds.b = new Point(bounds.a.X + value.Width, bounds.a.Y + value.Height);
 		}
 
 		public string GetText()

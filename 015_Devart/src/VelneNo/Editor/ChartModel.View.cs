@@ -1,0 +1,515 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using VelneNo.Common;
+using VelneNo.Editor.Dialogs;
+using VelneNo.Syntax;
+
+namespace VelneNo.Editor
+{
+	/// <summary>
+	/// The view side of the editor control: coordinates, painting, keys, mouse, scrolling and the
+	/// members its parts call through IEditorView.
+	/// </summary>
+	internal partial class ChartModel : IEditorView
+	{
+		private SyntaxLinePainter renderer;
+		private IParseContext lexer;
+		private int updateDepth;
+		private int keySlot;
+		private bool wordWrap;
+		private bool wrapAtMargin;
+		private bool readOnlyView;
+		private bool modified;
+		private bool bookmarkLocked;
+		private bool transparent;
+		private bool showIndentGuides;
+		private bool zoomLocked;
+		private float zoomBaseSize;
+		private bool mouseSelecting;
+		private string sourcePath;
+		private TextAlignment viewTheme;
+		private DrawOptions viewOptions;
+		private Color indentGuideColor = SystemColors.ControlLight;
+		private Color readOnlyBackColor = SystemColors.Control;
+		private Color selectionColor = SystemColors.Highlight;
+		private Color lineColor = SystemColors.ControlDark;
+		private Hashtable lookup = new Hashtable(StringComparer.OrdinalIgnoreCase);
+		private char[] lookupSeparators = new char[] { '=' };
+		private string searchPattern = string.Empty;
+		private SearchOptions2 searchSettings;
+		private Point searchOrigin;
+		private int searchMatchCount;
+		private bool searchWrap = true;
+		private bool searchFound;
+		private bool searchBackward;
+		private IDialogHost searchDialog;
+		private IPromptDialog replaceDialog;
+		private ArrayList keyObservers = new ArrayList();
+		private EventHandler loaded;
+		private EventHandler closed;
+		private EventHandler viewChanged;
+		private CellChangedHandler viewListener;
+		private SelectionChangedHandler selectionChanged;
+		private TokenChangedHandler tokenChanged;
+
+		#region Painting
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			painter.BeginDrawing(e.Graphics);
+			try
+			{
+				painter.Font = Font;
+				Rectangle client = ClientRectangle;
+				int gutterWidth = GutterWidth();
+				if (gutterWidth > 0)
+				{
+					gutter.a(painter, new Rectangle(0, client.Top, gutterWidth, client.Height), scrolling.get_Line());
+				}
+				Rectangle text = new Rectangle(gutterWidth, client.Top, Math.Max(client.Width - gutterWidth, 0), client.Height);
+				painter.IntersectClipRect(text.Left, text.Top, text.Width, text.Height);
+				int first = scrolling.get_Line();
+				int count = displayLines.GetCount();
+				int last = Math.Min(count, first + VisibleLines() + 1);
+				Point origin = new Point(text.Left - scrolling.get_Column() * Math.Max(painter.CharWidth, 1), text.Top);
+				renderer.RenderSurface(painter, first, last, origin, text, last >= count);
+			}
+			finally
+			{
+				painter.EndDrawing();
+			}
+			base.OnPaint(e);
+		}
+
+		protected override void OnPaintBackground(PaintEventArgs e)
+		{
+			// The painter fills every row and the area below the text itself.
+		}
+
+		protected override void OnFontChanged(EventArgs e)
+		{
+			base.OnFontChanged(e);
+			painter.Font = Font;
+			UpdateWordWrap();
+			Invalidate();
+		}
+
+		protected override void OnResize(EventArgs e)
+		{
+			base.OnResize(e);
+			if (wordWrap)
+			{
+				UpdateWordWrap();
+			}
+			Invalidate();
+		}
+
+		/// <summary>The width of the gutter at the left of the text.</summary>
+		private int GutterWidth()
+		{
+			return gutter is GutterControl ? ((GutterControl)gutter).GetContentWidth() : 0;
+		}
+
+		public Color GetBackColor(bool readOnly)
+		{
+			return readOnly && readOnlyBackColor != Color.Empty ? readOnlyBackColor : BackColor;
+		}
+
+		public bool IsTransparent()
+		{
+			return transparent;
+		}
+
+		public bool HasBackImage()
+		{
+			return BackgroundImage != null;
+		}
+
+		public Color IndentGuideColor()
+		{
+			return indentGuideColor;
+		}
+
+		public bool ShowIndentGuides()
+		{
+			return showIndentGuides;
+		}
+
+		public bool IsFocused()
+		{
+			return Focused;
+		}
+
+		public bool WordWrap()
+		{
+			return wordWrap;
+		}
+
+		/// <summary>The size of the whole text in pixels.</summary>
+		public Size DisplaySize()
+		{
+			return new Size(displayLines.k() * Math.Max(painter.CharWidth, 1) + GutterWidth(), displayLines.GetCount() * Math.Max(painter.LineHeight, 1));
+		}
+
+		/// <summary>The text area: the client area right of the gutter.</summary>
+		public Rectangle GetClientBounds()
+		{
+			Rectangle r = ClientRectangle;
+			int gutterWidth = GutterWidth();
+			return new Rectangle(r.Left + gutterWidth, r.Top, Math.Max(r.Width - gutterWidth, 0), r.Height);
+		}
+
+		public Rectangle GetDisplayBounds(bool withGutter)
+		{
+			return withGutter ? ClientRectangle : GetClientBounds();
+		}
+
+		/// <summary>Client position of a text position (column, line).</summary>
+		public Point TextToScreen(int column, int line)
+		{
+			return TextToScreen(new Point(column, line), false);
+		}
+
+		public Point TextToScreen(Point position, bool wrapped)
+		{
+			Point visible = displayLines.IsInRange(position.X, position.Y);
+			int charWidth = Math.Max(painter.CharWidth, 1);
+			int x = GutterWidth() + (visible.X - scrolling.get_Column()) * charWidth;
+			int y = (visible.Y - scrolling.get_Line()) * Math.Max(painter.LineHeight, 1);
+			return new Point(x, y);
+		}
+
+		/// <summary>Text position (column, line) at a client point.</summary>
+		public Point ScreenToText(int x, int y, ref bool wrapped)
+		{
+			int charWidth = Math.Max(painter.CharWidth, 1);
+			int row = Math.Max(scrolling.get_Line() + y / Math.Max(painter.LineHeight, 1), 0);
+			int column = Math.Max(scrolling.get_Column() + (x - GutterWidth() + charWidth / 2) / charWidth, 0);
+			row = Math.Min(row, Math.Max(displayLines.GetCount() - 1, 0));
+			Point position = displayLines.ReadRange(column, row);
+			wrapped = row > 0 && displayLines.ReadRange(0, row).X > 0;
+			return position;
+		}
+
+		/// <summary>The region of the client area that shows the lines between rect.Top and rect.Bottom.</summary>
+		public Region LinesRegion(Rectangle lines)
+		{
+			Point top = TextToScreen(0, lines.Top);
+			int height = (lines.Bottom - lines.Top + 1) * Math.Max(painter.LineHeight, 1);
+			return new Region(new Rectangle(0, top.Y, ClientRectangle.Width, height));
+		}
+
+		/// <summary>The region covered by a selection of the given kind.</summary>
+		public Region SelectionRegion(SelectionType type, Rectangle selection, bool startWrapped, bool endWrapped)
+		{
+			if (type == SelectionType.Block)
+			{
+				Point a = TextToScreen(selection.Location, startWrapped);
+				Point b = TextToScreen(selection.Location + selection.Size, endWrapped);
+				return new Region(Rectangle.FromLTRB(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Max(a.X, b.X) + 1, Math.Max(a.Y, b.Y) + Math.Max(painter.LineHeight, 1)));
+			}
+			return LinesRegion(new Rectangle(0, selection.Top, 0, selection.Height));
+		}
+
+		/// <summary>Paints lines from firstLine onto another surface (print preview and printing).</summary>
+		public void DrawPage(IGraphicsContext graphics, int firstLine, Rectangle bounds, Point location, float scaleX, float scaleY, bool withGutter, bool lastPage)
+		{
+			graphics.ApplyScale(location.X, location.Y, scaleX, scaleY);
+			try
+			{
+				graphics.Font = Font;
+				SyntaxLinePainter pagePainter = new SyntaxLinePainter(graphics, this);
+				int lineHeight = Math.Max(graphics.LineHeight, 1);
+				int count = displayLines.GetCount();
+				int last = Math.Min(count, firstLine + bounds.Height / lineHeight);
+				pagePainter.RenderSurface(graphics, firstLine, last, bounds.Location, bounds, lastPage || last >= count);
+			}
+			finally
+			{
+				graphics.ClearWorldTransform();
+			}
+		}
+
+		#endregion
+
+		#region Keys and mouse
+
+		protected override bool IsInputKey(Keys keyData)
+		{
+			switch (keyData & Keys.KeyCode)
+			{
+				case Keys.Left:
+				case Keys.Right:
+				case Keys.Up:
+				case Keys.Down:
+				case Keys.Tab:
+				case Keys.Enter:
+				case Keys.Escape:
+				case Keys.PageUp:
+				case Keys.PageDown:
+				case Keys.Home:
+				case Keys.End:
+					return true;
+			}
+			return base.IsInputKey(keyData);
+		}
+
+		protected override void OnKeyDown(KeyEventArgs e)
+		{
+			base.OnKeyDown(e);
+			if (e.Handled)
+			{
+				return;
+			}
+			// The key map runs the command bound to the key in the current chord table; a chord
+			// prefix only switches the table.
+			if (keyBindings.TryGetKeyCode(e.KeyData, ref keySlot))
+			{
+				e.Handled = true;
+				suppressKeyPress = true;
+				Invalidate();
+			}
+		}
+
+		private bool suppressKeyPress;
+
+		protected override void OnKeyPress(KeyPressEventArgs e)
+		{
+			if (suppressKeyPress)
+			{
+				suppressKeyPress = false;
+				e.Handled = true;
+				return;
+			}
+			base.OnKeyPress(e);
+			// Only printable characters reach the text; control characters are left to the key map.
+			if (!e.Handled && e.KeyChar >= ' ' && !readOnlyView)
+			{
+				InsertChar(e.KeyChar);
+				e.Handled = true;
+			}
+		}
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			base.OnMouseDown(e);
+			if (!Focused)
+			{
+				Focus();
+			}
+			if (e.Button == MouseButtons.Left && e.X >= GutterWidth())
+			{
+				bool extend = (ModifierKeys & Keys.Shift) != 0;
+				SetCaretAtPoint(new Point(e.X, e.Y), extend);
+				mouseSelecting = true;
+				Capture = true;
+			}
+		}
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			if (mouseSelecting)
+			{
+				SetCaretAtPoint(new Point(e.X, e.Y), true);
+			}
+		}
+
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			mouseSelecting = false;
+			Capture = false;
+		}
+
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			base.OnMouseWheel(e);
+			scrolling.set_Line(Math.Max(scrolling.get_Line() - Math.Sign(e.Delta) * 3, 0));
+			Invalidate();
+		}
+
+		protected override void OnGotFocus(EventArgs e)
+		{
+			base.OnGotFocus(e);
+			Invalidate();
+		}
+
+		protected override void OnLostFocus(EventArgs e)
+		{
+			base.OnLostFocus(e);
+			Invalidate();
+		}
+
+		/// <summary>True while something listens for the keys the map runs.</summary>
+		public bool HasObservers()
+		{
+			return keyObservers.Count > 0;
+		}
+
+		public void NotifyObservers(FontOption binding)
+		{
+			foreach (ObjectAction observer in (ArrayList)keyObservers.Clone())
+			{
+				observer(binding);
+			}
+		}
+
+		public void AddKeyObserver(ObjectAction observer)
+		{
+			keyObservers.Add(observer);
+		}
+
+		public void RemoveKeyObserver(ObjectAction observer)
+		{
+			keyObservers.Remove(observer);
+		}
+
+		#endregion
+
+		#region Text and caret
+
+		public override string Text
+		{
+			get
+			{
+				return source == null ? string.Empty : source.DocumentEncoding().Text();
+			}
+			set
+			{
+				if (source == null)
+				{
+					return;
+				}
+				source.SetDocumentText(value ?? string.Empty);
+				((ICaretHost)source).MoveCaretTo(0, 0);
+				scrolling.set_Line(0);
+				scrolling.set_Column(0);
+				Invalidate();
+				OnTextChanged(EventArgs.Empty);
+			}
+		}
+
+		public void SetSyntaxParser(IParseContext value)
+		{
+			lexer = value;
+			source.SetDocumentMetadata(value);
+			Invalidate();
+		}
+
+		public IParseContext Lexer()
+		{
+			return lexer;
+		}
+
+		public void SetCursorPos(Point position)
+		{
+			((ICaretHost)source).MoveCaretTo(position.X, position.Y);
+			Invalidate();
+		}
+
+		public void HitTest(Point point, ref HitTestInfo info)
+		{
+			bool wrapped = false;
+			Point position = ScreenToText(point.X, point.Y, ref wrapped);
+			info.Column = position.X;
+			info.Line = position.Y;
+		}
+
+		public void InsertChar(char value)
+		{
+			if (readOnlyView)
+			{
+				return;
+			}
+			selection.CommandInsertText(value == '\r' ? GetNewLineStr() : value.ToString());
+			modified = true;
+			ScrollToCaret();
+			OnTextChanged(EventArgs.Empty);
+		}
+
+		public void DeleteChar()
+		{
+			if (!readOnlyView)
+			{
+				selection.DeleteForward();
+				OnTextChanged(EventArgs.Empty);
+			}
+		}
+
+		public void Undo()
+		{
+			source.Undo();
+			Invalidate();
+			OnTextChanged(EventArgs.Empty);
+		}
+
+		public void Redo()
+		{
+			source.Redo();
+			Invalidate();
+			OnTextChanged(EventArgs.Empty);
+		}
+
+		public string SelectedText()
+		{
+			return selection.SelectedTextRaw();
+		}
+
+		public string GetNewLineStr()
+		{
+			return Environment.NewLine;
+		}
+
+		/// <summary>Scrolls so that the caret is in view.</summary>
+		private void ScrollToCaret()
+		{
+			Point caret = ((ICaretHost)source).CaretPosition();
+			Point visible = displayLines.IsInRange(caret.X, caret.Y);
+			int first = scrolling.get_Line();
+			int lines = Math.Max(VisibleLines(), 1);
+			if (visible.Y < first)
+			{
+				scrolling.set_Line(visible.Y);
+			}
+			else if (visible.Y >= first + lines)
+			{
+				scrolling.set_Line(visible.Y - lines + 1);
+			}
+			int column = scrolling.get_Column();
+			int columns = Math.Max(VisibleColumns(), 1);
+			if (!wordWrap && visible.X < column)
+			{
+				scrolling.set_Column(visible.X);
+			}
+			else if (!wordWrap && visible.X >= column + columns)
+			{
+				scrolling.set_Column(visible.X - columns + 1);
+			}
+			Invalidate();
+		}
+
+		public void SetCaretAtPoint(Point position, bool extend)
+		{
+			bool wrapped = false;
+			Point text = ScreenToText(position.X, position.Y, ref wrapped);
+			if (extend)
+			{
+				((ICaretHost)source).ExtendCaretTo(text.X, text.Y);
+			}
+			else
+			{
+				selection.ClearSelection();
+				((ICaretHost)source).MoveCaretTo(text.X, text.Y);
+			}
+			Invalidate();
+		}
+
+		#endregion
+	}
+}
