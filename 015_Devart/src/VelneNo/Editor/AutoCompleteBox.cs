@@ -130,7 +130,7 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
         wParam = m.WParam;
         char ch = (Char) wParam.ToInt32();
         // A printable delimiter typed while Flag9 is set sets Selected, as Tab and Space do above.
-        if ((Alignment & DisplayFlags.Flag9) != 0 && ch >= ' ' && ((ITextScanner)te.GetSource()).IsDelimiter(ch))
+        if ((Alignment & DisplayFlags.Flag9) != 0 && ch >= ' ' && ((ITextScanner)te.Lines()).IsDelimiter(ch))
           Selected = true;
         // Если включен режим поиска по мере ввода, и окно есть на экране, но не имеет фокуса, то отдать сообщение ему, ибо он сам не получает фокус
         if (editPanel != null && editPanel.Visible && !editPanel.GetPanel().GetEditBox().Focused)
@@ -375,13 +375,13 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
       ChartModel memo = Editor;
       if (memo != null)
       {
-        Point pp = memo.GetCaretPosition();
+        Point pp = memo.CaretPosition();
         Point start = ((IEditableItem)this).Location;
         // Text is read only when the caret is on the line where completion started and to the
         // right of it; otherwise s stays null. With "select co", start 7 and caret 9, s is "co".
         if (pp.Y == start.Y && pp.X > start.X)
         {
-          s = memo.GetSource().GetLineText(pp.Y);
+          s = memo.Lines().GetLineText(pp.Y);
           if (start.X < s.Length)
             s = pp.X < s.Length ? s.Substring(start.X, pp.X - start.X) : s.Substring(start.X);
         }

@@ -241,7 +241,10 @@ namespace VelneNo.Editor
 			if (wordWrap != value)
 			{
 				wordWrap = value;
-				UpdateWordWrap();
+				// The display lines keep the wrap flag under IGridState's dirty flag and rewrap on
+				// a change.
+				((IGridState)displayLines).set_IsDirty(value);
+				Invalidate();
 			}
 		}
 
@@ -261,7 +264,8 @@ namespace VelneNo.Editor
 		{
 			if (displayLines is TextBuffer)
 			{
-				((TextBuffer)displayLines).UpdateWordWrap();
+				// Lays all lines out again (TextBuffer's whole-range pass).
+				((TextBuffer)displayLines).IsReadOnly();
 			}
 			Invalidate();
 		}
@@ -679,17 +683,17 @@ namespace VelneNo.Editor
 
 		public bool IsSearchCaseSensitive()
 		{
-			return (searchSettings & SearchOptions2.Option1) != 0;
+			return (searchSettings & SearchOptions2.MatchCase) != 0;
 		}
 
 		public bool IsSearchWholeWord()
 		{
-			return (searchSettings & SearchOptions2.Option2) != 0;
+			return (searchSettings & SearchOptions2.WholeWord) != 0;
 		}
 
 		public bool IsSearchRegex()
 		{
-			return (searchSettings & SearchOptions2.Option3) != 0;
+			return (searchSettings & SearchOptions2.Regex) != 0;
 		}
 
 		public bool IsSearchFound()
@@ -915,8 +919,12 @@ namespace VelneNo.Editor
 
 		public DialogResult ShowEditorDialog(FindOptions options)
 		{
-			IModalDialog dialog = (options & FindOptions.Replace) != 0 ? (IModalDialog)replaceDialog : (IModalDialog)searchDialog;
-			return dialog == null ? DialogResult.None : dialog.ShowDialog();
+			if (searchDialog == null)
+			{
+				return DialogResult.None;
+			}
+			searchSettings = (SearchOptions2)(int)options;
+			return searchDialog.Show(this, (options & FindOptions.Backwards) != 0, (options & FindOptions.Wrap) != 0);
 		}
 
 		#endregion
@@ -1130,17 +1138,17 @@ namespace VelneNo.Editor
 
 		public void WriteToStream(Stream stream)
 		{
-			((IFileSaver)Lines()).SaveToStream(stream, ReadMode.Mode0);
+			((IFileSaver)Lines()).SaveToStream(stream, ReadMode.Auto);
 		}
 
 		public void WriteToWriter(TextWriter writer)
 		{
-			((IFileSaver)Lines()).SaveToWriter(writer, ReadMode.Mode0);
+			((IFileSaver)Lines()).SaveToWriter(writer, ReadMode.Auto);
 		}
 
 		public void WriteToPath(string path)
 		{
-			if (((IFileSaver)Lines()).SaveToPath(path, ReadMode.Mode0))
+			if (((IFileSaver)Lines()).SaveToPath(path, ReadMode.Auto))
 			{
 				modified = false;
 			}
@@ -1155,7 +1163,7 @@ namespace VelneNo.Editor
 
 		public void ReadFromReader(TextReader reader)
 		{
-			LoadFromReader(reader, ReadMode.Mode0);
+			LoadFromReader(reader, ReadMode.Auto);
 		}
 
 		public void ExportToPath(string path)

@@ -235,6 +235,65 @@ namespace VelneNo.Editor
 			}
 		}
 
+		/// <summary>The view scrolled from the given first line and column: it is painted again.</summary>
+		public void OnScroll(int oldLine, int oldColumn)
+		{
+			if (oldLine != scrolling.get_Line() || oldColumn != scrolling.get_Column())
+			{
+				Invalidate();
+				if (viewChanged != null)
+				{
+					viewChanged(this, EventArgs.Empty);
+				}
+			}
+		}
+
+		public int ClientHeight()
+		{
+			return ClientRectangle.Height;
+		}
+
+		/// <summary>Takes the control's font into the painter and lays the lines out again.</summary>
+		public void UpdateFontMetrics()
+		{
+			painter.Font = Font;
+			UpdateWordWrap();
+		}
+
+		/// <summary>Brackets are matched while the brace settings select a bracket kind.</summary>
+		public bool IsBraceMatchingEnabled()
+		{
+			return braces != null && braces.SelectionFlags() != TextFlags.None;
+		}
+
+		public Point CaretPosition()
+		{
+			return ((ICaretHost)source).CaretPosition();
+		}
+
+		/// <summary>Client point of a column on a client row; the margin is drawn there.</summary>
+		public Point ColumnToPoint(int column, int y, bool clip)
+		{
+			int x = GutterWidth() + (column - scrolling.get_Column()) * Math.Max(painter.CharWidth, 1);
+			if (clip)
+			{
+				Rectangle bounds = GetClientBounds();
+				x = Math.Min(Math.Max(x, bounds.Left), bounds.Right);
+			}
+			return new Point(x, y);
+		}
+
+		/// <summary>The area the text lines take.</summary>
+		public Rectangle LineBounds
+		{
+			get { return GetClientBounds(); }
+		}
+
+		public bool HitTestRender(IGraphicsContext graphics, Rectangle bounds, ScrollMode scrollMode, StyleFlags style, TokenState state)
+		{
+			return ((IRenderHost)renderer).HitTestRender(graphics, bounds, scrollMode, style, state);
+		}
+
 		#endregion
 
 		#region Keys and mouse

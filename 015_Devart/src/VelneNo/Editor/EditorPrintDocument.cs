@@ -136,7 +136,7 @@ namespace VelneNo.Editor {
                     context.ClearWorldTransform();
                 }
 
-                ( (ChartModel)(object)this.printView ).a( context,
+                ( (ChartModel)(object)this.printView ).DrawPage( context,
                                                           this.lineOffset,
                                                           new Rectangle( new Point( 0, 0 ), textBounds.Size ),
                                                           marginBounds.Location,
@@ -176,7 +176,7 @@ namespace VelneNo.Editor {
 
             this.printView.SetViewTheme( TextAlignment.a );
             this.printView.Font = view.Font;
-            ( (ChartModel)(object)this.printView ).e9();
+            ( (ChartModel)(object)this.printView ).UpdateFontMetrics();
             ( (IGridState)this.printView ).set_IsDirty( !( ( this.printJob.HeaderFormat() & ScrollFlags.Flag3 ) == 0 ) );
             this.printView.Gutter().a( view.Gutter() );
             this.printView.Gutter().a( false );

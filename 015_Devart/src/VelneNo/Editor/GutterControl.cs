@@ -182,7 +182,7 @@ internal class GutterControl : a5
 				// Fills with the gutter back color only when line numbers are shown and the Flag1
 				// gutter style is on. Otherwise it fills with the view's own background color, so
 				// the box blends with whatever lies underneath it.
-				g.BackColor = showLineNumbers && ((view.Outlining().LayoutGrid() & EditFlags.Flag1) != 0) ? GetBackColor() : ((ChartModel)view).e(false);
+				g.BackColor = showLineNumbers && ((view.Outlining().LayoutGrid() & EditFlags.Flag1) != 0) ? GetBackColor() : ((ChartModel)view).GetBackColor(false);
 				g.FillRect(rc2);
 			}
 			finally
@@ -692,7 +692,7 @@ internal class GutterControl : a5
 
 					if (lineHeight != 0)
 					{
-						int				clientHeight = ((ChartModel)view).e4();
+						int				clientHeight = ((ChartModel)view).ClientHeight();
 
 						// Counts the rows visible from the first one shown, rounding a partial row
 						// up. A client height of 50 with 16-pixel rows adds 4 rows.
@@ -1066,7 +1066,7 @@ internal class GutterControl : a5
 			// Update view
 			if (bUpdateUI)
 			{
-				((ChartModel)view).j();
+				((ChartModel)view).UpdateWordWrap();
 				((__.EditorPanel)view).Invalidate();
 			}
 		}
@@ -1122,7 +1122,7 @@ internal class GutterControl : a5
 
 				// Update the view
 				((__.EditorPanel)view).Invalidate();
-				((ChartModel)view).j();
+				((ChartModel)view).UpdateWordWrap();
 			}
 		}
 
@@ -1455,7 +1455,7 @@ internal class GutterControl : a5
 						width			= GetLIW();
 						if (width != 0)
 						{
-							A_0.BackColor = ((ChartModel)view).e(false);
+							A_0.BackColor = ((ChartModel)view).GetBackColor(false);
 							A_0.FillRectangle(GetMarginX(false), A_1.Top, width, A_1.Height);
 						}
 					}
@@ -1463,7 +1463,7 @@ internal class GutterControl : a5
 					width		= GetLNW(true);
 					if (width != 0)
 					{
-						A_0.BackColor = ((ChartModel)view).e(false);
+						A_0.BackColor = ((ChartModel)view).GetBackColor(false);
 						A_0.FillRectangle(GetLNX(), A_1.Top, width, A_1.Height);
 					}
 				}

@@ -32,7 +32,7 @@ namespace VelneNo.Editor
 		{
 			if (view != null && lineIndex >= 0)
 			{
-				Region region = ((ChartModel)view).a(new Rectangle(0, lineIndex, int.MaxValue, lineIndex));
+				Region region = ((ChartModel)view).LinesRegion(new Rectangle(0, lineIndex, int.MaxValue, lineIndex));
 				if (region != null)
 				{
 					((ChartModel)view).Invalidate(region, false);

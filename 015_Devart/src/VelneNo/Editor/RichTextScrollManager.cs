@@ -540,7 +540,7 @@ namespace VelneNo.Editor
             this.get_SelectionStart();
             if (this.host != null)
             {
-                ((ChartModel)this.host).ff();
+                ((ChartModel)this.host).RefreshView();
             }
         }
 
@@ -991,7 +991,7 @@ namespace VelneNo.Editor
                     int oldVerticalValue = this.verticalOffset;
                     this.verticalOffset = value;
                     this.get_SelectionStart();
-                    ((ChartModel)this.host).g(oldVerticalValue, this.horizontalOffset);
+                    ((ChartModel)this.host).OnScroll(oldVerticalValue, this.horizontalOffset);
                     this.get_VerticalBar();
                 }
             }
@@ -1048,7 +1048,7 @@ namespace VelneNo.Editor
                 int oldHorizontalValue = this.horizontalOffset;
                 this.horizontalOffset = value;
                 this.get_SelectionStart();
-                ((ChartModel)this.host).g(this.verticalOffset, oldHorizontalValue);
+                ((ChartModel)this.host).OnScroll(this.verticalOffset, oldHorizontalValue);
                 this.get_IsMultiline();
             }
         }

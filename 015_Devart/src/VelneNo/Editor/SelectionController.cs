@@ -507,7 +507,7 @@ namespace VelneNo.Editor
 
 		private Region GetSelectionRegion(SelectionType type, Rectangle rect)
 		{
-			return ((ChartModel)this.view).a(type, rect, this.startWrapped, this.endWrapped);
+			return ((ChartModel)this.view).SelectionRegion(type, rect, this.startWrapped, this.endWrapped);
 		}
 
 		/// <summary>
@@ -981,8 +981,8 @@ namespace VelneNo.Editor
 		{
 			if (!this.IsEmptySelection())
 			{
-				Point point = ((ChartModel)this.view).b(this.selectionRect.Location, this.startWrapped);
-				Point point2 = ((ChartModel)this.view).b(this.selectionRect.Location + this.selectionRect.Size, this.endWrapped);
+				Point point = ((ChartModel)this.view).TextToScreen(this.selectionRect.Location, this.startWrapped);
+				Point point2 = ((ChartModel)this.view).TextToScreen(this.selectionRect.Location + this.selectionRect.Size, this.endWrapped);
 				// One line height is added so the bounds cover the last line's full row rather
 				// than just its top.
 				return new Rectangle(point.X, point.Y, point2.X - point.X, point2.Y - point.Y + this.view.Painter().LineHeight);
@@ -1010,7 +1010,7 @@ namespace VelneNo.Editor
 			try
 			{
 				editor.SetCaretStyle(options & ~DrawOptions.Rulers);
-				result = ((ChartModel)this.view).a(point.X, point.Y, ref wrapped);
+				result = ((ChartModel)this.view).ScreenToText(point.X, point.Y, ref wrapped);
 			}
 			finally
 			{
@@ -2949,7 +2949,7 @@ namespace VelneNo.Editor
 			editor.FindBufferIndex(TokenKind.BreakLine);
 			try
 			{
-				if (!((ChartModel)this.view).bw())
+				if (!((ChartModel)this.view).IsReadOnlyView())
 				{
 					if (this.CanAutoScroll())
 					{
@@ -2983,7 +2983,7 @@ namespace VelneNo.Editor
 						}
 						else
 						{
-							((ChartModel)this.view).c('\r');
+							((ChartModel)this.view).InsertChar('\r');
 						}
 					}
 				}
@@ -3000,7 +3000,7 @@ namespace VelneNo.Editor
 
 		public void UndoLast()
 		{
-			if (!((ChartModel)this.view).bw())
+			if (!((ChartModel)this.view).IsReadOnlyView())
 			{
 				((IDocumentOptions)this.view.Source()).IsLocked();
 			}
@@ -3008,7 +3008,7 @@ namespace VelneNo.Editor
 
 		public void RedoLast()
 		{
-			if (!((ChartModel)this.view).bw())
+			if (!((ChartModel)this.view).IsReadOnlyView())
 			{
 				this.view.Source().IsVisible();
 			}
@@ -3452,7 +3452,7 @@ namespace VelneNo.Editor
 				}
 				if (this.view != null)
 				{
-					((ChartModel)this.view).ff();
+					((ChartModel)this.view).RefreshView();
 				}
 				this.InvalidateSelection();
 			}

@@ -190,7 +190,7 @@ namespace VelneNo.Editor.Dialogs
 			this.TabSize(editor.Gutter().y());
 			this.AutoIndent(((IStatusBar)editor.HyperText()).b());
 			this.IndentSize(editor.ds().j());
-			this.Style(editor.a7());
+			this.Style(editor.ViewOptions());
 			this.HighlightLine(editor.Outlining().IsLayoutValid());
 			this.Ruler(editor.Outlining().LayoutGrid());
 			this.ScrollBars(editor.Scrolling().get_ScrollBars());
@@ -283,7 +283,7 @@ namespace VelneNo.Editor.Dialogs
 				editor.LineSeparator().PrintOptions = this.WordWrap();
 				editor.Gutter().a(this.Comments());
 				editor.ds().a(this.Regions());
-				editor.b(this.Breakpoints());
+				editor.SetViewOptions(this.Breakpoints());
 				editor.Scrolling().set_ScrollBars(this.Margins());
 				editor.Selection().SetCommandBinding(this.ExportSettings());
 				editor.Gutter().a(this.ShowWhitespace());
