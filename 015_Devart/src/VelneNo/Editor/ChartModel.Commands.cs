@@ -145,6 +145,7 @@ namespace VelneNo.Editor
 			source = value;
 			source.SetDocumentLanguage(this);
 			displayLines = new TextBuffer(this, source.DocumentEncoding());
+			outlining = (IHighlightLayout)displayLines;
 			Invalidate();
 		}
 

@@ -37,11 +37,13 @@ namespace VelneNo.Editor
 			source = new TextEditor();
 			source.SetDocumentLanguage(this);
 			displayLines = new TextBuffer(this, source.DocumentEncoding());
+			outlining = (IHighlightLayout)displayLines;
 			selection = new SelectionController(this);
 			gutter = new GutterControl(this);
 			scrolling = new RichTextScrollManager(this);
 			margin = new RulerStyle(this);
 			lineSeparator = new LineHighlight(this);
+			whiteSpace = new WhiteSpaceSettings(this);
 			braces = new BracketPaintSettings(this);
 			hyperText = new IFontStyleSource(this);
 			spelling = new FindHighlightSettings(this);

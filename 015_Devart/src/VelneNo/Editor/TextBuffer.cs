@@ -15,7 +15,7 @@ namespace VelneNo.Editor
 
     internal class TextBuffer : IDocumentView, IEnumerator, IFileCollection, ICollection, IEnumerable,
                  IIndexState, IGridState, IRegexMatcher, ITextScanner, ILayoutModel, IFileSaver,
-                 ITextSink, IFileLoader, ITextSource
+                 ITextSink, IFileLoader, ITextSource, IHighlightLayout
     {
         #region Inner classes
 
@@ -2597,6 +2597,48 @@ namespace VelneNo.Editor
             ((DatabaseConnection)state).a(this);
         }
         #endregion IDocumentableUI
+
+        #region Outlining (IHighlightLayout)
+
+        // The display lines hold the outline sections, so the view's outlining is this object;
+        // the pen that draws the sections is kept here too.
+        private Color outlineColor = EditorDefaults.GuideColor;
+
+        public void CopyHighlightLayout(IHighlightLayout source)
+        {
+            this.SetLayoutGrid(source.LayoutGrid());
+            this.SetLayoutValid(source.IsLayoutValid());
+            this.SetHighlightColor(source.HighlightColor());
+        }
+
+        /// <summary>Drops the outline sections.</summary>
+        public void ClearHighlight()
+        {
+            this.ClearMarkers();
+        }
+
+        /// <summary>Rebuilds the outline sections from the parser.</summary>
+        public void ApplyHighlight()
+        {
+            this.RefreshLayout();
+        }
+
+        public Color HighlightColor()
+        {
+            return outlineColor;
+        }
+
+        public void SetHighlightColor(Color value)
+        {
+            if (outlineColor != value)
+            {
+                outlineColor = value;
+                if (owner != null)
+                    ((EditorPanel)owner).Invalidate();
+            }
+        }
+
+        #endregion
     }
 
     #endregion Document
