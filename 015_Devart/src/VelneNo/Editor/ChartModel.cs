@@ -49,6 +49,7 @@ namespace VelneNo.Editor
 			spelling = new FindHighlightSettings(this);
 			keyBindings = new IUndoHost(this);
 			lexStyles = new SeriesList(this);
+			pages = new PageGrid(this);
 			printing = new EditorPrintService(this);
 			renderer = new SyntaxLinePainter(painter, this);
 		}
