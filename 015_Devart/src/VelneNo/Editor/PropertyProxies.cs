@@ -869,7 +869,9 @@ namespace VelneNo.Editor
             }
 
         }
-		#endregion 
+		#endregion
+
+		private KeywordsDialog dialog;
 	}
 	
 }

@@ -562,6 +562,8 @@ namespace VelneNo.Editor
 		}
 
 		#endregion
+
+		private EditorSettingsDialog dialog;
 	}
 }
 
