@@ -165,17 +165,17 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
   {
     // The filter is cleared first, so every item is present when the selection is restored.
     SetFilterText(string.Empty);
-    GetListBox().Icons = Owner != null && Owner.Images != null ? Owner.Images : Icons;
-    if (Owner != null && Owner.Capacity >= 0)
+    GetListBox().Icons = Owner != null && Owner.Images() != null ? Owner.Images() : Icons;
+    if (Owner != null && Owner.Capacity() >= 0)
     {
       // Owner.Capacity is a source index. If the row at that position shows it, that row is
       // selected; otherwise the rows are searched, and if none maps to it the selection is left as
       // it was.
-      if (GetListBox().GetSourceIndex(Owner.Capacity) == Owner.Capacity)
-        GetListBox().SelectedIndex = Owner.Capacity;
+      if (GetListBox().GetSourceIndex(Owner.Capacity()) == Owner.Capacity())
+        GetListBox().SelectedIndex = Owner.Capacity();
       else
         for (int i = 0; i < GetListBox().Items.Count; i++)
-          if (GetListBox().GetSourceIndex(i) == Owner.Capacity)
+          if (GetListBox().GetSourceIndex(i) == Owner.Capacity())
           {
             GetListBox().SelectedIndex = i;
             break;
@@ -246,12 +246,12 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
   {
     // The edit panel is used only when Owner has a non-empty Title; otherwise it is hidden and
     // false is returned.
-    if (Owner != null && Owner.Title != null && Owner.Title != string.Empty)
+    if (Owner != null && Owner.Title() != null && Owner.Title() != string.Empty)
     {
       FloatingToolWindow panel = GetEditPanel();
       panel.Owner = Owner;
-      panel.Text = Owner.Title;
-      panel.ToolTip = Owner.Key;
+      panel.Text = Owner.Title();
+      panel.ToolTip = Owner.Key();
       panel.Caption = string.Empty;
       // The list's X is aligned with the edit box's left edge.
       Location.X = panel.Location.X + panel.GetPanel().GetEditBox().Left;
@@ -267,7 +267,7 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
   // Модифицирует координаты панели ввода в зависимости от расположения окна в актуальное положение
   protected virtual void PositionEditPanelAbove(ref Point Location)
   {
-    if (Owner != null && Owner.Title != null && Owner.Title != string.Empty)
+    if (Owner != null && Owner.Title() != null && Owner.Title() != string.Empty)
     {
       FloatingToolWindow panel = GetEditPanel();
       ((ToolWindowBase)panel).PlaceAt(new Point(Location.X, Location.Y - panel.Height));
@@ -286,16 +286,16 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
   {
     // A hint needs a read-only owner and an in-range source index; any other case hides it. An
     // empty label shows nothing.
-    if (Visible && index >= 0 && Owner != null && Owner.IsReadOnly && index < Owner.Count)
+    if (Visible && index >= 0 && Owner != null && Owner.IsReadOnly() && index < Owner.Count)
     {
-      string s = Owner.Labels[index];
+      string s = Owner.Labels()[index];
       if (s != string.Empty)
       {
         HintPopup p = GetHintPopup();
         ISyntaxCollection items = p.Owner;
-        items.IsSorted = Owner.IsSorted;
+        items.IsSorted(Owner.IsSorted());
         p.Owner = null;
-        ((SingleValueList)items).Caption = s;
+        ((SingleValueList)items).Caption(s);
         p.Owner = items;
         p.EndEdit();
         
@@ -347,7 +347,7 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
       if (Owner.Clone() != null)
       {
         base.ApplyText(Owner.Clone());
-        GetListBox().SelectedIndex = Owner.Capacity;
+        GetListBox().SelectedIndex = Owner.Capacity();
       }
       e.Handled = true;
     }
@@ -358,7 +358,7 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
     if(Owner.Clone() != null)
     {
       base.ApplyText(Owner.Clone());
-      GetListBox().SelectedIndex = Owner.Capacity;
+      GetListBox().SelectedIndex = Owner.Capacity();
     }
   }
 
@@ -417,7 +417,7 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
     // Null or single-item sources are left unsorted even when IsSorted is true.
     GetListBox().Sorted = sorted && items != null && items.Count > 1;
     GetListBox().Source = items;
-    GetListBox().Icons = items != null && items.Images != null ? items.Images : Icons;
+    GetListBox().Icons = items != null && items.Images() != null ? items.Images() : Icons;
     HideHintPopup();
     Point location = Location;
     if (ShowEditPanelAt(ref location))

@@ -135,7 +135,7 @@ namespace VelneNo.Editor
 
               for (int j = 0; j < ((ICollection)lexemes).Count; j++)
               {
-                if (MatchesFilter(lexemes.Names[j]))
+                if (MatchesFilter(lexemes.Names()[j]))
                   size = Math.Max(size, MeasureString(lexemes.SubstringAt(j, i), (lexemeStyle != null) ? lexemeStyle.FontStyle : FontStyle.Regular));
               }
 

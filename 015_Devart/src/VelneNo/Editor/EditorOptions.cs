@@ -72,7 +72,7 @@ namespace VelneNo.Editor
 				}
 				else
 				{
-					return _ItextBox.TabStops;
+					return _ItextBox.TabStops();
 				}
 			}
 			set
@@ -80,7 +80,7 @@ namespace VelneNo.Editor
 				_ItabStops = value;
 				if(_ItextBox != null)
 				{
-					_ItextBox.Indexes = value;
+					_ItextBox.Indexes(value);
 				}
 			}
 		}
@@ -94,7 +94,7 @@ namespace VelneNo.Editor
 				}
 				else
 				{
-					return _ItextBox.ExpandTabs;
+					return _ItextBox.ExpandTabs();
 				}
 			}
 			set
@@ -102,7 +102,7 @@ namespace VelneNo.Editor
 				_IautoIndent = value;
 				if(_ItextBox != null)
 				{
-					_ItextBox.IsDirty = value;
+					_ItextBox.IsDirty(value);
 				}
 			}
 		}
@@ -116,7 +116,7 @@ namespace VelneNo.Editor
 				}
 				else
 				{
-					return _ItextBox.Text;
+					return _ItextBox.Text();
 				}
 			}
 			set
@@ -124,7 +124,7 @@ namespace VelneNo.Editor
 				_Idelimiters = value;
 				if(_ItextBox != null)
 				{
-					_ItextBox.DelimiterString = value;
+					_ItextBox.DelimiterString(value);
 				}
 			}
 		}
@@ -180,7 +180,7 @@ namespace VelneNo.Editor
 				}
 				else
 				{
-					return _ItextBox.LineSeparator;
+					return _ItextBox.LineSeparator();
 				}
 			}
 			set
@@ -188,7 +188,7 @@ namespace VelneNo.Editor
 				_IlineTerminator = value;
 				if(_ItextBox != null)
 				{
-					_ItextBox.LineSeparator = value;
+					_ItextBox.LineSeparator(value);
 				}
 			}
 		}
@@ -210,7 +210,7 @@ namespace VelneNo.Editor
 				_IwordWrap = value;
 				if(_ItextBox != null)
 				{
-					_ItextBox.IsLoaded = value;
+					_ItextBox.IsLoaded(value);
 				}
 			}
 		}

@@ -28,7 +28,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             for (int i = 0; i < base.Count; i++)
             {
                 IViewportInfo item = this.ItemAt(i);
-                if (item.ViewportScroll == 0x7fffffff)
+                if (item.ViewportScroll() == 0x7fffffff)
                 {
                     // The comparison is strict, so an entry on the caret line is skipped and
                     // repeated calls keep moving forward.
@@ -45,7 +45,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             {
                 for (int j = 0; j < base.Count; j++)
                 {
-                    if (this.ItemAt(j).ViewportScroll == 0x7fffffff)
+                    if (this.ItemAt(j).ViewportScroll() == 0x7fffffff)
                     {
                         num = j;
                         break;
@@ -58,7 +58,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             for (int k = base.Count - 1; k >= 0; k--)
             {
                 IViewportInfo item2 = this.ItemAt(k);
-                if (item2.ViewportScroll == 0x7fffffff)
+                if (item2.ViewportScroll() == 0x7fffffff)
                 {
                     if (item2.ViewportWidth < this.owner.CaretPosition.Y)
                     {
@@ -73,7 +73,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             {
                 for (int m = base.Count - 1; m >= 0; m--)
                 {
-                    if (this.ItemAt(m).ViewportScroll == 0x7fffffff)
+                    if (this.ItemAt(m).ViewportScroll() == 0x7fffffff)
                     {
                         num = m;
                         break;
@@ -88,8 +88,8 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             try
             {
                 IBufferView view = (IBufferView) this.owner;
-                view.SetBufferSource(view.BufferSource | (PaintFlags.Flag16 | PaintFlags.Flag19));
-                ((ICaretHost) this.owner).ExtendCaretTo(target.ViewportHeight, target.ViewportWidth);
+                view.SetBufferSource(view.BufferSource() | (PaintFlags.Flag16 | PaintFlags.Flag19));
+                ((ICaretHost) this.owner).ExtendCaretTo(target.ViewportHeight(), target.ViewportWidth());
             }
             finally
             {
@@ -114,7 +114,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             this.SetItemAt(A_0, A_1, A_2);
             ((IBufferView) this.owner).SetBufferRange(A_0, A_0);
             IBufferView view = (IBufferView) this.owner;
-            view.SetBufferSource(view.BufferSource | PaintFlags.Flag8);
+            view.SetBufferSource(view.BufferSource() | PaintFlags.Flag8);
         }
         finally
         {
@@ -134,11 +134,11 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             while (enumerator.MoveNext())
             {
                 IViewportInfo current = (IViewportInfo) enumerator.Current;
-                this.Add(this.CreateItem(current.ViewportWidth, current.ViewportHeight, current.ViewportScroll));
+                this.Add(this.CreateItem(current.ViewportWidth(), current.ViewportHeight(), current.ViewportScroll()));
             }
             ((IBufferView) this.owner).SetBufferRange(0, 0x7fffffff);
             ITextDocument doc = this.owner;
-            ((IBufferView) doc).SetBufferSource(doc.BufferSource | PaintFlags.Flag8);
+            ((IBufferView) doc).SetBufferSource(doc.BufferSource() | PaintFlags.Flag8);
         }
         finally
         {
@@ -177,7 +177,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         while (enumerator.MoveNext())
         {
             IViewportInfo current = (IViewportInfo) enumerator.Current;
-            if ((current is IStringSettings) && (((IStringSettings) current).Title == A_0))
+            if ((current is IStringSettings) && (((IStringSettings) current).Title() == A_0))
             {
                 return current;
             }
@@ -212,7 +212,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             this.SetItem(new ey(A_0.Y, A_0.X, A_1, A_2, A_3, A_4));
             ((IBufferView) this.owner).SetBufferRange(A_0.Y, A_0.Y);
             ITextDocument doc = this.owner;
-            ((IBufferView) doc).SetBufferSource(doc.BufferSource | PaintFlags.Flag8);
+            ((IBufferView) doc).SetBufferSource(doc.BufferSource() | PaintFlags.Flag8);
         }
         finally
         {
@@ -225,11 +225,11 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         if (A_0 is IStringSettings)
         {
             IStringSettings settings = (IStringSettings) A_0;
-            this.InsertNamed(settings.ViewportOrigin, settings.ViewportScroll, settings.Title, settings.Subtitle, settings.Footer);
+            this.InsertNamed(settings.ViewportOrigin(), settings.ViewportScroll(), settings.Title(), settings.Subtitle, settings.Footer);
         }
         else
         {
-            this.AddItem(A_0.ViewportWidth, A_0.ViewportHeight, A_0.ViewportScroll);
+            this.AddItem(A_0.ViewportWidth(), A_0.ViewportHeight(), A_0.ViewportScroll());
         }
     }
 
@@ -245,11 +245,11 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             num = this.IndexOfKey(A_1);
             while ((num >= 0) && (num < base.Count))
             {
-                if (this.ItemAt(num).ViewportWidth != A_1)
+                if (this.ItemAt(num).ViewportWidth() != A_1)
                 {
                     break;
                 }
-                if (this.ItemAt(num).ViewportScroll == A_0)
+                if (this.ItemAt(num).ViewportScroll() == A_0)
                 {
                     break;
                 }
@@ -264,7 +264,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         {
             // The id lookup can land on another line, so the line is checked again and a mismatch
             // returns -1.
-            if (this.ItemAt(num).ViewportWidth == A_1)
+            if (this.ItemAt(num).ViewportWidth() == A_1)
             {
                 return num;
             }
@@ -283,7 +283,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         if (index >= 0)
         {
             IViewportInfo item = this.ItemAt(index);
-            A_1 = new Point(item.ViewportHeight, item.ViewportWidth);
+            A_1 = new Point(item.ViewportHeight(), item.ViewportWidth());
             return true;
         }
         A_1 = new Point(0, 0);
@@ -337,11 +337,11 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         if (A_0 is IStringSettings)
         {
             IStringSettings settings = (IStringSettings) A_0;
-            this.RemoveNamed(settings.ViewportOrigin, settings.ViewportScroll, settings.Title, settings.Subtitle, settings.Footer);
+            this.RemoveNamed(settings.ViewportOrigin(), settings.ViewportScroll(), settings.Title(), settings.Subtitle, settings.Footer);
         }
         else
         {
-            this.RemoveAtPoint(A_0.ViewportOrigin, A_0.ViewportScroll);
+            this.RemoveAtPoint(A_0.ViewportOrigin(), A_0.ViewportScroll());
         }
     }
 
@@ -379,11 +379,11 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             // match and stops at the first entry on another line.
             for (int i = num; i >= 0; i--)
             {
-                if (this.ItemAt(i).ViewportWidth != A_0)
+                if (this.ItemAt(i).ViewportWidth() != A_0)
                 {
                     return;
                 }
-                if (this.ItemAt(i).ViewportScroll == A_1)
+                if (this.ItemAt(i).ViewportScroll() == A_1)
                 {
                     this.Select(i);
                     return;
@@ -399,10 +399,10 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.Update);
             try
             {
-                int num = this.ItemAt(A_0).ViewportWidth;
+                int num = this.ItemAt(A_0).ViewportWidth();
                 this.RemoveAt(A_0);
                 IBufferView view = (IBufferView) this.owner;
-                view.SetBufferSource(view.BufferSource | PaintFlags.Flag8);
+                view.SetBufferSource(view.BufferSource() | PaintFlags.Flag8);
                 ((IBufferView) this.owner).SetBufferRange(num, num);
             }
             finally
@@ -423,7 +423,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
                 base.Clear();
                 ((IBufferView) this.owner).SetBufferRange(0, 0x7fffffff);
                 IBufferView view = (IBufferView) this.owner;
-                view.SetBufferSource(view.BufferSource | PaintFlags.Flag8);
+                view.SetBufferSource(view.BufferSource() | PaintFlags.Flag8);
                 return;
             }
             finally
@@ -445,14 +445,14 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
                 // Walks backward so that RemoveAt does not shift the indexes still to be visited.
                 for (int i = num; i >= 0; i--)
                 {
-                    if (this.ItemAt(i).ViewportWidth != A_0)
+                    if (this.ItemAt(i).ViewportWidth() != A_0)
                     {
                         break;
                     }
                     this.RemoveAt(i);
                 }
                 ITextDocument doc = this.owner;
-                ((IBufferView) doc).SetBufferSource(doc.BufferSource | PaintFlags.Flag8);
+                ((IBufferView) doc).SetBufferSource(doc.BufferSource() | PaintFlags.Flag8);
                 ((IBufferView) this.owner).SetBufferRange(A_0, A_0);
             }
             finally
@@ -482,14 +482,14 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             for (int i = this.Count - 1; i >= 0; i--)
             {
                 IViewportInfo item = this.ItemAt(i);
-                if (item.ViewportScroll == 0x7fffffff)
+                if (item.ViewportScroll() == 0x7fffffff)
                 {
-                    ((IBufferView) this.owner).SetBufferRange(item.ViewportWidth, item.ViewportWidth);
+                    ((IBufferView) this.owner).SetBufferRange(item.ViewportWidth(), item.ViewportWidth());
                     this.Remove(item);
                 }
             }
             IBufferView view = (IBufferView) this.owner;
-            view.SetBufferSource(view.BufferSource | PaintFlags.Flag8);
+            view.SetBufferSource(view.BufferSource() | PaintFlags.Flag8);
         }
         finally
         {
@@ -508,9 +508,9 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         while (enumerator.MoveNext())
         {
             VelneNo.Editor.TokenPosition current = (VelneNo.Editor.TokenPosition)enumerator.Current;
-            if (current.Offset > val)
+            if (current.Offset() > val)
             {
-                val = current.Offset;
+                val = current.Offset();
             }
         }
         return (val + 1);
@@ -526,8 +526,8 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             try
             {
                 ITextDocument doc = this.owner;
-                ((IBufferView) doc).SetBufferSource(doc.BufferSource | (PaintFlags.Flag16 | PaintFlags.Flag19));
-                ((ICaretHost) this.owner).ExtendCaretTo(item.ViewportHeight, item.ViewportWidth);
+                ((IBufferView) doc).SetBufferSource(doc.BufferSource() | (PaintFlags.Flag16 | PaintFlags.Flag19));
+                ((ICaretHost) this.owner).ExtendCaretTo(item.ViewportHeight(), item.ViewportWidth());
             }
             finally
             {

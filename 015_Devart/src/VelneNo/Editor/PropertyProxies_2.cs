@@ -218,13 +218,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return scrollBars;
 				else
-					return dialog.ScrollBars;
+					return dialog.ScrollBars();
 			}
 			set
 			{
 				scrollBars = value;
 				if( dialog != null )
-					dialog.ScrollBars = value;
+					dialog.ScrollBars(value);
 			}
 		}
 
@@ -294,13 +294,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return showLineNumbers;
 				else
-					return dialog.ShowLineNumbers;
+					return dialog.ShowLineNumbers();
 			}
 			set
 			{
 				showLineNumbers = value;
 				if( dialog != null )
-					dialog.ShowLineNumbers = value;
+					dialog.ShowLineNumbers(value);
 			}
 		}
 
@@ -351,13 +351,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return autoIndent;
 				else
-					return dialog.AutoIndent;
+					return dialog.AutoIndent();
 			}
 			set
 			{
 				autoIndent = value;
 				if( dialog != null )
-					dialog.AutoIndent = value;
+					dialog.AutoIndent(value);
 			}
 		}
 
@@ -389,13 +389,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return showWhitespace;
 				else
-					return dialog.ShowWhitespace;
+					return dialog.ShowWhitespace();
 			}
 			set
 			{
 				showWhitespace = value;
 				if( dialog != null )
-					dialog.ShowWhitespace = value;
+					dialog.ShowWhitespace(value);
 			}
 		}
 
@@ -540,7 +540,7 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return keywords;
 				else
-					return dialog.Names;
+					return dialog.Names();
 			}
 			// Changes only the cache and is never pushed to the dialog.
 			set { keywords = value; }
@@ -555,7 +555,7 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return fontOptions;
 				else
-					return dialog.Entries;
+					return dialog.Entries();
 			}
 			// Changes only the cache and is never pushed to the dialog.
 			set { fontOptions = value; }

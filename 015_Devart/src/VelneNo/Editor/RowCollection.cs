@@ -44,10 +44,10 @@ namespace VelneNo.Editor
 			{
 				Clear();
 				foreach (RangeStyle item in source)
-					Add(this.CreateElement(((TokenPosition)item).ViewportOrigin, item.Column, item.Offset, item.ViewportScroll, item.ViewportWidth));
+					Add(this.CreateElement(((TokenPosition)item).ViewportOrigin(), item.Column(), item.Offset(), item.ViewportScroll(), item.ViewportWidth()));
 				((IBufferView)document).SetBufferRange(0, int.MaxValue);
 				ITextDocument doc = document;
-				((IBufferView)doc).SetBufferSource(doc.BufferSource | PaintFlags.Flag8);
+				((IBufferView)doc).SetBufferSource(doc.BufferSource() | PaintFlags.Flag8);
 			}
 			finally
 			{
@@ -76,9 +76,9 @@ namespace VelneNo.Editor
 		{
 			// A negative column marks a whole-row element; it is treated as column zero for the
 			// hit test.
-			Point start = new Point(System.Math.Max(item.ViewportHeight, 0), item.ViewportWidth);
+			Point start = new Point(System.Math.Max(item.ViewportHeight(), 0), item.ViewportWidth());
 			// Without an extent the element ends at the end of its own row.
-			Point end = item is RangeStyle && ((RangeStyle)item).ViewportWidth != null ? ((RangeStyle)item).ViewportWidth.b() : new Point(int.MaxValue, item.ViewportWidth);
+			Point end = item is RangeStyle && ((RangeStyle)item).ViewportWidth() != null ? ((RangeStyle)item).ViewportWidth().b() : new Point(int.MaxValue, item.ViewportWidth());
 			return EdgeList.ContainsPoint(start, bounds) && EdgeList.ContainsPointInclusive(end, bounds, true);
 		}
 
@@ -87,13 +87,13 @@ namespace VelneNo.Editor
 			// Always reports a change, so callers always re-sort after an edit.
 			bool changed = true;
 			RangeStyle range = (RangeStyle)item;
-			Point point = new Point(System.Math.Max(range.Column, 0), item.ViewportOrigin);
+			Point point = new Point(System.Math.Max(range.Column(), 0), item.ViewportOrigin());
 			if (EdgeList.ClipPoint(startX, startY, endX, endY, ref point, false))
 			{
 				// Whole-row elements keep their negative column and only move row.
-				if (range.Column >= 0)
-					range.Column = point.X;
-				range.Row = point.Y;
+				if (range.Column() >= 0)
+					range.Column(point.X);
+				range.Row(point.Y);
 				if (range.ViewportWidth != null)
 					range.ViewportWidth.a(point);
 				changed = true;
@@ -125,7 +125,7 @@ namespace VelneNo.Editor
 					RemoveAt(index);
 
 					IBufferView view = (IBufferView)document;
-					view.SetBufferSource(view.BufferSource | PaintFlags.Flag8);
+					view.SetBufferSource(view.BufferSource() | PaintFlags.Flag8);
 					((IBufferView)document).SetBufferRange(row, row);
 				}
 				finally
@@ -172,7 +172,7 @@ namespace VelneNo.Editor
 						((IBufferView)document).SetBufferRange(position.Y, position.Y);
 					}
 					ITextDocument doc = document;
-					((IBufferView)doc).SetBufferSource(doc.BufferSource | PaintFlags.Flag8);
+					((IBufferView)doc).SetBufferSource(doc.BufferSource() | PaintFlags.Flag8);
 				}
 			}
 			finally
@@ -209,14 +209,14 @@ namespace VelneNo.Editor
 				int lastRow;
 				if (item.ViewportWidth == null)
 				{
-					lastRow = ((TokenPosition)item).ViewportOrigin;
+					lastRow = ((TokenPosition)item).ViewportOrigin();
 				}
 				else
 				{
 					Point end = item.ViewportWidth.b();
 					lastRow = end.Y;
 				}
-				if (row >= ((TokenPosition)item).ViewportOrigin && row <= lastRow)
+				if (row >= ((TokenPosition)item).ViewportOrigin() && row <= lastRow)
 					items.Add(item);
 			}
 			return items.Count;
@@ -288,9 +288,9 @@ namespace VelneNo.Editor
 			{
 				for (index = first; index < Count; index++)
 				{
-					if (((TokenPosition)this.ItemAt(index)).ViewportOrigin != row)
+					if (((TokenPosition)this.ItemAt(index)).ViewportOrigin() != row)
 						break;
-					if (((TokenPosition)this.ItemAt(index)).Offset == offset)
+					if (((TokenPosition)this.ItemAt(index)).Offset() == offset)
 					{
 						this.MoveItem(index, row);
 						return;
@@ -315,11 +315,11 @@ namespace VelneNo.Editor
 			{
 				RangeStyle first = (RangeStyle)x;
 				RangeStyle second = (RangeStyle)y;
-				int result = ((TokenPosition)first).ViewportOrigin - ((TokenPosition)second).ViewportOrigin;
+				int result = ((TokenPosition)first).ViewportOrigin() - ((TokenPosition)second).ViewportOrigin();
 				if (result == 0)
-					result = first.Column - second.Column;
+					result = first.Column() - second.Column();
 				if (result == 0)
-					result = first.ViewportScroll - second.ViewportScroll;
+					result = first.ViewportScroll() - second.ViewportScroll();
 				return result;
 			}
 		}
@@ -332,7 +332,7 @@ namespace VelneNo.Editor
 			{
 				int result = base.Compare(x, y);
 				if (result == 0)
-					result = ((RangeStyle)x).Offset - ((RangeStyle)y).Offset;
+					result = ((RangeStyle)x).Offset() - ((RangeStyle)y).Offset();
 				return result;
 			}
 		}

@@ -36,16 +36,16 @@ namespace VelneNo.Editor
 
 		protected virtual bool AdjustItem(int startX, int startY, int endX, int endY, TokenPosition item)
 		{
-			Point point = new Point(item.Column, item.ViewportOrigin);
+			Point point = new Point(item.Column(), item.ViewportOrigin());
 			// Items at column zero are clipped differently from the rest; a true result means the
 			// item moved.
 			if (EdgeList.ClipPoint(startX, startY, endX, endY, ref point, point.X != 0))
 			{
 				// An Offset of int.MaxValue marks an item whose column is left alone and only its
 				// row shifts.
-				if (item.Offset != int.MaxValue)
-					item.Column = point.X;
-				item.Row = point.Y;
+				if (item.Offset() != int.MaxValue)
+					item.Column(point.X);
+				item.Row(point.Y);
 				return true;
 			}
 			return false;
@@ -87,17 +87,17 @@ namespace VelneNo.Editor
 		{
 			// A ViewportScroll of int.MaxValue marks a whole-row item, so both ends of its row
 			// must fall inside the bounds unless the bounds are unbounded in width.
-			if (item.ViewportScroll == int.MaxValue)
-				return EdgeList.ContainsPoint(new Point(0, item.ViewportWidth), bounds)
-					&& (bounds.Width == int.MaxValue || EdgeList.ContainsPoint(new Point(int.MaxValue, item.ViewportWidth), bounds));
-			return EdgeList.ContainsPoint(new Point(item.ViewportHeight, item.ViewportWidth), bounds);
+			if (item.ViewportScroll() == int.MaxValue)
+				return EdgeList.ContainsPoint(new Point(0, item.ViewportWidth()), bounds)
+					&& (bounds.Width == int.MaxValue || EdgeList.ContainsPoint(new Point(int.MaxValue, item.ViewportWidth()), bounds));
+			return EdgeList.ContainsPoint(new Point(item.ViewportHeight(), item.ViewportWidth()), bounds);
 		}
 
 		protected internal int GetItemIdByKey(int key)
 		{
 			int index;
 			if (this.FindLeftmost(key, out index, indexComparer))
-				return this.ItemAt(index).ViewportScroll;
+				return this.ItemAt(index).ViewportScroll();
 			return -1;
 		}
 
@@ -106,7 +106,7 @@ namespace VelneNo.Editor
 			Segment segment = new Segment(start, end);
 			int index;
 			if (this.FindLeftmost(segment, out index, comparer))
-				return this.ItemAt(index).ViewportScroll;
+				return this.ItemAt(index).ViewportScroll();
 			return -1;
 		}
 
@@ -137,7 +137,7 @@ namespace VelneNo.Editor
 			int index;
 			// Replaces an existing item at the same point or inserts at the sorted slot, keeping
 			// at most one item per point.
-			if (this.FindLeftmost(new Point(item.ViewportHeight, item.ViewportWidth), out index, pointComparer))
+			if (this.FindLeftmost(new Point(item.ViewportHeight(), item.ViewportWidth()), out index, pointComparer))
 				RemoveAt(index);
 			Insert(index, item);
 		}
@@ -177,7 +177,7 @@ namespace VelneNo.Editor
 				int index;
 				for (index = last; index >= 0; index--)
 				{
-					if (this.ItemAt(index).ViewportWidth != key)
+					if (this.ItemAt(index).ViewportWidth() != key)
 						return;
 					RemoveAt(index);
 				}
@@ -197,7 +197,7 @@ namespace VelneNo.Editor
 				for (int index = System.Math.Min(last, Count - 1); index >= 0; index--)
 				{
 					IViewportInfo item = this.ItemAt(index);
-					if (item.ViewportWidth < bounds.Top)
+					if (item.ViewportWidth() < bounds.Top)
 						break;
 					if (this.ItemIntersects(item, bounds))
 					{
@@ -230,7 +230,7 @@ namespace VelneNo.Editor
 			// Linear scan, since the list is sorted by position and not by id.
 			for (index = 0; index < Count; index++)
 			{
-				if (this.ItemAt(index).ViewportScroll == id)
+				if (this.ItemAt(index).ViewportScroll() == id)
 					return index;
 			}
 			return -1;
@@ -249,11 +249,11 @@ namespace VelneNo.Editor
 				IViewportInfo second = (IViewportInfo)y;
 				// Orders by row, then column, then id; plain subtraction assumes values far from
 				// int limits.
-				int result = first.ViewportWidth - second.ViewportWidth;
+				int result = first.ViewportWidth() - second.ViewportWidth();
 				if (result == 0)
-					result = first.ViewportHeight - second.ViewportHeight;
+					result = first.ViewportHeight() - second.ViewportHeight();
 				if (result == 0)
-					result = first.ViewportScroll - second.ViewportScroll;
+					result = first.ViewportScroll() - second.ViewportScroll();
 				return result;
 			}
 		}
@@ -261,7 +261,7 @@ namespace VelneNo.Editor
 		{
 			public int Compare(object x, object y)
 			{
-				return ((IViewportInfo)x).ViewportWidth - (int)y;
+				return ((IViewportInfo)x).ViewportWidth() - (int)y;
 			}
 		}
 		private class PointComparer : IComparer
@@ -270,9 +270,9 @@ namespace VelneNo.Editor
 			{
 				IViewportInfo item = (IViewportInfo)x;
 				Point point = (Point)y;
-				int result = item.ViewportWidth - point.Y;
+				int result = item.ViewportWidth() - point.Y;
 				if (result == 0)
-					result = item.ViewportHeight - point.X;
+					result = item.ViewportHeight() - point.X;
 				return result;
 			}
 		}
@@ -285,9 +285,9 @@ namespace VelneNo.Editor
 				Point end = ((Extent)y).b();
 				// Returns zero when the item lies in the half-open span from start up to but not
 				// including end.
-				if (item.ViewportWidth < start.Y || item.ViewportWidth == start.Y && item.ViewportHeight < start.X)
+				if (item.ViewportWidth() < start.Y || item.ViewportWidth() == start.Y && item.ViewportHeight() < start.X)
 					return -1;
-				if (item.ViewportWidth > end.Y || item.ViewportWidth == end.Y && item.ViewportHeight >= end.X)
+				if (item.ViewportWidth() > end.Y || item.ViewportWidth() == end.Y && item.ViewportHeight() >= end.X)
 					return 1;
 				return 0;
 			}
