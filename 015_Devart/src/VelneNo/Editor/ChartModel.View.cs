@@ -175,6 +175,11 @@ namespace VelneNo.Editor
 			return TextToScreen(new Point(column, line), false);
 		}
 
+		public Point TextToScreen(Point position)
+		{
+			return TextToScreen(position, false);
+		}
+
 		public Point TextToScreen(Point position, bool wrapped)
 		{
 			Point visible = displayLines.IsInRange(position.X, position.Y);

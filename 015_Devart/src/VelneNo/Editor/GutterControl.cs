@@ -886,7 +886,7 @@ internal class GutterControl : a5
 
 									if (oBookmark != null)
 									{
-										int				iIndex = oBookmark.j();
+										int				iIndex = oBookmark.Level;
 
 										if (IsImageIndexInRange(iIndex))
 										{

@@ -26,7 +26,7 @@ namespace VelneNo.Editor
 		{
 			foreach (IStyle s3 in this.Settings.j())
 			{					
-				if (s3.Color==foreColor0 && s3.h()==backColor1 
+				if (s3.ForeColor==foreColor0 && s3.h()==backColor1 
 					&& s3.i()==fontstyle2)
 				{
 					return s3.p()+1;

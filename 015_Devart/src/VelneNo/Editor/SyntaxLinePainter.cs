@@ -17,7 +17,7 @@ namespace VelneNo.Editor
 			_DisplayLines = iEditor.DisplayLines();
 			_WhiteSpace = iEditor.WhiteSpace();
 			_Selection = iEditor.Selection();
-			_LexStyles = iEditor.LexStyles();
+			_LexStyles = (SeriesList)iEditor.LexStyles();
 			_LineSeparator = iEditor.LineSeparator();
 			_Gutter = iEditor.Gutter();
 			_Braces = iEditor.Braces();
@@ -79,9 +79,9 @@ namespace VelneNo.Editor
 		/// </summary>
 		private void drawLineColor(int x, int y, int xRight, int yBottom, int style, int linePos, int textLine, string word, bool isSelected, bool isBackground, ISeries lineColor)
 		{
-			if (lineColor.LineColor() != Color.Empty)
+			if (lineColor.Outline != Color.Empty)
 			{
-				_g.BorderColor = lineColor.LineColor();
+				_g.BorderColor = lineColor.Outline;
 				Rectangle rect = new Rectangle(x, y, xRight - x, yBottom - y);
 				StyleFlags dtf = StyleFlags.Flag24;
 				if (!isBackground)
@@ -120,7 +120,7 @@ namespace VelneNo.Editor
 
 			// A range line colour is drawn around the background only when its flag asks for it;
 			// otherwise it is drawn around the text in drawText.
-			if (lineColor != null && lineColor.LineColor() != Color.Empty && (lineColor.LineFlags() & MarkFlags.Flag1) != 0)
+			if (lineColor != null && lineColor.Outline != Color.Empty && (lineColor.Flags & MarkFlags.Flag1) != 0)
 				drawLineColor(x, y - 1, x + w, y + h - 1, -1, 0, textLine, string.Empty, isSelected, true, lineColor);
 			if (isHighlighted)
 				drawSelectionLine(x, y - 1, x + w, y + h - 1, -1, 0, textLine, string.Empty, isSelected, true);
@@ -357,7 +357,7 @@ namespace VelneNo.Editor
 						// Height covers every text row from start to end plus one row, as screen
 						// points mark the top of a row.
 						Rectangle rect = new Rectangle(connSourcePos, new Size(connDestPos.X - connSourcePos.X, connDestPos.Y - connSourcePos.Y + pkg.LineHeight));
-						Color color = (_CodeSnippetStyle != null) ? _CodeSnippetStyle.Color : EditorDefaults.PlainTextColor;
+						Color color = (_CodeSnippetStyle != null) ? _CodeSnippetStyle.ForeColor : EditorDefaults.PlainTextColor;
 						if ((object)link == (object)editor.ActiveRange)
 						{
 							Color oldColor = pkg.BackColor;
@@ -400,7 +400,7 @@ namespace VelneNo.Editor
 				_g.Style = this.GetFontStyle(fs.FontStyle, tt);
 				if (isSelected)
 				{
-					_g.TextColor = this.ResolveSelectionColor(this.GetForeColor(fs.Color, tt));
+					_g.TextColor = this.ResolveSelectionColor(this.GetForeColor(fs.ForeColor, tt));
 					_g.BackColor = _SelectionBackColor;
 				}
 				else
@@ -408,7 +408,7 @@ namespace VelneNo.Editor
 					if (isHighlighted && _LineSeparator.Foreground != Color.Empty)
 						_g.TextColor = _LineSeparator.Foreground;
 					else
-						_g.TextColor = this.GetForeColor(fs.Color, tt);
+						_g.TextColor = this.GetForeColor(fs.ForeColor, tt);
 					if (isHighlighted && _LineSeparator.Background != Color.Empty)
 						_g.BackColor = _LineSeparator.Background;
 					else
@@ -490,7 +490,7 @@ namespace VelneNo.Editor
 			_cdp.StartOffset = startPos;
 			if (!HitTestRender(_g, rect, ScrollMode.Off, dtf, _cdp))
 			{
-				_g.DrawText(tmpWord, -1, rect, rect.Left, rect.Top, !hasBackImage, !_ColoringEditor.IsTransparent() && !hasBackImage, spaceExt);
+				_g.DrawTextFormatted(tmpWord, -1, rect, rect.Left, rect.Top, !hasBackImage, !_ColoringEditor.IsTransparent() && !hasBackImage, spaceExt);
 			}
 			HitTestRender(_g, rect, ScrollMode.On, dtf, _cdp);
 			if (drawOnlyText)
@@ -546,7 +546,7 @@ namespace VelneNo.Editor
 			{
 				if (!HitTestRender(_g, rect, ScrollMode.Off, dtf | StyleFlags.Flag20, _cdp))
 				{
-					_g.DrawZigzag(rect, textForeColor != Color.Empty ? textForeColor : (_SyntaxErrorStyle != null ? _SyntaxErrorStyle.Color : EditorDefaults.RemovedTextColor));
+					_g.DrawZigzag(rect, textForeColor != Color.Empty ? textForeColor : (_SyntaxErrorStyle != null ? _SyntaxErrorStyle.ForeColor : EditorDefaults.RemovedTextColor));
 				}
 				HitTestRender(_g, rect, ScrollMode.On, dtf | StyleFlags.Flag20, _cdp);
 			}
@@ -706,7 +706,7 @@ namespace VelneNo.Editor
 			if (!HitTestRender(_g, rect, ScrollMode.Off, StyleFlags.Flag9 | StyleFlags.Flag20, _cdp))
 			{
 				Color color = wordColor != null ? wordColor.ResolveBackground(_g.TextColor) : Color.Empty;
-				_g.DrawZigzag(rect, color != Color.Empty ? color : (_SyntaxErrorStyle != null ? _SyntaxErrorStyle.Color : EditorDefaults.RemovedTextColor));
+				_g.DrawZigzag(rect, color != Color.Empty ? color : (_SyntaxErrorStyle != null ? _SyntaxErrorStyle.ForeColor : EditorDefaults.RemovedTextColor));
 			}
 			HitTestRender(_g, rect, ScrollMode.On, StyleFlags.Flag9 | StyleFlags.Flag20, _cdp);
 		}
@@ -1023,7 +1023,7 @@ namespace VelneNo.Editor
 		private IDocumentView _DisplayLines;
 		private ICharSettings _WhiteSpace;
 		private ICommandSink _Selection;
-		private ISeriesList _LexStyles;
+		private SeriesList _LexStyles;
 		private IPanelState _LineSeparator;
 		private a5 _Gutter;
 		private IPaintSettings _Braces;

@@ -36,9 +36,9 @@ namespace VelneNo.Editor
 			IStyle l_oState = GetTokenStyle(A_1, ref l_nTokenType);
 			A_5 = 0;
 			if (l_oState!=null && !m_bSuppressHighlighter)
-				m_oEditor.Font = GetFontStyle(l_oState.FontStyle, l_nTokenType);
+				m_oEditor.Style = GetFontStyle(l_oState.FontStyle, l_nTokenType);
 			else if (m_oControl!=null)
-				m_oEditor.Font = GetFontStyle(m_oControl.Font.Style, l_nTokenType);
+				m_oEditor.Style = GetFontStyle(m_oControl.Font.Style, l_nTokenType);
 			if (A_6)
 				return m_oEditor.MeasureTextFitFull(A_0, A_2, A_3-A_2+1, A_4, out A_5, A_7);
 			else
@@ -57,8 +57,8 @@ namespace VelneNo.Editor
 			
 			if (l_oState!=null)
 			{
-				m_oEditor.Font = GetFontStyle(l_oState.FontStyle, l_nTokenType);
-				m_oEditor.TextColor = GetForeColor(l_oState.Color, l_nTokenType);
+				m_oEditor.Style = GetFontStyle(l_oState.FontStyle, l_nTokenType);
+				m_oEditor.TextColor = GetForeColor(l_oState.ForeColor, l_nTokenType);
 				if (l_oState.BackColor != Color.Empty)
 					m_oEditor.BackColor = l_oState.BackColor;
 				else if (m_oControl != null)
@@ -66,7 +66,7 @@ namespace VelneNo.Editor
 			}
 			else if (m_oControl!=null)
 			{
-				m_oEditor.Font = GetFontStyle(m_oControl.Font.Style, l_nTokenType);
+				m_oEditor.Style = GetFontStyle(m_oControl.Font.Style, l_nTokenType);
 				m_oEditor.TextColor = GetForeColor(m_oControl.ForeColor, l_nTokenType);
 				m_oEditor.BackColor = m_oControl.BackColor;
 			}
@@ -184,7 +184,7 @@ namespace VelneNo.Editor
 			// With A_2 false only the font style has to match, so measuring joins runs that differ
 			// only in colour; while coloring is disabled the colours never split a run either.
 			return (this.IsSameTokenKind(l_nLeftState,l_nRightState) && (l_oLeftState == l_oRightState || (l_oLeftState!=null && l_oRightState!=null && l_oLeftState.FontStyle == l_oRightState.FontStyle && 
-				(!A_2 || m_bDisableHighlighter || (l_oLeftState.Color == l_oRightState.Color && l_oLeftState.BackColor == l_oRightState.BackColor)))));
+				(!A_2 || m_bDisableHighlighter || (l_oLeftState.ForeColor == l_oRightState.ForeColor && l_oLeftState.BackColor == l_oRightState.BackColor)))));
 		}
 
 		public virtual void RenderSurface(IGraphicsContext A_0, int A_1, int A_2, Point A_3, Rectangle A_4, bool A_5)
@@ -359,13 +359,13 @@ namespace VelneNo.Editor
 
 					if (l_oState != null)
 					{
-						m_oEditor.Font = this.GetFontStyle(l_oState.FontStyle, l_nType);
+						m_oEditor.Style = this.GetFontStyle(l_oState.FontStyle, l_nType);
 						l_nWidth += m_oEditor.MeasureChar(' ', A_3 - l_nLength);
 					}
 					else
 					{
 						if (m_oControl != null)
-							this.m_oEditor.Font = this.GetFontStyle(m_oControl.Font.Style, l_nType);
+							this.m_oEditor.Style = this.GetFontStyle(m_oControl.Font.Style, l_nType);
 						l_nWidth += m_oEditor.MeasureChar(' ', A_3 - l_nLength);
 					}
 				}

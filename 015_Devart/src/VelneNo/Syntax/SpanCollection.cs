@@ -19,8 +19,8 @@ namespace VelneNo.Syntax
 		{
 			public int Compare(object x, object y)
 			{
-				Point point = ((Extent)x).a;
-				Point point2 = ((Extent)y).a;
+				Point point = ((Extent)x).Start;
+				Point point2 = ((Extent)y).Start;
 				int num = point.Y - point2.Y;
 				if (num == 0)
 				{
@@ -37,7 +37,7 @@ namespace VelneNo.Syntax
 		{
 			public int Compare(object x, object y)
 			{
-				Point point = ((Extent)x).a;
+				Point point = ((Extent)x).Start;
 				Point point2 = (Point)y;
 				int num = point.Y - point2.Y;
 				if (num == 0)
@@ -63,10 +63,10 @@ namespace VelneNo.Syntax
 			bool result;
 			if (base.Count != 0)
 			{
-				Point point = ((Extent)this[0]).a;
+				Point point = ((Extent)this[0]).Start;
 				if (point.Y <= row)
 				{
-					result = (((Extent)this[base.Count - 1]).b.Y < row);
+					result = (((Extent)this[base.Count - 1]).End.Y < row);
 				}
 				else
 				{
@@ -147,13 +147,13 @@ namespace VelneNo.Syntax
 			for (int num = Math.Min(index, base.Count - 1); num >= 0; num--)
 			{
 				Extent extent = (Extent)this[num];
-				Point point = extent.a;
+				Point point = extent.Start;
 				if (point.Y < rect.Top)
 				{
 					break;
 				}
 				// A span ending exactly at the bottom-right corner also counts as inside.
-				if (EdgeList.ContainsPoint(extent.a, rect) && (EdgeList.ContainsPointInclusive(extent.b, rect, true) || extent.b.Equals(new Point(rect.Right, rect.Bottom))))
+				if (EdgeList.ContainsPoint(extent.Start, rect) && (EdgeList.ContainsPointInclusive(extent.End, rect, true) || extent.End.Equals(new Point(rect.Right, rect.Bottom))))
 				{
 					RemoveAt(num);
 					flag = true;
@@ -257,8 +257,8 @@ namespace VelneNo.Syntax
 				if (index >= 0 && index < base.Count)
 				{
 					Extent extent = this[index] as Extent;
-					Point start = extent.a;
-					Point end = extent.b;
+					Point start = extent.Start;
+					Point end = extent.End;
 					bool startsBefore = start.Y < point.Y || (start.Y == point.Y && start.X <= point.X);
 					bool endsAfter = end.Y > point.Y || (end.Y == point.Y && end.X >= point.X);
 					if (startsBefore && endsAfter)

@@ -30,7 +30,7 @@ internal class SpanList : EdgeList
         {
             ISyntaxRange range = (ISyntaxRange) this[i];
             point = range.Location;
-            Point data = range.Bounds.b;
+            Point data = range.Bounds.End;
             // When A_3 is zero, spans on lines past A_1 are left alone, so the scan can stop at
             // the first of them.
             if ((A_3 == 0) && (point.Y > A_1))
@@ -44,7 +44,7 @@ internal class SpanList : EdgeList
             }
             if (EdgeList.ClipPoint(A_0, A_1, A_2, A_3, ref data, true))
             {
-                range.Bounds.b = data;
+                range.Bounds.End = data;
                 flag = true;
             }
         }
@@ -72,7 +72,7 @@ internal class SpanList : EdgeList
             {
                 break;
             }
-            if (EdgeList.ContainsPoint(range.Location, A_0) && EdgeList.ContainsPointInclusive(range.Bounds.b, A_0, true))
+            if (EdgeList.ContainsPoint(range.Location, A_0) && EdgeList.ContainsPointInclusive(range.Bounds.End, A_0, true))
             {
                 this.RemoveAt(i);
                 flag = true;
@@ -102,8 +102,8 @@ internal class SpanList : EdgeList
                 Point point = range.Location;
                 if ((point.Y < A_0.Y) || ((point.Y == A_0.Y) && (range.Location.X <= A_0.X)))
                 {
-                    point = range.Bounds.b;
-                    if ((point.Y > A_0.Y) || ((point.Y == A_0.Y) && (range.Bounds.b.X >= A_0.X)))
+                    point = range.Bounds.End;
+                    if ((point.Y > A_0.Y) || ((point.Y == A_0.Y) && (range.Bounds.End.X >= A_0.X)))
                     {
                         return true;
                     }

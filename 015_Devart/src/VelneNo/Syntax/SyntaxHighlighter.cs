@@ -484,7 +484,7 @@ namespace VelneNo.Syntax
 			// nesting depth counts labeled ancestors only.
 			if ((node.GetOptions() & ModifierFlags.Labeled) != 0)
 			{
-				Point p = node.GetBounds().a;
+				Point p = node.GetBounds().Start;
 
 				ISyntaxPair property = node.FindToken(LexerConstants.PositionKey);
 				if (property != null)
@@ -494,7 +494,7 @@ namespace VelneNo.Syntax
 
 				property = node.FindToken(LexerConstants.CaptionKey);
 				// Regions with no caption token are shown as "...".
-				list.Add(new LabeledRegion(p, node.GetBounds().b, depth, (property != null ? (string) property.Value : "...")));
+				list.Add(new LabeledRegion(p, node.GetBounds().End, depth, (property != null ? (string) property.Value : "...")));
 								
 				depth++;
 			}
@@ -1467,9 +1467,9 @@ namespace VelneNo.Syntax
 				// Compares a token against a line number: zero when the line falls after the start
 				// line and up to the end line. A token starting on that line counts as not
 				// containing it.
-				if (y <= range.a.Y || y > range.b.Y)
+				if (y <= range.Start.Y || y > range.End.Y)
 				{
-					return range.a.Y - y;
+					return range.Start.Y - y;
 				}
 
 				return 0;
@@ -1489,14 +1489,14 @@ namespace VelneNo.Syntax
 				Point right_range = (Point) right;
 				// Zero when the point lies inside the token bounds, ends included; otherwise
 				// ordered by start line, then start column.
-				if (right_range.Y <= range.a.Y &&
-					(right_range.Y != range.a.Y || right_range.X < range.a.X) || 
-					right_range.Y >= range.b.Y && 
-					(right_range.Y != range.b.Y || right_range.X > range.b.X))
+				if (right_range.Y <= range.Start.Y &&
+					(right_range.Y != range.Start.Y || right_range.X < range.Start.X) || 
+					right_range.Y >= range.End.Y && 
+					(right_range.Y != range.End.Y || right_range.X > range.End.X))
 				{
 					// A point exactly at the token start counts as lying before it, so the result
 					// is positive.
-					return !right_range.Equals(range.a) ? (range.a.Y != right_range.Y ? range.a.Y - right_range.Y : range.a.X - right_range.X) : 1;
+					return !right_range.Equals(range.Start) ? (range.Start.Y != right_range.Y ? range.Start.Y - right_range.Y : range.Start.X - right_range.X) : 1;
 				}
 
 				return 0;
@@ -1515,20 +1515,20 @@ namespace VelneNo.Syntax
 
 				// Tokens are ordered by start, then end. Ties in all four values give zero, and
 				// the difference can overflow only for very large coordinates.
-				int nCompare = oLeftRange.a.Y - oRightRange.a.Y;
+				int nCompare = oLeftRange.Start.Y - oRightRange.Start.Y;
 				if (nCompare == 0)
 				{
-					nCompare = oLeftRange.a.X - oRightRange.a.X;
+					nCompare = oLeftRange.Start.X - oRightRange.Start.X;
 				}
 
 				if (nCompare == 0)
 				{
-					nCompare = oLeftRange.b.Y - oRightRange.b.Y;
+					nCompare = oLeftRange.End.Y - oRightRange.End.Y;
 				}
 
 				if (nCompare == 0)
 				{
-					nCompare = oLeftRange.b.X - oRightRange.b.X;
+					nCompare = oLeftRange.End.X - oRightRange.End.X;
 				}
 
 				return nCompare;

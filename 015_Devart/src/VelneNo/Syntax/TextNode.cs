@@ -36,9 +36,9 @@ namespace VelneNo.Syntax
 
 		public TextNode(Point location, string text)
 		{
-			bounds.a = location;
+			bounds.Start = location;
 			// Single-line extent: a node at (4, 2) with text "select" ends at (10, 2).
-			bounds.b = new Point(location.X + text.Length, location.Y);
+			bounds.End = new Point(location.X + text.Length, location.Y);
 			this.text = text;
 		}
 
@@ -128,12 +128,12 @@ namespace VelneNo.Syntax
 				for (int i = blocks.Count - 1; i >= 0; i--)
 				{
 					Extent extent = blocks.GetItem(i).Bounds;
-					if (EdgeList.ContainsPoint(extent.a, rect))
+					if (EdgeList.ContainsPoint(extent.Start, rect))
 					{
-						Point end = extent.b;
+						Point end = extent.End;
 						// The end is exclusive, so the last character (End.X - 1, clamped at 0) is
 						// what must lie inside.
-						if (EdgeList.ContainsPoint(new Point(Math.Max(end.X - 1, 0), extent.b.Y), rect))
+						if (EdgeList.ContainsPoint(new Point(Math.Max(end.X - 1, 0), extent.End.Y), rect))
 						{
 							blocks.RemoveAt(i);
 							result = true;
@@ -154,17 +154,17 @@ namespace VelneNo.Syntax
 				{
 					ISyntaxToken child = children.GetItem(i);
 					Extent extent = child.GetBounds();
-					Point end = extent.b;
+					Point end = extent.End;
 					// Children are sorted by position, so once one ends above the rect none before
 					// it can touch it.
 					if (end.Y < rect.Top)
 					{
 						break;
 					}
-					if (EdgeList.ContainsPoint(extent.a, rect))
+					if (EdgeList.ContainsPoint(extent.Start, rect))
 					{
-						Point childEnd = extent.b;
-						if (EdgeList.ContainsPoint(new Point(Math.Max(childEnd.X - 1, 0), extent.b.Y), rect))
+						Point childEnd = extent.End;
+						if (EdgeList.ContainsPoint(new Point(Math.Max(childEnd.X - 1, 0), extent.End.Y), rect))
 						{
 							children.RemoveAt(i);
 							result = true;
@@ -208,22 +208,22 @@ namespace VelneNo.Syntax
 				foreach (ISyntaxRange block in blocks)
 				{
 					Extent extent = block.Bounds;
-					point = extent.a;
+					point = extent.Start;
 					if (deltaY == 0 && point.Y > y)
 					{
 						break;
 					}
 					if (EdgeList.ClipPoint(x, y, deltaX, deltaY, ref point, false))
 					{
-						extent.a = point;
+						extent.Start = point;
 						result = true;
 					}
-					point = extent.b;
+					point = extent.End;
 					// The last argument differs for start and end points so an end at the edit
 					// point is treated apart from a start.
 					if (EdgeList.ClipPoint(x, y, deltaX, deltaY, ref point, true))
 					{
-						extent.b = point;
+						extent.End = point;
 						result = true;
 					}
 				}
@@ -242,20 +242,20 @@ namespace VelneNo.Syntax
 				{
 					TextNode child = (TextNode)children.GetItem(i);
 					Extent extent = child.GetBounds();
-					point = extent.a;
+					point = extent.Start;
 					if (deltaY == 0 && point.Y > y)
 					{
 						break;
 					}
 					if (EdgeList.ClipPoint(x, y, deltaX, deltaY, ref point, false))
 					{
-						extent.a = point;
+						extent.Start = point;
 						result = true;
 					}
-					point = extent.b;
+					point = extent.End;
 					if (EdgeList.ClipPoint(x, y, deltaX, deltaY, ref point, true))
 					{
-						extent.b = point;
+						extent.End = point;
 						result = true;
 					}
 					if (child.MoveWithin(x, y, deltaX, deltaY, comparer))
@@ -512,7 +512,7 @@ namespace VelneNo.Syntax
 			}
 			else if (count > 0)
 			{
-				if (line == bounds.a.Y)
+				if (line == bounds.Start.Y)
 				{
 					if ((options & ModifierFlags.b) == 0 || (options & ModifierFlags.c) == 0)
 					{
@@ -576,7 +576,7 @@ namespace VelneNo.Syntax
 
 		public Point GetLocation()
 		{
-			return bounds.a;
+			return bounds.Start;
 		}
 
 		Point ISyntaxToken.GetLocation()
@@ -590,14 +590,14 @@ namespace VelneNo.Syntax
 		/// </summary>
 		public void SetLocation(Point value)
 		{
-			bounds.a = value;
-			bounds.b = new Point(value.X + text.Length, value.Y);
+			bounds.Start = value;
+			bounds.End = new Point(value.X + text.Length, value.Y);
 		}
 
 		public Size GetSize()
 		{
-			Point end = bounds.b;
-			return new Size(end.X - bounds.a.X, bounds.b.Y - bounds.a.Y);
+			Point end = bounds.End;
+			return new Size(end.X - bounds.Start.X, bounds.End.Y - bounds.Start.Y);
 		}
 
 		Size ISyntaxToken.GetSize()
@@ -607,7 +607,7 @@ namespace VelneNo.Syntax
 
 		public void SetSize(Size value)
 		{
-			bounds.b = new Point(bounds.a.X + value.Width, bounds.a.Y + value.Height);
+			bounds.End = new Point(bounds.Start.X + value.Width, bounds.Start.Y + value.Height);
 		}
 
 		public string GetText()

@@ -20,9 +20,9 @@ internal class TextToken : ISyntaxRange
     {
         this.text = A_1;
         this.tooltip = A_2;
-        this.bounds.a = A_0;
+        this.bounds.Start = A_0;
         // Example: start (4,2) with text "abc" gives end (7,2).
-        this.bounds.b = new Point(A_0.X + A_1.Length, A_0.Y);
+        this.bounds.End = new Point(A_0.X + A_1.Length, A_0.Y);
     }
 
     public override string ToString()
@@ -75,14 +75,14 @@ internal class TextToken : ISyntaxRange
     {
         get
         {
-            return this.bounds.a;
+            return this.bounds.Start;
         }
         set
         {
-            this.bounds.a = value;
+            this.bounds.Start = value;
             // Moving the start also moves the end, so the length is kept. A later change to Text
             // does not update the end.
-            this.bounds.b = new Point(value.X + this.text.Length, value.Y);
+            this.bounds.End = new Point(value.X + this.text.Length, value.Y);
         }
     }
 
@@ -90,13 +90,13 @@ internal class TextToken : ISyntaxRange
     {
         get
         {
-            Point point = this.bounds.b;
-            return new Size(point.X - this.bounds.a.X, this.bounds.b.Y - this.bounds.a.Y);
+            Point point = this.bounds.End;
+            return new Size(point.X - this.bounds.Start.X, this.bounds.End.Y - this.bounds.Start.Y);
         }
         // Sets the end relative to the current start, so set Location before Extent.
         set
         {
-            this.bounds.b = new Point(this.bounds.a.X + value.Width, this.bounds.a.Y + value.Height);
+            this.bounds.End = new Point(this.bounds.Start.X + value.Width, this.bounds.Start.Y + value.Height);
         }
     }
 }
