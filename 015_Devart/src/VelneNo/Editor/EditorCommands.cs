@@ -231,28 +231,28 @@ namespace VelneNo.Editor
 		}
 		public void RunPrimaryAction()
 		{
-			this.editorView.Source().DocumentStyle().a();
+			this.editorView.Source().DocumentStyle().Reset();
 		}
 		public void SetPrimaryValue(object value)
 		{
 			// The boxed value must be an int; a long, short or string throws on unboxing.
-			this.editorView.Source().DocumentStyle().c((int)value);
+			this.editorView.Source().DocumentStyle().SetCapacity((int)value);
 		}
 		public void RunSecondaryAction()
 		{
-			this.editorView.Source().DocumentStyle().d();
+			this.editorView.Source().DocumentStyle().Sort2();
 		}
 		public void RunTertiaryAction()
 		{
-			this.editorView.Source().DocumentStyle().e();
+			this.editorView.Source().DocumentStyle().Refresh();
 		}
 		public void RunQuaternaryAction()
 		{
-			this.editorView.Source().DocumentStyle().b();
+			this.editorView.Source().DocumentStyle().Commit();
 		}
 		public void SetSecondaryValue(object value)
 		{
-			this.editorView.Source().DocumentStyle().f((int)value);
+			this.editorView.Source().DocumentStyle().GotoItem((int)value);
 		}
 		/// <summary>
 		/// A non-empty search pattern with search enabled takes priority: the current match is

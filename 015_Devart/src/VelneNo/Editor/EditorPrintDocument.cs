@@ -31,7 +31,7 @@ namespace VelneNo.Editor {
         int CalculatePageCount( IEditorView view, Rectangle bounds, out int linesPerPage ) {
             view.Bounds = bounds;
             ( (TextBuffer)(object)view.DisplayLines() ).MoveCaretToEnd( true );
-            int lastLine = view.DisplayLines().i( ) - 1;
+            int lastLine = view.DisplayLines().GetCount( ) - 1;
             // At least 1, so the division below never divides by zero.
             linesPerPage = Math.Max( view.VisibleLines(), 1 );
             // Ceiling division: lastLine 100 at 40 lines per page gives 2 plus 1 for the
@@ -184,7 +184,7 @@ namespace VelneNo.Editor {
             this.printView.Gutter().d( this.printView.BackColor );
             if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().IsEmptySelection() )
                 this.printView.Gutter().b( this.printView.Gutter().af() + view.Selection().CommandBounds().Top );
-            this.printView.Margin().a( false );
+            this.printView.Margin().IsVisible = false;
 
             ( (ISelectionProvider)this.printView.Braces()).SetSelectionFlags( TextFlags.None );
             

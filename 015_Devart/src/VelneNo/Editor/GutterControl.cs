@@ -669,7 +669,7 @@ internal class GutterControl : a5
 	{
 		if (view != null)
 		{
-			int				count = System.Math.Max(System.Math.Max(view.DisplayLines().i(), view.Lines().Count) + startLine - 1, 0);
+			int				count = System.Math.Max(System.Math.Max(view.DisplayLines().GetCount(), view.Lines().Count) + startLine - 1, 0);
 
 			// Evaluate the widest visible line
 			if ((options & RenderFlags.Flag3) != 0)
@@ -682,7 +682,7 @@ internal class GutterControl : a5
 					// In right-aligned (page) mode, the last page's line count is taken. If there
 					// are no pages, a fallback page is used.
 					line		= view.Pages().ItemCount() > 0 ? view.Pages().GetItem(view.Pages().ItemCount() - 1) : view.Pages().CurrentItem();
-					visibleItemCount	= line.u();
+					visibleItemCount	= line.GetPageOffset();
 				}
 				else
 				{
@@ -701,7 +701,7 @@ internal class GutterControl : a5
 				}
 				// Converts the row count to a display line, so wrapped rows do not inflate the
 				// digit count.
-				visibleItemCount				= view.DisplayLines().d(0, visibleItemCount).Y;
+				visibleItemCount				= view.DisplayLines().IsInRange(0, visibleItemCount).Y;
 
 				count			= System.Math.Max(count, visibleItemCount);
 			}
@@ -732,7 +732,7 @@ internal class GutterControl : a5
 	{
 		if (view != null && view.Pages().Alignment() == AlignMode.Right)
 		{
-			Rectangle			r = view.Pages().CellAtIndex(x, y).s();
+			Rectangle			r = view.Pages().CellAtIndex(x, y).get_Bounds();
 
 			x				-= r.Left;
 			y				-= r.Top;
@@ -785,7 +785,7 @@ internal class GutterControl : a5
 		int				ChangesX	= GetLNX();
 		int				LMW			= rcWorkarea.Left + GetMac(false);
 		int				IndicatorX	= GetMac() - GetMW();
-		int				lines		= view.DisplayLines().i();
+		int				lines		= view.DisplayLines().GetCount();
 
 		ArrayList		nav			= new ArrayList();
 		ArrayList		nav2		= new ArrayList();
@@ -793,7 +793,7 @@ internal class GutterControl : a5
 
 		while (y < rcWorkarea.Bottom || bCheckPosition)
 		{
-			Point			grc = view.DisplayLines().d(0, nLine);
+			Point			grc = view.DisplayLines().IsInRange(0, nLine);
 
 			// Past the last line, rows are still walked only while line numbers and the number box
 			// are both shown, so the number column keeps its fill down to the bottom.
@@ -843,8 +843,8 @@ internal class GutterControl : a5
 					// 1.2 check image list indicator
 					if (bShowBM)
 					{
-						Point			pt = ((TextBuffer)view.DisplayLines()).a(int.MaxValue, nLine, true, false, false);
-						view.Source().DocumentStyle().a(grc, pt, nav);
+						Point			pt = ((TextBuffer)view.DisplayLines()).GetVisiblePoint(int.MaxValue, nLine, true, false, false);
+						view.Source().DocumentStyle().CompareBoundsWith(grc, pt, nav);
 
 						// Takes only the first item with a valid image index. When outlining is
 						// on, items inside collapsed regions are skipped. int.MaxValue stands for
@@ -948,7 +948,7 @@ internal class GutterControl : a5
 					((ILayoutModel)view.Outlining()).IndexOfItem(ranges, grc.Y);
 
 					TextBuffer	aal = (TextBuffer)view.DisplayLines();
-					Point		ptMax = aal.a(int.MaxValue, nLine, true, false, false);
+					Point		ptMax = aal.GetVisiblePoint(int.MaxValue, nLine, true, false, false);
 					bool		bDotted = false;
 					bool		bDashed = true;
 
@@ -1235,7 +1235,7 @@ internal class GutterControl : a5
 
 			((ILayoutModel)view.Outlining()).IndexOfItem(ranges, position.Y);
 
-			Point			ptMax = aal.a(int.MaxValue, line, true, false, false);
+			Point			ptMax = aal.GetVisiblePoint(int.MaxValue, line, true, false, false);
 			bool			firstDetect = false;
 
 			foreach (VelneNo.Syntax.ITokenInfo _tag in ranges)

@@ -83,5 +83,9 @@ namespace VelneNo.Editor
 		Margins get_Margins();
 
 		PaperKind get_PaperKind();
+
+		int GetPageIndex();
+
+		int GetPageOffset();
 	}
 }

@@ -280,6 +280,8 @@ internal interface IItemList2 : IList, ICollection, IEnumerable
   IViewportInfo ItemAt(int index);
 
   void Commit();
+
+  void GotoItem(int id);
 }
 
 /// <summary>

@@ -75,7 +75,8 @@ namespace VelneNo.Editor
 					// row before comparing.
 					if (displayRow)
 					{
-						Point point = view.DisplayLines().d((lineIndex >= 0) ? new Point(0, lineIndex) : view.CaretPosition());
+						Point line = (lineIndex >= 0) ? new Point(0, lineIndex) : view.CaretPosition();
+						Point point = view.DisplayLines().IsInRange(line.X, line.Y);
 						matches = point.Y == row;
 					}
 					else

@@ -600,9 +600,15 @@ namespace VelneNo.Editor
 		/// <summary>Makes sure pages first..last exist.</summary>
 		public void a(int first, int last, bool force)
 		{
+			int lines = LinesPerPage();
 			while (pages.Count <= last)
 			{
-				pages.Add(new PageSetupPanel(this));
+				// Each page knows its place and the first and last text rows it shows.
+				PageSetupPanel page = new PageSetupPanel(this);
+				page.SetPageIndex(pages.Count);
+				page.SetPageScale(pages.Count * lines);
+				page.SetPageOffset((pages.Count + 1) * lines - 1);
+				pages.Add(page);
 			}
 			if (force)
 			{

@@ -63,7 +63,7 @@ namespace VelneNo.Editor
                 }
                 else
                 {
-                    return this.host.DisplayLines().i();
+                    return this.host.DisplayLines().GetCount();
                 }
             }
             return 0;
@@ -94,7 +94,7 @@ namespace VelneNo.Editor
                 {
                     if (this.host.IsWrapAtMargin())
                     {
-                        return this.host.Margin().j();
+                        return this.host.Margin().Width;
                     }
                     else
                     {
@@ -237,7 +237,7 @@ namespace VelneNo.Editor
         {
             // Bars are sized against the client area minus the other bar's thickness, so the two
             // bars meet without overlapping.
-            Rectangle bounds = this.host.get_ClientRectangle();
+            Rectangle bounds = this.host.ClientRectangle;
             if (this.get_HasVerticalScrollBar())
             {
                 bounds.Width -= this.get_VerticalScrollBar().Width;
@@ -273,7 +273,7 @@ namespace VelneNo.Editor
             bool hadVertical;
             int maximum;
             int largeChange;
-            if (this.host == null || !this.host.get_IsHandleCreated())
+            if (this.host == null || !this.host.IsHandleCreated)
             {
                 return;
             }
@@ -325,7 +325,7 @@ namespace VelneNo.Editor
 
         protected void get_SelectionStart()
         {
-            if (this.host == null || !this.host.get_IsHandleCreated())
+            if (this.host == null || !this.host.IsHandleCreated)
             {
                 return;
             }
@@ -370,7 +370,7 @@ namespace VelneNo.Editor
             }
             if (splitter != null && splitter.IsHandleCreated)
             {
-                if (this.host.get_IsHandleCreated())
+                if (this.host.IsHandleCreated)
                 {
                     // Pending paints of the view and its bars are flushed before the drag starts,
                     // so the splitter does not drag over stale pixels.
@@ -750,7 +750,7 @@ namespace VelneNo.Editor
         {
             if (create)
             {
-                if (this.host.get_IsHandleCreated())
+                if (this.host.IsHandleCreated)
                 {
                     // Passing a page of -1 hides both native bars. This is done only when the
                     // window handle exists.
@@ -778,7 +778,7 @@ namespace VelneNo.Editor
 
         protected internal void ToggleNativeScrolling(bool enable)
         {
-            if (!this.host.get_IsHandleCreated())
+            if (!this.host.IsHandleCreated)
             {
                 return;
             }
@@ -977,7 +977,7 @@ namespace VelneNo.Editor
                     // Otherwise, unless bit 2 of cm() allows overscroll, the first line is capped
                     // so the last page stays full. With 100 lines and a page of 20, the cap is 81.
                     // When the content is shorter than a page, the cap is 0.
-                    int lastLine = this.host.DisplayLines().i() - this.host.VisibleLines() + 1;
+                    int lastLine = this.host.DisplayLines().GetCount() - this.host.VisibleLines() + 1;
                     if (value >= lastLine)
                     {
                         value = Math.Max(lastLine, 0);
@@ -1200,7 +1200,7 @@ namespace VelneNo.Editor
             {
                 // In native mode, visibility is asked from the window. The answer is false before
                 // the handle exists.
-                return this.host.get_IsHandleCreated() && WindowHelper.GetScrollBarFlags(this.host.Handle, this.flatScrollBars, true) > 0;
+                return this.host.IsHandleCreated && WindowHelper.GetScrollBarFlags(this.host.Handle, this.flatScrollBars, true) > 0;
             }
             return this.get_HasVerticalScrollBar();
         }
@@ -1215,7 +1215,7 @@ namespace VelneNo.Editor
         {
             if ((this.options & SelectionFlags.Flag4) != 0)
             {
-                return this.host.get_IsHandleCreated() && WindowHelper.GetScrollBarFlags(this.host.Handle, this.flatScrollBars, false) > 0;
+                return this.host.IsHandleCreated && WindowHelper.GetScrollBarFlags(this.host.Handle, this.flatScrollBars, false) > 0;
             }
             return this.get_HasHorizontalScrollBar();
         }

@@ -98,7 +98,7 @@ namespace VelneNo.Editor
 					{
 						return;
 					}
-					rectangle = item.Bounds;
+					rectangle = item.get_Bounds();
 				}
 				else
 				{
@@ -199,7 +199,7 @@ namespace VelneNo.Editor
 					IPrintLayout item = _IEditor.Pages().CellAtIndex(screenX, screenY);
 					// In right-aligned grid mode, a point outside every cell, or outside the cell
 					// returned, never counts as a hit.
-					if(item == null || !item.Bounds.Contains(screenX, screenY))
+					if(item == null || !item.get_Bounds().Contains(screenX, screenY))
 					{
 						return false;
 					}

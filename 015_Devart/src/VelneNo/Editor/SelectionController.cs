@@ -192,8 +192,8 @@ namespace VelneNo.Editor
 						point.Y = point3.Y;
 						point3.Y = y3;
 					}
-					point = buffer.a(point.X, point.Y, true, false, false);
-					point3 = buffer.a(point3.X, point3.Y, true, false, false);
+					point = buffer.GetVisiblePoint(point.X, point.Y, true, false, false);
+					point3 = buffer.GetVisiblePoint(point3.X, point3.Y, true, false, false);
 					rectangle = new Rectangle(point.X, point.Y, point3.X - point.X, point3.Y - point.Y);
 				}
 				else
@@ -601,7 +601,7 @@ namespace VelneNo.Editor
 					if (this.TryGetLineRange(i, out start, out end, false))
 					{
 						Point point2 = buffer.GetPointAtLine(start, i);
-						Point point3 = buffer.a(end, i, false, false, true);
+						Point point3 = buffer.GetVisiblePoint(end, i, false, false, true);
 						if (line >= point2.Y && line <= point3.Y)
 						{
 							if (line == point2.Y)
@@ -928,7 +928,7 @@ namespace VelneNo.Editor
 			{
 				if (this.view.IsWrapAtMargin())
 				{
-					if (point.X >= this.view.SnapViewCoords(this.view.Margin().j(), 0).X)
+					if (point.X >= this.view.SnapViewCoords(this.view.Margin().Width, 0).X)
 					{
 						return point.Y >= rectangle.Top && point.Y <= rectangle.Bottom && (point.Y < rectangle2.Top || point.Y > rectangle2.Bottom);
 					}

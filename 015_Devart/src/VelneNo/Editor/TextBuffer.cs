@@ -1118,7 +1118,7 @@ namespace VelneNo.Editor
             if ((int)pageGrid.Alignment() != 0)
             {
                 if (i_start > 0)
-                    pageIndex = pageGrid.ItemAtCell(0, row).v();
+                    pageIndex = pageGrid.ItemAtCell(0, row).GetPageIndex();
                 else
                     pageIndex = 0;
                 if (!wrapAtMargin)
@@ -1129,7 +1129,7 @@ namespace VelneNo.Editor
                 int z = owner.Painter().LineHeight;
                 // Without pages the pass stops a screen plus MaxFileSize rows past the first shown
                 // row.
-                maxRow = owner.Scrolling().get_Line() + (z != 0 ? (owner.get_Height() / z) : 0)
+                maxRow = owner.Scrolling().get_Line() + (z != 0 ? (owner.Height / z) : 0)
                     + EditorDefaults.MaxFileSize;
             }
 
@@ -1167,7 +1167,7 @@ namespace VelneNo.Editor
         {
             // When the row passes the page's last row the next page is laid out, and its width
             // used.
-            if (pageGrid.GetItem(pageIndex).u() < row)
+            if (pageGrid.GetItem(pageIndex).GetPageOffset() < row)
             {
                 pageIndex = pageIndex + 1;
                 ((IPageSettings)(object)pageGrid).a(pageIndex, pageIndex, false);
@@ -1309,7 +1309,7 @@ namespace VelneNo.Editor
             // At margin, width is the column count times the char width; otherwise the view width
             // minus gutter.
             if (wrapAtMargin)
-                return owner.Margin().j() * owner.Painter().CharWidth;
+                return owner.Margin().Width * owner.Painter().CharWidth;
 
             return owner.ViewBounds().Width - ((GutterControl)(object)owner.Gutter()).GetContentWidth();
         }

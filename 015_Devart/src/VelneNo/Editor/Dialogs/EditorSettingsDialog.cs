@@ -47,16 +47,16 @@ namespace VelneNo.Editor.Dialogs
 			{
 				SyntaxStyle style = new SyntaxStyle();
 				StyleDefinition definition = DefaultEntries.Defaults[i];
-				style.set_Name(definition.Description);
-				style.set_Description(definition.Name);
+				style.Name = definition.Description;
+				style.Description = definition.Name;
 				style.ForeColor = definition.ForeColor;
 				style.BackColor = definition.BackColor;
 				style.FontStyle = definition.FontStyle;
-				style.set_DefinedFlag(definition.IsEnabled);
+				style.DefinedFlag = definition.IsEnabled;
 				// The first 18 entries always allow italic and bold; later entries allow them only
 				// when the matching colour is set. ToggleFlag uses the same limit of 18.
-				style.set_AllowItalic((i < 18 || definition.BackColor != Color.Empty));
-				style.set_AllowBold((i < 18 || definition.ForeColor != Color.Empty));
+				style.AllowItalic = (i < 18 || definition.BackColor != Color.Empty);
+				style.AllowBold = (i < 18 || definition.ForeColor != Color.Empty);
 				styles[i] = style;
 			}
 		}
@@ -104,11 +104,11 @@ namespace VelneNo.Editor.Dialogs
 						target.ForeColor = source.ForeColor;
 						target.BackColor = source.h();
 						target.FontStyle = source.i();
-						target.set_Name(source.get_Name());
-						target.set_Description(source.Description);
-						target.set_AllowItalic(source.get_ForeColor());
-						target.set_AllowUnderline(source.m());
-						target.set_AllowStrikethrough(source.get_ForeColorName());
+						target.Name = source.Name;
+						target.Description = source.Description;
+						target.AllowItalic = source.ForeColor;
+						target.AllowUnderline = source.m();
+						target.AllowStrikethrough = source.ForeColorName;
 					}
 				}
 			}
@@ -432,7 +432,7 @@ namespace VelneNo.Editor.Dialogs
 		[System.Runtime.CompilerServices.SpecialName]
 		public void Fonts(SyntaxStyle[] value)
 		{
-			this.document.GetBlock().set_Styles(new SyntaxStyle[value.Length]);
+			this.document.GetBlock().Styles = new SyntaxStyle[value.Length];
 			Array.Copy(value, this.document.GetBlock().get_FontFamily(), value.Length);
 		}
 
@@ -471,7 +471,7 @@ namespace VelneNo.Editor.Dialogs
 		[System.Runtime.CompilerServices.SpecialName]
 		public Font Bookmarks()
 		{
-			return this.document.GetBlock().get_Font();
+			return this.document.GetBlock().Font;
 		}
 
 		Font IDocumentSettings.BaseFont()
@@ -482,7 +482,7 @@ namespace VelneNo.Editor.Dialogs
 		[System.Runtime.CompilerServices.SpecialName]
 		public void BaseFont(Font value)
 		{
-			this.document.GetBlock().set_Font(value);
+			this.document.GetBlock().Font = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
