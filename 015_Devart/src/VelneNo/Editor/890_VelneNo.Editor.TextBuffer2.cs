@@ -864,7 +864,7 @@ namespace VelneNo.Editor
 			}
 			catch (Exception ex)
 			{
-				ErrorLog.a(ex);
+				ErrorLog.Write(ex);
 				result = false;
 			}
 			return result;
@@ -1000,7 +1000,7 @@ namespace VelneNo.Editor
 			}
 			catch (Exception ex)
 			{
-				ErrorLog.a(ex);
+				ErrorLog.Write(ex);
 				result = false;
 			}
 			return result;
@@ -1364,7 +1364,7 @@ namespace VelneNo.Editor
 				// CalculateTabStop may misbehave with them.
 				if (stop <= previous)
 				{
-					ErrorLog.a(new Exception(string.Format(LocalizedStrings.InvalidTabStopsMessage, stops.ToString())));
+					ErrorLog.Write(new Exception(string.Format(LocalizedStrings.InvalidTabStopsMessage, stops.ToString())));
 				}
 				previous = stop;
 			}

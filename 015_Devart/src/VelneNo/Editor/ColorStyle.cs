@@ -329,11 +329,11 @@ namespace VelneNo.Editor
         {
             get
             {
-                return ColorCodec.Format(this.Foreground);
+                return ColorCodec.ToText(this.Foreground);
             }
             set
             {
-                this.Foreground = ColorCodec.Parse(value);
+                this.Foreground = ColorCodec.FromText(value);
             }
         }
 
@@ -341,11 +341,11 @@ namespace VelneNo.Editor
         {
             get
             {
-                return ColorCodec.Format(this.Background);
+                return ColorCodec.ToText(this.Background);
             }
             set
             {
-                this.Background = ColorCodec.Parse(value);
+                this.Background = ColorCodec.FromText(value);
             }
         }
 
@@ -353,11 +353,11 @@ namespace VelneNo.Editor
         {
             get
             {
-                return ColorCodec.Format(this.Outline);
+                return ColorCodec.ToText(this.Outline);
             }
             set
             {
-                this.Outline = ColorCodec.Parse(value);
+                this.Outline = ColorCodec.FromText(value);
             }
         }
 

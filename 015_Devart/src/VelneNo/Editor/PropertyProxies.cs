@@ -471,14 +471,14 @@ namespace VelneNo.Editor
                 if( source == null )
                     return fontName;
                 else
-                    return ColorCodec.ColorToString(source.TextColor); 
+                    return ColorCodec.ToText(source.TextColor); 
             }
             set
             {
                 fontName = value;
 
                 if( source != null )
-                    source.TextColor = ColorCodec.StringToColor( value );
+                    source.TextColor = ColorCodec.FromText( value );
             }
 
         }
@@ -638,14 +638,14 @@ namespace VelneNo.Syntax
 
         public string ForeColorName
         {
-            get { return ColorCodec.ColorToString( ForeColor ); }
-            set { ForeColor = ColorCodec.StringToColor( value ); }
+            get { return ColorCodec.ToText( ForeColor ); }
+            set { ForeColor = ColorCodec.FromText( value ); }
         }
 
         public string BackColorName
         {
-            get { return ColorCodec.ColorToString( BackColor ); }
-            set { BackColor = ColorCodec.StringToColor( value ); }
+            get { return ColorCodec.ToText( BackColor ); }
+            set { BackColor = ColorCodec.FromText( value ); }
         }
 
         public FontStyle FontStyle

@@ -131,7 +131,7 @@ namespace VelneNo.Editor
 				}
 				else
 				{
-					return ColorCodec.ColorToString(_IdataControl.GuidePen.Color);
+					return ColorCodec.ToText(_IdataControl.GuidePen.Color);
 				}
 			}
 			set
@@ -139,7 +139,7 @@ namespace VelneNo.Editor
 				_IguideColor = value;
 				if(_IdataControl != null)
 				{
-					_IdataControl.GuidePen.Color = ColorCodec.StringToColor(value);
+					_IdataControl.GuidePen.Color = ColorCodec.FromText(value);
 				}
 			}
 		}
@@ -219,7 +219,7 @@ namespace VelneNo.Editor
 				}
 				else
 				{
-					return ColorCodec.ColorToString(_IdataControl.LinePen.Color);
+					return ColorCodec.ToText(_IdataControl.LinePen.Color);
 				}
 			}
 			set
@@ -227,7 +227,7 @@ namespace VelneNo.Editor
 				_IlineColor = value;
 				if(_IdataControl != null)
 				{
-					_IdataControl.LinePen.Color = ColorCodec.StringToColor(value);
+					_IdataControl.LinePen.Color = ColorCodec.FromText(value);
 				}
 			}
 		}

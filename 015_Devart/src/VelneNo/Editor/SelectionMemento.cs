@@ -111,43 +111,43 @@ namespace VelneNo.Editor {
 		}
 		
 		public string ForeColor() {
-			return this.owner == null ? this.foreColor : ColorCodec.a(this.owner.CommandForeColor());
+			return this.owner == null ? this.foreColor : ColorCodec.ToText(this.owner.CommandForeColor());
 		}
 
 		public void ForeColor(string value) {
 			this.foreColor = value;
 
 			if (this.owner != null) {
-				this.owner.SetCommandForeColor(ColorCodec.a(value));
+				this.owner.SetCommandForeColor(ColorCodec.FromText(value));
 			}
 		}
 
 		public string BackColor() {
-			return this.owner == null ? this.backColor : ColorCodec.a(this.owner.CommandBackColor());
+			return this.owner == null ? this.backColor : ColorCodec.ToText(this.owner.CommandBackColor());
 		}
 
 		public void BackColor(string value) {
 			this.backColor = value;
 
 			if (this.owner != null) {
-				this.owner.SetCommandBackColor(ColorCodec.a(value));
+				this.owner.SetCommandBackColor(ColorCodec.FromText(value));
 			}
 		}
 
 		public string BorderColor() {
-			return this.owner == null ? this.borderColor : ColorCodec.a(this.owner.CommandBorderColor());
+			return this.owner == null ? this.borderColor : ColorCodec.ToText(this.owner.CommandBorderColor());
 		}
 
 		public void BorderColor(string value) {
 			this.borderColor = value;
 
 			if (this.owner != null) {
-				this.owner.SetCommandBorderColor(ColorCodec.a(value));
+				this.owner.SetCommandBorderColor(ColorCodec.FromText(value));
 			}
 		}
 
 		public string ErrorColor() {
-			return this.owner == null ? this.errorColor : ColorCodec.a(this.owner.CommandErrorColor());
+			return this.owner == null ? this.errorColor : ColorCodec.ToText(this.owner.CommandErrorColor());
 		}
 
 		/// <summary>
@@ -157,7 +157,7 @@ namespace VelneNo.Editor {
 			this.errorColor = value;
 
 			if (this.owner != null) {
-				this.owner.SetCommandHighlightColor(ColorCodec.a(value));
+				this.owner.SetCommandHighlightColor(ColorCodec.FromText(value));
 			}
 		}
 	}

@@ -1644,7 +1644,7 @@ namespace VelneNo.Editor
             }
             catch (Exception ex)
             {
-                ErrorLog.a(ex);
+                ErrorLog.Write(ex);
                 result = false;
             }
 
@@ -1835,7 +1835,7 @@ namespace VelneNo.Editor
             }
             catch (Exception ex)
             {
-                ErrorLog.a(ex);
+                ErrorLog.Write(ex);
                 result = false;
             }
 

@@ -414,26 +414,26 @@ namespace VelneNo.Editor {
 		public string TextColor() {
 			// The color is stored by name through ColorCodec and converted back to a Color when
 			// applied.
-			return this.owner == null ? this.textColor : ColorCodec.a(this.owner.ForeColor());
+			return this.owner == null ? this.textColor : ColorCodec.ToText(this.owner.ForeColor());
 		}
 
 		public void TextColor(string value) {
 			this.textColor = value;
 
 			if (this.owner != null) {
-				this.owner.SetPaintColor(ColorCodec.a(value));
+				this.owner.SetPaintColor(ColorCodec.FromText(value));
 			}
 		}
 
 		public string OutlineColor() {
-			return this.owner == null ? this.outlineColor : ColorCodec.a(this.owner.OutlineColor());
+			return this.owner == null ? this.outlineColor : ColorCodec.ToText(this.owner.OutlineColor());
 		}
 
 		public void OutlineColor(string value) {
 			this.outlineColor = value;
 
 			if (this.owner != null) {
-				this.owner.SetPaintOutline(ColorCodec.a(value));
+				this.owner.SetPaintOutline(ColorCodec.FromText(value));
 			}
 		}
 
