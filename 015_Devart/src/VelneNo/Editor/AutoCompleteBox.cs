@@ -83,7 +83,7 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
   {
     // True for this box's own controls and for the edit panel, its panel, edit box and button.
     // Once editPanel is null, the panel parts no longer count.
-    return base.IsMyChild(control) || editPanel != null && (control == editPanel || control == editPanel.GetPanel() || control == editPanel.GetPanel().GetEditBox() || control == editPanel.GetPanel().GetButton());
+    return base.IsMyChild(control) || editPanel != null && (control == editPanel || control == editPanel.GetPanel() || control == editPanel.GetPanel().InputBox || control == editPanel.GetPanel().UnderlinedLabel);
   }
 
   protected override void WndProc(ref Message msg)
@@ -133,8 +133,8 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
         if ((Alignment & DisplayFlags.Flag9) != 0 && ch >= ' ' && ((ITextScanner)te.Lines()).IsDelimiter(ch))
           Selected = true;
         // Если включен режим поиска по мере ввода, и окно есть на экране, но не имеет фокуса, то отдать сообщение ему, ибо он сам не получает фокус
-        if (editPanel != null && editPanel.Visible && !editPanel.GetPanel().GetEditBox().Focused)
-          WindowHelper.SendWindowMessage(editPanel.GetPanel().GetEditBox().Handle, m.Msg, m.WParam, m.LParam);
+        if (editPanel != null && editPanel.Visible && !editPanel.GetPanel().InputBox.Focused)
+          WindowHelper.SendWindowMessage(editPanel.GetPanel().InputBox.Handle, m.Msg, m.WParam, m.LParam);
       }
     }
     
@@ -254,7 +254,7 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
       panel.ToolTip = Owner.Key();
       panel.Caption = string.Empty;
       // The list's X is aligned with the edit box's left edge.
-      Location.X = panel.Location.X + panel.GetPanel().GetEditBox().Left;
+      Location.X = panel.Location.X + panel.GetPanel().InputBox.Left;
       return true;
     }
     else
@@ -502,9 +502,9 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
     if (editPanel == null)
     {
       editPanel = new FloatingToolWindow(Editor, this);
-      editPanel.GetPanel().GetEditBox().KeyPress += new KeyPressEventHandler(OnEditKeyPress);
-      editPanel.GetPanel().GetEditBox().LostFocus += new EventHandler(OnEditLostFocus);
-      editPanel.GetPanel().GetButton().Click += new EventHandler(OnEditButtonClick);
+      editPanel.GetPanel().InputBox.KeyPress += new KeyPressEventHandler(OnEditKeyPress);
+      editPanel.GetPanel().InputBox.LostFocus += new EventHandler(OnEditLostFocus);
+      editPanel.GetPanel().UnderlinedLabel.Click += new EventHandler(OnEditButtonClick);
     }
     return editPanel;
   }

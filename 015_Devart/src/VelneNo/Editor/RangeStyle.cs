@@ -66,5 +66,8 @@ namespace VelneNo.Editor
 		{
 			this.endIndex = value;
 		}
+
+		private int endIndex;
+		private VelneNo.Common.Extent style;
 	}
 }

@@ -21,6 +21,7 @@ namespace VelneNo.Editor
     private Size maximumSize;
     private EventHandler notification;
     private int selection;
+    private SignatureHintPopup textMetrics;
 
     public SyntaxListView()
     {

@@ -17,22 +17,22 @@ namespace VelneNo.Editor.Dialogs
 			this.document = new SyntaxState();
 			this.wordWrap = true;
 			this.autoIndent = true;
-			this.tabSize = DialogStrings.c7;
-			this.indentSize = DialogStrings.c9;
+			this.tabSize = EditorDefaults.DefaultTabCount;
+			this.indentSize = EditorDefaults.DefaultTabCount;
 			this.keywords = new int[]
 			{
-				DialogStrings.dc
+				EditorDefaults.DefaultTabCount
 			};
 			// Empty arrays rather than null, so CopyFrom can read their Length without a null
 			// check.
 			this.comments = new string[0];
 			this.regions = new FontOption[0];
-			this.drawOptions = DialogStrings.k;
+			this.drawOptions = EditorDefaults.ViewModeFlagsValue;
 			this.scrollBars = System.Windows.Forms.RichTextBoxScrollBars.Both;
-			this.exportOptions = DialogStrings.j;
-			this.renderFlags = DialogStrings.g;
+			this.exportOptions = EditorDefaults.CharacterKindFlagsValue;
+			this.renderFlags = EditorDefaults.ExpandFlagsValue;
 			this.printFlags = PrintFlags.None;
-			this.editFlags = DialogStrings.f;
+			this.editFlags = EditorDefaults.BracketFlagsValue;
 			this.InitializeDefaults();
 		}
 
