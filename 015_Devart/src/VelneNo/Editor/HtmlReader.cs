@@ -11,7 +11,7 @@ namespace VelneNo.Editor
 	/// Reads the simple markup of hints and exported HTML (b, i, u, s, font color, span style, br,
 	/// entities) into runs of text, raising one StyleEventArgs per run with its colours and font.
 	/// </summary>
-	internal class HtmlReader
+	internal class HtmlReader : DocumentReader
 	{
 		private static Regex colorAttr = new Regex(@"\bcolor\s*=\s*[""']?([#\w]+)", RegexOptions.IgnoreCase);
 		private static Regex styleColor = new Regex(@"(?:^|[;""'\s])color\s*:\s*([#\w]+)", RegexOptions.IgnoreCase);
@@ -30,9 +30,13 @@ namespace VelneNo.Editor
 			fontStyle = value;
 		}
 
-		/// <summary>Reads the whole markup; target is handed on in each event.</summary>
-		public void a(IEditorView editor, TextReader reader, object target)
+		/// <summary>
+		/// Reads the whole markup; target is handed on in each event. With no listener the text
+		/// of the runs is loaded into the editor.
+		/// </summary>
+		public override void Read(IEditorView editor, TextReader reader, object target)
 		{
+			loaded = handler == null && editor != null ? new StringBuilder() : null;
 			string html = reader.ReadToEnd();
 			Stack styles = new Stack();
 			Color fore = Color.Empty, back = Color.Empty;
@@ -91,12 +95,21 @@ namespace VelneNo.Editor
 				}
 			}
 			Emit(run, fore, back, font, target);
+			if (loaded != null)
+			{
+				Load(editor, loaded.ToString());
+				loaded = null;
+			}
 		}
+
+		private StringBuilder loaded;
 
 		private void Emit(StringBuilder run, Color fore, Color back, FontStyle font, object target)
 		{
 			if (run.Length > 0 && handler != null)
 				handler(this, new StyleEventArgs(run.ToString(), fore, back, font, target));
+			else if (loaded != null)
+				loaded.Append(run.ToString());
 			run.Length = 0;
 		}
 	}

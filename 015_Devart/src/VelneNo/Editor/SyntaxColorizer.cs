@@ -59,7 +59,7 @@ namespace VelneNo.Editor
 			StringReader string3=new StringReader(source2);
 			ColoredText n4=new ColoredText(string.Empty);
 			lexer.a(fontstyle1);
-			lexer.a((IEditorView)null, string3, n4);
+			lexer.Read((IEditorView)null, string3, n4);
 			source2=n4.GetText();
 			array34=n4.GetCells();
 			return number0;
