@@ -930,6 +930,125 @@ namespace VelneNo.Editor
 
 		#endregion
 
+		#region Dialogs and completion
+
+		// EditorCommands binds: Ctrl+F ShowFindDialog, Ctrl+H ShowReplaceDialog, Ctrl+G
+		// ShowGotoLineDialog; Ctrl+Space (Alt+Right) CompleteWord, Ctrl+K,L ListMembers, Ctrl+K,I
+		// QuickInfo, Ctrl+Shift+Space ParameterInfo, Ctrl+K,X ListSnippets.
+
+		public void ShowFindDialog()
+		{
+			if (searchDialog != null)
+			{
+				searchDialog.Show(this, false, false);
+			}
+		}
+
+		public void ShowReplaceDialog()
+		{
+			if (searchDialog != null)
+			{
+				searchDialog.Show(this, true, false);
+			}
+		}
+
+		/// <summary>Asks for a line number (1-based) and moves the caret there.</summary>
+		public void ShowGotoLineDialog()
+		{
+			if (replaceDialog == null)
+			{
+				return;
+			}
+			int line = Caret.Y + 1;
+			if (replaceDialog.Prompt(this, Lines().Count, ref line) == DialogResult.OK)
+			{
+				MoveCaret(0, line - 1);
+			}
+		}
+
+		public void CompleteWord()
+		{
+			RequestCompletion(ParseStage.CompleteWord, '\0', 1);
+		}
+
+		public void ListMembers()
+		{
+			RequestCompletion(ParseStage.ListMembers, '\0', 1);
+		}
+
+		public void QuickInfo()
+		{
+			RequestCompletion(ParseStage.QuickInfo, '\0', 1);
+		}
+
+		public void ParameterInfo()
+		{
+			RequestCompletion(ParseStage.ParameterInfo, '\0', 1);
+		}
+
+		public void ListSnippets()
+		{
+			RequestCompletion(ParseStage.ListSnippets, '\0', 1);
+		}
+
+		private AutoCompleteBox completionBox;
+		private HintPopup hintBox;
+
+		/// <summary>
+		/// Asks the parser what to offer at the caret - after a typed character (trigger 0) or a
+		/// command - and shows it: a list to pick from, or a hint when the parser marks it a
+		/// tooltip. Listeners of AddSelectionChanged see the request first.
+		/// </summary>
+		public CompletionRequest RequestCompletion(ParseStage stage, char typed, int trigger)
+		{
+			ISyntaxDocument document = lexer as ISyntaxDocument;
+			if (document == null)
+			{
+				return null;
+			}
+			CompletionRequest request = new CompletionRequest();
+			request.b = typed;
+			request.c = trigger;
+			request.Stage = stage;
+			request.Position = Caret;
+			request.StartPosition = Caret;
+			if (selectionChanged != null)
+			{
+				selectionChanged(this, request);
+			}
+			document.Attach(Text, request.Position, request);
+			if (request.Items == null || ((ICollection)request.Items).Count == 0)
+			{
+				return request;
+			}
+			Point start = TextToScreen(request.StartPosition);
+			start.Y += Math.Max(painter.LineHeight, 1);
+			ToolWindowBase window;
+			if (request.IsTooltip)
+			{
+				if (hintBox == null)
+					hintBox = new HintPopup(this);
+				window = hintBox;
+			}
+			else
+			{
+				if (completionBox == null)
+					completionBox = new AutoCompleteBox(this);
+				window = completionBox;
+			}
+			window.Owner = request.Items;
+			window.PlaceAt(PointToScreen(start));
+			return request;
+		}
+
+		/// <summary>The completion list now shown, or null.</summary>
+		public AutoCompleteBox CompletionBox()
+		{
+			return completionBox != null && completionBox.Visible ? completionBox : null;
+		}
+
+		#endregion
+
 		#region Zoom
 
 		public void ZoomIn()

@@ -495,6 +495,11 @@ namespace VelneNo.Editor
 			modified = true;
 			ScrollToCaret();
 			OnTextChanged(EventArgs.Empty);
+			// A typed character may open completion (the parser decides, e.g. after a '.').
+			if (value != '\r')
+			{
+				RequestCompletion(ParseStage.None, value, 0);
+			}
 		}
 
 		public void DeleteChar()

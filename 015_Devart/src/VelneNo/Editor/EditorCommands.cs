@@ -197,11 +197,11 @@ namespace VelneNo.Editor
 			this.CommandSlot52 = new VoidAction(commands.CommandCut);
 			this.CommandSlot53 = new VoidAction(commands.CommandCopy);
 			this.CommandSlot54 = new VoidAction(commands.CommandPaste);
-			this.CommandSlot55 = new VoidAction(view.c8);
-			this.CommandSlot56 = new VoidAction(view.c9);
-			this.CommandSlot57 = new VoidAction(view.da);
-			this.CommandSlot59 = new VoidAction(view.db);
-			this.CommandSlot58 = new VoidAction(view.dc);
+			this.CommandSlot55 = new VoidAction(view.CompleteWord);
+			this.CommandSlot56 = new VoidAction(view.ListMembers);
+			this.CommandSlot57 = new VoidAction(view.QuickInfo);
+			this.CommandSlot59 = new VoidAction(view.ParameterInfo);
+			this.CommandSlot58 = new VoidAction(view.ListSnippets);
 			this.CommandSlot60 = new VoidAction(commands.CommandHome);
 			this.CommandSlot61 = new VoidAction(commands.CommandPageDown);
 			this.CommandSlot62 = new VoidAction(commands.CommandRedoAll);
@@ -280,7 +280,7 @@ namespace VelneNo.Editor
 		}
 		public void RunEditorMain()
 		{
-			this.editorView.u();
+			this.editorView.ShowFindDialog();
 		}
 		/// <summary>
 		/// These four guards set the search text to the localized find title only when their
@@ -318,11 +318,11 @@ namespace VelneNo.Editor
 		}
 		public void ToggleLeftPanel()
 		{
-			this.editorView.v();
+			this.editorView.ShowReplaceDialog();
 		}
 		public void ToggleRightPanel()
 		{
-			this.editorView.t();
+			this.editorView.ShowGotoLineDialog();
 		}
 		/// <summary>
 		/// While search is enabled this only clears the results and never moves to a bookmark; the

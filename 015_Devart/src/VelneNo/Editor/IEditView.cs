@@ -354,6 +354,14 @@ namespace VelneNo.Editor {
 		void Update();
 		Point PointToClient(Point p);
 		Point PointToScreen(Point p);
+		void ShowFindDialog();
+		void ShowReplaceDialog();
+		void ShowGotoLineDialog();
+		void CompleteWord();
+		void ListMembers();
+		void QuickInfo();
+		void ParameterInfo();
+		void ListSnippets();
 	}
 
 	internal interface IFindHost : IFindable {

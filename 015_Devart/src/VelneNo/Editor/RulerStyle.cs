@@ -67,8 +67,8 @@ namespace VelneNo.Editor
 			{
 				((EditorPanel)_IEditor).Invalidate();
 				if(ensureVisible 
-					&& _IEditor.IsDirty
-					&& _IEditor.IsLocked
+					&& _IEditor.get_IsDirty()
+					&& _IEditor.get_IsLocked()
 					)
 				{
 					_IEditor.IsReadOnly();

@@ -130,11 +130,11 @@ namespace VelneNo.Editor
                 // vertical 10 with a line height of 16 shifts the bounds up by 160 pixels.
                 if (this.settings.GetLayoutMode() == AlignMode.Right)
                 {
-                    bounds.Offset(-curRender.GetScrollPosition().GetHorizontal(), -curRender.GetScrollPosition().GetVertical());
+                    bounds.Offset(-curRender.Scrolling().get_Column(), -curRender.Scrolling().get_Line());
                 }
                 else
                 {
-                    bounds.Offset((-curRender.GetScrollPosition().GetHorizontal() * curRender.Painter().CharWidth), (-curRender.GetScrollPosition().GetVertical() * curRender.Painter().LineHeight));
+                    bounds.Offset((-curRender.Scrolling().get_Column() * curRender.Painter().CharWidth), (-curRender.Scrolling().get_Line() * curRender.Painter().LineHeight));
                 }
             }
         }
