@@ -389,7 +389,80 @@ namespace VelneNo.Editor
 			base.OnMouseUp(e);
 			mouseSelecting = false;
 			Capture = false;
+			if (e.Button == MouseButtons.Right)
+			{
+				ShowContextMenu(new Point(e.X, e.Y));
+			}
 		}
+
+		#region Context menu
+
+		private bool contextMenuEnabled = true;
+		private ContextMenu editMenu;
+		private MenuItem undoItem, redoItem, cutItem, copyItem, pasteItem, selectAllItem, deleteItem;
+
+		public bool GetContextMenuEnabled()
+		{
+			return contextMenuEnabled;
+		}
+
+		public void SetContextMenuEnabled(bool value)
+		{
+			contextMenuEnabled = value;
+		}
+
+		/// <summary>
+		/// The items are kept so UpdateMenuState can enable them before each show; "-" entries
+		/// are separators.
+		/// </summary>
+		protected virtual void CreateContextMenu()
+		{
+			editMenu = new ContextMenu();
+			undoItem = new MenuItem(LocalizedStrings.UndoMenuText, delegate { Undo(); });
+			redoItem = new MenuItem(LocalizedStrings.RedoMenuText, delegate { Redo(); });
+			cutItem = new MenuItem(LocalizedStrings.CutMenuText, delegate { selection.CommandCut(); OnTextChanged(EventArgs.Empty); });
+			copyItem = new MenuItem(LocalizedStrings.CopyMenuText, delegate { selection.CommandCopy(); });
+			pasteItem = new MenuItem(LocalizedStrings.PasteMenuText, delegate { selection.CommandPaste(); OnTextChanged(EventArgs.Empty); });
+			selectAllItem = new MenuItem(LocalizedStrings.SelectAllMenuText, delegate { selection.SelectAll(); Invalidate(); });
+			deleteItem = new MenuItem(LocalizedStrings.DeleteMenuText, delegate { DeleteChar(); });
+			editMenu.MenuItems.Add(undoItem);
+			editMenu.MenuItems.Add(redoItem);
+			editMenu.MenuItems.Add("-");
+			editMenu.MenuItems.Add(cutItem);
+			editMenu.MenuItems.Add(copyItem);
+			editMenu.MenuItems.Add(pasteItem);
+			editMenu.MenuItems.Add(selectAllItem);
+			editMenu.MenuItems.Add("-");
+			editMenu.MenuItems.Add(deleteItem);
+		}
+
+		protected virtual void UpdateMenuState()
+		{
+			SelectionController controller = selection as SelectionController;
+			undoItem.Enabled = !readOnlyView;
+			redoItem.Enabled = !readOnlyView;
+			cutItem.Enabled = controller == null || controller.CanCut();
+			copyItem.Enabled = controller == null || controller.CanCopy();
+			pasteItem.Enabled = controller == null || controller.CanPaste();
+			selectAllItem.Enabled = Text != string.Empty;
+		}
+
+		/// <summary>Builds the menu on first use and refreshes it every time it is shown.</summary>
+		protected virtual void ShowContextMenu(Point point)
+		{
+			if (!contextMenuEnabled)
+			{
+				return;
+			}
+			if (editMenu == null)
+			{
+				CreateContextMenu();
+			}
+			UpdateMenuState();
+			editMenu.Show(this, point);
+		}
+
+		#endregion
 
 		protected override void OnMouseWheel(MouseEventArgs e)
 		{
