@@ -32,7 +32,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
                 {
                     // The comparison is strict, so an entry on the caret line is skipped and
                     // repeated calls keep moving forward.
-                    if (item.ViewportWidth > this.owner.CaretPosition.Y)
+                    if (item.ViewportWidth > this.owner.CaretPosition().Y)
                     {
                         num = i;
                         break;
@@ -60,7 +60,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
                 IViewportInfo item2 = this.ItemAt(k);
                 if (item2.ViewportScroll() == 0x7fffffff)
                 {
-                    if (item2.ViewportWidth < this.owner.CaretPosition.Y)
+                    if (item2.ViewportWidth < this.owner.CaretPosition().Y)
                     {
                         num = k;
                         break;
@@ -225,7 +225,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         if (A_0 is IStringSettings)
         {
             IStringSettings settings = (IStringSettings) A_0;
-            this.InsertNamed(settings.ViewportOrigin(), settings.ViewportScroll(), settings.Title(), settings.Subtitle, settings.Footer);
+            this.InsertNamed(settings.ViewportOrigin(), settings.ViewportScroll(), settings.Title(), settings.Subtitle(), settings.Footer());
         }
         else
         {
@@ -321,7 +321,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
 
     public void RemoveAt2(int A_0)
     {
-        this.RemoveAtPoint(this.owner.CaretPosition, A_0);
+        this.RemoveAtPoint(this.owner.CaretPosition(), A_0);
     }
 
     /// <summary>
@@ -329,7 +329,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
     /// </summary>
     public void Reset()
     {
-        this.MoveItem(this.owner.CaretPosition.Y, 0x7fffffff);
+        this.MoveItem(this.owner.CaretPosition().Y, 0x7fffffff);
     }
 
     public void Remove2(IViewportInfo A_0)
@@ -337,7 +337,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         if (A_0 is IStringSettings)
         {
             IStringSettings settings = (IStringSettings) A_0;
-            this.RemoveNamed(settings.ViewportOrigin(), settings.ViewportScroll(), settings.Title(), settings.Subtitle, settings.Footer);
+            this.RemoveNamed(settings.ViewportOrigin(), settings.ViewportScroll(), settings.Title(), settings.Subtitle(), settings.Footer());
         }
         else
         {

@@ -24,7 +24,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public virtual void CopyFrom(RangeStyle source)
 		{
-			base.b(source);
+			((IViewportInfo)this).CopyViewport(source);
 			this.endIndex = source.ViewportScroll();
 			this.style = source.ViewportWidth();
 		}

@@ -44,7 +44,7 @@ namespace VelneNo.Editor
 			{
 				Clear();
 				foreach (RangeStyle item in source)
-					Add(this.CreateElement(((TokenPosition)item).ViewportOrigin(), item.Column(), item.Offset(), item.ViewportScroll(), item.ViewportWidth()));
+					Add(this.CreateElement(((TokenPosition)item).Row(), item.Column(), item.Offset(), item.ViewportScroll(), item.ViewportWidth()));
 				((IBufferView)document).SetBufferRange(0, int.MaxValue);
 				ITextDocument doc = document;
 				((IBufferView)doc).SetBufferSource(doc.BufferSource() | PaintFlags.Flag8);
@@ -87,7 +87,7 @@ namespace VelneNo.Editor
 			// Always reports a change, so callers always re-sort after an edit.
 			bool changed = true;
 			RangeStyle range = (RangeStyle)item;
-			Point point = new Point(System.Math.Max(range.Column(), 0), item.ViewportOrigin());
+			Point point = new Point(System.Math.Max(range.Column(), 0), item.Row());
 			if (EdgeList.ClipPoint(startX, startY, endX, endY, ref point, false))
 			{
 				// Whole-row elements keep their negative column and only move row.
@@ -95,16 +95,16 @@ namespace VelneNo.Editor
 					range.Column(point.X);
 				range.Row(point.Y);
 				if (range.ViewportWidth != null)
-					range.ViewportWidth.a(point);
+					range.ViewportWidth().a(point);
 				changed = true;
 			}
 			if (range.ViewportWidth != null)
 			{
-				point = range.ViewportWidth.b();
+				point = range.ViewportWidth().b();
 				// The end point is clipped with the flag set, unlike the start point.
 				if (EdgeList.ClipPoint(startX, startY, endX, endY, ref point, true))
 				{
-					range.ViewportWidth.b(point);
+					range.ViewportWidth().b(point);
 					changed = true;
 				}
 			}
@@ -209,14 +209,14 @@ namespace VelneNo.Editor
 				int lastRow;
 				if (item.ViewportWidth == null)
 				{
-					lastRow = ((TokenPosition)item).ViewportOrigin();
+					lastRow = ((TokenPosition)item).Row();
 				}
 				else
 				{
-					Point end = item.ViewportWidth.b();
+					Point end = item.ViewportWidth().b();
 					lastRow = end.Y;
 				}
-				if (row >= ((TokenPosition)item).ViewportOrigin() && row <= lastRow)
+				if (row >= ((TokenPosition)item).Row() && row <= lastRow)
 					items.Add(item);
 			}
 			return items.Count;
@@ -288,7 +288,7 @@ namespace VelneNo.Editor
 			{
 				for (index = first; index < Count; index++)
 				{
-					if (((TokenPosition)this.ItemAt(index)).ViewportOrigin() != row)
+					if (((TokenPosition)this.ItemAt(index)).Row() != row)
 						break;
 					if (((TokenPosition)this.ItemAt(index)).Offset() == offset)
 					{
@@ -315,7 +315,7 @@ namespace VelneNo.Editor
 			{
 				RangeStyle first = (RangeStyle)x;
 				RangeStyle second = (RangeStyle)y;
-				int result = ((TokenPosition)first).ViewportOrigin() - ((TokenPosition)second).ViewportOrigin();
+				int result = ((TokenPosition)first).Row() - ((TokenPosition)second).Row();
 				if (result == 0)
 					result = first.Column() - second.Column();
 				if (result == 0)

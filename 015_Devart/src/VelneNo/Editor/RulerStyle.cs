@@ -91,7 +91,7 @@ namespace VelneNo.Editor
 			{
 				ChartModel myBox = (ChartModel)(object)_IEditor;
 				Rectangle rectangle;
-				if(myBox.Pages().Alignment == AlignMode.Right)
+				if(myBox.Pages().Alignment() == AlignMode.Right)
 				{
 					IPrintLayout item = myBox.Pages().CellAtIndex(screenX, screenY);
 					if(item == null)
@@ -194,7 +194,7 @@ namespace VelneNo.Editor
 		{
 			if(_IEditor != null)
 			{
-				if(_IEditor.Pages().Alignment == AlignMode.Right)
+				if(_IEditor.Pages().Alignment() == AlignMode.Right)
 				{
 					IPrintLayout item = _IEditor.Pages().CellAtIndex(screenX, screenY);
 					// In right-aligned grid mode, a point outside every cell, or outside the cell
@@ -245,7 +245,7 @@ namespace VelneNo.Editor
 		{
 			if(!_IlockedMoved) 
 			{
-				dc.DrawLine(
+				dc.DrawDashedLine(
 					rect.Left
 					, 0
 					, rect.Left
@@ -271,7 +271,7 @@ namespace VelneNo.Editor
 					, _IrowPen.Color);
 				return;
 			}
-			dc.DrawLine(
+			dc.DrawDashedLine(
 				rect.Left
 				, 0
 				, rect.Left

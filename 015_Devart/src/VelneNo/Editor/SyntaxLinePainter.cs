@@ -742,8 +742,8 @@ namespace VelneNo.Editor
 				Point point = _DisplayLines.ReadRange(pos, line);
 				foreach (RangeStyle range in ranges)
 				{
-					Point start = new Point(range.Column(), ((TokenPosition)range).ViewportOrigin());
-					Point end = range.ViewportWidth() != null ? range.ViewportWidth().b() : new Point(int.MaxValue, ((TokenPosition)range).ViewportOrigin());
+					Point start = new Point(range.Column(), ((TokenPosition)range).Row());
+					Point end = range.ViewportWidth() != null ? range.ViewportWidth().b() : new Point(int.MaxValue, ((TokenPosition)range).Row());
 					if (point.Y > start.Y || point.Y == start.Y && point.X >= start.X)
 					{
 						if (point.Y < end.Y || point.Y == end.Y && point.X < end.X)
