@@ -21,8 +21,8 @@ namespace VelneNo.Editor {
 		/// Copies the enabled state and then the highlight color.
 		/// </summary>
 		public void CopyFindHost(IFindHost source) {
-			this.SetStatusVisible(((IFindable) source).b());
-			this.SetFindHighlight(source.d());
+			this.SetStatusVisible(((IFindable) source).IsStatusVisible());
+			this.SetFindHighlight(source.FindHighlight());
 		}
 
 		public virtual void ClearStatus() {
@@ -51,7 +51,7 @@ namespace VelneNo.Editor {
 		}
 
 		public bool IsFindEnabled() {
-			return this.view != null && ((IFindable) this.view.Source()).b();
+			return this.view != null && ((IFindable) this.view.Source()).IsStatusVisible();
 		}
 
 		bool IFindable.IsStatusVisible() {
@@ -76,7 +76,7 @@ namespace VelneNo.Editor {
 			}
 		}
 
-		public Color d() {
+		public Color FindHighlight() {
 			return this.highlightColor;
 		}
 

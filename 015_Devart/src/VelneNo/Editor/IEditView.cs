@@ -368,6 +368,7 @@ namespace VelneNo.Editor {
 		void CopyFindHost(IFindHost source);
 		void ResetFindHost();
 		void SetFindHighlight(Color value);
+		Color FindHighlight();
 	}
 
 	/// <summary>

@@ -141,9 +141,9 @@ namespace VelneNo.Editor {
 		}
 
 		public void CopyFrom(IRecordView source) {
-			this.SetStatusVisible(((IStatusBar) source).b());
-			this.set_TextColor(source.h());
-			this.set_FontStyle(source.g());
+			this.SetStatusVisible(((IStatusBar) source).IsStatusVisible());
+			this.set_TextColor(source.get_TextColor());
+			this.set_FontStyle(source.get_FontStyle());
 		}
 
 		public virtual void ClearStatus() {
@@ -192,7 +192,7 @@ namespace VelneNo.Editor {
 		/// <returns> Значение true, если включены внешние ссылки, в противном случае – значение false. </returns>
 		public bool IsEnabled() {
 			// Whether links are enabled is held by the view's provider, not by this object.
-			return ((IStatusBar) this.view.Source()).b();
+			return ((IStatusBar) this.view.Source()).IsStatusVisible();
 		}
 
 		bool IStatusBar.IsStatusVisible() {
@@ -228,7 +228,7 @@ namespace VelneNo.Editor {
 		/// <summary>
 		/// Возвращает цвет ссылки.
 		/// </summary>
-		public Color h() {
+		public Color get_TextColor() {
 			return this.linkColor;
 		}
 
@@ -249,7 +249,7 @@ namespace VelneNo.Editor {
 		/// <summary>
 		/// Возвращает стиль шрифта ссылки.
 		/// </summary>
-		public FontStyle g() {
+		public FontStyle get_FontStyle() {
 			return this.linkFontStyle;
 		}
 

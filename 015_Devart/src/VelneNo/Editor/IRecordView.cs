@@ -25,6 +25,10 @@ namespace VelneNo.Editor
 
 		void set_TextColor(Color value);
 
+		Color get_TextColor();
+
+		FontStyle get_FontStyle();
+
 		/// <summary>
 		/// Handlers added here must be removed with the same delegate through RemovePageChanged.
 		/// </summary>

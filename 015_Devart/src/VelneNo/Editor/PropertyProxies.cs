@@ -447,14 +447,14 @@ namespace VelneNo.Editor
                 if( source == null )
                     return style;
                 else
-                    return source.FontStyle; 
+                    return source.get_FontStyle(); 
             }
             set
             {
                 style = value;
 
                 if( source != null )
-                    source.FontStyle = value;
+                    source.set_FontStyle(value);
             }
 
         }
@@ -471,14 +471,14 @@ namespace VelneNo.Editor
                 if( source == null )
                     return fontName;
                 else
-                    return ColorCodec.ToText(source.TextColor); 
+                    return ColorCodec.ToText(source.get_TextColor()); 
             }
             set
             {
                 fontName = value;
 
                 if( source != null )
-                    source.TextColor = ColorCodec.FromText( value );
+                    source.set_TextColor(ColorCodec.FromText( value ));
             }
 
         }

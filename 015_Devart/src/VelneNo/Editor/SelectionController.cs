@@ -3568,12 +3568,12 @@ namespace VelneNo.Editor
 
 		public object CreateMemento()
 		{
-			return new ee(this);
+			return new SelectionMemento(this);
 		}
 
 		public void RestoreMemento(object memento)
 		{
-			((ee)memento).a(this);
+			((SelectionMemento)memento).Apply(this);
 		}
 
 		/// <summary>

@@ -532,13 +532,13 @@ namespace VelneNo.Editor
 				HitTestRender(_g, rect, ScrollMode.On, dtf | StyleFlags.Flag8, _cdp);
 				_g.BackColor = oldBack;
 			}
-			if (((IFindable)_Spelling).StatusVisible() && (tt & LayoutFlags.Flag4) != 0)
+			if (((IFindable)_Spelling).IsStatusVisible() && (tt & LayoutFlags.Flag4) != 0)
 			{
 				if (!HitTestRender(_g, rect, ScrollMode.Off, dtf | StyleFlags.Flag19, _cdp))
 				{
 					// The wave uses the range text colour when there is one, so the underline
 					// stays visible on the range background.
-					_g.DrawZigzag(rect, textForeColor != Color.Empty ? textForeColor : _Spelling.SpellColor());
+					_g.DrawZigzag(rect, textForeColor != Color.Empty ? textForeColor : _Spelling.FindHighlight());
 				}
 				HitTestRender(_g, rect, ScrollMode.On, dtf | StyleFlags.Flag19, _cdp);
 			}
@@ -774,7 +774,7 @@ namespace VelneNo.Editor
 		public override FontStyle GetFontStyle(FontStyle style, LayoutFlags flags)
 		{
 			if ((flags & LayoutFlags.Flag5) != 0)
-				return style | _HyperText.TextStyle();
+				return style | _HyperText.get_FontStyle();
 			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.IsPaintAntialiased())
 				return style | _Braces.PaintFontStyle();
 			return style;
@@ -789,7 +789,7 @@ namespace VelneNo.Editor
 			Color result;
 			if ((flags & LayoutFlags.Flag5) != 0)
 			{
-				result = _HyperText.ForeColor();
+				result = _HyperText.get_TextColor();
 				if (result != Color.Empty)
 					return result;
 			}

@@ -4208,7 +4208,7 @@ namespace VelneNo.Editor
 
 		public virtual void RestoreMemento(object memento)
 		{
-			((EditorMemento)memento).Restore(this);
+			((EditorMemento)memento).Apply(this);
 		}
 
 		#endregion

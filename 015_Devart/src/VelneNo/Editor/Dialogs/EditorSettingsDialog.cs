@@ -188,7 +188,7 @@ namespace VelneNo.Editor.Dialogs
 			this.Breakpoints(editor.Gutter().an());
 			this.Margins(editor.LineSeparator().PrintOptions);
 			this.TabSize(editor.Gutter().y());
-			this.AutoIndent(((IStatusBar)editor.HyperText()).b());
+			this.AutoIndent(((IStatusBar)editor.HyperText()).IsStatusVisible());
 			this.IndentSize(editor.ds().j());
 			this.Style(editor.ViewOptions());
 			this.HighlightLine(editor.Outlining().IsLayoutValid());
@@ -214,12 +214,12 @@ namespace VelneNo.Editor.Dialogs
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName) != null)
 			{
-				this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName).ForeColor = editor.Spelling().d();
+				this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName).ForeColor = editor.Spelling().FindHighlight();
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName) != null)
 			{
-				this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).ForeColor = editor.HyperText().h();
-				this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).FontStyle = editor.HyperText().g();
+				this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).ForeColor = editor.HyperText().get_TextColor();
+				this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).FontStyle = editor.HyperText().get_FontStyle();
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName) != null)
 			{
@@ -299,12 +299,12 @@ namespace VelneNo.Editor.Dialogs
 				((IStatusBar)editor.HyperText()).SetStatusVisible(this.ShowTabs());
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName) != null)
 				{
-					editor.Spelling().a(this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName).ForeColor);
+					editor.Spelling().SetFindHighlight(this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName).ForeColor);
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName) != null)
 				{
-					editor.HyperText().a(this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).ForeColor);
-					editor.HyperText().a(this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).FontStyle);
+					editor.HyperText().set_TextColor(this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).ForeColor);
+					editor.HyperText().set_FontStyle(this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).FontStyle);
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName) != null)
 				{
