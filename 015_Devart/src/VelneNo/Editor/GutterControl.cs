@@ -2579,4 +2579,44 @@ internal class GutterControl : a5
 	{
 		lineNumberFormatting		-= A_0;
 	}
+	// The setters the view, the print job and the settings dialog call through a5.
+	void a5.a(a5 A_0)
+	{
+		CopyFrom(A_0);
+	}
+
+	void a5.a(RenderFlags A_0)
+	{
+		SetOptions(A_0);
+	}
+
+	void a5.a(Color A_0)
+	{
+		SetBackColor(A_0);
+	}
+
+	void a5.b(Color A_0)
+	{
+		SetBorderColor(A_0);
+	}
+
+	void a5.c(Color A_0)
+	{
+		SetNumberColor(A_0);
+	}
+
+	void a5.d(Color A_0)
+	{
+		SetHighlightColor(A_0);
+	}
+
+	void a5.f(Color A_0)
+	{
+		SetMarkerFillColor(A_0);
+	}
+
+	void a5.g(Color A_0)
+	{
+		SetMarkerBorderColor(A_0);
+	}
 }

@@ -75,5 +75,14 @@ namespace VelneNo.Editor
 		void x();
 		int y();
 		Brush z();
+
+		void a(a5 A_0);
+		void a(RenderFlags A_0);
+		void a(Color A_0);
+		void b(Color A_0);
+		void c(Color A_0);
+		void d(Color A_0);
+		void f(Color A_0);
+		void g(Color A_0);
 	}
 }
