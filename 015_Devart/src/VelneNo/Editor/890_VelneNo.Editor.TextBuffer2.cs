@@ -881,7 +881,7 @@ namespace VelneNo.Editor
 					this.owner.ClearHistory();
 					this.owner.MarkSaved();
 				}
-				((IEditorModes)this.owner).o(false);
+				((IEditorModes)this.owner).Modified = false;
 			}
 		}
 

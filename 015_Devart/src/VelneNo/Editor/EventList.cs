@@ -32,7 +32,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
                 {
                     // The comparison is strict, so an entry on the caret line is skipped and
                     // repeated calls keep moving forward.
-                    if (item.ViewportWidth > this.owner.CaretPosition().Y)
+                    if (item.ViewportWidth() > this.owner.CaretPosition().Y)
                     {
                         num = i;
                         break;
@@ -60,7 +60,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
                 IViewportInfo item2 = this.ItemAt(k);
                 if (item2.ViewportScroll() == 0x7fffffff)
                 {
-                    if (item2.ViewportWidth < this.owner.CaretPosition().Y)
+                    if (item2.ViewportWidth() < this.owner.CaretPosition().Y)
                     {
                         num = k;
                         break;

@@ -882,7 +882,7 @@ internal class GutterControl : a5
 								// margin matches the order used when the list was built.
 								for (int i = nav2.Count - 1; i >= 0; i--)
 								{
-									ISeries			oBookmark = ((SeriesList)view.LexStyles()).TryGetSeries(((RangeStyle)nav2[i]).f());
+									ISeries			oBookmark = ((SeriesList)view.LexStyles()).TryGetSeries(((RangeStyle)nav2[i]).Offset());
 
 									if (oBookmark != null)
 									{
@@ -1843,7 +1843,7 @@ internal class GutterControl : a5
 	{
 		// Takes the view's text-area bounds but always replaces the width with the gutter's
 		// content width.
-		Rectangle			r = view != null ? ((ChartModel)view).Lines(true) : new Rectangle(0, 0, 0, 0);
+		Rectangle			r = view != null ? ((ChartModel)view).GetDisplayBounds(true) : new Rectangle(0, 0, 0, 0);
 
 		r.Width				= GetContentWidth();
 

@@ -662,7 +662,7 @@ namespace VelneNo.Editor
 
 		private EditorCommands Commands()
 		{
-			return ((IUndoHost)this.view.KeyBindings()).m();
+			return ((IUndoHost)this.view.KeyBindings()).Commands;
 		}
 
 		private int IndentWidth(int level)
@@ -3190,7 +3190,7 @@ namespace VelneNo.Editor
 
 		public void CommandUnfoldAll()
 		{
-			((IEditorModes)this.view.Source()).n(!this.view.Source().IsHighlightLanguage());
+			((IEditorModes)this.view.Source()).OverwriteMode = !this.view.Source().IsHighlightLanguage();
 		}
 
 		public void InsertText(string text)

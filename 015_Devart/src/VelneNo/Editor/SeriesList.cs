@@ -40,7 +40,7 @@ namespace VelneNo.Editor
 		public void CopyFrom(ISeriesList source)
 		{
 			Clear();
-			foreach (ColorStyle style in source)
+			foreach (ColorStyle style in (System.Collections.IEnumerable)source)
 				this.Add(style.Name, style.Foreground, style.Background, style.Outline, style.Level, style.Flags);
 		}
 
@@ -70,7 +70,7 @@ namespace VelneNo.Editor
 		{
 			for (int index = 0; index < Count; index++)
 			{
-				if (((ISeries)this[index]).f() == label)
+				if (((ISeries)this[index]).Name == label)
 					return index;
 			}
 			return -1;

@@ -36,7 +36,7 @@ namespace VelneNo.Editor
 
 		protected virtual bool AdjustItem(int startX, int startY, int endX, int endY, TokenPosition item)
 		{
-			Point point = new Point(item.Column(), item.ViewportOrigin());
+			Point point = new Point(item.Column(), item.Row());
 			// Items at column zero are clipped differently from the rest; a true result means the
 			// item moved.
 			if (EdgeList.ClipPoint(startX, startY, endX, endY, ref point, point.X != 0))

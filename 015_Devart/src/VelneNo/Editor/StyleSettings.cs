@@ -286,7 +286,7 @@ namespace VelneNo.Editor
 			{
 				if (this.gutter == null)
 					return this.borderStyle;
-				return this.gutter.EnableDrawsBackground();
+				return this.gutter.GetOptions();
 			}
 			set
 			{

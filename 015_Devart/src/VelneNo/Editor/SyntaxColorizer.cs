@@ -26,10 +26,10 @@ namespace VelneNo.Editor
 		{
 			foreach (IStyle s3 in this.Settings.j())
 			{					
-				if (s3.ForeColor==foreColor0 && s3.h()==backColor1 
-					&& s3.i()==fontstyle2)
+				if (s3.ForeColor==foreColor0 && s3.BackColor==backColor1 
+					&& s3.FontStyle==fontstyle2)
 				{
-					return s3.p()+1;
+					return s3.Index+1;
 				}
 			}
 			
@@ -37,7 +37,7 @@ namespace VelneNo.Editor
 			style4.ForeColor=foreColor0;
 			style4.BackColor=backColor1;
 			style4.FontStyle=fontstyle2;
-			return style4.p()+1;
+			return style4.Index+1;
 		}
 		
 		protected void OnStyleToken(object object0, StyleEventArgs x1)
