@@ -381,7 +381,7 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
         // right of it; otherwise s stays null. With "select co", start 7 and caret 9, s is "co".
         if (pp.Y == start.Y && pp.X > start.X)
         {
-          s = memo.Lines().GetLineText(pp.Y);
+          s = memo.Lines().NameAt(pp.Y);
           if (start.X < s.Length)
             s = pp.X < s.Length ? s.Substring(start.X, pp.X - start.X) : s.Substring(start.X);
         }

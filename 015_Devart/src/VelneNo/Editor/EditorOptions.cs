@@ -134,8 +134,8 @@ namespace VelneNo.Editor
 			{
 				if(_ItextBox != null) 
 				{
-					string[] rc = new string[_ItextBox.KeywordCount];
-					for(int i = 0; i < _ItextBox.KeywordCount; i++)
+					string[] rc = new string[_ItextBox.Count];
+					for(int i = 0; i < _ItextBox.Count; i++)
 					{
 						rc[i] = _ItextBox.GetLineText(i);
 					}

@@ -461,7 +461,7 @@ internal class GutterControl : a5
 					g.UseCachedMetrics = false;
 				}
 
-				tokenState.Text = (nState == 0) ? GetLineIndicator(lineNumberFormat, nLine, view.Lines().c(nLine)) : string.Empty;
+				tokenState.Text = (nState == 0) ? GetLineIndicator(lineNumberFormat, nLine, view.Lines().CountAt(nLine)) : string.Empty;
 				if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag26), tokenState))
 				{
 					g.DrawTextInRectWrapped(tokenState.Text, -1, rc, true, !isPrinting);

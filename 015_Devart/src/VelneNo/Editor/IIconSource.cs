@@ -24,6 +24,10 @@ namespace VelneNo.Editor
 
 		void set_IsActive(bool value);
 
+		bool get_IsActive();
+
+		VelneNo.Common.TextAlignment GetAlignment();
+
 		/// <summary>
 		/// Despite its name, Source takes a TextAlignment value.
 		/// </summary>

@@ -835,9 +835,9 @@ namespace VelneNo.Editor
 							// text3 is the line re-formatted by the syntax document. A line is
 							// rewritten when it has a known level (>= 0) or when its formatted
 							// form differs.
-							string text3 = syntax.a(i, text, source.b());
+							string text3 = syntax.Format(i, text, source.b());
 							int num = text.Length - text2.Length;
-							int level = syntax.a(i, false);
+							int level = syntax.GetSmartIndent(i, false);
 							if (level >= 0 || text3 != text)
 							{
 								string text4 = (level >= 0) ? lines.IsInRange(this.IndentWidth(level), 0) : string.Empty;
@@ -2171,7 +2171,7 @@ namespace VelneNo.Editor
 				ISyntaxToken token = syntax.GetNodeAt(editor.HistoryDepth(), out point);
 				if (token != null)
 				{
-					token.e();
+					token.GetBounds();
 					syntax.ApplyEditAt(point);
 					editor.FindBufferIndex(TokenKind.Insert);
 					try
@@ -2208,7 +2208,7 @@ namespace VelneNo.Editor
 				ISyntaxToken token = syntax.GetNodeAt(caret, out point);
 				if (token != null)
 				{
-					Extent extent = token.e();
+					Extent extent = token.GetBounds();
 					extent.a();
 					this.CommandPointSelection(SelectionType.Stream, extent.a(), extent.b());
 					int offset = editor.MoveCaretToPoint(editor.HistoryDepth());

@@ -75,14 +75,14 @@ namespace VelneNo.Editor
 			string string0=string.Empty;
 			if (i()!=null && index >= 0 && index < i().Count)
 			{
-				if (i().Count()==0)
+				if (i().Count==0)
 				{
                     string0=((SerialItemList)i()).GetKeyAt(index);
 				}
 				else
 				{
                     string0=string.Empty;
-                    for (int i0=0; i0 < i().Count(); ++i0)
+                    for (int i0=0; i0 < i().Count; ++i0)
                     {
 						if (!i().IsValidIndex(i0)) continue;
 

@@ -24,7 +24,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		protected int GetStyleIndex(Color foreColor0, Color backColor1, FontStyle fontstyle2)
 		{
-			foreach (IStyle s3 in this.Settings.j())
+			foreach (IStyle s3 in this.Settings.Styles)
 			{					
 				if (s3.ForeColor==foreColor0 && s3.BackColor==backColor1 
 					&& s3.FontStyle==fontstyle2)
@@ -33,7 +33,7 @@ namespace VelneNo.Editor
 				}
 			}
 			
-			IStyle style4=this.Settings.j().a();
+			IStyle style4=this.Settings.Styles.New();
 			style4.ForeColor=foreColor0;
 			style4.BackColor=backColor1;
 			style4.FontStyle=fontstyle2;

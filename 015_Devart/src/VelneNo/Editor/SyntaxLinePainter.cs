@@ -345,7 +345,7 @@ namespace VelneNo.Editor
 			{
 				foreach (MarkedSpan link in editor.CanUndo())
 				{
-					if (link.OpenTag == editor.ActiveRange.OpenTag())
+					if (link.OpenTag == editor.ActiveRange.OpenTag)
 					{
 						Point sourcePos = link.End;
 						Point destPos = link.Start;
@@ -875,8 +875,8 @@ namespace VelneNo.Editor
 				_SelectionBackColor = _Selection.CommandErrorColor();
 				_SelectionForeColor = _Selection.CommandBorderColor();
 			}
-			_SyntaxErrorStyle = this.RenderMode() != null ? this.RenderMode().Settings().Styles().FindStyle(LocalizedStrings.SyntaxErrorsInternalName) : null;
-			_CodeSnippetStyle = this.RenderMode() != null ? this.RenderMode().Settings().Styles().FindStyle(LocalizedStrings.CodeSnippetsInternalName) : null;
+			_SyntaxErrorStyle = this.RenderMode() != null ? this.RenderMode().Settings().Styles.FindStyle(LocalizedStrings.SyntaxErrorsInternalName) : null;
+			_CodeSnippetStyle = this.RenderMode() != null ? this.RenderMode().Settings().Styles.FindStyle(LocalizedStrings.CodeSnippetsInternalName) : null;
 			int lineHeight = graphics.LineHeight;
 			int indent = 0;
 			for (int i = beginPos; i < endPos; ++i)
@@ -1000,7 +1000,7 @@ namespace VelneNo.Editor
 					_cdp.StartOffset = pnt.X;
 					if (!HitTestRender(graphics, markrect, ScrollMode.Off, StyleFlags.Flag7, _cdp))
 					{
-						graphics.FillPolygon(_Gutter.HasHighlightColor(), pnts);
+						graphics.FillPolygon(((GutterControl)_Gutter).GetHighlightColor(), pnts);
 					}
 					HitTestRender(graphics, markrect, ScrollMode.On, StyleFlags.Flag7, _cdp);
 				}

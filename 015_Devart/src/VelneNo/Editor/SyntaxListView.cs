@@ -81,7 +81,7 @@ namespace VelneNo.Editor
       canvas.BeginDrawing(e.Graphics);
       try
       {
-        textMetrics.RenderFragment(canvas, 0, textMetrics.GetHints().Count - 1, new Point(0, 0), ClientRectangle, false);
+        textMetrics.RenderSurface(canvas, 0, textMetrics.GetHints().Count - 1, new Point(0, 0), ClientRectangle, false);
       }
       finally
       {

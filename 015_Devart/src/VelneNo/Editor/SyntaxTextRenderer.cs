@@ -112,8 +112,8 @@ namespace VelneNo.Editor
 
 			// Style bytes past the end of the style list fall back to no style rather than
 			// throwing.
-			if (l_nState > 0 && (int)(l_nState - 1) < RenderMode().Settings().Styles().Count)
-				return RenderMode().Settings().Styles().GetStyle(l_nState-1);
+			if (l_nState > 0 && (int)(l_nState - 1) < RenderMode().Settings().Styles.Count)
+				return RenderMode().Settings().Styles.GetStyle(l_nState-1);
 			else
 				return null;
 		}

@@ -636,7 +636,7 @@ namespace VelneNo.Editor
             {
                 foreach (ITokenInfo bookmark in list)
                     if (((Extent)bookmark).a().Y == line && bookmark.Start())
-                        bookmark.a(false);
+                        bookmark.Start(false);
             }
             finally
             {
@@ -660,7 +660,7 @@ namespace VelneNo.Editor
             {
                 foreach (ITokenInfo bookmark in list)
                     if (((Extent)bookmark).a().Y == line && !bookmark.Start())
-                        bookmark.a(true);
+                        bookmark.Start(true);
             }
             finally
             {
@@ -699,7 +699,7 @@ namespace VelneNo.Editor
                 try
                 {
                     foreach (ITokenInfo bookmark in list)
-                        bookmark.a(true);
+                        bookmark.Start(true);
                 }
                 finally
                 {
@@ -745,7 +745,7 @@ namespace VelneNo.Editor
                         if (!bookmark.Start())
                         {
                             if (!((Extent)bookmark).a().Equals(position))
-                                bookmark.a(true);
+                                bookmark.Start(true);
                         }
                 }
                 finally
@@ -793,8 +793,8 @@ namespace VelneNo.Editor
                 {
                     foreach (ITokenInfo token in markers)
                     {
-                        ISyntaxToken node = document.b(((Extent)token).a());
-                        token.a(node != null && document.ShiftBlock(node));
+                        ISyntaxToken node = document.GetTokenAt(((Extent)token).a());
+                        token.Start(node != null && document.ShiftBlock(node));
                     }
                 }
                 finally
@@ -812,7 +812,7 @@ namespace VelneNo.Editor
                 try
                 {
                     foreach (ITokenInfo token in list)
-                        token.a(true);
+                        token.Start(true);
                 }
                 finally
                 {
@@ -832,7 +832,7 @@ namespace VelneNo.Editor
             try
             {
                 foreach (ITokenInfo token in list)
-                    token.a(false);
+                    token.Start(false);
             }
             finally
             {
@@ -1953,7 +1953,7 @@ namespace VelneNo.Editor
                     {
                         // pass through all bookmarks
                         ITokenInfo mark = (ITokenInfo)lineMarkers[i];
-                        if (!mark.d())
+                        if (!mark.Start())
                         {
                             string desc = mark.Prefix();
 

@@ -78,8 +78,8 @@ namespace VelneNo.Editor
 		{
 			int found = 0;
 			if (this.RenderMode() != null)
-				for (int k = 0; k < this.RenderMode().Settings().Styles().Count && found == 0; k++)
-					if (this.RenderMode().Settings().Styles().GetStyle(k).FontStyle == style)
+				for (int k = 0; k < this.RenderMode().Settings().Styles.Count && found == 0; k++)
+					if (this.RenderMode().Settings().Styles.GetStyle(k).FontStyle == style)
 						found = k + 1;
 			cells = new short[text.Length];
 			for (int k = 0; k < cells.Length; k++)
