@@ -353,6 +353,13 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
     }
   }
   
+  /// <summary>The list closes when focus leaves the edit box for neither the list nor the box itself.</summary>
+  protected virtual void OnEditLostFocus(object sender, EventArgs e)
+  {
+    if (!ContainsFocus && !GetListBox().Focused)
+      ReleaseDropDown();
+  }
+
   protected virtual void OnEditButtonClick(object sender, EventArgs e)
   {
     if(Owner.Clone() != null)

@@ -1049,6 +1049,112 @@ namespace VelneNo.Editor
 
 		#endregion
 
+		#region Snippet fields
+
+		// Tab and Shift+Tab move between the fields of an inserted snippet (the document's linked
+		// spans) while the caret is in one; otherwise they indent and outdent.
+
+		public bool NextSnippetField(Point caret)
+		{
+			return MoveToSnippetField(caret, 1);
+		}
+
+		public bool PreviousSnippetField(Point caret)
+		{
+			return MoveToSnippetField(caret, -1);
+		}
+
+		private static int Compare(Point a, Point b)
+		{
+			return a.Y != b.Y ? a.Y.CompareTo(b.Y) : a.X.CompareTo(b.X);
+		}
+
+		private bool MoveToSnippetField(Point caret, int step)
+		{
+			TextEditor editor = source as TextEditor;
+			SpanCollection fields = editor == null ? null : editor.CanUndo();
+			if (fields == null || fields.Count == 0)
+			{
+				return false;
+			}
+			int current = -1;
+			for (int i = 0; i < fields.Count; i++)
+			{
+				Extent field = (Extent)fields[i];
+				if (Compare(field.a(), caret) <= 0 && Compare(caret, field.b()) <= 0)
+				{
+					current = i;
+					break;
+				}
+			}
+			if (current < 0)
+			{
+				return false;
+			}
+			Extent target = (Extent)fields[(current + step + fields.Count) % fields.Count];
+			selection.CommandPointSelection(SelectionType.Stream, target.a(), target.b());
+			((ICaretHost)source).MoveCaretTo(target.b().X, target.b().Y);
+			Invalidate();
+			return true;
+		}
+
+		#endregion
+
+		#region Split bars
+
+		// RichTextScrollManager shows a split bar beside each scroll bar while splitting is
+		// allowed; pressing it makes the splitter that the user then drags.
+		private bool allowSplit;
+		private Splitter verticalSplitter;
+		private Splitter horizontalSplitter;
+
+		public void SetAllowSplit(bool value)
+		{
+			allowSplit = value;
+		}
+
+		public bool AllowVerticalSplit()
+		{
+			return allowSplit;
+		}
+
+		public bool AllowHorizontalSplit()
+		{
+			return allowSplit;
+		}
+
+		public void CreateVerticalSplitter()
+		{
+			if (verticalSplitter == null)
+			{
+				verticalSplitter = new Splitter();
+				verticalSplitter.Dock = DockStyle.Top;
+				Controls.Add(verticalSplitter);
+			}
+		}
+
+		public void CreateHorizontalSplitter()
+		{
+			if (horizontalSplitter == null)
+			{
+				horizontalSplitter = new Splitter();
+				horizontalSplitter.Dock = DockStyle.Left;
+				Controls.Add(horizontalSplitter);
+			}
+		}
+
+		public Splitter VerticalSplitter()
+		{
+			return verticalSplitter;
+		}
+
+		public Splitter HorizontalSplitter()
+		{
+			return horizontalSplitter;
+		}
+
+		#endregion
+
 		#region Zoom
 
 		public void ZoomIn()

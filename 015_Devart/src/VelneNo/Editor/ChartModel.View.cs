@@ -609,7 +609,7 @@ namespace VelneNo.Editor
 		}
 
 		/// <summary>Scrolls so that the caret is in view.</summary>
-		private void ScrollToCaret()
+		public void ScrollToCaret()
 		{
 			Point caret = ((ICaretHost)source).CaretPosition();
 			Point visible = displayLines.IsInRange(caret.X, caret.Y);

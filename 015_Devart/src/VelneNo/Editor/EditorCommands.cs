@@ -126,8 +126,8 @@ namespace VelneNo.Editor
 			this.CommandSlot02 = new VoidAction(commands.CommandWordRight);
 			this.CommandSlot03 = new VoidAction(commands.CommandDeleteLine);
 			this.CommandSlot04 = new VoidAction(commands.CommandDuplicateLine);
-			this.CommandSlot05 = new VoidAction(commands.ag);
-			this.CommandSlot06 = new VoidAction(commands.ah);
+			this.CommandSlot05 = new VoidAction(commands.ToggleComment);
+			this.CommandSlot06 = new VoidAction(commands.RemoveSelectionWhitespace);
 			this.CommandSlot07 = new VoidAction(commands.CommandMoveLeft);
 			this.CommandSlot08 = new VoidAction(commands.CommandMoveRight);
 			this.CommandSlot09 = new VoidAction(view.MoveToLineStart);
@@ -215,13 +215,13 @@ namespace VelneNo.Editor
 			this.CommandSlot70 = new VoidAction(view.MoveToPreviousBookmark);
 			this.CommandSlot71 = new VoidAction(view.MoveToNextError);
 			this.CommandSlot72 = new VoidAction(view.MoveToPreviousError);
-			this.CommandSlot73 = new VoidAction(commands.r);
+			this.CommandSlot73 = new VoidAction(commands.SwapCaretEnd);
 			this.CommandSlot74 = new VoidAction(view.MoveToNextSelection);
 			this.CommandSlot75 = new VoidAction(commands.CommandMoveUp);
 			this.CommandSlot76 = new VoidAction(view.MoveToPreviousSelection);
 			this.CommandSlot77 = new VoidAction(commands.CommandMoveDown);
-			this.CommandSlot78 = new VoidAction(commands.a2);
-			this.CommandSlot79 = new VoidAction(commands.a3);
+			this.CommandSlot78 = new VoidAction(commands.CutLine);
+			this.CommandSlot79 = new VoidAction(commands.CopyLine);
 			this.CommandSlot80 = new VoidAction(commands.SelectWordAtCaret);
 			this.CommandSlot81 = new VoidAction(commands.CommandToggleOverwrite);
 			this.CommandSlot82 = new VoidAction(commands.DeleteLineOrSelection);
@@ -345,35 +345,35 @@ namespace VelneNo.Editor
 		{
 			if (this.editorView.SearchDialogState() != null)
 			{
-				this.editorView.SearchDialogState().a();
+				this.editorView.SearchDialogState().Open();
 			}
 		}
 		public void ActivateSecondItem()
 		{
 			if (this.editorView.SearchDialogState() != null)
 			{
-				this.editorView.SearchDialogState().b();
+				this.editorView.SearchDialogState().Close();
 			}
 		}
 		public void ActivateThirdItem()
 		{
 			if (this.editorView.SearchDialogState() != null)
 			{
-				this.editorView.SearchDialogState().c();
+				this.editorView.SearchDialogState().Apply();
 			}
 		}
 		public void ActivateFourthItem()
 		{
 			if (this.editorView.SearchDialogState() != null)
 			{
-				this.editorView.SearchDialogState().d();
+				this.editorView.SearchDialogState().Cancel();
 			}
 		}
 		public void ActivateFifthItem()
 		{
 			if (this.editorView.SearchDialogState() != null)
 			{
-				this.editorView.SearchDialogState().e();
+				this.editorView.SearchDialogState().Reset();
 			}
 		}
 		/// <summary>

@@ -265,7 +265,7 @@ namespace VelneNo.Editor {
 
 				foreach (RangeStyle range in value) {
 					// Each element is cast to TokenPosition to read its origin.
-					rows.UpdateRange2(((TokenPosition) range).ViewportOrigin(), range.ViewportWidth(), range.ViewportScroll(), range.Offset());
+					rows.SetElement(((TokenPosition) range).ViewportOrigin(), range.ViewportWidth(), range.ViewportScroll(), range.Offset());
 				}
 			}
 		}

@@ -362,6 +362,12 @@ namespace VelneNo.Editor {
 		void QuickInfo();
 		void ParameterInfo();
 		void ListSnippets();
+		bool AllowVerticalSplit();
+		bool AllowHorizontalSplit();
+		void CreateVerticalSplitter();
+		void CreateHorizontalSplitter();
+		Splitter VerticalSplitter();
+		Splitter HorizontalSplitter();
 	}
 
 	internal interface IFindHost : IFindable {
@@ -742,6 +748,11 @@ namespace VelneNo.Editor {
 		void DeleteWordForward();
 		void DeleteLineOrSelection();
 		void ClearSelection();
+		void ToggleComment();
+		void RemoveSelectionWhitespace();
+		void SwapCaretEnd();
+		void CutLine();
+		void CopyLine();
 	}
 
 	internal interface IPaintSettings : ISelectionProvider {

@@ -48,7 +48,7 @@ namespace VelneNo.Editor {
 			link = string.Empty;
 
 			if (this.IsEnabled()) {
-				a line = this.view.Lines().b(row);
+				IEditorSource line = this.view.Lines().LastIndexOfChar(row);
 
 				if (line != null) {
 					short[] array = line.b();

@@ -225,12 +225,12 @@ namespace VelneNo.Editor
 
         protected bool get_ScrollBars()
         {
-            return (this.options & SelectionFlags.Flag7) != 0 && this.host.du();
+            return (this.options & SelectionFlags.Flag7) != 0 && this.host.AllowVerticalSplit();
         }
 
         protected bool get_Line()
         {
-            return (this.options & SelectionFlags.Flag6) != 0 && this.host.dt();
+            return (this.options & SelectionFlags.Flag6) != 0 && this.host.AllowHorizontalSplit();
         }
 
         protected void get_Column()
@@ -360,13 +360,13 @@ namespace VelneNo.Editor
             Splitter splitter = null;
             if (this.verticalSplitBar != null && sender == ((HelpTooltip)this.verticalSplitBar).GetControl())
             {
-                this.host.dy();
-                splitter = this.host.d3();
+                this.host.CreateVerticalSplitter();
+                splitter = this.host.VerticalSplitter();
             }
             else if (this.horizontalSplitBar != null && sender == ((HelpTooltip)this.horizontalSplitBar).GetControl())
             {
-                this.host.dx();
-                splitter = this.host.d4();
+                this.host.CreateHorizontalSplitter();
+                splitter = this.host.HorizontalSplitter();
             }
             if (splitter != null && splitter.IsHandleCreated)
             {

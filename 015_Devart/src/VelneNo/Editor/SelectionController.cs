@@ -2213,7 +2213,7 @@ namespace VelneNo.Editor
 					this.CommandPointSelection(SelectionType.Stream, extent.a(), extent.b());
 					int offset = editor.MoveCaretToPoint(editor.HistoryDepth());
 					this.ReindentLines(false, false, this.view.CaretPosition().Y);
-					if (this.view.Braces().SelectionFlags() != 0 && !this.view.Braces().o())
+					if (this.view.Braces().SelectionFlags() != 0 && !this.view.Braces().IsPaintAntialiased())
 					{
 						// When ar().e() is non-zero and ar().o() is false, a rectangle from the
 						// node's start to the found point is handed to the editor's selection
@@ -2722,7 +2722,7 @@ namespace VelneNo.Editor
 			try
 			{
 				editor.SetCaretStyle(options | DrawOptions.Grid);
-				((ChartModel)this.view).ai();
+				((ChartModel)this.view).ScrollToCaret();
 				Point value;
 				if (!this.IsEmptySelection())
 				{
@@ -3144,7 +3144,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public void CommandPreviousBookmark()
 		{
-			if (((ChartModel)this.view).f(this.view.CaretPosition()))
+			if (((ChartModel)this.view).NextSnippetField(this.view.CaretPosition()))
 			{
 				return;
 			}
@@ -3176,7 +3176,7 @@ namespace VelneNo.Editor
 
 		public void CommandFoldAll()
 		{
-			if (((ChartModel)this.view).g(this.view.CaretPosition()))
+			if (((ChartModel)this.view).PreviousSnippetField(this.view.CaretPosition()))
 			{
 				return;
 			}

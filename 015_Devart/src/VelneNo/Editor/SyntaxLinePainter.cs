@@ -571,7 +571,7 @@ namespace VelneNo.Editor
 			// clears once per paint.
 			bool isReadOnly = ((IDocumentOptions)_ColoringEditor.Source()).IsOptionFlagSet(realLine);
 			IList pat_lst = _overlaped_colorers;
-			_ColoringEditor.Source().Ranges().GetRanges(realLine, pat_lst);
+			_ColoringEditor.Source().DocumentFormat().InsertItems(realLine, pat_lst);
 			ColorStyle wordHiColor = FindSpanAt(beginPos, 0, pat_lst);
 			bool showGuides = (wordHiColor == null) && _ColoringEditor.ShowIndentGuides() && _ColoringEditor.IndentGuideColor() != Color.Empty;
 			int lineLength = text.Length;

@@ -762,7 +762,7 @@ namespace VelneNo.Editor
 
         public void SelectAll()
         {
-            this.ApplyMarkerChange(markers.ToList(), this.ReadAt(owner.cn()));
+            this.ApplyMarkerChange(markers.ToList(), this.ReadAt(owner.CaretPosition()));
         }
 
         public void ApplyMarkerChange(IList list, ITokenInfo current)
@@ -1689,7 +1689,7 @@ namespace VelneNo.Editor
         /// </summary>
         public void SetNewLine(string value)
         {
-            ((IFileCollection)lines).f(value);
+            ((TextBuffer2)lines).LineSeparator(value);
         }
 
         void IFileCollection.set_FileName(string value)
