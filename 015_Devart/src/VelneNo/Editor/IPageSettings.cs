@@ -48,5 +48,8 @@ namespace VelneNo.Editor
 		/// Lays out the pages from first to last; force redoes pages already laid out.
 		/// </summary>
 		void a(int first, int last, bool force);
+
+		/// <summary>Dots per inch the pages are laid out in.</summary>
+		Size GetResolution();
 	}
 }

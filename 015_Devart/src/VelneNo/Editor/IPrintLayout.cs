@@ -87,5 +87,7 @@ namespace VelneNo.Editor
 		int GetPageIndex();
 
 		int GetPageOffset();
+
+		bool GetBottomHandleVisible();
 	}
 }

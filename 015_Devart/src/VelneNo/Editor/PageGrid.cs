@@ -597,6 +597,15 @@ namespace VelneNo.Editor
 			return updateCount;
 		}
 
+		/// <summary>The view's dots per inch.</summary>
+		public Size GetResolution()
+		{
+			using (Graphics graphics = ((System.Windows.Forms.Control)view).CreateGraphics())
+			{
+				return new Size((int)graphics.DpiX, (int)graphics.DpiY);
+			}
+		}
+
 		/// <summary>Makes sure pages first..last exist.</summary>
 		public void a(int first, int last, bool force)
 		{
