@@ -1100,6 +1100,43 @@ namespace VelneNo.Editor
 
 		#endregion
 
+		#region Settings the settings dialog reads and applies
+
+		/// <summary>The indent step: the first tab stop of the lines.</summary>
+		public int IndentSize()
+		{
+			int[] stops = ((IIndexState)Lines()).Indexes();
+			return stops != null && stops.Length > 0 ? stops[0] : EditorDefaults.DefaultTabCount;
+		}
+
+		public void SetIndentSize(int value)
+		{
+			((IIndexState)Lines()).Indexes(new int[] { value });
+			Invalidate();
+		}
+
+		public bool ShowLineNumbers()
+		{
+			return gutter is GutterControl && ((GutterControl)gutter).GetShowLineNumbers();
+		}
+
+		public void SetShowLineNumbers(bool value)
+		{
+			if (gutter is GutterControl)
+			{
+				((GutterControl)gutter).SetShowLineNumbers(value);
+			}
+			Invalidate();
+		}
+
+		public void SetShowIndentGuides(bool value)
+		{
+			showIndentGuides = value;
+			Invalidate();
+		}
+
+		#endregion
+
 		#region Split bars
 
 		// RichTextScrollManager shows a split bar beside each scroll bar while splitting is

@@ -79,7 +79,7 @@ namespace VelneNo.Editor.Dialogs
 			for (int i = 0; i < items.Length; i++)
 			{
 				IStyle style = items[i];
-				scheme.GetStyle(style.ResetDefined()).CopyFrom(style);
+				scheme.GetStyle(style.Name).CopyFrom(style);
 			}
 			this.document.AddBlock(scheme);
 			this.document.SetBlockIndex(0);
@@ -97,18 +97,18 @@ namespace VelneNo.Editor.Dialogs
 				for (int i = 0; i < items.Length; i++)
 				{
 					IStyle source = items[i];
-					int index = this.FindStyle(targets, source.ResetDefined());
+					int index = this.FindStyle(targets, source.Name);
 					if (index >= 0)
 					{
 						IStyle target = targets[index];
 						target.ForeColor = source.ForeColor;
-						target.BackColor = source.h();
-						target.FontStyle = source.i();
+						target.BackColor = source.BackColor;
+						target.FontStyle = source.FontStyle;
 						target.Name = source.Name;
 						target.Description = source.Description;
-						target.AllowItalic = source.ForeColor;
-						target.AllowUnderline = source.m();
-						target.AllowStrikethrough = source.ForeColorName;
+						target.AllowItalic = source.AllowItalic;
+						target.AllowUnderline = source.AllowUnderline;
+						target.AllowStrikethrough = source.AllowStrikethrough;
 					}
 				}
 			}
@@ -121,7 +121,7 @@ namespace VelneNo.Editor.Dialogs
 		{
 			for (int i = 0; i < styles.Length; i++)
 			{
-				if (string.Compare(styles[i].ResetDefined(), name, true) == 0)
+				if (string.Compare(styles[i].Name, name, true) == 0)
 				{
 					return i;
 				}
@@ -139,7 +139,7 @@ namespace VelneNo.Editor.Dialogs
 			{
 				return null;
 			}
-			return ((SyntaxScheme)view.Source().DocumentMetadata().ah()).TokenRuleArray();
+			return ((SyntaxScheme)view.Source().DocumentMetadata().Settings()).TokenRuleArray;
 		}
 
 		/// <summary>
@@ -189,21 +189,21 @@ namespace VelneNo.Editor.Dialogs
 			this.Margins(editor.LineSeparator().PrintOptions);
 			this.TabSize(editor.Gutter().y());
 			this.AutoIndent(((IStatusBar)editor.HyperText()).IsStatusVisible());
-			this.IndentSize(editor.ds().j());
+			this.IndentSize(editor.IndentSize());
 			this.Style(editor.ViewOptions());
 			this.HighlightLine(editor.Outlining().IsLayoutValid());
 			this.Ruler(editor.Outlining().LayoutGrid());
 			this.ScrollBars(editor.Scrolling().get_ScrollBars());
 			this.Bookmarks(editor.Selection().CommandBinding());
 			this.WordWrap(editor.Gutter().ad());
-			this.ShowLineNumbers(editor.ds().p());
+			this.ShowLineNumbers(editor.ShowLineNumbers());
 			this.Keywords(editor.Source().DocumentEncoding().Indexes());
 			this.ShowWhitespace(editor.Source().DocumentEncoding().IsDirty());
-			this.SetShowTabs(editor.bc());
+			this.SetShowTabs(editor.ShowIndentGuides());
 			this.ShowEndOfLine(editor.WhiteSpace().IsEnabled());
 			this.Theme(editor.Pages().Alignment());
-			this.Comments(((IUndoHost)editor.KeyBindings()).m().w());
-			this.Regions(((IUndoHost)editor.KeyBindings()).n());
+			this.Comments(((IUndoHost)editor.KeyBindings()).Commands.GetCommandNames());
+			this.Regions(((IUndoHost)editor.KeyBindings()).fKeyHandlers);
 			this.Tag((IUndoHost)editor.KeyBindings());
 			this.BaseFont(editor.Font);
 			// Each named style is looked up again on every use; a null result means the scheme has
@@ -282,16 +282,16 @@ namespace VelneNo.Editor.Dialogs
 				editor.Gutter().a(this.ShowLineNumbers());
 				editor.LineSeparator().PrintOptions = this.WordWrap();
 				editor.Gutter().a(this.Comments());
-				editor.ds().a(this.Regions());
+				editor.SetIndentSize(this.Regions());
 				editor.SetViewOptions(this.Breakpoints());
 				editor.Scrolling().set_ScrollBars(this.Margins());
 				editor.Selection().SetCommandBinding(this.ExportSettings());
 				editor.Gutter().a(this.ShowWhitespace());
-				editor.ds().a(this.HighlightLine());
+				editor.SetShowLineNumbers(this.HighlightLine());
 				((IIndexState)editor.Source().DocumentEncoding()).Indexes(this.Margins2());
 				((IIndexState)editor.Source().DocumentEncoding()).IsDirty(this.TabSize());
-				editor.j(this.IndentSize());
-				editor.WhiteSpace().a(this.Keywords());
+				editor.SetShowIndentGuides(this.IndentSize());
+				editor.WhiteSpace().IsEnabled(this.Keywords());
 				editor.Pages().Alignment(this.Theme());
 				// Styles are merged by name into the editor's own scheme; when the editor has no
 				// scheme, nothing is merged.
@@ -417,7 +417,7 @@ namespace VelneNo.Editor.Dialogs
 		[System.Runtime.CompilerServices.SpecialName]
 		public SyntaxStyle[] BaseFont()
 		{
-			return this.document.GetBlock().get_FontFamily();
+			return this.document.GetBlock().Styles;
 		}
 
 		SyntaxStyle[] IDocumentSettings.Fonts()
@@ -433,7 +433,7 @@ namespace VelneNo.Editor.Dialogs
 		public void Fonts(SyntaxStyle[] value)
 		{
 			this.document.GetBlock().Styles = new SyntaxStyle[value.Length];
-			Array.Copy(value, this.document.GetBlock().get_FontFamily(), value.Length);
+			Array.Copy(value, this.document.GetBlock().Styles, value.Length);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -450,7 +450,7 @@ namespace VelneNo.Editor.Dialogs
 		[System.Runtime.CompilerServices.SpecialName]
 		public void Colors(ICloneableSyntax value)
 		{
-			this.document = value;
+			this.document = (SyntaxState)value;
 		}
 
 		/// <summary>
