@@ -103,7 +103,7 @@ namespace VelneNo.Editor
                 if( scrollManager == null )
                     return leftMargin;
                 else
-                    return scrollManager.HorizontalOffset; 
+                    return scrollManager.get_HorizontalOffset(); 
             }
             // The field is updated even while attached, so the cache stays current without a call
             // to Load.
@@ -111,7 +111,7 @@ namespace VelneNo.Editor
             {
                 leftMargin = value;
                 if( scrollManager != null )
-                    scrollManager.HorizontalOffset = value;
+                    scrollManager.set_HorizontalOffset(value);
             }
         }
 
@@ -124,13 +124,13 @@ namespace VelneNo.Editor
                 if( scrollManager == null )
                     return rightMargin;
                 else
-                    return scrollManager.VerticalOffset; 
+                    return scrollManager.get_VerticalOffset(); 
             }
             set
             {
                 rightMargin = value;
                 if( scrollManager != null )
-                    scrollManager.VerticalOffset = value;
+                    scrollManager.set_VerticalOffset(value);
             }
         }
 
@@ -143,13 +143,13 @@ namespace VelneNo.Editor
                 if( scrollManager == null )
                     return scrollBars;
                 else
-                    return scrollManager.ScrollBars2; 
+                    return ((IScrollableText)scrollManager).get_ScrollBars(); 
             }
             set
             {
                 scrollBars = value;
                 if( scrollManager != null )
-                    scrollManager.ScrollBars = value;
+                    scrollManager.set_ScrollBars(value);
             }
         }
 
@@ -162,13 +162,13 @@ namespace VelneNo.Editor
                 if( scrollManager == null )
                     return indent;
                 else
-                    return scrollManager.FallbackExtent; 
+                    return scrollManager.get_FallbackExtent(); 
             }
             set
             {
                 indent = value;
                 if( scrollManager != null )
-                    scrollManager.FallbackExtent = value;
+                    scrollManager.set_FallbackExtent(value);
             }
 
         }
@@ -182,13 +182,13 @@ namespace VelneNo.Editor
                 if( scrollManager == null )
                     return EditorDefaults.ScrollModeFlagsValue;
                 else
-                    return scrollManager.Options; 
+                    return scrollManager.get_Options(); 
             }
             set
             {
                 mode = value;
                 if( scrollManager != null )
-                    scrollManager.Alignment = value;
+                    scrollManager.set_Alignment(value);
             }
 
         }
@@ -203,7 +203,7 @@ namespace VelneNo.Editor
                 if( scrollManager == null )
                     return primaryRules;
                 else 
-                    return scrollManager.VerticalItemCollection;
+                    return scrollManager.get_VerticalItemCollection();
             }
 
             set 
@@ -216,7 +216,7 @@ namespace VelneNo.Editor
                 // The manager's collection receives a copy of the rows and never the passed
                 // instance.
                 if( scrollManager != null )
-                    scrollManager.VerticalItemCollection.CopyFrom(value);
+                    scrollManager.get_VerticalItemCollection().CopyFrom(value);
             }
         }
         
@@ -229,7 +229,7 @@ namespace VelneNo.Editor
                 if( scrollManager == null )
                     return secondaryRules;
                 else 
-                    return scrollManager.HorizontalItemCollection;
+                    return scrollManager.get_HorizontalItemCollection();
             }
 
             set 
@@ -238,7 +238,7 @@ namespace VelneNo.Editor
                     secondaryRules.CopyFrom( value );
 
                 if( scrollManager != null )
-                    scrollManager.HorizontalItemCollection.CopyFrom( value );
+                    scrollManager.get_HorizontalItemCollection().CopyFrom( value );
             }
         }
         #endregion 
@@ -271,7 +271,7 @@ namespace VelneNo.Editor
             base.Clear ();
             // The Redo property is read only for its effect on the view; the value is discarded.
             if( view != null )
-                _ = ((RichTextScrollManager)view).Redo;
+                ((RichTextScrollManager)view).get_Redo();
         }
 
         public override int Add ( object value )
@@ -285,7 +285,7 @@ namespace VelneNo.Editor
             int result = base.Add ( value );
 
             if( view != null )
-                _ = ((RichTextScrollManager)view).Redo;
+                ((RichTextScrollManager)view).get_Redo();
 
             return result;
         }
@@ -302,7 +302,7 @@ namespace VelneNo.Editor
             // This read and the read in the finally block bracket the rebuild. The closing read
             // still happens if a copy throws part way.
             if( view != null )
-                _ = ((RichTextScrollManager)view).IsWordWrap;
+                ((RichTextScrollManager)view).get_IsWordWrap();
 
             try
             {
@@ -320,7 +320,7 @@ namespace VelneNo.Editor
             finally
             {
                 if( view != null )
-                    _ = ((RichTextScrollManager)view).Undo;
+                    ((RichTextScrollManager)view).get_Undo();
             }
         }
 
@@ -357,9 +357,9 @@ namespace VelneNo.Editor
 		public int FindRow( string key, string caption, int index )
 		{
             HelpTooltip tooltip = new HelpTooltip();
-			tooltip.Key = key;
-			tooltip.Caption = caption;
-			tooltip.Index = index;
+			tooltip.set_Key(key);
+			tooltip.set_Caption(caption);
+			tooltip.set_Index(index);
 			return AddRule( tooltip );
 		}
 		

@@ -137,13 +137,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return font;
 				else
-					return dialog.Font;
+					return dialog.Bookmarks();
 			}
 			set
 			{
 				font = value;
 				if( dialog != null )
-					dialog.Font = value;
+					dialog.BaseFont(value);
 			}
 		}
 
@@ -156,7 +156,7 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return fontFamily;
 				else
-					return dialog.Font.Name;
+					return dialog.Bookmarks().Name;
 			}
 			// Changes only the cache. The dialog picks up the value at the next Attach.
 			set { fontFamily = value; }
@@ -171,7 +171,7 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return fontSize;
 				else
-					return dialog.Font.Size;
+					return dialog.Bookmarks().Size;
 			}
 			set { fontSize = value; }
 		}
@@ -185,7 +185,7 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return fontStyle;
 				else
-					return dialog.Font.Style;
+					return dialog.Bookmarks().Style;
 			}
 			set { fontStyle = value; }
 		}
@@ -199,13 +199,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return wrapMode;
 				else
-					return dialog.WrapMode;
+					return dialog.Breakpoints();
 			}
 			set
 			{
 				wrapMode = value;
 				if( dialog != null )
-					dialog.WrapMode = value;
+					dialog.Style(value);
 			}
 		}
 
@@ -218,7 +218,7 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return scrollBars;
 				else
-					return dialog.ScrollBars();
+					return dialog.Margins();
 			}
 			set
 			{
@@ -237,13 +237,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return indentMode;
 				else
-					return dialog.IndentMode;
+					return dialog.ExportSettings();
 			}
 			set
 			{
 				indentMode = value;
 				if( dialog != null )
-					dialog.IndentMode = value;
+					dialog.Bookmarks(value);
 			}
 		}
 
@@ -256,13 +256,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return bracketMode;
 				else
-					return dialog.BracketMode;
+					return dialog.ShowLineNumbers();
 			}
 			set
 			{
 				bracketMode = value;
 				if( dialog != null )
-					dialog.BracketMode = value;
+					dialog.Breakpoints(value);
 			}
 		}
 
@@ -275,13 +275,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return highlightMode;
 				else
-					return dialog.HighlightMode;
+					return dialog.AutoIndent();
 			}
 			set
 			{
 				highlightMode = value;
 				if( dialog != null )
-					dialog.HighlightMode = value;
+					dialog.Ruler(value);
 			}
 		}
 
@@ -294,7 +294,7 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return showLineNumbers;
 				else
-					return dialog.ShowLineNumbers();
+					return dialog.HighlightLine();
 			}
 			set
 			{
@@ -313,13 +313,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return showIndentGuides;
 				else
-					return dialog.ShowIndentGuides;
+					return dialog.IndentSize();
 			}
 			set
 			{
 				showIndentGuides = value;
 				if( dialog != null )
-					dialog.ShowIndentGuides = value;
+					dialog.SetShowTabs(value);
 			}
 		}
 
@@ -332,13 +332,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return showSpaces;
 				else
-					return dialog.ShowSpaces;
+					return dialog.Keywords();
 			}
 			set
 			{
 				showSpaces = value;
 				if( dialog != null )
-					dialog.ShowSpaces = value;
+					dialog.ShowEndOfLine(value);
 			}
 		}
 
@@ -351,7 +351,7 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return autoIndent;
 				else
-					return dialog.AutoIndent();
+					return dialog.ShowTabs();
 			}
 			set
 			{
@@ -370,13 +370,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return highlightCurrentLine;
 				else
-					return dialog.HighlightCurrentLine;
+					return dialog.ShowEndOfLine();
 			}
 			set
 			{
 				highlightCurrentLine = value;
 				if( dialog != null )
-					dialog.HighlightCurrentLine = value;
+					dialog.HighlightLine(value);
 			}
 		}
 
@@ -389,7 +389,7 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return showWhitespace;
 				else
-					return dialog.ShowWhitespace();
+					return dialog.TabSize();
 			}
 			set
 			{
@@ -408,13 +408,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return tabWidth;
 				else
-					return dialog.TabWidth;
+					return dialog.Comments();
 			}
 			set
 			{
 				tabWidth = value;
 				if( dialog != null )
-					dialog.TabWidth = value;
+					dialog.TabSize(value);
 			}
 		}
 
@@ -427,13 +427,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return indentWidth;
 				else
-					return dialog.IndentWidth;
+					return dialog.Regions();
 			}
 			set
 			{
 				indentWidth = value;
 				if( dialog != null )
-					dialog.IndentWidth = value;
+					dialog.IndentSize(value);
 			}
 		}
 
@@ -446,7 +446,7 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return colorCodes;
 				else
-					return dialog.ColorCodes;
+					return dialog.Margins2();
 			}
 			set
 			{
@@ -456,8 +456,7 @@ namespace VelneNo.Editor
 					// The dialog gets its own array, so later changes to either array do not show
 					// in the other. A null value throws NullReferenceException when a dialog is
 					// attached.
-					dialog.ColorCodes = new int[value.Length];
-					Array.Copy( value, dialog.ColorCodes, value.Length );
+					dialog.Keywords(value);
 				}
 			}
 		}
@@ -471,7 +470,7 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return syntaxStyles;
 				else
-					return dialog.SyntaxStyles;
+					return dialog.BaseFont();
 			}
 			set
 			{
@@ -480,8 +479,7 @@ namespace VelneNo.Editor
 				{
 					// Array.Copy is shallow, so the dialog's array holds the same SyntaxStyle
 					// objects as the cache.
-					dialog.SyntaxStyles = new SyntaxStyle[value.Length];
-					Array.Copy( value, dialog.SyntaxStyles, value.Length );
+					dialog.Fonts(value);
 				}
 			}
 		}
@@ -495,7 +493,7 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return syntaxSchemes;
 				else
-					return dialog.SyntaxSchemes;
+					return dialog.Schemes();
 			}
 			set
 			{
@@ -506,7 +504,7 @@ namespace VelneNo.Editor
 					// sees the finished array. The scheme objects themselves are shared.
 					SyntaxScheme2[] schemes = new SyntaxScheme2[value.Length];
 					Array.Copy( value, schemes, value.Length );
-					dialog.SyntaxSchemes = schemes;
+					dialog.Schemes(schemes);
 				}
 			}
 		}
@@ -521,13 +519,13 @@ namespace VelneNo.Editor
 				if( dialog == null )
 					return caretWidth;
 				else
-					return dialog.Style.Width;
+					return dialog.CaretWidth();
 			}
 			set
 			{
 				caretWidth = value;
 				if( dialog != null )
-					dialog.Style.Width = value;
+					dialog.CaretWidth(value);
 			}
 		}
 

@@ -839,6 +839,17 @@ namespace VelneNo.Editor.Dialogs
 			((FontAndColorSettings)state).Attach(this);
 		}
 
+		public int CaretWidth()
+		{
+			return this.caretWidth;
+		}
+
+		public void CaretWidth(int value)
+		{
+			this.caretWidth = value;
+		}
+
+		internal int caretWidth;
 		internal SyntaxState document;
 		internal bool wordWrap;
 		internal bool autoIndent;
