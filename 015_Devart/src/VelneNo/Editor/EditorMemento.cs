@@ -78,12 +78,9 @@ namespace VelneNo.Editor {
 			this.syntaxState = this.SyntaxState();
 			this.options = this.Options();
 
-			// The syntax state and options objects are read first and then told to capture their
-			// own contents, so they hold data independent of the editor.
-			if (this.syntaxState != null) {
-				this.syntaxState.a();
-			}
-			
+			// The syntax state captures the component when it is made; the options object is
+			// read first and then told to capture its own contents, so both hold data
+			// independent of the editor.
 			if (this.options != null) {
 				this.options.Pull();
 			}

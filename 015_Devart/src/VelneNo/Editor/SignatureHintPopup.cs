@@ -217,16 +217,28 @@ namespace VelneNo.Editor
 		/// Rebuilds the lines from the current hint text, then the item's name, if one exists, as
 		/// further lines.
 		/// </summary>
+		/// <summary>
+		/// The cell value hint text is drawn with: the parser's identifier style (its index + 1),
+		/// or 0 (the control's own font and colours) without a parser or such a style.
+		/// </summary>
+		private int HintStyle()
+		{
+			if (RenderMode() == null)
+				return 0;
+			IStyle style = RenderMode().Settings().Styles.FindStyle(LocalizedStrings.IdentsInternalName);
+			return style == null ? 0 : style.Index + 1;
+		}
+
 		protected virtual void RefreshHints()
 		{
             hints.Clear();
             if (i()!=null && (index >= 0 && index < i().Count))
             {                                                    
-                a(GetCurrentHintText(), RenderMode()!=null ? RenderMode().aj() : 0, true);
+                a(GetCurrentHintText(), HintStyle(), true);
                 string string0=((SerialItemList)i()).GetNameAt(index);
                 if (string0!=null && string0!=string.Empty)
                 {
-                    a(string0, RenderMode()!=null ? RenderMode().aj() : 0, true);
+                    a(string0, HintStyle(), true);
                 }
             }
 		}
