@@ -515,7 +515,7 @@ namespace VelneNo.Editor
 		{
 			get
 			{
-				return source == null ? string.Empty : source.DocumentEncoding().Text();
+				return source == null ? string.Empty : ((IFileCollection)source.DocumentEncoding()).g();
 			}
 			set
 			{
@@ -523,7 +523,7 @@ namespace VelneNo.Editor
 				{
 					return;
 				}
-				source.SetDocumentText(value ?? string.Empty);
+				((IFileCollection)source.DocumentEncoding()).ReadLine(value ?? string.Empty);
 				((ICaretHost)source).MoveCaretTo(0, 0);
 				scrolling.set_Line(0);
 				scrolling.set_Column(0);

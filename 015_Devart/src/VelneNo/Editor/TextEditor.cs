@@ -739,7 +739,7 @@ namespace VelneNo.Editor
 
 		public string CharCount()
 		{
-			return MarkSaved().Text();
+			return ((IFileCollection)MarkSaved()).g();
 		}
 		string ITextDocument.DocumentPath()
 		{
