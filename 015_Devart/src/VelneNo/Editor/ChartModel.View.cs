@@ -76,6 +76,12 @@ namespace VelneNo.Editor
 				int first = scrolling.get_Line();
 				int count = displayLines.GetCount();
 				int last = Math.Min(count, first + VisibleLines() + 1);
+				// The lexer colours the lines through the last one shown first (ITextDocument.RemoveLine
+				// runs the document's parse-to-line).
+				if (Lines().Count > 0)
+				{
+					source.RemoveLine(Math.Min(last, Lines().Count - 1));
+				}
 				Point origin = new Point(text.Left - scrolling.get_Column() * Math.Max(painter.CharWidth, 1), text.Top);
 				renderer.RenderSurface(painter, first, last, origin, text, last >= count);
 			}
