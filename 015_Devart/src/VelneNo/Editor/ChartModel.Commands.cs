@@ -102,8 +102,7 @@ namespace VelneNo.Editor
 		public void SelectAtCoords(int x, int y, ref HitTestInfo hitInfo)
 		{
 			HitTest(new Point(x, y), ref hitInfo);
-			selection.ClearSelection();
-			((ICaretHost)source).MoveCaretTo(hitInfo.Column, hitInfo.Line);
+			PlaceCaret(hitInfo.Column, hitInfo.Line, false);
 			Invalidate();
 		}
 
@@ -115,7 +114,7 @@ namespace VelneNo.Editor
 		public void ExtendSelectionToCoords(int x, int y, ref HitTestInfo hitInfo)
 		{
 			HitTest(new Point(x, y), ref hitInfo);
-			((ICaretHost)source).ExtendCaretTo(hitInfo.Column, hitInfo.Line);
+			PlaceCaret(hitInfo.Column, hitInfo.Line, true);
 			Invalidate();
 		}
 
@@ -416,15 +415,7 @@ namespace VelneNo.Editor
 			int lastLine = Math.Max(Lines().Count - 1, 0);
 			y = Math.Min(Math.Max(y, 0), lastLine);
 			x = Math.Min(Math.Max(x, 0), Lines().CountAt(y));
-			if ((ModifierKeys & Keys.Shift) != 0)
-			{
-				((ICaretHost)source).ExtendCaretTo(x, y);
-			}
-			else
-			{
-				selection.ClearSelection();
-				((ICaretHost)source).MoveCaretTo(x, y);
-			}
+			PlaceCaret(x, y, (ModifierKeys & Keys.Shift) != 0);
 			ScrollToCaret();
 		}
 
@@ -661,7 +652,7 @@ namespace VelneNo.Editor
 					results.Add(position);
 				}
 				selection.CommandPointSelection(SelectionType.Stream, position, new Point(position.X + length, position.Y));
-				((ICaretHost)source).MoveCaretTo(position.X + length, position.Y);
+				((ICaretHost)source).SetCaretPosition(new Point(position.X + length, position.Y));
 				ScrollToCaret();
 			}
 			return searchFound;
@@ -748,7 +739,7 @@ namespace VelneNo.Editor
 			searchWrap = false;
 			try
 			{
-				((ICaretHost)source).MoveCaretTo(0, 0);
+				((ICaretHost)source).SetCaretPosition(new Point(0, 0));
 				while (ReplaceWithRegex(text, replacement, options, regex))
 				{
 					count++;
@@ -1016,7 +1007,9 @@ namespace VelneNo.Editor
 			{
 				selectionChanged(this, request);
 			}
-			document.Attach(Text, request.Position, request);
+			// The parser works on its last parse of the text: a pending parse is done first.
+			source.ReparseNow();
+			document.Attach(Lines().NameAt(request.Position.Y), request.Position, request);
 			if (request.Items == null || ((ICollection)request.Items).Count == 0)
 			{
 				return request;
@@ -1093,7 +1086,7 @@ namespace VelneNo.Editor
 			}
 			Extent target = (Extent)fields[(current + step + fields.Count) % fields.Count];
 			selection.CommandPointSelection(SelectionType.Stream, target.a(), target.b());
-			((ICaretHost)source).MoveCaretTo(target.b().X, target.b().Y);
+			((ICaretHost)source).SetCaretPosition(new Point(target.b().X, target.b().Y));
 			Invalidate();
 			return true;
 		}
@@ -1485,7 +1478,7 @@ namespace VelneNo.Editor
 		{
 			if (item != null && !readOnlyView)
 			{
-				((ICaretHost)source).MoveCaretTo(position.X, position.Y);
+				((ICaretHost)source).SetCaretPosition(new Point(position.X, position.Y));
 				selection.CommandInsertText(item.ToString());
 				OnTextChanged(EventArgs.Empty);
 			}

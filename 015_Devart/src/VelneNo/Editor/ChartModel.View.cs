@@ -530,7 +530,7 @@ namespace VelneNo.Editor
 					return;
 				}
 				((IFileCollection)source.DocumentEncoding()).ReadLine(value ?? string.Empty);
-				((ICaretHost)source).MoveCaretTo(0, 0);
+				((ICaretHost)source).SetCaretPosition(new Point(0, 0));
 				scrolling.set_Line(0);
 				scrolling.set_Column(0);
 				Invalidate();
@@ -552,7 +552,7 @@ namespace VelneNo.Editor
 
 		public void SetCursorPos(Point position)
 		{
-			((ICaretHost)source).MoveCaretTo(position.X, position.Y);
+			((ICaretHost)source).SetCaretPosition(new Point(position.X, position.Y));
 			Invalidate();
 		}
 
@@ -606,7 +606,7 @@ namespace VelneNo.Editor
 
 		public string SelectedText()
 		{
-			return selection.SelectedTextRaw();
+			return selection.CommandLabel();
 		}
 
 		public string GetNewLineStr()
@@ -642,19 +642,44 @@ namespace VelneNo.Editor
 			Invalidate();
 		}
 
-		public void SetCaretAtPoint(Point position, bool extend)
+		private Point selectionAnchor;
+
+		/// <summary>
+		/// Puts the caret at a text position. Extending keeps the selection's anchor (the caret
+		/// position before the first extending move) and selects from it to the new position.
+		/// </summary>
+		private void PlaceCaret(int x, int y, bool extend)
 		{
-			bool wrapped = false;
-			Point text = ScreenToText(position.X, position.Y, ref wrapped);
+			Point caret = ((ICaretHost)source).CaretPosition();
+			Point target = new Point(x, y);
 			if (extend)
 			{
-				((ICaretHost)source).ExtendCaretTo(text.X, text.Y);
+				if (selection.IsEmptySelection())
+				{
+					selectionAnchor = caret;
+				}
+				((ICaretHost)source).SetCaretPosition(target);
+				Point start = selectionAnchor, end = ((ICaretHost)source).CaretPosition();
+				if (start.Y > end.Y || start.Y == end.Y && start.X > end.X)
+				{
+					Point swap = start;
+					start = end;
+					end = swap;
+				}
+				selection.CommandPointSelection(SelectionType.Stream, start, end);
 			}
 			else
 			{
 				selection.ClearSelection();
-				((ICaretHost)source).MoveCaretTo(text.X, text.Y);
+				((ICaretHost)source).SetCaretPosition(target);
 			}
+		}
+
+		public void SetCaretAtPoint(Point position, bool extend)
+		{
+			bool wrapped = false;
+			Point text = ScreenToText(position.X, position.Y, ref wrapped);
+			PlaceCaret(text.X, text.Y, extend);
 			Invalidate();
 		}
 

@@ -169,7 +169,7 @@ namespace VelneNo.Editor {
             // the editor's document host.
             if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().IsEmptySelection() ) {
                 ( (IRenderHost)this.printView ).SetRenderMode( view.Lexer() );
-                ( (TextBuffer2)(object)this.printView.Lines() ).SetText( view.Selection().SelectedTextRaw(), view.Source().IsHighlightLanguage( ) ? ( (SelectionController)(object)view.Selection() ).SelectedTextRaw() : null );
+                ( (TextBuffer2)(object)this.printView.Lines() ).SetText( view.Selection().CommandLabel(), view.Source().IsHighlightLanguage( ) ? ( (SelectionController)(object)view.Selection() ).SelectedTextRaw() : null );
             }
             else
                 this.printView.SetDocumentHost( view.Source() );
