@@ -419,16 +419,16 @@ namespace VelneNo.Editor
 
 		/// <summary>
 		/// The items are kept so UpdateMenuState can enable them before each show; "-" entries
-		/// are separators.
+		/// are separators. The selection's CopyLine cuts, CutLine copies and PasteText pastes.
 		/// </summary>
 		protected virtual void CreateContextMenu()
 		{
 			editMenu = new ContextMenu();
 			undoItem = new MenuItem(LocalizedStrings.UndoMenuText, delegate { Undo(); });
 			redoItem = new MenuItem(LocalizedStrings.RedoMenuText, delegate { Redo(); });
-			cutItem = new MenuItem(LocalizedStrings.CutMenuText, delegate { selection.CommandCut(); OnTextChanged(EventArgs.Empty); });
-			copyItem = new MenuItem(LocalizedStrings.CopyMenuText, delegate { selection.CommandCopy(); });
-			pasteItem = new MenuItem(LocalizedStrings.PasteMenuText, delegate { selection.CommandPaste(); OnTextChanged(EventArgs.Empty); });
+			cutItem = new MenuItem(LocalizedStrings.CutMenuText, delegate { selection.CopyLine(); OnTextChanged(EventArgs.Empty); });
+			copyItem = new MenuItem(LocalizedStrings.CopyMenuText, delegate { selection.CutLine(); });
+			pasteItem = new MenuItem(LocalizedStrings.PasteMenuText, delegate { selection.PasteText(); OnTextChanged(EventArgs.Empty); });
 			selectAllItem = new MenuItem(LocalizedStrings.SelectAllMenuText, delegate { selection.SelectAll(); Invalidate(); });
 			deleteItem = new MenuItem(LocalizedStrings.DeleteMenuText, delegate { DeleteChar(); });
 			editMenu.MenuItems.Add(undoItem);

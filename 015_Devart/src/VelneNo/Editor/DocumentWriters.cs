@@ -15,6 +15,16 @@ namespace VelneNo.Editor
 	{
 		public abstract void Write(IEditorView editor, IDocumentNodes document, TextWriter writer);
 
+		/// <summary>Has the lexer colour every line, not only the ones painted so far.</summary>
+		protected static void ParseAll(IEditorView editor, IDocumentNodes document)
+		{
+			if (editor.Source() != null && document.Count > 0)
+			{
+				// ITextDocument.RemoveLine runs the document's parse-to-line.
+				editor.Source().RemoveLine(document.Count - 1);
+			}
+		}
+
 		/// <summary>
 		/// The style of one character cell as the painter finds it: the low byte picks style n-1
 		/// of the editor's lexer, 0 is plain text.
@@ -73,6 +83,7 @@ namespace VelneNo.Editor
 	{
 		public override void Write(IEditorView editor, IDocumentNodes document, TextWriter writer)
 		{
+			ParseAll(editor, document);
 			writer.WriteLine("<html>");
 			writer.WriteLine("<body style=\"background-color:{0}\">", ColorTranslator.ToHtml(editor.BackColor));
 			writer.Write("<pre style=\"font-family:'{0}';font-size:{1}pt;color:{2}\">", editor.Font.Name, editor.Font.SizeInPoints, ColorTranslator.ToHtml(editor.ForeColor));
@@ -117,6 +128,7 @@ namespace VelneNo.Editor
 	{
 		public override void Write(IEditorView editor, IDocumentNodes document, TextWriter writer)
 		{
+			ParseAll(editor, document);
 			System.Collections.ArrayList colors = new System.Collections.ArrayList();
 			colors.Add(editor.ForeColor);
 			StringBuilder body = new StringBuilder();

@@ -194,9 +194,9 @@ namespace VelneNo.Editor
 			this.CommandSlot49 = new VoidAction(this.ToggleRightPanel);
 			this.CommandSlot50 = new VoidAction(view.ResetSearch);
 			this.CommandSlot51 = new VoidAction(this.ShowSidebar);
-			this.CommandSlot52 = new VoidAction(commands.CommandCut);
-			this.CommandSlot53 = new VoidAction(commands.CommandCopy);
-			this.CommandSlot54 = new VoidAction(commands.CommandPaste);
+			this.CommandSlot52 = new VoidAction(commands.CopyLine);
+			this.CommandSlot53 = new VoidAction(commands.CutLine);
+			this.CommandSlot54 = new VoidAction(commands.PasteText);
 			this.CommandSlot55 = new VoidAction(view.CompleteWord);
 			this.CommandSlot56 = new VoidAction(view.ListMembers);
 			this.CommandSlot57 = new VoidAction(view.QuickInfo);
@@ -220,8 +220,8 @@ namespace VelneNo.Editor
 			this.CommandSlot75 = new VoidAction(commands.CommandMoveUp);
 			this.CommandSlot76 = new VoidAction(view.MoveToPreviousSelection);
 			this.CommandSlot77 = new VoidAction(commands.CommandMoveDown);
-			this.CommandSlot78 = new VoidAction(commands.CutLine);
-			this.CommandSlot79 = new VoidAction(commands.CopyLine);
+			this.CommandSlot78 = new VoidAction(commands.ReindentCurrentLine);
+			this.CommandSlot79 = new VoidAction(commands.ReindentAll);
 			this.CommandSlot80 = new VoidAction(commands.SelectWordAtCaret);
 			this.CommandSlot81 = new VoidAction(commands.CommandToggleOverwrite);
 			this.CommandSlot82 = new VoidAction(commands.DeleteLineOrSelection);

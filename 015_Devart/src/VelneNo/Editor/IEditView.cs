@@ -622,7 +622,6 @@ namespace VelneNo.Editor {
 		void ReparseNow();
 		void Undo();
 		void Redo();
-		bool IsFoldingLanguage();
 		bool IsHighlightLanguage();
 	}
 
@@ -753,6 +752,9 @@ namespace VelneNo.Editor {
 		void SwapCaretEnd();
 		void CutLine();
 		void CopyLine();
+		void PasteText();
+		void ReindentCurrentLine();
+		void ReindentAll();
 	}
 
 	internal interface IPaintSettings : ISelectionProvider {

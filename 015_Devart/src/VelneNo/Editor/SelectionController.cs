@@ -1646,7 +1646,7 @@ namespace VelneNo.Editor
 			// the selection, the document reports IsFoldingLanguage, or nothing is selected. The
 			// target is converted to a character offset before deletion, so removing the source
 			// text does not shift it.
-			bool flag = !this.IsPointSelected(point) && !this.view.Source().IsFoldingLanguage() && !this.IsEmptySelection();
+			bool flag = !this.IsPointSelected(point) && !((IEditorModes)this.view.Source()).ReadOnly && !this.IsEmptySelection();
 			if (flag)
 			{
 				bool flag2 = true;
@@ -2452,7 +2452,7 @@ namespace VelneNo.Editor
 
 		public bool CanCut()
 		{
-			return !this.view.Source().IsFoldingLanguage() && (!this.IsEmptySelection() || (this.options & ExportOptions.Option18) != 0) && !this.HasReadOnlyLines();
+			return !((IEditorModes)this.view.Source()).ReadOnly && (!this.IsEmptySelection() || (this.options & ExportOptions.Option18) != 0) && !this.HasReadOnlyLines();
 		}
 
 		/// <summary>
@@ -2641,7 +2641,7 @@ namespace VelneNo.Editor
 
 		public bool CanDropAt(Point point)
 		{
-			return !this.view.Source().IsFoldingLanguage() && (this.options & ExportOptions.Option2) == 0 && !this.IsPointSelected(point);
+			return !((IEditorModes)this.view.Source()).ReadOnly && (this.options & ExportOptions.Option2) == 0 && !this.IsPointSelected(point);
 		}
 
 		bool ICommandSink.CommandSelectAtPoint(Point point)
@@ -3168,7 +3168,7 @@ namespace VelneNo.Editor
 				}
 				return;
 			}
-			else if (!this.view.Source().IsFoldingLanguage() && !this.HasReadOnlyLines())
+			else if (!((IEditorModes)this.view.Source()).ReadOnly && !this.HasReadOnlyLines())
 			{
 				this.IndentSelection();
 			}
@@ -3190,7 +3190,7 @@ namespace VelneNo.Editor
 
 		public void CommandUnfoldAll()
 		{
-			((IEditorModes)this.view.Source()).OverwriteMode = !this.view.Source().IsHighlightLanguage();
+			((IEditorModes)this.view.Source()).OverwriteMode = !((IEditorModes)this.view.Source()).OverwriteMode;
 		}
 
 		public void InsertText(string text)

@@ -589,7 +589,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		public void HasOptionFlag(int line)
 		{
-			if (parsedLine < line)
+			if (parsedLine <= line)
 			{
 				SetBufferRange(parsedLine, line);
 				parsedLine = line + 1;

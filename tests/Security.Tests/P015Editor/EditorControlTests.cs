@@ -1,0 +1,156 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using VelneNo.Editor;
+using VelneNo.Syntax;
+using VelneNo.Syntax.Parsers;
+using Xunit;
+
+namespace Security.Tests.P015Editor
+{
+    // The editor control (ChartModel) as SourceEditorForm hosts it: in a Form, with the MS SQL
+    // parser, driven through its text, key map, search, completion and writers (run under xvfb).
+    public class EditorControlTests
+    {
+        static ChartModel Show(Form form, string text)
+        {
+            var editor = new ChartModel();
+            editor.Dock = DockStyle.Fill;
+            editor.Font = new Font("Courier New", 10f);
+            form.ClientSize = new Size(600, 200);
+            form.Controls.Add(editor);
+            editor.SetSyntaxParser(new SqlImageResources());
+            editor.Text = text;
+            form.Show();
+            Application.DoEvents();
+            return editor;
+        }
+
+        static bool Key(ChartModel editor, Keys keys)
+        {
+            int slot = 0;
+            return editor.KeyBindings().TryGetKeyCode(keys, ref slot);
+        }
+
+        static string Text(ChartModel editor)
+        {
+            return editor.Text.Replace("\r\n", "|");
+        }
+
+        [Fact]
+        public void PaintsSqlKeywordsStringsAndCommentsInTheirColours()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT 'x' -- note\r\nFROM dual");
+                using (var bitmap = new Bitmap(form.ClientSize.Width, form.ClientSize.Height))
+                {
+                    editor.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+                    // After painting, the shown lines carry the lexer's styles: SELECT, the string
+                    // and the comment each in another one.
+                    short[] cells = editor.Lines().LastIndexOfChar(0).GetCells();
+                    Assert.NotEqual(0, (byte)cells[0]);
+                    Assert.NotEqual((byte)cells[0], (byte)cells[7]);
+                    Assert.NotEqual((byte)cells[7], (byte)cells[11]);
+                    int blue = 0;
+                    Point at = editor.TextToScreen(0, 0);
+                    for (int x = at.X; x < at.X + 40; x++)
+                        for (int y = at.Y; y < at.Y + 12; y++)
+                        {
+                            Color c = bitmap.GetPixel(x, y);
+                            if (c.B > 150 && c.R < 100 && c.G < 100)
+                                blue++;
+                        }
+                    Assert.True(blue > 10, "keyword pixels: " + blue);
+                }
+            }
+        }
+
+        [Fact]
+        public void TypesSelectsCutsPastesAndUndoesThroughTheKeyMap()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT 1\r\nFROM dual");
+                ((ICaretHost)editor).SetCaretPosition(new Point(8, 0));
+                foreach (char c in ", 2")
+                    editor.InsertChar(c);
+                Assert.Equal("SELECT 1, 2|FROM dual", Text(editor));
+                Assert.True(Key(editor, Keys.Control | Keys.Z));
+                Assert.Equal("SELECT 1|FROM dual", Text(editor));
+                Assert.True(Key(editor, Keys.Control | Keys.Shift | Keys.Z));
+                Assert.Equal("SELECT 1, 2|FROM dual", Text(editor));
+                Assert.True(Key(editor, Keys.Control | Keys.A));
+                Assert.Equal("SELECT 1, 2\r\nFROM dual", editor.SelectedText());
+                Assert.True(Key(editor, Keys.Control | Keys.X));
+                Assert.Equal("", Text(editor));
+                Assert.True(Key(editor, Keys.Control | Keys.V));
+                Assert.Equal("SELECT 1, 2|FROM dual", Text(editor));
+                // Home goes to the start of the line; Delete takes the character there.
+                ((ICaretHost)editor).SetCaretPosition(new Point(0, 1));
+                editor.MoveToNextWord();
+                Assert.True(Key(editor, Keys.Delete));
+                Assert.Equal("SELECT 1, 2|ROM dual", Text(editor));
+            }
+        }
+
+        [Fact]
+        public void FindsAndReplacesFromTheCaret()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT e.ename FROM scott.emp e\r\nWHERE e.sal > 10");
+                Assert.True(editor.Search("EMP e"));
+                Assert.Equal("emp e", editor.SelectedText());
+                Assert.False(editor.Search("nothing"));
+                int count;
+                Assert.True(editor.ReplaceCount("e.", "x.", out count));
+                Assert.Equal(2, count);
+                Assert.Equal("SELECT x.ename FROM scott.emp e|WHERE x.sal > 10", Text(editor));
+            }
+        }
+
+        [Fact]
+        public void ADotAfterATableAliasListsItsColumns()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT e.ename FROM scott.emp e\r\nWHERE e");
+                var emp = new VelneNo.Syntax.Parsers.CompletionItem("scott.emp");
+                emp.Items.Add("ENAME");
+                emp.Items.Add("SAL");
+                ((SqlCompletionSource)((SqlImageResources)editor.Lexer()).Provider).Items().Add(emp);
+                ((ICaretHost)editor).SetCaretPosition(new Point(7, 1));
+                editor.InsertChar('.');
+                Assert.NotNull(editor.CompletionBox());
+                CompletionRequest request = editor.RequestCompletion(ParseStage.None, '.', 0);
+                Assert.Equal(ParseStage.ListMembers, request.Stage);
+                Assert.Equal(2, ((ICollection)request.Items).Count);
+            }
+        }
+
+        [Fact]
+        public void ExportsColouredHtmlAndRtf()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT '<a>' FROM dual");
+                editor.DrawToBitmap(new Bitmap(10, 10), new Rectangle(0, 0, 10, 10));
+                var html = new StringWriter();
+                Assert.True(new DocumentIO(editor, editor.Lines(), ReadMode.Binary).Save(html));
+                Assert.Contains("<span style=\"color:Blue\">SELECT</span>", html.ToString());
+                Assert.Contains("&lt;a&gt;", html.ToString());
+                var rtf = new StringWriter();
+                Assert.True(new DocumentIO(editor, editor.Lines(), ReadMode.Detect).Save(rtf));
+                Assert.StartsWith("{\\rtf1", rtf.ToString());
+                Assert.Contains("\\red0\\green0\\blue255;", rtf.ToString());
+                // The RTF reader takes the text back out.
+                editor.Text = "";
+                Assert.True(new DocumentIO(editor, editor.Lines(), ReadMode.Detect).Load(new StringReader(rtf.ToString())));
+                Assert.Equal("SELECT '<a>' FROM dual", editor.Text);
+            }
+        }
+    }
+}
