@@ -3,7 +3,9 @@ using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using VelneNo.Design.Dialogs;
 using VelneNo.Editor;
+using VelneNo.Editor.Dialogs;
 using VelneNo.Syntax;
 using VelneNo.Syntax.Parsers;
 using Xunit;
@@ -128,6 +130,29 @@ namespace Security.Tests.P015Editor
                 CompletionRequest request = editor.RequestCompletion(ParseStage.None, '.', 0);
                 Assert.Equal(ParseStage.ListMembers, request.Stage);
                 Assert.Equal(2, ((ICollection)request.Items).Count);
+            }
+        }
+
+        [Fact]
+        public void SettingsDialogsReadAndApplyAChange()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT 1 FROM dual");
+                var settings = new EditorSettingsDialog();
+                settings.AddProvider(editor);
+                Assert.True(settings.HighlightLine());                  // line numbers shown
+                settings.ShowLineNumbers(false);
+                settings.IndentSize(8);
+                settings.RemoveProvider(editor);
+                Assert.False(editor.ShowLineNumbers());
+                Assert.Equal(8, editor.IndentSize());
+
+                var flags = new FlagEnumDialog();
+                flags.SetValue(AnchorStyles.Top | AnchorStyles.Left);
+                Assert.Equal(2, flags.GetCheckList().CheckedItems.Count);
+                flags.GetCheckList().SetItemChecked(flags.GetCheckList().Items.Count - 2, true);   // Right
+                Assert.Equal(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right, (AnchorStyles)flags.GetValue2());
             }
         }
 

@@ -1095,17 +1095,17 @@ namespace VelneNo.Editor
 
 		#region Settings the settings dialog reads and applies
 
-		/// <summary>The indent step: the first tab stop of the lines.</summary>
+		private int indentSize = EditorDefaults.DefaultTabCount;
+
+		/// <summary>The indent step the settings dialog shows and applies.</summary>
 		public int IndentSize()
 		{
-			int[] stops = ((IIndexState)Lines()).Indexes();
-			return stops != null && stops.Length > 0 ? stops[0] : EditorDefaults.DefaultTabCount;
+			return indentSize;
 		}
 
 		public void SetIndentSize(int value)
 		{
-			((IIndexState)Lines()).Indexes(new int[] { value });
-			Invalidate();
+			indentSize = value;
 		}
 
 		public bool ShowLineNumbers()
