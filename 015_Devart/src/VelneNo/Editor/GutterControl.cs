@@ -115,7 +115,7 @@ internal class GutterControl : a5
 	{
 		if (view != null && !(rect.IsEmpty))
 		{
-			int		rowHeight = view.ak().t();
+			int		rowHeight = view.Painter().LineHeight;
 
 			if (rowHeight > 0)
 			{
@@ -156,12 +156,12 @@ internal class GutterControl : a5
 	/// </summary>
 	private void RenderLine(__.IGraphicsContext g, int x1, int y1, int x2, int y2)
 	{
-		g.c(x1, y1, x2, y2);
+		g.DrawLine(x1, y1, x2, y2);
 
 		if (!IsEditing())
 		{
-			if (x1 == x2) g.f(x1, y1, 1, y2 - y1);
-			else g.f(x1, y1, x2 - x1, 1);
+			if (x1 == x2) g.ExcludeClipRect(x1, y1, 1, y2 - y1);
+			else g.ExcludeClipRect(x1, y1, x2 - x1, 1);
 		}
 	}
 
@@ -176,39 +176,39 @@ internal class GutterControl : a5
 		// Set the rectangle backgroud
 		if (!IsEditing())
 		{
-			clrOld						= g.h();
+			clrOld						= g.BackColor;
 			try
 			{
 				// Fills with the gutter back color only when line numbers are shown and the Flag1
 				// gutter style is on. Otherwise it fills with the view's own background color, so
 				// the box blends with whatever lies underneath it.
-				g.i(showLineNumbers && ((view.aq().a5() & EditFlags.Flag1) != 0) ? GetBackColor() : ((ChartModel)view).e(false));
-				g.a(rc2);
+				g.BackColor = showLineNumbers && ((view.Outlining().LayoutGrid() & EditFlags.Flag1) != 0) ? GetBackColor() : ((ChartModel)view).GetBackColor(false);
+				g.FillRect(rc2);
 			}
 			finally
 			{
-				g.i(clrOld);
+				g.BackColor = clrOld;
 			}
 		}
 
 		int			size = EditorDefaults.BlockSize;
 
 		// Rectangle
-		g.b(rc.Left, rc.Top, rc.Width, rc.Height);
+		g.FrameRectOutline(rc.Left, rc.Top, rc.Width, rc.Height);
 
 		// Minus
-		g.c(rc.Left + 2, rc.Top + (size >> 1), rc.Left + size - 2, rc.Top + (size >> 1));
+		g.DrawLine(rc.Left + 2, rc.Top + (size >> 1), rc.Left + size - 2, rc.Top + (size >> 1));
 
 		// Plus
 		if (bUnderlined)
 		{
 			// The vertical stroke turns the minus into a plus. Callers pass !bIsFirst here, so the
 			// plus appears only when the region is not the first one found on the line.
-			g.c(rc.Left + (size >> 1), rc.Top + 2, rc.Left + (size >> 1), rc.Top + size - 2);
+			g.DrawLine(rc.Left + (size >> 1), rc.Top + 2, rc.Left + (size >> 1), rc.Top + size - 2);
 		}
 
 		// Update device
-		if (!IsEditing()) g.f(rc.Left, rc.Top, rc.Width + 1, rc.Height + 1);
+		if (!IsEditing()) g.ExcludeClipRect(rc.Left, rc.Top, rc.Width + 1, rc.Height + 1);
 	}
 
 	/// <summary>
@@ -231,11 +231,11 @@ internal class GutterControl : a5
 		tokenState.Reset();
 		tokenState.EndOffset	= nState;
 
-		Color			clrOld = g.j();
+		Color			clrOld = g.TextColor;
 
 		try
 		{
-			g.k(view.aq().d());
+			g.TextColor = view.Outlining().HighlightColor();
 			if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag15), tokenState))
 			{
 				RenderLine(g, x + (size >> 1), indent, x + (size >> 1), indent + rowHeight);
@@ -244,7 +244,7 @@ internal class GutterControl : a5
 		}
 		finally
 		{
-			g.k(clrOld);
+			g.TextColor = clrOld;
 		}
 
 		((IRenderHost)view).HitTestRender(g, rc, ScrollMode.On, (StyleFlags.Flag11 | StyleFlags.Flag15), tokenState);
@@ -267,15 +267,15 @@ internal class GutterControl : a5
 		tokenState.Reset();
 		tokenState.EndOffset	= nState;
 
-		IHighlightLayout	layout = view.aq();
+		IHighlightLayout	layout = view.Outlining();
 
-		Color			clrOld = g.h();
-		Color			clrOldText = g.j();
+		Color			clrOld = g.BackColor;
+		Color			clrOldText = g.TextColor;
 
 		try
 		{
-			g.i(layout.d());
-			g.k(layout.d());
+			g.BackColor = layout.HighlightColor();
+			g.TextColor = layout.HighlightColor();
 			if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag16), tokenState))
 			{
 				RenderStyleCollapsed(g, rc, !bIsFirst);
@@ -300,8 +300,8 @@ internal class GutterControl : a5
 		}
 		finally
 		{
-			g.i(clrOld);
-			g.k(clrOldText);
+			g.BackColor = clrOld;
+			g.TextColor = clrOldText;
 		}
 	}
 
@@ -333,27 +333,27 @@ internal class GutterControl : a5
 		if (view != null)
 		{
 			// The text area is the line-number column minus both margins, one row high.
-			Rectangle			rc = new Rectangle(x, y, lineNumbersWidth - (leftMarginWidth + rightMarginWidth), g.t());
+			Rectangle			rc = new Rectangle(x, y, lineNumbersWidth - (leftMarginWidth + rightMarginWidth), g.LineHeight);
 
 			tokenState.Reset();
 			tokenState.EndOffset	= nLine;
 
-			Color				clrOldText = g.l();
-			Color				clrOld = g.h();
+			Color				clrOldText = g.BorderColor;
+			Color				clrOld = g.BackColor;
 			bool				isPrinting = IsEditing();
 
 			try
 			{
-				g.m(separatorColor);
+				g.BorderColor = separatorColor;
 				// bIsMaxLine here selects the gutter back color instead of numberColor, for the
 				// case where the number box merges with the padding area.
-				g.i(bIsMaxLine ? GetBackColor() : numberColor);
+				g.BackColor = bIsMaxLine ? GetBackColor() : numberColor;
 
 				// Font smoothing or an equivalent setting is switched off for the duration of this
 				// call when IsEditing is true, and is always restored in the finally block.
 				if (isPrinting)
 				{
-					g.q(false);
+					g.UseCachedMetrics = false;
 				}
 
 				// startLine shifts the displayed number. With the default start line added to a
@@ -365,22 +365,22 @@ internal class GutterControl : a5
 					switch (lineNumberAlignment)
 					{
 						case System.Drawing.StringAlignment.Near:
-							g.a(tokenState.Text, -1, rc, false, !isPrinting); // Default alignment
+							g.DrawTextInRectWrapped(tokenState.Text, -1, rc, false, !isPrinting); // Default alignment
 							break;
 						case StringAlignment.Far:
 						{
 							// Far and Center alignment measure the text and place it by hand. Near
 							// alignment lets the drawing call lay it out.
-							int			size = g.a(tokenState.Text);
+							int			size = g.MeasureText(tokenState.Text);
 
-							g.a(tokenState.Text, -1, rc, rc.Left + rc.Width - size, rc.Top, false, !isPrinting);
+							g.DrawTextAt(tokenState.Text, -1, rc, rc.Left + rc.Width - size, rc.Top, false, !isPrinting);
 							break;
 						}
 						case StringAlignment.Center:
 						{
-							int			size = g.a(tokenState.Text);
+							int			size = g.MeasureText(tokenState.Text);
 
-							g.a(tokenState.Text, -1, rc, rc.Left + (rc.Width - size) / 2, rc.Top, false, !isPrinting);
+							g.DrawTextAt(tokenState.Text, -1, rc, rc.Left + (rc.Width - size) / 2, rc.Top, false, !isPrinting);
 							break;
 						}
 					}
@@ -392,11 +392,11 @@ internal class GutterControl : a5
 			{
 				if (isPrinting)
 				{
-					g.q(true);
+					g.UseCachedMetrics = true;
 				}
 
-				g.m(clrOldText);
-				g.i(clrOld);
+				g.BorderColor = clrOldText;
+				g.BackColor = clrOld;
 			}
 		}
 	}
@@ -442,29 +442,29 @@ internal class GutterControl : a5
 	{
 		if (view != null)
 		{
-			Rectangle			rc = new Rectangle(x, y, markerWidth, g.t());
+			Rectangle			rc = new Rectangle(x, y, markerWidth, g.LineHeight);
 
 			tokenState.Reset();
 			tokenState.EndOffset	= nLine;
 
-			Color				clrOldText = g.l();
-			Color				clrOld = g.h();
+			Color				clrOldText = g.BorderColor;
+			Color				clrOld = g.BackColor;
 			bool				isPrinting = IsEditing();
 
 			try
 			{
-				g.m(markerBorderColor);
-				g.i(markerFillColor);
+				g.BorderColor = markerBorderColor;
+				g.BackColor = markerFillColor;
 
 				if (isPrinting)
 				{
-					g.q(false);
+					g.UseCachedMetrics = false;
 				}
 
-				tokenState.Text = (nState == 0) ? GetLineIndicator(lineNumberFormat, nLine, view.af().c(nLine)) : string.Empty;
+				tokenState.Text = (nState == 0) ? GetLineIndicator(lineNumberFormat, nLine, view.Lines().CountAt(nLine)) : string.Empty;
 				if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag26), tokenState))
 				{
-					g.a(tokenState.Text, -1, rc, true, !isPrinting);
+					g.DrawTextInRectWrapped(tokenState.Text, -1, rc, true, !isPrinting);
 				}
 
 				((IRenderHost)view).HitTestRender(g, rc, ScrollMode.On, (StyleFlags.Flag11 | StyleFlags.Flag26), tokenState);
@@ -473,11 +473,11 @@ internal class GutterControl : a5
 			{
 				if (isPrinting)
 				{
-					g.q(true);
+					g.UseCachedMetrics = true;
 				}
 
-				g.m(clrOldText);
-				g.i(clrOld);
+				g.BorderColor = clrOldText;
+				g.BackColor = clrOld;
 			}
 		}
 	}
@@ -491,28 +491,28 @@ internal class GutterControl : a5
 	{
 		if (view != null)
 		{
-			Rectangle			rc = new Rectangle(x, y, GetLNW(false), g.t());
+			Rectangle			rc = new Rectangle(x, y, GetLNW(false), g.LineHeight);
 
 			tokenState.Reset();
 			tokenState.EndOffset	= nState;
 
-			Color				clrOld = g.h();
+			Color				clrOld = g.BackColor;
 
 			try
 			{
 				bool				bItemHasUnrecordedContent;
-				bool				bIsUnrecorded = ((IValidator)view.ae()).ValidateIndex(nState, out bItemHasUnrecordedContent);
+				bool				bIsUnrecorded = ((IValidator)view.Source()).ValidateIndex(nState, out bItemHasUnrecordedContent);
 
 				if (bIsUnrecorded)
 				{
-					g.i(bItemHasUnrecordedContent ? GetFoldBackgroundColor() : GetFoldLineColor());
+					g.BackColor = bItemHasUnrecordedContent ? GetFoldBackgroundColor() : GetFoldLineColor();
 				}
 				if (!((IRenderHost)view).HitTestRender(g, rc, ScrollMode.Off, (StyleFlags.Flag11 | StyleFlags.Flag18), tokenState))
 				{
 					if (bIsUnrecorded)
 					{
-						g.a(rc);
-						g.f(rc.Left, rc.Top, rc.Width, rc.Height);
+						g.FillRect(rc);
+						g.ExcludeClipRect(rc.Left, rc.Top, rc.Width, rc.Height);
 					}
 				}
 
@@ -520,7 +520,7 @@ internal class GutterControl : a5
 			}
 			finally
 			{
-				g.i(clrOld);
+				g.BackColor = clrOld;
 			}
 		}
 	}
@@ -554,7 +554,7 @@ internal class GutterControl : a5
 	{
 		// When line numbers sit inside the fold area (Flag1 gutter style), the fold box comes just
 		// before the marker column. Otherwise it is placed at the right edge of the content width.
-		if (view != null && (view.aq().a5() & EditFlags.Flag1) != 0 && GetShowLineNumbers())
+		if (view != null && (view.Outlining().LayoutGrid() & EditFlags.Flag1) != 0 && GetShowLineNumbers())
 		{
 			return GetMac() - GetMW() - GetLIW() + (bSelected ? innerLeftPadding : 0);
 		}
@@ -569,7 +569,7 @@ internal class GutterControl : a5
 
 		// The fold column is one row high square plus both inner paddings, so it scales with the
 		// font.
-		return view.ak().t() + innerLeftPadding + innerRightPadding;
+		return view.Painter().LineHeight + innerLeftPadding + innerRightPadding;
 	}
 
 	private int GetMW()
@@ -592,7 +592,7 @@ internal class GutterControl : a5
 				// When checking visibility with outlining on, the change bar is hidden unless line
 				// numbers are shown in the Flag1 style, where it shares space with the fold
 				// column.
-				if (!GetShowLineNumbers() || ((view.aq().a5() & EditFlags.Flag1) == 0))
+				if (!GetShowLineNumbers() || ((view.Outlining().LayoutGrid() & EditFlags.Flag1) == 0))
 				{
 					width		= 0;
 				}
@@ -606,7 +606,7 @@ internal class GutterControl : a5
 	{
 		// Starts from the right edge of the content area and steps back either one fold-column
 		// width or one change-bar width, matching the layout chosen in GetLNW.
-		return GetContentWidth() - ((IsOutliningEnabled() && view != null && (!GetShowLineNumbers() || ((view.aq().a5() & EditFlags.Flag1) == 0)) ? GetLIW() : GetLNW(false)));
+		return GetContentWidth() - ((IsOutliningEnabled() && view != null && (!GetShowLineNumbers() || ((view.Outlining().LayoutGrid() & EditFlags.Flag1) == 0)) ? GetLIW() : GetLNW(false)));
 	}
 
 	private int GetMac()
@@ -630,7 +630,7 @@ internal class GutterControl : a5
 
 		width += GetMW();
 
-		if (bCheckVisibility && view != null && (view.aq().a5() & EditFlags.Flag1) != 0)
+		if (bCheckVisibility && view != null && (view.Outlining().LayoutGrid() & EditFlags.Flag1) != 0)
 		{
 			width 		+= GetLIW();
 		}
@@ -653,7 +653,7 @@ internal class GutterControl : a5
 			// found from the image list.
 			if (!((IRenderHost)view).HitTestRender(g, r, ScrollMode.Off, StyleFlags.Flag11 | StyleFlags.Flag12 | (bIsMaxLine ? StyleFlags.Flag13 : 0), tokenState))
 			{
-				g.a(GetImages(), nState, r);
+				g.DrawImage(GetImages(), nState, r);
 			}
 
 			((IRenderHost)view).HitTestRender(g, r, ScrollMode.On, StyleFlags.Flag11 | StyleFlags.Flag12, tokenState);
@@ -669,7 +669,7 @@ internal class GutterControl : a5
 	{
 		if (view != null)
 		{
-			int				count = System.Math.Max(System.Math.Max(view.ag().i(), view.af().Count) + startLine - 1, 0);
+			int				count = System.Math.Max(System.Math.Max(view.DisplayLines().GetCount(), view.Lines().Count) + startLine - 1, 0);
 
 			// Evaluate the widest visible line
 			if ((options & RenderFlags.Flag3) != 0)
@@ -677,22 +677,22 @@ internal class GutterControl : a5
 				IPrintLayout	line;
 				int				visibleItemCount;
 
-				if (view.av().s() == AlignMode.Right)
+				if (view.Pages().Alignment() == AlignMode.Right)
 				{
 					// In right-aligned (page) mode, the last page's line count is taken. If there
 					// are no pages, a fallback page is used.
-					line		= view.av().y() > 0 ? view.av().a(view.av().y() - 1) : view.av().u();
-					visibleItemCount	= line.u();
+					line		= view.Pages().ItemCount() > 0 ? view.Pages().GetItem(view.Pages().ItemCount() - 1) : view.Pages().CurrentItem();
+					visibleItemCount	= line.GetPageOffset();
 				}
 				else
 				{
-					visibleItemCount = view.au().g();
+					visibleItemCount = view.Scrolling().get_Line();
 
-					int				lineHeight = view.ak().t();
+					int				lineHeight = view.Painter().LineHeight;
 
 					if (lineHeight != 0)
 					{
-						int				clientHeight = ((ChartModel)view).e4();
+						int				clientHeight = ((ChartModel)view).ClientHeight();
 
 						// Counts the rows visible from the first one shown, rounding a partial row
 						// up. A client height of 50 with 16-pixel rows adds 4 rows.
@@ -701,7 +701,7 @@ internal class GutterControl : a5
 				}
 				// Converts the row count to a display line, so wrapped rows do not inflate the
 				// digit count.
-				visibleItemCount				= view.ag().d(0, visibleItemCount).Y;
+				visibleItemCount				= view.DisplayLines().IsInRange(0, visibleItemCount).Y;
 
 				count			= System.Math.Max(count, visibleItemCount);
 			}
@@ -715,13 +715,13 @@ internal class GutterControl : a5
 		{
 			// Width of a '9' times the digit count, plus both margins. With 4 digits, a '9' of
 			// width 7, and margins of 2 each, the result is 32.
-			lineNumbersWidth	= lineNumberDigits * view.ak().a("9") + leftMarginWidth + rightMarginWidth;
+			lineNumbersWidth	= lineNumberDigits * view.Painter().MeasureText("9") + leftMarginWidth + rightMarginWidth;
 		}
 	}
 
 	private bool IsOutliningEnabled()
 	{
-		return view != null && view.aq().a4();
+		return view != null && view.Outlining().IsLayoutValid();
 	}
 
 	/// <summary>
@@ -730,9 +730,9 @@ internal class GutterControl : a5
 	/// </summary>
 	private Point DecodePosition(int x, int y)
 	{
-		if (view != null && view.av().s() == AlignMode.Right)
+		if (view != null && view.Pages().Alignment() == AlignMode.Right)
 		{
-			Rectangle			r = view.av().d(x, y).s();
+			Rectangle			r = view.Pages().CellAtIndex(x, y).get_Bounds();
 
 			x				-= r.Left;
 			y				-= r.Top;
@@ -766,12 +766,12 @@ internal class GutterControl : a5
 	private void GetRegionAtPoint(__.IGraphicsContext _g, Rectangle rcWorkarea, bool bCheckPosition, int nLine, int x, ref int nIndex, ref bool bIsMaxLine)
 	{
 		int				y = rcWorkarea.Top;
-		int				rowHeight = _g.t();
+		int				rowHeight = _g.LineHeight;
 
-		EditFlags		gutterStyle	= view.aq().a5();
+		EditFlags		gutterStyle	= view.Outlining().LayoutGrid();
 
 		bool			bShowStyle 	= ((gutterStyle & EditFlags.Flag2) != 0);
-		bool			bShowExpand	= view.aq().a4();
+		bool			bShowExpand	= view.Outlining().IsLayoutValid();
 		bool			bShowLN		= ((options & RenderFlags.Flag3) != 0);
 		bool			bShowLB		= IsLineNumberAreaVisible();
 		bool			bShowBM		= ((options & RenderFlags.Flag4) != 0);
@@ -785,7 +785,7 @@ internal class GutterControl : a5
 		int				ChangesX	= GetLNX();
 		int				LMW			= rcWorkarea.Left + GetMac(false);
 		int				IndicatorX	= GetMac() - GetMW();
-		int				lines		= view.ag().i();
+		int				lines		= view.DisplayLines().GetCount();
 
 		ArrayList		nav			= new ArrayList();
 		ArrayList		nav2		= new ArrayList();
@@ -793,7 +793,7 @@ internal class GutterControl : a5
 
 		while (y < rcWorkarea.Bottom || bCheckPosition)
 		{
-			Point			grc = view.ag().d(0, nLine);
+			Point			grc = view.DisplayLines().IsInRange(0, nLine);
 
 			// Past the last line, rows are still walked only while line numbers and the number box
 			// are both shown, so the number column keeps its fill down to the bottom.
@@ -808,16 +808,16 @@ internal class GutterControl : a5
 					RenderLineNumber(_g, grc.Y, LNXStart, y, bInvertUpper);
 				else if (!IsEditing())
 				{
-					Color		clrOld = _g.h();
+					Color		clrOld = _g.BackColor;
 
 					try
 					{
-						_g.i(bInvertUpper ? GetBackColor() : numberColor);
-						_g.a(LNXStart, y, LNXEnd - LNXStart, rowHeight);
+						_g.BackColor = bInvertUpper ? GetBackColor() : numberColor;
+						_g.FillRectangle(LNXStart, y, LNXEnd - LNXStart, rowHeight);
 					}
 					finally
 					{
-						_g.i(clrOld);
+						_g.BackColor = clrOld;
 					}
 				}
 			}
@@ -835,7 +835,7 @@ internal class GutterControl : a5
 
 					// The marker image goes first, so it takes the leftmost slot. It is added only
 					// for continuation rows when the view reports c4.
-					if (view.c4() && grc.X != 0 && markerImageIndex >= 0 && IsImageIndexInRange(markerImageIndex))
+					if (view.IsWordWrap() && grc.X != 0 && markerImageIndex >= 0 && IsImageIndexInRange(markerImageIndex))
 					{
 						objMarginIDs.Add(markerImageIndex);
 					}
@@ -843,15 +843,15 @@ internal class GutterControl : a5
 					// 1.2 check image list indicator
 					if (bShowBM)
 					{
-						Point			pt = ((TextBuffer)view.ag()).a(int.MaxValue, nLine, true, false, false);
-						view.ae().i().a(grc, pt, nav);
+						Point			pt = ((TextBuffer)view.DisplayLines()).GetVisiblePoint(int.MaxValue, nLine, true, false, false);
+						view.Source().DocumentStyle().CompareBoundsWith(grc, pt, nav);
 
 						// Takes only the first item with a valid image index. When outlining is
 						// on, items inside collapsed regions are skipped. int.MaxValue stands for
 						// "use the default image".
 						foreach (IViewportInfo _item in nav)
 						{
-							if (!view.aq().a4() || view.aq().f(new Point(_item.ViewportHeight(), _item.ViewportWidth())))
+							if (!view.Outlining().IsLayoutValid() || view.Outlining().IsPointInLayout(new Point(_item.ViewportHeight(), _item.ViewportWidth())))
 							{
 								int			iIndex = _item.ViewportScroll();
 								if (iIndex == int.MaxValue)
@@ -872,9 +872,9 @@ internal class GutterControl : a5
 					// 1.3 check bookmark
 					if (y >= rcWorkarea.Top - GetImages().ImageSize.Height && grc.X == 0)
 					{
-						if (!view.aq().a4() || view.aq().m(grc.Y))
+						if (!view.Outlining().IsLayoutValid() || view.Outlining().IsIndexVisible(grc.Y))
 						{
-							((RowCollection)view.ae().h()).InsertItems(grc.Y, nav2);
+							((RowCollection)view.Source().DocumentFormat()).InsertItems(grc.Y, nav2);
 
 							if (nav2.Count > 0)
 							{
@@ -882,11 +882,11 @@ internal class GutterControl : a5
 								// margin matches the order used when the list was built.
 								for (int i = nav2.Count - 1; i >= 0; i--)
 								{
-									ISeries			oBookmark = ((SeriesList)view.am()).TryGetSeries(((RangeStyle)nav2[i]).f());
+									ISeries			oBookmark = ((SeriesList)view.LexStyles()).TryGetSeries(((RangeStyle)nav2[i]).Offset());
 
 									if (oBookmark != null)
 									{
-										int				iIndex = oBookmark.j();
+										int				iIndex = oBookmark.Level;
 
 										if (IsImageIndexInRange(iIndex))
 										{
@@ -911,7 +911,7 @@ internal class GutterControl : a5
 							// past the image area. With 16-pixel images, LMW 40 and 5 images, 2
 							// slots are cleared.
 							rectUpdate = new Rectangle(px, y, (System.Math.Min(objMarginIDs.Count, LMW / imageSize.Width) * imageSize.Width), imageSize.Height);
-							_g.a(rectUpdate);
+							_g.FillRect(rectUpdate);
 						}
 
 						foreach (int n in objMarginIDs)
@@ -938,17 +938,17 @@ internal class GutterControl : a5
 
 						if (!IsEditing() && !rectUpdate.IsEmpty)
 						{
-							_g.f(rectUpdate.Left, rectUpdate.Top, rectUpdate.Width, rectUpdate.Height);
+							_g.ExcludeClipRect(rectUpdate.Left, rectUpdate.Top, rectUpdate.Width, rectUpdate.Height);
 						}
 					}
 				}
 
 				if (bShowExpand && !bCheckPosition)
 				{
-					((ILayoutModel)view.aq()).IndexOfItem(ranges, grc.Y);
+					((ILayoutModel)view.Outlining()).IndexOfItem(ranges, grc.Y);
 
-					TextBuffer	aal = (TextBuffer)view.ag();
-					Point		ptMax = aal.a(int.MaxValue, nLine, true, false, false);
+					TextBuffer	aal = (TextBuffer)view.DisplayLines();
+					Point		ptMax = aal.GetVisiblePoint(int.MaxValue, nLine, true, false, false);
 					bool		bDotted = false;
 					bool		bDashed = true;
 
@@ -1024,12 +1024,12 @@ internal class GutterControl : a5
 			{
 				// The line-number and indicator columns are flushed once for all rows at the end,
 				// instead of once per row.
-				_g.f(LNXStart, rcWorkarea.Top, LNXEnd - LNXStart, y - rcWorkarea.Top);
+				_g.ExcludeClipRect(LNXStart, rcWorkarea.Top, LNXEnd - LNXStart, y - rcWorkarea.Top);
 			}
 			// Render indicator box
 			if (bShowLI && !IsEditing() && (y > rcWorkarea.Top))
 			{
-				_g.f(IndicatorX, rcWorkarea.Top, GetMW() - 1, y - rcWorkarea.Top);
+				_g.ExcludeClipRect(IndicatorX, rcWorkarea.Top, GetMW() - 1, y - rcWorkarea.Top);
 			}
 		}
 	}
@@ -1066,7 +1066,7 @@ internal class GutterControl : a5
 			// Update view
 			if (bUpdateUI)
 			{
-				((ChartModel)view).j();
+				((ChartModel)view).UpdateWordWrap();
 				((__.EditorPanel)view).Invalidate();
 			}
 		}
@@ -1115,14 +1115,14 @@ internal class GutterControl : a5
 			if (bUpdate && view != null)
 			{
 				// Update caret position
-				if (view.c4())
+				if (view.IsWordWrap())
 				{
-					view.c0();
+					view.UpdateWordWrap();
 				}
 
 				// Update the view
 				((__.EditorPanel)view).Invalidate();
-				((ChartModel)view).j();
+				((ChartModel)view).UpdateWordWrap();
 			}
 		}
 
@@ -1216,7 +1216,7 @@ internal class GutterControl : a5
 
 			// A zero-height work area together with bCheckPosition makes GetRegionAtPoint examine
 			// just the clicked line.
-			GetRegionAtPoint(view.ak(), new Rectangle(rc.Left, rc.Top, GetPadding(), 0), true, ptPosition.Y, px, ref nIndex, ref bIsMaxLine);
+			GetRegionAtPoint(view.Painter(), new Rectangle(rc.Left, rc.Top, GetPadding(), 0), true, ptPosition.Y, px, ref nIndex, ref bIsMaxLine);
 		}
 
 		return nIndex >= 0;
@@ -1226,16 +1226,16 @@ internal class GutterControl : a5
 	{
 		if (IsOutliningEnabled())
 		{
-			TextBuffer		aal = (TextBuffer)view.ag();
+			TextBuffer		aal = (TextBuffer)view.DisplayLines();
 			position		= view.ClampViewCoords(px, py);
 			// Regions are looked up from the start of the clicked line, whatever column was hit.
 			position.X		= 0;
 			int				line = position.Y;
 			position		= aal.ToRawPoint(position);
 
-			((ILayoutModel)view.aq()).IndexOfItem(ranges, position.Y);
+			((ILayoutModel)view.Outlining()).IndexOfItem(ranges, position.Y);
 
-			Point			ptMax = aal.a(int.MaxValue, line, true, false, false);
+			Point			ptMax = aal.GetVisiblePoint(int.MaxValue, line, true, false, false);
 			bool			firstDetect = false;
 
 			foreach (VelneNo.Syntax.ITokenInfo _tag in ranges)
@@ -1250,7 +1250,7 @@ internal class GutterControl : a5
 			if (firstDetect)
 			{
 				int				markerXStart = GetMarginX(true) + GetTextBounds().Left;
-				int				rowHeight = view.ak().t();
+				int				rowHeight = view.Painter().LineHeight;
 				Point			mp = DecodePosition(px, py);
 				int				indent = GetTextBounds().Top;
 				// Snaps the point to its row top relative to the text area. A zero row height uses
@@ -1366,7 +1366,7 @@ internal class GutterControl : a5
 
 	public void Draw(__.IGraphicsContext A_0, Rectangle A_1)
 	{
-		DrawGutter(A_0, A_1, view != null ? view.au().g() : 0);
+		DrawGutter(A_0, A_1, view != null ? view.Scrolling().get_Line() : 0);
 	}
 
 	/// <summary>
@@ -1377,16 +1377,16 @@ internal class GutterControl : a5
 	{
 		if (Align(ref A_1))
 		{
-			Color			clrOld = A_0.h();
+			Color			clrOld = A_0.BackColor;
 
 			try
 			{
-				if (A_0.t() > 0)
+				if (A_0.LineHeight > 0)
 				{
-					A_2			+= A_1.Top / A_0.t();
+					A_2			+= A_1.Top / A_0.LineHeight;
 				}
 
-				A_0.i((backBrush is SolidBrush ? ((SolidBrush)backBrush).Color : EditorDefaults.ControlFaceColor));
+				A_0.BackColor = (backBrush is SolidBrush ? ((SolidBrush)backBrush).Color : EditorDefaults.ControlFaceColor);
 
 				tokenState.Reset();
 				// When the host handles the whole gutter in the Off phase, nothing else is drawn
@@ -1404,11 +1404,11 @@ internal class GutterControl : a5
 				{
 					if (!IsEditing())
 					{
-						A_0.a(0, A_1.Top, startX - 1, A_1.Height);
+						A_0.FillRectangle(0, A_1.Top, startX - 1, A_1.Height);
 					}
 					// The border sits one pixel left of the marker column, so the column keeps its
 					// full width.
-					A_0.a(startX - 1, 0, startX - 1, A_1.Bottom - 1, GetBorderPen().Color, (int)GetBorderPen().Width, GetBorderPen().DashStyle);
+					A_0.DrawDashedLine(startX - 1, 0, startX - 1, A_1.Bottom - 1, GetBorderPen().Color, (int)GetBorderPen().Width, GetBorderPen().DashStyle);
 				}
 
 				// Draw gutter divider
@@ -1419,10 +1419,10 @@ internal class GutterControl : a5
 
 					if (!IsEditing())
 					{
-						A_0.i(markerFillColor);
-						A_0.a(left, A_1.Top, width, A_1.Height);
+						A_0.BackColor = markerFillColor;
+						A_0.FillRectangle(left, A_1.Top, width, A_1.Height);
 					}
-					A_0.b(left + width - 1, 0, left + width - 1, A_1.Bottom, markerBorderColor);
+					A_0.DrawDottedLine(left + width - 1, 0, left + width - 1, A_1.Bottom, markerBorderColor);
 				}
 
 				// Draw right border
@@ -1439,10 +1439,10 @@ internal class GutterControl : a5
 						{
 							if (!IsEditing())
 							{
-								A_0.i(numberColor);
-								A_0.a(left, A_1.Top, right - left, A_1.Height);
+								A_0.BackColor = numberColor;
+								A_0.FillRectangle(left, A_1.Top, right - left, A_1.Height);
 							}
-							A_0.b(right - 1, 0, right - 1, A_1.Bottom, separatorColor);
+							A_0.DrawDottedLine(right - 1, 0, right - 1, A_1.Bottom, separatorColor);
 						}
 					}
 				}
@@ -1450,21 +1450,21 @@ internal class GutterControl : a5
 				// Fill rectangles      
 				if (!IsEditing())
 				{
-					if (((view.aq().a5() & EditFlags.Flag1) == 0) || !GetShowLineNumbers())
+					if (((view.Outlining().LayoutGrid() & EditFlags.Flag1) == 0) || !GetShowLineNumbers())
 					{
 						width			= GetLIW();
 						if (width != 0)
 						{
-							A_0.i(((ChartModel)view).e(false));
-							A_0.a(GetMarginX(false), A_1.Top, width, A_1.Height);
+							A_0.BackColor = ((ChartModel)view).GetBackColor(false);
+							A_0.FillRectangle(GetMarginX(false), A_1.Top, width, A_1.Height);
 						}
 					}
 
 					width		= GetLNW(true);
 					if (width != 0)
 					{
-						A_0.i(((ChartModel)view).e(false));
-						A_0.a(GetLNX(), A_1.Top, width, A_1.Height);
+						A_0.BackColor = ((ChartModel)view).GetBackColor(false);
+						A_0.FillRectangle(GetLNX(), A_1.Top, width, A_1.Height);
 					}
 				}
 
@@ -1472,7 +1472,7 @@ internal class GutterControl : a5
 			}
 			finally
 			{
-				A_0.i(clrOld);
+				A_0.BackColor = clrOld;
 			}
 		}
 	}
@@ -1843,7 +1843,7 @@ internal class GutterControl : a5
 	{
 		// Takes the view's text-area bounds but always replaces the width with the gutter's
 		// content width.
-		Rectangle			r = view != null ? ((ChartModel)view).af(true) : new Rectangle(0, 0, 0, 0);
+		Rectangle			r = view != null ? ((ChartModel)view).GetDisplayBounds(true) : new Rectangle(0, 0, 0, 0);
 
 		r.Width				= GetContentWidth();
 
@@ -1992,9 +1992,9 @@ internal class GutterControl : a5
 		{
 			showLineNumbers = A_0;
 			// Moving the caret is needed because showing or hiding numbers shifts the text origin.
-			if (view != null && view.c4())
+			if (view != null && view.IsWordWrap())
 			{
-				view.c0();
+				view.UpdateWordWrap();
 			}
 
 			RequestRedraw();
@@ -2578,5 +2578,45 @@ internal class GutterControl : a5
 	public void RemoveLineNumberFormatting(StateChangedHandler A_0)
 	{
 		lineNumberFormatting		-= A_0;
+	}
+	// The setters the view, the print job and the settings dialog call through a5.
+	void a5.a(a5 A_0)
+	{
+		CopyFrom(A_0);
+	}
+
+	void a5.a(RenderFlags A_0)
+	{
+		SetOptions(A_0);
+	}
+
+	void a5.a(Color A_0)
+	{
+		SetBackColor(A_0);
+	}
+
+	void a5.b(Color A_0)
+	{
+		SetBorderColor(A_0);
+	}
+
+	void a5.c(Color A_0)
+	{
+		SetNumberColor(A_0);
+	}
+
+	void a5.d(Color A_0)
+	{
+		SetHighlightColor(A_0);
+	}
+
+	void a5.f(Color A_0)
+	{
+		SetMarkerFillColor(A_0);
+	}
+
+	void a5.g(Color A_0)
+	{
+		SetMarkerBorderColor(A_0);
 	}
 }

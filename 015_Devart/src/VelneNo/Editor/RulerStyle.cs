@@ -67,8 +67,8 @@ namespace VelneNo.Editor
 			{
 				((EditorPanel)_IEditor).Invalidate();
 				if(ensureVisible 
-					&& _IEditor.IsDirty
-					&& _IEditor.IsLocked
+					&& _IEditor.get_IsDirty()
+					&& _IEditor.get_IsLocked()
 					)
 				{
 					_IEditor.IsReadOnly();
@@ -91,14 +91,14 @@ namespace VelneNo.Editor
 			{
 				ChartModel myBox = (ChartModel)(object)_IEditor;
 				Rectangle rectangle;
-				if(myBox.PageGrid.Alignment == AlignMode.Right)
+				if(myBox.Pages().Alignment() == AlignMode.Right)
 				{
-					IPrintLayout item = myBox.PageGrid.CellAtIndex(screenX, screenY);
+					IPrintLayout item = myBox.Pages().CellAtIndex(screenX, screenY);
 					if(item == null)
 					{
 						return;
 					}
-					rectangle = item.Bounds;
+					rectangle = item.get_Bounds();
 				}
 				else
 				{
@@ -194,12 +194,12 @@ namespace VelneNo.Editor
 		{
 			if(_IEditor != null)
 			{
-				if(_IEditor.Grid.Alignment == AlignMode.Right)
+				if(_IEditor.Pages().Alignment() == AlignMode.Right)
 				{
-					IPrintLayout item = _IEditor.Grid.CellAtIndex(screenX, screenY);
+					IPrintLayout item = _IEditor.Pages().CellAtIndex(screenX, screenY);
 					// In right-aligned grid mode, a point outside every cell, or outside the cell
 					// returned, never counts as a hit.
-					if(item == null || !item.Bounds.Contains(screenX, screenY))
+					if(item == null || !item.get_Bounds().Contains(screenX, screenY))
 					{
 						return false;
 					}
@@ -245,7 +245,7 @@ namespace VelneNo.Editor
 		{
 			if(!_IlockedMoved) 
 			{
-				dc.DrawLine(
+				dc.DrawDashedLine(
 					rect.Left
 					, 0
 					, rect.Left
@@ -271,7 +271,7 @@ namespace VelneNo.Editor
 					, _IrowPen.Color);
 				return;
 			}
-			dc.DrawLine(
+			dc.DrawDashedLine(
 				rect.Left
 				, 0
 				, rect.Left

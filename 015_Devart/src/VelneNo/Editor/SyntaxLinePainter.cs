@@ -12,11 +12,12 @@ namespace VelneNo.Editor
 		public SyntaxLinePainter(IGraphicsContext graphics, ChartModel iEditor)
 			: base(graphics, iEditor)
 		{
+			_g = graphics;
 			_ColoringEditor = iEditor;
 			_DisplayLines = iEditor.DisplayLines();
 			_WhiteSpace = iEditor.WhiteSpace();
 			_Selection = iEditor.Selection();
-			_LexStyles = iEditor.LexStyles();
+			_LexStyles = (SeriesList)iEditor.LexStyles();
 			_LineSeparator = iEditor.LineSeparator();
 			_Gutter = iEditor.Gutter();
 			_Braces = iEditor.Braces();
@@ -36,16 +37,16 @@ namespace VelneNo.Editor
 			foreach (ISyntaxRange mark in ctrl.IsVisible())
 			{
 				Point position = mark.Location;
-				if (position.X >= ctrl.MarkSaved().GetLineLength(mark.Location.Y))
+				if (position.X >= ctrl.MarkSaved().CountAt(mark.Location.Y))
 					_separatorMarks[mark.Location.Y] = true;
 			}
 		}
 
 		private void drawSelectionLine(int x, int y, int xRight, int yBottom, int style, int linePos, int textLine, string word, bool isSelected, bool isBackground)
 		{
-			if (_LineSeparator.BorderColor() != Color.Empty)
+			if (_LineSeparator.Border != Color.Empty)
 			{
-				_g.SetPenColor(_LineSeparator.BorderColor());
+				_g.BorderColor = _LineSeparator.Border;
 				Rectangle rect = new Rectangle(x, y, xRight - x, yBottom - y);
 				StyleFlags dtf = StyleFlags.Flag5;
 				if (!isBackground)
@@ -78,9 +79,9 @@ namespace VelneNo.Editor
 		/// </summary>
 		private void drawLineColor(int x, int y, int xRight, int yBottom, int style, int linePos, int textLine, string word, bool isSelected, bool isBackground, ISeries lineColor)
 		{
-			if (lineColor.LineColor() != Color.Empty)
+			if (lineColor.Outline != Color.Empty)
 			{
-				_g.SetPenColor(lineColor.LineColor());
+				_g.BorderColor = lineColor.Outline;
 				Rectangle rect = new Rectangle(x, y, xRight - x, yBottom - y);
 				StyleFlags dtf = StyleFlags.Flag24;
 				if (!isBackground)
@@ -119,7 +120,7 @@ namespace VelneNo.Editor
 
 			// A range line colour is drawn around the background only when its flag asks for it;
 			// otherwise it is drawn around the text in drawText.
-			if (lineColor != null && lineColor.LineColor() != Color.Empty && (lineColor.LineFlags() & MarkFlags.Flag1) != 0)
+			if (lineColor != null && lineColor.Outline != Color.Empty && (lineColor.Flags & MarkFlags.Flag1) != 0)
 				drawLineColor(x, y - 1, x + w, y + h - 1, -1, 0, textLine, string.Empty, isSelected, true, lineColor);
 			if (isHighlighted)
 				drawSelectionLine(x, y - 1, x + w, y + h - 1, -1, 0, textLine, string.Empty, isSelected, true);
@@ -135,14 +136,14 @@ namespace VelneNo.Editor
 			{
 				// A range colour with its flag set wins over the highlighted-row fill, which wins
 				// over the plain back colour.
-				Color pColor = (wordColor != null && (wordColor.Flags & MarkFlags.Flag1) != 0) ? wordColor.ResolveForeground(_ColoringEditor.GetBackColor(isReadOnly)) : ((isHighlighted && _LineSeparator.FillColor() != Color.Empty) ? _LineSeparator.FillColor() : _ColoringEditor.GetBackColor(isReadOnly));
+				Color pColor = (wordColor != null && (wordColor.Flags & MarkFlags.Flag1) != 0) ? wordColor.ResolveForeground(_ColoringEditor.GetBackColor(isReadOnly)) : ((isHighlighted && _LineSeparator.Background != Color.Empty) ? _LineSeparator.Background : _ColoringEditor.GetBackColor(isReadOnly));
 				// The trailing area counts as selected when a selection option extends it, in
 				// block mode, or when an empty row is fully selected.
-				bool selected = hasSelection && (4 & (int)_Selection.Options()) != 0 || _Selection.SelectionType() == SelectionType.Block || isFullySelected;
+				bool selected = hasSelection && (4 & (int)_Selection.CommandBinding()) != 0 || _Selection.CommandSelectionType() == SelectionType.Block || isFullySelected;
 				// With a transparent control or back image the unselected background is skipped so
 				// the image stays visible, unless a highlight or range colour must be shown.
 				bool transparent = (_ColoringEditor.IsTransparent() || _ColoringEditor.HasBackImage()) && !isHighlighted && wordColor == null;
-				int height = _g.GetCharHeight();
+				int height = _g.LineHeight;
 				if (selected)
 				{
 					// A fully selected empty row gets a one-column selection so the band has
@@ -167,14 +168,14 @@ namespace VelneNo.Editor
 						startPos = Math.Max(startPos, point.X);
 						if (startPos > point.X && !transparent)
 						{
-							_g.SetBackColor(pColor);
+							_g.BackColor = pColor;
 							drawBackground(point.X, point.Y, startPos - point.X, height, currentLine, false, isHighlighted, (ISeries)wordColor);
 						}
-						_g.SetBackColor(_SelectionBackColor);
+						_g.BackColor = _SelectionBackColor;
 						drawBackground(startPos, point.Y, endPos - startPos, height, currentLine, true, isHighlighted, (ISeries)wordColor);
 						if (endPos < xRight && !transparent)
 						{
-							_g.SetBackColor(pColor);
+							_g.BackColor = pColor;
 							drawBackground(endPos, point.Y, xRight - endPos, height, currentLine, false, isHighlighted, (ISeries)wordColor);
 						}
 						// The selected case has already painted the whole trailing area, so guides
@@ -184,8 +185,8 @@ namespace VelneNo.Editor
 				}
 				if (!transparent)
 				{
-					_g.SetBackColor(pColor);
-					drawBackground(point.X, point.Y, xRight - point.X, _g.GetCharHeight(), currentLine, false, isHighlighted, (ISeries)wordColor);
+					_g.BackColor = pColor;
+					drawBackground(point.X, point.Y, xRight - point.X, _g.LineHeight, currentLine, false, isHighlighted, (ISeries)wordColor);
 				}
 
 				if (drawGuides)
@@ -198,7 +199,7 @@ namespace VelneNo.Editor
 						{
 							if (!hasSelection || i < selStart || i > selEnd)
 							{
-								int pos = _g.TextWidth(' ', i) + startX;
+								int pos = _g.MeasureChar(' ', i) + startX;
 								this.drawLine(pos, point.Y, point.Y + height);
 							}
 						}
@@ -215,8 +216,8 @@ namespace VelneNo.Editor
 		{
 			if (color != Color.Empty && style != 0 && rect.Width >= 0)
 			{
-				Color bkColor = _g.GetPenColor();
-				_g.SetPenColor(color);
+				Color bkColor = _g.BorderColor;
+				_g.BorderColor = color;
 				if ((style & Border3DSide.Left) != 0)
 				{
 					_g.DrawLine(rect.X, rect.Y, rect.X, rect.Y + rect.Height - 1);
@@ -233,7 +234,7 @@ namespace VelneNo.Editor
 				{
 					_g.DrawLine(rect.X, rect.Y + rect.Height - 1, rect.X + rect.Width - 1, rect.Y + rect.Height - 1);
 				}
-				_g.SetPenColor(bkColor);
+				_g.BorderColor = bkColor;
 			}
 		}
 
@@ -245,7 +246,7 @@ namespace VelneNo.Editor
 		{
 			if (xPos == int.MaxValue)
 			{
-				if ((4 & (int)_ColoringEditor.Selection().Options()) != 0 || _Selection.SelectionType() == SelectionType.Block)
+				if ((4 & (int)_ColoringEditor.Selection().CommandBinding()) != 0 || _Selection.CommandSelectionType() == SelectionType.Block)
 				{
 					xPos = _ColoringEditor.DisplaySize().Width;
 				}
@@ -271,7 +272,7 @@ namespace VelneNo.Editor
 			x1 = 0; x2 = 0;
 			if (indexLine < 0 || indexLine >= _DisplayLines.GetCount())
 				return false;
-			if (!_Selection.GetSelectionBounds(indexLine, out x1, out x2))
+			if (!_Selection.TryGetSelectionLine(indexLine, out x1, out x2))
 				return false;
 			if (x2 <= x1)
 				return false;
@@ -291,7 +292,7 @@ namespace VelneNo.Editor
 
 			if (visibleRIghtWidthRE > nonVisibleBeforeWidthRE)
 			{
-				this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.GetCharHeight()), Border3DSide.Left | Border3DSide.Right, _Selection.BorderColor());
+				this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Left | Border3DSide.Right, _Selection.CommandHighlightColor());
 
 				int visLineStart, visLineEnd;
 				if (_canColoringBlockLines(line - 1, out visLineStart, out visLineEnd))
@@ -301,34 +302,34 @@ namespace VelneNo.Editor
 					if (visLineStart > nonVisibleBeforeWidthRE)
 					{
 						visLineStart = Math.Min(visLineStart, visibleRIghtWidthRE);
-						this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, Math.Min(visLineStart, visLineEnd) - nonVisibleBeforeWidthRE, _g.GetCharHeight()), Border3DSide.Top, _Selection.BorderColor());
+						this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, Math.Min(visLineStart, visLineEnd) - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Top, _Selection.CommandHighlightColor());
 					}
 					// Where the row above ends earlier, the uncovered right part of the top edge
 					// is drawn.
 					if (visLineEnd < visibleRIghtWidthRE)
 					{
-						this._drawBounds(new Rectangle(visLineEnd, yPosY, visibleRIghtWidthRE - visLineEnd, _g.GetCharHeight()), Border3DSide.Top, _Selection.BorderColor());
+						this._drawBounds(new Rectangle(visLineEnd, yPosY, visibleRIghtWidthRE - visLineEnd, _g.LineHeight), Border3DSide.Top, _Selection.CommandHighlightColor());
 					}
 				}
 				else
 				{
-					this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.GetCharHeight()), Border3DSide.Top, _Selection.BorderColor());
+					this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Top, _Selection.CommandHighlightColor());
 				}
 				if (_canColoringBlockLines(line + 1, out visLineStart, out visLineEnd))
 				{
 					if (visLineStart > nonVisibleBeforeWidthRE)
 					{
 						visLineStart = Math.Min(visLineStart, visibleRIghtWidthRE);
-						this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visLineStart - nonVisibleBeforeWidthRE, _g.GetCharHeight()), Border3DSide.Bottom, _Selection.BorderColor());
+						this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visLineStart - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Bottom, _Selection.CommandHighlightColor());
 					}
 					if (visLineEnd < visibleRIghtWidthRE)
 					{
 						visLineEnd = Math.Max(visLineEnd, nonVisibleBeforeWidthRE);
-						this._drawBounds(new Rectangle(visLineEnd, yPosY, visibleRIghtWidthRE - visLineEnd, _g.GetCharHeight()), Border3DSide.Bottom, _Selection.BorderColor());
+						this._drawBounds(new Rectangle(visLineEnd, yPosY, visibleRIghtWidthRE - visLineEnd, _g.LineHeight), Border3DSide.Bottom, _Selection.CommandHighlightColor());
 					}
 				}
 				else
-					this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.GetCharHeight()), Border3DSide.Bottom, _Selection.BorderColor());
+					this._drawBounds(new Rectangle(nonVisibleBeforeWidthRE, yPosY, visibleRIghtWidthRE - nonVisibleBeforeWidthRE, _g.LineHeight), Border3DSide.Bottom, _Selection.CommandHighlightColor());
 			}
 		}
 
@@ -340,32 +341,32 @@ namespace VelneNo.Editor
 		private void drawActiveSpans(IGraphicsContext pkg)
 		{
 			TextEditor editor = (TextEditor)_ColoringEditor.Source();
-			if (editor.ActiveRange() != null && editor.CanUndo().Contains((Extent)editor.ActiveRange()))
+			if (editor.ActiveRange != null && editor.CanUndo().Contains((Extent)editor.ActiveRange))
 			{
 				foreach (MarkedSpan link in editor.CanUndo())
 				{
-					if (link.OpenTag() == editor.ActiveRange().OpenTag())
+					if (link.OpenTag == editor.ActiveRange.OpenTag)
 					{
-						Point sourcePos = link.End();
-						Point destPos = link.Start();
+						Point sourcePos = link.End;
+						Point destPos = link.Start;
 						// Empty spans are skipped because they would give a zero-size box.
 						if (sourcePos.Y == destPos.Y && sourcePos.X == destPos.X)
 							continue;
-						Point connSourcePos = _ColoringEditor.TextToScreen(link.Start());
-						Point connDestPos = _ColoringEditor.TextToScreen(link.End());
+						Point connSourcePos = _ColoringEditor.TextToScreen(link.Start);
+						Point connDestPos = _ColoringEditor.TextToScreen(link.End);
 						// Height covers every text row from start to end plus one row, as screen
 						// points mark the top of a row.
-						Rectangle rect = new Rectangle(connSourcePos, new Size(connDestPos.X - connSourcePos.X, connDestPos.Y - connSourcePos.Y + pkg.GetCharHeight()));
-						Color color = (_CodeSnippetStyle != null) ? _CodeSnippetStyle.Color : EditorDefaults.PlainTextColor;
-						if ((object)link == (object)editor.ActiveRange())
+						Rectangle rect = new Rectangle(connSourcePos, new Size(connDestPos.X - connSourcePos.X, connDestPos.Y - connSourcePos.Y + pkg.LineHeight));
+						Color color = (_CodeSnippetStyle != null) ? _CodeSnippetStyle.ForeColor : EditorDefaults.PlainTextColor;
+						if ((object)link == (object)editor.ActiveRange)
 						{
-							Color oldColor = pkg.GetBackColor();
-							pkg.SetBackColor(color);
-							pkg.DrawRectangle(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
-							pkg.SetBackColor(oldColor);
+							Color oldColor = pkg.BackColor;
+							pkg.BackColor = color;
+							pkg.FrameRectOutline(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
+							pkg.BackColor = oldColor;
 						}
 						else
-							pkg.DrawRectangle(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1, color);
+							pkg.DrawBox(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1, color);
 					}
 				}
 			}
@@ -373,10 +374,10 @@ namespace VelneNo.Editor
 
 		private void drawLine(int x, int yTop, int yBottom)
 		{
-			Color brushColor = _g.GetPenColor();
-			_g.SetPenColor(_ColoringEditor.IndentGuideColor());
+			Color brushColor = _g.BorderColor;
+			_g.BorderColor = _ColoringEditor.IndentGuideColor();
 			_g.DrawLine(x, yTop, x, yBottom);
-			_g.SetPenColor(brushColor);
+			_g.BorderColor = brushColor;
 		}
 
 		/// <summary>
@@ -396,42 +397,42 @@ namespace VelneNo.Editor
 			string tmpWord = (startPos == 0 && endPos == -1) ? word : word.Substring(startPos, endPos - startPos + 1);
 			if (fs != null)
 			{
-				_g.SetFontStyle(this.GetFontStyle(fs.FontStyle, tt));
+				_g.Style = this.GetFontStyle(fs.FontStyle, tt);
 				if (isSelected)
 				{
-					_g.SetForeColor(this.ResolveSelectionColor(this.GetForeColor(fs.Color, tt)));
-					_g.SetBackColor(_SelectionBackColor);
+					_g.TextColor = this.ResolveSelectionColor(this.GetForeColor(fs.ForeColor, tt));
+					_g.BackColor = _SelectionBackColor;
 				}
 				else
 				{
-					if (isHighlighted && _LineSeparator.ResetAccentColor() != Color.Empty)
-						_g.SetForeColor(_LineSeparator.ResetAccentColor());
+					if (isHighlighted && _LineSeparator.Foreground != Color.Empty)
+						_g.TextColor = _LineSeparator.Foreground;
 					else
-						_g.SetForeColor(this.GetForeColor(fs.Color, tt));
-					if (isHighlighted && _LineSeparator.FillColor() != Color.Empty)
-						_g.SetBackColor(_LineSeparator.FillColor());
+						_g.TextColor = this.GetForeColor(fs.ForeColor, tt);
+					if (isHighlighted && _LineSeparator.Background != Color.Empty)
+						_g.BackColor = _LineSeparator.Background;
 					else
-						_g.SetBackColor(this.GetBackColor(fs.BackColor != Color.Empty ? fs.BackColor : _ColoringEditor.GetBackColor(isReadOnly), tt));
+						_g.BackColor = this.GetBackColor(fs.BackColor != Color.Empty ? fs.BackColor : _ColoringEditor.GetBackColor(isReadOnly), tt);
 				}
 			}
 			else
 			{
-				_g.SetFontStyle(this.GetFontStyle(_ColoringEditor.Font.Style, tt));
+				_g.Style = this.GetFontStyle(_ColoringEditor.Font.Style, tt);
 				if (isSelected)
 				{
-					_g.SetForeColor(_SelectionForeColor);
-					_g.SetBackColor(_SelectionBackColor);
+					_g.TextColor = _SelectionForeColor;
+					_g.BackColor = _SelectionBackColor;
 				}
 				else
 				{
-					if (isHighlighted && _LineSeparator.ResetAccentColor() != Color.Empty)
-						_g.SetForeColor(_LineSeparator.ResetAccentColor());
+					if (isHighlighted && _LineSeparator.Foreground != Color.Empty)
+						_g.TextColor = _LineSeparator.Foreground;
 					else
-						_g.SetForeColor(this.GetForeColor(_ColoringEditor.ForeColor, tt));
-					if (isHighlighted && _LineSeparator.FillColor() != Color.Empty)
-						_g.SetBackColor(_LineSeparator.FillColor());
+						_g.TextColor = this.GetForeColor(_ColoringEditor.ForeColor, tt);
+					if (isHighlighted && _LineSeparator.Background != Color.Empty)
+						_g.BackColor = _LineSeparator.Background;
 					else
-						_g.SetBackColor(this.GetBackColor(_ColoringEditor.GetBackColor(isReadOnly), tt));
+						_g.BackColor = this.GetBackColor(_ColoringEditor.GetBackColor(isReadOnly), tt);
 				}
 			}
 
@@ -444,29 +445,29 @@ namespace VelneNo.Editor
 				{
 					if ((tt & LayoutFlags.Flag3) == 0 && (tt & LayoutFlags.Flag8) == 0)
 					{
-						_g.SetBackColor(wordColor.ResolveForeground(_g.GetBackColor()));
-						textForeColor = wordColor.ResolveBackground(_g.GetForeColor());
-						_g.SetForeColor(textForeColor);
+						_g.BackColor = wordColor.ResolveForeground(_g.BackColor);
+						textForeColor = wordColor.ResolveBackground(_g.TextColor);
+						_g.TextColor = textForeColor;
 					}
 				}
 			}
-			int spaceWidth = _g.TextWidth(tmpWord);
-			Rectangle rect = new Rectangle(point.X, point.Y, spaceWidth, _g.GetCharHeight());
+			int spaceWidth = _g.MeasureText(tmpWord);
+			Rectangle rect = new Rectangle(point.X, point.Y, spaceWidth, _g.LineHeight);
 
 			int spaceExt = -1;
 			// Visible tabs and spaces are replaced by their marker character once per character,
 			// with spaceExt set so each marker keeps the width of one space.
-			if (!isSymbol && _WhiteSpace.Visible())
+			if (!isSymbol && _WhiteSpace.IsEnabled())
 			{
 				if (_WhiteSpace.TabSymbol() != 0 && (tt & LayoutFlags.Flag1) != 0)
 				{
 					tmpWord = new string(_WhiteSpace.TabSymbol(), tmpWord.Length);
-					spaceExt = _g.TextWidth(' ', 1);
+					spaceExt = _g.MeasureChar(' ', 1);
 				}
 				else if (_WhiteSpace.SpaceSymbol() != 0 && (tt & LayoutFlags.Flag2) != 0)
 				{
 					tmpWord = new string(_WhiteSpace.SpaceSymbol(), tmpWord.Length);
-					spaceExt = _g.TextWidth(' ', 1);
+					spaceExt = _g.MeasureChar(' ', 1);
 				}
 			}
 
@@ -481,7 +482,7 @@ namespace VelneNo.Editor
 			// switched back on afterwards for later steps.
 			bool drawOnlyText = (_ColoringEditor.IsTransparent() || hasBackImage) && (!isSelected && !isHighlighted) && wordColor == null;
 			if (drawOnlyText)
-				_g.SetOpaque(false);
+				_g.UseCachedMetrics = false;
 			_cdp.Reset();
 			_cdp.Text = tmpWord;
 			_cdp.Kind = (short)pos;
@@ -489,11 +490,11 @@ namespace VelneNo.Editor
 			_cdp.StartOffset = startPos;
 			if (!HitTestRender(_g, rect, ScrollMode.Off, dtf, _cdp))
 			{
-				_g.DrawText(tmpWord, -1, rect, rect.Left, rect.Top, !hasBackImage, !_ColoringEditor.IsTransparent() && !hasBackImage, spaceExt);
+				_g.DrawTextFormatted(tmpWord, -1, rect, rect.Left, rect.Top, !hasBackImage, !_ColoringEditor.IsTransparent() && !hasBackImage, spaceExt);
 			}
 			HitTestRender(_g, rect, ScrollMode.On, dtf, _cdp);
 			if (drawOnlyText)
-				_g.SetOpaque(true);
+				_g.UseCachedMetrics = true;
 
 			if (wordColor != null && wordColor.Outline != Color.Empty)
 				drawLineColor(rect.Left, rect.Top - 1, rect.Right, rect.Bottom - 1, pos, startPos, textLine, tmpWord, isSelected, false, (ISeries)wordColor);
@@ -502,17 +503,17 @@ namespace VelneNo.Editor
 
 			if ((tt & LayoutFlags.Flag3) != 0)
 			{
-				Color oldPen = _g.GetPenColor();
-				Color oldBack = _g.GetBackColor();
-				_g.SetBackColor(_Outlining.OutlineColor());
-				_g.SetPenColor(_Outlining.OutlineColor());
+				Color oldPen = _g.BorderColor;
+				Color oldBack = _g.BackColor;
+				_g.BackColor = _Outlining.HighlightColor();
+				_g.BorderColor = _Outlining.HighlightColor();
 				if (!HitTestRender(_g, rect, ScrollMode.Off, dtf | StyleFlags.Flag17, _cdp))
 				{
-					_g.DrawRectangle(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
+					_g.FrameRectOutline(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
 				}
 				HitTestRender(_g, rect, ScrollMode.On, dtf | StyleFlags.Flag17, _cdp);
-				_g.SetPenColor(oldPen);
-				_g.SetBackColor(oldBack);
+				_g.BorderColor = oldPen;
+				_g.BackColor = oldBack;
 			}
 
 			if (showGuide)
@@ -520,24 +521,24 @@ namespace VelneNo.Editor
 
 			// The brace box is not drawn for tab, space or blank runs, so it only frames visible
 			// brace text.
-			if (_Braces.UseBorder() && (tt & LayoutFlags.Flag6) != 0 && (tt & LayoutFlags.Flag2) == 0 && (tt & LayoutFlags.Flag1) == 0 && tmpWord.Trim() != string.Empty)
+			if (_Braces.IsPaintAntialiased() && (tt & LayoutFlags.Flag6) != 0 && (tt & LayoutFlags.Flag2) == 0 && (tt & LayoutFlags.Flag1) == 0 && tmpWord.Trim() != string.Empty)
 			{
-				Color oldBack = _g.GetBackColor();
-				_g.SetBackColor(_Braces.BackColor());
+				Color oldBack = _g.BackColor;
+				_g.BackColor = _Braces.PaintColor();
 				if (!HitTestRender(_g, rect, ScrollMode.Off, dtf | StyleFlags.Flag8, _cdp))
 				{
-					_g.DrawRectangle(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
+					_g.FrameRectOutline(rect.Left, rect.Top, rect.Width - 1, rect.Height - 1);
 				}
 				HitTestRender(_g, rect, ScrollMode.On, dtf | StyleFlags.Flag8, _cdp);
-				_g.SetBackColor(oldBack);
+				_g.BackColor = oldBack;
 			}
-			if (((IFindable)_Spelling).StatusVisible() && (tt & LayoutFlags.Flag4) != 0)
+			if (((IFindable)_Spelling).IsStatusVisible() && (tt & LayoutFlags.Flag4) != 0)
 			{
 				if (!HitTestRender(_g, rect, ScrollMode.Off, dtf | StyleFlags.Flag19, _cdp))
 				{
 					// The wave uses the range text colour when there is one, so the underline
 					// stays visible on the range background.
-					_g.DrawWave(rect, textForeColor != Color.Empty ? textForeColor : _Spelling.SpellColor());
+					_g.DrawZigzag(rect, textForeColor != Color.Empty ? textForeColor : _Spelling.FindHighlight());
 				}
 				HitTestRender(_g, rect, ScrollMode.On, dtf | StyleFlags.Flag19, _cdp);
 			}
@@ -545,7 +546,7 @@ namespace VelneNo.Editor
 			{
 				if (!HitTestRender(_g, rect, ScrollMode.Off, dtf | StyleFlags.Flag20, _cdp))
 				{
-					_g.DrawWave(rect, textForeColor != Color.Empty ? textForeColor : (_SyntaxErrorStyle != null ? _SyntaxErrorStyle.Color : EditorDefaults.RemovedTextColor));
+					_g.DrawZigzag(rect, textForeColor != Color.Empty ? textForeColor : (_SyntaxErrorStyle != null ? _SyntaxErrorStyle.ForeColor : EditorDefaults.RemovedTextColor));
 				}
 				HitTestRender(_g, rect, ScrollMode.On, dtf | StyleFlags.Flag20, _cdp);
 			}
@@ -562,7 +563,7 @@ namespace VelneNo.Editor
 			int columnTypePosX1 = 0;
 			int columnTypePosX2 = 0;
 			int indentX = point.X;
-			bool blockSelectionYPos = _SelectionVisible & !_Selection.IsEmpty() && _Selection.GetSelectionBounds(beginPos, out columnTypePosX1, out columnTypePosX2);
+			bool blockSelectionYPos = _SelectionVisible & !_Selection.IsEmptySelection() && _Selection.TryGetSelectionLine(beginPos, out columnTypePosX1, out columnTypePosX2);
 
 			bool isSelected = false;
 			bool isGuide = false;
@@ -570,14 +571,14 @@ namespace VelneNo.Editor
 			// clears once per paint.
 			bool isReadOnly = ((IDocumentOptions)_ColoringEditor.Source()).IsOptionFlagSet(realLine);
 			IList pat_lst = _overlaped_colorers;
-			_ColoringEditor.Source().Ranges().GetRanges(realLine, pat_lst);
+			_ColoringEditor.Source().DocumentFormat().InsertItems(realLine, pat_lst);
 			ColorStyle wordHiColor = FindSpanAt(beginPos, 0, pat_lst);
 			bool showGuides = (wordHiColor == null) && _ColoringEditor.ShowIndentGuides() && _ColoringEditor.IndentGuideColor() != Color.Empty;
 			int lineLength = text.Length;
 			bool isHighlighted = ((LineHighlight)_LineSeparator).ShouldHighlightRow(beginPos, true);
 			int tabIndent = ((GutterControl)_Gutter).GetContentWidth() - point.X;
 			bool isWrapped = false;
-			if (_WhiteSpace.Visible() || _separatorMarks.Count > 0 || showGuides)
+			if (_WhiteSpace.IsEnabled() || _separatorMarks.Count > 0 || showGuides)
 			{
 				// A row is a wrapped continuation when its first column maps to a non-zero x in
 				// its source line; such rows get no indent guides.
@@ -659,7 +660,7 @@ namespace VelneNo.Editor
 				return;
 			}
 
-			if (_WhiteSpace.Visible())
+			if (_WhiteSpace.IsEnabled())
 			{
 				string symbol = string.Empty;
 				if (isWrapped && _WhiteSpace.WrapSymbol() != 0)
@@ -677,18 +678,18 @@ namespace VelneNo.Editor
 					// The end-of-line mark counts as selected only if the selection reaches past
 					// the last column and extends beyond text.
 					isSelected = blockSelectionYPos
-						&& ((4 & (int)_ColoringEditor.Selection().Options()) != 0 || _Selection.SelectionType() == SelectionType.Block)
+						&& ((4 & (int)_ColoringEditor.Selection().CommandBinding()) != 0 || _Selection.CommandSelectionType() == SelectionType.Block)
 						&& columnTypePosX1 <= lineLength && columnTypePosX2 > lineLength;
 					point.X += drawText(point, symbol, 256, wordHiColor, isSelected, beginPos, 0, 0, true, isHighlighted, isReadOnly, isGuide);
 				}
 			}
 
 			this.drawSelection(rectTypePosRight, point, wordHiColor, blockSelectionYPos,
-				blockSelectionYPos && text == string.Empty && columnTypePosX1 == 0 && columnTypePosX2 == int.MaxValue && (4 & (int)_Selection.Options()) == 0,
+				blockSelectionYPos && text == string.Empty && columnTypePosX1 == 0 && columnTypePosX2 == int.MaxValue && (4 & (int)_Selection.CommandBinding()) == 0,
 				tabIndent, columnTypePosX1, columnTypePosX2, beginPos, isHighlighted, isReadOnly, showGuides, indentX,
 				text.TrimStart() == string.Empty ? guideCount : 0);
 
-			if (blockSelectionYPos && (_Selection.Options() & ExportOptions.Option12) != 0 && _Selection.BorderColor() != Color.Empty)
+			if (blockSelectionYPos && (_Selection.CommandBinding() & ExportOptions.Option12) != 0 && _Selection.CommandHighlightColor() != Color.Empty)
 				_drawBorderOfSelectionBlock(columnTypePosX1, columnTypePosX2, point.Y, beginPos, text.Length);
 
 			// The separator marker is shown after the text of source lines recorded by
@@ -699,13 +700,13 @@ namespace VelneNo.Editor
 
 		private void drawMarkers(int xRight, Point point, int textLine, ColorStyle wordColor)
 		{
-			Rectangle rect = new Rectangle(point.X, point.Y, _g.GetCharWidth(), _g.GetCharHeight());
+			Rectangle rect = new Rectangle(point.X, point.Y, _g.CharWidth, _g.LineHeight);
 			_cdp.Reset();
 			_cdp.EndOffset = textLine;
 			if (!HitTestRender(_g, rect, ScrollMode.Off, StyleFlags.Flag9 | StyleFlags.Flag20, _cdp))
 			{
-				Color color = wordColor != null ? wordColor.ResolveBackground(_g.GetForeColor()) : Color.Empty;
-				_g.DrawWave(rect, color != Color.Empty ? color : (_SyntaxErrorStyle != null ? _SyntaxErrorStyle.Color : EditorDefaults.RemovedTextColor));
+				Color color = wordColor != null ? wordColor.ResolveBackground(_g.TextColor) : Color.Empty;
+				_g.DrawZigzag(rect, color != Color.Empty ? color : (_SyntaxErrorStyle != null ? _SyntaxErrorStyle.ForeColor : EditorDefaults.RemovedTextColor));
 			}
 			HitTestRender(_g, rect, ScrollMode.On, StyleFlags.Flag9 | StyleFlags.Flag20, _cdp);
 		}
@@ -716,7 +717,7 @@ namespace VelneNo.Editor
 		/// </summary>
 		private bool _drawSimpleText(Rectangle rect, Point point, int textLine, bool isReadOnly, ColorStyle wordColor)
 		{
-			if (_WhiteSpace.Visible() && _WhiteSpace.EofSymbol() != 0)
+			if (_WhiteSpace.IsEnabled() && _WhiteSpace.EofSymbol() != 0)
 			{
 				int right = rect.Right;
 				int count = _ColoringEditor.Lines().Count;
@@ -741,8 +742,8 @@ namespace VelneNo.Editor
 				Point point = _DisplayLines.ReadRange(pos, line);
 				foreach (RangeStyle range in ranges)
 				{
-					Point start = new Point(range.Column(), ((TokenPosition)range).ViewportOrigin());
-					Point end = range.ViewportWidth() != null ? range.ViewportWidth().EndPoint() : new Point(int.MaxValue, ((TokenPosition)range).ViewportOrigin());
+					Point start = new Point(range.Column(), ((TokenPosition)range).Row());
+					Point end = range.ViewportWidth() != null ? range.ViewportWidth().b() : new Point(int.MaxValue, ((TokenPosition)range).Row());
 					if (point.Y > start.Y || point.Y == start.Y && point.X >= start.X)
 					{
 						if (point.Y < end.Y || point.Y == end.Y && point.X < end.X)
@@ -760,7 +761,7 @@ namespace VelneNo.Editor
 		{
 			// A selection option keeps token colours in the selection; otherwise the selection
 			// fore colour is used.
-			if ((8 & (int)_Selection.Options()) != 0)
+			if ((8 & (int)_Selection.CommandBinding()) != 0)
 				return color;
 			return _SelectionForeColor;
 		}
@@ -773,9 +774,9 @@ namespace VelneNo.Editor
 		public override FontStyle GetFontStyle(FontStyle style, LayoutFlags flags)
 		{
 			if ((flags & LayoutFlags.Flag5) != 0)
-				return style | _HyperText.TextStyle();
-			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.UseBorder())
-				return style | _Braces.TextStyle();
+				return style | _HyperText.get_FontStyle();
+			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.IsPaintAntialiased())
+				return style | _Braces.PaintFontStyle();
 			return style;
 		}
 
@@ -788,23 +789,23 @@ namespace VelneNo.Editor
 			Color result;
 			if ((flags & LayoutFlags.Flag5) != 0)
 			{
-				result = _HyperText.ForeColor();
+				result = _HyperText.get_TextColor();
 				if (result != Color.Empty)
 					return result;
 			}
 			if ((flags & LayoutFlags.Flag1) != 0 || (flags & LayoutFlags.Flag2) != 0)
 			{
-				result = _WhiteSpace.SymbolColor();
+				result = _WhiteSpace.Accent();
 				if (result != Color.Empty)
 					return result;
 			}
 			if ((flags & LayoutFlags.Flag3) != 0)
 			{
-				result = _Outlining.OutlineColor();
+				result = _Outlining.HighlightColor();
 				if (result != Color.Empty)
 					return result;
 			}
-			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.UseBorder())
+			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.IsPaintAntialiased())
 			{
 				result = _Braces.ForeColor();
 				if (result != Color.Empty)
@@ -821,16 +822,16 @@ namespace VelneNo.Editor
 				if (snippetColor != Color.Empty)
 					return snippetColor;
 			}
-			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.UseBorder())
+			if ((flags & LayoutFlags.Flag6) != 0 && !_Braces.IsPaintAntialiased())
 			{
-				Color braceColor = _Braces.BackColor();
+				Color braceColor = _Braces.PaintColor();
 				if (braceColor != Color.Empty)
 					return braceColor;
 			}
 			// An empty colour falls back to the current back colour, so tokens without their own
 			// colour blend with the row.
 			if (color == Color.Empty)
-				return _g.GetBackColor();
+				return _g.BackColor;
 			return color;
 		}
 
@@ -862,21 +863,21 @@ namespace VelneNo.Editor
 			_overlaped_colorers.Clear();
 			if (_ColoringEditor.IsFocused())
 			{
-				_SelectionBackColor = _Selection.BackColor();
-				_SelectionForeColor = _Selection.ForeColor();
+				_SelectionBackColor = _Selection.CommandBackColor();
+				_SelectionForeColor = _Selection.CommandForeColor();
 				_SelectionVisible = true;
 			}
 			else
 			{
 				// When unfocused, a selection option hides the selection and inactive colours are
 				// used.
-				_SelectionVisible = (16 & (int)_Selection.Options()) == 0;
-				_SelectionBackColor = _Selection.InactiveBackColor();
-				_SelectionForeColor = _Selection.InactiveForeColor();
+				_SelectionVisible = (16 & (int)_Selection.CommandBinding()) == 0;
+				_SelectionBackColor = _Selection.CommandErrorColor();
+				_SelectionForeColor = _Selection.CommandBorderColor();
 			}
-			_SyntaxErrorStyle = this.RenderMode() != null ? this.RenderMode().Settings().Styles().FindStyle(LocalizedStrings.SyntaxErrorsInternalName) : null;
-			_CodeSnippetStyle = this.RenderMode() != null ? this.RenderMode().Settings().Styles().FindStyle(LocalizedStrings.CodeSnippetsInternalName) : null;
-			int lineHeight = graphics.GetCharHeight();
+			_SyntaxErrorStyle = this.RenderMode() != null ? this.RenderMode().Settings().Styles.FindStyle(LocalizedStrings.SyntaxErrorsInternalName) : null;
+			_CodeSnippetStyle = this.RenderMode() != null ? this.RenderMode().Settings().Styles.FindStyle(LocalizedStrings.CodeSnippetsInternalName) : null;
+			int lineHeight = graphics.LineHeight;
 			int indent = 0;
 			for (int i = beginPos; i < endPos; ++i)
 			{
@@ -886,14 +887,14 @@ namespace VelneNo.Editor
 				// not followed by another.
 				if (pointer.Y > Rect.Bottom || pointer.Y == Rect.Bottom && LastLine)
 					break;
-				if ((_ColoringEditor.LineSeparator().HighlightMode() & PrintFlags.Flag5) != 0 && this.RenderMode() != null && this.RenderMode() is ISyntaxDocument && ((ISyntaxDocument)this.RenderMode()).IsSeparatorLine(indent))
+				if ((_ColoringEditor.LineSeparator().PrintOptions & PrintFlags.Flag5) != 0 && this.RenderMode() != null && this.RenderMode() is ISyntaxDocument && ((ISyntaxDocument)this.RenderMode()).IsSeparatorLine(indent))
 				{
-					graphics.SetPenColor(_ColoringEditor.LineSeparator().Tint);
+					graphics.BorderColor = _ColoringEditor.LineSeparator().Tint;
 					graphics.DrawLine(Rect.Left, pointer.Y - 1, Rect.Right - 1, pointer.Y - 1);
 				}
-				else if ((_LineSeparator.HighlightMode() & PrintFlags.Flag3) != 0)
+				else if ((_LineSeparator.PrintOptions & PrintFlags.Flag3) != 0)
 				{
-					if ((_LineSeparator.HighlightMode() & PrintFlags.Flag4) == 0)
+					if ((_LineSeparator.PrintOptions & PrintFlags.Flag4) == 0)
 					{
 						Point curPosition = _DisplayLines.ReadRange(0, i + 1);
 						// Unless every row is separated, wrapped continuation rows get no
@@ -901,8 +902,8 @@ namespace VelneNo.Editor
 						if (curPosition.X != 0)
 							continue;
 					}
-					graphics.SetPenColor(_LineSeparator.BorderColor());
-					Rectangle recti = new Rectangle(Rect.Left, pointer.Y, Rect.Width, graphics.GetCharHeight());
+					graphics.BorderColor = _LineSeparator.Border;
+					Rectangle recti = new Rectangle(Rect.Left, pointer.Y, Rect.Width, graphics.LineHeight);
 					_cdp.Reset();
 					_cdp.EndOffset = i;
 					if (!HitTestRender(graphics, recti, ScrollMode.Off, StyleFlags.Flag6, _cdp))
@@ -921,7 +922,7 @@ namespace VelneNo.Editor
 			}
 			if (pointer.Y < Rect.Bottom)
 			{
-				graphics.SetBackColor(_ColoringEditor.GetBackColor(false));
+				graphics.BackColor = _ColoringEditor.GetBackColor(false);
 				Rectangle backgroundRect = new Rectangle(0, pointer.Y, Rect.Right,
 						Rect.Bottom - pointer.Y);
 
@@ -931,15 +932,15 @@ namespace VelneNo.Editor
 				{
 					if (!HitTestRender(graphics, backgroundRect, ScrollMode.Off, StyleFlags.Flag10, _cdp))
 					{
-						graphics.FillRectangle(backgroundRect);
+						graphics.FillRect(backgroundRect);
 					}
 					HitTestRender(graphics, backgroundRect, ScrollMode.On, StyleFlags.Flag10, _cdp);
 				}
-				if ((_LineSeparator.HighlightMode() & PrintFlags.Flag3) != 0 && (_LineSeparator.HighlightMode() & PrintFlags.Flag6) != 0)
+				if ((_LineSeparator.PrintOptions & PrintFlags.Flag3) != 0 && (_LineSeparator.PrintOptions & PrintFlags.Flag6) != 0)
 				{
-					graphics.SetPenColor(_LineSeparator.BorderColor());
+					graphics.BorderColor = _LineSeparator.Border;
 					backgroundRect = new Rectangle(Rect.Left, pointer.Y, Rect.Width,
-						graphics.GetCharHeight());
+						graphics.LineHeight);
 
 					_cdp.Reset();
 					_cdp.EndOffset = endPos;
@@ -962,7 +963,7 @@ namespace VelneNo.Editor
 
 		public void PaintCursors(IGraphicsContext graphics, Rectangle Rect)
 		{
-			IItemList2 lst = _ColoringEditor.Source().Cursors();
+			IItemList2 lst = _ColoringEditor.Source().DocumentStyle();
 			for (int i = 0; i < lst.Count; i++)
 				PaintCursor(graphics, lst.ItemAt(i), Rect);
 		}
@@ -980,7 +981,7 @@ namespace VelneNo.Editor
 				Point pnt = ((TextBuffer)_DisplayLines).GetVisiblePointNoWrap(Mark.ViewportHeight(), Mark.ViewportWidth(), false);
 				Point MarkPnt = _ColoringEditor.TextToScreen(pnt.X, pnt.Y);
 				// The mark sits on the bottom pixel of its row.
-				MarkPnt.Y += graphics.GetCharHeight() - 1;
+				MarkPnt.Y += graphics.LineHeight - 1;
 
 				if (MarkPnt.X + MarkerHalfSize >= ((GutterControl)_Gutter).GetContentWidth() && MarkPnt.X - MarkerHalfSize < Rect.Width &&
 					MarkPnt.Y > 0 && MarkPnt.Y - MarkerHalfSize < Rect.Height)
@@ -999,7 +1000,7 @@ namespace VelneNo.Editor
 					_cdp.StartOffset = pnt.X;
 					if (!HitTestRender(graphics, markrect, ScrollMode.Off, StyleFlags.Flag7, _cdp))
 					{
-						graphics.FillPolygon(pnts, _Gutter.HasHighlightColor());
+						graphics.FillPolygon(((GutterControl)_Gutter).GetHighlightColor(), pnts);
 					}
 					HitTestRender(graphics, markrect, ScrollMode.On, StyleFlags.Flag7, _cdp);
 				}
@@ -1015,5 +1016,26 @@ namespace VelneNo.Editor
 		{
 			return this._ColoringEditor.Lexer();
 		}
+
+		private IGraphicsContext _g;
+		private TokenState _cdp;
+		private ChartModel _ColoringEditor;
+		private IDocumentView _DisplayLines;
+		private ICharSettings _WhiteSpace;
+		private ICommandSink _Selection;
+		private SeriesList _LexStyles;
+		private IPanelState _LineSeparator;
+		private a5 _Gutter;
+		private IPaintSettings _Braces;
+		private IHighlightLayout _Outlining;
+		private IFindHost _Spelling;
+		private IRecordView _HyperText;
+		private ArrayList _overlaped_colorers;
+		private Hashtable _separatorMarks;
+		private IStyle _SyntaxErrorStyle;
+		private IStyle _CodeSnippetStyle;
+		private Color _SelectionBackColor;
+		private Color _SelectionForeColor;
+		private bool _SelectionVisible;
 	}
 }
