@@ -47,8 +47,11 @@ namespace Security.Tests.P015
         Assert.Equal(2, new OracleCommand("UPDATE T_STMT SET NAME = UPPER(NAME) WHERE ID < 3", connection).ExecuteNonQuery());
 
         var query = new OracleCommand("SELECT ID, NAME, CREATED, DATA FROM T_STMT ORDER BY ID", connection) { FetchSize = 2 };
+        using (OracleDataReader empty = new OracleCommand("SELECT ID FROM T_STMT WHERE ID < 0", connection).ExecuteReader())
+          Assert.False(empty.HasRows);
         using (OracleDataReader reader = query.ExecuteReader())
         {
+          Assert.True(reader.HasRows);
           Assert.Equal(new[] { "ID", "NAME", "CREATED", "DATA" }, new[] { reader.GetName(0), reader.GetName(1), reader.GetName(2), reader.GetName(3) });
           Assert.True(reader.Read());
           Assert.Equal(1, reader.GetInt32(0));

@@ -17,6 +17,9 @@ namespace Devart.Data.Oracle
     private object[] values;
     private bool closed;
     private bool hasRow;
+    // A row read ahead by HasRows, and whether the result set has given a row.
+    private object[] pending;
+    private bool rowsSeen;
 
     internal OracleDataReader(IResultSource source, OracleConnection connection, CommandBehavior behavior)
     {
@@ -30,9 +33,20 @@ namespace Devart.Data.Oracle
       get { return source.FieldCount; }
     }
 
+    /// <summary>Whether the current result set has a row at all; looks one row ahead when none was read yet.</summary>
     public override bool HasRows
     {
-      get { return source.FieldCount > 0; }
+      get
+      {
+        if (closed || source.FieldCount == 0)
+          return false;
+        if (rowsSeen || pending != null)
+          return true;
+        object[] row = new object[source.FieldCount];
+        if ((behavior & CommandBehavior.SchemaOnly) == 0 && source.Read(row))
+          pending = row;
+        return pending != null;
+      }
     }
 
     public override bool IsClosed
@@ -66,9 +80,11 @@ namespace Devart.Data.Oracle
         throw new InvalidOperationException("The reader is closed.");
       if ((behavior & CommandBehavior.SchemaOnly) != 0)
         return false;
-      object[] row = new object[source.FieldCount];
-      hasRow = source.Read(row);
+      object[] row = pending ?? new object[source.FieldCount];
+      hasRow = pending != null || source.Read(row);
+      pending = null;
       values = hasRow ? row : null;
+      rowsSeen |= hasRow;
       return hasRow;
     }
 
@@ -76,6 +92,8 @@ namespace Devart.Data.Oracle
     {
       values = null;
       hasRow = false;
+      pending = null;
+      rowsSeen = false;
       return source.NextResult();
     }
 
