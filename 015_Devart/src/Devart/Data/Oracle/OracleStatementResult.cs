@@ -25,8 +25,6 @@ namespace Devart.Data.Oracle
     private readonly Queue pending = new Queue();
     private StringValue statement;
     private BindParameterInfo[] columns;
-    // The type codes the server described the columns with (a LOB or LONG is fetched as text or bytes).
-    private int[] describedTypes;
     private byte[] rows;
     private Hashtable rowValues;
     private int rowSize;
@@ -347,11 +345,9 @@ namespace Devart.Data.Oracle
     private void Define()
     {
       columns = statement.GetColumns() ?? new BindParameterInfo[0];
-      describedTypes = new int[columns.Length];
       rowSize = 0;
       for (int i = 0; i < columns.Length; i++)
       {
-        describedTypes[i] = columns[i].TypeCode;
         int slot;
         switch (columns[i].TypeCode)
         {
@@ -446,7 +442,7 @@ namespace Devart.Data.Oracle
 
     public OracleDbType GetOracleDbType(int index)
     {
-      return OracleValueConverter.ToOracleDbType(describedTypes[index], columns[index].CharsetForm, null);
+      return OracleValueConverter.ToOracleDbType(columns[index].TypeCode, columns[index].CharsetForm, null);
     }
 
     public bool Read(object[] values)
