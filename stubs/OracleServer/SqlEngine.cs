@@ -472,7 +472,11 @@ namespace OracleServer
       string t = (declared ?? "").ToUpperInvariant();
       Match size = Regex.Match(t, @"\(\s*(\d+)\s*(?:,\s*(-?\d+)\s*)?\)");
       int n = size.Success ? int.Parse(size.Groups[1].Value) : 0;
-      if (t == "" || t == "INTEGER" || t == "REAL" || t == "TEXT" || t == "BLOB")
+      // LOB and LONG columns say so (their values travel whole, as the client defines them).
+      if (t == "BLOB") { c.Type = 113; c.Length = 4000; return c; }
+      if (t.StartsWith("CLOB") || t.StartsWith("NCLOB")) { c.Type = 112; c.Length = 4000; return c; }
+      if (t == "LONG") { c.Type = 8; c.Length = 0; return c; }
+      if (t == "" || t == "INTEGER" || t == "REAL" || t == "TEXT")
       {
         object sample = null;
         foreach (object[] row in rows) if ((sample = row[index]) != null) break;

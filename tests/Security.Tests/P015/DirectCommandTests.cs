@@ -73,6 +73,26 @@ namespace Security.Tests.P015
     }
 
     [Fact]
+    public void LobColumnsComeBackWhole()
+    {
+      using (var connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleCommand("CREATE TABLE T_LOB (C CLOB, B BLOB)", connection).ExecuteNonQuery();
+        var insert = new OracleCommand("INSERT INTO T_LOB VALUES (:c, :b)", connection);
+        insert.Parameters.Add(new OracleParameter("c", OracleDbType.Clob) { Value = new string('x', 10000) });
+        insert.Parameters.Add(new OracleParameter("b", OracleDbType.Blob) { Value = new byte[20000] });
+        insert.ExecuteNonQuery();
+        using (OracleDataReader reader = new OracleCommand("SELECT C, B FROM T_LOB", connection).ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal(10000, reader.GetString(0).Length);
+          Assert.Equal(20000, ((byte[])reader.GetValue(1)).Length);
+        }
+      }
+    }
+
+    [Fact]
     public void OutParametersAndRefCursorsComeBackAndServerErrorsAreOracleExceptions()
     {
       using (OracleConnection connection = Open("T_OUT"))

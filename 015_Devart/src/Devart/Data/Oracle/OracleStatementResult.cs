@@ -19,9 +19,10 @@ namespace Devart.Data.Oracle
   {
     private const int DefaultFetchSize = 100;
     private const int MaxCharLength = 4000;
+    private const int MaxLobLength = 1 << 23;
 
     private readonly OracleConnectionCore connection;
-    private readonly int fetchSize;
+    private int fetchSize;
     private readonly Queue pending = new Queue();
     private StringValue statement;
     private BindParameterInfo[] columns;
@@ -377,14 +378,19 @@ namespace Devart.Data.Oracle
           case 23:
           case 24:
           case 113:
+            // LONG RAW and BLOB values come whole, up to MaxLobLength bytes.
+            slot = columns[i].TypeCode == 23 ? Math.Max(columns[i].BufferSize, MaxCharLength) : MaxLobLength;
             columns[i].TypeCode = 23;
-            slot = Math.Max(columns[i].BufferSize, MaxCharLength);
             columns[i].BufferSize = slot;
             break;
           default:
+            // Text goes to the side table; LONG and CLOB values come whole.
+            bool isLong = columns[i].TypeCode == 8 || columns[i].TypeCode == 112;
             if (columns[i].TypeCode != 96 && columns[i].TypeCode != 104 && columns[i].TypeCode != 208)
               columns[i].TypeCode = 1;
-            if (columns[i].CharLength <= 0 || columns[i].CharLength > MaxCharLength)
+            if (isLong)
+              columns[i].CharLength = MaxLobLength;
+            else if (columns[i].CharLength <= 0 || columns[i].CharLength > MaxCharLength)
               columns[i].CharLength = MaxCharLength;
             slot = 1;
             break;
@@ -398,6 +404,8 @@ namespace Devart.Data.Oracle
       }
       for (int i = 0; i < columns.Length; i++)
         columns[i].ValueStride = columns[i].IndicatorStride = columns[i].LengthStride = rowSize;
+      // Rows with long values are fetched fewer at a time, the buffer staying near MaxLobLength.
+      fetchSize = Math.Max(1, Math.Min(fetchSize, MaxLobLength / Math.Max(rowSize, 1)));
       rows = new byte[rowSize * fetchSize];
       rowValues = new Hashtable();
       statement.StoreBindings(columns, rows, rowValues);
