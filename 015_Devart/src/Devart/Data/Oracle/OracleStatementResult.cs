@@ -67,7 +67,15 @@ namespace Devart.Data.Oracle
         pending.Enqueue(executed);
       else
         executed.Close();
-      NextResult();
+      try
+      {
+        NextResult();
+      }
+      catch
+      {
+        Close();
+        throw;
+      }
     }
 
     /// <summary>A stored procedure runs as a PL/SQL block with its parameters in order, a return value assigned first.</summary>
