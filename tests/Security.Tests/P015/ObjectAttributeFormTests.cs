@@ -29,5 +29,25 @@ namespace Security.Tests.P015
       Assert.Equal("é", DataValueConverter.ConvertFromBytes(new byte[] { 0xC3, 0xA9 }, 1, false, null));
       Assert.Throws<NotSupportedException>(() => DataValueConverter.ConvertToBytes(1, 999, false, null));
     }
+
+    [Fact]
+    public void IntervalsTakeTheServersFormsAndComeBack()
+    {
+      byte[] data = new byte[11];
+      var ds = new OracleIntervalDS(1, 2, 3, 4, 500000000);
+      DataValueConverter.WriteIntervalDS(data, 0, ds);
+      Assert.Equal(new byte[] { 0x80, 0, 0, 1, 62, 63, 64, 0x9D, 0xCD, 0x65, 0x00 }, data);
+      Assert.Equal(ds, DataValueConverter.ReadIntervalDS(data, 0));
+
+      var negative = new OracleIntervalDS(TimeSpan.FromHours(-5));
+      DataValueConverter.WriteIntervalDS(data, 0, negative);
+      Assert.Equal(negative, DataValueConverter.ReadIntervalDS(data, 0));
+
+      var ym = new OracleIntervalYM(2, 3);
+      DataValueConverter.WriteIntervalYM(data, 0, ym);
+      Assert.Equal(new byte[] { 0x80, 0, 0, 2, 63 }, new ArraySegment<byte>(data, 0, 5));
+      Assert.Equal(ym, DataValueConverter.ReadIntervalYM(data, 0));
+      Assert.Equal("-1-6", new OracleIntervalYM(-18).ToString());
+    }
   }
 }
