@@ -40,7 +40,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    private static ObjectTypeInfo FindType(string typeName, OracleConnection connection)
+    internal static ObjectTypeInfo FindType(string typeName, OracleConnection connection)
     {
       int dot = typeName.IndexOf('.');
       string owner = dot < 0 ? (connection.UserId ?? "").ToUpperInvariant() : typeName.Substring(0, dot);
@@ -78,6 +78,11 @@ namespace Devart.Data.Oracle
     public string ObjectTypeName
     {
       get { return GetObjectType().d(); }
+    }
+
+    public OracleType ObjectType
+    {
+      get { return new OracleType(GetObjectType()); }
     }
 
     public OracleConnection Connection
