@@ -51,7 +51,7 @@ namespace Devart.Data.Oracle
           udtName = "OracleLob";
         else if (type == typeof(BinaryValue))
           udtName = "OracleBinary";
-        else if (type == typeof(CursorValue))
+        else if (type == typeof(OracleString))
           udtName = "OracleString";
 
         if (udtName != null)

@@ -214,8 +214,8 @@ namespace Devart.Data.Oracle
 
     private static string ToStringValue(object value)
     {
-      if (value is CursorValue)
-        return ((CursorValue)value).Value;
+      if (value is OracleString)
+        return ((OracleString)value).Value;
       return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
     }
 
@@ -278,7 +278,7 @@ namespace Devart.Data.Oracle
         case 96:
         case 286:
         case 287:
-          return new CursorValue((string)DataValueConverter.ConvertFromBytes(encodedValue, typeCode, isNational, connection));
+          return new OracleString((string)DataValueConverter.ConvertFromBytes(encodedValue, typeCode, isNational, connection));
         case 95:
           return new BinaryValue((byte[])DataValueConverter.ConvertFromBytes(encodedValue, typeCode, isNational, connection));
         default:

@@ -265,7 +265,7 @@ namespace Devart.Data.Oracle
           return base.ReadNumber(bufferData, bufferOffset, size);
       }
     }
-    public override CursorValue ReadCursor(byte[] bufferData, int bufferOffset, int size)
+    public override OracleString ReadCursor(byte[] bufferData, int bufferOffset, int size)
     {
       return base.ReadCursor(bufferData, bufferOffset, size);
     }

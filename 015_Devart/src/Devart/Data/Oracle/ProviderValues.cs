@@ -4,11 +4,11 @@ using System.Data.SqlTypes;
 namespace Devart.Data.Oracle
 {
   /// <summary>A character value of the provider (VARCHAR2, CHAR and their national forms); null when made from null.</summary>
-  internal struct CursorValue : INullable
+  public struct OracleString : INullable
   {
     private readonly string value;
 
-    public CursorValue(string value)
+    public OracleString(string value)
     {
       this.value = value;
     }

@@ -65,8 +65,8 @@ namespace Devart.Data.Oracle
           OracleNumber v;
           if (keyPart is OracleNumber)
             v = (OracleNumber)keyPart;
-          else if (keyPart is string || keyPart is CursorValue)
-            v = OracleNumber.BuildFromInvariantString(keyPart is CursorValue ? ((CursorValue)keyPart).Value : (string)keyPart);
+          else if (keyPart is string || keyPart is OracleString)
+            v = OracleNumber.BuildFromInvariantString(keyPart is OracleString ? ((OracleString)keyPart).Value : (string)keyPart);
           else
             v = new OracleNumber(System.Convert.ToDecimal(keyPart));
           keyPart = v;
@@ -122,11 +122,11 @@ namespace Devart.Data.Oracle
           break;
 
         case OracleDbType.VarChar:
-          CursorValue os;
+          OracleString os;
           string s;
-          if (keyPart is CursorValue)
+          if (keyPart is OracleString)
           {
-            os = (CursorValue)keyPart;
+            os = (OracleString)keyPart;
             s = os.Value;
             keyPart = s;
           }
