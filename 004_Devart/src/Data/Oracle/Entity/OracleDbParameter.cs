@@ -35,7 +35,7 @@ namespace Devart.Data.Oracle.Entity
         return DbType.DateTimeOffset;
       }
 
-      return base.DbType;
+      return base.GetDbType();
     }
 
     protected override void SetDbType(DbType dbType)
@@ -46,7 +46,7 @@ namespace Devart.Data.Oracle.Entity
       }
       else
       {
-        base.DbType = dbType;
+        base.SetDbType(dbType);
       }
     }
 

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.Entity.Core.Common.CommandTrees;
+using System.Data.Entity.Core.Common.CommandTrees.ExpressionBuilder;
+using System.Data.Entity.Core.Metadata.Edm;
+using System.Linq;
+using Devart.Data.Oracle.Entity;
+using Xunit;
+
+namespace Security.Tests.P004
+{
+  // EF6 hands the provider store command trees; they are built here with EF6's metadata and
+  // expression builder on a store table SCOTT.DEPT typed from the provider's own manifest, and
+  // turned into commands through DbProviderServices.CreateCommandDefinition as EF does.
+  [Collection("ProviderSettings")]
+  public class QuerySqlTests
+  {
+    static readonly System.Data.Entity.Core.Common.DbProviderManifest Manifest = OracleEntityProviderServices.Instance.GetProviderManifest("Oracle, 11.2.0.1");
+
+    static EntitySet Dept()
+    {
+      var types = Manifest.GetStoreTypes();
+      EdmProperty deptno = EdmProperty.Create("DEPTNO", TypeUsage.CreateDefaultTypeUsage(types.Single(t => t.Name == "int")));
+      EdmProperty dname = EdmProperty.Create("DNAME", TypeUsage.CreateStringTypeUsage(types.Single(t => t.Name == "VARCHAR2"), false, false, 14));
+      dname.Nullable = true;
+      EntityType type = EntityType.Create("DEPT", "Scott", DataSpace.SSpace, new[] { "DEPTNO" }, new[] { deptno, dname }, null);
+      EntitySet set = EntitySet.Create("DEPT", "SCOTT", "DEPT", null, type, null);
+      EntityContainer.Create("ScottStore", DataSpace.SSpace, new[] { set }, null, null);
+      return set;
+    }
+
+    static DbCommand CreateCommand(DbExpression query)
+    {
+      var tree = new DbQueryCommandTree(new MetadataWorkspace(), DataSpace.SSpace, query, false);
+      return OracleEntityProviderServices.Instance.CreateCommandDefinition(Manifest, tree).CreateCommand();
+    }
+
+    [Fact]
+    public void FilteredProjectionBecomesOracleSelectWithParameter()
+    {
+      DbExpressionBinding scan = Dept().Scan().BindAs("Extent1");
+      DbExpressionBinding filter = scan.Filter(scan.Variable.Property("DEPTNO").Equal(
+        TypeUsage.CreateDefaultTypeUsage(PrimitiveType.GetEdmPrimitiveType(PrimitiveTypeKind.Int32)).Parameter("p0"))).BindAs("Filter1");
+      DbCommand command = CreateCommand(filter.Project(DbExpressionBuilder.NewRow(new[] { new KeyValuePair<string, DbExpression>("DNAME", filter.Variable.Property("DNAME")) })));
+      Assert.Equal("SELECT \"Extent1\".\"DNAME\" FROM \"SCOTT\".\"DEPT\" \"Extent1\" WHERE \"Extent1\".\"DEPTNO\" = :p0",
+        System.Text.RegularExpressions.Regex.Replace(command.CommandText, @"\s+", " "));
+      DbParameter p0 = command.Parameters.Cast<DbParameter>().Single();
+      Assert.Equal("p0", p0.ParameterName);
+      Assert.Equal(System.Data.DbType.Int32, p0.DbType);
+    }
+  }
+}
