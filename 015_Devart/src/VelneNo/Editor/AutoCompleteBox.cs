@@ -83,7 +83,7 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
   {
     // True for this box's own controls and for the edit panel, its panel, edit box and button.
     // Once editPanel is null, the panel parts no longer count.
-    return base.IsMyChild(control) || editPanel != null && (control == editPanel || control == editPanel.GetPanel() || control == editPanel.GetPanel().GetEditBox() || control == editPanel.GetPanel().GetButton());
+    return base.IsMyChild(control) || editPanel != null && (control == editPanel || control == editPanel.GetPanel() || control == editPanel.GetPanel().InputBox || control == editPanel.GetPanel().UnderlinedLabel);
   }
 
   protected override void WndProc(ref Message msg)
@@ -130,11 +130,11 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
         wParam = m.WParam;
         char ch = (Char) wParam.ToInt32();
         // A printable delimiter typed while Flag9 is set sets Selected, as Tab and Space do above.
-        if ((Alignment & DisplayFlags.Flag9) != 0 && ch >= ' ' && ((ITextScanner)te.GetSource()).IsDelimiter(ch))
+        if ((Alignment & DisplayFlags.Flag9) != 0 && ch >= ' ' && ((ITextScanner)te.Lines()).IsDelimiter(ch))
           Selected = true;
         // Если включен режим поиска по мере ввода, и окно есть на экране, но не имеет фокуса, то отдать сообщение ему, ибо он сам не получает фокус
-        if (editPanel != null && editPanel.Visible && !editPanel.GetPanel().GetEditBox().Focused)
-          WindowHelper.SendWindowMessage(editPanel.GetPanel().GetEditBox().Handle, m.Msg, m.WParam, m.LParam);
+        if (editPanel != null && editPanel.Visible && !editPanel.GetPanel().InputBox.Focused)
+          WindowHelper.SendWindowMessage(editPanel.GetPanel().InputBox.Handle, m.Msg, m.WParam, m.LParam);
       }
     }
     
@@ -165,17 +165,17 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
   {
     // The filter is cleared first, so every item is present when the selection is restored.
     SetFilterText(string.Empty);
-    GetListBox().Icons = Owner != null && Owner.Images != null ? Owner.Images : Icons;
-    if (Owner != null && Owner.Capacity >= 0)
+    GetListBox().Icons = Owner != null && Owner.Images() != null ? Owner.Images() : Icons;
+    if (Owner != null && Owner.Capacity() >= 0)
     {
       // Owner.Capacity is a source index. If the row at that position shows it, that row is
       // selected; otherwise the rows are searched, and if none maps to it the selection is left as
       // it was.
-      if (GetListBox().GetSourceIndex(Owner.Capacity) == Owner.Capacity)
-        GetListBox().SelectedIndex = Owner.Capacity;
+      if (GetListBox().GetSourceIndex(Owner.Capacity()) == Owner.Capacity())
+        GetListBox().SelectedIndex = Owner.Capacity();
       else
         for (int i = 0; i < GetListBox().Items.Count; i++)
-          if (GetListBox().GetSourceIndex(i) == Owner.Capacity)
+          if (GetListBox().GetSourceIndex(i) == Owner.Capacity())
           {
             GetListBox().SelectedIndex = i;
             break;
@@ -246,15 +246,15 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
   {
     // The edit panel is used only when Owner has a non-empty Title; otherwise it is hidden and
     // false is returned.
-    if (Owner != null && Owner.Title != null && Owner.Title != string.Empty)
+    if (Owner != null && Owner.Title() != null && Owner.Title() != string.Empty)
     {
       FloatingToolWindow panel = GetEditPanel();
       panel.Owner = Owner;
-      panel.Text = Owner.Title;
-      panel.ToolTip = Owner.Key;
+      panel.Text = Owner.Title();
+      panel.ToolTip = Owner.Key();
       panel.Caption = string.Empty;
       // The list's X is aligned with the edit box's left edge.
-      Location.X = panel.Location.X + panel.GetPanel().GetEditBox().Left;
+      Location.X = panel.Location.X + panel.GetPanel().InputBox.Left;
       return true;
     }
     else
@@ -267,7 +267,7 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
   // Модифицирует координаты панели ввода в зависимости от расположения окна в актуальное положение
   protected virtual void PositionEditPanelAbove(ref Point Location)
   {
-    if (Owner != null && Owner.Title != null && Owner.Title != string.Empty)
+    if (Owner != null && Owner.Title() != null && Owner.Title() != string.Empty)
     {
       FloatingToolWindow panel = GetEditPanel();
       ((ToolWindowBase)panel).PlaceAt(new Point(Location.X, Location.Y - panel.Height));
@@ -286,16 +286,16 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
   {
     // A hint needs a read-only owner and an in-range source index; any other case hides it. An
     // empty label shows nothing.
-    if (Visible && index >= 0 && Owner != null && Owner.IsReadOnly && index < Owner.Count)
+    if (Visible && index >= 0 && Owner != null && Owner.IsReadOnly() && index < Owner.Count)
     {
-      string s = Owner.Labels[index];
+      string s = Owner.Labels()[index];
       if (s != string.Empty)
       {
         HintPopup p = GetHintPopup();
         ISyntaxCollection items = p.Owner;
-        items.IsSorted = Owner.IsSorted;
+        items.IsSorted(Owner.IsSorted());
         p.Owner = null;
-        ((SingleValueList)items).Caption = s;
+        ((SingleValueList)items).Caption(s);
         p.Owner = items;
         p.EndEdit();
         
@@ -347,18 +347,25 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
       if (Owner.Clone() != null)
       {
         base.ApplyText(Owner.Clone());
-        GetListBox().SelectedIndex = Owner.Capacity;
+        GetListBox().SelectedIndex = Owner.Capacity();
       }
       e.Handled = true;
     }
   }
   
+  /// <summary>The list closes when focus leaves the edit box for neither the list nor the box itself.</summary>
+  protected virtual void OnEditLostFocus(object sender, EventArgs e)
+  {
+    if (!ContainsFocus && !GetListBox().Focused)
+      ReleaseDropDown();
+  }
+
   protected virtual void OnEditButtonClick(object sender, EventArgs e)
   {
     if(Owner.Clone() != null)
     {
       base.ApplyText(Owner.Clone());
-      GetListBox().SelectedIndex = Owner.Capacity;
+      GetListBox().SelectedIndex = Owner.Capacity();
     }
   }
 
@@ -375,13 +382,13 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
       ChartModel memo = Editor;
       if (memo != null)
       {
-        Point pp = memo.GetCaretPosition();
+        Point pp = memo.CaretPosition();
         Point start = ((IEditableItem)this).Location;
         // Text is read only when the caret is on the line where completion started and to the
         // right of it; otherwise s stays null. With "select co", start 7 and caret 9, s is "co".
         if (pp.Y == start.Y && pp.X > start.X)
         {
-          s = memo.GetSource().GetLineText(pp.Y);
+          s = memo.Lines().NameAt(pp.Y);
           if (start.X < s.Length)
             s = pp.X < s.Length ? s.Substring(start.X, pp.X - start.X) : s.Substring(start.X);
         }
@@ -417,7 +424,7 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
     // Null or single-item sources are left unsorted even when IsSorted is true.
     GetListBox().Sorted = sorted && items != null && items.Count > 1;
     GetListBox().Source = items;
-    GetListBox().Icons = items != null && items.Images != null ? items.Images : Icons;
+    GetListBox().Icons = items != null && items.Images() != null ? items.Images() : Icons;
     HideHintPopup();
     Point location = Location;
     if (ShowEditPanelAt(ref location))
@@ -502,9 +509,9 @@ internal class AutoCompleteBox : ToolWindowBase, IItemGroup, IEditableItem, Edit
     if (editPanel == null)
     {
       editPanel = new FloatingToolWindow(Editor, this);
-      editPanel.GetPanel().GetEditBox().KeyPress += new KeyPressEventHandler(OnEditKeyPress);
-      editPanel.GetPanel().GetEditBox().LostFocus += new EventHandler(OnEditLostFocus);
-      editPanel.GetPanel().GetButton().Click += new EventHandler(OnEditButtonClick);
+      editPanel.GetPanel().InputBox.KeyPress += new KeyPressEventHandler(OnEditKeyPress);
+      editPanel.GetPanel().InputBox.LostFocus += new EventHandler(OnEditLostFocus);
+      editPanel.GetPanel().UnderlinedLabel.Click += new EventHandler(OnEditButtonClick);
     }
     return editPanel;
   }

@@ -121,13 +121,13 @@ namespace VelneNo.Editor
 			// The sink is taken once here, so every delegate bound to it targets this instance. If
 			// the view later returns a different sink, these fields keep calling the old one,
 			// while the helper methods below call view.ah() again on each invocation.
-			ICommandSink commands = view.ah();
+			ICommandSink commands = view.Selection();
 			this.CommandSlot01 = new VoidAction(commands.CommandWordLeft);
 			this.CommandSlot02 = new VoidAction(commands.CommandWordRight);
 			this.CommandSlot03 = new VoidAction(commands.CommandDeleteLine);
 			this.CommandSlot04 = new VoidAction(commands.CommandDuplicateLine);
-			this.CommandSlot05 = new VoidAction(commands.ag);
-			this.CommandSlot06 = new VoidAction(commands.ah);
+			this.CommandSlot05 = new VoidAction(commands.ToggleComment);
+			this.CommandSlot06 = new VoidAction(commands.RemoveSelectionWhitespace);
 			this.CommandSlot07 = new VoidAction(commands.CommandMoveLeft);
 			this.CommandSlot08 = new VoidAction(commands.CommandMoveRight);
 			this.CommandSlot09 = new VoidAction(view.MoveToLineStart);
@@ -169,9 +169,9 @@ namespace VelneNo.Editor
 			this.CommandGroup15 = new ObjectAction(this.SetPrimaryValue);
 			this.CommandGroup16 = new ObjectAction(this.SetSecondaryValue);
 			this.CommandSlot32 = new VoidAction(this.ConfirmOrCommit);
-			this.CommandSlot33 = new VoidAction(commands.ax);
-			this.CommandSlot34 = new VoidAction(commands.ay);
-			this.CommandSlot35 = new VoidAction(commands.aw);
+			this.CommandSlot33 = new VoidAction(commands.DeleteWordBack);
+			this.CommandSlot34 = new VoidAction(commands.DeleteWordForward);
+			this.CommandSlot35 = new VoidAction(commands.DeleteForward);
 			this.CommandSlot36 = new VoidAction(commands.CommandToggleBookmark);
 			this.CommandSlot37 = new VoidAction(this.NavigateBack);
 			this.CommandSlot38 = new VoidAction(commands.CommandPreviousBookmark);
@@ -179,10 +179,10 @@ namespace VelneNo.Editor
 			this.CommandSlot40 = new VoidAction(commands.CommandUnfoldAll);
 			// view.aq() is evaluated now, at construction, so these two delegates stay bound to
 			// whatever object it returned at that moment.
-			this.CommandSlot28 = new VoidAction(view.aq().aw);
-			this.CommandSlot29 = new VoidAction(commands.ai);
-			this.CommandSlot30 = new VoidAction(view.aq().ax);
-			this.CommandSlot31 = new VoidAction(commands.ak);
+			this.CommandSlot28 = new VoidAction(view.Outlining().InvertSelection);
+			this.CommandSlot29 = new VoidAction(commands.ToggleOutlining);
+			this.CommandSlot30 = new VoidAction(view.Outlining().SelectAll);
+			this.CommandSlot31 = new VoidAction(commands.ToggleAllOutlining);
 			this.CommandSlot41 = new VoidAction(this.RefreshPrimaryView);
 			this.CommandSlot42 = new VoidAction(this.RefreshSecondaryView);
 			this.CommandSlot43 = new VoidAction(this.RunEditorMain);
@@ -194,14 +194,14 @@ namespace VelneNo.Editor
 			this.CommandSlot49 = new VoidAction(this.ToggleRightPanel);
 			this.CommandSlot50 = new VoidAction(view.ResetSearch);
 			this.CommandSlot51 = new VoidAction(this.ShowSidebar);
-			this.CommandSlot52 = new VoidAction(commands.ap);
-			this.CommandSlot53 = new VoidAction(commands.ao);
-			this.CommandSlot54 = new VoidAction(commands.aq);
-			this.CommandSlot55 = new VoidAction(view.c8);
-			this.CommandSlot56 = new VoidAction(view.c9);
-			this.CommandSlot57 = new VoidAction(view.da);
-			this.CommandSlot59 = new VoidAction(view.db);
-			this.CommandSlot58 = new VoidAction(view.dc);
+			this.CommandSlot52 = new VoidAction(commands.CopyLine);
+			this.CommandSlot53 = new VoidAction(commands.CutLine);
+			this.CommandSlot54 = new VoidAction(commands.PasteText);
+			this.CommandSlot55 = new VoidAction(view.CompleteWord);
+			this.CommandSlot56 = new VoidAction(view.ListMembers);
+			this.CommandSlot57 = new VoidAction(view.QuickInfo);
+			this.CommandSlot59 = new VoidAction(view.ParameterInfo);
+			this.CommandSlot58 = new VoidAction(view.ListSnippets);
 			this.CommandSlot60 = new VoidAction(commands.CommandHome);
 			this.CommandSlot61 = new VoidAction(commands.CommandPageDown);
 			this.CommandSlot62 = new VoidAction(commands.CommandRedoAll);
@@ -215,44 +215,44 @@ namespace VelneNo.Editor
 			this.CommandSlot70 = new VoidAction(view.MoveToPreviousBookmark);
 			this.CommandSlot71 = new VoidAction(view.MoveToNextError);
 			this.CommandSlot72 = new VoidAction(view.MoveToPreviousError);
-			this.CommandSlot73 = new VoidAction(commands.r);
+			this.CommandSlot73 = new VoidAction(commands.SwapCaretEnd);
 			this.CommandSlot74 = new VoidAction(view.MoveToNextSelection);
 			this.CommandSlot75 = new VoidAction(commands.CommandMoveUp);
 			this.CommandSlot76 = new VoidAction(view.MoveToPreviousSelection);
 			this.CommandSlot77 = new VoidAction(commands.CommandMoveDown);
-			this.CommandSlot78 = new VoidAction(commands.a2);
-			this.CommandSlot79 = new VoidAction(commands.a3);
-			this.CommandSlot80 = new VoidAction(commands.p);
+			this.CommandSlot78 = new VoidAction(commands.ReindentCurrentLine);
+			this.CommandSlot79 = new VoidAction(commands.ReindentAll);
+			this.CommandSlot80 = new VoidAction(commands.SelectWordAtCaret);
 			this.CommandSlot81 = new VoidAction(commands.CommandToggleOverwrite);
-			this.CommandSlot82 = new VoidAction(commands.az);
+			this.CommandSlot82 = new VoidAction(commands.DeleteLineOrSelection);
 			this.CommandSlot83 = new VoidAction(view.SaveAs);
 			this.CommandSlot84 = new VoidAction(view.Save);
 			this.CommandGroup17 = new ObjectAction(this.SendCharacter);
 		}
 		public void RunPrimaryAction()
 		{
-			this.editorView.ae().i().a();
+			this.editorView.Source().DocumentStyle().Reset();
 		}
 		public void SetPrimaryValue(object value)
 		{
 			// The boxed value must be an int; a long, short or string throws on unboxing.
-			this.editorView.ae().i().c((int)value);
+			this.editorView.Source().DocumentStyle().SetCapacity((int)value);
 		}
 		public void RunSecondaryAction()
 		{
-			this.editorView.ae().i().d();
+			this.editorView.Source().DocumentStyle().Sort2();
 		}
 		public void RunTertiaryAction()
 		{
-			this.editorView.ae().i().e();
+			this.editorView.Source().DocumentStyle().Refresh();
 		}
 		public void RunQuaternaryAction()
 		{
-			this.editorView.ae().i().b();
+			this.editorView.Source().DocumentStyle().Commit();
 		}
 		public void SetSecondaryValue(object value)
 		{
-			this.editorView.ae().i().f((int)value);
+			this.editorView.Source().DocumentStyle().GotoItem((int)value);
 		}
 		/// <summary>
 		/// A non-empty search pattern with search enabled takes priority: the current match is
@@ -267,20 +267,20 @@ namespace VelneNo.Editor
 			}
 			else
 			{
-				this.editorView.ah().av();
+				this.editorView.Selection().MoveCaretBack();
 			}
 		}
 		public void RefreshPrimaryView()
 		{
-			this.editorView.ae().r();
+			this.editorView.Source().Undo();
 		}
 		public void RefreshSecondaryView()
 		{
-			this.editorView.ae().s();
+			this.editorView.Source().Redo();
 		}
 		public void RunEditorMain()
 		{
-			this.editorView.u();
+			this.editorView.ShowFindDialog();
 		}
 		/// <summary>
 		/// These four guards set the search text to the localized find title only when their
@@ -318,11 +318,11 @@ namespace VelneNo.Editor
 		}
 		public void ToggleLeftPanel()
 		{
-			this.editorView.v();
+			this.editorView.ShowReplaceDialog();
 		}
 		public void ToggleRightPanel()
 		{
-			this.editorView.t();
+			this.editorView.ShowGotoLineDialog();
 		}
 		/// <summary>
 		/// While search is enabled this only clears the results and never moves to a bookmark; the
@@ -335,7 +335,7 @@ namespace VelneNo.Editor
 				this.editorView.ClearSearchResults();
 				return;
 			}
-			this.editorView.ah().CommandNextBookmark();
+			this.editorView.Selection().CommandNextBookmark();
 		}
 		/// <summary>
 		/// SearchDialogState() is called twice, so a state that becomes null between the check and
@@ -345,35 +345,35 @@ namespace VelneNo.Editor
 		{
 			if (this.editorView.SearchDialogState() != null)
 			{
-				this.editorView.SearchDialogState().a();
+				this.editorView.SearchDialogState().Open();
 			}
 		}
 		public void ActivateSecondItem()
 		{
 			if (this.editorView.SearchDialogState() != null)
 			{
-				this.editorView.SearchDialogState().b();
+				this.editorView.SearchDialogState().Close();
 			}
 		}
 		public void ActivateThirdItem()
 		{
 			if (this.editorView.SearchDialogState() != null)
 			{
-				this.editorView.SearchDialogState().c();
+				this.editorView.SearchDialogState().Apply();
 			}
 		}
 		public void ActivateFourthItem()
 		{
 			if (this.editorView.SearchDialogState() != null)
 			{
-				this.editorView.SearchDialogState().d();
+				this.editorView.SearchDialogState().Cancel();
 			}
 		}
 		public void ActivateFifthItem()
 		{
 			if (this.editorView.SearchDialogState() != null)
 			{
-				this.editorView.SearchDialogState().e();
+				this.editorView.SearchDialogState().Reset();
 			}
 		}
 		/// <summary>
@@ -382,59 +382,59 @@ namespace VelneNo.Editor
 		/// </summary>
 		public void SetSelectionType(object value)
 		{
-			this.editorView.ah().CommandCutSelection((SelectionType)value);
+			this.editorView.Selection().CommandCutSelection((SelectionType)value);
 		}
 		public void SetSelectionType2(object value)
 		{
-			this.editorView.ah().CommandCopySelection((SelectionType)value);
+			this.editorView.Selection().CommandCopySelection((SelectionType)value);
 		}
 		public void SetSelectionType3(object value)
 		{
-			this.editorView.ah().CommandSelectAllOf((SelectionType)value);
+			this.editorView.Selection().CommandSelectAllOf((SelectionType)value);
 		}
 		public void SetSelectionType4(object value)
 		{
-			this.editorView.ah().CommandIndentSelection((SelectionType)value);
+			this.editorView.Selection().CommandIndentSelection((SelectionType)value);
 		}
 		public void SetSelectionType5(object value)
 		{
-			this.editorView.ah().CommandPasteSelection((SelectionType)value);
+			this.editorView.Selection().CommandPasteSelection((SelectionType)value);
 		}
 		public void SetSelectionType6(object value)
 		{
-			this.editorView.ah().CommandDeleteSelection((SelectionType)value);
+			this.editorView.Selection().CommandDeleteSelection((SelectionType)value);
 		}
 		public void SetSelectionType7(object value)
 		{
-			this.editorView.ah().CommandOutdentSelection((SelectionType)value);
+			this.editorView.Selection().CommandOutdentSelection((SelectionType)value);
 		}
 		public void SetSelectionType8(object value)
 		{
-			this.editorView.ah().CommandCommentSelection((SelectionType)value);
+			this.editorView.Selection().CommandCommentSelection((SelectionType)value);
 		}
 		public void SetSelectionType9(object value)
 		{
-			this.editorView.ah().CommandUncommentSelection((SelectionType)value);
+			this.editorView.Selection().CommandUncommentSelection((SelectionType)value);
 		}
 		public void SetSelectionType10(object value)
 		{
-			this.editorView.ah().CommandUpperCaseSelection((SelectionType)value);
+			this.editorView.Selection().CommandUpperCaseSelection((SelectionType)value);
 		}
 		public void SetSelectionType11(object value)
 		{
-			this.editorView.ah().CommandLowerCaseSelection((SelectionType)value);
+			this.editorView.Selection().CommandLowerCaseSelection((SelectionType)value);
 		}
 		public void SetSelectionType12(object value)
 		{
-			this.editorView.ah().CommandTitleCaseSelection((SelectionType)value);
+			this.editorView.Selection().CommandTitleCaseSelection((SelectionType)value);
 		}
 		public void SetSelectionType13(object value)
 		{
-			this.editorView.ah().CommandSortSelection((SelectionType)value);
+			this.editorView.Selection().CommandSortSelection((SelectionType)value);
 		}
 		public void SetSelectionType14(object value)
 		{
-			this.editorView.ah().CommandTrimSelection((SelectionType)value);
+			this.editorView.Selection().CommandTrimSelection((SelectionType)value);
 		}
 		/// <summary>
 		/// Moves to the previous bracket before calling q() on the sink, so q() sees the caret
@@ -443,7 +443,7 @@ namespace VelneNo.Editor
 		public void ResetEditorState()
 		{
 			this.editorView.MoveToPreviousBracket();
-			this.editorView.ah().q();
+			this.editorView.Selection().SelectAll();
 		}
 		/// <summary>
 		/// Casts the view to ISearchEngine; a view that does not implement it throws

@@ -30,10 +30,10 @@ namespace VelneNo.Editor {
         
         int CalculatePageCount( IEditorView view, Rectangle bounds, out int linesPerPage ) {
             view.Bounds = bounds;
-            ( (TextBuffer)(object)view.ag() ).MoveCaretToEnd( true );
-            int lastLine = view.ag().i( ) - 1;
+            ( (TextBuffer)(object)view.DisplayLines() ).MoveCaretToEnd( true );
+            int lastLine = view.DisplayLines().GetCount( ) - 1;
             // At least 1, so the division below never divides by zero.
-            linesPerPage = Math.Max( view.r(), 1 );
+            linesPerPage = Math.Max( view.VisibleLines(), 1 );
             // Ceiling division: lastLine 100 at 40 lines per page gives 2 plus 1 for the
             // remainder, so 3 pages. lastLine 0 gives 0, which callers raise to 1.
             this.pageCount = lastLine / linesPerPage;
@@ -95,7 +95,7 @@ namespace VelneNo.Editor {
             }
 
             Rectangle textBounds = marginBounds;
-            int       lineHeight = this.printView.ak().t();
+            int       lineHeight = this.printView.Painter().LineHeight;
 
             // Whole lines only: 1000 high with 45-unit lines gives 990. A zero line height leaves
             // it unchanged.
@@ -106,10 +106,10 @@ namespace VelneNo.Editor {
             float scaleX = e.Graphics.DpiX / 100.0f;
             float scaleY = e.Graphics.DpiY / 100.0f;
 
-            IGraphicsContext context = this.printView.ak();
-            context.a( e.Graphics );
+            IGraphicsContext context = this.printView.Painter();
+            context.BeginDrawing( e.Graphics );
             try {
-                context.a( 0, 0, scaleX, scaleY );
+                context.ApplyScale( 0, 0, scaleX, scaleY );
                 try {
                     if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag7 ) != 0 ) {
                         // Placed above the top margin by font height plus Position.Y, and widened
@@ -133,23 +133,23 @@ namespace VelneNo.Editor {
                 finally {
                     // Ends the scaled state before the text is drawn, even if a header or footer
                     // throws.
-                    context.b();
+                    context.ClearWorldTransform();
                 }
 
-                ( (ChartModel)(object)this.printView ).a( context,
+                ( (ChartModel)(object)this.printView ).DrawPage( context,
                                                           this.lineOffset,
                                                           new Rectangle( new Point( 0, 0 ), textBounds.Size ),
                                                           marginBounds.Location,
                                                           scaleX, scaleY, true, true );
                 // Same step as the FromPage skip, at least 1 line.
-                this.lineOffset += Math.Max( this.printView.r(), 1 );
+                this.lineOffset += Math.Max( this.printView.VisibleLines(), 1 );
                 this.printedPages++;
                 this.pageIndex++;
 
                 e.HasMorePages = this.printedPages < this.pageCount;
             }
             finally {
-                context.a();
+                context.EndDrawing();
             }
         }
 
@@ -167,37 +167,37 @@ namespace VelneNo.Editor {
 
             // With Flag4 set and bk() false the text is copied; otherwise the print view shares
             // the editor's document host.
-            if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.ah().bk() ) {
-                ( (IRenderHost)this.printView ).SetRenderMode( view.ba() );
-                ( (TextBuffer2)(object)this.printView.af() ).SetText( view.ah().bp(), view.ae().b( ) ? ( (SelectionController)(object)view.ah() ).SelectedTextRaw() : null );
+            if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().IsEmptySelection() ) {
+                ( (IRenderHost)this.printView ).SetRenderMode( view.Lexer() );
+                ( (TextBuffer2)(object)this.printView.Lines() ).SetText( view.Selection().CommandLabel(), view.Source().IsHighlightLanguage( ) ? ( (SelectionController)(object)view.Selection() ).SelectedTextRaw() : null );
             }
             else
-                this.printView.SetDocumentHost( view.ae() );
+                this.printView.SetDocumentHost( view.Source() );
 
             this.printView.SetViewTheme( TextAlignment.a );
             this.printView.Font = view.Font;
-            ( (ChartModel)(object)this.printView ).e9();
+            ( (ChartModel)(object)this.printView ).UpdateFontMetrics();
             ( (IGridState)this.printView ).set_IsDirty( !( ( this.printJob.HeaderFormat() & ScrollFlags.Flag3 ) == 0 ) );
-            this.printView.ai().a( view.ai() );
-            this.printView.ai().a( false );
-            this.printView.ai().a( ( this.printJob.HeaderFormat() & ScrollFlags.Flag1 ) == 0 ? RenderFlags.None : RenderFlags.Flag1 );
-            this.printView.ai().d( this.printView.BackColor );
-            if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.ah().bk() )
-                this.printView.ai().b( this.printView.ai().af() + view.ah().bn().Top );
-            this.printView.aj().a( false );
+            this.printView.Gutter().a( view.Gutter() );
+            this.printView.Gutter().a( false );
+            this.printView.Gutter().a( ( this.printJob.HeaderFormat() & ScrollFlags.Flag1 ) == 0 ? RenderFlags.None : RenderFlags.Flag1 );
+            this.printView.Gutter().d( this.printView.BackColor );
+            if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().IsEmptySelection() )
+                this.printView.Gutter().b( this.printView.Gutter().af() + view.Selection().CommandBounds().Top );
+            this.printView.Margin().IsVisible = false;
 
-            ( (ISelectionProvider)this.printView.ar()).SetSelectionFlags( TextFlags.None );
+            ( (ISelectionProvider)this.printView.Braces()).SetSelectionFlags( TextFlags.None );
             
             if ( !( ( this.printJob.HeaderFormat() & ScrollFlags.Flag6 ) != 0 ) )
                 ( (IRenderHost)this.printView ).SetRenderDirty( true );
 
             if ( !( ( this.printJob.HeaderFormat() & ScrollFlags.Flag5 ) != 0 ) ) {
                 ( (IRenderHost)this.printView ).SetRenderEnabled( true );
-                this.printView.ai().c( this.printView.ForeColor );
+                this.printView.Gutter().c( this.printView.ForeColor );
             }
 
-            this.printView.au().b( 0 );
-            this.printView.au().c( 0 );
+            this.printView.Scrolling().set_Line( 0 );
+            this.printView.Scrolling().set_Column( 0 );
             
             // Only StartPrint passes true, so its dialog offers the full page count as ToPage.
             if ( updatePageRange )

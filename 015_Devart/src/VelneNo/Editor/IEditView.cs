@@ -180,6 +180,7 @@ namespace VelneNo.Editor {
 		void ClearHighlight();
 		void ApplyHighlight();
 		void SetHighlightColor(Color value);
+		Color HighlightColor();
 	}
 
 	internal interface IThemeSettings : EditorPanel {
@@ -317,12 +318,63 @@ namespace VelneNo.Editor {
 		void RemoveViewChanged(EventHandler handler);
 		void AddViewPaint(PaintEventHandler handler);
 		void RemoveViewPaint(PaintEventHandler handler);
+		ITextDocument Source();
+		IDocumentNodes Lines();
+		IDocumentView DisplayLines();
+		ICommandSink Selection();
+		IGraphicsContext Painter();
+		IHighlightLayout Outlining();
+		IScrollableText Scrolling();
+		IPageGrid Pages();
+		a5 Gutter();
+		IDrawingSurface Margin();
+		IPanelState LineSeparator();
+		IPaintSettings Braces();
+		IRecordView HyperText();
+		IFindHost Spelling();
+		ICharSettings WhiteSpace();
+		IKeyBindings KeyBindings();
+		ISeriesList LexStyles();
+		IParseContext Lexer();
+		bool IsWrapAtMargin();
+		void UpdateWordWrap();
+		int VisibleLines();
+		int VisibleColumns();
+		string GetNewLineStr();
+		DrawOptions ViewOptions();
+		bool IsBookmarkLocked();
+		void UpdateBlockSelection();
+		void BeginUpdate();
+		void EndUpdate();
+		IntPtr Handle { get; }
+		Font Font { get; set; }
+		bool Focused { get; }
+		Color BackColor { get; set; }
+		Color ForeColor { get; set; }
+		void Update();
+		Point PointToClient(Point p);
+		Point PointToScreen(Point p);
+		void ShowFindDialog();
+		void ShowReplaceDialog();
+		void ShowGotoLineDialog();
+		void CompleteWord();
+		void ListMembers();
+		void QuickInfo();
+		void ParameterInfo();
+		void ListSnippets();
+		bool AllowVerticalSplit();
+		bool AllowHorizontalSplit();
+		void CreateVerticalSplitter();
+		void CreateHorizontalSplitter();
+		Splitter VerticalSplitter();
+		Splitter HorizontalSplitter();
 	}
 
 	internal interface IFindHost : IFindable {
 		void CopyFindHost(IFindHost source);
 		void ResetFindHost();
 		void SetFindHighlight(Color value);
+		Color FindHighlight();
 	}
 
 	/// <summary>
@@ -568,6 +620,9 @@ namespace VelneNo.Editor {
 		int DocumentRevision();
 
 		void ReparseNow();
+		void Undo();
+		void Redo();
+		bool IsHighlightLanguage();
 	}
 
 	internal interface ICommandSink {
@@ -684,6 +739,22 @@ namespace VelneNo.Editor {
 		void SetCommandHistory(ViewMode value);
 		void AddCommandExecuted(EventHandler handler);
 		void RemoveCommandExecuted(EventHandler handler);
+		bool IsEmptySelection();
+		string SelectedTextRaw();
+		void MoveCaretBack();
+		void DeleteWordBack();
+		void DeleteForward();
+		void DeleteWordForward();
+		void DeleteLineOrSelection();
+		void ClearSelection();
+		void ToggleComment();
+		void RemoveSelectionWhitespace();
+		void SwapCaretEnd();
+		void CutLine();
+		void CopyLine();
+		void PasteText();
+		void ReindentCurrentLine();
+		void ReindentAll();
 	}
 
 	internal interface IPaintSettings : ISelectionProvider {
@@ -701,6 +772,8 @@ namespace VelneNo.Editor {
 		void k();
 
 		void j();
+
+		Color ForeColor();
 	}
 
 	/// <summary>

@@ -192,6 +192,10 @@ internal interface IPageGrid : IEnumerable
   [MethodImpl(MethodImplOptions.Synchronized)]
   [SpecialName]
   void UnsubscribeChanged(LineChangedHandler handler);
+
+  int TotalHeight();
+
+  int PageWidth();
 }
 
 internal interface IStringSettings : IViewportInfo
@@ -276,6 +280,8 @@ internal interface IItemList2 : IList, ICollection, IEnumerable
   IViewportInfo ItemAt(int index);
 
   void Commit();
+
+  void GotoItem(int id);
 }
 
 /// <summary>
@@ -447,6 +453,8 @@ internal interface IDocumentNodes : VelneNo.Syntax.IFileCollection, ICollection,
 
   [SpecialName]
   void IsLoaded(bool value);
+
+  Hashtable CharTable();
 }
 
 /// <summary>
@@ -559,6 +567,24 @@ internal interface ICharSettings
 
   [SpecialName]
   void Accent(Color value);
+
+  Color Accent();
+
+  char TabSymbol();
+
+  char SpaceSymbol();
+
+  char EolSymbol();
+
+  char EofSymbol();
+
+  char WrapSymbol();
+
+  string EolString();
+
+  string EofString();
+
+  string WrapString();
 }
 
 /// <summary>

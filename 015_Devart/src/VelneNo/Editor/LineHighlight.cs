@@ -32,7 +32,7 @@ namespace VelneNo.Editor
 		{
 			if (view != null && lineIndex >= 0)
 			{
-				Region region = ((ChartModel)view).a(new Rectangle(0, lineIndex, int.MaxValue, lineIndex));
+				Region region = ((ChartModel)view).LinesRegion(new Rectangle(0, lineIndex, int.MaxValue, lineIndex));
 				if (region != null)
 				{
 					((ChartModel)view).Invalidate(region, false);
@@ -75,7 +75,8 @@ namespace VelneNo.Editor
 					// row before comparing.
 					if (displayRow)
 					{
-						Point point = view.ag().d((lineIndex >= 0) ? new Point(0, lineIndex) : view.CaretPosition());
+						Point line = (lineIndex >= 0) ? new Point(0, lineIndex) : view.CaretPosition();
+						Point point = view.DisplayLines().IsInRange(line.X, line.Y);
 						matches = point.Y == row;
 					}
 					else

@@ -57,13 +57,13 @@ namespace VelneNo.Editor
         {
             if (this.host != null)
             {
-                if (this.host.av().s() == AlignMode.Right)
+                if (this.host.Pages().Alignment() == AlignMode.Right)
                 {
-                    return this.host.av().z();
+                    return this.host.Pages().TotalHeight();
                 }
                 else
                 {
-                    return this.host.ag().i();
+                    return this.host.DisplayLines().GetCount();
                 }
             }
             return 0;
@@ -76,13 +76,13 @@ namespace VelneNo.Editor
                 return 0;
             }
             AlignMode mode;
-            if ((mode = this.host.av().s()) == AlignMode.Center)
+            if ((mode = this.host.Pages().Alignment()) == AlignMode.Center)
             {
-                return this.host.LineHeightAt(this.host.av().aa());
+                return this.host.LineHeightAt(this.host.Pages().PageWidth());
             }
             else if (mode == AlignMode.Right)
             {
-                return this.host.av().aa();
+                return this.host.Pages().PageWidth();
             }
             else
             {
@@ -90,26 +90,26 @@ namespace VelneNo.Editor
                 // width, so the bar keeps a fixed range.
                 if ((this.scrollBars == RichTextBoxScrollBars.ForcedBoth || this.scrollBars == RichTextBoxScrollBars.ForcedHorizontal) && this.fallbackExtent > 0)
                     return this.fallbackExtent;
-                if (this.host.c4())
+                if (this.host.IsWordWrap())
                 {
-                    if (this.host.c5())
+                    if (this.host.IsWrapAtMargin())
                     {
-                        return this.host.aj().j();
+                        return this.host.Margin().Width;
                     }
                     else
                     {
-                        return this.host.q();
+                        return this.host.VisibleColumns();
                     }
                 }
                 else
                 {
-                    int width = this.host.ag().k();
-                    if (this.host.ak().s() != 0)
+                    int width = this.host.DisplayLines().k();
+                    if (this.host.Painter().CharWidth != 0)
                     {
                         // Rounds up, so a partial column still counts. With width 250 and a unit
                         // of 100 this gives 3 columns. A unit of 0 falls back to fallbackExtent.
-                        int columns = width / this.host.ak().s();
-                        if (width % this.host.ak().s() != 0)
+                        int columns = width / this.host.Painter().CharWidth;
+                        if (width % this.host.Painter().CharWidth != 0)
                         {
                             ++columns;
                         }
@@ -171,7 +171,7 @@ namespace VelneNo.Editor
             {
                 // The native bar takes a zero-based last position, so the count becomes maximum -
                 // 1, and never less than 0 when the content is empty.
-                WindowHelper.ShowScrollBar(this.host.get_Handle(), this.flatScrollBars, Math.Max(maximum - 1, 0), largeChange, horizontal);
+                WindowHelper.ShowScrollBar(this.host.Handle, this.flatScrollBars, Math.Max(maximum - 1, 0), largeChange, horizontal);
                 return;
             }
             // A true flag selects the vertical bar, and callers pass true for vertical. A negative
@@ -211,7 +211,7 @@ namespace VelneNo.Editor
         {
             if ((this.options & SelectionFlags.Flag4) != 0)
             {
-                WindowHelper.EnableScrollBar(this.host.get_Handle(), this.flatScrollBars, value, vertical);
+                WindowHelper.EnableScrollBar(this.host.Handle, this.flatScrollBars, value, vertical);
                 return;
             }
             ScrollBar scrollBar = vertical ? this.verticalScrollBar : this.horizontalScrollBar;
@@ -225,19 +225,19 @@ namespace VelneNo.Editor
 
         protected bool get_ScrollBars()
         {
-            return (this.options & SelectionFlags.Flag7) != 0 && this.host.du();
+            return (this.options & SelectionFlags.Flag7) != 0 && this.host.AllowVerticalSplit();
         }
 
         protected bool get_Line()
         {
-            return (this.options & SelectionFlags.Flag6) != 0 && this.host.dt();
+            return (this.options & SelectionFlags.Flag6) != 0 && this.host.AllowHorizontalSplit();
         }
 
         protected void get_Column()
         {
             // Bars are sized against the client area minus the other bar's thickness, so the two
             // bars meet without overlapping.
-            Rectangle bounds = this.host.get_ClientRectangle();
+            Rectangle bounds = this.host.ClientRectangle;
             if (this.get_HasVerticalScrollBar())
             {
                 bounds.Width -= this.get_VerticalScrollBar().Width;
@@ -273,7 +273,7 @@ namespace VelneNo.Editor
             bool hadVertical;
             int maximum;
             int largeChange;
-            if (this.host == null || !this.host.get_IsHandleCreated())
+            if (this.host == null || !this.host.IsHandleCreated)
             {
                 return;
             }
@@ -285,7 +285,7 @@ namespace VelneNo.Editor
             if (showVertical)
             {
                 maximum = this.GetVerticalExtent();
-                largeChange = (this.host.av().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.r();
+                largeChange = (this.host.Pages().Alignment() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.VisibleLines();
                 // Outside forced modes a bar is hidden, by passing a page of -1, when the extent
                 // fits in one page. For example, an extent of 15 with a page of 20 hides it.
                 if (!forced && maximum <= largeChange)
@@ -301,7 +301,7 @@ namespace VelneNo.Editor
             if (showHorizontal)
             {
                 maximum = this.GetHorizontalExtent();
-                largeChange = (this.host.av().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.q();
+                largeChange = (this.host.Pages().Alignment() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.VisibleColumns();
                 if (!forced && maximum <= largeChange)
                 {
                     largeChange = -1;
@@ -325,7 +325,7 @@ namespace VelneNo.Editor
 
         protected void get_SelectionStart()
         {
-            if (this.host == null || !this.host.get_IsHandleCreated())
+            if (this.host == null || !this.host.IsHandleCreated)
             {
                 return;
             }
@@ -360,17 +360,17 @@ namespace VelneNo.Editor
             Splitter splitter = null;
             if (this.verticalSplitBar != null && sender == ((HelpTooltip)this.verticalSplitBar).GetControl())
             {
-                this.host.dy();
-                splitter = this.host.d3();
+                this.host.CreateVerticalSplitter();
+                splitter = this.host.VerticalSplitter();
             }
             else if (this.horizontalSplitBar != null && sender == ((HelpTooltip)this.horizontalSplitBar).GetControl())
             {
-                this.host.dx();
-                splitter = this.host.d4();
+                this.host.CreateHorizontalSplitter();
+                splitter = this.host.HorizontalSplitter();
             }
             if (splitter != null && splitter.IsHandleCreated)
             {
-                if (this.host.get_IsHandleCreated())
+                if (this.host.IsHandleCreated)
                 {
                     // Pending paints of the view and its bars are flushed before the drag starts,
                     // so the splitter does not drag over stale pixels.
@@ -540,7 +540,7 @@ namespace VelneNo.Editor
             this.get_SelectionStart();
             if (this.host != null)
             {
-                ((ChartModel)this.host).ff();
+                ((ChartModel)this.host).RefreshView();
             }
         }
 
@@ -576,10 +576,10 @@ namespace VelneNo.Editor
             {
                 // A true flag reads the native vertical bar and routes to the vertical handler.
                 // The position comes from the window, not from the message value.
-                this.HandleVerticalScroll(WindowHelper.ToScrollEventType(realValue), WindowHelper.GetScrollBarInfo(this.host.get_Handle(), this.flatScrollBars, true));
+                this.HandleVerticalScroll(WindowHelper.ToScrollEventType(realValue), WindowHelper.GetScrollBarInfo(this.host.Handle, this.flatScrollBars, true));
                 return;
             }
-            this.HandleHorizontalScroll(WindowHelper.ToScrollEventType(realValue), WindowHelper.GetScrollBarInfo(this.host.get_Handle(), this.flatScrollBars, false));
+            this.HandleHorizontalScroll(WindowHelper.ToScrollEventType(realValue), WindowHelper.GetScrollBarInfo(this.host.Handle, this.flatScrollBars, false));
         }
 
         protected internal void set_SelectionStart(int value)
@@ -610,22 +610,22 @@ namespace VelneNo.Editor
                         // In Right mode steps are in pixels: a small step is one ak().t() unit and
                         // a large step is one view height. Otherwise steps are one line and one
                         // page of r() lines.
-                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.av().s() == AlignMode.Right) ? this.host.ak().t() : 1));
+                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.Painter().LineHeight : 1));
                         return;
                     }
                 case ScrollEventType.SmallIncrement:
                     {
-                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.av().s() == AlignMode.Right) ? this.host.ak().t() : 1));
+                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.Painter().LineHeight : 1));
                         return;
                     }
                 case ScrollEventType.LargeDecrement:
                     {
-                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.av().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.r()));
+                        this.set_VerticalOffset(this.get_VerticalOffset() - ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.VisibleLines()));
                         return;
                     }
                 case ScrollEventType.LargeIncrement:
                     {
-                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.av().s() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.r()));
+                        this.set_VerticalOffset(this.get_VerticalOffset() + ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.ViewBounds().Height : this.host.VisibleLines()));
                         return;
                     }
                 case ScrollEventType.ThumbPosition:
@@ -672,7 +672,7 @@ namespace VelneNo.Editor
                     {
                         // Layout waits until the drag ends, because c4() extents may change while
                         // scrolling.
-                        if (this.host.c4())
+                        if (this.host.IsWordWrap())
                         {
                             this.get_HorizontalBar();
                         }
@@ -702,22 +702,22 @@ namespace VelneNo.Editor
                     {
                         // Same rule across: a small step is one ak().s() unit in Right mode,
                         // otherwise one column; a large step is one view width or q() columns.
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.av().s() == AlignMode.Right) ? this.host.ak().s() : 1));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.Painter().CharWidth : 1));
                         return;
                     }
                 case ScrollEventType.SmallIncrement:
                     {
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.av().s() == AlignMode.Right) ? this.host.ak().s() : 1));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.Painter().CharWidth : 1));
                         return;
                     }
                 case ScrollEventType.LargeDecrement:
                     {
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.av().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.q()));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() - ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.VisibleColumns()));
                         return;
                     }
                 case ScrollEventType.LargeIncrement:
                     {
-                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.av().s() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.q()));
+                        this.set_HorizontalOffset(this.get_HorizontalOffset() + ((this.host.Pages().Alignment() == AlignMode.Right) ? this.host.ViewBounds().Width : this.host.VisibleColumns()));
                         return;
                     }
                 case ScrollEventType.ThumbPosition:
@@ -750,12 +750,12 @@ namespace VelneNo.Editor
         {
             if (create)
             {
-                if (this.host.get_IsHandleCreated())
+                if (this.host.IsHandleCreated)
                 {
                     // Passing a page of -1 hides both native bars. This is done only when the
                     // window handle exists.
-                    WindowHelper.ShowScrollBar(this.host.get_Handle(), this.flatScrollBars, 0, -1, false);
-                    WindowHelper.ShowScrollBar(this.host.get_Handle(), this.flatScrollBars, 0, -1, true);
+                    WindowHelper.ShowScrollBar(this.host.Handle, this.flatScrollBars, 0, -1, false);
+                    WindowHelper.ShowScrollBar(this.host.Handle, this.flatScrollBars, 0, -1, true);
                 }
                 return;
             }
@@ -778,7 +778,7 @@ namespace VelneNo.Editor
 
         protected internal void ToggleNativeScrolling(bool enable)
         {
-            if (!this.host.get_IsHandleCreated())
+            if (!this.host.IsHandleCreated)
             {
                 return;
             }
@@ -786,12 +786,12 @@ namespace VelneNo.Editor
             {
                 // Remembers whether flat scroll bars were actually initialized, so that only an
                 // initialized window is later uninitialized.
-                this.flatScrollBars = WindowHelper.InitializeFlatScrollBars(this.host.get_Handle());
+                this.flatScrollBars = WindowHelper.InitializeFlatScrollBars(this.host.Handle);
                 return;
             }
             else if (this.flatScrollBars)
             {
-                WindowHelper.UninitializeFlatScrollBars(this.host.get_Handle());
+                WindowHelper.UninitializeFlatScrollBars(this.host.Handle);
                 this.flatScrollBars = false;
                 return;
             }
@@ -962,9 +962,9 @@ namespace VelneNo.Editor
             value = Math.Max(value, 0);
             if (this.host != null)
             {
-                if (this.host.av().s() == AlignMode.Right)
+                if (this.host.Pages().Alignment() == AlignMode.Right)
                 {
-                    int extent = this.host.av().z();
+                    int extent = this.host.Pages().TotalHeight();
                     Rectangle viewBounds = this.host.ViewBounds();
                     int limit = extent - viewBounds.Height;
                     if (value >= limit && limit >= 0)
@@ -972,12 +972,12 @@ namespace VelneNo.Editor
                         value = limit;
                     }
                 }
-                else if ((2 & (int)this.host.cm()) == 0)
+                else if ((2 & (int)this.host.ViewOptions()) == 0)
                 {
                     // Otherwise, unless bit 2 of cm() allows overscroll, the first line is capped
                     // so the last page stays full. With 100 lines and a page of 20, the cap is 81.
                     // When the content is shorter than a page, the cap is 0.
-                    int lastLine = this.host.ag().i() - this.host.r() + 1;
+                    int lastLine = this.host.DisplayLines().GetCount() - this.host.VisibleLines() + 1;
                     if (value >= lastLine)
                     {
                         value = Math.Max(lastLine, 0);
@@ -991,7 +991,7 @@ namespace VelneNo.Editor
                     int oldVerticalValue = this.verticalOffset;
                     this.verticalOffset = value;
                     this.get_SelectionStart();
-                    ((ChartModel)this.host).g(oldVerticalValue, this.horizontalOffset);
+                    ((ChartModel)this.host).OnScroll(oldVerticalValue, this.horizontalOffset);
                     this.get_VerticalBar();
                 }
             }
@@ -1019,9 +1019,9 @@ namespace VelneNo.Editor
             value = Math.Max(value, 0);
             if (this.host != null)
             {
-                if (this.host.av().s() == AlignMode.Right)
+                if (this.host.Pages().Alignment() == AlignMode.Right)
                 {
-                    int extent = this.host.av().aa();
+                    int extent = this.host.Pages().PageWidth();
                     Rectangle viewBounds = this.host.ViewBounds();
                     int limit = extent - viewBounds.Width;
                     if (value >= limit && limit >= 0)
@@ -1029,12 +1029,12 @@ namespace VelneNo.Editor
                         value = limit;
                     }
                 }
-                else if ((1 & (int)this.host.cm()) == 0 && this.host.ak().r() && this.host.ak().s() != 0 && ((TextBuffer)this.host.ag()).HasScrollBars())
+                else if ((1 & (int)this.host.ViewOptions()) == 0 && this.host.Painter().IsFixedPitch() && this.host.Painter().CharWidth != 0 && ((TextBuffer)this.host.DisplayLines()).HasScrollBars())
                 {
                     // The column cap is the width in columns minus the page width. With width 800,
                     // a unit of 10 and a page of 30, the cap is 50. The cap applies only when all
                     // four conditions hold, and the unit test avoids dividing by zero.
-                    int lastColumn = this.host.ag().k() / this.host.ak().s() - this.host.q();
+                    int lastColumn = this.host.DisplayLines().k() / this.host.Painter().CharWidth - this.host.VisibleColumns();
                     if (value >= lastColumn)
                     {
                         value = Math.Max(lastColumn, 0);
@@ -1048,7 +1048,7 @@ namespace VelneNo.Editor
                 int oldHorizontalValue = this.horizontalOffset;
                 this.horizontalOffset = value;
                 this.get_SelectionStart();
-                ((ChartModel)this.host).g(this.verticalOffset, oldHorizontalValue);
+                ((ChartModel)this.host).OnScroll(this.verticalOffset, oldHorizontalValue);
                 this.get_IsMultiline();
             }
         }
@@ -1200,7 +1200,7 @@ namespace VelneNo.Editor
             {
                 // In native mode, visibility is asked from the window. The answer is false before
                 // the handle exists.
-                return this.host.get_IsHandleCreated() && WindowHelper.GetScrollBarFlags(this.host.get_Handle(), this.flatScrollBars, true) > 0;
+                return this.host.IsHandleCreated && WindowHelper.GetScrollBarFlags(this.host.Handle, this.flatScrollBars, true) > 0;
             }
             return this.get_HasVerticalScrollBar();
         }
@@ -1215,7 +1215,7 @@ namespace VelneNo.Editor
         {
             if ((this.options & SelectionFlags.Flag4) != 0)
             {
-                return this.host.get_IsHandleCreated() && WindowHelper.GetScrollBarFlags(this.host.get_Handle(), this.flatScrollBars, false) > 0;
+                return this.host.IsHandleCreated && WindowHelper.GetScrollBarFlags(this.host.Handle, this.flatScrollBars, false) > 0;
             }
             return this.get_HasHorizontalScrollBar();
         }

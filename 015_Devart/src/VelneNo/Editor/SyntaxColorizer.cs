@@ -24,20 +24,20 @@ namespace VelneNo.Editor
 		/// </summary>
 		protected int GetStyleIndex(Color foreColor0, Color backColor1, FontStyle fontstyle2)
 		{
-			foreach (IStyle s3 in this.Settings().j())
+			foreach (IStyle s3 in this.Settings.Styles)
 			{					
-				if (s3.Color==foreColor0 && s3.h()==backColor1 
-					&& s3.i()==fontstyle2)
+				if (s3.ForeColor==foreColor0 && s3.BackColor==backColor1 
+					&& s3.FontStyle==fontstyle2)
 				{
-					return s3.p()+1;
+					return s3.Index+1;
 				}
 			}
 			
-			IStyle style4=this.Settings().j().a();
+			IStyle style4=this.Settings.Styles.New();
 			style4.ForeColor=foreColor0;
 			style4.BackColor=backColor1;
 			style4.FontStyle=fontstyle2;
-			return style4.p()+1;
+			return style4.Index+1;
 		}
 		
 		protected void OnStyleToken(object object0, StyleEventArgs x1)
@@ -59,7 +59,7 @@ namespace VelneNo.Editor
 			StringReader string3=new StringReader(source2);
 			ColoredText n4=new ColoredText(string.Empty);
 			lexer.a(fontstyle1);
-			lexer.a((IEditorView)null, string3, n4);
+			lexer.Read((IEditorView)null, string3, n4);
 			source2=n4.GetText();
 			array34=n4.GetCells();
 			return number0;

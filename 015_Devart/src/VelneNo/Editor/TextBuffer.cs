@@ -15,7 +15,7 @@ namespace VelneNo.Editor
 
     internal class TextBuffer : IDocumentView, IEnumerator, IFileCollection, ICollection, IEnumerable,
                  IIndexState, IGridState, IRegexMatcher, ITextScanner, ILayoutModel, IFileSaver,
-                 ITextSink, IFileLoader, ITextSource
+                 ITextSink, IFileLoader, ITextSource, IHighlightLayout
     {
         #region Inner classes
 
@@ -636,7 +636,7 @@ namespace VelneNo.Editor
             {
                 foreach (ITokenInfo bookmark in list)
                     if (((Extent)bookmark).a().Y == line && bookmark.Start())
-                        bookmark.a(false);
+                        bookmark.Start(false);
             }
             finally
             {
@@ -660,7 +660,7 @@ namespace VelneNo.Editor
             {
                 foreach (ITokenInfo bookmark in list)
                     if (((Extent)bookmark).a().Y == line && !bookmark.Start())
-                        bookmark.a(true);
+                        bookmark.Start(true);
             }
             finally
             {
@@ -699,7 +699,7 @@ namespace VelneNo.Editor
                 try
                 {
                     foreach (ITokenInfo bookmark in list)
-                        bookmark.a(true);
+                        bookmark.Start(true);
                 }
                 finally
                 {
@@ -745,7 +745,7 @@ namespace VelneNo.Editor
                         if (!bookmark.Start())
                         {
                             if (!((Extent)bookmark).a().Equals(position))
-                                bookmark.a(true);
+                                bookmark.Start(true);
                         }
                 }
                 finally
@@ -762,7 +762,7 @@ namespace VelneNo.Editor
 
         public void SelectAll()
         {
-            this.ApplyMarkerChange(markers.ToList(), this.ReadAt(owner.cn()));
+            this.ApplyMarkerChange(markers.ToList(), this.ReadAt(owner.CaretPosition()));
         }
 
         public void ApplyMarkerChange(IList list, ITokenInfo current)
@@ -784,17 +784,17 @@ namespace VelneNo.Editor
         {
             // Runs only for bracket languages; each marker's flag is set from the syntax node at
             // its start.
-            if (((TextEditor)(object)owner.ae()).IsBracketLanguage())
+            if (((TextEditor)(object)owner.Source()).IsBracketLanguage())
             {
-                ISyntaxDocument document = owner.ba() as ISyntaxDocument;
+                ISyntaxDocument document = owner.Lexer() as ISyntaxDocument;
 
                 markers.BeginUpdate();
                 try
                 {
                     foreach (ITokenInfo token in markers)
                     {
-                        ISyntaxToken node = document.b(((Extent)token).a());
-                        token.a(node != null && document.ShiftBlock(node));
+                        ISyntaxToken node = document.GetTokenAt(((Extent)token).a());
+                        token.Start(node != null && document.ShiftBlock(node));
                     }
                 }
                 finally
@@ -812,7 +812,7 @@ namespace VelneNo.Editor
                 try
                 {
                     foreach (ITokenInfo token in list)
-                        token.a(true);
+                        token.Start(true);
                 }
                 finally
                 {
@@ -832,7 +832,7 @@ namespace VelneNo.Editor
             try
             {
                 foreach (ITokenInfo token in list)
-                    token.a(false);
+                    token.Start(false);
             }
             finally
             {
@@ -1004,7 +1004,7 @@ namespace VelneNo.Editor
 
         public int LayoutHeight()
         {
-            return markers.UpdateDepth();
+            return markers.UpdateDepth;
         }
 
         public bool IsLayoutValid()
@@ -1026,7 +1026,7 @@ namespace VelneNo.Editor
                 }
                 else
                 {
-                    owner.aq().a();
+                    owner.Outlining().RefreshLayout();
                 }
             }
             // The view is repainted on every call, even when the value did not change.
@@ -1089,10 +1089,10 @@ namespace VelneNo.Editor
             // Wrap width is read again each pass, since view or margin may have changed.
             wrapWidth = this.get_Zoom();
 
-            bool b_exist_selection = owner.ae().k() != null &&
-                !owner.ak().r();
+            bool b_exist_selection = owner.Source().DocumentMetadata() != null &&
+                !owner.Painter().IsFixedPitch();
             if (b_exist_selection)
-                owner.ae().d(last);
+                owner.Source().RemoveLine(last);
 
             // normalize input
             int i_start = Math.Max(first, 0);
@@ -1112,13 +1112,13 @@ namespace VelneNo.Editor
             Rectangle clientRect = owner.ViewBounds();
             int clientHeight = clientRect.Height;
             int pageIndex = -1;
-            IPageGrid pageGrid = owner.av();
+            IPageGrid pageGrid = owner.Pages();
             // Nonzero alignment means page layout: width comes from the current page unless
             // wrapping at the margin.
             if ((int)pageGrid.Alignment() != 0)
             {
                 if (i_start > 0)
-                    pageIndex = pageGrid.ItemAtCell(0, row).v();
+                    pageIndex = pageGrid.ItemAtCell(0, row).GetPageIndex();
                 else
                     pageIndex = 0;
                 if (!wrapAtMargin)
@@ -1126,10 +1126,10 @@ namespace VelneNo.Editor
             }
             else
             {
-                int z = owner.ak().t();
+                int z = owner.Painter().LineHeight;
                 // Without pages the pass stops a screen plus MaxFileSize rows past the first shown
                 // row.
-                maxRow = owner.au().g() + (z != 0 ? (owner.get_Height() / z) : 0)
+                maxRow = owner.Scrolling().get_Line() + (z != 0 ? (owner.Height / z) : 0)
                     + EditorDefaults.MaxFileSize;
             }
 
@@ -1167,7 +1167,7 @@ namespace VelneNo.Editor
         {
             // When the row passes the page's last row the next page is laid out, and its width
             // used.
-            if (pageGrid.GetItem(pageIndex).u() < row)
+            if (pageGrid.GetItem(pageIndex).GetPageOffset() < row)
             {
                 pageIndex = pageIndex + 1;
                 ((IPageSettings)(object)pageGrid).a(pageIndex, pageIndex, false);
@@ -1309,9 +1309,9 @@ namespace VelneNo.Editor
             // At margin, width is the column count times the char width; otherwise the view width
             // minus gutter.
             if (wrapAtMargin)
-                return owner.aj().j() * owner.ak().s();
+                return owner.Margin().Width * owner.Painter().CharWidth;
 
-            return owner.ViewBounds().Width - ((GutterControl)(object)owner.ai()).GetContentWidth();
+            return owner.ViewBounds().Width - ((GutterControl)(object)owner.Gutter()).GetContentWidth();
         }
 
         public virtual void Refresh()
@@ -1499,7 +1499,7 @@ namespace VelneNo.Editor
 
         public Hashtable GetLineHashtable()
         {
-            return lines.@as();
+            return lines.CharTable();
         }
 
         #endregion Text search
@@ -1644,7 +1644,7 @@ namespace VelneNo.Editor
             }
             catch (Exception ex)
             {
-                ErrorLog.a(ex);
+                ErrorLog.Write(ex);
                 result = false;
             }
 
@@ -1689,7 +1689,7 @@ namespace VelneNo.Editor
         /// </summary>
         public void SetNewLine(string value)
         {
-            ((IFileCollection)lines).f(value);
+            ((TextBuffer2)lines).LineSeparator(value);
         }
 
         void IFileCollection.set_FileName(string value)
@@ -1835,7 +1835,7 @@ namespace VelneNo.Editor
             }
             catch (Exception ex)
             {
-                ErrorLog.a(ex);
+                ErrorLog.Write(ex);
                 result = false;
             }
 
@@ -1953,7 +1953,7 @@ namespace VelneNo.Editor
                     {
                         // pass through all bookmarks
                         ITokenInfo mark = (ITokenInfo)lineMarkers[i];
-                        if (!mark.d())
+                        if (!mark.Start())
                         {
                             string desc = mark.Prefix();
 
@@ -2071,7 +2071,7 @@ namespace VelneNo.Editor
             int ln = pointA.Y;
             switch (kind)
             {
-                case TokenKind.b:
+                case TokenKind.Insert:
                     // simple size changing
                     int compLength = this.MeasureLine(ln);
                     if (maxLineLength < compLength)
@@ -2080,7 +2080,7 @@ namespace VelneNo.Editor
                         maxLineIndex = ln;
                     }
                     break;
-                case TokenKind.g:
+                case TokenKind.InsertBlock:
                     Point pointB = this.ToVisiblePoint(x + deltaX, y + deltaY);
                     for (int i = pointA.Y, j = pointB.Y; i <= j; i++)
                     {
@@ -2092,7 +2092,7 @@ namespace VelneNo.Editor
                         }
                     }
                     break;
-                case TokenKind.c:
+                case TokenKind.Delete:
                     // Shortening the widest line forces a recount, since another line may now be
                     // widest.
                     if (pointA.Y == maxLineIndex)
@@ -2100,7 +2100,7 @@ namespace VelneNo.Editor
                         maxLineLengthInvalid = true;
                     }
                     break;
-                case TokenKind.f:
+                case TokenKind.DeleteBlock:
                     Point pointB2 = this.ToVisiblePoint(x - deltaX, y - deltaY);
                     int endLine = pointB2.Y;
                     if (maxLineIndex >= pointA.Y && maxLineIndex <= endLine)
@@ -2108,7 +2108,7 @@ namespace VelneNo.Editor
                         maxLineLengthInvalid = true;
                     }
                     break;
-                case TokenKind.e:
+                case TokenKind.UnbreakLine:
                     // insert
                     int insertedLength = this.MeasureLine(ln);
                     if (maxLineLength < insertedLength)
@@ -2124,7 +2124,7 @@ namespace VelneNo.Editor
                             maxLineLengthInvalid = true;
                     }
                     break;
-                case TokenKind.d:
+                case TokenKind.BreakLine:
                     // delete
                     if (ln == maxLineIndex)
                     {
@@ -2209,11 +2209,11 @@ namespace VelneNo.Editor
 
         protected internal bool HasScrollBars()
         {
-            return !owner.c4() && (owner.au().d() == RichTextBoxScrollBars.Both ||
-                owner.au().d() == RichTextBoxScrollBars.Horizontal ||
-                (owner.au().d() == RichTextBoxScrollBars.ForcedBoth ||
-                owner.au().d() == RichTextBoxScrollBars.ForcedHorizontal) &&
-                owner.au().e() <= 0);
+            return !owner.IsWordWrap() && (owner.Scrolling().get_ScrollBars() == RichTextBoxScrollBars.Both ||
+                owner.Scrolling().get_ScrollBars() == RichTextBoxScrollBars.Horizontal ||
+                (owner.Scrolling().get_ScrollBars() == RichTextBoxScrollBars.ForcedBoth ||
+                owner.Scrolling().get_ScrollBars() == RichTextBoxScrollBars.ForcedHorizontal) &&
+                owner.Scrolling().get_Column() <= 0);
         }
 
         protected internal bool TryGetLineText(int line, ref string s, ref short[] tokens, bool withTokens, bool expand)
@@ -2302,11 +2302,11 @@ namespace VelneNo.Editor
             int delta = pointA.Y - Math.Max(this.GetVisibleCount() - 1, 0);
             if (delta > 0)
             {
-                if ((owner.cm() & DrawOptions.Rulers) != 0)
+                if ((owner.ViewOptions() & DrawOptions.Rulers) != 0)
                 {
                     // With rulers drawn, a row past the end maps to the same overshoot below the
                     // last owner line.
-                    return new Point(x, Math.Max(owner.af().Count - 1, 0) + delta);
+                    return new Point(x, Math.Max(owner.Lines().Count - 1, 0) + delta);
                 }
             	
                 // do not change the coord of physical buffer
@@ -2377,7 +2377,7 @@ namespace VelneNo.Editor
                 this.EnsureCalculated(lines.Count - 1, false);
             }
             if (updateOwner)
-                owner.ae().d(owner.af().Count - 1);
+                owner.Source().RemoveLine(owner.Lines().Count - 1);
         }
 
         protected internal void InvalidateRegion(Rectangle rect)
@@ -2584,7 +2584,7 @@ namespace VelneNo.Editor
         public bool MatchAt(string text, SearchOptions2 options, Regex expression, ref Point position, out int length,
             out Match match)
         {
-            return TextBuffer2.FindText((IFileCollection)this, lines.@as(), text, options, expression, ref position, out length, out match);
+            return TextBuffer2.FindText((IFileCollection)this, lines.CharTable(), text, options, expression, ref position, out length, out match);
         }
 
         public object ClearSelection()
@@ -2597,6 +2597,48 @@ namespace VelneNo.Editor
             ((DatabaseConnection)state).a(this);
         }
         #endregion IDocumentableUI
+
+        #region Outlining (IHighlightLayout)
+
+        // The display lines hold the outline sections, so the view's outlining is this object;
+        // the pen that draws the sections is kept here too.
+        private Color outlineColor = EditorDefaults.GuideColor;
+
+        public void CopyHighlightLayout(IHighlightLayout source)
+        {
+            this.SetLayoutGrid(source.LayoutGrid());
+            this.SetLayoutValid(source.IsLayoutValid());
+            this.SetHighlightColor(source.HighlightColor());
+        }
+
+        /// <summary>Drops the outline sections.</summary>
+        public void ClearHighlight()
+        {
+            this.ClearMarkers();
+        }
+
+        /// <summary>Rebuilds the outline sections from the parser.</summary>
+        public void ApplyHighlight()
+        {
+            this.RefreshLayout();
+        }
+
+        public Color HighlightColor()
+        {
+            return outlineColor;
+        }
+
+        public void SetHighlightColor(Color value)
+        {
+            if (outlineColor != value)
+            {
+                outlineColor = value;
+                if (owner != null)
+                    ((EditorPanel)owner).Invalidate();
+            }
+        }
+
+        #endregion
     }
 
     #endregion Document

@@ -64,11 +64,11 @@ namespace VelneNo.Editor {
 		/// <param name="source">Принимаемый настройки объект.</param>
 		public void CopyPaintSettings(IPaintSettings source) {
 			// Copies every setting from the source. Setters that see no change skip the repaint.
-			this.SetPaintColor(source.l());
+			this.SetPaintColor(source.ForeColor());
 			this.SetPaintOutline(source.PaintColor());
 			this.SetPaintFontStyle(source.PaintFontStyle());
-			this.SetWordSeparators(source.f());
-			this.SetBreakCharacters(source.g());
+			this.SetWordSeparators(source.OpenBrackets());
+			this.SetBreakCharacters(source.CloseBrackets());
 			this.SetSelectionFlags(source.SelectionFlags());
 			this.SetPaintAntialiased(source.IsPaintAntialiased());
 		}
@@ -149,7 +149,7 @@ namespace VelneNo.Editor {
 				return false;
 			}
 
-			return ((ISelectionProvider) this.view.ae()).ClampCaret(ref pos);
+			return ((ISelectionProvider) this.view.Source()).ClampCaret(ref pos);
 		}
 
 		public bool GetSelectionRange(ref int col, ref int row) {
@@ -157,7 +157,7 @@ namespace VelneNo.Editor {
 				return false;
 			}
 
-			return ((ISelectionProvider) this.view.ae()).GetSelectionRange(ref col, ref row);
+			return ((ISelectionProvider) this.view.Source()).GetSelectionRange(ref col, ref row);
 		}
 
 		public bool GetSelectionAnchorPoint(ref Point pos) {
@@ -165,7 +165,7 @@ namespace VelneNo.Editor {
 				return false;
 			}
 
-			return ((ISelectionProvider) this.view.ae()).GetSelectionAnchorPoint(ref pos);
+			return ((ISelectionProvider) this.view.Source()).GetSelectionAnchorPoint(ref pos);
 		}
 
 		public bool GetSelectionAnchor(ref int col, ref int row) {
@@ -173,18 +173,18 @@ namespace VelneNo.Editor {
 				return false;
 			}
 
-			return ((ISelectionProvider) this.view.ae()).GetSelectionAnchor(ref col, ref row);
+			return ((ISelectionProvider) this.view.Source()).GetSelectionAnchor(ref col, ref row);
 		}
 		
 		public void SetSelectionRects(Rectangle[] rects) {
 			if (this.view != null) {
-				((ISelectionProvider) this.view.ae()).SetSelectionRects(rects);
+				((ISelectionProvider) this.view.Source()).SetSelectionRects(rects);
 			}
 		}
 		
 		public void RefreshSelection() {
 			if (this.view != null) {
-				((ISelectionProvider) this.view.ae()).ClearHighlights();
+				((ISelectionProvider) this.view.Source()).ClearHighlights();
 			}
 		}
 
@@ -197,38 +197,38 @@ namespace VelneNo.Editor {
 		/// defaults. The PaintFontStyle method below does the same for the close brackets.
 		/// </summary>
 		public bool PaintColor() {
-			return ((ChartModel) (object) this.view).e8() && !this.CharArraysEqual(this.OpenBrackets(), EditorDefaults.OpenBrackets);
+			return ((ChartModel) (object) this.view).IsBraceMatchingEnabled() && !this.CharArraysEqual(this.OpenBrackets(), EditorDefaults.OpenBrackets);
 		}
 
 		public bool PaintFontStyle() {
-			return ((ChartModel) (object) this.view).e8() && !this.CharArraysEqual(this.CloseBrackets(), EditorDefaults.CloseBrackets);
+			return ((ChartModel) (object) this.view).IsBraceMatchingEnabled() && !this.CharArraysEqual(this.CloseBrackets(), EditorDefaults.CloseBrackets);
 		}
 		
 		/// <summary>
 		/// Returns null when there is no view.
 		/// </summary>
 		public char[] OpenBrackets() {
-			return this.view == null ? null : ((ISelectionProvider) this.view.ae()).OpenBrackets();
+			return this.view == null ? null : ((ISelectionProvider) this.view.Source()).OpenBrackets();
 		}
 
 		public void SetWordSeparators(char[] chars) {
 			if (this.view != null) {
-				((ISelectionProvider) this.view.ae()).SetWordSeparators(chars);
+				((ISelectionProvider) this.view.Source()).SetWordSeparators(chars);
 			}
 		}
 		
 		public char[] CloseBrackets() {
-			return this.view == null ? null : ((ISelectionProvider) this.view.ae()).CloseBrackets();
+			return this.view == null ? null : ((ISelectionProvider) this.view.Source()).CloseBrackets();
 		}
 
 		public void SetBreakCharacters(char[] chars) {
 			if (this.view != null) {
-				((ISelectionProvider) this.view.ae()).SetBreakCharacters(chars);
+				((ISelectionProvider) this.view.Source()).SetBreakCharacters(chars);
 			}
 		}
 		
 		public TextFlags CurrentSelectionFlags() {
-			return this.view == null ? TextFlags.None : ((ISelectionProvider) this.view.ae()).SelectionFlags();
+			return this.view == null ? TextFlags.None : ((ISelectionProvider) this.view.Source()).SelectionFlags();
 		}
 
 		TextFlags ISelectionProvider.SelectionFlags() {
@@ -237,11 +237,11 @@ namespace VelneNo.Editor {
 
 		public void SetSelectionFlags(TextFlags value) {
 			if (this.view != null) {
-				((ISelectionProvider) this.view.ae()).SetSelectionFlags(value);
+				((ISelectionProvider) this.view.Source()).SetSelectionFlags(value);
 			}
 		}
 		
-		public Color l() {
+		public Color ForeColor() {
 			return this.color;
 		}
 
@@ -376,7 +376,7 @@ namespace VelneNo.Editor {
 		}
 		
 		public char[] OpenBrackets() {
-			return this.owner == null ? this.openBrackets : this.owner.f();
+			return this.owner == null ? this.openBrackets : this.owner.OpenBrackets();
 		}
 
 		public void OpenBrackets(char[] value) {
@@ -388,7 +388,7 @@ namespace VelneNo.Editor {
 		}
 		
 		public char[] CloseBrackets() {
-			return this.owner == null ? this.closeBrackets : this.owner.g();
+			return this.owner == null ? this.closeBrackets : this.owner.CloseBrackets();
 		}
 
 		public void CloseBrackets(char[] value) {
@@ -414,26 +414,26 @@ namespace VelneNo.Editor {
 		public string TextColor() {
 			// The color is stored by name through ColorCodec and converted back to a Color when
 			// applied.
-			return this.owner == null ? this.textColor : ColorCodec.a(this.owner.l());
+			return this.owner == null ? this.textColor : ColorCodec.ToText(this.owner.ForeColor());
 		}
 
 		public void TextColor(string value) {
 			this.textColor = value;
 
 			if (this.owner != null) {
-				this.owner.SetPaintColor(ColorCodec.a(value));
+				this.owner.SetPaintColor(ColorCodec.FromText(value));
 			}
 		}
 
 		public string OutlineColor() {
-			return this.owner == null ? this.outlineColor : ColorCodec.a(this.owner.OutlineColor());
+			return this.owner == null ? this.outlineColor : ColorCodec.ToText(this.owner.OutlineColor());
 		}
 
 		public void OutlineColor(string value) {
 			this.outlineColor = value;
 
 			if (this.owner != null) {
-				this.owner.SetPaintOutline(ColorCodec.a(value));
+				this.owner.SetPaintOutline(ColorCodec.FromText(value));
 			}
 		}
 

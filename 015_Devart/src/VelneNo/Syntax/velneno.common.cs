@@ -46,7 +46,7 @@ namespace VelneNo.Syntax
         /// styles is passed by ref so the parser can replace the array when its length does not
         /// match the text.
         /// </summary>
-        int Parse(int index, int state, string text, ref short[] styles);
+        int ParseLine(int index, int state, string text, ref short[] styles);
         /// <summary>
         /// This overload returns a single span through position, length and style instead of
         /// filling an array.
@@ -193,6 +193,8 @@ namespace VelneNo.Syntax
         bool AllowUnderline { get; set; }
         bool AllowStrikethrough { get; set; }
         bool AllowBackground { get; set; }
+        int Index { get; }
+        bool IsBlock { get; set; }
     }
 
     internal interface IStyleSet
@@ -216,7 +218,7 @@ namespace VelneNo.Syntax
     {
         int IndexOfSubPattern(string pattern);
         int AddAlternative(string pattern);
-        bool Theme { get; }
+        string Name { get; }
         bool HasSubPatterns();
         string OpenPattern { get; }
         string ClosePattern { get; }

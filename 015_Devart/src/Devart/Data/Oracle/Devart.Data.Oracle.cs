@@ -104,41 +104,48 @@ namespace Devart.Data.Oracle
 		Kind3 = 3,
 	}
 	/// <summary>
-	/// All is State1 | State2, that is 3.
+	/// All is Persistent | Buffered, that is 3.
 	/// </summary>
 	[System.Flags]
 	internal enum MessageState
 	{
-		State1 = 1,
-		State2 = 2,
+		Persistent = 1,
+		Buffered = 2,
 		All = 3,
 	}
-	internal enum QueueMode
+	/// <summary>
+	/// Normal and ExceptionQueue are DBMS_AQADM's queue_type values (NORMAL_QUEUE 0, EXCEPTION_QUEUE 1);
+	/// the non-persistent kinds are made by create_np_queue instead.
+	/// </summary>
+	internal enum OracleQueueType
 	{
-		Mode0 = 0,
-		Mode1 = 1,
-		Mode2 = 2,
-		Mode3 = 3,
+		Normal = 0,
+		ExceptionQueue = 1,
+		NonPersistentSingleConsumer = 2,
+		NonPersistentMultipleConsumers = 3,
 	}
 	[System.Flags]
-	internal enum QueueType
+	internal enum OracleQueueMessageGrouping
 	{
 		None = 0,
 		Transactional = 1,
 	}
-	internal enum SortOrder
+	/// <summary>
+	/// The queue table's sort_list; EnqueueTime, the server's own default order, is the default.
+	/// </summary>
+	internal enum OracleQueueSortOrder
 	{
-		Order0 = 0,
-		Order1 = 1,
-		Order2 = 2,
-		Order3 = 3,
+		EnqueueTime = 0,
+		Priority = 1,
+		PriorityEnqueueTime = 2,
+		EnqueueTimePriority = 3,
 	}
-	internal enum ApiVersion
+	internal enum OracleQueueCompatible
 	{
-		Version0 = 0,
-		Version1 = 1,
-		Version2 = 2,
-		Version3 = 3,
+		None = 0,
+		Oracle80 = 1,
+		Oracle81 = 2,
+		Oracle100 = 3,
 	}
 	internal enum ObjectMode
 	{
@@ -151,14 +158,17 @@ namespace Devart.Data.Oracle
 	internal delegate void SslOptionsChangedHandler(string name, object value);
 	internal interface IObjectInstance
 	{
-		ObjectTypeInfo ObjectType { get; }
-		bool IsReadOnly { get; }
+		ObjectTypeInfo GetObjectType();
+		bool IsReadOnly();
 		void SetNull(bool value);
 	}
+	/// <summary>Attribute access of an object value, as OracleObject (DbObjectAccessor.cs) calls it.</summary>
 	internal interface IObjectAccessor : IObjectInstance
 	{
-		void SetAttribute(ColumnInfo3 attribute, object value);
-		void ResetAttribute(ColumnInfo3 attribute);
+		object ReadAttribute(ColumnInfo3 attribute);
+		void WriteAttribute(ColumnInfo3 attribute, object value);
+		object ReadAttributeValue(ColumnInfo3 attribute);
+		void RemoveAttribute(ColumnInfo3 attribute);
 	}
 	internal enum RowDescriptor
 	{
@@ -363,8 +373,8 @@ namespace Devart.Data.Oracle
 	/// </summary>
 	internal interface AnyDataValue : System.IDisposable
 	{
-		object GetValue(OracleConnection connection, out OracleDbType dbType);
-		IConnectionInfo ConnectionInfo { get; }
+		object DecodeValue(OracleConnection connection, out OracleDbType dbType);
+		IConnectionInfo GetConnection();
 	}
 	internal interface IObjectMapper
 	{
@@ -401,8 +411,8 @@ namespace Devart.Data.Oracle
 	internal enum CommandState
 	{
 		State0 = 0,
-		State1 = 1,
-		State2 = 2,
+		Persistent = 1,
+		Buffered = 2,
 		State3 = 3,
 		State4 = 4,
 		State5 = 5,

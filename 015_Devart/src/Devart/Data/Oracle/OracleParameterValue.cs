@@ -11,6 +11,7 @@ namespace Devart.Data.Oracle
     private byte[] encodedValue;
     private int typeCode;
     private ObjectTypeInfo2 objectType;
+    private readonly OracleConnectionCore connection;
 
     public OracleParameterValue(OracleConnectionCore connection, OracleDbType dbType, object value, OracleConnection oracleConnection)
     {
@@ -190,7 +191,7 @@ namespace Devart.Data.Oracle
           // Object, XML and collection values must implement IObjectInstance; their serialized
           // image comes from the resolved type's own serializer.
           ObjectTypeInfo typeName = ((IObjectInstance)value).GetObjectType();
-          objectType = (ObjectTypeInfo2)connection.ResolveObjectType(typeName);
+          objectType = (ObjectTypeInfo2)connection.GetOrCreateObject(typeName);
           return objectType.CreateSerializer(oracleConnection).Serialize(value);
         case 1:
         case 9:
@@ -200,15 +201,32 @@ namespace Devart.Data.Oracle
           // Scalar paths clear objectType so a later object encoding on the same instance cannot
           // leak a stale type.
           objectType = null;
-          return DataValueConverter.ConvertToBytes((object)OracleParameter.ToStringValue(value), code, isNational, connection);
+          return DataValueConverter.ConvertToBytes((object)ToStringValue(value), code, isNational, connection);
         case 95:
           // Raw values are converted to bytes with the connection's encoding before binary
           // conversion.
-          return DataValueConverter.ConvertToBytes((object)OracleParameter.ToBinaryValue(value, connection.GetOptions().GetEncoding()), code, isNational, connection);
+          return DataValueConverter.ConvertToBytes((object)ToBinaryValue(value, connection.GetConverter().GetEncoding()), code, isNational, connection);
         default:
           objectType = null;
           return DataValueConverter.ConvertToBytes(value, code, isNational, connection);
       }
+    }
+
+    private static string ToStringValue(object value)
+    {
+      if (value is CursorValue)
+        return ((CursorValue)value).Value;
+      return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>RAW from bytes, a BinaryValue, or text in the session's encoding.</summary>
+    private static byte[] ToBinaryValue(object value, System.Text.Encoding encoding)
+    {
+      if (value is BinaryValue)
+        return ((BinaryValue)value).Value;
+      if (value is string)
+        return encoding.GetBytes((string)value);
+      return (byte[])value;
     }
 
     public bool IsNull

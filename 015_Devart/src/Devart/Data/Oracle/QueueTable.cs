@@ -19,12 +19,12 @@ namespace Devart.Data.Oracle
 	Devart.Common.Devart.Data.Oracle197064.ResourceDescription("QueueTable_Description"),
 	ToolboxItem(true)
 	]
-	internal class QueueTable : System.ComponentModel.Component, System.ComponentModel.ISupportInitialize
+	internal class OracleQueueTable : System.ComponentModel.Component, System.ComponentModel.ISupportInitialize
 	{
 		#region private members
 
 		private string _queueTableName = null;
-		private QueueTableOptions _queueOptions = null;
+		private OracleQueueTableOptions _queueOptions = null;
 		private OracleConnection _connection = null;
 		private bool _initializing = false;
 		private bool _isDesignTimeCreatable = false;
@@ -33,23 +33,23 @@ namespace Devart.Data.Oracle
 
 		#region constructors
 
-		public QueueTable()
+		public OracleQueueTable()
 		{
 			_isDesignTimeCreatable = false;
 		}
 
-		public QueueTable(string queueTableName)
+		public OracleQueueTable(string queueTableName)
 		{
 			this.Name = queueTableName;
 		}
 
-		public QueueTable(string queueTableName, OracleConnection connection)
+		public OracleQueueTable(string queueTableName, OracleConnection connection)
 		{
 			this.Name = queueTableName;
 			_connection = connection;
 		}
 
-		public QueueTable(string queueTableName, QueueTableOptions queueOptions, OracleConnection connection)
+		public OracleQueueTable(string queueTableName, OracleQueueTableOptions queueOptions, OracleConnection connection)
 		{
 			this.Name = queueTableName;
 			_queueOptions = queueOptions;
@@ -90,10 +90,10 @@ namespace Devart.Data.Oracle
 			if (Options == null)
 				throw new ArgumentNullException("options");
 
-			QueueTable.Create(_queueTableName, _queueOptions, _connection);
+			OracleQueueTable.Create(_queueTableName, _queueOptions, _connection);
 		}
 
-		public static QueueTable Create(string name, QueueTableOptions options, OracleConnection connection)
+		public static OracleQueueTable Create(string name, OracleQueueTableOptions options, OracleConnection connection)
 		{
 			// Note that an empty name raises ArgumentNullException, not ArgumentException.
 			if (name == null || name == String.Empty)
@@ -149,10 +149,10 @@ namespace Devart.Data.Oracle
 				cmd.Parameters.Add("secure", Convert.ToInt32(options.Secure));
 				cmd.ExecuteNonQuery();
 			}
-			return new QueueTable(name, options, connection);
+			return new OracleQueueTable(name, options, connection);
 		}
 
-		public static QueueTable Load(string name, OracleConnection connection)
+		public static OracleQueueTable Load(string name, OracleConnection connection)
 		{
 			if (name == null || name == String.Empty)
 				throw new ArgumentNullException("name");
@@ -166,14 +166,14 @@ namespace Devart.Data.Oracle
 			// example, "QT1" on user scott is searched as owner SCOTT.
 			IdentifierHelper.SplitQualifiedName(name, out ownerName, out queueTableName, true);
 			if (ownerName == null)
-				ownerName = connection.UserName.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+				ownerName = connection.UserId.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
 
 			using (OracleCommand cmd = new OracleCommand("SELECT * FROM sys.all_queue_tables WHERE owner = :owner AND queue_table = :queue_table_name", connection))
 			{
 				cmd.Parameters.Add("owner", (object)ownerName);
 				cmd.Parameters.Add("queue_table_name", (object)queueTableName);
 
-				QueueTable queueProps = null;
+				OracleQueueTable queueProps = null;
 
 				// The reader is closed in finally, so it is released even if a GetString call
 				// fails.
@@ -184,7 +184,7 @@ namespace Devart.Data.Oracle
 					// exception.
 					if (reader.Read())
 					{
-						queueProps = new QueueTable(name, connection);
+						queueProps = new OracleQueueTable(name, connection);
 						string payload = reader.GetString(3);
 						// An empty payload column is read as the RAW payload type.
 						if (payload == null || payload == String.Empty)
@@ -201,7 +201,7 @@ namespace Devart.Data.Oracle
 							// user. For example, SYS.MSG_T becomes "SYS.MSG_T", while SCOTT.MSG_T
 							// on user scott becomes "MSG_T".
 							if (payloadOwner != null && payloadOwner != String.Empty &&
-								payloadOwner != connection.UserName.ToUpper(System.Globalization.CultureInfo.InvariantCulture))
+								payloadOwner != connection.UserId.ToUpper(System.Globalization.CultureInfo.InvariantCulture))
 								queueProps.Options.Name = payloadOwner + "." + payloadName;
 							else
 								queueProps.Options.Name = payloadName;
@@ -244,7 +244,7 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckTableNameSpecified();
 
-			QueueTable queueProps = Load(_queueTableName, _connection);
+			OracleQueueTable queueProps = Load(_queueTableName, _connection);
 			if (queueProps == null)
 				throw new Exception("Cannot read queue table properties.");
 
@@ -364,9 +364,9 @@ namespace Devart.Data.Oracle
 			CheckConnection();
 			CheckTableNameSpecified();
 
-			// The version check runs before any SQL is built. GetNumericalVersion results are
+			// The version check runs before any SQL is built. NormalizeVersion results are
 			// compared as strings against "10.00" and "10.02".
-			if (NameUtil.GetNumericalVersion(_connection.ServerVersion).CompareTo("10.00") < 0)
+			if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.00") < 0)
 				throw new NotSupportedException("PurgeQueueTable is supported since version 10 of Oracle.");
 
 			StringBuilder text = new StringBuilder();
@@ -376,7 +376,7 @@ namespace Devart.Data.Oracle
 			text.Append("  purge_options.block := sys.DIUTIL.INT_TO_BOOL(:block);\n");
 			// delivery_mode is set only on 10.2 and later. The same check must guard both the
 			// block text and the parameter, or the bind names will not match.
-			if (NameUtil.GetNumericalVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
+			if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 				text.Append("  purge_options.delivery_mode := :delivery_mode;\n");
 			text.Append("  sys.dbms_aqadm.purge_queue_table(:queue_table, :purge_condition, purge_options);\n");
 			text.Append(" END;");
@@ -386,13 +386,13 @@ namespace Devart.Data.Oracle
 				cmd.Parameters.Add("queue_table", (object)_queueTableName);
 				cmd.Parameters.Add("purge_condition", (object)purgeCondition);
 				cmd.Parameters.Add("block", Convert.ToInt32(block));
-				if (NameUtil.GetNumericalVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
+				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 					cmd.Parameters.Add("delivery_mode", (int)deliveryMode);
 				cmd.ExecuteNonQuery();
 			}
 		}
 
-		public void Migrate(ApiVersion compatible)
+		public void Migrate(OracleQueueCompatible compatible)
 		{
 			CheckConnection();
 			CheckTableNameSpecified();
@@ -410,12 +410,12 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		public Queue2 CreateQueue(string name, QueueOptions options)
+		public OracleQueue CreateQueue(string name, OracleQueueOptions options)
 		{
 			CheckConnection();
 			CheckTableNameSpecified();
 
-			return QueueAdmin.CreateQueue(name, _queueTableName, options, _connection);
+			return OracleQueueAdmin.CreateQueue(name, _queueTableName, options, _connection);
 		}
 
 		public string[] GetQueueNames()
@@ -427,7 +427,7 @@ namespace Devart.Data.Oracle
 			// Unqualified names resolve to the connection user, as in Load.
 			IdentifierHelper.SplitQualifiedName(_queueTableName, out owner, out name, true);
 			if (owner == null)
-				owner = _connection.UserName.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+				owner = _connection.UserId.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
 
 			using (OracleCommand cmd = new OracleCommand("SELECT name FROM sys.all_queues WHERE queue_table = :queue_table AND owner = :owner", _connection))
 			{
@@ -446,7 +446,7 @@ namespace Devart.Data.Oracle
 				{
 					// Queues in the user's own schema are returned unqualified. Queues in other
 					// schemas get an owner prefix, with both parts quoted if needed.
-					if (owner == _connection.UserName.ToUpper(System.Globalization.CultureInfo.InvariantCulture))
+					if (owner == _connection.UserId.ToUpper(System.Globalization.CultureInfo.InvariantCulture))
 						res[i] = IdentifierHelper.QuoteIfNeeded((string)queues[i]);
 					else
 						res[i] = IdentifierHelper.QuoteIfNeeded(owner) + "." + IdentifierHelper.QuoteIfNeeded((string)queues[i]);
@@ -475,16 +475,16 @@ namespace Devart.Data.Oracle
 
 		/// <summary>
 		/// Options are written to designer code only when they differ from a default
-		/// QueueTableOptions.
+		/// OracleQueueTableOptions.
 		/// </summary>
 		private bool ShouldSerializeOptions()
 		{
-			return !this.Options.Equals(new QueueTableOptions());
+			return !this.Options.Equals(new OracleQueueTableOptions());
 		}
 
 		private void ResetOptions()
 		{
-			this.Options = new QueueTableOptions();
+			this.Options = new OracleQueueTableOptions();
 		}
 		#endregion
 
@@ -536,13 +536,13 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		public QueueTableOptions Options
+		public OracleQueueTableOptions Options
 		{
 			get
 			{
 				// Options are created on first read, so this getter never returns null.
 				if (_queueOptions == null)
-					_queueOptions = new QueueTableOptions();
+					_queueOptions = new OracleQueueTableOptions();
 				return _queueOptions;
 			}
 			set { _queueOptions = value; }

@@ -17,22 +17,22 @@ namespace VelneNo.Editor.Dialogs
 			this.document = new SyntaxState();
 			this.wordWrap = true;
 			this.autoIndent = true;
-			this.tabSize = DialogStrings.c7;
-			this.indentSize = DialogStrings.c9;
+			this.tabSize = EditorDefaults.DefaultTabCount;
+			this.indentSize = EditorDefaults.DefaultTabCount;
 			this.keywords = new int[]
 			{
-				DialogStrings.dc
+				EditorDefaults.DefaultTabCount
 			};
 			// Empty arrays rather than null, so CopyFrom can read their Length without a null
 			// check.
 			this.comments = new string[0];
 			this.regions = new FontOption[0];
-			this.drawOptions = DialogStrings.k;
+			this.drawOptions = EditorDefaults.ViewModeFlagsValue;
 			this.scrollBars = System.Windows.Forms.RichTextBoxScrollBars.Both;
-			this.exportOptions = DialogStrings.j;
-			this.renderFlags = DialogStrings.g;
+			this.exportOptions = EditorDefaults.CharacterKindFlagsValue;
+			this.renderFlags = EditorDefaults.ExpandFlagsValue;
 			this.printFlags = PrintFlags.None;
-			this.editFlags = DialogStrings.f;
+			this.editFlags = EditorDefaults.BracketFlagsValue;
 			this.InitializeDefaults();
 		}
 
@@ -47,16 +47,16 @@ namespace VelneNo.Editor.Dialogs
 			{
 				SyntaxStyle style = new SyntaxStyle();
 				StyleDefinition definition = DefaultEntries.Defaults[i];
-				style.set_Name(definition.Description);
-				style.set_Description(definition.Name);
-				style.set_ForeColor(definition.ForeColor);
-				style.set_BackColor(definition.BackColor);
-				style.set_FontStyle(definition.FontStyle);
-				style.set_DefinedFlag(definition.IsEnabled);
+				style.Name = definition.Description;
+				style.Description = definition.Name;
+				style.ForeColor = definition.ForeColor;
+				style.BackColor = definition.BackColor;
+				style.FontStyle = definition.FontStyle;
+				style.DefinedFlag = definition.IsEnabled;
 				// The first 18 entries always allow italic and bold; later entries allow them only
 				// when the matching colour is set. ToggleFlag uses the same limit of 18.
-				style.set_AllowItalic((i < 18 || definition.BackColor != Color.Empty));
-				style.set_AllowBold((i < 18 || definition.ForeColor != Color.Empty));
+				style.AllowItalic = (i < 18 || definition.BackColor != Color.Empty);
+				style.AllowBold = (i < 18 || definition.ForeColor != Color.Empty);
 				styles[i] = style;
 			}
 		}
@@ -79,7 +79,7 @@ namespace VelneNo.Editor.Dialogs
 			for (int i = 0; i < items.Length; i++)
 			{
 				IStyle style = items[i];
-				scheme.GetStyle(style.ResetDefined()).CopyFrom(style);
+				scheme.GetStyle(style.Name).CopyFrom(style);
 			}
 			this.document.AddBlock(scheme);
 			this.document.SetBlockIndex(0);
@@ -97,18 +97,18 @@ namespace VelneNo.Editor.Dialogs
 				for (int i = 0; i < items.Length; i++)
 				{
 					IStyle source = items[i];
-					int index = this.FindStyle(targets, source.ResetDefined());
+					int index = this.FindStyle(targets, source.Name);
 					if (index >= 0)
 					{
 						IStyle target = targets[index];
-						target.set_ForeColor(source.get_Color());
-						target.set_BackColor(source.h());
-						target.set_FontStyle(source.i());
-						target.set_Name(source.get_Name());
-						target.set_Description(source.get_Description());
-						target.set_AllowItalic(source.get_ForeColor());
-						target.set_AllowUnderline(source.m());
-						target.set_AllowStrikethrough(source.get_ForeColorName());
+						target.ForeColor = source.ForeColor;
+						target.BackColor = source.BackColor;
+						target.FontStyle = source.FontStyle;
+						target.Name = source.Name;
+						target.Description = source.Description;
+						target.AllowItalic = source.AllowItalic;
+						target.AllowUnderline = source.AllowUnderline;
+						target.AllowStrikethrough = source.AllowStrikethrough;
 					}
 				}
 			}
@@ -121,7 +121,7 @@ namespace VelneNo.Editor.Dialogs
 		{
 			for (int i = 0; i < styles.Length; i++)
 			{
-				if (string.Compare(styles[i].ResetDefined(), name, true) == 0)
+				if (string.Compare(styles[i].Name, name, true) == 0)
 				{
 					return i;
 				}
@@ -135,11 +135,11 @@ namespace VelneNo.Editor.Dialogs
 		/// </summary>
 		private IStyle[] GetDocumentStyles(IEditorView view)
 		{
-			if (view.ae().k() == null)
+			if (view.Source().DocumentMetadata() == null)
 			{
 				return null;
 			}
-			return ((SyntaxScheme)view.ae().k().ah()).TokenRuleArray();
+			return ((SyntaxScheme)view.Source().DocumentMetadata().Settings()).TokenRuleArray;
 		}
 
 		/// <summary>
@@ -162,7 +162,7 @@ namespace VelneNo.Editor.Dialogs
 		/// </summary>
 		public bool IsFlagSet(int index)
 		{
-			return index >= 0 && this.document.GetBlock().get_FontFamily()[index].get_Description() != string.Empty;
+			return index >= 0 && this.document.GetBlock().Styles[index].Description != string.Empty;
 		}
 
 		/// <summary>
@@ -176,7 +176,7 @@ namespace VelneNo.Editor.Dialogs
 
 		public bool ClearFlag(int index)
 		{
-			return index >= 0 && this.document.GetBlock().get_FontFamily()[index].get_AllowItalic();
+			return index >= 0 && this.document.GetBlock().Styles[index].AllowItalic;
 		}
 
 		/// <summary>
@@ -185,85 +185,85 @@ namespace VelneNo.Editor.Dialogs
 		/// </summary>
 		public void AddProvider(ChartModel editor)
 		{
-			this.Breakpoints(editor.dr().an());
-			this.Margins(editor.d1().i());
-			this.TabSize(editor.dr().y());
-			this.AutoIndent(((IStatusBar)editor.d3()).b());
-			this.IndentSize(editor.ds().j());
-			this.Style(editor.a7());
-			this.HighlightLine(editor.d4().a4());
-			this.Ruler(editor.d4().a5());
-			this.ScrollBars(editor.d6().d());
-			this.Bookmarks(editor.dq().bq());
-			this.WordWrap(editor.dr().ad());
-			this.ShowLineNumbers(editor.ds().p());
-			this.Keywords(editor.dm().f().n());
-			this.ShowWhitespace(editor.dm().f().o());
-			this.SetShowTabs(editor.bc());
-			this.ShowEndOfLine(editor.d0().h());
-			this.Theme(editor.dz().s());
-			this.Comments(((IUndoHost)editor.du()).m().w());
-			this.Regions(((IUndoHost)editor.du()).n());
-			this.Tag((IUndoHost)editor.du());
+			this.Breakpoints(editor.Gutter().an());
+			this.Margins(editor.LineSeparator().PrintOptions);
+			this.TabSize(editor.Gutter().y());
+			this.AutoIndent(((IStatusBar)editor.HyperText()).IsStatusVisible());
+			this.IndentSize(editor.IndentSize());
+			this.Style(editor.ViewOptions());
+			this.HighlightLine(editor.Outlining().IsLayoutValid());
+			this.Ruler(editor.Outlining().LayoutGrid());
+			this.ScrollBars(editor.Scrolling().get_ScrollBars());
+			this.Bookmarks(editor.Selection().CommandBinding());
+			this.WordWrap(editor.Gutter().ad());
+			this.ShowLineNumbers(editor.ShowLineNumbers());
+			this.Keywords(editor.Source().DocumentEncoding().Indexes());
+			this.ShowWhitespace(editor.Source().DocumentEncoding().IsDirty());
+			this.SetShowTabs(editor.ShowIndentGuides());
+			this.ShowEndOfLine(editor.WhiteSpace().IsEnabled());
+			this.Theme(editor.Pages().Alignment());
+			this.Comments(((IUndoHost)editor.KeyBindings()).Commands.GetCommandNames());
+			this.Regions(((IUndoHost)editor.KeyBindings()).fKeyHandlers);
+			this.Tag((IUndoHost)editor.KeyBindings());
 			this.BaseFont(editor.Font);
 			// Each named style is looked up again on every use; a null result means the scheme has
 			// no such style and the editor value is not copied.
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).set_BackColor(editor.BackColor);
+				this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName).BackColor = editor.BackColor;
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName).set_ForeColor(editor.d5().d());
+				this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName).ForeColor = editor.Spelling().FindHighlight();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).set_ForeColor(editor.d3().h());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).set_FontStyle(editor.d3().g());
+				this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).ForeColor = editor.HyperText().get_TextColor();
+				this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).FontStyle = editor.HyperText().get_FontStyle();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName).set_ForeColor(editor.dr().ai());
+				this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName).ForeColor = editor.Gutter().ai();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).set_BackColor(editor.dr().ab());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).set_ForeColor(editor.dr().ac());
+				this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).BackColor = editor.Gutter().ab();
+				this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).ForeColor = editor.Gutter().ac();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName).set_ForeColor(editor.d0().s());
+				this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName).ForeColor = editor.WhiteSpace().Accent();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName).set_ForeColor(editor.dr().au());
+				this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName).ForeColor = editor.Gutter().au();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName).set_ForeColor(editor.dr().av());
+				this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName).ForeColor = editor.Gutter().av();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName).set_ForeColor(editor.d1().l());
+				this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName).ForeColor = editor.LineSeparator().Tint;
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).set_ForeColor(editor.d2().l());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).set_BackColor(editor.d2().m());
+				this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).ForeColor = editor.Braces().ForeColor();
+				this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).BackColor = editor.Braces().PaintColor();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName).set_ForeColor(editor.d4().d());
+				this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName).ForeColor = editor.Outlining().HighlightColor();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).set_ForeColor(editor.dq().br());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).set_BackColor(editor.dq().bs());
+				this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).ForeColor = editor.Selection().CommandForeColor();
+				this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).BackColor = editor.Selection().CommandBackColor();
 			}
-			if (this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
+			if (this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
 			{
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).set_ForeColor(editor.dq().bt());
-				this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).set_BackColor(editor.dq().bv());
+				this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).ForeColor = editor.Selection().CommandBorderColor();
+				this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).BackColor = editor.Selection().CommandErrorColor();
 			}
 		}
 
@@ -273,97 +273,97 @@ namespace VelneNo.Editor.Dialogs
 		/// </summary>
 		public void RemoveProvider(ChartModel editor)
 		{
-			((IBufferView)editor.dm()).FindBufferIndex(TokenKind.h);
+			((IBufferView)editor.Source()).FindBufferIndex(TokenKind.Update);
 			try
 			{
-				((ILayoutModel)editor.d4()).SetLayoutValid(this.ShowEndOfLine());
-				((ILayoutModel)editor.d4()).SetLayoutGrid(this.AutoIndent());
+				((ILayoutModel)editor.Outlining()).SetLayoutValid(this.ShowEndOfLine());
+				((ILayoutModel)editor.Outlining()).SetLayoutGrid(this.AutoIndent());
 				editor.Font = this.Bookmarks();
-				editor.dr().a(this.ShowLineNumbers());
-				editor.d1().a(this.WordWrap());
-				editor.dr().a(this.Comments());
-				editor.ds().a(this.Regions());
-				editor.b(this.Breakpoints());
-				editor.d6().a(this.Margins());
-				editor.dq().a(this.ExportSettings());
-				editor.dr().a(this.ShowWhitespace());
-				editor.ds().a(this.HighlightLine());
-				((IIndexState)editor.dm().f()).Indexes(this.Margins2());
-				((IIndexState)editor.dm().f()).IsDirty(this.TabSize());
-				editor.j(this.IndentSize());
-				editor.d0().a(this.Keywords());
-				editor.dz().a(this.Theme());
+				editor.Gutter().a(this.ShowLineNumbers());
+				editor.LineSeparator().PrintOptions = this.WordWrap();
+				editor.Gutter().a(this.Comments());
+				editor.SetIndentSize(this.Regions());
+				editor.SetViewOptions(this.Breakpoints());
+				editor.Scrolling().set_ScrollBars(this.Margins());
+				editor.Selection().SetCommandBinding(this.ExportSettings());
+				editor.Gutter().a(this.ShowWhitespace());
+				editor.SetShowLineNumbers(this.HighlightLine());
+				((IIndexState)editor.Source().DocumentEncoding()).Indexes(this.Margins2());
+				((IIndexState)editor.Source().DocumentEncoding()).IsDirty(this.TabSize());
+				editor.SetShowIndentGuides(this.IndentSize());
+				editor.WhiteSpace().IsEnabled(this.Keywords());
+				editor.Pages().Alignment(this.Theme());
 				// Styles are merged by name into the editor's own scheme; when the editor has no
 				// scheme, nothing is merged.
 				this.MergeStyles(this.BaseFont(), this.GetDocumentStyles(editor));
-				((IStatusBar)editor.d3()).SetStatusVisible(this.ShowTabs());
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName) != null)
+				((IStatusBar)editor.HyperText()).SetStatusVisible(this.ShowTabs());
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName) != null)
 				{
-					editor.d5().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.SpellingInternalName).get_Color());
+					editor.Spelling().SetFindHighlight(this.document.GetBlock().GetStyle(LocalizedStrings.SpellingInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName) != null)
 				{
-					editor.d3().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).get_Color());
-					editor.d3().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.HyperTextInternalName).i());
+					editor.HyperText().set_TextColor(this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).ForeColor);
+					editor.HyperText().set_FontStyle(this.document.GetBlock().GetStyle(LocalizedStrings.HyperTextInternalName).FontStyle);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName) != null)
 				{
-					editor.dr().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineNumbersInternalName).get_Color());
+					editor.Gutter().c(this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName) != null)
 				{
-					editor.dr().d(this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).h());
+					editor.Gutter().d(this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName).BackColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName) != null)
 				{
-					editor.dr().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).h());
-					editor.dr().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.GutterPenColorInternalName).get_Color());
+					editor.Gutter().a(this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).BackColor);
+					editor.Gutter().b(this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
 				{
-					editor.d0().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.WhiteSpaceInternalName).get_Color());
+					editor.WhiteSpace().Accent(this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
 				{
-					editor.dr().f(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorChangedInternalName).get_Color());
+					editor.Gutter().f(this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
 				{
-					editor.dr().g(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineModificatorSavedInternalName).get_Color());
+					editor.Gutter().g(this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName) != null)
 				{
-					editor.d1().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.LineSeparatorInternalName).get_Color());
+					editor.LineSeparator().Tint = this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName).ForeColor;
 				}
 				// The back colour is only applied when it is set, so an empty colour keeps the
 				// editor's current background.
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName) != null && this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).h() != Color.Empty)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName) != null && this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName).BackColor != Color.Empty)
 				{
-					editor.BackColor = this.document.GetBlock().ContainsStyle(LocalizedStrings.WindowColorInternalName).h();
+					editor.BackColor = this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName).BackColor;
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName) != null)
 				{
-					editor.d2().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).get_Color());
-					editor.d2().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.BraceMatchingInternalName).h());
+					editor.Braces().SetPaintColor(this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).ForeColor);
+					editor.Braces().SetPaintOutline(this.document.GetBlock().GetStyle(LocalizedStrings.BraceMatchingInternalName).BackColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName) != null)
 				{
-					editor.d4().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.CodeOutlinePenColorInternalName).get_Color());
+					editor.Outlining().SetHighlightColor(this.document.GetBlock().GetStyle(LocalizedStrings.CodeOutlinePenColorInternalName).ForeColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName) != null)
 				{
-					editor.dq().a(this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).get_Color());
-					editor.dq().b(this.document.GetBlock().ContainsStyle(LocalizedStrings.ActiveSelectionColorInternalName).h());
+					editor.Selection().SetCommandForeColor(this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).ForeColor);
+					editor.Selection().SetCommandBackColor(this.document.GetBlock().GetStyle(LocalizedStrings.ActiveSelectionColorInternalName).BackColor);
 				}
-				if (this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
+				if (this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName) != null)
 				{
-					editor.dq().c(this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).get_Color());
-					editor.dq().e(this.document.GetBlock().ContainsStyle(LocalizedStrings.InactiveSelectionColorInternalName).h());
+					editor.Selection().SetCommandBorderColor(this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).ForeColor);
+					editor.Selection().SetCommandHighlightColor(this.document.GetBlock().GetStyle(LocalizedStrings.InactiveSelectionColorInternalName).BackColor);
 				}
 			}
 			finally
 			{
-				editor.dm().am();
+				editor.Source().ReparseNow();
 			}
 			// Repaints after all values are applied so the editor shows them together.
 			editor.Invalidate();
@@ -417,7 +417,7 @@ namespace VelneNo.Editor.Dialogs
 		[System.Runtime.CompilerServices.SpecialName]
 		public SyntaxStyle[] BaseFont()
 		{
-			return this.document.GetBlock().get_FontFamily();
+			return this.document.GetBlock().Styles;
 		}
 
 		SyntaxStyle[] IDocumentSettings.Fonts()
@@ -432,8 +432,8 @@ namespace VelneNo.Editor.Dialogs
 		[System.Runtime.CompilerServices.SpecialName]
 		public void Fonts(SyntaxStyle[] value)
 		{
-			this.document.GetBlock().set_Styles(new SyntaxStyle[value.Length]);
-			Array.Copy(value, this.document.GetBlock().get_FontFamily(), value.Length);
+			this.document.GetBlock().Styles = new SyntaxStyle[value.Length];
+			Array.Copy(value, this.document.GetBlock().Styles, value.Length);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -450,7 +450,7 @@ namespace VelneNo.Editor.Dialogs
 		[System.Runtime.CompilerServices.SpecialName]
 		public void Colors(ICloneableSyntax value)
 		{
-			this.document = value;
+			this.document = (SyntaxState)value;
 		}
 
 		/// <summary>
@@ -471,7 +471,7 @@ namespace VelneNo.Editor.Dialogs
 		[System.Runtime.CompilerServices.SpecialName]
 		public Font Bookmarks()
 		{
-			return this.document.GetBlock().get_Font();
+			return this.document.GetBlock().Font;
 		}
 
 		Font IDocumentSettings.BaseFont()
@@ -482,7 +482,7 @@ namespace VelneNo.Editor.Dialogs
 		[System.Runtime.CompilerServices.SpecialName]
 		public void BaseFont(Font value)
 		{
-			this.document.GetBlock().set_Font(value);
+			this.document.GetBlock().Font = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -838,5 +838,38 @@ namespace VelneNo.Editor.Dialogs
 		{
 			((FontAndColorSettings)state).Attach(this);
 		}
+
+		public int CaretWidth()
+		{
+			return this.caretWidth;
+		}
+
+		public void CaretWidth(int value)
+		{
+			this.caretWidth = value;
+		}
+
+		internal int caretWidth;
+		internal SyntaxState document;
+		internal bool wordWrap;
+		internal bool autoIndent;
+		internal bool highlightLine;
+		internal bool showLineNumbers;
+		internal bool showWhitespace;
+		internal bool showTabs;
+		internal bool showEndOfLine;
+		internal int tabSize;
+		internal int indentSize;
+		internal int[] keywords;
+		internal string[] comments;
+		internal FontOption[] regions;
+		internal DrawOptions drawOptions;
+		internal System.Windows.Forms.RichTextBoxScrollBars scrollBars;
+		internal ExportOptions exportOptions;
+		internal RenderFlags renderFlags;
+		internal PrintFlags printFlags;
+		internal EditFlags editFlags;
+		internal AlignMode alignMode;
+		internal IUndoHost undoHost;
 	}
 }

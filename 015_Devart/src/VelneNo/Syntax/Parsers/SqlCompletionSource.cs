@@ -10,7 +10,7 @@ namespace VelneNo.Syntax.Parsers
 	{
 		public SqlCompletionSource(bool caseSensitive, ISyntaxView context) : base(caseSensitive, context)
 		{
-			this.c = new ArrayList();
+			this.tables = new ArrayList();
 			this.images = new ImageList();
 			this.images.ImageSize = new Size(15, 15);
 			try
@@ -71,11 +71,11 @@ namespace VelneNo.Syntax.Parsers
 
 		protected virtual CompletionItem FindItem(string name)
 		{
-			foreach (object obj in this.c)
+			foreach (object obj in this.tables)
 			{
 				CompletionItem item = (CompletionItem)obj;
 				// Case is ignored unless the source was built case-sensitive.
-				if (string.Compare(item.a(), name, !this.o()) == 0)
+				if (string.Compare(item.Name, name, !this.GetStrict()) == 0)
 				{
 					return item;
 				}
@@ -85,17 +85,17 @@ namespace VelneNo.Syntax.Parsers
 
 		protected virtual ISyntaxToken FindNodeByName(ISyntaxToken node, string name)
 		{
-			if (node.i() == 86)
+			if (node.GetDepth() == 86)
 			{
-				ISyntaxToken alias = node.a(87);
-				if (alias != null && alias.s() && alias.p().a(0).i() == 80 && string.Compare(alias.p().a(0).h(), name, true) == 0)
+				ISyntaxToken alias = node.FindChildByDepth(87);
+				if (alias != null && alias.HasChildren() && alias.GetChildList().GetItem(0).GetDepth() == 80 && string.Compare(alias.GetChildList().GetItem(0).GetText(), name, true) == 0)
 				{
-					return alias.j();
+					return alias.GetParent();
 				}
 			}
-			if (node.s())
+			if (node.HasChildren())
 			{
-				foreach (ISyntaxToken child in node.p())
+				foreach (ISyntaxToken child in node.GetChildList())
 				{
 					ISyntaxToken found = this.FindNodeByName(child, name);
 					if (found != null)
@@ -123,7 +123,7 @@ namespace VelneNo.Syntax.Parsers
 				{
 					return found;
 				}
-				node = this.FindClause(node.j(), 49);
+				node = this.FindClause(node.GetParent(), 49);
 			}
 			return null;
 		}
@@ -132,7 +132,7 @@ namespace VelneNo.Syntax.Parsers
 		{
 			while (node != null)
 			{
-				switch ((MsSqlNodeType)node.i())
+				switch ((MsSqlNodeType)node.GetDepth())
 				{
 				case MsSqlNodeType.SelectQuery:
 				case MsSqlNodeType.WhereStatement:
@@ -140,13 +140,13 @@ namespace VelneNo.Syntax.Parsers
 				case MsSqlNodeType.HavingStatement:
 				case MsSqlNodeType.OrderbyStatement:
 				case MsSqlNodeType.GroupbyStatement:
-					if (kind == 0 || kind == node.i())
+					if (kind == 0 || kind == node.GetDepth())
 					{
 						return node;
 					}
 					break;
 				}
-				node = node.j();
+				node = node.GetParent();
 			}
 			// The caret may sit past the line end, so the scan starts at the shorter of the two.
 			return null;
@@ -154,23 +154,23 @@ namespace VelneNo.Syntax.Parsers
 
 		protected virtual void AddItemNames(CompletionItem item, INodeList list)
 		{
-			foreach (object obj in item.b())
+			foreach (object obj in item.Items)
 			{
 				string text = (string)obj;
-				INode listItem = list.q();
-				listItem.c(1);
-				listItem.a(text);
+				INode listItem = list.CanEdit();
+				listItem.SetChildIndex(1);
+				listItem.set_Name(text);
 			}
 		}
 
 		protected virtual void AddTableNames(INodeList list)
 		{
-			foreach (object obj in this.c)
+			foreach (object obj in this.tables)
 			{
 				CompletionItem item = (CompletionItem)obj;
-				INode listItem = list.q();
-				listItem.a(item.a());
-				listItem.c(0);
+				INode listItem = list.CanEdit();
+				listItem.set_Name(item.Name);
+				listItem.SetChildIndex(0);
 			}
 		}
 
@@ -197,7 +197,7 @@ namespace VelneNo.Syntax.Parsers
 						ISyntaxToken scoped = this.FindScopedNode(node, empty);
 						if (scoped != null)
 						{
-							empty = scoped.h();
+							empty = scoped.GetText();
 						}
 						position = start;
 						// Replacement starts just past the dot, e.g. word at 10 with the dot at
@@ -229,14 +229,17 @@ namespace VelneNo.Syntax.Parsers
 			{
 				this.AddItemNames((CompletionItem)target, list);
 			}
-			((ListViewBinder)list).a(this.images);
+			((ISyntaxCollection)list).Images(this.images);
 		}
 
 		public ArrayList Items()
 		{
-			return this.c;
+			return this.tables;
 		}
 
 		private ImageList images;
+
+		// The tables offered for completion, each with its column names.
+		private ArrayList tables;
 	}
 }

@@ -1,0 +1,191 @@
+using System;
+using System.Data;
+using System.Linq;
+using Devart.Data.Oracle;
+using Xunit;
+
+namespace Security.Tests.P015
+{
+  /// <summary>
+  /// Jobs 2 to 4 through the public classes over the direct client (OracleConnectionCore.Execute,
+  /// OracleStatementResult) against the stand-in server: statements with parameters, readers,
+  /// transactions, a DataAdapter.
+  /// </summary>
+  public class DirectCommandTests : IClassFixture<OracleServerFixture>
+  {
+    private readonly OracleServerFixture server;
+
+    public DirectCommandTests(OracleServerFixture server)
+    {
+      this.server = server;
+    }
+
+    private OracleConnection Open(string table)
+    {
+      var connection = new OracleConnection(server.ConnectionString());
+      connection.Open();
+      new OracleCommand("CREATE TABLE " + table + " (ID NUMBER(10), NAME VARCHAR2(20), CREATED DATE, DATA RAW(16))", connection).ExecuteNonQuery();
+      return connection;
+    }
+
+    [Fact]
+    public void StatementsBindParametersByNamePositionAndArrayAndReadTypedValues()
+    {
+      using (OracleConnection connection = Open("T_STMT"))
+      {
+        var insert = new OracleCommand("INSERT INTO T_STMT VALUES (:id, :name, :created, :data)", connection);
+        insert.Parameters.Add(new OracleParameter("id", 1));
+        insert.Parameters.Add(new OracleParameter("name", "one"));
+        insert.Parameters.Add(new OracleParameter("created", new DateTime(2020, 1, 2, 3, 4, 5)));
+        insert.Parameters.Add(new OracleParameter("data", new byte[] { 1, 2, 3 }));
+        Assert.Equal(1, insert.ExecuteNonQuery());
+
+        var array = new OracleCommand("INSERT INTO T_STMT (ID, NAME) VALUES (:id, :name)", connection);
+        array.Parameters.Add(new OracleParameter("id", new object[] { 2, 3 }));
+        array.Parameters.Add(new OracleParameter("name", new object[] { "two", null }));
+        Assert.Equal(2, array.ExecuteArray(2));
+        Assert.Equal(2, new OracleCommand("UPDATE T_STMT SET NAME = UPPER(NAME) WHERE ID < 3", connection).ExecuteNonQuery());
+
+        var query = new OracleCommand("SELECT ID, NAME, CREATED, DATA FROM T_STMT ORDER BY ID", connection) { FetchSize = 2 };
+        using (OracleDataReader reader = query.ExecuteReader())
+        {
+          Assert.Equal(new[] { "ID", "NAME", "CREATED", "DATA" }, new[] { reader.GetName(0), reader.GetName(1), reader.GetName(2), reader.GetName(3) });
+          Assert.True(reader.Read());
+          Assert.Equal(1, reader.GetInt32(0));
+          Assert.Equal("ONE", reader.GetString(1));
+          Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), reader.GetDateTime(2));
+          Assert.Equal(new byte[] { 1, 2, 3 }, (byte[])reader.GetValue(3));
+          Assert.True(reader.Read());
+          Assert.True(reader.IsDBNull(2));
+          Assert.True(reader.Read());   // the third row comes with the second fetch
+          Assert.True(reader.IsDBNull(1));
+          Assert.False(reader.Read());
+        }
+
+        var positional = new OracleCommand("SELECT NAME FROM T_STMT WHERE ID = :anything", connection) { PassParametersByName = false };
+        positional.Parameters.Add(new OracleParameter("p1", 2));
+        Assert.Equal("TWO", positional.ExecuteScalar());
+        Assert.Equal(3m, new OracleCommand("SELECT COUNT(*) FROM T_STMT", connection).ExecuteScalar());
+      }
+    }
+
+    [Fact]
+    public void OutParametersAndRefCursorsComeBackAndServerErrorsAreOracleExceptions()
+    {
+      using (OracleConnection connection = Open("T_OUT"))
+      {
+        new OracleCommand("INSERT INTO T_OUT (ID, NAME) VALUES (7, 'seven')", connection).ExecuteNonQuery();
+        var block = new OracleCommand("BEGIN SELECT NAME INTO :name FROM T_OUT WHERE ID = :id; END;", connection);
+        var name = new OracleParameter("name", OracleDbType.VarChar, 20, ParameterDirection.Output);
+        block.Parameters.Add(name);
+        block.Parameters.Add(new OracleParameter("id", 7));
+        block.ExecuteNonQuery();
+        Assert.Equal("seven", name.Value);
+        var open = new OracleCommand("BEGIN OPEN :c FOR SELECT ID FROM T_OUT; END;", connection);
+        open.Parameters.Add(new OracleParameter("c", OracleDbType.Cursor) { Direction = ParameterDirection.Output });
+        using (OracleDataReader cursor = open.ExecuteReader())
+        {
+          Assert.True(cursor.Read());
+          Assert.Equal(7, cursor.GetInt32(0));
+        }
+
+        var error = Assert.Throws<OracleException>(() => new OracleCommand("SELECT * FROM NO_SUCH_TABLE", connection).ExecuteReader());
+        Assert.Equal(942, error.ErrorCode);
+        Assert.Equal(1m, new OracleCommand("SELECT COUNT(*) FROM T_OUT", connection).ExecuteScalar());
+      }
+    }
+
+    [Fact]
+    public void TransactionsRollBackAndCommitWhileOtherStatementsCommitAsTheyRun()
+    {
+      using (OracleConnection connection = Open("T_TX"))
+      {
+        new OracleCommand("INSERT INTO T_TX (ID) VALUES (1)", connection).ExecuteNonQuery();
+        OracleTransaction transaction = connection.BeginTransaction();
+        new OracleCommand("DELETE FROM T_TX", connection).ExecuteNonQuery();
+        transaction.Rollback();
+        Assert.Equal(1m, new OracleCommand("SELECT COUNT(*) FROM T_TX", connection).ExecuteScalar());
+
+        transaction = connection.BeginTransaction();
+        new OracleCommand("INSERT INTO T_TX (ID) VALUES (2)", connection).ExecuteNonQuery();
+        transaction.Commit();
+      }
+      using (var other = new OracleConnection(server.ConnectionString()))
+      {
+        other.Open();
+        Assert.Equal(2m, new OracleCommand("SELECT COUNT(*) FROM T_TX", other).ExecuteScalar());
+      }
+    }
+
+    [Fact]
+    public void DataAdapterFillsATableAndTheCommandBuilderWritesItsChangesBack()
+    {
+      using (var connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleCommand("CREATE TABLE T_FILL (ID NUMBER(10) PRIMARY KEY, NAME VARCHAR2(20))", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO T_FILL VALUES (1, 'a')", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO T_FILL VALUES (2, 'b')", connection).ExecuteNonQuery();
+        var adapter = new OracleDataAdapter("SELECT ID, NAME FROM T_FILL ORDER BY ID", connection);
+        new OracleCommandBuilder(adapter);
+        var table = new DataTable();
+        Assert.Equal(2, adapter.Fill(table));
+        Assert.Equal(typeof(decimal), table.Columns["ID"].DataType);
+        table.Rows[0]["NAME"] = "changed";
+        table.Rows[1].Delete();
+        table.Rows.Add(3, "added");
+        Assert.Equal(3, adapter.Update(table));
+
+        var read = new DataTable();
+        adapter.Fill(read);
+        Assert.Equal(new object[] { 1m, "changed", 3m, "added" }, new[] { read.Rows[0][0], read.Rows[0][1], read.Rows[1][0], read.Rows[1][1] });
+      }
+    }
+
+    [Fact]
+    public void OracleDataTableOpensAndWritesItsChangesBack()
+    {
+      using (var connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleCommand("CREATE TABLE T_ODT (ID NUMBER(10) PRIMARY KEY, NAME VARCHAR2(20))", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO T_ODT VALUES (1, 'a')", connection).ExecuteNonQuery();
+        var table = new OracleDataTable("SELECT ID, NAME FROM T_ODT", connection);
+        table.Open();
+        Assert.Equal("a", Assert.Single(table.Rows.Cast<DataRow>())["NAME"]);
+        table.Rows[0]["NAME"] = "b";
+        table.Rows.Add(2, "c");
+        Assert.Equal(2, table.Update());
+        Assert.Equal("b,c", string.Join(",", new OracleCommand("SELECT NAME FROM T_ODT ORDER BY ID", connection).ExecuteScalar(), new OracleCommand("SELECT NAME FROM T_ODT WHERE ID = 2", connection).ExecuteScalar()));
+      }
+    }
+
+    [Fact]
+    public void ScriptRunsItsStatementsAndSlashEndedBlocksInOrder()
+    {
+      using (var connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleScript("CREATE TABLE T_SCRIPT (A NUMBER);\nINSERT INTO T_SCRIPT VALUES (1);\nBEGIN\n  INSERT INTO T_SCRIPT VALUES (2);\nEND;\n/\nUPDATE T_SCRIPT SET A = A * 10;\n", connection).Execute();
+        Assert.Equal(30m, new OracleCommand("SELECT SUM(A) FROM T_SCRIPT", connection).ExecuteScalar());
+      }
+    }
+
+    [Fact]
+    public void SchemaCollectionsComeFromTheDataDictionaryByRestriction()
+    {
+      using (var connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleCommand("CREATE TABLE T_SCHEMA (ID NUMBER(5) PRIMARY KEY, NAME VARCHAR2(30) NOT NULL)", connection).ExecuteNonQuery();
+        Assert.Single(connection.GetSchema("Tables", new[] { null, "T_SCHEMA" }).Rows);
+        Assert.Empty(connection.GetSchema("Tables", new[] { null, "NO_SUCH" }).Rows);
+        DataTable columns = connection.GetSchema("Columns", new[] { OracleServerFixture.User.ToUpperInvariant(), "T_SCHEMA" });
+        Assert.Equal(new object[] { "ID", "NAME" }, new[] { columns.Rows[0]["Name"], columns.Rows[1]["Name"] });
+        Assert.Equal(new object[] { "VARCHAR2", 30, "N" }, new[] { columns.Rows[1]["DataType"], Convert.ToInt32(columns.Rows[1]["Length"]), columns.Rows[1]["Nullable"] });
+        Assert.Equal("ID", ((DataRow)Assert.Single(connection.GetSchema("PrimaryKeyColumns", new[] { null, "T_SCHEMA" }).Rows))["Name"]);
+        Assert.Equal("Yes", ((DataRow)Assert.Single(connection.GetSchema("Indexes", new[] { null, null, null, "T_SCHEMA" }).Rows))["IsUnique"]);
+      }
+    }
+  }
+}
