@@ -31,8 +31,17 @@ namespace Security.Tests.P004
 
     static DbCommand CreateCommand(DbExpression query)
     {
-      var tree = new DbQueryCommandTree(new MetadataWorkspace(), DataSpace.SSpace, query, false);
+      return CreateCommand(new DbQueryCommandTree(new MetadataWorkspace(), DataSpace.SSpace, query, false));
+    }
+
+    static DbCommand CreateCommand(DbCommandTree tree)
+    {
       return OracleEntityProviderServices.Instance.CreateCommandDefinition(Manifest, tree).CreateCommand();
+    }
+
+    static string Text(DbCommand command)
+    {
+      return System.Text.RegularExpressions.Regex.Replace(command.CommandText, @"\s+", " ");
     }
 
     [Fact]
@@ -43,10 +52,24 @@ namespace Security.Tests.P004
         TypeUsage.CreateDefaultTypeUsage(PrimitiveType.GetEdmPrimitiveType(PrimitiveTypeKind.Int32)).Parameter("p0"))).BindAs("Filter1");
       DbCommand command = CreateCommand(filter.Project(DbExpressionBuilder.NewRow(new[] { new KeyValuePair<string, DbExpression>("DNAME", filter.Variable.Property("DNAME")) })));
       Assert.Equal("SELECT \"Extent1\".\"DNAME\" FROM \"SCOTT\".\"DEPT\" \"Extent1\" WHERE \"Extent1\".\"DEPTNO\" = :p0",
-        System.Text.RegularExpressions.Regex.Replace(command.CommandText, @"\s+", " "));
+        Text(command));
       DbParameter p0 = command.Parameters.Cast<DbParameter>().Single();
       Assert.Equal("p0", p0.ParameterName);
       Assert.Equal(System.Data.DbType.Int32, p0.DbType);
+    }
+
+    // SaveChanges sends one modification tree per row; values become typed parameters.
+    [Fact]
+    public void ModificationTreesBecomeDmlWithParameters()
+    {
+      DbExpressionBinding target = Dept().Scan().BindAs("target");
+      DbCommand insert = CreateCommand(new DbInsertCommandTree(new MetadataWorkspace(), DataSpace.SSpace, target, new List<DbModificationClause> {
+        DbExpressionBuilder.SetClause(target.Variable.Property("DEPTNO"), DbExpression.FromInt32(50)),
+        DbExpressionBuilder.SetClause(target.Variable.Property("DNAME"), DbExpression.FromString("SALES")) }.AsReadOnly(), null));
+      Assert.Equal("INSERT INTO \"SCOTT\".\"DEPT\"(\"DEPTNO\", \"DNAME\") VALUES (:p0, :p1)", Text(insert));
+      Assert.Equal(new object[] { 50, "SALES" }, insert.Parameters.Cast<DbParameter>().Select(p => p.Value).ToArray());
+      DbCommand delete = CreateCommand(new DbDeleteCommandTree(new MetadataWorkspace(), DataSpace.SSpace, target, target.Variable.Property("DEPTNO").Equal(DbExpression.FromInt32(50))));
+      Assert.Equal("DELETE FROM \"SCOTT\".\"DEPT\" WHERE \"DEPTNO\" = :p0", Text(delete));
     }
   }
 }
