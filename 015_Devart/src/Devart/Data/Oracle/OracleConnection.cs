@@ -357,6 +357,12 @@ namespace Devart.Data.Oracle
       return CreateCommand();
     }
 
+    /// <summary>The provider's factory; Entity Framework finds the provider's invariant name through it.</summary>
+    protected override DbProviderFactory DbProviderFactory
+    {
+      get { return OracleProviderFactory.Instance; }
+    }
+
     public object Clone()
     {
       OracleConnection clone = new OracleConnection(ConnectionString);
