@@ -15,7 +15,7 @@ namespace Devart.Common.Entity
 		{
             // Seeds the properties from the current options, so attributes missing from the file
             // keep their present values.
-            EntityProviderCommonBatchUpdateConfigurationSection.CopyFromOptions(ProviderSettings.GetCurrent().GetBatchUpdateOptions(), this);
+            EntityProviderCommonBatchUpdateConfigurationSection.CopyFromOptions(ProviderSettings.GetInstance().GetCommandOptions(), this);
 		}
 
 		/// <summary>
@@ -25,7 +25,7 @@ namespace Devart.Common.Entity
 		{
             // Runs after the element is read and writes the values back to the shared options of
             // the current settings.
-            EntityProviderCommonBatchUpdateConfigurationSection.ApplyToOptions(this, ProviderSettings.GetCurrent().GetBatchUpdateOptions());
+            EntityProviderCommonBatchUpdateConfigurationSection.ApplyToOptions(this, ProviderSettings.GetInstance().GetCommandOptions());
 		}
 
 		private static void ApplyToOptions(EntityProviderCommonBatchUpdateConfigurationSection section, CommandOptions options)

@@ -18,6 +18,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
       Workarounds = new OracleEntityProviderWorkaroundConfig();
       QueryOptions = new OracleEntityProviderQueryConfig();
       SqlFormatting = new OracleEntityProviderSqlFormattingConfig();
+      DmlOptions = new OracleEntityProviderDmlConfig();
     }
 
     public static OracleEntityProviderConfig Instance
@@ -34,6 +35,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     public OracleEntityProviderQueryConfig QueryOptions { get; private set; }
 
     public OracleEntityProviderSqlFormattingConfig SqlFormatting { get; private set; }
+
+    public OracleEntityProviderDmlConfig DmlOptions { get; private set; }
   }
 
   /// <summary>
