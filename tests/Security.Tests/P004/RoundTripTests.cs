@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
+using System.Linq;
+using Devart.Data.Oracle;
+using Devart.Data.Oracle.Entity;
+using Security.Tests.P015;
+using Xunit;
+
+namespace Security.Tests.P004
+{
+  // An EF6 application against the stand-in server: OracleEntityProviderServicesConfiguration
+  // registers the provider, a LINQ query runs and SaveChanges inserts. EF's configuration is set
+  // once per application domain, so the application runs in a domain of its own.
+  public class RoundTripTests : IClassFixture<OracleServerFixture>
+  {
+    private readonly OracleServerFixture server;
+
+    public RoundTripTests(OracleServerFixture server)
+    {
+      this.server = server;
+    }
+
+    [Table("DEPT", Schema = "SCOTT")]
+    public class Dept
+    {
+      [Key, Column("DEPTNO"), DatabaseGenerated(DatabaseGeneratedOption.None)]
+      public int Deptno { get; set; }
+      [Column("DNAME", TypeName = "VARCHAR2"), MaxLength(14)]
+      public string Dname { get; set; }
+    }
+
+    public class Scott : DbContext
+    {
+      public Scott(System.Data.Common.DbConnection connection, DbCompiledModel model) : base(connection, model, true) { }
+      public DbSet<Dept> Depts { get; set; }
+    }
+
+    public class Application : MarshalByRefObject
+    {
+      public string[] Run(string connectionString)
+      {
+        DbConfiguration.SetConfiguration(new OracleEntityProviderServicesConfiguration());
+        Database.SetInitializer<Scott>(null);
+        var builder = new DbModelBuilder();
+        builder.Entity<Dept>();
+        DbCompiledModel model = builder.Build(new DbProviderInfo("Devart.Data.Oracle", "Oracle, 11.2.0.1")).Compile();
+        var lines = new List<string>();
+        using (var context = new Scott(new OracleConnection(connectionString), model))
+        {
+          int deptno = 20;
+          lines.AddRange(context.Depts.Where(d => d.Deptno > deptno).OrderBy(d => d.Dname).ToList().Select(d => d.Deptno + " " + d.Dname));
+          context.Depts.Add(new Dept { Deptno = 50, Dname = "RESEARCH" });
+          lines.Add("saved " + context.SaveChanges());
+        }
+        return lines.ToArray();
+      }
+    }
+
+    [Fact]
+    public void LinqQueryReturnsRowsAndSaveChangesInserts()
+    {
+      using (var connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        foreach (string sql in new[] { "CREATE TABLE DEPT (DEPTNO NUMBER(2) PRIMARY KEY, DNAME VARCHAR2(14))",
+          "INSERT INTO DEPT VALUES (10, 'ACCOUNTING')", "INSERT INTO DEPT VALUES (30, 'SALES')", "INSERT INTO DEPT VALUES (40, 'OPERATIONS')" })
+          new OracleCommand(sql, connection).ExecuteNonQuery();
+      }
+      AppDomain domain = AppDomain.CreateDomain("ef6-application", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        var application = (Application)domain.CreateInstanceAndUnwrap(typeof(Application).Assembly.FullName, typeof(Application).FullName);
+        Assert.Equal(new[] { "40 OPERATIONS", "30 SALES", "saved 1" }, application.Run(server.ConnectionString()));
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+      using (var connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        Assert.Equal("RESEARCH", new OracleCommand("SELECT DNAME FROM DEPT WHERE DEPTNO = 50", connection).ExecuteScalar());
+      }
+    }
+  }
+}
