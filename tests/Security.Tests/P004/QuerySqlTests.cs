@@ -71,5 +71,18 @@ namespace Security.Tests.P004
       DbCommand delete = CreateCommand(new DbDeleteCommandTree(new MetadataWorkspace(), DataSpace.SSpace, target, target.Variable.Property("DEPTNO").Equal(DbExpression.FromInt32(50))));
       Assert.Equal("DELETE FROM \"SCOTT\".\"DEPT\" WHERE \"DEPTNO\" = :p0", Text(delete));
     }
+
+    // Provider functions (the manifest's store functions, as OracleFunctions maps them) and EF's
+    // canonical functions translate to Oracle's.
+    [Fact]
+    public void StoreAndCanonicalFunctionsTranslate()
+    {
+      DbExpressionBinding scan = Dept().Scan().BindAs("Extent1");
+      EdmFunction upper = Manifest.GetStoreFunctions().First(f => f.Name == "UPPER" && f.NamespaceName == "Devart.Data.Oracle");
+      DbCommand command = CreateCommand(scan.Project(DbExpressionBuilder.NewRow(new[] {
+        new KeyValuePair<string, DbExpression>("U", upper.Invoke(scan.Variable.Property("DNAME"))),
+        new KeyValuePair<string, DbExpression>("S", EdmFunctions.Substring(scan.Variable.Property("DNAME"), DbExpression.FromInt32(1), DbExpression.FromInt32(3))) })));
+      Assert.Equal("SELECT UPPER(\"Extent1\".\"DNAME\") AS \"U\", SUBSTR(\"Extent1\".\"DNAME\", 1, 3) AS \"S\" FROM \"SCOTT\".\"DEPT\" \"Extent1\"", Text(command));
+    }
   }
 }
