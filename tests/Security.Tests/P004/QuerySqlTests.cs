@@ -84,5 +84,21 @@ namespace Security.Tests.P004
         new KeyValuePair<string, DbExpression>("S", EdmFunctions.Substring(scan.Variable.Property("DNAME"), DbExpression.FromInt32(1), DbExpression.FromInt32(3))) })));
       Assert.Equal("SELECT UPPER(\"Extent1\".\"DNAME\") AS \"U\", SUBSTR(\"Extent1\".\"DNAME\", 1, 3) AS \"S\" FROM \"SCOTT\".\"DEPT\" \"Extent1\"", Text(command));
     }
+
+    // Spatial columns are SDO_GEOMETRY; EF's spatial functions become SDO_GEOM calls with the
+    // configured tolerance (0.005 by default).
+    [Fact]
+    public void SpatialFunctionsTranslateToSdoGeom()
+    {
+      var types = Manifest.GetStoreTypes();
+      EdmProperty id = EdmProperty.Create("ID", TypeUsage.CreateDefaultTypeUsage(types.Single(t => t.Name == "int")));
+      EdmProperty shape = EdmProperty.Create("SHAPE", TypeUsage.CreateDefaultTypeUsage(types.Single(t => t.Name == "sdo_geometry")));
+      EntitySet places = EntitySet.Create("PLACES", "SCOTT", "PLACES", null, EntityType.Create("PLACES", "Scott", DataSpace.SSpace, new[] { "ID" }, new[] { id, shape }, null), null);
+      EntityContainer.Create("PlacesStore", DataSpace.SSpace, new[] { places }, null, null);
+      DbExpressionBinding scan = places.Scan().BindAs("Extent1");
+      DbCommand command = CreateCommand(scan.Project(DbExpressionBuilder.NewRow(new[] {
+        new KeyValuePair<string, DbExpression>("D", System.Data.Entity.Core.Common.CommandTrees.ExpressionBuilder.Spatial.SpatialEdmFunctions.Distance(scan.Variable.Property("SHAPE"), scan.Variable.Property("SHAPE"))) })));
+      Assert.Equal("SELECT SDO_GEOM.SDO_DISTANCE(\"Extent1\".\"SHAPE\", \"Extent1\".\"SHAPE\", 0.005) AS \"D\" FROM \"SCOTT\".\"PLACES\" \"Extent1\"", Text(command));
+    }
   }
 }
