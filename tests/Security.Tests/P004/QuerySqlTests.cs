@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.Entity.Core.Common.CommandTrees;
+using System.Data.Entity.Core.Common.CommandTrees.ExpressionBuilder;
+using System.Data.Entity.Core.Metadata.Edm;
+using System.Linq;
+using Devart.Data.Oracle.Entity;
+using Xunit;
+
+namespace Security.Tests.P004
+{
+  // EF6 hands the provider store command trees; they are built here with EF6's metadata and
+  // expression builder on a store table SCOTT.DEPT typed from the provider's own manifest, and
+  // turned into commands through DbProviderServices.CreateCommandDefinition as EF does.
+  [Collection("ProviderSettings")]
+  public class QuerySqlTests
+  {
+    static readonly System.Data.Entity.Core.Common.DbProviderManifest Manifest = OracleEntityProviderServices.Instance.GetProviderManifest("Oracle, 11.2.0.1");
+
+    static EntitySet Dept()
+    {
+      var types = Manifest.GetStoreTypes();
+      EdmProperty deptno = EdmProperty.Create("DEPTNO", TypeUsage.CreateDefaultTypeUsage(types.Single(t => t.Name == "int")));
+      EdmProperty dname = EdmProperty.Create("DNAME", TypeUsage.CreateStringTypeUsage(types.Single(t => t.Name == "VARCHAR2"), false, false, 14));
+      dname.Nullable = true;
+      EntityType type = EntityType.Create("DEPT", "Scott", DataSpace.SSpace, new[] { "DEPTNO" }, new[] { deptno, dname }, null);
+      EntitySet set = EntitySet.Create("DEPT", "SCOTT", "DEPT", null, type, null);
+      EntityContainer.Create("ScottStore", DataSpace.SSpace, new[] { set }, null, null);
+      return set;
+    }
+
+    static DbCommand CreateCommand(DbExpression query)
+    {
+      return CreateCommand(new DbQueryCommandTree(new MetadataWorkspace(), DataSpace.SSpace, query, false));
+    }
+
+    static DbCommand CreateCommand(DbCommandTree tree)
+    {
+      return OracleEntityProviderServices.Instance.CreateCommandDefinition(Manifest, tree).CreateCommand();
+    }
+
+    static string Text(DbCommand command)
+    {
+      return System.Text.RegularExpressions.Regex.Replace(command.CommandText, @"\s+", " ");
+    }
+
+    [Fact]
+    public void FilteredProjectionBecomesOracleSelectWithParameter()
+    {
+      DbExpressionBinding scan = Dept().Scan().BindAs("Extent1");
+      DbExpressionBinding filter = scan.Filter(scan.Variable.Property("DEPTNO").Equal(
+        TypeUsage.CreateDefaultTypeUsage(PrimitiveType.GetEdmPrimitiveType(PrimitiveTypeKind.Int32)).Parameter("p0"))).BindAs("Filter1");
+      DbCommand command = CreateCommand(filter.Project(DbExpressionBuilder.NewRow(new[] { new KeyValuePair<string, DbExpression>("DNAME", filter.Variable.Property("DNAME")) })));
+      Assert.Equal("SELECT \"Extent1\".\"DNAME\" FROM \"SCOTT\".\"DEPT\" \"Extent1\" WHERE \"Extent1\".\"DEPTNO\" = :p0",
+        Text(command));
+      DbParameter p0 = command.Parameters.Cast<DbParameter>().Single();
+      Assert.Equal("p0", p0.ParameterName);
+      Assert.Equal(System.Data.DbType.Int32, p0.DbType);
+    }
+
+    // SaveChanges sends one modification tree per row; values become typed parameters.
+    [Fact]
+    public void ModificationTreesBecomeDmlWithParameters()
+    {
+      DbExpressionBinding target = Dept().Scan().BindAs("target");
+      DbCommand insert = CreateCommand(new DbInsertCommandTree(new MetadataWorkspace(), DataSpace.SSpace, target, new List<DbModificationClause> {
+        DbExpressionBuilder.SetClause(target.Variable.Property("DEPTNO"), DbExpression.FromInt32(50)),
+        DbExpressionBuilder.SetClause(target.Variable.Property("DNAME"), DbExpression.FromString("SALES")) }.AsReadOnly(), null));
+      Assert.Equal("INSERT INTO \"SCOTT\".\"DEPT\"(\"DEPTNO\", \"DNAME\") VALUES (:p0, :p1)", Text(insert));
+      Assert.Equal(new object[] { 50, "SALES" }, insert.Parameters.Cast<DbParameter>().Select(p => p.Value).ToArray());
+      DbCommand delete = CreateCommand(new DbDeleteCommandTree(new MetadataWorkspace(), DataSpace.SSpace, target, target.Variable.Property("DEPTNO").Equal(DbExpression.FromInt32(50))));
+      Assert.Equal("DELETE FROM \"SCOTT\".\"DEPT\" WHERE \"DEPTNO\" = :p0", Text(delete));
+    }
+
+    // Provider functions (the manifest's store functions, as OracleFunctions maps them) and EF's
+    // canonical functions translate to Oracle's.
+    [Fact]
+    public void StoreAndCanonicalFunctionsTranslate()
+    {
+      DbExpressionBinding scan = Dept().Scan().BindAs("Extent1");
+      EdmFunction upper = Manifest.GetStoreFunctions().First(f => f.Name == "UPPER" && f.NamespaceName == "Devart.Data.Oracle");
+      DbCommand command = CreateCommand(scan.Project(DbExpressionBuilder.NewRow(new[] {
+        new KeyValuePair<string, DbExpression>("U", upper.Invoke(scan.Variable.Property("DNAME"))),
+        new KeyValuePair<string, DbExpression>("S", EdmFunctions.Substring(scan.Variable.Property("DNAME"), DbExpression.FromInt32(1), DbExpression.FromInt32(3))) })));
+      Assert.Equal("SELECT UPPER(\"Extent1\".\"DNAME\") AS \"U\", SUBSTR(\"Extent1\".\"DNAME\", 1, 3) AS \"S\" FROM \"SCOTT\".\"DEPT\" \"Extent1\"", Text(command));
+    }
+
+    // Spatial columns are SDO_GEOMETRY; EF's spatial functions become SDO_GEOM calls with the
+    // configured tolerance (0.005 by default).
+    [Fact]
+    public void SpatialFunctionsTranslateToSdoGeom()
+    {
+      var types = Manifest.GetStoreTypes();
+      EdmProperty id = EdmProperty.Create("ID", TypeUsage.CreateDefaultTypeUsage(types.Single(t => t.Name == "int")));
+      EdmProperty shape = EdmProperty.Create("SHAPE", TypeUsage.CreateDefaultTypeUsage(types.Single(t => t.Name == "sdo_geometry")));
+      EntitySet places = EntitySet.Create("PLACES", "SCOTT", "PLACES", null, EntityType.Create("PLACES", "Scott", DataSpace.SSpace, new[] { "ID" }, new[] { id, shape }, null), null);
+      EntityContainer.Create("PlacesStore", DataSpace.SSpace, new[] { places }, null, null);
+      DbExpressionBinding scan = places.Scan().BindAs("Extent1");
+      DbCommand command = CreateCommand(scan.Project(DbExpressionBuilder.NewRow(new[] {
+        new KeyValuePair<string, DbExpression>("D", System.Data.Entity.Core.Common.CommandTrees.ExpressionBuilder.Spatial.SpatialEdmFunctions.Distance(scan.Variable.Property("SHAPE"), scan.Variable.Property("SHAPE"))) })));
+      Assert.Equal("SELECT SDO_GEOM.SDO_DISTANCE(\"Extent1\".\"SHAPE\", \"Extent1\".\"SHAPE\", 0.005) AS \"D\" FROM \"SCOTT\".\"PLACES\" \"Extent1\"", Text(command));
+    }
+  }
+}
