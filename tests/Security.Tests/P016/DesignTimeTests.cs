@@ -99,6 +99,20 @@ namespace Security.Tests.P016
         Assert.DoesNotContain("Tables.Add(this.oracleDataTable2)", code);
       }
     }
+
+    [Fact]
+    public void AlerterGetsItsDesignerAndItsConnectionIsWritten()
+    {
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        OracleConnection connection = (OracleConnection)host.CreateComponent(typeof(OracleConnection), "oracleConnection1");
+        OracleAlerter alerter = (OracleAlerter)host.CreateComponent(typeof(OracleAlerter), "oracleAlerter1");
+        Assert.IsType<OracleAlerterDesigner>(host.GetDesigner(alerter));
+        alerter.Connection = connection;
+        Assert.Contains("this.oracleAlerter1.Connection = this.oracleConnection1;", Serialize(host));
+      }
+    }
   
     [Fact]
     public void CommandEditorPicksACommandOfTheDesign()
