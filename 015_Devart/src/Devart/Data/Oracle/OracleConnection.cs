@@ -323,6 +323,20 @@ namespace Devart.Data.Oracle
           collections.Rows.Add(collection[0], collection.Length - 2);
         return collections;
       }
+      if (string.Equals(collectionName, DbMetaDataCollectionNames.DataSourceInformation, StringComparison.OrdinalIgnoreCase))
+      {
+        // How the server's SQL names things: what a command builder reads to name its parameters.
+        DataTable information = new DataTable(DbMetaDataCollectionNames.DataSourceInformation);
+        information.Columns.Add(DbMetaDataColumnNames.DataSourceProductName, typeof(string));
+        information.Columns.Add(DbMetaDataColumnNames.DataSourceProductVersion, typeof(string));
+        information.Columns.Add(DbMetaDataColumnNames.ParameterMarkerFormat, typeof(string));
+        information.Columns.Add(DbMetaDataColumnNames.ParameterMarkerPattern, typeof(string));
+        information.Columns.Add(DbMetaDataColumnNames.ParameterNameMaxLength, typeof(int));
+        information.Columns.Add(DbMetaDataColumnNames.ParameterNamePattern, typeof(string));
+        information.Columns.Add(DbMetaDataColumnNames.QuotedIdentifierPattern, typeof(string));
+        information.Rows.Add("Oracle", ServerVersion, ":{0}", @":([\p{L}_][\p{L}\p{Nd}_$#]*)", 30, @"^[\p{L}_][\p{L}\p{Nd}_$#]*$", "\"([^\"]+)\"");
+        return information;
+      }
       foreach (string[] collection in schemaCollections)
       {
         if (!string.Equals(collection[0], collectionName, StringComparison.OrdinalIgnoreCase))

@@ -235,6 +235,9 @@ namespace Devart.Data.Oracle
       table.Columns.Add(SchemaTableColumn.BaseColumnName, typeof(string));
       table.Columns.Add(SchemaTableColumn.IsKey, typeof(bool));
       table.Columns.Add(SchemaTableColumn.IsExpression, typeof(bool));
+      table.Columns.Add(SchemaTableColumn.IsLong, typeof(bool));
+      table.Columns.Add(SchemaTableColumn.NumericPrecision, typeof(short));
+      table.Columns.Add(SchemaTableColumn.NumericScale, typeof(short));
       Match query = source.CommandText == null ? Match.Empty : singleTable.Match(source.CommandText);
       string owner = null, baseTable = null;
       string[] items = null;
@@ -266,8 +269,11 @@ namespace Devart.Data.Oracle
           Match plain = items == null ? null : i < items.Length ? plainColumn.Match(items[i]) : Match.Empty;
           column = plain == null ? source.GetName(i) : plain.Success ? Normalize(plain.Groups[1].Value) : null;
         }
-        table.Rows.Add(source.GetName(i), i, DBNull.Value, source.GetFieldType(i), (int)source.GetOracleDbType(i), !keys.Contains(column), column == null ? null : owner,
-          column == null ? null : baseTable, column, column != null && keys.Contains(column), baseTable != null && column == null);
+        int size, precision, scale;
+        bool isLong;
+        source.Describe(i, out size, out precision, out scale, out isLong);
+        table.Rows.Add(source.GetName(i), i, size, source.GetFieldType(i), (int)source.GetOracleDbType(i), !keys.Contains(column), column == null ? null : owner,
+          column == null ? null : baseTable, column, column != null && keys.Contains(column), baseTable != null && column == null, isLong, (short)precision, (short)scale);
       }
       return table;
     }

@@ -25,6 +25,8 @@ namespace Devart.Data.Oracle
     private readonly Queue pending = new Queue();
     private StringValue statement;
     private BindParameterInfo[] columns;
+    // The columns as the server described them, before Define sets the forms they are fetched in.
+    private BindParameterInfo[] described;
     private byte[] rows;
     private Hashtable rowValues;
     private int rowSize;
@@ -37,7 +39,7 @@ namespace Devart.Data.Oracle
     public OracleStatementResult(OracleConnectionCore connection, OracleCommand command, CommandBehavior behavior)
     {
       this.connection = connection;
-      commandText = command.CommandType == CommandType.Text ? command.CommandText : null;
+      commandText = command.CommandType != CommandType.StoredProcedure ? GetText(command) : null;
       fetchSize = command.FetchSize > 0 ? command.FetchSize : ((behavior & CommandBehavior.SingleRow) != 0 ? 1 : DefaultFetchSize);
       StringValue executed = connection.GetConverter().CreateStatementHandle(connection, false);
       try
@@ -72,6 +74,9 @@ namespace Devart.Data.Oracle
     /// <summary>A stored procedure runs as a PL/SQL block with its parameters in order, a return value assigned first.</summary>
     private static string GetText(OracleCommand command)
     {
+      // A table command reads the whole table.
+      if (command.CommandType == CommandType.TableDirect)
+        return "SELECT * FROM " + command.CommandText;
       if (command.CommandType != CommandType.StoredProcedure)
         return command.CommandText;
       StringBuilder text = new StringBuilder("BEGIN ");
@@ -345,6 +350,7 @@ namespace Devart.Data.Oracle
     private void Define()
     {
       columns = statement.GetColumns() ?? new BindParameterInfo[0];
+      described = (BindParameterInfo[])columns.Clone();
       rowSize = 0;
       for (int i = 0; i < columns.Length; i++)
       {
@@ -443,6 +449,15 @@ namespace Devart.Data.Oracle
     public OracleDbType GetOracleDbType(int index)
     {
       return OracleValueConverter.ToOracleDbType(columns[index].TypeCode, columns[index].CharsetForm, null);
+    }
+
+    public void Describe(int index, out int size, out int precision, out int scale, out bool isLong)
+    {
+      BindParameterInfo column = described[index];
+      size = column.CharLength > 0 ? column.CharLength : column.BufferSize;
+      precision = column.Precision;
+      scale = column.Scale;
+      isLong = column.TypeCode == 8 || column.TypeCode == 24 || column.TypeCode == 112 || column.TypeCode == 113;
     }
 
     public bool Read(object[] values)
