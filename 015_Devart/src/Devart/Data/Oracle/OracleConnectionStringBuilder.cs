@@ -28,7 +28,11 @@ namespace Devart.Data.Oracle
       { "SSH Authentication Type", "SSH Authentication Type" }, { "SSH Host Key", "SSH Host Key" },
       { "SSH Strict Host Key Checking", "SSH Strict Host Key Checking" },
       { "SSL Cert", "SSL Cert" }, { "SSL Key", "SSL Key" }, { "SSL ServerCertDN", "SSL ServerCertDN" }, { "SSL WalletPath", "SSL WalletPath" },
+      // The passwords of a proxy logon and of an OCI session pool (the designers blank them before showing a string).
+      { "Proxy Password", "Proxy Password" }, { "Oci Session Pool Password", "Oci Session Pool Password" },
     };
+
+    private readonly OracleNumberMappingCollection numberMappings = new OracleNumberMappingCollection();
 
     public OracleConnectionStringBuilder()
     {
@@ -150,6 +154,21 @@ namespace Devart.Data.Oracle
     public string ServiceName { get { return GetString("Service Name", ""); } set { this["Service Name"] = value; } }
 
     public string Home { get { return GetString("Home", ""); } set { this["Home"] = value; } }
+
+    [DisplayName("Proxy Password")]
+    [PasswordPropertyText(true)]
+    public string ProxyPassword { get { return GetString("Proxy Password", ""); } set { this["Proxy Password"] = value; } }
+
+    [DisplayName("Oci Session Pool Password")]
+    [PasswordPropertyText(true)]
+    public string OciSessionPoolPassword { get { return GetString("Oci Session Pool Password", ""); } set { this["Oci Session Pool Password"] = value; } }
+
+    /// <summary>The number mappings edited along with the string (a connection keeps its own in OracleConnection.NumberMappings).</summary>
+    [Browsable(false)]
+    public OracleNumberMappingCollection NumberMappings
+    {
+      get { return numberMappings; }
+    }
 
     public bool Pooling { get { return GetBool("Pooling", true); } set { this["Pooling"] = value; } }
 

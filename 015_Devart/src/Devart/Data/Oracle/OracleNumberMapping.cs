@@ -41,6 +41,40 @@ namespace Devart.Data.Oracle
   /// <summary>The number mappings of a connection, tried in order.</summary>
   public class OracleNumberMappingCollection : Collection<OracleNumberMapping>
   {
+    /// <summary>Raised after a mapping is added, replaced or removed, or the collection cleared.</summary>
+    public event EventHandler CollectionChanged;
+
+    protected override void InsertItem(int index, OracleNumberMapping item)
+    {
+      base.InsertItem(index, item);
+      OnCollectionChanged();
+    }
+
+    protected override void SetItem(int index, OracleNumberMapping item)
+    {
+      base.SetItem(index, item);
+      OnCollectionChanged();
+    }
+
+    protected override void RemoveItem(int index)
+    {
+      base.RemoveItem(index);
+      OnCollectionChanged();
+    }
+
+    protected override void ClearItems()
+    {
+      base.ClearItems();
+      OnCollectionChanged();
+    }
+
+    private void OnCollectionChanged()
+    {
+      EventHandler handler = CollectionChanged;
+      if (handler != null)
+        handler(this, EventArgs.Empty);
+    }
+
     public void Add(OracleNumberType numberType, int precision, Type valueType)
     {
       Add(new OracleNumberMapping(numberType, precision, valueType));
