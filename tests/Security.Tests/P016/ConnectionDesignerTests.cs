@@ -14,36 +14,16 @@ using Xunit;
 namespace Security.Tests.P016
 {
   /// <summary>
-  /// The connection designer's editor verb on a DesignSurface. 016's OracleConnectionDesigner,
-  /// OracleConnectionHelperService and OracleConnectionEditorForm wait for 015's OracleHome,
-  /// OracleConnection.Homes/GetServerList and OracleReservedWords, so the three classes below take
-  /// their places with the members those files give.
+  /// The connection designer's editor verb on a DesignSurface, with 016's OracleConnectionHelperService
+  /// and OracleConnectionEditorForm. 016's OracleConnectionDesigner waits for the package wizard
+  /// (Devart.Data.Oracle.Design.2.cs), so the design library's DbConnectionDesigner stands in for it.
   /// </summary>
   [Collection("Windows")]
   public class ConnectionDesignerTests
   {
-    sealed class EditorForm : ConnectionEditorForm
-    {
-      public EditorForm() { connectionString = new OracleConnectionStringBuilder(); Text = "OracleConnection Editor"; }
-    }
-
-    sealed class Helper : ConnectionHelperService
-    {
-      public Helper(IServiceProvider sp) : base(sp, null) { }
-      public override DbConnection CreateConnection() { return new OracleConnection(); }
-      public override ConnectionEditorForm CreateEditorForm(object connection) { return new EditorForm(); }
-      public override Guid ProviderGuid { get { return Guid.Empty; } }
-      public override bool SupportsDbTools { get { return false; } }
-      public override string ProviderName { get { return "Devart.Data.Oracle"; } }
-      public override string GetConnectionName(DbConnection connection) { return ((OracleConnection)connection).Name; }
-      public override void LoadConnections(ArrayList connectionsList) { }
-      public override DbConnectionStringBuilder CreateConnectionStringBuilder() { return new OracleConnectionStringBuilder(); }
-      public override string MaskSecrets(string connectionString) { return new OracleConnectionStringBuilder { ConnectionString = connectionString, Password = "" }.ConnectionString; }
-    }
-
     sealed class Designer : DbConnectionDesigner
     {
-      protected override ConnectionHelperService ConnectionHelperService { get { return new Helper(this); } }
+      protected override ConnectionHelperService ConnectionHelperService { get { return new Devart.Data.Oracle.Design.OracleConnectionHelperService(this); } }
       protected override Form CreateConnectForm() { throw new NotSupportedException(); }
       protected override void OnLicenseInformation(object sender, EventArgs e) { }
     }
