@@ -20,7 +20,7 @@ namespace Devart.Common.Design
 		/// url and regKeyName must be non-empty. regKeyName is a subkey path whose last segment is
 		/// taken as the value name.
 		/// </summary>
-		public DownloadDialog(string url, string name, string developerEditionName, string regKeyName, string condition, string helpKeyword, _DTE obj, bool ShowLicensedMessage = true)
+		public DownloadDialog(string url, string name, string developerEditionName, string regKeyName, string condition, string helpKeyword, DTE obj, bool ShowLicensedMessage = true)
 		{
 			this.InitializeComponent();
 
@@ -258,7 +258,7 @@ namespace Devart.Common.Design
 
 		string condition;
 		string helpKeyword;
-		_DTE dte;
+		DTE dte;
 
 		#region Component Designer generated code
 
