@@ -17,6 +17,9 @@ namespace Microsoft.VisualStudio.Data
 
     public abstract object ProviderObject { get; }
 
+    /// <summary>Takes the provider object to use; with null the support makes its own when first asked.</summary>
+    public abstract void Initialize(object providerObject);
+
     public abstract bool Open(bool doPromptCheck);
 
     public abstract void Close();
@@ -110,6 +113,11 @@ namespace Microsoft.VisualStudio.Data.AdoDotNet
 
     /// <summary>The provider's connection, made by its factory when first asked for.</summary>
     public override object ProviderObject { get { return Connection; } }
+
+    public override void Initialize(object providerObject)
+    {
+      connection = (DbConnection)providerObject;
+    }
 
     private DbConnection Connection
     {

@@ -5,12 +5,42 @@ using Devart.Data.Oracle;
 using Devart.Data.Oracle.Vs.DDEX;
 using Microsoft.VisualStudio.Data;
 using Microsoft.VisualStudio.Data.AdoDotNet;
+using Security.Tests.P015;
 using Xunit;
 
 namespace Security.Tests.P009
 {
-  public class DdexTests
+  public class DdexTests : IClassFixture<OracleServerFixture>
   {
+    private readonly OracleServerFixture server;
+
+    public DdexTests(OracleServerFixture server) { this.server = server; }
+
+    // The Add Connection dialog's Test Connection: the factory's connection support opens the
+    // connection the properties give; its data source information answers from the provider.
+    // The provider factory's connections pass the licence check, which refuses here: the support
+    // is given a connection made directly.
+    [Fact]
+    public void TheConnectionSupportOpensTheConnectionOfTheProperties()
+    {
+      OracleProviderObjectFactory factory = new OracleProviderObjectFactory();
+      OracleConnectionProperties properties = (OracleConnectionProperties)factory.CreateObject(typeof(DataConnectionProperties));
+      properties.Parse(server.ConnectionString());
+      DataConnectionSupport support = (DataConnectionSupport)factory.CreateObject(typeof(DataConnectionSupport));
+      support.Initialize(new OracleConnection());
+      DataConnection connection = new DataConnection(support, properties.ToFullString());
+      Assert.True(support.Open(false));
+      Assert.Equal(ConnectionState.Open, ((OracleConnection)support.ProviderObject).State);
+      Assert.Equal(":", connection.SourceInformation["ParameterPrefix"]);
+      support.Close();
+
+      properties["Password"] = "wrong";
+      DataConnectionSupport refused = (DataConnectionSupport)factory.CreateObject(typeof(DataConnectionSupport));
+      refused.Initialize(new OracleConnection());
+      new DataConnection(refused, properties.ToFullString());
+      Assert.Contains("ORA-01017", Assert.ThrowsAny<Exception>(() => refused.Open(false)).Message);
+    }
+
     [Fact]
     public void ConnectionPropertiesParseAndBuildTheConnectionString()
     {
