@@ -83,7 +83,7 @@ namespace EntityDeveloper
   {
     static TemplateInfo T(string name, string description) => new TemplateInfo(name, name, description);
 
-    static readonly ModelDescriptor ef = new ModelDescriptor("Entity Framework", ".edml", true, T("Entity Framework", "Entity classes and object context"));
+    static readonly ModelDescriptor ef = new ModelDescriptor("Entity Framework", ".edml", true, T("Entity Framework", "Entity classes and object context")) { createModel = d => new EntityFramework.EntityContextModel(d) };
     static readonly ModelDescriptor efCore = new ModelDescriptor("EF Core", ".efml", true, T("EF Core", "Entity classes and DbContext")) { createModel = d => new EntityFrameworkCore.EntityContextModel(d) };
     static readonly ModelDescriptor hibernate = new ModelDescriptor("NHibernate", ".hbml", true, T("NHibernate", "Entity classes and session factory"));
     static readonly ModelDescriptor linqConnect = new ModelDescriptor("LinqConnect", ".lqml", true, T("LinqConnect", "Entity classes and data context")) { createModel = d => new Linq.LinqConnectContextModel(d) };
@@ -178,6 +178,8 @@ namespace EntityDeveloper
     public string Schema { get; set; }
     public string Package { get; set; }
     public bool IsFunction { get; set; }
+    /// <summary>The output parameter (a cursor) that gives the method's result set, if any.</summary>
+    public string ResultSetParameterName { get; set; }
     public List<string> ResultColumns { get; } = new List<string>();
   }
 

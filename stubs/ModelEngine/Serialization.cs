@@ -34,7 +34,7 @@ namespace EntityDeveloper.Serialization
           Attr("Nullable", p.Nullable ? "true" : null), Attr("PrimaryKey", p.PrimaryKey ? "true" : null)))))));
       if (model.Methods.Count > 0)
         root.Add(new XElement("Methods", model.Methods.Select(m => new XElement("Method", Attr("Name", m.Name), Attr("Schema", m.Schema), Attr("Package", m.Package),
-          Attr("Function", m.IsFunction ? "true" : null), m.ResultColumns.Select(c => new XElement("ResultColumn", Attr("Name", c)))))));
+          Attr("Function", m.IsFunction ? "true" : null), Attr("ResultSetParameter", m.ResultSetParameterName), m.ResultColumns.Select(c => new XElement("ResultColumn", Attr("Name", c)))))));
       new XDocument(root).Save(file);
       model.FullFileName = Path.GetFullPath(file);
     }
@@ -60,7 +60,7 @@ namespace EntityDeveloper.Serialization
       model.Methods.Clear();
       foreach (XElement m in root.Elements("Methods").Elements("Method"))
       {
-        var method = new ModelMethod { Name = (string)m.Attribute("Name"), Schema = (string)m.Attribute("Schema"), Package = (string)m.Attribute("Package"), IsFunction = (bool?)m.Attribute("Function") ?? false };
+        var method = new ModelMethod { Name = (string)m.Attribute("Name"), Schema = (string)m.Attribute("Schema"), Package = (string)m.Attribute("Package"), IsFunction = (bool?)m.Attribute("Function") ?? false, ResultSetParameterName = (string)m.Attribute("ResultSetParameter") };
         method.ResultColumns.AddRange(m.Elements("ResultColumn").Select(c => (string)c.Attribute("Name")));
         model.Methods.Add(method);
       }

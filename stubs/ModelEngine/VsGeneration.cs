@@ -246,3 +246,168 @@ namespace EntityDeveloper.Linq
     public LinqToSqlContextModel(ModelDescriptor descriptor) : base(descriptor) { }
   }
 }
+
+namespace EntityDeveloper
+{
+  public static class TargetFrameworkNetCoreExtensions
+  {
+    /// <summary>True for .NET Core targets (.NET Core 1.0-3.x and .NET 5+).</summary>
+    public static bool IsNetCore(this TargetFramework framework) => framework.IsDotNet() && framework != TargetFramework.NetStandard;
+  }
+}
+
+namespace EntityDeveloper.Utils
+{
+  using System.Data;
+  using System.Data.Common;
+
+  public class ProviderFactoryInfo
+  {
+    public string Name { get; set; }
+    public string InvariantName { get; set; }
+    public string Description { get; set; }
+    public string TypeName { get; set; }
+    public string AssemblyName { get; set; }
+  }
+
+  /// <summary>The registration of an ADO.NET provider's factory, as a configuration file's DbProviderFactories lists it.</summary>
+  public static class EDProviderFactory
+  {
+    /// <summary>From the machine's registered factories, else from the loaded provider assembly of that name; null when neither has it.</summary>
+    public static ProviderFactoryInfo GetProviderFactoryInfo(string invariantName)
+    {
+      foreach (DataRow row in DbProviderFactories.GetFactoryClasses().Rows)
+        if ((string)row["InvariantName"] == invariantName)
+        {
+          string[] type = ((string)row["AssemblyQualifiedName"]).Split(new[] { ',' }, 2);
+          return new ProviderFactoryInfo { Name = (string)row["Name"], InvariantName = invariantName, Description = (string)row["Description"], TypeName = type[0].Trim(), AssemblyName = type.Length > 1 ? type[1].Trim() : "" };
+        }
+      foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == invariantName))
+        foreach (Type type in assembly.GetExportedTypes())
+          if (type.Namespace == invariantName && typeof(DbProviderFactory).IsAssignableFrom(type) && !type.IsAbstract)
+          {
+            string name = invariantName.Substring(invariantName.LastIndexOf('.') + 1);
+            return new ProviderFactoryInfo { Name = name, InvariantName = invariantName, Description = name + " data provider", TypeName = type.FullName, AssemblyName = assembly.FullName };
+          }
+      return null;
+    }
+  }
+}
+
+namespace EntityDeveloper.EntityFramework
+{
+  using EntityDeveloper.EntityFramework.Storage;
+
+  public enum EntityFrameworkVersion
+  {
+    v1 = 1, v2 = 4, v3 = 5, v6 = 6,
+    EntityFramework1 = v1, EntityFramework4 = v2, EntityFramework5 = v3, EntityFramework6 = v6
+  }
+
+  /// <summary>Where the model's .csdl/.ssdl/.msl go: into the assembly, or beside it.</summary>
+  public enum MetadataArtifactProcessing { Embedded, CopyToOutputDirectory }
+
+  public class EntityModelSettings : ModelSettings
+  {
+    public EntityFrameworkVersion EntityFrameworkVersion { get; set; } = EntityFrameworkVersion.v6;
+    public bool WriteProviderFactoryConfiguration { get; set; }
+    public bool WriteProviderServicesConfiguration { get; set; }
+  }
+
+  /// <summary>An Entity Framework model: its conceptual entities over the storage model of the database.</summary>
+  public class EntityContextModel : ContextModel
+  {
+    public EntityContextModel(ModelDescriptor descriptor) : base(descriptor) { }
+
+    protected override ModelSettings CreateSettings() => new EntityModelSettings();
+
+    public new EntityModelSettings Settings => (EntityModelSettings)base.Settings;
+
+    public MetadataArtifactProcessing MetadataArtifactProcessing { get; set; }
+
+    public StorageModel StorageModel => new StorageModel(this);
+  }
+}
+
+namespace EntityDeveloper.EntityFramework.Storage
+{
+  public class StorageFunction
+  {
+    public string Name { get; set; }
+    public string Schema { get; set; }
+    public string StoreProcedureName { get; set; }
+    /// <summary>The output parameter (a cursor) that gives the function's result set.</summary>
+    public string ResultSetParameterName { get; set; }
+  }
+
+  /// <summary>The database side of a model: the store functions of its methods.</summary>
+  public class StorageModel
+  {
+    public StorageModel(ContextModel model)
+    {
+      Functions = model.Methods.Select(m => new StorageFunction
+      {
+        Name = m.Name, Schema = m.Schema, StoreProcedureName = m.Package == null ? null : m.Package + "." + m.Name, ResultSetParameterName = m.ResultSetParameterName,
+      }).ToList();
+    }
+
+    public List<StorageFunction> Functions { get; }
+  }
+}
+
+namespace EntityDeveloper.EntityFramework.Serialization
+{
+  using System.Xml.Linq;
+  using EntityDeveloper.EntityModel;
+
+  /// <summary>The model as Entity Framework's three mapping documents.</summary>
+  public static class Edmx
+  {
+    static readonly XNamespace Csdl = "http://schemas.microsoft.com/ado/2009/11/edm";
+    static readonly XNamespace Ssdl = "http://schemas.microsoft.com/ado/2009/11/edm/ssdl";
+    static readonly XNamespace Msl = "http://schemas.microsoft.com/ado/2009/11/mapping/cs";
+
+    static string EdmType(string clrType)
+    {
+      switch (clrType)
+      {
+        case "bool": return "Boolean";
+        case "byte": return "Byte";
+        case "short": return "Int16";
+        case "int": return "Int32";
+        case "long": return "Int64";
+        case "float": return "Single";
+        case "byte[]": return "Binary";
+        default: return clrType.Substring(0, 1).ToUpperInvariant() + clrType.Substring(1);
+      }
+    }
+
+    /// <summary>Writes NAME.csdl, NAME.ssdl and NAME.msl into the folder.</summary>
+    public static void SaveXmlMappingToFiles(ContextModel model, string folder, string fileName)
+    {
+      string ns = model.DefaultNamespace ?? model.Name, storeNs = ns + ".Store";
+      XElement Keys(EntityClass e, Func<EntityProperty, string> name) =>
+        new XElement("Key", e.Properties.Where(p => p.PrimaryKey).Select(p => new XElement("PropertyRef", new XAttribute("Name", name(p)))));
+      var csdl = new XElement(Csdl + "Schema", new XAttribute("Namespace", ns), new XAttribute("Alias", "Self"),
+        new XElement(Csdl + "EntityContainer", new XAttribute("Name", model.Name),
+          model.Entities.Select(e => new XElement(Csdl + "EntitySet", new XAttribute("Name", e.Name), new XAttribute("EntityType", ns + "." + e.Name)))),
+        model.Entities.Select(e => new XElement(Csdl + "EntityType", new XAttribute("Name", e.Name), Keys(e, p => p.Name),
+          e.Properties.Select(p => new XElement(Csdl + "Property", new XAttribute("Name", p.Name), new XAttribute("Type", EdmType(p.Type)), new XAttribute("Nullable", p.Nullable))))));
+      var ssdl = new XElement(Ssdl + "Schema", new XAttribute("Namespace", storeNs), new XAttribute("Provider", model.Connection.ProviderName ?? ""), new XAttribute("ProviderManifestToken", ""),
+        new XElement(Ssdl + "EntityContainer", new XAttribute("Name", storeNs.Replace(".", "")),
+          model.Entities.Select(e => new XElement(Ssdl + "EntitySet", new XAttribute("Name", e.TableName), new XAttribute("EntityType", storeNs + "." + e.TableName),
+            string.IsNullOrEmpty(e.Schema) ? null : new XAttribute("Schema", e.Schema), new XAttribute("Table", e.TableName)))),
+        model.Entities.Select(e => new XElement(Ssdl + "EntityType", new XAttribute("Name", e.TableName), Keys(e, p => p.ColumnName),
+          e.Properties.Select(p => new XElement(Ssdl + "Property", new XAttribute("Name", p.ColumnName), new XAttribute("Type", (p.DbType ?? p.Type).ToLowerInvariant()), new XAttribute("Nullable", p.Nullable))))));
+      var msl = new XElement(Msl + "Mapping", new XAttribute("Space", "C-S"),
+        new XElement(Msl + "EntityContainerMapping", new XAttribute("StorageEntityContainer", storeNs.Replace(".", "")), new XAttribute("CdmEntityContainer", model.Name),
+          model.Entities.Select(e => new XElement(Msl + "EntitySetMapping", new XAttribute("Name", e.Name),
+            new XElement(Msl + "EntityTypeMapping", new XAttribute("TypeName", ns + "." + e.Name),
+              new XElement(Msl + "MappingFragment", new XAttribute("StoreEntitySet", e.TableName),
+                e.Properties.Select(p => new XElement(Msl + "ScalarProperty", new XAttribute("Name", p.Name), new XAttribute("ColumnName", p.ColumnName)))))))));
+      csdl.Save(Path.Combine(folder, fileName + ".csdl"));
+      ssdl.Save(Path.Combine(folder, fileName + ".ssdl"));
+      msl.Save(Path.Combine(folder, fileName + ".msl"));
+    }
+  }
+}

@@ -52,9 +52,10 @@ namespace Security.Tests.P017
     static EnvDTE.Properties Properties(Dictionary<string, object> values) => ComObject.Make<EnvDTE.Properties>((name, args) =>
       name == "Item" && values.ContainsKey((string)args[0]) ? ComObject.Make<EnvDTE.Property>((n, a) => n == "get_Value" ? values[(string)args[0]] : null) : null);
 
-    string ModelFile(Action<EntityClass> edit)
+    string ModelFile(Action<EntityClass> edit, ModelDescriptor orm = null)
     {
-      ContextModel model = EdConfiguration.GetEFCoreDescriptor().CreateContextModel();
+      orm = orm ?? EdConfiguration.GetEFCoreDescriptor();
+      ContextModel model = orm.CreateContextModel();
       model.Name = "ShopContext";
       model.SetDefaultNamespace("Shop");
       model.Connection.ProviderName = "Devart.Data.Oracle";
@@ -64,14 +65,16 @@ namespace Security.Tests.P017
       dept.Properties.Add(new EntityProperty { Name = "Dname", Type = "string", Column = "DNAME", Nullable = true });
       edit(dept);
       model.Entities.Add(dept);
-      string file = Path.Combine(dir, "Shop.efml");
+      string file = Path.Combine(dir, "Shop" + orm.DefaultFileExtension);
       new ModelSerializer(model).Save(file);
       return file;
     }
 
     // Runs the custom tool on the model's project item; returns the dependent file's text and the
-    // files the generator added to the project.
-    (string output, List<string> added) Generate(string modelFile)
+    // files the generator added to the project; the item's properties that it set are in itemProperties.
+    readonly Dictionary<string, object> itemProperties = new Dictionary<string, object>();
+
+    (string output, List<string> added) Generate(string modelFile, Devart.Common.Vs.VsSingleFileGeneratorWithSite generator = null)
     {
       var added = new List<string>();
       EnvDTE.Project project = null;
@@ -91,10 +94,16 @@ namespace Security.Tests.P017
       dte = ComObject.Make<EnvDTE.DTE>((name, args) => name == "get_Solution" ? solution : null);
       EnvDTE.ProjectItem modelItem = ComObject.Make<EnvDTE.ProjectItem>((name, args) =>
         name == "get_FileNames" ? modelFile : name == "get_Name" ? Path.GetFileName(modelFile) : name == "get_ProjectItems" ? children :
-        name == "get_ContainingProject" ? project : name == "get_DTE" ? dte : null);
+        name == "get_ContainingProject" ? project : name == "get_DTE" ? dte :
+        name == "get_Properties" ? ComObject.Make<EnvDTE.Properties>((n, a) => ComObject.Make<EnvDTE.Property>((pn, pa) =>
+        {
+          if (pn == "set_Value")
+            itemProperties[(string)a[0]] = pa[0];
+          return pn == "get_Value" && itemProperties.ContainsKey((string)a[0]) ? itemProperties[(string)a[0]] : null;
+        })) : null);
 
-      var generator = new EFCoreGenerator();
-      generator.SetProjectItem(modelItem);
+      generator = generator ?? new EFCoreGenerator();
+      ((EntityDeveloperCodeGenerator)generator).SetProjectItem(modelItem);
       byte[] bytes = generator.GenerateCode(modelFile, File.ReadAllText(modelFile), "Shop");
       return (new UTF8Encoding(true).GetString(bytes).TrimStart('\uFEFF'), added);
     }
@@ -112,6 +121,18 @@ namespace Security.Tests.P017
       Assert.Contains("public partial class Dept", code);
       Assert.Contains("public int Deptno { get; set; }", code);
       Assert.Contains("public List<global::Shop.Dept> Depts", File.ReadAllText(Path.Combine(dir, "ShopContext.cs")));
+    }
+
+    // The Entity Framework tool also makes the model's build action the one that splits it into
+    // its mapping files on build.
+    [Fact]
+    public void TheEntityFrameworkToolSetsTheModelsBuildAction()
+    {
+      string modelFile = ModelFile(dept => { }, EdConfiguration.GetEntityFrameworkDescriptor());
+      var (output, added) = Generate(modelFile, new EntityGenerator());
+      Assert.True(output == "Model code generation succeeded.", output);
+      Assert.Contains(Path.Combine(dir, "Dept.cs"), added);
+      Assert.Equal("DevartEntityDeploy", itemProperties["ItemType"]);
     }
 
     [Fact]

@@ -151,7 +151,7 @@ namespace Devart.Common.Vs
     /// </summary>
     /// <param name="project">Project to check.</param>
     /// <returns>True if the project is a web site project.</returns>
-    public static bool IsWebSiteProject(EnvDTE.Project project)
+    public static bool IsWebSiteProject(this EnvDTE.Project project)
     {
       if (project == null)
       {

@@ -10,7 +10,6 @@ namespace Devart.EntityDeveloper.Vs
   using Microsoft.VisualStudio.Shell.Interop;
 
   using global::EntityDeveloper;
-  using global::EntityDeveloper.Orm.Common;
   using global::EntityDeveloper.Project;
   using Devart.Common;
   using Devart.Common.Vs;

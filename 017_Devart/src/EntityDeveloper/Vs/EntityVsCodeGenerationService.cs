@@ -128,7 +128,7 @@ namespace Devart.EntityDeveloper.Vs
         // mapping file names.
         metadataFolderName += "/";
       }
-      else if (StartupProject.IsWebProject())
+      else if (ProjectHelper.IsWebApplicationProject(StartupProject))
       {
         metadataFolderName = "~/bin/" + GetDirectoryPrefix("/");
       }
@@ -137,7 +137,7 @@ namespace Devart.EntityDeveloper.Vs
         metadataFolderName = ".\\" + GetDirectoryPrefix(".");
       }
 
-      modelConnectionString.ConnectionString = EFUtils.GetConnectionString(model, metadataFolderName);
+      modelConnectionString.ConnectionString = global::EntityDeveloper.EntityFramework.ModelUtils.GetMetadata(model, metadataFolderName);
       modelConnectionString.ProviderName = "System.Data.EntityClient";
       
       return modelConnectionString;
@@ -201,11 +201,11 @@ namespace Devart.EntityDeveloper.Vs
       if (StartupProject.Object == null)
         return;
 
-      ExtProject startupExtProject = StartupProject.GetExtProject();
-      if (string.IsNullOrEmpty(startupExtProject.ProjectFileName))
+      ProjectPropertiesWrapper startupExtProject = ProjectHelper.CreateProjectWrapper(StartupProject);
+      if (startupExtProject == null || string.IsNullOrEmpty(StartupProject.FileName))
         return; // Skip generation of configuration file (in case of nofullframework project for instance)
 
-      System.Configuration.Configuration configuration = startupExtProject.GetVsConfiguration();
+      System.Configuration.Configuration configuration = startupExtProject.GetAppConfig();
 
       if (configuration == null || string.IsNullOrEmpty(configuration.FilePath))
         return;
@@ -241,7 +241,7 @@ namespace Devart.EntityDeveloper.Vs
 
       try
       {
-        EdUtils.CheckFileAttributes(configuration.FilePath);
+        EdUtils.CleanReadOnlyAttribute(configuration.FilePath);
         doc.Save(configuration.FilePath);
       }
       catch
@@ -415,7 +415,7 @@ namespace Devart.EntityDeveloper.Vs
       if (StartupProject.Object == null)
         return;
 
-      System.Configuration.Configuration configuration = StartupProject.GetExtProject().GetVsConfiguration();
+      System.Configuration.Configuration configuration = ProjectHelper.CreateProjectWrapper(StartupProject).GetAppConfig();
       if (configuration == null || string.IsNullOrEmpty(configuration.FilePath))
         return;
 
@@ -507,7 +507,7 @@ namespace Devart.EntityDeveloper.Vs
 
       try
       {
-        EdUtils.CheckFileAttributes(configFileName);
+        EdUtils.CleanReadOnlyAttribute(configFileName);
         depArtifacts.Save(configFileName);
       }
       catch
@@ -677,7 +677,7 @@ namespace Devart.EntityDeveloper.Vs
 
       try
       {
-        EdUtils.CheckFileAttributes(configFileName);
+        EdUtils.CleanReadOnlyAttribute(configFileName);
         depArtifacts.Save(configFileName);
       }
       catch
