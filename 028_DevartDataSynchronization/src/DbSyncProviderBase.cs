@@ -7,8 +7,8 @@ namespace Devart.Data.Synchronization
   /// <summary>
   /// The runtime side of a provisioned scope on one database: the scope's entry in the scope
   /// table (its id, local id, knowledge and cleanup knowledge, timestamp), read inside the
-  /// enumeration transaction that a provider creates. Changes are applied inside the
-  /// provider's application transaction.
+  /// enumeration transaction that a provider creates. A provider also says which transaction
+  /// changes are applied in (CreateApplicationTransaction).
   /// </summary>
   public abstract class DbSyncProviderBase
   {
