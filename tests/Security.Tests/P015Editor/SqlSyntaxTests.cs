@@ -108,6 +108,12 @@ namespace Security.Tests.P015Editor
             Assert.Equal(2, ((ICollection)items).Count);
             Assert.Equal("ENAME", items.GetLevelAt(0).get_Name());
 
+            // Complete-word inside a query offers the table names.
+            var word = new CompletionRequest { Stage = ParseStage.CompleteWord, c = 1 };
+            ((ISyntaxDocument)parser).Attach(Text[1], new Point(7, 1), word);       // in "scott"
+            Assert.Equal(ParseStage.CompleteWord, word.Stage);
+            Assert.Equal("scott.emp", ((INodeList)word.Items).GetLevelAt(0).get_Name());
+
             // An alias that names no table gives no list.
             var none = new CompletionRequest { b = '.' };
             ((ISyntaxDocument)parser).Attach("x.", new Point(2, 4), none);
