@@ -14,6 +14,8 @@ namespace Security.Tests.P015Editor
 {
     // The editor control (ChartModel) as SourceEditorForm hosts it: in a Form, with the MS SQL
     // parser, driven through its text, key map, search, completion and writers (run under xvfb).
+    // GdiNative keeps the device contexts it serves in one table: painting tests run one at a time.
+    [Collection("GDI drawing")]
     public class EditorControlTests
     {
         static ChartModel Show(Form form, string text)
@@ -26,6 +28,7 @@ namespace Security.Tests.P015Editor
             editor.SetSyntaxParser(new SqlImageResources());
             editor.Text = text;
             form.Show();
+            form.Refresh();
             Application.DoEvents();
             return editor;
         }

@@ -5,6 +5,7 @@ using Xunit;
 namespace Security.Tests.P015Editor
 {
     // The editor paints through GdiRenderer, whose GDI calls GdiNative serves with System.Drawing.
+    [Collection("GDI drawing")]
     public class GdiRendererTests
     {
         [Fact]

@@ -1657,9 +1657,23 @@ namespace VelneNo.Editor
 
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing && closed != null)
+			if (disposing)
 			{
-				closed(this, EventArgs.Empty);
+				// The completion list and hint are popups of this view: they go with it.
+				if (completionBox != null)
+				{
+					completionBox.Dispose();
+					completionBox = null;
+				}
+				if (hintBox != null)
+				{
+					hintBox.Dispose();
+					hintBox = null;
+				}
+				if (closed != null)
+				{
+					closed(this, EventArgs.Empty);
+				}
 			}
 			base.Dispose(disposing);
 		}

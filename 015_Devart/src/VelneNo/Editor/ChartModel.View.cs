@@ -609,9 +609,11 @@ namespace VelneNo.Editor
 			return selection.CommandLabel();
 		}
 
+		/// <summary>The line separator of the document's lines.</summary>
 		public string GetNewLineStr()
 		{
-			return Environment.NewLine;
+			TextBuffer2 lines = source.DocumentEncoding() as TextBuffer2;
+			return lines != null ? lines.LineSeparator() : Environment.NewLine;
 		}
 
 		/// <summary>Scrolls so that the caret is in view.</summary>
