@@ -394,6 +394,9 @@ namespace VelneNo.Common
             // The world transform is reset before ReleaseHdc so the scale does not stay on the
             // Graphics after drawing.
             this.ClearWorldTransform();
+            // The context kept for this HDC goes with it: a later Graphics can be handed the same
+            // HDC value, and must not find this one's state.
+            GdiNative.DeleteDC(this.hdc);
             this.graphics.ReleaseHdc(this.hdc);
             this.graphics = null;
             this.hdc = IntPtr.Zero;
