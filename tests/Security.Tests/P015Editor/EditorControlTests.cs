@@ -98,6 +98,13 @@ namespace Security.Tests.P015Editor
                 editor.MoveToNextWord();
                 Assert.True(Key(editor, Keys.Delete));
                 Assert.Equal("SELECT 1, 2|ROM dual", Text(editor));
+                // Enter splits the line at the caret, Backspace joins it again.
+                ((ICaretHost)editor).SetCaretPosition(new Point(3, 1));
+                Assert.True(Key(editor, Keys.Return));
+                Assert.Equal("SELECT 1, 2|ROM| dual", Text(editor));
+                Assert.Equal(new Point(0, 2), editor.CaretPosition());
+                Assert.True(Key(editor, Keys.Back));
+                Assert.Equal("SELECT 1, 2|ROM dual", Text(editor));
             }
         }
 

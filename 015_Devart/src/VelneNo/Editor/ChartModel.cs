@@ -33,6 +33,9 @@ namespace VelneNo.Editor
 		public ChartModel()
 		{
 			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.Selectable, true);
+			BackColor = System.Drawing.SystemColors.Window;
+			ForeColor = System.Drawing.SystemColors.WindowText;
+			Cursor = Cursors.IBeam;
 			painter = new GdiRenderer();
 			source = new TextEditor();
 			source.SetDocumentLanguage(this);

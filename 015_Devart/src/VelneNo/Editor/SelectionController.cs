@@ -2983,7 +2983,10 @@ namespace VelneNo.Editor
 						}
 						else
 						{
-							((ChartModel)this.view).InsertChar('\r');
+							// The new line takes the indent the parser gives it (re-indenting selects
+							// the line, which is let go again).
+							this.ReindentCurrentLine();
+							this.ClearSelection();
 						}
 					}
 				}
