@@ -125,6 +125,36 @@ namespace Security.Tests.P015Editor
         }
 
         [Fact]
+        public void BookmarksToggleAndMoveThroughTheChordKeys()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT a\r\nFROM b\r\nWHERE c = 1\r\nORDER BY 1");
+                int slot = 0;
+                Action<Keys, Keys> chord = (first, second) =>
+                {
+                    Assert.True(editor.KeyBindings().TryGetKeyCode(first, ref slot));
+                    Assert.True(editor.KeyBindings().TryGetKeyCode(second, ref slot));
+                };
+                foreach (int line in new[] { 1, 3 })
+                {
+                    ((ICaretHost)editor).SetCaretPosition(new Point(0, line));
+                    chord(Keys.Control | Keys.K, Keys.K);                // toggle
+                }
+                Assert.Equal(2, editor.Source().DocumentStyle().Count);
+                ((ICaretHost)editor).SetCaretPosition(new Point(0, 0));
+                chord(Keys.Control | Keys.K, Keys.N);                    // next
+                Assert.Equal(1, editor.CaretPosition().Y);
+                chord(Keys.Control | Keys.K, Keys.N);
+                Assert.Equal(3, editor.CaretPosition().Y);
+                chord(Keys.Control | Keys.K, Keys.P);                    // previous
+                Assert.Equal(1, editor.CaretPosition().Y);
+                chord(Keys.Control | Keys.K, Keys.K);                    // off again
+                Assert.Equal(1, editor.Source().DocumentStyle().Count);
+            }
+        }
+
+        [Fact]
         public void ADotAfterATableAliasListsItsColumns()
         {
             using (var form = new Form())
