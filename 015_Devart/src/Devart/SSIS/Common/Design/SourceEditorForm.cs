@@ -542,7 +542,7 @@ internal class SourceEditorForm : System.Windows.Forms.Form
   private void DragVariable(TreeNode node, Point pos)
   {
     _ = (VariableNode) node.Tag;
-    int textOffsetNoLocking = this.syntaxtEdit.Source().PointToOffset(pos);
+    int textOffsetNoLocking = this.syntaxtEdit.Source().DocumentIndexAt(pos);
     // The variable is inserted at the drop offset as '<@QualifiedName>'. The tree node's text is
     // the qualified name set in InitVariables, not the VariableNode name.
     this.syntaxtEdit.Text = this.syntaxtEdit.Text.Insert(textOffsetNoLocking, $"'<@{node.Text}>'");
@@ -556,7 +556,7 @@ internal class SourceEditorForm : System.Windows.Forms.Form
     // found in the parse tree. If there is no select list, or it is empty, the drop does nothing.
     if (treeNode == null)
     {
-      ISyntaxToken msNode = GetMSNode(this.mssqlParser1.Tokens().Start, MsSqlNodeType.SelectList);
+      ISyntaxToken msNode = GetMSNode(this.mssqlParser1.Tokens.Root(), MsSqlNodeType.SelectList);
       if (msNode != null)
       {
         if (msNode.ChildCount() <= 0)
@@ -568,7 +568,7 @@ internal class SourceEditorForm : System.Windows.Forms.Form
     }
     // The text "name," plus a newline and a tab is inserted at the target token's offset. The
     // column therefore becomes a new list item ahead of that token.
-    int textOffsetNoLocking = this.syntaxtEdit.Source().PointToOffset(treeNode.GetPosition());
+    int textOffsetNoLocking = this.syntaxtEdit.Source().DocumentIndexAt(treeNode.GetLocation());
     StringBuilder stringBuilder = new StringBuilder();
     stringBuilder.Append(column.Name);
     stringBuilder.Append(",");
@@ -583,16 +583,16 @@ internal class SourceEditorForm : System.Windows.Forms.Form
     // horizontally closest to the drop point. Example: with a drop at X=20, a child at X=5 with
     // width 10 scores min(15,5)=5 and a child at X=30 scores 10, so the first child wins. Children
     // on other lines are ignored, and if none are on the drop line the result is null.
-    if (node.GetNodeType() == 65)
+    if (node.GetDepth() == 65)
     {
       int num1 = -1;
       int num2 = -1;
       ISyntaxToken treeNode1 = (ISyntaxToken) null;
       foreach (ISyntaxToken childNode in node.GetChildArray())
       {
-        if (childNode.GetPosition().Y == pos.Y)
+        if (childNode.GetLocation().Y == pos.Y)
         {
-          num2 = Math.Min(Math.Abs(childNode.GetPosition().X - pos.X), Math.Abs(childNode.GetPosition().X + childNode.GetSize().Width - pos.X));
+          num2 = Math.Min(Math.Abs(childNode.GetLocation().X - pos.X), Math.Abs(childNode.GetLocation().X + childNode.GetSize().Width - pos.X));
           if (num2 < num1 || treeNode1 == null)
           {
             treeNode1 = childNode;
@@ -604,9 +604,9 @@ internal class SourceEditorForm : System.Windows.Forms.Form
     }
     // For any other node, this climbs to the nearest ancestor of type 24. It returns null if the
     // root is reached without finding one.
-    while (node.GetParent() != null && node.GetNodeType() != 24)
+    while (node.GetParent() != null && node.GetDepth() != 24)
       node = node.GetParent();
-    return node.GetNodeType() == 24 ? node : (ISyntaxToken) null;
+    return node.GetDepth() == 24 ? node : (ISyntaxToken) null;
   }
 
   /// <summary>
@@ -617,7 +617,7 @@ internal class SourceEditorForm : System.Windows.Forms.Form
     ISyntaxToken node,
     MsSqlNodeType nodeType)
   {
-    if (node.GetNodeType() == (int) nodeType)
+    if (node.GetDepth() == (int) nodeType)
       return node;
     if (node.ChildCount() <= 0)
       return (ISyntaxToken) null;
@@ -740,22 +740,22 @@ internal class SourceEditorForm : System.Windows.Forms.Form
     this.syntaxtEdit.Cursor = Cursors.IBeam;
     this.syntaxtEdit.Dock = DockStyle.Fill;
     this.syntaxtEdit.Font = new Font("Courier New", 10f);
-    this.syntaxtEdit.Options().SetOptions(RenderFlags.Flag1 | RenderFlags.Flag4 | RenderFlags.Flag5);
-    this.syntaxtEdit.Options().SetEnabled(false);
+    ((GutterControl) this.syntaxtEdit.Gutter()).SetOptions(RenderFlags.Flag1 | RenderFlags.Flag4 | RenderFlags.Flag5);
+    ((GutterControl) this.syntaxtEdit.Gutter()).SetShowLineNumbers(false);
     this.syntaxtEdit.SetSyntaxParser((IParseContext) this.mssqlParser1);
     this.syntaxtEdit.Location = new Point(0, 0);
     this.syntaxtEdit.Name = "syntaxtEditQueryEditor";
-    ((ILayoutModel) this.syntaxtEdit.GetLayout()).SetLayoutValid(true);
+    ((ILayoutModel) this.syntaxtEdit.Outlining()).SetLayoutValid(true);
     this.syntaxtEdit.Size = new Size(441, 422);
     this.syntaxtEdit.TabIndex = 1;
     this.syntaxtEdit.Text = "";
     this.syntaxtEdit.TextChanged += new EventHandler(this.syntaxtEditQueryEditor_TextChanged);
     this.syntaxtEdit.DragDrop += new DragEventHandler(this.syntaxtEditQueryEditor_DragDrop);
     this.syntaxtEdit.DragOver += new DragEventHandler(this.syntaxtEditQueryEditor_DragOver);
-    ((SyntaxHighlighter) this.mssqlParser1).SetDelimiters(new char[1] { '.' });
+    ((SyntaxHighlighter) this.mssqlParser1).Delimiters = new char[1] { '.' };
     this.mssqlParser1.SetSyntaxType(0);
-    ((SyntaxHighlighter) this.mssqlParser1).SetScanFlags(ScanFlags.Flag1 | ScanFlags.Flag2 | ScanFlags.Flag3 | ScanFlags.Flag4);
-    this.mssqlParser1.SetXmlScheme(this.resources.GetString("mssqlParser1.XmlScheme"));
+    ((SyntaxHighlighter) this.mssqlParser1).Parser = ScanFlags.AutoIndent | ScanFlags.Brackets | ScanFlags.Folding | ScanFlags.Highlight;
+    this.mssqlParser1.LoadFromReader2(new System.IO.StringReader(this.resources.GetString("mssqlParser1.XmlScheme")));
     ((System.Windows.Forms.Control) this.tvObjects).BackColor = SystemColors.Window;
     this.tvObjects.BorderStyle = BorderStyle.None;
     this.tvObjects.Dock = DockStyle.Fill;
