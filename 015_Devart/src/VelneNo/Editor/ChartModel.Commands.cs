@@ -1645,6 +1645,13 @@ namespace VelneNo.Editor
 		/// <summary>The document or its parser changed: the view is laid out and painted again.</summary>
 		public void OnEvent(object sender, EventArgs e)
 		{
+			if (outlining != null && outlining.IsLayoutValid() && lexer is ISyntaxDocument)
+			{
+				// The parser's outline regions become the display lines' collapsible sections.
+				ArrayList regions = new ArrayList();
+				((ISyntaxDocument)lexer).MakeInputHintList(regions);
+				outlining.ReplaceItems(regions);
+			}
 			if (updateDepth == 0)
 			{
 				Invalidate();

@@ -39,6 +39,7 @@ namespace VelneNo.Editor
 			painter = new GdiRenderer();
 			source = new TextEditor();
 			source.SetDocumentLanguage(this);
+			((VelneNo.Syntax.IParseEvents)source).AddChanged(this);
 			displayLines = new TextBuffer(this, source.DocumentEncoding());
 			outlining = (IHighlightLayout)displayLines;
 			selection = new SelectionController(this);
