@@ -155,6 +155,25 @@ namespace Security.Tests.P015Editor
         }
 
         [Fact]
+        public void OutliningFoldsTheQueryThroughCtrlMCtrlM()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "");
+                editor.Outlining().SetLayoutValid(true);                // as SourceEditorForm does
+                editor.Text = "SELECT a\r\nFROM b\r\nWHERE c = 1\r\nORDER BY 1";
+                Assert.Equal(4, editor.DisplayLines().GetCount());
+                int slot = 0;
+                Assert.True(editor.KeyBindings().TryGetKeyCode(Keys.Control | Keys.M, ref slot));
+                Assert.True(editor.KeyBindings().TryGetKeyCode(Keys.Control | Keys.M, ref slot));
+                Assert.Equal(1, editor.DisplayLines().GetCount());      // the query's region folded
+                Assert.True(editor.KeyBindings().TryGetKeyCode(Keys.Control | Keys.M, ref slot));
+                Assert.True(editor.KeyBindings().TryGetKeyCode(Keys.Control | Keys.M, ref slot));
+                Assert.Equal(4, editor.DisplayLines().GetCount());
+            }
+        }
+
+        [Fact]
         public void ADotAfterATableAliasListsItsColumns()
         {
             using (var form = new Form())
