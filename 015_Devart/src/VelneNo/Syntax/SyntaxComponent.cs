@@ -443,11 +443,12 @@ namespace VelneNo.Syntax
 
 		public void LoadFromReader2(TextReader reader)
 		{
-			XmlSerializer serializer = new XmlSerializer(typeof(SyntaxScheme));
 			try
 			{
 				// The scheme is replaced only after deserialization succeeds; a failed load keeps
-				// the old scheme.
+				// the old scheme. A serializer that can't be built for the scheme's type fails the
+				// load the same way.
+				XmlSerializer serializer = new XmlSerializer(typeof(SyntaxScheme));
 				scheme = (SyntaxScheme) serializer.Deserialize(reader);
 				NotifyChanged();
 			}

@@ -94,10 +94,10 @@ namespace VelneNo.Syntax.Parsers
 			NewState(NormalState, new char[] { ' ', '\t' }, new ProviderFunc(ScanBlank));
 			NewState(NormalState, 'a', 'z', ident);
 			NewState(NormalState, 'A', 'Z', ident);
-			NewState(NormalState, new char[] { '_', '@', '#' }, ident);
+			NewState(NormalState, syntaxType == TransactSql ? new char[] { '_', '@', '#' } : new char[] { '_' }, ident);
 			NewState(NormalState, '0', '9', new ProviderFunc(ScanDigits));
 			NewState(NormalState, '\'', new ProviderFunc(ScanString));
-			NewState(NormalState, new char[] { '"', '[' }, new ProviderFunc(ScanQuotedName));
+			NewState(NormalState, syntaxType == TransactSql ? new char[] { '"', '[' } : new char[] { '"' }, new ProviderFunc(ScanQuotedName));
 			NewState(NormalState, '-', new ProviderFunc(ScanDash));
 			NewState(NormalState, '/', new ProviderFunc(ScanSlash));
 			AddDefaultRule(BlockCommentState, new ProviderFunc(ScanBlockComment));
@@ -602,5 +602,26 @@ namespace VelneNo.Syntax.Parsers
 		}
 
 		#endregion
+
+		// Added by the view helper: the SSIS source editor (SourceEditorForm) sets the dialect.
+
+		/// <summary>The dialect read by the lexer: Transact-SQL unless set otherwise.</summary>
+		public const int TransactSql = 0;
+
+		private int syntaxType = TransactSql;
+
+		/// <summary>
+		/// Sets the SQL dialect: TransactSql (0) reads [bracketed] names and names starting with
+		/// @ or # (variables, temporary tables); any other value reads plain SQL, where only
+		/// double quotes delimit names. The lexer rules are rebuilt when the dialect changes.
+		/// </summary>
+		public void SetSyntaxType(int type)
+		{
+			if (syntaxType != type)
+			{
+				syntaxType = type;
+				ResetState();
+			}
+		}
 	}
 }
