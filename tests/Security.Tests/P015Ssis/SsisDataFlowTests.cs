@@ -213,7 +213,7 @@ namespace Security.Tests.P015Ssis
       EventHandler idle = null;
       idle = delegate
       {
-        System.Windows.Forms.Form editor = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible);
+        System.Windows.Forms.Form editor = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(f => f.Visible && f.Modal);
         if (editor == null)
           return;
         System.Windows.Forms.Application.Idle -= idle;
@@ -253,7 +253,7 @@ namespace Security.Tests.P015Ssis
       EventHandler idle = null;
       idle = delegate
       {
-        System.Windows.Forms.Form editor = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible);
+        System.Windows.Forms.Form editor = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(f => f.Visible && f.Modal);
         if (editor == null)
           return;
         System.Windows.Forms.Application.Idle -= idle;

@@ -34,7 +34,7 @@ namespace Security.Tests.P015Ssis
       EventHandler idle = null;
       idle = delegate
       {
-        Form editor = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible);
+        Form editor = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
         if (editor == null)
           return;
         Application.Idle -= idle;
@@ -76,7 +76,7 @@ namespace Security.Tests.P015Ssis
       EventHandler idle = null;
       idle = delegate
       {
-        Form editor = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible);
+        Form editor = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
         if (editor == null)
           return;
         Application.Idle -= idle;
