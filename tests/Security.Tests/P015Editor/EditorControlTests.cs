@@ -14,6 +14,8 @@ namespace Security.Tests.P015Editor
 {
     // The editor control (ChartModel) as SourceEditorForm hosts it: in a Form, with the MS SQL
     // parser, driven through its text, key map, search, completion and writers (run under xvfb).
+    // GdiNative keeps the device contexts it serves in one table: painting tests run one at a time.
+    [Collection("GDI drawing")]
     public class EditorControlTests
     {
         static ChartModel Show(Form form, string text)
@@ -26,6 +28,7 @@ namespace Security.Tests.P015Editor
             editor.SetSyntaxParser(new SqlImageResources());
             editor.Text = text;
             form.Show();
+            form.Refresh();
             Application.DoEvents();
             return editor;
         }
@@ -95,6 +98,13 @@ namespace Security.Tests.P015Editor
                 editor.MoveToNextWord();
                 Assert.True(Key(editor, Keys.Delete));
                 Assert.Equal("SELECT 1, 2|ROM dual", Text(editor));
+                // Enter splits the line at the caret, Backspace joins it again.
+                ((ICaretHost)editor).SetCaretPosition(new Point(3, 1));
+                Assert.True(Key(editor, Keys.Return));
+                Assert.Equal("SELECT 1, 2|ROM| dual", Text(editor));
+                Assert.Equal(new Point(0, 2), editor.CaretPosition());
+                Assert.True(Key(editor, Keys.Back));
+                Assert.Equal("SELECT 1, 2|ROM dual", Text(editor));
             }
         }
 
@@ -111,6 +121,55 @@ namespace Security.Tests.P015Editor
                 Assert.True(editor.ReplaceCount("e.", "x.", out count));
                 Assert.Equal(2, count);
                 Assert.Equal("SELECT x.ename FROM scott.emp e|WHERE x.sal > 10", Text(editor));
+            }
+        }
+
+        [Fact]
+        public void BookmarksToggleAndMoveThroughTheChordKeys()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT a\r\nFROM b\r\nWHERE c = 1\r\nORDER BY 1");
+                int slot = 0;
+                Action<Keys, Keys> chord = (first, second) =>
+                {
+                    Assert.True(editor.KeyBindings().TryGetKeyCode(first, ref slot));
+                    Assert.True(editor.KeyBindings().TryGetKeyCode(second, ref slot));
+                };
+                foreach (int line in new[] { 1, 3 })
+                {
+                    ((ICaretHost)editor).SetCaretPosition(new Point(0, line));
+                    chord(Keys.Control | Keys.K, Keys.K);                // toggle
+                }
+                Assert.Equal(2, editor.Source().DocumentStyle().Count);
+                ((ICaretHost)editor).SetCaretPosition(new Point(0, 0));
+                chord(Keys.Control | Keys.K, Keys.N);                    // next
+                Assert.Equal(1, editor.CaretPosition().Y);
+                chord(Keys.Control | Keys.K, Keys.N);
+                Assert.Equal(3, editor.CaretPosition().Y);
+                chord(Keys.Control | Keys.K, Keys.P);                    // previous
+                Assert.Equal(1, editor.CaretPosition().Y);
+                chord(Keys.Control | Keys.K, Keys.K);                    // off again
+                Assert.Equal(1, editor.Source().DocumentStyle().Count);
+            }
+        }
+
+        [Fact]
+        public void OutliningFoldsTheQueryThroughCtrlMCtrlM()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "");
+                editor.Outlining().SetLayoutValid(true);                // as SourceEditorForm does
+                editor.Text = "SELECT a\r\nFROM b\r\nWHERE c = 1\r\nORDER BY 1";
+                Assert.Equal(4, editor.DisplayLines().GetCount());
+                int slot = 0;
+                Assert.True(editor.KeyBindings().TryGetKeyCode(Keys.Control | Keys.M, ref slot));
+                Assert.True(editor.KeyBindings().TryGetKeyCode(Keys.Control | Keys.M, ref slot));
+                Assert.Equal(1, editor.DisplayLines().GetCount());      // the query's region folded
+                Assert.True(editor.KeyBindings().TryGetKeyCode(Keys.Control | Keys.M, ref slot));
+                Assert.True(editor.KeyBindings().TryGetKeyCode(Keys.Control | Keys.M, ref slot));
+                Assert.Equal(4, editor.DisplayLines().GetCount());
             }
         }
 

@@ -1645,6 +1645,13 @@ namespace VelneNo.Editor
 		/// <summary>The document or its parser changed: the view is laid out and painted again.</summary>
 		public void OnEvent(object sender, EventArgs e)
 		{
+			if (outlining != null && outlining.IsLayoutValid() && lexer is ISyntaxDocument)
+			{
+				// The parser's outline regions become the display lines' collapsible sections.
+				ArrayList regions = new ArrayList();
+				((ISyntaxDocument)lexer).MakeInputHintList(regions);
+				outlining.ReplaceItems(regions);
+			}
 			if (updateDepth == 0)
 			{
 				Invalidate();
@@ -1657,9 +1664,23 @@ namespace VelneNo.Editor
 
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing && closed != null)
+			if (disposing)
 			{
-				closed(this, EventArgs.Empty);
+				// The completion list and hint are popups of this view: they go with it.
+				if (completionBox != null)
+				{
+					completionBox.Dispose();
+					completionBox = null;
+				}
+				if (hintBox != null)
+				{
+					hintBox.Dispose();
+					hintBox = null;
+				}
+				if (closed != null)
+				{
+					closed(this, EventArgs.Empty);
+				}
 			}
 			base.Dispose(disposing);
 		}

@@ -33,9 +33,13 @@ namespace VelneNo.Editor
 		public ChartModel()
 		{
 			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.Selectable, true);
+			BackColor = System.Drawing.SystemColors.Window;
+			ForeColor = System.Drawing.SystemColors.WindowText;
+			Cursor = Cursors.IBeam;
 			painter = new GdiRenderer();
 			source = new TextEditor();
 			source.SetDocumentLanguage(this);
+			((VelneNo.Syntax.IParseEvents)source).AddChanged(this);
 			displayLines = new TextBuffer(this, source.DocumentEncoding());
 			outlining = (IHighlightLayout)displayLines;
 			selection = new SelectionController(this);
