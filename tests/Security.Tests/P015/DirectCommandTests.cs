@@ -86,6 +86,7 @@ namespace Security.Tests.P015
         using (OracleDataReader reader = new OracleCommand("SELECT C, B FROM T_LOB", connection).ExecuteReader())
         {
           Assert.True(reader.Read());
+          Assert.Equal(new[] { OracleDbType.Clob, OracleDbType.Blob }, new[] { reader.GetOracleDbType(0), reader.GetOracleDbType(1) });
           Assert.Equal(10000, reader.GetString(0).Length);
           Assert.Equal(20000, ((byte[])reader.GetValue(1)).Length);
         }

@@ -464,7 +464,7 @@ namespace Devart.Data.Oracle
 
     public OracleDbType GetOracleDbType(int index)
     {
-      return OracleValueConverter.ToOracleDbType(columns[index].TypeCode, columns[index].CharsetForm, null);
+      return OracleValueConverter.ToOracleDbType(described[index].TypeCode, described[index].CharsetForm, null);
     }
 
     public void Describe(int index, out int size, out int precision, out int scale, out bool isLong)
