@@ -94,6 +94,25 @@ namespace Security.Tests.P015
     }
 
     [Fact]
+    public void NumberMappingsOfTheConnectionSetTheTypesNumbersAreReadAs()
+    {
+      using (var connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        connection.NumberMappings.Add(OracleNumberType.Number, 1, typeof(bool));
+        connection.NumberMappings.Add(OracleNumberType.Number, 2, 9, typeof(int));
+        new OracleCommand("CREATE TABLE T_NUM (FLAG NUMBER(1), QTY NUMBER(5), PRICE NUMBER(10,2))", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO T_NUM VALUES (1, 42, 9.5)", connection).ExecuteNonQuery();
+        using (OracleDataReader reader = new OracleCommand("SELECT FLAG, QTY, PRICE FROM T_NUM", connection).ExecuteReader())
+        {
+          Assert.Equal(new[] { typeof(bool), typeof(int), typeof(decimal) }, new[] { reader.GetFieldType(0), reader.GetFieldType(1), reader.GetFieldType(2) });
+          Assert.True(reader.Read());
+          Assert.Equal(new object[] { true, 42, 9.5m }, new[] { reader.GetValue(0), reader.GetValue(1), reader.GetValue(2) });
+        }
+      }
+    }
+
+    [Fact]
     public void OutParametersAndRefCursorsComeBackAndServerErrorsAreOracleExceptions()
     {
       using (OracleConnection connection = Open("T_OUT"))

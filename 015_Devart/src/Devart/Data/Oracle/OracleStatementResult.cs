@@ -36,11 +36,15 @@ namespace Devart.Data.Oracle
     private bool more;
     private int recordsAffected = -1;
     private readonly string commandText;
+    // The connection's NumberMappings, and the .NET type each NUMBER column is read as by them (null: decimal).
+    private readonly OracleNumberMappingCollection numberMappings;
+    private Type[] numberTypes;
 
     public OracleStatementResult(OracleConnectionCore connection, OracleCommand command, CommandBehavior behavior)
     {
       this.connection = connection;
       commandText = command.CommandType != CommandType.StoredProcedure ? GetText(command) : null;
+      numberMappings = command.Connection != null ? command.Connection.NumberMappings : null;
       fetchSize = command.FetchSize > 0 ? command.FetchSize : ((behavior & CommandBehavior.SingleRow) != 0 ? 1 : DefaultFetchSize);
       StringValue executed = connection.GetConverter().CreateStatementHandle(connection, false);
       try
@@ -360,6 +364,7 @@ namespace Devart.Data.Oracle
     {
       columns = statement.GetColumns() ?? new BindParameterInfo[0];
       described = (BindParameterInfo[])columns.Clone();
+      numberTypes = new Type[columns.Length];
       rowSize = 0;
       for (int i = 0; i < columns.Length; i++)
       {
@@ -368,6 +373,7 @@ namespace Devart.Data.Oracle
         {
           case 2:
             slot = 23;
+            numberTypes[i] = MapNumber(columns[i].Precision, columns[i].Scale);
             break;
           case 12:
             slot = 7;
@@ -443,7 +449,7 @@ namespace Devart.Data.Oracle
       switch (columns[index].TypeCode)
       {
         case 2:
-          return typeof(decimal);
+          return numberTypes[index] ?? typeof(decimal);
         case 12:
         case 180:
         case 187:
@@ -460,6 +466,22 @@ namespace Devart.Data.Oracle
         default:
           return typeof(string);
       }
+    }
+
+    /// <summary>
+    /// The type the first of the connection's NumberMappings for the column gives: Integer and
+    /// Number mappings take NUMBER columns without decimals (scale 0 or below) by precision, Float
+    /// mappings FLOAT columns (scale -127) by binary precision; null when none does.
+    /// </summary>
+    private Type MapNumber(int precision, int scale)
+    {
+      if (numberMappings == null)
+        return null;
+      foreach (OracleNumberMapping mapping in numberMappings)
+        if ((mapping.NumberType == OracleNumberType.Float ? scale == -127 : scale <= 0 && scale != -127)
+          && precision >= mapping.FromPrecision && precision <= mapping.ToPrecision && mapping.ValueType != null)
+          return mapping.ValueType;
+      return null;
     }
 
     public OracleDbType GetOracleDbType(int index)
@@ -491,7 +513,11 @@ namespace Devart.Data.Oracle
           return false;
       }
       for (int i = 0; i < columns.Length && i < values.Length; i++)
+      {
         values[i] = ReadValue(columns[i], rows, rowValues, rowIndex * rowSize);
+        if (values[i] != null && numberTypes[i] != null)
+          values[i] = numberTypes[i] == typeof(bool) ? (decimal)values[i] != 0 : Convert.ChangeType(values[i], numberTypes[i], System.Globalization.CultureInfo.InvariantCulture);
+      }
       rowIndex++;
       return true;
     }
