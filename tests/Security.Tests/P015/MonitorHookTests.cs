@@ -8,11 +8,59 @@ using Xunit;
 
 namespace Security.Tests.P015
 {
-  /// <summary>OracleConnection reports its opens and their errors to the current OracleMonitor.</summary>
-  public class MonitorHookTests
+  /// <summary>OracleConnection and OracleCommand report opens, statements and their errors to the current OracleMonitor.</summary>
+  public class MonitorHookTests : IClassFixture<OracleServerFixture>
   {
+    private readonly OracleServerFixture server;
+
+    public MonitorHookTests(OracleServerFixture server)
+    {
+      this.server = server;
+    }
+
     [Fact]
     public void AFailedOpenReachesTheListenerAsOpenThenError()
+    {
+      Listen(reader =>
+      {
+        OracleConnection connection = new OracleConnection("User Id=scott;Password=tiger;Direct=true");
+        Assert.Throws<OracleException>(() => connection.Open());
+        QueryMessage open = Assert.IsType<QueryMessage>(reader.ReadEvent());
+        Assert.Equal(MonitorKind.OpenConnection, open.Kind);
+        Assert.Equal((int)MonitorTracePoint.BeforeEvent, open.Code);
+        QueryMessage error = Assert.IsType<QueryMessage>(reader.ReadEvent());
+        Assert.Equal(MonitorKind.Error, error.Kind);
+        Assert.StartsWith("ORA-12154", error.Text);
+      });
+    }
+
+    [Fact]
+    public void StatementsOnTheServerReachTheListenerWithTheirErrors()
+    {
+      Listen(reader =>
+      {
+        using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+        {
+          connection.Open();
+          Assert.Equal(new[] { MonitorKind.OpenConnection, MonitorKind.OpenConnection }, new[] { Read(reader).Kind, Read(reader).Kind });
+          new OracleCommand("SELECT 1 FROM DUAL", connection).ExecuteScalar();
+          Assert.Equal("SELECT 1 FROM DUAL", Read(reader).Text);
+          Assert.Throws<OracleException>(() => new OracleCommand("SELECT * FROM NO_SUCH_TABLE", connection).ExecuteReader());
+          Assert.Equal(MonitorKind.Execute, Read(reader).Kind);
+          QueryMessage error = Read(reader);
+          Assert.Equal(MonitorKind.Error, error.Kind);
+          Assert.Contains("ORA-00942", error.Text);
+        }
+        Assert.Equal(MonitorKind.Disconnect, Read(reader).Kind);
+      });
+    }
+
+    private static QueryMessage Read(MonitorReader reader)
+    {
+      return Assert.IsType<QueryMessage>(reader.ReadEvent());
+    }
+
+    private static void Listen(Action<MonitorReader> body)
     {
       TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
       listener.Start();
@@ -22,16 +70,9 @@ namespace Security.Tests.P015
         monitor.SetActive(true);
         using (TcpClient client = listener.AcceptTcpClient())
         {
-          OracleConnection connection = new OracleConnection("User Id=scott;Password=tiger;Direct=true");
-          Assert.Throws<OracleException>(() => connection.Open());
           MonitorReader reader = new MonitorReader(client.GetStream());
           Assert.IsType<ExtendedClientEvent>(reader.ReadEvent());
-          QueryMessage open = Assert.IsType<QueryMessage>(reader.ReadEvent());
-          Assert.Equal(MonitorKind.OpenConnection, open.Kind);
-          Assert.Equal((int)MonitorTracePoint.BeforeEvent, open.Code);
-          QueryMessage error = Assert.IsType<QueryMessage>(reader.ReadEvent());
-          Assert.Equal(MonitorKind.Error, error.Kind);
-          Assert.StartsWith("ORA-12154", error.Text);
+          body(reader);
         }
       }
       finally
