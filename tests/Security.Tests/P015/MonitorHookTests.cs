@@ -55,12 +55,12 @@ namespace Security.Tests.P015
       });
     }
 
-    private static QueryMessage Read(MonitorReader reader)
+    internal static QueryMessage Read(MonitorReader reader)
     {
       return Assert.IsType<QueryMessage>(reader.ReadEvent());
     }
 
-    private static void Listen(Action<MonitorReader> body)
+    internal static void Listen(Action<MonitorReader> body)
     {
       TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
       listener.Start();

@@ -189,9 +189,10 @@ namespace Devart.Data.Oracle
             throw new System.ArgumentException("Connection is not opened.");
 
           // The clone is a separate session, so alerts must be registered on it independently of
-          // fConnection.
+          // fConnection; it is opened here, since the registration on it drops a not-connected error.
           fWaitConnection = fConnection.Clone() as OracleConnection;
           fWaitConnection.Pooling = fConnection.Pooling;
+          fWaitConnection.Open();
         }
         return fWaitConnection;
       }
