@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Data;
 using System.Threading;
 
 namespace Devart.Data.Oracle
@@ -13,7 +12,6 @@ namespace Devart.Data.Oracle
   {
     private OracleCommand __cSQLExec;
     private OracleCommand __cSQLWait;
-    private Thread waitThread;
 
     private void StartWaitForAlert()
     {
@@ -24,7 +22,7 @@ namespace Devart.Data.Oracle
       // Creates the wait session here, so a missing or closed connection fails in the caller.
       GetSQLWait().Connection = WaitConnection;
       fWait = true;
-      waitThread = new Thread(Notify);
+      Thread waitThread = new Thread(Notify);
       waitThread.IsBackground = true;
       waitThread.Start();
     }
