@@ -112,7 +112,9 @@ namespace Devart.Data.Oracle.Entity
       try
       {
         string server = oracleConnection.ServerType == OracleServerType.TimesTen ? "TimesTen" : "Oracle";
-        return GetService(server + ", " + OracleUtils.NormalizeServerVersion(oracleConnection.ServerVersion)).Text;
+        // A banner's release has five parts (19.3.0.0.0); a manifest token names up to four.
+        string[] version = OracleUtils.NormalizeServerVersion(oracleConnection.ServerVersion).Split('.');
+        return GetService(server + ", " + string.Join(".", version, 0, Math.Min(4, version.Length))).Text;
       }
       finally
       {
