@@ -1,6 +1,7 @@
 extern alias EF4;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using EF4::Devart.Common.Entity;
 using EF4::Devart.Data.Oracle.Entity;
 using Xunit;
@@ -31,6 +32,26 @@ namespace Security.Tests.P002
       Assert.Matches(@"WHERE\s+""?Extent1""?\.""?DEPTNO""? = :p0", sql);
       Assert.Equal(1, command.WrappedCommand.Parameters.Count);
       Assert.Equal("p0", command.WrappedCommand.Parameters[0].ParameterName);
+      Assert.Equal(System.Data.DbType.Int32, command.WrappedCommand.Parameters[0].DbType);
+    }
+
+    // A function import runs as a stored procedure named schema.function; each argument becomes a
+    // parameter typed from its mapping, with the argument's direction.
+    [Fact]
+    public void FunctionCallRunsAsStoredProcedure()
+    {
+      StoredProcedure2 procedure = StoredProcedure2.Create();
+      procedure.SetName("RAISE_SAL");
+      procedure.Name = "SCOTT";
+      procedure.GetArguments().Add(new DbParameter2("EMPNO", PrimitiveKind.Int32));
+      procedure.GetArguments().Add(new DbParameter2("NEW_SAL", PrimitiveKind.Decimal) { Mode = ParameterMode.Out });
+
+      EntityCommand command = new CommandTreeExecutor(new StoredProcedureCall(procedure, null), new OracleStorageManifest(new Version(11, 2, 0, 1), null, null)).Execute();
+
+      Assert.Equal("SCOTT.RAISE_SAL", command.WrappedCommand.CommandText);
+      Assert.Equal(System.Data.CommandType.StoredProcedure, command.WrappedCommand.CommandType);
+      Assert.Equal(new[] { System.Data.ParameterDirection.Input, System.Data.ParameterDirection.Output },
+        command.WrappedCommand.Parameters.Cast<System.Data.Common.DbParameter>().Select(p => p.Direction).ToArray());
       Assert.Equal(System.Data.DbType.Int32, command.WrappedCommand.Parameters[0].DbType);
     }
   }

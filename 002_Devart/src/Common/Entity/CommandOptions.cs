@@ -165,20 +165,22 @@ namespace Devart.Common.Entity
     public void ApplyTo(StoredProcedureCall call, DbCommand command)
     {
       StoredProcedure2 procedure = call.Procedure;
-      command.CommandText = string.IsNullOrEmpty(procedure.Schema)
-        ? QuoteIdentifier(procedure.Name)
-        : QuoteIdentifier(procedure.Schema) + "." + QuoteIdentifier(procedure.Name);
+      // As the SQL writer reads it: the function's name, and its schema in StoredProcedure2.Name.
+      command.CommandText = string.IsNullOrEmpty(procedure.Name)
+        ? QuoteIdentifier(procedure.GetName())
+        : QuoteIdentifier(procedure.Name) + "." + QuoteIdentifier(procedure.GetName());
       command.CommandType = System.Data.CommandType.StoredProcedure;
       ParameterBuilder builder = sharedParameters ?? CreateStatementContext();
       foreach (DbParameter2 argument in procedure.Parameters)
       {
         DbParameterBase parameter = CreateParameter();
         parameter.ParameterName = argument.ParameterName;
+        // Typing a parameter makes it an input one, so the direction is set after.
+        builder.SetParameterType(parameter, argument);
         parameter.Direction = argument.Mode == ParameterMode.Out ? System.Data.ParameterDirection.Output
           : argument.Mode == ParameterMode.InOut ? System.Data.ParameterDirection.InputOutput
           : argument.Mode == ParameterMode.ReturnValue ? System.Data.ParameterDirection.ReturnValue
           : System.Data.ParameterDirection.Input;
-        builder.SetParameterType(parameter, argument);
         command.Parameters.Add(parameter);
       }
       resultColumns = null;
