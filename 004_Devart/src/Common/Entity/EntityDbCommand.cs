@@ -714,8 +714,10 @@ namespace Devart.Common.Entity
     {
       DbParameterBase dbParameter = CreateParameter();
       dbParameter.ParameterName = parameter.ParameterName;
+      dbParameter = CreateParameter(dbParameter, parameter, null);
+      // Typing a parameter makes it an input one, so the direction is set after.
       dbParameter.Direction = ToParameterDirection(parameter.Mode);
-      return CreateParameter(dbParameter, parameter, null);
+      return dbParameter;
     }
 
     /// <summary>
@@ -754,9 +756,10 @@ namespace Devart.Common.Entity
         DbParameterBase dbParameter = CreateParameter();
 
         dbParameter.ParameterName = sourceParameter.ParameterName;
-        dbParameter.Direction = ToParameterDirection(sourceParameter.Mode);
 
         ConfigureParameter(dbParameter, sourceParameter);
+        // Typing a parameter makes it an input one, so the direction is set after.
+        dbParameter.Direction = ToParameterDirection(sourceParameter.Mode);
 
         result.Add(dbParameter);
       }
