@@ -100,5 +100,21 @@ namespace Security.Tests.P004
         new KeyValuePair<string, DbExpression>("D", System.Data.Entity.Core.Common.CommandTrees.ExpressionBuilder.Spatial.SpatialEdmFunctions.Distance(scan.Variable.Property("SHAPE"), scan.Variable.Property("SHAPE"))) })));
       Assert.Equal("SELECT SDO_GEOM.SDO_DISTANCE(\"Extent1\".\"SHAPE\", \"Extent1\".\"SHAPE\", 0.005) AS \"D\" FROM \"SCOTT\".\"PLACES\" \"Extent1\"", Text(command));
     }
+
+    // A function import (DbFunctionCommandTree) runs as a stored procedure with its parameters'
+    // directions.
+    [Fact]
+    public void FunctionImportRunsAsStoredProcedure()
+    {
+      var types = Manifest.GetStoreTypes();
+      TypeUsage number = TypeUsage.CreateDefaultTypeUsage(types.Single(t => t.Name == "int"));
+      EdmFunction raise = EdmFunction.Create("RAISE_SAL", "Scott", DataSpace.SSpace, new EdmFunctionPayload { Schema = "SCOTT", IsComposable = false,
+        Parameters = new[] { FunctionParameter.Create("EMPNO", number.EdmType, ParameterMode.In), FunctionParameter.Create("NEW_SAL", number.EdmType, ParameterMode.Out) } }, null);
+      DbCommand command = CreateCommand(new DbFunctionCommandTree(new MetadataWorkspace(), DataSpace.SSpace, raise, null,
+        new[] { new KeyValuePair<string, TypeUsage>("EMPNO", number), new KeyValuePair<string, TypeUsage>("NEW_SAL", number) }));
+      Assert.Equal(System.Data.CommandType.StoredProcedure, command.CommandType);
+      Assert.Equal("SCOTT.RAISE_SAL", command.CommandText);
+      Assert.Equal(new[] { "EMPNO Input", "NEW_SAL Output" }, command.Parameters.Cast<DbParameter>().Select(p => p.ParameterName + " " + p.Direction).ToArray());
+    }
   }
 }

@@ -9,13 +9,13 @@ namespace Devart.Common.Entity
   internal sealed class DbFunctionExpression : FunctionExpression, IMetadataWriter, INamed, TypedExpression
   {
     /// <summary>
-    /// Holds the function name, which ResultType returns despite its name.
+    /// Holds the function's schema (SetName3), which ResultType returns.
     /// </summary>
     private string _name;
     private string _alias;
     private bool _nullable;
     /// <summary>
-    /// Holds the schema, which GetSize returns despite its name.
+    /// Holds the name of the result-set (cursor) parameter (SetSchema), which GetSize returns.
     /// </summary>
     private string _schema;
 

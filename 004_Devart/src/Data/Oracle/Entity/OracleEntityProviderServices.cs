@@ -95,6 +95,14 @@ namespace Devart.Data.Oracle.Entity
         case DbCommandTreeKind.Delete:
           writer.Build((DeleteCommandTree)tree, command);
           break;
+        case DbCommandTreeKind.Function:
+          // A function import runs as a stored procedure [schema.]name with its parameters.
+          Devart.Common.Entity.DbFunctionExpression function = ((FunctionCommandTree)tree).Definition;
+          command.CommandType = System.Data.CommandType.StoredProcedure;
+          command.CommandText = (string.IsNullOrEmpty(function.ResultType()) ? "" : OracleIdentifiers.FormatName(function.ResultType()) + ".") + OracleIdentifiers.FormatName(function.Name);
+          foreach (DbParameterBase parameter in new OracleParameterMapper().CreateProcedureParameters(function))
+            command.Parameters.Add(parameter);
+          break;
         default:
           throw ErrorFactory.Unexpected(tree.Kind);
       }

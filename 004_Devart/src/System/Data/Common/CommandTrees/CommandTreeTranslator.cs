@@ -138,7 +138,7 @@ namespace System.Data.Common.CommandTrees
       // A function without a result type gets a null row set.
       return new FunctionCommandTree
         (
-          translator.TranslateStoreFunction(tree.EdmFunction),
+          translator.TranslateFunctionValue(tree.EdmFunction),
           tree.ResultType == null ? null : translator.CreateRowSetFromType(tree.ResultType)
         );
     }

@@ -764,11 +764,27 @@ namespace System.Data.Common.CommandTrees
       return CreateStoreFunction(function);
     }
 
+    /// <summary>
+    /// A function import's call: the store function with a parameter reference for each of its
+    /// parameters (name, direction, type).
+    /// </summary>
+    public Devart.Common.Entity.DbFunctionExpression TranslateFunctionValue(EdmFunction function)
+    {
+      Devart.Common.Entity.DbFunctionExpression result = TranslateStoreFunction(function);
+      foreach (FunctionParameter parameter in function.Parameters)
+      {
+        int size;
+        PrimitiveTypeKind type = GetPrimitiveTypeInfo(parameter.TypeUsage, out size);
+        result.Arguments.Add(new ParameterReferenceExpression(parameter.Name, type, size) { Mode = parameter.Mode });
+      }
+      return result;
+    }
+
     protected Devart.Common.Entity.DbFunctionExpression CreateStoreFunction(EdmFunction function)
     {
       Devart.Common.Entity.DbFunctionExpression result = Devart.Common.Entity.DbFunctionExpression.Create();
       result.SetName(string.IsNullOrEmpty(function.StoreFunctionNameAttribute) ? function.Name : function.StoreFunctionNameAttribute);
-      result.SetSchema(function.Schema);
+      result.SetName3(function.Schema);
       return result;
     }
 
