@@ -12,8 +12,8 @@ namespace Devart.Data.Oracle
     string GetName(int index);
     Type GetFieldType(int index);
     OracleDbType GetOracleDbType(int index);
-    /// <summary>The column as described: its size (characters for text, bytes otherwise), precision, scale, and whether it is a LONG or LOB column.</summary>
-    void Describe(int index, out int size, out int precision, out int scale, out bool isLong);
+    /// <summary>The column as described: its size (characters for text, bytes otherwise), precision, scale, whether it is a LONG or LOB column, and its object type's name (SCHEMA.NAME; null for other types).</summary>
+    void Describe(int index, out int size, out int precision, out int scale, out bool isLong, out string typeName);
     /// <summary>Fills values with the next row; false at the end of the current result set.</summary>
     bool Read(object[] values);
     bool NextResult();

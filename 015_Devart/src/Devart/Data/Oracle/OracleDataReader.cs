@@ -256,6 +256,9 @@ namespace Devart.Data.Oracle
       table.Columns.Add(SchemaTableColumn.IsLong, typeof(bool));
       table.Columns.Add(SchemaTableColumn.NumericPrecision, typeof(short));
       table.Columns.Add(SchemaTableColumn.NumericScale, typeof(short));
+      table.Columns.Add(SchemaTableOptionalColumn.IsReadOnly, typeof(bool));
+      table.Columns.Add("TypeSchemaName", typeof(string));
+      table.Columns.Add("TypeName", typeof(string));
       Match query = source.CommandText == null ? Match.Empty : singleTable.Match(source.CommandText);
       string owner = null, baseTable = null;
       string[] items = null;
@@ -289,9 +292,13 @@ namespace Devart.Data.Oracle
         }
         int size, precision, scale;
         bool isLong;
-        source.Describe(i, out size, out precision, out scale, out isLong);
+        string typeName;
+        source.Describe(i, out size, out precision, out scale, out isLong, out typeName);
+        // An object column names its type as SCHEMA.NAME; an expression of a one-table query is read-only.
+        int dot = typeName == null ? -1 : typeName.IndexOf('.');
         table.Rows.Add(source.GetName(i), i, size, source.GetFieldType(i), (int)source.GetOracleDbType(i), !keys.Contains(column), column == null ? null : owner,
-          column == null ? null : baseTable, column, column != null && keys.Contains(column), baseTable != null && column == null, isLong, (short)precision, (short)scale);
+          column == null ? null : baseTable, column, column != null && keys.Contains(column), baseTable != null && column == null, isLong, (short)precision, (short)scale,
+          baseTable != null && column == null, dot < 0 ? null : typeName.Substring(0, dot), dot < 0 ? typeName : typeName.Substring(dot + 1));
       }
       return table;
     }

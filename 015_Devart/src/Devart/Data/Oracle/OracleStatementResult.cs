@@ -467,13 +467,14 @@ namespace Devart.Data.Oracle
       return OracleValueConverter.ToOracleDbType(columns[index].TypeCode, columns[index].CharsetForm, null);
     }
 
-    public void Describe(int index, out int size, out int precision, out int scale, out bool isLong)
+    public void Describe(int index, out int size, out int precision, out int scale, out bool isLong, out string typeName)
     {
       BindParameterInfo column = described[index];
       size = column.CharLength > 0 ? column.CharLength : column.BufferSize;
       precision = column.Precision;
       scale = column.Scale;
       isLong = column.TypeCode == 8 || column.TypeCode == 24 || column.TypeCode == 112 || column.TypeCode == 113;
+      typeName = column.ObjectTypeName;
     }
 
     public bool Read(object[] values)
