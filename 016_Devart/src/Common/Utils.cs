@@ -21,6 +21,14 @@ namespace Devart.Common
 			return string.Compare(a, b, StringComparison.OrdinalIgnoreCase) == 0;
 		}
 
+		/// <summary>The name as SQL writes it: as it is where it is a plain upper-case identifier, else in double quotes (inner quotes doubled).</summary>
+		public static string QuoteIdentifier(string name)
+		{
+			if (System.Text.RegularExpressions.Regex.IsMatch(name, @"^[A-Z][A-Z0-9_$#]*$"))
+				return name;
+			return "\"" + name.Replace("\"", "\"\"") + "\"";
+		}
+
 		/// <summary>True for a null or empty string.</summary>
 		public static bool IsEmpty(string value)
 		{

@@ -99,6 +99,8 @@ namespace Devart.Common.Design
 	public abstract class DropDownDatadaseObjectEditor : UITypeEditor
 	{
 		protected IWindowsFormsEditorService edSvc;
+		/// <summary>The context of the edit in progress (the grid's component and container).</summary>
+		protected ITypeDescriptorContext currentContext;
 		protected bool DynamicValueList;
 		private IList items;
 		private bool itemsAllSchema;
@@ -116,6 +118,7 @@ namespace Devart.Common.Design
 			if (edSvc == null || context == null || context.Instance == null)
 				return value;
 			object instance = context.Instance;
+			currentContext = context;
 			Panel panel = new Panel();
 			ListBox list = new ListBox();
 			CheckBox all = new CheckBox();
