@@ -241,7 +241,7 @@ namespace Security.Tests.P015Ssis
     [Fact]
     public void SourceEditorWritesTheNewSqlAndRereadsTheColumnsOnOk()
     {
-      Execute("CREATE TABLE SSIS_BONUS (ENAME VARCHAR2(10), COMM NUMBER(7,2))");
+      Execute("CREATE TABLE SSIS_BONUS (ENAME VARCHAR2(10), COMM NUMBER(7,2))", "INSERT INTO SSIS_BONUS VALUES ('ALLEN', 300)");
       DataFlow flow = new DataFlow();
       ComponentMetaData source = AddSource(flow, "SELECT ENAME FROM SSIS_BONUS");
       source.RuntimeConnectionCollection[0].ConnectionManagerID = flow.Package.Connections.Cast<ConnectionManager>().Single().ID;
@@ -250,6 +250,7 @@ namespace Security.Tests.P015Ssis
       ui.Initialize(source, new System.ComponentModel.Design.ServiceContainer());
 
       string shown = null;
+      string[] previewed = null;
       EventHandler idle = null;
       idle = delegate
       {
@@ -260,6 +261,20 @@ namespace Security.Tests.P015Ssis
         System.Windows.Forms.Control sql = editor.Controls.Find("syntaxtEditQueryEditor", true).Single();
         shown = sql.Text;
         sql.Text = "SELECT ENAME, COMM FROM SSIS_BONUS";
+        // The query's preview shows its rows in a dialog of its own.
+        EventHandler previewIdle = null;
+        previewIdle = delegate
+        {
+          System.Windows.Forms.Form preview = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Visible && f.Text == "Preview Query Results");
+          if (preview == null)
+            return;
+          System.Windows.Forms.Application.Idle -= previewIdle;
+          System.Windows.Forms.DataGridView grid = preview.Controls.OfType<System.Windows.Forms.DataGridView>().Single();
+          previewed = grid.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[0].Value + "=" + r.Cells[1].Value).ToArray();
+          preview.Close();
+        };
+        System.Windows.Forms.Application.Idle += previewIdle;
+        ((System.Windows.Forms.ToolStrip)editor.Controls.Find("toolStripSqlEditor", true).Single()).Items["toolStripButtonExecuteQuery"].PerformClick();
         ((System.Windows.Forms.Button)editor.Controls.Find("btOk", true).Single()).PerformClick();
       };
       System.Windows.Forms.Application.Idle += idle;
@@ -272,6 +287,7 @@ namespace Security.Tests.P015Ssis
         System.Windows.Forms.Application.Idle -= idle;
       }
       Assert.Equal("SELECT ENAME FROM SSIS_BONUS", shown);
+      Assert.Equal(new[] { "ALLEN=300" }, previewed);
       Assert.Equal("SELECT ENAME, COMM FROM SSIS_BONUS", source.CustomPropertyCollection["SelectStatement"].Value);
       IDTSOutputColumn100 comm = source.OutputCollection[0].OutputColumnCollection[1];
       Assert.Equal("COMM", comm.Name);
