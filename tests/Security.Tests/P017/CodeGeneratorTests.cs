@@ -104,7 +104,12 @@ namespace Security.Tests.P017
 
       generator = generator ?? new EFCoreGenerator();
       ((EntityDeveloperCodeGenerator)generator).SetProjectItem(modelItem);
-      byte[] bytes = generator.GenerateCode(modelFile, File.ReadAllText(modelFile), "Shop");
+      // Visual Studio's call: the dependent file's bytes come back in task memory.
+      IntPtr[] contents = new IntPtr[1];
+      Assert.Equal(0, ((Microsoft.VisualStudio.Shell.Interop.IVsSingleFileGenerator)generator).Generate(modelFile, File.ReadAllText(modelFile), "Shop", contents, out uint size, null));
+      byte[] bytes = new byte[size];
+      System.Runtime.InteropServices.Marshal.Copy(contents[0], bytes, 0, bytes.Length);
+      System.Runtime.InteropServices.Marshal.FreeCoTaskMem(contents[0]);
       return (new UTF8Encoding(true).GetString(bytes).TrimStart('\uFEFF'), added);
     }
 
