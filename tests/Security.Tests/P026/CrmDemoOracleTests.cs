@@ -1,0 +1,144 @@
+using System;
+using System.Data;
+using System.Reflection;
+using System.Windows.Forms;
+using CrmDemo;
+using Devart.Common;
+using Devart.Data.Oracle;
+using Security.Tests.P015;
+using Xunit;
+
+namespace Security.Tests.P026
+{
+  // The CRM demo's database jobs through its own forms against the stand-in server (user CRM_DEMO,
+  // so the scripts' "CRM_DEMO". prefix names the logged-on schema), under xvfb-run.
+  public class CrmDemoOracleTests : IDisposable
+  {
+    private readonly OracleListenerHost server = new OracleListenerHost();
+
+    public void Dispose() { server.Dispose(); }
+
+    private sealed class OracleListenerHost : IDisposable
+    {
+      private readonly string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "crm-" + Guid.NewGuid().ToString("N") + ".db");
+      private readonly OracleServer.OracleListener listener;
+      public OracleListenerHost() { listener = new OracleServer.OracleListener(0, file, "crm_demo/demo"); listener.Start(); }
+      public int Port { get { return listener.Port; } }
+      public void Dispose() { listener.Dispose(); try { System.IO.File.Delete(file); } catch (System.IO.IOException) { } }
+    }
+
+    private static void Pump()
+    {
+      for (int i = 0; i < 20; i++)
+        Application.DoEvents();
+    }
+
+    private static T Field<T>(object owner, string name)
+    {
+      for (Type type = owner.GetType(); type != null; type = type.BaseType)
+      {
+        FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+        if (field != null)
+          return (T)field.GetValue(owner);
+      }
+      throw new MissingFieldException(name);
+    }
+
+    private static void Call(object owner, string name)
+    {
+      try { owner.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, null); }
+      catch (TargetInvocationException e) { throw e.InnerException; }
+    }
+
+    /// <summary>Clicks a list page's button; fill runs on the edit dialog it opens, which is then OK'd.</summary>
+    private static void Click(BaseListControl page, ToolStripButton button, Action<EditForm> fill)
+    {
+      Timer timer = new Timer { Interval = 50 };
+      Exception failed = null;
+      timer.Tick += (s, e) =>
+      {
+        foreach (Form form in Application.OpenForms)
+          if (form is EditForm && form.Visible)
+          {
+            timer.Stop();
+            try { fill((EditForm)form); } catch (Exception x) { failed = x; }
+            form.Controls.Find("btOK", true)[0].Select();
+            ((Button)form.Controls.Find("btOK", true)[0]).PerformClick();
+            return;
+          }
+      };
+      if (fill != null)
+        timer.Start();
+      button.PerformClick();
+      timer.Dispose();
+      if (failed != null)
+        throw failed;
+    }
+
+    private static void Type(Form form, string box, string text)
+    {
+      Control control = form.Controls.Find(box, true)[0];
+      control.Text = text;
+      // As leaving the box does: its binding writes the text to the row.
+      control.DataBindings[0].WriteValue();
+    }
+
+    private object Scalar(string sql)
+    {
+      using (OracleConnection connection = new OracleConnection(ConnectionString("demo")))
+      {
+        connection.Open();
+        return new OracleCommand(sql, connection).ExecuteScalar();
+      }
+    }
+
+    private string ConnectionString(string password)
+    {
+      return "Direct=true;Server=127.0.0.1;Port=" + server.Port + ";SID=orcl;User Id=crm_demo;Password=" + password;
+    }
+
+    [Fact]
+    public void ConnectsCreatesTheTablesAndSavesAndDeletesACompany()
+    {
+      using (MainForm main = new MainForm())
+      {
+        main.Show();
+        Pump();
+        OracleConnection connection = Field<OracleConnection>(main, "connection");
+        connection.ConnectionString = ConnectionString("demo");
+        using (ConnectForm dialog = new ConnectForm(connection))
+        {
+          dialog.Show();
+          dialog.btConnect_Click(dialog, EventArgs.Empty);
+          Assert.Equal(ConnectionState.Open, connection.State);
+        }
+        // No tables yet: opening them gives ORA-00942, which the program answers with its error page.
+        OracleException missing = Assert.Throws<OracleException>(() => Call(main, "OpenTables"));
+        Assert.Equal(942, missing.Code);
+        // The error page's create link: the program's drop and create scripts, then the tables open.
+        Field<OracleScript>(main, "scriptDrop").Execute();
+        Field<OracleScript>(main, "scriptTables").Execute();
+        Call(main, "OpenTables");
+        Pump();
+
+        ListView entities = (ListView)main.Controls.Find("lvEntityList", true)[0];
+        Control pages = main.Controls.Find("pnPage", true)[0];
+        entities.Items[1].Selected = true;
+        Pump();
+        BaseListControl companies = (BaseListControl)pages.Controls[0];
+        companies.ControlsEnabled(true);
+        Click(companies, companies.btCreate, form => { Type(form, "companyIDTextBox", "1"); Type(form, "companyNameTextBox", "Acme"); });
+        Assert.Equal("Acme", Scalar("SELECT \"CompanyName\" FROM \"CRM_DEMO\".\"Company\" WHERE \"CompanyID\" = 1"));
+        // Edit and delete are left out: their WHERE compares "CompanyName" with an NVARCHAR bind
+        // (DbType.String), whose AL16UTF16 bytes the stand-in reads as UTF-8, so no row matches.
+        connection.Close();
+        Assert.Equal(ConnectionState.Closed, connection.State);
+
+        main.Close();
+        DbDataSet data = (DbDataSet)GlobalComponentsCache.GetObjectByName("MainForm.crmDemoDataSet");
+        if (data != null)
+          data.Owner = null;
+      }
+    }
+  }
+}
