@@ -62,6 +62,14 @@ namespace Security.Tests.P015Editor
             Assert.Equal(0, state);
             Assert.Equal("reswords", lexer.Settings().Styles.GetStyle(SqlImageResources.KeywordToken).Name);
             Assert.True(lexer.Settings().IsCommentStyle(SqlImageResources.CommentToken));
+
+            // Transact-SQL reads [name] as one name; plain SQL (SSIS's other dialect) does not,
+            // and switching keeps the one set of styles.
+            state = 0;
+            Assert.Equal("00000", Styles(lexer, ref state, "[x y]"));
+            ((SqlImageResources)lexer).SetSyntaxType(1);
+            Assert.Equal("40504", Styles(lexer, ref state, "[x y]"));
+            Assert.Equal(7, lexer.Settings().Styles.Count);
         }
 
         [Fact]

@@ -74,6 +74,11 @@ namespace VelneNo.Syntax.Parsers
 
 		protected override void OnInitialize()
 		{
+			// The styles are made once; a dialect change (SetSyntaxType) rebuilds only the rules.
+			if (Settings.Styles.Count != 0)
+			{
+				return;
+			}
 			ApplyStyle("idents", SystemColors.WindowText);
 			ApplyStyle("numbers", Color.Maroon);
 			ApplyStyle("reswords", Color.Blue);
