@@ -109,6 +109,32 @@ namespace Security.Tests.P015Editor
         }
 
         [Fact]
+        public void ScrollBarFollowsTheCaretAndScrollsTheView()
+        {
+            using (var form = new Form())
+            {
+                var lines = new string[100];
+                for (int i = 0; i < lines.Length; i++)
+                    lines[i] = "SELECT " + (i + 1) + " FROM dual";
+                ChartModel editor = Show(form, string.Join("\r\n", lines));
+                ScrollBar bar = editor.Scrolling().get_VerticalBar();
+                Assert.True(bar.Visible);
+                Assert.Equal(0, bar.Value);
+                // Ctrl+End takes the caret to the last line; the view and the bar follow it.
+                Assert.True(Key(editor, Keys.Control | Keys.End));
+                int first = editor.Scrolling().get_SelectionStart();
+                Assert.True(first > 0);
+                Assert.Equal(first, bar.Value);
+                Assert.Equal(new Point(20, 99), editor.CaretPosition());
+                // Dragging the bar's thumb scrolls the view: line 10 comes to the top.
+                typeof(ScrollBar).GetMethod("OnScroll", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(bar, new object[] { new ScrollEventArgs(ScrollEventType.ThumbPosition, 10) });
+                Assert.Equal(10, editor.Scrolling().get_SelectionStart());
+                Assert.Equal(0, editor.TextToScreen(0, 10).Y);
+            }
+        }
+
+        [Fact]
         public void FindsAndReplacesFromTheCaret()
         {
             using (var form = new Form())

@@ -63,7 +63,7 @@ namespace VelneNo.Editor
 		public void ScrollToPoint(Point position)
 		{
 			Point visible = displayLines.IsInRange(position.X, position.Y);
-			scrolling.set_Line(Math.Max(visible.Y, 0));
+			scrolling.set_SelectionStart(Math.Max(visible.Y, 0));
 			if (!wordWrap)
 			{
 				scrolling.set_Column(Math.Max(visible.X - VisibleColumns() / 2, 0));
@@ -73,13 +73,13 @@ namespace VelneNo.Editor
 
 		public void ScrollToLine(int line)
 		{
-			scrolling.set_Line(Math.Max(Math.Min(line, displayLines.GetCount() - 1), 0));
+			scrolling.set_SelectionStart(Math.Max(Math.Min(line, displayLines.GetCount() - 1), 0));
 			Invalidate();
 		}
 
 		public void ResetScroll()
 		{
-			scrolling.set_Line(0);
+			scrolling.set_SelectionStart(0);
 			scrolling.set_Column(0);
 			Invalidate();
 		}
@@ -91,7 +91,7 @@ namespace VelneNo.Editor
 
 		public int LineOffsetAt(int line)
 		{
-			return (line - scrolling.get_Line()) * Math.Max(painter.LineHeight, 1);
+			return (line - scrolling.get_SelectionStart()) * Math.Max(painter.LineHeight, 1);
 		}
 
 		public void SelectAtPoint(Point position, ref HitTestInfo hitInfo)
@@ -482,25 +482,25 @@ namespace VelneNo.Editor
 		public void MoveToMatchingBracket()
 		{
 			Point c = Caret;
-			scrolling.set_Line(Math.Max(scrolling.get_Line() - VisibleLines(), 0));
+			scrolling.set_SelectionStart(Math.Max(scrolling.get_SelectionStart() - VisibleLines(), 0));
 			MoveCaret(c.X, c.Y - VisibleLines());
 		}
 
 		public void MoveToNextChange()
 		{
 			Point c = Caret;
-			scrolling.set_Line(Math.Max(Math.Min(scrolling.get_Line() + VisibleLines(), displayLines.GetCount() - VisibleLines()), 0));
+			scrolling.set_SelectionStart(Math.Max(Math.Min(scrolling.get_SelectionStart() + VisibleLines(), displayLines.GetCount() - VisibleLines()), 0));
 			MoveCaret(c.X, c.Y + VisibleLines());
 		}
 
 		public void MoveToPreviousChange()
 		{
-			MoveCaret(Caret.X, scrolling.get_Line());
+			MoveCaret(Caret.X, scrolling.get_SelectionStart());
 		}
 
 		public void MoveToNextBookmark()
 		{
-			MoveCaret(Caret.X, scrolling.get_Line() + VisibleLines() - 1);
+			MoveCaret(Caret.X, scrolling.get_SelectionStart() + VisibleLines() - 1);
 		}
 
 		public void MoveToNextWord()
@@ -542,13 +542,13 @@ namespace VelneNo.Editor
 
 		public void MoveToPreviousBookmark()
 		{
-			scrolling.set_Line(Math.Max(scrolling.get_Line() - 1, 0));
+			scrolling.set_SelectionStart(Math.Max(scrolling.get_SelectionStart() - 1, 0));
 			Invalidate();
 		}
 
 		public void MoveToNextError()
 		{
-			scrolling.set_Line(Math.Min(scrolling.get_Line() + 1, Math.Max(displayLines.GetCount() - 1, 0)));
+			scrolling.set_SelectionStart(Math.Min(scrolling.get_SelectionStart() + 1, Math.Max(displayLines.GetCount() - 1, 0)));
 			Invalidate();
 		}
 
@@ -1654,12 +1654,23 @@ namespace VelneNo.Editor
 			}
 			if (updateDepth == 0)
 			{
+				// The line count may have changed: the scroll bars take the new range.
+				if (scrolling != null)
+				{
+					((RichTextScrollManager)scrolling).get_Redo();
+				}
 				Invalidate();
 			}
 			if (viewChanged != null)
 			{
 				viewChanged(this, e);
 			}
+		}
+
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			((RichTextScrollManager)scrolling).get_Redo();
 		}
 
 		protected override void Dispose(bool disposing)

@@ -69,11 +69,11 @@ namespace VelneNo.Editor
 				int gutterWidth = GutterWidth();
 				if (gutterWidth > 0)
 				{
-					gutter.a(painter, new Rectangle(0, client.Top, gutterWidth, client.Height), scrolling.get_Line());
+					gutter.a(painter, new Rectangle(0, client.Top, gutterWidth, client.Height), scrolling.get_SelectionStart());
 				}
 				Rectangle text = new Rectangle(gutterWidth, client.Top, Math.Max(client.Width - gutterWidth, 0), client.Height);
 				painter.IntersectClipRect(text.Left, text.Top, text.Width, text.Height);
-				int first = scrolling.get_Line();
+				int first = scrolling.get_SelectionStart();
 				int count = displayLines.GetCount();
 				int last = Math.Min(count, first + VisibleLines() + 1);
 				// The lexer colours the lines through the last one shown first (ITextDocument.RemoveLine
@@ -112,6 +112,8 @@ namespace VelneNo.Editor
 			{
 				UpdateWordWrap();
 			}
+			// The scroll bars' ranges and places follow the new size.
+			((RichTextScrollManager)scrolling).get_Redo();
 			Invalidate();
 		}
 
@@ -191,7 +193,7 @@ namespace VelneNo.Editor
 			Point visible = displayLines.IsInRange(position.X, position.Y);
 			int charWidth = Math.Max(painter.CharWidth, 1);
 			int x = GutterWidth() + (visible.X - scrolling.get_Column()) * charWidth;
-			int y = (visible.Y - scrolling.get_Line()) * Math.Max(painter.LineHeight, 1);
+			int y = (visible.Y - scrolling.get_SelectionStart()) * Math.Max(painter.LineHeight, 1);
 			return new Point(x, y);
 		}
 
@@ -199,7 +201,7 @@ namespace VelneNo.Editor
 		public Point ScreenToText(int x, int y, ref bool wrapped)
 		{
 			int charWidth = Math.Max(painter.CharWidth, 1);
-			int row = Math.Max(scrolling.get_Line() + y / Math.Max(painter.LineHeight, 1), 0);
+			int row = Math.Max(scrolling.get_SelectionStart() + y / Math.Max(painter.LineHeight, 1), 0);
 			int column = Math.Max(scrolling.get_Column() + (x - GutterWidth() + charWidth / 2) / charWidth, 0);
 			row = Math.Min(row, Math.Max(displayLines.GetCount() - 1, 0));
 			Point position = displayLines.ReadRange(column, row);
@@ -249,7 +251,7 @@ namespace VelneNo.Editor
 		/// <summary>The view scrolled from the given first line and column: it is painted again.</summary>
 		public void OnScroll(int oldLine, int oldColumn)
 		{
-			if (oldLine != scrolling.get_Line() || oldColumn != scrolling.get_Column())
+			if (oldLine != scrolling.get_SelectionStart() || oldColumn != scrolling.get_Column())
 			{
 				Invalidate();
 				if (viewChanged != null)
@@ -473,7 +475,7 @@ namespace VelneNo.Editor
 		protected override void OnMouseWheel(MouseEventArgs e)
 		{
 			base.OnMouseWheel(e);
-			scrolling.set_Line(Math.Max(scrolling.get_Line() - Math.Sign(e.Delta) * 3, 0));
+			scrolling.set_SelectionStart(Math.Max(scrolling.get_SelectionStart() - Math.Sign(e.Delta) * 3, 0));
 			Invalidate();
 		}
 
@@ -531,7 +533,7 @@ namespace VelneNo.Editor
 				}
 				((IFileCollection)source.DocumentEncoding()).ReadLine(value ?? string.Empty);
 				((ICaretHost)source).SetCaretPosition(new Point(0, 0));
-				scrolling.set_Line(0);
+				scrolling.set_SelectionStart(0);
 				scrolling.set_Column(0);
 				Invalidate();
 				OnTextChanged(EventArgs.Empty);
@@ -621,15 +623,15 @@ namespace VelneNo.Editor
 		{
 			Point caret = ((ICaretHost)source).CaretPosition();
 			Point visible = displayLines.IsInRange(caret.X, caret.Y);
-			int first = scrolling.get_Line();
+			int first = scrolling.get_SelectionStart();
 			int lines = Math.Max(VisibleLines(), 1);
 			if (visible.Y < first)
 			{
-				scrolling.set_Line(visible.Y);
+				scrolling.set_SelectionStart(visible.Y);
 			}
 			else if (visible.Y >= first + lines)
 			{
-				scrolling.set_Line(visible.Y - lines + 1);
+				scrolling.set_SelectionStart(visible.Y - lines + 1);
 			}
 			int column = scrolling.get_Column();
 			int columns = Math.Max(VisibleColumns(), 1);

@@ -56,6 +56,9 @@ namespace VelneNo.Editor
 			pages = new PageGrid(this);
 			printing = new EditorPrintService(this);
 			renderer = new SyntaxLinePainter(painter, this);
+			// Child scroll bars (ScrollBar controls) rather than the window's native ones: they run
+			// on any WinForms and the manager lays them out and keeps their range and value.
+			((RichTextScrollManager)scrolling).set_Alignment(((RichTextScrollManager)scrolling).get_Options() & ~SelectionFlags.Flag4);
 		}
 
 		public ChartModel(IContainer container) : this()

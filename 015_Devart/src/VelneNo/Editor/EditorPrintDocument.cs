@@ -196,7 +196,7 @@ namespace VelneNo.Editor {
                 this.printView.Gutter().c( this.printView.ForeColor );
             }
 
-            this.printView.Scrolling().set_Line( 0 );
+            this.printView.Scrolling().set_SelectionStart( 0 );
             this.printView.Scrolling().set_Column( 0 );
             
             // Only StartPrint passes true, so its dialog offers the full page count as ToPage.

@@ -686,7 +686,7 @@ internal class GutterControl : a5
 				}
 				else
 				{
-					visibleItemCount = view.Scrolling().get_Line();
+					visibleItemCount = view.Scrolling().get_SelectionStart();
 
 					int				lineHeight = view.Painter().LineHeight;
 
@@ -1366,7 +1366,7 @@ internal class GutterControl : a5
 
 	public void Draw(__.IGraphicsContext A_0, Rectangle A_1)
 	{
-		DrawGutter(A_0, A_1, view != null ? view.Scrolling().get_Line() : 0);
+		DrawGutter(A_0, A_1, view != null ? view.Scrolling().get_SelectionStart() : 0);
 	}
 
 	/// <summary>

@@ -1129,7 +1129,7 @@ namespace VelneNo.Editor
                 int z = owner.Painter().LineHeight;
                 // Without pages the pass stops a screen plus MaxFileSize rows past the first shown
                 // row.
-                maxRow = owner.Scrolling().get_Line() + (z != 0 ? (owner.Height / z) : 0)
+                maxRow = owner.Scrolling().get_SelectionStart() + (z != 0 ? (owner.Height / z) : 0)
                     + EditorDefaults.MaxFileSize;
             }
 

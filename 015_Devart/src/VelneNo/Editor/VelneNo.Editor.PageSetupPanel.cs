@@ -130,11 +130,11 @@ namespace VelneNo.Editor
                 // vertical 10 with a line height of 16 shifts the bounds up by 160 pixels.
                 if (this.settings.GetLayoutMode() == AlignMode.Right)
                 {
-                    bounds.Offset(-curRender.Scrolling().get_Column(), -curRender.Scrolling().get_Line());
+                    bounds.Offset(-curRender.Scrolling().get_Column(), -curRender.Scrolling().get_SelectionStart());
                 }
                 else
                 {
-                    bounds.Offset((-curRender.Scrolling().get_Column() * curRender.Painter().CharWidth), (-curRender.Scrolling().get_Line() * curRender.Painter().LineHeight));
+                    bounds.Offset((-curRender.Scrolling().get_Column() * curRender.Painter().CharWidth), (-curRender.Scrolling().get_SelectionStart() * curRender.Painter().LineHeight));
                 }
             }
         }
