@@ -135,6 +135,26 @@ namespace Security.Tests.P015Editor
         }
 
         [Fact]
+        public void MouseClickPlacesTheCaretAndDragSelects()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT e.ename\r\nFROM emp e");
+                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                Func<string, Point, object> mouse = (name, at) => typeof(Control).GetMethod(name, flags)
+                    .Invoke(editor, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X + 1, at.Y + 2, 0) });
+                mouse("OnMouseDown", editor.TextToScreen(5, 1));
+                mouse("OnMouseUp", editor.TextToScreen(5, 1));
+                Assert.Equal(new Point(5, 1), editor.CaretPosition());
+                mouse("OnMouseDown", editor.TextToScreen(7, 0));
+                mouse("OnMouseMove", editor.TextToScreen(14, 0));
+                mouse("OnMouseUp", editor.TextToScreen(14, 0));
+                Assert.Equal("e.ename", editor.SelectedText());
+                Assert.Equal(new Point(14, 0), editor.CaretPosition());
+            }
+        }
+
+        [Fact]
         public void FindsAndReplacesFromTheCaret()
         {
             using (var form = new Form())
