@@ -131,6 +131,14 @@ namespace Security.Tests.P015Editor
                     .Invoke(bar, new object[] { new ScrollEventArgs(ScrollEventType.ThumbPosition, 10) });
                 Assert.Equal(10, editor.Scrolling().get_SelectionStart());
                 Assert.Equal(0, editor.TextToScreen(0, 10).Y);
+                // A line wider than the view brings the horizontal bar; End scrolls across to it.
+                editor.Text = "SELECT '" + new string('x', 200) + "' FROM dual";
+                form.Refresh();
+                ScrollBar across = editor.Scrolling().get_HorizontalBar();
+                Assert.True(across.Visible);
+                Assert.True(Key(editor, Keys.End));
+                Assert.True(editor.Scrolling().get_Column() > 0);
+                Assert.Equal(editor.Scrolling().get_Column(), across.Value);
             }
         }
 

@@ -1645,6 +1645,14 @@ namespace VelneNo.Editor
 		/// <summary>The document or its parser changed: the view is laid out and painted again.</summary>
 		public void OnEvent(object sender, EventArgs e)
 		{
+			// An edit at the source's caret: the display lines track their widest line (the
+			// horizontal scroll range) and drop collapsed sections the edit cuts into.
+			SyntaxChangeEventArgs change = e as SyntaxChangeEventArgs;
+			if (change != null && displayLines is TextBuffer)
+			{
+				Point at = ((ICaretHost)source).CaretPosition();
+				((TextBuffer)displayLines).NotifyEdit(change.Kind, at.X, at.Y, change.Start, change.End);
+			}
 			if (outlining != null && outlining.IsLayoutValid() && lexer is ISyntaxDocument)
 			{
 				// The parser's outline regions become the display lines' collapsible sections.
