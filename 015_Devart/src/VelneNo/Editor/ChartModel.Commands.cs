@@ -121,7 +121,7 @@ namespace VelneNo.Editor
 		/// <summary>Rows that fit in the text area.</summary>
 		public int VisibleLines()
 		{
-			return Math.Max(ClientRectangle.Height / Math.Max(painter.LineHeight, 1), 1);
+			return Math.Max(ScrollableArea().Height / Math.Max(painter.LineHeight, 1), 1);
 		}
 
 		/// <summary>Columns that fit in the text area.</summary>

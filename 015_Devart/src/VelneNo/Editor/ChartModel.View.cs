@@ -164,10 +164,29 @@ namespace VelneNo.Editor
 			return new Size(displayLines.k() * Math.Max(painter.CharWidth, 1) + GutterWidth(), displayLines.GetCount() * Math.Max(painter.LineHeight, 1));
 		}
 
-		/// <summary>The text area: the client area right of the gutter.</summary>
-		public Rectangle GetClientBounds()
+		/// <summary>The client area less the scroll bars shown at its right and bottom.</summary>
+		private Rectangle ScrollableArea()
 		{
 			Rectangle r = ClientRectangle;
+			RichTextScrollManager manager = scrolling as RichTextScrollManager;
+			if (manager != null)
+			{
+				if (manager.get_HasVerticalScrollBar())
+				{
+					r.Width = Math.Max(r.Width - manager.get_VerticalScrollBar().Width, 0);
+				}
+				if (manager.get_HasHorizontalScrollBar())
+				{
+					r.Height = Math.Max(r.Height - manager.get_HorizontalScrollBar().Height, 0);
+				}
+			}
+			return r;
+		}
+
+		/// <summary>The text area: the client area right of the gutter, left of and above the scroll bars.</summary>
+		public Rectangle GetClientBounds()
+		{
+			Rectangle r = ScrollableArea();
 			int gutterWidth = GutterWidth();
 			return new Rectangle(r.Left + gutterWidth, r.Top, Math.Max(r.Width - gutterWidth, 0), r.Height);
 		}
