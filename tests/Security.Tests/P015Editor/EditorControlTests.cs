@@ -159,6 +159,12 @@ namespace Security.Tests.P015Editor
                 mouse("OnMouseUp", editor.TextToScreen(14, 0));
                 Assert.Equal("e.ename", editor.SelectedText());
                 Assert.Equal(new Point(14, 0), editor.CaretPosition());
+                // A double click selects the word under the pointer.
+                Point at = editor.TextToScreen(6, 1);
+                typeof(Control).GetMethod("OnMouseDown", flags)
+                    .Invoke(editor, new object[] { new MouseEventArgs(MouseButtons.Left, 2, at.X + 1, at.Y + 2, 0) });
+                mouse("OnMouseUp", editor.TextToScreen(6, 1));
+                Assert.Equal("emp", editor.SelectedText());
             }
         }
 

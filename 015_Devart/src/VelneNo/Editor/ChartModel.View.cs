@@ -396,7 +396,14 @@ namespace VelneNo.Editor
 			if (e.Button == MouseButtons.Left && e.X >= GutterWidth())
 			{
 				bool extend = (ModifierKeys & Keys.Shift) != 0;
-				SetCaretAtPoint(new Point(e.X, e.Y), extend);
+				SetCaretAtPoint(new Point(e.X, e.Y), extend && e.Clicks < 2);
+				if (e.Clicks == 2)
+				{
+					// A double click selects the word under the pointer.
+					((ICommandSink)selection).SelectWordAtCaret();
+					Invalidate();
+					return;
+				}
 				mouseSelecting = true;
 				Capture = true;
 			}
