@@ -37,6 +37,7 @@ namespace Security.Tests.P015Editor
             using (SourceEditorForm form = new SourceEditorForm())
             {
                 ChartModel editor = Show(form, "SELECT ENAME, SAL\r\nFROM EMP");
+                Assert.True(editor.AllowDrop);
                 Drop(editor, new ColumnNode("COMM", "NUMBER"), "COMM", 15, 0);
                 Assert.Equal("SELECT ENAME, COMM,\r\n\tSAL\r\nFROM EMP", form.QueryText);
 

@@ -36,6 +36,9 @@ namespace VelneNo.Editor
 			BackColor = System.Drawing.SystemColors.Window;
 			ForeColor = System.Drawing.SystemColors.WindowText;
 			Cursor = Cursors.IBeam;
+			// Things dragged onto the view reach its DragOver/DragDrop handlers (the SSIS source
+			// editor drops browser items on the query).
+			AllowDrop = true;
 			painter = new GdiRenderer();
 			source = new TextEditor();
 			source.SetDocumentLanguage(this);
