@@ -109,6 +109,66 @@ namespace Security.Tests.P015Editor
         }
 
         [Fact]
+        public void ScrollBarFollowsTheCaretAndScrollsTheView()
+        {
+            using (var form = new Form())
+            {
+                var lines = new string[100];
+                for (int i = 0; i < lines.Length; i++)
+                    lines[i] = "SELECT " + (i + 1) + " FROM dual";
+                ChartModel editor = Show(form, string.Join("\r\n", lines));
+                ScrollBar bar = editor.Scrolling().get_VerticalBar();
+                Assert.True(bar.Visible);
+                Assert.Equal(0, bar.Value);
+                // Ctrl+End takes the caret to the last line; the view and the bar follow it.
+                Assert.True(Key(editor, Keys.Control | Keys.End));
+                int first = editor.Scrolling().get_SelectionStart();
+                Assert.True(first > 0);
+                Assert.Equal(first, bar.Value);
+                Assert.Equal(new Point(20, 99), editor.CaretPosition());
+                // Dragging the bar's thumb scrolls the view: line 10 comes to the top.
+                typeof(ScrollBar).GetMethod("OnScroll", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(bar, new object[] { new ScrollEventArgs(ScrollEventType.ThumbPosition, 10) });
+                Assert.Equal(10, editor.Scrolling().get_SelectionStart());
+                Assert.Equal(0, editor.TextToScreen(0, 10).Y);
+                // A line wider than the view brings the horizontal bar; End scrolls across to it.
+                editor.Text = "SELECT '" + new string('x', 200) + "' FROM dual";
+                form.Refresh();
+                ScrollBar across = editor.Scrolling().get_HorizontalBar();
+                Assert.True(across.Visible);
+                Assert.True(Key(editor, Keys.End));
+                Assert.True(editor.Scrolling().get_Column() > 0);
+                Assert.Equal(editor.Scrolling().get_Column(), across.Value);
+            }
+        }
+
+        [Fact]
+        public void MouseClickPlacesTheCaretAndDragSelects()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT e.ename\r\nFROM emp e");
+                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                Func<string, Point, object> mouse = (name, at) => typeof(Control).GetMethod(name, flags)
+                    .Invoke(editor, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X + 1, at.Y + 2, 0) });
+                mouse("OnMouseDown", editor.TextToScreen(5, 1));
+                mouse("OnMouseUp", editor.TextToScreen(5, 1));
+                Assert.Equal(new Point(5, 1), editor.CaretPosition());
+                mouse("OnMouseDown", editor.TextToScreen(7, 0));
+                mouse("OnMouseMove", editor.TextToScreen(14, 0));
+                mouse("OnMouseUp", editor.TextToScreen(14, 0));
+                Assert.Equal("e.ename", editor.SelectedText());
+                Assert.Equal(new Point(14, 0), editor.CaretPosition());
+                // A double click selects the word under the pointer.
+                Point at = editor.TextToScreen(6, 1);
+                typeof(Control).GetMethod("OnMouseDown", flags)
+                    .Invoke(editor, new object[] { new MouseEventArgs(MouseButtons.Left, 2, at.X + 1, at.Y + 2, 0) });
+                mouse("OnMouseUp", editor.TextToScreen(6, 1));
+                Assert.Equal("emp", editor.SelectedText());
+            }
+        }
+
+        [Fact]
         public void FindsAndReplacesFromTheCaret()
         {
             using (var form = new Form())

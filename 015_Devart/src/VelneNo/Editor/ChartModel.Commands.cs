@@ -63,7 +63,7 @@ namespace VelneNo.Editor
 		public void ScrollToPoint(Point position)
 		{
 			Point visible = displayLines.IsInRange(position.X, position.Y);
-			scrolling.set_Line(Math.Max(visible.Y, 0));
+			scrolling.set_SelectionStart(Math.Max(visible.Y, 0));
 			if (!wordWrap)
 			{
 				scrolling.set_Column(Math.Max(visible.X - VisibleColumns() / 2, 0));
@@ -73,13 +73,13 @@ namespace VelneNo.Editor
 
 		public void ScrollToLine(int line)
 		{
-			scrolling.set_Line(Math.Max(Math.Min(line, displayLines.GetCount() - 1), 0));
+			scrolling.set_SelectionStart(Math.Max(Math.Min(line, displayLines.GetCount() - 1), 0));
 			Invalidate();
 		}
 
 		public void ResetScroll()
 		{
-			scrolling.set_Line(0);
+			scrolling.set_SelectionStart(0);
 			scrolling.set_Column(0);
 			Invalidate();
 		}
@@ -91,7 +91,7 @@ namespace VelneNo.Editor
 
 		public int LineOffsetAt(int line)
 		{
-			return (line - scrolling.get_Line()) * Math.Max(painter.LineHeight, 1);
+			return (line - scrolling.get_SelectionStart()) * Math.Max(painter.LineHeight, 1);
 		}
 
 		public void SelectAtPoint(Point position, ref HitTestInfo hitInfo)
@@ -121,7 +121,7 @@ namespace VelneNo.Editor
 		/// <summary>Rows that fit in the text area.</summary>
 		public int VisibleLines()
 		{
-			return Math.Max(ClientRectangle.Height / Math.Max(painter.LineHeight, 1), 1);
+			return Math.Max(ScrollableArea().Height / Math.Max(painter.LineHeight, 1), 1);
 		}
 
 		/// <summary>Columns that fit in the text area.</summary>
@@ -482,25 +482,25 @@ namespace VelneNo.Editor
 		public void MoveToMatchingBracket()
 		{
 			Point c = Caret;
-			scrolling.set_Line(Math.Max(scrolling.get_Line() - VisibleLines(), 0));
+			scrolling.set_SelectionStart(Math.Max(scrolling.get_SelectionStart() - VisibleLines(), 0));
 			MoveCaret(c.X, c.Y - VisibleLines());
 		}
 
 		public void MoveToNextChange()
 		{
 			Point c = Caret;
-			scrolling.set_Line(Math.Max(Math.Min(scrolling.get_Line() + VisibleLines(), displayLines.GetCount() - VisibleLines()), 0));
+			scrolling.set_SelectionStart(Math.Max(Math.Min(scrolling.get_SelectionStart() + VisibleLines(), displayLines.GetCount() - VisibleLines()), 0));
 			MoveCaret(c.X, c.Y + VisibleLines());
 		}
 
 		public void MoveToPreviousChange()
 		{
-			MoveCaret(Caret.X, scrolling.get_Line());
+			MoveCaret(Caret.X, scrolling.get_SelectionStart());
 		}
 
 		public void MoveToNextBookmark()
 		{
-			MoveCaret(Caret.X, scrolling.get_Line() + VisibleLines() - 1);
+			MoveCaret(Caret.X, scrolling.get_SelectionStart() + VisibleLines() - 1);
 		}
 
 		public void MoveToNextWord()
@@ -542,13 +542,13 @@ namespace VelneNo.Editor
 
 		public void MoveToPreviousBookmark()
 		{
-			scrolling.set_Line(Math.Max(scrolling.get_Line() - 1, 0));
+			scrolling.set_SelectionStart(Math.Max(scrolling.get_SelectionStart() - 1, 0));
 			Invalidate();
 		}
 
 		public void MoveToNextError()
 		{
-			scrolling.set_Line(Math.Min(scrolling.get_Line() + 1, Math.Max(displayLines.GetCount() - 1, 0)));
+			scrolling.set_SelectionStart(Math.Min(scrolling.get_SelectionStart() + 1, Math.Max(displayLines.GetCount() - 1, 0)));
 			Invalidate();
 		}
 
@@ -1645,6 +1645,14 @@ namespace VelneNo.Editor
 		/// <summary>The document or its parser changed: the view is laid out and painted again.</summary>
 		public void OnEvent(object sender, EventArgs e)
 		{
+			// An edit at the source's caret: the display lines track their widest line (the
+			// horizontal scroll range) and drop collapsed sections the edit cuts into.
+			SyntaxChangeEventArgs change = e as SyntaxChangeEventArgs;
+			if (change != null && displayLines is TextBuffer)
+			{
+				Point at = ((ICaretHost)source).CaretPosition();
+				((TextBuffer)displayLines).NotifyEdit(change.Kind, at.X, at.Y, change.Start, change.End);
+			}
 			if (outlining != null && outlining.IsLayoutValid() && lexer is ISyntaxDocument)
 			{
 				// The parser's outline regions become the display lines' collapsible sections.
@@ -1654,12 +1662,23 @@ namespace VelneNo.Editor
 			}
 			if (updateDepth == 0)
 			{
+				// The line count may have changed: the scroll bars take the new range.
+				if (scrolling != null)
+				{
+					((RichTextScrollManager)scrolling).get_Redo();
+				}
 				Invalidate();
 			}
 			if (viewChanged != null)
 			{
 				viewChanged(this, e);
 			}
+		}
+
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			((RichTextScrollManager)scrolling).get_Redo();
 		}
 
 		protected override void Dispose(bool disposing)

@@ -69,11 +69,11 @@ namespace VelneNo.Editor
 				int gutterWidth = GutterWidth();
 				if (gutterWidth > 0)
 				{
-					gutter.a(painter, new Rectangle(0, client.Top, gutterWidth, client.Height), scrolling.get_Line());
+					gutter.a(painter, new Rectangle(0, client.Top, gutterWidth, client.Height), scrolling.get_SelectionStart());
 				}
 				Rectangle text = new Rectangle(gutterWidth, client.Top, Math.Max(client.Width - gutterWidth, 0), client.Height);
 				painter.IntersectClipRect(text.Left, text.Top, text.Width, text.Height);
-				int first = scrolling.get_Line();
+				int first = scrolling.get_SelectionStart();
 				int count = displayLines.GetCount();
 				int last = Math.Min(count, first + VisibleLines() + 1);
 				// The lexer colours the lines through the last one shown first (ITextDocument.RemoveLine
@@ -112,6 +112,8 @@ namespace VelneNo.Editor
 			{
 				UpdateWordWrap();
 			}
+			// The scroll bars' ranges and places follow the new size.
+			((RichTextScrollManager)scrolling).get_Redo();
 			Invalidate();
 		}
 
@@ -162,10 +164,29 @@ namespace VelneNo.Editor
 			return new Size(displayLines.k() * Math.Max(painter.CharWidth, 1) + GutterWidth(), displayLines.GetCount() * Math.Max(painter.LineHeight, 1));
 		}
 
-		/// <summary>The text area: the client area right of the gutter.</summary>
-		public Rectangle GetClientBounds()
+		/// <summary>The client area less the scroll bars shown at its right and bottom.</summary>
+		private Rectangle ScrollableArea()
 		{
 			Rectangle r = ClientRectangle;
+			RichTextScrollManager manager = scrolling as RichTextScrollManager;
+			if (manager != null)
+			{
+				if (manager.get_HasVerticalScrollBar())
+				{
+					r.Width = Math.Max(r.Width - manager.get_VerticalScrollBar().Width, 0);
+				}
+				if (manager.get_HasHorizontalScrollBar())
+				{
+					r.Height = Math.Max(r.Height - manager.get_HorizontalScrollBar().Height, 0);
+				}
+			}
+			return r;
+		}
+
+		/// <summary>The text area: the client area right of the gutter, left of and above the scroll bars.</summary>
+		public Rectangle GetClientBounds()
+		{
+			Rectangle r = ScrollableArea();
 			int gutterWidth = GutterWidth();
 			return new Rectangle(r.Left + gutterWidth, r.Top, Math.Max(r.Width - gutterWidth, 0), r.Height);
 		}
@@ -191,7 +212,7 @@ namespace VelneNo.Editor
 			Point visible = displayLines.IsInRange(position.X, position.Y);
 			int charWidth = Math.Max(painter.CharWidth, 1);
 			int x = GutterWidth() + (visible.X - scrolling.get_Column()) * charWidth;
-			int y = (visible.Y - scrolling.get_Line()) * Math.Max(painter.LineHeight, 1);
+			int y = (visible.Y - scrolling.get_SelectionStart()) * Math.Max(painter.LineHeight, 1);
 			return new Point(x, y);
 		}
 
@@ -199,7 +220,7 @@ namespace VelneNo.Editor
 		public Point ScreenToText(int x, int y, ref bool wrapped)
 		{
 			int charWidth = Math.Max(painter.CharWidth, 1);
-			int row = Math.Max(scrolling.get_Line() + y / Math.Max(painter.LineHeight, 1), 0);
+			int row = Math.Max(scrolling.get_SelectionStart() + y / Math.Max(painter.LineHeight, 1), 0);
 			int column = Math.Max(scrolling.get_Column() + (x - GutterWidth() + charWidth / 2) / charWidth, 0);
 			row = Math.Min(row, Math.Max(displayLines.GetCount() - 1, 0));
 			Point position = displayLines.ReadRange(column, row);
@@ -249,7 +270,7 @@ namespace VelneNo.Editor
 		/// <summary>The view scrolled from the given first line and column: it is painted again.</summary>
 		public void OnScroll(int oldLine, int oldColumn)
 		{
-			if (oldLine != scrolling.get_Line() || oldColumn != scrolling.get_Column())
+			if (oldLine != scrolling.get_SelectionStart() || oldColumn != scrolling.get_Column())
 			{
 				Invalidate();
 				if (viewChanged != null)
@@ -375,7 +396,14 @@ namespace VelneNo.Editor
 			if (e.Button == MouseButtons.Left && e.X >= GutterWidth())
 			{
 				bool extend = (ModifierKeys & Keys.Shift) != 0;
-				SetCaretAtPoint(new Point(e.X, e.Y), extend);
+				SetCaretAtPoint(new Point(e.X, e.Y), extend && e.Clicks < 2);
+				if (e.Clicks == 2)
+				{
+					// A double click selects the word under the pointer.
+					((ICommandSink)selection).SelectWordAtCaret();
+					Invalidate();
+					return;
+				}
 				mouseSelecting = true;
 				Capture = true;
 			}
@@ -473,7 +501,7 @@ namespace VelneNo.Editor
 		protected override void OnMouseWheel(MouseEventArgs e)
 		{
 			base.OnMouseWheel(e);
-			scrolling.set_Line(Math.Max(scrolling.get_Line() - Math.Sign(e.Delta) * 3, 0));
+			scrolling.set_SelectionStart(Math.Max(scrolling.get_SelectionStart() - Math.Sign(e.Delta) * 3, 0));
 			Invalidate();
 		}
 
@@ -531,7 +559,7 @@ namespace VelneNo.Editor
 				}
 				((IFileCollection)source.DocumentEncoding()).ReadLine(value ?? string.Empty);
 				((ICaretHost)source).SetCaretPosition(new Point(0, 0));
-				scrolling.set_Line(0);
+				scrolling.set_SelectionStart(0);
 				scrolling.set_Column(0);
 				Invalidate();
 				OnTextChanged(EventArgs.Empty);
@@ -621,15 +649,15 @@ namespace VelneNo.Editor
 		{
 			Point caret = ((ICaretHost)source).CaretPosition();
 			Point visible = displayLines.IsInRange(caret.X, caret.Y);
-			int first = scrolling.get_Line();
+			int first = scrolling.get_SelectionStart();
 			int lines = Math.Max(VisibleLines(), 1);
 			if (visible.Y < first)
 			{
-				scrolling.set_Line(visible.Y);
+				scrolling.set_SelectionStart(visible.Y);
 			}
 			else if (visible.Y >= first + lines)
 			{
-				scrolling.set_Line(visible.Y - lines + 1);
+				scrolling.set_SelectionStart(visible.Y - lines + 1);
 			}
 			int column = scrolling.get_Column();
 			int columns = Math.Max(VisibleColumns(), 1);

@@ -36,6 +36,9 @@ namespace VelneNo.Editor
 			BackColor = System.Drawing.SystemColors.Window;
 			ForeColor = System.Drawing.SystemColors.WindowText;
 			Cursor = Cursors.IBeam;
+			// Things dragged onto the view reach its DragOver/DragDrop handlers (the SSIS source
+			// editor drops browser items on the query).
+			AllowDrop = true;
 			painter = new GdiRenderer();
 			source = new TextEditor();
 			source.SetDocumentLanguage(this);
@@ -56,6 +59,9 @@ namespace VelneNo.Editor
 			pages = new PageGrid(this);
 			printing = new EditorPrintService(this);
 			renderer = new SyntaxLinePainter(painter, this);
+			// Child scroll bars (ScrollBar controls) rather than the window's native ones: they run
+			// on any WinForms and the manager lays them out and keeps their range and value.
+			((RichTextScrollManager)scrolling).set_Alignment(((RichTextScrollManager)scrolling).get_Options() & ~SelectionFlags.Flag4);
 		}
 
 		public ChartModel(IContainer container) : this()
