@@ -61,6 +61,12 @@ namespace Security.Tests.P015Editor
                 Drop(editor, new TableNode("EMP") { Schema = "SCOTT" }, "EMP", 3, 0);
                 Assert.Equal("SELECT * FROM SCOTT.EMP", form.QueryText);
 
+                // While something is dragged over the query the caret follows the pointer.
+                Point over = editor.PointToScreen(editor.TextToScreen(9, 0) + new Size(1, 2));
+                typeof(Control).GetMethod("OnDragOver", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor,
+                    new object[] { new DragEventArgs(new DataObject("x"), 0, over.X, over.Y, DragDropEffects.All, DragDropEffects.None) });
+                Assert.Equal(new Point(9, 0), editor.CaretPosition());
+
                 editor.Text = "SELECT * FROM EMP WHERE DEPTNO = ";
                 Drop(editor, new VariableNode("Dept", System.TypeCode.Int32, false, ""), "User::Dept", 33, 0);
                 Assert.Equal("SELECT * FROM EMP WHERE DEPTNO = '<@User::Dept>'", form.QueryText);
