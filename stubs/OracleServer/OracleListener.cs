@@ -104,7 +104,7 @@ namespace OracleServer
     private const int VerifierType = 6949; // 11g: SHA-1 of password and salt
     private const int BindRow = 7, RowHeader = 6, IoVector = 11, Describe = 16, Status = 4, Parameters = 8, EndOfCall = 9;
 
-    private static readonly string Banner = "Oracle stand-in on SQLite " + SQLitePCL.raw.sqlite3_libversion().utf8_to_string() + " Release 10.2.0.1.0 - Production";
+    private static readonly string Banner = "Oracle stand-in Release 10.2.0.1.0 - Production (on SQLite " + SQLitePCL.raw.sqlite3_libversion().utf8_to_string() + ")";
 
     private readonly SqlEngine engine;
     private readonly Stream stream;

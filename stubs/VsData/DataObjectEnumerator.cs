@@ -38,11 +38,13 @@ namespace Microsoft.VisualStudio.Data
       XmlDocument document = new XmlDocument();
       using (System.IO.Stream stream = objectSupport.GetSupportStream())
         document.Load(stream);
-      XmlElement action = (XmlElement)document.SelectSingleNode(string.Format(CultureInfo.InvariantCulture,
-        "//Type[@name='{0}']/Actions/Action[@name='Enumerate']", typeName));
+      // The support XML has a default namespace; the root type (typeName "") is its RootType element.
+      string type = string.IsNullOrEmpty(typeName) ? "*[local-name()='RootType']"
+        : string.Format(CultureInfo.InvariantCulture, "*[local-name()='Type'][@name='{0}']", typeName);
+      XmlElement action = (XmlElement)document.SelectSingleNode("//" + type + "/*[local-name()='Actions']/*[local-name()='Action'][@name='Enumerate']");
       if (action == null)
         throw new NotSupportedException("The object support has no type '" + typeName + "'.");
-      XmlNodeList parameterNodes = action.SelectNodes("Parameter");
+      XmlNodeList parameterNodes = action.SelectNodes("*[local-name()='Parameter']");
       object[] parameters = new object[parameterNodes.Count];
       for (int i = 0; i < parameters.Length; i++)
         parameters[i] = ((XmlElement)parameterNodes[i]).GetAttribute("value");

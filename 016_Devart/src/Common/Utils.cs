@@ -15,6 +15,13 @@ namespace Devart.Common
 			return value == null || value == DBNull.Value || (nullable != null && nullable.IsNull);
 		}
 
+		/// <summary>The number the text holds, 0 where it holds none.</summary>
+		public static int ParseIntWith0(string text)
+		{
+			int value;
+			return int.TryParse(text, out value) ? value : 0;
+		}
+
 		/// <summary>True where the two names are the same, ignoring case (database object names as the schema reports them).</summary>
 		public static bool Compare(string a, string b)
 		{

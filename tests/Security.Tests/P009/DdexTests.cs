@@ -41,6 +41,35 @@ namespace Security.Tests.P009
       Assert.Contains("ORA-01017", Assert.ThrowsAny<Exception>(() => refused.Open(false)).Message);
     }
 
+    // Server Explorer expands a connection: the object support's Enumerate actions list the root
+    // node and the user's tables through the provider's enumerator.
+    [Fact]
+    public void ServerExplorerListsTheRootAndTheTables()
+    {
+      using (OracleConnection oracle = new OracleConnection(server.ConnectionString()))
+      {
+        oracle.Open();
+        new OracleCommand("CREATE TABLE DDEX_DEPT (DEPTNO NUMBER(2) PRIMARY KEY, DNAME VARCHAR2(14))", oracle).ExecuteNonQuery();
+      }
+      OracleProviderObjectFactory factory = new OracleProviderObjectFactory();
+      DataConnectionSupport support = (DataConnectionSupport)factory.CreateObject(typeof(DataConnectionSupport));
+      support.Initialize(new OracleConnection());
+      DataConnection connection = new DataConnection(support, server.ConnectionString());
+      DataObjectSupport objects = new OracleDataObjectSupport();
+      using (DataReader root = connection.EnumerateObjects(objects, "", null))
+      {
+        Assert.True(root.Read());
+        Assert.Equal("SCOTT", root.GetItem("User"));
+      }
+      using (DataReader tables = connection.EnumerateObjects(objects, "Table", new object[] { "SCOTT" }))
+      {
+        bool found = false;
+        while (tables.Read())
+          found |= "DDEX_DEPT".Equals(tables.GetItem(1));
+        Assert.True(found);
+      }
+    }
+
     [Fact]
     public void ConnectionPropertiesParseAndBuildTheConnectionString()
     {

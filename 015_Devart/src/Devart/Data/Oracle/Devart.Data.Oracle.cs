@@ -71,6 +71,7 @@ namespace Devart.Data.Oracle
 		TimesTen = 2,
 		OracleLite = 3,
 		Oracle8I = 4,
+		HeatWave = 5,
 	}
 	internal enum OracleShutdownMode
 	{

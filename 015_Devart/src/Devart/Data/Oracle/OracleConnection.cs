@@ -152,6 +152,17 @@ namespace Devart.Data.Oracle
       }
     }
 
+    /// <summary>The major and minor numbers of the server's version (19.3 of "... Release 19.3.0.0.0").</summary>
+    [Browsable(false)]
+    public Version ShortServerVersion
+    {
+      get
+      {
+        string[] parts = OracleUtils.NormalizeServerVersion(ServerVersion).Split('.');
+        return new Version(int.Parse(parts[0]), parts.Length > 1 ? int.Parse(parts[1]) : 0);
+      }
+    }
+
     /// <summary>The kind of server the open connection talks to, as its session reports it.</summary>
     [Browsable(false)]
     public OracleServerType ServerType
