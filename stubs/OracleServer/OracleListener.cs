@@ -413,10 +413,12 @@ namespace OracleServer
       int[] settings = new int[13];
       for (int i = 0; i < 13; i++) settings[i] = input.UB4();
       byte[] bindTypes = new byte[bindCount];
+      bool[] national = new bool[bindCount]; // form 2 in the national charset: UTF-16 big-endian text
       for (int i = 0; i < bindCount + defineCount; i++)
       {
-        byte bindType = ReadBindDescription();
-        if (i < bindCount) bindTypes[i] = bindType;
+        int charset, form;
+        byte bindType = ReadBindDescription(out charset, out form);
+        if (i < bindCount) { bindTypes[i] = bindType; national[i] = form == 2 && charset == NationalCharset; }
       }
       // One row of values per iteration; a query sends one row whatever its prefetch count.
       List<object[]> rows = new List<object[]>();
@@ -425,7 +427,11 @@ namespace OracleServer
       {
         input.Byte();
         object[] row = new object[bindCount];
-        for (int i = 0; i < bindCount; i++) row[i] = OraValue.Decode(input.Segment(), bindTypes[i]);
+        for (int i = 0; i < bindCount; i++)
+        {
+          byte[] value = input.Segment();
+          row[i] = national[i] && value != null ? Encoding.BigEndianUnicode.GetString(value) : OraValue.Decode(value, bindTypes[i]);
+        }
         rows.Add(row);
       }
       input.SkipRest();
@@ -449,7 +455,7 @@ namespace OracleServer
           if ((options & 0x100) != 0) sql.Commit();
           if (!query)
           {
-            if (result.Outputs != null && result.Outputs.Count > 0) OutBinds(result, bindTypes);
+            if (result.Outputs != null && result.Outputs.Count > 0) OutBinds(result, bindTypes, national);
             StatusBlock(0, null, result.RowCount, cursorId);
             output.Flush();
             return;
@@ -468,16 +474,16 @@ namespace OracleServer
       output.Flush();
     }
 
-    /// <summary>One bind description as OracleBindMessage.WriteBind writes it; returns its type.</summary>
-    private byte ReadBindDescription()
+    /// <summary>One bind description as OracleBindMessage.WriteBind writes it; returns its type, charset id and form.</summary>
+    private byte ReadBindDescription(out int charset, out int form)
     {
       byte type = input.Byte();
       input.Byte(); input.Byte(); input.Byte();
       input.UB4(); input.UB4(); input.UB4();
       input.SizedBytes();
       input.UB2();
-      input.UB4();
-      input.Byte();
+      charset = input.UB4();
+      form = input.Byte();
       input.UB4();
       return type;
     }
@@ -529,7 +535,7 @@ namespace OracleServer
     /// direction per bind: 16 out, 32 in), then one row (tag 7) with the out values. A REF CURSOR
     /// value is a byte 1, the cursor's description and its id; its rows come by fetch.
     /// </summary>
-    private void OutBinds(Result result, byte[] bindTypes)
+    private void OutBinds(Result result, byte[] bindTypes, bool[] national)
     {
       output.Byte(IoVector);
       output.Byte(0); output.UB2(0); output.UB4(0); output.UB4(1); output.UB2(0); output.UB4(0); output.UB4(0);
@@ -550,7 +556,7 @@ namespace OracleServer
           output.UB2(id);
         }
         else
-          output.Clr(OraValue.Encode(value, bindTypes[i]));
+          output.Clr(national[i] && value != null ? Encoding.BigEndianUnicode.GetBytes(Convert.ToString(value)) : OraValue.Encode(value, bindTypes[i]));
       }
     }
 

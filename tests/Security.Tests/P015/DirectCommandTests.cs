@@ -29,6 +29,21 @@ namespace Security.Tests.P015
     }
 
     [Fact]
+    public void NationalCharacterBindsRoundTrip()
+    {
+      using (OracleConnection connection = Open("T_NCHAR"))
+      {
+        var insert = new OracleCommand("INSERT INTO T_NCHAR (ID, NAME) VALUES (:id, :name)", connection);
+        insert.Parameters.Add(new OracleParameter("id", 1));
+        insert.Parameters.Add(new OracleParameter("name", OracleDbType.NVarChar) { Value = "ABC\u00e9" });
+        Assert.Equal(1, insert.ExecuteNonQuery());
+        var query = new OracleCommand("SELECT NAME FROM T_NCHAR WHERE NAME = :name", connection);
+        query.Parameters.Add(new OracleParameter("name", OracleDbType.NChar) { Value = "ABC\u00e9" });
+        Assert.Equal("ABC\u00e9", query.ExecuteScalar());
+      }
+    }
+
+    [Fact]
     public void StatementsBindParametersByNamePositionAndArrayAndReadTypedValues()
     {
       using (OracleConnection connection = Open("T_STMT"))
