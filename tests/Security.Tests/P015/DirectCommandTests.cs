@@ -40,6 +40,11 @@ namespace Security.Tests.P015
         var query = new OracleCommand("SELECT NAME FROM T_NCHAR WHERE NAME = :name", connection);
         query.Parameters.Add(new OracleParameter("name", OracleDbType.NChar) { Value = "ABC\u00e9" });
         Assert.Equal("ABC\u00e9", query.ExecuteScalar());
+        var block = new OracleCommand("BEGIN :x := :y || 'D'; END;", connection);
+        block.Parameters.Add(new OracleParameter("x", OracleDbType.NVarChar, 20, ParameterDirection.Output));
+        block.Parameters.Add(new OracleParameter("y", OracleDbType.NClob) { Value = "ABC" });
+        block.ExecuteNonQuery();
+        Assert.Equal("ABCD", block.Parameters["x"].Value);
       }
     }
 
