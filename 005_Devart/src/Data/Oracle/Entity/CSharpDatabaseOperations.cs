@@ -902,9 +902,10 @@ namespace Devart.Data.Oracle.Entity
       ArgumentValidator.NotNull(connection, "connection");
       ArgumentValidator.NotNull(storage, "storage");
 
-      // Opens the connection and reads privileges immediately, so constructing this class always
-      // queries the database.
-      connection.Open();
+      // Opens the connection unless the caller already has, and reads privileges immediately, so
+      // constructing this class always queries the database.
+      if (connection.State != ConnectionState.Open)
+        connection.Open();
 
       this.userDigestFlags = OracleAccessFlags.None;
 
