@@ -171,22 +171,28 @@ namespace OracleServer
     /// objects belong to the session user; a primary key is named PK_table.
     /// </summary>
     private const string Dictionary =
+      "CREATE TEMP VIEW SESSION_PRIVS AS SELECT 'CREATE SESSION' PRIVILEGE;" + // a logged-on session; the stand-in grants nothing else
+      "CREATE TEMP TABLE ALL_TAB_PRIVS (GRANTEE VARCHAR2(128), TABLE_SCHEMA VARCHAR2(128), TABLE_NAME VARCHAR2(128), PRIVILEGE VARCHAR2(40));" +
+      "CREATE TEMP VIEW ALL_OBJECTS AS SELECT ORA_USER() OWNER, upper(name) OBJECT_NAME, upper(type) OBJECT_TYPE FROM main.sqlite_master;" +
+      "CREATE TEMP TABLE ALL_TAB_IDENTITY_COLS (OWNER VARCHAR2(128), TABLE_NAME VARCHAR2(128), COLUMN_NAME VARCHAR2(128), GENERATION_TYPE VARCHAR2(10));" +
       "CREATE TEMP TABLE ALL_USERS (USERNAME VARCHAR2(128), USER_ID NUMBER);" +
-      "CREATE TEMP VIEW ALL_TABLES AS SELECT ORA_USER() OWNER, upper(name) TABLE_NAME, NULL TABLESPACE_NAME FROM main.sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name <> 'DUAL';" +
+      "CREATE TEMP VIEW ALL_TABLES AS SELECT ORA_USER() OWNER, upper(name) TABLE_NAME, NULL TABLESPACE_NAME, 'NO' DROPPED FROM main.sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name <> 'DUAL';" +
       "CREATE TEMP VIEW USER_TABLES AS SELECT TABLE_NAME, TABLESPACE_NAME FROM ALL_TABLES;" +
       "CREATE TEMP VIEW ALL_VIEWS AS SELECT ORA_USER() OWNER, upper(name) VIEW_NAME, sql TEXT FROM main.sqlite_master WHERE type = 'view';" +
       "CREATE TEMP VIEW USER_VIEWS AS SELECT VIEW_NAME, TEXT FROM ALL_VIEWS;" +
       "CREATE TEMP VIEW ALL_TAB_COLUMNS AS SELECT ORA_USER() OWNER, upper(m.name) TABLE_NAME, upper(p.name) COLUMN_NAME, ORA_TYPE(p.type, 0) DATA_TYPE, " +
-      "ORA_TYPE(p.type, 1) DATA_LENGTH, ORA_TYPE(p.type, 2) DATA_PRECISION, ORA_TYPE(p.type, 3) DATA_SCALE, CASE WHEN p.\"notnull\" OR p.pk THEN 'N' ELSE 'Y' END NULLABLE, p.cid + 1 COLUMN_ID, p.dflt_value DATA_DEFAULT " +
+      "ORA_TYPE(p.type, 1) DATA_LENGTH, ORA_TYPE(p.type, 1) CHAR_LENGTH, ORA_TYPE(p.type, 2) DATA_PRECISION, ORA_TYPE(p.type, 3) DATA_SCALE, CASE WHEN p.\"notnull\" OR p.pk THEN 'N' ELSE 'Y' END NULLABLE, p.cid + 1 COLUMN_ID, p.dflt_value DATA_DEFAULT " +
       "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view') AND m.name NOT LIKE 'sqlite%' AND m.name <> 'DUAL';" +
       "CREATE TEMP VIEW USER_TAB_COLUMNS AS SELECT TABLE_NAME, COLUMN_NAME, DATA_TYPE, DATA_LENGTH, DATA_PRECISION, DATA_SCALE, NULLABLE, COLUMN_ID, DATA_DEFAULT FROM ALL_TAB_COLUMNS;" +
-      "CREATE TEMP VIEW ALL_CONSTRAINTS AS SELECT DISTINCT ORA_USER() OWNER, 'PK_' || upper(m.name) CONSTRAINT_NAME, 'P' CONSTRAINT_TYPE, upper(m.name) TABLE_NAME, 'ENABLED' STATUS, NULL R_OWNER, NULL R_CONSTRAINT_NAME " +
-      "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0;" +
+      "CREATE TEMP VIEW ALL_CONSTRAINTS AS SELECT DISTINCT ORA_USER() OWNER, 'PK_' || upper(m.name) CONSTRAINT_NAME, 'P' CONSTRAINT_TYPE, upper(m.name) TABLE_NAME, 'ENABLED' STATUS, NULL R_OWNER, NULL R_CONSTRAINT_NAME, NULL DELETE_RULE " +
+      "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0 " +
+      "UNION ALL SELECT DISTINCT ORA_USER(), 'FK_' || upper(m.name) || '_' || f.id, 'R', upper(m.name), 'ENABLED', ORA_USER(), 'PK_' || upper(f.\"table\"), f.on_delete FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table';" +
       "CREATE TEMP VIEW USER_CONSTRAINTS AS SELECT * FROM ALL_CONSTRAINTS;" +
       "CREATE TEMP VIEW ALL_CONS_COLUMNS AS SELECT ORA_USER() OWNER, 'PK_' || upper(m.name) CONSTRAINT_NAME, upper(m.name) TABLE_NAME, upper(p.name) COLUMN_NAME, p.pk POSITION " +
-      "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0;" +
+      "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0 " +
+      "UNION ALL SELECT ORA_USER(), 'FK_' || upper(m.name) || '_' || f.id, upper(m.name), upper(f.\"from\"), f.seq + 1 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table';" +
       "CREATE TEMP VIEW USER_CONS_COLUMNS AS SELECT * FROM ALL_CONS_COLUMNS;" +
-      "CREATE TEMP VIEW ALL_INDEXES AS SELECT ORA_USER() OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || upper(m.name) ELSE upper(i.name) END INDEX_NAME, ORA_USER() TABLE_OWNER, upper(m.name) TABLE_NAME, CASE WHEN i.\"unique\" THEN 'UNIQUE' ELSE 'NONUNIQUE' END UNIQUENESS " +
+      "CREATE TEMP VIEW ALL_INDEXES AS SELECT ORA_USER() OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || upper(m.name) ELSE upper(i.name) END INDEX_NAME, ORA_USER() TABLE_OWNER, upper(m.name) TABLE_NAME, CASE WHEN i.\"unique\" THEN 'UNIQUE' ELSE 'NONUNIQUE' END UNIQUENESS, 'NORMAL' INDEX_TYPE " +
       "FROM main.sqlite_master m JOIN pragma_index_list(m.name) i WHERE m.type = 'table';" +
       "CREATE TEMP VIEW USER_INDEXES AS SELECT * FROM ALL_INDEXES;" +
       "CREATE TEMP VIEW ALL_IND_COLUMNS AS SELECT ORA_USER() INDEX_OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || upper(m.name) ELSE upper(i.name) END INDEX_NAME, ORA_USER() TABLE_OWNER, upper(m.name) TABLE_NAME, upper(c.name) COLUMN_NAME, c.seqno + 1 COLUMN_POSITION " +
