@@ -143,7 +143,7 @@ namespace OracleServer
       conn.CreateFunction("NEXTVAL", (string name) => engine.NextVal(name));
       conn.CreateFunction("CURRVAL", (string name) => engine.CurrVal(name));
       conn.CreateFunction("NVL", (object a, object b) => a ?? b);
-      conn.CreateFunction("TO_DATE", (string text, string format) => text == null ? null : FormatDate(ParseDate(text)));
+      conn.CreateFunction("TO_DATE", (string text, string format) => text == null ? null : FormatDate(ParseDate(text, format)));
       conn.CreateFunction("TO_CHAR", (object value) => value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture));
       conn.CreateFunction("ORA_USER", () => User.ToUpperInvariant());
       conn.CreateFunction("SYS_CONTEXT", (string space, string key) => Regex.IsMatch(key ?? "", "^(CURRENT_SCHEMA|CURRENT_USER|SESSION_USER)$", RegexOptions.IgnoreCase) ? User.ToUpperInvariant() : null);
@@ -612,6 +612,17 @@ namespace OracleServer
       if (message.Contains("already exists")) return new OraException(955, "name is already used by an existing object");
       if (message.Contains("syntax error") || message.Contains("incomplete input")) return new OraException(900, "invalid SQL statement");
       return new OraException(604, "error occurred at recursive SQL level 1: " + message);
+    }
+
+    /// <summary>Reads the text by an Oracle date format (YYYY, RR/YY, MM, MON, DD, HH24/HH, MI, SS), or by the fixed forms without one.</summary>
+    internal static DateTime ParseDate(string text, string format)
+    {
+      if (format == null) return ParseDate(text);
+      string net = Regex.Replace(format.ToUpperInvariant(), "YYYY|RR|YY|MON|MM|DD|HH24|HH|MI|SS", t =>
+        t.Value == "YYYY" ? "yyyy" : t.Value == "RR" || t.Value == "YY" ? "yy" : t.Value == "MON" ? "MMM" : t.Value == "DD" ? "dd" : t.Value == "HH24" || t.Value == "HH" ? "HH" : t.Value == "MI" ? "mm" : t.Value == "SS" ? "ss" : "MM");
+      DateTime value;
+      if (DateTime.TryParseExact(text.Trim(), net, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out value)) return value;
+      throw new OraException(1861, "literal does not match format string");
     }
 
     internal static DateTime ParseDate(string text)
