@@ -129,8 +129,8 @@ namespace Security.Tests.P026
         companies.ControlsEnabled(true);
         Click(companies, companies.btCreate, form => { Type(form, "companyIDTextBox", "1"); Type(form, "companyNameTextBox", "Acme"); });
         Assert.Equal("Acme", Scalar("SELECT \"CompanyName\" FROM \"CRM_DEMO\".\"Company\" WHERE \"CompanyID\" = 1"));
-        // Edit and delete are left out: an edited name does not reach the table (its UPDATE finds the
-        // row by every original value, with the IsNull_ flags; the cause is not found yet).
+        // Edit and delete are left out: the edit form leaves "" in the untouched text columns, which the
+        // server stores as NULL (as Oracle does), so the UPDATE's WHERE (IsNull_ 0, column = '') finds no row.
         connection.Close();
         Assert.Equal(ConnectionState.Closed, connection.State);
 
