@@ -111,6 +111,20 @@ namespace Security.Tests.P015Security
       }
     }
 
+    // An application's connection string names the tunnel (the SSH:// protocol of the server and the SSH
+    // keys): the session to the stand-in Oracle server runs through sshd's forwarded channel.
+    [Fact]
+    public void OracleConnectionOpensThroughTheTunnel()
+    {
+      using (var server = new Security.Tests.P015.OracleServerFixture())
+      using (var connection = new Devart.Data.Oracle.OracleConnection(server.ConnectionString().Replace("Server=", "Server=SSH://") + ";SSH Host=127.0.0.1;SSH Port=" + port +
+        ";SSH User=" + Environment.UserName + ";SSH Private Key=" + dir + "/user_rsa;SSH Authentication Type=PublicKey;SSH Host Key=" + dir + "/host_rsa.pub;SSH Strict Host Key Checking=true"))
+      {
+        connection.Open();
+        Assert.Equal(2m, Convert.ToDecimal(new Devart.Data.Oracle.OracleCommand("SELECT 1 + 1 FROM DUAL", connection).ExecuteScalar()));
+      }
+    }
+
     [Fact]
     public void RefusesAWrongPasswordAndAnUnknownHostKey()
     {
