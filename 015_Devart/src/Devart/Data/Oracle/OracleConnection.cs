@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
@@ -232,10 +233,11 @@ namespace Devart.Data.Oracle
 
     protected override void InternalClose()
     {
-      IConnectionInfo session = core;
-      core = null;
+      // The alerter's wait thread and its owner's StateChange may both close a wait session.
+      IConnectionInfo session = Interlocked.Exchange(ref core, null);
       transaction = null;
-      session.Close();
+      if (session != null)
+        session.Close();
     }
 
     protected override void CompleteDistributed(bool commit)
