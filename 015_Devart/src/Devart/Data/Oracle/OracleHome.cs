@@ -101,11 +101,11 @@ namespace Devart.Data.Oracle
       get { return new OracleHomeCollection(); }
     }
 
-    /// <summary>The net service names known to the home of the name given (the default home for an empty name).</summary>
+    /// <summary>The net service names known to the home of the name given (the default home for an empty name; TNS_ADMIN alone where no home is installed).</summary>
     public static string[] GetServerList(string home)
     {
       OracleHomeCollection homes = Homes;
-      OracleHome found = string.IsNullOrEmpty(home) ? homes.DefaultHome : homes[home];
+      OracleHome found = string.IsNullOrEmpty(home) ? homes.DefaultHome ?? new OracleHome(string.Empty, null) : homes[home];
       return found == null ? new string[0] : found.GetServerList();
     }
   }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.IO;
 using Devart.Data.Oracle;
 
 namespace Devart.SSIS.Oracle
@@ -34,30 +33,11 @@ namespace Devart.SSIS.Oracle
       return servers != null;
     }
 
-    /// <summary>
-    /// Reads the net service names once from tnsnames.ora (under TNS_ADMIN, or ORACLE_HOME's
-    /// network/admin); later calls return the same list.
-    /// </summary>
+    /// <summary>The net service names of the default Oracle home, read once; later calls return the same list.</summary>
     public static ArrayList FindServers()
     {
       if (servers == null)
-      {
-        ArrayList list = new ArrayList();
-        string dir = Environment.GetEnvironmentVariable("TNS_ADMIN");
-        if (string.IsNullOrEmpty(dir) && !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("ORACLE_HOME")))
-          dir = Path.Combine(Environment.GetEnvironmentVariable("ORACLE_HOME"), "network", "admin");
-        string file = string.IsNullOrEmpty(dir) ? null : Path.Combine(dir, "tnsnames.ora");
-        if (file != null && File.Exists(file))
-          foreach (string line in File.ReadAllLines(file))
-          {
-            // An entry starts at column 0 as "ALIAS =" (or "A1, A2 ="); continuation lines are indented.
-            int eq = line.IndexOf('=');
-            if (eq > 0 && line.Length > 0 && !char.IsWhiteSpace(line[0]) && line[0] != '#' && line[0] != '(')
-              foreach (string name in line.Substring(0, eq).Split(','))
-                list.Add(name.Trim());
-          }
-        servers = list;
-      }
+        servers = new ArrayList(OracleConnection.GetServerList(null));
       return servers;
     }
   }
