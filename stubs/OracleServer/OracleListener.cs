@@ -451,7 +451,8 @@ namespace OracleServer
         commandType = cursor.Sql == null ? (byte)3 : SqlSession.CommandType(cursor.Sql);
         if ((options & 0x20) != 0)
         {
-          Result result = Session().Run(cursor.Sql, rows);
+          Session().BindTypes = bindTypes;
+          Result result = sql.Run(cursor.Sql, rows);
           if ((options & 0x100) != 0) sql.Commit();
           if (!query)
           {

@@ -44,6 +44,8 @@ namespace OracleServer
     private readonly string connectionString;
     private readonly Dictionary<string, string> users = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
     private readonly Dictionary<string, long[]> sequences = new Dictionary<string, long[]>(StringComparer.OrdinalIgnoreCase);
+    private readonly Dictionary<string, StoredPackage> packages = new Dictionary<string, StoredPackage>(StringComparer.OrdinalIgnoreCase);
+    internal readonly Messaging Messages = new Messaging();
 
     static SqlEngine() { SQLitePCL.Batteries_V2.Init(); }
 
@@ -109,6 +111,36 @@ namespace OracleServer
       }
     }
 
+    /// <summary>A package specification (its routines) or body; a new specification drops the old body.</summary>
+    internal void StorePackage(string owner, string name, bool body, string text)
+    {
+      lock (packages)
+      {
+        StoredPackage package;
+        if (!packages.TryGetValue(name, out package))
+        {
+          if (body) throw new OraException(4043, "object " + name + " does not exist");
+          packages[name] = package = new StoredPackage { Owner = owner, Name = name };
+        }
+        if (body) package.Body = text;
+        else { package.Spec = text; package.Body = null; package.Routines = SqlSession.ParseRoutines(text); }
+      }
+    }
+
+    internal void DropPackage(string name, bool body)
+    {
+      lock (packages)
+      {
+        StoredPackage package;
+        if (!packages.TryGetValue(name, out package)) throw new OraException(4043, "object " + name.ToUpperInvariant() + " does not exist");
+        if (body) package.Body = null; else packages.Remove(name);
+      }
+    }
+
+    internal StoredPackage Package(string name) { lock (packages) { StoredPackage p; return packages.TryGetValue(name, out p) ? p : null; } }
+
+    internal StoredPackage[] Packages() { lock (packages) return new List<StoredPackage>(packages.Values).ToArray(); }
+
     internal void DropSequence(string name)
     {
       lock (sequences)
@@ -117,7 +149,7 @@ namespace OracleServer
   }
 
   /// <summary>One logged-on session: its own SQLite connection and open transaction.</summary>
-  internal sealed class SqlSession : IDisposable
+  internal sealed partial class SqlSession : IDisposable
   {
     private readonly SqlEngine engine;
     private readonly SqliteConnection conn;
@@ -176,6 +208,8 @@ namespace OracleServer
       "CREATE TEMP VIEW ALL_OBJECTS AS SELECT ORA_USER() OWNER, upper(name) OBJECT_NAME, upper(type) OBJECT_TYPE FROM main.sqlite_master;" +
       "CREATE TEMP TABLE ALL_TAB_IDENTITY_COLS (OWNER VARCHAR2(128), TABLE_NAME VARCHAR2(128), COLUMN_NAME VARCHAR2(128), GENERATION_TYPE VARCHAR2(10));" +
       "CREATE TEMP TABLE ALL_USERS (USERNAME VARCHAR2(128), USER_ID NUMBER);" +
+      "CREATE TEMP TABLE ALL_ARGUMENTS (OWNER VARCHAR2(128), OBJECT_NAME VARCHAR2(128), PACKAGE_NAME VARCHAR2(128), OVERLOAD VARCHAR2(40), ARGUMENT_NAME VARCHAR2(128), POSITION NUMBER, SEQUENCE NUMBER, DATA_LEVEL NUMBER, " +
+      "DATA_TYPE VARCHAR2(30), DEFAULTED VARCHAR2(1), IN_OUT VARCHAR2(9), DATA_LENGTH NUMBER, DATA_PRECISION NUMBER, DATA_SCALE NUMBER, TYPE_OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128));" +
       "CREATE TEMP VIEW ALL_TABLES AS SELECT ORA_USER() OWNER, upper(name) TABLE_NAME, NULL TABLESPACE_NAME, 'NO' DROPPED FROM main.sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name <> 'DUAL';" +
       "CREATE TEMP VIEW USER_TABLES AS SELECT TABLE_NAME, TABLESPACE_NAME FROM ALL_TABLES;" +
       "CREATE TEMP VIEW ALL_VIEWS AS SELECT ORA_USER() OWNER, upper(name) VIEW_NAME, sql TEXT FROM main.sqlite_master WHERE type = 'view';" +
@@ -223,12 +257,13 @@ namespace OracleServer
     public void Dispose()
     {
       if (inTransaction) Exec("ROLLBACK");
+      engine.Messages.Remove(this, null);
       conn.Dispose();
     }
 
-    public void Commit() { if (inTransaction) { Exec("COMMIT"); inTransaction = false; } }
+    public void Commit() { if (inTransaction) { Exec("COMMIT"); inTransaction = false; } EndTransaction(true); }
 
-    public void Rollback() { if (inTransaction) { Exec("ROLLBACK"); inTransaction = false; } }
+    public void Rollback() { if (inTransaction) { Exec("ROLLBACK"); inTransaction = false; } EndTransaction(false); }
 
     private void Exec(string sql)
     {
@@ -294,11 +329,15 @@ namespace OracleServer
         if (row.Length == occurrences.Count && row.Length != binds.Count) binds = occurrences;
         Result block = new Result { RowCount = 1, Binds = binds, Vars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase), Outputs = new HashSet<string>(StringComparer.OrdinalIgnoreCase) };
         for (int i = 0; i < binds.Count; i++) block.Vars[binds[i]] = i < row.Length ? row[i] : null;
+        bindTypes.Clear();
+        for (int i = 0; BindTypes != null && i < binds.Count && i < BindTypes.Length; i++) bindTypes[binds[i]] = BindTypes[i];
         RunBlock(sql, block.Vars, block.Outputs);
         return block;
       }
+      if ((word == "CREATE" || word == "DROP") && PackageDdl(sql)) return new Result();
       sql = sql.TrimEnd(';', ' ', '\r', '\n', '\t', '/');
       string upper = sql.ToUpperInvariant();
+      if (upper.Contains("ALL_ARGUMENTS")) RefreshArguments();
       switch (word)
       {
         case "COMMIT": Commit(); return new Result();
@@ -528,21 +567,26 @@ namespace OracleServer
         {
           const RegexOptions options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
           Match exec = Regex.Match(statement, @"^EXECUTE\s+IMMEDIATE\s+'((?:[^']|'')*)'$", options);
-          Match assign = Regex.Match(statement, @"^:(\w+)\s*:=\s*(.+)$", options);
+          Match assign = Regex.Match(statement, @"^(:\w+|\w+\s*\.\s*\w+)\s*:=\s*(.+)$", options);
+          Match ret = Regex.Match(statement, @"^RETURN\b\s*(.*)$", options);
+          object called;
           Match into = Regex.Match(statement, @"^SELECT\s+(.*?)\s+INTO\s+(:\w+(?:\s*,\s*:\w+)*)\s+(FROM\b.*)$", options);
           Match open = Regex.Match(statement, @"^OPEN\s+:(\w+)\s+FOR\s+(.+)$", options);
           if (Regex.IsMatch(statement, @"^NULL$", RegexOptions.IgnoreCase)) continue;
           if (exec.Success) RunCore(exec.Groups[1].Value.Replace("''", "'"), null);
           else if (FirstWord(statement) == "BEGIN") RunBlock(statement, vars, outputs);
           else if (open.Success) Assign(vars, outputs, open.Groups[1].Value, RunWith(open.Groups[2].Value, vars));
+          else if (ret.Success) throw new ReturnSignal(ret.Groups[1].Value.Trim().Length > 0 ? Evaluate(ret.Groups[1].Value, vars) : null);
+          else if (assign.Success && !assign.Groups[1].Value.StartsWith(":")) { if (!SetPackageVariable(assign.Groups[1].Value, Evaluate(assign.Groups[2].Value, vars))) throw new OraException(6550, "PLS-00201: identifier '" + assign.Groups[1].Value.ToUpperInvariant() + "' must be declared"); }
+          else if (assign.Success && TryCall(assign.Groups[2].Value, vars, outputs, out called)) Assign(vars, outputs, assign.Groups[1].Value.Substring(1), called);
           else if (assign.Success || into.Success)
           {
             Result r = RunWith(assign.Success ? "SELECT " + assign.Groups[2].Value + " FROM DUAL" : "SELECT " + into.Groups[1].Value + " " + into.Groups[3].Value, vars);
             if (r.Rows.Count == 0) throw new OraException(1403, "no data found");
-            string[] targets = assign.Success ? new[] { assign.Groups[1].Value } : Regex.Split(into.Groups[2].Value.Replace(":", ""), @"\s*,\s*");
+            string[] targets = assign.Success ? new[] { assign.Groups[1].Value.Substring(1) } : Regex.Split(into.Groups[2].Value.Replace(":", ""), @"\s*,\s*");
             for (int i = 0; i < targets.Length; i++) Assign(vars, outputs, targets[i].Trim(), i < r.Rows[0].Length ? r.Rows[0][i] : null);
           }
-          else RunWith(statement, vars);
+          else if (!TryCall(statement, vars, outputs, out called)) RunWith(statement, vars);
         }
       }
       catch (Exception ex) when (swallow && (ex is OraException || ex is SqliteException))

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using Devart.Data.Oracle;
-using Devart.DbMonitor;
 using Xunit;
 
 namespace Security.Tests.P015
@@ -46,31 +45,39 @@ namespace Security.Tests.P015
     }
   
     [Fact]
-    public void TheWaitSessionRegistersTheAlertsBeforeItWaits()
+    public void AnAlertSignaledOnOneSessionReachesTheRunningAlerterOfAnotherAtCommit()
     {
-      // The stand-in has no DBMS_ALERT, so the registration fails there: the monitor shows which
-      // statement the background wait sent first, on which session.
-      MonitorHookTests.Listen(reader =>
+      using (OracleConnection receiving = new OracleConnection(server.ConnectionString()))
+      using (OracleConnection signaling = new OracleConnection(server.ConnectionString()))
       {
-        using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
-        {
-          connection.Open();
-          MonitorHookTests.Read(reader);
-          MonitorHookTests.Read(reader);
-          OracleAlerter alerter = new OracleAlerter(connection, "ORDERS");
-          Exception error = null;
-          ManualResetEvent stopped = new ManualResetEvent(false);
-          alerter.Error += (sender, e) => error = e.Error;
-          alerter.Stopped += (sender, e) => stopped.Set();
-          alerter.Running = true;
-          Assert.True(stopped.WaitOne(10000));
-          Assert.Equal(new[] { MonitorKind.OpenConnection, MonitorKind.OpenConnection }, new[] { MonitorHookTests.Read(reader).Kind, MonitorHookTests.Read(reader).Kind });
-          QueryMessage register = MonitorHookTests.Read(reader);
-          Assert.Equal("BEGIN DBMS_ALERT.REGISTER('ORDERS');END;", register.Text);
-          Assert.IsType<OracleException>(error);
-          Assert.False(alerter.Running);
-        }
-      });
+        receiving.Open();
+        signaling.Open();
+        OracleAlerter alerter = new OracleAlerter(receiving, "ORDERS") { WaitTimeout = 5 };
+        System.Collections.Concurrent.BlockingCollection<string> received = new System.Collections.Concurrent.BlockingCollection<string>();
+        ManualResetEvent stopped = new ManualResetEvent(false);
+        Exception error = null;
+        alerter.MessageReceived += (sender, e) => received.Add(e.AlertName + ":" + e.Message);
+        alerter.Error += (sender, e) => error = e.Error;
+        alerter.Stopped += (sender, e) => stopped.Set();
+        alerter.Running = true;
+        string message = null;
+        // The wait session registers on its own thread: signal until it hears one.
+        for (int i = 0; i < 50 && !received.TryTake(out message, 200); i++)
+          new OracleAlerter(signaling, "ORDERS").SignalAlerts("order 7");
+        Assert.Equal("ORDERS:order 7", message);
+        OracleTransaction transaction = signaling.BeginTransaction();
+        new OracleAlerter(signaling, "ORDERS").SignalAlerts("order 8");
+        Assert.False(received.TryTake(out message, 700));
+        transaction.Commit();
+        Assert.True(received.TryTake(out message, 5000));
+        Assert.Equal("ORDERS:order 8", message);
+        alerter.Running = false;
+        Assert.True(stopped.WaitOne(10000));
+        Assert.Null(error);
+        Assert.False(alerter.Running);
+        OracleAlerter once = new OracleAlerter(signaling, "ORDERS") { WaitTimeout = 1 };
+        Assert.Null(once.WaitForAlert());
+      }
     }
   }
 }

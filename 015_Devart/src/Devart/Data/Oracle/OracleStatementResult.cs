@@ -227,6 +227,9 @@ namespace Devart.Data.Oracle
           bind.BufferSize = 0;
           break;
       }
+      // A value type's length is its slot (as a described column's): the out value is read only for a bind with a length.
+      if (bind.CharLength == 0)
+        bind.CharLength = bind.BufferSize;
     }
 
     /// <summary>Puts one value in its slot of the row at rowOffset: the value, its indicator and its length.</summary>
@@ -318,7 +321,8 @@ namespace Devart.Data.Oracle
           continue;
         }
         object value = ReadValue(binds[i], data, values, 0);
-        parameter.Value = value ?? DBNull.Value;
+        // A NUMBER comes back as the .NET type of the parameter's OracleDbType (Integer: int).
+        parameter.Value = value != null && binds[i].TypeCode == 2 ? OracleUtils.ObjectToOracleValue(value, parameter.OracleDbType) : value ?? DBNull.Value;
       }
     }
 
