@@ -414,23 +414,27 @@ namespace OracleServer
       for (int i = 0; i < 13; i++) settings[i] = input.UB4();
       byte[] bindTypes = new byte[bindCount];
       bool[] national = new bool[bindCount]; // form 2 in the national charset: UTF-16 big-endian text
+      bool[] repeated = new bool[bindCount]; // flag 128: a name's later occurrence in SQL, sent without a value
       for (int i = 0; i < bindCount + defineCount; i++)
       {
-        int charset, form;
-        byte bindType = ReadBindDescription(out charset, out form);
-        if (i < bindCount) { bindTypes[i] = bindType; national[i] = form == 2 && charset == NationalCharset; }
+        int charset, form, flags;
+        byte bindType = ReadBindDescription(out charset, out form, out flags);
+        if (i < bindCount) { bindTypes[i] = bindType; national[i] = form == 2 && charset == NationalCharset; repeated[i] = (flags & 128) != 0; }
       }
+      int valueCount = Array.FindAll(repeated, r => !r).Length;
       // One row of values per iteration; a query sends one row whatever its prefetch count.
       List<object[]> rows = new List<object[]>();
       int expected = bindCount == 0 ? 0 : settings[7] == 1 ? 1 : Math.Max(1, settings[1]);
       while (rows.Count < expected && (input.HasData || rows.Count > 0) && input.Peek() == BindRow)
       {
         input.Byte();
-        object[] row = new object[bindCount];
-        for (int i = 0; i < bindCount; i++)
+        // With repeated names there are fewer values than placeholders: the engine shares them by name.
+        object[] row = new object[valueCount];
+        for (int i = 0, k = 0; i < bindCount; i++)
         {
+          if (repeated[i]) continue;
           byte[] value = input.Segment();
-          row[i] = national[i] && value != null ? Encoding.BigEndianUnicode.GetString(value) : OraValue.Decode(value, bindTypes[i]);
+          row[k++] = national[i] && value != null ? Encoding.BigEndianUnicode.GetString(value) : OraValue.Decode(value, bindTypes[i]);
         }
         rows.Add(row);
       }
@@ -475,11 +479,11 @@ namespace OracleServer
       output.Flush();
     }
 
-    /// <summary>One bind description as OracleBindMessage.WriteBind writes it; returns its type, charset id and form.</summary>
-    private byte ReadBindDescription(out int charset, out int form)
+    /// <summary>One bind description as OracleBindMessage.WriteBind writes it; returns its type, flags, charset id and form.</summary>
+    private byte ReadBindDescription(out int charset, out int form, out int flags)
     {
       byte type = input.Byte();
-      input.Byte(); input.Byte(); input.Byte();
+      flags = input.Byte(); input.Byte(); input.Byte();
       input.UB4(); input.UB4(); input.UB4();
       input.SizedBytes();
       input.UB2();
@@ -563,7 +567,9 @@ namespace OracleServer
 
     private static bool IsOut(Result result, int index)
     {
-      return index < result.Binds.Count && result.Outputs.Contains(result.Binds[index]);
+      // Every bind of a block that assigned any goes back with its value after the run: the
+      // description does not say which ones the client declared out or in-out.
+      return index < result.Binds.Count;
     }
 
     /// <summary>Column descriptions as ExecuteRequest.ReadDescribe and OracleBindMessage.ReadBind read them.</summary>
