@@ -526,6 +526,7 @@ namespace OracleServer
           output.Byte(BindRow);
           for (int i = 0; i < columns.Length; i++)
           {
+            if (columns[i].Type == 102) { CursorValue((Result) row[i]); continue; }
             try { output.Clr(OraValue.Encode(row[i], columns[i].Type)); }
             catch (OraException) { output.Clr(null); }
           }
@@ -552,17 +553,21 @@ namespace OracleServer
         object value = result.Vars[result.Binds[i]];
         Result rows = value as Result;
         if (rows != null)
-        {
-          int id = NewCursor();
-          cursors[id].Result = rows;
-          cursors[id].Described = true;
-          output.Byte(1);
-          DescribeBody(rows.Columns);
-          output.UB2(id);
-        }
+          CursorValue(rows);
         else
           output.Clr(national[i] && value != null ? Encoding.BigEndianUnicode.GetBytes(Convert.ToString(value)) : OraValue.Encode(value, bindTypes[i]));
       }
+    }
+
+    /// <summary>A REF CURSOR value (an out bind or a CURSOR() column): a byte 1, the cursor's description and its new id.</summary>
+    private void CursorValue(Result rows)
+    {
+      int id = NewCursor();
+      cursors[id].Result = rows;
+      cursors[id].Described = true;
+      output.Byte(1);
+      DescribeBody(rows.Columns);
+      output.UB2(id);
     }
 
     private static bool IsOut(Result result, int index)

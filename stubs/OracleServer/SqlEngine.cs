@@ -375,6 +375,7 @@ namespace OracleServer
           break;
         case "SELECT":
           sql = Regex.Replace(sql, @"\s+FOR\s+UPDATE(\s+OF\s+.*?)?(\s+(NOWAIT|SKIP\s+LOCKED|WAIT\s+\d+))?$", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+          if (Regex.IsMatch(sql, @"\bCURSOR\s*\(", RegexOptions.IgnoreCase)) return RunWithCursors(sql, bindRows);
           break;
         case "TRUNCATE":
           sql = Regex.Replace(sql, @"^TRUNCATE\s+TABLE", "DELETE FROM", RegexOptions.IgnoreCase);

@@ -231,7 +231,7 @@ namespace Devart.Data.Oracle
     }
 
     // A query of one table: its select list (group 1) and the table, owner-qualified or not (2).
-    private static readonly Regex singleTable = new Regex(@"^\s*SELECT\s+(.+?)\s+FROM\s+((?:""[^""]+""|[\w$#]+)(?:\.(?:""[^""]+""|[\w$#]+))?)(?:\s+(?!WHERE\b|ORDER\b|GROUP\b|FOR\b)[\w$#]+)?\s*(?:$|WHERE\b|ORDER\b|FOR\b)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+    private static readonly Regex singleTable = new Regex(@"^\s*SELECT\s+((?:[^()]|\((?<d>)|\)(?<-d>))+?)(?(d)(?!))\s+FROM\s+((?:""[^""]+""|[\w$#]+)(?:\.(?:""[^""]+""|[\w$#]+))?)(?:\s+(?!WHERE\b|ORDER\b|GROUP\b|FOR\b)[\w$#]+)?\s*(?:$|WHERE\b|ORDER\b|FOR\b)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
     private static readonly Regex plainColumn = new Regex(@"^(?:(?:""[^""]+""|[\w$#]+)\.)*(""[^""]+""|[\w$#]+)$");
 
     /// <summary>
@@ -270,6 +270,16 @@ namespace Devart.Data.Oracle
         owner = name.Length > 1 ? Normalize(name[0]) : null;
         string list = query.Groups[1].Value.Trim();
         items = list == "*" ? null : SplitList(list);
+        // A table's star (t.*) in a longer list stands for the columns the list does not name.
+        int star = items == null ? -1 : Array.FindIndex(items, item => Regex.IsMatch(item, @"^(?:(?:""[^""]+""|[\w$#]+)\.)?\*$"));
+        if (star >= 0)
+        {
+          ArrayList expanded = new ArrayList(items);
+          expanded.RemoveAt(star);
+          for (int k = 0; k <= FieldCount - items.Length; k++)
+            expanded.Insert(star + k, source.GetName(star + k));
+          items = (string[])expanded.ToArray(typeof(string));
+        }
         if ((behavior & CommandBehavior.KeyInfo) != 0 && connection != null)
           using (OracleCommand command = new OracleCommand("SELECT c.COLUMN_NAME FROM ALL_CONS_COLUMNS c, ALL_CONSTRAINTS k WHERE k.OWNER = c.OWNER AND k.CONSTRAINT_NAME = c.CONSTRAINT_NAME"
             + " AND k.CONSTRAINT_TYPE = 'P' AND k.TABLE_NAME = :name AND k.OWNER = " + (owner != null ? ":owner" : "USER"), connection))

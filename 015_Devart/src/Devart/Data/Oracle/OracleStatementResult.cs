@@ -84,6 +84,16 @@ namespace Devart.Data.Oracle
       }
     }
 
+    /// <summary>The rows of a cursor the server opened for a CURSOR() column.</summary>
+    private OracleStatementResult(OracleConnectionCore connection, StringValue cursor, OracleNumberMappingCollection numberMappings)
+    {
+      this.connection = connection;
+      this.numberMappings = numberMappings;
+      fetchSize = DefaultFetchSize;
+      pending.Enqueue(cursor);
+      NextResult();
+    }
+
     /// <summary>A stored procedure runs as a PL/SQL block with its parameters in order, a return value assigned first.</summary>
     private static string GetText(OracleCommand command)
     {
@@ -399,6 +409,9 @@ namespace Devart.Data.Oracle
           case 101:
             slot = 8;
             break;
+          case 102:
+            slot = 2;
+            break;
           case 23:
           case 24:
           case 113:
@@ -467,6 +480,8 @@ namespace Devart.Data.Oracle
           return typeof(double);
         case 23:
           return typeof(byte[]);
+        case 102:
+          return typeof(OracleDataReader);
         default:
           return typeof(string);
       }
@@ -520,6 +535,9 @@ namespace Devart.Data.Oracle
       for (int i = 0; i < columns.Length && i < values.Length; i++)
       {
         values[i] = ReadValue(columns[i], rows, rowValues, rowIndex * rowSize);
+        // A CURSOR() column's value is a reader over the cursor the server opened for the row.
+        if (values[i] != null && columns[i].TypeCode == 102)
+          values[i] = new OracleDataReader(new OracleStatementResult(connection, new OracleStatement(connection, (short)(rows[columns[i].Offset + rowIndex * rowSize] | (rows[columns[i].Offset + rowIndex * rowSize + 1] << 8)), 3, RowDescriptor.Kind2), numberMappings), null, CommandBehavior.Default);
         if (values[i] != null && numberTypes[i] != null)
           values[i] = numberTypes[i] == typeof(bool) ? (decimal)values[i] != 0 : Convert.ChangeType(values[i], numberTypes[i], System.Globalization.CultureInfo.InvariantCulture);
       }
