@@ -527,6 +527,7 @@ namespace OracleServer
           for (int i = 0; i < columns.Length; i++)
           {
             if (columns[i].Type == 102) { CursorValue((Result) row[i]); continue; }
+            if (columns[i].Type == 108) { ObjectValue(row[i] as byte[]); continue; }
             try { output.Clr(OraValue.Encode(row[i], columns[i].Type)); }
             catch (OraException) { output.Clr(null); }
           }
@@ -556,6 +557,8 @@ namespace OracleServer
           CursorValue(rows);
         else
           output.Clr(national[i] && value != null ? Encoding.BigEndianUnicode.GetBytes(Convert.ToString(value)) : OraValue.Encode(value, bindTypes[i]));
+        // A LONG / LONG RAW value read piecewise ends with its indicator and a second 16-bit field.
+        if (bindTypes[i] == 8 || bindTypes[i] == 24) { output.UB2(0); output.UB2(0); }
       }
     }
 
@@ -568,6 +571,16 @@ namespace OracleServer
       output.Byte(1);
       DescribeBody(rows.Columns);
       output.UB2(id);
+    }
+
+    /// <summary>An object value in a row: three empty fields, a 16-bit field, the image length, a 16-bit field, then the image (none for NULL).</summary>
+    private void ObjectValue(byte[] image)
+    {
+      output.UB4(0); output.UB4(0); output.UB4(0);
+      output.UB2(0);
+      output.UB4(image == null ? 0 : image.Length);
+      output.UB2(0);
+      if (image != null) output.Clr(image);
     }
 
     private static bool IsOut(Result result, int index)
@@ -601,7 +614,7 @@ namespace OracleServer
       foreach (Column c in columns)
       {
         bool text = c.Type == 1 || c.Type == 96;
-        output.Byte(c.Type);
+        output.Byte(c.Type == 108 ? 109 : c.Type); // a named type's columns say 109
         output.Byte(0);
         output.Byte(c.Precision);
         output.Compressed(c.Scale);
@@ -615,7 +628,8 @@ namespace OracleServer
         output.Byte(1);                // nullable
         output.Byte(0);
         output.LengthString(c.Name);
-        output.UB4(0); output.UB4(0);  // no schema, no type name
+        if (c.TypeName != null) { output.LengthString(c.TypeOwner); output.LengthString(c.TypeName); }
+        else { output.UB4(0); output.UB4(0); }  // no schema, no type name
       }
     }
 

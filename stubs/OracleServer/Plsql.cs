@@ -302,6 +302,18 @@ namespace OracleServer
           SetArg(args, 0, vars, outputs, unpackBuffer[0][1]);
           unpackBuffer.RemoveAt(0);
           return true;
+        case "DBMS_PICKLER.GET_TYPE_SHAPE":
+        {
+          // (owner, name, out type id, out record length, out shape, out extra): 0 when the type is there.
+          ObjectType type = engine.Type(Text(Arg(args, 1, vars)));
+          if (type == null || !string.Equals(type.Owner, Text(Arg(args, 0, vars)), StringComparison.OrdinalIgnoreCase)) { result = 1L; return true; }
+          SetArg(args, 2, vars, outputs, type.Oid);
+          SetArg(args, 3, vars, outputs, 0L);
+          SetArg(args, 4, vars, outputs, Shape(type));
+          SetArg(args, 5, vars, outputs, null);
+          result = 0L;
+          return true;
+        }
         case "DBMS_PIPE.RESET_BUFFER":
           packBuffer.Clear();
           return true;

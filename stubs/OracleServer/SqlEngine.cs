@@ -24,6 +24,7 @@ namespace OracleServer
     public string Name;
     public byte Type;
     public int Length, Precision, Scale;
+    public string TypeOwner, TypeName; // an object column's type
   }
 
   internal sealed class Result
@@ -39,7 +40,7 @@ namespace OracleServer
   }
 
   /// <summary>The database all sessions share, its users and its sequences.</summary>
-  public sealed class SqlEngine
+  public sealed partial class SqlEngine
   {
     private readonly string connectionString;
     private readonly Dictionary<string, string> users = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -208,6 +209,8 @@ namespace OracleServer
       "CREATE TEMP VIEW ALL_OBJECTS AS SELECT ORA_USER() OWNER, upper(name) OBJECT_NAME, upper(type) OBJECT_TYPE FROM main.sqlite_master;" +
       "CREATE TEMP TABLE ALL_TAB_IDENTITY_COLS (OWNER VARCHAR2(128), TABLE_NAME VARCHAR2(128), COLUMN_NAME VARCHAR2(128), GENERATION_TYPE VARCHAR2(10));" +
       "CREATE TEMP TABLE ALL_USERS (USERNAME VARCHAR2(128), USER_ID NUMBER);" +
+      "CREATE TEMP TABLE ALL_TYPES (OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128), TYPE_OID RAW(16), TYPECODE VARCHAR2(30), ATTRIBUTES NUMBER);" +
+      "CREATE TEMP TABLE ALL_TYPE_ATTRS (OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128), ATTR_NAME VARCHAR2(128), ATTR_TYPE_OWNER VARCHAR2(128), ATTR_TYPE_NAME VARCHAR2(128), CHARACTER_SET_NAME VARCHAR2(44), ATTR_NO NUMBER);" +
       "CREATE TEMP TABLE ALL_ARGUMENTS (OWNER VARCHAR2(128), OBJECT_NAME VARCHAR2(128), PACKAGE_NAME VARCHAR2(128), OVERLOAD VARCHAR2(40), ARGUMENT_NAME VARCHAR2(128), POSITION NUMBER, SEQUENCE NUMBER, DATA_LEVEL NUMBER, " +
       "DATA_TYPE VARCHAR2(30), DEFAULTED VARCHAR2(1), IN_OUT VARCHAR2(9), DATA_LENGTH NUMBER, DATA_PRECISION NUMBER, DATA_SCALE NUMBER, TYPE_OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128));" +
       "CREATE TEMP VIEW ALL_TABLES AS SELECT ORA_USER() OWNER, upper(name) TABLE_NAME, NULL TABLESPACE_NAME, 'NO' DROPPED FROM main.sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name <> 'DUAL';" +
@@ -308,6 +311,7 @@ namespace OracleServer
     {
       try
       {
+        RefreshTypes();
         return RunCore(sql.Trim(), bindRows);
       }
       catch (SqliteException ex)
@@ -334,7 +338,12 @@ namespace OracleServer
         RunBlock(sql, block.Vars, block.Outputs);
         return block;
       }
-      if ((word == "CREATE" || word == "DROP") && PackageDdl(sql)) return new Result();
+      if (word == "CREATE" || word == "DROP")
+      {
+        string instead = TypeDdl(sql);
+        if (instead == "" || instead == null && PackageDdl(sql)) return new Result();
+        if (instead != null) sql = instead;
+      }
       sql = sql.TrimEnd(';', ' ', '\r', '\n', '\t', '/');
       string upper = sql.ToUpperInvariant();
       if (upper.Contains("ALL_ARGUMENTS")) RefreshArguments();
@@ -504,7 +513,8 @@ namespace OracleServer
           else if (name == "SYSTIMESTAMP") declared[i] = "TIMESTAMP";
           // Unquoted names are upper case on the server; a name quoted in the text keeps its case.
           if (sql.IndexOf("\"" + name + "\"", StringComparison.Ordinal) < 0) name = name.ToUpperInvariant();
-          result.Columns[i] = Describe(name, declared[i], result.Rows, i);
+          ObjectType type = engine.Type(declared[i]);
+          result.Columns[i] = type != null ? new Column { Name = name, Type = 108, TypeOwner = type.Owner, TypeName = type.Name } : Describe(name, declared[i], result.Rows, i);
         }
       }
       result.RowCount = result.Rows.Count;
@@ -765,6 +775,7 @@ namespace OracleServer
       switch (type)
       {
         case 2:
+        case 3:
           decimal d;
           if (value is long) d = (long) value;
           else if (value is double) d = ToDecimal((double) value);
@@ -817,6 +828,7 @@ namespace OracleServer
       switch (type)
       {
         case 2:
+        case 3:
         case 6:
           decimal d = DecodeNumber(value);
           if (d == decimal.Truncate(d) && d >= long.MinValue && d <= long.MaxValue) return (long) d;

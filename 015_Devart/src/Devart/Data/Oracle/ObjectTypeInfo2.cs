@@ -95,6 +95,8 @@ namespace Devart.Data.Oracle
 				offset += 2;
 				binds[0].Offset = offset;
 				binds[0].BufferSize = 4;
+				// The out binds' lengths (as the strings' CharLength): the value is read only for a bind with a length.
+				binds[0].CharLength = 4;
 				offset += binds[0].BufferSize;
 				binds[1].Name = "2";
 				binds[1].TypeCode = 5;
@@ -123,6 +125,7 @@ namespace Devart.Data.Oracle
 				offset += 2;
 				binds[3].Offset = offset;
 				binds[3].BufferSize = 16;
+				binds[3].CharLength = 16;
 				offset += binds[3].BufferSize;
 				binds[4].Name = "5";
 				binds[4].TypeCode = 3;
@@ -130,6 +133,7 @@ namespace Devart.Data.Oracle
 				offset += 2;
 				binds[4].Offset = offset;
 				binds[4].BufferSize = 4;
+				binds[4].CharLength = 4;
 				offset += binds[4].BufferSize;
 				binds[5].Name = "6";
 				binds[5].TypeCode = 24;
@@ -355,9 +359,9 @@ namespace Devart.Data.Oracle
 				binds[0].Indicator = offset;
 				offset += 2;
 				binds[0].LengthOffset = offset;
-				// The RAW bind carries its actual length in the slot at p, so the id is not
-				// padded.
-				buffer[offset] = (byte)typeId.Length;
+				// The RAW bind carries its actual length in the slot at p (big-endian, as the row
+				// writer reads it), so the id is not padded.
+				buffer[offset + 1] = (byte)typeId.Length;
 				offset += 2;
 				binds[0].Offset = offset;
 				binds[0].BufferSize = typeId.Length;

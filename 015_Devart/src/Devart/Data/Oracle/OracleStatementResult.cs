@@ -38,6 +38,8 @@ namespace Devart.Data.Oracle
     private readonly string commandText;
     // The connection's NumberMappings, and the .NET type each NUMBER column is read as by them (null: decimal).
     private readonly OracleNumberMappingCollection numberMappings;
+    // The command's connection: object values are read on it.
+    private readonly OracleConnection owner;
     private Type[] numberTypes;
 
     public OracleStatementResult(OracleConnectionCore connection, OracleCommand command, CommandBehavior behavior)
@@ -45,6 +47,7 @@ namespace Devart.Data.Oracle
       this.connection = connection;
       commandText = command.CommandType != CommandType.StoredProcedure ? GetText(command) : null;
       numberMappings = command.Connection != null ? command.Connection.NumberMappings : null;
+      owner = command.Connection;
       fetchSize = command.FetchSize > 0 ? command.FetchSize : ((behavior & CommandBehavior.SingleRow) != 0 ? 1 : DefaultFetchSize);
       StringValue executed = connection.GetConverter().CreateStatementHandle(connection, false);
       try
@@ -412,6 +415,12 @@ namespace Devart.Data.Oracle
           case 102:
             slot = 2;
             break;
+          case 108:
+            // An object column is fetched as its image in the type the describe names.
+            string[] name = columns[i].ObjectTypeName.Split('.');
+            columns[i].TypeInfo = connection.GetOrCreateObject(ObjectTypeInfo.Create(OracleUtils.UnQuote(name[0]), OracleUtils.UnQuote(name[1]), connection));
+            slot = 1;
+            break;
           case 23:
           case 24:
           case 113:
@@ -482,6 +491,8 @@ namespace Devart.Data.Oracle
           return typeof(byte[]);
         case 102:
           return typeof(OracleDataReader);
+        case 108:
+          return typeof(OracleObject);
         default:
           return typeof(string);
       }
@@ -535,6 +546,11 @@ namespace Devart.Data.Oracle
       for (int i = 0; i < columns.Length && i < values.Length; i++)
       {
         values[i] = ReadValue(columns[i], rows, rowValues, rowIndex * rowSize);
+        if (columns[i].TypeCode == 108)
+        {
+          byte[] image = (byte[])rowValues[columns[i].Offset + rowIndex * rowSize];
+          values[i] = image == null ? null : new OracleObject((IObjectAccessor)((ObjectTypeInfo2)columns[i].TypeInfo).CreateSerializer(owner).Deserialize(image), owner, false);
+        }
         // A CURSOR() column's value is a reader over the cursor the server opened for the row.
         if (values[i] != null && columns[i].TypeCode == 102)
           values[i] = new OracleDataReader(new OracleStatementResult(connection, new OracleStatement(connection, (short)(rows[columns[i].Offset + rowIndex * rowSize] | (rows[columns[i].Offset + rowIndex * rowSize + 1] << 8)), 3, RowDescriptor.Kind2), numberMappings), null, CommandBehavior.Default);
