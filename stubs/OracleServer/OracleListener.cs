@@ -378,6 +378,8 @@ namespace OracleServer
         return;
       }
       sql = engine.Open(user);
+      NetworkStream network = stream as NetworkStream;
+      if (network != null) sql.Interrupted = () => network.DataAvailable;
       output.Byte(Parameters);
       output.UB2(3);
       Pair("AUTH_VERSION_NO", Encoding.ASCII.GetBytes("0"), 0);
@@ -474,9 +476,23 @@ namespace OracleServer
       }
       catch (OraException ex)
       {
+        if (ex.Code == 1013) Break();
         StatusBlock(ex.Code, ex.Message, 0, cursorId);
       }
       output.Flush();
+    }
+
+    /// <summary>
+    /// A call the client broke off: its break marker is read, a break marker goes back, the
+    /// client's reset marker is awaited and a reset marker sent; the call's error status follows.
+    /// </summary>
+    private void Break()
+    {
+      byte[] breakMarker = { 1, 0, 1 }, resetMarker = { 1, 0, 2 };
+      input.ReadPacket();
+      output.SendPacket(Tns.Marker, breakMarker);
+      while (input.ReadPacket() != Tns.Marker || input.Packet[10] != 2) { }
+      output.SendPacket(Tns.Marker, resetMarker);
     }
 
     /// <summary>One bind description as OracleBindMessage.WriteBind writes it; returns its type, flags, charset id and form.</summary>

@@ -65,9 +65,16 @@ namespace OracleServer
             }
           double left = (end - DateTime.UtcNow).TotalMilliseconds;
           if (left <= 0) { name = message = null; return 1; }
-          Monitor.Wait(gate, (int) Math.Min(left, int.MaxValue));
+          Pause(session, left);
         }
       }
+    }
+
+    /// <summary>Waits (gate held) up to the time left, a short slice at a time: a break from the client cancels the call (ORA-01013).</summary>
+    private void Pause(SqlSession session, double left)
+    {
+      if (session.Interrupted != null && session.Interrupted()) throw new OraException(1013, "user requested cancel of current operation");
+      Monitor.Wait(gate, (int) Math.Min(left, 200));
     }
 
     public void Send(string pipe, List<object[]> items)
@@ -82,7 +89,7 @@ namespace OracleServer
     }
 
     /// <summary>The pipe's next message, or null when none came within the timeout.</summary>
-    public List<object[]> Receive(string pipe, double seconds)
+    public List<object[]> Receive(SqlSession session, string pipe, double seconds)
     {
       DateTime end = DateTime.UtcNow.AddSeconds(Math.Min(seconds, 86400000));
       lock (gate)
@@ -93,7 +100,7 @@ namespace OracleServer
           if (pipes.TryGetValue(pipe, out queue) && queue.Count > 0) return queue.Dequeue();
           double left = (end - DateTime.UtcNow).TotalMilliseconds;
           if (left <= 0) return null;
-          Monitor.Wait(gate, (int) Math.Min(left, int.MaxValue));
+          Pause(session, left);
         }
       }
     }
@@ -127,6 +134,8 @@ namespace OracleServer
     private readonly List<object[]> packBuffer = new List<object[]>();  // item type code, value
     private List<object[]> unpackBuffer = new List<object[]>();
     private readonly Dictionary<string, Dictionary<string, object>> packageState = new Dictionary<string, Dictionary<string, object>>(StringComparer.OrdinalIgnoreCase);
+    // True when the client sent something during the call (a break).
+    public Func<bool> Interrupted;
     // The wire types of the running block's binds (by name), as the client described them.
     public byte[] BindTypes;
     private readonly Dictionary<string, byte> bindTypes = new Dictionary<string, byte>(StringComparer.OrdinalIgnoreCase);
@@ -287,7 +296,7 @@ namespace OracleServer
           return true;
         case "DBMS_PIPE.RECEIVE_MESSAGE":
         {
-          List<object[]> message = engine.Messages.Receive(Text(Arg(args, 0, vars)), args.Count > 1 ? Convert.ToDouble(Arg(args, 1, vars), CultureInfo.InvariantCulture) : 86400000);
+          List<object[]> message = engine.Messages.Receive(this, Text(Arg(args, 0, vars)), args.Count > 1 ? Convert.ToDouble(Arg(args, 1, vars), CultureInfo.InvariantCulture) : 86400000);
           if (message != null) unpackBuffer = message;
           result = message != null ? 0L : 1L;
           return true;

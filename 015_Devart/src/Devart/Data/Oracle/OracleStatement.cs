@@ -1242,6 +1242,12 @@ namespace Devart.Data.Oracle
         }
 
         /// <summary>The bind names in order of first use, as the SQL spells them (":NAME"), for binding by position.</summary>
+        /// <summary>The command's timeout in seconds (0: none): a call running longer is broken off.</summary>
+        internal void SetTimeout(int seconds)
+        {
+            this.ddp = seconds;
+        }
+
         internal string[] GetBindNames()
         {
             string[] names = new string[this.ddx == null ? 0 : this.ddx.Count];

@@ -53,6 +53,7 @@ namespace Devart.Data.Oracle
       try
       {
         executed.SetCommandText(GetText(command));
+        ((OracleStatement)executed).SetTimeout(command.CommandTimeout);
         BindParameterInfo[] binds = null;
         byte[] bindData = null;
         Hashtable bindValues = new Hashtable();
