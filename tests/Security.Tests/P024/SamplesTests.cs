@@ -9,8 +9,7 @@ using Xunit;
 
 namespace Security.Tests.P024
 {
-  // The sample browser and the geometry demo under xvfb-run. The stand-in server's wire path does
-  // not run yet, so these drive what runs without one.
+  // The sample browser and the geometry demo under xvfb-run; neither needs a server.
   public class SamplesTests
   {
     private static void Pump()
