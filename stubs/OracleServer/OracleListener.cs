@@ -435,6 +435,8 @@ namespace OracleServer
         for (int i = 0, k = 0; i < bindCount; i++)
         {
           if (repeated[i]) continue;
+          // An object (109): three empty fields, a 16-bit field, the image length, a 16-bit field, the image.
+          if (bindTypes[i] == 109) { input.SizedBytes(); input.SizedBytes(); input.SizedBytes(); input.UB2(); int size = input.UB4(); input.UB2(); row[k++] = size > 0 ? input.Segment() : null; continue; }
           byte[] value = input.Segment();
           row[k++] = national[i] && value != null ? Encoding.BigEndianUnicode.GetString(value) : OraValue.Decode(value, bindTypes[i]);
         }

@@ -158,6 +158,12 @@ namespace Devart.Data.Oracle
           for (int row = 0; row < iterations; row++)
             length = Math.Max(length, ValueLength(ElementOf(parameter, row, iterations)));
         SetType(ref binds[i], parameter, length);
+        if (parameter.OracleDbType == OracleDbType.Object)
+        {
+          // An object goes as its pickled image, in the type of its value (else the one the parameter names).
+          binds[i].TypeCode = 108;
+          binds[i].TypeInfo = connection.GetOrCreateObject(parameter.Value is DbObjectBase ? ((DbObjectBase)parameter.Value).GetObjectType() : DbObjectBase.FindType(parameter.ObjectTypeName, command.Connection));
+        }
         binds[i].Offset = size;
         size += binds[i].BufferSize + 1;
         binds[i].Indicator = size;
@@ -271,6 +277,9 @@ namespace Devart.Data.Oracle
           case 12:
           case 180:
             length = WriteDate(data, offset, value is OracleTimeStamp ? ((OracleTimeStamp)value).Value : Convert.ToDateTime(value, System.Globalization.CultureInfo.InvariantCulture), bind.TypeCode == 180);
+            break;
+          case 108:
+            values[offset] = ((ObjectTypeInfo2)bind.TypeInfo).CreateSerializer(null).Serialize(value);
             break;
           case 23:
             byte[] bytes = value is Guid ? ((Guid)value).ToByteArray() : (byte[])value;
