@@ -11,7 +11,8 @@ namespace Devart.Common
   public abstract class DbCommandBase : DbCommand
   {
     private string commandText = string.Empty;
-    private int commandTimeout = 30;
+    // No limit unless set (as the connection string's Default Command Timeout, 0): the alerter and pipe wait up to a day.
+    private int commandTimeout;
     private CommandType commandType = CommandType.Text;
     private bool designTimeVisible = true;
     private UpdateRowSource updatedRowSource = UpdateRowSource.Both;
@@ -34,7 +35,7 @@ namespace Devart.Common
       }
     }
 
-    [DefaultValue(30)]
+    [DefaultValue(0)]
     public override int CommandTimeout
     {
       get { return commandTimeout; }
