@@ -104,6 +104,15 @@ namespace Devart.Common.Entity
     /// </summary>
     public bool? ThreadColumnTypeCasingConventionCompatibilityServer { get; set; }
 
+    /// <summary>
+    /// Dropping all schema objects leaves the sequences of identity columns (ISEQ$$_...), which
+    /// go with their tables from Oracle 12 on.
+    /// </summary>
+    internal bool IsFullDropMode()
+    {
+      return IsVersion12OrHigher;
+    }
+
     public bool IsVersion12OrHigher
     {
       get { return ServerType == OracleServerType.Oracle && Version.Major >= 12; }

@@ -6,6 +6,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.Entity.Core.Metadata.Edm;
 using System.Text;
+using Devart.Common.Entity.Migrations;
 using System.Globalization;
 
 namespace Devart.Common.Entity
@@ -38,7 +39,7 @@ namespace Devart.Common.Entity
 
     private ProviderOptions options;
 
-    private TableDefinitionFactory tableFactory;
+    private ProviderServicesBase tableFactory;
 
     private DbActionFactory statementFactory;
 
@@ -106,11 +107,11 @@ namespace Devart.Common.Entity
 
     protected abstract ProviderOptions GetProviderOptions();
 
-    protected abstract SchemaDefaults GetSchemaDefaults();
+    protected abstract ClauseBuilder GetSchemaDefaults();
 
     protected abstract ScriptBatchFactory GetScriptBatchFactory();
 
-    protected abstract TableDefinitionFactory GetTableFactory();
+    protected abstract ProviderServicesBase GetTableFactory();
 
     protected abstract DbActionFactory GetStatementFactory();
 
@@ -118,7 +119,7 @@ namespace Devart.Common.Entity
 
     protected virtual void CreateTable(EntitySet entitySet)
     {
-      TableDefinition table = this.TableFactory.CreateTable();
+      SchemaFactory table = this.TableFactory.CreateTable();
       table.SetQuotedName(this.SetTableNames(entitySet, (IQualifiedName) table));
       if (this.WriteComments)
       {
@@ -134,7 +135,7 @@ namespace Devart.Common.Entity
       {
         DatabaseScriptGenerator.ColumnNameMatcher matcher = new DatabaseScriptGenerator.ColumnNameMatcher();
         matcher.Property = entitySet.ElementType.Properties[index];
-        ColumnDefinition column = this.TableFactory.CreateColumn();
+        ActionDefinition column = this.TableFactory.CreateColumn();
         column.SetQuotedName(this.QuoteName(this.GetRawName(matcher.Property.Name)));
         column.IsNullable = matcher.Property.Nullable;
         StoreGeneratedPattern pattern = EdmMetadataExtensions.GetStoreGeneratedPattern(matcher.Property);
@@ -226,7 +227,7 @@ namespace Devart.Common.Entity
     /// one. A one-character value is always wrapped: "abc" becomes "'abc'", "x" becomes "'x'", and
     /// "'abc'" stays as it is. An empty or null default is returned unchanged.
     /// </summary>
-    protected virtual string GetDefaultValue(ColumnDefinition column, EdmProperty property, PrimitiveTypeKind typeKind)
+    protected virtual string GetDefaultValue(ActionDefinition column, EdmProperty property, PrimitiveTypeKind typeKind)
     {
       string defaultValue = EdmMetadataExtensions.GetDefaultValueText((EdmMember) property);
       if (typeKind == PrimitiveTypeKind.String && !string.IsNullOrEmpty(defaultValue) && (defaultValue.Length == 1 || defaultValue[0] != '\'' && defaultValue[defaultValue.Length - 1] != '\''))
@@ -234,11 +235,11 @@ namespace Devart.Common.Entity
       return defaultValue;
     }
 
-    protected virtual void ConfigureColumn(ColumnDefinition column, EdmProperty property, PrimitiveTypeKind typeKind)
+    protected virtual void ConfigureColumn(ActionDefinition column, EdmProperty property, PrimitiveTypeKind typeKind)
     {
     }
 
-    protected virtual void AssignPrimaryKey(TableDefinition table, EntitySet entitySet)
+    protected virtual void AssignPrimaryKey(SchemaFactory table, EntitySet entitySet)
     {
       PrimaryKeyDefinition primaryKey = this.BuildPrimaryKey(entitySet);
       table.SetPrimaryKey(primaryKey);
@@ -284,7 +285,7 @@ namespace Devart.Common.Entity
       this.statements.Add((NamedValueActionBase) action);
     }
 
-    protected void AssignForeignKeys(TableDefinition table, EntitySet entitySet)
+    protected void AssignForeignKeys(SchemaFactory table, EntitySet entitySet)
     {
       foreach (AssociationSet associationSet in this.GetAssociationSets())
       {
@@ -358,7 +359,7 @@ namespace Devart.Common.Entity
       constraint = matcher.Constraint;
     }
 
-    private void CreateForeignKeyIndexes(TableDefinition table)
+    private void CreateForeignKeyIndexes(SchemaFactory table)
     {
       if (table.GetForeignKeys() == null)
         return;
@@ -379,12 +380,12 @@ namespace Devart.Common.Entity
         matcher.ForeignKey = foreignKeyActions[index];
         // The table is found by comparing its quoted name with the key's table name, so both must
         // be built the same way. First throws if no table action matches.
-        TableDefinition table = Enumerable.First<TableAction>(Enumerable.OfType<TableAction>((IEnumerable) this.statements), new Func<TableAction, bool>(matcher.MatchesTable)).Table;
+        SchemaFactory table = Enumerable.First<TableAction>(Enumerable.OfType<TableAction>((IEnumerable) this.statements), new Func<TableAction, bool>(matcher.MatchesTable)).Table;
         this.CreateForeignKeyIndex(matcher.ForeignKey.ForeignKey, table);
       }
     }
 
-    private void CreateForeignKeyIndex(ForeignKeyDefinition foreignKey, TableDefinition table)
+    private void CreateForeignKeyIndex(ForeignKeyDefinition foreignKey, SchemaFactory table)
     {
       DatabaseScriptGenerator.ForeignKeyIndexMatcher matcher = new DatabaseScriptGenerator.ForeignKeyIndexMatcher();
       matcher.Key = foreignKey;
@@ -408,9 +409,9 @@ namespace Devart.Common.Entity
     /// schema workaround says to omit it. Columns are copied so the index does not share the key's
     /// list.
     /// </summary>
-    protected virtual IndexDefinition BuildIndex(ForeignKeyDefinition foreignKey, TableDefinition table)
+    protected virtual FunctionLoader BuildIndex(ForeignKeyDefinition foreignKey, SchemaFactory table)
     {
-      IndexDefinition index = this.TableFactory.CreateIndex();
+      FunctionLoader index = this.TableFactory.CreateIndex();
       index.IsUnique = false;
       string name = this.QuoteName(this.GetIndexName(foreignKey.GetName()));
       if (this.Options.OmitIndexSchema() || ProviderSettings.Workarounds().IgnoreSchemaName())
@@ -425,7 +426,7 @@ namespace Devart.Common.Entity
       return index;
     }
 
-    protected virtual bool ShouldCreateIndex(ForeignKeyDefinition foreignKey, TableDefinition table)
+    protected virtual bool ShouldCreateIndex(ForeignKeyDefinition foreignKey, SchemaFactory table)
     {
       return true;
     }
@@ -498,9 +499,9 @@ namespace Devart.Common.Entity
     {
       this.OnBeginScript();
       List<EntitySet> entitySets = this.GetEntitySets();
-      if (ProviderSettings.ScriptOptions().SchemaOptions().DeleteBehaviour() == DeleteDatabaseBehaviour.Schema || ProviderSettings.ScriptOptions().SchemaOptions().DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
+      if (ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour == DeleteDatabaseBehaviour.Schema || ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour == DeleteDatabaseBehaviour.Database)
       {
-        if (ProviderSettings.ScriptOptions().SchemaOptions().DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
+        if (ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour == DeleteDatabaseBehaviour.Database)
           this.RejectCreateDatabase();
         string[] extraSchemas = this.GetExtraSchemas();
         // Schema work is skipped when there are no tables and no extra schemas. GetSchemaNames
@@ -518,8 +519,8 @@ namespace Devart.Common.Entity
           this.RemoveExcludedSchemas(schemas);
           // The default schema is taken out last, after extra schemas are merged and exclusions
           // applied, so it is never created here even if named explicitly.
-          if (schemas.Contains(SchemaDefaults.DefaultSchemaName))
-            schemas.Remove(SchemaDefaults.DefaultSchemaName);
+          if (schemas.Contains(ClauseBuilder.DefaultSchemaName))
+            schemas.Remove(ClauseBuilder.DefaultSchemaName);
           this.CreateSchemas(schemas);
         }
       }
@@ -626,7 +627,7 @@ namespace Devart.Common.Entity
       this.OnBeginScript();
       List<EntitySet> entitySets = this.GetEntitySets();
       bool isEmpty = entitySets.Count == 0;
-      if (ProviderSettings.ScriptOptions().SchemaOptions().DeleteBehaviour() == DeleteDatabaseBehaviour.Tables)
+      if (ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour == DeleteDatabaseBehaviour.ModelObjectsOnly)
       {
         if (ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys() && this.Options.SupportsForeignKeys() && this.GetAssociationSets().Count > 0)
           this.DropForeignKeys();
@@ -638,14 +639,14 @@ namespace Devart.Common.Entity
         }
         this.DropHistoryTable();
       }
-      else if (ProviderSettings.ScriptOptions().SchemaOptions().DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
+      else if (ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour == DeleteDatabaseBehaviour.Database)
       {
         this.RejectDropDatabase();
       }
       else
       {
         List<string> schemas = this.GetSchemaNames(entitySets);
-        if (ProviderSettings.ScriptOptions().SchemaOptions().DeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
+        if (ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour == DeleteDatabaseBehaviour.Schema)
         {
           if (!isEmpty)
           {
@@ -653,13 +654,13 @@ namespace Devart.Common.Entity
             this.RemoveHistoryOnlySchema(schemas, entitySets, "DeleteDatabase");
             // Only the contents of the default schema are kept out here. The schema is not dropped
             // as a whole.
-            if (schemas.Contains(SchemaDefaults.DefaultSchemaName))
-              schemas.Remove(SchemaDefaults.DefaultSchemaName);
+            if (schemas.Contains(ClauseBuilder.DefaultSchemaName))
+              schemas.Remove(ClauseBuilder.DefaultSchemaName);
             this.DropSchemaContents(schemas);
             this.DropHistoryTable();
           }
         }
-        else if (ProviderSettings.ScriptOptions().SchemaOptions().DeleteBehaviour() == DeleteDatabaseBehaviour.AllSchemaObjects)
+        else if (ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour == DeleteDatabaseBehaviour.AllSchemaObjects)
         {
           // AllSchemaObjects still asks the provider to drop objects in the schema list when the
           // model is empty, since GetSchemaNames then yields the default schema. The history table
@@ -669,7 +670,7 @@ namespace Devart.Common.Entity
             this.DropHistoryTable();
         }
         else
-          throw DatabaseScriptGenerator.CreateUnexpectedBehaviourException(ProviderSettings.ScriptOptions().SchemaOptions().DeleteBehaviour());
+          throw DatabaseScriptGenerator.CreateUnexpectedBehaviourException(ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour);
       }
       this.OnEndScript();
       return this.statements;
@@ -686,7 +687,7 @@ namespace Devart.Common.Entity
     /// </summary>
     private static void ValidateSchemaBehaviour()
     {
-      if (ProviderSettings.Workarounds().IgnoreSchemaName() && ProviderSettings.ScriptOptions().SchemaOptions().DeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
+      if (ProviderSettings.Workarounds().IgnoreSchemaName() && ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour == DeleteDatabaseBehaviour.Schema)
         throw new NotSupportedException("IgnoreSchemaName and DeleteDatabaseBehaviour.Schema cannot be used simultaneously.");
     }
 
@@ -710,18 +711,18 @@ namespace Devart.Common.Entity
     /// </summary>
     private void DropHistoryTable()
     {
-      if (!MigrationDefaults.IsHistoryEnabled())
+      if (!MigrationDefaults.IsHistoryEnabled)
         return;
       ObjectNameAction action = this.StatementFactory.CreateDropTableAction();
       action.SetFlag(true);
       StringBuilder name = new StringBuilder(32);
-      if (!ProviderSettings.Workarounds().OmitHistorySchema() && !ProviderSettings.Workarounds().IgnoreSchemaName())
+      if (!ProviderSettings.Workarounds().IgnoreDboSchemaName() && !ProviderSettings.Workarounds().IgnoreSchemaName())
       {
-        string schema = ProviderSettings.Workarounds().UseAlternativeHistoryTableName() ? MigrationDefaults.DefaultSchema : this.QuoteName(MigrationDefaults.DefaultSchema);
+        string schema = ProviderSettings.CodeFirstOptions.UseCustomHistoryTable() ? MigrationDefaults.DefaultSchema : this.QuoteName(MigrationDefaults.DefaultSchema);
         name.Append(schema);
         name.Append(".");
       }
-      string table = ProviderSettings.Workarounds().UseAlternativeHistoryTableName() ? MigrationDefaults.MigrationHistoryPrefix : this.QuoteName(MigrationDefaults.MigrationHistoryTable);
+      string table = ProviderSettings.CodeFirstOptions.UseCustomHistoryTable() ? MigrationDefaults.MigrationHistoryPrefix : this.QuoteName(MigrationDefaults.MigrationHistoryTable);
       name.Append(table);
       action.SetQualifiedName(name.ToString());
       this.statements.Add((NamedValueActionBase) action);
@@ -796,9 +797,9 @@ namespace Devart.Common.Entity
     /// </summary>
     private void RemoveHistoryOnlySchema(List<string> schemas, List<EntitySet> entitySets, string operation)
     {
-      if (ProviderSettings.ScriptOptions().SchemaOptions().DeleteBehaviour() != DeleteDatabaseBehaviour.Database && ProviderSettings.ScriptOptions().SchemaOptions().DeleteBehaviour() != DeleteDatabaseBehaviour.Schema)
-        throw DatabaseScriptGenerator.CreateUnexpectedBehaviourException(ProviderSettings.ScriptOptions().SchemaOptions().DeleteBehaviour());
-      if (!MigrationDefaults.IsHistoryEnabled() || entitySets.Count != 1)
+      if (ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour != DeleteDatabaseBehaviour.Database && ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour != DeleteDatabaseBehaviour.Schema)
+        throw DatabaseScriptGenerator.CreateUnexpectedBehaviourException(ProviderSettings.MigrationHandler.Config.DeleteDatabaseBehaviour);
+      if (!MigrationDefaults.IsHistoryEnabled || entitySets.Count != 1)
         return;
       EntitySet entitySet = entitySets[0];
       bool isHistoryTable = this.IsHistoryTable(entitySet);
@@ -815,14 +816,14 @@ namespace Devart.Common.Entity
     protected bool IsHistoryTable(EntitySet entitySet)
     {
       bool isHistoryTable;
-      if (!MigrationDefaults.IsHistoryEnabled())
+      if (!MigrationDefaults.IsHistoryEnabled)
       {
         isHistoryTable = false;
       }
       else
       {
         string tableName = this.GetTableName(entitySet);
-        isHistoryTable = tableName == MigrationDefaults.MigrationHistoryTable || (ProviderSettings.Workarounds().UseAlternativeHistoryTableName() && tableName == MigrationDefaults.MigrationHistoryPrefix);
+        isHistoryTable = tableName == MigrationDefaults.MigrationHistoryTable || (ProviderSettings.CodeFirstOptions.UseCustomHistoryTable() && tableName == MigrationDefaults.MigrationHistoryPrefix);
         if (!isHistoryTable)
         {
           EntityType elementType = entitySet.ElementType;
@@ -1038,7 +1039,7 @@ namespace Devart.Common.Entity
     /// </summary>
     protected virtual string GetTargetTableName(string tableName)
     {
-      if (ProviderSettings.Workarounds().UseAlternativeHistoryTableName() && MigrationDefaults.IsHistoryEnabled() && tableName == MigrationDefaults.MigrationHistoryTable)
+      if (ProviderSettings.CodeFirstOptions.UseCustomHistoryTable() && MigrationDefaults.IsHistoryEnabled && tableName == MigrationDefaults.MigrationHistoryTable)
         return MigrationDefaults.MigrationHistoryPrefix;
       return this.GetRawName(tableName);
     }
@@ -1056,10 +1057,10 @@ namespace Devart.Common.Entity
     /// </summary>
     protected string GetForeignKeyName(string tableName)
     {
-      string name = NamingConstants.PrimaryKeyPrefix + tableName;
+      string name = ObjectNameAffixes.PrimaryKeyPrefix + tableName;
       if (this.Options.MaxForeignKeyNameLength() <= 0)
         return name;
-      return this.GetLimitedIdentifier(NamingConstants.PrimaryKeyPrefix, name, this.Options.MaxForeignKeyNameLength());
+      return this.GetLimitedIdentifier(ObjectNameAffixes.PrimaryKeyPrefix, name, this.Options.MaxForeignKeyNameLength());
     }
 
     /// <summary>
@@ -1068,10 +1069,10 @@ namespace Devart.Common.Entity
     /// </summary>
     protected string GetIndexName(string name)
     {
-      string indexName = NamingConstants.IndexPrefix + name;
+      string indexName = ObjectNameAffixes.IndexPrefix + name;
       if (this.Options.MaxIndexNameLength() <= 0)
         return indexName;
-      return this.GetLimitedIdentifier(NamingConstants.IndexPrefix, indexName, this.Options.MaxIndexNameLength());
+      return this.GetLimitedIdentifier(ObjectNameAffixes.IndexPrefix, indexName, this.Options.MaxIndexNameLength());
     }
 
     /// <summary>
@@ -1084,11 +1085,11 @@ namespace Devart.Common.Entity
       string typeName = this.GetFromRoleTypeName(constraint);
       string prefix = string.Empty;
       string upperName = typeName.ToUpper();
-      if (!upperName.StartsWith(NamingConstants.ForeignKeyPrefix) && !upperName.EndsWith(NamingConstants.ForeignKeySuffix))
-        prefix = NamingConstants.ForeignKeyPrefix;
+      if (!upperName.StartsWith(ObjectNameAffixes.ForeignKeyPrefix) && !upperName.EndsWith(ObjectNameAffixes.ForeignKeySuffix))
+        prefix = ObjectNameAffixes.ForeignKeyPrefix;
       string name = prefix + typeName;
       if (this.Options.MaxForeignKeyNameLength() > 0)
-        return this.GetLimitedIdentifier(NamingConstants.ForeignKeyPrefix, name, this.Options.MaxForeignKeyNameLength());
+        return this.GetLimitedIdentifier(ObjectNameAffixes.ForeignKeyPrefix, name, this.Options.MaxForeignKeyNameLength());
       return this.GetUniqueName(name, this.Options.MaxForeignKeyNameLength());
     }
 
@@ -1108,7 +1109,7 @@ namespace Devart.Common.Entity
     /// </summary>
     protected string GetLimitedIdentifier(string prefix, string name, int maxLength)
     {
-      if (ProviderSettings.NamingOptions().UseHashedNames())
+      if (ProviderSettings.CodeFirstOptions.GetSkipSchemaCheck())
         return DatabaseScriptGenerator.LimitLength(prefix, name, maxLength);
       return this.GetUniqueName(name, maxLength);
     }
@@ -1168,7 +1169,7 @@ namespace Devart.Common.Entity
       else
         schemas = Enumerable.ToList<string>(Enumerable.Distinct<string>(Enumerable.Where<string>(Enumerable.Select<EntitySet, string>((IEnumerable<EntitySet>) entitySetCollection, new Func<EntitySet, string>(this.GetEntitySetSchemaName)), DatabaseScriptGenerator.NonEmptyStringFilter.Predicate ?? (DatabaseScriptGenerator.NonEmptyStringFilter.Predicate = new Func<string, bool>(DatabaseScriptGenerator.NonEmptyStringFilter.Instance.IsNotEmpty)))));
       if (schemas.Count == 0)
-        schemas.Add(SchemaDefaults.DefaultSchemaName);
+        schemas.Add(ClauseBuilder.DefaultSchemaName);
       return schemas;
     }
 
@@ -1209,7 +1210,7 @@ namespace Devart.Common.Entity
       }
     }
 
-    protected TableDefinitionFactory TableFactory
+    protected ProviderServicesBase TableFactory
     {
       get
       {

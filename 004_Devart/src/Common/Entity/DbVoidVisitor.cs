@@ -19,6 +19,10 @@ namespace Devart.Common.Entity
 		{
 		}
 
+		public override void Visit(ScopeAction action)
+		{
+		}
+
 		public override void Visit(TableAction action)
 		{
 		}

@@ -830,6 +830,20 @@ namespace Devart.Common.Entity
 
 		protected ObjectNameAction() : base(ActionKind.ObjectName) { }
 
+		private string qualifiedName;
+
+		/// <summary>The object's full quoted name as the statement writes it.</summary>
+		public string GetQualifiedName()
+		{
+			return this.qualifiedName;
+		}
+
+		public void SetQualifiedName(string value)
+		{
+			this.qualifiedName = value;
+		}
+
+
 		[Obsolete("Do not use this constructor explicitly. Use DbActionFactory for creating an instance of this class.")]
 		public static ObjectNameAction Create()
 		{
@@ -1019,6 +1033,32 @@ namespace Devart.Common.Entity
 		#region .ctor
 
 		protected ObjectListAction() : base(ActionKind.ObjectList) { }
+
+		private string qualifiedName;
+
+		/// <summary>The object's full quoted name as the statement writes it.</summary>
+		public string GetQualifiedName()
+		{
+			return this.qualifiedName;
+		}
+
+		public void SetQualifiedName(string value)
+		{
+			this.qualifiedName = value;
+		}
+
+		private string tableName;
+
+		public string GetTableName()
+		{
+			return this.tableName;
+		}
+
+		public void SetTableName(string value)
+		{
+			this.tableName = value;
+		}
+
 
 		[Obsolete("Do not use this constructor explicitly. Use DbActionFactory for creating an instance of this class.")]
 		public static ObjectListAction Create()

@@ -4,7 +4,7 @@ namespace Devart.Common.Entity
 	/// Holds the provider option switches; every boolean starts off false and the flag set starts
 	/// as HoldInUse only.
 	/// </summary>
-	internal class ProviderOptions
+	internal partial class ProviderOptions
 	{
     private bool _trackChanges;
     private bool _lazyLoading;

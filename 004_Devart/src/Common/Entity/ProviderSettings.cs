@@ -417,6 +417,13 @@ namespace Devart.Common.Entity
       /// </summary>
       public bool CreateForeignKeys() { return createForeignKeys; }
       public void CreateForeignKeys(bool value) { createForeignKeys = value; }
+
+      /// <summary>
+      /// Scripts index the columns of each foreign key unless this is turned off.
+      /// </summary>
+      public bool CreateForeignKeyIndexes() { return createForeignKeyIndexes; }
+      public void CreateForeignKeyIndexes(bool value) { createForeignKeyIndexes = value; }
+      private bool createForeignKeyIndexes = true;
     }
   }
 }

@@ -112,6 +112,7 @@ namespace Devart.Common.Entity
     /// Both value fails the test.
     /// </summary>
     Both = Enabled | Cached,
+    HoldInUse = 1 << 2,
   }
 
   /// <summary>

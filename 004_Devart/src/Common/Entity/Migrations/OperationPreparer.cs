@@ -58,5 +58,10 @@ namespace Devart.Common.Entity.Migrations
     }
 
     internal abstract ScriptBuilderBase a(List<MigrationOperation> operations);
+
+    /// <summary>
+    /// Joins the formatted statements of a database script (DatabaseScriptGenerator) into batches.
+    /// </summary>
+    internal abstract ScriptBuilderBase CreateBuilder(List<NamedValueActionBase> statements);
   }
 }

@@ -79,13 +79,13 @@ namespace Devart.Data.Oracle.Entity
     private void AppendSeparator()
     {
       // No separator goes before the first argument. Every later argument is preceded by the
-      // string from ProviderSettings.g().f().
+      // list separator of the SQL formatting settings.
       if (!this.hasParameters)
       {
         this.hasParameters = true;
         return;
       }
-      this.builder.Append(Devart.Common.Entity.ProviderSettings.g().f());
+      this.builder.Append(Devart.Common.Entity.ProviderSettings.Syntax.ListSeparator);
     }
 
     public override string ToString()

@@ -4,9 +4,11 @@ using System.Linq;
 using System.Text;
 using Devart.Common;
 using Devart.Common.Entity;
+using Devart.Common.Entity.Migrations;
 using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Common;
 using Devart.Data.Oracle.Entity.Configuration;
+using DeleteDatabaseBehaviour = Devart.Common.Entity.DeleteDatabaseBehaviour;
 
 namespace Devart.Data.Oracle.Entity
 {
@@ -75,7 +77,7 @@ namespace Devart.Data.Oracle.Entity
     void AddCascadeDropGrant(EntitySet principalEntitySet, EntitySet dependentEntitySet)
     {
       // principalSchemaName may be null
-      if (ProviderSettings.GetCurrent().IsAllSchemaObjectsScope())
+      if (ProviderSettings.Workarounds().IgnoreSchemaName())
         return;
       // The REFERENCES grant is only emitted when the database is deleted per schema and objects
       // are not scoped to all schema objects. It is also skipped when either schema is unset or
@@ -103,9 +105,9 @@ namespace Devart.Data.Oracle.Entity
     protected override bool ShouldCreateIndex(ForeignKeyDefinition foreignKey, SchemaFactory table)
     {
       // Trinity never gets foreign-key indexes.
-      if (GetServerInfo().GetServerType() == OracleServerType.Trinity)
+      if (GetServerInfo().ServerType == OracleServerType.TimesTen)
         return false;
-      ActionDefinition[] columnsToIndex = table.GetColumns().Where(column => foreignKey.GetColumnNames().Contains(column.GetName())).ToArray();
+      ActionDefinition[] columnsToIndex = table.GetColumns().Where(column => foreignKey.GetColumns().Contains(column.GetQuotedName())).ToArray();
       // LOB could not be in index
       foreach (ActionDefinition column in columnsToIndex)
       {
@@ -127,13 +129,13 @@ namespace Devart.Data.Oracle.Entity
       return index;
     }
 
-    protected override CascadeDeleteBehaviourKind GetReferentialAction(ReferentialConstraint constraint)
+    protected override ReferentialActionKind GetReferentialAction(ReferentialConstraint constraint)
     {
-      CascadeDeleteBehaviourKind action = base.GetReferentialAction(constraint);
+      ReferentialActionKind action = base.GetReferentialAction(constraint);
       // Cascade delete is downgraded to NoAction, so the generated foreign keys never carry ON
       // DELETE CASCADE. Every other action passes through unchanged.
-      if (action == CascadeDeleteBehaviourKind.Cascade)
-        return CascadeDeleteBehaviourKind.NoAction;
+      if (action == ReferentialActionKind.Cascade)
+        return ReferentialActionKind.NoAction;
       return action;
     }
 
@@ -231,13 +233,13 @@ namespace Devart.Data.Oracle.Entity
       string dbSchemaFieldName;
       string dbNameFieldName;
       string allTableFromClause;
-      if (GetServerInfo().GetServerType() == OracleServerType.Default)
+      if (GetServerInfo().ServerType == OracleServerType.Oracle)
       {
         allTableFromClause = "SYS.ALL_TABLES";
         dbSchemaFieldName = "OWNER";
         dbNameFieldName = "TABLE_NAME";
       }
-      else if (GetServerInfo().GetServerType() == OracleServerType.Trinity)
+      else if (GetServerInfo().ServerType == OracleServerType.TimesTen)
       {
         allTableFromClause = "SYS.TABLES";
         // Trinity catalog columns are padded, so RTRIM is applied before comparing them with model
@@ -247,7 +249,7 @@ namespace Devart.Data.Oracle.Entity
       }
       else
       {
-        throw OracleErrorFactory.InvalidServerType(GetServerInfo().GetServerType());
+        throw OracleErrorFactory.NotSupported(GetServerInfo().ServerType);
       }
 
       StringBuilder query = new StringBuilder(200);
@@ -354,7 +356,7 @@ namespace Devart.Data.Oracle.Entity
 
       StringBuilder createSchema = new StringBuilder(500);
 
-      if (GetServerInfo().GetServerType() == OracleServerType.Default)
+      if (GetServerInfo().ServerType == OracleServerType.Oracle)
       {
         // The generated anonymous PL/SQL block finds every referential ('R') constraint on the
         // tables that are the dependent end of a model association. It drops each one through
@@ -378,7 +380,7 @@ namespace Devart.Data.Oracle.Entity
         createSchema.Append("  END LOOP;\n");
         createSchema.Append("END;\n");
       }
-      else if (GetServerInfo().GetServerType() == OracleServerType.Trinity)
+      else if (GetServerInfo().ServerType == OracleServerType.TimesTen)
       {
         // On Trinity, foreign keys are read from SYS.INDEXES joined to SYS.TABLES. Rows flagged as
         // primary or unique are excluded. The matching rows are bulk-collected into a PL/SQL table
@@ -413,7 +415,7 @@ namespace Devart.Data.Oracle.Entity
       {
         // Any server type other than Default or Trinity fails here. No foreign-key drop statement
         // is queued for it.
-        throw OracleErrorFactory.InvalidServerType(GetServerInfo().GetServerType());
+        throw OracleErrorFactory.NotSupported(GetServerInfo().ServerType);
       }
 
       NamedFlagAction addCommand = StatementFactory.CreateRenameAction();
@@ -528,13 +530,13 @@ namespace Devart.Data.Oracle.Entity
       // The prefix, the table name and the suffix are cut down to the server's maximum sequence
       // name length. For example, with a table named ORDERS, the result is prefix + "ORDERS" +
       // suffix, shortened if it is too long.
-      return GetRawName(GetLimitedIdentifier(IdentityNaming.SequencePrefix, nameExt, Options.MaxSequenceNameLength()));
+      return GetRawName(GetLimitedIdentifier(ObjectNameAffixes.SequencePrefix, nameExt, Options.MaxSequenceNameLength()));
     }
 
     string GetTriggerName(EntitySet entitySet)
     {
       string nameExt = GetTableName(entitySet) + IdentityNaming.TriggerSuffix;
-      return QualifyWithSchema(entitySet, QuoteName(GetRawName(GetLimitedIdentifier(IdentityNaming.TriggerPrefix, nameExt, Options.MaxTriggerNameLength()))));
+      return QualifyWithSchema(entitySet, QuoteName(GetRawName(GetLimitedIdentifier(ObjectNameAffixes.TriggerPrefix, nameExt, Options.MaxTriggerNameLength()))));
     }
 
     string QualifyWithSchema(EntitySet entitySet, string name)
@@ -554,7 +556,7 @@ namespace Devart.Data.Oracle.Entity
 
     protected override string QuoteName(string identifier)
     {
-      return OracleIdentifiers.Quote(identifier);
+      return OracleIdentifiers.QuoteIdentifier(identifier);
     }
 
     protected override string NormalizeName(string identifier)

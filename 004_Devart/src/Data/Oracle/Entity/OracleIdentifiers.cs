@@ -21,6 +21,14 @@ namespace Devart.Data.Oracle.Entity
       return ProviderSettings.Workarounds().DisableQuoting() ? name : OracleUtils.QuoteIfNeed(name);
     }
 
+    /// <summary>
+    /// The name as the server keeps it: unquoted names are upper case.
+    /// </summary>
+    public static string Normalize(string name)
+    {
+      return ProviderSettings.Workarounds().DisableQuoting() ? name.ToUpperInvariant() : name;
+    }
+
     public static string ToAliasName(string name)
     {
       return QuoteIdentifier(name);

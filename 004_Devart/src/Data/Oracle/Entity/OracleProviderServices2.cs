@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle.Entity
         #region methods
         internal override Common.Entity.SchemaFactory CreateSchemaFactory()
         {
-            return new OracleSchemaFactory();
+            return new OracleTableDefinition();
         }
 
         internal override Common.Entity.ActionDefinition CreateManifestLoader()
@@ -25,7 +25,7 @@ namespace Devart.Data.Oracle.Entity
 
         internal override Common.Entity.FunctionLoader CreateFunctionLoader()
         {
-            return new OracleFunctionLoader();
+            return new OracleIndexDefinition();
         }
         #endregion
 

@@ -100,6 +100,15 @@ namespace Devart.Data.Oracle.Entity.Configuration
     }
 
     /// <summary>
+    /// Whether database scripts index the columns of each foreign key.
+    /// </summary>
+    public bool IndexCreation
+    {
+      get { return ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeyIndexes(); }
+      set { ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeyIndexes(value); }
+    }
+
+    /// <summary>
     /// The tablespace of the indexes on foreign key columns.
     /// </summary>
     public string IndexTablespace { get; set; }

@@ -41,6 +41,28 @@ namespace Devart.Data.Oracle.Entity.Migrations
       return builder;
     }
 
+    /// <summary>
+    /// A comment of the script goes in front of the statement that follows it.
+    /// </summary>
+    internal override ScriptBuilderBase CreateBuilder(List<NamedValueActionBase> statements)
+    {
+      builder = new OracleScriptDialect(manifest);
+      string comments = null;
+      foreach (NamedValueActionBase statement in statements)
+        foreach (ScriptBatch batch in statement.GetBatches())
+        {
+          if (statement is CommentStatement)
+          {
+            comments += batch.Text + Environment.NewLine;
+            continue;
+          }
+          batch.Text = comments + batch.Text;
+          comments = null;
+          builder.AddStatement(batch);
+        }
+      return builder;
+    }
+
     private void Write(MigrationOperation operation)
     {
       switch (operation.GetOperationKind())
