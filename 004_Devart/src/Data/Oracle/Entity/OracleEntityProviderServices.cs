@@ -4,6 +4,7 @@ using System.Data.Common;
 using System.Data.Common.CommandTrees;
 using System.Data.Entity.Core.Common;
 using System.Data.Entity.Core.Common.CommandTrees;
+using System.Data.Entity.Core.Metadata.Edm;
 using Devart.Common;
 using Devart.Common.Entity;
 using Devart.Data.Oracle.Entity.Configuration;
@@ -129,6 +130,31 @@ namespace Devart.Data.Oracle.Entity
         if (close)
           oracleConnection.Close();
       }
+    }
+
+    protected override string DbCreateDatabaseScript(string providerManifestToken, StoreItemCollection storeItemCollection)
+    {
+      return new OracleDdlGenerator(storeItemCollection, (OracleProviderServices)GetDbProviderManifest(providerManifestToken)).GetCreateDatabaseScript();
+    }
+
+    protected override void DbCreateDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
+    {
+      CreateDdlGenerator(connection, commandTimeout, storeItemCollection).CreateDatabase();
+    }
+
+    protected override bool DbDatabaseExists(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
+    {
+      return CreateDdlGenerator(connection, commandTimeout, storeItemCollection).HasSchemaSupport();
+    }
+
+    protected override void DbDeleteDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
+    {
+      CreateDdlGenerator(connection, commandTimeout, storeItemCollection).ExecuteDropDatabase();
+    }
+
+    private OracleDdlGenerator CreateDdlGenerator(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
+    {
+      return new OracleDdlGenerator(storeItemCollection, connection, commandTimeout, (OracleProviderServices)GetManifestByConnection(connection));
     }
 
     protected override DbProviderManifest GetDbProviderManifest(string manifestToken)

@@ -618,7 +618,9 @@ namespace System.Data.Common.CommandTrees
 
     public DbExpressionKind ToExpressionKind(EdmExpressionKind expressionKind)
     {
-      return (DbExpressionKind)expressionKind;
+      // The two enums name the same kinds in another order (EF's InnerJoin is the provider's In
+      // by number), so a kind is matched by its name.
+      return (DbExpressionKind)Enum.Parse(typeof(DbExpressionKind), expressionKind.ToString());
     }
 
     public virtual VariableReference CreateBinding(DbExpressionBinding element)

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
+using System.Linq;
+using Devart.Data.Oracle;
+using Devart.Data.Oracle.Entity;
+using Security.Tests.P015;
+using Xunit;
+
+namespace Security.Tests.P004
+{
+  // Code-first database creation as an EF6 application does it: the script of a small model, then
+  // Database.Exists/Create/Delete against the stand-in server.
+  public class DatabaseScriptTests : IClassFixture<OracleServerFixture>
+  {
+    private readonly OracleServerFixture server;
+
+    public DatabaseScriptTests(OracleServerFixture server)
+    {
+      this.server = server;
+    }
+
+    [Table("CUSTOMERS", Schema = "SCOTT")]
+    public class Customer
+    {
+      [DatabaseGenerated(DatabaseGeneratedOption.None)]
+      public int Id { get; set; }
+      [MaxLength(40), Required]
+      public string Name { get; set; }
+      public virtual ICollection<Order> Orders { get; set; }
+    }
+
+    [Table("ORDERS", Schema = "SCOTT")]
+    public class Order
+    {
+      [DatabaseGenerated(DatabaseGeneratedOption.None)]
+      public int Id { get; set; }
+      public int CustomerId { get; set; }
+      public virtual Customer Customer { get; set; }
+      public decimal Total { get; set; }
+    }
+
+    public class Shop : DbContext
+    {
+      public Shop(System.Data.Common.DbConnection connection, DbCompiledModel model) : base(connection, model, true) { }
+      public DbSet<Customer> Customers { get; set; }
+      public DbSet<Order> Orders { get; set; }
+    }
+
+    public class Application : MarshalByRefObject
+    {
+      public string[] Run(string connectionString)
+      {
+        DbConfiguration.SetConfiguration(new OracleEntityProviderServicesConfiguration());
+        Database.SetInitializer<Shop>(null);
+        var builder = new DbModelBuilder();
+        builder.Entity<Customer>();
+        builder.Entity<Order>();
+        DbCompiledModel model = builder.Build(new DbProviderInfo("Devart.Data.Oracle", "Oracle, 11.2.0.1")).Compile();
+        var lines = new List<string>();
+        using (var context = new Shop(new OracleConnection(connectionString), model))
+        {
+          lines.Add(((IObjectContextAdapter)context).ObjectContext.CreateDatabaseScript());
+          lines.Add("exists " + context.Database.Exists());
+          // The stand-in (SQLite) has no ALTER TABLE ... ADD CONSTRAINT: keys stay out, their indexes in;
+          // nor a "dbo" schema, which the history table's drop would name otherwise.
+          Devart.Data.Oracle.Entity.Configuration.OracleEntityProviderConfig.Instance.DatabaseScript.ForeignKey.Enabled = false;
+          Devart.Data.Oracle.Entity.Configuration.OracleEntityProviderConfig.Instance.Workarounds.IgnoreDboSchemaName = true;
+          ((IObjectContextAdapter)context).ObjectContext.CreateDatabase();
+          lines.Add("exists " + context.Database.Exists());
+          context.Customers.Add(new Customer { Id = 1, Name = "Smith", Orders = new List<Order> { new Order { Id = 7, Total = 12.5m } } });
+          lines.Add("saved " + context.SaveChanges());
+          lines.Add(string.Join(",", context.Orders.Select(o => o.Customer.Name + " " + o.Total).ToList()));
+          context.Database.Delete();
+          lines.Add("exists " + context.Database.Exists());
+        }
+        return lines.ToArray();
+      }
+    }
+
+    [Fact]
+    public void ScriptCreateExistsDelete()
+    {
+      AppDomain domain = AppDomain.CreateDomain("ef6-ddl", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        var application = (Application)domain.CreateInstanceAndUnwrap(typeof(Application).Assembly.FullName, typeof(Application).FullName);
+        string[] lines = application.Run(server.ConnectionString());
+        string script = lines[0];
+        Assert.Contains("CREATE TABLE \"SCOTT\".\"CUSTOMERS\" (" + Environment.NewLine + "  \"Id\" NUMBER(10) NOT NULL," + Environment.NewLine +
+          "  \"Name\" NVARCHAR2(40) NOT NULL," + Environment.NewLine + "  CONSTRAINT \"PK_CUSTOMERS\" PRIMARY KEY (\"Id\")" + Environment.NewLine + ")", script);
+        Assert.Contains("ALTER TABLE \"SCOTT\".\"ORDERS\" ADD CONSTRAINT \"FK_Order_Customer\" FOREIGN KEY (\"CustomerId\") REFERENCES \"SCOTT\".\"CUSTOMERS\" (\"Id\")", script);
+        Assert.Contains("CREATE INDEX \"SCOTT\".\"IX_FK_Order_Customer\" ON \"SCOTT\".\"ORDERS\" (\"CustomerId\")", script);
+        Assert.Equal(new[] { "exists False", "exists True", "saved 2", "Smith 12.5", "exists False" }, lines.Skip(1));
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+    }
+  }
+}
