@@ -127,6 +127,17 @@ namespace Security.Tests.P004
     }
 
     [Fact]
+    public void ColumnAnnotationsConfigureTableColumns()
+    {
+      var create = new CreateTableOperation("Items");
+      create.Columns.Add(new ColumnModel(PrimitiveTypeKind.Int32) { Name = "Qty", IsNullable = false,
+        Annotations = OracleColumnAnnotations.Create(notNullConstraintName: "QTY_NN", checkConstraintExpression: "\"Qty\" > 0") });
+      create.Columns.Add(new ColumnModel(PrimitiveTypeKind.Int32) { Name = "Twice", Annotations = OracleColumnAnnotations.Create(virtualColumnExpression: "\"Qty\" * 2") });
+      Assert.Contains("\"Qty\" NUMBER(10) CONSTRAINT \"QTY_NN\" NOT NULL CHECK (\"Qty\" > 0)," + Environment.NewLine +
+        "  \"Twice\" NUMBER(10) GENERATED ALWAYS AS (\"Qty\" * 2) VIRTUAL", Generate(create)[0]);
+    }
+
+    [Fact]
     public void ManifestTokenAndMaxStringSizeSetTheStringLimit()
     {
       var column = new AddColumnOperation("T", new ColumnModel(PrimitiveTypeKind.String) { Name = "Notes", MaxLength = 6000, IsUnicode = false });

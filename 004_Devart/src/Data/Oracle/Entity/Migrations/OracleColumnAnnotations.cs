@@ -50,7 +50,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
     /// This copies the annotation values that Create produced onto the column operation. A key with
     /// no annotation leaves the matching operation property untouched.
     /// </summary>
-    internal static void ApplyAnnotations(ColumnOperation operation, ColumnModel columnModel)
+    internal static void ApplyAnnotations(OracleAddColumnConfiguration operation, ColumnModel columnModel)
     {
       // A column without annotations is a valid case and is left alone rather than treated as an
       // error.
@@ -66,14 +66,13 @@ namespace Devart.Data.Oracle.Entity.Migrations
         operation.CheckConstraintColumnRestriction = (string)values.NewValue;
       if (columnModel.Annotations.TryGetValue("CheckConstraintExpression", out values))
         operation.CheckConstraintExpression = (string)values.NewValue;
-      // The virtual column expression is set through a method, not assigned to a property, so any
-      // work SetVirtualColumnExpression does on assignment also happens here.
       if (columnModel.Annotations.TryGetValue("VirtualColumnExpression", out values))
-        operation.SetVirtualColumnExpression((string)values.NewValue);
+        operation.VirtualColumnExpression = (string)values.NewValue;
       // Create never writes the DefaultValue key, so this value must come from annotations added
-      // elsewhere. The cast throws if the value stored there is not a string.
+      // elsewhere; it becomes the column's default SQL. The cast throws if the value stored there
+      // is not a string.
       if (columnModel.Annotations.TryGetValue("DefaultValue", out values))
-        operation.DefaultValue = (string)values.NewValue;
+        columnModel.DefaultValueSql = (string)values.NewValue;
     }
   }
 }

@@ -67,11 +67,24 @@ namespace Devart.Data.Oracle.Entity.Migrations
 	internal static class AddColumnConfigurationFactory
 	{
 		/// <summary>
+		/// The settings of a column of a new table, from its Oracle column annotations.
+		/// </summary>
+		internal static OracleAddColumnConfiguration CreateColumnConfiguration(ColumnModel column)
+		{
+			OracleAddColumnConfiguration configuration = new OracleAddColumnConfiguration();
+			OracleColumnAnnotations.ApplyAnnotations(configuration, column);
+			return configuration;
+		}
+
+		/// <summary>
 		/// Never returns null: with no arguments at all, every property stays null.
 		/// </summary>
 		internal static OracleAddColumnConfiguration CreateAddColumnConfiguration(MigrationOperation op)
 		{
 			OracleAddColumnConfiguration configuration = new OracleAddColumnConfiguration();
+			AddColumnOperation addColumn = op as AddColumnOperation;
+			if (addColumn != null)
+				OracleColumnAnnotations.ApplyAnnotations(configuration, addColumn.Column);
 			if (!op.HasAnonymousArguments())
 				return configuration;
 

@@ -142,7 +142,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
       StringBuilder sql = new StringBuilder();
       sql.Append("CREATE TABLE ").Append(Name(operation.Name)).Append(" (");
       OracleCreateTableConfiguration options = operation.ReadCreateTableConfiguration();
-      List<string> items = operation.Columns.Select(c => Column(c, false, null, null)).ToList();
+      List<string> items = operation.Columns.Select(c => Column(c, false, AddColumnConfigurationFactory.CreateColumnConfiguration(c), null)).ToList();
       if (operation.PrimaryKey != null && operation.PrimaryKey.Columns.Count > 0)
         items.Add(PrimaryKey(operation.PrimaryKey));
       sql.Append(Environment.NewLine).Append("  ").Append(string.Join("," + Environment.NewLine + "  ", items.ToArray()));
