@@ -19,6 +19,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
       QueryOptions = new OracleEntityProviderQueryConfig();
       SqlFormatting = new OracleEntityProviderSqlFormattingConfig();
       DmlOptions = new OracleEntityProviderDmlConfig();
+      SpatialOptions = new OracleEntityProviderSpatialConfig();
     }
 
     public static OracleEntityProviderConfig Instance
@@ -37,6 +38,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     public OracleEntityProviderSqlFormattingConfig SqlFormatting { get; private set; }
 
     public OracleEntityProviderDmlConfig DmlOptions { get; private set; }
+
+    public OracleEntityProviderSpatialConfig SpatialOptions { get; private set; }
   }
 
   /// <summary>
