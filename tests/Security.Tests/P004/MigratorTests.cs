@@ -1,0 +1,79 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
+using System.Data.Entity.Migrations;
+using Devart.Data.Oracle;
+using Devart.Data.Oracle.Entity;
+using Devart.Data.Oracle.Entity.Configuration;
+using Security.Tests.P015;
+using Xunit;
+
+namespace Security.Tests.P004
+{
+  // Update-Database -Script as an EF6 application runs it: DbMigrator reads the stand-in's history
+  // (none yet) and scripts the automatic migration to the model: table, key, index, history row.
+  public class MigratorTests : IClassFixture<OracleServerFixture>
+  {
+    private readonly OracleServerFixture server;
+
+    public MigratorTests(OracleServerFixture server)
+    {
+      this.server = server;
+    }
+
+    [Table("BOOKS")]
+    public class Book
+    {
+      [DatabaseGenerated(DatabaseGeneratedOption.None)]
+      public int Id { get; set; }
+      [MaxLength(80), Index]
+      public string Title { get; set; }
+    }
+
+    public class Library : DbContext
+    {
+      public Library(System.Data.Common.DbConnection connection) : base(connection, true) { }
+      public DbSet<Book> Books { get; set; }
+    }
+
+    public class Application : MarshalByRefObject
+    {
+      public string Run(string connectionString)
+      {
+        DbConfiguration.SetConfiguration(new OracleEntityProviderServicesConfiguration());
+        OracleEntityProviderConfig.Instance.Workarounds.IgnoreDboSchemaName = true;
+        var configuration = new DbMigrationsConfiguration
+        {
+          ContextType = typeof(Library),
+          ContextKey = "Library",
+          AutomaticMigrationsEnabled = true,
+          MigrationsAssembly = typeof(Library).Assembly,
+          MigrationsNamespace = typeof(Library).FullName
+        };
+        var migrator = new DbMigrator(configuration, new Library(new OracleConnection(connectionString)));
+        return new System.Data.Entity.Migrations.Infrastructure.MigratorScriptingDecorator(migrator).ScriptUpdate(null, null);
+      }
+    }
+
+    [Fact]
+    public void UpdateDatabaseScriptCreatesTablesAndHistory()
+    {
+      AppDomain domain = AppDomain.CreateDomain("ef6-migrator", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        var application = (Application)domain.CreateInstanceAndUnwrap(typeof(Application).Assembly.FullName, typeof(Application).FullName);
+        string script = application.Run(server.ConnectionString());
+        Assert.Contains("CREATE TABLE \"BOOKS\" (" + Environment.NewLine + "  \"Id\" NUMBER(10) NOT NULL," + Environment.NewLine + "  \"Title\" NVARCHAR2(80),", script);
+        Assert.Contains("CREATE INDEX \"IX_BOOKS_Title\" ON \"BOOKS\" (\"Title\")", script);
+        Assert.Contains("CREATE TABLE \"__MigrationHistory\" (", script);
+        Assert.Contains("_AutomaticMigration', N'Library', HEXTORAW('1F8B", script);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+    }
+  }
+}
