@@ -99,6 +99,23 @@ namespace Security.Tests.P004
       DbCommand command = CreateCommand(scan.Project(DbExpressionBuilder.NewRow(new[] {
         new KeyValuePair<string, DbExpression>("D", System.Data.Entity.Core.Common.CommandTrees.ExpressionBuilder.Spatial.SpatialEdmFunctions.Distance(scan.Variable.Property("SHAPE"), scan.Variable.Property("SHAPE"))) })));
       Assert.Equal("SELECT SDO_GEOM.SDO_DISTANCE(\"Extent1\".\"SHAPE\", \"Extent1\".\"SHAPE\", 0.005) AS \"D\" FROM \"SCOTT\".\"PLACES\" \"Extent1\"", Text(command));
+      // With spatial services that keep values on the client (NetTopologySuite), a geometry value
+      // is written through the SDO_GEOMETRY constructor.
+      var spatial = Devart.Data.Oracle.Entity.Configuration.OracleEntityProviderConfig.Instance.SpatialOptions;
+      spatial.SpatialServiceType = Devart.Data.Oracle.Entity.Configuration.SpatialServiceType.NetTopologySuite;
+      try
+      {
+        DbExpressionBinding target = places.Scan().BindAs("target");
+        DbCommand insert = CreateCommand(new DbInsertCommandTree(new MetadataWorkspace(), DataSpace.SSpace, target, new List<DbModificationClause> {
+          DbExpressionBuilder.SetClause(target.Variable.Property("ID"), DbExpression.FromInt32(1)),
+          DbExpressionBuilder.SetClause(target.Variable.Property("SHAPE"), DbExpression.FromGeometry(System.Data.Entity.Spatial.DbGeometry.FromText("POINT (1 2)", 0))) }.AsReadOnly(), null));
+        Assert.Equal("INSERT INTO \"SCOTT\".\"PLACES\"(\"ID\", \"SHAPE\") VALUES (:p0, SDO_GEOMETRY(:p1))", Text(insert));
+        Assert.Equal("POINT (1 2)", insert.Parameters[1].Value);
+      }
+      finally
+      {
+        spatial.SpatialServiceType = Devart.Data.Oracle.Entity.Configuration.SpatialServiceType.Default;
+      }
     }
 
     // A function import (DbFunctionCommandTree) runs as a stored procedure with its parameters'

@@ -262,7 +262,7 @@ namespace Devart.Common.Entity
           flag = false;
         else
           this.sqlBuilder.Append(", ");
-        base.Visit(argument);
+        this.VisitExpression(argument);
       }
       this.sqlBuilder.Append(')');
     }

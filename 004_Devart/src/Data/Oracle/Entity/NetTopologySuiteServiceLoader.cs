@@ -19,10 +19,10 @@ namespace Devart.Data.Oracle.Entity
       // last assignment wins.
       if (loadedServices == null)
       {
-        string frameworkSuffix = "EF6";
-        // Throws if the assembly, the type or the Instance property is missing, because GetType is
-        // called with throwOnError set to true.
-        loadedServices = (EntitySpatialServices) Assembly.Load("Devart.Data.Oracle.Entity.Spatials." + frameworkSuffix + ", Version=10.0.0.0, Culture=neutral").GetType("Devart.Data.Oracle.Entity.Spatials.OracleNetTopologySuiteSpatialServices", true).GetProperty("Instance", BindingFlags.Static | BindingFlags.Public).GetValue((object) null, (object[]) null);
+        // The spatial services are built into this assembly (there is no separate
+        // Devart.Data.Oracle.Entity.Spatials.EF6). Throws if the type or the Instance property is
+        // missing, because GetType is called with throwOnError set to true.
+        loadedServices = (EntitySpatialServices) typeof(NetTopologySuiteServiceLoader).Assembly.GetType("Devart.Data.Oracle.Entity.Spatials.OracleNetTopologySuiteSpatialServices", true).GetProperty("Instance", BindingFlags.Static | BindingFlags.Public).GetValue((object) null, (object[]) null);
       }
       return loadedServices;
     }

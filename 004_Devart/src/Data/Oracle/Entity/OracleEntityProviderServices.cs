@@ -132,6 +132,20 @@ namespace Devart.Data.Oracle.Entity
       }
     }
 
+    /// <summary>
+    /// Spatial columns are read and written by the spatial services the configuration chose
+    /// (SpatialOptions.SpatialServiceType).
+    /// </summary>
+    protected override System.Data.Entity.Spatial.DbSpatialDataReader GetDbSpatialDataReader(DbDataReader fromReader, string manifestToken)
+    {
+      return EntitySpatialServices.Default.ReadSpatialData(fromReader, manifestToken);
+    }
+
+    protected override System.Data.Entity.Spatial.DbSpatialServices DbGetSpatialServices(string manifestToken)
+    {
+      return EntitySpatialServices.Default;
+    }
+
     protected override string DbCreateDatabaseScript(string providerManifestToken, StoreItemCollection storeItemCollection)
     {
       return new OracleDdlGenerator(storeItemCollection, (OracleProviderServices)GetDbProviderManifest(providerManifestToken)).GetCreateDatabaseScript();
