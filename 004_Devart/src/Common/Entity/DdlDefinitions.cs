@@ -12,8 +12,7 @@ namespace Devart.Common.Entity
   {
     None,
     NoAction,
-    Cascade,
-    SetNull
+    Cascade
   }
 
   /// <summary>
@@ -191,7 +190,6 @@ namespace Devart.Common.Entity
     /// <summary>The quoted schema of the dependent table; the raw one is kept beside it.</summary>
     public string GetSchema() { return this.schema; }
     public void SetSchema(string value) { this.schema = value; }
-    public string GetRawSchema() { return this.rawSchema; }
     public void SetRawSchema(string value) { this.rawSchema = value; }
     public string GetReferencedTable() { return this.referencedTable; }
     public void SetReferencedTable(string value) { this.referencedTable = value; }
@@ -455,7 +453,6 @@ namespace Devart.Common.Entity
       {
         case ReferentialActionKind.NoAction: return prefix + "NO ACTION";
         case ReferentialActionKind.Cascade: return prefix + "CASCADE";
-        case ReferentialActionKind.SetNull: return prefix + "SET NULL";
         default: return string.Empty;
       }
     }
