@@ -41,6 +41,28 @@ namespace Devart.Data.Oracle.Entity.Migrations
       return builder;
     }
 
+    /// <summary>
+    /// A comment of the script goes in front of the statement that follows it.
+    /// </summary>
+    internal override ScriptBuilderBase CreateBuilder(List<NamedValueActionBase> statements)
+    {
+      builder = new OracleScriptDialect(manifest);
+      string comments = null;
+      foreach (NamedValueActionBase statement in statements)
+        foreach (ScriptBatch batch in statement.GetBatches())
+        {
+          if (statement is CommentStatement)
+          {
+            comments += batch.Text + Environment.NewLine;
+            continue;
+          }
+          batch.Text = comments + batch.Text;
+          comments = null;
+          builder.AddStatement(batch);
+        }
+      return builder;
+    }
+
     private void Write(MigrationOperation operation)
     {
       switch (operation.GetOperationKind())
@@ -120,7 +142,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
       StringBuilder sql = new StringBuilder();
       sql.Append("CREATE TABLE ").Append(Name(operation.Name)).Append(" (");
       OracleCreateTableConfiguration options = operation.ReadCreateTableConfiguration();
-      List<string> items = operation.Columns.Select(c => Column(c, false, null, null)).ToList();
+      List<string> items = operation.Columns.Select(c => Column(c, false, AddColumnConfigurationFactory.CreateColumnConfiguration(c), null)).ToList();
       if (operation.PrimaryKey != null && operation.PrimaryKey.Columns.Count > 0)
         items.Add(PrimaryKey(operation.PrimaryKey));
       sql.Append(Environment.NewLine).Append("  ").Append(string.Join("," + Environment.NewLine + "  ", items.ToArray()));
