@@ -18,6 +18,7 @@ namespace Devart.Common.Design
 		protected ConnectionHelperService connectionHelper;
 		private DbConnection component;
 		private IIdeProject ideProject;
+		private DesignConnection designConnection;
 		private bool modified;
 
 		protected TabControl tabControl;
@@ -102,6 +103,13 @@ namespace Devart.Common.Design
 				ShowBuilder();
 				Modified = false;
 			}
+		}
+
+		/// <summary>The design-time connection (Server Explorer's or a component's) the edited string goes back to.</summary>
+		public DesignConnection DesignConnection
+		{
+			get { return designConnection; }
+			set { designConnection = value; }
 		}
 
 		public IIdeProject IdeProject
@@ -208,6 +216,8 @@ namespace Devart.Common.Design
 					component.Close();
 				component.ConnectionString = ConnectionString;
 			}
+			if (designConnection != null)
+				designConnection.ConnectionString = ConnectionString;
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace Devart.Common.Design
   /// <summary>
   /// A Visual Studio project (EnvDTE.Project) as an IIdeProject.
   /// </summary>
-  public class VsIdeProject : IIdeProject
+  public class VsIdeProject : IIdeProject, System.IServiceProvider
   {
     private const string VbProjectKind = "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}";
     private const string CsProjectKind = "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}";
@@ -19,6 +19,12 @@ namespace Devart.Common.Design
     }
 
     public Project Project { get { return project; } }
+
+    /// <summary>The wizards reach the EnvDTE project through this.</summary>
+    public object GetService(System.Type serviceType)
+    {
+      return serviceType == typeof(Project) ? project : null;
+    }
 
     public string Name { get { return project.Name; } }
 

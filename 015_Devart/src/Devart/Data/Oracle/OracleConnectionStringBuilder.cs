@@ -43,6 +43,38 @@ namespace Devart.Data.Oracle
       ConnectionString = connectionString;
     }
 
+    /// <summary>
+    /// True where both strings name the same keys with the same values (keys as KeyName names them,
+    /// values compared as text without case); the password is left out where ignorePassword is set.
+    /// </summary>
+    public bool EquivalentTo(DbConnectionStringBuilder other, bool ignorePassword)
+    {
+      Dictionary<string, string> mine = Canonical(this, ignorePassword), theirs = Canonical(other, ignorePassword);
+      if (mine.Count != theirs.Count)
+        return false;
+      foreach (KeyValuePair<string, string> pair in mine)
+      {
+        string value;
+        if (!theirs.TryGetValue(pair.Key, out value) || string.Compare(value, pair.Value, StringComparison.OrdinalIgnoreCase) != 0)
+          return false;
+      }
+      return true;
+    }
+
+    private static Dictionary<string, string> Canonical(DbConnectionStringBuilder builder, bool ignorePassword)
+    {
+      Dictionary<string, string> result = new Dictionary<string, string>();
+      foreach (string key in builder.Keys)
+      {
+        string name;
+        if (!synonyms.TryGetValue(key.Trim(), out name))
+          name = key;
+        if (!(ignorePassword && name == "Password"))
+          result[name] = Convert.ToString(builder[key], CultureInfo.InvariantCulture);
+      }
+      return result;
+    }
+
     /// <summary>The canonical name of key; an unknown key throws ArgumentException.</summary>
     internal static string KeyName(string key)
     {

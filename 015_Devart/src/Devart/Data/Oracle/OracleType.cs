@@ -38,6 +38,18 @@ namespace Devart.Data.Oracle
       get { return type.c(); }
     }
 
+    /// <summary>The owner, as the object wizard's generator names it.</summary>
+    public string SchemaName
+    {
+      get { return type.c(); }
+    }
+
+    /// <summary>The name without the owner.</summary>
+    public string TypeName
+    {
+      get { return type.b(); }
+    }
+
     /// <summary>Object, Array or Table.</summary>
     public OracleDbType DbType
     {

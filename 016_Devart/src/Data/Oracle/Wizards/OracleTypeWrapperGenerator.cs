@@ -12,6 +12,7 @@ using Microsoft.CSharp;
 using Microsoft.VisualBasic;
 using EnvDTE;
 using VsInterfaces;
+using CodeNamespace = System.CodeDom.CodeNamespace;
 using Devart.Common;
 using Devart.Common.Design;
 
@@ -1377,7 +1378,7 @@ namespace Devart.Data.Oracle.Wizards {
             Result = typeof(bool);
           break;
         case OracleDbType.Cursor:
-          Result = typeof(OracleCursor);
+          Result = typeof(OracleDataReader);
           break;
         case OracleDbType.Object:
           Result = typeof(OracleObject);
@@ -1389,10 +1390,10 @@ namespace Devart.Data.Oracle.Wizards {
           Result = typeof(OracleTable);
           break;
         case OracleDbType.Ref:
-          Result = typeof(OracleRef);
+          Result = typeof(OracleObject);
           break;
         case OracleDbType.AnyData:
-          Result = typeof(OracleAnyData);
+          Result = typeof(object);
           break;
         default:
           // Any OracleDbType not listed here is rejected. Field, property and parameter generation

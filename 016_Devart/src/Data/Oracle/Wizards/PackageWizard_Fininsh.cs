@@ -1,7 +1,6 @@
 using System;
 using Devart.Common.Design;
 using Devart.Common.Design.WizardBase;
-using Devart.Common.Design.CoreObjects;
 using EnvDTE;
 
 namespace Devart.Data.Oracle.Wizards
