@@ -31,6 +31,7 @@ namespace Devart.Common.Design
 		private IDbDataAdapter component;
 		private readonly DbDataTable table;
 		private bool readOnly;
+		private System.ComponentModel.Design.IDesignerHost designerHost;
 
 		public DataAdapterEditorForm() : this(false)
 		{
@@ -105,6 +106,18 @@ namespace Devart.Common.Design
 				component = value;
 				CopyCommands(value, localDataAdapter);
 				Init();
+			}
+		}
+
+		/// <summary>The designer host of the edited component: new commands go to its container.</summary>
+		public System.ComponentModel.Design.IDesignerHost DesignerHost
+		{
+			get { return designerHost; }
+			set
+			{
+				designerHost = value;
+				if (container == null && value != null)
+					container = value.Container;
 			}
 		}
 
