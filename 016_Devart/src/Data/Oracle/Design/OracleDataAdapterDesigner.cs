@@ -20,7 +20,7 @@ namespace Devart.Data.Oracle.Design
 		/// <summary>
 		/// Initializes a new instance of the class.
 		/// </summary>
-		protected OracleDataAdapterDesigner() : base()
+		public OracleDataAdapterDesigner() : base()
 		{
 		}
 	
