@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Devart.Common.Design;
+using Devart.Common.Design.WizardBase;
+using Devart.Data.Oracle;
+using Devart.Data.Oracle.Wizards;
+using Security.Tests.P015;
+using Xunit;
+using ComObject = Security.Tests.P016.DesignerVerbTests.ComObject;
+
+namespace Security.Tests.P016
+{
+  /// <summary>The package wizard and the objects wizard, run page by page against the stand-in server as the IDE opens them (modal, on a designed form of a project).</summary>
+  [Collection("Windows")]
+  public class WizardTests : IClassFixture<OracleServerFixture>, IDisposable
+  {
+    readonly OracleServerFixture server;
+    readonly string dir = Path.Combine(Path.GetTempPath(), "p016w-" + Guid.NewGuid().ToString("N"));
+    readonly List<string> added = new List<string>();
+
+    public WizardTests(OracleServerFixture server)
+    {
+      this.server = server;
+      Directory.CreateDirectory(dir);
+    }
+
+    public void Dispose()
+    {
+      try { Directory.Delete(dir, true); } catch (IOException) { }
+    }
+
+    /// <summary>The designed document's project: a C# (or VB) project in dir; files added to it are recorded.</summary>
+    IIdeProject Project(string kind)
+    {
+      EnvDTE.Project project = null;
+      project = ComObject.Make<EnvDTE.Project>((name, args) =>
+        name == "get_Kind" ? kind : name == "get_Name" ? "Shop" : name == "get_FullName" ? Path.Combine(dir, "Shop.csproj") :
+        name == "get_Properties" ? ComObject.Make<EnvDTE.Properties>((n, a) => ComObject.Make<EnvDTE.Property>((pn, pa) =>
+          pn == "get_Value" ? (a[0].Equals("FullPath") ? dir + Path.DirectorySeparatorChar : a[0].Equals("RootNamespace") || a[0].Equals("DefaultNamespace") ? "Shop" : null) : null)) :
+        name == "get_ProjectItems" ? ComObject.Make<EnvDTE.ProjectItems>((n, a) =>
+        {
+          if (n == "AddFromFile") added.Add((string)a[0]);
+          return n == "AddFromFile" ? ComObject.Make<EnvDTE.ProjectItem>((n2, a2) => n2 == "Open" ? ComObject.Make<EnvDTE.Window>((n3, a3) => null) : null) : null;
+        }) :
+        name == "get_Object" ? ComObject.Make<VSLangProj.VSProject>((n, a) => n == "get_References" ? ComObject.Make<VSLangProj.References>((n2, a2) => null) : null) : null);
+      return new VsIdeProject(project);
+    }
+
+    /// <summary>Runs the wizard's steps one per idle turn of its modal window; each step acts on the wizard and its current page.</summary>
+    /// <summary>The texts of the message boxes the wizard showed.</summary>
+    static readonly List<string> Messages = new List<string>();
+
+    static string MessageText(Form box)
+    {
+      System.Reflection.FieldInfo text = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+      return text == null ? box.Text : (string)text.GetValue(box);
+    }
+
+    static DialogResult Run(DesignWizard wizard, IDesignerHost host, IIdeProject project, params Action<WizardPageBase>[] steps)
+    {
+      int next = 0;
+      Exception failure = null;
+      EventHandler idle = null;
+      idle = delegate
+      {
+        if (wizard.Parent == null || !wizard.Parent.Visible)
+          return;
+        // A message box over the wizard: noted and answered with its first button.
+        Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+        if (top != null && top != wizard.Parent)
+        {
+          Messages.Add(MessageText(top));
+          top.Controls.OfType<Button>().OrderBy(b => b.TabIndex).First().PerformClick();
+          return;
+        }
+        try
+        {
+          if (next < steps.Length)
+            steps[next++](wizard.CurrentPage);
+          else
+            wizard.ButtonCancel.PerformClick();
+        }
+        catch (Exception ex)
+        {
+          failure = ex;
+          Application.Idle -= idle;
+          wizard.Parent.Close();
+        }
+      };
+      Messages.Clear();
+      Application.Idle += idle;
+      try
+      {
+        DialogResult result = wizard.ShowWizard(host, project, "Form1");
+        if (failure != null)
+          throw new Xunit.Sdk.XunitException("A wizard step failed: " + failure);
+        Assert.Equal(steps.Length, next);
+        return result;
+      }
+      finally
+      {
+        Application.Idle -= idle;
+      }
+    }
+
+    static T Field<T>(object page, string name)
+    {
+      return (T)page.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(page);
+    }
+
+    [Fact]
+    public void ObjectsWizardLogsOnAndListsTheSchemasTypes()
+    {
+      GeneratorOptions wizard = new GeneratorOptions();
+      wizard.Connection.ConnectionString = server.ConnectionString();
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        string[] users = null;
+        Run(wizard, host, Project("{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}"),
+          page => { Assert.Equal("WelcomePage", page.GetType().Name); wizard.Next(); },
+          page =>
+          {
+            Assert.Equal("ConnectionPage", page.GetType().Name);
+            Assert.Equal(OracleServerFixture.User, Field<TextBox>(page, "edUsername").Text);
+            Assert.True(wizard.ButtonNext.Enabled);
+            wizard.Next();
+          },
+          page =>
+          {
+            Assert.Equal("ObjectSelectionPage", page.GetType().Name);
+            users = Field<ComboBox>(page, "cbUsers").Items.Cast<object>().Select(u => u.ToString()).ToArray();
+            Assert.Equal("SCOTT", Field<ComboBox>(page, "cbUsers").Text);
+          });
+        Assert.Contains("SCOTT", users);
+      }
+    }
+
+    [Fact]
+    public void PackageWizardLogsOnAndListsTheUsersPackages()
+    {
+      PackageWizard wizard = new PackageWizard();
+      wizard.GetConnection().ConnectionString = server.ConnectionString();
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        Run(wizard, host, Project("{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}"),
+          page => { Assert.Equal("ModePage", page.GetType().Name); wizard.Next(); },
+          page =>
+          {
+            Assert.Equal("OptionsPage", page.GetType().Name);
+            Assert.Equal("127.0.0.1", Field<TextBox>(page, "edServer").Text);
+            wizard.Next();
+          },
+          page =>
+          {
+            Assert.Equal("PackageSelectionPage", page.GetType().Name);
+            Assert.Equal("SCOTT", Field<ComboBox>(page, "cbUsers").Text);
+          });
+      }
+    }
+  }
+}
