@@ -163,5 +163,92 @@ namespace Security.Tests.P016
           });
       }
     }
+
+    void Execute(params string[] statements)
+    {
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        foreach (string sql in statements)
+          new OracleCommand(sql, connection).ExecuteNonQuery();
+      }
+    }
+
+    const string CSharpProject = "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}", VbProject = "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}";
+
+    [Theory]
+    [InlineData(CSharpProject, "WizAddrT.cs", "public class WizAddrT : ICustomOracleObject", "public string Street")]
+    [InlineData(VbProject, "WizAddrT.vb", "Public Class WizAddrT", "Public Property Street() As String")]
+    public void ObjectsWizardWritesAWrapperClassOfTheTickedType(string kind, string file, string declaration, string property)
+    {
+      Execute("CREATE OR REPLACE TYPE WIZ_ADDR_T AS OBJECT (STREET VARCHAR2(30), ZIP NUMBER(5))");
+      GeneratorOptions wizard = new GeneratorOptions();
+      wizard.Connection.ConnectionString = server.ConnectionString();
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        DialogResult result = Run(wizard, host, Project(kind),
+          page => wizard.Next(),
+          page => wizard.Next(),
+          page =>
+          {
+            TreeView types = Field<TreeView>(page, "tvObjects");
+            types.Nodes.Cast<TreeNode>().Single(n => n.Text == "SCOTT.WIZ_ADDR_T").Checked = true;
+            wizard.Next();
+          });
+        Assert.Equal(DialogResult.OK, result);
+      }
+      Assert.Empty(Messages);
+      string path = Path.Combine(dir, file);
+      Assert.Equal(new[] { path }, added);
+      string code = File.ReadAllText(path);
+      Assert.Contains(declaration, code);
+      Assert.Contains(property, code);
+      Assert.Contains("\"ZIP\"", code);
+    }
+
+    [Fact]
+    public void PackageWizardWritesTheTypedPackageClassAndPutsThePackageOnTheForm()
+    {
+      Execute(@"CREATE OR REPLACE PACKAGE WIZ_PKG AS
+  FUNCTION ADD_ONE(P_VALUE IN NUMBER, P_NOTE IN OUT VARCHAR2) RETURN NUMBER;
+  PROCEDURE GET_TOTAL(P_DEPTNO IN NUMBER, P_TOTAL OUT NUMBER);
+END WIZ_PKG;");
+      PackageWizard wizard = new PackageWizard();
+      wizard.GetConnection().ConnectionString = server.ConnectionString();
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        DialogResult result = Run(wizard, host, Project(CSharpProject),
+          page => wizard.Next(),
+          page => wizard.Next(),
+          page =>
+          {
+            ListBox packages = Field<ListBox>(page, "lbxPackages");
+            packages.SelectedIndex = packages.Items.Cast<object>().Select(p => p.ToString()).ToList().IndexOf("SCOTT.WIZ_PKG");
+            wizard.Next();
+          },
+          page =>
+          {
+            Assert.Equal("WizPkg", Field<TextBox>(page, "edTypeName").Text);
+            Assert.Equal("Shop", Field<TextBox>(page, "edNamespace").Text);
+            wizard.Next();
+          },
+          page => wizard.Next());
+        Assert.Equal(DialogResult.OK, result);
+        Assert.Empty(Messages);
+        OraclePackage package = host.Container.Components.OfType<OraclePackage>().Single();
+        Assert.Equal("SCOTT.WIZ_PKG", package.PackageName);
+      }
+      string path = Path.Combine(dir, "WizPkg.cs");
+      Assert.Equal(new[] { path }, added);
+      string code = File.ReadAllText(path);
+      Assert.Contains("namespace Shop", code);
+      Assert.Contains("class WizPkg : Devart.Data.Oracle.OraclePackage", code);
+      Assert.Contains("this.PackageName = \"SCOTT.WIZ_PKG\";", code);
+      Assert.Contains("public decimal AddOne(decimal pValue, ref string pNote)", code);
+      Assert.Contains("public void GetTotal(decimal pDeptno, out decimal pTotal)", code);
+      Assert.Contains("this.CallWithParameters(\"ADD_ONE\", parameters);", code);
+    }
   }
 }
