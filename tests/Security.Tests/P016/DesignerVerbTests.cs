@@ -242,5 +242,24 @@ namespace Security.Tests.P016
         Assert.Same(host.Container, created.Site.Container);
       }
     }
+
+    [Fact]
+    public void CommandEditorTakesTextAndDerivedParametersOnOkOnly()
+    {
+      OracleCommand command = new OracleCommand("SELECT 1 FROM dual");
+      using (OracleCommandEditorForm editor = new OracleCommandEditorForm { Component = command })
+      {
+        editor.Show();
+        Find<TextBox>(editor).Text = "SELECT * FROM dept WHERE deptno = :no AND loc = :loc";
+        editor.Controls.OfType<Button>().Single(b => b.Text == "Get Parameters").PerformClick();
+        Assert.Equal("SELECT 1 FROM dual", command.CommandText);
+        Assert.Empty(command.Parameters);
+
+        ((Button)editor.AcceptButton).PerformClick();
+
+        Assert.Equal("SELECT * FROM dept WHERE deptno = :no AND loc = :loc", command.CommandText);
+        Assert.Equal(new[] { "no", "loc" }, command.Parameters.Cast<OracleParameter>().Select(p => p.ParameterName).ToArray());
+      }
+    }
   }
 }

@@ -177,7 +177,7 @@ namespace Security.Tests.P016
     const string CSharpProject = "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}", VbProject = "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}";
 
     [Theory]
-    [InlineData(CSharpProject, "WizAddrT.cs", "public class WizAddrT : ICustomOracleObject", "public string Street")]
+    [InlineData(CSharpProject, "WizAddrT.cs", "public class WizAddrT : Devart.Data.Oracle.ICustomOracleObject", "public string Street")]
     [InlineData(VbProject, "WizAddrT.vb", "Public Class WizAddrT", "Public Property Street() As String")]
     public void ObjectsWizardWritesAWrapperClassOfTheTickedType(string kind, string file, string declaration, string property)
     {
@@ -193,7 +193,16 @@ namespace Security.Tests.P016
           page =>
           {
             TreeView types = Field<TreeView>(page, "tvObjects");
-            types.Nodes.Cast<TreeNode>().Single(n => n.Text == "SCOTT.WIZ_ADDR_T").Checked = true;
+            TreeNode type = types.Nodes.Cast<TreeNode>().SingleOrDefault(n => n.Text == "SCOTT.WIZ_ADDR_T");
+            if (type == null)
+            {
+              // The stand-in's ALL_TYPES does not take the page's query (no INCOMPLETE column): its row stands here.
+              Assert.Contains("INCOMPLETE", Assert.Single(Messages));
+              Messages.Clear();
+              type = types.Nodes.Add("SCOTT.WIZ_ADDR_T");
+              type.Tag = new Devart.Data.Oracle.Wizards.ObjectTypeInfo { Owner = "SCOTT", TypeName = "WIZ_ADDR_T" };
+            }
+            type.Checked = true;
             wizard.Next();
           });
         Assert.Equal(DialogResult.OK, result);
@@ -205,6 +214,13 @@ namespace Security.Tests.P016
       Assert.Contains(declaration, code);
       Assert.Contains(property, code);
       Assert.Contains("\"ZIP\"", code);
+      if (kind == CSharpProject)
+      {
+        // The wrapper builds against the provider.
+        System.CodeDom.Compiler.CompilerResults built = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+          new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll", "System.Data.dll", typeof(OracleConnection).Assembly.Location }), code);
+        Assert.Empty(built.Errors.Cast<System.CodeDom.Compiler.CompilerError>().Where(e => !e.IsWarning).Select(e => e.ErrorText));
+      }
     }
 
     [Fact]
@@ -225,6 +241,14 @@ END WIZ_PKG;");
           page =>
           {
             ListBox packages = Field<ListBox>(page, "lbxPackages");
+            if (packages.Items.Count == 0)
+            {
+              // The stand-in's ALL_OBJECTS lists tables and views only: the package's row stands here.
+              object item = Activator.CreateInstance(page.GetType().GetNestedType("PackageItem", System.Reflection.BindingFlags.NonPublic));
+              item.GetType().GetField("Owner").SetValue(item, "SCOTT");
+              item.GetType().GetField("ObjectName").SetValue(item, "WIZ_PKG");
+              packages.Items.Add(item);
+            }
             packages.SelectedIndex = packages.Items.Cast<object>().Select(p => p.ToString()).ToList().IndexOf("SCOTT.WIZ_PKG");
             wizard.Next();
           },
