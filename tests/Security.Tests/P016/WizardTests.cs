@@ -258,7 +258,11 @@ END WIZ_PKG;");
             Assert.Equal("Shop", Field<TextBox>(page, "edNamespace").Text);
             wizard.Next();
           },
-          page => wizard.Next());
+          page =>
+          {
+            Field<CheckBox>(page, "cbAddToDesigner").Checked = true;
+            wizard.Next();
+          });
         Assert.Equal(DialogResult.OK, result);
         Assert.Empty(Messages);
         OraclePackage package = host.Container.Components.OfType<OraclePackage>().Single();

@@ -28,7 +28,8 @@ namespace Devart.Data.Oracle.Wizards
     private string nameSpace = "";
     private bool skipUnderscores = true;
     private bool useNullableTypes;
-    private bool addToDesigner = true;
+    /// <summary>As the finish page's check box starts: unchecked.</summary>
+    private bool addToDesigner;
     private NameCaseStyle casing = NameCaseStyle.Capitalized;
     private DotNetLanguage language = DotNetLanguage.CSharp;
     private string generatedClass;

@@ -598,15 +598,15 @@ ORDER BY 1" , connection);
             private const uint TVIF_HANDLE = 16u;
             private const uint TVIF_CHILDREN = 64u;
             /// <summary>
-            /// This is the buffer size for TvItem when it is marshalled as a 32-bit structure: ten
-            /// 4-byte fields.
+            /// The buffer size of TvItem as marshalled in this process (ten 4-byte fields in a 32-bit
+            /// one; the handle and the text pointer take 8 bytes each in a 64-bit one).
             /// </summary>
-            private const int TVITEM_SIZE = 40;
+            private static readonly int TVITEM_SIZE = Marshal.SizeOf(typeof(TvItem));
             private const uint TVSIL_STATE = 2u;
             private const uint TVIS_STATEIMAGEMASK = 61440u;
 
             [DllImport("user32.DLL", EntryPoint = "SendMessage")]
-            private static extern IntPtr SendMessage(IntPtr hWnd, int msg, uint wParam, uint lParam);
+            private static extern IntPtr SendMessage(IntPtr hWnd, int msg, uint wParam, IntPtr lParam);
 
             private NativeTreeHelper()
             {
@@ -635,9 +635,7 @@ ORDER BY 1" , connection);
                     Marshal.StructureToPtr(item, buffer, false);
                     try
                     {
-                        // The buffer address is cast to uint, which matches the 32-bit layout that
-                        // TVITEM_SIZE assumes.
-                        SendMessage(node.TreeView.Handle, TVM_SETITEM, 0u, (uint)buffer.ToInt32());
+                        SendMessage(node.TreeView.Handle, TVM_SETITEM, 0u, buffer);
                     }
                     finally
                     {
@@ -666,7 +664,7 @@ ORDER BY 1" , connection);
                 Marshal.StructureToPtr(item, buffer, false);
                 try
                 {
-                    SendMessage(node.TreeView.Handle, TVM_SETITEM, 0u, (uint)buffer.ToInt32());
+                    SendMessage(node.TreeView.Handle, TVM_SETITEM, 0u, buffer);
                 }
                 finally
                 {
@@ -691,7 +689,7 @@ ORDER BY 1" , connection);
                 Marshal.StructureToPtr(item, buffer, false);
                 try
                 {
-                    SendMessage(node.TreeView.Handle, TVM_GETITEM, 0u, (uint)buffer.ToInt32());
+                    SendMessage(node.TreeView.Handle, TVM_GETITEM, 0u, buffer);
                     item = (TvItem)Marshal.PtrToStructure(buffer, typeof(TvItem));
                     // Shifting right by 12 turns the state-image index back into a NodeCheckState.
                     // This holds only while the item uses no state images beyond those 0 to 3.
@@ -708,7 +706,7 @@ ORDER BY 1" , connection);
                 // This installs the page's imageList as the tree's state image list, so the
                 // indexes in NodeCheckState pick the Unchecked, Checked and Mixed pictures drawn
                 // in place of the plain checkbox.
-                SendMessage(treeView.Handle, TVM_SETIMAGELIST, TVSIL_STATE, (uint)imageList.Handle.ToInt32());
+                SendMessage(treeView.Handle, TVM_SETIMAGELIST, TVSIL_STATE, imageList.Handle);
             }
 
             public enum NodeCheckState
