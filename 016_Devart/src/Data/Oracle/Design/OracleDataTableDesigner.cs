@@ -20,6 +20,9 @@ namespace Devart.Data.Oracle.Design
 {
   internal class OracleDataTableDesigner : DataTableDesigner
   {
+    private IDesignerHost host;
+    private ComponentEventMonitor eventMonitor;
+
     protected override Form CreateEditorForm(DbDataTable dbTable, IDesignerHost h)
     {
       // The cast requires the designed table to be an OracleDataTable; any other DbDataTable
@@ -35,6 +38,7 @@ namespace Devart.Data.Oracle.Design
     public override void Initialize(System.ComponentModel.IComponent component)
     {
       base.Initialize(component);
+      host = DesignerHost;
 
       // Watches the command and connection properties declared on OracleDataTable itself, so
       // inherited members are excluded by DeclaredOnly.
