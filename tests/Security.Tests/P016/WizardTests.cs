@@ -1,0 +1,282 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Devart.Common.Design;
+using Devart.Common.Design.WizardBase;
+using Devart.Data.Oracle;
+using Devart.Data.Oracle.Wizards;
+using Security.Tests.P015;
+using Xunit;
+using ComObject = Security.Tests.P016.DesignerVerbTests.ComObject;
+
+namespace Security.Tests.P016
+{
+  /// <summary>The package wizard and the objects wizard, run page by page against the stand-in server as the IDE opens them (modal, on a designed form of a project).</summary>
+  [Collection("Windows")]
+  public class WizardTests : IClassFixture<OracleServerFixture>, IDisposable
+  {
+    readonly OracleServerFixture server;
+    readonly string dir = Path.Combine(Path.GetTempPath(), "p016w-" + Guid.NewGuid().ToString("N"));
+    readonly List<string> added = new List<string>();
+
+    public WizardTests(OracleServerFixture server)
+    {
+      this.server = server;
+      Directory.CreateDirectory(dir);
+    }
+
+    public void Dispose()
+    {
+      try { Directory.Delete(dir, true); } catch (IOException) { }
+    }
+
+    /// <summary>The designed document's project: a C# (or VB) project in dir; files added to it are recorded.</summary>
+    IIdeProject Project(string kind)
+    {
+      EnvDTE.Project project = null;
+      project = ComObject.Make<EnvDTE.Project>((name, args) =>
+        name == "get_Kind" ? kind : name == "get_Name" ? "Shop" : name == "get_FullName" ? Path.Combine(dir, "Shop.csproj") :
+        name == "get_Properties" ? ComObject.Make<EnvDTE.Properties>((n, a) => ComObject.Make<EnvDTE.Property>((pn, pa) =>
+          pn == "get_Value" ? (a[0].Equals("FullPath") ? dir + Path.DirectorySeparatorChar : a[0].Equals("RootNamespace") || a[0].Equals("DefaultNamespace") ? "Shop" : null) : null)) :
+        name == "get_ProjectItems" ? ComObject.Make<EnvDTE.ProjectItems>((n, a) =>
+        {
+          if (n == "AddFromFile") added.Add((string)a[0]);
+          return n == "AddFromFile" ? ComObject.Make<EnvDTE.ProjectItem>((n2, a2) => n2 == "Open" ? ComObject.Make<EnvDTE.Window>((n3, a3) => null) : null) : null;
+        }) :
+        name == "get_Object" ? ComObject.Make<VSLangProj.VSProject>((n, a) => n == "get_References" ? ComObject.Make<VSLangProj.References>((n2, a2) => null) : null) : null);
+      return new VsIdeProject(project);
+    }
+
+    /// <summary>Runs the wizard's steps one per idle turn of its modal window; each step acts on the wizard and its current page.</summary>
+    /// <summary>The texts of the message boxes the wizard showed.</summary>
+    static readonly List<string> Messages = new List<string>();
+
+    static string MessageText(Form box)
+    {
+      System.Reflection.FieldInfo text = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+      return text == null ? box.Text : (string)text.GetValue(box);
+    }
+
+    static DialogResult Run(DesignWizard wizard, IDesignerHost host, IIdeProject project, params Action<WizardPageBase>[] steps)
+    {
+      int next = 0;
+      Exception failure = null;
+      EventHandler idle = null;
+      idle = delegate
+      {
+        if (wizard.Parent == null || !wizard.Parent.Visible)
+          return;
+        // A message box over the wizard: noted and answered with its first button.
+        Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+        if (top != null && top != wizard.Parent)
+        {
+          Messages.Add(MessageText(top));
+          top.Controls.OfType<Button>().OrderBy(b => b.TabIndex).First().PerformClick();
+          return;
+        }
+        try
+        {
+          if (next < steps.Length)
+            steps[next++](wizard.CurrentPage);
+          else
+            wizard.ButtonCancel.PerformClick();
+        }
+        catch (Exception ex)
+        {
+          failure = ex;
+          Application.Idle -= idle;
+          wizard.Parent.Close();
+        }
+      };
+      Messages.Clear();
+      Application.Idle += idle;
+      try
+      {
+        DialogResult result = wizard.ShowWizard(host, project, "Form1");
+        if (failure != null)
+          throw new Xunit.Sdk.XunitException("A wizard step failed: " + failure);
+        Assert.Equal(steps.Length, next);
+        return result;
+      }
+      finally
+      {
+        Application.Idle -= idle;
+      }
+    }
+
+    static T Field<T>(object page, string name)
+    {
+      return (T)page.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(page);
+    }
+
+    [Fact]
+    public void ObjectsWizardLogsOnAndListsTheSchemasTypes()
+    {
+      GeneratorOptions wizard = new GeneratorOptions();
+      wizard.Connection.ConnectionString = server.ConnectionString();
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        string[] users = null;
+        Run(wizard, host, Project("{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}"),
+          page => { Assert.Equal("WelcomePage", page.GetType().Name); wizard.Next(); },
+          page =>
+          {
+            Assert.Equal("ConnectionPage", page.GetType().Name);
+            Assert.Equal(OracleServerFixture.User, Field<TextBox>(page, "edUsername").Text);
+            Assert.True(wizard.ButtonNext.Enabled);
+            wizard.Next();
+          },
+          page =>
+          {
+            Assert.Equal("ObjectSelectionPage", page.GetType().Name);
+            users = Field<ComboBox>(page, "cbUsers").Items.Cast<object>().Select(u => u.ToString()).ToArray();
+            Assert.Equal("SCOTT", Field<ComboBox>(page, "cbUsers").Text);
+          });
+        Assert.Contains("SCOTT", users);
+      }
+    }
+
+    [Fact]
+    public void PackageWizardLogsOnAndListsTheUsersPackages()
+    {
+      PackageWizard wizard = new PackageWizard();
+      wizard.GetConnection().ConnectionString = server.ConnectionString();
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        Run(wizard, host, Project("{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}"),
+          page => { Assert.Equal("ModePage", page.GetType().Name); wizard.Next(); },
+          page =>
+          {
+            Assert.Equal("OptionsPage", page.GetType().Name);
+            Assert.Equal("127.0.0.1", Field<TextBox>(page, "edServer").Text);
+            wizard.Next();
+          },
+          page =>
+          {
+            Assert.Equal("PackageSelectionPage", page.GetType().Name);
+            Assert.Equal("SCOTT", Field<ComboBox>(page, "cbUsers").Text);
+          });
+      }
+    }
+
+    void Execute(params string[] statements)
+    {
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        foreach (string sql in statements)
+          new OracleCommand(sql, connection).ExecuteNonQuery();
+      }
+    }
+
+    const string CSharpProject = "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}", VbProject = "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}";
+
+    [Theory]
+    [InlineData(CSharpProject, "WizAddrT.cs", "public class WizAddrT : Devart.Data.Oracle.ICustomOracleObject", "public string Street")]
+    [InlineData(VbProject, "WizAddrT.vb", "Public Class WizAddrT", "Public Property Street() As String")]
+    public void ObjectsWizardWritesAWrapperClassOfTheTickedType(string kind, string file, string declaration, string property)
+    {
+      Execute("CREATE OR REPLACE TYPE WIZ_ADDR_T AS OBJECT (STREET VARCHAR2(30), ZIP NUMBER(5))");
+      GeneratorOptions wizard = new GeneratorOptions();
+      wizard.Connection.ConnectionString = server.ConnectionString();
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        DialogResult result = Run(wizard, host, Project(kind),
+          page => wizard.Next(),
+          page => wizard.Next(),
+          page =>
+          {
+            TreeView types = Field<TreeView>(page, "tvObjects");
+            TreeNode type = types.Nodes.Cast<TreeNode>().SingleOrDefault(n => n.Text == "SCOTT.WIZ_ADDR_T");
+            if (type == null)
+            {
+              // The stand-in's ALL_TYPES does not take the page's query (no INCOMPLETE column): its row stands here.
+              Assert.Contains("INCOMPLETE", Assert.Single(Messages));
+              Messages.Clear();
+              type = types.Nodes.Add("SCOTT.WIZ_ADDR_T");
+              type.Tag = new Devart.Data.Oracle.Wizards.ObjectTypeInfo { Owner = "SCOTT", TypeName = "WIZ_ADDR_T" };
+            }
+            type.Checked = true;
+            wizard.Next();
+          });
+        Assert.Equal(DialogResult.OK, result);
+      }
+      Assert.Empty(Messages);
+      string path = Path.Combine(dir, file);
+      Assert.Equal(new[] { path }, added);
+      string code = File.ReadAllText(path);
+      Assert.Contains(declaration, code);
+      Assert.Contains(property, code);
+      Assert.Contains("\"ZIP\"", code);
+      if (kind == CSharpProject)
+      {
+        // The wrapper builds against the provider.
+        System.CodeDom.Compiler.CompilerResults built = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+          new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll", "System.Data.dll", typeof(OracleConnection).Assembly.Location }), code);
+        Assert.Empty(built.Errors.Cast<System.CodeDom.Compiler.CompilerError>().Where(e => !e.IsWarning).Select(e => e.ErrorText));
+      }
+    }
+
+    [Fact]
+    public void PackageWizardWritesTheTypedPackageClassAndPutsThePackageOnTheForm()
+    {
+      Execute(@"CREATE OR REPLACE PACKAGE WIZ_PKG AS
+  FUNCTION ADD_ONE(P_VALUE IN NUMBER, P_NOTE IN OUT VARCHAR2) RETURN NUMBER;
+  PROCEDURE GET_TOTAL(P_DEPTNO IN NUMBER, P_TOTAL OUT NUMBER);
+END WIZ_PKG;");
+      PackageWizard wizard = new PackageWizard();
+      wizard.GetConnection().ConnectionString = server.ConnectionString();
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        DialogResult result = Run(wizard, host, Project(CSharpProject),
+          page => wizard.Next(),
+          page => wizard.Next(),
+          page =>
+          {
+            ListBox packages = Field<ListBox>(page, "lbxPackages");
+            if (packages.Items.Count == 0)
+            {
+              // The stand-in's ALL_OBJECTS lists tables and views only: the package's row stands here.
+              object item = Activator.CreateInstance(page.GetType().GetNestedType("PackageItem", System.Reflection.BindingFlags.NonPublic));
+              item.GetType().GetField("Owner").SetValue(item, "SCOTT");
+              item.GetType().GetField("ObjectName").SetValue(item, "WIZ_PKG");
+              packages.Items.Add(item);
+            }
+            packages.SelectedIndex = packages.Items.Cast<object>().Select(p => p.ToString()).ToList().IndexOf("SCOTT.WIZ_PKG");
+            wizard.Next();
+          },
+          page =>
+          {
+            Assert.Equal("WizPkg", Field<TextBox>(page, "edTypeName").Text);
+            Assert.Equal("Shop", Field<TextBox>(page, "edNamespace").Text);
+            wizard.Next();
+          },
+          page =>
+          {
+            Field<CheckBox>(page, "cbAddToDesigner").Checked = true;
+            wizard.Next();
+          });
+        Assert.Equal(DialogResult.OK, result);
+        Assert.Empty(Messages);
+        OraclePackage package = host.Container.Components.OfType<OraclePackage>().Single();
+        Assert.Equal("SCOTT.WIZ_PKG", package.PackageName);
+      }
+      string path = Path.Combine(dir, "WizPkg.cs");
+      Assert.Equal(new[] { path }, added);
+      string code = File.ReadAllText(path);
+      Assert.Contains("namespace Shop", code);
+      Assert.Contains("class WizPkg : Devart.Data.Oracle.OraclePackage", code);
+      Assert.Contains("this.PackageName = \"SCOTT.WIZ_PKG\";", code);
+      Assert.Contains("public decimal AddOne(decimal pValue, ref string pNote)", code);
+      Assert.Contains("public void GetTotal(decimal pDeptno, out decimal pTotal)", code);
+      Assert.Contains("this.CallWithParameters(\"ADD_ONE\", parameters);", code);
+    }
+  }
+}
