@@ -23,6 +23,18 @@ namespace Devart.Data.Oracle
       return result.ToString();
     }
 
+    /// <summary>
+    /// The server version with each dotted part padded to two digits, as "9.2.0.1" gives "09.02.00.01",
+    /// so that versions compare as strings ("10.02" and later).
+    /// </summary>
+    internal static string NormalizeVersion(string version)
+    {
+      string[] parts = (OracleUtils.NormalizeServerVersion(version) ?? "").Split('.');
+      for (int i = 0; i < parts.Length; i++)
+        parts[i] = parts[i].PadLeft(2, '0');
+      return string.Join(".", parts);
+    }
+
     /// <summary>The name a column of this type shows in a describe, as "VARCHAR2" or "TIMESTAMP WITH TIME ZONE".</summary>
     internal static string a(OracleDbType type)
     {

@@ -60,6 +60,7 @@ namespace Devart.Data.Oracle
       Connection = connection;
     }
 
+#if OCI
     ~OracleQueue()
     {
       if (asyncEventCollector != null)
@@ -68,6 +69,7 @@ namespace Devart.Data.Oracle
         asyncEventCollector = null;
       }
     }
+#endif
 
     #region Methods
 
@@ -1578,6 +1580,9 @@ namespace Devart.Data.Oracle
 
     #region Event handling
 
+    // OCI: the notification subscription runs on the OCI client (ConnectionContext, OciConnection, OciNativeApi, EventOperateCollector), which no file holds and can't be had (#if OCI keeps it out of the build);
+    // EnableAsyncEvent refuses the direct client, the only one that opens here
+#if OCI
     private Devart.Common.EventOperateCollector AsyncEventCollector
     {
       get
@@ -1589,6 +1594,7 @@ namespace Devart.Data.Oracle
         return asyncEventCollector;
       }
     }
+#endif
 
     private void EnableAsyncEvent()
     {
@@ -1599,6 +1605,7 @@ namespace Devart.Data.Oracle
       if (Connection.Direct)
         throw new NotSupportedException("AsyncNotification is not supported in Direct-mode.");
 
+#if OCI
       // Handles already held by the collector are processed before a new subscription is set up.
       if (asyncEventCollector != null)
         asyncEventCollector.EventOperate();
@@ -1694,6 +1701,7 @@ namespace Devart.Data.Oracle
       // The handle is stored only after registration succeeded. DisableAsyncEvent uses a zero
       // handle to mean nothing is registered.
       subscriptHandle = handle;
+#endif
     }
 
     private void DisableAsyncEvent()
@@ -1708,6 +1716,7 @@ namespace Devart.Data.Oracle
       if (Connection.Direct)
         throw new NotSupportedException("This operation is not supported in Direct=true mode.");
 
+#if OCI
       ConnectionContext context = (ConnectionContext)Connection.GetInternalConnection().GetSession();
       OciConnection conn = context.GetOciConnection();
       OciNativeApi oci = conn.GetNativeApi();
@@ -1717,8 +1726,10 @@ namespace Devart.Data.Oracle
       conn.CheckError(oci.OCISubscriptionUnRegister(context.ServiceContext, subscriptHandle, conn.ErrorHandle, 0));
       oci.OCIHandleFree(subscriptHandle, 13);
       subscriptHandle = new HandleRef();
+#endif
     }
 
+#if OCI
     private static int NotifyProc(IntPtr context, IntPtr subscrHndl, IntPtr payload, UInt32 payloadl, IntPtr descriptor, UInt32 mode)
     {
       // Static entry point for native subscription callbacks. The context pointer is the GCHandle
@@ -1909,6 +1920,7 @@ namespace Devart.Data.Oracle
       return retVal;
     }
 
+#endif
     #endregion
 
     #region Properties
@@ -2109,7 +2121,9 @@ namespace Devart.Data.Oracle
 
     #region Events
 
+#if OCI
     public event AsyncEventHandler AsyncReplyEvent;
+#endif
 
     #endregion
 
@@ -2120,9 +2134,13 @@ namespace Devart.Data.Oracle
     private bool isInitializeAssigning;
     private HandleRef subscriptHandle;
     private bool isNotification;
+#if OCI
     private OciNativeApi.OCICallbackSubscription delegateCallback;
+#endif
     private bool oraConnByConnectionAttr;
+#if OCI
     private Devart.Common.EventOperateCollector asyncEventCollector;
+#endif
     private GCHandle callbackHandle;
     private IntPtr nullContextPtr;
     private string queueName = "";
@@ -2136,10 +2154,12 @@ namespace Devart.Data.Oracle
                                                       0x50, 0x8B, 0x45, 0x0C, 0x50, 0x8B, 0x45, 0x08, 0x50, 0xB8,
                                                       0x00, 0x00, 0x00, 0x00, 0xFF, 0xD0, 0x89, 0x45, 0xFC, 0x8B,
                                                       0x45, 0xFC, 0x59, 0x5D, 0xC3 };
+#if OCI
     internal struct TempStruct
     {
       public OciNativeApi.OCICallbackSubscription delegateCallback;
     }
+#endif
     #endregion
   }
 }
