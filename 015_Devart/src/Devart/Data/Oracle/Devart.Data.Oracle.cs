@@ -108,7 +108,7 @@ namespace Devart.Data.Oracle
 	/// All is Persistent | Buffered, that is 3.
 	/// </summary>
 	[System.Flags]
-	internal enum MessageState
+	internal enum OracleQueueDeliveryMode
 	{
 		Persistent = 1,
 		Buffered = 2,

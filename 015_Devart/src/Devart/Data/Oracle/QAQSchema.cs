@@ -17,7 +17,7 @@ namespace Devart.Data.Oracle
     private string           _ExceptionQueue          = null;
     private DateTime         _EnqueueTime;
     private MessageSignature _Signature;
-    private MessageAgent     _Agent                   = null;
+    private OracleQueueAgent     _Agent                   = null;
     private RawPayload       _Payload                 = null;
     private string           _OriginalMessageId       = null;
     private int              _Priority                = 1;
@@ -27,7 +27,7 @@ namespace Devart.Data.Oracle
     /// callers never see null.
     /// </summary>
     private AgentList        _Recipients              = new AgentList();
-    private MessageState     _MessageState            = MessageState.Persistent;
+    private OracleQueueDeliveryMode     _MessageState            = OracleQueueDeliveryMode.Persistent;
     
     // Constructors
     public MessageProperties()
@@ -53,8 +53,8 @@ namespace Devart.Data.Oracle
     /// is wrapped in a new RawPayload.
     /// </summary>
     public MessageProperties(int Priority, int Expiration, int RetryCount, string Correlation, 
-          MessageAgent[] Recipients, string ExceptionQueue, MessageAgent Agent, byte[] Payload, 
-          MessageState MessageState)
+          OracleQueueAgent[] Recipients, string ExceptionQueue, OracleQueueAgent Agent, byte[] Payload, 
+          OracleQueueDeliveryMode MessageState)
     {
       this._Priority             = Priority;
       this._Expiration           = Expiration;
@@ -62,7 +62,7 @@ namespace Devart.Data.Oracle
       this._Correlation          = Correlation;
 
       // Recipients are appended to the list, so any recipients already present stay in it.
-      foreach (MessageAgent Recipient in Recipients)
+      foreach (OracleQueueAgent Recipient in Recipients)
         this.Recipients.Add(Recipient);
       this._ExceptionQueue       = ExceptionQueue;
       this._Agent                = Agent;
@@ -71,15 +71,15 @@ namespace Devart.Data.Oracle
     }
 
     public MessageProperties(int Priority, int Expiration, int RetryCount, string Correlation, 
-          MessageAgent[] Recipients, string ExceptionQueue, MessageAgent Agent, RawPayload Payload, 
-          MessageState MessageState)
+          OracleQueueAgent[] Recipients, string ExceptionQueue, OracleQueueAgent Agent, RawPayload Payload, 
+          OracleQueueDeliveryMode MessageState)
     {
       this._Priority             = Priority;
       this._Expiration           = Expiration;
       this._RetryCount           = RetryCount;
       this._Correlation          = Correlation;
 
-      foreach (MessageAgent Recipient in Recipients)
+      foreach (OracleQueueAgent Recipient in Recipients)
         this.Recipients.Add(Recipient);
       this._ExceptionQueue       = ExceptionQueue;
       this._Agent                = Agent;
@@ -91,14 +91,14 @@ namespace Devart.Data.Oracle
     /// This overload leaves Payload null.
     /// </summary>
     public MessageProperties(int Priority, int Expiration, int RetryCount, string Correlation, 
-          MessageAgent[] Recipients, string ExceptionQueue, MessageAgent Agent, MessageState MessageState)
+          OracleQueueAgent[] Recipients, string ExceptionQueue, OracleQueueAgent Agent, OracleQueueDeliveryMode MessageState)
     {
       this._Priority             = Priority;
       this._Expiration           = Expiration;
       this._RetryCount           = RetryCount;
       this._Correlation          = Correlation;
 
-      foreach (MessageAgent Recipient in Recipients)
+      foreach (OracleQueueAgent Recipient in Recipients)
         this.Recipients.Add(Recipient);
       this._ExceptionQueue       = ExceptionQueue;
       this._Agent                = Agent;
@@ -149,11 +149,11 @@ namespace Devart.Data.Oracle
 
     /// <summary>
     /// Agent is persisted by the designer only when it differs from a freshly constructed
-    /// MessageAgent, compared with object.Equals.
+    /// OracleQueueAgent, compared with object.Equals.
     /// </summary>
     private bool ShouldSerializeAgent()
     {
-      return !object.Equals(this.Agent, new MessageAgent());
+      return !object.Equals(this.Agent, new OracleQueueAgent());
     }
 
     /// <summary>
@@ -161,7 +161,7 @@ namespace Devart.Data.Oracle
     /// </summary>
     private void ResetAgent()
     {
-      this.Agent = new MessageAgent();
+      this.Agent = new OracleQueueAgent();
     }
 
     /// <summary>
@@ -289,13 +289,13 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public MessageAgent Agent
+    public OracleQueueAgent Agent
     {
       get
       {
         // Lazily creates a default agent, so assigning null is undone on the next read.
         if (this._Agent == null)
-          this._Agent = new MessageAgent();
+          this._Agent = new OracleQueueAgent();
         return this._Agent;
       }
       
@@ -378,7 +378,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public MessageState MessageState
+    public OracleQueueDeliveryMode MessageState
     {
       get
       {
@@ -421,14 +421,14 @@ namespace Devart.Data.Oracle
     /// -1 is the default wait value; the shown code gives it no other meaning.
     /// </summary>
     private int            _Wait                  = -1;
-    private MessageState   _MessageState          = MessageState.Persistent;
+    private OracleQueueDeliveryMode   _MessageState          = OracleQueueDeliveryMode.Persistent;
     
     // Constructors
     public DequeueOptions()
     {
     }
 
-    public DequeueOptions(string ConsumerName, NavigationMode Navigation, DequeueMode DequeueMode, Visibility Visibility, int Wait, string MsgId, string CorrelationId, string Transformation, MessageState MessageState)
+    public DequeueOptions(string ConsumerName, NavigationMode Navigation, DequeueMode DequeueMode, Visibility Visibility, int Wait, string MsgId, string CorrelationId, string Transformation, OracleQueueDeliveryMode MessageState)
     {
       this._ConsumerName        = ConsumerName;
       this._Navigation          = Navigation;
@@ -445,7 +445,7 @@ namespace Devart.Data.Oracle
     /// The RawPayload overload stores the reference it is given, whereas the byte[] overload wraps
     /// the bytes in a new RawPayload.
     /// </summary>
-    public DequeueOptions(string ConsumerName, NavigationMode Navigation, DequeueMode DequeueMode, Visibility Visibility, int Wait, RawPayload Payload, string MsgId, string CorrelationId, string Transformation, MessageState MessageState)
+    public DequeueOptions(string ConsumerName, NavigationMode Navigation, DequeueMode DequeueMode, Visibility Visibility, int Wait, RawPayload Payload, string MsgId, string CorrelationId, string Transformation, OracleQueueDeliveryMode MessageState)
     {
       this._ConsumerName        = ConsumerName;
       this._Navigation          = Navigation;
@@ -459,7 +459,7 @@ namespace Devart.Data.Oracle
       this._MessageState        = MessageState;
     }
 
-    public DequeueOptions(string ConsumerName, NavigationMode Navigation, DequeueMode DequeueMode, Visibility Visibility, int Wait, byte[] Payload, string MsgId, string CorrelationId, string Transformation, MessageState MessageState)
+    public DequeueOptions(string ConsumerName, NavigationMode Navigation, DequeueMode DequeueMode, Visibility Visibility, int Wait, byte[] Payload, string MsgId, string CorrelationId, string Transformation, OracleQueueDeliveryMode MessageState)
     {
       this._ConsumerName        = ConsumerName;
       this._Navigation          = Navigation;
@@ -630,7 +630,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public MessageState MessageState
+    public OracleQueueDeliveryMode MessageState
     {
       get
       {
@@ -661,14 +661,14 @@ namespace Devart.Data.Oracle
     private DeliveryMode _DeliveryMode;
     private string       _Correlation             = null;
     private Visibility   _Visibility              = Visibility.OnCommit;
-    private MessageState _MessageState            = MessageState.Persistent;
+    private OracleQueueDeliveryMode _MessageState            = OracleQueueDeliveryMode.Persistent;
     
     // Constructors
     public EnqueueOptions()
     {
     }
 
-    public EnqueueOptions(Visibility Visibility, DeliveryMode DeliveryMode, string Correlation, MessageState MessageState)
+    public EnqueueOptions(Visibility Visibility, DeliveryMode DeliveryMode, string Correlation, OracleQueueDeliveryMode MessageState)
     {
       this._Visibility             = Visibility;
       this._DeliveryMode           = DeliveryMode;
@@ -676,7 +676,7 @@ namespace Devart.Data.Oracle
       this._MessageState           = MessageState;
     }
 
-    public EnqueueOptions(Visibility Visibility, byte[] Payload, DeliveryMode DeliveryMode, string Correlation, MessageState MessageState)
+    public EnqueueOptions(Visibility Visibility, byte[] Payload, DeliveryMode DeliveryMode, string Correlation, OracleQueueDeliveryMode MessageState)
     {
       this._Visibility             = Visibility;
       this._Payload                = new RawPayload(Payload);
@@ -685,7 +685,7 @@ namespace Devart.Data.Oracle
       this._MessageState           = MessageState;
     }
 
-    public EnqueueOptions(Visibility Visibility, RawPayload Payload, DeliveryMode DeliveryMode, string Correlation, MessageState MessageState)
+    public EnqueueOptions(Visibility Visibility, RawPayload Payload, DeliveryMode DeliveryMode, string Correlation, OracleQueueDeliveryMode MessageState)
     {
       this._Visibility             = Visibility;
       this._Payload                = Payload;
@@ -775,7 +775,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public MessageState MessageState
+    public OracleQueueDeliveryMode MessageState
     {
       get
       {

@@ -91,7 +91,7 @@ namespace Devart.Data.Oracle
     /// Looks up the queue's payload type in the data dictionary and caches it in PayloadTypeName.
     /// It throws if the queue is not found for the resolved owner.
     /// </summary>
-    public string GetPayloadType()
+    public string ReadPayloadTypeName()
     {
       CheckConnection();
       CheckQueueName();
@@ -354,7 +354,7 @@ namespace Devart.Data.Oracle
         throw new ArgumentNullException("deqOptions");
 
       if (payloadTypeName == null || payloadTypeName == String.Empty)
-        GetPayloadType();
+        ReadPayloadTypeName();
 
       StringBuilder sb = new StringBuilder();
       sb.Append(
@@ -509,13 +509,13 @@ namespace Devart.Data.Oracle
         if (NameUtil.NormalizeVersion(Connection.ServerVersion).CompareTo("10.00") >= 0)
           deqMessage.MessageProperties.OriginalMessageId = cmd.Parameters["transaction_group"].Value as string;
         if (NameUtil.NormalizeVersion(Connection.ServerVersion).CompareTo("10.02") >= 0)
-          deqMessage.MessageProperties.MessageState = (MessageState)cmd.Parameters["mes_delivery_mode"].Value;
+          deqMessage.MessageProperties.MessageState = (OracleQueueDeliveryMode)cmd.Parameters["mes_delivery_mode"].Value;
         string senderName = cmd.Parameters["sender_id_name"].Value as string;
         // A sender agent is attached only when a sender name came back, so messages without a
         // sender keep the default Agent.
         if (senderName != null && senderName != String.Empty)
         {
-          deqMessage.MessageProperties.Agent = new MessageAgent(senderName);
+          deqMessage.MessageProperties.Agent = new OracleQueueAgent(senderName);
           deqMessage.MessageProperties.Agent.Address = cmd.Parameters["sender_id_address"].Value as string;
         }
 
@@ -645,7 +645,7 @@ namespace Devart.Data.Oracle
         throw new InvalidOperationException("Array dimensions mismatch.");
 
       if (payloadTypeName == null || payloadTypeName == String.Empty)
-        GetPayloadType();
+        ReadPayloadTypeName();
 
       if (payloadTypeName == "RAW" || NameUtil.NormalizeVersion(Connection.ServerVersion).CompareTo("10.00") < 0)
         return BatchEnqueue(payloads, messageProperties, enqueueOptions);
@@ -653,7 +653,7 @@ namespace Devart.Data.Oracle
       // The collection type is looked up once and cached. If none exists, the method throws before
       // building any SQL.
       if (payloadArrTypeName == null || payloadArrTypeName == String.Empty)
-        PayloadArrayTypeName = GetPayloadArrayType();
+        PayloadArrayTypeName = FindPayloadArrayType();
 
       if (payloadArrTypeName == null || payloadArrTypeName == String.Empty)
       {
@@ -904,7 +904,7 @@ namespace Devart.Data.Oracle
     /// user wins and is returned unqualified. Otherwise the first row found is returned qualified
     /// by its owner. The result is null when none exists.
     /// </summary>
-    public string GetPayloadArrayType()
+    public string FindPayloadArrayType()
     {
       CheckConnection();
       CheckQueueName();
@@ -972,13 +972,13 @@ namespace Devart.Data.Oracle
         return new QueueMessage[0];
 
       if (payloadTypeName == null || payloadTypeName == String.Empty)
-        GetPayloadType();
+        ReadPayloadTypeName();
 
       if (payloadTypeName == "RAW" || NameUtil.NormalizeVersion(Connection.ServerVersion).CompareTo("10.00") < 0)
         return BatchDequeue(count, dequeueOptions);
 
       if (payloadArrTypeName == null || payloadArrTypeName == String.Empty)
-        PayloadArrayTypeName = GetPayloadArrayType();
+        PayloadArrayTypeName = FindPayloadArrayType();
 
       if (payloadArrTypeName == null || payloadArrTypeName == String.Empty)
       {
@@ -1198,11 +1198,11 @@ namespace Devart.Data.Oracle
           if (NameUtil.NormalizeVersion(Connection.ServerVersion).CompareTo("10.00") >= 0)
             retVal[i].MessageProperties.OriginalMessageId = cmd.Parameters["transaction_group" + (i + 1).ToString()].Value as string;
           if (NameUtil.NormalizeVersion(Connection.ServerVersion).CompareTo("10.02") >= 0)
-            retVal[i].MessageProperties.MessageState = (MessageState)cmd.Parameters["mes_delivery_mode" + (i + 1).ToString()].Value;
+            retVal[i].MessageProperties.MessageState = (OracleQueueDeliveryMode)cmd.Parameters["mes_delivery_mode" + (i + 1).ToString()].Value;
           string senderName = cmd.Parameters["sender_id_name" + (i + 1).ToString()].Value as string;
           if (senderName != null && senderName != String.Empty)
           {
-            retVal[i].MessageProperties.Agent = new MessageAgent(senderName);
+            retVal[i].MessageProperties.Agent = new OracleQueueAgent(senderName);
             retVal[i].MessageProperties.Agent.Address = cmd.Parameters["sender_id_address" + (i + 1).ToString()].Value as string;
           }
           retVal[i].MessageId = new RawPayload(((byte[][])cmd.Parameters["msgid"].Value)[i]);
@@ -1404,11 +1404,11 @@ namespace Devart.Data.Oracle
           if (NameUtil.NormalizeVersion(Connection.ServerVersion).CompareTo("10.00") >= 0)
             retVal[i].MessageProperties.OriginalMessageId = cmd.Parameters["transaction_group" + (i + 1).ToString()].Value as string;
           if (NameUtil.NormalizeVersion(Connection.ServerVersion).CompareTo("10.02") >= 0)
-            retVal[i].MessageProperties.MessageState = (MessageState)cmd.Parameters["mes_delivery_mode" + (i + 1).ToString()].Value;
+            retVal[i].MessageProperties.MessageState = (OracleQueueDeliveryMode)cmd.Parameters["mes_delivery_mode" + (i + 1).ToString()].Value;
           string senderName = cmd.Parameters["sender_id_name" + (i + 1).ToString()].Value as string;
           if (senderName != null && senderName != String.Empty)
           {
-            retVal[i].MessageProperties.Agent = new MessageAgent(senderName);
+            retVal[i].MessageProperties.Agent = new OracleQueueAgent(senderName);
             retVal[i].MessageProperties.Agent.Address = cmd.Parameters["sender_id_address" + (i + 1).ToString()].Value as string;
           }
           retVal[i].MessageId = new RawPayload(((byte[][])cmd.Parameters["msgid"].Value)[i]);
@@ -1418,38 +1418,38 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public MessageAgent ListenDequeue(AgentList agents)
+    public OracleQueueAgent ListenDequeue(AgentList agents)
     {
-      MessageState newMode;
-      return ListenDequeue(agents, -1, MessageState.Persistent, out newMode);
+      OracleQueueDeliveryMode newMode;
+      return ListenDequeue(agents, -1, OracleQueueDeliveryMode.Persistent, out newMode);
     }
 
-    public MessageAgent ListenDequeue(AgentList agents, int waitTime)
+    public OracleQueueAgent ListenDequeue(AgentList agents, int waitTime)
     {
-      MessageState newMode;
-      return ListenDequeue(agents, waitTime, MessageState.Persistent, out newMode);
+      OracleQueueDeliveryMode newMode;
+      return ListenDequeue(agents, waitTime, OracleQueueDeliveryMode.Persistent, out newMode);
     }
 
     /// <summary>
     /// The instance overloads need an open Connection. The static overloads take the connection
     /// directly and listen on any queues the agents name.
     /// </summary>
-    public MessageAgent ListenDequeue(AgentList agents, int waitTime, MessageState listenDelivMode, out MessageState newMode)
+    public OracleQueueAgent ListenDequeue(AgentList agents, int waitTime, OracleQueueDeliveryMode listenDelivMode, out OracleQueueDeliveryMode newMode)
     {
       CheckConnection();
       return ListenDequeue(agents, waitTime, listenDelivMode, out newMode, oraConnection);
     }
 
-    public static MessageAgent ListenDequeue(AgentList agents, OracleConnection connection)
+    public static OracleQueueAgent ListenDequeue(AgentList agents, OracleConnection connection)
     {
-      MessageState newMode;
-      return ListenDequeue(agents, -1, MessageState.Persistent, out newMode, connection);
+      OracleQueueDeliveryMode newMode;
+      return ListenDequeue(agents, -1, OracleQueueDeliveryMode.Persistent, out newMode, connection);
     }
 
-    public static MessageAgent ListenDequeue(AgentList agents, int waitTime, OracleConnection connection)
+    public static OracleQueueAgent ListenDequeue(AgentList agents, int waitTime, OracleConnection connection)
     {
-      MessageState newMode;
-      return ListenDequeue(agents, waitTime, MessageState.Persistent, out newMode, connection);
+      OracleQueueDeliveryMode newMode;
+      return ListenDequeue(agents, waitTime, OracleQueueDeliveryMode.Persistent, out newMode, connection);
     }
 
     /// <summary>
@@ -1457,7 +1457,7 @@ namespace Devart.Data.Oracle
     /// servers from "10.02", the delivery mode of the message found is also returned. A wait of -1
     /// is what the parameterless overloads pass.
     /// </summary>
-    public static MessageAgent ListenDequeue(AgentList agents, int waitTime, MessageState listenDelivMode, out MessageState newMode, OracleConnection connection)
+    public static OracleQueueAgent ListenDequeue(AgentList agents, int waitTime, OracleQueueDeliveryMode listenDelivMode, out OracleQueueDeliveryMode newMode, OracleConnection connection)
     {
       if (connection == null)
         throw new ArgumentNullException("connection");
@@ -1470,7 +1470,7 @@ namespace Devart.Data.Oracle
       // An empty agent list returns null with Persistent mode and does not call the server.
       if (agents.Count == 0)
       {
-        newMode = MessageState.Persistent;
+        newMode = OracleQueueDeliveryMode.Persistent;
         return null;
       }
 
@@ -1508,14 +1508,14 @@ namespace Devart.Data.Oracle
 
         cmd.ExecuteNonQuery();
 
-        MessageAgent retAgent = new MessageAgent();
+        OracleQueueAgent retAgent = new OracleQueueAgent();
         retAgent.Name = cmd.Parameters["agent_name"].Value as string;
         retAgent.Address = cmd.Parameters["agent_address"].Value as string;
-        newMode = MessageState.Persistent;
+        newMode = OracleQueueDeliveryMode.Persistent;
         // On servers before "10.02" the mode is always reported as Persistent, because listen does
         // not return it there.
         if (NameUtil.NormalizeVersion(connection.ServerVersion).CompareTo("10.02") >= 0)
-          newMode = (MessageState)cmd.Parameters["message_delivery_mode"].Value;
+          newMode = (OracleQueueDeliveryMode)cmd.Parameters["message_delivery_mode"].Value;
 
         return retAgent;
       }
@@ -1909,10 +1909,10 @@ namespace Devart.Data.Oracle
         switch ((int)value)
         {
           case 1:
-            retVal.MessageProperties.MessageState = MessageState.Persistent;
+            retVal.MessageProperties.MessageState = OracleQueueDeliveryMode.Persistent;
             break;
           case 2:
-            retVal.MessageProperties.MessageState = MessageState.Buffered;
+            retVal.MessageProperties.MessageState = OracleQueueDeliveryMode.Buffered;
             break;
         }
       }

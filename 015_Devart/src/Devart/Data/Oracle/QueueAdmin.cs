@@ -160,7 +160,7 @@ namespace Devart.Data.Oracle
 		/// Create a new Queue Instance
 		/// 
 		/// </summary>
-		public OracleQueue Create()
+		public OracleQueue CreateQueue()
 		{
 			CheckConnection();
 			CheckQueueName();
@@ -334,7 +334,7 @@ namespace Devart.Data.Oracle
 		/// Populates <see cref="OracleQueueAdmin.QueueOptions"/> with Queue attributes retrieved from the associated database
 		/// 
 		/// </summary>
-		public void LoadProperties()
+		public void ReadQueueProperties()
 		{
 			CheckConnection();
 			CheckQueueName();
@@ -412,7 +412,7 @@ namespace Devart.Data.Oracle
 		/// Drops the queue that the OracleQueueAdmin is associated with
 		/// 
 		/// </summary>
-		public void Drop()
+		public void DropQueue()
 		{
 			CheckConnection();
 			CheckQueueName();
@@ -591,7 +591,7 @@ namespace Devart.Data.Oracle
 		/// OracleQueueAdmin instance is associated with
 		/// 
 		/// </summary>
-		public void Start()
+		public void StartQueue()
 		{
 			StartQueue(true, true);
 		}
@@ -675,7 +675,7 @@ namespace Devart.Data.Oracle
 		/// queue that the OracleQueueAdmin instance is associated with
 		/// 
 		/// </summary>
-		public void StopAll()
+		public void StopQueue()
 		{
 			StopQueue(true, true, true);
 		}
@@ -686,7 +686,7 @@ namespace Devart.Data.Oracle
 		/// queue that the OracleQueueAdmin instance is associated with
 		/// 
 		/// </summary>
-		public void StopAll(bool wait)
+		public void StopQueue(bool wait)
 		{
 			StopQueue(true, true, wait);
 		}
@@ -787,7 +787,7 @@ namespace Devart.Data.Oracle
 				AgentList subscribers = new AgentList();
 				for (int i = 0; i < count; ++i)
 				{
-					subscribers.Add(new MessageAgent(((string[])cmd.Parameters["names"].Value)[i],
+					subscribers.Add(new OracleQueueAgent(((string[])cmd.Parameters["names"].Value)[i],
 						((string[])cmd.Parameters["addresses"].Value)[i]));
 				}
 				return subscribers;
@@ -800,11 +800,11 @@ namespace Devart.Data.Oracle
 		/// the OracleQueueAdmin object is associated with
 		/// 
 		/// </summary>
-		public void AddSubscriber(MessageAgent subscriber)
+		public void AddSubscriber(OracleQueueAgent subscriber)
 		{
 			// The shorter overloads default to no rule, no transformation, no queue-to-queue
 			// propagation, and persistent delivery.
-			AddSubscriberCore(subscriber, null, null, false, MessageState.Persistent);
+			AddSubscriber(subscriber, null, null, false, OracleQueueDeliveryMode.Persistent);
 		}
 
 		/// <summary>
@@ -813,9 +813,9 @@ namespace Devart.Data.Oracle
 		/// the OracleQueueAdmin object is associated with
 		/// 
 		/// </summary>
-		public void AddSubscriber(MessageAgent subscriber, string rule)
+		public void AddSubscriber(OracleQueueAgent subscriber, string rule)
 		{
-			AddSubscriberCore(subscriber, rule, null, false, MessageState.Persistent);
+			AddSubscriber(subscriber, rule, null, false, OracleQueueDeliveryMode.Persistent);
 		}
 
 		/// <summary>
@@ -824,10 +824,10 @@ namespace Devart.Data.Oracle
 		/// the OracleQueueAdmin object is associated with
 		/// 
 		/// </summary>
-		public void AddSubscriber(MessageAgent subscriber,
+		public void AddSubscriber(OracleQueueAgent subscriber,
 			string rule, string transform)
 		{
-			AddSubscriberCore(subscriber, rule, transform, false, MessageState.Persistent);
+			AddSubscriber(subscriber, rule, transform, false, OracleQueueDeliveryMode.Persistent);
 		}
 
 		/// <summary>
@@ -835,10 +835,10 @@ namespace Devart.Data.Oracle
 		/// Add new subscriber to a queue
 		/// 
 		/// </summary>
-		public void AddSubscriber(MessageAgent subscriber,
+		public void AddSubscriber(OracleQueueAgent subscriber,
 			string rule, string transform, bool queueToQueue)
 		{
-			AddSubscriberCore(subscriber, rule, transform, queueToQueue, MessageState.Persistent);
+			AddSubscriber(subscriber, rule, transform, queueToQueue, OracleQueueDeliveryMode.Persistent);
 		}
 
 		/// <summary>
@@ -847,8 +847,8 @@ namespace Devart.Data.Oracle
 		/// the OracleQueueAdmin object is associated with
 		/// 
 		/// </summary>
-		public void AddSubscriberCore(MessageAgent subscriber,
-			string rule, string transform, bool queueToQueue, MessageState deliveryMode)
+		public void AddSubscriber(OracleQueueAgent subscriber,
+			string rule, string transform, bool queueToQueue, OracleQueueDeliveryMode deliveryMode)
 		{
 			CheckConnection();
 			CheckQueueName();
@@ -891,7 +891,7 @@ namespace Devart.Data.Oracle
 				if (NameUtil.NormalizeVersion(_connection.ServerVersion).CompareTo("10.02") >= 0)
 				{
 					cmd.Parameters.Add("queue_to_queue", Convert.ToInt32(queueToQueue));
-					// The enum's integer value is passed as delivery_mode, so MessageState values
+					// The enum's integer value is passed as delivery_mode, so OracleQueueDeliveryMode values
 					// must match the server's constants.
 					cmd.Parameters.Add("delivery_mode", (int)deliveryMode);
 				}
@@ -908,9 +908,9 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		public void AddSubscriber(string subscriberName, string subscriberAddress)
 		{
-			// The name and address are wrapped in a MessageAgent, and all other settings use the
+			// The name and address are wrapped in a OracleQueueAgent, and all other settings use the
 			// defaults of the single-agent overload.
-			AddSubscriber(new MessageAgent(subscriberName, subscriberAddress));
+			AddSubscriber(new OracleQueueAgent(subscriberName, subscriberAddress));
 		}
 
 		/// <summary>
@@ -919,7 +919,7 @@ namespace Devart.Data.Oracle
 		/// the OracleQueueAdmin object is associated with
 		/// 
 		/// </summary>
-		public void RemoveSubscriber(MessageAgent subscriber)
+		public void RemoveSubscriber(OracleQueueAgent subscriber)
 		{
 			CheckConnection();
 			CheckQueueName();
@@ -951,7 +951,7 @@ namespace Devart.Data.Oracle
 		public void AlterSubscriber(string name, string address,
 			string rule, string transform)
 		{
-			AlterSubscriber(new MessageAgent(name, address), rule, transform);
+			AlterSubscriber(new OracleQueueAgent(name, address), rule, transform);
 		}
 
 		/// <summary>
@@ -961,7 +961,7 @@ namespace Devart.Data.Oracle
 		/// associated with
 		/// 
 		/// </summary>
-		public void AlterSubscriber(MessageAgent subscriber,
+		public void AlterSubscriber(OracleQueueAgent subscriber,
 			string rule, string transform)
 		{
 			CheckConnection();

@@ -43,18 +43,18 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>A sender, recipient or subscriber of a queue (SYS.AQ$_AGENT).</summary>
-  internal class MessageAgent
+  internal class OracleQueueAgent
   {
-    public MessageAgent()
+    public OracleQueueAgent()
     {
     }
 
-    public MessageAgent(string name)
+    public OracleQueueAgent(string name)
     {
       Name = name;
     }
 
-    public MessageAgent(string name, string address)
+    public OracleQueueAgent(string name, string address)
     {
       Name = name;
       Address = address;
@@ -68,7 +68,7 @@ namespace Devart.Data.Oracle
 
     public override bool Equals(object obj)
     {
-      MessageAgent other = obj as MessageAgent;
+      OracleQueueAgent other = obj as OracleQueueAgent;
       return other != null && Name == other.Name && Address == other.Address && Protocol == other.Protocol;
     }
 
@@ -86,23 +86,23 @@ namespace Devart.Data.Oracle
   /// <summary>A list of queue agents (recipients, subscribers, listen lists).</summary>
   internal class AgentList : CollectionBase
   {
-    public int Add(MessageAgent agent)
+    public int Add(OracleQueueAgent agent)
     {
       return List.Add(agent);
     }
 
-    public MessageAgent GetAgent(int index)
+    public OracleQueueAgent GetAgent(int index)
     {
-      return (MessageAgent)List[index];
+      return (OracleQueueAgent)List[index];
     }
 
-    public MessageAgent this[int index]
+    public OracleQueueAgent this[int index]
     {
       get { return GetAgent(index); }
       set { List[index] = value; }
     }
 
-    public void CopyTo(MessageAgent[] array, int index)
+    public void CopyTo(OracleQueueAgent[] array, int index)
     {
       InnerList.CopyTo(array, index);
     }

@@ -40,18 +40,18 @@ namespace Devart.Data.Oracle
 
 		public OracleQueueTable(string queueTableName)
 		{
-			this.Name = queueTableName;
+			this.QueueTableName = queueTableName;
 		}
 
 		public OracleQueueTable(string queueTableName, OracleConnection connection)
 		{
-			this.Name = queueTableName;
+			this.QueueTableName = queueTableName;
 			_connection = connection;
 		}
 
 		public OracleQueueTable(string queueTableName, OracleQueueTableOptions queueOptions, OracleConnection connection)
 		{
-			this.Name = queueTableName;
+			this.QueueTableName = queueTableName;
 			_queueOptions = queueOptions;
 			_connection = connection;
 		}
@@ -81,7 +81,7 @@ namespace Devart.Data.Oracle
 		/// Builds the queue table in the database from this component's name and options. The
 		/// returned instance is discarded.
 		/// </summary>
-		public void Apply()
+		public void CreateQueueTable()
 		{
 			CheckConnection();
 			CheckTableNameSpecified();
@@ -104,9 +104,9 @@ namespace Devart.Data.Oracle
 				throw ExceptionFactory.ConnectionNotOpenError();
 			if (options == null)
 				throw new ArgumentNullException("options");
-			// The payload type is required. Options.Name never returns null, so only an empty name
+			// The payload type is required. Options.PayloadTypeName never returns null, so only an empty name
 			// reaches this throw.
-			if (options.Name == null || options.Name == String.Empty)
+			if (options.PayloadTypeName == null || options.PayloadTypeName == String.Empty)
 				throw new InvalidOperationException("Payload type name must be specified.");
 
 			StringBuilder text = new StringBuilder();
@@ -137,7 +137,7 @@ namespace Devart.Data.Oracle
 			using (OracleCommand cmd = new OracleCommand(text.ToString(), connection))
 			{
 				cmd.Parameters.Add("queue_table", (object)name);
-				cmd.Parameters.Add("queue_payload_type", (object)options.Name);
+				cmd.Parameters.Add("queue_payload_type", (object)options.PayloadTypeName);
 				cmd.Parameters.Add("storage_clause", (object)options.StorageClause);
 				cmd.Parameters.Add("sort_list", (object)IdentifierHelper.FormatSortOrder(options.SortList));
 				cmd.Parameters.Add("multiple_consumers", Convert.ToInt32(options.MultipleConsumers));
@@ -188,7 +188,7 @@ namespace Devart.Data.Oracle
 						string payload = reader.GetString(3);
 						// An empty payload column is read as the RAW payload type.
 						if (payload == null || payload == String.Empty)
-							queueProps.Options.Name = "RAW";
+							queueProps.Options.PayloadTypeName = "RAW";
 						else
 						{
 							string payloadOwner, payloadName;
@@ -202,9 +202,9 @@ namespace Devart.Data.Oracle
 							// on user scott becomes "MSG_T".
 							if (payloadOwner != null && payloadOwner != String.Empty &&
 								payloadOwner != connection.UserId.ToUpper(System.Globalization.CultureInfo.InvariantCulture))
-								queueProps.Options.Name = payloadOwner + "." + payloadName;
+								queueProps.Options.PayloadTypeName = payloadOwner + "." + payloadName;
 							else
-								queueProps.Options.Name = payloadName;
+								queueProps.Options.PayloadTypeName = payloadName;
 						}
 
 						// Columns are read by position from sys.all_queue_tables: 3 payload, 4
@@ -239,7 +239,7 @@ namespace Devart.Data.Oracle
 		/// Copies each loaded option into the existing Options object, so any references to it held
 		/// elsewhere see the new values.
 		/// </summary>
-		public void Refresh()
+		public void ReadQueueTableProperties()
 		{
 			CheckConnection();
 			CheckTableNameSpecified();
@@ -251,7 +251,7 @@ namespace Devart.Data.Oracle
 			this.Options.Comment = queueProps.Options.Comment;
 			this.Options.Compatible = queueProps.Options.Compatible;
 			this.Options.MultipleConsumers = queueProps.Options.MultipleConsumers;
-			this.Options.Name = queueProps.Options.Name;
+			this.Options.PayloadTypeName = queueProps.Options.PayloadTypeName;
 			this.Options.PrimaryInstance = queueProps.Options.PrimaryInstance;
 			this.Options.MessageGrouping = queueProps.Options.MessageGrouping;
 			this.Options.SecondaryInstance = queueProps.Options.SecondaryInstance;
@@ -312,7 +312,7 @@ namespace Devart.Data.Oracle
 			AlterProperties(null, -1, secondaryInstance);
 		}
 
-		public void Drop()
+		public void DropQueueTable()
 		{
 			DropForced(false);
 		}
@@ -337,29 +337,29 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		public void Purge()
+		public void PurgeQueueTable()
 		{
 			// The overloads default to blocking off and persistent messages. A null condition is
 			// passed through to purge_queue_table.
-			Purge(null, false, MessageState.Persistent);
+			PurgeQueueTable(null, false, OracleQueueDeliveryMode.Persistent);
 		}
 
-		public void Purge(string purgeCondition)
+		public void PurgeQueueTable(string purgeCondition)
 		{
-			Purge(purgeCondition, false, MessageState.Persistent);
+			PurgeQueueTable(purgeCondition, false, OracleQueueDeliveryMode.Persistent);
 		}
 
-		public void Purge(string purgeCondition, bool block)
+		public void PurgeQueueTable(string purgeCondition, bool block)
 		{
-			Purge(purgeCondition, block, MessageState.Persistent);
+			PurgeQueueTable(purgeCondition, block, OracleQueueDeliveryMode.Persistent);
 		}
 
-		public void Purge(string purgeCondition, MessageState deliveryMode)
+		public void PurgeQueueTable(string purgeCondition, OracleQueueDeliveryMode deliveryMode)
 		{
-			Purge(purgeCondition, false, deliveryMode);
+			PurgeQueueTable(purgeCondition, false, deliveryMode);
 		}
 
-		public void Purge(string purgeCondition, bool block, MessageState deliveryMode)
+		public void PurgeQueueTable(string purgeCondition, bool block, OracleQueueDeliveryMode deliveryMode)
 		{
 			CheckConnection();
 			CheckTableNameSpecified();
@@ -503,7 +503,7 @@ namespace Devart.Data.Oracle
 
 		#region Properties
 
-		public string Name
+		public string QueueTableName
 		{
 			get { if (this._queueTableName == null)
 					 return string.Empty;

@@ -7,7 +7,7 @@ namespace Devart.Data.Oracle
 {
 	#region NameConverter
 	/// <summary>
-	/// Lets a designer save a MessageAgent as a call to its (string, string) constructor, passing
+	/// Lets a designer save a OracleQueueAgent as a call to its (string, string) constructor, passing
 	/// Name and Address.
 	/// </summary>
 	internal class NameConverter : ExpandableObjectConverter
@@ -25,13 +25,13 @@ namespace Devart.Data.Oracle
 			if (destinationType == null)
 				throw new ArgumentException("Invalid destination type");
 
-			// This branch is taken only for a MessageAgent. Any other value, or any other
+			// This branch is taken only for a OracleQueueAgent. Any other value, or any other
 			// destination type, goes to the base converter.
-			if (destinationType == typeof(InstanceDescriptor) && value is MessageAgent)
+			if (destinationType == typeof(InstanceDescriptor) && value is OracleQueueAgent)
 			{
-				MessageAgent o = (MessageAgent)value;
+				OracleQueueAgent o = (OracleQueueAgent)value;
 				Type[] typeArr = new Type[] { typeof(string), typeof(string) };
-				System.Reflection.ConstructorInfo ci = typeof(MessageAgent).GetConstructor(typeArr);
+				System.Reflection.ConstructorInfo ci = typeof(OracleQueueAgent).GetConstructor(typeArr);
 				// If the (string, string) constructor cannot be found, the code falls back to the
 				// base conversion instead of failing.
 				if (ci != null)
@@ -66,13 +66,13 @@ namespace Devart.Data.Oracle
 			{
 				MessageProperties o = (MessageProperties)value;
 				Type[] typeArr = new Type[] { typeof(int), typeof(int), typeof(int), typeof(string),
-					typeof(MessageAgent[]), typeof(string), typeof(MessageAgent), typeof(MessageState) };
+					typeof(OracleQueueAgent[]), typeof(string), typeof(OracleQueueAgent), typeof(OracleQueueDeliveryMode) };
 				System.Reflection.ConstructorInfo ci = typeof(MessageProperties).GetConstructor(typeArr);
 				if (ci != null)
 				{
 					// The recipients collection is copied into an array because the constructor
-					// takes a MessageAgent[]. An empty collection gives an empty array.
-					MessageAgent[] arr = new MessageAgent[o.Recipients.Count];
+					// takes a OracleQueueAgent[]. An empty collection gives an empty array.
+					OracleQueueAgent[] arr = new OracleQueueAgent[o.Recipients.Count];
 					o.Recipients.CopyTo(arr, 0);
 					return new InstanceDescriptor(ci, new object[] { o.Priority, o.Expiration, o.RetryCount, o.Correlation,
 						arr, o.ExceptionQueue, o.Agent, o.MessageState });
@@ -85,7 +85,7 @@ namespace Devart.Data.Oracle
 
 	#region NameTypeConverter
 	/// <summary>
-	/// Converts a MessageAgent to and from its name alone. Reading a string creates an agent with
+	/// Converts a OracleQueueAgent to and from its name alone. Reading a string creates an agent with
 	/// only the name set, so the address is lost on a round trip.
 	/// </summary>
 	internal class NameTypeConverter : TypeConverter
@@ -105,8 +105,8 @@ namespace Devart.Data.Oracle
 
 			// The value returned here is the name string, not an InstanceDescriptor, even though
 			// the requested type is InstanceDescriptor.
-			if (destinationType == typeof(InstanceDescriptor) && value is MessageAgent)
-				return ((MessageAgent)value).Name;
+			if (destinationType == typeof(InstanceDescriptor) && value is OracleQueueAgent)
+				return ((OracleQueueAgent)value).Name;
 
 			return base.ConvertTo(context, culture, value, destinationType);
 		}
@@ -122,7 +122,7 @@ namespace Devart.Data.Oracle
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
 		{
 			if (value is string)
-				return new MessageAgent((string)value);
+				return new OracleQueueAgent((string)value);
 
 			return base.ConvertFrom(context, culture, value);
 		}
@@ -187,7 +187,7 @@ namespace Devart.Data.Oracle
 				DequeueOptions o = (DequeueOptions)value;
 				Type[] typeArr = new Type[] { typeof(string), typeof(NavigationMode), typeof(DequeueMode), 
 					typeof(Visibility), typeof(int), typeof(string), typeof(string), 
-					typeof(string), typeof(MessageState) };
+					typeof(string), typeof(OracleQueueDeliveryMode) };
 				System.Reflection.ConstructorInfo ci = typeof(DequeueOptions).GetConstructor(typeArr);
 				if (ci != null)
 					return new InstanceDescriptor(ci, new object[] { 
@@ -222,7 +222,7 @@ namespace Devart.Data.Oracle
 			if (destinationType == typeof(InstanceDescriptor) && value is EnqueueOptions)
 			{
 				EnqueueOptions o = (EnqueueOptions)value;
-				Type[] typeArr = new Type[] { typeof(Visibility), typeof(DeliveryMode), typeof(string), typeof(MessageState)};
+				Type[] typeArr = new Type[] { typeof(Visibility), typeof(DeliveryMode), typeof(string), typeof(OracleQueueDeliveryMode)};
 				System.Reflection.ConstructorInfo ci = typeof(EnqueueOptions).GetConstructor(typeArr);
 				if (ci != null)
 					return new InstanceDescriptor(ci, new object[] { o.Visibility, o.DeliveryMode, o.Correlation, o.MessageState});

@@ -61,7 +61,7 @@ namespace Devart.Data.Oracle
 		#endregion
 
 		#region Properties
-		public string Name
+		public string PayloadTypeName
 		{
 			get
 			{
@@ -69,7 +69,7 @@ namespace Devart.Data.Oracle
 					return "";
 				return _payloadTypeName;
 			}
-			// The name is normalized the same way as OracleQueueTable.Name. Unquoted owner and type are
+			// The name is normalized the same way as OracleQueueTable.QueueTableName. Unquoted owner and type are
 			// upper-cased, so "scott.msg" is stored as "SCOTT.MSG".
 			set
 			{
@@ -162,7 +162,7 @@ namespace Devart.Data.Oracle
 		public override bool Equals(Object obj)
 		{
 			if (obj is OracleQueueTableOptions)
-				return Name == ((OracleQueueTableOptions)obj).Name &
+				return PayloadTypeName == ((OracleQueueTableOptions)obj).PayloadTypeName &
 					   StorageClause == ((OracleQueueTableOptions)obj).StorageClause &
 					   SortList == ((OracleQueueTableOptions)obj).SortList &
 					   MultipleConsumers == ((OracleQueueTableOptions)obj).MultipleConsumers &
@@ -179,7 +179,7 @@ namespace Devart.Data.Oracle
 		public override int GetHashCode()
 		{
 			// StorageClause is hashed directly because its getter maps null to an empty string.
-			return ((Name == null) ? 0 : Name.GetHashCode()) ^
+			return ((PayloadTypeName == null) ? 0 : PayloadTypeName.GetHashCode()) ^
 					   StorageClause.GetHashCode() ^
 					   SortList.GetHashCode() ^
 					   MultipleConsumers.GetHashCode() ^
@@ -223,7 +223,7 @@ namespace Devart.Data.Oracle
 					typeof(bool) };
 				System.Reflection.ConstructorInfo ci = typeof(OracleQueueTableOptions).GetConstructor(typeArr);
 				if (ci != null)
-					return new System.ComponentModel.Design.Serialization.InstanceDescriptor(ci, new object[] { o.Name, o.StorageClause, o.SortList, 
+					return new System.ComponentModel.Design.Serialization.InstanceDescriptor(ci, new object[] { o.PayloadTypeName, o.StorageClause, o.SortList, 
 						o.MultipleConsumers, o.MessageGrouping, o.Comment, o.Compatible, o.PrimaryInstance, o.SecondaryInstance, 
 						o.Secure});
 			}

@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle.Design
   /// Lists the queue's subscribers with Add and Remove. Every change goes straight through the
   /// OracleQueueAdmin, and the list is then reread.
   /// </summary>
-  public class QueueSubscribersEditor : System.Windows.Forms.Form
+  internal class QueueSubscribersEditor : System.Windows.Forms.Form
   {
     private OracleQueueAdmin qa;
     private System.Windows.Forms.ListBox lbAgents;
