@@ -29,8 +29,8 @@ namespace Security.Tests.P015
     [Fact]
     public void QueueTableOptionsNormalizeThePayloadTypeAndSerializeThroughTheirConstructor()
     {
-      OracleQueueTableOptions options = new OracleQueueTableOptions { Name = "scott.\"Msg\"", SortList = OracleQueueSortOrder.Priority, MultipleConsumers = true, Comment = "c" };
-      Assert.Equal("SCOTT.\"Msg\"", options.Name);
+      OracleQueueTableOptions options = new OracleQueueTableOptions { PayloadTypeName = "scott.\"Msg\"", SortList = OracleQueueSortOrder.Priority, MultipleConsumers = true, Comment = "c" };
+      Assert.Equal("SCOTT.\"Msg\"", options.PayloadTypeName);
       InstanceDescriptor descriptor = (InstanceDescriptor)TypeDescriptor.GetConverter(options).ConvertTo(options, typeof(InstanceDescriptor));
       Assert.Equal(options, descriptor.Invoke());
     }

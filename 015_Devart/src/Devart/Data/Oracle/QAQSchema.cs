@@ -18,7 +18,7 @@ namespace Devart.Data.Oracle
     private DateTime         _EnqueueTime;
     private MessageSignature _Signature;
     private OracleQueueAgent     _Agent                   = null;
-    private RawPayload       _Payload                 = null;
+    private RawPayload       _Payload                 = new RawPayload(null);
     private string           _OriginalMessageId       = null;
     private int              _Priority                = 1;
     private int              _RetryCount              = -1;
@@ -88,7 +88,7 @@ namespace Devart.Data.Oracle
     }
 
     /// <summary>
-    /// This overload leaves Payload null.
+    /// This overload leaves Payload empty (no message id).
     /// </summary>
     public MessageProperties(int Priority, int Expiration, int RetryCount, string Correlation, 
           OracleQueueAgent[] Recipients, string ExceptionQueue, OracleQueueAgent Agent, OracleQueueDeliveryMode MessageState)
@@ -410,7 +410,7 @@ namespace Devart.Data.Oracle
   {
     // Fields
     private string         _ConsumerName          = null;
-    private RawPayload     _Payload               = null;
+    private RawPayload     _Payload               = new RawPayload(null);
     private string         _MsgId                 = null;
     private string         _CorrelationId         = null;
     private string         _Transformation        = null;
@@ -657,7 +657,7 @@ namespace Devart.Data.Oracle
   internal class EnqueueOptions
   {
     // Fields
-    private RawPayload   _Payload                 = null;
+    private RawPayload   _Payload                 = new RawPayload(null);
     private DeliveryMode _DeliveryMode;
     private string       _Correlation             = null;
     private Visibility   _Visibility              = Visibility.OnCommit;

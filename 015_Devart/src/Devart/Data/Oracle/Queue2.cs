@@ -395,8 +395,8 @@ namespace Devart.Data.Oracle
       using (OracleCommand cmd = new OracleCommand(sb.ToString(), Connection))
       {
         cmd.Parameters.AddParameter("consumer_name", dequeueOptions.ConsumerName);
-        cmd.Parameters.AddParameter("dequeue_mode", (int)dequeueOptions.Navigation);
-        cmd.Parameters.AddParameter("navigation", (int)dequeueOptions.DequeueMode);
+        cmd.Parameters.AddParameter("dequeue_mode", (int)dequeueOptions.DequeueMode);
+        cmd.Parameters.AddParameter("navigation", (int)dequeueOptions.Navigation);
         cmd.Parameters.AddParameter("visibility", (int)dequeueOptions.Visibility);
         cmd.Parameters.AddParameter("wait", dequeueOptions.Wait);
         cmd.Parameters.AddParameter("opt_msgid", dequeueOptions.Payload.Value);
@@ -1080,8 +1080,8 @@ namespace Devart.Data.Oracle
       using (OracleCommand cmd = new OracleCommand(sb.ToString(), Connection))
       {
         cmd.Parameters.AddParameter("consumer_name", dequeueOptions.ConsumerName);
-        cmd.Parameters.AddParameter("dequeue_mode", (int)dequeueOptions.Navigation);
-        cmd.Parameters.AddParameter("navigation", (int)dequeueOptions.DequeueMode);
+        cmd.Parameters.AddParameter("dequeue_mode", (int)dequeueOptions.DequeueMode);
+        cmd.Parameters.AddParameter("navigation", (int)dequeueOptions.Navigation);
         cmd.Parameters.AddParameter("visibility", (int)dequeueOptions.Visibility);
         cmd.Parameters.AddParameter("wait", dequeueOptions.Wait);
         cmd.Parameters.AddParameter("opt_msgid", dequeueOptions.Payload.Value);
@@ -1290,8 +1290,8 @@ namespace Devart.Data.Oracle
       using (OracleCommand cmd = new OracleCommand(sb.ToString(), Connection))
       {
         cmd.Parameters.AddParameter("consumer_name", dequeueOptions.ConsumerName);
-        cmd.Parameters.AddParameter("dequeue_mode", (int)dequeueOptions.Navigation);
-        cmd.Parameters.AddParameter("navigation", (int)dequeueOptions.DequeueMode);
+        cmd.Parameters.AddParameter("dequeue_mode", (int)dequeueOptions.DequeueMode);
+        cmd.Parameters.AddParameter("navigation", (int)dequeueOptions.Navigation);
         cmd.Parameters.AddParameter("visibility", (int)dequeueOptions.Visibility);
         cmd.Parameters.AddParameter("opt_msgid", dequeueOptions.Payload.Value);
         cmd.Parameters.AddParameter("correlation", dequeueOptions.MsgId);

@@ -342,11 +342,11 @@ namespace Devart.Data.Oracle
 			String owner;
 			String name;
 			// Passing true here is meant to give a null owner when the queue name is not
-			// qualified. In that case the connection's DataSource, in upper case, is used as the
+			// qualified. In that case the connection's user (the schema that owns it), in upper case, is used as the
 			// owner.
 			IdentifierHelper.SplitQualifiedName(this.QueueName, out owner, out name, true);
 			if (owner == null)
-				owner = _connection.DataSource.ToUpper(CultureInfo.InvariantCulture);
+				owner = _connection.UserId.ToUpper(CultureInfo.InvariantCulture);
 
 			using (OracleCommand cmdQueueProperties = new OracleCommand(
 			"SELECT qu.queue_type, qu.max_retries, qu.retry_delay, qu.retention, qu.user_comment, tab.owner, tab.queue_table " +
@@ -391,9 +391,9 @@ namespace Devart.Data.Oracle
 						QueueOptions.Label = reader.GetString(4);
 
 						// The table name is stored qualified only when its owner differs from the
-						// connection's DataSource, in upper case. This keeps QueueTableName short
+						// connection's user, in upper case. This keeps QueueTableName short
 						// for queues in that schema. Each part is quoted only if it needs quoting.
-						if (_connection.DataSource.ToUpper(CultureInfo.InvariantCulture) != reader.GetString(5) )
+						if (_connection.UserId.ToUpper(CultureInfo.InvariantCulture) != reader.GetString(5) )
 							_queueTableName = IdentifierHelper.QuoteIfNeeded(reader.GetString(5)) + "." + IdentifierHelper.QuoteIfNeeded(reader.GetString(6));
 						else
 							_queueTableName = IdentifierHelper.QuoteIfNeeded(reader.GetString(6));
