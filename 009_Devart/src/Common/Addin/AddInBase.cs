@@ -28,6 +28,7 @@ using Microsoft.VisualStudio.Help.Interop;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.Win32;
 using System.ComponentModel;
+using IHelp = Microsoft.VisualStudio.Help.Interop.IHelp;
 
 namespace Devart.Common.Addin
 {
@@ -149,7 +150,7 @@ namespace Devart.Common.Addin
         IDesignerHost designerHost;
         IIdeProject sel;
         string defLanguage;
-        VsIdeProject.GetCurrentProject(GetDte, out designerHost, out sel, out defLanguage);
+        VsIdeProject.GetCurrentProject((DTE)GetDte, out designerHost, out sel, out defLanguage);
         if (sel == null)
         {
           MessageBox.Show("Unable to start wizard. No project selected.", CreateSettings().ProviderShortDescription, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -161,8 +162,8 @@ namespace Devart.Common.Addin
         using (Microsoft.Win32.RegistryKey tk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(addInAPI.RegistryPath))
           dswServiceName = tk == null ? null : (string)tk.GetValue("DswHelperServiceNET2", null);
 
-        Devart.Data.Design.DataSetWizardLauncherService.ActivateDataSetWizard(
-          designerHost, sel, new VsIde(GetDte), defLanguage, null, null, dswServiceName);
+        global::Devart.Data.Design.DataSetWizardLauncherService.ActivateDataSetWizard(
+          designerHost, sel, new VsIde((DTE)GetDte), defLanguage, null, null, dswServiceName);
       }
       catch (Exception e)
       {
@@ -171,8 +172,8 @@ namespace Devart.Common.Addin
     }
     internal void OpenDbMonitor()
     {
-      if(Devart.Common.Design.DbMonitorDesigner.IsDbMonitorInstalled())
-        Process.Start(Devart.Common.Design.DbMonitorDesigner.MonitorLocation);
+      if(global::Devart.Common.Design.DbMonitorDesigner.IsDbMonitorInstalled())
+        Process.Start(global::Devart.Common.Design.DbMonitorDesigner.MonitorLocation);
     }
     internal void OpenHomePage()
     {
@@ -229,10 +230,10 @@ namespace Devart.Common.Addin
       if (DatabaseTools.GetIsSupportedStudio() && GetDte.Mode == vsIDEMode.vsIDEModeDesign && !GetDte.CommandLineArguments.Contains("Embedding"))
       {
         DownloadDialog dd = new DownloadDialog(GetProviderHelper.DownloadDbToolsUrl, GetProviderHelper.DbToolsDescription, GetProviderHelper.ProviderFullDescription,
-                                               GetProviderHelper.DbToolsDontShowKey + "AddIn", GetProviderHelper.DbToolsCondition, GetProviderHelper.DbToolsHelpUrl, GetDte, GetProviderHelper.ProviderHasDeveloperEdition);
+                                               GetProviderHelper.DbToolsDontShowKey + "AddIn", GetProviderHelper.DbToolsCondition, GetProviderHelper.DbToolsHelpUrl, (DTE)GetDte, GetProviderHelper.ProviderHasDeveloperEdition);
         // Shown only if the user has not opted out, the tools condition is not already met, and a
         // modal dialog is allowed now.
-        if (!dd.GetDontShowDialog() && !DownloadDialog.GetCondition(GetProviderHelper.DbToolsCondition) && dd.CanShowModalDialog())
+        if (!dd.ShouldShowDialog() && !DownloadDialog.GetCondition(GetProviderHelper.DbToolsCondition) && dd.ShouldShowOnActiveWindow())
         {
           dd.ShowDialog(uiService.GetDialogOwnerWindow());
         }
@@ -394,7 +395,7 @@ namespace Devart.Common.Addin
         IDesignerHost designerHost;
         IIdeProject sel;
         string defLanguage;
-        VsIdeProject.GetCurrentProject(GetDte, out designerHost, out sel, out defLanguage);
+        VsIdeProject.GetCurrentProject((DTE)GetDte, out designerHost, out sel, out defLanguage);
         if (sel == null)
         {
           MessageBox.Show("Unable to start wizard. No project selected.", CreateSettings().ProviderShortDescription, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -409,7 +410,7 @@ namespace Devart.Common.Addin
     }
     protected virtual void LaunchUpgradeWizard(IDesignerHost designerHost, IIdeProject project, string defLanguage)
     {
-      UpgWizardLauncherService.ActivateUpgradeWizard(GetDte, designerHost, project, defLanguage);
+      global::Devart.Data.Oracle.Wizards.OracleMigrWizardLauncherService.ActivateMigrationWizard(GetDte, designerHost, project, defLanguage);
     }
 
     internal void RunLinqUpgradeWizard()
@@ -419,7 +420,7 @@ namespace Devart.Common.Addin
         IDesignerHost designerHost;
         IIdeProject sel;
         string defLanguage;
-        VsIdeProject.GetCurrentProject(GetDte, out designerHost, out sel, out defLanguage);
+        VsIdeProject.GetCurrentProject((DTE)GetDte, out designerHost, out sel, out defLanguage);
         if (sel == null)
         {
           MessageBox.Show("Unable to start Linq Upgrade Wizard. No project selected.", CreateSettings().ProviderShortDescription, MessageBoxButtons.OK, MessageBoxIcon.Warning);

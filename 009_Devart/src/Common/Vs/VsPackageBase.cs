@@ -111,7 +111,7 @@ internal abstract class VsPackageBase : AsyncPackage, IVsInstalledProduct
 		menuCommand = new MenuCommand(new EventHandler(this.OnMenuCommand1536), new CommandID(CommandSetGuid, 1536));
 		// 1536 is shown only when monitoring is supported and the monitor is installed. 2048 below
 		// uses the opposite install check, so at most one of the two is shown.
-		if (!Addin.SupportsDbMonitor || !Devart.Common.Design.DbMonitorDesigner.IsDbMonitorInstalled())
+		if (!Addin.SupportsDbMonitor || !global::Devart.Common.Design.DbMonitorDesigner.IsDbMonitorInstalled())
 			menuCommand.Visible = false;
 		mcs.AddCommand(menuCommand);
 
@@ -122,14 +122,14 @@ internal abstract class VsPackageBase : AsyncPackage, IVsInstalledProduct
 		mcs.AddCommand(menuCommand);
 
 		menuCommand = new MenuCommand(new EventHandler(this.OnMenuCommand2048), new CommandID(CommandSetGuid, 2048));
-		if (!Addin.SupportsDbMonitor || Devart.Common.Design.DbMonitorDesigner.IsDbMonitorInstalled())
+		if (!Addin.SupportsDbMonitor || global::Devart.Common.Design.DbMonitorDesigner.IsDbMonitorInstalled())
 			menuCommand.Visible = false;
 		mcs.AddCommand(menuCommand);
 
 		menuCommand = new MenuCommand(new EventHandler(this.OnMenuCommand2304), new CommandID(CommandSetGuid, 2304));
 		// Hidden when the provider helper is off for this Visual Studio or when the DbTools
 		// condition already holds.
-		if (!Addin.GetProviderHelper.EnableInCurrentVs || Devart.Common.Design.DownloadDialog.GetCondition(Addin.GetProviderHelper.DbToolsCondition))
+		if (!Addin.GetProviderHelper.EnableInCurrentVs || global::Devart.Common.Design.DownloadDialog.GetCondition(Addin.GetProviderHelper.DbToolsCondition))
 			menuCommand.Visible = false;
 		mcs.AddCommand(menuCommand);
 

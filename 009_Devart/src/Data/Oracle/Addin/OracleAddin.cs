@@ -93,7 +93,7 @@ internal class OracleAddin : AddInBase
 			IIdeProject ideProject;
 			string providerFactoryNetName;
 
-			VsIdeProject.GetCurrentProject(GetDte, out designerHost, out ideProject, out providerFactoryNetName);
+			VsIdeProject.GetCurrentProject((EnvDTE.DTE)GetDte, out designerHost, out ideProject, out providerFactoryNetName);
 
 			if (ideProject == null)
 				MessageBox.Show("Unable to start wizard. No project selected.", CreateSettings().ProviderFullName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -114,7 +114,7 @@ internal class OracleAddin : AddInBase
 			IIdeProject ideProject;
 			string providerFactoryNetName;
 
-			VsIdeProject.GetCurrentProject(GetDte, out designerHost, out ideProject, out providerFactoryNetName);
+			VsIdeProject.GetCurrentProject((EnvDTE.DTE)GetDte, out designerHost, out ideProject, out providerFactoryNetName);
 
 			if (ideProject == null)
 				MessageBox.Show("Unable to start wizard. No project selected.", CreateSettings().ProviderFullName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -135,7 +135,7 @@ internal class OracleAddin : AddInBase
 			IIdeProject ideProject;
 			string providerFactoryNetName;
 
-			VsIdeProject.GetCurrentProject(GetDte, out designerHost, out ideProject, out providerFactoryNetName);
+			VsIdeProject.GetCurrentProject((EnvDTE.DTE)GetDte, out designerHost, out ideProject, out providerFactoryNetName);
 
 			if (ideProject == null)
 				MessageBox.Show("Unable to start wizard. No project selected.", CreateSettings().ProviderFullName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
