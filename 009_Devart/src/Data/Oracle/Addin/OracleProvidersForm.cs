@@ -48,7 +48,7 @@ internal class OracleProvidersForm : Form
 	{
 		base.OnLoad(e);
 		lbProduct.Text = "dotConnect for Oracle " + typeof(OracleConnection).Assembly.GetName().Version;
-		EnvDTE.DTE dte = ide == null ? null : ide.GetService(typeof(EnvDTE.DTE)) as EnvDTE.DTE;
+		EnvDTE.DTE dte = ide is VsIde ? ((VsIde)ide).Dte : null;
 		if (dte != null)
 			lbProduct.Text += Environment.NewLine + dte.Name + " " + dte.Version;
 		lvAssemblies.Items.Clear();

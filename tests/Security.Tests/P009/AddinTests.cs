@@ -1,0 +1,193 @@
+using System;
+using System.Collections;
+using System.ComponentModel.Design;
+using System.Drawing.Design;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Devart.Common.Addin;
+using Devart.Common.Vs;
+using Devart.Data.Oracle;
+using Devart.Data.Oracle.Addin;
+using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
+using Xunit;
+
+namespace Security.Tests.P009
+{
+  // Visual Studio's part for the add-in and the package: it sites the package with its services
+  // (the DTE, the shell, the toolbox; COM objects answered here by name), initializes it, runs its
+  // menu commands and asks it for the About box's facts.
+  public class AddinTests
+  {
+    class ComObject : RealProxy, IRemotingTypeInfo
+    {
+      readonly Func<string, object[], object> member;
+      public ComObject(Type type, Func<string, object[], object> member) : base(type) { this.member = member; }
+      public string TypeName { get; set; }
+      public bool CanCastTo(Type fromType, object o) => fromType.IsInterface;
+      public override IMessage Invoke(IMessage msg)
+      {
+        IMethodCallMessage call = (IMethodCallMessage)msg;
+        object[] args = call.Args;
+        object result = member(call.MethodName, args);
+        Type type = ((MethodInfo)call.MethodBase).ReturnType;
+        if (result == null && type.IsValueType && type != typeof(void))
+          result = Activator.CreateInstance(type);
+        return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+      }
+      public static T Make<T>(Func<string, object[], object> member) => (T)new ComObject(typeof(T), member).GetTransparentProxy();
+    }
+
+    // The toolbox: the items added, by category.
+    class Toolbox : IToolboxService
+    {
+      public readonly ArrayList Items = new ArrayList();
+      public string SelectedCategory { get; set; }
+      public CategoryNameCollection CategoryNames => new CategoryNameCollection(Items.Cast<DictionaryEntry>().Select(e => (string)e.Key).Distinct().ToArray());
+      public void AddToolboxItem(ToolboxItem toolboxItem, string category) => Items.Add(new DictionaryEntry(category, toolboxItem));
+      public void RemoveToolboxItem(ToolboxItem toolboxItem) => Items.Remove(Items.Cast<DictionaryEntry>().FirstOrDefault(e => e.Value == toolboxItem));
+      public void AddCreator(ToolboxItemCreatorCallback creator, string format) => throw new NotSupportedException();
+      public void AddCreator(ToolboxItemCreatorCallback creator, string format, IDesignerHost host) => throw new NotSupportedException();
+      public void AddLinkedToolboxItem(ToolboxItem toolboxItem, IDesignerHost host) => throw new NotSupportedException();
+      public void AddLinkedToolboxItem(ToolboxItem toolboxItem, string category, IDesignerHost host) => throw new NotSupportedException();
+      public void AddToolboxItem(ToolboxItem toolboxItem) => throw new NotSupportedException();
+      public ToolboxItem DeserializeToolboxItem(object serializedObject) => throw new NotSupportedException();
+      public ToolboxItem DeserializeToolboxItem(object serializedObject, IDesignerHost host) => throw new NotSupportedException();
+      public ToolboxItem GetSelectedToolboxItem() => null;
+      public ToolboxItem GetSelectedToolboxItem(IDesignerHost host) => null;
+      public ToolboxItemCollection GetToolboxItems() => throw new NotSupportedException();
+      public ToolboxItemCollection GetToolboxItems(IDesignerHost host) => throw new NotSupportedException();
+      public ToolboxItemCollection GetToolboxItems(string category) => throw new NotSupportedException();
+      public ToolboxItemCollection GetToolboxItems(string category, IDesignerHost host) => throw new NotSupportedException();
+      public bool IsSupported(object serializedObject, IDesignerHost host) => false;
+      public bool IsSupported(object serializedObject, ICollection filterAttributes) => false;
+      public bool IsToolboxItem(object serializedObject) => false;
+      public bool IsToolboxItem(object serializedObject, IDesignerHost host) => false;
+      public void Refresh() { }
+      public void RemoveCreator(string format) { }
+      public void RemoveCreator(string format, IDesignerHost host) { }
+      public void RemoveToolboxItem(ToolboxItem toolboxItem, string category) { }
+      public void SelectedToolboxItemUsed() { }
+      public object SerializeToolboxItem(ToolboxItem toolboxItem) => null;
+      public bool SetCursor() => false;
+      public void SetSelectedToolboxItem(ToolboxItem toolboxItem) { }
+    }
+
+    // The package Visual Studio loads for the provider: the add-in and the command table's set.
+    class OraclePackage : VsPackageBase
+    {
+      public static readonly Guid CommandSet = Guid.NewGuid();
+      readonly OracleAddin addin = new OracleAddin();
+      protected override Guid CommandSetGuid => CommandSet;
+      protected override string ProductName => "dotConnect for Oracle";
+      protected override string ProductDescription => "ADO.NET provider for Oracle";
+      protected override string ProductIdentifier => "10.0";
+      protected override AddInBase Addin => addin;
+      protected override string CompanyName => "Devart";
+      protected override string ProductVersion => "10.0";
+      protected override string ProductEdition => "Professional";
+    }
+
+    // The IDE's services as its OLE service provider gives them.
+    class Services : Microsoft.VisualStudio.OLE.Interop.IServiceProvider, Microsoft.VisualStudio.Shell.IAsyncServiceProvider, Microsoft.VisualStudio.Shell.Interop.COMAsyncServiceProvider.IAsyncServiceProvider
+    {
+      readonly Func<Guid, object> service;
+      public Services(Func<Guid, object> service) { this.service = service; }
+      public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject)
+      {
+        object found = service(guidService);
+        ppvObject = found == null ? IntPtr.Zero : Marshal.GetIUnknownForObject(found);
+        return found == null ? -2147467262 : 0;
+      }
+      public Task<object> GetServiceAsync(Type serviceType) => Task.FromResult(service(serviceType.GUID));
+      public IVsTask QueryServiceAsync(ref Guid guidService) => throw new NotSupportedException();
+    }
+
+    [Fact]
+    public void ThePackageRunsItsCommandsAndTheAddinFillsTheToolbox()
+    {
+      Toolbox toolbox = new Toolbox();
+      IVsBroadcastMessageEvents listener = null;
+      string version = "t" + Guid.NewGuid().ToString("N");
+      ArrayList buildHandlers = new ArrayList();
+      EnvDTE.Events events = ComObject.Make<EnvDTE.Events>((name, args) => name == "get_BuildEvents" ?
+        ComObject.Make<EnvDTE.BuildEvents>((n, a) => n == "add_OnBuildBegin" ? buildHandlers.Add(a[0]) : (object)null) : null);
+      EnvDTE._DTE dte = ComObject.Make<EnvDTE._DTE>((name, args) =>
+        name == "get_Version" ? version : name == "get_Name" ? "Microsoft Visual Studio" : name == "get_Events" ? events :
+        name == "GetService" && (Guid)args[0] == typeof(IToolboxService).GUID ? toolbox : null);
+      IVsShell shell = ComObject.Make<IVsShell>((name, args) =>
+      {
+        if (name == "AdviseBroadcastMessages") { listener = (IVsBroadcastMessageEvents)args[0]; args[1] = 1u; }
+        return 0;
+      });
+#pragma warning disable VSSDK005 // Visual Studio's own context
+      object scheduler = ComObject.Make<IVsTaskSchedulerService2>((name, args) => name == "GetAsyncTaskContext" ? new Microsoft.VisualStudio.Threading.JoinableTaskContext() : null);
+#pragma warning restore VSSDK005
+      object log = ComObject.Make<IVsActivityLog>((name, args) => null);
+      Services services = new Services(guid =>
+        guid == typeof(EnvDTE._DTE).GUID || guid == typeof(EnvDTE.DTE).GUID ? dte : guid == typeof(SVsShell).GUID || guid == typeof(IVsShell).GUID ? shell :
+        guid == typeof(SVsTaskSchedulerService).GUID ? scheduler : guid == typeof(SVsActivityLog).GUID ? log : null);
+      // Visual Studio's start: its UI thread and its global services.
+      typeof(ThreadHelper).GetMethod("SetUIThread", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, null);
+      ServiceProvider.CreateFromSetSite(services);
+
+      OraclePackage package = new OraclePackage();
+      ((IVsPackage)package).SetSite(services);
+      typeof(AsyncPackage).GetField("asyncProvider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(package, services);
+      ThreadHelper.JoinableTaskFactory.Run(() => (Task)typeof(AsyncPackage).GetMethod("InitializeAsync", BindingFlags.Instance | BindingFlags.NonPublic)
+        .Invoke(package, new object[] { CancellationToken.None, null }));
+      Assert.NotNull(listener);
+      IMenuCommandService commands = (IMenuCommandService)((IServiceProvider)package).GetService(typeof(IMenuCommandService));
+      Assert.True(commands.FindCommand(new CommandID(OraclePackage.CommandSet, 5376)).Visible);
+      Assert.False(commands.FindCommand(new CommandID(OraclePackage.CommandSet, 5120)).Visible);
+
+      // Help > About: the package names the product; its About command shows the add-in's box.
+      Assert.Equal(0, ((IVsInstalledProduct)package).OfficialName(out string officialName));
+      Assert.Equal("dotConnect for Oracle", officialName);
+      string shown = null;
+      System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100, Enabled = true };
+      timer.Tick += delegate
+      {
+        Form about = Application.OpenForms.OfType<OracleProvidersForm>().FirstOrDefault();
+        if (about == null)
+          return;
+        timer.Stop();
+        shown = string.Join("|", about.Controls.Cast<Control>().Select(c => c is ListView list ? string.Join(",", list.Items.Cast<ListViewItem>().Select(i => i.Text)) : c.Text));
+        about.Close();
+      };
+      commands.FindCommand(new CommandID(OraclePackage.CommandSet, 4352)).Invoke();
+      Assert.Contains("dotConnect for Oracle " + typeof(OracleConnection).Assembly.GetName().Version + Environment.NewLine + "Microsoft Visual Studio " + version, shown);
+      Assert.Contains("Devart.Data.Oracle,", shown);
+
+      // The IDE's first start with the add-in (the package's handler of the IDE's activation, whose
+      // build-event hook then needs the LINQ runtime's provider type): the add-in's settings name
+      // the toolbox tab and the components it gets, once per IDE version.
+      OracleAddin addin = new OracleAddin();
+      AddInSettings settings = addin.CreateSettings();
+      try
+      {
+        addin.CheckFirstLoad(null);
+        addin.ResetFirstLoad();
+        Assert.Equal("Oracle Data", toolbox.SelectedCategory);
+        string[] added = toolbox.Items.Cast<DictionaryEntry>().Select(e => (string)e.Key + ":" + ((ToolboxItem)e.Value).TypeName).ToArray();
+        Assert.Contains("Oracle Data:" + typeof(OracleConnection).FullName, added);
+        Assert.Contains("Oracle Data:" + typeof(OracleDataSet).FullName, added);
+        toolbox.Items.Clear();
+        new OracleAddin().CheckFirstLoad(null);
+        Assert.Empty(toolbox.Items);
+      }
+      finally
+      {
+        using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(settings.RegistryPath, true))
+          key?.DeleteValue("FirstLoad" + version, false);
+      }
+    }
+  }
+}
