@@ -179,6 +179,7 @@ namespace Security.Tests.P009
         string[] added = toolbox.Items.Cast<DictionaryEntry>().Select(e => (string)e.Key + ":" + ((ToolboxItem)e.Value).TypeName).ToArray();
         Assert.Contains("Oracle Data:" + typeof(OracleConnection).FullName, added);
         Assert.Contains("Oracle Data:" + typeof(OracleDataSet).FullName, added);
+        Assert.Contains(toolbox.Items.Cast<DictionaryEntry>(), e => e.Value is DataLinkToolboxItem);
         toolbox.Items.Clear();
         new OracleAddin().CheckFirstLoad(null);
         Assert.Empty(toolbox.Items);

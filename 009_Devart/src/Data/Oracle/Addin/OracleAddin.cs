@@ -51,8 +51,8 @@ internal class OracleAddin : AddInBase
 		packageData.ProviderTabName = "O&racle";
 		packageData.ProviderGalleryCategoryName = "Oracle Data";
 		// Type names qualified by assembly, in the "Type, Assembly" form, for the provider's
-		// components. Most of them come from assemblyName, and the last four come from other
-		// assemblies.
+		// components. Most of them come from assemblyName (DataLink too: it is built in the
+		// provider's assembly), and three come from other assemblies.
 		packageData.ProviderAssemblyNames = new string[] {
             "Devart.Data.Oracle.OracleConnection, " + assemblyName,
             "Devart.Data.Oracle.OracleCommand, " + assemblyName,
@@ -73,7 +73,7 @@ internal class OracleAddin : AddInBase
             "Devart.Data.Oracle.Web.OracleDataSource, Devart.Data.Oracle.Web",
             "Devart.Data.Linq.Web.DbLinqDataSource, Devart.Data.Linq.Web",
             "Devart.Data.Linq.Monitoring.LinqMonitor, Devart.Data.Linq",
-            "Devart.Data.DataLink, Devart.Data"
+            "Devart.Data.DataLink, " + assemblyName
         };
 		packageData.BuyOnlineLink = "https://www.vendor.example/dotconnect/oracle/ordering.html?utm_source=UI_products_installed&utm_medium=inapp&utm_campaign=dcOraclePro&utm_content=Menu&utm_term=Order";
 		packageData.HomePageLink = "https://www.vendor.example/?utm_source=UI_products_installed&utm_medium=inapp&utm_campaign=dcOraclePro&utm_content=Menu&utm_term=Devart_Home_page";
