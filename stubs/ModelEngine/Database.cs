@@ -11,6 +11,8 @@ using System.Text.RegularExpressions;
 
 namespace EntityDeveloper.Common
 {
+  public enum ServerType { MsSql, MsSqlCE, OracleDirect, MySQLDirect, PostgreSQLDirect, SQLite20, Firebird, DB2 }
+
   public class Vendor
   {
     readonly DbProviderFactory factory;
@@ -33,6 +35,23 @@ namespace EntityDeveloper.Common
 
     public string InvariantName { get; }
     public string ConnectionString { get; }
+
+    /// <summary>The kind of server the provider talks to.</summary>
+    public ServerType ServerType
+    {
+      get
+      {
+        string n = InvariantName.ToLowerInvariant();
+        if (n.Contains("oracle")) return ServerType.OracleDirect;
+        if (n.Contains("mysql")) return ServerType.MySQLDirect;
+        if (n.Contains("postgre") || n.Contains("npgsql")) return ServerType.PostgreSQLDirect;
+        if (n.Contains("sqlite")) return ServerType.SQLite20;
+        if (n.Contains("sqlserverce")) return ServerType.MsSqlCE;
+        if (n.Contains("firebird")) return ServerType.Firebird;
+        if (n.Contains("db2")) return ServerType.DB2;
+        return ServerType.MsSql;
+      }
+    }
     public ServerInfoBase ServerInfo { get; }
     public DbConnection Connection => connection;
 
@@ -113,7 +132,7 @@ namespace EntityDeveloper.Common
     public bool CaseSensitive { get; private set; }
     public bool IsCommentSupported { get; private set; }
     public bool IsSchemasSupported { get; private set; }
-    public string[] SupportedVersions { get; private set; }
+    public IList<string> SupportedVersions { get; private set; }
     public bool SupportsModifyColumn { get; private set; }
     Dictionary<string, string> types;
     string sizedString;

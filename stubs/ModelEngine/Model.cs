@@ -26,6 +26,16 @@ namespace EntityDeveloper
     public static EdProductInfo Instance { get; } = new EdProductInfo();
 
     public void ValidateLaysense(int code) => throw new EDApplicationException("Entity Developer is not licensed on this machine: the trial is finished.");
+    public void ValidateLaysense(int code, object document) => ValidateLaysense(code);
+
+    /// <summary>No licence store exists here, so the status is never known.</summary>
+    public Devart.Shell.LaysenseStatus LaysenseStatus => Devart.Shell.LaysenseStatus.Unknown;
+    public Version Version => typeof(EdProductInfo).Assembly.GetName().Version;
+    public string BuildType => "Release";
+
+    /// <summary>No update server is known here: its address and proxy are empty.</summary>
+    public string GetString(Devart.Shell.ProductInfoString name) =>
+      name == Devart.Shell.ProductInfoString.ProductShortName ? "Entity Developer" : name == Devart.Shell.ProductInfoString.InstallerRelativeUrl ? "entitydeveloper" : null;
   }
 
   /// <summary>
@@ -85,10 +95,10 @@ namespace EntityDeveloper
 
     static readonly ModelDescriptor ef = new ModelDescriptor("Entity Framework", ".edml", true, T("Entity Framework", "Entity classes and object context")) { createModel = d => new EntityFramework.EntityContextModel(d) };
     static readonly ModelDescriptor efCore = new ModelDescriptor("EF Core", ".efml", true, T("EF Core", "Entity classes and DbContext")) { createModel = d => new EntityFrameworkCore.EntityContextModel(d) };
-    static readonly ModelDescriptor hibernate = new ModelDescriptor("NHibernate", ".hbml", true, T("NHibernate", "Entity classes and session factory"));
+    static readonly ModelDescriptor hibernate = new ModelDescriptor("NHibernate", ".hbml", true, T("NHibernate", "Entity classes and session factory")) { createModel = d => new NHibernate.HibernateContextModel(d) };
     static readonly ModelDescriptor linqConnect = new ModelDescriptor("LinqConnect", ".lqml", true, T("LinqConnect", "Entity classes and data context")) { createModel = d => new Linq.LinqConnectContextModel(d) };
     static readonly ModelDescriptor msLinq = new ModelDescriptor("LINQ to SQL", ".dbml", true, T("LINQ to SQL", "Entity classes and data context")) { createModel = d => new Linq.LinqToSqlContextModel(d) };
-    static readonly ModelDescriptor dataAccess = new ModelDescriptor("Telerik Data Access", ".daml", false, T("Telerik Data Access", "Entity classes and context"));
+    static readonly ModelDescriptor dataAccess = new ModelDescriptor("Telerik Data Access", ".daml", false, T("Telerik Data Access", "Entity classes and context")) { createModel = d => new DataAccess.DataAccessContextModel(d) };
     static readonly ModelDescriptor entityDac = new ModelDescriptor("EntityDAC", ".enml", false, T("DacMappedEntity", "Mapped entity classes"));
 
     public static IEnumerable<ModelDescriptor> GetOrmProviders() => new[] { ef, efCore, hibernate, linqConnect, msLinq, dataAccess, entityDac };
@@ -111,6 +121,10 @@ namespace EntityDeveloper
 
   public static class ModelUtils
   {
+    /// <summary>The name (each dotted part) escaped as an identifier of the provider's language where it is a keyword.</summary>
+    public static string GetEscapedString(string name, System.CodeDom.Compiler.CodeDomProvider provider) =>
+      string.IsNullOrEmpty(name) ? name : string.Join(".", name.Split('.').Select(provider.CreateEscapedIdentifier));
+
     /// <summary>The path of the folder relative to the base folder, its parts joined by the splitter
     /// ("" when they are the same folder, e.g. "Data." for the subfolder Data and ".").</summary>
     public static string GetRelationalDirectoryPath(string folder, string baseFolder, string splitter)
@@ -152,7 +166,8 @@ namespace EntityDeveloper
   public class ModelSettings
   {
     public List<ModelTemplate> Templates { get; } = new List<ModelTemplate>();
-    public List<string> GeneratedFiles { get; } = new List<string>();
+    public List<TemplateEngine.GeneratedFile> GeneratedFiles { get; } = new List<TemplateEngine.GeneratedFile>();
+    public List<ModelDiagram> Diagrams { get; } = new List<ModelDiagram>();
     public string AppConnectionStringName { get; set; }
     public bool RegenareteConnectionStringInAppConfig { get; set; } = true;
     public TargetFramework TargetFramework { get; set; } = TargetFramework.NetFramework4;
@@ -170,7 +185,12 @@ namespace EntityDeveloper
     public ContextModel Model { get; }
     public string Description { get; set; }
     public bool Enabled { get; set; } = true;
+    /// <summary>Built into the designer, or a template file of the user's (FullFileName).</summary>
+    public TemplateType Type { get; set; }
+    public string FullFileName { get; set; }
   }
+
+  public enum TemplateType { BuiltIn, Hand }
 
   public class ModelMethod
   {
@@ -181,12 +201,23 @@ namespace EntityDeveloper
     /// <summary>The output parameter (a cursor) that gives the method's result set, if any.</summary>
     public string ResultSetParameterName { get; set; }
     public List<string> ResultColumns { get; } = new List<string>();
+    public List<MethodParameter> Parameters { get; } = new List<MethodParameter>();
   }
 
-  public class ContextModel
+  public class MethodParameter
+  {
+    public string Name { get; set; }
+    public object Type { get; set; }
+  }
+
+  public partial class ContextModel : ModelObjectBase
   {
     public ContextModel(ModelDescriptor descriptor)
     {
+      Name = "DataContext";
+      Entities = new ModelObjectCollection<EntityClass>(() => this);
+      ComplexTypes = new ModelObjectCollection<ComplexType>(() => this);
+      EnumTypes = new ModelObjectCollection<EnumType>(() => this);
       Descriptor = descriptor;
       Settings = CreateSettings();
       Validator = new Validator(this);
@@ -195,20 +226,25 @@ namespace EntityDeveloper
     protected virtual ModelSettings CreateSettings() => new ModelSettings();
 
     public ModelDescriptor Descriptor { get; }
-    public string Name { get; set; } = "DataContext";
+    public override ContextModel Model { get => this; set { } }
     public string DefaultNamespace { get; private set; }
     public string ContextNamespace { get; private set; }
     public string FullFileName { get; set; }
     public string FileName => Path.GetFileNameWithoutExtension(FullFileName);
     public ModelConnection Connection { get; } = new ModelConnection();
     public ModelSettings Settings { get; }
-    public List<EntityClass> Entities { get; } = new List<EntityClass>();
+    public ModelObjectCollection<EntityClass> Entities { get; }
+    public IEnumerable<Class> Classes => Entities;
+    public ModelObjectCollection<ComplexType> ComplexTypes { get; }
+    public ModelObjectCollection<EnumType> EnumTypes { get; }
+    /// <summary>The namespace of the model's classes: the default namespace, else the model's name.</summary>
+    public string GetDefaultNamespace() => string.IsNullOrEmpty(DefaultNamespace) ? Name : DefaultNamespace;
     public List<ModelMethod> Methods { get; } = new List<ModelMethod>();
     public Validator Validator { get; }
     internal Vendor Vendor { get; set; }
 
-    public void SetDefaultNamespace(string ns) => DefaultNamespace = ns;
-    public void SetContextNamespace(string ns) => ContextNamespace = ns;
+    public void SetDefaultNamespace(string ns) { string v = DefaultNamespace; SetValue("DefaultNamespace", ref v, ns); DefaultNamespace = v; }
+    public void SetContextNamespace(string ns) { string v = ContextNamespace; SetValue("ContextNamespace", ref v, ns); ContextNamespace = v; }
   }
 
   /// <summary>Adds database objects read from a data source to a model as entities and methods.</summary>
@@ -338,7 +374,7 @@ namespace EntityDeveloper
             Error("Property name '" + e.Name + "." + p.Name + "' is not a valid identifier.", p);
           if (p.Name == e.Name)
             Error("Property '" + e.Name + "." + p.Name + "' has the name of its entity.", p);
-          if (!KnownTypes.Contains(p.Type ?? ""))
+          if (!KnownTypes.Contains(p.TypeName))
             Error("Property '" + e.Name + "." + p.Name + "' has unknown type '" + p.Type + "'.", p);
           else if (p.PrimaryKey && p.Nullable)
             Error("Key property '" + e.Name + "." + p.Name + "' is nullable.", p);
@@ -370,19 +406,17 @@ namespace EntityDeveloper
 
 namespace EntityDeveloper.EntityModel
 {
-  public class EntityClass
+  public class EntityClass : Class
   {
-    public string Name { get; set; }
     public string Table { get; set; }
     public string Schema { get; set; }
     public string TableName => string.IsNullOrEmpty(Table) ? Name : Table;
-    public List<EntityProperty> Properties { get; } = new List<EntityProperty>();
   }
 
-  public class EntityProperty
+  public class EntityProperty : Property
   {
-    public string Name { get; set; }
-    public string Type { get; set; }
+    /// <summary>The property's CLR type name.</summary>
+    public string TypeName => Convert.ToString(Type, CultureInfo.InvariantCulture);
     public string Column { get; set; }
     public string DbType { get; set; }
     public int Length { get; set; }

@@ -27,7 +27,7 @@ namespace EntityDeveloper.Serialization
       XElement root = SettingsElement();
       root.Add(new XElement("Entities", model.Entities.Select(e => new XElement("Entity",
         Attr("Name", e.Name), Attr("Table", e.Table), Attr("Schema", e.Schema),
-        e.Properties.Select(p => new XElement("Property", Attr("Name", p.Name), Attr("Type", p.Type), Attr("Column", p.Column), Attr("DbType", p.DbType),
+        e.Properties.Select(p => new XElement("Property", Attr("Name", p.Name), Attr("Type", p.TypeName), Attr("Column", p.Column), Attr("DbType", p.DbType),
           p.Length > 0 ? Attr("Length", p.Length.ToString(CultureInfo.InvariantCulture)) : null,
           p.Precision > 0 ? Attr("Precision", p.Precision.ToString(CultureInfo.InvariantCulture)) : null,
           p.Scale > 0 ? Attr("Scale", p.Scale.ToString(CultureInfo.InvariantCulture)) : null,
@@ -169,6 +169,10 @@ namespace EntityDeveloper.TemplateEngine
     string Folder => string.IsNullOrEmpty(Model.FullFileName) ? Directory.GetCurrentDirectory() : Path.GetDirectoryName(Model.FullFileName);
 
     public string GetFullFileName(string file) => Path.Combine(Folder, file);
+    public string GetFullFileName(GeneratedFile file) => GetFullFileName(file.FileName);
+
+    /// <summary>A scaffolding run writes its files once: it neither removes nor records generated files.</summary>
+    public bool Scaffolding { get; set; }
 
     public List<OutputFile> Generate(bool save) => Generate(save, Model.Settings.Templates.Where(t => t.Enabled));
 
@@ -179,18 +183,19 @@ namespace EntityDeveloper.TemplateEngine
       List<GeneratedFile> generated = files.Select(f => { var g = new GeneratedFile(f.FileName); g.OutputInfo.Project = f.OutputInfo.Project; g.OutputInfo.ProjectFolder = f.OutputInfo.ProjectFolder; return g; }).ToList();
       if (save)
       {
-        foreach (string old in Model.Settings.GeneratedFiles)
+        foreach (GeneratedFile previous in Model.Settings.GeneratedFiles)
         {
-          var previous = new GeneratedFile(old);
-          if (!generated.Any(g => CompareGeneratedFiles(previous, g)))
+          if (!Scaffolding && !generated.Any(g => CompareGeneratedFiles(previous, g)))
             CleanUp(previous);
         }
         Save(files);
       }
+      if (Scaffolding)
+        generated = Model.Settings.GeneratedFiles.Concat(generated).ToList();
       Model.Settings.GeneratedFiles.Clear();
       foreach (GeneratedFile g in generated)
-        if (!Model.Settings.GeneratedFiles.Contains(g.FileName))
-          Model.Settings.GeneratedFiles.Add(g.FileName);
+        if (!Model.Settings.GeneratedFiles.Any(x => CompareGeneratedFiles(x, g)))
+          Model.Settings.GeneratedFiles.Add(g);
       AfterGeneration();
       return files;
     }
@@ -264,9 +269,9 @@ namespace EntityDeveloper.TemplateEngine
       sb.AppendLine("    {");
       foreach (EntityProperty p in e.Properties)
       {
-        bool valueType = p.Type != "string" && p.Type != "byte[]";
+        bool valueType = p.TypeName != "string" && p.TypeName != "byte[]";
         sb.AppendLine("        /// <summary>Column " + p.ColumnName + (p.PrimaryKey ? " (key)" : "") + "</summary>");
-        sb.AppendLine("        public " + p.Type + (valueType && p.Nullable ? "?" : "") + " " + p.Name + " { get; set; }");
+        sb.AppendLine("        public " + p.TypeName + (valueType && p.Nullable ? "?" : "") + " " + p.Name + " { get; set; }");
       }
       sb.AppendLine("    }");
       return sb.ToString();
@@ -279,7 +284,7 @@ namespace EntityDeveloper.TemplateEngine
       sb.AppendLine("    {");
       sb.AppendLine("        public const string ProviderName = " + Literal(Model.Connection.ProviderName) + ";");
       foreach (EntityClass e in Model.Entities)
-        sb.AppendLine("        public List<global::" + entityNamespace + "." + e.Name + "> " + e.Name + (e.Name.EndsWith("s") ? "" : "s") + " { get; } = new List<global::" + entityNamespace + "." + e.Name + ">();");
+        sb.AppendLine("        public List<global::" + entityNamespace + "." + e.Name + "> " + e.EntitySet + " { get; } = new List<global::" + entityNamespace + "." + e.Name + ">();");
       sb.AppendLine("    }");
       return sb.ToString();
     }

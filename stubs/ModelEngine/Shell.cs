@@ -21,7 +21,7 @@ namespace Devart.Shell
 {
   public static partial class ServiceManager
   {
-    public static object Shell { get; set; }
+    public static ShellBase Shell { get; set; }
     public static OptionsService Options { get; set; } = new OptionsService(OptionsService.DefaultFile);
   }
 }
@@ -71,20 +71,6 @@ namespace Devart.Shell.Studio
     public object ProductInfo { get; }
   }
 
-  public static class StartupInfo
-  {
-    public static bool IsPersonal { get; private set; }
-    public static bool IsConsole { get; private set; }
-    public static bool IsSilent { get; private set; }
-
-    public static void SetStartupInfo(bool isPersonal, bool isConsole = false, bool isSilent = false)
-    {
-      IsPersonal = isPersonal;
-      IsConsole = isConsole;
-      IsSilent = isSilent;
-    }
-  }
-
   /// <summary>Resolves assemblies that normal binding misses from the NuGet package cache
   /// (~/.nuget/packages/name/version/lib/net4*/name.dll), highest version first.</summary>
   public static class NuGetCacheAssemblyResolver
@@ -113,15 +99,37 @@ namespace Devart.Shell.Studio
   }
 }
 
+namespace EntityDeveloper
+{
+  /// <summary>How the designer was started: for a personal (miscellaneous) file, as the console program, silently.</summary>
+  public static class StartupInfo
+  {
+    public static bool IsPersonal { get; private set; }
+    public static bool IsConsole { get; private set; }
+    public static bool IsSilent { get; private set; }
+    /// <summary>True while the designer's shell runs inside Visual Studio.</summary>
+    public static bool IsUnderVs => Devart.Shell.ServiceManager.Shell is Devart.Shell.Vs.VsShell;
+    /// <summary>True when the model belongs to a web site project.</summary>
+    public static bool IsWebProject { get; set; }
+
+    public static void SetStartupInfo(bool isPersonal, bool isConsole = false, bool isSilent = false)
+    {
+      IsPersonal = isPersonal;
+      IsConsole = isConsole;
+      IsSilent = isSilent;
+    }
+  }
+}
+
 namespace Devart.Shell.Studio.ED
 {
   using EntityDeveloper;
 
-  public class EdAppShell
+  public class EdAppShell : ShellBase
   {
     public EdAppShell(StudioInitParameters initParameters) { InitParameters = initParameters; }
     public StudioInitParameters InitParameters { get; }
-    public EdProductInfo ProductInfo => InitParameters.ProductInfo as EdProductInfo;
+    public override IProductInfo ProductInfo => InitParameters.ProductInfo as EdProductInfo;
 
     /// <summary>Makes this the current shell and loads the user's options.</summary>
     public void InitializeCoreSettings()

@@ -39,7 +39,7 @@ namespace EntityDeveloper.UpdatingServices
           table.Columns.Add(new DbColumn
           {
             Name = p.ColumnName, Length = p.Length, Precision = p.Precision, Scale = p.Scale, Nullable = p.Nullable, PrimaryKey = p.PrimaryKey,
-            DataType = useModelTypes && !string.IsNullOrEmpty(p.DbType) ? p.DbType : dataTypeGenerator.GetDataType(p.Type, p.Length),
+            DataType = useModelTypes && !string.IsNullOrEmpty(p.DbType) ? p.DbType : dataTypeGenerator.GetDataType(p.TypeName, p.Length),
           });
         schema.Tables.Add(table);
       }

@@ -8,13 +8,16 @@ using System.Linq;
 using System.Reflection;
 using EntityDeveloper.EntityFrameworkCore;
 using EntityDeveloper.Serialization;
+using ErrorCategory = Devart.Shell.ErrorCategory;
 
 namespace EntityDeveloper
 {
   public enum TargetFramework
   {
     NetFramework35, NetFramework4, NetFramework402, Silverlight, WindowsPhone, UniversalWindows,
-    Core, Core10, Core20, Core30, Net50, Net60, Net, NetStandard, NetCore, Platform
+    Core, Core10, Core20, Core30, Net50, Net60, Net, NetStandard, NetCore, Platform,
+    /// <summary>.NET Core 3.x, the first target with C# 8 (Core30 here).</summary>
+    NetCore32 = Core30
   }
 
   public static class TargetFrameworkExtensions
@@ -22,8 +25,6 @@ namespace EntityDeveloper
     /// <summary>True for .NET (Core) targets, false for .NET Framework and its profiles.</summary>
     public static bool IsDotNet(this TargetFramework framework) => framework >= TargetFramework.Core;
   }
-
-  public enum ErrorCategory { Error, Warning, Message }
 
   /// <summary>An entry of the error list: the document or model it belongs to, and its text.</summary>
   public class ErrorListEntry
@@ -110,6 +111,19 @@ namespace EntityDeveloper
   public static class AssemblyResolver
   {
     static readonly List<Assembly> subscribed = new List<Assembly>();
+    static readonly List<ResolveEventHandler> handlers = new List<ResolveEventHandler>();
+
+    /// <summary>Removes the resolvers that Subcribe added.</summary>
+    public static void Unsubscribe()
+    {
+      lock (subscribed)
+      {
+        foreach (ResolveEventHandler h in handlers)
+          AppDomain.CurrentDomain.AssemblyResolve -= h;
+        handlers.Clear();
+        subscribed.Clear();
+      }
+    }
 
     /// <summary>Resolves assemblies that the IDE does not find from the folder of the given assembly.</summary>
     public static void Subcribe(Assembly assembly, bool recursive)
@@ -121,11 +135,14 @@ namespace EntityDeveloper
         subscribed.Add(assembly);
       }
       string folder = Path.GetDirectoryName(assembly.Location);
-      AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
+      ResolveEventHandler handler = (sender, args) =>
       {
         string path = Path.Combine(folder, new AssemblyName(args.Name).Name + ".dll");
         return File.Exists(path) ? Assembly.LoadFrom(path) : null;
       };
+      lock (subscribed)
+        handlers.Add(handler);
+      AppDomain.CurrentDomain.AssemblyResolve += handler;
     }
   }
 
@@ -170,10 +187,9 @@ namespace Devart.Shell
 namespace EntityDeveloper.Project
 {
   /// <summary>A model opened in the designer, with its template documents.</summary>
-  public class ModelProject
+  public partial class ModelProject
   {
-    public ModelProject(ContextModel model) { Model = model; }
-    public ContextModel Model { get; }
+    public ModelProject(ContextModel model) : base(model) { }
     public List<EdDocumentBase> TemplateDocuments { get; } = new List<EdDocumentBase>();
     public IEnumerable<EdDocumentBase> GetTemplateDocuments() => TemplateDocuments;
 
@@ -182,7 +198,7 @@ namespace EntityDeveloper.Project
   }
 
   /// <summary>The model projects open in the designer, by their model file.</summary>
-  public class ProjectService
+  public partial class ProjectService
   {
     static readonly ProjectService instance = new ProjectService();
     readonly Dictionary<string, ModelProject> projects = new Dictionary<string, ModelProject>(StringComparer.OrdinalIgnoreCase);
@@ -234,6 +250,8 @@ namespace EntityDeveloper.Linq
   {
     protected LinqContextModel(ModelDescriptor descriptor) : base(descriptor) { }
     public LinqSerializationMode SerializationMode { get; set; }
+    /// <summary>The namespace of the entity classes.</summary>
+    public string EntityNamespace => GetDefaultNamespace();
   }
 
   public class LinqConnectContextModel : LinqContextModel
@@ -325,6 +343,12 @@ namespace EntityDeveloper.EntityFramework
 
     public MetadataArtifactProcessing MetadataArtifactProcessing { get; set; }
 
+    /// <summary>The entity container is the context class: its name and namespace.</summary>
+    public string EntityContainerName => Name;
+    public string EntityContainerNamespace => ContextNamespace;
+    /// <summary>The namespace of the conceptual model's classes.</summary>
+    public string Namespace => GetDefaultNamespace();
+
     public StorageModel StorageModel => new StorageModel(this);
   }
 }
@@ -392,13 +416,13 @@ namespace EntityDeveloper.EntityFramework.Serialization
         new XElement(Csdl + "EntityContainer", new XAttribute("Name", model.Name),
           model.Entities.Select(e => new XElement(Csdl + "EntitySet", new XAttribute("Name", e.Name), new XAttribute("EntityType", ns + "." + e.Name)))),
         model.Entities.Select(e => new XElement(Csdl + "EntityType", new XAttribute("Name", e.Name), Keys(e, p => p.Name),
-          e.Properties.Select(p => new XElement(Csdl + "Property", new XAttribute("Name", p.Name), new XAttribute("Type", EdmType(p.Type)), new XAttribute("Nullable", p.Nullable))))));
+          e.Properties.Select(p => new XElement(Csdl + "Property", new XAttribute("Name", p.Name), new XAttribute("Type", EdmType(p.TypeName)), new XAttribute("Nullable", p.Nullable))))));
       var ssdl = new XElement(Ssdl + "Schema", new XAttribute("Namespace", storeNs), new XAttribute("Provider", model.Connection.ProviderName ?? ""), new XAttribute("ProviderManifestToken", ""),
         new XElement(Ssdl + "EntityContainer", new XAttribute("Name", storeNs.Replace(".", "")),
           model.Entities.Select(e => new XElement(Ssdl + "EntitySet", new XAttribute("Name", e.TableName), new XAttribute("EntityType", storeNs + "." + e.TableName),
             string.IsNullOrEmpty(e.Schema) ? null : new XAttribute("Schema", e.Schema), new XAttribute("Table", e.TableName)))),
         model.Entities.Select(e => new XElement(Ssdl + "EntityType", new XAttribute("Name", e.TableName), Keys(e, p => p.ColumnName),
-          e.Properties.Select(p => new XElement(Ssdl + "Property", new XAttribute("Name", p.ColumnName), new XAttribute("Type", (p.DbType ?? p.Type).ToLowerInvariant()), new XAttribute("Nullable", p.Nullable))))));
+          e.Properties.Select(p => new XElement(Ssdl + "Property", new XAttribute("Name", p.ColumnName), new XAttribute("Type", (p.DbType ?? p.TypeName).ToLowerInvariant()), new XAttribute("Nullable", p.Nullable))))));
       var msl = new XElement(Msl + "Mapping", new XAttribute("Space", "C-S"),
         new XElement(Msl + "EntityContainerMapping", new XAttribute("StorageEntityContainer", storeNs.Replace(".", "")), new XAttribute("CdmEntityContainer", model.Name),
           model.Entities.Select(e => new XElement(Msl + "EntitySetMapping", new XAttribute("Name", e.Name),

@@ -44,9 +44,10 @@ namespace Devart.Shell
   public class MessageService
   {
     public void ShowError(IWin32Window owner, Exception ex) => MessageBox.Show(owner, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+    public void ShowError(IWin32Window owner, string message, string caption) => MessageBox.Show(owner, message, caption, MessageBoxButtons.OK, MessageBoxIcon.Error);
   }
 
-  public class WindowService
+  public partial class WindowService
   {
     readonly Dictionary<Guid, IToolWindow> toolWindows = new Dictionary<Guid, IToolWindow>();
 
@@ -63,7 +64,7 @@ namespace Devart.Shell
     }
   }
 
-  public interface IToolWindow
+  public partial interface IToolWindow
   {
     void Activate();
   }
@@ -164,10 +165,10 @@ namespace Devart.Shell.Vs.ED
 namespace Devart.Shell
 {
   /// <summary>A product of the shell, as error handlers and the update check see it.</summary>
-  public interface IProductInfo { }
+  public partial interface IProductInfo { }
 
   /// <summary>A product's licence; ValidateLaysense throws when the product may not be used.</summary>
-  public interface ILaysenseInfo
+  public partial interface ILaysenseInfo
   {
     void ValidateLaysense(int code);
   }
@@ -195,7 +196,7 @@ namespace Devart.Shell
   }
 
   /// <summary>A shell window that shows a document.</summary>
-  public interface IDocumentWindow
+  public partial interface IDocumentWindow
   {
     object Document { get; }
   }
@@ -215,7 +216,7 @@ namespace Devart.Shell.Vs
 namespace EntityDeveloper.NetShell
 {
   /// <summary>A model diagram document of the designer (its editor windows are not rebuilt here).</summary>
-  public class EdDocument { }
+  public partial class EdDocument { }
 
   /// <summary>Opens a scope in which windows are made with the host's DPI awareness.</summary>
   public interface IDpiAwarenessService

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Text;
 using Microsoft.Win32;
+using Devart;
 using Devart.Shell;
 using Devart.Shell.Utils;
 using EntityDeveloper.Dialogs;

@@ -13,6 +13,7 @@ namespace Devart.Common.Design
     Dev10 = 10,
     Dev11 = 11,
     Dev12 = 12,
+    Vs2013 = 12,
     Dev14 = 14,
     VS2015 = 14,
     Dev15 = 15,

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 
-using Devart.Collections.Ed;
 using Devart.Common.Vs;
 using EnvDTE;
 using EnvDTE80;
@@ -15,6 +14,7 @@ using VsWebSite;
 using Document = EnvDTE.Document;
 using Solution = EnvDTE.Solution;
 using TextSelection = EnvDTE.TextSelection;
+using Configuration = System.Configuration.Configuration;
 
 using Devart.Common;
 using EntityDeveloper;
@@ -43,7 +43,7 @@ namespace Devart.EntityDeveloper.Vs
           // nothing is written.
           if (StartupProject.Object == null)
             return;
-          Configuration configuration = StartupProject.GetConfiguration();
+          Configuration configuration = ProjectHelper.CreateProjectWrapper(StartupProject).GetAppConfig();
           SaveConfigurationXmlFile(configuration.FilePath);
         }
       }

@@ -3,6 +3,7 @@ using Devart.Shell;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
 using EntityDeveloper;
+using EntityDeveloper.SourceControl;
 
 namespace Devart.EntityDeveloper.Vs
 {
@@ -49,6 +50,23 @@ namespace Devart.EntityDeveloper.Vs
     internal static void CleanReadOnlyAttribute(string fileName)
     {
       ModelUtils.CleanReadOnlyAttribute(fileName);
+    }
+
+    /// <summary>Checks the file out of the solution's source control when it is under it and not yet checked out.</summary>
+    internal static void CheckoutFile(string fileName)
+    {
+      IServiceProvider sp = EntityDeveloperPackage.DefaultServiceProvider;
+      EnvDTE.DTE dte = sp == null ? null : sp.GetService(typeof(EnvDTE.DTE)) as EnvDTE.DTE;
+      EnvDTE.SourceControl scc = dte == null ? null : dte.SourceControl;
+      if (scc != null && scc.IsItemUnderSCC(fileName) && !scc.IsItemCheckedOut(fileName) && !scc.CheckOutItem(fileName))
+        throw new EdSourceControlException("File '" + fileName + "' cannot be checked out.");
+    }
+
+    /// <summary>Makes the configuration file writable (checked out, not read-only) so that it is written afresh.</summary>
+    internal static void StopCachingSQLAuthenticationSecureInformation(string fileName)
+    {
+      CheckoutFile(fileName);
+      CleanReadOnlyAttribute(fileName);
     }
   }
 

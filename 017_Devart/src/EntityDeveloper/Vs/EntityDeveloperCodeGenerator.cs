@@ -16,6 +16,7 @@ using Devart.Common.Vs;
 using Devart.Shell;
 using Devart.Shell.Studio;
 using ED = EntityDeveloper;
+using Property = EnvDTE.Property;
 
 namespace Devart.EntityDeveloper.Vs {
   /// <summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using EnvDTE;
 using EntityDeveloper;
 using EntityDeveloper.NHibernate;
+using EntityDeveloper.Common;
 using EntityDeveloper.SourceControl;
 using System;
 using System.Xml;
@@ -41,7 +42,7 @@ namespace Devart.EntityDeveloper.Vs
           if (this.StartupProject.Object == null)
             return;
 
-          System.Configuration.Configuration conf = StartupProject.GetProjectHelper().GetWebConfiguration();
+          System.Configuration.Configuration conf = ProjectHelper.CreateProjectWrapper(StartupProject).GetAppConfig();
           SaveConfiguration(conf.FilePath);
         }
         else

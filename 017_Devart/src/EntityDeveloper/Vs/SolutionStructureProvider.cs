@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows.Forms;
 using EntityDeveloper;
 using EntityDeveloper.Addin;
-using EntityDeveloper.Commands;
 using EntityDeveloper.Dialogs;
 using EntityDeveloper.SourceControl;
 using EntityDeveloper.TemplateEngine;
@@ -84,7 +83,7 @@ namespace Devart.EntityDeveloper.Vs {
       projItem.Parent = parentProjectItem;
       // Solution folders hold no files, only nested projects reachable through each item's
       // SubProject, so they recurse via FillProject instead of FillFolders.
-      if(project.Kind == Constants.vsProjectKindSolutionFolder) {
+      if(project.Kind == EnvDTE80.ProjectKinds.vsProjectKindSolutionFolder) {
         projItem.Type = OutputProjectItemType.SolutionFolder;
         if(project.ProjectItems != null) {
           foreach(EnvDTE.ProjectItem projectItem in project.ProjectItems) {
@@ -355,7 +354,7 @@ namespace Devart.EntityDeveloper.Vs {
 
     public string GetConfigurationFile() {
       EnvDTE.Project project = GetActiveProject();
-      if(project == null || project.IsUnloaded() || project.IsNetCore())
+      if(project == null || project.IsUnloaded() || project.GetIsDotNetCore())
         return null;
 
       return project.GetVsProject().GetConfigurationFile();
@@ -367,7 +366,7 @@ namespace Devart.EntityDeveloper.Vs {
         return false;
       }
 
-      return project.IsNetCore();
+      return project.GetIsDotNetCore();
     }
 
     public bool IsNetCoreOldProjectJsonProject() {
@@ -375,7 +374,7 @@ namespace Devart.EntityDeveloper.Vs {
       if(project == null) {
         return false;
       }
-      return project.IsNetCore() && !project.IsNetCoreSdkBased();
+      return project.GetIsDotNetCore() && !project.IsNetCoreSdkBased();
     }
 
     public bool IsNetCoreSdkBasedProject() {
@@ -383,7 +382,7 @@ namespace Devart.EntityDeveloper.Vs {
       if(project == null) {
         return false;
       }
-      return project.IsNetCore() && project.IsNetCoreSdkBased();
+      return project.GetIsDotNetCore() && project.IsNetCoreSdkBased();
     }
 
     private EnvDTE.Project GetActiveProject() {
@@ -410,7 +409,7 @@ namespace Devart.EntityDeveloper.Vs {
       }
 
       TargetFramework targetFramework;
-      if(!project.GetTargetFramework(out targetFramework)) {
+      if(!project.TryGetTargetFramework(out targetFramework)) {
         return false;
       }
 

@@ -10,6 +10,7 @@ using Devart.EntityDeveloper.Vs;
 using EnvDTE80;
 using VSLangProj;
 using Microsoft.VisualStudio;
+using ErrorList = EntityDeveloper.ErrorList;
 
 namespace Devart.EntityDeveloper.Vs
 {
@@ -64,7 +65,7 @@ namespace Devart.EntityDeveloper.Vs
       ModelProjectManager.Current.OnProjectSavedEvent += new ModelProjectEventHandler(Current_OnProjectSavedEvent);
     }
 
-    internal void LoadProject(ModelProject modelProject, IVsHierarchy hierarchy)
+    internal void AddModelProject(ModelProject modelProject, IVsHierarchy hierarchy)
     {
       // Dictionary.Add throws if the same model project is loaded twice, and it must be closed
       // through Current_OnProjectClosed before it can be loaded again.
@@ -80,7 +81,7 @@ namespace Devart.EntityDeveloper.Vs
       this.modelSubscriptions.Add(modelProject, mSubscription);
     }
 
-    internal IVsHierarchy GetProjectHierarchy(ModelProject modelProject)
+    internal IVsHierarchy GetHierarchy(ModelProject modelProject)
     {
       return this.loadedProjects[modelProject];
     }
@@ -90,7 +91,7 @@ namespace Devart.EntityDeveloper.Vs
       return this.generatedItems[modelProject];
     }
 
-    internal void LoadModelFile(ModelProject modelProject, ProjectItem projectItem, bool setModelSourceContent)
+    internal void AddModelProject(ModelProject modelProject, ProjectItem projectItem, bool setModelSourceContent)
     {
       if (setModelSourceContent)
       {
@@ -116,7 +117,7 @@ namespace Devart.EntityDeveloper.Vs
       this.generatedItems.Add(modelProject, projectItem);
     }
 
-    internal VsCodeGenerationService GetCodeGenerationService(ModelProject modelProject)
+    internal VsCodeGenerationService GetSystemService(ModelProject modelProject)
     {
       // The suspender is built from the running document table and the file change service, and it
       // is handed to every code generation service.

@@ -10,7 +10,7 @@ using EntityDeveloper;
 
 namespace Devart.EntityDeveloper.Vs
 {
-  using Project = global::EntityDeveloper.Project.Project;
+  using Project = global::EntityDeveloper.Project.ModelProject;
   using Property = global::EntityDeveloper.Property;
 
   /// <summary>

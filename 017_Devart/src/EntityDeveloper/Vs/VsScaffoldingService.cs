@@ -156,7 +156,7 @@ namespace Devart.EntityDeveloper.Vs
           return VSConstants.S_OK;
         }
       }
-      return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+      return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
     }
     public int QueryStatus(ref Guid pguidCmdGroup, uint cCmds, OLECMD[] prgCmds, IntPtr pCmdText)
     {
@@ -195,7 +195,7 @@ namespace Devart.EntityDeveloper.Vs
             }
         }
       }
-      return VSConstants.OLECMDERR_E_UNKNOWNGROUP;
+      return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_UNKNOWNGROUP;
     }
     private void SetText(IntPtr pCmdText, string text)
     {
