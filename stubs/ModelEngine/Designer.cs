@@ -440,6 +440,7 @@ namespace EntityDeveloper.NetShell
     bool RemoveDocument(ModelProject project, ModelTemplate template);
   }
 
+  [System.Runtime.InteropServices.Guid("D6A78FBB-9CF8-4483-9B6C-05B504707551")]
   public interface ITemplateDocumentFactoryService : ITemplateDocumentFactory { }
 
   /// <summary>The designer's own template documents: a template opens as a document of its project.</summary>
@@ -466,6 +467,7 @@ namespace EntityDeveloper.NetShell
     void NewQueryDocument();
   }
 
+  [System.Runtime.InteropServices.Guid("D1541FE0-8DA1-46DD-9922-957EFF713CE6")]
   public interface IQueryDocumentFactoryService : IQueryDocumentFactory { }
 
   /// <summary>Opens, creates and removes the diagram documents of model projects.</summary>
@@ -476,9 +478,11 @@ namespace EntityDeveloper.NetShell
     bool RemoveDocument(ModelProject project, ModelDiagram modelDiagram);
   }
 
+  [System.Runtime.InteropServices.Guid("7274A998-3378-4A92-BA88-5F076E02ABF1")]
   public interface IModelEditorFactoryService : IEDEditorFactory { }
 
-  /// <summary>Opens a model file as a project and gives the document of its first diagram (made when it has none).</summary>
+  /// <summary>Opens a model file as a project and gives the document of its first diagram (made when it has none);
+  /// where the host has an editor factory for diagrams, that opens it and no document is given.</summary>
   public abstract class ModelDocumentFactory : IDocumentFactory
   {
     public IDocument CreateDocument(string moniker, string physicalView, bool createPhysical, Encoding encoding)
@@ -489,6 +493,13 @@ namespace EntityDeveloper.NetShell
       ModelDiagram diagram = project.Model.Settings.Diagrams.FirstOrDefault(d => string.Equals(d.ViewFile, physicalView, StringComparison.OrdinalIgnoreCase))
         ?? project.Model.Settings.Diagrams[0];
       project.SelectDiagram(diagram);
+      // Inside Visual Studio the host's editor factory opens the diagram in a window of its own.
+      var hostFactory = ServiceManager.GetService(typeof(IModelEditorFactoryService).GUID) as IEDEditorFactory;
+      if (hostFactory != null)
+      {
+        hostFactory.OpenDocument(project, diagram);
+        return null;
+      }
       var doc = new EdDocument(diagram, moniker, !File.Exists(ViewFileHelper.GetViewFilePath(moniker, diagram.ViewFile)));
       doc.Initialize(project.Model, project.Model.Entities.Cast<Class>().ToList());
       return doc;
@@ -542,6 +553,7 @@ namespace EntityDeveloper.NetShell
   }
 
   /// <summary>The host's theme and context menus, as the designer's windows use them.</summary>
+  [System.Runtime.InteropServices.Guid("4A71AB4C-011A-4853-8456-6DF8CDEEBB62")]
   public interface IVsThemeService
   {
     event EventHandler ThemeChanged;

@@ -188,6 +188,8 @@ namespace EntityDeveloper
     /// <summary>Built into the designer, or a template file of the user's (FullFileName).</summary>
     public TemplateType Type { get; set; }
     public string FullFileName { get; set; }
+    /// <summary>How the template's files replace existing ones: Protect merges the user's edits into the new code.</summary>
+    public TemplateEngine.OverwriteMode OverwriteMode { get; set; }
   }
 
   public enum TemplateType { BuiltIn, Hand }

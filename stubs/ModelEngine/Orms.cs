@@ -192,6 +192,7 @@ namespace EntityDeveloper.Addin
 namespace EntityDeveloper
 {
   /// <summary>What the designer asks the host about the solution: output places, referenced assemblies, the project kind.</summary>
+  [System.Runtime.InteropServices.Guid("0A000AB4-9D32-416C-83B4-710202BDEE24")]
   public interface ISolutionStructureProvider
   {
     bool GetSolution(TemplateEngine.OutputInfo outputInfo);

@@ -99,6 +99,7 @@ namespace EntityDeveloper.Serialization
         {
           Description = (string)t.Attribute("Description"),
           Enabled = (bool?)t.Attribute("Enabled") ?? true,
+          OverwriteMode = t.Attribute("OverwriteMode") == null ? TemplateEngine.OverwriteMode.Overwrite : (TemplateEngine.OverwriteMode)Enum.Parse(typeof(TemplateEngine.OverwriteMode), (string)t.Attribute("OverwriteMode")),
         });
       return root;
     }
@@ -113,7 +114,7 @@ namespace EntityDeveloper.Serialization
         new XElement("ModelFirst", Attr("TargetSchema", mf.TargetSchema), Attr("TargetProvider", mf.TargetProviderName),
           Attr("TargetServer", mf.TargetServerInfo.TargetServerName), Attr("TargetVersion", mf.TargetServerInfo.TargetVersion)),
         new XElement("Templates", model.Settings.Templates.Select(t => new XElement("Template", Attr("Name", t.DisplayName),
-          Attr("PredefinedTemplateName", t.Name), Attr("Description", t.Description), Attr("Enabled", t.Enabled ? "true" : "false")))));
+          Attr("PredefinedTemplateName", t.Name), Attr("Description", t.Description), Attr("Enabled", t.Enabled ? "true" : "false"), Attr("OverwriteMode", t.OverwriteMode.ToString())))));
     }
 
     static XAttribute Attr(string name, string value) => value == null ? null : new XAttribute(name, value);
@@ -211,8 +212,8 @@ namespace EntityDeveloper.TemplateEngine
       {
         string ns = Model.DefaultNamespace ?? Model.Name;
         foreach (EntityClass entity in Model.Entities)
-          files.Add(new OutputFile(entity.Name + ".cs", Unit(template, ns, EntityCode(entity))));
-        files.Add(new OutputFile(Model.Name + ".cs", Unit(template, Model.ContextNamespace ?? ns, ContextCode(ns))));
+          files.Add(new OutputFile(entity.Name + ".cs", Unit(template, ns, EntityCode(entity))) { OverwriteMode = template.OverwriteMode });
+        files.Add(new OutputFile(Model.Name + ".cs", Unit(template, Model.ContextNamespace ?? ns, ContextCode(ns))) { OverwriteMode = template.OverwriteMode });
       }
       return files;
     }

@@ -35,6 +35,10 @@ namespace Devart.Shell.Services
     static readonly Dictionary<string, object> Defaults = new Dictionary<string, object>
     {
       { "GeneralOptions.AutomaticallySendUsageStatistics", true },
+      // No update server is known here, so the check at start is off unless the user turns it on.
+      { "GeneralOptions.CheckUpdatesOnStartup", false },
+      { "GeneralOptions.RefactoringRenamedObjects", true },
+      { "GeneralOptions.ShowDesignerOnOpen", true },
     };
 
     public static string DataFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "EntityDeveloper");

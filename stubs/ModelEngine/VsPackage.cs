@@ -103,6 +103,7 @@ namespace Devart.Shell
   }
 
   /// <summary>The shell's text editor (the embedded syntax editor).</summary>
+  [System.Runtime.InteropServices.Guid("F0818EFA-F916-449E-87E8-6DE06A2A3ED7")]
   public interface ITextEditorService
   {
     Control CreateEditor(string language);
@@ -210,6 +211,7 @@ namespace Devart.Shell
   }
 
   /// <summary>Where the shell shows an error: handlers decide how an exception is shown.</summary>
+  [System.Runtime.InteropServices.Guid("27BCEDDF-D448-4EFD-9C3F-AFDD34CF1E89")]
   public interface IErrorReportService
   {
     void AddErrorHandler(IErrorHandler handler);
@@ -530,6 +532,8 @@ namespace Devart.Shell
     /// <summary>The document's window in Visual Studio; a document that has none gets one whose editor is the document.</summary>
     public IDocumentWindow CreateDocumentWindow(IDocument doc, IVsHierarchy hierarchy, uint itemId, bool primary)
     {
+      if (!ServiceManager.Documents.Contains(doc))
+        ServiceManager.Documents.Open(doc);
       var window = doc.Window ?? new DocumentWindow(doc);
       if (doc is Utils.Document d)
         d.Window = window;

@@ -11,6 +11,11 @@ using Devart.EntityDeveloper.Vs;
 using EntityDeveloper;
 using EntityDeveloper.EntityModel;
 using EntityDeveloper.Serialization;
+using EntityDeveloper.TemplateEngine;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
+using System.Runtime.InteropServices;
 using Xunit;
 
 namespace Security.Tests.P017
@@ -29,7 +34,8 @@ namespace Security.Tests.P017
     public CodeGeneratorTests() { Directory.CreateDirectory(dir); }
     public void Dispose() { try { Directory.Delete(dir, true); } catch (IOException) { } }
 
-    // A COM object of the IDE: members by name; castable to any interface it is asked for.
+    // A COM object of the IDE: members by name; castable to any interface it is asked for. A service it
+    // does not give is E_NOINTERFACE; value results default.
     class ComObject : RealProxy, IRemotingTypeInfo
     {
       readonly Func<string, object[], object> member;
@@ -39,12 +45,16 @@ namespace Security.Tests.P017
       public override IMessage Invoke(IMessage msg)
       {
         IMethodCallMessage call = (IMethodCallMessage)msg;
-        if (call.MethodName == "QueryService")   // IServiceProvider of the DTE: no IDE services here
-          return new ReturnMessage(-2147467262, new object[] { call.Args[0], call.Args[1], IntPtr.Zero }, 3, call.LogicalCallContext, call);
-        object result = member(call.MethodName, call.Args);
+        object[] args = call.Args;
+        object result = member(call.MethodName, args);
+        if (result == null && call.MethodName == "QueryService")
+          result = -2147467262;
         if (result == null && call.MethodName == "GetEnumerator")
           result = new object[0].GetEnumerator();
-        return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+        Type type = (call.MethodBase as MethodInfo)?.ReturnType;
+        if (result == null && type != null && type.IsValueType && type != typeof(void))
+          result = Activator.CreateInstance(type);
+        return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
       }
       public static T Make<T>(Func<string, object[], object> member) => (T)new ComObject(typeof(T), member).GetTransparentProxy();
     }
@@ -74,9 +84,9 @@ namespace Security.Tests.P017
     // files the generator added to the project; the item's properties that it set are in itemProperties.
     readonly Dictionary<string, object> itemProperties = new Dictionary<string, object>();
 
-    (string output, List<string> added) Generate(string modelFile, Devart.Common.Vs.VsSingleFileGeneratorWithSite generator = null)
+    // The model's item in a C# project; running its custom tool (as the IDE does) runs the EF Core tool.
+    EnvDTE.ProjectItem ModelItem(string modelFile, List<string> added)
     {
-      var added = new List<string>();
       EnvDTE.Project project = null;
       EnvDTE.DTE dte = null;
       EnvDTE.ProjectItems children = ComObject.Make<EnvDTE.ProjectItems>((name, args) =>
@@ -88,19 +98,35 @@ namespace Security.Tests.P017
       }
       project = ComObject.Make<EnvDTE.Project>((name, args) =>
         name == "get_Kind" ? "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}" : name == "get_FileName" ? Path.Combine(dir, "Shop.csproj") :
+        name == "get_DTE" ? dte :
         name == "get_Properties" ? Properties(new Dictionary<string, object> {
           { "TargetFrameworkMoniker", ".NETFramework,Version=v4.8" }, { "TargetFramework", 0x40008 }, { "FullPath", dir + Path.DirectorySeparatorChar } }) : null);
       EnvDTE.Solution solution = ComObject.Make<EnvDTE.Solution>((name, args) => null);
-      dte = ComObject.Make<EnvDTE.DTE>((name, args) => name == "get_Solution" ? solution : null);
-      EnvDTE.ProjectItem modelItem = ComObject.Make<EnvDTE.ProjectItem>((name, args) =>
+      IVsSolution vsSolution = ComObject.Make<IVsSolution>((name, args) => null);
+      dte = ComObject.Make<EnvDTE.DTE>((name, args) => name == "get_Solution" ? solution : name == "QueryService" && (Guid)args[0] == typeof(IVsSolution).GUID ? Serve(args, vsSolution) : null);
+      return ComObject.Make<EnvDTE.ProjectItem>((name, args) =>
         name == "get_FileNames" ? modelFile : name == "get_Name" ? Path.GetFileName(modelFile) : name == "get_ProjectItems" ? children :
         name == "get_ContainingProject" ? project : name == "get_DTE" ? dte :
+        name == "get_Object" ? ComObject.Make<VSLangProj.VSProjectItem>((n, a) => n == "RunCustomTool" && Generate(modelFile).output == null ? null : null) :
         name == "get_Properties" ? ComObject.Make<EnvDTE.Properties>((n, a) => ComObject.Make<EnvDTE.Property>((pn, pa) =>
         {
           if (pn == "set_Value")
             itemProperties[(string)a[0]] = pa[0];
           return pn == "get_Value" && itemProperties.ContainsKey((string)a[0]) ? itemProperties[(string)a[0]] : null;
         })) : null);
+    }
+
+    // An IDE service given through an OLE service provider's QueryService.
+    static object Serve(object[] args, object service)
+    {
+      args[2] = Marshal.GetIUnknownForObject(service);
+      return VSConstants.S_OK;
+    }
+
+    (string output, List<string> added) Generate(string modelFile, Devart.Common.Vs.VsSingleFileGeneratorWithSite generator = null)
+    {
+      var added = new List<string>();
+      EnvDTE.ProjectItem modelItem = ModelItem(modelFile, added);
 
       generator = generator ?? new EFCoreGenerator();
       ((EntityDeveloperCodeGenerator)generator).SetProjectItem(modelItem);
@@ -149,6 +175,74 @@ namespace Security.Tests.P017
       Assert.Empty(added);
       Assert.False(File.Exists(Path.Combine(dir, "Dept.cs")));
       Assert.Contains(Services.GetErrorListService().Entries, e => e.Message == "Custom tool error: Entity 'Dept' has no key defined.");
+    }
+    // Visual Studio 2017 (WPF, which later versions need for DPI scopes, is not in Mono) loads the
+    // designer's package (its services answered here): the package starts the
+    // designer's shell and registers its commands and editor factories. The IDE runs a view command and
+    // opens a model through the package's editor factory; the model's custom tool then regenerates its
+    // classes, and a template that protects the user's code merges the user's edit into the new code.
+    [Fact]
+    public void TheIdeLoadsThePackageOpensAModelAndRegeneratesItsCodeKeepingTheUsersEdit()
+    {
+      Type threadHelper = typeof(Microsoft.VisualStudio.Shell.ThreadHelper);
+#pragma warning disable VSSDK005 // Visual Studio makes the packages' task context
+      threadHelper.GetField("_joinableTaskContextCache", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new Microsoft.VisualStudio.Threading.JoinableTaskContext());
+#pragma warning restore VSSDK005
+      var editorFactories = new Dictionary<Guid, IVsEditorFactory>();
+      var services = new Dictionary<Guid, object>
+      {
+        { typeof(SVsActivityLog).GUID, ComObject.Make<IVsActivityLog>((n, a) => null) },
+        { typeof(SVsUIShell).GUID, ComObject.Make<IVsUIShell>((n, a) => null) },
+        { typeof(SVsShell).GUID, ComObject.Make<IVsShell>((n, a) => null) },
+        { typeof(SVsAppCommandLine).GUID, ComObject.Make<IVsAppCommandLine>((n, a) => null) },
+        { typeof(EnvDTE.DTE).GUID, ComObject.Make<EnvDTE.DTE>((n, a) => n == "get_Version" ? "15.0" : null) },
+        { typeof(IVsRegisterPriorityCommandTarget).GUID, ComObject.Make<IVsRegisterPriorityCommandTarget>((n, a) => null) },
+        { typeof(SVsRegisterEditors).GUID, ComObject.Make<IVsRegisterEditors>((n, a) => n == "RegisterEditor" ? editorFactories[(Guid)a[0]] = (IVsEditorFactory)a[1] : null) },
+      };
+      var site = ComObject.Make<Microsoft.VisualStudio.OLE.Interop.IServiceProvider>((n, a) => services.TryGetValue((Guid)a[0], out object service) ? Serve(a, service) : null);
+      services[typeof(Microsoft.VisualStudio.OLE.Interop.IServiceProvider).GUID] = site;
+
+      var package = new EntityDeveloperPackage();
+      Assert.Equal(VSConstants.S_OK, ((IVsPackage)package).SetSite(site));
+      // Visual Studio hands the package its asynchronous service provider and runs its initialization.
+      var sync = new Microsoft.VisualStudio.Shell.ServiceProvider(site);
+      typeof(AsyncPackage).GetField("asyncProvider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(package,
+        ComObject.Make<Microsoft.VisualStudio.Shell.Interop.COMAsyncServiceProvider.IAsyncServiceProvider>((n, a) => n == "GetServiceAsync" ? System.Threading.Tasks.Task.FromResult(sync.GetService((Type)a[0])) : null));
+      var initialize = typeof(AsyncPackage).GetMethod("InitializeAsync", BindingFlags.Instance | BindingFlags.NonPublic);
+      package.JoinableTaskFactory.Run(() => (System.Threading.Tasks.Task)initialize.Invoke(package, new object[] { System.Threading.CancellationToken.None, null }));
+      Assert.IsAssignableFrom<Devart.Shell.Vs.VsShell>(Devart.Shell.ServiceManager.Shell);
+
+      Guid cmdSet = Guids.guidEd_VsCmdSet;
+      Assert.Equal(VSConstants.S_OK, ((Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget)package).Exec(ref cmdSet, 0x2001, 0, IntPtr.Zero, IntPtr.Zero));
+      Assert.Equal(Devart.Shell.ToolWindows.ModelExplorer, EntityDeveloperModule.ActiveToolWindow);
+
+      // The user opens the model from Solution Explorer: the designer opens its diagram in a window.
+      string modelFile = ModelFile(dept => { });
+      ContextModel saved = EdModelManager.LoadFromFile(modelFile);
+      saved.Settings.Templates[0].OverwriteMode = OverwriteMode.Protect;
+      new ModelSerializer(saved).Save(modelFile);
+      EnvDTE.ProjectItem modelItem = ModelItem(modelFile, new List<string>());
+      var hierarchy = ComObject.Make<IVsHierarchy>((n, a) =>
+      {
+        if (n == "GetProperty" && (int)a[1] == (int)__VSHPROPID.VSHPROPID_ExtObject)
+          a[2] = modelItem;
+        return null;
+      });
+      Assert.Equal(VSConstants.S_OK, editorFactories[typeof(EditorFactory).GUID].CreateEditorInstance((uint)__VSCREATEEDITORFLAGS.CEF_OPENFILE, modelFile, null, hierarchy, 7, IntPtr.Zero,
+        out IntPtr view, out IntPtr data, out string caption, out Guid cmdUI, out int flags));
+      var project = EntityDeveloper.Project.WorkspaceManager.GetInstance().FindProject(modelFile);
+      Assert.IsType<EntityDeveloper.NetShell.EdDocument>(Devart.Shell.ServiceManager.Documents.FindDocument(Path.Combine(dir, project.Model.Settings.Diagrams[0].ViewFile)));
+
+      // Each save of the model in the designer runs its custom tool; the user's edit of a class survives.
+      var projects = EntityDeveloper.Project.ProjectService.GetInstance();
+      projects.Save(project);
+      string deptFile = Path.Combine(dir, "Dept.cs");
+      File.WriteAllText(deptFile, File.ReadAllText(deptFile).Replace("public int Deptno { get; set; }", "public int Deptno { get; set; }\n        public override string ToString() => Dname;"));
+      project.Model.Entities[0].Properties.Add(new EntityProperty { Name = "Loc", Type = "string", Column = "LOC", Nullable = true });
+      projects.Save(project);
+      string code = File.ReadAllText(deptFile);
+      Assert.Contains("public string Loc { get; set; }", code);
+      Assert.Contains("public override string ToString() => Dname;", code);
     }
   }
 }

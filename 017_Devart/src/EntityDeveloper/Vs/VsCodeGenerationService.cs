@@ -585,7 +585,7 @@ namespace Devart.EntityDeveloper.Vs
 
     private bool IsOutsideFile(OutputFile outputFile)
     {
-      return outputFile != mainOutput;
+      return outputFile == mainOutput;
     }
 
     protected override void AfterGeneration()
