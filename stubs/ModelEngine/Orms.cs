@@ -366,3 +366,61 @@ namespace Devart.Common
     public static string GetString(string key) => CommonResourceManager.Instance.GetString(key);
   }
 }
+
+namespace EntityDeveloper
+{
+  /// <summary>A NuGet package a model needs: its id, default version, source, whether a pre-release may be
+  /// taken and whether it is the model's main package (its install re-runs the code generation).</summary>
+  public class NetPackageDescriptor
+  {
+    string id, version, source;
+    bool prerelease, main;
+
+    public string GetPackageId() => id;
+    public void SetPackageId(string value) => id = value;
+    public string GetPackageDefaultVersion() => version;
+    public void SetPackageDefaultVersion(string value) => version = value;
+    public string GetPackageSource() => source;
+    public void SetPackageSource(string value) => source = value;
+    public bool GetIsPrerelease() => prerelease;
+    public void SetIsPrerelease(bool value) => prerelease = value;
+    public bool GetIsMainPackage() => main;
+    public void SetIsMainPackage(bool value) => main = value;
+  }
+}
+
+namespace Devart.Shell
+{
+  /// <summary>The shell's output window: inside Visual Studio, the IDE's Output tool window.</summary>
+  public class OutputService
+  {
+    public static readonly Guid ToolWindowId = new Guid("34E76E81-EE4A-11D0-AE2E-00A0C90FFFC3");
+    public IToolWindow Window => ServiceManager.Windows.FindToolWindow(ToolWindowId) ?? new VsOutputWindow();
+
+    class VsOutputWindow : IToolWindow
+    {
+      static Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame Frame
+      {
+        get
+        {
+          var shell = Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShell)) as Microsoft.VisualStudio.Shell.Interop.IVsUIShell;
+          Guid id = ToolWindowId;
+          Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame frame = null;
+          shell?.FindToolWindow((uint)Microsoft.VisualStudio.Shell.Interop.__VSFINDTOOLWIN.FTW_fForceCreate, ref id, out frame);
+          return frame;
+        }
+      }
+      public Guid Id => ToolWindowId;
+      public bool Visible => Frame?.IsVisible() == 0;
+      public bool AutoHides => false;
+      public void Activate() => Frame?.Show();
+      public void ShowNoActivate() => Frame?.ShowNoActivate();
+      public void Close() => Frame?.Hide();
+    }
+  }
+
+  public static partial class ServiceManager
+  {
+    public static OutputService Output { get; } = new OutputService();
+  }
+}

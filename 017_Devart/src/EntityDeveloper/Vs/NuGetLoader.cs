@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using EnvDTE;
 using EntityDeveloper;
 using Microsoft.Win32;
-using Devart.Shell.ServiceManager;
+using static Devart.Shell.ServiceManager;
 using Devart.Common.Design;
 
 

@@ -234,11 +234,11 @@ namespace Devart.EntityDeveloper.Vs
         /// Remembers the first active solution project and the root item so the code generator can
         /// be re-run after the last install; the work itself runs on a background task.
         /// </summary>
-        public static void InstallPackage(DTE dte, List<global::EntityDeveloper.ee> packages, string targetProject, string rootName)
+        public static void InstallPackage(DTE dte, List<global::EntityDeveloper.NetPackageDescriptor> packages, string targetProject, string rootName)
         {
-            // Only arms the re-run when a root name is given and at least one package reports f()
-            // as true; with no active project the flag stays false.
-            if (!string.IsNullOrEmpty(rootName) && packages.Any(o => o.f()))
+            // Only arms the re-run when a root name is given and at least one package is a main
+            // package; with no active project the flag stays false.
+            if (!string.IsNullOrEmpty(rootName) && packages.Any(o => o.GetIsMainPackage()))
             {
                 var projects = (Array)dte.ActiveSolutionProjects;
                 if (projects.Length > 0)
@@ -255,7 +255,7 @@ namespace Devart.EntityDeveloper.Vs
         /// Builds one console and one host for the whole batch; the first command runs at once and
         /// the rest wait in the queue for ExecuteEnd.
         /// </summary>
-        private static void InstallPackage(DTE dte, List<global::EntityDeveloper.ee> packages, string targetProject)
+        private static void InstallPackage(DTE dte, List<global::EntityDeveloper.NetPackageDescriptor> packages, string targetProject)
         {
             var bRunCustomTool = true;
             var host = NuGetNewExecutor.GetHost("Package Manager Host", bRunCustomTool);
@@ -272,8 +272,8 @@ namespace Devart.EntityDeveloper.Vs
             NuGetNewExecutor.Console_Clear(console);
             // Throws if packages is empty, since commands[0] and packages[0] are read
             // unconditionally.
-            var commands = packages.Select(package => NuGetNewExecutor.GenerateCommand(package.b(), package.c(), package.d(), package.e(), targetProject)).ToList();
-            var firstCommand = new NuGetCommand { Console = console, Host = host, CommandText = commands[0], PackageName = packages[0].b() };
+            var commands = packages.Select(package => NuGetNewExecutor.GenerateCommand(package.GetPackageId(), package.GetPackageDefaultVersion(), package.GetIsPrerelease(), package.GetPackageSource(), targetProject)).ToList();
+            var firstCommand = new NuGetCommand { Console = console, Host = host, CommandText = commands[0], PackageName = packages[0].GetPackageId() };
 
             // With a single package and no re-run there is nothing to chain, so no ExecuteEnd
             // handler is attached.
@@ -292,7 +292,7 @@ namespace Devart.EntityDeveloper.Vs
                 // Starts at 1 because the first command is executed directly rather than queued.
                 for (var s = 1; s < packages.Count; s++)
                 {
-                    var command = new NuGetCommand { Console = console, Host = host, CommandText = commands[s], PackageName = packages[s].b() };
+                    var command = new NuGetCommand { Console = console, Host = host, CommandText = commands[s], PackageName = packages[s].GetPackageId() };
                     queue.Enqueue(command);
                 }
             }

@@ -252,19 +252,19 @@ namespace Devart.EntityDeveloper.Vs
         /// <summary>
         /// Throws if packages is empty, since the first entry is read before the count is checked.
         /// </summary>
-        public static void InstallPackage(List<global::EntityDeveloper.ee> packages, string targetProject)
+        public static void InstallPackage(List<global::EntityDeveloper.NetPackageDescriptor> packages, string targetProject)
         {
-            var commands = packages.Select(package => GenerateCommand(package.b(), package.c(), package.d(), package.e(), targetProject)).ToList();
+            var commands = packages.Select(package => GenerateCommand(package.GetPackageId(), package.GetPackageDefaultVersion(), package.GetIsPrerelease(), package.GetPackageSource(), targetProject)).ToList();
 
             // Each install runs to completion before the next starts, so packages go in list
             // order.
-            NuGetOldExecutor.InstallPackage(commands[0], packages[0].b());
+            NuGetOldExecutor.InstallPackage(commands[0], packages[0].GetPackageId());
             if (packages.Count > 1)
             {
                 for (var s = 1; s < packages.Count; s++)
                 {
                     var packageName = commands[s];
-                    var packageFriendlyName = packages[s].b();
+                    var packageFriendlyName = packages[s].GetPackageId();
                     NuGetOldExecutor.InstallPackage(packageName, packageFriendlyName);
                 }
             }
