@@ -485,9 +485,10 @@ namespace EntityDeveloper.NetShell
   /// where the host has an editor factory for diagrams, that opens it and no document is given.</summary>
   public abstract class ModelDocumentFactory : IDocumentFactory
   {
-    public IDocument CreateDocument(string moniker, string physicalView, bool createPhysical, Encoding encoding)
+    public IDocument CreateDocument(string moniker, string physicalView, bool createPhysical, Encoding encoding, object parentHierarchy)
     {
       ModelProject project = ProjectService.GetInstance().Load(moniker);
+      project.VsHierarchy = project.VsHierarchy ?? parentHierarchy;
       if (project.Model.Settings.Diagrams.Count == 0)
         project.Model.Settings.Diagrams.Add(new ModelDiagram { Name = Path.GetFileNameWithoutExtension(moniker) + ".Diagram1" });
       ModelDiagram diagram = project.Model.Settings.Diagrams.FirstOrDefault(d => string.Equals(d.ViewFile, physicalView, StringComparison.OrdinalIgnoreCase))

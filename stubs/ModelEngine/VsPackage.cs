@@ -121,7 +121,7 @@ namespace Devart.Shell
   /// <summary>Makes documents of a kind: factories are found by their type's GUID.</summary>
   public interface IDocumentFactory
   {
-    IDocument CreateDocument(string moniker, string physicalView, bool createPhysical, Encoding encoding);
+    IDocument CreateDocument(string moniker, string physicalView, bool createPhysical, Encoding encoding, object parentHierarchy);
   }
 
   /// <summary>The open documents by moniker; a document is made by the factory registered under its id.</summary>
@@ -139,7 +139,7 @@ namespace Devart.Shell
       IDocumentFactory factory;
       if (!factories.TryGetValue(factoryId, out factory))
         throw new InvalidOperationException("No document factory is registered for " + factoryId.ToString("B") + ".");
-      IDocument doc = factory.CreateDocument(moniker, physicalView, createPhysical, encoding);
+      IDocument doc = factory.CreateDocument(moniker, physicalView, createPhysical, encoding, parentHierarchy);
       if (doc != null)
         Open(doc);
       return doc;
@@ -341,7 +341,8 @@ namespace Devart.Shell.Vs
     public string ConfigFolderName => parameters.ConfigFolderName;
     public IOptionGroup GetOptionGroup(string id) { IOptionGroup g; return optionGroups.TryGetValue(id, out g) ? g : null; }
 
-    public virtual IOptionGroup CreateOptionGroup(string id) => null;
+    /// <summary>The shell's own option group; other groups come from the products.</summary>
+    public virtual IOptionGroup CreateOptionGroup(string id) => id == "Shell" ? new ShellOptionGroup() : null;
     public virtual void SetupUI() { }
 
     public void Start()
