@@ -207,7 +207,6 @@ namespace EntityDeveloper
   {
     static EdEnvironment instance;
     public static EdEnvironment Instance => instance ?? (instance = new EdEnvironment());
-    public string ApplicationFolder => Path.GetDirectoryName(typeof(EdEnvironment).Assembly.Location);
   }
 
   /// <summary>The ORMs the designer is set up for.</summary>
@@ -246,22 +245,10 @@ namespace EntityDeveloper.ModelServices
 
 namespace EntityDeveloper.EntityFramework
 {
-  /// <summary>Loads the Entity Framework assemblies for the designer; handlers resolve those it cannot find.</summary>
+  /// <summary>Loads the Entity Framework assemblies for the designer; handlers of AssemblyResolve find those it cannot.</summary>
   public static class EntityAssemblyLoader
   {
     public static event ResolveEventHandler AssemblyResolve;
-
-    public static System.Reflection.Assembly Load(string name)
-    {
-      try
-      {
-        return System.Reflection.Assembly.Load(name);
-      }
-      catch (FileNotFoundException)
-      {
-        return AssemblyResolve?.Invoke(null, new ResolveEventArgs(name));
-      }
-    }
   }
 }
 
@@ -318,7 +305,9 @@ namespace EntityDeveloper.Project
   {
     public static ProjectService Current => GetInstance();
     public event ModelProjectEventHandler OnProjectLoadedEvent;
+#pragma warning disable CS0067 // raised when the designer closes a model, which its windows (not rebuilt here) do
     public event ModelProjectEventHandler OnProjectClosedEvent;
+#pragma warning restore CS0067
     public event ModelProjectEventHandler OnProjectSavedEvent;
     public ModelProject ActiveProject { get; set; }
 
@@ -345,14 +334,6 @@ namespace EntityDeveloper.Project
       project.FileChanged = false;
       OnProjectSavedEvent?.Invoke(project);
     }
-
-    public void CloseProject(ModelProject project)
-    {
-      Close(project);
-      if (ActiveProject == project)
-        ActiveProject = null;
-      OnProjectClosedEvent?.Invoke(project);
-    }
   }
 
   public static class WorkspaceManager
@@ -369,10 +350,11 @@ namespace EntityDeveloper.Project
   /// <summary>The project the designer shows now (the active model project).</summary>
   public class EdModelProject
   {
+    ModelProject project;
     public static EdModelProject CurrentProject { get; } = new EdModelProject();
-    public bool Initialized { get; private set; }
-    public void Initialize() => Initialized = true;
-    public object GetVsHierarchy() => ProjectService.GetInstance().ActiveProject?.VsHierarchy;
+    /// <summary>Follows the models the designer opens: the last one is the current project.</summary>
+    public void Initialize() => ProjectService.GetInstance().OnProjectLoadedEvent += p => project = p;
+    public object GetVsHierarchy() => project?.VsHierarchy;
   }
 }
 
@@ -566,12 +548,7 @@ namespace EntityDeveloper.NetShell
   /// <summary>Sets up the designer's menus and toolbars in the shell once it has started.</summary>
   public static class EntityDeveloperUI
   {
-    public static bool IsSetUp { get; private set; }
-    public static void Setup()
-    {
-      ModelDocumentFactories.Register();
-      IsSetUp = true;
-    }
+    public static void Setup() => ModelDocumentFactories.Register();
   }
 }
 
@@ -582,7 +559,6 @@ namespace EntityDeveloper
   /// <summary>A property that templates add to the objects of a model.</summary>
   public class ExtendedObjectProperty
   {
-    public string Name { get; set; }
     public ExtendedPropertiesOwner Owner { get; set; }
   }
 
@@ -640,11 +616,8 @@ namespace EntityDeveloper.TemplateEngine
     }
   }
 
-  /// <summary>Runs a parsed template on a model and gives its output.</summary>
-  public abstract class TemplateExecutorBase
-  {
-    public abstract StringBuilder Execute(Template template, ContextModel model);
-  }
+  /// <summary>The base of the classes a template compiles to (their assembly is what templates refer to).</summary>
+  public abstract class TemplateExecutorBase { }
 
   /// <summary>
   /// A model property added by a scaffolding template: it names the action in the menu and the templates to
@@ -658,7 +631,6 @@ namespace EntityDeveloper.TemplateEngine
     public bool Enabled { get; private set; } = true;
     public HashSet<object> EnabledObjects { get; private set; }
 
-    public bool IsEnabledFor(object o) => Enabled && (EnabledObjects == null || EnabledObjects.Contains(o));
     public void EnableFor(HashSet<object> objects) { Enabled = true; EnabledObjects = objects; }
     public void Disable() { Enabled = false; EnabledObjects = null; }
     public void Enable() { Enabled = true; EnabledObjects = null; }

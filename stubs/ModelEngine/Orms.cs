@@ -295,11 +295,7 @@ namespace EntityDeveloper.Dialogs
       }
     }
 
-    public OutputProjectItem SelectedItem
-    {
-      get { return (OutputProjectItem)tree.SelectedNode?.Tag ?? RootItem; }
-      set { tree.SelectedNode = Find(tree.Nodes, value); }
-    }
+    public OutputProjectItem SelectedItem => (OutputProjectItem)tree.SelectedNode?.Tag ?? RootItem;
 
     static TreeNode Node(OutputProjectItem item)
     {
@@ -307,19 +303,6 @@ namespace EntityDeveloper.Dialogs
       foreach (OutputProjectItem sub in item.SubItems)
         node.Nodes.Add(Node(sub));
       return node;
-    }
-
-    static TreeNode Find(TreeNodeCollection nodes, OutputProjectItem item)
-    {
-      foreach (TreeNode n in nodes)
-      {
-        if (n.Tag == item)
-          return n;
-        TreeNode found = Find(n.Nodes, item);
-        if (found != null)
-          return found;
-      }
-      return null;
     }
   }
 }
@@ -360,11 +343,8 @@ namespace Devart.Common
     }
   }
 
-  /// <summary>The base of resource key classes: the text of a key.</summary>
-  public class EdRes
-  {
-    public static string GetString(string key) => CommonResourceManager.Instance.GetString(key);
-  }
+  /// <summary>The base of resource key classes; the texts are CommonResourceManager's.</summary>
+  public class EdRes { }
 }
 
 namespace EntityDeveloper

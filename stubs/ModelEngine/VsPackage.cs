@@ -83,7 +83,6 @@ namespace Devart.Shell
   public class FileChangeService
   {
     public HashSet<string> Files { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-    public void AddFile(string file) => Files.Add(file);
     public void RemoveFile(string file) => Files.Remove(file);
   }
 
@@ -102,20 +101,15 @@ namespace Devart.Shell
     void Save(string fileName, uint format, bool remember);
   }
 
-  /// <summary>The shell's text editor (the embedded syntax editor).</summary>
+  /// <summary>The shell's text editor service (the embedded syntax editor), registered under its GUID.</summary>
   [System.Runtime.InteropServices.Guid("F0818EFA-F916-449E-87E8-6DE06A2A3ED7")]
-  public interface ITextEditorService
-  {
-    Control CreateEditor(string language);
-  }
+  public interface ITextEditorService { }
 
-  /// <summary>The text editor service of the embedded syntax editor: a plain fixed-width text box here.</summary>
+  /// <summary>The text editor service of the embedded syntax editor; the designer's editor windows are not rebuilt here.</summary>
   public class VelneNoTextEditorService : ITextEditorService
   {
+    VelneNoTextEditorService() { }
     public static ITextEditorService CreateInstance() => new VelneNoTextEditorService();
-
-    public Control CreateEditor(string language) =>
-      new TextBox { Multiline = true, AcceptsTab = true, ScrollBars = ScrollBars.Both, WordWrap = false, Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericMonospace, 9f), Tag = language };
   }
 
   /// <summary>Makes documents of a kind: factories are found by their type's GUID.</summary>
@@ -303,7 +297,6 @@ namespace Devart.Shell.Vs
     public VsInitParameters(IProductInfo productInfo, OleServiceProvider serviceProvider)
     {
       ProductInfo = productInfo;
-      ServiceProvider = serviceProvider;
       var sp = new Microsoft.VisualStudio.Shell.ServiceProvider(serviceProvider);
       object version = null;
       var shell = sp.GetService(typeof(SVsShell)) as IVsShell;
@@ -319,7 +312,6 @@ namespace Devart.Shell.Vs
     }
 
     public IProductInfo ProductInfo { get; }
-    public OleServiceProvider ServiceProvider { get; }
     public Version IdeVersion { get; }
     public string UserSettingsFolder { get; set; }
     public VsFeatures Features { get; } = new VsFeatures();
@@ -331,15 +323,12 @@ namespace Devart.Shell.Vs
   public class VsShell : ShellBase
   {
     readonly VsInitParameters parameters;
-    readonly Dictionary<string, IOptionGroup> optionGroups = new Dictionary<string, IOptionGroup>();
 
     public VsShell(VsInitParameters parameters) { this.parameters = parameters; }
 
     public override IProductInfo ProductInfo => parameters.ProductInfo;
     public override Version IdeVersion => parameters.IdeVersion;
     public override string RegistryRoot => parameters.RegistryRoot;
-    public string ConfigFolderName => parameters.ConfigFolderName;
-    public IOptionGroup GetOptionGroup(string id) { IOptionGroup g; return optionGroups.TryGetValue(id, out g) ? g : null; }
 
     /// <summary>The shell's own option group; other groups come from the products.</summary>
     public virtual IOptionGroup CreateOptionGroup(string id) => id == "Shell" ? new ShellOptionGroup() : null;
@@ -354,7 +343,6 @@ namespace Devart.Shell.Vs
         IOptionGroup group = CreateOptionGroup(id);
         if (group == null)
           continue;
-        optionGroups[id] = group;
         foreach (var o in group.Options)
           if (ServiceManager.Options.GetValue(id, o.Key) == null)
             ServiceManager.Options.SetValue(id, o.Key, o.Value);
@@ -390,12 +378,12 @@ namespace Devart.Shell.Vs
 
   /// <summary>
   /// The commands by group and id. A command of the view category shows the tool window of its name
-  /// (ToolWindows); other commands run the handler set for their name, and without one are disabled.
+  /// (ToolWindows); the designer's other commands act on its diagram windows, which are not rebuilt here,
+  /// so they are disabled.
   /// </summary>
   public class VsCommandService : IVsCommandService
   {
     readonly Dictionary<Tuple<Guid, uint>, ShellCommand> commands = new Dictionary<Tuple<Guid, uint>, ShellCommand>();
-    public Dictionary<string, Action> Handlers { get; } = new Dictionary<string, Action>();
 
     public void AddCommand(Guid group, uint id, string name, string category) => commands[Tuple.Create(group, id)] = new ShellCommand(name, category);
 
@@ -403,9 +391,6 @@ namespace Devart.Shell.Vs
 
     Action Handler(ShellCommand command)
     {
-      Action handler;
-      if (Handlers.TryGetValue(command.Name, out handler))
-        return handler;
       ToolWindows window;
       if (command.Category == "EdViewCommands" && Enum.TryParse(command.Name, out window))
         return () => global::EntityDeveloper.EntityDeveloperModule.ActivateToolWindow(window);
@@ -442,7 +427,6 @@ namespace Devart.Shell.Vs
   public interface IVsWindowService
   {
     void RegisterEditorController(Guid documentFactory, IEditorController controller);
-    IEditorController GetEditorController(Guid documentFactory);
     IDocumentWindow CreateDocumentWindow(IDocument doc, IVsHierarchy hierarchy, uint itemId, bool primary);
   }
 
@@ -523,12 +507,6 @@ namespace Devart.Shell
     readonly Dictionary<Guid, Vs.IEditorController> controllers = new Dictionary<Guid, Vs.IEditorController>();
 
     public void RegisterEditorController(Guid documentFactory, Vs.IEditorController controller) => controllers[documentFactory] = controller;
-
-    public Vs.IEditorController GetEditorController(Guid documentFactory)
-    {
-      Vs.IEditorController c;
-      return controllers.TryGetValue(documentFactory, out c) ? c : null;
-    }
 
     /// <summary>The document's window in Visual Studio; a document that has none gets one whose editor is the document.</summary>
     public IDocumentWindow CreateDocumentWindow(IDocument doc, IVsHierarchy hierarchy, uint itemId, bool primary)
