@@ -12,7 +12,8 @@ namespace Security.Tests.P015Security
 {
   // The SSH tunnel of a connection (SshOptions -> RawSocketConnection -> NetSocket -> SSH session
   // and direct-tcpip channel) against Debian's OpenSSH server, started here on loopback with its
-  // own config and keys, forwarding to a loopback echo port.
+  // own config and keys, forwarding to a loopback echo port. sshd runs in its own mount namespace
+  // where /etc/pam.d/sshd is this test's: PAM accepts the password "secret" for any user.
   public class SshTunnelTests : IDisposable
   {
     readonly string dir = Path.Combine(Path.GetTempPath(), "sshd-" + Guid.NewGuid().ToString("N"));
@@ -20,15 +21,18 @@ namespace Security.Tests.P015Security
     readonly Process sshd;
     readonly int port;
 
-    static void Run(string file, string args)
+    static string Output(string file, string args)
     {
       using (Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true }))
       {
-        p.StandardOutput.ReadToEnd();
+        string output = p.StandardOutput.ReadToEnd();
         p.WaitForExit();
         Assert.Equal(0, p.ExitCode);
+        return output;
       }
     }
+
+    static void Run(string file, string args) { Output(file, args); }
 
     public SshTunnelTests()
     {
@@ -36,18 +40,23 @@ namespace Security.Tests.P015Security
       Directory.CreateDirectory("/run/sshd");
       Run("ssh-keygen", "-q -t rsa -b 2048 -m PEM -N \"\" -f " + dir + "/host_rsa");
       Run("ssh-keygen", "-q -t rsa -b 2048 -m PEM -N \"\" -f " + dir + "/user_rsa");
-      File.Copy(dir + "/user_rsa.pub", dir + "/authorized_keys");
+      Run("openssl", "genpkey -algorithm RSA -pkeyopt rsa_keygen_bits:2048 -aes-256-cbc -pass pass:phrase -out " + dir + "/user_enc.pem");
+      File.WriteAllText(dir + "/authorized_keys", File.ReadAllText(dir + "/user_rsa.pub") + "\n" + Output("ssh-keygen", "-y -P phrase -f " + dir + "/user_enc.pem"));
+      File.WriteAllText(dir + "/check", "#!/bin/bash\nread -r -d '' pw\n[ \"$pw\" = secret ]\n");
+      Run("chmod", "700 " + dir + "/check");
+      File.WriteAllText(dir + "/pam", "auth required pam_exec.so expose_authtok quiet " + dir + "/check\nauth optional pam_permit.so\n" +
+        "account required pam_permit.so\nsession required pam_permit.so\npassword required pam_deny.so\n");
       var free = new TcpListener(IPAddress.Loopback, 0);
       free.Start();
       port = ((IPEndPoint)free.LocalEndpoint).Port;
       free.Stop();
       File.WriteAllText(dir + "/sshd_config", string.Join("\n",
-        "ListenAddress 127.0.0.1", "HostKey " + dir + "/host_rsa", "PidFile " + dir + "/sshd.pid", "UsePAM no", "StrictModes no",
-        "AllowTcpForwarding local", "PermitRootLogin prohibit-password", "PasswordAuthentication yes",
+        "ListenAddress 127.0.0.1", "HostKey " + dir + "/host_rsa", "PidFile " + dir + "/sshd.pid", "UsePAM yes", "StrictModes no",
+        "AllowTcpForwarding local", "PermitRootLogin yes", "PasswordAuthentication yes", "KbdInteractiveAuthentication yes",
         "AuthorizedKeysFile " + dir + "/authorized_keys", "KexAlgorithms curve25519-sha256,diffie-hellman-group14-sha1",
         "Ciphers aes128-ctr,aes256-ctr", "MACs hmac-sha1,hmac-sha2-256", "HostKeyAlgorithms +ssh-rsa",
         "PubkeyAcceptedAlgorithms +ssh-rsa", ""));
-      sshd = Process.Start(new ProcessStartInfo("/usr/sbin/sshd", "-D -e -f " + dir + "/sshd_config -p " + port) { UseShellExecute = false, RedirectStandardError = true });
+      sshd = Process.Start(new ProcessStartInfo("unshare", "-m sh -c \"mount --bind " + dir + "/pam /etc/pam.d/sshd && exec /usr/sbin/sshd -D -e -f " + dir + "/sshd_config -p " + port + "\"") { UseShellExecute = false, RedirectStandardError = true });
       sshd.ErrorDataReceived += (s, e) => { };
       sshd.BeginErrorReadLine();
       for (int i = 0; ; i++)
@@ -77,13 +86,69 @@ namespace Security.Tests.P015Security
       Directory.Delete(dir, true);
     }
 
-    RawSocketConnection Connect(string password, string privateKey, SshAuthenticationType auth, string hostKey)
+    RawSocketConnection Connect(string password, string privateKey, SshAuthenticationType auth, string hostKey, string passphrase = null, int targetPort = 0)
     {
-      var options = new SshOptions("127.0.0.1", port, Environment.UserName, password, null, privateKey, null, auth, hostKey, hostKey != null);
+      var options = new SshOptions("127.0.0.1", port, Environment.UserName, password, null, privateKey, passphrase, auth, hostKey, hostKey != null);
       var connector = new RawSocketConnection(options);
       connector.SetStatus(10000);
-      connector.Connect(20000, "127.0.0.1", ((IPEndPoint)echo.LocalEndpoint).Port);
+      connector.Connect(20000, "127.0.0.1", targetPort != 0 ? targetPort : ((IPEndPoint)echo.LocalEndpoint).Port);
       return connector;
+    }
+
+    static void Echoes(RawSocketConnection connector, string text)
+    {
+      Stream stream = connector.GetStream();
+      byte[] data = System.Text.Encoding.ASCII.GetBytes(text), back = new byte[data.Length];
+      stream.Write(data, 0, data.Length);
+      for (int read = 0, n; read < back.Length && (n = stream.Read(back, read, back.Length - read)) > 0; read += n) { }
+      Assert.Equal(text, System.Text.Encoding.ASCII.GetString(back));
+    }
+
+    // The server's PAM asks "Password:" (not echoed); the connection's password answers it. A wrong
+    // password is refused even while a session of the same user is open.
+    [Fact]
+    public void SignsInWithKeyboardInteractiveAndPassword()
+    {
+      foreach (SshAuthenticationType auth in new[] { SshAuthenticationType.KeyboardInteractive, SshAuthenticationType.Password })
+      {
+        RawSocketConnection connector = Connect("secret", null, auth, null);
+        try
+        {
+          Echoes(connector, "signed in " + auth);
+          Exception denied = Assert.ThrowsAny<Exception>(() => Connect("wrong", null, auth, null));
+          Assert.Contains("Authentication failed", denied.Message);
+        }
+        finally { connector.Abort(); }
+      }
+    }
+
+    // openssl's PKCS#8 ENCRYPTED PRIVATE KEY (PBES2, AES-256-CBC) opens with the connection's passphrase.
+    [Fact]
+    public void SignsInWithAPassphraseProtectedKey()
+    {
+      RawSocketConnection connector = Connect(null, dir + "/user_enc.pem", SshAuthenticationType.PublicKey, null, "phrase");
+      try { Echoes(connector, "encrypted key"); }
+      finally { connector.Abort(); }
+      Assert.ThrowsAny<Exception>(() => Connect(null, dir + "/user_enc.pem", SshAuthenticationType.PublicKey, null, "not it"));
+    }
+
+    // The server refuses a forward to a closed port: the open fails at once with its reason, and the
+    // shared session goes on serving the tunnel that is already open.
+    [Fact]
+    public void ARefusedChannelFailsAtOnceAndLeavesTheSessionUp()
+    {
+      var closed = new TcpListener(IPAddress.Loopback, 0);
+      closed.Start();
+      int closedPort = ((IPEndPoint)closed.LocalEndpoint).Port;
+      closed.Stop();
+      RawSocketConnection open = Connect(null, dir + "/user_rsa", SshAuthenticationType.PublicKey, null);
+      try
+      {
+        Exception refused = Assert.ThrowsAny<Exception>(() => Connect(null, dir + "/user_rsa", SshAuthenticationType.PublicKey, null, null, closedPort));
+        Assert.Contains("refused", refused.Message);
+        Echoes(open, "still up");
+      }
+      finally { open.Abort(); }
     }
 
     [Fact]

@@ -93,13 +93,19 @@ namespace Devart.Common
       // timeout of 0 resets the budget to 50 on each pass, so the loop waits until the channel
       // connects.
       int waitTime = timeout + 1;
-      while (!channel.IsOpen() && waitTime > 0) {
+      while (!channel.IsOpen() && channel.OpenError() == null && waitTime > 0) {
         System.Threading.Thread.Sleep(50);
         if (timeout == 0) { //infinity
           waitTime = 50;
         } else {
           waitTime -= 50;
         }
+      }
+      if (channel.OpenError() != null) {
+        string error = channel.OpenError();
+        channel.Close();
+        channel = null;
+        throw new SshProtocolException(error);
       }
       if (!channel.IsOpen()) {
         throw new System.Exception("Connection timeout expired.");

@@ -207,7 +207,8 @@ namespace Devart.Common
     private static bool SameServer(ConnectionOptions a, ConnectionOptions b)
     {
       return a.Host() == b.Host() && a.Port() == b.Port() && a.UserName() == b.UserName()
-        && a.AuthMethod() == b.AuthMethod() && a.KeyFile() == b.KeyFile() && a.TerminalType() == b.TerminalType();
+        && a.AuthMethod() == b.AuthMethod() && a.KeyFile() == b.KeyFile() && a.TerminalType() == b.TerminalType()
+        && a.Password() == b.Password() && a.Passphrase() == b.Passphrase();
     }
 
     public static SessionContext AcquireConnection(ConnectionOptions options)

@@ -81,9 +81,13 @@ namespace Devart.Common
                 this.Terminate();
             }
 
+            /// <summary>The server refused the channel: the opener reads why.</summary>
             public void Fail(Exception exception, string message)
             {
+                this.openError = message ?? (exception != null ? exception.Message : "");
             }
+
+            internal string openError;
 
             void IChannelSink.RaiseError(Exception exception, string message)
             {
@@ -169,6 +173,12 @@ namespace Devart.Common
         public bool IsOpen()
         {
             return ((SshChannelStream.ChannelBuffer)this.channel.Endpoint()).IsOpen();
+        }
+
+        /// <summary>Why the server refused to open the channel; null while it has not.</summary>
+        public string OpenError()
+        {
+            return ((SshChannelStream.ChannelBuffer)this.channel.Endpoint()).openError;
         }
 
         /// <summary>

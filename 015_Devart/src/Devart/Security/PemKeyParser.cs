@@ -33,10 +33,21 @@ namespace Devart.Security
 
     public static RSAParameters ParsePrivateKey(byte[] pem)
     {
+      return ParsePrivateKey(pem, null);
+    }
+
+    /// <summary>An ENCRYPTED PRIVATE KEY is opened with the passphrase first.</summary>
+    public static RSAParameters ParsePrivateKey(byte[] pem, string passphrase)
+    {
       string label = "";
       byte[] der = null;
 
       DecodePemBlock(pem, ref label, ref der);
+      if (label == EncryptedPrivateKeyLabel)
+      {
+        der = DecryptPrivateKeyInfo(der, passphrase);
+        label = PrivateKeyLabel;
+      }
 
       long offset = 0;
 
@@ -77,6 +88,58 @@ namespace Devart.Security
       parameters.InverseQ = DerReader.ReadBytes(der, ref offset);
 
       return parameters;
+    }
+
+    /// <summary>
+    /// PKCS#8 EncryptedPrivateKeyInfo with PBES2 (PKCS#5 2.0): a PBKDF2 key (HMAC-SHA1 or
+    /// HMAC-SHA256) decrypts the PrivateKeyInfo with AES-CBC or DES-EDE3-CBC.
+    /// </summary>
+    private static byte[] DecryptPrivateKeyInfo(byte[] der, string passphrase)
+    {
+      if (string.IsNullOrEmpty(passphrase))
+        throw new Exception("The private key is encrypted: a passphrase is required.");
+      Asn1Element info = Asn1Element.Parse(der);
+      Asn1Element scheme = info.Children[0];
+      if (BitConverter.ToString(scheme.Children[0].GetContent()) != "2A-86-48-86-F7-0D-01-05-0D")
+        throw new Exception("Invalid key: only PBES2 encryption is supported.");
+      Asn1Element kdf = scheme.Children[1].Children[0].Children[1];
+      Asn1Element cipher = scheme.Children[1].Children[1];
+      byte[] salt = kdf.Children[0].GetContent();
+      int iterations = 0;
+      foreach (byte b in kdf.Children[1].GetContent())
+        iterations = iterations << 8 | b;
+      Asn1Element prf = kdf.Children[kdf.Children.Count - 1];
+      HashAlgorithmName hash = prf.Tag == Asn1Element.ASN1ObjectType.Sequence
+        && BitConverter.ToString(prf.Children[0].GetContent()) == "2A-86-48-86-F7-0D-02-09" ? HashAlgorithmName.SHA256 : HashAlgorithmName.SHA1;
+      byte[] cipherOid = cipher.Children[0].GetContent();
+      SymmetricAlgorithm algorithm;
+      if (BitConverter.ToString(cipherOid) == "2A-86-48-86-F7-0D-03-07")
+        algorithm = TripleDES.Create();
+      else if (cipherOid.Length == 9 && cipherOid[7] == 1 && (cipherOid[8] == 2 || cipherOid[8] == 22 || cipherOid[8] == 42))
+      {
+        algorithm = Aes.Create();
+        algorithm.KeySize = 128 + (cipherOid[8] - 2) / 20 * 64;
+      }
+      else
+        throw new Exception("Invalid key: unsupported key encryption algorithm.");
+      using (Rfc2898DeriveBytes kdfBytes = new Rfc2898DeriveBytes(Encoding.UTF8.GetBytes(passphrase), salt, iterations, hash))
+      using (algorithm)
+      {
+        algorithm.Mode = CipherMode.CBC;
+        algorithm.Padding = PaddingMode.PKCS7;
+        algorithm.Key = kdfBytes.GetBytes(algorithm.KeySize / 8);
+        algorithm.IV = cipher.Children[1].GetContent();
+        byte[] data = info.Children[1].GetContent();
+        try
+        {
+          using (ICryptoTransform decryptor = algorithm.CreateDecryptor())
+            return decryptor.TransformFinalBlock(data, 0, data.Length);
+        }
+        catch (CryptographicException)
+        {
+          throw new Exception("Invalid passphrase for the private key.");
+        }
+      }
     }
 
     public static void DecodePemBlock(byte[] data, ref string label, ref byte[] body)

@@ -175,8 +175,8 @@ namespace Devart.Security.Ssh
                 for (int i = 0; i < packetMessageCount; i++)
                 {
                     messages[i] = ByteUtils.BytesToAsciiString(packet.ReadBlob());
-                    packet.ReadBoolean();
-                    replies[i] = string.Empty;
+                    // A prompt whose answer is not echoed asks for the secret: the password answers it.
+                    replies[i] = packet.ReadBoolean() ? string.Empty : ConfigSnapshot.Password();
                 }
                 if (messages.Length!=0)
                      ListenerInstance.SendRequest(name, instruction, messages, replies);

@@ -406,7 +406,7 @@ namespace Devart.Security.Ssh
 
     public static PublicKey PublicPrivatKeyFromBinary(byte[] pem, string passphrase)
     {
-      return FromParameters(PemKeyParser.ParsePrivateKey(pem));
+      return FromParameters(PemKeyParser.ParsePrivateKey(pem, passphrase));
     }
 
     public static PublicKey PublicPrivatKeyFromFile(string fileName, string passphrase)

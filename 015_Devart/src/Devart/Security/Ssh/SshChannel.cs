@@ -103,7 +103,7 @@ namespace Devart.Security.Ssh
 
         private void CloseChannel(bool fromReceiver)
         {
-            if (SessionOwner.IsClosed())
+            if (SessionOwner.IsClosed() || state == -1)
                 return;
             try
             {
@@ -270,8 +270,11 @@ namespace Devart.Security.Ssh
                 case PacketTypeSsh2.CHANNEL_OPEN_FAILURE:
                     packet.ReadInt32();
                     string description = ByteUtils.BytesToAsciiString(packet.ReadBlob());
+                    // The server holds no channel to close: the channel only leaves the session.
+                    state = -1;
+                    SessionOwner.Remove(LocalChannelId);
                     sink.RaiseError(null, description);
-                    break;
+                    return;
                 default:
                     sink.RaiseError(null, "opening channel failed; packet type=" + packetType);
                     break;
