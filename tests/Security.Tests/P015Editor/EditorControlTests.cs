@@ -275,6 +275,29 @@ namespace Security.Tests.P015Editor
             }
         }
 
+        // A scheme set on a component (as the SchemeEditor's result is) is copied through XML, and
+        // SaveToFile/LoadFromFile write and read it.
+        [Fact]
+        public void SchemeIsCopiedSavedAndLoadedThroughXml()
+        {
+            var scheme = new SyntaxScheme { Prefix = "--" };
+            scheme.TokenRuleArray = new[] { new SyntaxStyle { Name = "Keywords", ForeColor = Color.Blue, FontStyle = FontStyle.Bold } };
+            var saved = new SyntaxComponent { SettingsData = scheme };
+            string file = Path.GetTempFileName();
+            try
+            {
+                saved.SaveToFile(file);
+                var loaded = new SyntaxComponent();
+                loaded.LoadFromFile(file);
+                Assert.Equal("--", loaded.SettingsData.Prefix);
+                IStyle style = loaded.SettingsData.GetTokenRule(0);
+                Assert.Equal("Keywords", style.Name);
+                Assert.Equal(Color.Blue.ToArgb(), style.ForeColor.ToArgb());
+                Assert.Equal(FontStyle.Bold, style.FontStyle);
+            }
+            finally { File.Delete(file); }
+        }
+
         [Fact]
         public void ExportsColouredHtmlAndRtf()
         {

@@ -491,7 +491,7 @@ namespace VelneNo.Syntax
 	/// <summary>
 	/// Summary description for SyntaxStyle.
 	/// </summary>
-    internal class SyntaxStyle : IStyle
+    public class SyntaxStyle : IStyle
     {
         /// <summary>
         /// Color.Empty as the background means that no background is set, and HasBackground reports
@@ -516,7 +516,7 @@ namespace VelneNo.Syntax
             backColor = Color.Empty;
         }
 
-        public SyntaxStyle( ISyntaxOptions owner ) : this()
+        internal SyntaxStyle( ISyntaxOptions owner ) : this()
         {
             this.owner = owner;
         }
@@ -684,7 +684,7 @@ namespace VelneNo.Syntax
             set { definedFlag = value; }
         }
 
-        public ISyntaxOptions Owner
+        internal ISyntaxOptions Owner
         {
             get { return owner; }
             set { owner = value; }

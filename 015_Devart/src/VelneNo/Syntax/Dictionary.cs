@@ -7,7 +7,7 @@ namespace VelneNo.Syntax
 {
 	#region PatternFilter
 
-	internal class PatternFilter : IHighlightRule
+	public class PatternFilter : IHighlightRule
 	{
 		private string _caseSensitiveForLookup;
 		private string _caseInsensitiveForLookup;
@@ -27,7 +27,7 @@ namespace VelneNo.Syntax
 			_groupNumberCache = new Hashtable();
 		}
 
-		public PatternFilter(ISyntaxOptions parent): this()
+		internal PatternFilter(ISyntaxOptions parent): this()
 		{
 			_parent = parent;
 		}
@@ -107,7 +107,7 @@ namespace VelneNo.Syntax
 		/// Every pattern is re-attached with the new owner and the current case flag before the
 		/// combined expression is rebuilt from them.
 		/// </summary>
-		protected internal void AttachOwner(ISyntaxOptions aParent)
+		internal void AttachOwner(ISyntaxOptions aParent)
 		{
 			_parent = aParent;
 			foreach(SyntaxPattern kw in keyWords)
@@ -121,7 +121,7 @@ namespace VelneNo.Syntax
 
 		#endregion
 
-		public IStyleProvider FindItem(string keyWordName)
+		internal IStyleProvider FindItem(string keyWordName)
 		{
 			foreach(IStyleProvider kw in keyWords)
 			{
@@ -218,7 +218,7 @@ namespace VelneNo.Syntax
 			}
 		}
 
-		public IWordList GetItems()
+		internal IWordList GetItems()
 		{
 			return keyWords;
 		}
@@ -232,7 +232,7 @@ namespace VelneNo.Syntax
 		/// The list is copied item by item, so later changes to the argument do not reach this
 		/// rule.
 		/// </summary>
-		public void SetItems(IWordList value)
+		internal void SetItems(IWordList value)
 		{
 			keyWords.Clear();
 
@@ -242,14 +242,14 @@ namespace VelneNo.Syntax
 			AttachOwner(_parent);
 		}
 
-		public SyntaxPattern[] ToArray()
+		internal SyntaxPattern[] ToArray()
 		{
 			SyntaxPattern[] a = new SyntaxPattern[keyWords.Count];
 			((ChildNodeList)keyWords).CopyTo(a);
 			return a;
 		}
 
-		public void SetItemsFromArray(SyntaxPattern[] value)
+		internal void SetItemsFromArray(SyntaxPattern[] value)
 		{
 			keyWords.Clear();
 
@@ -295,12 +295,12 @@ namespace VelneNo.Syntax
 			return GetIndex();
 		}
 
-		public ISyntaxOptions GetOwner()
+		internal ISyntaxOptions GetOwner()
 		{
 			return _parent;
 		}
 
-		public void SetOwner(ISyntaxOptions value)
+		internal void SetOwner(ISyntaxOptions value)
 		{
 			_parent = value;
 		}

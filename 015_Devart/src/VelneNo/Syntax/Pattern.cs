@@ -8,7 +8,7 @@ namespace VelneNo.Syntax
   /// Highlighting options; string settings default to empty and the escape to the lexer default,
   /// and Reset restores exactly these values.
   /// </summary>
-  internal class SyntaxScheme: ISyntaxOptions
+  public class SyntaxScheme: ISyntaxOptions
   {
     private ITokenList lineRules;
     private ISyntaxNodeList tokenRules;
@@ -64,7 +64,7 @@ namespace VelneNo.Syntax
       UpdateLineRuleOwners();
     }
 
-    public IHighlightRule GetLineRule(int index)
+    internal IHighlightRule GetLineRule(int index)
     {
       if (index < 0 || index >= lineRules.Count)
         return null;
@@ -195,7 +195,7 @@ namespace VelneNo.Syntax
       return lineRules;
     }
 
-    public ISyntaxNodeList TokenRules
+    internal ISyntaxNodeList TokenRules
     {
       get { return tokenRules; }
       set
@@ -210,7 +210,7 @@ namespace VelneNo.Syntax
       }
     }
 
-    public ITokenList LineRules
+    internal ITokenList LineRules
     {
       get
       {

@@ -170,7 +170,7 @@ namespace VelneNo.Syntax
         void SetStyle(string styleName, IStyle style);
     }
 
-    internal interface IStyle
+    public interface IStyle
     {
         void CopyFrom(IStyle source);
         void Apply();
