@@ -282,6 +282,9 @@ namespace Security.Tests.P015Editor
         {
             var scheme = new SyntaxScheme { Prefix = "--" };
             scheme.TokenRuleArray = new[] { new SyntaxStyle { Name = "Keywords", ForeColor = Color.Blue, FontStyle = FontStyle.Bold } };
+            var pattern = new SyntaxPattern { Name = "comment", TokenIndex = 0, AlternativeArray = new[] { "--[^\\n]*" } };
+            pattern.SubPatternArray = new[] { new ReswordSet { Name = "todo", StyleIndex = 0, Words = new[] { "TODO" } } };
+            scheme.LineRuleArray = new[] { new PatternFilter { Name = "Comments", Items = new[] { pattern } } };
             var saved = new SyntaxComponent { SettingsData = scheme };
             string file = Path.GetTempFileName();
             try
@@ -294,6 +297,11 @@ namespace Security.Tests.P015Editor
                 Assert.Equal("Keywords", style.Name);
                 Assert.Equal(Color.Blue.ToArgb(), style.ForeColor.ToArgb());
                 Assert.Equal(FontStyle.Bold, style.FontStyle);
+                PatternFilter rule = loaded.SettingsData.LineRuleArray[0];
+                Assert.Equal("Comments", rule.Name);
+                Assert.Equal("TODO", rule.Items[0].SubPatternArray[0].Words[0]);
+                Assert.Equal(0, rule.Items[0].TokenIndex);
+                Assert.Equal("-- x", rule.GetRegex().Match("SELECT 1 -- x").Value);
             }
             finally { File.Delete(file); }
         }

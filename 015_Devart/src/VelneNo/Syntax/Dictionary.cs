@@ -112,7 +112,7 @@ namespace VelneNo.Syntax
 			_parent = aParent;
 			foreach(SyntaxPattern kw in keyWords)
 			{
-				kw.Attach(aParent,keyWords,this.get_Regex());		
+				kw.Attach(aParent,keyWords,this.CaseSensitive);		
 			}
 			UpdateKeyWordRegex();
 		}	
@@ -142,7 +142,7 @@ namespace VelneNo.Syntax
 		/// </summary>
 		public virtual void Refresh()
 		{
-			SetCaseSensitive(false);
+			CaseSensitive = false;
 		}
 
 		void IHighlightRule.Build()
@@ -159,63 +159,59 @@ namespace VelneNo.Syntax
 
 		#region properties
 
-		public string GetName()
+		public string Name
 		{
-			return _caseSensitiveForLookup;
+			get { return _caseSensitiveForLookup; }
+			set { _caseSensitiveForLookup = value; }
 		}
 
 		string IHighlightRule.get_Pattern()
 		{
-			return GetName();
-		}
-
-		public void SetName(string value)
-		{
-			_caseSensitiveForLookup = value;
+			return Name;
 		}
 
 		void IHighlightRule.SetPattern(string value)
 		{
-			SetName(value);
+			Name = value;
 		}
 
-		public string GetDescription()
+		public string Description
 		{
-			return _caseInsensitiveForLookup;
+			get { return _caseInsensitiveForLookup; }
+			set { _caseInsensitiveForLookup = value; }
 		}
 
 		string IHighlightRule.Refresh()
 		{
-			return GetDescription();
-		}
-
-		public void SetDescription(string value)
-		{
-			_caseInsensitiveForLookup = value;
+			return Description;
 		}
 
 		void IHighlightRule.FindItem(string value)
 		{
-			SetDescription(value);
+			Description = value;
 		}
 
-		public bool get_Regex()
+		public bool CaseSensitive
 		{
-			return _caseSensitive;
+			get { return _caseSensitive; }
+			set
+			{
+				if (_caseSensitive != value)
+				{
+					_caseSensitive = value;
+					UpdateKeyWordRegex();
+				}
+			}
 		}
 
 		bool IHighlightRule.GetGroupMap()
 		{
-			return get_Regex();
+			return CaseSensitive;
 		}
 
-		public void SetCaseSensitive(bool value)
+		void IHighlightRule.SetCaseSensitive(bool value)
 		{
-			if (_caseSensitive != value)
-			{
-				_caseSensitive = value;
-				UpdateKeyWordRegex();
-			}
+			CaseSensitive = value;
 		}
 
 		internal IWordList GetItems()
@@ -242,21 +238,23 @@ namespace VelneNo.Syntax
 			AttachOwner(_parent);
 		}
 
-		internal SyntaxPattern[] ToArray()
+		public SyntaxPattern[] Items
 		{
-			SyntaxPattern[] a = new SyntaxPattern[keyWords.Count];
-			((ChildNodeList)keyWords).CopyTo(a);
-			return a;
-		}
+			get
+			{
+				SyntaxPattern[] a = new SyntaxPattern[keyWords.Count];
+				((ChildNodeList)keyWords).CopyTo(a);
+				return a;
+			}
+			set
+			{
+				keyWords.Clear();
 
-		internal void SetItemsFromArray(SyntaxPattern[] value)
-		{
-			keyWords.Clear();
+				foreach(SyntaxPattern kw in value)
+					keyWords.Add(kw);
 
-			foreach(SyntaxPattern kw in value)
-				keyWords.Add(kw);
-
-			AttachOwner(_parent);
+				AttachOwner(_parent);
+			}
 		}
 
 		public string GetPattern()

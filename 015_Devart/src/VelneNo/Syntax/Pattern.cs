@@ -264,7 +264,7 @@ namespace VelneNo.Syntax
   }
 
 
-  internal class SyntaxPattern: IStyleProvider
+  public class SyntaxPattern: IStyleProvider
   {
     private string name = string.Empty;
     private string openPattern;
@@ -286,13 +286,13 @@ namespace VelneNo.Syntax
       subPatterns = new NodeList();
     }
 
-    public SyntaxPattern(ISyntaxOptions document, IWordList owner): this()
+    internal SyntaxPattern(ISyntaxOptions document, IWordList owner): this()
     {
       this.document = document;
       this.owner = owner;
     }
 
-    protected internal void Attach(ISyntaxOptions document, IWordList owner, bool value)
+    internal void Attach(ISyntaxOptions document, IWordList owner, bool value)
     {
       this.document = document;
       this.owner = owner;
@@ -370,7 +370,7 @@ namespace VelneNo.Syntax
       }
     }
 
-    public IStyle TokenRule
+    internal IStyle TokenRule
     {
       get { return tokenRule; }
       set { tokenRule = value; }
@@ -381,7 +381,7 @@ namespace VelneNo.Syntax
       get { return TokenRule; }
     }
 
-    public IHighlightRule LineRule
+    internal IHighlightRule LineRule
     {
       get { return lineRule; }
       set { lineRule = value; }
@@ -428,7 +428,7 @@ namespace VelneNo.Syntax
       }
     }
 
-    public IUnitList SubPatterns
+    internal IUnitList SubPatterns
     {
       get { return subPatterns; }
       set
@@ -525,7 +525,7 @@ namespace VelneNo.Syntax
       get { return ParentIndex; }
     }
 
-    public ISyntaxOptions Document
+    internal ISyntaxOptions Document
     {
       get { return document; }
       set { document = value; }

@@ -6,7 +6,7 @@ namespace VelneNo.Syntax;
 /// <summary>
 /// Represents a class that is used to manage the resword set lists.
 /// </summary>
-internal class ReswordSet : IStyleSet
+public class ReswordSet : IStyleSet
 {
 	private IStyle m_style;
 
@@ -46,7 +46,7 @@ internal class ReswordSet : IStyleSet
 	/// <param name="scheme">The scheme.</param>
 	/// <param name="collection">The collection.</param>
 	/// <param name="cs">if set to <c>true</c> [cs].</param>
-	public ReswordSet(ISyntaxOptions scheme, IUnitList collection, bool cs)
+	internal ReswordSet(ISyntaxOptions scheme, IUnitList collection, bool cs)
 		: this()
 	{
 		m_syntaxScheme = scheme;
@@ -58,12 +58,12 @@ internal class ReswordSet : IStyleSet
 	/// Case sensitivity is set before the style index so the lookup is rebuilt under the new rule,
 	/// then the stored style number is resolved against the new scheme.
 	/// </summary>
-	protected internal void Attach(ISyntaxOptions scheme, IUnitList collection, bool cs)
+	internal void Attach(ISyntaxOptions scheme, IUnitList collection, bool cs)
 	{
 		m_syntaxScheme = scheme;
 		m_parent = collection;
 		SetCaseSensitive(cs);
-		SetStyleIndex(m_styleNumber);
+		StyleIndex = m_styleNumber;
 	}
 
 	/// <summary>Resets list items.</summary>
@@ -161,21 +161,20 @@ internal class ReswordSet : IStyleSet
 		m_style = value;
 	}
 
-	[SpecialName]
-	public string GetName()
+	public string Name
 	{
-		return m_name;
+		get { return m_name; }
+		set { m_name = value; }
 	}
 
 	string IStyleSet.ClearWords()
 	{
-		return GetName();
+		return Name;
 	}
 
-	[SpecialName]
-	public void SetName(string value)
+	void IStyleSet.SetName(string value)
 	{
-		m_name = value;
+		Name = value;
 	}
 
 	[SpecialName]
@@ -193,56 +192,60 @@ internal class ReswordSet : IStyleSet
 		return GetIndex();
 	}
 
-	[SpecialName]
-	public int GetStyleIndex()
-	{
-		// With no resolved style, the stored number is returned, which stays -1 until one is set.
-		if (m_style == null)
-		{
-			return m_styleNumber;
-		}
-		return m_style.Index;
-	}
-
 	/// <summary>
-	/// Sets current ResWordSet configuration (style).
+	/// Number of the syntax block style (token rule) of the set. With no resolved style, the
+	/// stored number is returned, which stays -1 until one is set.
 	/// </summary>
-	/// <param name="styleNumber">Number of the syntax block style to set.</param>
-	[SpecialName]
-	public void SetStyleIndex(int styleNumber)
+	public int StyleIndex
 	{
-		m_styleNumber = styleNumber;
-		// Negative numbers and a missing scheme only record the number; the current style object
-		// is then left as it was.
-		if (m_syntaxScheme != null && styleNumber >= 0)
+		get
 		{
-			m_style = ((SyntaxScheme)m_syntaxScheme).GetTokenRule(styleNumber);
+			if (m_style == null)
+			{
+				return m_styleNumber;
+			}
+			return m_style.Index;
+		}
+		set
+		{
+			m_styleNumber = value;
+			// Negative numbers and a missing scheme only record the number; the current style
+			// object is then left as it was.
+			if (m_syntaxScheme != null && value >= 0)
+			{
+				m_style = ((SyntaxScheme)m_syntaxScheme).GetTokenRule(value);
+			}
 		}
 	}
 
-	[SpecialName]
-	public string[] GetWords()
+	public string[] Words
 	{
-		string[] array = new string[listReswords.Count];
-		listReswords.CopyTo(array);
-		return array;
+		get
+		{
+			string[] array = new string[listReswords.Count];
+			listReswords.CopyTo(array);
+			return array;
+		}
+		set
+		{
+			// Replaces the whole set; each word passes through Find so the lookup stays in step
+			// with the list.
+			ClearWords();
+			string[] array = value;
+			foreach (string str in array)
+			{
+				Find(str);
+			}
+		}
 	}
 
 	string[] IStyleSet.GetStyle()
 	{
-		return GetWords();
+		return Words;
 	}
 
-	[SpecialName]
-	public void SetWords(string[] value)
+	void IStyleSet.SetWords(string[] value)
 	{
-		// Replaces the whole set; each word passes through Find so the lookup stays in step with
-		// the list.
-		ClearWords();
-		string[] array = value;
-		foreach (string str in array)
-		{
-			Find(str);
-		}
+		Words = value;
 	}
 }
