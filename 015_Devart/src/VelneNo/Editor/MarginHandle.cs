@@ -116,21 +116,31 @@ namespace VelneNo.Editor
 		{
 			if (!visible || !enabled)
 				return;
-			Graphics g = context.GetGraphics();
-			using (Brush brush = new SolidBrush(color))
+			// The texts are drawn with System.Drawing: the renderer gives up the device context for it
+			// (with its scale on the Graphics) and takes it back after.
+			GdiRenderer renderer = (GdiRenderer)context;
+			Graphics g = renderer.DetachGraphics();
+			try
 			{
-				StringFormat format = new StringFormat(StringFormatFlags.NoWrap);
-				format.LineAlignment = StringAlignment.Center;
-				format.Alignment = StringAlignment.Near;
-				g.DrawString(Expand(name, page, pageCount), font, brush, bounds, format);
-				format.Alignment = StringAlignment.Center;
-				g.DrawString(Expand(title, page, pageCount), font, brush, bounds, format);
-				format.Alignment = StringAlignment.Far;
-				g.DrawString(Expand(label, page, pageCount), font, brush, bounds, format);
+				using (Brush brush = new SolidBrush(color))
+				{
+					StringFormat format = new StringFormat(StringFormatFlags.NoWrap);
+					format.LineAlignment = StringAlignment.Center;
+					format.Alignment = StringAlignment.Near;
+					g.DrawString(Expand(name, page, pageCount), font, brush, bounds, format);
+					format.Alignment = StringAlignment.Center;
+					g.DrawString(Expand(title, page, pageCount), font, brush, bounds, format);
+					format.Alignment = StringAlignment.Far;
+					g.DrawString(Expand(label, page, pageCount), font, brush, bounds, format);
+				}
+				if (selected)
+					using (Pen pen = new Pen(color) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dot })
+						g.DrawRectangle(pen, bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1);
 			}
-			if (selected)
-				using (Pen pen = new Pen(color) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dot })
-					g.DrawRectangle(pen, bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1);
+			finally
+			{
+				renderer.AttachGraphics(g);
+			}
 			foreach (ILayoutNode child in children)
 				child.DrawBox(context, bounds, page, pageCount, false);
 		}
