@@ -57,6 +57,30 @@ namespace Security.Tests.P015Security
       finally { Directory.Delete(dir, true); }
     }
 
+    // Passphrase-protected keys as openssl writes them: PKCS#8 with PBES2 (PBKDF2-HMAC-SHA256 or
+    // -SHA1) and the traditional form under a DEK-Info header (AES-CBC, DES-EDE3-CBC).
+    [Fact]
+    public void EncryptedPemKeysOpenWithTheirPassphrase()
+    {
+      string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "p015keys" + Guid.NewGuid().ToString("N"))).FullName;
+      try
+      {
+        Openssl(dir, "genpkey -algorithm RSA -pkeyopt rsa_keygen_bits:1024 -out plain.pem");
+        Openssl(dir, "pkcs8 -topk8 -in plain.pem -v2 aes256 -passout pass:phrase -out p8.pem");
+        Openssl(dir, "pkcs8 -topk8 -in plain.pem -v2 des3 -v2prf hmacWithSHA1 -passout pass:phrase -out p8des.pem");
+        Openssl(dir, "rsa -in plain.pem -traditional -aes128 -passout pass:phrase -out aes.pem");
+        Openssl(dir, "rsa -in plain.pem -traditional -des3 -passout pass:phrase -out des.pem");
+        byte[] d = PemKeyParser.ReadPrivateKeyFile(Path.Combine(dir, "plain.pem")).D;
+        foreach (string file in new[] { "p8.pem", "p8des.pem", "aes.pem", "des.pem" })
+        {
+          byte[] pem = File.ReadAllBytes(Path.Combine(dir, file));
+          Assert.Equal(d, PemKeyParser.ParsePrivateKey(pem, "phrase").D);
+          Assert.ThrowsAny<Exception>(() => PemKeyParser.ParsePrivateKey(pem, "wrong"));
+        }
+      }
+      finally { Directory.Delete(dir, true); }
+    }
+
     [Fact]
     public void DsaSignaturesAgreeWithTheFramework()
     {

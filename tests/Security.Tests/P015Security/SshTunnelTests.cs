@@ -40,7 +40,7 @@ namespace Security.Tests.P015Security
       Directory.CreateDirectory("/run/sshd");
       Run("ssh-keygen", "-q -t rsa -b 2048 -m PEM -N \"\" -f " + dir + "/host_rsa");
       Run("ssh-keygen", "-q -t rsa -b 2048 -m PEM -N \"\" -f " + dir + "/user_rsa");
-      Run("openssl", "genpkey -algorithm RSA -pkeyopt rsa_keygen_bits:2048 -aes-256-cbc -pass pass:phrase -out " + dir + "/user_enc.pem");
+      Run("ssh-keygen", "-q -t rsa -b 2048 -m PEM -N phrase -f " + dir + "/user_enc.pem");
       File.WriteAllText(dir + "/authorized_keys", File.ReadAllText(dir + "/user_rsa.pub") + "\n" + Output("ssh-keygen", "-y -P phrase -f " + dir + "/user_enc.pem"));
       File.WriteAllText(dir + "/check", "#!/bin/bash\nread -r -d '' pw\n[ \"$pw\" = secret ]\n");
       Run("chmod", "700 " + dir + "/check");
@@ -122,7 +122,7 @@ namespace Security.Tests.P015Security
       }
     }
 
-    // openssl's PKCS#8 ENCRYPTED PRIVATE KEY (PBES2, AES-256-CBC) opens with the connection's passphrase.
+    // A key that ssh-keygen protects with a passphrase (PEM, AES-128-CBC) opens with the connection's one.
     [Fact]
     public void SignsInWithAPassphraseProtectedKey()
     {

@@ -36,13 +36,34 @@ namespace Devart.Security
       return ParsePrivateKey(pem, null);
     }
 
-    /// <summary>An ENCRYPTED PRIVATE KEY is opened with the passphrase first.</summary>
+    /// <summary>
+    /// An ENCRYPTED PRIVATE KEY, or a key under "Proc-Type: 4,ENCRYPTED" and "DEK-Info" headers,
+    /// is opened with the passphrase first.
+    /// </summary>
     public static RSAParameters ParsePrivateKey(byte[] pem, string passphrase)
     {
       string label = "";
       byte[] der = null;
 
+      string dekInfo = null;
+      string text = Encoding.ASCII.GetString(pem);
+      if (text.IndexOf("DEK-Info:") >= 0)
+      {
+        // The headers are taken out: only the base64 body goes to DecodePemBlock.
+        StringBuilder body = new StringBuilder();
+        foreach (string line in text.Split('\n'))
+        {
+          if (line.StartsWith("DEK-Info:"))
+            dekInfo = line.Substring(9).Trim();
+          else if (line.IndexOf(':') < 0)
+            body.Append(line.Trim()).Append('\n');
+        }
+        pem = Encoding.ASCII.GetBytes(body.ToString());
+      }
+
       DecodePemBlock(pem, ref label, ref der);
+      if (dekInfo != null)
+        der = DecryptPemBody(der, dekInfo, passphrase);
       if (label == EncryptedPrivateKeyLabel)
       {
         der = DecryptPrivateKeyInfo(der, passphrase);
@@ -88,6 +109,57 @@ namespace Devart.Security
       parameters.InverseQ = DerReader.ReadBytes(der, ref offset);
 
       return parameters;
+    }
+
+    /// <summary>
+    /// The body of an OpenSSL PEM key encrypted as "DEK-Info: cipher,iv": AES-128/192/256-CBC or
+    /// DES-EDE3-CBC with the key of EVP_BytesToKey (MD5, one round, the IV's first 8 bytes as salt).
+    /// </summary>
+    private static byte[] DecryptPemBody(byte[] data, string dekInfo, string passphrase)
+    {
+      if (string.IsNullOrEmpty(passphrase))
+        throw new Exception("The private key is encrypted: a passphrase is required.");
+      string[] parts = dekInfo.Split(',');
+      SymmetricAlgorithm algorithm;
+      if (parts[0] == "DES-EDE3-CBC")
+        algorithm = TripleDES.Create();
+      else if (parts[0] == "AES-128-CBC" || parts[0] == "AES-192-CBC" || parts[0] == "AES-256-CBC")
+      {
+        algorithm = Aes.Create();
+        algorithm.KeySize = int.Parse(parts[0].Substring(4, 3));
+      }
+      else
+        throw new Exception("Invalid key: unsupported key encryption algorithm " + parts[0] + ".");
+      using (algorithm)
+      using (MD5 md5 = MD5.Create())
+      {
+        byte[] iv = HexToBytes(parts[1].Trim(), algorithm.BlockSize / 8);
+        byte[] secret = Encoding.UTF8.GetBytes(passphrase);
+        byte[] key = new byte[algorithm.KeySize / 8];
+        byte[] digest = new byte[0];
+        for (int filled = 0; filled < key.Length; filled += digest.Length)
+        {
+          byte[] input = new byte[digest.Length + secret.Length + 8];
+          Buffer.BlockCopy(digest, 0, input, 0, digest.Length);
+          Buffer.BlockCopy(secret, 0, input, digest.Length, secret.Length);
+          Buffer.BlockCopy(iv, 0, input, digest.Length + secret.Length, 8);
+          digest = md5.ComputeHash(input);
+          Buffer.BlockCopy(digest, 0, key, filled, Math.Min(digest.Length, key.Length - filled));
+        }
+        algorithm.Mode = CipherMode.CBC;
+        algorithm.Padding = PaddingMode.PKCS7;
+        algorithm.Key = key;
+        algorithm.IV = iv;
+        try
+        {
+          using (ICryptoTransform decryptor = algorithm.CreateDecryptor())
+            return decryptor.TransformFinalBlock(data, 0, data.Length);
+        }
+        catch (CryptographicException)
+        {
+          throw new Exception("Invalid passphrase for the private key.");
+        }
+      }
     }
 
     /// <summary>
@@ -342,7 +414,8 @@ namespace Devart.Security
         else
           throw new Exception("Invalid character in IV string.");
 
-        result[i / 2] |= (byte)(nibble << ((i & 1) == 1 ? 4 : 0));
+        // The first digit of each pair is the high nibble.
+        result[i / 2] |= (byte)(nibble << ((i & 1) == 1 ? 0 : 4));
       }
       return (result);
     }
