@@ -275,8 +275,29 @@ namespace Security.Tests.P015Editor
             }
         }
 
-        // A scheme set on a component (as the SchemeEditor's result is) is copied through XML, and
-        // SaveToFile/LoadFromFile write and read it.
+        // The property grid's host for SchemeEditor: its dialog "edits" the scheme in the grid and
+        // answers OK.
+        class GridHost : System.ComponentModel.ITypeDescriptorContext, System.Windows.Forms.Design.IWindowsFormsEditorService
+        {
+            public System.ComponentModel.IContainer Container { get { return null; } }
+            public object Instance { get { return this; } }
+            public System.ComponentModel.PropertyDescriptor PropertyDescriptor { get { return null; } }
+            public bool OnComponentChanging() { return true; }
+            public void OnComponentChanged() { }
+            public object GetService(Type type) { return this; }
+            public void CloseDropDown() { }
+            public void DropDownControl(Control control) { }
+            public DialogResult ShowDialog(Form dialog)
+            {
+                foreach (Control control in dialog.Controls)
+                    if (control is PropertyGrid)
+                        ((SyntaxScheme)((PropertyGrid)control).SelectedObject).Prefix = "##";
+                return DialogResult.OK;
+            }
+        }
+
+        // A scheme set on a component is copied through XML, SaveToFile/LoadFromFile write and read
+        // it, and SchemeEditor's dialog hands back a changed copy with the rules kept.
         [Fact]
         public void SchemeIsCopiedSavedAndLoadedThroughXml()
         {
@@ -302,6 +323,12 @@ namespace Security.Tests.P015Editor
                 Assert.Equal("TODO", rule.Items[0].SubPatternArray[0].Words[0]);
                 Assert.Equal(0, rule.Items[0].TokenIndex);
                 Assert.Equal("-- x", rule.GetRegex().Match("SELECT 1 -- x").Value);
+
+                var host = new GridHost();
+                loaded.SettingsData = (SyntaxScheme)new VelneNo.Design.SchemeEditor().EditValue(host, host, loaded.SettingsData);
+                Assert.Equal("##", loaded.SettingsData.Prefix);
+                Assert.Equal("Keywords", loaded.SettingsData.GetTokenRule(0).Name);
+                Assert.Equal("Comments", loaded.SettingsData.LineRuleArray[0].Name);
             }
             finally { File.Delete(file); }
         }
