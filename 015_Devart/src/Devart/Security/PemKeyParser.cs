@@ -33,10 +33,42 @@ namespace Devart.Security
 
     public static RSAParameters ParsePrivateKey(byte[] pem)
     {
+      return ParsePrivateKey(pem, null);
+    }
+
+    /// <summary>
+    /// An ENCRYPTED PRIVATE KEY, or a key under "Proc-Type: 4,ENCRYPTED" and "DEK-Info" headers,
+    /// is opened with the passphrase first.
+    /// </summary>
+    public static RSAParameters ParsePrivateKey(byte[] pem, string passphrase)
+    {
       string label = "";
       byte[] der = null;
 
+      string dekInfo = null;
+      string text = Encoding.ASCII.GetString(pem);
+      if (text.IndexOf("DEK-Info:") >= 0)
+      {
+        // The headers are taken out: only the base64 body goes to DecodePemBlock.
+        StringBuilder body = new StringBuilder();
+        foreach (string line in text.Split('\n'))
+        {
+          if (line.StartsWith("DEK-Info:"))
+            dekInfo = line.Substring(9).Trim();
+          else if (line.IndexOf(':') < 0)
+            body.Append(line.Trim()).Append('\n');
+        }
+        pem = Encoding.ASCII.GetBytes(body.ToString());
+      }
+
       DecodePemBlock(pem, ref label, ref der);
+      if (dekInfo != null)
+        der = DecryptPemBody(der, dekInfo, passphrase);
+      if (label == EncryptedPrivateKeyLabel)
+      {
+        der = DecryptPrivateKeyInfo(der, passphrase);
+        label = PrivateKeyLabel;
+      }
 
       long offset = 0;
 
@@ -77,6 +109,109 @@ namespace Devart.Security
       parameters.InverseQ = DerReader.ReadBytes(der, ref offset);
 
       return parameters;
+    }
+
+    /// <summary>
+    /// The body of an OpenSSL PEM key encrypted as "DEK-Info: cipher,iv": AES-128/192/256-CBC or
+    /// DES-EDE3-CBC with the key of EVP_BytesToKey (MD5, one round, the IV's first 8 bytes as salt).
+    /// </summary>
+    private static byte[] DecryptPemBody(byte[] data, string dekInfo, string passphrase)
+    {
+      if (string.IsNullOrEmpty(passphrase))
+        throw new Exception("The private key is encrypted: a passphrase is required.");
+      string[] parts = dekInfo.Split(',');
+      SymmetricAlgorithm algorithm;
+      if (parts[0] == "DES-EDE3-CBC")
+        algorithm = TripleDES.Create();
+      else if (parts[0] == "AES-128-CBC" || parts[0] == "AES-192-CBC" || parts[0] == "AES-256-CBC")
+      {
+        algorithm = Aes.Create();
+        algorithm.KeySize = int.Parse(parts[0].Substring(4, 3));
+      }
+      else
+        throw new Exception("Invalid key: unsupported key encryption algorithm " + parts[0] + ".");
+      using (algorithm)
+      using (MD5 md5 = MD5.Create())
+      {
+        byte[] iv = HexToBytes(parts[1].Trim(), algorithm.BlockSize / 8);
+        byte[] secret = Encoding.UTF8.GetBytes(passphrase);
+        byte[] key = new byte[algorithm.KeySize / 8];
+        byte[] digest = new byte[0];
+        for (int filled = 0; filled < key.Length; filled += digest.Length)
+        {
+          byte[] input = new byte[digest.Length + secret.Length + 8];
+          Buffer.BlockCopy(digest, 0, input, 0, digest.Length);
+          Buffer.BlockCopy(secret, 0, input, digest.Length, secret.Length);
+          Buffer.BlockCopy(iv, 0, input, digest.Length + secret.Length, 8);
+          digest = md5.ComputeHash(input);
+          Buffer.BlockCopy(digest, 0, key, filled, Math.Min(digest.Length, key.Length - filled));
+        }
+        algorithm.Mode = CipherMode.CBC;
+        algorithm.Padding = PaddingMode.PKCS7;
+        algorithm.Key = key;
+        algorithm.IV = iv;
+        try
+        {
+          using (ICryptoTransform decryptor = algorithm.CreateDecryptor())
+            return decryptor.TransformFinalBlock(data, 0, data.Length);
+        }
+        catch (CryptographicException)
+        {
+          throw new Exception("Invalid passphrase for the private key.");
+        }
+      }
+    }
+
+    /// <summary>
+    /// PKCS#8 EncryptedPrivateKeyInfo with PBES2 (PKCS#5 2.0): a PBKDF2 key (HMAC-SHA1 or
+    /// HMAC-SHA256) decrypts the PrivateKeyInfo with AES-CBC or DES-EDE3-CBC.
+    /// </summary>
+    private static byte[] DecryptPrivateKeyInfo(byte[] der, string passphrase)
+    {
+      if (string.IsNullOrEmpty(passphrase))
+        throw new Exception("The private key is encrypted: a passphrase is required.");
+      Asn1Element info = Asn1Element.Parse(der);
+      Asn1Element scheme = info.Children[0];
+      if (BitConverter.ToString(scheme.Children[0].GetContent()) != "2A-86-48-86-F7-0D-01-05-0D")
+        throw new Exception("Invalid key: only PBES2 encryption is supported.");
+      Asn1Element kdf = scheme.Children[1].Children[0].Children[1];
+      Asn1Element cipher = scheme.Children[1].Children[1];
+      byte[] salt = kdf.Children[0].GetContent();
+      int iterations = 0;
+      foreach (byte b in kdf.Children[1].GetContent())
+        iterations = iterations << 8 | b;
+      Asn1Element prf = kdf.Children[kdf.Children.Count - 1];
+      HashAlgorithmName hash = prf.Tag == Asn1Element.ASN1ObjectType.Sequence
+        && BitConverter.ToString(prf.Children[0].GetContent()) == "2A-86-48-86-F7-0D-02-09" ? HashAlgorithmName.SHA256 : HashAlgorithmName.SHA1;
+      byte[] cipherOid = cipher.Children[0].GetContent();
+      SymmetricAlgorithm algorithm;
+      if (BitConverter.ToString(cipherOid) == "2A-86-48-86-F7-0D-03-07")
+        algorithm = TripleDES.Create();
+      else if (cipherOid.Length == 9 && cipherOid[7] == 1 && (cipherOid[8] == 2 || cipherOid[8] == 22 || cipherOid[8] == 42))
+      {
+        algorithm = Aes.Create();
+        algorithm.KeySize = 128 + (cipherOid[8] - 2) / 20 * 64;
+      }
+      else
+        throw new Exception("Invalid key: unsupported key encryption algorithm.");
+      using (Rfc2898DeriveBytes kdfBytes = new Rfc2898DeriveBytes(Encoding.UTF8.GetBytes(passphrase), salt, iterations, hash))
+      using (algorithm)
+      {
+        algorithm.Mode = CipherMode.CBC;
+        algorithm.Padding = PaddingMode.PKCS7;
+        algorithm.Key = kdfBytes.GetBytes(algorithm.KeySize / 8);
+        algorithm.IV = cipher.Children[1].GetContent();
+        byte[] data = info.Children[1].GetContent();
+        try
+        {
+          using (ICryptoTransform decryptor = algorithm.CreateDecryptor())
+            return decryptor.TransformFinalBlock(data, 0, data.Length);
+        }
+        catch (CryptographicException)
+        {
+          throw new Exception("Invalid passphrase for the private key.");
+        }
+      }
     }
 
     public static void DecodePemBlock(byte[] data, ref string label, ref byte[] body)
@@ -279,7 +414,8 @@ namespace Devart.Security
         else
           throw new Exception("Invalid character in IV string.");
 
-        result[i / 2] |= (byte)(nibble << ((i & 1) == 1 ? 4 : 0));
+        // The first digit of each pair is the high nibble.
+        result[i / 2] |= (byte)(nibble << ((i & 1) == 1 ? 0 : 4));
       }
       return (result);
     }

@@ -7,7 +7,7 @@ namespace VelneNo.Syntax
 {
 	#region PatternFilter
 
-	internal class PatternFilter : IHighlightRule
+	public class PatternFilter : IHighlightRule
 	{
 		private string _caseSensitiveForLookup;
 		private string _caseInsensitiveForLookup;
@@ -27,7 +27,7 @@ namespace VelneNo.Syntax
 			_groupNumberCache = new Hashtable();
 		}
 
-		public PatternFilter(ISyntaxOptions parent): this()
+		internal PatternFilter(ISyntaxOptions parent): this()
 		{
 			_parent = parent;
 		}
@@ -107,12 +107,12 @@ namespace VelneNo.Syntax
 		/// Every pattern is re-attached with the new owner and the current case flag before the
 		/// combined expression is rebuilt from them.
 		/// </summary>
-		protected internal void AttachOwner(ISyntaxOptions aParent)
+		internal void AttachOwner(ISyntaxOptions aParent)
 		{
 			_parent = aParent;
 			foreach(SyntaxPattern kw in keyWords)
 			{
-				kw.Attach(aParent,keyWords,this.get_Regex());		
+				kw.Attach(aParent,keyWords,this.CaseSensitive);		
 			}
 			UpdateKeyWordRegex();
 		}	
@@ -121,7 +121,7 @@ namespace VelneNo.Syntax
 
 		#endregion
 
-		public IStyleProvider FindItem(string keyWordName)
+		internal IStyleProvider FindItem(string keyWordName)
 		{
 			foreach(IStyleProvider kw in keyWords)
 			{
@@ -142,7 +142,7 @@ namespace VelneNo.Syntax
 		/// </summary>
 		public virtual void Refresh()
 		{
-			SetCaseSensitive(false);
+			CaseSensitive = false;
 		}
 
 		void IHighlightRule.Build()
@@ -159,66 +159,62 @@ namespace VelneNo.Syntax
 
 		#region properties
 
-		public string GetName()
+		public string Name
 		{
-			return _caseSensitiveForLookup;
+			get { return _caseSensitiveForLookup; }
+			set { _caseSensitiveForLookup = value; }
 		}
 
 		string IHighlightRule.get_Pattern()
 		{
-			return GetName();
-		}
-
-		public void SetName(string value)
-		{
-			_caseSensitiveForLookup = value;
+			return Name;
 		}
 
 		void IHighlightRule.SetPattern(string value)
 		{
-			SetName(value);
+			Name = value;
 		}
 
-		public string GetDescription()
+		public string Description
 		{
-			return _caseInsensitiveForLookup;
+			get { return _caseInsensitiveForLookup; }
+			set { _caseInsensitiveForLookup = value; }
 		}
 
 		string IHighlightRule.Refresh()
 		{
-			return GetDescription();
-		}
-
-		public void SetDescription(string value)
-		{
-			_caseInsensitiveForLookup = value;
+			return Description;
 		}
 
 		void IHighlightRule.FindItem(string value)
 		{
-			SetDescription(value);
+			Description = value;
 		}
 
-		public bool get_Regex()
+		public bool CaseSensitive
 		{
-			return _caseSensitive;
+			get { return _caseSensitive; }
+			set
+			{
+				if (_caseSensitive != value)
+				{
+					_caseSensitive = value;
+					UpdateKeyWordRegex();
+				}
+			}
 		}
 
 		bool IHighlightRule.GetGroupMap()
 		{
-			return get_Regex();
+			return CaseSensitive;
 		}
 
-		public void SetCaseSensitive(bool value)
+		void IHighlightRule.SetCaseSensitive(bool value)
 		{
-			if (_caseSensitive != value)
-			{
-				_caseSensitive = value;
-				UpdateKeyWordRegex();
-			}
+			CaseSensitive = value;
 		}
 
-		public IWordList GetItems()
+		internal IWordList GetItems()
 		{
 			return keyWords;
 		}
@@ -232,7 +228,7 @@ namespace VelneNo.Syntax
 		/// The list is copied item by item, so later changes to the argument do not reach this
 		/// rule.
 		/// </summary>
-		public void SetItems(IWordList value)
+		internal void SetItems(IWordList value)
 		{
 			keyWords.Clear();
 
@@ -242,21 +238,23 @@ namespace VelneNo.Syntax
 			AttachOwner(_parent);
 		}
 
-		public SyntaxPattern[] ToArray()
+		public SyntaxPattern[] Items
 		{
-			SyntaxPattern[] a = new SyntaxPattern[keyWords.Count];
-			((ChildNodeList)keyWords).CopyTo(a);
-			return a;
-		}
+			get
+			{
+				SyntaxPattern[] a = new SyntaxPattern[keyWords.Count];
+				((ChildNodeList)keyWords).CopyTo(a);
+				return a;
+			}
+			set
+			{
+				keyWords.Clear();
 
-		public void SetItemsFromArray(SyntaxPattern[] value)
-		{
-			keyWords.Clear();
+				foreach(SyntaxPattern kw in value)
+					keyWords.Add(kw);
 
-			foreach(SyntaxPattern kw in value)
-				keyWords.Add(kw);
-
-			AttachOwner(_parent);
+				AttachOwner(_parent);
+			}
 		}
 
 		public string GetPattern()
@@ -295,12 +293,12 @@ namespace VelneNo.Syntax
 			return GetIndex();
 		}
 
-		public ISyntaxOptions GetOwner()
+		internal ISyntaxOptions GetOwner()
 		{
 			return _parent;
 		}
 
-		public void SetOwner(ISyntaxOptions value)
+		internal void SetOwner(ISyntaxOptions value)
 		{
 			_parent = value;
 		}

@@ -8,7 +8,7 @@ namespace VelneNo.Syntax
   /// Highlighting options; string settings default to empty and the escape to the lexer default,
   /// and Reset restores exactly these values.
   /// </summary>
-  internal class SyntaxScheme: ISyntaxOptions
+  public class SyntaxScheme: ISyntaxOptions
   {
     private ITokenList lineRules;
     private ISyntaxNodeList tokenRules;
@@ -64,7 +64,7 @@ namespace VelneNo.Syntax
       UpdateLineRuleOwners();
     }
 
-    public IHighlightRule GetLineRule(int index)
+    internal IHighlightRule GetLineRule(int index)
     {
       if (index < 0 || index >= lineRules.Count)
         return null;
@@ -195,7 +195,7 @@ namespace VelneNo.Syntax
       return lineRules;
     }
 
-    public ISyntaxNodeList TokenRules
+    internal ISyntaxNodeList TokenRules
     {
       get { return tokenRules; }
       set
@@ -210,7 +210,7 @@ namespace VelneNo.Syntax
       }
     }
 
-    public ITokenList LineRules
+    internal ITokenList LineRules
     {
       get
       {
@@ -264,7 +264,7 @@ namespace VelneNo.Syntax
   }
 
 
-  internal class SyntaxPattern: IStyleProvider
+  public class SyntaxPattern: IStyleProvider
   {
     private string name = string.Empty;
     private string openPattern;
@@ -286,13 +286,13 @@ namespace VelneNo.Syntax
       subPatterns = new NodeList();
     }
 
-    public SyntaxPattern(ISyntaxOptions document, IWordList owner): this()
+    internal SyntaxPattern(ISyntaxOptions document, IWordList owner): this()
     {
       this.document = document;
       this.owner = owner;
     }
 
-    protected internal void Attach(ISyntaxOptions document, IWordList owner, bool value)
+    internal void Attach(ISyntaxOptions document, IWordList owner, bool value)
     {
       this.document = document;
       this.owner = owner;
@@ -370,7 +370,7 @@ namespace VelneNo.Syntax
       }
     }
 
-    public IStyle TokenRule
+    internal IStyle TokenRule
     {
       get { return tokenRule; }
       set { tokenRule = value; }
@@ -381,7 +381,7 @@ namespace VelneNo.Syntax
       get { return TokenRule; }
     }
 
-    public IHighlightRule LineRule
+    internal IHighlightRule LineRule
     {
       get { return lineRule; }
       set { lineRule = value; }
@@ -428,7 +428,7 @@ namespace VelneNo.Syntax
       }
     }
 
-    public IUnitList SubPatterns
+    internal IUnitList SubPatterns
     {
       get { return subPatterns; }
       set
@@ -525,7 +525,7 @@ namespace VelneNo.Syntax
       get { return ParentIndex; }
     }
 
-    public ISyntaxOptions Document
+    internal ISyntaxOptions Document
     {
       get { return document; }
       set { document = value; }
