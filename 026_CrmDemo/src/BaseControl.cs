@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Devart.Common;
@@ -23,6 +24,18 @@ namespace CrmDemo {
       get {
         return (CrmDemoDataSet)GlobalComponentsCache.GetObjectByName("MainForm.crmDemoDataSet");
       }
+    }
+
+    /// <summary>
+    /// An empty text box stands for NULL, as Oracle reads '' as NULL: the row then holds what the
+    /// server stores, so the next UPDATE's or DELETE's WHERE (IsNull_ flag, original value) finds
+    /// the row. (Mono writes every bound box back on validation, untouched ones too.)
+    /// </summary>
+    protected override void OnControlAdded(ControlEventArgs e) {
+      foreach (Binding binding in e.Control.DataBindings)
+        if (binding.PropertyName == "Text")
+          binding.Parse += (sender, args) => { if ("".Equals(args.Value)) args.Value = DBNull.Value; };
+      base.OnControlAdded(e);
     }
 
     protected override void Dispose(bool disposing) {

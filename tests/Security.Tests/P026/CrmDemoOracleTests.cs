@@ -98,7 +98,7 @@ namespace Security.Tests.P026
     }
 
     [Fact]
-    public void ConnectsCreatesTheTablesAndSavesAndDeletesACompany()
+    public void ConnectsCreatesTheTablesAndSavesEditsAndDeletesACompanyAndAProduct()
     {
       using (MainForm main = new MainForm())
       {
@@ -129,8 +129,25 @@ namespace Security.Tests.P026
         companies.ControlsEnabled(true);
         Click(companies, companies.btCreate, form => { Type(form, "companyIDTextBox", "1"); Type(form, "companyNameTextBox", "Acme"); });
         Assert.Equal("Acme", Scalar("SELECT \"CompanyName\" FROM \"CRM_DEMO\".\"Company\" WHERE \"CompanyID\" = 1"));
-        // Edit and delete are left out: the edit form leaves "" in the untouched text columns, which the
-        // server stores as NULL (as Oracle does), so the UPDATE's WHERE (IsNull_ 0, column = '') finds no row.
+        // The untouched boxes stay NULL in the row, as the server stores them, so edit and delete find it.
+        Click(companies, companies.btEdit, form => Type(form, "companyNameTextBox", "Acme Ltd"));
+        Assert.Equal("Acme Ltd", Scalar("SELECT \"CompanyName\" FROM \"CRM_DEMO\".\"Company\" WHERE \"CompanyID\" = 1"));
+
+        // Products (ProductFormControl): a product with its unit and numbers left empty, then edited.
+        entities.Items[3].Selected = true;
+        Pump();
+        BaseListControl products = (BaseListControl)pages.Controls[0];
+        products.ControlsEnabled(true);
+        Click(products, products.btCreate, form => { Type(form, "productIDTextBox", "7"); Type(form, "productNameTextBox", "Hammer"); });
+        Click(products, products.btEdit, form => Type(form, "priceTextBox", "12.5"));
+        Assert.Equal(12.5m, Scalar("SELECT \"Price\" FROM \"CRM_DEMO\".\"Products\" WHERE \"ProductID\" = 7"));
+
+        entities.Items[1].Selected = true;
+        Pump();
+        companies = (BaseListControl)pages.Controls[0];
+        companies.ControlsEnabled(true);
+        Click(companies, companies.btDelete, null);
+        Assert.Equal(0m, Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Company\""));
         connection.Close();
         Assert.Equal(ConnectionState.Closed, connection.State);
 
