@@ -279,6 +279,13 @@ namespace Devart.Common
       }
     }
 
+    /// <summary>Stops a fetch of the select command's rows that is still running (an Open on another thread); the rows read so far stay.</summary>
+    public void CancelFetch()
+    {
+      if (filling && selectCommand != null)
+        selectCommand.Cancel();
+    }
+
     /// <summary>Writes the pending changes of cached updates.</summary>
     public void Commit()
     {
