@@ -27,6 +27,12 @@ namespace Devart.Common.Design
 			get { return false; }
 		}
 
+		/// <summary>True where the provider's tools can add debug info to a stored routine and remove it.</summary>
+		public virtual bool SupportDebugInfo
+		{
+			get { return true; }
+		}
+
 		public abstract bool ParseTableName(string name, out string schema, out string dbObject);
 		public abstract void SetProviderSpecificType(IDataParameter param, int value);
 		public abstract int GetProviderSpecificType(IDataParameter param);

@@ -7,6 +7,7 @@ using System.Data.Common;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.ComponentModel.Design;
+using System.Windows.Forms.Design;
 using System.Collections;
 using System.Collections.Generic;
 using EnvDTE;
@@ -718,7 +719,7 @@ namespace Devart.Common.Design {
         command = this.CreateCommand();
         command.Connection = dataTable.Connection;
       }
-      if(!DataAdapterDesigner.CheckConnection(command, this))
+      if(!CheckConnection(command, this))
         return false;
       if(dataTable.SelectCommand == null) {
 				DesignHelpers.SetDesignTimeVisible(command, false);
@@ -783,6 +784,30 @@ namespace Devart.Common.Design {
 			return true;
 		}
 
+		/// <summary>True where the command's connection is open or opens; otherwise the reason is shown.</summary>
+		internal static bool CheckConnection(IDbCommand command, ComponentDesigner designer) {
+			string error;
+			if(command.Connection == null)
+				error = "The connection is not set.";
+			else {
+				if(command.Connection.State == ConnectionState.Open)
+					return true;
+				try {
+					command.Connection.Open();
+					return true;
+				}
+				catch(Exception ex) {
+					error = ex.Message;
+				}
+			}
+			IUIService ui = designer.Component.Site == null ? null : (IUIService)designer.Component.Site.GetService(typeof(IUIService));
+			if(ui != null)
+				ui.ShowError(error);
+			else
+				MessageBox.Show(error, designer.Component.GetType().Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			return false;
+		}
+
 		private static DbConnection GetTableProvider(DbDataTable table) {
 			DbConnection provider = table.Connection;
 			if(provider == null && table.SelectCommand != null)
@@ -795,5 +820,59 @@ namespace Devart.Common.Design {
         : base(designer, designer.GetProviderHelper()) {
       }
     }
+	}
+	/// <summary>
+	/// The data table designer's data preview: the rows the table (a copy of the component) reads
+	/// through its own select, in a grid; Preview reads them again. OK tells the designer to take
+	/// the copy's settings (the commands it shares with the component) as changed.
+	/// </summary>
+	internal class DataPreviewForm : Form {
+		private readonly DbDataTable table;
+		private readonly DataGridView grid = new DataGridView();
+		private readonly Button btPreview = new Button();
+		private readonly Button btOK = new Button();
+		private readonly Button btCancel = new Button();
+
+		public DataPreviewForm(DbDataTable table, ComponentDesigner designer) {
+			this.table = table;
+			Text = "Preview Data - " + (designer.Component.Site != null ? designer.Component.Site.Name : table.TableName);
+			ClientSize = new System.Drawing.Size(600, 380);
+			StartPosition = FormStartPosition.CenterParent;
+			grid.SetBounds(8, 8, 584, 326);
+			grid.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+			grid.ReadOnly = true;
+			btPreview.Text = "Preview";
+			btPreview.SetBounds(8, 344, 75, 25);
+			btPreview.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+			btPreview.Click += delegate { ReadRows(); };
+			btOK.Text = "OK";
+			btOK.SetBounds(436, 344, 75, 25);
+			btOK.DialogResult = DialogResult.OK;
+			btCancel.Text = "Cancel";
+			btCancel.SetBounds(517, 344, 75, 25);
+			btCancel.DialogResult = DialogResult.Cancel;
+			btOK.Anchor = btCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+			AcceptButton = btOK;
+			CancelButton = btCancel;
+			Controls.AddRange(new Control[] { grid, btPreview, btOK, btCancel });
+		}
+
+		protected override void OnLoad(EventArgs e) {
+			base.OnLoad(e);
+			ReadRows();
+		}
+
+		/// <summary>Reads the rows again; an error is shown and the grid stays empty.</summary>
+		private void ReadRows() {
+			grid.DataSource = null;
+			try {
+				table.Active = false;
+				table.Active = true;
+			}
+			catch(Exception ex) {
+				MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+			grid.DataSource = table;
+		}
 	}
 }
