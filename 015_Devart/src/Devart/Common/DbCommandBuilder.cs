@@ -13,6 +13,7 @@ namespace Devart.Common
   {
     private string keyFields = string.Empty;
     private string updatingFields = string.Empty;
+    private string refreshingFields = string.Empty;
 
     /// <summary>The key fields, separated by ';', that the built commands find rows by.</summary>
     [DefaultValue("")]
@@ -28,6 +29,14 @@ namespace Devart.Common
     {
       get { return updatingFields; }
       set { updatingFields = value ?? string.Empty; RefreshSchema(); }
+    }
+
+    /// <summary>The fields, separated by ';', that the built INSERT reads back into the row.</summary>
+    [DefaultValue("")]
+    public string RefreshingFields
+    {
+      get { return refreshingFields; }
+      set { refreshingFields = value ?? string.Empty; }
     }
 
     protected override DataTable GetSchemaTable(DbCommand sourceCommand)

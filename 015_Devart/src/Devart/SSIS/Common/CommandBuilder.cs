@@ -19,7 +19,6 @@ namespace Devart.Common
   public abstract class CommandBuilder : DbCommandBuilder
   {
     private MetadataLocation keyLocation = MetadataLocation.Server;
-    private string[] returningColumns = new string[0];
 
     /// <summary>Takes key columns as the server's metadata says (Server) or none (None) where no key columns are given.</summary>
     public virtual void SetAllPrimaryKeys(MetadataLocation location)
@@ -49,13 +48,14 @@ namespace Devart.Common
     /// <summary>The columns an INSERT returns; the built insert command then reads them back.</summary>
     public virtual void SetSpecificReturningColumns(string columns)
     {
-      returningColumns = SplitColumns(columns);
+      RefreshingFields = string.Join(";", SplitColumns(columns));
     }
 
     /// <summary>The INSERT command; with returning columns it ends in RETURNING ... INTO output parameters.</summary>
     public new DbCommand GetInsertCommand(bool useColumnsForParameterNames)
     {
       DbCommand command = base.GetInsertCommand(useColumnsForParameterNames);
+      string[] returningColumns = SplitColumns(RefreshingFields);
       if (returningColumns.Length == 0)
         return command;
       string[] names = new string[returningColumns.Length];

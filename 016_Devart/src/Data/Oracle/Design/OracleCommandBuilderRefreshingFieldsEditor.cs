@@ -18,3 +18,17 @@ namespace Devart.Data.Oracle.Design
     }
   }
 }
+
+namespace Devart.Common.Design
+{
+  /// <summary>A command builder's refreshing fields (read back after insert), the ones the user checked.</summary>
+  public abstract class CommandBuilderRefreshingFieldsEditor : CommandBuilderFieldsEditor
+  {
+    protected abstract string[] GetUserCheckedItems(object instance);
+
+    protected override string[] GetCheckedItems(object instance)
+    {
+      return GetUserCheckedItems(instance);
+    }
+  }
+}
