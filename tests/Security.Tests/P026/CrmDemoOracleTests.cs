@@ -97,6 +97,53 @@ namespace Security.Tests.P026
       return "Direct=true;Server=127.0.0.1;Port=" + server.Port + ";SID=orcl;User Id=crm_demo;Password=" + password;
     }
 
+    private void Execute(params string[] statements)
+    {
+      using (OracleConnection connection = new OracleConnection(ConnectionString("demo")))
+      {
+        connection.Open();
+        foreach (string sql in statements)
+          new OracleCommand(sql, connection).ExecuteNonQuery();
+      }
+    }
+
+    /// <summary>
+    /// An order with both dates set, edited (OrderListControl's transaction) and deleted on the Orders
+    /// page. A new order, or one with no ship date, does not open under Mono: Mono's Binding drops the
+    /// constructor's formattingEnabled, so the DBNull date bound to a DateTimePicker throws.
+    /// </summary>
+    [Fact]
+    public void EditsAnOrderInOneTransactionAndDeletesIt()
+    {
+      using (MainForm main = new MainForm())
+      {
+        main.Show();
+        Pump();
+        OracleConnection connection = Field<OracleConnection>(main, "connection");
+        connection.ConnectionString = ConnectionString("demo");
+        connection.Open();
+        Field<OracleScript>(main, "scriptTables").Execute();
+        Execute("INSERT INTO \"CRM_DEMO\".\"Company\" (\"CompanyID\", \"CompanyName\") VALUES (1, 'Acme')",
+          "INSERT INTO \"CRM_DEMO\".\"Orders\" (\"OrderID\", \"CompanyID\", \"OrderDate\", \"ShipDate\", \"Freight\") VALUES (10, 1, TO_DATE('02-01-2026', 'DD-MM-YYYY'), TO_DATE('05-01-2026', 'DD-MM-YYYY'), 3)");
+        Call(main, "OpenTables");
+        Pump();
+        OrderListControl orders = (OrderListControl)main.Controls.Find("pnPage", true)[0].Controls[0];
+        orders.ControlsEnabled(true);
+
+        // As the connect button does after the tables open: the data set's relations hold again.
+        Field<CrmDemoDataSet>(main, "crmDemoDataSet").EnforceConstraints = true;
+
+        Click(orders, orders.btEdit, form => Type(form, "freightTextBox", "7.5"));
+        Assert.Equal(7.5m, Scalar("SELECT \"Freight\" FROM \"CRM_DEMO\".\"Orders\" WHERE \"OrderID\" = 10"));
+        Click(orders, orders.btDelete, null);
+        Assert.Equal(0m, Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Orders\""));
+        main.Close();
+        DbDataSet data = (DbDataSet)GlobalComponentsCache.GetObjectByName("MainForm.crmDemoDataSet");
+        if (data != null)
+          data.Owner = null;
+      }
+    }
+
     [Fact]
     public void ConnectsCreatesTheTablesAndSavesEditsAndDeletesACompanyAndAProduct()
     {
