@@ -97,8 +97,55 @@ namespace Security.Tests.P026
       return "Direct=true;Server=127.0.0.1;Port=" + server.Port + ";SID=orcl;User Id=crm_demo;Password=" + password;
     }
 
+    private void Execute(params string[] statements)
+    {
+      using (OracleConnection connection = new OracleConnection(ConnectionString("demo")))
+      {
+        connection.Open();
+        foreach (string sql in statements)
+          new OracleCommand(sql, connection).ExecuteNonQuery();
+      }
+    }
+
+    /// <summary>
+    /// An order with both dates set, edited (OrderListControl's transaction) and deleted on the Orders
+    /// page. A new order, or one with no ship date, does not open under Mono: Mono's Binding drops the
+    /// constructor's formattingEnabled, so the DBNull date bound to a DateTimePicker throws.
+    /// </summary>
     [Fact]
-    public void ConnectsCreatesTheTablesAndSavesAndDeletesACompany()
+    public void EditsAnOrderInOneTransactionAndDeletesIt()
+    {
+      using (MainForm main = new MainForm())
+      {
+        main.Show();
+        Pump();
+        OracleConnection connection = Field<OracleConnection>(main, "connection");
+        connection.ConnectionString = ConnectionString("demo");
+        connection.Open();
+        Field<OracleScript>(main, "scriptTables").Execute();
+        Execute("INSERT INTO \"CRM_DEMO\".\"Company\" (\"CompanyID\", \"CompanyName\") VALUES (1, 'Acme')",
+          "INSERT INTO \"CRM_DEMO\".\"Orders\" (\"OrderID\", \"CompanyID\", \"OrderDate\", \"ShipDate\", \"Freight\") VALUES (10, 1, TO_DATE('02-01-2026', 'DD-MM-YYYY'), TO_DATE('05-01-2026', 'DD-MM-YYYY'), 3)");
+        Call(main, "OpenTables");
+        Pump();
+        OrderListControl orders = (OrderListControl)main.Controls.Find("pnPage", true)[0].Controls[0];
+        orders.ControlsEnabled(true);
+
+        // As the connect button does after the tables open: the data set's relations hold again.
+        Field<CrmDemoDataSet>(main, "crmDemoDataSet").EnforceConstraints = true;
+
+        Click(orders, orders.btEdit, form => Type(form, "freightTextBox", "7.5"));
+        Assert.Equal(7.5m, Scalar("SELECT \"Freight\" FROM \"CRM_DEMO\".\"Orders\" WHERE \"OrderID\" = 10"));
+        Click(orders, orders.btDelete, null);
+        Assert.Equal(0m, Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Orders\""));
+        main.Close();
+        DbDataSet data = (DbDataSet)GlobalComponentsCache.GetObjectByName("MainForm.crmDemoDataSet");
+        if (data != null)
+          data.Owner = null;
+      }
+    }
+
+    [Fact]
+    public void ConnectsCreatesTheTablesAndSavesEditsAndDeletesACompanyAndAProduct()
     {
       using (MainForm main = new MainForm())
       {
@@ -129,8 +176,25 @@ namespace Security.Tests.P026
         companies.ControlsEnabled(true);
         Click(companies, companies.btCreate, form => { Type(form, "companyIDTextBox", "1"); Type(form, "companyNameTextBox", "Acme"); });
         Assert.Equal("Acme", Scalar("SELECT \"CompanyName\" FROM \"CRM_DEMO\".\"Company\" WHERE \"CompanyID\" = 1"));
-        // Edit and delete are left out: the edit form leaves "" in the untouched text columns, which the
-        // server stores as NULL (as Oracle does), so the UPDATE's WHERE (IsNull_ 0, column = '') finds no row.
+        // The untouched boxes stay NULL in the row, as the server stores them, so edit and delete find it.
+        Click(companies, companies.btEdit, form => Type(form, "companyNameTextBox", "Acme Ltd"));
+        Assert.Equal("Acme Ltd", Scalar("SELECT \"CompanyName\" FROM \"CRM_DEMO\".\"Company\" WHERE \"CompanyID\" = 1"));
+
+        // Products (ProductFormControl): a product with its unit and numbers left empty, then edited.
+        entities.Items[3].Selected = true;
+        Pump();
+        BaseListControl products = (BaseListControl)pages.Controls[0];
+        products.ControlsEnabled(true);
+        Click(products, products.btCreate, form => { Type(form, "productIDTextBox", "7"); Type(form, "productNameTextBox", "Hammer"); });
+        Click(products, products.btEdit, form => Type(form, "priceTextBox", "12.5"));
+        Assert.Equal(12.5m, Scalar("SELECT \"Price\" FROM \"CRM_DEMO\".\"Products\" WHERE \"ProductID\" = 7"));
+
+        entities.Items[1].Selected = true;
+        Pump();
+        companies = (BaseListControl)pages.Controls[0];
+        companies.ControlsEnabled(true);
+        Click(companies, companies.btDelete, null);
+        Assert.Equal(0m, Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Company\""));
         connection.Close();
         Assert.Equal(ConnectionState.Closed, connection.State);
 
