@@ -64,6 +64,9 @@ namespace Security.Tests.P015
     {
       TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
       listener.Start();
+      // Connections that earlier tests left to the finalizer report their Disconnect when collected: not here.
+      GC.Collect();
+      GC.WaitForPendingFinalizers();
       OracleMonitor monitor = new OracleMonitor { Host = "127.0.0.1", Port = ((IPEndPoint)listener.LocalEndpoint).Port };
       try
       {
