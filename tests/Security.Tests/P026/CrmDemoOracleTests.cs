@@ -179,6 +179,9 @@ namespace Security.Tests.P026
         // The untouched boxes stay NULL in the row, as the server stores them, so edit and delete find it.
         Click(companies, companies.btEdit, form => Type(form, "companyNameTextBox", "Acme Ltd"));
         Assert.Equal("Acme Ltd", Scalar("SELECT \"CompanyName\" FROM \"CRM_DEMO\".\"Company\" WHERE \"CompanyID\" = 1"));
+        // A second company is a new row, not the current one overwritten.
+        Click(companies, companies.btCreate, form => { Type(form, "companyIDTextBox", "2"); Type(form, "companyNameTextBox", "Beta"); });
+        Assert.Equal("Acme Ltd", Scalar("SELECT \"CompanyName\" FROM \"CRM_DEMO\".\"Company\" WHERE \"CompanyID\" = 1"));
 
         // Products (ProductFormControl): a product with its unit and numbers left empty, then edited.
         entities.Items[3].Selected = true;
@@ -193,6 +196,7 @@ namespace Security.Tests.P026
         Pump();
         companies = (BaseListControl)pages.Controls[0];
         companies.ControlsEnabled(true);
+        Click(companies, companies.btDelete, null);
         Click(companies, companies.btDelete, null);
         Assert.Equal(0m, Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Company\""));
         connection.Close();

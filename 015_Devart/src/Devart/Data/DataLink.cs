@@ -164,6 +164,16 @@ namespace Devart.Data
           other.Move(Position);
     }
 
+    /// <summary>The new row becomes the current one (Mono's BindingSource leaves the position where it was).</summary>
+    public override object AddNew()
+    {
+      object row = base.AddNew();
+      int index = IndexOf(row);
+      if (index >= 0 && index != Position)
+        Position = index;
+      return row;
+    }
+
     protected override void Dispose(bool disposing)
     {
       if (disposing)
