@@ -308,6 +308,14 @@ namespace Devart.Common
       }
     }
 
+    /// <summary>A copy of the table's schema with the same commands, connection and settings (see Cloned).</summary>
+    public override DataTable Clone()
+    {
+      DataTable clone = base.Clone();
+      Cloned((DbDataTable)clone);
+      return clone;
+    }
+
     /// <summary>Gives clone, a copy of this table, the same commands, connection and settings.</summary>
     public virtual void Cloned(DbDataTable clone)
     {

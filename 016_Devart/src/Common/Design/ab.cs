@@ -841,6 +841,7 @@ namespace Devart.Common.Design {
 			grid.SetBounds(8, 8, 584, 326);
 			grid.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			grid.ReadOnly = true;
+			grid.AllowUserToAddRows = false;
 			btPreview.Text = "Preview";
 			btPreview.SetBounds(8, 344, 75, 25);
 			btPreview.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
