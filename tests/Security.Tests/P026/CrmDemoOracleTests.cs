@@ -145,7 +145,7 @@ namespace Security.Tests.P026
     }
 
     [Fact]
-    public void ConnectsCreatesTheTablesAndSavesEditsAndDeletesACompanyAndAProduct()
+    public void ConnectsCreatesTheTablesAndSavesEditsAndDeletesCompaniesContactsAndProducts()
     {
       using (MainForm main = new MainForm())
       {
@@ -179,6 +179,17 @@ namespace Security.Tests.P026
         // The untouched boxes stay NULL in the row, as the server stores them, so edit and delete find it.
         Click(companies, companies.btEdit, form => Type(form, "companyNameTextBox", "Acme Ltd"));
         Assert.Equal("Acme Ltd", Scalar("SELECT \"CompanyName\" FROM \"CRM_DEMO\".\"Company\" WHERE \"CompanyID\" = 1"));
+
+        // Contacts (ContactFormControl): created, edited and deleted.
+        entities.Items[0].Selected = true;
+        Pump();
+        BaseListControl contacts = (BaseListControl)pages.Controls[0];
+        contacts.ControlsEnabled(true);
+        Click(contacts, contacts.btCreate, form => { Type(form, "contactIDTextBox", "5"); Type(form, "lastNameTextBox", "Lee"); });
+        Click(contacts, contacts.btEdit, form => Type(form, "firstNameTextBox", "Ann"));
+        Assert.Equal("Ann", Scalar("SELECT \"FirstName\" FROM \"CRM_DEMO\".\"Person Contact\" WHERE \"ContactID\" = 5"));
+        Click(contacts, contacts.btDelete, null);
+        Assert.Equal(0m, Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Person Contact\""));
 
         // Products (ProductFormControl): a product with its unit and numbers left empty, then edited.
         entities.Items[3].Selected = true;
