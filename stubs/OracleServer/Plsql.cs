@@ -77,6 +77,20 @@ namespace OracleServer
       Monitor.Wait(gate, (int) Math.Min(left, 200));
     }
 
+    /// <summary>Checks ready until it holds or the timeout in seconds passes (false then).</summary>
+    public bool Poll(SqlSession session, double seconds, Func<bool> ready)
+    {
+      DateTime end = DateTime.UtcNow.AddSeconds(Math.Min(seconds, 86400000));
+      lock (gate)
+        while (true)
+        {
+          if (ready()) return true;
+          double left = (end - DateTime.UtcNow).TotalMilliseconds;
+          if (left <= 0) return false;
+          Pause(session, left);
+        }
+    }
+
     public void Send(string pipe, List<object[]> items)
     {
       lock (gate)
@@ -327,6 +341,7 @@ namespace OracleServer
           packBuffer.Clear();
           return true;
       }
+      if (Queueing(name, args, vars, outputs, out result)) return true;
       if (parts.Count != 2) return false;
       StoredPackage package = engine.Package(parts[0]);
       if (package == null) return false;

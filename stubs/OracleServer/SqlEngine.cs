@@ -60,7 +60,7 @@ namespace OracleServer
         conn.Open();
         SqliteCommand cmd = conn.CreateCommand();
         cmd.CommandText = "PRAGMA journal_mode=WAL; CREATE TABLE IF NOT EXISTS DUAL (DUMMY VARCHAR2(1)); " +
-          "INSERT INTO DUAL SELECT 'X' WHERE NOT EXISTS (SELECT 1 FROM DUAL);";
+          "INSERT INTO DUAL SELECT 'X' WHERE NOT EXISTS (SELECT 1 FROM DUAL);" + SqlSession.QueueDictionary;
         cmd.ExecuteNonQuery();
       }
     }
@@ -213,7 +213,7 @@ namespace OracleServer
       "CREATE TEMP TABLE ALL_TYPE_ATTRS (OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128), ATTR_NAME VARCHAR2(128), ATTR_TYPE_OWNER VARCHAR2(128), ATTR_TYPE_NAME VARCHAR2(128), CHARACTER_SET_NAME VARCHAR2(44), ATTR_NO NUMBER);" +
       "CREATE TEMP TABLE ALL_ARGUMENTS (OWNER VARCHAR2(128), OBJECT_NAME VARCHAR2(128), PACKAGE_NAME VARCHAR2(128), OVERLOAD VARCHAR2(40), ARGUMENT_NAME VARCHAR2(128), POSITION NUMBER, SEQUENCE NUMBER, DATA_LEVEL NUMBER, " +
       "DATA_TYPE VARCHAR2(30), DEFAULTED VARCHAR2(1), IN_OUT VARCHAR2(9), DATA_LENGTH NUMBER, DATA_PRECISION NUMBER, DATA_SCALE NUMBER, TYPE_OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128));" +
-      "CREATE TEMP VIEW ALL_TABLES AS SELECT ORA_USER() OWNER, upper(name) TABLE_NAME, NULL TABLESPACE_NAME, 'NO' DROPPED FROM main.sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name <> 'DUAL';" +
+      "CREATE TEMP VIEW ALL_TABLES AS SELECT ORA_USER() OWNER, upper(name) TABLE_NAME, NULL TABLESPACE_NAME, 'NO' DROPPED FROM main.sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name NOT IN ('DUAL', 'ALL_QUEUE_TABLES', 'ALL_QUEUES');" +
       "CREATE TEMP VIEW USER_TABLES AS SELECT TABLE_NAME, TABLESPACE_NAME FROM ALL_TABLES;" +
       "CREATE TEMP VIEW ALL_VIEWS AS SELECT ORA_USER() OWNER, upper(name) VIEW_NAME, sql TEXT FROM main.sqlite_master WHERE type = 'view';" +
       "CREATE TEMP VIEW USER_VIEWS AS SELECT VIEW_NAME, TEXT FROM ALL_VIEWS;" +
@@ -335,7 +335,7 @@ namespace OracleServer
         for (int i = 0; i < binds.Count; i++) block.Vars[binds[i]] = i < row.Length ? row[i] : null;
         bindTypes.Clear();
         for (int i = 0; BindTypes != null && i < binds.Count && i < BindTypes.Length; i++) bindTypes[binds[i]] = BindTypes[i];
-        RunBlock(sql, block.Vars, block.Outputs);
+        RunBlock(word == "DECLARE" ? Declared(sql) : sql, block.Vars, block.Outputs);
         return block;
       }
       if (word == "CREATE" || word == "DROP")
