@@ -44,6 +44,11 @@ namespace Security.Tests.P015
         DateTime start = DateTime.UtcNow;
         Assert.Equal(25228, Assert.IsType<OracleException>(Record.Exception(() => queue.Dequeue())).Code);
         Assert.True(DateTime.UtcNow - start >= TimeSpan.FromSeconds(0.9));
+        Assert.Equal(24011, Assert.IsType<OracleException>(Record.Exception(() => admin.DropQueue())).Code);
+        admin.StopQueue();
+        admin.DropQueue();
+        table.DropQueueTable();
+        Assert.Equal(24010, Assert.IsType<OracleException>(Record.Exception(() => queue.Dequeue())).Code);
       }
     }
   }
