@@ -41,9 +41,10 @@ namespace Security.Tests.P004
 
     public class Application : MarshalByRefObject
     {
-      public string[] Run(string connectionString)
+      public string[] Run(string connectionString, bool codeBased = true)
       {
-        DbConfiguration.SetConfiguration(new OracleEntityProviderServicesConfiguration());
+        if (codeBased)
+          DbConfiguration.SetConfiguration(new OracleEntityProviderServicesConfiguration());
         Database.SetInitializer<Scott>(null);
         var builder = new DbModelBuilder();
         builder.Entity<Dept>();
@@ -84,6 +85,56 @@ namespace Security.Tests.P004
       {
         connection.Open();
         Assert.Equal("RESEARCH", new OracleCommand("SELECT DNAME FROM DEPT WHERE DEPTNO = 50", connection).ExecuteScalar());
+      }
+    }
+
+    // The other registration: the application's config file names the provider services and the
+    // ADO.NET factory by the invariant name Devart.Data.Oracle.
+    [Fact]
+    public void AppConfigProviderEntryLoadsTheProvider()
+    {
+      using (var server = new OracleServerFixture())
+      using (var connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        foreach (string sql in new[] { "CREATE TABLE DEPT (DEPTNO NUMBER(2) PRIMARY KEY, DNAME VARCHAR2(14))", "INSERT INTO DEPT VALUES (30, 'SALES')" })
+          new OracleCommand(sql, connection).ExecuteNonQuery();
+        Assert.Equal(new[] { "30 SALES", "saved 1" }, RunWithConfigFile(server.ConnectionString()));
+      }
+    }
+
+    private static string[] RunWithConfigFile(string connectionString)
+    {
+      string config = System.IO.Path.GetTempFileName();
+      System.IO.File.WriteAllText(config, @"<?xml version=""1.0""?>
+<configuration>
+  <configSections>
+    <section name=""entityFramework"" type=""System.Data.Entity.Internal.ConfigFile.EntityFrameworkSection, EntityFramework"" />
+  </configSections>
+  <entityFramework>
+    <providers>
+      <provider invariantName=""Devart.Data.Oracle"" type=""Devart.Data.Oracle.Entity.OracleEntityProviderServices, Devart.Data.Oracle.Entity.EF6"" />
+    </providers>
+  </entityFramework>
+  <system.data>
+    <DbProviderFactories>
+      <remove invariant=""Devart.Data.Oracle"" />
+      <add name=""dotConnect for Oracle"" invariant=""Devart.Data.Oracle"" description=""Oracle"" type=""Devart.Data.Oracle.OracleProviderFactory, Devart.Data.Oracle"" />
+    </DbProviderFactories>
+  </system.data>
+</configuration>");
+      AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+      setup.ConfigurationFile = config;
+      AppDomain domain = AppDomain.CreateDomain("ef6-appconfig", null, setup);
+      try
+      {
+        var application = (Application)domain.CreateInstanceAndUnwrap(typeof(Application).Assembly.FullName, typeof(Application).FullName);
+        return application.Run(connectionString, false);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+        System.IO.File.Delete(config);
       }
     }
   }
