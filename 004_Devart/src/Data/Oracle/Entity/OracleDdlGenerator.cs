@@ -104,7 +104,7 @@ namespace Devart.Data.Oracle.Entity
 
     protected override bool ShouldCreateIndex(ForeignKeyDefinition foreignKey, SchemaFactory table)
     {
-      // Trinity never gets foreign-key indexes.
+      // TimesTen never gets foreign-key indexes.
       if (GetServerInfo().ServerType == OracleServerType.TimesTen)
         return false;
       ActionDefinition[] columnsToIndex = table.GetColumns().Where(column => foreignKey.GetColumns().Contains(column.GetQuotedName())).ToArray();
@@ -242,7 +242,7 @@ namespace Devart.Data.Oracle.Entity
       else if (GetServerInfo().ServerType == OracleServerType.TimesTen)
       {
         allTableFromClause = "SYS.TABLES";
-        // Trinity catalog columns are padded, so RTRIM is applied before comparing them with model
+        // TimesTen catalog columns are padded, so RTRIM is applied before comparing them with model
         // names.
         dbSchemaFieldName = "RTRIM(TBLOWNER)";
         dbNameFieldName = "RTRIM(TBLNAME)";
@@ -382,7 +382,7 @@ namespace Devart.Data.Oracle.Entity
       }
       else if (GetServerInfo().ServerType == OracleServerType.TimesTen)
       {
-        // On Trinity, foreign keys are read from SYS.INDEXES joined to SYS.TABLES. Rows flagged as
+        // On TimesTen, foreign keys are read from SYS.INDEXES joined to SYS.TABLES. Rows flagged as
         // primary or unique are excluded. The matching rows are bulk-collected into a PL/SQL table
         // before any constraint is dropped, so the drops do not run while the cursor over those
         // same catalog rows is still open.
@@ -413,7 +413,7 @@ namespace Devart.Data.Oracle.Entity
       }
       else
       {
-        // Any server type other than Default or Trinity fails here. No foreign-key drop statement
+        // Any server type other than Oracle or TimesTen fails here. No foreign-key drop statement
         // is queued for it.
         throw OracleErrorFactory.NotSupported(GetServerInfo().ServerType);
       }
