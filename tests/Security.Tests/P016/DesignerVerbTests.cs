@@ -261,5 +261,31 @@ namespace Security.Tests.P016
         Assert.Equal(new[] { "no", "loc" }, command.Parameters.Cast<OracleParameter>().Select(p => p.ParameterName).ToArray());
       }
     }
+
+    [Fact]
+    public void DataTableDesignerConfiguresTheTablesSelect()
+    {
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        OracleDataTable table = (OracleDataTable)host.CreateComponent(typeof(OracleDataTable), "oracleDataTable1");
+        Assert.IsType<OracleDataTableDesigner>(host.GetDesigner(table));
+        bool changed = false;
+        ((IComponentChangeService)host).ComponentChanged += (s, e) => changed |= e.Component == table;
+        Form shown = null;
+        OnModal(form =>
+        {
+          shown = form;
+          Find<TextBox>(form).Text = "SELECT * FROM emp";
+          form.AcceptButton.PerformClick();
+        });
+
+        Verb(host, table, "Configure Data Table...").Invoke();
+
+        Assert.IsType<OracleDataTableEditorForm>(shown);
+        Assert.Equal("SELECT * FROM emp", table.SelectCommand.CommandText);
+        Assert.True(changed);
+      }
+    }
   }
 }
