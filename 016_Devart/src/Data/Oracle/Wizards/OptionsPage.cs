@@ -32,8 +32,8 @@ namespace Devart.Data.Oracle.Wizards
       for (int i = 0; i < editors.Length; i++)
       {
         if (i < labels.Length && labels[i] != "")
-          pnPage.Controls.Add(new Label { Text = labels[i], Location = new Point(40, 84 + i * 28), Size = new Size(80, 20) });
-        editors[i].Location = new Point(124, 82 + i * 28);
+          pnPage.Controls.Add(new Label { Text = labels[i], Location = new Point(40, 26 + i * 28), Size = new Size(80, 20) });
+        editors[i].Location = new Point(124, 24 + i * 28);
         if (i < 6)
           editors[i].Width = 220;
         pnPage.Controls.Add(editors[i]);
