@@ -116,11 +116,8 @@ namespace Security.Tests.P009
       Toolbox toolbox = new Toolbox();
       IVsBroadcastMessageEvents listener = null;
       string version = "t" + Guid.NewGuid().ToString("N");
-      ArrayList buildHandlers = new ArrayList();
-      EnvDTE.Events events = ComObject.Make<EnvDTE.Events>((name, args) => name == "get_BuildEvents" ?
-        ComObject.Make<EnvDTE.BuildEvents>((n, a) => n == "add_OnBuildBegin" ? buildHandlers.Add(a[0]) : (object)null) : null);
       EnvDTE._DTE dte = ComObject.Make<EnvDTE._DTE>((name, args) =>
-        name == "get_Version" ? version : name == "get_Name" ? "Microsoft Visual Studio" : name == "get_Events" ? events :
+        name == "get_Version" ? version : name == "get_Name" ? "Microsoft Visual Studio" :
         name == "GetService" && (Guid)args[0] == typeof(IToolboxService).GUID ? toolbox : null);
       IVsShell shell = ComObject.Make<IVsShell>((name, args) =>
       {
@@ -166,9 +163,10 @@ namespace Security.Tests.P009
       Assert.Contains("dotConnect for Oracle " + typeof(OracleConnection).Assembly.GetName().Version + Environment.NewLine + "Microsoft Visual Studio " + version, shown);
       Assert.Contains("Devart.Data.Oracle,", shown);
 
-      // The IDE's first start with the add-in (the package's handler of the IDE's activation, whose
-      // build-event hook then needs the LINQ runtime's provider type): the add-in's settings name
-      // the toolbox tab and the components it gets, once per IDE version.
+      // The IDE's first start with the add-in, as the package's handler of the IDE's activation runs
+      // it (that handler's build-event hook then needs the LINQ runtime's DataProvider, which the
+      // stand-in runtime lacks): the add-in's settings name the toolbox tab and the components it
+      // gets, once per IDE version.
       OracleAddin addin = new OracleAddin();
       AddInSettings settings = addin.CreateSettings();
       try
