@@ -19,7 +19,7 @@ namespace Security.Tests.P015
     // BinaryValue payload is bound as an object type (OracleUtils.TypeToOracleDbType) and not
     // written as RAW (OracleStatementResult.ValueLength/Write), and ReadPayloadTypeName reads a
     // RAW queue's NULL object_type with GetString.
-    [Fact(Skip = "client faults outside the stand-in, see NOTES-server.md")]
+    [Fact]
     public void AMessageEnqueuedOnOneSessionIsDequeuedOnceOnAnother()
     {
       using (OracleConnection sending = new OracleConnection(server.ConnectionString()))

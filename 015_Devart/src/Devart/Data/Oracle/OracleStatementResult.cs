@@ -198,6 +198,8 @@ namespace Devart.Data.Oracle
         return 0;
       if (value is byte[])
         return ((byte[])value).Length;
+      if (value is BinaryValue)
+        return ((BinaryValue)value).Length;
       if (value is string)
         return ((string)value).Length;
       return 0;
@@ -282,7 +284,7 @@ namespace Devart.Data.Oracle
             values[offset] = ((ObjectTypeInfo2)bind.TypeInfo).CreateSerializer(null).Serialize(value);
             break;
           case 23:
-            byte[] bytes = value is Guid ? ((Guid)value).ToByteArray() : (byte[])value;
+            byte[] bytes = value is Guid ? ((Guid)value).ToByteArray() : value is BinaryValue ? ((BinaryValue)value).Value : (byte[])value;
             Buffer.BlockCopy(bytes, 0, data, offset, bytes.Length);
             length = bytes.Length;
             break;

@@ -226,7 +226,7 @@ namespace Devart.Data.Oracle
         case TypeCode.Char:
           return OracleDbType.VarChar;
       }
-      if (type == typeof(byte[]) || type == typeof(Guid))
+      if (type == typeof(byte[]) || type == typeof(Guid) || type == typeof(BinaryValue))
         return OracleDbType.Raw;
       if (type == typeof(TimeSpan))
         return OracleDbType.IntervalDS;

@@ -120,7 +120,7 @@ namespace Devart.Data.Oracle
         {
           if (reader.Read())
           {
-            string objType = reader.GetString(0);
+            string objType = reader.IsDBNull(0) ? null : reader.GetString(0);
             // An empty object_type means a RAW queue, and "RAW" is the marker every other method
             // compares against.
             if (objType == null || objType == String.Empty)
