@@ -15,10 +15,6 @@ namespace Security.Tests.P015
       this.server = server;
     }
 
-    // Runs once three client faults are mended (see NOTES-server.md, "Advanced Queuing"): a
-    // BinaryValue payload is bound as an object type (OracleUtils.TypeToOracleDbType) and not
-    // written as RAW (OracleStatementResult.ValueLength/Write), and ReadPayloadTypeName reads a
-    // RAW queue's NULL object_type with GetString.
     [Fact]
     public void AMessageEnqueuedOnOneSessionIsDequeuedOnceOnAnother()
     {

@@ -6,8 +6,8 @@ using Xunit;
 namespace Security.Tests.P015
 {
   /// <summary>
-  /// A queue table, queue, enqueue and dequeue through the AQ components. The stand-in has no
-  /// DBMS_AQADM/DBMS_AQ, so each block ends in its PL/SQL error there: the monitor shows the block
+  /// A queue table, queue, enqueue and dequeue through the AQ components. The payload type msg_t
+  /// does not exist, so each block ends in the stand-in's error: the monitor shows the block
   /// the component sent and that it reached the server with its binds.
   /// </summary>
   public class QueueTests : IClassFixture<OracleServerFixture>
@@ -40,7 +40,7 @@ namespace Security.Tests.P015
           MonitorHookTests.Read(reader);
           MonitorHookTests.Read(reader);
           OracleQueueTable table = new OracleQueueTable("msg_qt", connection);
-          table.Options.PayloadTypeName = "raw";
+          table.Options.PayloadTypeName = "msg_t";
           Assert.Contains("sys.dbms_aqadm.create_queue_table(\n    :queue_table,    :queue_payload_type,", Sent(reader, table.CreateQueueTable));
           OracleQueueAdmin admin = new OracleQueueAdmin("msg_q", "msg_qt", connection);
           Assert.Contains("sys.dbms_aqadm.create_queue(\n    :queue_name,\n    :queue_table,", Sent(reader, () => admin.CreateQueue()));
@@ -53,7 +53,8 @@ namespace Security.Tests.P015
           Assert.Contains("sys.dbms_aq.enqueue(:queue_name, enqueue_options, message_properties, :payload, :msgid);", enqueue);
           Assert.DoesNotContain("sender_id", enqueue);
           // The payload type comes from the dictionary first.
-          Assert.Contains("FROM sys.all_queue_tables", Sent(reader, () => queue.Dequeue()));
+          Assert.Contains("does not exist", Record.Exception(() => queue.Dequeue()).Message);
+          Assert.Contains("FROM sys.all_queue_tables", MonitorHookTests.Read(reader).Text);
           queue.PayloadTypeName = "RAW";
           string dequeue = Sent(reader, () => queue.Dequeue());
           Assert.Contains("sys.dbms_aq.dequeue(:queue_name, dequeue_options, message_properties, :payload, :msgid);", dequeue);
