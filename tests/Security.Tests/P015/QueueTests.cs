@@ -6,9 +6,8 @@ using Xunit;
 namespace Security.Tests.P015
 {
   /// <summary>
-  /// A queue table, queue, enqueue and dequeue through the AQ components. The stand-in has no
-  /// DBMS_AQADM/DBMS_AQ, so each block ends in its PL/SQL error there: the monitor shows the block
-  /// the component sent and that it reached the server with its binds.
+  /// The AQ blocks the stand-in does not serve (subscribers, listen) end in its error there: the
+  /// monitor shows the block the component sent and that it reached the server with its binds.
   /// </summary>
   public class QueueTests : IClassFixture<OracleServerFixture>
   {
@@ -27,39 +26,6 @@ namespace Security.Tests.P015
       Assert.Equal(MonitorKind.Execute, execute.Kind);
       Assert.Equal(MonitorKind.Error, MonitorHookTests.Read(reader).Kind);
       return execute.Text;
-    }
-
-    [Fact]
-    public void CreateStartEnqueueAndDequeueSendTheirDbmsAqBlocks()
-    {
-      MonitorHookTests.Listen(reader =>
-      {
-        using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
-        {
-          connection.Open();
-          MonitorHookTests.Read(reader);
-          MonitorHookTests.Read(reader);
-          OracleQueueTable table = new OracleQueueTable("msg_qt", connection);
-          table.Options.PayloadTypeName = "raw";
-          Assert.Contains("sys.dbms_aqadm.create_queue_table(\n    :queue_table,    :queue_payload_type,", Sent(reader, table.CreateQueueTable));
-          OracleQueueAdmin admin = new OracleQueueAdmin("msg_q", "msg_qt", connection);
-          Assert.Contains("sys.dbms_aqadm.create_queue(\n    :queue_name,\n    :queue_table,", Sent(reader, () => admin.CreateQueue()));
-          Assert.Contains("sys.dbms_aqadm.start_queue(:queue_name, enqueue, dequeue);", Sent(reader, admin.StartQueue));
-
-          // The stand-in says release 10.2, so the delivery mode is set on both sides.
-          OracleQueue queue = new OracleQueue("msg_q", connection);
-          string enqueue = Sent(reader, () => queue.Enqueue("hello"));
-          Assert.Contains("enqueue_options.delivery_mode      := :delivery_mode;", enqueue);
-          Assert.Contains("sys.dbms_aq.enqueue(:queue_name, enqueue_options, message_properties, :payload, :msgid);", enqueue);
-          Assert.DoesNotContain("sender_id", enqueue);
-          // The payload type comes from the dictionary first.
-          Assert.Contains("FROM sys.all_queue_tables", Sent(reader, () => queue.Dequeue()));
-          queue.PayloadTypeName = "RAW";
-          string dequeue = Sent(reader, () => queue.Dequeue());
-          Assert.Contains("sys.dbms_aq.dequeue(:queue_name, dequeue_options, message_properties, :payload, :msgid);", dequeue);
-          Assert.Contains(":mes_delivery_mode := message_properties.delivery_mode;", dequeue);
-        }
-      });
     }
 
     [Fact]

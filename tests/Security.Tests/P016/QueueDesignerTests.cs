@@ -70,11 +70,12 @@ namespace Security.Tests.P016
           Assert.Equal("MSG_QT", table.QueueTableName);
           Assert.Equal("RAW", table.Options.PayloadTypeName);
 
-          // Create opens the connection and runs create_queue_table; the stand-in's refusal is shown.
-          Assert.Equal(1, Invoke(tableDesigner, "Create"));
+          // Create opens the connection and runs create_queue_table.
+          Assert.Equal(0, Invoke(tableDesigner, "Create"));
           Assert.Equal(new[] { MonitorKind.OpenConnection, MonitorKind.OpenConnection }, new[] { MonitorHookTests.Read(reader).Kind, MonitorHookTests.Read(reader).Kind });
           Assert.Contains("sys.dbms_aqadm.create_queue_table(", MonitorHookTests.Read(reader).Text);
-          Assert.Equal(MonitorKind.Error, MonitorHookTests.Read(reader).Kind);
+
+          // No such queue: the server's error is shown.
 
           queue.Connection = connection;
           queue.QueueName = "msg_q";
