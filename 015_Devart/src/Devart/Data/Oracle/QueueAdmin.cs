@@ -388,7 +388,7 @@ namespace Devart.Data.Oracle
 						QueueOptions.MinValue = reader.GetDouble(1);
 						QueueOptions.MaxValue = reader.GetDouble(2);
 						QueueOptions.Step = reader.GetDouble(3);
-						QueueOptions.Label = reader.GetString(4);
+						QueueOptions.Label = reader.GetValue(4) as string;
 
 						// The table name is stored qualified only when its owner differs from the
 						// connection's user, in upper case. This keeps QueueTableName short
