@@ -1,6 +1,7 @@
 // Stand-in for the LINQ runtime's types that 023's designers name: the base of generated data
 // contexts, the table type their properties have, the ASP.NET data source control and the
-// monitor component the designers are attached to.
+// monitor component the designers are attached to; the provider base that holds 009's build
+// hook (DataProvider.Designer).
 using System.ComponentModel;
 using System.Web.UI.WebControls;
 
@@ -43,5 +44,14 @@ namespace Devart.Data.Linq.Monitoring
 
 		/// <summary>Whether this edition may start the dbMonitor application (read by the designer through reflection).</summary>
 		internal bool DbMonitorAppAvailable { get; set; } = true;
+	}
+}
+
+namespace Devart.Data.Linq.Provider
+{
+	/// <summary>The runtime's provider base; it holds the IDE's designer hook, set once by the package.</summary>
+	public abstract class DataProvider
+	{
+		public static object Designer { get; set; }
 	}
 }

@@ -65,6 +65,26 @@ namespace Microsoft.VisualStudio.Data
     public DataViewSupport(string resourceName, Assembly assembly) : base(resourceName, assembly)
     {
     }
+
+    /// <summary>
+    /// The handler of a command on a node, as Server Explorer finds it: the node's CommandBinding
+    /// with the command's group and id names the handler class (nodeId null: the connection node).
+    /// </summary>
+    public DataViewCommandHandler CreateCommandHandler(string nodeId, OleCommand command, DataViewHierarchyAccessor accessor)
+    {
+      System.Xml.XmlDocument document = new System.Xml.XmlDocument();
+      using (Stream stream = GetSupportStream())
+        document.Load(stream);
+      string node = nodeId == null ? "*[local-name()='ConnectionNode']" : "*[local-name()='SelectionNode'][@nid='" + nodeId + "']";
+      foreach (System.Xml.XmlElement binding in document.SelectNodes("//" + node + "/*[local-name()='CommandBindings']/*[local-name()='CommandBinding']"))
+        if (new Guid(binding.GetAttribute("guid")) == command.GroupGuid && int.Parse(binding.GetAttribute("cmdid"), CultureInfo.InvariantCulture) == command.CommandId)
+        {
+          DataViewCommandHandler handler = (DataViewCommandHandler)Activator.CreateInstance(Assembly.GetType(binding.GetAttribute("handler"), true), true);
+          handler.DataViewHierarchyAccessor = accessor;
+          return handler;
+        }
+      return null;
+    }
   }
 
   /// <summary>The object types of the data source, their identifiers and properties.</summary>

@@ -115,10 +115,12 @@ namespace Security.Tests.P009
     {
       Toolbox toolbox = new Toolbox();
       IVsBroadcastMessageEvents listener = null;
+      object buildHook = null;
       string version = "t" + Guid.NewGuid().ToString("N");
       EnvDTE._DTE dte = ComObject.Make<EnvDTE._DTE>((name, args) =>
         name == "get_Version" ? version : name == "get_Name" ? "Microsoft Visual Studio" :
-        name == "GetService" && (Guid)args[0] == typeof(IToolboxService).GUID ? toolbox : null);
+        name == "GetService" && (Guid)args[0] == typeof(IToolboxService).GUID ? toolbox :
+        name == "get_Events" ? ComObject.Make<EnvDTE.Events>((n, a) => n == "get_BuildEvents" ? ComObject.Make<EnvDTE.BuildEvents>((e, h) => { buildHook = h[0]; return null; }) : null) : null);
       IVsShell shell = ComObject.Make<IVsShell>((name, args) =>
       {
         if (name == "AdviseBroadcastMessages") { listener = (IVsBroadcastMessageEvents)args[0]; args[1] = 1u; }
@@ -164,15 +166,14 @@ namespace Security.Tests.P009
       Assert.Contains("Devart.Data.Oracle,", shown);
 
       // The IDE's first start with the add-in, as the package's handler of the IDE's activation runs
-      // it (that handler's build-event hook then needs the LINQ runtime's DataProvider, which the
-      // stand-in runtime lacks): the add-in's settings name the toolbox tab and the components it
-      // gets, once per IDE version.
+      // it (then hooks the LINQ designer's licence step to the build's start): the add-in's settings
+      // name the toolbox tab and the components it gets, once per IDE version.
       OracleAddin addin = new OracleAddin();
       AddInSettings settings = addin.CreateSettings();
       try
       {
-        addin.CheckFirstLoad(null);
-        addin.ResetFirstLoad();
+        listener.OnBroadcastMessage(28, IntPtr.Zero, IntPtr.Zero);
+        Assert.NotNull(buildHook);
         Assert.Equal("Oracle Data", toolbox.SelectedCategory);
         string[] added = toolbox.Items.Cast<DictionaryEntry>().Select(e => (string)e.Key + ":" + ((ToolboxItem)e.Value).TypeName).ToArray();
         Assert.Contains("Oracle Data:" + typeof(OracleConnection).FullName, added);
