@@ -70,7 +70,7 @@ namespace OracleServer
       {
         ObjectType t = type;
         conn.CreateFunction(t.Name, (object[] args) => (object) Image(t, args));
-        Insert("INSERT INTO temp.ALL_TYPES VALUES (@0, @1, @2, 'OBJECT', @3)", t.Owner, t.Name, t.Oid, (long) t.Attributes.Count);
+        Insert("INSERT INTO temp.ALL_TYPES VALUES (@0, @1, @2, 'OBJECT', @3, 'NO')", t.Owner, t.Name, t.Oid, (long) t.Attributes.Count);
         for (int i = 0; i < t.Attributes.Count; i++)
         {
           ObjectType nested = engine.Type(t.Attributes[i][1]);

@@ -230,6 +230,25 @@ namespace OracleServer
       return new object[] { TypePart(upper, 0), TypePart(upper, 1), TypePart(upper, 2), TypePart(upper, 3) };
     }
 
+    /// <summary>Fills this session's package rows of ALL_OBJECTS: PACKAGE, and PACKAGE BODY once it has one.</summary>
+    private void RefreshPackageObjects()
+    {
+      Exec("DELETE FROM temp.ALL_PACKAGE_OBJECTS");
+      using (Microsoft.Data.Sqlite.SqliteCommand cmd = conn.CreateCommand())
+      {
+        cmd.CommandText = "INSERT INTO temp.ALL_PACKAGE_OBJECTS VALUES (@o, @n, @t)";
+        foreach (StoredPackage package in engine.Packages())
+          foreach (string type in package.Body != null ? new[] { "PACKAGE", "PACKAGE BODY" } : new[] { "PACKAGE" })
+          {
+            cmd.Parameters.Clear();
+            cmd.Parameters.AddWithValue("@o", package.Owner.ToUpperInvariant());
+            cmd.Parameters.AddWithValue("@n", package.Name.ToUpperInvariant());
+            cmd.Parameters.AddWithValue("@t", type);
+            cmd.ExecuteNonQuery();
+          }
+      }
+    }
+
     /// <summary>Fills this session's ALL_ARGUMENTS from the stored packages: the return value at position 0, a routine without arguments as one row with no data type.</summary>
     private void RefreshArguments()
     {

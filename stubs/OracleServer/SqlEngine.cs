@@ -163,6 +163,8 @@ namespace OracleServer
     private static readonly Regex SizeUnitRe = new Regex(@"\((\s*\d+)\s+(BYTE|CHAR)\s*\)", RegexOptions.IgnoreCase);
     private static readonly Regex MinusRe = new Regex(@"\bMINUS\b", RegexOptions.IgnoreCase);
     private static readonly Regex UserRe2 = new Regex(@"(?<![.\w""])\bUSER\b(?![.\w(""])", RegexOptions.IgnoreCase);
+    private static readonly Regex ExtractRe = new Regex(@"\bEXTRACT\s*\(\s*(YEAR|MONTH|DAY)\s+FROM\s+", RegexOptions.IgnoreCase);
+    private static readonly Regex RowNumRe = new Regex(@"\bROWNUM\s*(<=|<|=)\s*(\d+)\b", RegexOptions.IgnoreCase);
     private static readonly Regex BindRe = new Regex(@"(?<![:\w]):(\w+)");
     private static readonly Regex SequenceRe = new Regex(@"^CREATE\s+SEQUENCE\s+(?:\w+\.)?(\w+)(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
     private static readonly Regex UserRe = new Regex(@"^CREATE\s+USER\s+""?(\w+)""?\s+IDENTIFIED\s+BY\s+""?([^""\s]+)""?", RegexOptions.IgnoreCase);
@@ -190,6 +192,9 @@ namespace OracleServer
         return args.Length % 2 == 0 ? args[args.Length - 1] : null;
       });
       conn.CreateFunction("ORA_TYPE", (string type, long part) => TypePart(type, (int) part));
+      conn.CreateFunction("HEXTORAW", (string hex) => HexToRaw(hex));
+      conn.CreateFunction("ORA_EXTRACT", (string field, object value) => value == null ? null : (object) (long) (field == "YEAR" ? ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)).Year
+        : field == "MONTH" ? ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)).Month : ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)).Day));
       Exec(Dictionary);
       using (SqliteCommand cmd = conn.CreateCommand())
       {
@@ -206,10 +211,12 @@ namespace OracleServer
     private const string Dictionary =
       "CREATE TEMP VIEW SESSION_PRIVS AS SELECT 'CREATE SESSION' PRIVILEGE;" + // a logged-on session; the stand-in grants nothing else
       "CREATE TEMP TABLE ALL_TAB_PRIVS (GRANTEE VARCHAR2(128), TABLE_SCHEMA VARCHAR2(128), TABLE_NAME VARCHAR2(128), PRIVILEGE VARCHAR2(40));" +
-      "CREATE TEMP VIEW ALL_OBJECTS AS SELECT ORA_USER() OWNER, upper(name) OBJECT_NAME, upper(type) OBJECT_TYPE FROM main.sqlite_master;" +
+      "CREATE TEMP TABLE ALL_PACKAGE_OBJECTS (OWNER VARCHAR2(128), OBJECT_NAME VARCHAR2(128), OBJECT_TYPE VARCHAR2(23));" + // refilled when a query names ALL_OBJECTS
+      "CREATE TEMP VIEW ALL_OBJECTS AS SELECT ORA_USER() OWNER, upper(name) OBJECT_NAME, upper(type) OBJECT_TYPE FROM main.sqlite_master " +
+      "UNION ALL SELECT OWNER, TYPE_NAME, 'TYPE' FROM temp.ALL_TYPES UNION ALL SELECT OWNER, OBJECT_NAME, OBJECT_TYPE FROM temp.ALL_PACKAGE_OBJECTS;" +
       "CREATE TEMP TABLE ALL_TAB_IDENTITY_COLS (OWNER VARCHAR2(128), TABLE_NAME VARCHAR2(128), COLUMN_NAME VARCHAR2(128), GENERATION_TYPE VARCHAR2(10));" +
       "CREATE TEMP TABLE ALL_USERS (USERNAME VARCHAR2(128), USER_ID NUMBER);" +
-      "CREATE TEMP TABLE ALL_TYPES (OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128), TYPE_OID RAW(16), TYPECODE VARCHAR2(30), ATTRIBUTES NUMBER);" +
+      "CREATE TEMP TABLE ALL_TYPES (OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128), TYPE_OID RAW(16), TYPECODE VARCHAR2(30), ATTRIBUTES NUMBER, INCOMPLETE VARCHAR2(3));" +
       "CREATE TEMP TABLE ALL_TYPE_ATTRS (OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128), ATTR_NAME VARCHAR2(128), ATTR_TYPE_OWNER VARCHAR2(128), ATTR_TYPE_NAME VARCHAR2(128), CHARACTER_SET_NAME VARCHAR2(44), ATTR_NO NUMBER);" +
       "CREATE TEMP TABLE ALL_ARGUMENTS (OWNER VARCHAR2(128), OBJECT_NAME VARCHAR2(128), PACKAGE_NAME VARCHAR2(128), OVERLOAD VARCHAR2(40), ARGUMENT_NAME VARCHAR2(128), POSITION NUMBER, SEQUENCE NUMBER, DATA_LEVEL NUMBER, " +
       "DATA_TYPE VARCHAR2(30), DEFAULTED VARCHAR2(1), IN_OUT VARCHAR2(9), DATA_LENGTH NUMBER, DATA_PRECISION NUMBER, DATA_SCALE NUMBER, TYPE_OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128));" +
@@ -347,6 +354,7 @@ namespace OracleServer
       sql = sql.TrimEnd(';', ' ', '\r', '\n', '\t', '/');
       string upper = sql.ToUpperInvariant();
       if (upper.Contains("ALL_ARGUMENTS")) RefreshArguments();
+      if (upper.Contains("ALL_OBJECTS")) RefreshPackageObjects();
       switch (word)
       {
         case "COMMIT": Commit(); return new Result();
@@ -451,10 +459,15 @@ namespace OracleServer
     {
       List<string> found = new List<string>();
       StringBuilder sb = new StringBuilder();
-      foreach (string part in Regex.Split(sql, @"('(?:[^']|'')*')"))
+      string[] parts = Regex.Split(RowNum(sql), @"('(?:[^']|'')*')");
+      for (int k = 0; k < parts.Length; k++)
       {
+        string part = parts[k];
         if (part.StartsWith("'")) { sb.Append(part); continue; }
-        string s = NextValRe.Replace(part, m => Rewrite(m.Groups[1].Value + "." + m.Groups[2].Value, m.Groups[2].Value.ToUpperInvariant() + "('" + m.Groups[1].Value.ToUpperInvariant() + "')"));
+        // N'text' (a national character literal) is text here.
+        if (k + 1 < parts.Length) part = Regex.Replace(part, @"(?<![\w$#""])[Nn]$", "");
+        string s = ExtractRe.Replace(part, m => "ORA_EXTRACT('" + m.Groups[1].Value.ToUpperInvariant() + "', ");
+        s = NextValRe.Replace(s, m => Rewrite(m.Groups[1].Value + "." + m.Groups[2].Value, m.Groups[2].Value.ToUpperInvariant() + "('" + m.Groups[1].Value.ToUpperInvariant() + "')"));
         s = SysdateRe.Replace(s, m => Rewrite(m.Value, m.Groups[1].Value.ToUpperInvariant() == "DATE" ? "datetime('now','localtime')" : "strftime('%Y-%m-%d %H:%M:%f','now','localtime')"));
         s = PrefixRe.Replace(s, m => engine.IsSchema(m.Groups[1].Value.Trim('"')) ? "" : m.Value);
         s = MinusRe.Replace(s, "EXCEPT");
@@ -465,6 +478,50 @@ namespace OracleServer
       }
       names = found;
       return sb.ToString();
+    }
+
+    /// <summary>
+    /// A query block's WHERE ROWNUM &lt;= n (or &lt; n, = 1) becomes LIMIT at the block's end. ROWNUM
+    /// numbers the rows before the block's ORDER BY, so the server returns any n rows sorted; the first
+    /// n by the order are such rows.
+    /// </summary>
+    private static string RowNum(string sql)
+    {
+      for (Match m; (m = RowNumRe.Match(Masked(sql))).Success; )
+      {
+        string masked = Masked(sql);
+        int start = 0, end = masked.Length, depth = 0;
+        for (int i = m.Index - 1; i >= 0 && start == 0; i--)
+          if (masked[i] == ')') depth++;
+          else if (masked[i] == '(' && depth-- == 0) start = i + 1;
+        depth = 0;
+        for (int i = m.Index; i < masked.Length && end == masked.Length; i++)
+          if (masked[i] == '(') depth++;
+          else if (masked[i] == ')' && depth-- == 0) end = i;
+        long n = long.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture);
+        n = m.Groups[1].Value == "<=" ? n : m.Groups[1].Value == "<" ? n - 1 : n == 1 ? 1 : 0;
+        Match before = Regex.Match(masked.Substring(start, m.Index - start), @"\b(AND|WHERE)\s*$", RegexOptions.IgnoreCase);
+        Match after = Regex.Match(masked.Substring(m.Index + m.Length, end - m.Index - m.Length), @"^\s*AND\b", RegexOptions.IgnoreCase);
+        if (!before.Success) throw new OraException(904, "\"ROWNUM\": invalid identifier");
+        int cut = start + before.Index, cutEnd = m.Index + m.Length;
+        if (before.Groups[1].Value.ToUpperInvariant() == "WHERE" && after.Success) { cut = m.Index; cutEnd += after.Length; }
+        string tail = sql.Substring(cutEnd, end - cutEnd).TrimEnd();
+        sql = sql.Substring(0, cut) + (cut == m.Index ? "" : " ") + tail + " LIMIT " + Math.Max(n, 0) + sql.Substring(end);
+      }
+      return sql;
+    }
+
+    /// <summary>The text with string literals blanked (same length), for finding words and parentheses outside them.</summary>
+    private static string Masked(string sql) { return Regex.Replace(sql, @"'(?:[^']|'')*'", m => new string(' ', m.Length)); }
+
+    private static byte[] HexToRaw(string hex)
+    {
+      if (hex == null) return null;
+      if (hex.Length % 2 == 1) hex = "0" + hex;
+      byte[] raw = new byte[hex.Length / 2];
+      for (int i = 0; i < raw.Length; i++)
+        if (!byte.TryParse(hex.Substring(2 * i, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out raw[i])) throw new OraException(1465, "invalid hex number");
+      return raw;
     }
 
     private Result Read(SqliteCommand cmd, string sql)

@@ -54,6 +54,7 @@ namespace Security.Tests.P004
         {
           int deptno = 20;
           lines.AddRange(context.Depts.Where(d => d.Deptno > deptno).OrderBy(d => d.Dname).ToList().Select(d => d.Deptno + " " + d.Dname));
+          lines.Add("first " + context.Depts.OrderBy(d => d.Deptno).First(d => d.Dname.StartsWith("SAL")).Deptno);
           context.Depts.Add(new Dept { Deptno = 50, Dname = "RESEARCH" });
           lines.Add("saved " + context.SaveChanges());
         }
@@ -75,7 +76,7 @@ namespace Security.Tests.P004
       try
       {
         var application = (Application)domain.CreateInstanceAndUnwrap(typeof(Application).Assembly.FullName, typeof(Application).FullName);
-        Assert.Equal(new[] { "40 OPERATIONS", "30 SALES", "saved 1" }, application.Run(server.ConnectionString()));
+        Assert.Equal(new[] { "40 OPERATIONS", "30 SALES", "first 30", "saved 1" }, application.Run(server.ConnectionString()));
       }
       finally
       {
@@ -99,7 +100,7 @@ namespace Security.Tests.P004
         connection.Open();
         foreach (string sql in new[] { "CREATE TABLE DEPT (DEPTNO NUMBER(2) PRIMARY KEY, DNAME VARCHAR2(14))", "INSERT INTO DEPT VALUES (30, 'SALES')" })
           new OracleCommand(sql, connection).ExecuteNonQuery();
-        Assert.Equal(new[] { "30 SALES", "saved 1" }, RunWithConfigFile(server.ConnectionString()));
+        Assert.Equal(new[] { "30 SALES", "first 30", "saved 1" }, RunWithConfigFile(server.ConnectionString()));
       }
     }
 

@@ -193,15 +193,7 @@ namespace Security.Tests.P016
           page =>
           {
             TreeView types = Field<TreeView>(page, "tvObjects");
-            TreeNode type = types.Nodes.Cast<TreeNode>().SingleOrDefault(n => n.Text == "SCOTT.WIZ_ADDR_T");
-            if (type == null)
-            {
-              // The stand-in's ALL_TYPES does not take the page's query (no INCOMPLETE column): its row stands here.
-              Assert.Contains("INCOMPLETE", Assert.Single(Messages));
-              Messages.Clear();
-              type = types.Nodes.Add("SCOTT.WIZ_ADDR_T");
-              type.Tag = new Devart.Data.Oracle.Wizards.ObjectTypeInfo { Owner = "SCOTT", TypeName = "WIZ_ADDR_T" };
-            }
+            TreeNode type = types.Nodes.Cast<TreeNode>().Single(n => n.Text == "SCOTT.WIZ_ADDR_T");
             type.Checked = true;
             wizard.Next();
           });
@@ -241,14 +233,6 @@ END WIZ_PKG;");
           page =>
           {
             ListBox packages = Field<ListBox>(page, "lbxPackages");
-            if (packages.Items.Count == 0)
-            {
-              // The stand-in's ALL_OBJECTS lists tables and views only: the package's row stands here.
-              object item = Activator.CreateInstance(page.GetType().GetNestedType("PackageItem", System.Reflection.BindingFlags.NonPublic));
-              item.GetType().GetField("Owner").SetValue(item, "SCOTT");
-              item.GetType().GetField("ObjectName").SetValue(item, "WIZ_PKG");
-              packages.Items.Add(item);
-            }
             packages.SelectedIndex = packages.Items.Cast<object>().Select(p => p.ToString()).ToList().IndexOf("SCOTT.WIZ_PKG");
             wizard.Next();
           },
