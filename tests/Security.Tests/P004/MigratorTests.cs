@@ -4,6 +4,7 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity.Migrations;
+using System.Linq;
 using Devart.Data.Oracle;
 using Devart.Data.Oracle.Entity;
 using Devart.Data.Oracle.Entity.Configuration;
@@ -13,7 +14,9 @@ using Xunit;
 namespace Security.Tests.P004
 {
   // Update-Database -Script as an EF6 application runs it: DbMigrator reads the stand-in's history
-  // (none yet) and scripts the automatic migration to the model: table, key, index, history row.
+  // (none yet) and scripts the automatic migration to the model: table, key, index, history row
+  // (N'...' and HEXTORAW). Update-Database then applies it, and the application saves a book and
+  // queries it back with First (ROWNUM), a string constant (N'...') and a year (EXTRACT).
   public class MigratorTests : IClassFixture<OracleServerFixture>
   {
     private readonly OracleServerFixture server;
@@ -30,6 +33,7 @@ namespace Security.Tests.P004
       public int Id { get; set; }
       [MaxLength(80), Index]
       public string Title { get; set; }
+      public DateTime Published { get; set; }
     }
 
     public class Library : DbContext
@@ -53,7 +57,16 @@ namespace Security.Tests.P004
           MigrationsNamespace = typeof(Library).FullName
         };
         var migrator = new DbMigrator(configuration, new Library(new OracleConnection(connectionString)));
-        return new System.Data.Entity.Migrations.Infrastructure.MigratorScriptingDecorator(migrator).ScriptUpdate(null, null);
+        string script = new System.Data.Entity.Migrations.Infrastructure.MigratorScriptingDecorator(migrator).ScriptUpdate(null, null);
+        // Update-Database applies it; the application then saves and queries a book.
+        new DbMigrator(configuration, new Library(new OracleConnection(connectionString))).Update();
+        Database.SetInitializer<Library>(null);
+        using (var library = new Library(new OracleConnection(connectionString)))
+        {
+          library.Books.Add(new Book { Id = 7, Title = "Dune", Published = new DateTime(1965, 8, 1) });
+          library.SaveChanges();
+          return script + Environment.NewLine + "first " + library.Books.First(b => b.Title.StartsWith("Du") && b.Published.Year == 1965).Id;
+        }
       }
     }
 
@@ -69,6 +82,7 @@ namespace Security.Tests.P004
         Assert.Contains("CREATE INDEX \"IX_BOOKS_Title\" ON \"BOOKS\" (\"Title\")", script);
         Assert.Contains("CREATE TABLE \"__MigrationHistory\" (", script);
         Assert.Contains("_AutomaticMigration', N'Library', HEXTORAW('1F8B", script);
+        Assert.EndsWith(Environment.NewLine + "first 7", script);
       }
       finally
       {
