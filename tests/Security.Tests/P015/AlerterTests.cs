@@ -61,13 +61,12 @@ namespace Security.Tests.P015
         alerter.Stopped += (sender, e) => stopped.Set();
         alerter.Running = true;
         string message = null;
-        // The wait session registers on its own thread: signal until it hears one, then let the late ones pass.
+        // The wait session registers on its own thread: signal until it hears one. A ping taken before
+        // "order 7" was signaled may still be on its way; none can follow it (the last message wins).
         for (int i = 0; i < 50 && !received.TryTake(out message, 200); i++)
           new OracleAlerter(signaling, "ORDERS").SignalAlerts("ping");
-        Thread.Sleep(500);
-        while (received.TryTake(out message)) { }
         new OracleAlerter(signaling, "ORDERS").SignalAlerts("order 7");
-        Assert.True(received.TryTake(out message, 5000));
+        do Assert.True(received.TryTake(out message, 5000)); while (message == "ORDERS:ping");
         Assert.Equal("ORDERS:order 7", message);
         OracleTransaction transaction = signaling.BeginTransaction();
         new OracleAlerter(signaling, "ORDERS").SignalAlerts("order 8");
