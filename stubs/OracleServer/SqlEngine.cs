@@ -502,7 +502,9 @@ namespace OracleServer
         n = m.Groups[1].Value == "<=" ? n : m.Groups[1].Value == "<" ? n - 1 : n == 1 ? 1 : 0;
         Match before = Regex.Match(masked.Substring(start, m.Index - start), @"\b(AND|WHERE)\s*$", RegexOptions.IgnoreCase);
         Match after = Regex.Match(masked.Substring(m.Index + m.Length, end - m.Index - m.Length), @"^\s*AND\b", RegexOptions.IgnoreCase);
-        if (!before.Success) throw new OraException(904, "\"ROWNUM\": invalid identifier");
+        string flat = masked.Substring(start, end - start);
+        while (flat != (flat = Regex.Replace(flat, @"\([^()]*\)", ""))) { }
+        if (!before.Success || Regex.IsMatch(flat, @"\bOR\b", RegexOptions.IgnoreCase)) throw new OraException(904, "\"ROWNUM\": invalid identifier");
         int cut = start + before.Index, cutEnd = m.Index + m.Length;
         if (before.Groups[1].Value.ToUpperInvariant() == "WHERE" && after.Success) { cut = m.Index; cutEnd += after.Length; }
         string tail = sql.Substring(cutEnd, end - cutEnd).TrimEnd();
@@ -713,7 +715,7 @@ namespace OracleServer
     /// <summary>SQLite's error texts as the server's errors.</summary>
     private static OraException MapError(string message)
     {
-      Match ora = Regex.Match(message, @"ORA-(\d{5}): (.*)$");
+      Match ora = Regex.Match(message, @"ORA-(\d{5}): (.*?)(?:'\.)?$");
       if (ora.Success) return new OraException(int.Parse(ora.Groups[1].Value), ora.Groups[2].Value);
       Match m;
       if (message.Contains("no such table")) return new OraException(942, "table or view does not exist");
