@@ -135,6 +135,8 @@ namespace Security.Tests.P009
         guid == typeof(SVsTaskSchedulerService).GUID ? scheduler : guid == typeof(SVsActivityLog).GUID ? log : null);
       // Visual Studio's start: its UI thread and its global services.
       typeof(ThreadHelper).GetMethod("SetUIThread", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, null);
+      // A package sited by an earlier test left its services as the global ones: this IDE's are.
+      typeof(ServiceProvider).GetField("globalProvider", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
       ServiceProvider.CreateFromSetSite(services);
 
       OraclePackage package = new OraclePackage();
