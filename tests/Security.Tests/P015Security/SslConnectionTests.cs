@@ -100,6 +100,8 @@ namespace Security.Tests.P015Security
         stream.Write(new byte[] { 1 }, 0, 1);
         Assert.Equal(1, stream.ReadByte());
       }
+      // The server thread's callback may still be on its way when the echo is back.
+      for (int i = 0; i < 50 && clientSeen == null; i++) Thread.Sleep(20);
       Assert.Equal(serverCertificate.Subject, clientSeen);
     }
 
