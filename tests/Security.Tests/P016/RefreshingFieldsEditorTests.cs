@@ -1,3 +1,4 @@
+using System.Drawing.Design;
 using System;
 using System.ComponentModel;
 using System.Data;
@@ -38,7 +39,7 @@ namespace Security.Tests.P016
           EditorService service = new EditorService(new System.ComponentModel.Design.ServiceContainer());
 
           service.Pick = "LOC";
-          builder.RefreshingFields = (string)new OracleCommandBuilderRefreshingFieldsEditor().EditValue(new Context { Instance = builder }, service, builder.RefreshingFields);
+          builder.RefreshingFields = (string)((UITypeEditor)TypeDescriptor.GetProperties(builder)["RefreshingFields"].GetEditor(typeof(UITypeEditor))).EditValue(new Context { Instance = builder }, service, builder.RefreshingFields);
           Assert.Equal(new[] { "DEPTNO", "DNAME", "LOC" }, service.Offered);
           Assert.Equal("DNAME;LOC", builder.RefreshingFields);
 

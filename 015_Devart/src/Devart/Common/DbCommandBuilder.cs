@@ -17,6 +17,7 @@ namespace Devart.Common
 
     /// <summary>The key fields, separated by ';', that the built commands find rows by.</summary>
     [DefaultValue("")]
+    [Editor("Devart.Data.Oracle.Design.OracleCommandBuilderKeyFieldsEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public string KeyFields
     {
       get { return keyFields; }
@@ -25,6 +26,7 @@ namespace Devart.Common
 
     /// <summary>The fields, separated by ';', that the built commands write.</summary>
     [DefaultValue("")]
+    [Editor("Devart.Data.Oracle.Design.OracleCommandBuilderUpdatingFieldsEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public string UpdatingFields
     {
       get { return updatingFields; }
@@ -33,6 +35,7 @@ namespace Devart.Common
 
     /// <summary>The fields, separated by ';', that the built INSERT reads back into the row.</summary>
     [DefaultValue("")]
+    [Editor("Devart.Data.Oracle.Design.OracleCommandBuilderRefreshingFieldsEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public string RefreshingFields
     {
       get { return refreshingFields; }
