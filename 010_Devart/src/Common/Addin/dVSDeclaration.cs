@@ -396,4 +396,21 @@ namespace Devart.Common.Addin
     }
     #endregion
   }
+
+  #region DataLinkToolboxItem
+  [Serializable]
+  internal class DataLinkToolboxItem : ToolboxItem {
+    public DataLinkToolboxItem()
+      : base(typeof(Devart.Data.DataLink)) { }
+
+    /// <summary>
+    /// The deserialization constructor first binds to DataLink, then restores the saved state over
+    /// it.
+    /// </summary>
+    public DataLinkToolboxItem(SerializationInfo info, StreamingContext context)
+      : base(typeof(Devart.Data.DataLink)) {
+      Deserialize(info, context);
+    }
+  }
+  #endregion
 }

@@ -284,7 +284,7 @@ namespace Devart.Data.Oracle.Design
           (oracleDbType == OracleDbType.Array) ||
           (oracleDbType == OracleDbType.Table))
       {
-        return new OracleParameterArrayEditorForm(this);
+        return new OracleValueEditorForm(this);
       }
       else
       {

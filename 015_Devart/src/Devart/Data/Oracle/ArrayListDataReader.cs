@@ -154,14 +154,14 @@ namespace Devart.Data.Oracle
             return long.Parse(this.GetString(data, offset, index));
         }
         /// <summary>
-        /// Returns the value of the specified column as a <see cref="OracleNumber"/>.
+        /// Returns the value of the specified column as a <see cref="NumberValue"/>.
         /// </summary>
         /// <param name="data">The array of a data bytes.</param>
         /// <param name="offset">The number of column or a key into the array list in which data is contained.</param>
         /// <param name="index">The number of row or a key into the array list in which data is contained.</param>
-        public override OracleNumber GetNumber(byte[] data, int offset, int index)
+        public override NumberValue GetNumber(byte[] data, int offset, int index)
         {
-            return OracleNumber.Parse(this.GetString(data, offset, index));
+            return NumberValue.Parse(this.GetString(data, offset, index));
         }
         /// <summary>
         /// Returns the value of the specified column as a <see cref="string"/>.
@@ -233,15 +233,15 @@ namespace Devart.Data.Oracle
         }
 
         /// <summary>
-        /// Returns the value of the specified column as a <see cref="OracleString"/>.
+        /// Returns the value of the specified column as a <see cref="CursorValue"/>.
         /// </summary>
         /// <param name="data">The array of a data bytes.</param>
         /// <param name="offset">The number of column or a key into the array list in which data is contained.</param>
         /// <param name="index">The number of row or a key into the array list in which data is contained.</param>
-        public override OracleString GetCursorValue(byte[] data, int offset, int index)
+        public override CursorValue GetCursorValue(byte[] data, int offset, int index)
         {
             // The cursor value is built from the element's text.
-            return new OracleString(this.GetString(data, offset, index));
+            return new CursorValue(this.GetString(data, offset, index));
         }
         /// <summary>
         /// Returns the value of the specified column as a <see cref="BinaryValue"/>.
@@ -262,7 +262,7 @@ namespace Devart.Data.Oracle
         /// <param name="index">The number of row or a key into the array list in which data is contained.</param>
         public override object GetProviderValue(byte[] data, int offset, int index)
         {
-            // Same data type check as GetValue: the text path is wrapped as OracleString and every
+            // Same data type check as GetValue: the text path is wrapped as CursorValue and every
             // other type as BinaryValue.
             if (this.GetDataType() == 8)
                 return this.GetCursorValue(data, offset, index);

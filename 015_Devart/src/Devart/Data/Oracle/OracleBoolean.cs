@@ -564,14 +564,14 @@ namespace Devart.Data.Oracle
         }
 
         /// <summary>
-        /// Explicitly converts a <see cref="OracleNumber"/> instance to an <see cref="OracleBoolean"/> structure.
+        /// Explicitly converts a <see cref="NumberValue"/> instance to an <see cref="OracleBoolean"/> structure.
         /// </summary>
-        /// <param name="value">A <see cref="OracleNumber"/> value.</param>
+        /// <param name="value">A <see cref="NumberValue"/> value.</param>
         /// <returns>An <see cref="OracleBoolean"/> structure that corresponds to <paramref name="value"/>.</returns>
         [SpecialName]
-        public static OracleBoolean FromNumericValue(OracleNumber value)
+        public static OracleBoolean FromNumericValue(NumberValue value)
         {
-            return new OracleBoolean(OracleNumber.NotEqual(value, OracleNumber.FromInt(0)));
+            return new OracleBoolean(NumberValue.NotEqual(value, NumberValue.FromInt(0)));
         }        
 
         /// <summary>

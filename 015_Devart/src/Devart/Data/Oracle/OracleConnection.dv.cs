@@ -31,7 +31,7 @@ namespace Devart.Data.Oracle
 
     public override DbProviderFactory ProviderFactory()
     {
-      return OracleProviderFactory.Instance;
+      return OracleProviderFactory.Default;
     }
 
     protected override CommandAdapter CreateCommandInfo(SessionState session)

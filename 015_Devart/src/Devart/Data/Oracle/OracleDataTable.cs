@@ -20,7 +20,7 @@ namespace Devart.Data.Oracle
   [ResourceDescription("DbDataTable_Description")]
   [DesignerSerializer("Devart.Data.Oracle.Design.OracleDataTableSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [ToolboxItem(true)]
-  internal class OracleDataTable : DbDataTable, ITypedList
+  internal class OracleDataTable : ScriptSource, ITypedList
   {
     /// <summary>
     /// Keys for the Events handler list, so row-updating and row-updated subscribers are stored in
@@ -70,12 +70,12 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Only the select command is set here; the connection stays whatever the command carries.
     /// </summary>
-    public OracleDataTable(OracleCommand command) : this()
+    public OracleDataTable(OracleCommand2 command) : this()
     {
       SetSelectCommand(command);
     }
 
-    public OracleDataTable(OracleCommand command, OracleConnection connection) : this()
+    public OracleDataTable(OracleCommand2 command, OracleConnection connection) : this()
     {
       SetSelectCommand(command);
       SetBaseConnection(connection);
@@ -83,7 +83,7 @@ namespace Devart.Data.Oracle
 
     public OracleDataTable(string commandText, OracleConnection connection) : this()
     {
-      SetSelectCommand(new OracleCommand(commandText, connection));
+      SetSelectCommand(new OracleCommand2(commandText, connection));
       SetBaseConnection(connection);
     }
 
@@ -94,7 +94,7 @@ namespace Devart.Data.Oracle
     public OracleDataTable(string commandText, string connectionString) : this()
     {
       SetBaseConnection(new OracleConnection(connectionString));
-      SetSelectCommand(new OracleCommand(commandText, GetConnection()));
+      SetSelectCommand(new OracleCommand2(commandText, GetConnection()));
     }
 
     /// <summary>
@@ -930,7 +930,7 @@ namespace Devart.Data.Oracle
         correctBehavior = CommandBehavior.CloseConnection;
       }
       // Paging is handed to the command, so the reader returns only the requested range.
-      OracleDataReader reader = ((OracleCommand)command).InternalExecuteQuery(correctBehavior, startRecord, maxRecords);
+      OracleDataReader reader = ((OracleCommand2)command).InternalExecuteQuery(correctBehavior, startRecord, maxRecords);
       reader.SetSafeMaxLength(this.innerStreamingGettingMode);
       reader.SetExtendedInfo(true);
       try
@@ -956,42 +956,42 @@ namespace Devart.Data.Oracle
       return (OracleConnection)GetBaseConnection();
     }
 
-    public OracleCommand GetSelectCommand()
+    public OracleCommand2 GetSelectCommand()
     {
-      return (OracleCommand)GetSelect();
+      return (OracleCommand2)GetSelect();
     }
 
-    public void SetSelectCommand(OracleCommand value)
+    public void SetSelectCommand(OracleCommand2 value)
     {
       base.SetSelect(value);
     }
 
-    public OracleCommand GetInsertCommand()
+    public OracleCommand2 GetInsertCommand()
     {
-      return (OracleCommand)GetInsert();
+      return (OracleCommand2)GetInsert();
     }
 
-    public void SetInsertCommand(OracleCommand value)
+    public void SetInsertCommand(OracleCommand2 value)
     {
       base.SetInsert(value);
     }
 
-    public OracleCommand GetUpdateCommand()
+    public OracleCommand2 GetUpdateCommand()
     {
-      return (OracleCommand)GetUpdate();
+      return (OracleCommand2)GetUpdate();
     }
 
-    public void SetUpdateCommand(OracleCommand value)
+    public void SetUpdateCommand(OracleCommand2 value)
     {
       base.SetUpdate(value);
     }
 
-    public OracleCommand GetDeleteCommand()
+    public OracleCommand2 GetDeleteCommand()
     {
-      return (OracleCommand)GetDelete();
+      return (OracleCommand2)GetDelete();
     }
 
-    public void SetDeleteCommand(OracleCommand value)
+    public void SetDeleteCommand(OracleCommand2 value)
     {
       this.SetDelete(value);
     }

@@ -172,7 +172,7 @@ namespace Devart.Data.Oracle
     {
       return base.ReadBytesValue(bufferData, bufferOffset, size);
     }
-    public override OracleDate ReadRawValue(byte[] bufferData, int bufferOffset, int size)
+    public override ObjectRefValue ReadRawValue(byte[] bufferData, int bufferOffset, int size)
     {
       return base.ReadRawValue(bufferData, bufferOffset, size);
     }
@@ -185,21 +185,21 @@ namespace Devart.Data.Oracle
       }
       return base.ReadTimestamp(bufferData, bufferOffset, size);
     }
-    public override OracleIntervalDS ReadIntervalYearMonth(byte[] bufferData, int bufferOffset, int size)
+    public override IntervalYearMonthValue ReadIntervalYearMonth(byte[] bufferData, int bufferOffset, int size)
     {
       int fieldKind = base.FieldKind;
       if (fieldKind == 190)
       {
-        return new OracleIntervalDS(MemoryUtils.ReadPointer(bufferData, bufferOffset), Connection);
+        return new IntervalYearMonthValue(MemoryUtils.ReadPointer(bufferData, bufferOffset), Connection);
       }
       return base.ReadIntervalYearMonth(bufferData, bufferOffset, size);
     }
-    public override OracleIntervalYM ReadIntervalDaySecond(byte[] bufferData, int bufferOffset, int size)
+    public override IntervalDaySecondValue ReadIntervalDaySecond(byte[] bufferData, int bufferOffset, int size)
     {
       int fieldKind = base.FieldKind;
       if (fieldKind == 189)
       {
-        return new OracleIntervalYM(MemoryUtils.ReadPointer(bufferData, bufferOffset), Connection);
+        return new IntervalDaySecondValue(MemoryUtils.ReadPointer(bufferData, bufferOffset), Connection);
       }
       return base.ReadIntervalDaySecond(bufferData, bufferOffset, size);
     }
@@ -233,13 +233,13 @@ namespace Devart.Data.Oracle
           return base.ReadLobCore(bufferData, bufferOffset, isNullable, notNull);
       }
     }
-    public override OracleNumber ReadNumber(byte[] bufferData, int bufferOffset, int size)
+    public override NumberValue ReadNumber(byte[] bufferData, int bufferOffset, int size)
     {
       int fieldKind = base.FieldKind;
       switch (fieldKind)
       {
         // Binary floating and integer kinds are stored big-endian in the buffer. They are
-        // converted into a 22-byte native number so every numeric kind yields the same OracleNumber
+        // converted into a 22-byte native number so every numeric kind yields the same NumberValue
         // form.
         case 4:
         case 22:
@@ -247,25 +247,25 @@ namespace Devart.Data.Oracle
           double num = BigEndianConverter.ToDouble(bufferData, bufferOffset);
           byte[] array = new byte[22];
           Check(oci.OCINumberFromReal(errorHandle, ref num, Marshal.SizeOf(typeof(double)), array));
-          return new OracleNumber(array);
+          return new NumberValue(array);
         case 21:
         case 100:
           float num2 = BigEndianConverter.ToSingle(bufferData, bufferOffset);
           byte[] array2 = new byte[22];
           Check(oci.OCINumberFromReal(errorHandle, ref num2, Marshal.SizeOf(typeof(float)), array2));
-          return new OracleNumber(array2);
+          return new NumberValue(array2);
         case 3:
         case 246:
           int num3 = BigEndianConverter.ToInt32(bufferData, bufferOffset);
           byte[] array3 = new byte[22];
           // The 2 passed here is the sign flag given to OCINumberFromInt for this 4-byte integer.
           Check(oci.OCINumberFromInt(errorHandle, ref num3, Marshal.SizeOf(typeof(int)), 2, array3));
-          return new OracleNumber(array3);
+          return new NumberValue(array3);
         default:
           return base.ReadNumber(bufferData, bufferOffset, size);
       }
     }
-    public override OracleString ReadCursor(byte[] bufferData, int bufferOffset, int size)
+    public override CursorValue ReadCursor(byte[] bufferData, int bufferOffset, int size)
     {
       return base.ReadCursor(bufferData, bufferOffset, size);
     }
@@ -371,7 +371,7 @@ namespace Devart.Data.Oracle
           }
           if (value != null)
           {
-            OracleIntervalYM interval = (OracleIntervalYM)value;
+            IntervalDaySecondValue interval = (IntervalDaySecondValue)value;
             IntPtr descriptor;
             Check(oci.OCIDescriptorAlloc(environmentHandle, out descriptor, 62, 0u, 0u));
             // The descriptor is first set from a zero number so every field starts at zero before
@@ -395,7 +395,7 @@ namespace Devart.Data.Oracle
           }
           if (value != null)
           {
-            OracleIntervalDS interval = (OracleIntervalDS)value;
+            IntervalYearMonthValue interval = (IntervalYearMonthValue)value;
             IntPtr descriptor;
             Check(oci.OCIDescriptorAlloc(environmentHandle, out descriptor, 63, 0u, 0u));
             int zero = 0;

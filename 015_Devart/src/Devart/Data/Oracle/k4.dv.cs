@@ -47,8 +47,8 @@ namespace Devart.Data.Oracle
             };
           byte[] buffer = new byte[2 + IntPtr.Size];
           BufferHelper.WriteHandle(buffer, parameters[0].ValueOffset, locator);
-          statement.BindParameters(parameters, buffer, null);
-          statement.ExecuteStatement(1, BindModes.None);
+          statement.FillRows(parameters, buffer, null);
+          statement.TryReadRow(1, BindModes.Default);
         }
       }
       else

@@ -5,15 +5,8 @@ namespace VelneNo.Syntax.Parsers
 {
     internal partial class SyntaxColorizer : SyntaxHighlighter
     {
-        // Nodes (such as comments) set aside during a parse and put into the tree after it; the
-        // XML buffer that documentation comments are parsed in; where the last token ended, and
-        // its saved copy.
-        private NodeCollection deferredNodes;
-        private XmlSyntaxHighlighter editorBuffer;
-        private Point currentPoint;
-        private Point savedPoint;
         /// <summary>
-        /// The deferred list is created here so ClearState and ApplyEditAt can clear it before any
+        /// The deferred list is created here so ResetParser and ApplyEditAt can clear it before any
         /// parse has run.
         /// </summary>
         public SyntaxColorizer()
@@ -60,7 +53,7 @@ namespace VelneNo.Syntax.Parsers
         protected ISyntaxToken FindMatchingNode(ISyntaxToken node, string name, string parameterName, string parameterValue)
         {
             ISyntaxToken result = null;
-            if (node.GetDepth() == 57 && string.Compare(name, node.GetText(), true) == 0)
+            if (node.i() == 57 && string.Compare(name, node.h(), true) == 0)
             {
                 if (parameterName != string.Empty)
                 {
@@ -69,13 +62,13 @@ namespace VelneNo.Syntax.Parsers
                     {
                         foreach (ISyntaxToken parameter in parameters.GetChildList())
                         {
-                            if (string.Compare(parameter.GetText(), parameterName, true) == 0)
+                            if (string.Compare(parameter.h(), parameterName, true) == 0)
                             {
                                 ISyntaxPair attribute = parameter.FindToken(NetNodeType.XmlParameter.ToString());
                                 // The value is compared with ordinal equality after unquoting, so
                                 // case differences in the value still count as a mismatch, unlike
                                 // the name checks above.
-                                if (attribute != null && attribute.Value is string && parameterValue == this.Unquote(((string)attribute.Value).Trim()))
+                                if (attribute != null && attribute.get_Value() is string && parameterValue == this.Unquote(((string)attribute.get_Value()).Trim()))
                                 {
                                     result = node;
                                     break;
@@ -110,7 +103,7 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         protected virtual string GetNodeText(ISyntaxToken node)
         {
-            string text = node.GetDepth() == 60 ? node.GetText() : string.Empty;
+            string text = node.i() == 60 ? node.h() : string.Empty;
             if (node.HasChildren())
             {
                 foreach (ISyntaxToken child in node.GetChildList())
@@ -126,13 +119,13 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         protected virtual string GetPreviousMatchText(ISyntaxToken node, string name, string parameterName, string parameterValue)
         {
-            if (node.GetParent() != null)
+            if (node.j() != null)
             {
                 int index = node.IndexInParent() - 1;
                 if (index >= 0)
                 {
-                    node = node.GetParent().GetChildList().GetItem(index);
-                    if (node.GetDepth() == 55)
+                    node = node.j().GetChildList().a(index);
+                    if (node.i() == 55)
                     {
                         node = this.FindMatchingNode(node, name, parameterName, parameterValue);
                         if (node != null)
@@ -160,22 +153,22 @@ namespace VelneNo.Syntax.Parsers
         {
             XmlSyntaxHighlighter buffer = this.EnsureEditorBuffer();
             ((LineCollection)(object)((Tokenizer)buffer).GetLines()).Clear();
-            Point start = node.GetBounds().a();
+            Point start = node.e().a();
             // Line numbers run from the node's start line to its end line inclusive. The first
             // line is cut at the start column so that buffer column 0 lines up with the node's
             // start.
             int line = start.Y;
-            while (line <= node.GetBounds().b().Y)
+            while (line <= node.e().b().Y)
             {
-                ((LineCollection)(object)((Tokenizer)buffer).GetLines()).Add(line == node.GetBounds().a().Y ? this.GetLines().NameAt(line).Substring(node.GetBounds().a().X) : this.GetLines().NameAt(line));
+                ((LineCollection)(object)((Tokenizer)buffer).GetLines()).Add(line == node.e().a().Y ? this.GetLines().NameAt(line).Substring(node.e().a().X) : this.GetLines().NameAt(line));
                 line++;
             }
-            buffer.ReparseDocument();
-            if (buffer.Tokens.Root().HasChildren())
+            buffer.d4();
+            if (buffer.Tokens().c().HasChildren())
             {
-                foreach (ISyntaxToken child in buffer.Tokens.Root().GetChildList())
+                foreach (ISyntaxToken child in buffer.Tokens().c().GetChildList())
                 {
-                    this.CopyNodeTree(node, child, node.GetLocation());
+                    this.CopyNodeTree(node, child, node.f());
                 }
             }
             return true;
@@ -195,14 +188,14 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         protected virtual void CopyNodeTree(ISyntaxToken parent, ISyntaxToken source, Point offset)
         {
-            ISyntaxToken copy = new TextNode(this.ShiftPoint(source.GetLocation(), offset), source.GetText(), this.OffsetNodeCode(source.GetDepth()));
-            copy.GetBounds().b(this.ShiftPoint(source.GetBounds().b(), offset));
+            ISyntaxToken copy = new TextNode(this.ShiftPoint(source.f(), offset), source.h(), this.OffsetNodeCode(source.i()));
+            copy.e().b(this.ShiftPoint(source.e().b(), offset));
             parent.AddChild(copy);
             if (source.HasTokens())
             {
                 foreach (ISyntaxPair pair in source.GetTokenList())
                 {
-                    copy.AddToken(new DefaultToken(this.ShiftPoint(pair.Location, offset), pair.Key, pair.Value));
+                    copy.AddToken(new DefaultToken(this.ShiftPoint(pair.c(), offset), pair.get_Key(), pair.get_Value()));
                 }
             }
             if (source.HasChildren())
@@ -225,9 +218,9 @@ namespace VelneNo.Syntax.Parsers
             }
             return editorBuffer;
         }
-        public override ISyntaxEditor CreateDocumentProvider()
+        public override ITypeSource CreateDocumentProvider()
         {
-            TypeNameResolver resolver = new TypeNameResolver(IsCaseSensitive(), Tokens);
+            TypeNameResolver resolver = new TypeNameResolver(eg(), Tokens());
             resolver.LoadDefaultAssemblies();
             return resolver;
         }
@@ -235,7 +228,7 @@ namespace VelneNo.Syntax.Parsers
         /// Kind-0 tokens get special treatment: '(' maps to stage d, while '.' and any keyword map
         /// to stage c. Every other token falls through to the base style.
         /// </summary>
-        public override ParseStage GetStyleOf(CompletionRequest token)
+        public override ParseStage ClassifyToken(b4 token)
         {
             if (token.c == 0)
             {
@@ -244,71 +237,71 @@ namespace VelneNo.Syntax.Parsers
                 {
                     if (ch == '.')
                     {
-                        return ParseStage.ListMembers;
+                        return ParseStage.c;
                     }
                 }
                 else
                 {
-                    return ParseStage.ParameterInfo;
+                    return ParseStage.d;
                 }
-                if (Array.IndexOf(Keywords, token.b) >= 0)
+                if (Array.IndexOf(Keywords(), token.b) >= 0)
                 {
-                    return ParseStage.ListMembers;
+                    return ParseStage.c;
                 }
             }
             return base.GetStyleOf(token);
         }
         public void AddSymbol(string name)
         {
-            ((ITypeRegistry)(object)Provider).RemoveValue(name);
+            ((ITypeRegistry)(object)Provider()).w(name);
         }
         public bool ContainsSymbol(string name)
         {
-            return ((ITypeRegistry)(object)Provider).ContainsValue(name);
+            return ((ITypeRegistry)(object)Provider()).x(name);
         }
         public void SetProperty(string name, object value)
         {
-            ((ITypeRegistry)(object)Provider).SetValue(name, value);
+            ((ITypeRegistry)(object)Provider()).y(name, value);
         }
         public bool HasProperty(string name)
         {
-            return ((ITypeRegistry)(object)Provider).ContainsKey(name);
+            return ((ITypeRegistry)(object)Provider()).z(name);
         }
         public void RegisterType(string name, Type type)
         {
-            ((ITypeRegistry)(object)Provider).RegisterType(name, type);
+            ((ITypeRegistry)(object)Provider()).a(name, type);
         }
         public void RegisterTypeScoped(string name, Type type, bool scoped)
         {
-            ((ITypeRegistry)(object)Provider).RegisterTypeWithImport(name, type, scoped);
+            ((ITypeRegistry)(object)Provider()).a(name, type, scoped);
         }
         public bool ReadLine(string name)
         {
-            return ((ITypeRegistry)(object)Provider).UnregisterType(name);
+            return ((ITypeRegistry)(object)Provider()).c(name);
         }
         public void LoadAssembly(System.Reflection.Assembly assembly)
         {
-            ((ITypeRegistry)(object)Provider).RegisterAssembly(assembly);
+            ((ITypeRegistry)(object)Provider()).a(assembly);
         }
         public bool ContainsNamespace(string name)
         {
-            return ((ITypeRegistry)(object)Provider).LoadAssembly(name);
+            return ((ITypeRegistry)(object)Provider()).d(name);
         }
         public bool LoadAssemblyTypes(System.Reflection.Assembly assembly, bool flag)
         {
-            return ((ITypeRegistry)(object)Provider).UnregisterAssembly(assembly, flag);
+            return ((ITypeRegistry)(object)Provider()).a(assembly, flag);
         }
         public bool ImportNamespace(string name, bool flag)
         {
-            return ((ITypeRegistry)(object)Provider).UnregisterAssemblyByName(name, flag);
+            return ((ITypeRegistry)(object)Provider()).b(name, flag);
         }
         public void BeginUpdate()
         {
-            ((ITypeRegistry)(object)Provider).RegisterLoadedAssemblies();
+            ((ITypeRegistry)(object)Provider()).e();
         }
         public void EndUpdate2()
         {
-            ((ITypeRegistry)(object)Provider).LoadDefaultAssemblies();
+            ((ITypeRegistry)(object)Provider()).f();
         }
         /// <summary>
         /// Follows the last child at each level down to a leaf; a node with no children is returned
@@ -318,24 +311,24 @@ namespace VelneNo.Syntax.Parsers
         {
             if (node.HasChildren())
             {
-                return this.GetLastDescendant(node.GetChildList().GetItem(node.GetChildList().Count - 1));
+                return this.GetLastDescendant(node.GetChildList().a(node.GetChildList().Count - 1));
             }
             return node;
         }
         protected virtual void AddNode(ISyntaxToken node)
         {
-            ((SyntaxHighlighter)this).Tokens.Top().AddChild(node);
+            ((SyntaxHighlighter)this).Tokens().d().AddChild(node);
         }
         protected virtual void AddAttribute(ISyntaxPair attribute)
         {
-            ((SyntaxHighlighter)this).Tokens.Top().AddToken(attribute);
+            ((SyntaxHighlighter)this).Tokens().d().AddToken(attribute);
         }
         /// <summary>
         /// Climbs past nodes of kind 39 until it reaches a node of another kind or the root.
         /// </summary>
         protected virtual ISyntaxToken GetEnclosingNode(ISyntaxToken node)
         {
-            for (; node.GetParent() != null && node.GetDepth() == 39; node = node.GetParent())
+            for (; node.j() != null && node.i() == 39; node = node.j())
             {
             }
             return node;
@@ -347,25 +340,25 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         protected virtual void AddErrorAt(Point start, Point end, string text, string message)
         {
-            if (this.GetSavedStates().Count == 0)
+            if (((SyntaxHighlighter)this).GetSavedStates().Count == 0)
             {
                 ISyntaxRange error = new TextToken(start, text, message);
-                error.Bounds.b(end);
-                ((SyntaxHighlighter)this).Tokens.Top().AddBlock(error);
+                error.e().b(end);
+                ((SyntaxHighlighter)this).Tokens().d().AddBlock(error);
             }
         }
         protected virtual void ReportMissingName()
         {
-            if (this.GetSavedStates().Count == 0)
+            if (((SyntaxHighlighter)this).GetSavedStates().Count == 0)
             {
                 this.ReportError(LocalizedStrings.SyntaxErrorText);
             }
         }
         protected virtual void ReportError(string message)
         {
-            if (this.GetSavedStates().Count == 0)
+            if (((SyntaxHighlighter)this).GetSavedStates().Count == 0)
             {
-                ((SyntaxHighlighter)this).Tokens.Top().AddBlock(new TextToken(this.GetStartPoint(), this.GetCurrentText(), message));
+                ((SyntaxHighlighter)this).Tokens().d().AddBlock(new TextToken(this.GetStartPoint(), this.GetCurrentText(), message));
             }
         }
         /// <summary>
@@ -376,8 +369,8 @@ namespace VelneNo.Syntax.Parsers
         protected virtual bool ValidateNodeContext(ISyntaxToken node)
         {
             bool valid = true;
-            NetNodeType parentType = (NetNodeType)this.GetEnclosingNode(((SyntaxHighlighter)this).Tokens.Top()).GetDepth();
-            switch ((NetNodeType)node.GetDepth())
+            NetNodeType parentType = (NetNodeType)this.GetEnclosingNode(((SyntaxHighlighter)this).Tokens().d()).i();
+            switch ((NetNodeType)node.i())
             {
             case NetNodeType.UsingList:
             case NetNodeType.Using:
@@ -396,9 +389,9 @@ namespace VelneNo.Syntax.Parsers
                     {
                         foreach (ISyntaxPair pair in node.GetTokenList())
                         {
-                            if (pair.Key == NetNodeType.Modifier.ToString() && pair.Value is string)
+                            if (pair.get_Key() == NetNodeType.Modifier.ToString() && pair.get_Value() is string)
                             {
-                                string modifier = (string)pair.Value;
+                                string modifier = (string)pair.get_Value();
                                 if (modifier == "internal" || modifier == "private" || modifier == "protected")
                                 {
                                     this.ReportError(LocalizedStrings.NamespaceAccessModifierError);
@@ -421,7 +414,7 @@ namespace VelneNo.Syntax.Parsers
             case NetNodeType.Operator:
                 if (parentType == NetNodeType.Interface)
                 {
-                    this.AddErrorAt(node.GetLocation(), this.GetStartPoint(), node.GetText(), LocalizedStrings.InterfaceMembersError);
+                    this.AddErrorAt(node.f(), this.GetStartPoint(), node.h(), LocalizedStrings.InterfaceMembersError);
                     valid = false;
                 }
                 break;
@@ -429,26 +422,26 @@ namespace VelneNo.Syntax.Parsers
             case NetNodeType.Destructor:
                 if (parentType == NetNodeType.Namespace || parentType == NetNodeType.Unit)
                 {
-                    this.AddErrorAt(node.GetLocation(), this.GetStartPoint(), node.GetText(), LocalizedStrings.NamespaceContentsError);
+                    this.AddErrorAt(node.f(), this.GetStartPoint(), node.h(), LocalizedStrings.NamespaceContentsError);
                     valid = false;
                 }
                 else if (parentType == NetNodeType.Interface)
                 {
-                    this.AddErrorAt(node.GetLocation(), this.GetStartPoint(), node.GetText(), LocalizedStrings.InterfaceMembersError);
+                    this.AddErrorAt(node.f(), this.GetStartPoint(), node.h(), LocalizedStrings.InterfaceMembersError);
                     valid = false;
                 }
                 break;
             case NetNodeType.Event:
                 if (parentType == NetNodeType.Namespace || parentType == NetNodeType.Unit)
                 {
-                    this.AddErrorAt(node.GetLocation(), this.GetStartPoint(), node.GetText(), LocalizedStrings.NamespaceContentsError);
+                    this.AddErrorAt(node.f(), this.GetStartPoint(), node.h(), LocalizedStrings.NamespaceContentsError);
                     valid = false;
                 }
                 break;
             case NetNodeType.Delegate:
                 if (parentType == NetNodeType.Interface)
                 {
-                    this.AddErrorAt(node.GetLocation(), this.GetStartPoint(), node.GetText(), LocalizedStrings.InterfaceMembersError);
+                    this.AddErrorAt(node.f(), this.GetStartPoint(), node.h(), LocalizedStrings.InterfaceMembersError);
                     valid = false;
                 }
                 else if (parentType == NetNodeType.Struct)
@@ -464,19 +457,19 @@ namespace VelneNo.Syntax.Parsers
                 {
                     // Methods, properties, indexers and fields end their error span at
                     // currentPoint, while the cases above end it at GetStartPoint().
-                    this.AddErrorAt(node.GetLocation(), currentPoint, node.GetText(), LocalizedStrings.NamespaceContentsError);
+                    this.AddErrorAt(node.f(), currentPoint, node.h(), LocalizedStrings.NamespaceContentsError);
                     valid = false;
                 }
                 break;
             case NetNodeType.Field:
                 if (parentType == NetNodeType.Namespace || parentType == NetNodeType.Unit)
                 {
-                    this.AddErrorAt(node.GetLocation(), currentPoint, node.GetText(), LocalizedStrings.NamespaceContentsError);
+                    this.AddErrorAt(node.f(), currentPoint, node.h(), LocalizedStrings.NamespaceContentsError);
                     valid = false;
                 }
                 else if (parentType == NetNodeType.Interface)
                 {
-                    this.AddErrorAt(node.GetLocation(), currentPoint, node.GetText(), LocalizedStrings.InterfaceMembersError);
+                    this.AddErrorAt(node.f(), currentPoint, node.h(), LocalizedStrings.InterfaceMembersError);
                     valid = false;
                 }
                 break;
@@ -484,14 +477,14 @@ namespace VelneNo.Syntax.Parsers
             return valid;
         }
         /// <summary>
-        /// Flags with ModifierFlags.Labeled every declaration that has a body token, and rejects bodies
+        /// Flags with ModifierFlags.e every declaration that has a body token, and rejects bodies
         /// inside interfaces. Children are checked only while valid is still true.
         /// </summary>
         protected virtual bool ValidateDeclarationModifiers(ISyntaxToken node)
         {
             bool valid = true;
-            NetNodeType parentType = (NetNodeType)this.GetEnclosingNode(((SyntaxHighlighter)this).Tokens.Top()).GetDepth();
-            NetNodeType nodeType = (NetNodeType)node.GetDepth();
+            NetNodeType parentType = (NetNodeType)this.GetEnclosingNode(((SyntaxHighlighter)this).Tokens().d()).i();
+            NetNodeType nodeType = (NetNodeType)node.i();
             switch (nodeType)
             {
             case NetNodeType.Method:
@@ -502,10 +495,10 @@ namespace VelneNo.Syntax.Parsers
                 ISyntaxPair body = node.FindToken(LexerConstants.v);
                 if (body != null)
                 {
-                    node.SetOptions(node.GetOptions() | ModifierFlags.Labeled);
+                    node.SetOptions(node.l() | ModifierFlags.e);
                     if (parentType == NetNodeType.Interface)
                     {
-                        node.AddBlock(new TextToken(body.Location, body.Key, LocalizedStrings.InterfaceDefinitionError));
+                        node.AddBlock(new TextToken(body.c(), body.get_Key(), LocalizedStrings.InterfaceDefinitionError));
                         valid = false;
                     }
                 }
@@ -530,16 +523,16 @@ namespace VelneNo.Syntax.Parsers
         protected virtual bool FinalizeParse()
         {
             bool valid = true;
-            ISyntaxToken root = Tokens.Root();
+            ISyntaxToken root = Tokens().c();
             root.SetDepth(1);
             root.SetLocation(Point.Empty);
             valid = this.HasPendingInput();
-            Tokens.Root().GetBounds().b(currentPoint);
+            Tokens().c().e().b(currentPoint);
             if (!this.ReportUnclosedNodes())
             {
                 valid = false;
             }
-            if (!this.ResolveNodeNesting(Tokens.Top()))
+            if (!this.ResolveNodeNesting(Tokens().d()))
             {
                 valid = false;
             }
@@ -552,13 +545,13 @@ namespace VelneNo.Syntax.Parsers
         protected virtual bool ReportUnclosedNodes()
         {
             bool valid = true;
-            ISyntaxToken node = Tokens.Top();
-            while (node != Tokens.Root())
+            ISyntaxToken node = Tokens().d();
+            while (node != Tokens().c())
             {
-                this.AddErrorAt(node.GetLocation(), new Point(node.GetLocation().X + 1, node.GetLocation().Y), node.GetText(), LocalizedStrings.EndOfFileText);
-                node.GetBounds().b(currentPoint);
-                Tokens.Clear();
-                node = Tokens.Top();
+                this.AddErrorAt(node.f(), new Point(node.f().X + 1, node.f().Y), node.h(), LocalizedStrings.EndOfFileText);
+                node.e().b(currentPoint);
+                Tokens().b();
+                node = Tokens().d();
                 valid = false;
             }
             return valid;
@@ -575,23 +568,23 @@ namespace VelneNo.Syntax.Parsers
             {
                 for (int index = node.GetChildList().Count - 1; index >= 0; index--)
                 {
-                    if (!this.ResolveNodeNesting(node.GetChildList().GetItem(index)))
+                    if (!this.ResolveNodeNesting(node.GetChildList().a(index)))
                     {
                         valid = false;
                     }
                 }
             }
-            if (node.GetDepth() == 39 && (node.GetOptions() & ModifierFlags.Labeled) == 0 && node.GetParent() != null)
+            if (node.i() == 39 && (node.l() & ModifierFlags.e) == 0 && node.j() != null)
             {
                 if (node.HasChildren())
                 {
                     foreach (ISyntaxToken child in node.GetChildList())
                     {
-                        node.GetParent().AddChild(child);
+                        node.j().AddChild(child);
                     }
                     node.GetChildList().Clear();
                 }
-                node.GetParent().AddBlock(new TextToken(node.GetLocation(), node.GetText(), LocalizedStrings.EndOfFileText));
+                node.j().AddBlock(new TextToken(node.f(), node.h(), LocalizedStrings.EndOfFileText));
             }
             return valid;
         }
@@ -631,7 +624,7 @@ namespace VelneNo.Syntax.Parsers
         }
         protected virtual bool IsTypeDeclarationNode(ISyntaxToken node)
         {
-            switch (node.GetDepth())
+            switch (node.i())
             {
             case 17:
             case 18:
@@ -647,21 +640,21 @@ namespace VelneNo.Syntax.Parsers
         }
         /// <summary>
         /// Inserts each deferred node into the node found at its position, marking it with
-        /// ModifierFlags.Labeled when the target is a placeholder. Nodes with no target are dropped when
+        /// ModifierFlags.e when the target is a placeholder. Nodes with no target are dropped when
         /// the list is cleared.
         /// </summary>
         protected virtual void ResolveDeferredNodes()
         {
             foreach (ISyntaxToken deferred in deferredNodes)
             {
-                ISyntaxToken target = Tokens.Find((object)deferred.GetLocation(), pointComparer);
+                ISyntaxToken target = Tokens().a((object)deferred.f(), bvj);
                 if (target != null)
                 {
                     if (this.IsPlaceholderNode(target))
                     {
-                        deferred.SetOptions(deferred.GetOptions() | ModifierFlags.Labeled);
+                        deferred.SetOptions(deferred.l() | ModifierFlags.e);
                     }
-                    target.InsertChild(deferred, orderComparer);
+                    target.InsertChild(deferred, bvk);
                 }
             }
             deferredNodes.Clear();
@@ -692,7 +685,7 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         protected virtual bool ParseDeclarationAt(ISyntaxToken node)
         {
-            ((Tokenizer)this).SetPosition(node.GetLocation().Y, node.GetLocation().X, 0);
+            ((Tokenizer)this).SetPosition(node.f().Y, node.f().X, 0);
             node.Clear();
             this.ParseNextToken();
             this.ParseSelection(node);
@@ -701,7 +694,7 @@ namespace VelneNo.Syntax.Parsers
         }
         protected virtual bool ParseBlockAt(ISyntaxToken node)
         {
-            ((Tokenizer)this).SetPosition(node.GetLocation().Y, node.GetLocation().X, 0);
+            ((Tokenizer)this).SetPosition(node.f().Y, node.f().X, 0);
             node.Clear();
             this.ParseNextToken();
             this.CanCloseBlock(node);
@@ -709,7 +702,7 @@ namespace VelneNo.Syntax.Parsers
         }
         protected virtual bool ParseHeaderAt(ISyntaxToken node)
         {
-            ((Tokenizer)this).SetPosition(node.GetLocation().Y, node.GetLocation().X, 0);
+            ((Tokenizer)this).SetPosition(node.f().Y, node.f().X, 0);
             node.Clear();
             this.ParseNextToken();
             this.CanOpenBlock(node);
@@ -717,7 +710,7 @@ namespace VelneNo.Syntax.Parsers
         }
         protected virtual bool ParseCommentAt(ISyntaxToken node)
         {
-            ((Tokenizer)this).SetPosition(node.GetLocation().Y, node.GetLocation().X, 0);
+            ((Tokenizer)this).SetPosition(node.f().Y, node.f().X, 0);
             node.Clear();
             this.ParseNextToken();
             this.IsHeaderNode(node);
@@ -736,7 +729,7 @@ namespace VelneNo.Syntax.Parsers
                 {
                     break;
                 }
-                node = NodeUtils.c(current.GetParent());
+                node = NodeUtils.c(current.j());
                 if (node == null)
                 {
                     break;
@@ -749,41 +742,41 @@ namespace VelneNo.Syntax.Parsers
             ISyntaxPair start = node.FindToken(LexerConstants.y);
             if (start != null)
             {
-                ((Tokenizer)this).SetPosition(start.Location.Y, start.Location.X, 0);
+                ((Tokenizer)this).SetPosition(start.c().Y, start.c().X, 0);
                 node.Clear();
-                ((SyntaxHighlighter)this).Tokens.Push(node);
+                ((SyntaxHighlighter)this).Tokens().a(node);
                 try
                 {
                     this.ParseNextToken();
                     this.NodeAttributeEntry();
                     // After reparsing, the positions of the v and x tokens are copied onto the
                     // parent's matching tokens so the parent's span stays in step with the edit.
-                    if (node.GetParent() != null)
+                    if (node.j() != null)
                     {
                         start = node.FindToken(LexerConstants.v);
                         ISyntaxPair parentPair;
                         if (start != null)
                         {
-                            parentPair = node.GetParent().FindToken(LexerConstants.v);
+                            parentPair = node.j().FindToken(LexerConstants.v);
                             if (parentPair != null)
                             {
-                                parentPair.Location = start.Location;
+                                parentPair.a(start.c());
                             }
                         }
                         start = node.FindToken(LexerConstants.x);
                         if (start != null)
                         {
-                            parentPair = node.GetParent().FindToken(LexerConstants.x);
+                            parentPair = node.j().FindToken(LexerConstants.x);
                             if (parentPair != null)
                             {
-                                parentPair.Location = start.Location;
+                                parentPair.a(start.c());
                             }
                         }
                     }
                 }
                 finally
                 {
-                    ((SyntaxHighlighter)this).Tokens.Clear();
+                    ((SyntaxHighlighter)this).Tokens().b();
                 }
                 return true;
             }
@@ -792,20 +785,20 @@ namespace VelneNo.Syntax.Parsers
         public override ISyntaxToken GetNodeAt(Point position, out Point start)
         {
             start = Point.Empty;
-            ISyntaxToken node = ((SyntaxHighlighter)this).Tokens.Find((object)position, pointComparer);
+            ISyntaxToken node = ((SyntaxHighlighter)this).Tokens().a((object)position, bvj);
             ISyntaxToken found = node != null ? NodeUtils.c(node) : null;
             if (found != null)
             {
-                start = found.GetLocation();
+                start = found.f();
                 // One column is added so the position falls just after the opening character.
                 start.X += 1;
-                return found.GetParent();
+                return found.j();
             }
             found = node != null ? NodeUtils.f(node) : null;
             if (found != null)
             {
                 ISyntaxPair body = found.FindToken(LexerConstants.v);
-                start = body != null ? body.Location : found.GetLocation();
+                start = body != null ? body.c() : found.f();
                 if (body != null)
                 {
                     start.X += 1;
@@ -825,18 +818,18 @@ namespace VelneNo.Syntax.Parsers
         /// </summary>
         public override bool HasNodeOnLine(int line)
         {
-            ISyntaxToken node = ((SyntaxHighlighter)this).Tokens.Root();
+            ISyntaxToken node = ((SyntaxHighlighter)this).Tokens().c();
             while (node != null)
             {
-                Point location = node.GetLocation();
-                if (location.Y == line && node != ((SyntaxHighlighter)this).Tokens.Root())
+                Point location = node.f();
+                if (location.Y == line && node != ((SyntaxHighlighter)this).Tokens().c())
                 {
                     break;
                 }
-                node = node.FindChild((object)line, startComparer);
+                node = node.FindChild((object)line, bvi);
                 if (node != null)
                 {
-                    if (node.GetBounds().b().Y == line && this.IsTypeDeclarationNode(node))
+                    if (node.e().b().Y == line && this.IsTypeDeclarationNode(node))
                     {
                         return true;
                     }
@@ -844,20 +837,20 @@ namespace VelneNo.Syntax.Parsers
             }
             return false;
         }
-        public override void SaveState()
+        public override void SaveCursorPosition()
         {
             base.SaveState();
             savedPoint = currentPoint;
         }
         public override void RestoreCursorPosition(bool restore)
         {
-            base.RestoreCursorPosition(restore);
+            base.f(restore);
             if (restore)
             {
                 currentPoint = savedPoint;
             }
         }
-        public override void ClearState()
+        public override void ResetParser()
         {
             base.ClearState();
             deferredNodes.Clear();
@@ -868,7 +861,7 @@ namespace VelneNo.Syntax.Parsers
             this.ParseNextToken();
             this.FinalizeParse();
             this.ResolveDeferredNodes();
-            base.ReparseDocument();
+            base.d4();
         }
         /// <summary>
         /// Picks the narrowest reparse for the kind of node at the edit position. Deferred nodes
@@ -878,7 +871,7 @@ namespace VelneNo.Syntax.Parsers
         {
             bool result = false;
             deferredNodes.Clear();
-            ISyntaxToken node = Tokens.Find((object)position, pointComparer);
+            ISyntaxToken node = Tokens().a((object)position, bvj);
             if (node != null)
             {
                 if (NodeUtils.i(node))
@@ -886,11 +879,11 @@ namespace VelneNo.Syntax.Parsers
                     node = NodeUtils.g(node);
                     result = node != null ? this.ParseDeclarationAt(node) : false;
                 }
-                else if (node.GetDepth() == 3)
+                else if (node.i() == 3)
                 {
                     result = this.ParseHeaderAt(node);
                 }
-                else if (node.GetDepth() == 2)
+                else if (node.i() == 2)
                 {
                     result = this.ParseBlockAt(node);
                 }
@@ -898,7 +891,7 @@ namespace VelneNo.Syntax.Parsers
                 {
                     result = this.ParseCommentAt(node);
                 }
-                else if (node.GetDepth() == 1)
+                else if (node.i() == 1)
                 {
                     ISyntaxToken block = node.FindChildByDepth(2);
                     if (block != null)
@@ -917,31 +910,31 @@ namespace VelneNo.Syntax.Parsers
         }
         public override void ApplyCommentStyle()
         {
-            this.Parser = LexerConstants.t;
+            ((SyntaxHighlighter)this).a(LexerConstants.t);
         }
         public override void AddOpenDelimiters()
         {
-            this.Keywords = LexerConstants.ap.ToCharArray();
+            base.a(LexerConstants.ap.ToCharArray());
         }
         public override void AddCloseDelimiters()
         {
-            this.Operators = LexerConstants.ar.ToCharArray();
+            this.b(LexerConstants.ar.ToCharArray());
         }
         public override void AddSeparators()
         {
-            this.Delimiters = LexerConstants.@as.ToCharArray();
+            this.IsItemAt(LexerConstants.@as.ToCharArray());
         }
         public override bool HasKeywords()
         {
-            return !this.CharArray(Keywords, LexerConstants.ap.ToCharArray());
+            return !this.a(Keywords(), LexerConstants.ap.ToCharArray());
         }
         public override bool HasOperators()
         {
-            return !this.CharArray(Operators, LexerConstants.ar.ToCharArray());
+            return !this.a(Operators(), LexerConstants.ar.ToCharArray());
         }
         public override bool HasComments()
         {
-            return !this.CharArray(this.Comments, LexerConstants.@as.ToCharArray());
+            return !this.a(this.Comments(), LexerConstants.@as.ToCharArray());
         }
         [System.Runtime.CompilerServices.SpecialName]
         public override bool IsCaseSensitive()

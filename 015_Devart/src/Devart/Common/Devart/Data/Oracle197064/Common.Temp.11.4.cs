@@ -544,7 +544,7 @@ namespace Devart.Data.Oracle {
 		/// </summary>
 		private void ExecuteStatementCore(string A_0, bool A_1)
 		{
-			OracleCommand oraCommand = this.connection.v();
+			OracleCommand2 oraCommand = this.connection.v();
 			oraCommand.CommandText = A_0;
 			try
 			{
@@ -606,7 +606,7 @@ namespace Devart.Data.Oracle {
 				if (this.ServerVersion.Major < 12)
 					return false;
 
-				OracleCommand cmd = this.connection.v();
+				OracleCommand2 cmd = this.connection.v();
 				cmd.CommandText = "SELECT 1 FROM V$PDBS WHERE CON_ID = SYS_CONTEXT('USERENV', 'CON_ID')";
 				object result = cmd.ExecuteScalar();
 				if (result == null && result == DBNull.Value)
@@ -727,7 +727,7 @@ namespace Devart.Data.Oracle {
 		// Initializes a new instance of the OracleDependency class associated with a command.
 		// </summary>
 		// <param name="A_0">The command with which the dependency will be associated.</param>
-		public OracleDependency(OracleCommand A_0) : this(A_0, false, 50000, false)
+		public OracleDependency(OracleCommand2 A_0) : this(A_0, false, 50000, false)
 		{
 		}
 
@@ -738,7 +738,7 @@ namespace Devart.Data.Oracle {
 		// <param name="A_1">Specifies whether the subscription is removed after the first notification.</param>
 		// <param name="A_2">The subscription timeout.</param>
 		// <param name="A_3">Specifies whether the subscription uses reliable delivery.</param>
-		public OracleDependency(OracleCommand A_0, bool A_1, int A_2, bool A_3) : this()
+		public OracleDependency(OracleCommand2 A_0, bool A_1, int A_2, bool A_3) : this()
 		{
 			this.IsAutoDisposable = A_1;
 			this.Timeout = A_2;
@@ -750,7 +750,7 @@ namespace Devart.Data.Oracle {
 		// Associates a command with this instance of the OracleDependency.
 		// </summary>
 		// <param name="A_0">The command with which the dependency will be associated.</param>
-		public void BindCommand(OracleCommand A_0)
+		public void BindCommand(OracleCommand2 A_0)
 		{
 			// A command carries at most one dependency. A second bind throws instead of replacing
 			// the first.
@@ -1394,6 +1394,95 @@ namespace Devart.Data.Oracle {
 
 		internal OracleDependencyException(string A_0, Exception A_1) : base(A_0, A_1)
 		{
+		}
+	}
+}
+
+namespace Devart.Data.Oracle {
+	using System.Data;
+	using System.Data.Common;
+
+	internal sealed class OracleDataSourceEnumerator : DbDataSourceEnumerator
+	{
+		private static OracleDataSourceEnumerator instance;
+
+		// <summary>Returns information about the reachable Oracle data sources.</summary>
+		public override DataTable GetDataSources()
+		{
+			// An empty server name is passed through. The columns are created even when no source
+			// is found, so callers always get the same schema.
+			return this.BuildDataSourceTable("");
+		}
+
+		// <summary>Returns information about the Oracle data sources found for the specified server.</summary>
+		// <param name="A_0">The name of the server to look up.</param>
+		public DataTable BuildDataSourceTable(string A_0)
+		{
+			DataTable dataTable = new DataTable("datasource");
+			DataColumn dataColumn = new DataColumn("InstanceName", typeof(string));
+			DataColumn dataColumn2 = new DataColumn("ServerName", typeof(string));
+			DataColumn dataColumn3 = new DataColumn("ServiceName", typeof(string));
+			DataColumn dataColumn4 = new DataColumn("Protocol", typeof(string));
+			DataColumn dataColumn5 = new DataColumn("Port", typeof(string));
+			dataTable.Columns.Add(dataColumn);
+			dataTable.Columns.Add(dataColumn2);
+			dataTable.Columns.Add(dataColumn3);
+			dataTable.Columns.Add(dataColumn4);
+			dataTable.Columns.Add(dataColumn5);
+			foreach (DataSourceInfo current in fs.d(A_0))
+			{
+				DataRow dataRow = dataTable.NewRow();
+				dataRow["InstanceName"] = current.InstanceName;
+				dataRow["ServerName"] = current.ServerName;
+				dataRow["ServiceName"] = current.ServiceName;
+				dataRow["Protocol"] = current.Protocol;
+				dataRow["Port"] = current.Port;
+				dataTable.Rows.Add(dataRow);
+			}
+			return dataTable;
+		}
+
+		// <summary>Gets the shared enumerator instance.</summary>
+		public static OracleDataSourceEnumerator GetInstance()
+		{
+			// The instance is created lazily with no locking, so concurrent first calls may create
+			// more than one instance.
+			if (instance == null)
+			{
+				instance = new OracleDataSourceEnumerator();
+			}
+			return instance;
+		}
+	}
+}
+
+namespace Devart.Data.Oracle {
+	// <summary>
+	// Describes a data source found by the enumerator.
+	// </summary>
+	internal class DataSourceInfo
+	{
+		public string InstanceName;
+
+		public string ServerName;
+
+		public string ServiceName;
+
+		public string Protocol;
+
+		public string Port;
+
+		/// <summary>
+		/// Every field starts as an empty string, never null, so rows built from an instance have
+		/// no null cells.
+		/// </summary>
+		public DataSourceInfo()
+		{
+			this.InstanceName = string.Empty;
+			this.ServerName = string.Empty;
+			this.ServiceName = string.Empty;
+			this.Protocol = string.Empty;
+			this.Port = string.Empty;
 		}
 	}
 }
