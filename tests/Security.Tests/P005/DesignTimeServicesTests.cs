@@ -86,7 +86,7 @@ namespace Security.Tests.P005
 
 			string sql = queries.GetColumnsQuery(ConnectionSchemaInfo.GetInstance(), (sb, schemaKey, tableKey) => sb.Append(" AND ").Append(tables.GetTableCondition(schemaKey, tableKey)));
 
-			Assert.Contains("WHERE TAB.OWNER = SYS_CONTEXT ('USERENV', 'SESSION_USER')\r\nAND TAB.DROPPED != 'YES' AND ((TAB.OWNER = SYS_CONTEXT('USERENV', 'CURRENT_SCHEMA') AND TAB.TABLE_NAME IN ('DEPT')) OR (TAB.OWNER = 'HR' AND TAB.TABLE_NAME IN ('EMP','O''NEIL')))", sql);
+			Assert.Contains("WHERE TAB.OWNER = SYS_CONTEXT ('USERENV', 'SESSION_USER')\r\nAND TAB.DROPPED != 'YES' AND ((TAB.OWNER = SYS_CONTEXT('USERENV', 'CURRENT_SCHEMA') AND TAB.TABLE_NAME IN (:t0)) OR (TAB.OWNER = :s0 AND TAB.TABLE_NAME IN (:t1,:t2)))", sql);
 			// The connection's own mapping (precision 1..4 to Int16) comes before the built-in ones it overlaps.
 			Assert.Contains("WHEN DATA_TYPE = 'NUMBER' AND DATA_SCALE = 0 AND DATA_PRECISION BETWEEN 1 AND 4 THEN 'int16'", sql);
 			Assert.Contains("WHEN DATA_TYPE = 'NUMBER' AND DATA_SCALE = 0 AND DATA_PRECISION BETWEEN 5 AND 9 THEN 'int'", sql);

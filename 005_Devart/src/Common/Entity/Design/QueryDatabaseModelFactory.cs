@@ -56,6 +56,7 @@ namespace Devart.Common.Entity.Design
             using (DbCommand command = dbConnection.CreateCommand())
             {
                 command.CommandText = columnsQuery;
+                queryBuilder.AddParameters(command);
                 using (DbDataReader reader = command.ExecuteReader())
                 {
                     while (reader.Read())
@@ -92,6 +93,7 @@ namespace Devart.Common.Entity.Design
             using (DbCommand command = dbConnection.CreateCommand())
             {
                 command.CommandText = GetForeignKeysSql(dbConnection, queryBuilder);
+                queryBuilder.AddParameters(command);
                 using (DbDataReader reader = command.ExecuteReader())
                 {
                     var foreignKeys = new Dictionary<string, ForeignKeyModel>();
@@ -143,6 +145,7 @@ namespace Devart.Common.Entity.Design
             using (DbCommand command = dbConnection.CreateCommand())
             {
                 command.CommandText = GetIndexesSql(dbConnection, queryBuilder);
+                queryBuilder.AddParameters(command);
                 List<IndexModel> wrongIndexes = null;
                 using (DbDataReader reader = command.ExecuteReader())
                 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data.Common;
 using System.Text;
 
 namespace Devart.Common.Entity.Design
@@ -26,31 +27,48 @@ namespace Devart.Common.Entity.Design
     }
 
     /// <summary>
-    /// "((schemaKey = 'HR' AND tableKey IN ('EMP','DEPT')) OR ...)" over the added tables; "1 = 0"
-    /// when none was added.
+    /// "((schemaKey = :s0 AND tableKey IN (:t0,:t1)) OR ...)" over the added tables; "1 = 0" when
+    /// none was added. The names are bound by AddParameters.
     /// </summary>
     public virtual string GetTableCondition(string schemaKey, string tableKey)
     {
       if (tables.Count == 0)
         return "1 = 0";
       var condition = new StringBuilder("(");
+      int s = 0, t = 0;
       foreach (KeyValuePair<string, List<string>> schema in tables)
       {
         if (condition.Length > 1)
           condition.Append(" OR ");
         condition.Append("(").Append(schemaKey).Append(" = ")
-          .Append(schema.Key.Length == 0 ? GetCurrentSchema() : Literal(schema.Key))
+          .Append(schema.Key.Length == 0 ? GetCurrentSchema() : ":s" + s++)
           .Append(" AND ").Append(tableKey).Append(" IN (");
         for (int i = 0; i < schema.Value.Count; i++)
-          condition.Append(i == 0 ? "" : ",").Append(Literal(schema.Value[i]));
+          condition.Append(i == 0 ? ":t" : ",:t").Append(t++);
         condition.Append("))");
       }
       return condition.Append(")").ToString();
     }
 
-    protected static string Literal(string value)
+    /// <summary>Binds the schema and table names that GetTableCondition's text names.</summary>
+    public void AddParameters(DbCommand command)
     {
-      return "'" + value.Replace("'", "''") + "'";
+      int s = 0, t = 0;
+      foreach (KeyValuePair<string, List<string>> schema in tables)
+      {
+        if (schema.Key.Length != 0)
+          AddParameter(command, "s" + s++, schema.Key);
+        foreach (string name in schema.Value)
+          AddParameter(command, "t" + t++, name);
+      }
+    }
+
+    private static void AddParameter(DbCommand command, string name, string value)
+    {
+      DbParameter parameter = command.CreateParameter();
+      parameter.ParameterName = name;
+      parameter.Value = value;
+      command.Parameters.Add(parameter);
     }
   }
 }
