@@ -1,4 +1,5 @@
 using System;
+using Devart.Common;
 using Devart.Data.Oracle;
 using Devart.DbMonitor;
 using Xunit;
@@ -23,8 +24,8 @@ namespace Security.Tests.P015
     {
       Assert.IsType<OracleException>(Record.Exception(step));
       QueryMessage execute = MonitorHookTests.Read(reader);
-      Assert.Equal(MonitorKind.Execute, execute.Kind);
-      Assert.Equal(MonitorKind.Error, MonitorHookTests.Read(reader).Kind);
+      Assert.Equal(MonitorEventTypeInternal.Execute, execute.Kind);
+      Assert.Equal(MonitorEventTypeInternal.Error, MonitorHookTests.Read(reader).Kind);
       return execute.Text;
     }
 

@@ -61,7 +61,7 @@ namespace Devart.Common
                     server.Transmit(monitorEvent);
         }
 
-        private QueryMessage Send(MonitorKind kind, MonitorTracePoint point, string text, IDbConnection connection, IDbCommand command)
+        private QueryMessage Send(MonitorEventTypeInternal kind, MonitorTracePoint point, string text, IDbConnection connection, IDbCommand command)
         {
             QueryMessage message = new QueryMessage();
             message.Code = (int)point;
@@ -83,59 +83,59 @@ namespace Devart.Common
 
         internal static void TraceEvent(MetaDataProvider provider, MonitorTracePoint point, object value)
         {
-            provider?.Send(MonitorKind.Custom, point, Convert.ToString(value), null, null);
+            provider?.Send(MonitorEventTypeInternal.Custom, point, Convert.ToString(value), null, null);
         }
 
         internal static void TraceEvent(MetaDataProvider provider, MonitorTracePoint point, string description, object value)
         {
-            provider?.Send(MonitorKind.Custom, point, description, value as IDbConnection, null);
+            provider?.Send(MonitorEventTypeInternal.Custom, point, description, value as IDbConnection, null);
         }
 
         internal static void TraceCommand(MetaDataProvider provider, MonitorTracePoint point, IDbCommand command, string text, int rowsAffected)
         {
-            QueryMessage query = provider?.Send(MonitorKind.Execute, point, text, command.Connection, command);
+            QueryMessage query = provider?.Send(MonitorEventTypeInternal.Execute, point, text, command.Connection, command);
             if (query != null && point == MonitorTracePoint.AfterEvent)
                 provider.Send(new ResultMessage { ParentId = query.ObjectId, ConnectionId = query.ConnectionId, Text = rowsAffected + " row(s) affected" });
         }
 
         internal static void TraceCommandText(MetaDataProvider provider, MonitorTracePoint point, IDbCommand command, string text)
         {
-            provider?.Send(MonitorKind.Execute, point, text, command.Connection, command);
+            provider?.Send(MonitorEventTypeInternal.Execute, point, text, command.Connection, command);
         }
 
         internal static void TraceException(MetaDataProvider provider, Exception exception, object sender)
         {
-            provider?.Send(MonitorKind.Error, MonitorTracePoint.AfterEvent, exception.Message, sender as IDbConnection ?? (sender as IDbCommand)?.Connection, sender as IDbCommand);
+            provider?.Send(MonitorEventTypeInternal.Error, MonitorTracePoint.AfterEvent, exception.Message, sender as IDbConnection ?? (sender as IDbCommand)?.Connection, sender as IDbCommand);
         }
 
         internal static void TraceConnectionOpened(MetaDataProvider provider, MonitorTracePoint point, IDbConnection connection)
         {
-            provider?.Send(MonitorKind.OpenConnection, point, "Open connection", connection, null);
+            provider?.Send(MonitorEventTypeInternal.OpenConnection, point, "Open connection", connection, null);
         }
 
         internal static void TraceConnectionClosed(MetaDataProvider provider, MonitorTracePoint point, IDbConnection connection)
         {
-            provider?.Send(MonitorKind.Disconnect, point, "Close connection", connection, null);
+            provider?.Send(MonitorEventTypeInternal.Disconnect, point, "Close connection", connection, null);
         }
 
         internal static void TraceConnectionDisposed(MetaDataProvider provider, MonitorTracePoint point, IDbConnection connection)
         {
-            provider?.Send(MonitorKind.Disconnect, point, "Dispose connection", connection, null);
+            provider?.Send(MonitorEventTypeInternal.Disconnect, point, "Dispose connection", connection, null);
         }
 
         internal static void TraceConnectionChanged(MetaDataProvider provider, MonitorTracePoint point, IDbConnection connection)
         {
-            provider?.Send(MonitorKind.Custom, point, "Change connection", connection, null);
+            provider?.Send(MonitorEventTypeInternal.Custom, point, "Change connection", connection, null);
         }
 
         internal static void TraceConnectionStarted(MetaDataProvider provider, MonitorTracePoint point, IDbConnection connection)
         {
-            provider?.Send(MonitorKind.OpenConnection, point, "Start connection", connection, null);
+            provider?.Send(MonitorEventTypeInternal.OpenConnection, point, "Start connection", connection, null);
         }
 
         internal static void TraceConnection(MetaDataProvider provider, MonitorTracePoint point, IDbConnection connection)
         {
-            provider?.Send(MonitorKind.OpenConnection, point, "Connection", connection, null);
+            provider?.Send(MonitorEventTypeInternal.OpenConnection, point, "Connection", connection, null);
         }
     }
 

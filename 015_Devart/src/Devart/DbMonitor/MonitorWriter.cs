@@ -70,22 +70,6 @@ namespace Devart.DbMonitor
         Finished = 1,
     }
 
-    /// <summary>
-    /// What a QueryMessage reports; values follow Devart.Common.MonitorEventTypeInternal.
-    /// </summary>
-    internal enum MonitorKind
-    {
-        OpenConnection = 0,
-        Disconnect = 1,
-        Prepare = 2,
-        Execute = 3,
-        BeginTransaction = 4,
-        Commit = 5,
-        Rollback = 6,
-        Error = 7,
-        Custom = 8,
-    }
-
     internal class ParameterItem
     {
         public string Name;

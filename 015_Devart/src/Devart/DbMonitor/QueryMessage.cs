@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Devart.Common;
 
 namespace Devart.DbMonitor
 {
@@ -12,11 +13,11 @@ namespace Devart.DbMonitor
         private int parentId;
         private int connectionId;
         private string text;
-        private MonitorKind kind;
+        private MonitorEventTypeInternal kind;
         private string userName;
         private int chunkSize;
         private string database;
-        private MonitorKind options;
+        private MonitorEventTypeInternal options;
         private string password;
         private string command;
         private List<ParameterItem> rows;
@@ -47,7 +48,7 @@ namespace Devart.DbMonitor
             writer.WriteString(UserName);
             writer.WriteInt32(ChunkSize);
             writer.WriteString(Database);
-            // Options shares the MonitorKind type with Kind and is sent as its integer value.
+            // Options shares the MonitorEventTypeInternal type with Kind and is sent as its integer value.
             writer.WriteInt32((int)Options);
             writer.WriteString(Password);
             writer.WriteString(Command);
@@ -76,11 +77,11 @@ namespace Devart.DbMonitor
             ParentId = reader.ReadInt32();
             ConnectionId = reader.ReadInt32();
             Text = reader.ReadString();
-            Kind = (MonitorKind)reader.ReadInt32();
+            Kind = (MonitorEventTypeInternal)reader.ReadInt32();
             UserName = reader.ReadString();
             ChunkSize = reader.ReadInt32();
             Database = reader.ReadString();
-            Options = (MonitorKind)reader.ReadInt32();
+            Options = (MonitorEventTypeInternal)reader.ReadInt32();
             Password = reader.ReadString();
             Command = reader.ReadString();
 
@@ -126,7 +127,7 @@ namespace Devart.DbMonitor
             set { text = value; }
         }
 
-        internal MonitorKind Kind
+        internal MonitorEventTypeInternal Kind
         {
             get { return kind; }
             set { kind = value; }
@@ -150,7 +151,7 @@ namespace Devart.DbMonitor
             set { database = value; }
         }
 
-        internal MonitorKind Options
+        internal MonitorEventTypeInternal Options
         {
             get { return options; }
             set { options = value; }

@@ -1,3 +1,4 @@
+using Devart.Common;
 namespace Devart.DbMonitor
 {
     /// <summary>
@@ -9,7 +10,7 @@ namespace Devart.DbMonitor
         private int id;
         private bool isExpanded;
         private string title;
-        private MonitorKind owner;
+        private MonitorEventTypeInternal owner;
         private string label;
         private TreeItem parent;
         private bool isHidden;
@@ -36,7 +37,7 @@ namespace Devart.DbMonitor
             set { title = value; }
         }
 
-        internal MonitorKind Owner
+        internal MonitorEventTypeInternal Owner
         {
             get { return owner; }
             set { owner = value; }
