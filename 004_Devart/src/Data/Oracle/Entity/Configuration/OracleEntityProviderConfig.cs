@@ -43,29 +43,6 @@ namespace Devart.Data.Oracle.Entity.Configuration
   }
 
   /// <summary>
-  /// The per-object settings of database scripts and migrations.
-  /// </summary>
-  public class OracleEntityProviderDatabaseScriptConfig : DbEntityProviderConfig
-  {
-    internal OracleEntityProviderDatabaseScriptConfig()
-    {
-      Schema = new OracleEntityProviderSchemaConfig();
-      Table = new OracleEntityProviderTableConfig();
-      Column = new OracleEntityProviderColumnConfig();
-      PrimaryKey = new OracleEntityProviderPrimaryKeyConfig();
-      ForeignKey = new OracleEntityProviderForeignKeyConfig();
-      Index = new OracleEntityProviderIndexConfig();
-    }
-
-    public OracleEntityProviderSchemaConfig Schema { get; private set; }
-    public OracleEntityProviderTableConfig Table { get; private set; }
-    public OracleEntityProviderColumnConfig Column { get; private set; }
-    public OracleEntityProviderPrimaryKeyConfig PrimaryKey { get; private set; }
-    public OracleEntityProviderForeignKeyConfig ForeignKey { get; private set; }
-    public OracleEntityProviderIndexConfig Index { get; private set; }
-  }
-
-  /// <summary>
   /// Settings of the tables that scripts and migrations create.
   /// </summary>
   public class OracleEntityProviderTableConfig : DbEntityProviderConfig
