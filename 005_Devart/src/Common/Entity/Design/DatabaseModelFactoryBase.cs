@@ -20,7 +20,7 @@ namespace Devart.Common.Entity.Design
         public DatabaseModelFactoryBase(ILoggerFactory loggerFactory)
         {
             // Loggers are made under the EF Core tools category.
-            ArgumentValidator.NotNull(loggerFactory, nameof (loggerFactory));
+            ArgumentValidator.ThrowIfNull(loggerFactory, nameof (loggerFactory));
             this.SetLogger(loggerFactory.CreateLogger("Microsoft.EntityFrameworkCore.Tools"));
         }
 
@@ -36,8 +36,8 @@ namespace Devart.Common.Entity.Design
 
         DatabaseModel IDatabaseModelFactory.Create(string connectionString, TableSelectionSet tableSelectionSet)
         {
-            ArgumentValidator.NotEmpty(connectionString, nameof (connectionString));
-            ArgumentValidator.NotNull(tableSelectionSet, nameof (tableSelectionSet));
+            ArgumentValidator.ThrowIfNullOrWhiteSpace(connectionString, nameof (connectionString));
+            ArgumentValidator.ThrowIfNull(tableSelectionSet, nameof (tableSelectionSet));
             return this.Create(connectionString, tableSelectionSet);
         }
 

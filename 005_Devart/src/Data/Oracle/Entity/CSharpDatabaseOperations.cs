@@ -48,8 +48,8 @@ namespace Devart.Data.Oracle.Entity
     /// <param name="storage">The provider storage.</param>
     public OracleSchemaQueries(OracleConnection connection, OracleStorage storage)
     {
-      ArgumentValidator.NotNull(connection, "connection");
-      ArgumentValidator.NotNull(storage, "storage");
+      ArgumentValidator.ThrowIfNull(connection, "connection");
+      ArgumentValidator.ThrowIfNull(storage, "storage");
 
       _connection = connection;
       _storage = storage;
@@ -899,8 +899,8 @@ namespace Devart.Data.Oracle.Entity
 
     private ConnectionSchemaInfo(OracleConnection connection, OracleStorage storage)
     {
-      ArgumentValidator.NotNull(connection, "connection");
-      ArgumentValidator.NotNull(storage, "storage");
+      ArgumentValidator.ThrowIfNull(connection, "connection");
+      ArgumentValidator.ThrowIfNull(storage, "storage");
 
       // Opens the connection unless the caller already has, and reads privileges immediately, so
       // constructing this class always queries the database.
