@@ -73,6 +73,12 @@ namespace Devart.Data.Oracle
       set { SetSetting("User Id", value); }
     }
 
+    /// <summary>The schema the connection works in: the user it logged on as.</summary>
+    public string GetUserName()
+    {
+      return UserId;
+    }
+
     [DefaultValue("")]
     [PasswordPropertyText(true)]
     public string Password

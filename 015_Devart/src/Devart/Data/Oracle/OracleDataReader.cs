@@ -204,6 +204,14 @@ namespace Devart.Data.Oracle
     public override int GetInt32(int ordinal) { return Get<int>(ordinal); }
     public override long GetInt64(int ordinal) { return Get<long>(ordinal); }
     public override string GetString(int ordinal) { return Get<string>(ordinal); }
+    public string GetString(string name) { return GetString(GetOrdinal(name)); }
+
+    /// <summary>A TIMESTAMP WITH TIME ZONE value; a plain timestamp is taken in the local zone.</summary>
+    public DateTimeOffset GetDateTimeOffset(int ordinal)
+    {
+      object value = GetValue(ordinal);
+      return value is DateTimeOffset ? (DateTimeOffset)value : new DateTimeOffset(Get<DateTime>(ordinal));
+    }
 
     public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length)
     {
