@@ -197,7 +197,6 @@ namespace Devart.Common.Entity
       /// When set, Guid constants stay literals instead of becoming parameters.
       /// </summary>
       public bool KeepGuidConstants() { return keepGuidConstants; }
-      public void SetKeepGuidConstants(bool value) { keepGuidConstants = value; }
 
       /// <summary>
       /// When set (the default), a row read back after INSERT/UPDATE is found by the ROWID that
@@ -381,7 +380,6 @@ namespace Devart.Common.Entity
       /// When set, queries on the migration history table go to the MigrationHistoryPrefix table.
       /// </summary>
       public bool UseCustomHistoryTable() { return useCustomHistoryTable; }
-      public void SetUseCustomHistoryTable(bool value) { useCustomHistoryTable = value; }
       private bool useCustomHistoryTable;
     }
 

@@ -253,12 +253,6 @@ namespace VelneNo.Editor
 			return wrapAtMargin;
 		}
 
-		public void SetWrapAtMargin(bool value)
-		{
-			wrapAtMargin = value;
-			UpdateWordWrap();
-		}
-
 		/// <summary>Lays the display lines out again after the wrap width changed.</summary>
 		public void UpdateWordWrap()
 		{
@@ -1137,11 +1131,6 @@ namespace VelneNo.Editor
 		private bool allowSplit;
 		private Splitter verticalSplitter;
 		private Splitter horizontalSplitter;
-
-		public void SetAllowSplit(bool value)
-		{
-			allowSplit = value;
-		}
 
 		public bool AllowVerticalSplit()
 		{

@@ -531,16 +531,6 @@ namespace VelneNo.Editor
 			}
 		}
 
-		public void AddKeyObserver(ObjectAction observer)
-		{
-			keyObservers.Add(observer);
-		}
-
-		public void RemoveKeyObserver(ObjectAction observer)
-		{
-			keyObservers.Remove(observer);
-		}
-
 		#endregion
 
 		#region Text and caret
