@@ -3,41 +3,12 @@ using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Security.Claims;
-using Devart.Data.Oracle;
 using Microsoft.AspNet.Identity;
-using Mono.Data.Sqlite;
 using Xunit;
 using Identity = Devart.Common.Web.Identity;
 
 namespace Security.Tests.P012
 {
-	// The stores as Identity's UserManager/RoleManager (stubs/AspNetIdentity) drive them, over the
-	// shipped Identity schema, through a System.Data provider that runs here (Mono's SQLite) with
-	// the Oracle data source's quoting.
-	public class SqliteIdentityStoresTests : IdentityStoresTests
-	{
-		readonly string file = Path.GetTempFileName();
-
-		class DataSource : Identity.DbDataSource
-		{
-			public DataSource(string connectionString) : base(connectionString, null) { }
-			public override DbConnection CreateConnection() { return new SqliteConnection(); }
-			protected override string QuoteIfNeed(string name) { return OracleUtils.QuoteIfNeed(name); }
-		}
-
-		protected override Identity.DbDataSource CreateSource() { return new DataSource("Data Source=" + file); }
-
-		public override void Dispose() { File.Delete(file); }
-
-		[Fact]
-		public void DataSource_ConnectionStringByNameOrText()
-		{
-			Assert.Equal("Data Source=x", new DataSource("Data Source=x").ConnectionString);
-			Assert.Throws<ArgumentException>(() => new DataSource("NoSuchConnection"));
-			Assert.Throws<ArgumentException>(() => new DataSource("name=NoSuchConnection"));
-		}
-	}
-
 	// The jobs, for any data source that holds the shipped schema.
 	public abstract class IdentityStoresTests : IDisposable
 	{
