@@ -99,22 +99,14 @@ namespace Security.Tests.P015Editor
         }
 
         [Fact]
-        public void DotAfterAnAliasListsTheTablesColumns()
+        public void CompleteWordOffersTheTablesAndAnAliasThatNamesNoTableGivesNoList()
         {
+            // The member list after "alias." is EditorControlTests.ADotAfterATableAliasListsItsColumns.
             SqlImageResources parser = Load();
             var emp = new CompletionItem("scott.emp");
             emp.Items.Add("ENAME");
             emp.Items.Add("SAL");
             ((SqlCompletionSource)parser.Provider).Items().Add(emp);
-
-            var request = new CompletionRequest { b = '.' };
-            int dot = Text[2].IndexOf("e.sal") + 1;
-            ((ISyntaxDocument)parser).Attach(Text[2], new Point(dot + 1, 2), request);   // after "e."
-            Assert.Equal(ParseStage.ListMembers, request.Stage);
-            Assert.Equal(new Point(dot + 1, 2), request.StartPosition);
-            var items = (INodeList)request.Items;
-            Assert.Equal(2, ((ICollection)items).Count);
-            Assert.Equal("ENAME", items.GetLevelAt(0).get_Name());
 
             // Complete-word inside a query offers the table names.
             var word = new CompletionRequest { Stage = ParseStage.CompleteWord, c = 1 };

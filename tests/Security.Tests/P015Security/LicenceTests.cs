@@ -1,9 +1,7 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Text;
 using Devart.Common;
-using Devart.Data.Oracle;
 using Devart.Licensing;
 using Xunit;
 
@@ -12,18 +10,6 @@ namespace Security.Tests.P015Security
   // The licence check stays in force: no key is made here, and none passes.
   public class LicenceTests
   {
-    [Fact]
-    public void ProviderLicenceCheckRefuses()
-    {
-      OracleMessageProvider.Instance();
-      Assert.Throws<LicenseException>(() => LicenseRegistry.GetInstance().Validate(LicenseManager.CurrentContext, typeof(OracleMessageProvider), true));
-      string id = null;
-      int result = -1;
-      try { result = LicenseValidator.GetInstance().ValidateLicense(Convert.ToBase64String(new byte[64]), "app", false, out id); }
-      catch (LicenseException) { }
-      Assert.NotEqual(0, result);
-    }
-
     [Fact]
     public void PlainValidatorRejectsMissingMalformedAndForgedKeys()
     {

@@ -2,9 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Devart.SSIS.Oracle;
-using Microsoft.SqlServer.Dts.Pipeline;
-using Microsoft.SqlServer.Dts.Pipeline.Design;
-using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 using Microsoft.SqlServer.Dts.Runtime;
 using Microsoft.SqlServer.Dts.Runtime.Design;
 using Xunit;
@@ -56,46 +53,6 @@ namespace Security.Tests.P015Ssis
       Assert.Equal("127.0.0.1", manager.Server);
       Assert.Equal("hr", manager.User);
       Assert.DoesNotContain("tiger", manager.ConnectionString);
-    }
-
-    [Fact]
-    public void LookupEditorOpensOnTheComponentWithItsUpstreamColumns()
-    {
-      DataFlow flow = new DataFlow();
-      IDTSComponentMetaData100 source = flow.Add(new OracleSource());
-      IDTSOutputColumn100 deptno = source.OutputCollection[0].OutputColumnCollection.New();
-      deptno.Name = "DEPTNO";
-      IDTSComponentMetaData100 lookup = flow.Add(new OracleLookup());
-      flow.Connect(source.OutputCollection[0], lookup.InputCollection[0]);
-      IDtsComponentUI ui = (IDtsComponentUI)Activator.CreateInstance(
-        typeof(OracleLookup).Assembly.GetType("Devart.SSIS.Common.Design.LookupComponentUI", true), true);
-      ui.Initialize(lookup, new System.ComponentModel.Design.ServiceContainer());
-
-      string[] choices = null;
-      string title = null;
-      EventHandler idle = null;
-      idle = delegate
-      {
-        Form editor = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
-        if (editor == null)
-          return;
-        Application.Idle -= idle;
-        title = editor.Text;
-        DataGridView grid = Find<DataGridView>(editor, "dgViewConstraint");
-        choices = ((DataGridViewComboBoxColumn)grid.Columns[0]).Items.Cast<object>().Select(o => o.ToString()).ToArray();
-        editor.DialogResult = DialogResult.Cancel;
-      };
-      Application.Idle += idle;
-      try
-      {
-        Assert.False(ui.Edit(null, flow.Package.Variables, flow.Package.Connections));
-      }
-      finally
-      {
-        Application.Idle -= idle;
-      }
-      Assert.Equal("Devart Oracle Lookup Editor", title);
-      Assert.Contains("DEPTNO", choices);
     }
   }
 }

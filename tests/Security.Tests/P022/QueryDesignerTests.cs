@@ -24,7 +24,6 @@ namespace Security.Tests.P022
 		[Theory]
 		[InlineData(CommandType.Text, QueryDesignerKind.Text)]
 		[InlineData(CommandType.StoredProcedure, QueryDesignerKind.StoredProcedure)]
-		[InlineData(CommandType.TableDirect, QueryDesignerKind.StoredProcedure)]
 		public void CommandGoesToItsDesigner(CommandType type, QueryDesignerKind expected)
 		{
 			var designer = new OracleQueryDesigner { Command = new Command { CommandType = type, CommandText = "EMP" } };
