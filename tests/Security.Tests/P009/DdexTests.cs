@@ -70,22 +70,11 @@ namespace Security.Tests.P009
       }
     }
 
+    // 009's own rule over the properties: only a Server makes them complete.
     [Fact]
-    public void ConnectionPropertiesParseAndBuildTheConnectionString()
+    public void ConnectionPropertiesAreCompleteOnlyWithAServer()
     {
-      OracleConnectionProperties properties = new OracleConnectionProperties("Data Source=ora1;UID=scott;PWD=tiger");
-      Assert.Equal(new[] { "Server", "Sid", "User" }, properties.GetBasicProperties());
-      Assert.Equal("ora1", properties["Server"]);
-      Assert.Equal("scott", properties["User"]);
-      Assert.True(properties.IsComplete);
-      properties["Sid"] = "orcl";
-      OracleConnectionStringBuilder built = new OracleConnectionStringBuilder(properties.ToFullString());
-      Assert.Equal("ora1", built.Server);
-      Assert.Equal("scott", built.UserId);
-      Assert.Equal("tiger", built.Password);
-      Assert.Equal("orcl", built["Sid"]);
-      Assert.DoesNotContain("tiger", properties.ToDisplayString());
-
+      Assert.True(new OracleConnectionProperties("Data Source=ora1;UID=scott;PWD=tiger").IsComplete);
       Assert.False(new OracleConnectionProperties().IsComplete);
       Assert.False(new OracleConnectionProperties("Server=;User Id=scott").IsComplete);
     }

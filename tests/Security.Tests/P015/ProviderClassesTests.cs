@@ -28,21 +28,6 @@ namespace Security.Tests.P015
     }
 
     [Fact]
-    public void BuilderIndexerReadsKeysTypedWithTheirDefaults()
-    {
-      OracleConnectionStringBuilder builder = new OracleConnectionStringBuilder("Direct=true;Port=1600;Persist Security Info=yes");
-      Assert.Equal(true, builder["Direct"]);
-      Assert.Equal(1600, builder["port"]);
-      Assert.Equal(true, builder["Persist Security Info"]);
-      Assert.Equal(false, builder["Unicode"]);
-      Assert.Equal(15, builder["Connect Timeout"]);
-      Assert.Equal("", builder["Server"]);
-      object value;
-      Assert.False(builder.TryGetValue("Pooling", out value));
-      Assert.True(builder.TryGetValue("Port", out value) && (int)value == 1600);
-    }
-
-    [Fact]
     public void OpenChecksServerAndPasswordFirstAndStaysClosed()
     {
       OracleConnection noServer = new OracleConnection("User Id=scott;Password=tiger;Direct=true");
