@@ -1,10 +1,9 @@
-using System.Data;
 using Devart.Data.Oracle;
 using Xunit;
 
 namespace Security.Tests.P015
 {
-  /// <summary>OracleTrace starts the session's SQL trace on the stand-in and lets go of a closed connection.</summary>
+  /// <summary>OracleTrace sends the statements that start the session's SQL trace and lets go of a closed connection.</summary>
   public class TraceTests : IClassFixture<OracleServerFixture>
   {
     private readonly OracleServerFixture server;
@@ -15,16 +14,22 @@ namespace Security.Tests.P015
     }
 
     [Fact]
-    public void EnablesTheSqlTraceAndDisposesAfterTheConnectionClosed()
+    public void EnablesTheSqlTraceAtTheBindsLevelAndDisposesAfterTheConnectionClosed()
     {
-      OracleConnection connection = new OracleConnection(server.ConnectionString());
-      connection.Open();
-      OracleTrace trace = new OracleTrace(connection) { TraceOptions = TraceOptions.LogBinds, TraceFileIdentifier = "load" };
-      trace.EnableTrace();
-      Assert.Equal(TraceFlags.Sql, trace.TraceFlags);
-      connection.Close();
-      trace.Dispose();
-      Assert.Null(trace.Connection);
+      MonitorHookTests.Listen(reader =>
+      {
+        OracleConnection connection = new OracleConnection(server.ConnectionString());
+        connection.Open();
+        MonitorHookTests.Read(reader);
+        MonitorHookTests.Read(reader);
+        OracleTrace trace = new OracleTrace(connection) { TraceOptions = TraceOptions.LogBinds, TraceFileIdentifier = "load" };
+        trace.EnableTrace();
+        Assert.Equal("ALTER session SET TRACEFILE_IDENTIFIER = 'load'", MonitorHookTests.Read(reader).Text);
+        Assert.Equal("ALTER SESSION SET EVENTS '10046 trace name context forever, level 4'", MonitorHookTests.Read(reader).Text);
+        connection.Close();
+        trace.Dispose();
+        Assert.Null(trace.Connection);
+      });
     }
   }
 }

@@ -129,7 +129,7 @@ namespace Security.Tests.P015Security
       RawSocketConnection connector = Connect(null, dir + "/user_enc.pem", SshAuthenticationType.PublicKey, null, "phrase");
       try { Echoes(connector, "encrypted key"); }
       finally { connector.Abort(); }
-      Assert.ThrowsAny<Exception>(() => Connect(null, dir + "/user_enc.pem", SshAuthenticationType.PublicKey, null, "not it"));
+      Assert.Equal("Invalid passphrase for the private key.", Assert.Throws<Exception>(() => Connect(null, dir + "/user_enc.pem", SshAuthenticationType.PublicKey, null, "not it")).Message);
     }
 
     // The server refuses a forward to a closed port: the open fails at once with its reason, and the
