@@ -4,13 +4,12 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Data;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
 using Devart.Common.Vs;
 using Devart.Data;
 using Devart.Data.Oracle;
 using Xunit;
+using ComObject = Security.Tests.P016.DesignerVerbTests.ComObject;
 
 namespace Security.Tests.P018
 {
@@ -19,18 +18,6 @@ namespace Security.Tests.P018
   // its nodes, dragged onto a form in a designer as the manager's drag does.
   public class DataSetManagerTests
   {
-    // EnvDTE's DTE and Project: the members the IDE abstraction reads, answered from a table.
-    private class ComObject : RealProxy
-    {
-      private readonly Func<string, object> member;
-      public ComObject(Type type, Func<string, object> member) : base(type) { this.member = member; }
-      public override IMessage Invoke(IMessage msg)
-      {
-        IMethodCallMessage call = (IMethodCallMessage)msg;
-        return new ReturnMessage(member(call.MethodName), null, 0, call.LogicalCallContext, call);
-      }
-    }
-
     private static OracleDataSet CustomersDataSet()
     {
       OracleDataSet dataSet = new OracleDataSet();
@@ -45,9 +32,9 @@ namespace Security.Tests.P018
     public void DraggingATableOrItsColumnsCreatesBoundControls()
     {
       // The active project, a C# one, whose naming rule the new components' names follow.
-      object project = new ComObject(typeof(EnvDTE.Project), name => name == "get_Name" ? "Shop" : name == "get_Kind" ? "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}" : null).GetTransparentProxy();
-      DataSetManagerControl.Ide = (EnvDTE.DTE)new ComObject(typeof(EnvDTE.DTE),
-        name => name == "get_ActiveSolutionProjects" ? new object[] { project } : null).GetTransparentProxy();
+      // EnvDTE's DTE and Project: the members the IDE abstraction reads, answered from a table.
+      object project = ComObject.Make<EnvDTE.Project>((name, args) => name == "get_Name" ? "Shop" : name == "get_Kind" ? "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}" : null);
+      DataSetManagerControl.Ide = ComObject.Make<EnvDTE.DTE>((name, args) => name == "get_ActiveSolutionProjects" ? new object[] { project } : null);
       using (DesignSurface surface = new DesignSurface(typeof(Form)))
       {
         IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
