@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Devart.Data.Oracle;
 using Samples;
@@ -19,37 +18,25 @@ namespace Security.Tests.P024
 
     public CursorFieldOracleTests(OracleServerFixture server) { this.server = server; }
 
-    private static T Field<T>(object owner, string name)
-    {
-      return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-    }
-
     [Fact]
     public void FillShowsEachDepartmentsEmployeesAndUpdateWritesBothTables()
     {
       using (MainForm main = new MainForm(server.ConnectionString()))
       {
-        main.Show();
-        ListBox demos = main.Controls.OfType<ListBox>().Single();
-        demos.SelectedIndex = demos.Items.Cast<Demo>().ToList().FindIndex(d => d is CursorFieldDemo);
-        main.Controls.OfType<Button>().Single(b => b.Text == "Connect").PerformClick();
-        main.Controls.OfType<Button>().Single(b => b.Text == "Create").PerformClick();
+        CursorFieldDemoControl demo = DemoBrowser.Start<CursorFieldDemo, CursorFieldDemoControl>(main);
+        DemoBrowser.Field<Button>(demo, "btFill").PerformClick();
         Application.DoEvents();
-
-        CursorFieldDemoControl demo = (CursorFieldDemoControl)main.Controls.OfType<Panel>().Single().Controls[0];
-        Field<Button>(demo, "btFill").PerformClick();
-        Application.DoEvents();
-        DataSet data = Field<DataSet>(demo, "dataSet");
+        DataSet data = DemoBrowser.Field<DataSet>(demo, "dataSet");
         DataTable dept = data.Tables["Dept"], emp = data.Tables["DeptEmp"];
         Assert.Equal(4, dept.Rows.Count);
         DataRow accounting = dept.Select("DEPTNO = 10").Single();
         DataRow[] staff = accounting.GetChildRows(dept.ChildRelations[0]);
         Assert.NotEmpty(staff);
         Assert.All(staff, e => Assert.Equal(10m, e["DEPTNO"]));
-        Assert.Equal(staff.Length, Field<DataGrid>(demo, "detailGrid").BindingContext[data, "Dept.DeptEmp"].Count);
+        Assert.Equal(staff.Length, DemoBrowser.Field<DataGrid>(demo, "detailGrid").BindingContext[data, "Dept.DeptEmp"].Count);
         accounting["LOC"] = "BOSTON";
         staff[0]["SAL"] = 1234m;
-        Field<Button>(demo, "btUpdate").PerformClick();
+        DemoBrowser.Field<Button>(demo, "btUpdate").PerformClick();
         object empno = staff[0]["EMPNO"];
         using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
         {

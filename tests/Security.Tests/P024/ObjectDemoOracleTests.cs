@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Devart.Data.Oracle;
 using Samples;
@@ -24,14 +23,7 @@ namespace Security.Tests.P024
     {
       using (MainForm main = new MainForm(server.ConnectionString()))
       {
-        main.Show();
-        ListBox demos = main.Controls.OfType<ListBox>().Single();
-        demos.SelectedIndex = demos.Items.Cast<Demo>().ToList().FindIndex(d => d is ObjectDemo);
-        main.Controls.OfType<Button>().Single(b => b.Text == "Connect").PerformClick();
-        main.Controls.OfType<Button>().Single(b => b.Text == "Create").PerformClick();
-        Application.DoEvents();
-
-        ObjectDemoControl demo = (ObjectDemoControl)main.Controls.OfType<Panel>().Single().Controls[0];
+        ObjectDemoControl demo = DemoBrowser.Start<ObjectDemo, ObjectDemoControl>(main);
         demo.Controls.OfType<Button>().Single(b => b.Text == "Fill").PerformClick();
         Application.DoEvents();
         DataTable rows = (DataTable)demo.Controls.OfType<DataGridView>().Single().DataSource;
