@@ -109,7 +109,7 @@ namespace Devart.Data.Oracle.Entity
     /// <param name="connection">A <see cref="DbConnection"/> object.</param>
     /// <param name="commandTimeout">A <see cref="Nullable{T}"/>(<see cref="Int32"/>).</param>
     /// <param name="storeItemCollection">Represents the storage model (SSDL).</param>
-    public void CreateDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
+    protected override void DbCreateDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
     {
       // The connection overload resolves the manifest from the server itself, so the connection
       // has to be reachable.
@@ -117,7 +117,7 @@ namespace Devart.Data.Oracle.Entity
       scriptExecutor.ExecuteCreate();
     }
 
-    public string CreateDatabaseScript(string providerManifestToken, StoreItemCollection storeItemCollection)
+    protected override string DbCreateDatabaseScript(string providerManifestToken, StoreItemCollection storeItemCollection)
     {
       // Script generation needs no connection; the manifest token alone picks the server version.
       OracleDdlGenerator2 scriptExecutor = new OracleDdlGenerator2(storeItemCollection, GetEntityProviderManifest(providerManifestToken));
@@ -130,7 +130,7 @@ namespace Devart.Data.Oracle.Entity
     /// <param name="connection">A <see cref="DbConnection"/> object.</param>
     /// <param name="commandTimeout">A <see cref="Nullable{T}"/>(<see cref="Int32"/>).</param>
     /// <param name="storeItemCollection">Represents the storage model (SSDL).</param>
-    public void DeleteDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
+    protected override void DbDeleteDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
     {
       new OracleDdlGenerator2(storeItemCollection, connection, commandTimeout, GetEntityProviderManifest(connection)).ExecuteDrop();
     }
@@ -141,7 +141,7 @@ namespace Devart.Data.Oracle.Entity
     /// <param name="connection">A <see cref="DbConnection"/> object.</param>
     /// <param name="commandTimeout">A <see cref="Nullable{T}"/>(<see cref="Int32"/>).</param>
     /// <param name="storeItemCollection">Represents the storage model (SSDL).</param>
-    public bool DatabaseExists(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
+    protected override bool DbDatabaseExists(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
     {
       // Existence is reported as the result of SupportsIdentity on the generator.
       return new OracleDdlGenerator2(storeItemCollection, connection, commandTimeout, GetEntityProviderManifest(connection)).SupportsIdentity();

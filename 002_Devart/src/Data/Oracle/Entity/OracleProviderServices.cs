@@ -209,6 +209,10 @@ namespace Devart.Data.Oracle.Entity
     protected override Version ParseServerVersion(string versionHint)
     {
       string checkedServerVersion = OracleUtils.NormalizeServerVersion(versionHint);
+      // An Oracle release has five numbers (11.2.0.1.0); System.Version takes four at most.
+      string[] parts = checkedServerVersion == null ? null : checkedServerVersion.Split('.');
+      if (parts != null && parts.Length > 4)
+        checkedServerVersion = string.Join(".", parts, 0, 4);
       return base.ParseServerVersion(checkedServerVersion);
     }
 

@@ -1,7 +1,9 @@
 namespace System.Data.Common.CommandTrees
 {
     using System;
+    using System.Data.Metadata.Edm;
     using Devart.Common.Entity;
+    using Devart.Data.Oracle.Entity;
 
     /// <summary>
     /// The Oracle translator of query trees: store functions live in the namespace "Devart.Data.Oracle",
@@ -19,6 +21,18 @@ namespace System.Data.Common.CommandTrees
         protected override string StoreNamespace
         {
             get { return "Devart.Data.Oracle"; }
+        }
+
+        /// <summary>
+        /// Constants, parameters and columns carry their Oracle store type (OracleEntityTypeMapper)
+        /// as the database-specific flags that the literal formatter and parameter builder read.
+        /// </summary>
+        protected override PrimitiveKind GetStorageType(TypeUsage typeUsage, out int precedence)
+        {
+            PrimitiveKind kind = base.GetStorageType(typeUsage, out precedence);
+            if (kind != PrimitiveKind.Collection)
+                precedence = (int)typeUsage.GetStoreType((OracleServerVersionBase)ProviderSettings);
+            return kind;
         }
 
         /// <summary>
