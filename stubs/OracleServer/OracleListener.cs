@@ -22,6 +22,8 @@ namespace OracleServer
     private Thread acceptThread;
     public readonly SqlEngine Engine;
     public TextWriter Log;
+    /// <summary>When set, each statement text a client sends is written here as it arrives.</summary>
+    public TextWriter StatementLog;
 
     /// <summary>Port 0 picks a free port; logins are user/password pairs.</summary>
     public OracleListener(int port, string databasePath, params string[] logins)
@@ -63,7 +65,7 @@ namespace OracleServer
       try
       {
         client.NoDelay = true;
-        new ServerSession(Engine, client.GetStream(), Log).Run();
+        new ServerSession(Engine, client.GetStream(), Log) { StatementLog = StatementLog }.Run();
       }
       catch (Exception ex)
       {
@@ -112,6 +114,7 @@ namespace OracleServer
     private readonly WireWriter output;
     private byte commandType;   // the executed statement's command type, for its status block
     private readonly TextWriter log;
+    public TextWriter StatementLog;
     private readonly Dictionary<int, Cursor> cursors = new Dictionary<int, Cursor>();
     private int nextCursor = 1;
     private SqlSession sql;
@@ -453,6 +456,7 @@ namespace OracleServer
       try
       {
         if (sqlBytes != null) { cursor.Sql = Encoding.UTF8.GetString(sqlBytes); cursor.Described = false; }
+        if (sqlBytes != null && StatementLog != null) lock (StatementLog) StatementLog.WriteLine(cursor.Sql);
         // A cursor an OPEN ... FOR made has its rows and no SQL: a query to fetch from.
         if (cursor.Sql == null && cursor.Result == null) throw new OraException(1001, "invalid cursor");
         bool query = cursor.Sql == null || SqlSession.IsQuery(cursor.Sql);

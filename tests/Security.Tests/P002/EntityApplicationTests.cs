@@ -1,0 +1,223 @@
+extern alias EF4;
+extern alias F003;
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.EntityClient;
+using System.Data.Metadata.Edm;
+using System.Data.Objects;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Devart.Data.Oracle;
+using F003::Devart.Data.Oracle.Entity;
+using OracleServer;
+using Xunit;
+
+namespace Security.Tests.P002
+{
+  // The model's CLR class: Entity Framework 4 maps classes by name, and only top-level ones.
+  public class Dept
+  {
+    public int Deptno { get; set; }
+    public string Dname { get; set; }
+    public string Loc { get; set; }
+  }
+
+  // EF1-5 applications on System.Data.Entity: an ObjectContext over a model's csdl/ssdl/msl files, its
+  // EntityConnection over an OracleConnection (the factory's connection runs the licence check), the
+  // provider registered under system.data in the application's own app.config, against the stand-in.
+  // Mono's System.Data.Entity is built without Entity Framework's schema resources (no .xsd): its
+  // SomSchemaSetHelper.AddXmlSchemaToSet gets null from GetManifestResourceStream and XmlSchema.Read
+  // throws NullReferenceException, so no model loads. Mono raises AppDomain.ResourceResolve for them;
+  // the application answers with EntityFramework.dll of the EntityFramework package, which carries the
+  // same schemas under the same names (loaded reflection-only, so nothing takes it for EF 4.3+).
+  public class EntityApplicationTests : IDisposable
+  {
+    const string Csdl = @"<Schema Namespace=""ScottModel"" Alias=""Self"" xmlns=""http://schemas.microsoft.com/ado/2008/09/edm"">
+  <EntityContainer Name=""ScottEntities""><EntitySet Name=""Depts"" EntityType=""ScottModel.Dept"" /></EntityContainer>
+  <EntityType Name=""Dept""><Key><PropertyRef Name=""Deptno"" /></Key>
+    <Property Name=""Deptno"" Type=""Int32"" Nullable=""false"" /><Property Name=""Dname"" Type=""String"" MaxLength=""14"" /><Property Name=""Loc"" Type=""String"" MaxLength=""13"" />
+  </EntityType>
+</Schema>";
+    const string Ssdl = @"<Schema Namespace=""ScottModel.Store"" Alias=""Self"" Provider=""Devart.Data.Oracle"" ProviderManifestToken=""Oracle, 11.2.0"" xmlns=""http://schemas.microsoft.com/ado/2009/02/edm/ssdl"">
+  <EntityContainer Name=""ScottStore""><EntitySet Name=""DEPT"" EntityType=""ScottModel.Store.DEPT"" Schema=""SCOTT"" /></EntityContainer>
+  <EntityType Name=""DEPT""><Key><PropertyRef Name=""DEPTNO"" /></Key>
+    <Property Name=""DEPTNO"" Type=""int"" Nullable=""false"" /><Property Name=""DNAME"" Type=""VARCHAR2"" MaxLength=""14"" /><Property Name=""LOC"" Type=""VARCHAR2"" MaxLength=""13"" />
+  </EntityType>
+</Schema>";
+    const string Msl = @"<Mapping Space=""C-S"" xmlns=""http://schemas.microsoft.com/ado/2008/09/mapping/cs"">
+  <EntityContainerMapping StorageEntityContainer=""ScottStore"" CdmEntityContainer=""ScottEntities"">
+    <EntitySetMapping Name=""Depts""><EntityTypeMapping TypeName=""ScottModel.Dept""><MappingFragment StoreEntitySet=""DEPT"">
+      <ScalarProperty Name=""Deptno"" ColumnName=""DEPTNO"" /><ScalarProperty Name=""Dname"" ColumnName=""DNAME"" /><ScalarProperty Name=""Loc"" ColumnName=""LOC"" />
+    </MappingFragment></EntityTypeMapping></EntitySetMapping>
+  </EntityContainerMapping>
+</Mapping>";
+    const string Factories = @"<system.data><DbProviderFactories><remove invariant=""Devart.Data.Oracle"" />
+  <add name=""Oracle"" invariant=""Devart.Data.Oracle"" description=""Oracle"" type=""Devart.Data.Oracle.OracleProviderFactory, Devart.Data.Oracle"" />
+</DbProviderFactories></system.data>";
+
+    private readonly string folder = Path.Combine(Path.GetTempPath(), "ef4-" + Guid.NewGuid().ToString("N"));
+    private readonly OracleListener server;
+    private readonly Statements statements = new Statements();
+
+    public EntityApplicationTests()
+    {
+      Directory.CreateDirectory(folder);
+      File.WriteAllText(Path.Combine(folder, "Scott.csdl"), Csdl);
+      File.WriteAllText(Path.Combine(folder, "Scott.ssdl"), Ssdl);
+      File.WriteAllText(Path.Combine(folder, "Scott.msl"), Msl);
+      server = new OracleListener(0, Path.Combine(folder, "scott.db"), "scott/tiger") { StatementLog = statements };
+      server.Start();
+      Execute("CREATE TABLE DEPT (DEPTNO NUMBER(10) PRIMARY KEY, DNAME VARCHAR2(14), LOC VARCHAR2(13))",
+        "INSERT INTO DEPT VALUES (10, 'ACCOUNTING', 'NEW YORK')", "INSERT INTO DEPT VALUES (30, 'SALES', 'CHICAGO')");
+    }
+
+    public void Dispose()
+    {
+      server.Dispose();
+      try { Directory.Delete(folder, true); } catch (IOException) { }
+    }
+
+    private string ConnectionString
+    {
+      get { return "Direct=true;Server=127.0.0.1;Port=" + server.Port + ";SID=orcl;User Id=scott;Password=tiger;Pooling=false"; }
+    }
+
+    private List<string> Execute(params string[] sql)
+    {
+      var rows = new List<string>();
+      using (var connection = new OracleConnection(ConnectionString))
+      {
+        connection.Open();
+        foreach (string text in sql)
+          using (DbDataReader reader = new OracleCommand(text, connection).ExecuteReader())
+            while (reader.Read())
+              rows.Add(string.Join(" ", Enumerable.Range(0, reader.FieldCount).Select(i => reader.GetValue(i))));
+      }
+      return rows;
+    }
+
+    /// <summary>The statements the stand-in received, one item each.</summary>
+    private class Statements : StringWriter
+    {
+      public readonly List<string> Items = new List<string>();
+      public override void WriteLine(string value) { lock (Items) Items.Add(value); }
+    }
+
+    private string[] Sent(string start)
+    {
+      lock (statements.Items)
+        return statements.Items.Where(s => s.StartsWith(start)).ToArray();
+    }
+
+    /// <summary>Runs the job in a domain of its own whose app.config holds the factory and the given section.</summary>
+    private string[] Run(string job, string section = "")
+    {
+      string config = Path.Combine(folder, job + ".config");
+      File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><configSections><section name=\"Devart.Data.Oracle.Entity\" " +
+        "type=\"Devart.Data.Oracle.Entity.Configuration.OracleEntityProviderConfigurationSection, Devart.Data.Oracle.Entity.EF4\" />" +
+        "</configSections>" + section + Factories + "</configuration>");
+      AppDomainSetup setup = AppDomain.CurrentDomain.SetupInformation;
+      setup.ConfigurationFile = config;
+      AppDomain domain = AppDomain.CreateDomain("ef4-" + job, null, setup);
+      try
+      {
+        var application = (Application)domain.CreateInstanceAndUnwrap(typeof(Application).Assembly.FullName, typeof(Application).FullName);
+        return application.Run(job, ConnectionString, folder);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+    }
+
+    public class Application : MarshalByRefObject
+    {
+      public string[] Run(string job, string connectionString, string folder)
+      {
+        string schemas = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EntityFramework.dll");
+        AppDomain.CurrentDomain.ResourceResolve += (sender, e) => e.Name.StartsWith("System.Data.Resources.") ? Assembly.ReflectionOnlyLoadFrom(schemas) : null;
+        var workspace = new MetadataWorkspace(new[] { "Scott.csdl", "Scott.ssdl", "Scott.msl" }.Select(f => Path.Combine(folder, f)), new[] { typeof(Dept).Assembly });
+        using (var context = new ObjectContext(new EntityConnection(workspace, new OracleConnection(connectionString))) { DefaultContainerName = "ScottEntities" })
+          return ((IEnumerable<string>)GetType().GetMethod(job).Invoke(this, new object[] { context })).ToArray();
+      }
+
+      public IEnumerable<string> Query(ObjectContext context)
+      {
+        var linq = context.CreateObjectSet<Dept>("Depts").Where(d => d.Dname.StartsWith("ACC") || d.Deptno > 20).OrderBy(d => d.Loc);
+        foreach (Dept d in linq)
+          yield return d.Deptno + " " + d.Dname + " " + d.Loc;
+        var esql = context.CreateQuery<DbDataRecord>("SELECT d.Dname FROM ScottEntities.Depts AS d WHERE d.Deptno < @max", new ObjectParameter("max", 20));
+        foreach (DbDataRecord record in esql)
+          yield return record.GetString(0);
+      }
+
+      public IEnumerable<string> Save(ObjectContext context)
+      {
+        ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
+        depts.AddObject(new Dept { Deptno = 20, Dname = "RESEARCH", Loc = "DALLAS" });
+        yield return "inserted " + context.SaveChanges();
+        depts.Single(d => d.Deptno == 20).Loc = "BOSTON";
+        yield return "updated " + context.SaveChanges();
+        depts.DeleteObject(depts.Single(d => d.Deptno == 10));
+        yield return "deleted " + context.SaveChanges();
+      }
+
+      public IEnumerable<string> Database(ObjectContext context)
+      {
+        yield return context.CreateDatabaseScript();
+        yield return "exists " + context.DatabaseExists();
+        context.DeleteDatabase();
+        yield return "after delete " + context.DatabaseExists();
+        context.CreateDatabase();
+        yield return "after create " + context.DatabaseExists() + ", rows " + context.CreateObjectSet<Dept>("Depts").Count();
+      }
+
+      public IEnumerable<string> Functions(ObjectContext context)
+      {
+        ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
+        foreach (decimal? length in depts.Where(d => OracleFunctions.Lower(d.Dname) == "sales").Select(d => OracleFunctions.Length(d.Loc)))
+          yield return "length " + length;
+        yield return "max " + depts.GroupBy(d => 1).Select(g => OracleAggregateFunctions.Max(g.Select(d => (decimal)d.Deptno))).Single();
+      }
+    }
+
+    [Fact]
+    public void LinqAndEntitySqlQueriesReturnRows()
+    {
+      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING" }, Run("Query"));
+      string[] queries = Sent("SELECT");
+      Assert.Contains(queries, q => q.Contains("FROM SCOTT.DEPT \"Extent1\"") && q.Contains("ORDER BY \"Extent1\".LOC ASC"));
+      Assert.Contains(queries, q => q.Contains("\"Extent1\".DEPTNO < :max"));
+    }
+
+    [Fact]
+    public void SaveChangesInsertsUpdatesAndDeletesWithParameters()
+    {
+      Assert.Equal(new[] { "inserted 1", "updated 1", "deleted 1" }, Run("Save"));
+      Assert.Equal(new[] { "20 RESEARCH BOSTON", "30 SALES CHICAGO" }, Execute("SELECT DEPTNO, DNAME, LOC FROM DEPT ORDER BY DEPTNO"));
+      Assert.Matches(@"^INSERT INTO SCOTT\.DEPT\s*\(DEPTNO, DNAME, LOC\)\s*VALUES \(:p0, :p1, :p2\)", Sent("INSERT INTO SCOTT").Single());
+      Assert.Matches(@"^UPDATE SCOTT\.DEPT\s*SET LOC = :p0\s*WHERE DEPTNO = :p1", Sent("UPDATE").Single());
+      Assert.Matches(@"^DELETE FROM SCOTT\.DEPT\s*WHERE DEPTNO = :p0", Sent("DELETE").Single());
+    }
+
+    [Fact]
+    public void DatabaseIsScriptedCreatedFoundAndDeleted()
+    {
+      string[] lines = Run("Database");
+      Assert.Contains("CREATE TABLE SCOTT.DEPT", lines[0]);
+      Assert.Contains("DNAME VARCHAR2(14 CHAR) NULL", lines[0]);
+      Assert.Contains("CONSTRAINT PK_DEPT PRIMARY KEY (DEPTNO)", lines[0]);
+      Assert.Equal(new[] { "exists True", "after delete False", "after create True, rows 0" }, lines.Skip(1));
+    }
+
+    [Fact]
+    public void FunctionsOf003BecomeOracleFunctions()
+    {
+      Assert.Equal(new[] { "length 7", "max 30" }, Run("Functions"));
+      Assert.Contains(Sent("SELECT"), q => q.Contains("LENGTH(\"Extent1\".LOC)") && q.Contains("LOWER(\"Extent1\".DNAME)"));
+      Assert.Contains(Sent("SELECT"), q => q.Contains("MAX("));
+    }
+  }
+}
