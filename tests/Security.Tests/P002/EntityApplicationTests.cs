@@ -213,6 +213,16 @@ namespace Security.Tests.P002
     }
 
     [Fact]
+    public void ConfigSectionOptionsChangeTheSql()
+    {
+      string section = "<Devart.Data.Oracle.Entity><Workarounds IgnoreSchemaName=\"true\" /></Devart.Data.Oracle.Entity>";
+      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING" }, Run("Query", section));
+      string[] queries = Sent("SELECT \"Extent1\"");
+      Assert.Equal(2, queries.Length);
+      Assert.All(queries, q => Assert.Contains("FROM DEPT \"Extent1\"", q));
+    }
+
+    [Fact]
     public void FunctionsOf003BecomeOracleFunctions()
     {
       Assert.Equal(new[] { "length 7", "max 30" }, Run("Functions"));

@@ -518,9 +518,12 @@ namespace System.Data.Common.CommandTrees
             else
             {
                 // A table with no defining query is named from its Table metadata and falls back
-                // to the entity set name when that is empty. Its schema is set only when Schema is
-                // present and non-null.
-                if (expression.MetadataProperties.TryGetValue("Schema", false, out property))
+                // to the entity set name when that is empty. Its schema comes from Schema, as the
+                // workarounds IgnoreSchemaName and IgnoreDboSchemaName leave it (EdmExtensions).
+                EntitySet entitySet = expression as EntitySet;
+                if (entitySet != null)
+                    scanExpression.SetSchema(entitySet.GetSchemaName());
+                else if (expression.MetadataProperties.TryGetValue("Schema", false, out property))
                     if (property.Value != null)
                         scanExpression.SetSchema(property.Value as string);
                 string tableName = null;
