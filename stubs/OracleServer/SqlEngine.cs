@@ -587,6 +587,8 @@ namespace OracleServer
       string t = (declared ?? "").ToUpperInvariant();
       Match size = Regex.Match(t, @"\(\s*(\d+)\s*(?:,\s*(-?\d+)\s*)?\)");
       int n = size.Success ? int.Parse(size.Groups[1].Value) : 0;
+      // The reader names an expression column "BLOB" when its first value is NULL: other values decide.
+      if (t == "BLOB" && rows.Exists(r => r[index] != null && !(r[index] is byte[]))) t = "";
       // LOB and LONG columns say so (their values travel whole, as the client defines them).
       if (t == "BLOB") { c.Type = 113; c.Length = 4000; return c; }
       if (t.StartsWith("CLOB") || t.StartsWith("NCLOB")) { c.Type = 112; c.Length = 4000; return c; }

@@ -174,6 +174,36 @@ namespace Security.Tests.P002
         yield return "after create " + context.DatabaseExists() + ", rows " + context.CreateObjectSet<Dept>("Depts").Count();
       }
 
+      // The store-schema queries of the model wizard: Entity Framework's SchemaInformation model
+      // over the provider's store schema (.ssdl) and its mapping (.msl).
+      public IEnumerable<string> StoreSchema(ObjectContext context)
+      {
+        DbConnection connection = ((EntityConnection)context.Connection).StoreConnection;
+        DbProviderServices services = DbProviderServices.GetProviderServices(connection);
+        DbProviderManifest manifest = services.GetProviderManifest(services.GetProviderManifestToken(connection));
+        var conceptual = new EdmItemCollection(new[] { manifest.GetInformation(DbProviderManifest.ConceptualSchemaDefinition) });
+        var store = new StoreItemCollection(new[] { manifest.GetInformation(DbProviderManifest.StoreSchemaDefinition) });
+        var workspace = new MetadataWorkspace();
+        workspace.RegisterItemCollection(conceptual);
+        workspace.RegisterItemCollection(store);
+        workspace.RegisterItemCollection(new System.Data.Mapping.StorageMappingItemCollection(conceptual, store, new[] { manifest.GetInformation(DbProviderManifest.StoreSchemaMapping) }));
+        using (var schema = new EntityConnection(workspace, connection))
+        {
+          schema.Open();
+          foreach (string query in new[] {
+            "SELECT c.Parent.Name, c.Name, c.ColumnType.TypeName, c.ColumnType.MaxLength, c.IsNullable FROM SchemaInformation.TableColumns AS c ORDER BY c.Parent.Name, c.Ordinal",
+            "SELECT k.Parent.Name, k.Name FROM OFTYPE(SchemaInformation.TableConstraints, Store.PrimaryKeyConstraint) AS k",
+            "SELECT f.Constraint.Name, f.FromColumn.Name, f.ToColumn.Parent.Name FROM SchemaInformation.TableForeignKeys AS f" })
+          {
+            EntityCommand command = schema.CreateCommand();
+            command.CommandText = query;
+            using (DbDataReader reader = command.ExecuteReader(System.Data.CommandBehavior.SequentialAccess))
+              while (reader.Read())
+                yield return string.Join(" ", Enumerable.Range(0, reader.FieldCount).Select(i => reader.GetValue(i)));
+          }
+        }
+      }
+
       public IEnumerable<string> Functions(ObjectContext context)
       {
         ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
@@ -210,6 +240,15 @@ namespace Security.Tests.P002
       Assert.Contains("DNAME VARCHAR2(14 CHAR) NULL", lines[0]);
       Assert.Contains("CONSTRAINT PK_DEPT PRIMARY KEY (DEPTNO)", lines[0]);
       Assert.Equal(new[] { "exists True", "after delete False", "after create True, rows 0" }, lines.Skip(1));
+    }
+
+    [Fact]
+    public void StoreSchemaQueriesReturnTheServersTablesAndColumns()
+    {
+      Execute("CREATE TABLE EMP (EMPNO NUMBER(4) PRIMARY KEY, ENAME VARCHAR2(10), SAL NUMBER(7,2), DEPTNO NUMBER(10) REFERENCES DEPT (DEPTNO))");
+      Assert.Equal(new[] { "DEPT DEPTNO int  False", "DEPT DNAME VARCHAR2 14 True", "DEPT LOC VARCHAR2 13 True",
+        "EMP EMPNO int16  False", "EMP ENAME VARCHAR2 10 True", "EMP SAL decimal  True", "EMP DEPTNO int  True",
+        "DEPT PK_DEPT", "EMP PK_EMP", "FK_EMP_0 DEPTNO DEPT" }, Run("StoreSchema"));
     }
 
     [Fact]

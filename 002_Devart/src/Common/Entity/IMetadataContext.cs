@@ -66,10 +66,12 @@ namespace Devart.Common.Entity
 
         /// <summary>
         /// Quoted name of a table for FROM and for the DML statements: schema.table, or the table
-        /// alone when no schema is set.
+        /// alone when no schema is set; an entity set with a defining query is that query.
         /// </summary>
         internal string GenerateTableName(TableDefinition table)
         {
+            if (!string.IsNullOrEmpty(table.GetComment()))
+                return "(" + table.GetComment() + ")";
             string name = Quoter.QuoteIdentifier(table.GetName());
             if (string.IsNullOrEmpty(table.GetSchema()))
                 return name;
@@ -574,8 +576,9 @@ namespace Devart.Common.Entity
                     result.From.AppendSpace();
                 result.From.AppendFragment(separator);
                 int fromSymbolStart = result.FromSymbols.Count;
-                // Only the left-most input of an inner, left or full join continues the chain.
-                isParentAJoinStack.Push(IsJoinKind(input.Expression) && (isLeftMostInput || joinKind == ExpressionKind2.CrossJoin));
+                // Only the left-most input of an inner, left or full join continues the chain; a
+                // table input is written as a plain FROM item of this join.
+                isParentAJoinStack.Push(input.Expression is TableDefinition || IsJoinKind(input.Expression) && (isLeftMostInput || joinKind == ExpressionKind2.CrossJoin));
                 ISqlNode fromExtent = input.Expression.Accept<ISqlNode>(this);
                 isParentAJoinStack.Pop();
                 ProcessJoinInputResult(fromExtent, result, input, fromSymbolStart);
@@ -628,8 +631,16 @@ namespace Devart.Common.Entity
                     result.From.AppendFragment(statement);
                     result.From.AppendFragment(" )");
                 }
-                else
+                // A table or a function result joins as is; anything else (a set operation) as a
+                // derived table.
+                else if (input.Expression.ExpressionKind == ExpressionKind2.Function || input.Expression is TableDefinition)
                     result.From.AppendFragment(fromExtent);
+                else
+                {
+                    result.From.AppendFragment(" (");
+                    result.From.AppendFragment(fromExtent);
+                    result.From.AppendFragment(")");
+                }
                 if (fromSymbol == null)
                 {
                     TableDefinition table = input.Expression as TableDefinition;

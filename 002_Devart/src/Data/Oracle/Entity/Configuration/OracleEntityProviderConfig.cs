@@ -49,7 +49,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
         // EntityClient connection and no user EDM assembly.
         OracleEntityProviderConfig.instance.CodeFirstOptions.ColumnTypeCasingConventionCompatibility = EntityFrameworkEnvironment.IsVersion43OrHigher() && !EntityFrameworkEnvironment.HasEntityClientConnection() && !EntityFrameworkEnvironment.HasUserEdmAssembly();
 
-        // The section is read here, but the shown code never applies its values to the instance.
+        // Reading the section applies it: each element's PostDeserialize copies its values into
+        // this instance and the shared option stores.
         OracleEntityProviderConfigurationSection section = (OracleEntityProviderConfigurationSection)ConfigurationManager.GetSection("Devart.Data.Oracle.Entity");
       }
     }
