@@ -148,6 +148,9 @@ namespace Security.Tests.P002
         var linq = context.CreateObjectSet<Dept>("Depts").Where(d => d.Dname.StartsWith("ACC") || d.Deptno > 20).OrderBy(d => d.Loc);
         foreach (Dept d in linq)
           yield return d.Deptno + " " + d.Dname + " " + d.Loc;
+        ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
+        foreach (string pair in depts.Join(depts, a => a.Deptno, b => b.Deptno - 20, (a, b) => a.Dname + "<" + b.Dname))
+          yield return pair;
         var esql = context.CreateQuery<DbDataRecord>("SELECT d.Dname FROM ScottEntities.Depts AS d WHERE d.Deptno < @max", new ObjectParameter("max", 20));
         foreach (DbDataRecord record in esql)
           yield return record.GetString(0);
@@ -216,7 +219,7 @@ namespace Security.Tests.P002
     [Fact]
     public void LinqAndEntitySqlQueriesReturnRows()
     {
-      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING" }, Run("Query"));
+      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING<SALES", "ACCOUNTING" }, Run("Query"));
       string[] queries = Sent("SELECT");
       Assert.Contains(queries, q => q.Contains("FROM SCOTT.DEPT \"Extent1\"") && q.Contains("ORDER BY \"Extent1\".LOC ASC"));
       Assert.Contains(queries, q => q.Contains("\"Extent1\".DEPTNO < :max"));
@@ -255,9 +258,9 @@ namespace Security.Tests.P002
     public void ConfigSectionOptionsChangeTheSql()
     {
       string section = "<Devart.Data.Oracle.Entity><Workarounds IgnoreSchemaName=\"true\" /></Devart.Data.Oracle.Entity>";
-      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING" }, Run("Query", section));
+      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING<SALES", "ACCOUNTING" }, Run("Query", section));
       string[] queries = Sent("SELECT \"Extent1\"");
-      Assert.Equal(2, queries.Length);
+      Assert.Equal(3, queries.Length);
       Assert.All(queries, q => Assert.Contains("FROM DEPT \"Extent1\"", q));
     }
 

@@ -634,7 +634,11 @@ namespace Devart.Common.Entity
                 // A table or a function result joins as is; anything else (a set operation) as a
                 // derived table.
                 else if (input.Expression.ExpressionKind == ExpressionKind2.Function || input.Expression is TableDefinition)
+                {
+                    if (fromSymbolStart > 0)
+                        result.From.AppendFragment(" ");
                     result.From.AppendFragment(fromExtent);
+                }
                 else
                 {
                     result.From.AppendFragment(" (");
