@@ -151,6 +151,7 @@ namespace Security.Tests.P002
         ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
         foreach (string pair in depts.Join(depts, a => a.Deptno, b => b.Deptno - 20, (a, b) => a.Dname + "<" + b.Dname))
           yield return pair;
+        yield return "matched " + depts.Count(d => d.Dname == "accounting") + ", with % " + depts.Count(d => d.Loc.Contains("%"));
         var esql = context.CreateQuery<DbDataRecord>("SELECT d.Dname FROM ScottEntities.Depts AS d WHERE d.Deptno < @max", new ObjectParameter("max", 20));
         foreach (DbDataRecord record in esql)
           yield return record.GetString(0);
@@ -212,6 +213,8 @@ namespace Security.Tests.P002
         ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
         foreach (decimal? length in depts.Where(d => OracleFunctions.Lower(d.Dname) == "sales").Select(d => OracleFunctions.Length(d.Loc)))
           yield return "length " + length;
+        foreach (string name in depts.Where(d => OracleFunctions.Like(d.Dname, "AC%")).Select(d => d.Dname))
+          yield return "like " + name;
         yield return "max " + depts.GroupBy(d => 1).Select(g => OracleAggregateFunctions.Max(g.Select(d => (decimal)d.Deptno))).Single();
       }
     }
@@ -219,7 +222,7 @@ namespace Security.Tests.P002
     [Fact]
     public void LinqAndEntitySqlQueriesReturnRows()
     {
-      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING<SALES", "ACCOUNTING" }, Run("Query"));
+      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING<SALES", "matched 0, with % 0", "ACCOUNTING" }, Run("Query"));
       string[] queries = Sent("SELECT");
       Assert.Contains(queries, q => q.Contains("FROM SCOTT.DEPT \"Extent1\"") && q.Contains("ORDER BY \"Extent1\".LOC ASC"));
       Assert.Contains(queries, q => q.Contains("\"Extent1\".DEPTNO < :max"));
@@ -257,18 +260,20 @@ namespace Security.Tests.P002
     [Fact]
     public void ConfigSectionOptionsChangeTheSql()
     {
-      string section = "<Devart.Data.Oracle.Entity><Workarounds IgnoreSchemaName=\"true\" /></Devart.Data.Oracle.Entity>";
-      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING<SALES", "ACCOUNTING" }, Run("Query", section));
+      string section = "<Devart.Data.Oracle.Entity><Workarounds IgnoreSchemaName=\"true\" /><QueryOptions CaseInsensitiveComparison=\"true\" /></Devart.Data.Oracle.Entity>";
+      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING<SALES", "matched 1, with % 0", "ACCOUNTING" }, Run("Query", section));
       string[] queries = Sent("SELECT \"Extent1\"");
       Assert.Equal(3, queries.Length);
       Assert.All(queries, q => Assert.Contains("FROM DEPT \"Extent1\"", q));
+      Assert.Contains(Sent("SELECT"), q => q.Contains("(UPPER(\"Extent1\".DNAME)) = (UPPER('accounting'))"));
     }
 
     [Fact]
     public void FunctionsOf003BecomeOracleFunctions()
     {
-      Assert.Equal(new[] { "length 7", "max 30" }, Run("Functions"));
+      Assert.Equal(new[] { "length 7", "like ACCOUNTING", "max 30" }, Run("Functions"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("LENGTH(\"Extent1\".LOC)") && q.Contains("LOWER(\"Extent1\".DNAME)"));
+      Assert.Contains(Sent("SELECT"), q => q.Contains("WHERE \"Extent1\".DNAME LIKE 'AC%'"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("MAX("));
     }
   }

@@ -1316,6 +1316,12 @@ namespace System.Data.Common.CommandTrees
                 // pattern is wrapped in Concat calls with a "%" constant instead.
                 if (!string.IsNullOrEmpty(text))
                 {
+                    // Wildcards in the searched text match themselves, escaped with '~'.
+                    if (text.IndexOfAny(new[] { '%', '_', '~' }) >= 0)
+                    {
+                        text = text.Replace("~", "~~").Replace("%", "~%").Replace("_", "~_");
+                        escape = ConstantExpression.Create("~", PrimitiveKind.String, constant.GetFlags(), typeof(string));
+                    }
                     switch (kind)
                     {
                         case StringFunctionKind.StartsWith:
@@ -1334,7 +1340,9 @@ namespace System.Data.Common.CommandTrees
             }
 
             FunctionCall concat = FunctionCall.Create("Edm", "Concat", PrimitiveKind.String);
-            ConstantExpression wildcard = ConstantExpression.Create("%", PrimitiveKind.String, ValueNodeBase.DefaultFlags, typeof(string));
+            // The wildcard literal takes the store type of the pattern, else of the searched value.
+            ColumnMapping typed = value.ToSql() ?? argument.ToSql();
+            ConstantExpression wildcard = ConstantExpression.Create("%", PrimitiveKind.String, typed != null ? typed.DatabaseSpecificType : ValueNodeBase.DefaultFlags, typeof(string));
             switch (kind)
             {
                 case StringFunctionKind.StartsWith:
@@ -1713,9 +1721,9 @@ namespace System.Data.Common.CommandTrees
         /// </summary>
         protected void RewriteCaseInsensitiveComparison(ref ComparisonExpression2 comparison, ref DbExpression2 result)
         {
-            // The case-insensitive rewrite applies only in the normal return mode and only to =
-            // and <> between two string-typed sides.
-            if (TargetDialect != ReturnMode.None)
+            // The case-insensitive rewrite applies only to queries (not to the key predicates of
+            // modifications) and only to = and <> between two string-typed sides.
+            if (TargetDialect != ReturnMode.Query)
                 return;
             if (!ComponentRegistry.GenerationOptions.Parameterized())
                 return;

@@ -36,6 +36,27 @@ namespace System.Data.Common.CommandTrees
         }
 
         /// <summary>
+        /// The base translator's comparison rewrites, in turn: a LIKE store function compared with
+        /// true becomes a LIKE predicate; IndexOf/Right comparisons (StartsWith, Contains, EndsWith)
+        /// become LIKE; a boolean store function compared with a constant becomes the function; else
+        /// string = and &lt;&gt; compare in one case under QueryOptions.CaseInsensitiveComparison, and
+        /// an equality with a parameter also matches two nulls under UseCSharpNullComparisonBehavior.
+        /// </summary>
+        protected override DbExpression2 RewriteComparison(ComparisonExpression2 comparison)
+        {
+            DbExpression2 result = base.RewriteComparison(comparison);
+            RewriteLikeFunction(comparison, ref result);
+            if (result == comparison)
+                RewriteStringFunctions(comparison, ref result);
+            if (result == comparison && !TryRewriteBooleanFunction(comparison, ref result))
+            {
+                RewriteCaseInsensitiveComparison(ref comparison, ref result);
+                RewriteNullComparison(comparison, ref result);
+            }
+            return result;
+        }
+
+        /// <summary>
         /// The collected hint text (several hints separated by a space), or null.
         /// </summary>
         public string GetSchemaName()
