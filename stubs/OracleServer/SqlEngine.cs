@@ -193,6 +193,7 @@ namespace OracleServer
       });
       conn.CreateFunction("ORA_TYPE", (string type, long part) => TypePart(type, (int) part));
       conn.CreateFunction("HEXTORAW", (string hex) => HexToRaw(hex));
+      conn.CreateFunction("REVERSE", (string text) => { if (text == null) return null; char[] chars = text.ToCharArray(); Array.Reverse(chars); return new string(chars); });
       conn.CreateFunction("ORA_EXTRACT", (string field, object value) => value == null ? null : (object) (long) (field == "YEAR" ? ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)).Year
         : field == "MONTH" ? ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)).Month : ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)).Day));
       Exec(Dictionary);

@@ -151,7 +151,7 @@ namespace Security.Tests.P002
         ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
         foreach (string pair in depts.Join(depts, a => a.Deptno, b => b.Deptno - 20, (a, b) => a.Dname + "<" + b.Dname))
           yield return pair;
-        yield return "matched " + depts.Count(d => d.Dname == "accounting") + ", with % " + depts.Count(d => d.Loc.Contains("%"));
+        yield return "matched " + depts.Count(d => d.Dname == "accounting") + ", with % " + depts.Count(d => d.Loc.Contains("%")) + ", ending YORK " + depts.Count(d => d.Loc.EndsWith("YORK"));
         var esql = context.CreateQuery<DbDataRecord>("SELECT d.Dname FROM ScottEntities.Depts AS d WHERE d.Deptno < @max", new ObjectParameter("max", 20));
         foreach (DbDataRecord record in esql)
           yield return record.GetString(0);
@@ -222,7 +222,7 @@ namespace Security.Tests.P002
     [Fact]
     public void LinqAndEntitySqlQueriesReturnRows()
     {
-      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING<SALES", "matched 0, with % 0", "ACCOUNTING" }, Run("Query"));
+      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING<SALES", "matched 0, with % 0, ending YORK 1", "ACCOUNTING" }, Run("Query"));
       string[] queries = Sent("SELECT");
       Assert.Contains(queries, q => q.Contains("FROM SCOTT.DEPT \"Extent1\"") && q.Contains("ORDER BY \"Extent1\".LOC ASC"));
       Assert.Contains(queries, q => q.Contains("\"Extent1\".DEPTNO < :max"));
@@ -261,7 +261,7 @@ namespace Security.Tests.P002
     public void ConfigSectionOptionsChangeTheSql()
     {
       string section = "<Devart.Data.Oracle.Entity><Workarounds IgnoreSchemaName=\"true\" /><QueryOptions CaseInsensitiveComparison=\"true\" /></Devart.Data.Oracle.Entity>";
-      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING<SALES", "matched 1, with % 0", "ACCOUNTING" }, Run("Query", section));
+      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING<SALES", "matched 1, with % 0, ending YORK 1", "ACCOUNTING" }, Run("Query", section));
       string[] queries = Sent("SELECT \"Extent1\"");
       Assert.Equal(3, queries.Length);
       Assert.All(queries, q => Assert.Contains("FROM DEPT \"Extent1\"", q));
