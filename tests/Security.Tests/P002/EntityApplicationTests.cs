@@ -46,6 +46,13 @@ namespace Security.Tests.P002
     <Property Name=""DEPTNO"" Type=""int"" Nullable=""false"" /><Property Name=""DNAME"" Type=""VARCHAR2"" MaxLength=""14"" /><Property Name=""LOC"" Type=""VARCHAR2"" MaxLength=""13"" />
   </EntityType>
 </Schema>";
+    // The store model with EMP referencing DEPT, for the foreign key of the script.
+    static readonly string SsdlWithEmp = Ssdl.Replace("</EntityContainer>", @"<EntitySet Name=""EMP"" EntityType=""ScottModel.Store.EMP"" Schema=""SCOTT"" />
+    <AssociationSet Name=""FK_EMP"" Association=""ScottModel.Store.FK_EMP""><End Role=""DEPT"" EntitySet=""DEPT"" /><End Role=""EMP"" EntitySet=""EMP"" /></AssociationSet></EntityContainer>").Replace("</Schema>", @"<EntityType Name=""EMP""><Key><PropertyRef Name=""EMPNO"" /></Key>
+    <Property Name=""EMPNO"" Type=""int"" Nullable=""false"" /><Property Name=""DEPTNO"" Type=""int"" /></EntityType>
+  <Association Name=""FK_EMP""><End Role=""DEPT"" Type=""ScottModel.Store.DEPT"" Multiplicity=""0..1"" /><End Role=""EMP"" Type=""ScottModel.Store.EMP"" Multiplicity=""*"" />
+    <ReferentialConstraint><Principal Role=""DEPT""><PropertyRef Name=""DEPTNO"" /></Principal><Dependent Role=""EMP""><PropertyRef Name=""DEPTNO"" /></Dependent></ReferentialConstraint></Association>
+</Schema>");
     const string Msl = @"<Mapping Space=""C-S"" xmlns=""http://schemas.microsoft.com/ado/2008/09/mapping/cs"">
   <EntityContainerMapping StorageEntityContainer=""ScottStore"" CdmEntityContainer=""ScottEntities"">
     <EntitySetMapping Name=""Depts""><EntityTypeMapping TypeName=""ScottModel.Dept""><MappingFragment StoreEntitySet=""DEPT"">
@@ -176,6 +183,8 @@ namespace Security.Tests.P002
         yield return "after delete " + context.DatabaseExists();
         context.CreateDatabase();
         yield return "after create " + context.DatabaseExists() + ", rows " + context.CreateObjectSet<Dept>("Depts").Count();
+        var withEmp = new StoreItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(SsdlWithEmp)) });
+        yield return DbProviderServices.GetProviderServices(((EntityConnection)context.Connection).StoreConnection).CreateDatabaseScript("Oracle, 11.2.0", withEmp);
       }
 
       // The store-schema queries of the model wizard: Entity Framework's SchemaInformation model
@@ -245,7 +254,9 @@ namespace Security.Tests.P002
       Assert.Contains("CREATE TABLE SCOTT.DEPT", lines[0]);
       Assert.Contains("DNAME VARCHAR2(14 CHAR) NULL", lines[0]);
       Assert.Contains("CONSTRAINT PK_DEPT PRIMARY KEY (DEPTNO)", lines[0]);
-      Assert.Equal(new[] { "exists True", "after delete False", "after create True, rows 0" }, lines.Skip(1));
+      Assert.Equal(new[] { "exists True", "after delete False", "after create True, rows 0" }, lines.Skip(1).Take(3));
+      Assert.Contains("ADD CONSTRAINT FK_EMP FOREIGN KEY (DEPTNO) REFERENCES SCOTT.DEPT (DEPTNO)", lines[4]);
+      Assert.Contains("CREATE INDEX SCOTT.IX_FK_EMP ON SCOTT.EMP (DEPTNO)", lines[4]);
     }
 
     [Fact]

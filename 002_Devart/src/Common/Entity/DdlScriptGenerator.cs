@@ -344,7 +344,7 @@ namespace Devart.Common.Entity
 			foreignKeyInfo.SetIdentifier(GetQualifiedNameParts(fromSet, out fromSchemaQualifier, out fromSchemaName));
 			foreignKeyInfo.SetName(fromSchemaQualifier);
 			foreignKeyInfo.SetTitle(fromSchemaName);
-			foreignKeyInfo.SetColumns(QuotePropertyNames(constraint.ToProperties));
+			foreignKeyInfo.SetItems(QuotePropertyNames(constraint.ToProperties));
 
 			if (Settings.SupportsSynonyms())
 				foreignKeyInfo.SetTable(GetQualifiedName(toSet));
