@@ -1,4 +1,3 @@
-extern alias EF4;
 extern alias F003;
 using System;
 using System.Collections.Generic;
@@ -235,6 +234,8 @@ namespace Security.Tests.P002
       string[] queries = Sent("SELECT");
       Assert.Contains(queries, q => q.Contains("FROM SCOTT.DEPT \"Extent1\"") && q.Contains("ORDER BY \"Extent1\".LOC ASC"));
       Assert.Contains(queries, q => q.Contains("\"Extent1\".DEPTNO < :max"));
+      Assert.Contains(queries, q => q.Contains("\"Extent1\".DNAME LIKE 'ACC%'"));
+      Assert.Contains(queries, q => q.Contains("\"Extent1\".LOC LIKE '%~%%' ESCAPE '~'"));
     }
 
     [Fact]
