@@ -276,6 +276,30 @@ namespace OracleServer
 
     public void Rollback() { if (inTransaction) { Exec("ROLLBACK"); inTransaction = false; } EndTransaction(false); }
 
+    /// <summary>
+    /// SQLite adds no constraint to a table: the constraint goes into the table's CREATE text in the
+    /// schema, which every connection reloads when the schema version changes.
+    /// </summary>
+    private void AddConstraint(string table, string constraint)
+    {
+      using (SqliteCommand cmd = conn.CreateCommand())
+      {
+        cmd.CommandText = "SELECT sql FROM sqlite_master WHERE type = 'table' AND name = @t COLLATE NOCASE";
+        cmd.Parameters.AddWithValue("@t", table);
+        string create = cmd.ExecuteScalar() as string;
+        if (create == null) throw new OraException(942, "table or view does not exist");
+        int close = create.LastIndexOf(')');
+        cmd.CommandText = "PRAGMA schema_version";
+        long version = (long)cmd.ExecuteScalar();
+        Exec("PRAGMA writable_schema = ON");
+        cmd.CommandText = "UPDATE sqlite_master SET sql = @s WHERE type = 'table' AND name = @t COLLATE NOCASE";
+        cmd.Parameters.AddWithValue("@s", create.Substring(0, close).TrimEnd() + ",\n  " + constraint.Trim() + "\n)");
+        cmd.ExecuteNonQuery();
+        Exec("PRAGMA schema_version = " + (version + 1));
+        Exec("PRAGMA writable_schema = OFF");
+      }
+    }
+
     private void Exec(string sql)
     {
       using (SqliteCommand cmd = conn.CreateCommand()) { cmd.CommandText = sql; cmd.ExecuteNonQuery(); }
@@ -373,6 +397,8 @@ namespace OracleServer
         case "GRANT": case "REVOKE": return new Result();
         case "ALTER":
           if (Regex.IsMatch(upper, @"^ALTER\s+(SESSION|SYSTEM|USER)\b")) return new Result();
+          Match fk = Regex.Match(sql, @"^ALTER\s+TABLE\s+(?:""?\w+""?\.)?""?(\w+)""?\s+ADD\s+(CONSTRAINT\s+\S+\s+FOREIGN\s+KEY\b.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+          if (fk.Success) { Commit(); AddConstraint(fk.Groups[1].Value, Regex.Replace(fk.Groups[2].Value, @"\bREFERENCES\s+""?\w+""?\.", "REFERENCES ", RegexOptions.IgnoreCase)); return new Result(); }
           break;
         case "CREATE":
           Match seq = SequenceRe.Match(sql);

@@ -183,7 +183,12 @@ namespace Security.Tests.P002
         context.CreateDatabase();
         yield return "after create " + context.DatabaseExists() + ", rows " + context.CreateObjectSet<Dept>("Depts").Count();
         var withEmp = new StoreItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(SsdlWithEmp)) });
-        yield return DbProviderServices.GetProviderServices(((EntityConnection)context.Connection).StoreConnection).CreateDatabaseScript("Oracle, 11.2.0", withEmp);
+        DbConnection connection = ((EntityConnection)context.Connection).StoreConnection;
+        DbProviderServices services = DbProviderServices.GetProviderServices(connection);
+        yield return services.CreateDatabaseScript("Oracle, 11.2.0", withEmp);
+        context.DeleteDatabase();
+        services.CreateDatabase(connection, null, withEmp);
+        yield return "with EMP " + services.DatabaseExists(connection, null, withEmp);
       }
 
       // The store-schema queries of the model wizard: Entity Framework's SchemaInformation model
@@ -258,6 +263,8 @@ namespace Security.Tests.P002
       Assert.Equal(new[] { "exists True", "after delete False", "after create True, rows 0" }, lines.Skip(1).Take(3));
       Assert.Contains("ADD CONSTRAINT FK_EMP FOREIGN KEY (DEPTNO) REFERENCES SCOTT.DEPT (DEPTNO)", lines[4]);
       Assert.Contains("CREATE INDEX SCOTT.IX_FK_EMP ON SCOTT.EMP (DEPTNO)", lines[4]);
+      Assert.Equal("with EMP True", lines[5]);
+      Assert.Equal(new[] { "EMP DEPT" }, Execute("SELECT k.TABLE_NAME, p.TABLE_NAME FROM ALL_CONSTRAINTS k JOIN ALL_CONSTRAINTS p ON p.CONSTRAINT_NAME = k.R_CONSTRAINT_NAME WHERE k.CONSTRAINT_TYPE = 'R'"));
     }
 
     [Fact]
