@@ -193,6 +193,7 @@ namespace OracleServer
       });
       conn.CreateFunction("ORA_TYPE", (string type, long part) => TypePart(type, (int) part));
       conn.CreateFunction("HEXTORAW", (string hex) => HexToRaw(hex));
+      conn.CreateFunction("REVERSE", (string text) => { if (text == null) return null; char[] chars = text.ToCharArray(); Array.Reverse(chars); return new string(chars); });
       conn.CreateFunction("ORA_EXTRACT", (string field, object value) => value == null ? null : (object) (long) (field == "YEAR" ? ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)).Year
         : field == "MONTH" ? ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)).Month : ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)).Day));
       Exec(Dictionary);
@@ -274,6 +275,30 @@ namespace OracleServer
     public void Commit() { if (inTransaction) { Exec("COMMIT"); inTransaction = false; } EndTransaction(true); }
 
     public void Rollback() { if (inTransaction) { Exec("ROLLBACK"); inTransaction = false; } EndTransaction(false); }
+
+    /// <summary>
+    /// SQLite adds no constraint to a table: the constraint goes into the table's CREATE text in the
+    /// schema, which every connection reloads when the schema version changes.
+    /// </summary>
+    private void AddConstraint(string table, string constraint)
+    {
+      using (SqliteCommand cmd = conn.CreateCommand())
+      {
+        cmd.CommandText = "SELECT sql FROM sqlite_master WHERE type = 'table' AND name = @t COLLATE NOCASE";
+        cmd.Parameters.AddWithValue("@t", table);
+        string create = cmd.ExecuteScalar() as string;
+        if (create == null) throw new OraException(942, "table or view does not exist");
+        int close = create.LastIndexOf(')');
+        cmd.CommandText = "PRAGMA schema_version";
+        long version = (long)cmd.ExecuteScalar();
+        Exec("PRAGMA writable_schema = ON");
+        cmd.CommandText = "UPDATE sqlite_master SET sql = @s WHERE type = 'table' AND name = @t COLLATE NOCASE";
+        cmd.Parameters.AddWithValue("@s", create.Substring(0, close).TrimEnd() + ",\n  " + constraint.Trim() + "\n)");
+        cmd.ExecuteNonQuery();
+        Exec("PRAGMA schema_version = " + (version + 1));
+        Exec("PRAGMA writable_schema = OFF");
+      }
+    }
 
     private void Exec(string sql)
     {
@@ -372,6 +397,8 @@ namespace OracleServer
         case "GRANT": case "REVOKE": return new Result();
         case "ALTER":
           if (Regex.IsMatch(upper, @"^ALTER\s+(SESSION|SYSTEM|USER)\b")) return new Result();
+          Match fk = Regex.Match(sql, @"^ALTER\s+TABLE\s+(?:""?\w+""?\.)?""?(\w+)""?\s+ADD\s+(CONSTRAINT\s+\S+\s+FOREIGN\s+KEY\b.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+          if (fk.Success) { Commit(); AddConstraint(fk.Groups[1].Value, Regex.Replace(fk.Groups[2].Value, @"\bREFERENCES\s+""?\w+""?\.", "REFERENCES ", RegexOptions.IgnoreCase)); return new Result(); }
           break;
         case "CREATE":
           Match seq = SequenceRe.Match(sql);
@@ -587,6 +614,8 @@ namespace OracleServer
       string t = (declared ?? "").ToUpperInvariant();
       Match size = Regex.Match(t, @"\(\s*(\d+)\s*(?:,\s*(-?\d+)\s*)?\)");
       int n = size.Success ? int.Parse(size.Groups[1].Value) : 0;
+      // The reader names an expression column "BLOB" when its first value is NULL: other values decide.
+      if (t == "BLOB" && rows.Exists(r => r[index] != null && !(r[index] is byte[]))) t = "";
       // LOB and LONG columns say so (their values travel whole, as the client defines them).
       if (t == "BLOB") { c.Type = 113; c.Length = 4000; return c; }
       if (t.StartsWith("CLOB") || t.StartsWith("NCLOB")) { c.Type = 112; c.Length = 4000; return c; }

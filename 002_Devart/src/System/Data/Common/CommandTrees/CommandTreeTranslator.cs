@@ -518,9 +518,12 @@ namespace System.Data.Common.CommandTrees
             else
             {
                 // A table with no defining query is named from its Table metadata and falls back
-                // to the entity set name when that is empty. Its schema is set only when Schema is
-                // present and non-null.
-                if (expression.MetadataProperties.TryGetValue("Schema", false, out property))
+                // to the entity set name when that is empty. Its schema comes from Schema, as the
+                // workarounds IgnoreSchemaName and IgnoreDboSchemaName leave it (EdmExtensions).
+                EntitySet entitySet = expression as EntitySet;
+                if (entitySet != null)
+                    scanExpression.SetSchema(entitySet.GetSchemaName());
+                else if (expression.MetadataProperties.TryGetValue("Schema", false, out property))
                     if (property.Value != null)
                         scanExpression.SetSchema(property.Value as string);
                 string tableName = null;
@@ -1313,6 +1316,12 @@ namespace System.Data.Common.CommandTrees
                 // pattern is wrapped in Concat calls with a "%" constant instead.
                 if (!string.IsNullOrEmpty(text))
                 {
+                    // Wildcards in the searched text match themselves, escaped with '~'.
+                    if (text.IndexOfAny(new[] { '%', '_', '~' }) >= 0)
+                    {
+                        text = text.Replace("~", "~~").Replace("%", "~%").Replace("_", "~_");
+                        escape = ConstantExpression.Create("~", PrimitiveKind.String, constant.GetFlags(), typeof(string));
+                    }
                     switch (kind)
                     {
                         case StringFunctionKind.StartsWith:
@@ -1331,7 +1340,9 @@ namespace System.Data.Common.CommandTrees
             }
 
             FunctionCall concat = FunctionCall.Create("Edm", "Concat", PrimitiveKind.String);
-            ConstantExpression wildcard = ConstantExpression.Create("%", PrimitiveKind.String, ValueNodeBase.DefaultFlags, typeof(string));
+            // The wildcard literal takes the store type of the pattern, else of the searched value.
+            ColumnMapping typed = value.ToSql() ?? argument.ToSql();
+            ConstantExpression wildcard = ConstantExpression.Create("%", PrimitiveKind.String, typed != null ? typed.DatabaseSpecificType : ValueNodeBase.DefaultFlags, typeof(string));
             switch (kind)
             {
                 case StringFunctionKind.StartsWith:
@@ -1710,9 +1721,9 @@ namespace System.Data.Common.CommandTrees
         /// </summary>
         protected void RewriteCaseInsensitiveComparison(ref ComparisonExpression2 comparison, ref DbExpression2 result)
         {
-            // The case-insensitive rewrite applies only in the normal return mode and only to =
-            // and <> between two string-typed sides.
-            if (TargetDialect != ReturnMode.None)
+            // The case-insensitive rewrite applies only to queries (not to the key predicates of
+            // modifications) and only to = and <> between two string-typed sides.
+            if (TargetDialect != ReturnMode.Query)
                 return;
             if (!ComponentRegistry.GenerationOptions.Parameterized())
                 return;

@@ -1,7 +1,9 @@
 namespace System.Data.Common.CommandTrees
 {
     using System;
+    using System.Data.Metadata.Edm;
     using Devart.Common.Entity;
+    using Devart.Data.Oracle.Entity;
 
     /// <summary>
     /// The Oracle translator of query trees: store functions live in the namespace "Devart.Data.Oracle",
@@ -19,6 +21,39 @@ namespace System.Data.Common.CommandTrees
         protected override string StoreNamespace
         {
             get { return "Devart.Data.Oracle"; }
+        }
+
+        /// <summary>
+        /// Constants, parameters and columns carry their Oracle store type (OracleEntityTypeMapper)
+        /// as the database-specific flags that the literal formatter and parameter builder read.
+        /// </summary>
+        protected override PrimitiveKind GetStorageType(TypeUsage typeUsage, out int precedence)
+        {
+            PrimitiveKind kind = base.GetStorageType(typeUsage, out precedence);
+            if (kind != PrimitiveKind.Collection)
+                precedence = (int)typeUsage.GetStoreType((OracleServerVersionBase)ProviderSettings);
+            return kind;
+        }
+
+        /// <summary>
+        /// The base translator's comparison rewrites, in turn: a LIKE store function compared with
+        /// true becomes a LIKE predicate; IndexOf/Right comparisons (StartsWith, Contains, EndsWith)
+        /// become LIKE; a boolean store function compared with a constant becomes the function; else
+        /// string = and &lt;&gt; compare in one case under QueryOptions.CaseInsensitiveComparison, and
+        /// an equality with a parameter also matches two nulls under UseCSharpNullComparisonBehavior.
+        /// </summary>
+        protected override DbExpression2 RewriteComparison(ComparisonExpression2 comparison)
+        {
+            DbExpression2 result = base.RewriteComparison(comparison);
+            RewriteLikeFunction(comparison, ref result);
+            if (result == comparison)
+                RewriteStringFunctions(comparison, ref result);
+            if (result == comparison && !TryRewriteBooleanFunction(comparison, ref result))
+            {
+                RewriteCaseInsensitiveComparison(ref comparison, ref result);
+                RewriteNullComparison(comparison, ref result);
+            }
+            return result;
         }
 
         /// <summary>
