@@ -121,6 +121,9 @@ namespace Devart.Common.Design
 			}
 		}
 
+		/// <summary>The project the edited component's document belongs to.</summary>
+		public IIdeProject Project { get; set; }
+
 		/// <summary>A read-only editor shows the commands and writes nothing.</summary>
 		public bool ReadOnly
 		{
@@ -239,7 +242,7 @@ namespace Devart.Common.Design
 
 		protected virtual void PreviewAdapter()
 		{
-			PreviewDataAdapter(null);
+			PreviewDataAdapter(Project);
 		}
 
 		/// <summary>Fills a table from the local adapter and shows its rows.</summary>

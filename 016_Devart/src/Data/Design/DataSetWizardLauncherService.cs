@@ -10,6 +10,7 @@ namespace Devart.Data.Design
   /// Entry point that opens the DataSet wizard. The callers name the wizard's service by an
   /// assembly-qualified type name (a provider's DSW helper service, or a registry value); the
   /// service the designer host or the IDE offers for that type is used, else a new one is made.
+  /// The wizard works on the adapter or the DataSet it is started on, where given.
   /// </summary>
   public class DataSetWizardLauncherService
   {
@@ -23,7 +24,9 @@ namespace Devart.Data.Design
         service = ide.GetService(serviceType);
       if (service == null)
         service = Activator.CreateInstance(serviceType);
-      DesignWizard wizard = service as DesignWizard;
+      // A provider's DataSet helper service is run by the DataSet wizard.
+      Devart.Common.Design.DataSetWizard.DbDswHelperService helper = service as Devart.Common.Design.DataSetWizard.DbDswHelperService;
+      DesignWizard wizard = helper != null ? new Devart.Common.Design.DataSetWizard.DataSetWizard(helper, dataAdapter, dataSet) : service as DesignWizard;
       if (wizard == null)
         throw new NotSupportedException("DataSet Wizard cannot be started by " + serviceType.FullName + ".");
       if (project == null)

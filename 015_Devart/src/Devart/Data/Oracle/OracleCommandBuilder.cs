@@ -74,6 +74,13 @@ namespace Devart.Data.Oracle
       QuoteSuffix = value ? "\"" : string.Empty;
     }
 
+    /// <summary>Whether the built commands quote names (SetQuoteIdentifiers).</summary>
+    public bool Quoted
+    {
+      get { return QuotePrefix.Length != 0; }
+      set { SetQuoteIdentifiers(value); }
+    }
+
     public override string QuoteIdentifier(string unquotedIdentifier)
     {
       if (QuotePrefix.Length == 0)

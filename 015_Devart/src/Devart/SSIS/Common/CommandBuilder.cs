@@ -4,6 +4,16 @@ using System.Data.Common;
 
 namespace Devart.Common
 {
+  /// <summary>After which statements a command builder's commands read the row back from the server.</summary>
+  [Flags]
+  public enum RefreshRowMode
+  {
+    None = 0,
+    AfterInsert = 1,
+    AfterUpdate = 2,
+    Both = AfterInsert | AfterUpdate
+  }
+
   /// <summary>Where a command builder takes key columns from: nowhere, or the server's metadata.</summary>
   public enum MetadataLocation
   {
@@ -51,13 +61,49 @@ namespace Devart.Common
       RefreshingFields = string.Join(";", SplitColumns(columns));
     }
 
-    /// <summary>The INSERT command; with returning columns it ends in RETURNING ... INTO output parameters.</summary>
+    /// <summary>After which statements the built commands read the row back.</summary>
+    public RefreshRowMode RefreshMode { get; set; }
+
+    /// <summary>
+    /// The INSERT command; with returning columns (RefreshingFields, or all the select's columns
+    /// where RefreshMode refreshes after inserts and none are given) it ends in RETURNING ... INTO
+    /// output parameters.
+    /// </summary>
     public new DbCommand GetInsertCommand(bool useColumnsForParameterNames)
     {
       DbCommand command = base.GetInsertCommand(useColumnsForParameterNames);
       string[] returningColumns = SplitColumns(RefreshingFields);
-      if (returningColumns.Length == 0)
+      if (returningColumns.Length == 0 && (RefreshMode & RefreshRowMode.AfterInsert) != 0)
+        returningColumns = SelectColumns();
+      AddReturning(command, returningColumns);
+      return command;
+    }
+
+    /// <summary>The UPDATE command; where RefreshMode refreshes after updates it reads back the RefreshingFields (all the select's columns where none are given).</summary>
+    public new DbCommand GetUpdateCommand(bool useColumnsForParameterNames)
+    {
+      DbCommand command = base.GetUpdateCommand(useColumnsForParameterNames);
+      if ((RefreshMode & RefreshRowMode.AfterUpdate) == 0)
         return command;
+      string[] returningColumns = SplitColumns(RefreshingFields);
+      AddReturning(command, returningColumns.Length == 0 ? SelectColumns() : returningColumns);
+      return command;
+    }
+
+    private string[] SelectColumns()
+    {
+      DataTable schema = GetSchemaTable(DataAdapter.SelectCommand);
+      string[] columns = new string[schema.Rows.Count];
+      for (int i = 0; i < columns.Length; i++)
+        columns[i] = schema.Rows[i][SchemaTableColumn.BaseColumnName] as string ?? (string)schema.Rows[i][SchemaTableColumn.ColumnName];
+      return columns;
+    }
+
+    // Appends RETURNING ... INTO with an output parameter a column, which the updated row takes.
+    private void AddReturning(DbCommand command, string[] returningColumns)
+    {
+      if (returningColumns.Length == 0)
+        return;
       string[] names = new string[returningColumns.Length];
       string[] placeholders = new string[returningColumns.Length];
       for (int i = 0; i < returningColumns.Length; i++)
@@ -71,7 +117,7 @@ namespace Devart.Common
         command.Parameters.Add(parameter);
       }
       command.CommandText += " RETURNING " + string.Join(", ", names) + " INTO " + string.Join(", ", placeholders);
-      return command;
+      command.UpdatedRowSource = UpdateRowSource.OutputParameters;
     }
 
     /// <summary>The placeholder of a named parameter in the provider's SQL (":name" where not overridden).</summary>

@@ -18,6 +18,7 @@ using Devart.Common.Design.DataSetWizard;
 using Devart.Common.Design.WizardBase;
 using Microsoft.Data.ConnectionUI;
  using System.Globalization;
+using ConnectionDesigner = Devart.Common.Design.DbConnectionDesigner;
 
 namespace Devart.Data.Oracle.Design
 {
