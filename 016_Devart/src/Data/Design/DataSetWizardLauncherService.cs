@@ -16,7 +16,7 @@ namespace Devart.Data.Design
   {
     public static void ActivateDataSetWizard(IDesignerHost designerHost, IIdeProject project, IIde ide, string resourceFileName, IDbDataAdapter dataAdapter, DataSet dataSet, string path)
     {
-      Type serviceType = string.IsNullOrEmpty(path) ? null : Type.GetType(path, false);
+      Type serviceType = string.IsNullOrEmpty(path) ? null : FindType(path);
       if (serviceType == null)
         throw new InvalidOperationException("DataSet Wizard is not installed" + (string.IsNullOrEmpty(path) ? "." : ": " + path + " is not found."));
       object service = designerHost == null ? null : designerHost.GetService(serviceType);
@@ -32,6 +32,16 @@ namespace Devart.Data.Design
       if (project == null)
         project = IdeFactory.CreateProject(designerHost);
       wizard.ShowWizard(designerHost, project, resourceFileName);
+    }
+
+    // "type, assembly", where the assembly is a name or the path of its file (as a designer names its own assembly).
+    private static Type FindType(string path)
+    {
+      int comma = path.IndexOf(',');
+      string file = comma < 0 ? null : path.Substring(comma + 1).Trim();
+      if (file != null && System.IO.Path.IsPathRooted(file))
+        return System.IO.File.Exists(file) ? System.Reflection.Assembly.LoadFrom(file).GetType(path.Substring(0, comma).Trim(), false) : null;
+      return Type.GetType(path, false);
     }
   }
 }

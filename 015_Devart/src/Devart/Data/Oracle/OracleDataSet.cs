@@ -47,6 +47,11 @@ namespace Devart.Data.Oracle
     public OracleDataSet(SerializationInfo info, StreamingContext context, bool ignoreSchema) : base(info, context, ignoreSchema)
     {
     }
+
+    /// <summary>Restores a serialized typed data set derived from this class; the typed set reads its schema itself.</summary>
+    protected OracleDataSet(SerializationInfo info, StreamingContext context) : base(info, context, false)
+    {
+    }
     #endregion
 
     #region DataSet Overrides

@@ -29,6 +29,11 @@ namespace Devart.Data.Oracle
       TableName = tableName;
     }
 
+    /// <summary>Restores a serialized table (of a typed data set derived from OracleDataSet).</summary>
+    protected OracleDataTable(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
+    {
+    }
+
     public OracleDataTable(OracleCommand command) : this()
     {
       SelectCommand = command;
