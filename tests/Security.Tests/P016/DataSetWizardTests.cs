@@ -97,6 +97,22 @@ namespace Security.Tests.P016
         Assert.Equal(dept.InsertCommand.CommandText, ((OracleDataTable)typed.Tables["DSW_DEPT"]).InsertCommand.CommandText);
       }
     }
+
+    [Fact]
+    public void GeneratorWritesACursorParameterByItsOracleDbType()
+    {
+      OracleDataSet dataSet = new OracleDataSet { DataSetName = "Cursors" };
+      OracleDataTable table = new OracleDataTable("EMPS");
+      table.SelectCommand = new OracleCommand("EMP_PKG.GET_EMPS") { CommandType = CommandType.StoredProcedure };
+      table.SelectCommand.Parameters.Add(new OracleParameter { ParameterName = "DEPTNO", DbType = DbType.Int32 });
+      table.SelectCommand.Parameters.Add(new OracleParameter { ParameterName = "CUR", OracleDbType = OracleDbType.Cursor, Direction = ParameterDirection.Output });
+      dataSet.Tables.Add(table);
+      StringWriter code = new StringWriter();
+      new Microsoft.CSharp.CSharpCodeProvider().GenerateCodeFromNamespace(new OracleDataSetGenerator().Generate(dataSet, "Shop"), code, new CodeGeneratorOptions());
+      Assert.Contains("selectParam0.DbType = System.Data.DbType.Int32;", code.ToString());
+      Assert.Contains("selectParam1.OracleDbType = Devart.Data.Oracle.OracleDbType.Cursor;", code.ToString());
+      Assert.DoesNotContain("selectParam1.DbType", code.ToString());
+    }
   }
 
   [Collection("Windows")]
@@ -130,6 +146,26 @@ namespace Security.Tests.P016
       {
         Registry.CurrentUser.DeleteSubKeyTree(@"Software\Devart\DBMonitor");
         Directory.Delete(dir, true);
+      }
+    }
+  }
+
+  [Collection("Windows")]
+  public class CommandBuilderDesignerTests
+  {
+    [Fact]
+    public void NewBuilderOverwritesChangesAndLosesARemovedAdapter()
+    {
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        OracleCommandBuilder builder = (OracleCommandBuilder)new System.Drawing.Design.ToolboxItem(typeof(OracleCommandBuilder)).CreateComponents(host, new System.Collections.Hashtable()).Single();
+        Assert.IsType<OracleCommandBuilderDesigner>(host.GetDesigner(builder));
+        Assert.Equal(ConflictOption.OverwriteChanges, builder.ConflictOption);
+        OracleDataAdapter adapter = (OracleDataAdapter)host.CreateComponent(typeof(OracleDataAdapter), "oracleDataAdapter1");
+        builder.DataAdapter = adapter;
+        host.DestroyComponent(adapter);
+        Assert.Null(builder.DataAdapter);
       }
     }
   }

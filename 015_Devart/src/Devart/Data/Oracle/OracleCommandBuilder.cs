@@ -11,6 +11,7 @@ namespace Devart.Data.Oracle
   /// with ":p1"-style named parameters and double-quoted names.
   /// </summary>
   [ToolboxItem(true)]
+  [Designer("Devart.Data.Oracle.Design.OracleCommandBuilderDesigner, Devart.Data.Oracle.Design")]
   public sealed class OracleCommandBuilder : Devart.Common.CommandBuilder
   {
     public OracleCommandBuilder()
