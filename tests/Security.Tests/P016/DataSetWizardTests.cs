@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Security.Tests.P016
 {
-  /// <summary>The DataSet wizard with the Oracle helper service, started from a data adapter's designer, and the typed DataSet generator.</summary>
+  /// <summary>The DataSet wizard with the Oracle helper service, started from a data adapter's designer (a table, a cursor procedure), and the typed DataSet generator.</summary>
   [Collection("Windows")]
   public class DataSetWizardTests : IClassFixture<OracleServerFixture>
   {
@@ -35,6 +35,8 @@ namespace Security.Tests.P016
         try { new OracleCommand("DROP TABLE DSW_DEPT", connection).ExecuteNonQuery(); } catch (OracleException) { }
         new OracleCommand(sql, connection).ExecuteNonQuery();
         new OracleCommand("CREATE UNIQUE INDEX DSW_DEPT_DNAME ON DSW_DEPT (DNAME)", connection).ExecuteNonQuery();
+        new OracleCommand("CREATE OR REPLACE PACKAGE DSW_PKG AS\n  PROCEDURE GET_DEPTS(P_LOC IN VARCHAR2, CUR OUT SYS_REFCURSOR);\nEND;", connection).ExecuteNonQuery();
+        new OracleCommand("CREATE OR REPLACE PACKAGE BODY DSW_PKG AS\n  PROCEDURE GET_DEPTS(P_LOC IN VARCHAR2, CUR OUT SYS_REFCURSOR) IS\n  BEGIN\n    OPEN CUR FOR SELECT DEPTNO, LOC FROM DSW_DEPT WHERE LOC = P_LOC;\n  END;\nEND;", connection).ExecuteNonQuery();
       }
     }
 
@@ -67,6 +69,7 @@ namespace Security.Tests.P016
             controls.OfType<TextBox>().First().Text = "DeptSet";
             CheckedListBox tables = controls.OfType<CheckedListBox>().Single();
             tables.SetItemChecked(tables.Items.IndexOf("SCOTT.DSW_DEPT"), true);
+            tables.SetItemChecked(tables.Items.IndexOf("SCOTT.DSW_PKG.GET_DEPTS"), true);
             form.btNext.PerformClick();
           }
           catch (Exception ex) { failure = ex; form.Close(); }
@@ -95,23 +98,11 @@ namespace Security.Tests.P016
         OracleDataSet typed = (OracleDataSet)Activator.CreateInstance(compiled.CompiledAssembly.GetType("Shop.DeptSet"), connection);
         Assert.Same(connection, typed.Connection);
         Assert.Equal(dept.InsertCommand.CommandText, ((OracleDataTable)typed.Tables["DSW_DEPT"]).InsertCommand.CommandText);
+        OracleCommand call = ((OracleDataTable)typed.Tables["GET_DEPTS"]).SelectCommand;
+        Assert.Equal(CommandType.StoredProcedure, call.CommandType);
+        Assert.Equal(OracleDbType.Cursor, call.Parameters["CUR"].OracleDbType);
+        Assert.Equal(new[] { "DEPTNO", "LOC" }, typed.Tables["GET_DEPTS"].Columns.Cast<DataColumn>().Select(c => c.ColumnName));
       }
-    }
-
-    [Fact]
-    public void GeneratorWritesACursorParameterByItsOracleDbType()
-    {
-      OracleDataSet dataSet = new OracleDataSet { DataSetName = "Cursors" };
-      OracleDataTable table = new OracleDataTable("EMPS");
-      table.SelectCommand = new OracleCommand("EMP_PKG.GET_EMPS") { CommandType = CommandType.StoredProcedure };
-      table.SelectCommand.Parameters.Add(new OracleParameter { ParameterName = "DEPTNO", DbType = DbType.Int32 });
-      table.SelectCommand.Parameters.Add(new OracleParameter { ParameterName = "CUR", OracleDbType = OracleDbType.Cursor, Direction = ParameterDirection.Output });
-      dataSet.Tables.Add(table);
-      StringWriter code = new StringWriter();
-      new Microsoft.CSharp.CSharpCodeProvider().GenerateCodeFromNamespace(new OracleDataSetGenerator().Generate(dataSet, "Shop"), code, new CodeGeneratorOptions());
-      Assert.Contains("selectParam0.DbType = System.Data.DbType.Int32;", code.ToString());
-      Assert.Contains("selectParam1.OracleDbType = Devart.Data.Oracle.OracleDbType.Cursor;", code.ToString());
-      Assert.DoesNotContain("selectParam1.DbType", code.ToString());
     }
   }
 

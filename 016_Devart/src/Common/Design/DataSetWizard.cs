@@ -107,8 +107,9 @@ namespace Devart.Common.Design.DataSetWizard
 
 	/// <summary>
 	/// The DataSet wizard: on one page the user picks a connection and the tables (and views) of
-	/// its schema; Finish builds, through the provider's helper service, a data adapter with its
-	/// select, insert, update and delete commands and a table with the table's schema for each,
+	/// its schema and the stored procedures that return cursors; Finish builds, through the
+	/// provider's helper service, a data adapter with its select, insert, update and delete
+	/// commands (a procedure's call alone) and a table with the result's schema for each,
 	/// puts them into the DataSet and writes the DataSet's schema file into the project, run by
 	/// the provider's typed DataSet generator. An adapter the wizard is started on adds its table.
 	/// </summary>
@@ -120,6 +121,7 @@ namespace Devart.Common.Design.DataSetWizard
 		private readonly Container container = new Container();
 		private readonly ArrayList connections = new ArrayList();
 		private readonly ArrayList adapters = new ArrayList();
+		private readonly ArrayList procedures = new ArrayList();
 		private TablesPage tablesPage;
 
 		public DataSetWizard(DbDswHelperService provider, IDbDataAdapter dataAdapter, DataSet dataSet)
@@ -164,7 +166,7 @@ namespace Devart.Common.Design.DataSetWizard
 			return tablesPage;
 		}
 
-		/// <summary>The user's tables and views (and, where the provider shows them, the other schemas') of a connection, as owner-qualified names.</summary>
+		/// <summary>The user's tables, views and procedures (those the provider shows) of a connection, as owner-qualified names.</summary>
 		public ArrayList GetTableNames(IDbConnection connection)
 		{
 			ArrayList names = new ArrayList();
@@ -172,17 +174,27 @@ namespace Devart.Common.Design.DataSetWizard
 			foreach (DataRow user in provider.ExpandConnectionNode(connection, false).Rows)
 			{
 				string owner = (string)user["Name"];
-				AddNames(names, provider.GetSchema(connection, "Tables", new string[] { owner }));
+				AddNames(names, provider.GetSchema(connection, "Tables", new string[] { owner }), null);
 				if (provider.ShowViews(connection))
-					AddNames(names, provider.GetSchema(connection, "Views", new string[] { owner }));
+					AddNames(names, provider.GetSchema(connection, "Views", new string[] { owner }), null);
+				if (provider.ShowProcedures(connection))
+					AddNames(names, provider.GetSchema(connection, "Procedures", new string[] { owner }), procedures);
+				if (provider.ShowFunctions(connection))
+					AddNames(names, provider.GetSchema(connection, "Functions", new string[] { owner }), procedures);
 			}
 			return names;
 		}
 
-		private static void AddNames(ArrayList names, DataTable schema)
+		// Tables and views name their owner "Owner", the procedure lists "Schema".
+		private static void AddNames(ArrayList names, DataTable schema, ArrayList routines)
 		{
 			foreach (DataRow row in schema.Rows)
-				names.Add(row["Owner"] + "." + row["Name"]);
+			{
+				string name = row[schema.Columns.Contains("Owner") ? "Owner" : "Schema"] + "." + row["Name"];
+				names.Add(name);
+				if (routines != null)
+					routines.Add(name);
+			}
 		}
 
 		private static void OpenConnection(IDbConnection connection)
@@ -209,6 +221,24 @@ namespace Devart.Common.Design.DataSetWizard
 			table.TableName = UniqueTableName(name);
 			((DbDataAdapter)adapter).FillSchema(table, SchemaType.Source);
 			provider.GenerateUniqueConstraints(connection, table, string.IsNullOrEmpty(schema) ? null : schema);
+			AddTable(table, adapter);
+			return table;
+		}
+
+		/// <summary>
+		/// Adds the result of a stored procedure ("schema.[package.]name") that returns a cursor:
+		/// its call with the parameters the provider derives, and a table of the result's schema.
+		/// </summary>
+		public DataTable AddProcedure(IDbConnection connection, string procedureName)
+		{
+			OpenConnection(connection);
+			IDbCommand select = provider.CreateCommand(procedureName, connection);
+			select.CommandType = CommandType.StoredProcedure;
+			provider.ConvertSelectCommand(select);
+			IDbDataAdapter adapter = (IDbDataAdapter)provider.CreateDataAdapter(select);
+			DataTable table = provider.CreateDataTable();
+			table.TableName = UniqueTableName(procedureName.Substring(procedureName.LastIndexOf('.') + 1));
+			((DbDataAdapter)adapter).FillSchema(table, SchemaType.Source);
 			AddTable(table, adapter);
 			return table;
 		}
@@ -262,7 +292,10 @@ namespace Devart.Common.Design.DataSetWizard
 				if (dataAdapter != null && dataAdapter.SelectCommand != null && dataAdapter.SelectCommand.Connection != null)
 					AddAdapterTable();
 				foreach (string table in tablesPage.CheckedTables)
-					AddTable(tablesPage.Connection, table, global::Devart.Common.RefreshRowMode.None, ConflictOption.OverwriteChanges);
+					if (procedures.Contains(table))
+						AddProcedure(tablesPage.Connection, table);
+					else
+						AddTable(tablesPage.Connection, table, global::Devart.Common.RefreshRowMode.None, ConflictOption.OverwriteChanges);
 				string name = tablesPage.DataSetName;
 				if (Project != null)
 				{
