@@ -163,6 +163,7 @@ namespace Devart.Common.Design.DataSetWizard
 		{
 			tablesPage = new TablesPage(this);
 			pages.Add(tablesPage);
+			Parent = new WizardForm { Text = provider.ProviderPrefix + " DataSet Wizard" };
 			return tablesPage;
 		}
 
@@ -354,17 +355,19 @@ namespace Devart.Common.Design.DataSetWizard
 			{
 				lbHeaderTitle.Text = "Tables";
 				lbHeaderSubtitle.Text = "Choose the connection and the tables of the DataSet.";
+				Label lbName = new Label { Text = "DataSet name:", AutoSize = true, Location = new Point(16, 11) };
+				Label lbConnection = new Label { Text = "Connection:", AutoSize = true, Location = new Point(16, 39) };
 				edName.Text = "DataSet1";
-				edName.SetBounds(16, 8, 200, 20);
+				edName.SetBounds(112, 8, 200, 20);
 				cbConnection.DropDownStyle = ComboBoxStyle.DropDownList;
-				cbConnection.SetBounds(16, 36, 360, 20);
+				cbConnection.SetBounds(112, 36, 264, 20);
 				cbConnection.SelectedIndexChanged += delegate { FillTables(); };
 				btNew.Text = "New...";
 				btNew.SetBounds(384, 35, 80, 23);
 				btNew.Click += delegate { NewConnection(); };
 				lbTables.CheckOnClick = true;
 				lbTables.SetBounds(16, 64, 448, 180);
-				pnPage.Controls.AddRange(new Control[] { edName, cbConnection, btNew, lbTables });
+				pnPage.Controls.AddRange(new Control[] { lbName, edName, lbConnection, cbConnection, btNew, lbTables });
 			}
 
 			private DataSetWizard DswWizard
