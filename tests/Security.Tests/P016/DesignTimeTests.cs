@@ -181,13 +181,16 @@ namespace Security.Tests.P016
       if (checkedList != null && Pick != null)
         checkedList.SetItemChecked(checkedList.Items.IndexOf(Pick), !checkedList.GetItemChecked(checkedList.Items.IndexOf(Pick)));
       ListBox list = control as ListBox;
+      foreach (Control child in control.Controls)
+        list = list ?? child as ListBox;
       if (list != null)
       {
         Offered = new string[list.Items.Count];
         for (int i = 0; i < list.Items.Count; i++)
           Offered[i] = list.Items[i].ToString();
-        if (Pick != null)
-          list.SelectedItem = Pick;
+        foreach (object item in list.Items)
+          if (Pick != null && item.ToString() == Pick)
+            list.SelectedItem = item;
       }
     }
 

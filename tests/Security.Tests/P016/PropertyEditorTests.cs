@@ -1,9 +1,12 @@
 using System;
 using System.ComponentModel;
 using System.Data.Common;
+using System.Drawing.Design;
+using System.Linq;
 using System.Windows.Forms;
 using Devart.Data.Oracle;
 using Devart.Data.Oracle.Design;
+using Security.Tests.P015;
 using Xunit;
 
 namespace Security.Tests.P016
@@ -12,7 +15,7 @@ namespace Security.Tests.P016
   [Collection("Windows")]
   public class PropertyEditorTests
   {
-    sealed class Context : ITypeDescriptorContext
+    internal sealed class Context : ITypeDescriptorContext
     {
       public int Changes;
       public object Instance { get; set; }
@@ -73,6 +76,68 @@ namespace Security.Tests.P016
       Assert.Equal("EMP", mapping.SourceTable);
       Assert.Equal("ENAME", mapping.ColumnMappings["EMP_NAME"].DataSetColumn);
       Assert.Equal("EMPNO", mapping.ColumnMappings["EMPNO"].DataSetColumn);
+    }
+
+    static UITypeEditor EditorOf(object component, string property)
+    {
+      return (UITypeEditor)TypeDescriptor.GetProperties(component)[property].GetEditor(typeof(UITypeEditor));
+    }
+
+    /// <summary>The editors the provider's properties name: the command text in the command editor, a number mapping's type from the list.</summary>
+    [Fact]
+    public void ProvidersPropertiesEditThroughTheirEditors()
+    {
+      OracleCommand command = new OracleCommand("SELECT 1 FROM dual");
+      EditorService service = new EditorService(new System.ComponentModel.Design.ServiceContainer());
+      service.OnDialog = form =>
+      {
+        form.Show();
+        Control box = form.Controls.Cast<Control>().SelectMany(Flatten).OfType<TextBox>().First(t => t.Text == "SELECT 1 FROM dual");
+        box.Text = "SELECT 2 FROM dual";
+        ((IButtonControl)form.AcceptButton).PerformClick();
+        form.Hide();
+        return DialogResult.OK;
+      };
+      Assert.Equal("SELECT 2 FROM dual", Assert.IsType<OracleCommandTextEditor>(EditorOf(command, "CommandText")).EditValue(new Context { Instance = command }, service, command.CommandText));
+      Assert.Equal("SELECT 2 FROM dual", command.CommandText);
+
+      OracleNumberMapping mapping = new OracleNumberMapping();
+      service.Pick = typeof(long).ToString();
+      Assert.Equal(typeof(long), Assert.IsType<OracleNumberMappingValueTypeEditor>(EditorOf(mapping, "ValueType")).EditValue(new Context { Instance = mapping }, service, null));
+    }
+
+    static System.Collections.Generic.IEnumerable<Control> Flatten(Control control)
+    {
+      return new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(Flatten));
+    }
+  }
+
+  /// <summary>The loader's table name editor lists the user's tables on the stand-in.</summary>
+  [Collection("Windows")]
+  public class LoaderTableNameEditorTests : IClassFixture<OracleServerFixture>
+  {
+    readonly OracleServerFixture server;
+
+    public LoaderTableNameEditorTests(OracleServerFixture server)
+    {
+      this.server = server;
+    }
+
+    [Fact]
+    public void LoadersTableNameIsPickedFromTheUsersTables()
+    {
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleCommand("CREATE TABLE LDR_DEPT (DEPTNO NUMBER(2))", connection).ExecuteNonQuery();
+        connection.Close();
+        OracleLoader loader = new OracleLoader();
+        loader.SetConnection(connection);
+        EditorService service = new EditorService(new System.ComponentModel.Design.ServiceContainer()) { Pick = "LDR_DEPT" };
+        UITypeEditor editor = (UITypeEditor)TypeDescriptor.GetProperties(loader)["TableName"].GetEditor(typeof(UITypeEditor));
+        Assert.Equal("LDR_DEPT", Assert.IsType<OracleLoaderTableNameEditor>(editor).EditValue(new PropertyEditorTests.Context { Instance = loader }, service, null));
+        Assert.Contains("LDR_DEPT", service.Offered);
+      }
     }
   }
 }

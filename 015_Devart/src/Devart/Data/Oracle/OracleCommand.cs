@@ -51,7 +51,16 @@ namespace Devart.Data.Oracle
       set { DbTransaction = value; }
     }
 
+    [DefaultValue("")]
+    [Editor("Devart.Data.Oracle.Design.OracleCommandTextEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
+    public override string CommandText
+    {
+      get { return base.CommandText; }
+      set { base.CommandText = value; }
+    }
+
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+    [Editor("Devart.Data.Oracle.Design.OracleCommandParametersEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public new OracleParameterCollection Parameters
     {
       get { return parameters; }

@@ -38,6 +38,15 @@ namespace Devart.Data.Oracle
       ConnectionString = connectionString;
     }
 
+    [DefaultValue("")]
+    [RefreshProperties(RefreshProperties.All)]
+    [Editor("Devart.Data.Oracle.Design.OracleConnectionStringEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
+    public override string ConnectionString
+    {
+      get { return base.ConnectionString; }
+      set { base.ConnectionString = value; }
+    }
+
     protected override void SetConnectionString(string value)
     {
       // Parsing first means a bad string leaves the old settings in place.
@@ -60,6 +69,7 @@ namespace Devart.Data.Oracle
     }
 
     [DefaultValue("")]
+    [Editor("Devart.Data.Oracle.Design.OracleConnectionServerEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public string Server
     {
       get { return settings.Server; }
@@ -110,6 +120,7 @@ namespace Devart.Data.Oracle
     }
 
     [DefaultValue("")]
+    [Editor("Devart.Data.Oracle.Design.OracleConnectionHomeEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public string Home
     {
       get { return settings.Home; }

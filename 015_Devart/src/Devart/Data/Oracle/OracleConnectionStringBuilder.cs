@@ -167,6 +167,7 @@ namespace Devart.Data.Oracle
     }
 
     [DisplayName("Server")]
+    [Editor("Devart.Data.Oracle.Design.OracleConnectionServerEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public string Server { get { return GetString("Server", ""); } set { this["Server"] = value; } }
 
     [DisplayName("User Id")]
@@ -185,6 +186,7 @@ namespace Devart.Data.Oracle
     [DisplayName("Service Name")]
     public string ServiceName { get { return GetString("Service Name", ""); } set { this["Service Name"] = value; } }
 
+    [Editor("Devart.Data.Oracle.Design.OracleConnectionHomeEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public string Home { get { return GetString("Home", ""); } set { this["Home"] = value; } }
 
     [DisplayName("Proxy Password")]

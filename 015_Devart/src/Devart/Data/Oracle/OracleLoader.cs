@@ -483,6 +483,7 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// The table name is kept as the base CommandText, which PrepareDataMeta runs as TableDirect.
     /// </summary>
+    [Editor("Devart.Data.Oracle.Design.OracleLoaderTableNameEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public string TableName
     {
       get

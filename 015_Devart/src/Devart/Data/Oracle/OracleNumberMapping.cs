@@ -30,6 +30,7 @@ namespace Devart.Data.Oracle
     public OracleNumberType NumberType { get; set; }
     public int FromPrecision { get; set; }
     public int ToPrecision { get; set; }
+    [System.ComponentModel.Editor("Devart.Data.Oracle.Design.OracleNumberMappingValueTypeEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public Type ValueType { get; set; }
 
     public override string ToString()

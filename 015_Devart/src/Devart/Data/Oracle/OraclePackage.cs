@@ -50,6 +50,7 @@ namespace Devart.Data.Oracle
         /// <summary>
         /// Indicates the package name used when executing stored procedures.
         /// </summary>
+        [Editor("Devart.Data.Oracle.Design.OraclePackageNameEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
         public string PackageName
         {
             get

@@ -292,7 +292,8 @@ namespace Devart.Data.Oracle.Design
 
         while (dr.Read())
         {
-          string schema = dr.GetString(0);
+          // Oracle reads '' as NULL: the user's own tables come with no owner.
+          string schema = dr.IsDBNull(0) ? "" : dr.GetString(0);
 
           // An empty owner means the table is shown without a schema prefix.
           if (schema == "")
