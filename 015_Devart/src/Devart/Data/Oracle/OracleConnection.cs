@@ -38,15 +38,6 @@ namespace Devart.Data.Oracle
       ConnectionString = connectionString;
     }
 
-    [DefaultValue("")]
-    [RefreshProperties(RefreshProperties.All)]
-    [Editor("Devart.Data.Oracle.Design.OracleConnectionStringEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
-    public override string ConnectionString
-    {
-      get { return base.ConnectionString; }
-      set { base.ConnectionString = value; }
-    }
-
     protected override void SetConnectionString(string value)
     {
       // Parsing first means a bad string leaves the old settings in place.
