@@ -80,6 +80,7 @@ namespace Security.Tests.P016
         Assert.Null(failure);
 
         OracleDataSet dataSet = Assert.IsType<OracleDataSet>(host.Container.Components["deptSet"]);
+        Assert.Same(adapter, host.Container.Components.OfType<OracleDataAdapter>().Single());
         Assert.Equal(new[] { "DEPTNO", "LOC" }, dataSet.Tables["LOCS"].Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         OracleDataTable dept = Assert.IsType<OracleDataTable>(dataSet.Tables["DSW_DEPT"]);
         Assert.Equal("SELECT * FROM SCOTT.DSW_DEPT", dept.SelectCommand.CommandText);

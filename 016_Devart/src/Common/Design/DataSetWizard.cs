@@ -108,10 +108,11 @@ namespace Devart.Common.Design.DataSetWizard
 	/// <summary>
 	/// The DataSet wizard: on one page the user picks a connection and the tables (and views) of
 	/// its schema and the stored procedures that return cursors; Finish builds, through the
-	/// provider's helper service, a data adapter with its select, insert, update and delete
-	/// commands (a procedure's call alone) and a table with the result's schema for each,
-	/// puts them into the DataSet and writes the DataSet's schema file into the project, run by
-	/// the provider's typed DataSet generator. An adapter the wizard is started on adds its table.
+	/// provider's helper service, the select, insert, update and delete commands (a procedure's
+	/// call alone) and a table of the result's schema for each - a provider table keeps the
+	/// commands, a plain one gets a data adapter -, puts them into the DataSet and writes the
+	/// DataSet's schema file into the project, run by the provider's typed DataSet generator. An
+	/// adapter the wizard is started on adds its table.
 	/// </summary>
 	public class DataSetWizard : DesignWizard
 	{
@@ -153,7 +154,7 @@ namespace Devart.Common.Design.DataSetWizard
 			get { return connections; }
 		}
 
-		/// <summary>The adapters made for the tables (or the one the wizard was started on).</summary>
+		/// <summary>The adapters that fill the DataSet's tables: the one the wizard was started on, and those made for plain tables (a provider table holds its commands itself).</summary>
 		public IDbDataAdapter[] Adapters
 		{
 			get { return (IDbDataAdapter[])adapters.ToArray(typeof(IDbDataAdapter)); }
@@ -263,8 +264,10 @@ namespace Devart.Common.Design.DataSetWizard
 				dbTable.DeleteCommand = (DbCommand)adapter.DeleteCommand;
 			}
 			else
+			{
 				((DbDataAdapter)adapter).TableMappings.Add("Table", table.TableName);
-			adapters.Add(adapter);
+				adapters.Add(adapter);
+			}
 			dataSet.Tables.Add(table);
 		}
 
