@@ -68,6 +68,14 @@ namespace Devart.Data.Oracle
       Connection = connection;
     }
 
+    [DefaultValue("")]
+    [Editor("Devart.Data.Oracle.Design.OracleScriptTextEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
+    public new string ScriptText
+    {
+      get { return base.ScriptText; }
+      set { base.ScriptText = value; }
+    }
+
     [DefaultValue(null)]
     public new OracleConnection Connection
     {
