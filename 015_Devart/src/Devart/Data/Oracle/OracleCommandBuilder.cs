@@ -11,6 +11,7 @@ namespace Devart.Data.Oracle
   /// with ":p1"-style named parameters and double-quoted names.
   /// </summary>
   [ToolboxItem(true)]
+  [Designer("Devart.Data.Oracle.Design.OracleCommandBuilderDesigner, Devart.Data.Oracle.Design")]
   public sealed class OracleCommandBuilder : Devart.Common.CommandBuilder
   {
     public OracleCommandBuilder()
@@ -72,6 +73,13 @@ namespace Devart.Data.Oracle
     {
       QuotePrefix = value ? "\"" : string.Empty;
       QuoteSuffix = value ? "\"" : string.Empty;
+    }
+
+    /// <summary>Whether the built commands quote names (SetQuoteIdentifiers).</summary>
+    public bool Quoted
+    {
+      get { return QuotePrefix.Length != 0; }
+      set { SetQuoteIdentifiers(value); }
     }
 
     public override string QuoteIdentifier(string unquotedIdentifier)

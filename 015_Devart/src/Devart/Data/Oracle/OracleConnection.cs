@@ -60,6 +60,7 @@ namespace Devart.Data.Oracle
     }
 
     [DefaultValue("")]
+    [Editor("Devart.Data.Oracle.Design.OracleConnectionServerEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public string Server
     {
       get { return settings.Server; }
@@ -116,6 +117,7 @@ namespace Devart.Data.Oracle
     }
 
     [DefaultValue("")]
+    [Editor("Devart.Data.Oracle.Design.OracleConnectionHomeEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
     public string Home
     {
       get { return settings.Home; }
