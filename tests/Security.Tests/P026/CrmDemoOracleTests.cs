@@ -72,7 +72,7 @@ namespace Security.Tests.P026
       button.PerformClick();
       timer.Dispose();
       if (failed != null)
-        throw failed;
+        System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failed).Throw();
     }
 
     private static void Type(Form form, string box, string text)
@@ -108,12 +108,22 @@ namespace Security.Tests.P026
     }
 
     /// <summary>
-    /// An order with both dates set, edited (OrderListControl's transaction) and deleted on the Orders
-    /// page. A new order, or one with no ship date, does not open under Mono: Mono's Binding drops the
-    /// constructor's formattingEnabled, so the DBNull date bound to a DateTimePicker throws.
+    /// Job 4 on the Orders page: Create opens EditForm on a new order; entering the lines grid
+    /// writes the order in the page's open transaction, and the two lines go through the grid's
+    /// link (the order's relation gives them its OrderID); OK commits it all at once (another
+    /// session sees none of it before); then Edit, the lines removed in the form, and Delete.
+    /// Mono 6.8's WinForms (not the program) keeps this job from its users, so the test steps around
+    /// it: Binding's constructor drops formattingEnabled, so a new order's DBNull dates bound to the
+    /// date pickers throw InvalidCastException (the test gives the new row its dates); the
+    /// CurrencyManager moves to a list's first added row before the grid has its row, so the grid
+    /// takes it for its new-row line and adds again (the lines are added with that line off);
+    /// DataGridViewComboBoxCell parses the shown product name as the Int32 ProductID, and a
+    /// DropDownList combo raises no TextChanged when its selection changes, so the product column
+    /// takes no choice and the form's price fill-in never runs (the lines' values are set on the
+    /// rows the grid's link adds).
     /// </summary>
     [Fact]
-    public void EditsAnOrderInOneTransactionAndDeletesIt()
+    public void CreatesAnOrderWithTwoLinesInOneTransactionThenEditsAndDeletesIt()
     {
       using (MainForm main = new MainForm())
       {
@@ -124,23 +134,57 @@ namespace Security.Tests.P026
         connection.Open();
         Field<OracleScript>(main, "scriptTables").Execute();
         Execute("INSERT INTO \"CRM_DEMO\".\"Company\" (\"CompanyID\", \"CompanyName\") VALUES (1, 'Acme')",
-          "INSERT INTO \"CRM_DEMO\".\"Orders\" (\"OrderID\", \"CompanyID\", \"OrderDate\", \"ShipDate\", \"Freight\") VALUES (10, 1, TO_DATE('02-01-2026', 'DD-MM-YYYY'), TO_DATE('05-01-2026', 'DD-MM-YYYY'), 3)");
+          "INSERT INTO \"CRM_DEMO\".\"Products\" (\"ProductID\", \"ProductName\", \"Price\") VALUES (7, 'Hammer', 12.5)",
+          "INSERT INTO \"CRM_DEMO\".\"Products\" (\"ProductID\", \"ProductName\", \"Price\") VALUES (8, 'Saw', 30)");
         Call(main, "OpenTables");
         Pump();
         OrderListControl orders = (OrderListControl)main.Controls.Find("pnPage", true)[0].Controls[0];
         orders.ControlsEnabled(true);
-
+        CrmDemoDataSet data = Field<CrmDemoDataSet>(main, "crmDemoDataSet");
         // As the connect button does after the tables open: the data set's relations hold again.
-        Field<CrmDemoDataSet>(main, "crmDemoDataSet").EnforceConstraints = true;
+        data.EnforceConstraints = true;
+        data.Orders.TableNewRow += (sender, e) => e.Row["OrderDate"] = e.Row["ShipDate"] = new DateTime(2026, 12, 1);
+
+        object[] seenBeforeOK = null;
+        Click(orders, orders.btCreate, form =>
+        {
+          Type(form, "orderIDTextBox", "100");
+          DataGridView lines = (DataGridView)form.Controls.Find("ordersDataGridView", true)[0];
+          lines.Focus();
+          Pump();
+          lines.AllowUserToAddRows = false;
+          BindingSource link = (BindingSource)lines.DataSource;
+          foreach (object[] line in new[] { new object[] { 7, 12.5, 2.0 }, new object[] { 8, 30.0, 1.0 } })
+          {
+            DataRowView added = (DataRowView)link.AddNew();
+            Pump();
+            for (int column = 0; column < 3; column++)
+              added[lines.Columns[column].DataPropertyName] = line[column];
+          }
+          link.EndEdit();
+          Assert.Equal(2, link.Count);
+          // Written in the page's transaction: its own session has the lines, another has nothing yet.
+          Assert.Equal(2m, new OracleCommand("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Order Details\"", connection).ExecuteScalar());
+          seenBeforeOK = new[] { Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Orders\""), Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Order Details\"") };
+        });
+        Assert.Equal(new object[] { 0m, 0m }, seenBeforeOK);
+        Assert.Equal(new DateTime(2026, 12, 1), Scalar("SELECT \"OrderDate\" FROM \"CRM_DEMO\".\"Orders\" WHERE \"OrderID\" = 100"));
+        Assert.Equal(12.5m * 2 + 30m, Scalar("SELECT SUM(\"Price\" * \"Quantity\") FROM \"CRM_DEMO\".\"Order Details\" WHERE \"OrderID\" = 100"));
 
         Click(orders, orders.btEdit, form => Type(form, "freightTextBox", "7.5"));
-        Assert.Equal(7.5m, Scalar("SELECT \"Freight\" FROM \"CRM_DEMO\".\"Orders\" WHERE \"OrderID\" = 10"));
+        Assert.Equal(7.5m, Scalar("SELECT \"Freight\" FROM \"CRM_DEMO\".\"Orders\" WHERE \"OrderID\" = 100"));
+        // The data set's OrderDetails_Order relation has no cascade: an order goes once its lines have.
+        Click(orders, orders.btEdit, form =>
+        {
+          BindingSource link = (BindingSource)((DataGridView)form.Controls.Find("ordersDataGridView", true)[0]).DataSource;
+          while (link.Count > 0)
+            link.RemoveAt(0);
+        });
+        Assert.Equal(0m, Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Order Details\""));
         Click(orders, orders.btDelete, null);
         Assert.Equal(0m, Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Orders\""));
         main.Close();
-        DbDataSet data = (DbDataSet)GlobalComponentsCache.GetObjectByName("MainForm.crmDemoDataSet");
-        if (data != null)
-          data.Owner = null;
+        data.Owner = null;
       }
     }
 
