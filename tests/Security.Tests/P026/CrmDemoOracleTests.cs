@@ -206,6 +206,11 @@ namespace Security.Tests.P026
         // No tables yet: opening them gives ORA-00942, which the program answers with its error page.
         OracleException missing = Assert.Throws<OracleException>(() => Call(main, "OpenTables"));
         Assert.Equal(942, missing.Code);
+        // What the connect button then shows: the error page (blank under Mono, which has no browser engine) with the server's message.
+        main.GetType().GetMethod("ShowError", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, new object[] { missing.Message, "table" });
+        string page = System.IO.File.ReadAllText(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "error.html"));
+        Assert.Contains("<p>" + missing.Message + "</p>", page);
+        Assert.Contains("The demo tables may not exist", page);
         // The error page's create link: the program's drop and create scripts, then the tables open.
         Field<OracleScript>(main, "scriptDrop").Execute();
         Field<OracleScript>(main, "scriptTables").Execute();
