@@ -11,9 +11,8 @@ using Xunit;
 
 namespace Security.Tests.P026
 {
-  // The CRM demo's forms under xvfb-run. The stand-in server's wire path does not run yet, so these
-  // drive what runs without one: the start, the connect error, the typed data set and the pages
-  // over it.
+  // The CRM demo's forms under xvfb-run, without a server: the start, the connect error, the typed
+  // data set and the pages over it (CrmDemoOracleTests runs the jobs on the stand-in server).
   public class CrmDemoTests
   {
     private static void Pump()
