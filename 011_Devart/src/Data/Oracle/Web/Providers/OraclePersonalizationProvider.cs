@@ -22,7 +22,7 @@ namespace Devart.Data.Oracle.Web.Providers
         /// </summary>
         protected override void SetBlobType(DbParameter parameter)
         {
-            ((OracleParameter)parameter).OracleDbType = OracleDbType.Long;
+            ((OracleParameter)parameter).OracleDbType = OracleDbType.Blob;
         }
 
         /// <summary>

@@ -58,9 +58,8 @@ namespace Devart.Data.Oracle.Web.Providers
                     orParameter.OracleDbType = OracleDbType.TimeStamp;
                     break;
                 case DbType.Binary:
-                    // Unlike the other providers, profile binary data is bound as LONG rather than
-                    // BLOB, which matches the column type the profile tables use.
-                    orParameter.OracleDbType = OracleDbType.Long;
+                    // BLOB, as the profile table's columns: bound as LONG, a byte[] went in as its text.
+                    orParameter.OracleDbType = OracleDbType.Blob;
                     break;
                 case DbType.Guid:
                     orParameter.OracleDbType = OracleDbType.Raw;

@@ -1,0 +1,40 @@
+using System.Data;
+using System.Data.Common;
+using Devart.Data.Oracle;
+using Devart.Data.Oracle.Web.Providers;
+using Security.Tests.P015;
+using Xunit;
+
+namespace Security.Tests.P011
+{
+	// The Oracle profile provider's connections stop at the licence check; how it binds a profile's
+	// binary values is tried here on a connection of the test's own, against the stand-in.
+	public class OracleBindingTests : IClassFixture<OracleServerFixture>
+	{
+		readonly OracleServerFixture server;
+
+		public OracleBindingTests(OracleServerFixture server) { this.server = server; }
+
+		class Profiles : OracleProfileProvider
+		{
+			public void Bind(DbParameter parameter, DbType dbType, object value) { ApplyParameterInfo(parameter, dbType, value); }
+		}
+
+		[Fact]
+		public void ProfileBinaryValuesKeepTheirBytes()
+		{
+			byte[] names = System.Text.Encoding.Unicode.GetBytes("Theme:S:0:4:");
+			using (var conn = new OracleConnection(server.ConnectionString()))
+			{
+				conn.Open();
+				new OracleCommand("CREATE TABLE profile_blob (propertynames BLOB)", conn).ExecuteNonQuery();
+				var insert = new OracleCommand("INSERT INTO profile_blob (propertynames) VALUES (:propertynames)", conn);
+				var parameter = new OracleParameter { ParameterName = "propertynames" };
+				new Profiles().Bind(parameter, DbType.Binary, names);
+				insert.Parameters.Add(parameter);
+				insert.ExecuteNonQuery();
+				Assert.Equal(names, new OracleCommand("SELECT propertynames FROM profile_blob", conn).ExecuteScalar());
+			}
+		}
+	}
+}
