@@ -1,6 +1,7 @@
 using System.Data;
 using System.Data.Common;
 using Devart.Data.Oracle;
+using Devart.Common.Web.Providers;
 using Devart.Data.Oracle.Web.Providers;
 using Security.Tests.P015;
 using Xunit;
@@ -18,6 +19,28 @@ namespace Security.Tests.P011
 		class Profiles : OracleProfileProvider
 		{
 			public void Bind(DbParameter parameter, DbType dbType, object value) { ApplyParameterInfo(parameter, dbType, value); }
+		}
+
+		// The user rows that membership, roles and profile share, kept by the Oracle users provider on a
+		// connection its owner hands it: Guid ids as RAW, the anonymous flag, case-insensitive names.
+		[Fact]
+		public void UsersProviderKeepsUserRows()
+		{
+			using (var conn = new OracleConnection(server.ConnectionString()))
+			{
+				conn.Open();
+				new OracleCommand("CREATE TABLE aspnet_users (userid RAW(16) PRIMARY KEY, applicationname VARCHAR2(255) NOT NULL, username VARCHAR2(255) NOT NULL, lastactivitydate TIMESTAMP, isanonymous NUMBER(1) DEFAULT 0 NOT NULL)", conn).ExecuteNonQuery();
+				var users = new OracleUsersProvider(new OracleMembershipProvider(), OracleProviderFactory.Instance, "/shop");
+				object id = users.CreateUser(conn, true, "Ann", null, false);
+				bool authenticated;
+				Assert.Equal(id, users.GetMembershipByUserName(conn, "username", DbType.String, "ann", out authenticated, false));
+				Assert.False(authenticated);
+				Assert.Equal(id, users.CreateUser(conn, false, "ANN", null, false));
+				users.GetMembershipByUserName(conn, "username", DbType.String, "ann", out authenticated, false);
+				Assert.True(authenticated);
+				Assert.True(users.DeleteUser(conn, "ann", DbUsersProvider.ProviderType.All));
+				Assert.Null(users.GetMembershipByUserName(conn, "username", DbType.String, "ann", out authenticated, false));
+			}
 		}
 
 		[Fact]
