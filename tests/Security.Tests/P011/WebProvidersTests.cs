@@ -225,6 +225,8 @@ namespace Security.Tests.P011
 			object otherLockId;
 			Assert.Null(store.GetItemExclusive(null, "s1", out locked, out lockAge, out otherLockId, out actions));
 			Assert.True(locked);
+			Assert.Null(store.GetItem(null, "s1", out locked, out lockAge, out otherLockId, out actions));
+			Assert.True(locked);
 			second.Items["visits"] = 2;
 			store.SetAndReleaseItemExclusive(null, "s1", second, lockId, false);
 

@@ -170,9 +170,9 @@ namespace Devart.Common.Web.Providers {
         }
 
         /// <summary>
-        /// With lockRecord the row is locked first; a row already locked comes back with locked
-        /// true and no data. An expired row is deleted and reads as missing. Reading an unlocked
-        /// row gives it the next lock id.
+        /// With lockRecord the row is locked first; a row already locked (by another request, for a
+        /// plain read too) comes back with locked true and no data. An expired row is deleted and
+        /// reads as missing. Locking a row gives it the next lock id.
         /// </summary>
         private SessionStateStoreData GetSessionStoreItem(bool lockRecord, HttpContext context, string id, out bool locked,
             out TimeSpan lockAge, out object lockId, out SessionStateActions actions) {
@@ -196,7 +196,7 @@ namespace Devart.Common.Web.Providers {
                     locked = cmd.ExecuteNonQuery() == 0;
                 }
 
-                cmd = CreateCommand("SELECT expires, sessionitems, lockid, lockdate, flags, timeout FROM aspnet_sessions WHERE sessionid = :sessionid AND applicationname = :applicationname", conn);
+                cmd = CreateCommand("SELECT expires, sessionitems, lockid, lockdate, flags, timeout, locked FROM aspnet_sessions WHERE sessionid = :sessionid AND applicationname = :applicationname", conn);
                 AddKey(cmd, id);
                 bool found = false, expired = false;
                 byte[] items = null;
@@ -214,6 +214,8 @@ namespace Devart.Common.Web.Providers {
                             lockAge = reader.IsDBNull(3) ? TimeSpan.Zero : now - Convert.ToDateTime(reader.GetValue(3));
                             actions = (SessionStateActions)Convert.ToInt32(reader.GetValue(4));
                             itemTimeout = Convert.ToInt32(reader.GetValue(5));
+                            if (!lockRecord)
+                                locked = Convert.ToInt32(reader.GetValue(6)) != 0;
                         }
                     }
                 }
@@ -225,7 +227,8 @@ namespace Devart.Common.Web.Providers {
                 if (!found)
                     locked = false;
                 if (found && !locked) {
-                    lockId = (int)lockId + 1;
+                    if (lockRecord)
+                        lockId = (int)lockId + 1;
                     cmd = CreateCommand("UPDATE aspnet_sessions SET lockid = :lockid, flags = :flags WHERE sessionid = :sessionid AND applicationname = :applicationname", conn);
                     cmd.Parameters.Add(CreateParameter("lockid", DbType.Int32, lockId));
                     cmd.Parameters.Add(CreateParameter("flags", DbType.Int32, 0));
