@@ -37,8 +37,9 @@ namespace Devart.Common.Web.Providers {
                 config.Remove("description");
                 config.Add("description", "Site map provider");
             }
-            // The base reads and removes securityTrimmingEnabled.
+            // The base reads securityTrimmingEnabled (Mono's leaves it in config).
             base.Initialize(name, config);
+            config.Remove("securityTrimmingEnabled");
             connectionString = ProviderConfigHelper.GetConnectionString(config);
             applicationName = ProviderConfigHelper.GetApplicationName(config);
             ProviderConfigHelper.EnsureNoUnrecognizedAttributes(config);
