@@ -61,7 +61,7 @@ namespace EntityDeveloper
   }
 
   /// <summary>One ORM: its model file extension, templates and trial edition.</summary>
-  public class ModelDescriptor
+  public partial class ModelDescriptor
   {
     readonly TemplateInfo[] templates;
 
@@ -93,12 +93,12 @@ namespace EntityDeveloper
   {
     static TemplateInfo T(string name, string description) => new TemplateInfo(name, name, description);
 
-    static readonly ModelDescriptor ef = new ModelDescriptor("Entity Framework", ".edml", true, T("Entity Framework", "Entity classes and object context")) { createModel = d => new EntityFramework.EntityContextModel(d) };
-    static readonly ModelDescriptor efCore = new ModelDescriptor("EF Core", ".efml", true, T("EF Core", "Entity classes and DbContext")) { createModel = d => new EntityFrameworkCore.EntityContextModel(d) };
-    static readonly ModelDescriptor hibernate = new ModelDescriptor("NHibernate", ".hbml", true, T("NHibernate", "Entity classes and session factory")) { createModel = d => new NHibernate.HibernateContextModel(d) };
-    static readonly ModelDescriptor linqConnect = new ModelDescriptor("LinqConnect", ".lqml", true, T("LinqConnect", "Entity classes and data context")) { createModel = d => new Linq.LinqConnectContextModel(d) };
-    static readonly ModelDescriptor msLinq = new ModelDescriptor("LINQ to SQL", ".dbml", true, T("LINQ to SQL", "Entity classes and data context")) { createModel = d => new Linq.LinqToSqlContextModel(d) };
-    static readonly ModelDescriptor dataAccess = new ModelDescriptor("Telerik Data Access", ".daml", false, T("Telerik Data Access", "Entity classes and context")) { createModel = d => new DataAccess.DataAccessContextModel(d) };
+    static readonly ModelDescriptor ef = new ModelDescriptor("Entity Framework", ".edml", true, T("Entity Framework", "Entity classes and object context")) { createModel = d => new EntityFramework.EntityContextModel(d), runtimeAssembly = m => "EntityFramework" };
+    static readonly ModelDescriptor efCore = new ModelDescriptor("EF Core", ".efml", true, T("EF Core", "Entity classes and DbContext")) { createModel = d => new EntityFrameworkCore.EntityContextModel(d), runtimeAssembly = m => "Microsoft.EntityFrameworkCore" };
+    static readonly ModelDescriptor hibernate = new ModelDescriptor("NHibernate", ".hbml", true, T("NHibernate", "Entity classes and session factory")) { createModel = d => new NHibernate.HibernateContextModel(d), runtimeAssembly = m => "NHibernate" };
+    static readonly ModelDescriptor linqConnect = new ModelDescriptor("LinqConnect", ".lqml", true, T("LinqConnect", "Entity classes and data context")) { createModel = d => new Linq.LinqConnectContextModel(d), runtimeAssembly = m => m.Connection.ProviderName == null ? null : m.Connection.ProviderName + ".Linq" };
+    static readonly ModelDescriptor msLinq = new ModelDescriptor("LINQ to SQL", ".dbml", true, T("LINQ to SQL", "Entity classes and data context")) { createModel = d => new Linq.LinqToSqlContextModel(d), runtimeAssembly = m => "System.Data.Linq" };
+    static readonly ModelDescriptor dataAccess = new ModelDescriptor("Telerik Data Access", ".daml", false, T("Telerik Data Access", "Entity classes and context")) { createModel = d => new DataAccess.DataAccessContextModel(d), runtimeAssembly = m => "Telerik.OpenAccess" };
     static readonly ModelDescriptor entityDac = new ModelDescriptor("EntityDAC", ".enml", false, T("DacMappedEntity", "Mapped entity classes"));
 
     public static IEnumerable<ModelDescriptor> GetOrmProviders() => new[] { ef, efCore, hibernate, linqConnect, msLinq, dataAccess, entityDac };
@@ -171,6 +171,10 @@ namespace EntityDeveloper
     public string AppConnectionStringName { get; set; }
     public bool RegenareteConnectionStringInAppConfig { get; set; } = true;
     public TargetFramework TargetFramework { get; set; } = TargetFramework.NetFramework4;
+    /// <summary>The model's connection string goes into the application's configuration file.</summary>
+    public bool ConnectionStringInAppConfig { get; set; } = true;
+    /// <summary>The validation attributes the generated classes carry, and so the package they need.</summary>
+    public ValidationFramework ValidationFramework { get; set; }
     public static string GetDefaultAppConnectionStringName(string modelName) => modelName + "ConnectionString";
     public ModelFirstSettings ModelFirstSettings { get; } = new ModelFirstSettings();
     public bool UseDatabaseComments { get; set; }
@@ -193,6 +197,8 @@ namespace EntityDeveloper
   }
 
   public enum TemplateType { BuiltIn, Hand }
+
+  public enum ValidationFramework { None, DataAnnotations }
 
   public class ModelMethod
   {
@@ -229,7 +235,8 @@ namespace EntityDeveloper
 
     public ModelDescriptor Descriptor { get; }
     public override ContextModel Model { get => this; set { } }
-    public string DefaultNamespace { get; private set; }
+    string defaultNamespace;
+    public string DefaultNamespace { get => defaultNamespace; set => SetValue("DefaultNamespace", ref defaultNamespace, value); }
     public string ContextNamespace { get; private set; }
     public string FullFileName { get; set; }
     public string FileName => Path.GetFileNameWithoutExtension(FullFileName);
@@ -245,7 +252,7 @@ namespace EntityDeveloper
     public Validator Validator { get; }
     internal Vendor Vendor { get; set; }
 
-    public void SetDefaultNamespace(string ns) { string v = DefaultNamespace; SetValue("DefaultNamespace", ref v, ns); DefaultNamespace = v; }
+    public void SetDefaultNamespace(string ns) => DefaultNamespace = ns;
     public void SetContextNamespace(string ns) { string v = ContextNamespace; SetValue("ContextNamespace", ref v, ns); ContextNamespace = v; }
   }
 

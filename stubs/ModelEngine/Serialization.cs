@@ -79,6 +79,16 @@ namespace EntityDeveloper.Serialization
       model.SetDefaultNamespace((string)root.Attribute("DefaultNamespace"));
       model.SetContextNamespace((string)root.Attribute("ContextNamespace"));
       model.Settings.UseDatabaseComments = (bool?)root.Attribute("UseDatabaseComments") ?? false;
+      ModelSettings s = model.Settings;
+      s.TargetFramework = Parse(root, "TargetFramework", s.TargetFramework);
+      s.ConnectionStringInAppConfig = (bool?)root.Attribute("ConnectionStringInAppConfig") ?? true;
+      s.ValidationFramework = Parse(root, "ValidationFramework", s.ValidationFramework);
+      if (s is EntityFramework.EntityModelSettings ef)
+        ef.EntityFrameworkVersion = Parse(root, "EntityFrameworkVersion", ef.EntityFrameworkVersion);
+      if (s is EntityFrameworkCore.EntityModelSettings efCore)
+        efCore.EntityFrameworkCoreVersion = Parse(root, "EntityFrameworkCoreVersion", efCore.EntityFrameworkCoreVersion);
+      if (model is NHibernate.HibernateContextModel hibernate)
+        hibernate.DefaultAssembly = (string)root.Attribute("DefaultAssembly");
       XElement c = root.Element("Connection");
       if (c != null)
       {
@@ -110,6 +120,11 @@ namespace EntityDeveloper.Serialization
       return new XElement(RootName, Attr("Orm", model.Descriptor.OrmDescription), Attr("Name", model.Name),
         Attr("DefaultNamespace", model.DefaultNamespace), Attr("ContextNamespace", model.ContextNamespace),
         Attr("UseDatabaseComments", model.Settings.UseDatabaseComments ? "true" : null),
+        Attr("TargetFramework", model.Settings.TargetFramework.ToString()), Attr("ConnectionStringInAppConfig", model.Settings.ConnectionStringInAppConfig ? null : "false"),
+        Attr("ValidationFramework", model.Settings.ValidationFramework == ValidationFramework.None ? null : model.Settings.ValidationFramework.ToString()),
+        Attr("EntityFrameworkVersion", (model.Settings as EntityFramework.EntityModelSettings)?.EntityFrameworkVersion.ToString()),
+        Attr("EntityFrameworkCoreVersion", (model.Settings as EntityFrameworkCore.EntityModelSettings)?.EntityFrameworkCoreVersion.ToString()),
+        Attr("DefaultAssembly", (model as NHibernate.HibernateContextModel)?.DefaultAssembly),
         new XElement("Connection", Attr("Provider", model.Connection.ProviderName), Attr("ConnectionString", model.Connection.ConnectionString)),
         new XElement("ModelFirst", Attr("TargetSchema", mf.TargetSchema), Attr("TargetProvider", mf.TargetProviderName),
           Attr("TargetServer", mf.TargetServerInfo.TargetServerName), Attr("TargetVersion", mf.TargetServerInfo.TargetVersion)),
@@ -118,6 +133,9 @@ namespace EntityDeveloper.Serialization
     }
 
     static XAttribute Attr(string name, string value) => value == null ? null : new XAttribute(name, value);
+
+    static T Parse<T>(XElement root, string name, T value) where T : struct =>
+      root.Attribute(name) == null ? value : (T)Enum.Parse(typeof(T), (string)root.Attribute(name));
   }
 }
 

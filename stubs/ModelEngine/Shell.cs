@@ -14,6 +14,10 @@ namespace Devart
   {
     // Registry key under HKLM whose subkeys (one per installed product) hold UninstallPath.
     public const string InstalledProductsNet2RegKey = @"SOFTWARE\Devart\";
+
+    /// <summary>The designer's configuration: the engine assembly's .config file (empty when there is none).</summary>
+    public static System.Configuration.Configuration OpenConfiguration() =>
+      System.Configuration.ConfigurationManager.OpenExeConfiguration(typeof(ProductInfo).Assembly.Location);
   }
 }
 

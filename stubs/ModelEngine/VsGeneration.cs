@@ -17,13 +17,18 @@ namespace EntityDeveloper
     NetFramework35, NetFramework4, NetFramework402, Silverlight, WindowsPhone, UniversalWindows,
     Core, Core10, Core20, Core30, Net50, Net60, Net, NetStandard, NetCore, Platform,
     /// <summary>.NET Core 3.x, the first target with C# 8 (Core30 here).</summary>
-    NetCore32 = Core30
+    NetCore32 = Core30,
+    // The add-item wizards' names: the .NET Framework levels by the same thresholds of the project's
+    // framework version as ProjectExtensions.GetTargetFramework, and the .NET Core/.NET 5 levels.
+    Net4_0 = NetFramework35, Net4_5 = NetFramework4, Net4_5_2 = NetFramework402,
+    WindowsPhone7 = WindowsPhone, NetCore21 = Core20, NetCore3 = Core30, Net5 = Net50
   }
 
   public static class TargetFrameworkExtensions
   {
-    /// <summary>True for .NET (Core) targets, false for .NET Framework and its profiles.</summary>
-    public static bool IsDotNet(this TargetFramework framework) => framework >= TargetFramework.Core;
+    /// <summary>True for .NET Framework targets (whose applications have an app.config), false for
+    /// Silverlight, Windows Phone, Universal Windows and .NET Core/.NET 5+.</summary>
+    public static bool IsDotNet(this TargetFramework framework) => framework <= TargetFramework.NetFramework402;
   }
 
   /// <summary>An entry of the error list: the document or model it belongs to, and its text.</summary>
@@ -219,11 +224,17 @@ namespace EntityDeveloper.Project
 
 namespace EntityDeveloper.EntityFrameworkCore
 {
-  public enum EntityFrameworkCoreVersion { v1, v2, v3, v5, v6 }
+  public enum EntityFrameworkCoreVersion
+  {
+    v1, v2, v3, v5, v6,
+    EntityFrameworkCore1 = v1, EntityFrameworkCore2 = v2, EntityFrameworkCore3 = v3, EntityFrameworkCore5 = v5
+  }
 
   public class EntityModelSettings : ModelSettings
   {
     public EntityFrameworkCoreVersion EntityFrameworkCoreVersion { get; set; } = EntityFrameworkCoreVersion.v3;
+    /// <summary>Navigation properties load lazily through the proxies package.</summary>
+    public bool UseLazyLoadingProxies { get; set; }
   }
 
   /// <summary>An EF Core model: its settings hold the EF Core version the code is generated for.</summary>
@@ -238,6 +249,9 @@ namespace EntityDeveloper.EntityFrameworkCore
     public new EntityModelSettings Settings => (EntityModelSettings)base.Settings;
 
     public bool HasSpatials => Entities.Any(e => e.Properties.Any(p => SpatialTypes.Contains((p.DbType ?? "").ToUpperInvariant())));
+
+    /// <summary>A column of SQL Server's hierarchyid type is mapped.</summary>
+    public bool HasHierarchyId => Entities.Any(e => e.Properties.Any(p => string.Equals(p.DbType, "HIERARCHYID", StringComparison.OrdinalIgnoreCase)));
   }
 }
 
@@ -270,7 +284,7 @@ namespace EntityDeveloper
   public static class TargetFrameworkNetCoreExtensions
   {
     /// <summary>True for .NET Core targets (.NET Core 1.0-3.x and .NET 5+).</summary>
-    public static bool IsNetCore(this TargetFramework framework) => framework.IsDotNet() && framework != TargetFramework.NetStandard;
+    public static bool IsNetCore(this TargetFramework framework) => framework >= TargetFramework.Core && framework != TargetFramework.NetStandard;
   }
 }
 
@@ -319,6 +333,7 @@ namespace EntityDeveloper.EntityFramework
   public enum EntityFrameworkVersion
   {
     v1 = 1, v2 = 4, v3 = 5, v6 = 6,
+    v4 = v2, v5 = v3,
     EntityFramework1 = v1, EntityFramework4 = v2, EntityFramework5 = v3, EntityFramework6 = v6
   }
 

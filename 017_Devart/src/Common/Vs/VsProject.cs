@@ -33,12 +33,51 @@ namespace Devart.Common.Vs
         };
     }
 
+    public InstalledPackageInfo GetInstalledPackageInfo() => new InstalledPackageInfo(project.Project.FullName);
+
     /// <summary>The project's App.config or Web.config; null when it has neither.</summary>
     public string GetConfigurationFile()
     {
       EnvDTE.ProjectItem item = global::Devart.EntityDeveloper.Vs.ProjectExtensions.FindProjectItem(project.Project, "App.config")
         ?? global::Devart.EntityDeveloper.Vs.ProjectExtensions.FindProjectItem(project.Project, "Web.config");
       return item == null ? null : item.FileNames[1];
+    }
+  }
+
+  /// <summary>A NuGet package a project has installed.</summary>
+  internal class InstalledPackage
+  {
+    public string Name { get; set; }
+    public Version Version { get; set; }
+  }
+
+  /// <summary>The NuGet packages of a project: its packages.config, else the PackageReference items of its project file.</summary>
+  internal class InstalledPackageInfo
+  {
+    readonly string projectFile;
+
+    public InstalledPackageInfo(string projectFile) { this.projectFile = projectFile; }
+
+    public IEnumerable<InstalledPackage> GetPackageInfos()
+    {
+      if (string.IsNullOrEmpty(projectFile) || !File.Exists(projectFile))
+        return Enumerable.Empty<InstalledPackage>();
+      string packagesConfig = Path.Combine(Path.GetDirectoryName(projectFile), "packages.config");
+      IEnumerable<System.Xml.Linq.XElement> packages = File.Exists(packagesConfig)
+        ? System.Xml.Linq.XDocument.Load(packagesConfig).Root.Elements("package").Select(p => new System.Xml.Linq.XElement("p", new System.Xml.Linq.XAttribute("Include", (string)p.Attribute("id")), new System.Xml.Linq.XAttribute("Version", (string)p.Attribute("version"))))
+        : System.Xml.Linq.XDocument.Load(projectFile).Descendants().Where(e => e.Name.LocalName == "PackageReference");
+      return packages.Select(p => new InstalledPackage
+      {
+        Name = (string)p.Attribute("Include"),
+        Version = ParseVersion((string)p.Attribute("Version") ?? (string)p.Elements().FirstOrDefault(v => v.Name.LocalName == "Version")),
+      }).ToList();
+    }
+
+    /// <summary>"6.4.4" and "6.5.0-preview1" give 6.4.4 and 6.5.0; no version gives null.</summary>
+    static Version ParseVersion(string value)
+    {
+      Version version;
+      return value != null && Version.TryParse(value.Split('-')[0], out version) ? version : null;
     }
   }
 

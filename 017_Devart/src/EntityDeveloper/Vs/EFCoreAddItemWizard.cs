@@ -140,7 +140,7 @@ namespace Devart.EntityDeveloper.Vs
       var efCoreModel = (EntityContextModel) e.Data;
       var providerName = efCoreModel.GetProviderName();
 
-      var isVs = DteExtensions.IsVs(project);
+      var isVs = ProjectHelper.GetIsDotNetCore(project);
       // The project's numeric TargetFramework property is converted to a Version. The thresholds
       // below compare against that form, for example 0.4.6.1.
       var targetFramework = DesignHelper.GetFrameworkVersion(Convert.ToInt32(project.Properties.Item("TargetFramework").Value));

@@ -30,9 +30,9 @@ namespace Devart.EntityDeveloper.Vs
           TargetFramework framework;
           // IsNetCoreApp fills framework only for .NET Core projects; the other branch always
           // overwrites it.
-          bool isNetCore = Devart.Common.Vs.ProjectExtensions.IsNetCoreApp(project, out framework);
+          bool isNetCore = Devart.Common.Vs.ProjectHelper.TryGetTargetFramework(project, out framework);
 
-          Version version = Devart.Common.Design.UnitTestProjectCreator.GetVersionFromProjectFrameworkInt(Convert.ToInt32(project.Properties.Item("TargetFramework").Value));
+          Version version = Devart.Common.Design.DesignHelper.GetFrameworkVersion(Convert.ToInt32(project.Properties.Item("TargetFramework").Value));
 
           EntityFrameworkVersion efVersion;
 
@@ -108,8 +108,8 @@ namespace Devart.EntityDeveloper.Vs
         EntityContextModel model = (EntityContextModel)result.Model;
         string connectionProviderName = model.GetProviderName();
 
-        bool isNetCore = Devart.Common.Vs.ProjectExtensions.IsNetSdkProject(project);
-        Version version = Devart.Common.Design.UnitTestProjectCreator.GetVersionFromProjectFrameworkInt(Convert.ToInt32(project.Properties.Item("TargetFramework").Value));
+        bool isNetCore = Devart.Common.Vs.VsProjectExtensions.IsNetCoreSdkBased(project);
+        Version version = Devart.Common.Design.DesignHelper.GetFrameworkVersion(Convert.ToInt32(project.Properties.Item("TargetFramework").Value));
 
         FrameworkPackageCheckResult packageInfo = new FrameworkPackageCheckResult();
 
@@ -302,7 +302,7 @@ namespace Devart.EntityDeveloper.Vs
           if (project.Object == null)
               return null;
 
-          var baseProject = Devart.Common.Vs.ProjectExtensions.GetBaseProject(project);
+          var baseProject = Devart.Common.Vs.VsProjectExtensions.GetVsProject(project);
 
           // Only the package named exactly "EntityFramework" is used; provider-specific EF
           // packages are ignored.

@@ -69,7 +69,7 @@ namespace Devart.EntityDeveloper.Vs
         HibernateContextModel model = (HibernateContextModel)result.Model;
         string connectionProviderName = model.GetProviderName();
 
-        bool isNetCore = Devart.Common.Vs.ProjectExtensions.IsNetSdkProject(project);
+        bool isNetCore = Devart.Common.Vs.VsProjectExtensions.IsNetCoreSdkBased(project);
         FrameworkPackageCheckResult packageInfo = new FrameworkPackageCheckResult();
 
         // Fluent templates need FluentNHibernate in place of plain NHibernate; exactly one of the

@@ -49,7 +49,7 @@ namespace Devart.EntityDeveloper.Vs
             EnvDTE.Project project = GetActiveProject();
             if (project == null)
                 return;
-            bool isNetSdkProject = Devart.Common.Vs.ProjectExtensions.IsNetSdkProject(project);
+            bool isNetSdkProject = Devart.Common.Vs.VsProjectExtensions.IsNetCoreSdkBased(project);
             // Only .NET SDK projects get package suggestions; for others the result is left
             // untouched.
             if (isNetSdkProject)
@@ -57,7 +57,7 @@ namespace Devart.EntityDeveloper.Vs
                 LinqContextModel model = (LinqContextModel)result.Model;
                 string connectionProviderName = model.GetProviderName();
 
-                Version version = Devart.Common.Design.UnitTestProjectCreator.GetVersionFromProjectFrameworkInt(Convert.ToInt32(project.Properties.Item("TargetFramework").Value));
+                Version version = Devart.Common.Design.DesignHelper.GetFrameworkVersion(Convert.ToInt32(project.Properties.Item("TargetFramework").Value));
                 FrameworkPackageCheckResult packageInfo = new FrameworkPackageCheckResult();
                 // Default name is "<provider>.Linq"; SqlClient and Devart SQL Server both map to
                 // the Devart SQL Server package below.

@@ -117,6 +117,13 @@ namespace Devart.EntityDeveloper.Vs
       this.generatedItems.Add(modelProject, projectItem);
     }
 
+    /// <summary>The custom tool of a model file by its extension; null where no generator handles it.</summary>
+    internal string GetGenerator(string fileName)
+    {
+      string generator;
+      return this.extensionToGenerator.TryGetValue(Path.GetExtension(fileName).ToLowerInvariant(), out generator) ? generator : null;
+    }
+
     internal VsCodeGenerationService GetSystemService(ModelProject modelProject)
     {
       // The suspender is built from the running document table and the file change service, and it
