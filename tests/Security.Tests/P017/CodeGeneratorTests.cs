@@ -23,7 +23,7 @@ namespace Security.Tests.P017
   // Visual Studio's part when a model file with the custom tool DevartEFCoreGenerator is saved: the
   // generator gets the model's project item (EnvDTE objects answered here from tables) and makes
   // the dependent file; the code files go into the project beside the model.
-  public class CodeGeneratorTests : IDisposable
+  public partial class CodeGeneratorTests : IDisposable
   {
     readonly string dir = Path.Combine(Path.GetTempPath(), "p017g-" + Guid.NewGuid().ToString("N"));
 
@@ -84,8 +84,9 @@ namespace Security.Tests.P017
     // files the generator added to the project; the item's properties that it set are in itemProperties.
     readonly Dictionary<string, object> itemProperties = new Dictionary<string, object>();
 
-    // The model's item in a C# project; running its custom tool (as the IDE does) runs the EF Core tool.
-    EnvDTE.ProjectItem ModelItem(string modelFile, List<string> added)
+    // The model's item in a C# project (.NET Framework 4.8 unless other properties are given); running
+    // its custom tool (as the IDE does) runs the tool the item names (an .efml file's is the EF Core tool).
+    EnvDTE.ProjectItem ModelItem(string modelFile, List<string> added, Dictionary<string, object> projectProperties = null)
     {
       EnvDTE.Project project = null;
       EnvDTE.DTE dte = null;
@@ -97,17 +98,24 @@ namespace Security.Tests.P017
         return ComObject.Make<EnvDTE.ProjectItem>((name, args) => name == "get_Name" ? Path.GetFileName(file) : null);
       }
       project = ComObject.Make<EnvDTE.Project>((name, args) =>
-        name == "get_Kind" ? "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}" : name == "get_FileName" ? Path.Combine(dir, "Shop.csproj") :
-        name == "get_DTE" ? dte :
-        name == "get_Properties" ? Properties(new Dictionary<string, object> {
+        name == "get_Kind" ? "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}" : name == "get_FileName" || name == "get_FullName" ? Path.Combine(dir, "Shop.csproj") :
+        name == "get_DTE" ? dte : name == "get_Name" ? "Shop" : name == "get_UniqueName" ? "Shop.csproj" :
+        name == "get_Object" ? ComObject.Make<VSLangProj.VSProject>((n, a) => n == "get_Project" ? project : null) :
+        name == "get_Properties" ? Properties(projectProperties ?? new Dictionary<string, object> {
           { "TargetFrameworkMoniker", ".NETFramework,Version=v4.8" }, { "TargetFramework", 0x40008 }, { "FullPath", dir + Path.DirectorySeparatorChar } }) : null);
       EnvDTE.Solution solution = ComObject.Make<EnvDTE.Solution>((name, args) => null);
       IVsSolution vsSolution = ComObject.Make<IVsSolution>((name, args) => null);
-      dte = ComObject.Make<EnvDTE.DTE>((name, args) => name == "get_Solution" ? solution : name == "QueryService" && (Guid)args[0] == typeof(IVsSolution).GUID ? Serve(args, vsSolution) : null);
+      dte = ComObject.Make<EnvDTE.DTE>((name, args) => name == "get_Solution" ? solution : name == "QueryService" && (Guid)args[0] == typeof(IVsSolution).GUID ? Serve(args, vsSolution) :
+        name == "get_ActiveSolutionProjects" ? new object[] { project } : name == "get_RegistryRoot" ? @"Software\Microsoft\VisualStudio\17.0" : null);
+      var generators = new Dictionary<string, Func<Devart.Common.Vs.VsSingleFileGeneratorWithSite>> {
+        { EFCoreGenerator.CustomToolName, () => new EFCoreGenerator() }, { EntityGenerator.CustomToolName, () => new EntityGenerator() }, { HibernateGenerator.CustomToolName, () => new HibernateGenerator() },
+        { LinqToSqlGenerator.CustomToolName, () => new LinqToSqlGenerator() }, { DataAccessGenerator.CustomToolName, () => new DataAccessGenerator() } };
+      string Tool() => itemProperties.TryGetValue("CustomTool", out object tool) ? (string)tool : modelFile.EndsWith(".efml") ? EFCoreGenerator.CustomToolName : null;
       return ComObject.Make<EnvDTE.ProjectItem>((name, args) =>
         name == "get_FileNames" ? modelFile : name == "get_Name" ? Path.GetFileName(modelFile) : name == "get_ProjectItems" ? children :
         name == "get_ContainingProject" ? project : name == "get_DTE" ? dte :
-        name == "get_Object" ? ComObject.Make<VSLangProj.VSProjectItem>((n, a) => n == "RunCustomTool" && Generate(modelFile).output == null ? null : null) :
+        name == "get_Object" ? ComObject.Make<VSLangProj.VSProjectItem>((n, a) => n == "RunCustomTool" && Tool() != null && Generate(modelFile, generators[Tool()]()).output == null ? null : null) :
+        name == "Open" ? ComObject.Make<EnvDTE.Window>((n, a) => { if (n == "set_Visible" && (bool)a[0]) opened.Add(modelFile); return null; }) :
         name == "get_Properties" ? ComObject.Make<EnvDTE.Properties>((n, a) => ComObject.Make<EnvDTE.Property>((pn, pa) =>
         {
           if (pn == "set_Value")
