@@ -32,14 +32,13 @@ namespace EntityDeveloper
     public event WizardPageEventHandler Starting;
     public event WizardPageEventHandler Finished;
 
-    /// <summary>Runs the pages; returns the package page as it was when the wizard finished.</summary>
-    public WizardPageEventArgs Run()
+    /// <summary>Runs the pages: the package page's handlers see it when the wizard starts and when it finishes.</summary>
+    public void Run()
     {
       var page = new WizardPageEventArgs(Model);
       Starting?.Invoke(this, page);
       RunPages(page);
       Finished?.Invoke(this, page);
-      return page;
     }
 
     /// <summary>The model's own pages: its templates are the ORM's predefined ones when it has none.</summary>
@@ -91,9 +90,6 @@ namespace EntityDeveloper
     public void AddNotLoadedTypesInfoChannel(ModelFrameworkChecker channel) => infoChannels.Add(channel);
     public void RemoveInfoChannel(ModelFrameworkChecker channel) => infoChannels.Remove(channel);
 
-    /// <summary>The framework check's result, once the pages ran.</summary>
-    public FrameworkCheckResult CheckResult { get; private set; }
-
     protected override void RunPages(WizardPageEventArgs page)
     {
       base.RunPages(page);
@@ -104,7 +100,6 @@ namespace EntityDeveloper
       if (result.HasNotLoadedTypes)
         foreach (ModelFrameworkChecker channel in infoChannels.ToList())
           channel(this, result);
-      CheckResult = result;
     }
   }
 
