@@ -78,12 +78,13 @@ namespace Devart.EntityDeveloper.Vs
     }
 
     /// <summary>
-    /// An SDK project (.NET Core 2.0 and later) keeps a connection string that is not in app.config in
-    /// appsettings.json, which the context reads through the JSON configuration package.
+    /// Where the ORM saves the connection string into the configuration, an SDK project (.NET Core 2.0
+    /// and later) whose target has no app.config keeps it in appsettings.json, which the context reads
+    /// through the JSON configuration package.
     /// </summary>
     private static NetPackageDescriptor GetConfigurationPackage(ContextModel model, bool isNetCore, Version targetFramework)
     {
-      if (!isNetCore || model.Settings.ConnectionStringInAppConfig || targetFramework < new Version(0, 2, 0, 0))
+      if (!isNetCore || !Services.GetModelDescriptor(model).ConnectionStringInAppConfig || model.Settings.ConnectionStringInAppConfig || targetFramework < new Version(0, 2, 0, 0))
         return null;
       return NewPackage("Microsoft.Extensions.Configuration.Json");
     }
