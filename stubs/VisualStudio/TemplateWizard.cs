@@ -2,7 +2,6 @@
 // served as a package): the calls the IDE makes on a wizard that an item template names in its
 // WizardExtension, in this order: RunStarted, ShouldAddProjectItem for each file, ProjectItemFinishedGenerating
 // for each added item, BeforeOpeningFile, RunFinished.
-using System;
 using System.Collections.Generic;
 
 namespace Microsoft.VisualStudio.TemplateWizard
@@ -18,12 +17,5 @@ namespace Microsoft.VisualStudio.TemplateWizard
     bool ShouldAddProjectItem(string filePath);
     void BeforeOpeningFile(EnvDTE.ProjectItem projectItem);
     void RunFinished();
-  }
-
-  /// <summary>Thrown by a wizard to cancel the template: the IDE then adds nothing.</summary>
-  public class WizardCancelledException : Exception
-  {
-    public WizardCancelledException() { }
-    public WizardCancelledException(string message) : base(message) { }
   }
 }
