@@ -8,8 +8,8 @@ using Xunit;
 
 namespace Security.Tests.P002
 {
-  // EF's own trees need System.Data.Entity's metadata, which Mono can't load; the provider's query
-  // path is driven from its translated form, as QueryCommandTreeBuilder hands it to the executor.
+  // The provider's query path from its translated form, as QueryCommandTreeBuilder hands it to the
+  // executor (EntityApplicationTests runs EF's own trees).
   public class CommandTreeExecutorTests
   {
     [Fact]

@@ -8,9 +8,8 @@ using Xunit;
 
 namespace Security.Tests.P002
 {
-  // Mono's System.Data.Entity carries none of Entity Framework's schema resources (no .xsd), so
-  // no provider manifest or model loads through it here; the manifest document is checked as EF
-  // would bind 003's functions to it: namespace, name and arity of each store function.
+  // The manifest document is checked as EF binds 003's functions to it: namespace, name and arity
+  // of each store function (EntityApplicationTests runs a few of them through EF itself).
   public class ProviderManifestTests
   {
     static XElement LoadManifest()

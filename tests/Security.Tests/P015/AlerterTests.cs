@@ -70,7 +70,8 @@ namespace Security.Tests.P015
         Assert.Equal("ORDERS:order 7", message);
         OracleTransaction transaction = signaling.BeginTransaction();
         new OracleAlerter(signaling, "ORDERS").SignalAlerts("order 8");
-        Assert.False(received.TryTake(out message, 700));
+        // Nothing but a late ping (its handler may run after order 7's) comes before the commit.
+        while (received.TryTake(out message, 700)) Assert.Equal("ORDERS:ping", message);
         transaction.Commit();
         Assert.True(received.TryTake(out message, 5000));
         Assert.Equal("ORDERS:order 8", message);

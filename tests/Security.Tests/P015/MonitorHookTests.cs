@@ -1,4 +1,3 @@
-global using MonitorKind = Devart.Common.MonitorEventTypeInternal; // P016/QueueDesignerTests.cs names it so
 using System;
 using System.Net;
 using System.Net.Sockets;
