@@ -231,11 +231,11 @@ namespace OracleServer
       "CREATE TEMP VIEW USER_TAB_COLUMNS AS SELECT TABLE_NAME, COLUMN_NAME, DATA_TYPE, DATA_LENGTH, DATA_PRECISION, DATA_SCALE, NULLABLE, COLUMN_ID, DATA_DEFAULT FROM ALL_TAB_COLUMNS;" +
       "CREATE TEMP VIEW ALL_CONSTRAINTS AS SELECT DISTINCT ORA_USER() OWNER, 'PK_' || upper(m.name) CONSTRAINT_NAME, 'P' CONSTRAINT_TYPE, upper(m.name) TABLE_NAME, 'ENABLED' STATUS, NULL R_OWNER, NULL R_CONSTRAINT_NAME, NULL DELETE_RULE " +
       "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0 " +
-      "UNION ALL SELECT DISTINCT ORA_USER(), 'FK_' || upper(m.name) || '_' || f.id, 'R', upper(m.name), 'ENABLED', ORA_USER(), 'PK_' || upper(f.\"table\"), f.on_delete FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table';" +
+      "UNION ALL SELECT ORA_USER(), 'FK_' || upper(m.name) || '_' || upper(f.\"from\"), 'R', upper(m.name), 'ENABLED', ORA_USER(), 'PK_' || upper(f.\"table\"), f.on_delete FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0;" +
       "CREATE TEMP VIEW USER_CONSTRAINTS AS SELECT * FROM ALL_CONSTRAINTS;" +
       "CREATE TEMP VIEW ALL_CONS_COLUMNS AS SELECT ORA_USER() OWNER, 'PK_' || upper(m.name) CONSTRAINT_NAME, upper(m.name) TABLE_NAME, upper(p.name) COLUMN_NAME, p.pk POSITION " +
       "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0 " +
-      "UNION ALL SELECT ORA_USER(), 'FK_' || upper(m.name) || '_' || f.id, upper(m.name), upper(f.\"from\"), f.seq + 1 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table';" +
+      "UNION ALL SELECT ORA_USER(), 'FK_' || upper(m.name) || '_' || (SELECT upper(g.\"from\") FROM pragma_foreign_key_list(m.name) g WHERE g.id = f.id AND g.seq = 0), upper(m.name), upper(f.\"from\"), f.seq + 1 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table';" +
       "CREATE TEMP VIEW USER_CONS_COLUMNS AS SELECT * FROM ALL_CONS_COLUMNS;" +
       "CREATE TEMP VIEW ALL_INDEXES AS SELECT ORA_USER() OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || upper(m.name) ELSE upper(i.name) END INDEX_NAME, ORA_USER() TABLE_OWNER, upper(m.name) TABLE_NAME, CASE WHEN i.\"unique\" THEN 'UNIQUE' ELSE 'NONUNIQUE' END UNIQUENESS, 'NORMAL' INDEX_TYPE " +
       "FROM main.sqlite_master m JOIN pragma_index_list(m.name) i WHERE m.type = 'table';" +
@@ -294,6 +294,33 @@ namespace OracleServer
         Exec("PRAGMA writable_schema = ON");
         cmd.CommandText = "UPDATE sqlite_master SET sql = @s WHERE type = 'table' AND name = @t COLLATE NOCASE";
         cmd.Parameters.AddWithValue("@s", create.Substring(0, close).TrimEnd() + ",\n  " + constraint.Trim() + "\n)");
+        cmd.ExecuteNonQuery();
+        Exec("PRAGMA schema_version = " + (version + 1));
+        Exec("PRAGMA writable_schema = OFF");
+      }
+    }
+
+    /// <summary>Takes the foreign key the dictionary calls FK_table_column (its first column) out of the table's CREATE text.</summary>
+    private void DropForeignKey(string table, string name)
+    {
+      using (SqliteCommand cmd = conn.CreateCommand())
+      {
+        cmd.CommandText = "SELECT \"table\", group_concat(\"from\") FROM pragma_foreign_key_list(@t) WHERE id = " +
+          "(SELECT id FROM pragma_foreign_key_list(@t) WHERE seq = 0 AND 'FK_' || upper(@t) || '_' || upper(\"from\") = upper(@n))";
+        cmd.Parameters.AddWithValue("@t", table);
+        cmd.Parameters.AddWithValue("@n", name);
+        string target = null, columns = null;
+        using (SqliteDataReader r = cmd.ExecuteReader()) if (r.Read() && !r.IsDBNull(0)) { target = r.GetString(0); columns = r.GetString(1); }
+        if (target == null) throw new OraException(2443, "Cannot drop constraint  - nonexistent constraint");
+        cmd.CommandText = "SELECT sql FROM sqlite_master WHERE type = 'table' AND name = @t COLLATE NOCASE";
+        string create = (string)cmd.ExecuteScalar();
+        string from = string.Join(@"\s*,\s*", Array.ConvertAll(columns.Split(','), c => @"""?" + Regex.Escape(c) + @"""?"));
+        string rewritten = Regex.Replace(create, @",\s*(CONSTRAINT\s+\S+\s+)?FOREIGN\s+KEY\s*\(\s*" + from + @"\s*\)\s*REFERENCES\s+""?" + Regex.Escape(target) + @"""?\s*\([^)]*\)(\s*ON\s+DELETE\s+(CASCADE|SET\s+NULL))?", "", RegexOptions.IgnoreCase);
+        cmd.CommandText = "PRAGMA schema_version";
+        long version = (long)cmd.ExecuteScalar();
+        Exec("PRAGMA writable_schema = ON");
+        cmd.CommandText = "UPDATE sqlite_master SET sql = @s WHERE type = 'table' AND name = @t COLLATE NOCASE";
+        cmd.Parameters.AddWithValue("@s", rewritten);
         cmd.ExecuteNonQuery();
         Exec("PRAGMA schema_version = " + (version + 1));
         Exec("PRAGMA writable_schema = OFF");
@@ -398,6 +425,8 @@ namespace OracleServer
         case "ALTER":
           if (Regex.IsMatch(upper, @"^ALTER\s+(SESSION|SYSTEM|USER)\b")) return new Result();
           Match fk = Regex.Match(sql, @"^ALTER\s+TABLE\s+(?:""?\w+""?\.)?""?(\w+)""?\s+ADD\s+(CONSTRAINT\s+\S+\s+FOREIGN\s+KEY\b.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+          Match dropFk = Regex.Match(sql, @"^ALTER\s+TABLE\s+(?:""?\w+""?\.)?""?(\w+)""?\s+DROP\s+CONSTRAINT\s+""?(FK_\w+)""?\s*$", RegexOptions.IgnoreCase);
+          if (dropFk.Success) { Commit(); DropForeignKey(dropFk.Groups[1].Value, dropFk.Groups[2].Value); return new Result(); }
           if (fk.Success) { Commit(); AddConstraint(fk.Groups[1].Value, Regex.Replace(fk.Groups[2].Value, @"\bREFERENCES\s+""?\w+""?\.", "REFERENCES ", RegexOptions.IgnoreCase)); return new Result(); }
           break;
         case "CREATE":
@@ -671,7 +700,26 @@ namespace OracleServer
           object called;
           Match into = Regex.Match(statement, @"^SELECT\s+(.*?)\s+INTO\s+(:\w+(?:\s*,\s*:\w+)*)\s+(FROM\b.*)$", options);
           Match open = Regex.Match(statement, @"^OPEN\s+:(\w+)\s+FOR\s+(.+)$", options);
+          Match loop = Regex.Match(statement, @"^FOR\s+(\w+)\s+IN\s*\((.*)\)\s*LOOP\b(.*)\bEND\s+LOOP$", options);
+          Match ddl = Regex.Match(statement, @"^(?:SYS\s*\.\s*)?DBMS_UTILITY\s*\.\s*EXEC_DDL_STATEMENT\s*\((.*)\)$", options);
           if (Regex.IsMatch(statement, @"^NULL$", RegexOptions.IgnoreCase)) continue;
+          if (loop.Success)
+          {
+            // A cursor FOR loop: the body runs once a row, with record.COLUMN as that row's value.
+            Result rows = RunWith(loop.Groups[2].Value, vars);
+            foreach (object[] row in rows.Rows)
+            {
+              string rowBody = Regex.Replace(loop.Groups[3].Value, @"\b" + loop.Groups[1].Value + @"\s*\.\s*(\w+)\b", f =>
+              {
+                int k = Array.FindIndex(rows.Columns, c => string.Equals(c.Name, f.Groups[1].Value, StringComparison.OrdinalIgnoreCase));
+                object v = k < 0 ? null : row[k];
+                return v == null ? "NULL" : v is string ? "'" + ((string)v).Replace("'", "''") + "'" : Convert.ToString(v, CultureInfo.InvariantCulture);
+              }, RegexOptions.IgnoreCase);
+              RunBlock("BEGIN " + rowBody + " END;", vars, outputs);
+            }
+            continue;
+          }
+          if (ddl.Success) { RunCore(Convert.ToString(Evaluate(ddl.Groups[1].Value, vars), CultureInfo.InvariantCulture), null); continue; }
           if (exec.Success) RunCore(exec.Groups[1].Value.Replace("''", "'"), null);
           else if (FirstWord(statement) == "BEGIN") RunBlock(statement, vars, outputs);
           else if (open.Success) Assign(vars, outputs, open.Groups[1].Value, RunWith(open.Groups[2].Value, vars));
@@ -722,8 +770,8 @@ namespace OracleServer
         if (quoted) continue;
         if (char.IsLetter(ch) && (i == 0 || !char.IsLetterOrDigit(text[i - 1]) && text[i - 1] != '_'))
         {
-          Match w = Regex.Match(text.Substring(i), @"^(BEGIN|END)\b", RegexOptions.IgnoreCase);
-          if (w.Success) depth += w.Value.ToUpperInvariant() == "BEGIN" ? 1 : -1;
+          Match w = Regex.Match(text.Substring(i), @"^(BEGIN|LOOP|END(\s+LOOP)?)\b", RegexOptions.IgnoreCase);
+          if (w.Success) { depth += w.Value.ToUpperInvariant().StartsWith("END") ? -1 : 1; i += w.Length - 1; continue; }
           else if (depth == 0 && Regex.IsMatch(text.Substring(i), @"^EXCEPTION\b", RegexOptions.IgnoreCase) && text.Substring(start, i - start).Trim().Length > 0)
           {
             result.Add(text.Substring(start, i - start).Trim());

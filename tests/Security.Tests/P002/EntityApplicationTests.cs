@@ -188,7 +188,13 @@ namespace Security.Tests.P002
         yield return services.CreateDatabaseScript("Oracle, 11.2.0", withEmp);
         context.DeleteDatabase();
         services.CreateDatabase(connection, null, withEmp);
-        yield return "with EMP " + services.DatabaseExists(connection, null, withEmp);
+        DbCommand foreignKeys = connection.CreateCommand();
+        foreignKeys.CommandText = "SELECT COUNT(*) FROM ALL_CONSTRAINTS WHERE CONSTRAINT_TYPE = 'R' AND TABLE_NAME = 'EMP'";
+        connection.Open();
+        yield return "with EMP " + services.DatabaseExists(connection, null, withEmp) + ", foreign keys " + foreignKeys.ExecuteScalar();
+        connection.Close();
+        services.DeleteDatabase(connection, null, withEmp);
+        yield return "without EMP " + services.DatabaseExists(connection, null, withEmp);
       }
 
       // The store-schema queries of the model wizard: Entity Framework's SchemaInformation model
@@ -263,8 +269,7 @@ namespace Security.Tests.P002
       Assert.Equal(new[] { "exists True", "after delete False", "after create True, rows 0" }, lines.Skip(1).Take(3));
       Assert.Contains("ADD CONSTRAINT FK_EMP FOREIGN KEY (DEPTNO) REFERENCES SCOTT.DEPT (DEPTNO)", lines[4]);
       Assert.Contains("CREATE INDEX SCOTT.IX_FK_EMP ON SCOTT.EMP (DEPTNO)", lines[4]);
-      Assert.Equal("with EMP True", lines[5]);
-      Assert.Equal(new[] { "EMP DEPT" }, Execute("SELECT k.TABLE_NAME, p.TABLE_NAME FROM ALL_CONSTRAINTS k JOIN ALL_CONSTRAINTS p ON p.CONSTRAINT_NAME = k.R_CONSTRAINT_NAME WHERE k.CONSTRAINT_TYPE = 'R'"));
+      Assert.Equal(new[] { "with EMP True, foreign keys 1", "without EMP False" }, lines.Skip(5));
     }
 
     [Fact]
@@ -273,7 +278,7 @@ namespace Security.Tests.P002
       Execute("CREATE TABLE EMP (EMPNO NUMBER(4) PRIMARY KEY, ENAME VARCHAR2(10), SAL NUMBER(7,2), DEPTNO NUMBER(10) REFERENCES DEPT (DEPTNO))");
       Assert.Equal(new[] { "DEPT DEPTNO int  False", "DEPT DNAME VARCHAR2 14 True", "DEPT LOC VARCHAR2 13 True",
         "EMP EMPNO int16  False", "EMP ENAME VARCHAR2 10 True", "EMP SAL decimal  True", "EMP DEPTNO int  True",
-        "DEPT PK_DEPT", "EMP PK_EMP", "FK_EMP_0 DEPTNO DEPT" }, Run("StoreSchema"));
+        "DEPT PK_DEPT", "EMP PK_EMP", "FK_EMP_DEPTNO DEPTNO DEPT" }, Run("StoreSchema"));
     }
 
     [Fact]
