@@ -9,11 +9,9 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
-using Devart.Data.Linq;
-using Devart.Data.Linq.Design;
 using Microsoft.Win32;
 
-namespace Devart.Data.Linq.Design
+namespace Devart.Common.Design
 {
 	// Base design-time support class for components
 	public class CRComponentDesigner : System.ComponentModel.Design.ComponentDesigner, IServiceProvider
@@ -21,7 +19,7 @@ namespace Devart.Data.Linq.Design
 		/// <summary>
 		/// The component change service of the designer host.
 		/// </summary>
-		protected IComponentChangeService ComponentChangeService = null;
+		protected IComponentChangeService ccs = null;
 		/// <summary>
 		/// Built lazily by Verbs and never rebuilt afterwards.
 		/// </summary>
@@ -40,11 +38,11 @@ namespace Devart.Data.Linq.Design
 			base.Initialize(component);
 			// Requires an IComponentChangeService from the host. Without it, the event
 			// subscriptions below throw NullReferenceException.
-			ComponentChangeService = (IComponentChangeService)GetService(typeof(IComponentChangeService));
+			ccs = (IComponentChangeService)GetService(typeof(IComponentChangeService));
 			componentRemovedHandler = new ComponentEventHandler(ComponentRemoved);
-			ComponentChangeService.ComponentRemoved += componentRemovedHandler;
+			ccs.ComponentRemoved += componentRemovedHandler;
 			changedHandler = new ComponentChangedEventHandler(OnComponentChanged);
-			ComponentChangeService.ComponentChanged += changedHandler;
+			ccs.ComponentChanged += changedHandler;
 		}
 
 		/// <summary>
@@ -57,8 +55,8 @@ namespace Devart.Data.Linq.Design
 			{
 				// Treats disposal like removal of the component itself before unsubscribing.
 				ComponentRemoved(this, new ComponentEventArgs(Component));
-				ComponentChangeService.ComponentRemoved -= componentRemovedHandler;
-				ComponentChangeService.ComponentChanged -= changedHandler;
+				ccs.ComponentRemoved -= componentRemovedHandler;
+				ccs.ComponentChanged -= changedHandler;
 			}
 			base.Dispose(disposing);
 		}
@@ -178,8 +176,8 @@ namespace Devart.Data.Linq.Design
 		{
 			// Changing is raised before Changed with no member, marking the whole component as
 			// changed.
-			this.ComponentChangeService.OnComponentChanging(Component, null);
-			this.ComponentChangeService.OnComponentChanged(Component, null, null, null);
+			this.ccs.OnComponentChanging(Component, null);
+			this.ccs.OnComponentChanged(Component, null, null, null);
 		}
 
 		/// <summary>
