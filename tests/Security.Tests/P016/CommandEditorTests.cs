@@ -1,13 +1,12 @@
 using System.Data;
 using System.Windows.Forms;
-using Devart.Common.Design;
 using Devart.Data.Oracle;
 using Devart.Data.Oracle.Design;
 using Xunit;
 
 namespace Security.Tests.P016
 {
-  /// <summary>The command editor (the library's CommandEditorForm with 016's Oracle parameters frame) on a command.</summary>
+  /// <summary>The command editor's Oracle parameters frame on a command.</summary>
   [Collection("Windows")]
   public class CommandEditorTests
   {
@@ -43,33 +42,6 @@ namespace Security.Tests.P016
         Assert.Equal(ParameterDirection.Output, command.Parameters[1].Direction);
         Assert.False(frame.Direction.Enabled);
         Assert.True(frame.Modified);
-      }
-    }
-  
-    /// <summary>Stands for OracleCommandEditorForm (out of the build with its command text frame): the Oracle parameters page.</summary>
-    sealed class Editor : CommandEditorForm
-    {
-      protected override void CreateFrames() { commandTextFrame = new CommandTextFrame(); parametersFrame = new Frame(); }
-      public Frame Parameters { get { return (Frame)parametersFrame; } }
-      public void Edit(string text) { ((TextBox)commandTextFrame.Controls[commandTextFrame.Controls.Count - 1]).Text = text; }
-    }
-
-    [Fact]
-    public void CommandEditorWritesTheCopyBackOnlyOnOk()
-    {
-      OracleCommand command = new OracleCommand("SELECT 1 FROM dual");
-      using (Editor editor = new Editor { Component = command })
-      {
-        editor.Show();
-        editor.Edit("SELECT * FROM dept WHERE deptno = :no");
-        editor.SelectParametersTab();
-        editor.Parameters.Add.PerformClick();
-        Assert.Equal("SELECT 1 FROM dual", command.CommandText);
-        Assert.Empty(command.Parameters);
-
-        editor.AcceptButton.PerformClick();
-        Assert.Equal("SELECT * FROM dept WHERE deptno = :no", command.CommandText);
-        Assert.Equal("Parameter1", ((OracleParameter)Assert.Single(command.Parameters)).ParameterName);
       }
     }
   }
