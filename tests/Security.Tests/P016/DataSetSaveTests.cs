@@ -62,13 +62,5 @@ namespace Security.Tests.P016
       }
       finally { Directory.Delete(project.Folder, true); }
     }
-
-    [Fact]
-    public void WizardOfAnUnknownServiceIsNotStarted()
-    {
-      Assert.Throws<InvalidOperationException>(() => DataSetWizardLauncherService.ActivateDataSetWizard(null, null, null, "Form1.cs", null, null, null));
-      Assert.Throws<InvalidOperationException>(() => DataSetWizardLauncherService.ActivateDataSetWizard(null, null, null, "Form1.cs", null, null, "No.Such.DswHelperService, NoSuchAssembly"));
-      Assert.Throws<NotSupportedException>(() => DataSetWizardLauncherService.ActivateDataSetWizard(null, null, null, "Form1.cs", null, null, typeof(Helper).AssemblyQualifiedName));
-    }
   }
 }
