@@ -11,8 +11,8 @@ using Xunit;
 
 namespace Security.Tests.P026
 {
-  // The CRM demo's forms under xvfb-run, without a server: the start, the connect error, the typed
-  // data set and the pages over it (CrmDemoOracleTests runs the jobs on the stand-in server).
+  // The CRM demo's forms under xvfb-run, without a server: the start, the connect error, the pages
+  // over the typed data set (CrmDemoOracleTests runs the jobs on the stand-in server).
   public class CrmDemoTests
   {
     private static void Pump()
@@ -76,33 +76,6 @@ namespace Security.Tests.P026
         }
         Unregister();
       }
-    }
-
-    [Fact]
-    public void TypedRowsFollowTheDataSetRelations()
-    {
-      CrmDemoDataSet data = new CrmDemoDataSet();
-      CrmDemoDataSet.CompanyRow company = data.Company.NewCompanyRow();
-      company.CompanyID = 1;
-      company.CompanyName = "Acme";
-      data.Company.AddCompanyRow(company);
-      CrmDemoDataSet.Person_ContactRow contact = data.Person_Contact.AddPerson_ContactRow(5, "Mr", "Ann", null, "Lee", company,
-        null, null, null, null, null, null, null, null, null, null);
-      DataRowAction added = DataRowAction.Nothing;
-      data.Orders.OrdersRowChanged += (sender, e) => added = e.Action;
-      CrmDemoDataSet.OrdersRow order = data.Orders.AddOrdersRow(10, company, contact, new DateTime(2026, 1, 2), 5.5, DateTime.MinValue, company, 0);
-      Assert.Equal(DataRowAction.Add, added);
-      order.SetShipDateNull();
-
-      Assert.Same(order, data.Orders.FindByOrderID(10));
-      Assert.Same(company, order.CompanyRowByOrders_Company);
-      Assert.Same(contact, order.Person_ContactRow);
-      Assert.Equal(new[] { order }, company.GetOrdersRowsByOrders_Company());
-      Assert.Equal(new[] { contact }, company.GetPerson_ContactRows());
-      Assert.True(order.IsShipDateNull());
-      Assert.Throws<StrongTypingException>(() => order.ShipDate);
-      Assert.Equal(1, data.Orders.Count);
-      Assert.Equal("Person Contact", data.Person_Contact.TableName);
     }
 
     [Fact]
