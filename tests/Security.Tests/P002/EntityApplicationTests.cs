@@ -201,6 +201,14 @@ namespace Security.Tests.P002
       // over the provider's store schema (.ssdl) and its mapping (.msl).
       public IEnumerable<string> StoreSchema(ObjectContext context)
       {
+        return StoreSchema(context,
+            "SELECT c.Parent.Name, c.Name, c.ColumnType.TypeName, c.ColumnType.MaxLength, c.IsNullable FROM SchemaInformation.TableColumns AS c ORDER BY c.Parent.Name, c.Ordinal",
+            "SELECT k.Parent.Name, k.Name FROM OFTYPE(SchemaInformation.TableConstraints, Store.PrimaryKeyConstraint) AS k",
+            "SELECT f.Constraint.Name, f.FromColumn.Name, f.ToColumn.Parent.Name FROM SchemaInformation.TableForeignKeys AS f");
+      }
+
+      private IEnumerable<string> StoreSchema(ObjectContext context, params string[] queries)
+      {
         DbConnection connection = ((EntityConnection)context.Connection).StoreConnection;
         DbProviderServices services = DbProviderServices.GetProviderServices(connection);
         DbProviderManifest manifest = services.GetProviderManifest(services.GetProviderManifestToken(connection));
@@ -213,10 +221,7 @@ namespace Security.Tests.P002
         using (var schema = new EntityConnection(workspace, connection))
         {
           schema.Open();
-          foreach (string query in new[] {
-            "SELECT c.Parent.Name, c.Name, c.ColumnType.TypeName, c.ColumnType.MaxLength, c.IsNullable FROM SchemaInformation.TableColumns AS c ORDER BY c.Parent.Name, c.Ordinal",
-            "SELECT k.Parent.Name, k.Name FROM OFTYPE(SchemaInformation.TableConstraints, Store.PrimaryKeyConstraint) AS k",
-            "SELECT f.Constraint.Name, f.FromColumn.Name, f.ToColumn.Parent.Name FROM SchemaInformation.TableForeignKeys AS f" })
+          foreach (string query in queries)
           {
             EntityCommand command = schema.CreateCommand();
             command.CommandText = query;
@@ -225,6 +230,14 @@ namespace Security.Tests.P002
                 yield return string.Join(" ", Enumerable.Range(0, reader.FieldCount).Select(i => reader.GetValue(i)));
           }
         }
+      }
+
+      // The model wizard's own queries over the same model, which the advanced metadata path
+      // (QueryOptions AdvancedMetadataQuery) rewrites with OracleMetadataQueryBuilder's templates.
+      public IEnumerable<string> Wizard(ObjectContext context)
+      {
+        return StoreSchema(context, "SELECT t.CatalogName, t.SchemaName, t.Name FROM SchemaInformation.Tables AS t",
+          "SELECT v.CatalogName, v.SchemaName, v.Name FROM SchemaInformation.Views AS v");
       }
 
       public IEnumerable<string> Functions(ObjectContext context)
@@ -279,6 +292,16 @@ namespace Security.Tests.P002
       Assert.Equal(new[] { "DEPT DEPTNO int  False", "DEPT DNAME VARCHAR2 14 True", "DEPT LOC VARCHAR2 13 True",
         "EMP EMPNO int16  False", "EMP ENAME VARCHAR2 10 True", "EMP SAL decimal  True", "EMP DEPTNO int  True",
         "DEPT PK_DEPT", "EMP PK_EMP", "FK_EMP_DEPTNO DEPTNO DEPT" }, Run("StoreSchema"));
+    }
+
+    [Fact]
+    public void WizardQueriesRunThroughTheAdvancedMetadataTemplates()
+    {
+      Execute("CREATE VIEW SALES_DEPT AS SELECT * FROM DEPT WHERE DNAME = 'SALES'");
+      string[] rows = Run("Wizard", "<Devart.Data.Oracle.Entity><QueryOptions AdvancedMetadataQuery=\"true\" /></Devart.Data.Oracle.Entity>");
+      Assert.Equal(new[] { " SCOTT DEPT", " SCOTT SALES_DEPT" }, rows);
+      Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_TABLES") && q.Contains("WHERE OWNER = USER") && q.Contains("AND DROPPED != 'YES'"));
+      Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_VIEWS") && q.Contains("WHERE OWNER = USER"));
     }
 
     [Fact]

@@ -28,8 +28,8 @@ namespace Devart.Data.Oracle.Entity
 
     /// <summary>
     /// Loads the current user's system privileges, then the per-object grants, and turns each grant
-    /// list into a SQL filter template. The connection is opened here and is not closed by this
-    /// constructor.
+    /// list into a SQL filter template. The connection is opened here unless it is open already
+    /// (as Entity Framework's is), and is not closed by this constructor.
     /// </summary>
     private OraclePrivileges(OracleConnection connection, OracleServerVersionBase connectionInfo)
     {
@@ -37,7 +37,8 @@ namespace Devart.Data.Oracle.Entity
       // The parameter name reported for connectionInfo is "storage", not "connectionInfo".
       ArgumentValidator.ThrowIfNull(connectionInfo, "storage");
 
-      connection.Open();
+      if (connection.State != System.Data.ConnectionState.Open)
+        connection.Open();
 
       // Get system access
       accessState = PrivilegeFlags.None;
