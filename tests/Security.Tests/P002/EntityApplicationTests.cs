@@ -232,12 +232,21 @@ namespace Security.Tests.P002
         }
       }
 
-      // The model wizard's own queries over the same model, which the advanced metadata path
-      // (QueryOptions AdvancedMetadataQuery) rewrites with OracleMetadataQueryBuilder's templates.
+      // The model wizard's own queries (table list, view list, and the column details of EF's
+      // store schema loader), which the advanced metadata path (QueryOptions AdvancedMetadataQuery)
+      // rewrites with OracleMetadataQueryBuilder's templates.
       public IEnumerable<string> Wizard(ObjectContext context)
       {
         return StoreSchema(context, "SELECT t.CatalogName, t.SchemaName, t.Name FROM SchemaInformation.Tables AS t",
-          "SELECT v.CatalogName, v.SchemaName, v.Name FROM SchemaInformation.Views AS v");
+          "SELECT v.CatalogName, v.SchemaName, v.Name FROM SchemaInformation.Views AS v",
+          @"SELECT t.CatalogName, t.SchemaName, t.Name, t.ColumnName, t.Ordinal, t.IsNullable, t.TypeName, t.MaxLength, t.Precision,
+  t.DateTimePrecision, t.Scale, t.IsIdentity, t.IsStoreGenerated, CASE WHEN pk.IsPrimaryKey IS NULL THEN false ELSE pk.IsPrimaryKey END AS IsPrimaryKey
+FROM (SELECT t.CatalogName, t.SchemaName, t.Name, c.Id AS ColumnId, c.Name AS ColumnName, c.Ordinal, c.IsNullable, c.ColumnType.TypeName AS TypeName,
+    c.ColumnType.MaxLength AS MaxLength, c.ColumnType.Precision AS Precision, c.ColumnType.DateTimePrecision AS DateTimePrecision,
+    c.ColumnType.Scale AS Scale, c.IsIdentity, c.IsStoreGenerated
+  FROM SchemaInformation.Tables AS t CROSS APPLY t.Columns AS c) AS t
+LEFT OUTER JOIN (SELECT true AS IsPrimaryKey, pkc.Id FROM OFTYPE(SchemaInformation.TableConstraints, Store.PrimaryKeyConstraint) AS pk CROSS APPLY pk.Columns AS pkc) AS pk
+ON t.ColumnId = pk.Id ORDER BY t.SchemaName, t.Name, t.Ordinal");
       }
 
       public IEnumerable<string> Functions(ObjectContext context)
@@ -299,9 +308,12 @@ namespace Security.Tests.P002
     {
       Execute("CREATE VIEW SALES_DEPT AS SELECT * FROM DEPT WHERE DNAME = 'SALES'");
       string[] rows = Run("Wizard", "<Devart.Data.Oracle.Entity><QueryOptions AdvancedMetadataQuery=\"true\" /></Devart.Data.Oracle.Entity>");
-      Assert.Equal(new[] { " SCOTT DEPT", " SCOTT SALES_DEPT" }, rows);
-      Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_TABLES") && q.Contains("WHERE OWNER = USER") && q.Contains("AND DROPPED != 'YES'"));
-      Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_VIEWS") && q.Contains("WHERE OWNER = USER"));
+      // NUMBER(10) is int64 by the builder's number mappings (10 to 18 digits), int in the plain store schema.
+      Assert.Equal(new[] { " SCOTT DEPT", " SCOTT SALES_DEPT", " SCOTT DEPT DEPTNO 1 False int64  10  0 False False True",
+        " SCOTT DEPT DNAME 2 True VARCHAR2 14    False False False", " SCOTT DEPT LOC 3 True VARCHAR2 13    False False False" }, rows);
+      Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_TABLES\n") && q.Contains("WHERE OWNER = USER") && q.Contains("AND DROPPED != 'YES'"));
+      Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_VIEWS\n") && q.Contains("WHERE OWNER = USER"));
+      Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_TABLES TAB") && q.Contains("AND DATA_PRECISION BETWEEN 10 AND 18 THEN 'int64'"));
     }
 
     [Fact]

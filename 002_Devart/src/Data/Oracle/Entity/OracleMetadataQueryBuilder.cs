@@ -901,7 +901,8 @@ namespace Devart.Data.Oracle.Entity
     {
       if (EntityFrameworkVersion.GetSelectedVersion() == EntityFrameworkVersion.Ef1Version)
         return restrictionField;
-      if (EntityFrameworkVersion.GetSelectedVersion() == EntityFrameworkVersion.Ef4Version)
+      // The 4.5 runtime (an in-place update of 4.0) names its projections as 4.0 does.
+      if (EntityFrameworkVersion.GetSelectedVersion() == EntityFrameworkVersion.Ef4Version || EntityFrameworkVersion.GetSelectedVersion() == EntityFrameworkVersion.Ef45Version)
         return implementationField;
       if (EntityFrameworkVersion.GetSelectedVersion() == EntityFrameworkVersion.Ef4ServicePackVersion)
         return null;
