@@ -232,8 +232,8 @@ namespace Security.Tests.P002
         }
       }
 
-      // The model wizard's own queries (table list, view list, and the column details of EF's
-      // store schema loader), which the advanced metadata path (QueryOptions AdvancedMetadataQuery)
+      // The model wizard's own queries (table list, view list, the column details of EF's store
+      // schema loader, routine list), which the advanced metadata path (QueryOptions AdvancedMetadataQuery)
       // rewrites with OracleMetadataQueryBuilder's templates.
       public IEnumerable<string> Wizard(ObjectContext context)
       {
@@ -246,7 +246,8 @@ FROM (SELECT t.CatalogName, t.SchemaName, t.Name, c.Id AS ColumnId, c.Name AS Co
     c.ColumnType.Scale AS Scale, c.IsIdentity, c.IsStoreGenerated
   FROM SchemaInformation.Tables AS t CROSS APPLY t.Columns AS c) AS t
 LEFT OUTER JOIN (SELECT true AS IsPrimaryKey, pkc.Id FROM OFTYPE(SchemaInformation.TableConstraints, Store.PrimaryKeyConstraint) AS pk CROSS APPLY pk.Columns AS pkc) AS pk
-ON t.ColumnId = pk.Id ORDER BY t.SchemaName, t.Name, t.Ordinal");
+ON t.ColumnId = pk.Id ORDER BY t.SchemaName, t.Name, t.Ordinal",
+          "(SELECT f.CatalogName, f.SchemaName, f.Name FROM SchemaInformation.Functions AS f) UNION ALL (SELECT p.CatalogName, p.SchemaName, p.Name FROM SchemaInformation.Procedures AS p)");
       }
 
       public IEnumerable<string> Functions(ObjectContext context)
@@ -307,10 +308,11 @@ ON t.ColumnId = pk.Id ORDER BY t.SchemaName, t.Name, t.Ordinal");
     public void WizardQueriesRunThroughTheAdvancedMetadataTemplates()
     {
       Execute("CREATE VIEW SALES_DEPT AS SELECT * FROM DEPT WHERE DNAME = 'SALES'");
+      Execute("CREATE OR REPLACE PACKAGE PKG AS FUNCTION TWICE(N NUMBER) RETURN NUMBER; END PKG;");
       string[] rows = Run("Wizard", "<Devart.Data.Oracle.Entity><QueryOptions AdvancedMetadataQuery=\"true\" /></Devart.Data.Oracle.Entity>");
       // NUMBER(10) is int64 by the builder's number mappings (10 to 18 digits), int in the plain store schema.
       Assert.Equal(new[] { " SCOTT DEPT", " SCOTT SALES_DEPT", " SCOTT DEPT DEPTNO 1 False int64  10  0 False False True",
-        " SCOTT DEPT DNAME 2 True VARCHAR2 14    False False False", " SCOTT DEPT LOC 3 True VARCHAR2 13    False False False" }, rows);
+        " SCOTT DEPT DNAME 2 True VARCHAR2 14    False False False", " SCOTT DEPT LOC 3 True VARCHAR2 13    False False False", " SCOTT PKG.TWICE" }, rows);
       Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_TABLES\n") && q.Contains("WHERE OWNER = USER") && q.Contains("AND DROPPED != 'YES'"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_VIEWS\n") && q.Contains("WHERE OWNER = USER"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_TABLES TAB") && q.Contains("AND DATA_PRECISION BETWEEN 10 AND 18 THEN 'int64'"));
