@@ -233,7 +233,7 @@ namespace Security.Tests.P002
       }
 
       // The model wizard's own queries (table list, view list, the column details of EF's store
-      // schema loader, routine list), which the advanced metadata path (QueryOptions AdvancedMetadataQuery)
+      // schema loader, routine list, view column details), which the advanced metadata path (QueryOptions AdvancedMetadataQuery)
       // rewrites with OracleMetadataQueryBuilder's templates.
       public IEnumerable<string> Wizard(ObjectContext context)
       {
@@ -247,7 +247,12 @@ FROM (SELECT t.CatalogName, t.SchemaName, t.Name, c.Id AS ColumnId, c.Name AS Co
   FROM SchemaInformation.Tables AS t CROSS APPLY t.Columns AS c) AS t
 LEFT OUTER JOIN (SELECT true AS IsPrimaryKey, pkc.Id FROM OFTYPE(SchemaInformation.TableConstraints, Store.PrimaryKeyConstraint) AS pk CROSS APPLY pk.Columns AS pkc) AS pk
 ON t.ColumnId = pk.Id ORDER BY t.SchemaName, t.Name, t.Ordinal",
-          "(SELECT f.CatalogName, f.SchemaName, f.Name FROM SchemaInformation.Functions AS f) UNION ALL (SELECT p.CatalogName, p.SchemaName, p.Name FROM SchemaInformation.Procedures AS p)");
+          "(SELECT f.CatalogName, f.SchemaName, f.Name FROM SchemaInformation.Functions AS f) UNION ALL (SELECT p.CatalogName, p.SchemaName, p.Name FROM SchemaInformation.Procedures AS p)",
+          @"SELECT v.CatalogName, v.SchemaName, v.Name, v.ColumnName, v.Ordinal, v.IsNullable, v.TypeName, v.MaxLength, v.Precision, v.DateTimePrecision, v.Scale,
+  v.IsIdentity, v.IsStoreGenerated, false AS IsPrimaryKey
+FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordinal, c.IsNullable, c.ColumnType.TypeName AS TypeName, c.ColumnType.MaxLength AS MaxLength,
+    c.ColumnType.Precision AS Precision, c.ColumnType.DateTimePrecision AS DateTimePrecision, c.ColumnType.Scale AS Scale, c.IsIdentity, c.IsStoreGenerated
+  FROM SchemaInformation.Views AS v CROSS APPLY v.Columns AS c) AS v WHERE v.SchemaName LIKE '%' ORDER BY v.SchemaName, v.Name, v.Ordinal");
       }
 
       public IEnumerable<string> Functions(ObjectContext context)
@@ -312,10 +317,13 @@ ON t.ColumnId = pk.Id ORDER BY t.SchemaName, t.Name, t.Ordinal",
       string[] rows = Run("Wizard", "<Devart.Data.Oracle.Entity><QueryOptions AdvancedMetadataQuery=\"true\" /></Devart.Data.Oracle.Entity>");
       // NUMBER(10) is int64 by the builder's number mappings (10 to 18 digits), int in the plain store schema.
       Assert.Equal(new[] { " SCOTT DEPT", " SCOTT SALES_DEPT", " SCOTT DEPT DEPTNO 1 False int64  10  0 False False True",
-        " SCOTT DEPT DNAME 2 True VARCHAR2 14    False False False", " SCOTT DEPT LOC 3 True VARCHAR2 13    False False False", " SCOTT PKG.TWICE" }, rows);
+        " SCOTT DEPT DNAME 2 True VARCHAR2 14    False False False", " SCOTT DEPT LOC 3 True VARCHAR2 13    False False False", " SCOTT PKG.TWICE",
+        " SCOTT SALES_DEPT DEPTNO 1 True int64  10  0 False False False", " SCOTT SALES_DEPT DNAME 2 True VARCHAR2 14    False False False",
+        " SCOTT SALES_DEPT LOC 3 True VARCHAR2 13    False False False" }, rows);
       Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_TABLES\n") && q.Contains("WHERE OWNER = USER") && q.Contains("AND DROPPED != 'YES'"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_VIEWS\n") && q.Contains("WHERE OWNER = USER"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_TABLES TAB") && q.Contains("AND DATA_PRECISION BETWEEN 10 AND 18 THEN 'int64'"));
+      Assert.Contains(Sent("SELECT"), q => q.Contains("FROM ALL_VIEWS TAB"));
     }
 
     [Fact]
