@@ -196,10 +196,24 @@ namespace Security.Tests.P026
         main.Show();
         Pump();
         OracleConnection connection = Field<OracleConnection>(main, "connection");
-        connection.ConnectionString = ConnectionString("demo");
+        // A wrong password: the dialog stays up with the server's ORA-01017 and raises it.
+        connection.ConnectionString = "Server=127.0.0.1;Port=" + server.Port + ";SID=orcl;User Id=crm_demo;Password=wrong";
+        using (ConnectForm dialog = new ConnectForm(connection))
+        {
+          string raised = null;
+          dialog.ConnectionError += message => raised = message;
+          dialog.Show();
+          dialog.btConnect.PerformClick();
+          Assert.Contains("ORA-01017", raised);
+          Assert.Equal(raised, dialog.lbError.Text);
+          Assert.NotEqual(DialogResult.OK, dialog.DialogResult);
+          Assert.Equal(ConnectionState.Closed, connection.State);
+          Assert.Contains("Direct=True", connection.ConnectionString, StringComparison.OrdinalIgnoreCase);
+        }
         using (ConnectForm dialog = new ConnectForm(connection))
         {
           dialog.Show();
+          dialog.edPassword.Text = "demo";
           dialog.btConnect_Click(dialog, EventArgs.Empty);
           Assert.Equal(ConnectionState.Open, connection.State);
         }
@@ -259,8 +273,12 @@ namespace Security.Tests.P026
         Click(companies, companies.btDelete, null);
         Click(companies, companies.btDelete, null);
         Assert.Equal(0m, Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Company\""));
-        connection.Close();
+        // Disconnect from the toolbar: the connection closes and the page's rows go.
+        Assert.NotEqual(0, Field<CrmDemoDataSet>(main, "crmDemoDataSet").Products.Count);
+        Field<ToolStripButton>(main, "tbDisconnect").PerformClick();
         Assert.Equal(ConnectionState.Closed, connection.State);
+        Assert.Equal(0, Field<CrmDemoDataSet>(main, "crmDemoDataSet").Products.Count);
+        Assert.True(Field<ToolStripButton>(main, "tbConnect").Enabled);
 
         main.Close();
         DbDataSet data = (DbDataSet)GlobalComponentsCache.GetObjectByName("MainForm.crmDemoDataSet");

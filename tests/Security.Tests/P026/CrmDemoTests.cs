@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
 using CrmDemo;
@@ -11,7 +9,7 @@ using Xunit;
 
 namespace Security.Tests.P026
 {
-  // The CRM demo's forms under xvfb-run, without a server: the start, the connect error, the pages
+  // The CRM demo's forms under xvfb-run, without a server: the start, the pages
   // over the typed data set (CrmDemoOracleTests runs the jobs on the stand-in server).
   public class CrmDemoTests
   {
@@ -32,17 +30,8 @@ namespace Security.Tests.P026
         data.Owner = null;
     }
 
-    private static int FreePort()
-    {
-      TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-      listener.Start();
-      int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-      listener.Stop();
-      return port;
-    }
-
     [Fact]
-    public void StartsOnTheOrderListAndConnectFormShowsTheConnectError()
+    public void StartsOnTheOrderListAndEachPageBindsItsTable()
     {
       using (MainForm main = new MainForm())
       {
@@ -61,19 +50,6 @@ namespace Security.Tests.P026
           Assert.Equal(tables[i], ((DataTable)((BaseControl)page.Controls[0]).dataLink.DataSource).TableName);
         }
 
-        OracleConnection connection = new OracleConnection("User Id=crm_demo;Password=wrong;Server=127.0.0.1;Port=" + FreePort() + ";SID=orcl");
-        using (ConnectForm dialog = new ConnectForm(connection))
-        {
-          string raised = null;
-          dialog.ConnectionError += message => raised = message;
-          dialog.Show();
-          dialog.btConnect_Click(dialog, EventArgs.Empty);
-          Assert.False(string.IsNullOrEmpty(raised));
-          Assert.Equal(raised, dialog.lbError.Text);
-          Assert.NotEqual(DialogResult.OK, dialog.DialogResult);
-          Assert.Equal(ConnectionState.Closed, connection.State);
-          Assert.Contains("Direct=True", connection.ConnectionString, StringComparison.OrdinalIgnoreCase);
-        }
         Unregister();
       }
     }
@@ -134,6 +110,15 @@ namespace Security.Tests.P026
         Assert.Equal(1, list.dataLink.Count);
         Assert.Equal(20, ((DataRowView)list.dataLink.Current)["OrderID"]);
         list.FilterClear("Company");
+        Assert.Equal(4, list.dataLink.Count);
+        // The contact filter likewise: only the contact's order stays until cleared.
+        data.Person_Contact.AddPerson_ContactRow(5, null, "Ann", null, "Lee", other, null, null, null, null, null, null, null, null, null, null);
+        otherOrder.ContactID = 5;
+        ((ComboBox)list.Controls.Find("contactComboBox", true)[0]).SelectedValue = 5;
+        Pump();
+        Assert.Equal(1, list.dataLink.Count);
+        Assert.Equal(20, ((DataRowView)list.dataLink.Current)["OrderID"]);
+        list.FilterClear("Contact");
         Assert.Equal(4, list.dataLink.Count);
         Unregister();
       }
