@@ -11,7 +11,7 @@ namespace Devart.Common.Entity
   /// the statement's text and parameters until CommandBatch merges them into one block, or until
   /// EntityCommand replaces it with a provider command on the same connection. It never runs itself.
   /// </summary>
-  internal sealed class BatchCommand : DbEntityCommand
+  internal sealed class BatchCommand : DbEntityCommand, ICloneable
   {
     private readonly ParameterCollection parameters = new ParameterCollection();
 
@@ -53,6 +53,19 @@ namespace Devart.Common.Entity
     protected override DbDataReader ExecuteDbDataReader(System.Data.CommandBehavior behavior)
     {
       throw NotRunnable();
+    }
+
+    /// <summary>
+    /// Entity Framework clones the command prototype for each use: the copy keeps the text and
+    /// clones of the parameters, not the connection or transaction.
+    /// </summary>
+    public object Clone()
+    {
+      BatchCommand clone = new BatchCommand();
+      clone.CommandText = CommandText;
+      foreach (DbParameter parameter in parameters)
+        clone.parameters.Add(((ICloneable)parameter).Clone());
+      return clone;
     }
 
     private static Exception NotRunnable()

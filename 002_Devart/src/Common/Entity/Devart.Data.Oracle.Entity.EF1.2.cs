@@ -206,16 +206,14 @@ internal enum ReturnMode
 	ResultSet,
 	NoResult,
 	/// <summary>
-	/// A command whose execution waits for the batch it was added to.
-	/// </summary>
-	Deferred,
-	/// <summary>
 	/// The names the command builders give the kinds above: a query reads a result set, a function
-	/// call its output parameters, a delete returns nothing.
+	/// call its output parameters, a delete returns nothing (the command batch holds deletes back
+	/// as Deferred to merge them).
 	/// </summary>
 	Query = ResultSet,
 	Function = OutputParameters,
-	Delete = NoResult
+	Delete = NoResult,
+	Deferred = NoResult
 }
 /// <summary>
 /// Restrict comes first, so default(DeleteRule) is Restrict rather than Unspecified.
