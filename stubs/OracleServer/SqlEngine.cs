@@ -675,7 +675,7 @@ namespace OracleServer
 
     /// <summary>
     /// A small PL/SQL runner: BEGIN ... [EXCEPTION WHEN OTHERS THEN NULL;] END; with nested blocks,
-    /// NULL; and EXECUTE IMMEDIATE 'text'; other statements run as SQL.
+    /// NULL; and EXECUTE IMMEDIATE 'text'; other statements run as SQL (SQL%ROWCOUNT: the last one's rows).
     /// </summary>
     private void RunBlock(string block, Dictionary<string, object> vars, HashSet<string> outputs)
     {
@@ -690,10 +690,12 @@ namespace OracleServer
         swallow = Regex.IsMatch(string.Join(";", statements.GetRange(handler, statements.Count - handler)), @"^EXCEPTION\s+WHEN\s+OTHERS\s+THEN\s+NULL\s*(;\s*)*$", RegexOptions.IgnoreCase);
         statements = statements.GetRange(0, handler);
       }
+      long sqlRowCount = 0;
       try
       {
-        foreach (string statement in statements)
+        foreach (string text in statements)
         {
+          string statement = Regex.Replace(text, @"\bSQL\s*%\s*ROWCOUNT\b", sqlRowCount.ToString(CultureInfo.InvariantCulture), RegexOptions.IgnoreCase);
           const RegexOptions options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
           Match exec = Regex.Match(statement, @"^EXECUTE\s+IMMEDIATE\s+'((?:[^']|'')*)'$", options);
           Match assign = Regex.Match(statement, @"^(:\w+|\w+\s*\.\s*\w+)\s*:=\s*(.+)$", options);
@@ -734,7 +736,7 @@ namespace OracleServer
             string[] targets = assign.Success ? new[] { assign.Groups[1].Value.Substring(1) } : Regex.Split(into.Groups[2].Value.Replace(":", ""), @"\s*,\s*");
             for (int i = 0; i < targets.Length; i++) Assign(vars, outputs, targets[i].Trim(), i < r.Rows[0].Length ? r.Rows[0][i] : null);
           }
-          else if (!TryCall(statement, vars, outputs, out called)) RunWith(statement, vars);
+          else if (!TryCall(statement, vars, outputs, out called)) sqlRowCount = RunWith(statement, vars).RowCount;
         }
       }
       catch (Exception ex) when (swallow && (ex is OraException || ex is SqliteException))

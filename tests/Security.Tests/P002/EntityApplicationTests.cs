@@ -183,6 +183,15 @@ namespace Security.Tests.P002
         yield return "saved " + context.SaveChanges();
       }
 
+      public IEnumerable<string> SaveStale(ObjectContext context)
+      {
+        context.CreateObjectSet<Dept>("Depts").Single(d => d.Deptno == 30).Loc = "AUSTIN";
+        context.ExecuteStoreCommand("DELETE FROM DEPT WHERE DEPTNO = 30");
+        try { context.SaveChanges(); }
+        catch (System.Data.OptimisticConcurrencyException) { return new[] { "conflict" }; }
+        return new[] { "saved" };
+      }
+
       public IEnumerable<string> Database(ObjectContext context)
       {
         yield return context.CreateDatabaseScript();
@@ -292,12 +301,15 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
       Assert.Equal(new[] { "inserted 1", "updated 1", "deleted 1" }, Run("Save"));
       Assert.Equal(new[] { "20 RESEARCH BOSTON", "30 SALES CHICAGO" }, Execute("SELECT DEPTNO, DNAME, LOC FROM DEPT ORDER BY DEPTNO"));
       // With batch updates on, each modification goes as a PL/SQL block (no plain statement more).
-      Assert.Equal(new[] { "saved 3" }, Run("SaveBatched", "<Devart.Data.Oracle.Entity><DmlOptions><BatchUpdates Enabled=\"true\" /></DmlOptions></Devart.Data.Oracle.Entity>"));
+      string section = "<Devart.Data.Oracle.Entity><DmlOptions><BatchUpdates Enabled=\"true\" ConcurrencyCheck=\"true\" /></DmlOptions></Devart.Data.Oracle.Entity>";
+      Assert.Equal(new[] { "saved 3" }, Run("SaveBatched", section));
       Assert.Equal(new[] { "30 SALES DALLAS", "40 OPERATIONS BOSTON" }, Execute("SELECT DEPTNO, DNAME, LOC FROM DEPT ORDER BY DEPTNO"));
       Assert.Matches(@"^INSERT INTO SCOTT\.DEPT\s*\(DEPTNO, DNAME, LOC\)\s*VALUES \(:p0, :p1, :p2\)", Sent("INSERT INTO SCOTT").Single());
       Assert.Matches(@"^UPDATE SCOTT\.DEPT\s*SET LOC = :p0\s*WHERE DEPTNO = :p1", Sent("UPDATE").Single());
       Assert.Matches(@"^DELETE FROM SCOTT\.DEPT\s*WHERE DEPTNO = :p0", Sent("DELETE").Single());
-      Assert.All(new[] { "INSERT INTO SCOTT.DEPT", "UPDATE SCOTT.DEPT", "DELETE FROM SCOTT.DEPT" }, s => Assert.EndsWith(";\nEND;", Sent("BEGIN\n" + s).Single()));
+      Assert.All(new[] { "INSERT INTO SCOTT.DEPT", "UPDATE SCOTT.DEPT", "DELETE FROM SCOTT.DEPT" }, s => Assert.EndsWith(";\n:ret := n;\nEND;", Sent("DECLARE n NUMBER;\nBEGIN\nn := 0;\n" + s).Single()));
+      // The block's row count (SQL%ROWCOUNT) is checked: an update of a row gone meanwhile is a conflict.
+      Assert.Equal(new[] { "conflict" }, Run("SaveStale", section));
     }
 
     [Fact]

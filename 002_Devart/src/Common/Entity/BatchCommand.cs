@@ -40,9 +40,17 @@ namespace Devart.Common.Entity
       throw NotRunnable();
     }
 
+    /// <summary>
+    /// The rows its command batch reported once it ran (OracleCommandRewriter); before that it
+    /// cannot run.
+    /// </summary>
+    internal int? RowsAffected;
+
     public override int ExecuteNonQuery()
     {
-      throw NotRunnable();
+      if (RowsAffected == null)
+        throw NotRunnable();
+      return RowsAffected.Value;
     }
 
     public override object ExecuteScalar()

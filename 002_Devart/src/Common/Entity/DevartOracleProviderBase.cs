@@ -144,6 +144,11 @@ namespace Devart.Common.Entity
       return (DbCommandBase)command;
     }
 
+    public int RowsAffected
+    {
+      get { return rowsAffected; }
+    }
+
     public void ExecuteCommand()
     {
       if (!prepared)

@@ -7,8 +7,8 @@ namespace Devart.Data.Oracle.Entity
 {
   /// <summary>
   /// With batch updates on, a modification command holds a BatchCommand; when it runs, its statement
-  /// is written as a PL/SQL block (OraclePlsqlBatchGenerator) on the command's connection, and
-  /// that block's command runs instead.
+  /// is written as a PL/SQL block (OraclePlsqlBatchGenerator) on the command's connection and the
+  /// batch runs it (checking its row count where asked); the BatchCommand then reports the rows.
   /// </summary>
   internal sealed class OracleCommandRewriter : MappingProvider
   {
@@ -22,8 +22,10 @@ namespace Devart.Data.Oracle.Entity
     public override DbCommandBase Rewrite(EntityCommand command)
     {
       OraclePlsqlBatchGenerator batch = new OraclePlsqlBatchGenerator(connection ?? command.EntityConnection, new List<EntityCommand> { command });
-      batch.Prepare();
-      return batch.GetCommand();
+      batch.Execute();
+      BatchCommand done = (BatchCommand)command.WrappedCommand;
+      done.RowsAffected = batch.RowsAffected;
+      return done;
     }
   }
 }
