@@ -117,7 +117,6 @@ namespace Security.Tests.P016
       Directory.CreateDirectory(dir);
       string tool = Path.Combine(dir, "dbmonitor.sh"), marker = Path.Combine(dir, "started");
       File.WriteAllText(tool, "#!/bin/sh\ntouch '" + marker + "'\n");
-      File.SetAttributes(tool, File.GetAttributes(tool));
       System.Diagnostics.Process.Start("chmod", "+x " + tool).WaitForExit();
       using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Devart\DBMonitor"))
         key.SetValue("Self", tool);

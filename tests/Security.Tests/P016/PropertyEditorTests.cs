@@ -83,43 +83,16 @@ namespace Security.Tests.P016
       return (UITypeEditor)TypeDescriptor.GetProperties(component)[property].GetEditor(typeof(UITypeEditor));
     }
 
-    /// <summary>The editors the provider's properties name: the command text in the command editor, a script's text in the script editor, a number mapping's type from the list.</summary>
+    /// <summary>The editors the provider's properties name (their dialogs run in DesignerVerbTests); a number mapping's type is picked from the list.</summary>
     [Fact]
     public void ProvidersPropertiesEditThroughTheirEditors()
     {
-      OracleCommand command = new OracleCommand("SELECT 1 FROM dual");
+      Assert.IsType<OracleCommandTextEditor>(EditorOf(new OracleCommand(), "CommandText"));
+      Assert.IsType<OracleScriptTextEditor>(EditorOf(new OracleScript(), "ScriptText"));
       EditorService service = new EditorService(new System.ComponentModel.Design.ServiceContainer());
-      service.OnDialog = form =>
-      {
-        form.Show();
-        Control box = form.Controls.Cast<Control>().SelectMany(Flatten).OfType<TextBox>().First(t => t.Text == "SELECT 1 FROM dual");
-        box.Text = "SELECT 2 FROM dual";
-        ((IButtonControl)form.AcceptButton).PerformClick();
-        form.Hide();
-        return DialogResult.OK;
-      };
-      Assert.Equal("SELECT 2 FROM dual", Assert.IsType<OracleCommandTextEditor>(EditorOf(command, "CommandText")).EditValue(new Context { Instance = command }, service, command.CommandText));
-      Assert.Equal("SELECT 2 FROM dual", command.CommandText);
-
-      OracleScript script = new OracleScript("SELECT 1 FROM dual;");
-      service.OnDialog = form =>
-      {
-        form.Show();
-        form.Controls.Cast<Control>().SelectMany(Flatten).OfType<TextBox>().First().Text = "CREATE TABLE t (id NUMBER);";
-        form.Controls.Cast<Control>().SelectMany(Flatten).OfType<Button>().First(b => b.DialogResult == DialogResult.OK).PerformClick();
-        form.Hide();
-        return DialogResult.OK;
-      };
-      Assert.Equal("CREATE TABLE t (id NUMBER);", Assert.IsType<OracleScriptTextEditor>(EditorOf(script, "ScriptText")).EditValue(new Context { Instance = script }, service, script.ScriptText));
-
       OracleNumberMapping mapping = new OracleNumberMapping();
       service.Pick = typeof(long).ToString();
       Assert.Equal(typeof(long), Assert.IsType<OracleNumberMappingValueTypeEditor>(EditorOf(mapping, "ValueType")).EditValue(new Context { Instance = mapping }, service, null));
-    }
-
-    static System.Collections.Generic.IEnumerable<Control> Flatten(Control control)
-    {
-      return new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(Flatten));
     }
   }
 

@@ -329,21 +329,13 @@ namespace Devart.Common.Design.DataSetWizard
 			{
 				string name = component.Site.Name;
 				container.Remove(component);
-				target.Add(component, FreeName(target, name));
+				target.Add(component, DataTableDesigner.GetUniqueName(target.Components, name));
 			}
 			if (dataSet.Site == null)
-				target.Add(dataSet, FreeName(target, char.ToLowerInvariant(dataSetName[0]) + dataSetName.Substring(1)));
+				target.Add(dataSet, DataTableDesigner.GetUniqueName(target.Components, char.ToLowerInvariant(dataSetName[0]) + dataSetName.Substring(1)));
 			for (int i = 0; i < adapters.Count; i++)
 				if (((IComponent)adapters[i]).Site == null)
-					target.Add((IComponent)adapters[i], FreeName(target, provider.DataAdapterName + (i + 1)));
-		}
-
-		private static string FreeName(IContainer container, string name)
-		{
-			string free = name;
-			for (int i = 1; container.Components[free] != null; i++)
-				free = name + i;
-			return free;
+					target.Add((IComponent)adapters[i], DataTableDesigner.GetUniqueName(target.Components, provider.DataAdapterName + (i + 1)));
 		}
 
 		/// <summary>The wizard's page: the DataSet's name, the connection, and the tables to add.</summary>
@@ -438,7 +430,7 @@ namespace Devart.Common.Design.DataSetWizard
 					if (form.ShowDialog(this) != DialogResult.OK)
 						return;
 				}
-				string name = FreeName(wizard.Container, wizard.Provider.ConnectionName + "1");
+				string name = DataTableDesigner.GetUniqueName(wizard.Container.Components, wizard.Provider.ConnectionName + "1");
 				DesignConnection cnDesc = new DesignConnection(connection.ConnectionString, name, name, SourceType.Internal, connection, null);
 				DbDswHelperService.AddWizardConnection(wizard, name, cnDesc);
 				cbConnection.SelectedIndex = cbConnection.Items.Add(cnDesc);
@@ -512,13 +504,6 @@ namespace Devart.Common.Design.DataSetWizard
 
 		/// <summary>Completes the statements that initialize a parameter (name, DbType, direction, source column) with what only the provider knows.</summary>
 		protected abstract void ExtendParameterInit(DbParameter param, CodeStatementCollection statements);
-
-		/// <summary>The language the code is written in (C# unless set).</summary>
-		public CodeDomProvider CodeProvider
-		{
-			get { return codeProvider; }
-			set { codeProvider = value; }
-		}
 
 		/// <summary>The typed DataSet classes of dataSet in namespace namespaceName.</summary>
 		public CodeNamespace Generate(DataSet dataSet, string namespaceName)

@@ -306,7 +306,7 @@ namespace Devart.Common.Design {
     /// Appends 1, 2, ... until the name is free. For example, "T_Id" becomes "T_Id1" if "T_Id" is
     /// already taken.
     /// </summary>
-    private static string GetUniqueName(ComponentCollection components, string baseName) {
+    internal static string GetUniqueName(ComponentCollection components, string baseName) {
       int index = 0;
       string name = baseName;
       while(components[name] != null) {
