@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace Microsoft.VisualStudio.TemplateWizard
 {
-  public enum WizardRunKind { AsNewItem = 1, AsNewProject = 2, AsMultiProject = 3 }
+  public enum WizardRunKind { AsNewItem = 1 }
 
   public interface IWizard
   {
