@@ -4,6 +4,7 @@ using System.Linq;
 using Devart.Data.Oracle;
 using Devart.SSIS.Common;
 using Devart.SSIS.Oracle;
+using Microsoft.SqlServer.Dts.Design;
 using Microsoft.SqlServer.Dts.Pipeline;
 using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 using Microsoft.SqlServer.Dts.Runtime;
@@ -206,9 +207,6 @@ namespace Security.Tests.P015Ssis
       lookup.RuntimeConnectionCollection[0].ConnectionManager = source.RuntimeConnectionCollection[0].ConnectionManager;
       lookup.RuntimeConnectionCollection[0].ConnectionManagerID = flow.Package.Connections.Cast<ConnectionManager>().Single().ID;
       lookup.CustomPropertyCollection["Lookup Object"].Value = "SSIS_LOC";
-      Microsoft.SqlServer.Dts.Pipeline.Design.IDtsComponentUI ui = (Microsoft.SqlServer.Dts.Pipeline.Design.IDtsComponentUI)Activator.CreateInstance(
-        typeof(OracleLookup).Assembly.GetType("Devart.SSIS.Common.Design.LookupComponentUI", true), true);
-      ui.Initialize(lookup, new System.ComponentModel.Design.ServiceContainer());
 
       EventHandler idle = null;
       idle = delegate
@@ -225,7 +223,7 @@ namespace Security.Tests.P015Ssis
       System.Windows.Forms.Application.Idle += idle;
       try
       {
-        Assert.True(ui.Edit(null, flow.Package.Variables, flow.Package.Connections));
+        Assert.True(DesignerHost.EditComponent(flow, lookup, new System.ComponentModel.Design.ServiceContainer()));
       }
       finally
       {
@@ -245,9 +243,6 @@ namespace Security.Tests.P015Ssis
       DataFlow flow = new DataFlow();
       ComponentMetaData source = AddSource(flow, "SELECT ENAME FROM SSIS_BONUS");
       source.RuntimeConnectionCollection[0].ConnectionManagerID = flow.Package.Connections.Cast<ConnectionManager>().Single().ID;
-      Microsoft.SqlServer.Dts.Pipeline.Design.IDtsComponentUI ui = (Microsoft.SqlServer.Dts.Pipeline.Design.IDtsComponentUI)Activator.CreateInstance(
-        typeof(OracleSource).Assembly.GetType("Devart.SSIS.Oracle.Design.OracleSourceComponentUI", true), true);
-      ui.Initialize(source, new System.ComponentModel.Design.ServiceContainer());
 
       string shown = null;
       string[] previewed = null;
@@ -280,7 +275,7 @@ namespace Security.Tests.P015Ssis
       System.Windows.Forms.Application.Idle += idle;
       try
       {
-        Assert.True(ui.Edit(null, flow.Package.Variables, flow.Package.Connections));
+        Assert.True(DesignerHost.EditComponent(flow, source, new System.ComponentModel.Design.ServiceContainer()));
       }
       finally
       {

@@ -2,13 +2,13 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Devart.SSIS.Oracle;
+using Microsoft.SqlServer.Dts.Design;
 using Microsoft.SqlServer.Dts.Runtime;
-using Microsoft.SqlServer.Dts.Runtime.Design;
 using Xunit;
 
 namespace Security.Tests.P015Ssis
 {
-  /// <summary>015's SSIS editor dialogs, created by type name as the designer does (run under xvfb-run).</summary>
+  /// <summary>015's SSIS editor dialogs, opened by their UITypeName as the designer does (run under xvfb-run).</summary>
   public class SsisEditorTests
   {
     private static T Find<T>(Control parent, string name) where T : Control
@@ -22,10 +22,8 @@ namespace Security.Tests.P015Ssis
       OracleConnectionManager manager = new OracleConnectionManager();
       manager.ConnectionString = "Server=old;User Id=scott;Password=tiger;Direct=true;SID=orcl";
       manager.PersistSecurityInfo = false;
-      ConnectionManager wrapper = new Package().Connections.Add("Oracle", manager);
-      IDtsConnectionManagerUI ui = (IDtsConnectionManagerUI)Activator.CreateInstance(
-        typeof(OracleConnectionManager).Assembly.GetType("Devart.SSIS.Oracle.Design.OracleConnectionManagerUI", true), true);
-      ui.Initialize(wrapper, new System.ComponentModel.Design.ServiceContainer());
+      Package package = new Package();
+      ConnectionManager wrapper = package.Connections.Add("Oracle", manager);
 
       string shownServer = null;
       EventHandler idle = null;
@@ -43,7 +41,8 @@ namespace Security.Tests.P015Ssis
       Application.Idle += idle;
       try
       {
-        Assert.True(ui.Edit(null, null, null));
+        // The host opens the editor by the manager's UITypeName alone, as the package designer does.
+        Assert.True(DesignerHost.EditConnection(package, wrapper, new System.ComponentModel.Design.ServiceContainer()));
       }
       finally
       {

@@ -23,7 +23,7 @@ namespace Devart.SSIS.Oracle
     DisplayName = "Devart Oracle Connection Manager",
     Description = "Devart Connection manager for Oracle connections",
     IconResource = OracleConnectionManager.IconResourceName,
-    UITypeName = "Devart.SSIS.Oracle.Design.OracleConnectionManagerUI,Devart.SSIS.Oracle.150, Version=1.0.0.0, Culture=Neutral, PublicKeyToken=09af7300eec23701",
+    UITypeName = "Devart.SSIS.Oracle.Design.OracleConnectionManagerUI,Devart.SSIS.Oracle.150, Version=1.0.0.0, Culture=Neutral, PublicKeyToken=null",
     LocalizationType = typeof(OracleConnectionManager),
     ConnectionContact = "Devart")]
   public class OracleConnectionManager : CommonConnectionManager

@@ -15,7 +15,7 @@ namespace Devart.SSIS.Oracle
 		internal const string DisplayName = "Devart Oracle Lookup";
 		internal const string Description = "Joins additional columns to the data flow by looking up values in a object of the Oracle.";
 		internal const string IconResourcePath = "Devart.SSIS.Oracle.Images.Lookup.ico";
-		internal const string UITypeName = "Devart.SSIS.Common.Design.LookupComponentUI, Devart.SSIS.Oracle.150, Version=1.0.0.0, Culture=Neutral, PublicKeyToken=09af7300eec23701";
+		internal const string UITypeName = "Devart.SSIS.Common.Design.LookupComponentUI, Devart.SSIS.Oracle.150, Version=1.0.0.0, Culture=Neutral, PublicKeyToken=null";
 		#endregion
 
 		#region Properties

@@ -18,7 +18,7 @@ namespace Devart.SSIS.Oracle
       ComponentType = ComponentType.SourceAdapter,
       Description = "Extracts data from the Oracle database.",
       LocalizationType = typeof(OracleSource),
-      UITypeName = "Devart.SSIS.Oracle.Design.OracleSourceComponentUI,Devart.SSIS.Oracle.150, Version=1.0.0.0, Culture=Neutral, PublicKeyToken=09af7300eec23701",
+      UITypeName = "Devart.SSIS.Oracle.Design.OracleSourceComponentUI,Devart.SSIS.Oracle.150, Version=1.0.0.0, Culture=Neutral, PublicKeyToken=null",
       IconResource = "Devart.SSIS.Oracle.Images.oraclesource.ico",
       CurrentVersion = 0
     )
