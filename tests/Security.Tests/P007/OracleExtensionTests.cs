@@ -50,5 +50,29 @@ namespace Security.Tests.P007
 				Assert.Equal(new[] { "1:Ann", "3:Cid" }, rows);
 			}
 		}
+
+		[Fact]
+		public void ListsTheInputArgumentsOfAStoredProcedure()
+		{
+			using (IDbConnectionExtension connection = new OracleConnectionExtension())
+			{
+				connection.ConnectionString = server.ConnectionString();
+				connection.Open();
+				using (IDbCommand command = connection.CreateCommand())
+				{
+					command.CommandText = "CREATE OR REPLACE PACKAGE RPT AS PROCEDURE TOP_SALES(P_REGION IN VARCHAR2, P_LEAST IN NUMBER, P_TOTAL OUT NUMBER); END RPT;";
+					command.ExecuteReader(CommandBehavior.SingleResult).Dispose();
+				}
+				using (IDbCommand command = connection.CreateCommand())
+				{
+					command.CommandType = CommandType.StoredProcedure;
+					command.CommandText = "RPT.TOP_SALES";
+					var names = new List<string>();
+					foreach (IDataParameter parameter in ((IDbCommandAnalysis)command).GetParameters())
+						names.Add(parameter.ParameterName);
+					Assert.Equal(new[] { "P_REGION", "P_LEAST" }, names);
+				}
+			}
+		}
 	}
 }
