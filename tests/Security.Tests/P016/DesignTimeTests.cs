@@ -21,8 +21,11 @@ namespace Security.Tests.P016
   [Collection("Windows")]
   public class DesignTimeTests
   {
-    /// <summary>Writes InitializeComponent's statements for every component of the surface, as C#.</summary>
-    static string Serialize(IDesignerHost host)
+    /// <summary>
+    /// Writes InitializeComponent's statements for every component of the surface, as C#: as a form
+    /// designer writes them, the components' creations come first, then their properties.
+    /// </summary>
+    internal static string Serialize(IDesignerHost host)
     {
       DesignerSerializationManager sessionOwner = new DesignerSerializationManager(host);
       IDesignerSerializationManager manager = sessionOwner;
@@ -33,7 +36,7 @@ namespace Security.Tests.P016
       {
         RootContext root = new RootContext(new CodeThisReferenceExpression(), host.RootComponent);
         manager.Context.Push(root);
-        StringWriter text = new StringWriter();
+        StringWriter creations = new StringWriter(), text = new StringWriter();
         CodeDomProvider cs = CodeDomProvider.CreateProvider("CSharp");
         foreach (IComponent component in host.Container.Components)
         {
@@ -46,9 +49,13 @@ namespace Security.Tests.P016
           CodeStatementCollection statements = (CodeStatementCollection)serializer.Serialize(manager, component);
           manager.Context.Pop();
           foreach (CodeStatement statement in statements)
-            cs.GenerateCodeFromStatement(statement, text, new CodeGeneratorOptions());
+          {
+            CodeAssignStatement assign = statement as CodeAssignStatement;
+            bool creation = assign != null && assign.Left is CodeFieldReferenceExpression && assign.Right is CodeObjectCreateExpression;
+            cs.GenerateCodeFromStatement(statement, creation ? creations : text, new CodeGeneratorOptions());
+          }
         }
-        return text.ToString();
+        return creations.ToString() + text.ToString();
       }
     }
 

@@ -33,19 +33,27 @@ namespace Devart.Common.Design
 
 		protected abstract DbToolsProviderHelper DbToolsProviderHelper { get; }
 
-		/// <summary>A new adapter gets an empty command of the provider for each of its four commands.</summary>
+		/// <summary>A new adapter gets an empty command of the provider, in the design, for each of its four commands.</summary>
 		public override void InitializeNewComponent(System.Collections.IDictionary defaultValues)
 		{
 			base.InitializeNewComponent(defaultValues);
 			IDbDataAdapter adapter = (IDbDataAdapter)Component;
 			if (adapter.SelectCommand == null)
-				adapter.SelectCommand = CreateCommand();
+				adapter.SelectCommand = CreateDesignCommand();
 			if (adapter.InsertCommand == null)
-				adapter.InsertCommand = CreateCommand();
+				adapter.InsertCommand = CreateDesignCommand();
 			if (adapter.UpdateCommand == null)
-				adapter.UpdateCommand = CreateCommand();
+				adapter.UpdateCommand = CreateDesignCommand();
 			if (adapter.DeleteCommand == null)
-				adapter.DeleteCommand = CreateCommand();
+				adapter.DeleteCommand = CreateDesignCommand();
+		}
+
+		/// <summary>A command of the provider added to the design, so it is saved with the adapter that refers to it.</summary>
+		private IDbCommand CreateDesignCommand()
+		{
+			IDbCommand command = CreateCommand();
+			DesignerHost.Container.Add((IComponent)command);
+			return command;
 		}
 
 		protected override void CreateVerbs(DesignerVerbCollection verbs)

@@ -9,6 +9,7 @@ namespace Devart.Data.Oracle
   /// A parameter of an OracleCommand. Until OracleDbType or DbType is set, the type follows the
   /// value (IsTypeInferred). ArrayLength above 0 binds an array of values (ExecuteArray).
   /// </summary>
+  [TypeConverter(typeof(ProcedureParameterConverter))]
   public class OracleParameter : DbParameterBase
   {
     private OracleDbType oracleDbType = OracleDbType.VarChar;
