@@ -2,30 +2,35 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.Data;
 using System.Data.Common;
+using System.Drawing.Design;
+using System.Linq;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Devart.Common.Design;
 using Devart.Data.Oracle;
+using Devart.Data.Oracle.Design;
+using Security.Tests.P015;
 using Xunit;
 
 namespace Security.Tests.P016
 {
   /// <summary>
-  /// The connection designer's editor verb on a DesignSurface, with 016's OracleConnectionHelperService
-  /// and OracleConnectionEditorForm. 016's OracleConnectionDesigner waits for the package wizard
-  /// (Devart.Data.Oracle.Design.2.cs), so the design library's DbConnectionDesigner stands in for it.
+  /// OracleConnectionDesigner on a DesignSurface: its verbs open the connection editor (016's
+  /// OracleConnectionHelperService and OracleConnectionEditorForm) and the connect form, which logs on to
+  /// the stand-in server; the connection's ConnectionString is edited by OracleConnectionStringEditor.
   /// </summary>
   [Collection("Windows")]
-  public class ConnectionDesignerTests
+  public class ConnectionDesignerTests : IClassFixture<OracleServerFixture>
   {
-    sealed class Designer : DbConnectionDesigner
+    private readonly OracleServerFixture server;
+
+    public ConnectionDesignerTests(OracleServerFixture server)
     {
-      protected override ConnectionHelperService ConnectionHelperService { get { return new Devart.Data.Oracle.Design.OracleConnectionHelperService(this); } }
-      protected override Form CreateConnectForm() { throw new NotSupportedException(); }
-      protected override void OnLicenseInformation(object sender, EventArgs e) { }
+      this.server = server;
     }
 
     /// <summary>Stands for the IDE's UI service: edits the dialog's text tab, saves a picture of it, presses OK.</summary>
@@ -82,7 +87,6 @@ namespace Security.Tests.P016
     [Fact]
     public void EditorVerbWritesTheEditedConnectionStringAndTellsTheHost()
     {
-      TypeDescriptor.AddAttributes(typeof(OracleConnection), new DesignerAttribute(typeof(Designer)));
       UiService ui = new UiService { NewConnectionString = "Direct=True;Server=127.0.0.1;Port=1521;SID=orcl;User Id=scott",
         Screenshot = Environment.GetEnvironmentVariable("P016_SCREENSHOT") };
       ServiceContainer ide = new ServiceContainer();
@@ -94,7 +98,11 @@ namespace Security.Tests.P016
         connection.ConnectionString = "Server=old;User Id=scott";
         string changed = null;
         ((IComponentChangeService)host).ComponentChanged += (s, e) => changed = e.Member.Name;
+        Assert.IsType<OracleConnectionDesigner>(host.GetDesigner(connection));
         DesignerVerbCollection verbs = ((IDesigner)host.GetDesigner(connection)).Verbs;
+        // The licence verb is moved to the end of the list.
+        Assert.Equal(new[] { DbConnectionDesigner.EditorVerbCaption, DbConnectionDesigner.ConnectVerbCaption, DbConnectionDesigner.DisconnectVerbCaption, DbConnectionDesigner.LicenseVerbCaption },
+          verbs.Cast<DesignerVerb>().Select(v => v.Text).ToArray());
 
         verbs[0].Invoke();
 
@@ -102,6 +110,71 @@ namespace Security.Tests.P016
         Assert.Equal("127.0.0.1", connection.Server);
         Assert.True(connection.Direct);
         Assert.Equal("ConnectionString", changed);
+      }
+    }
+
+    [Fact]
+    public void ConnectVerbLogsOnThroughTheConnectFormAndDisconnectClosesTheConnection()
+    {
+      DesignerVerbTests.UiService ui = new DesignerVerbTests.UiService
+      {
+        Edit = form =>
+        {
+          Assert.IsType<OracleConnectForm>(form);
+          form.Controls.Find("edUsername", true)[0].Text = OracleServerFixture.User;
+          form.Controls.Find("edPassword", true)[0].Text = OracleServerFixture.Password;
+          form.Controls.Find("edServer", true)[0].Text = "127.0.0.1";
+          ((NumericUpDown)form.Controls.Find("edPort", true)[0]).Value = server.Port;
+          form.Controls.Find("edSid", true)[0].Text = "orcl";
+        }
+      };
+      ServiceContainer ide = new ServiceContainer();
+      ide.AddService(typeof(IUIService), ui);
+      using (DesignSurface surface = new DesignSurface(ide, typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        OracleConnection connection = (OracleConnection)host.CreateComponent(typeof(OracleConnection), "oracleConnection1");
+        connection.ConnectionString = "Direct=true;Pooling=false";
+        DesignerVerbCollection verbs = ((IDesigner)host.GetDesigner(connection)).Verbs;
+
+        verbs.Cast<DesignerVerb>().Single(v => v.Text == DbConnectionDesigner.ConnectVerbCaption).Invoke();
+
+        Assert.Equal(ConnectionState.Open, connection.State);
+        Assert.Equal(server.Port, connection.Port);
+        Assert.Equal(OracleServerFixture.User, connection.UserId);
+        verbs.Cast<DesignerVerb>().Single(v => v.Text == DbConnectionDesigner.DisconnectVerbCaption).Invoke();
+        Assert.Equal(ConnectionState.Closed, connection.State);
+      }
+    }
+
+    [Fact]
+    public void ConnectionStringEditorWritesTheEditedStringIntoTheConnection()
+    {
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        OracleConnection connection = (OracleConnection)host.CreateComponent(typeof(OracleConnection), "oracleConnection1");
+        connection.ConnectionString = "Server=old;User Id=scott";
+        UITypeEditor editor = (UITypeEditor)TypeDescriptor.GetProperties(connection)["ConnectionString"].GetEditor(typeof(UITypeEditor));
+        Assert.IsType<OracleConnectionStringEditor>(editor);
+        EditorService service = new EditorService(surface)
+        {
+          OnDialog = form =>
+          {
+            form.Show();
+            TextBox text = (TextBox)((TabControl)form.Controls[0]).TabPages[1].Controls[0];
+            text.Text = server.ConnectionString();
+            ((IButtonControl)form.AcceptButton).PerformClick();
+            form.Hide();
+            return DialogResult.OK;
+          }
+        };
+
+        string value = (string)editor.EditValue(new PropertyEditorTests.Context { Instance = connection }, service, connection.ConnectionString);
+
+        Assert.Equal(server.Port, connection.Port);
+        Assert.Equal(connection.ConnectionString, value);
+        Assert.Equal(OracleServerFixture.Password, connection.Password);
       }
     }
   }

@@ -46,6 +46,15 @@ namespace Devart.Data.Oracle
       base.SetConnectionString(value);
     }
 
+    [DefaultValue("")]
+    [RefreshProperties(RefreshProperties.All)]
+    [Editor("Devart.Data.Oracle.Design.OracleConnectionStringEditor, Devart.Data.Oracle.Design", "System.Drawing.Design.UITypeEditor, System.Drawing")]
+    public override string ConnectionString
+    {
+      get { return base.ConnectionString; }
+      set { base.ConnectionString = value; }
+    }
+
     internal OracleConnectionStringBuilder Settings
     {
       get { return settings; }

@@ -115,7 +115,7 @@ namespace Devart.Data.Oracle.Design
 		protected override void OnLicenseInformation(object sender, EventArgs e)
 		{
 			// The DTE service may be absent, in which case null is passed on.
-			OracleLicenseDialogLauncherService.ActivateLicenseDialog(GetService(typeof(EnvDTE.DTE)) as EnvDTE.DTE);
+			OracleLicenseDialogLauncherService.ActivateLicenseDialog(GetService(typeof(EnvDTE.DTE)) as EnvDTE._DTE);
 		}
 		#endregion
 
@@ -631,4 +631,24 @@ namespace Devart.Data.Oracle.Design
 	}
 	#endregion
 
+	#region OracleLicenseDialogLauncherService
+	/// <summary>
+	/// Opens the License dialog.
+	/// </summary>
+	public class OracleLicenseDialogLauncherService
+	{
+		#region Public methods
+
+		/// <summary>
+		/// Opens the License dialog.
+		/// </summary>
+		/// <param name="applicationObject">The instance of DTE object.</param>
+		public static void ActivateLicenseDialog(EnvDTE._DTE applicationObject)
+		{
+			OracleProviderRegistrar.Register(applicationObject);
+		}
+
+		#endregion
+	}
+	#endregion
 }
