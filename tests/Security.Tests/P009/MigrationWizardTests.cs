@@ -1,8 +1,14 @@
 using System;
+using System.CodeDom.Compiler;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Devart.Common.Design;
 using Devart.Common.Wizards;
+using Devart.Data.Oracle;
+using Devart.Data.Oracle.Addin;
 using Devart.Data.Oracle.Wizards;
 using Xunit;
 
@@ -71,6 +77,23 @@ namespace Security.Tests.P009
       // A provider the wizard does not offer runs no pass.
       Assert.Equal("using System.Data.SqlClient;\nclass P { SqlCommand c; }\n",
         Migrate("using System.Data.SqlClient;\nclass P { SqlCommand c; }\n", MigrationProvider.FromSQLC, out project));
+    }
+
+    [Fact]
+    public void TheNamesTheWizardWritesAndTheToolboxComponentsCompileInAUsersProject()
+    {
+      // The compiled snippet is a user's assembly: it sees only the provider's public surface. The
+      // monitor's event type and arguments are Devart.Common's, as DbMonitorBase is.
+      CodeMigratorBase rules = new OracleMigrationRules(MigrationProvider.FromMONC);
+      Func<string, IEnumerable<string>> targets = field => ((SortedList)typeof(CodeMigratorBase).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rules)).Values.Cast<string>().Distinct();
+      string code = "using Devart.Common;\nusing Devart.Data.Oracle;\nclass UserCode {\n" +
+        string.Concat(targets("classNameMap").Select((name, i) => "  " + name + " t" + i + ";\n")) +
+        string.Concat(targets("dataTypeMap").Select((name, i) => "  object m" + i + " = OracleDbType." + name + ";\n")) +
+        string.Concat(new OracleAddin().CreateSettings().ProviderAssemblyNames.Where(name => name.EndsWith(", Devart.Data.Oracle"))
+          .Select((name, i) => "  object c" + i + " = new " + name.Split(',')[0] + "();\n")) + "}\n";
+      CompilerResults built = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters(
+        new[] { "System.dll", "System.Data.dll", "System.Xml.dll", "System.Windows.Forms.dll", typeof(OracleConnection).Assembly.Location }), code);
+      Assert.Empty(built.Errors.Cast<CompilerError>().Where(e => !e.IsWarning).Select(e => e.ErrorText));
     }
   }
 }

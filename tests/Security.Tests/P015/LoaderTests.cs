@@ -11,7 +11,7 @@ namespace Security.Tests.P015
     [Fact]
     public void ColumnsKeepSizeAndPrecisionOnlyForTheirTypesAndSerializeThroughTheirConstructor()
     {
-      LoaderColumnSet columns = new LoaderColumnSet();
+      OracleLoaderColumnCollection columns = new OracleLoaderColumnCollection();
       columns.Add("ID", OracleDbType.Number, 10, 6, 0, "");
       columns.Add("HIRED", OracleDbType.Date, 7, 0, 0, "dd.mm.yyyy");
       Assert.Equal(new[] { 0, 6 }, new[] { columns["id"].Size, columns["ID"].Precision });
@@ -19,7 +19,7 @@ namespace Security.Tests.P015
       columns[1].Precision = 5;
       Assert.Equal(0, columns[1].Precision);
       InstanceDescriptor descriptor = (InstanceDescriptor)TypeDescriptor.GetConverter(columns[1]).ConvertTo(columns[1], typeof(InstanceDescriptor));
-      LoaderColumn copy = (LoaderColumn)descriptor.Invoke();
+      OracleLoaderColumn copy = (OracleLoaderColumn)descriptor.Invoke();
       Assert.Equal(new object[] { "HIRED", OracleDbType.Date, "dd.mm.yyyy" }, new object[] { copy.Name, copy.DbType, copy.FormatString });
     }
   }

@@ -26,10 +26,10 @@ namespace Security.Tests.P015
         OracleConnection connection = new OracleConnection("User Id=scott;Password=tiger;Direct=true");
         Assert.Throws<OracleException>(() => connection.Open());
         QueryMessage open = Assert.IsType<QueryMessage>(reader.ReadEvent());
-        Assert.Equal(MonitorEventTypeInternal.OpenConnection, open.Kind);
+        Assert.Equal(DbMonitorEventType.OpenConnection, open.Kind);
         Assert.Equal((int)MonitorTracePoint.BeforeEvent, open.Code);
         QueryMessage error = Assert.IsType<QueryMessage>(reader.ReadEvent());
-        Assert.Equal(MonitorEventTypeInternal.Error, error.Kind);
+        Assert.Equal(DbMonitorEventType.Error, error.Kind);
         Assert.StartsWith("ORA-12154", error.Text);
       });
     }
@@ -42,16 +42,16 @@ namespace Security.Tests.P015
         using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
         {
           connection.Open();
-          Assert.Equal(new[] { MonitorEventTypeInternal.OpenConnection, MonitorEventTypeInternal.OpenConnection }, new[] { Read(reader).Kind, Read(reader).Kind });
+          Assert.Equal(new[] { DbMonitorEventType.OpenConnection, DbMonitorEventType.OpenConnection }, new[] { Read(reader).Kind, Read(reader).Kind });
           new OracleCommand("SELECT 1 FROM DUAL", connection).ExecuteScalar();
           Assert.Equal("SELECT 1 FROM DUAL", Read(reader).Text);
           Assert.Throws<OracleException>(() => new OracleCommand("SELECT * FROM NO_SUCH_TABLE", connection).ExecuteReader());
-          Assert.Equal(MonitorEventTypeInternal.Execute, Read(reader).Kind);
+          Assert.Equal(DbMonitorEventType.Execute, Read(reader).Kind);
           QueryMessage error = Read(reader);
-          Assert.Equal(MonitorEventTypeInternal.Error, error.Kind);
+          Assert.Equal(DbMonitorEventType.Error, error.Kind);
           Assert.Contains("ORA-00942", error.Text);
         }
-        Assert.Equal(MonitorEventTypeInternal.Disconnect, Read(reader).Kind);
+        Assert.Equal(DbMonitorEventType.Disconnect, Read(reader).Kind);
       });
     }
 

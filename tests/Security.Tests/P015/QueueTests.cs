@@ -24,8 +24,8 @@ namespace Security.Tests.P015
     {
       Assert.IsType<OracleException>(Record.Exception(step));
       QueryMessage execute = MonitorHookTests.Read(reader);
-      Assert.Equal(MonitorEventTypeInternal.Execute, execute.Kind);
-      Assert.Equal(MonitorEventTypeInternal.Error, MonitorHookTests.Read(reader).Kind);
+      Assert.Equal(DbMonitorEventType.Execute, execute.Kind);
+      Assert.Equal(DbMonitorEventType.Error, MonitorHookTests.Read(reader).Kind);
       return execute.Text;
     }
 

@@ -34,16 +34,16 @@ namespace Security.Tests.P015Monitor
           Assert.Equal(MonitorClientEventType.Started, started.EventType);
           Assert.Equal("dotConnect for Oracle", started.Detail);
           QueryMessage open = Assert.IsType<QueryMessage>(reader.ReadEvent());
-          Assert.Equal(MonitorEventTypeInternal.OpenConnection, open.Kind);
+          Assert.Equal(DbMonitorEventType.OpenConnection, open.Kind);
           Assert.Equal((int)MonitorTracePoint.AfterEvent, open.Code);
           QueryMessage execute = Assert.IsType<QueryMessage>(reader.ReadEvent());
-          Assert.Equal(MonitorEventTypeInternal.Execute, execute.Kind);
+          Assert.Equal(DbMonitorEventType.Execute, execute.Kind);
           Assert.Equal("select :p from dual", execute.Text);
           Assert.Equal(open.ConnectionId, execute.ConnectionId);
           ParameterItem row = Assert.Single(execute.Rows);
           Assert.Equal(new[] { "p", "Integer", "Input", "7" }, new[] { row.Name, row.DbType, row.Direction, row.Value });
           QueryMessage error = Assert.IsType<QueryMessage>(reader.ReadEvent());
-          Assert.Equal(MonitorEventTypeInternal.Error, error.Kind);
+          Assert.Equal(DbMonitorEventType.Error, error.Kind);
           Assert.Equal("ORA-00942", error.Text);
           Assert.Equal(open.ConnectionId, error.ConnectionId);
 

@@ -40,7 +40,7 @@ namespace Security.Tests.P016
 
         designer.Verbs.Cast<DesignerVerb>().Single(v => v.Text == "Create Columns").Invoke();
 
-        Assert.Equal(new[] { "DEPTNO", "DNAME" }, loader.Columns.Cast<LoaderColumn>().Select(c => c.Name));
+        Assert.Equal(new[] { "DEPTNO", "DNAME" }, loader.Columns.Cast<OracleLoaderColumn>().Select(c => c.Name));
         connection.Close();
       }
     }

@@ -72,7 +72,7 @@ namespace Security.Tests.P016
 
           // Create opens the connection and runs create_queue_table.
           Assert.Equal(0, Invoke(tableDesigner, "Create"));
-          Assert.Equal(new[] { Devart.Common.MonitorEventTypeInternal.OpenConnection, Devart.Common.MonitorEventTypeInternal.OpenConnection }, new[] { MonitorHookTests.Read(reader).Kind, MonitorHookTests.Read(reader).Kind });
+          Assert.Equal(new[] { Devart.Common.DbMonitorEventType.OpenConnection, Devart.Common.DbMonitorEventType.OpenConnection }, new[] { MonitorHookTests.Read(reader).Kind, MonitorHookTests.Read(reader).Kind });
           Assert.Contains("sys.dbms_aqadm.create_queue_table(", MonitorHookTests.Read(reader).Text);
 
           // No such queue: the server's error is shown.

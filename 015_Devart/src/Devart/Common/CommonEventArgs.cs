@@ -2,7 +2,7 @@ using System;
 
 namespace Devart.Common
 {
-  // The arguments of Devart.Common.cs's StartingHandler, FinishedHandler, MonitorEventHandler and
+  // The arguments of Devart.Common.cs's StartingHandler, FinishedHandler, DbMonitorActionEventHandler and
   // ItemEventHandler. Nothing in the tree raises these events yet, so the arguments carry nothing.
 
   internal class StartingEventArgs : EventArgs
@@ -13,7 +13,7 @@ namespace Devart.Common
   {
   }
 
-  internal class bf : EventArgs
+  public class DbMonitorActionEventArgs : EventArgs
   {
   }
 

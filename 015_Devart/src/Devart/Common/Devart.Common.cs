@@ -4,7 +4,7 @@ namespace Devart.Common
 	/// Each value n matches the MonitorEventMask bit 1 &lt;&lt; n, for example Execute 3 and mask
 	/// 8; keep the two enums in step.
 	/// </summary>
-	internal enum MonitorEventTypeInternal
+	public enum DbMonitorEventType
 	{
 		OpenConnection = 0,
 		Disconnect = 1,
@@ -86,7 +86,7 @@ namespace Devart.Common
 		Level2 = 2,
 		Level3 = 3,
 	}
-	internal delegate void MonitorEventHandler(object sender, bf e);
+	public delegate void DbMonitorActionEventHandler(object sender, DbMonitorActionEventArgs e);
 	/// <summary>
 	/// Hidden from IntelliSense and from designer property grids.
 	/// </summary>

@@ -12,7 +12,7 @@ namespace Devart.Common
   /// Open opens the connection when it is closed (EndLoad closes it again) and reads the table's
   /// columns when none are defined.
   /// </summary>
-  internal abstract class LoaderBase : Component
+  public abstract class LoaderBase : Component
   {
     /// <summary>Event key of the progress handler (raised every NotifyAfter rows).</summary>
     protected static readonly object EventAmtMajorResyncRows = new object();
@@ -155,7 +155,7 @@ namespace Devart.Common
   }
 
   /// <summary>A column of a loader: its name, size, precision and scale.</summary>
-  internal abstract class LoaderColumnBase
+  public abstract class LoaderColumnBase
   {
     private string name = string.Empty;
     private int size;
@@ -224,7 +224,7 @@ namespace Devart.Common
   }
 
   /// <summary>The columns of a loader, found by position or by name (case-insensitive).</summary>
-  internal abstract class LoaderColumnCollectionBase : CollectionBase
+  public abstract class LoaderColumnCollectionBase : CollectionBase
   {
     public int IndexOf(string name)
     {

@@ -10,7 +10,7 @@ namespace Devart.Common
     /// Turns the provider's trace calls into DbMonitor events and sends them through a
     /// ServerConnection to the listener at Host:Port.
     /// </summary>
-    internal abstract class MetaDataProvider : Component
+    public abstract class MetaDataProvider : Component
     {
         private readonly ServerConnection server = new ServerConnection();
         private int lastObjectId;
@@ -61,7 +61,7 @@ namespace Devart.Common
                     server.Transmit(monitorEvent);
         }
 
-        private QueryMessage Send(MonitorEventTypeInternal kind, MonitorTracePoint point, string text, IDbConnection connection, IDbCommand command)
+        private QueryMessage Send(DbMonitorEventType kind, MonitorTracePoint point, string text, IDbConnection connection, IDbCommand command)
         {
             QueryMessage message = new QueryMessage();
             message.Code = (int)point;
@@ -83,66 +83,66 @@ namespace Devart.Common
 
         internal static void TraceEvent(MetaDataProvider provider, MonitorTracePoint point, object value)
         {
-            provider?.Send(MonitorEventTypeInternal.Custom, point, Convert.ToString(value), null, null);
+            provider?.Send(DbMonitorEventType.Custom, point, Convert.ToString(value), null, null);
         }
 
         internal static void TraceEvent(MetaDataProvider provider, MonitorTracePoint point, string description, object value)
         {
-            provider?.Send(MonitorEventTypeInternal.Custom, point, description, value as IDbConnection, null);
+            provider?.Send(DbMonitorEventType.Custom, point, description, value as IDbConnection, null);
         }
 
         internal static void TraceCommand(MetaDataProvider provider, MonitorTracePoint point, IDbCommand command, string text, int rowsAffected)
         {
-            QueryMessage query = provider?.Send(MonitorEventTypeInternal.Execute, point, text, command.Connection, command);
+            QueryMessage query = provider?.Send(DbMonitorEventType.Execute, point, text, command.Connection, command);
             if (query != null && point == MonitorTracePoint.AfterEvent)
                 provider.Send(new ResultMessage { ParentId = query.ObjectId, ConnectionId = query.ConnectionId, Text = rowsAffected + " row(s) affected" });
         }
 
         internal static void TraceCommandText(MetaDataProvider provider, MonitorTracePoint point, IDbCommand command, string text)
         {
-            provider?.Send(MonitorEventTypeInternal.Execute, point, text, command.Connection, command);
+            provider?.Send(DbMonitorEventType.Execute, point, text, command.Connection, command);
         }
 
         internal static void TraceException(MetaDataProvider provider, Exception exception, object sender)
         {
-            provider?.Send(MonitorEventTypeInternal.Error, MonitorTracePoint.AfterEvent, exception.Message, sender as IDbConnection ?? (sender as IDbCommand)?.Connection, sender as IDbCommand);
+            provider?.Send(DbMonitorEventType.Error, MonitorTracePoint.AfterEvent, exception.Message, sender as IDbConnection ?? (sender as IDbCommand)?.Connection, sender as IDbCommand);
         }
 
         internal static void TraceConnectionOpened(MetaDataProvider provider, MonitorTracePoint point, IDbConnection connection)
         {
-            provider?.Send(MonitorEventTypeInternal.OpenConnection, point, "Open connection", connection, null);
+            provider?.Send(DbMonitorEventType.OpenConnection, point, "Open connection", connection, null);
         }
 
         internal static void TraceConnectionClosed(MetaDataProvider provider, MonitorTracePoint point, IDbConnection connection)
         {
-            provider?.Send(MonitorEventTypeInternal.Disconnect, point, "Close connection", connection, null);
+            provider?.Send(DbMonitorEventType.Disconnect, point, "Close connection", connection, null);
         }
 
         internal static void TraceConnectionDisposed(MetaDataProvider provider, MonitorTracePoint point, IDbConnection connection)
         {
-            provider?.Send(MonitorEventTypeInternal.Disconnect, point, "Dispose connection", connection, null);
+            provider?.Send(DbMonitorEventType.Disconnect, point, "Dispose connection", connection, null);
         }
 
         internal static void TraceConnectionChanged(MetaDataProvider provider, MonitorTracePoint point, IDbConnection connection)
         {
-            provider?.Send(MonitorEventTypeInternal.Custom, point, "Change connection", connection, null);
+            provider?.Send(DbMonitorEventType.Custom, point, "Change connection", connection, null);
         }
 
         internal static void TraceConnectionStarted(MetaDataProvider provider, MonitorTracePoint point, IDbConnection connection)
         {
-            provider?.Send(MonitorEventTypeInternal.OpenConnection, point, "Start connection", connection, null);
+            provider?.Send(DbMonitorEventType.OpenConnection, point, "Start connection", connection, null);
         }
 
         internal static void TraceConnection(MetaDataProvider provider, MonitorTracePoint point, IDbConnection connection)
         {
-            provider?.Send(MonitorEventTypeInternal.OpenConnection, point, "Connection", connection, null);
+            provider?.Send(DbMonitorEventType.OpenConnection, point, "Connection", connection, null);
         }
     }
 
     /// <summary>
     /// Monitor component: only an active monitor sends; IsActive/SetActive are its Active state.
     /// </summary>
-    internal abstract class DbMonitorBase : MetaDataProvider
+    public abstract class DbMonitorBase : MetaDataProvider
     {
         public abstract bool IsActive();
 

@@ -13,11 +13,11 @@ namespace Devart.DbMonitor
         private int parentId;
         private int connectionId;
         private string text;
-        private MonitorEventTypeInternal kind;
+        private DbMonitorEventType kind;
         private string userName;
         private int chunkSize;
         private string database;
-        private MonitorEventTypeInternal options;
+        private DbMonitorEventType options;
         private string password;
         private string command;
         private List<ParameterItem> rows;
@@ -48,7 +48,7 @@ namespace Devart.DbMonitor
             writer.WriteString(UserName);
             writer.WriteInt32(ChunkSize);
             writer.WriteString(Database);
-            // Options shares the MonitorEventTypeInternal type with Kind and is sent as its integer value.
+            // Options shares the DbMonitorEventType type with Kind and is sent as its integer value.
             writer.WriteInt32((int)Options);
             writer.WriteString(Password);
             writer.WriteString(Command);
@@ -77,11 +77,11 @@ namespace Devart.DbMonitor
             ParentId = reader.ReadInt32();
             ConnectionId = reader.ReadInt32();
             Text = reader.ReadString();
-            Kind = (MonitorEventTypeInternal)reader.ReadInt32();
+            Kind = (DbMonitorEventType)reader.ReadInt32();
             UserName = reader.ReadString();
             ChunkSize = reader.ReadInt32();
             Database = reader.ReadString();
-            Options = (MonitorEventTypeInternal)reader.ReadInt32();
+            Options = (DbMonitorEventType)reader.ReadInt32();
             Password = reader.ReadString();
             Command = reader.ReadString();
 
@@ -127,7 +127,7 @@ namespace Devart.DbMonitor
             set { text = value; }
         }
 
-        internal MonitorEventTypeInternal Kind
+        internal DbMonitorEventType Kind
         {
             get { return kind; }
             set { kind = value; }
@@ -151,7 +151,7 @@ namespace Devart.DbMonitor
             set { database = value; }
         }
 
-        internal MonitorEventTypeInternal Options
+        internal DbMonitorEventType Options
         {
             get { return options; }
             set { options = value; }

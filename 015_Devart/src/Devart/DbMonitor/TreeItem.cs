@@ -10,7 +10,7 @@ namespace Devart.DbMonitor
         private int id;
         private bool isExpanded;
         private string title;
-        private MonitorEventTypeInternal owner;
+        private DbMonitorEventType owner;
         private string label;
         private TreeItem parent;
         private bool isHidden;
@@ -37,7 +37,7 @@ namespace Devart.DbMonitor
             set { title = value; }
         }
 
-        internal MonitorEventTypeInternal Owner
+        internal DbMonitorEventType Owner
         {
             get { return owner; }
             set { owner = value; }

@@ -3,7 +3,7 @@ namespace Devart.Data.Oracle
   ///<summary>
   /// An alert received from the database.
   /// </summary>
-  internal class AlertMessage
+  public class AlertMessage
   {
 		/// <summary>
 		/// Immutable; set once by WaitForMessage from the WAITANY output parameters.

@@ -108,7 +108,7 @@ namespace Devart.Data.Oracle
 	/// All is Persistent | Buffered, that is 3.
 	/// </summary>
 	[System.Flags]
-	internal enum OracleQueueDeliveryMode
+	public enum OracleQueueDeliveryMode
 	{
 		Persistent = 1,
 		Buffered = 2,
@@ -118,7 +118,7 @@ namespace Devart.Data.Oracle
 	/// Normal and ExceptionQueue are DBMS_AQADM's queue_type values (NORMAL_QUEUE 0, EXCEPTION_QUEUE 1);
 	/// the non-persistent kinds are made by create_np_queue instead.
 	/// </summary>
-	internal enum OracleQueueType
+	public enum OracleQueueType
 	{
 		Normal = 0,
 		ExceptionQueue = 1,
@@ -126,7 +126,7 @@ namespace Devart.Data.Oracle
 		NonPersistentMultipleConsumers = 3,
 	}
 	[System.Flags]
-	internal enum OracleQueueMessageGrouping
+	public enum OracleQueueMessageGrouping
 	{
 		None = 0,
 		Transactional = 1,
@@ -134,14 +134,14 @@ namespace Devart.Data.Oracle
 	/// <summary>
 	/// The queue table's sort_list; EnqueueTime, the server's own default order, is the default.
 	/// </summary>
-	internal enum OracleQueueSortOrder
+	public enum OracleQueueSortOrder
 	{
 		EnqueueTime = 0,
 		Priority = 1,
 		PriorityEnqueueTime = 2,
 		EnqueueTimePriority = 3,
 	}
-	internal enum OracleQueueCompatible
+	public enum OracleQueueCompatible
 	{
 		None = 0,
 		Oracle80 = 1,
@@ -365,9 +365,9 @@ namespace Devart.Data.Oracle
 		public const int Code11 = 11;
 		public const int Code12 = 12;
 	}
-	internal delegate void AlertReceivedEventHandler(object sender, AlertReceivedEventArgs e);
-	internal delegate void WaitEventHandler(object sender, WaitEventArgs e);
-	internal delegate void AlertErrorEventHandler(object sender, AlertErrorEventArgs e);
+	public delegate void AlertReceivedEventHandler(object sender, AlertReceivedEventArgs e);
+	public delegate void WaitEventHandler(object sender, WaitEventArgs e);
+	public delegate void AlertErrorEventHandler(object sender, AlertErrorEventArgs e);
 	/// <summary>
 	/// The value and its database type come back together through the out parameter. As an
 	/// IDisposable, a held instance should be disposed by its holder.

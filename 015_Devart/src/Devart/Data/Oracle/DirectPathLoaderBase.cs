@@ -11,7 +11,7 @@ namespace Devart.Data.Oracle {
     /// <summary>
     /// Passed to the progress handler; the handler sets Abort to stop the load.
     /// </summary>
-    internal class ProgressEventArgs : EventArgs {
+    public class ProgressEventArgs : EventArgs {
         
         private int count;
         
@@ -60,7 +60,7 @@ namespace Devart.Data.Oracle {
 
         private OracleConnection connection;
 
-        private LoaderColumnSet columns;
+        private OracleLoaderColumnCollection columns;
 
         private string tableName;
         
@@ -74,25 +74,25 @@ namespace Devart.Data.Oracle {
         
         protected abstract void OnAborted();
         
-        protected abstract bool IsColumnSupported(LoaderColumn column);
+        protected abstract bool IsColumnSupported(OracleLoaderColumn column);
         
-        public abstract void SetValue(int index, int value, LoaderColumnSet columnSet);
+        public abstract void SetValue(int index, int value, OracleLoaderColumnCollection columnSet);
         
-        public abstract void SetValue(int index, double value, LoaderColumnSet columnSet);
+        public abstract void SetValue(int index, double value, OracleLoaderColumnCollection columnSet);
         
-        public abstract void SetValue(int index, OracleNumber value, LoaderColumnSet columnSet);
+        public abstract void SetValue(int index, OracleNumber value, OracleLoaderColumnCollection columnSet);
         
-        public abstract void SetValue(int index, string value, LoaderColumnSet columnSet);
+        public abstract void SetValue(int index, string value, OracleLoaderColumnCollection columnSet);
 
-        public abstract void SetValue(int index, DateTime value, LoaderColumnSet columnSet);
+        public abstract void SetValue(int index, DateTime value, OracleLoaderColumnCollection columnSet);
         
-        public abstract void SetValue(int index, OracleTimeStamp value, LoaderColumnSet columnSet);
+        public abstract void SetValue(int index, OracleTimeStamp value, OracleLoaderColumnCollection columnSet);
         
-        public abstract void SetObjectValue(int index, object value, LoaderColumnSet columnSet);
+        public abstract void SetObjectValue(int index, object value, OracleLoaderColumnCollection columnSet);
 
-        public abstract void SetObject(int index, ObjectValue value, LoaderColumnSet columnSet);
+        public abstract void SetObject(int index, ObjectValue value, OracleLoaderColumnCollection columnSet);
 
-        public abstract void SetValueOrNull(int index, object value, LoaderColumnSet columnSet);
+        public abstract void SetValueOrNull(int index, object value, OracleLoaderColumnCollection columnSet);
 
         protected abstract void FlushRows();
 
@@ -126,9 +126,9 @@ namespace Devart.Data.Oracle {
         /// Every column is checked before throwing, so one exception lists all unsupported columns.
         /// </summary>
         public  void ValidateColumns() {
-            List<LoaderColumn> unsupported = new List<LoaderColumn>();
+            List<OracleLoaderColumn> unsupported = new List<OracleLoaderColumn>();
             
-            foreach (LoaderColumn column in this.Columns()) {
+            foreach (OracleLoaderColumn column in this.Columns()) {
                 if (!this.IsColumnSupported(column)) {
                     unsupported.Add(column);
                 }
@@ -148,7 +148,7 @@ namespace Devart.Data.Oracle {
                 
                 for (int i = 0; (i < unsupported.Count); i = (i + 1)) {
 
-                    LoaderColumn column = unsupported[i];
+                    OracleLoaderColumn column = unsupported[i];
                     builder.AppendFormat(" \'{0}\' ({1})", column.Name, column.DataTypeName);
                     if ((i < (unsupported.Count - 1))) {
                         builder.Append(",");
@@ -168,7 +168,7 @@ namespace Devart.Data.Oracle {
             }
         }
         
-        public  void SetNull(int index, LoaderColumnSet columnSet) {
+        public  void SetNull(int index, OracleLoaderColumnCollection columnSet) {
             this.SetValueOrNull(index, null, columnSet);
         }
         
@@ -323,7 +323,7 @@ namespace Devart.Data.Oracle {
                 }
                 catch (OracleException ex) {
                     if ((this.ErrorEvent() != null)) {
-                        OracleErrorEventArgs args = new OracleErrorEventArgs(ex, -1, -1);
+                        OracleLoaderErrorEventArgs args = new OracleLoaderErrorEventArgs(ex, -1, -1);
                         this.ErrorEvent().Invoke(this.Owner(), args);
                         if (args.IsHandled) {
                             return;
@@ -404,7 +404,7 @@ namespace Devart.Data.Oracle {
                 }
                 catch (OracleException ex) {
                     if (this.ErrorEvent() != null) {
-                        OracleErrorEventArgs args = new OracleErrorEventArgs(ex, -1, -1);
+                        OracleLoaderErrorEventArgs args = new OracleLoaderErrorEventArgs(ex, -1, -1);
                         this.ErrorEvent().Invoke(this.Owner(), args);
                         if (args.IsHandled) {
                             return;
@@ -479,7 +479,7 @@ namespace Devart.Data.Oracle {
                 }
                 catch (OracleException ex) {
                     if (this.ErrorEvent() != null) {
-                        OracleErrorEventArgs args = new OracleErrorEventArgs(ex, -1, -1);
+                        OracleLoaderErrorEventArgs args = new OracleLoaderErrorEventArgs(ex, -1, -1);
                         this.ErrorEvent().Invoke(this.Owner(), args);
                         if (args.IsHandled) {
                             return;
@@ -525,7 +525,7 @@ namespace Devart.Data.Oracle {
                 }
                 catch (OracleException ex) {
                     if (this.ErrorEvent() != null) {
-                        OracleErrorEventArgs args = new OracleErrorEventArgs(ex, -1, -1);
+                        OracleLoaderErrorEventArgs args = new OracleLoaderErrorEventArgs(ex, -1, -1);
                         this.ErrorEvent().Invoke(this.Owner(), args);
                         if (args.IsHandled) {
                             return;
@@ -552,11 +552,11 @@ namespace Devart.Data.Oracle {
             this.connection = value;
         }
         
-        protected  LoaderColumnSet Columns() {
+        protected  OracleLoaderColumnCollection Columns() {
             return this.columns;
         }
         
-        private  void SetColumns(LoaderColumnSet value) {
+        private  void SetColumns(OracleLoaderColumnCollection value) {
             this.columns = value;
         }
         
@@ -591,8 +591,8 @@ namespace Devart.Data.Oracle {
             this.eventHandlers = value;
         }
         
-        protected  LoadCompletedHandler ErrorEvent() {
-            return ((LoadCompletedHandler)(this.EventHandlers()[OracleLoader.LoadCompletedEventKey]));
+        protected  OracleLoaderErrorEventHandler ErrorEvent() {
+            return ((OracleLoaderErrorEventHandler)(this.EventHandlers()[OracleLoader.LoadCompletedEventKey]));
         }
         
         /// <summary>
@@ -606,7 +606,7 @@ namespace Devart.Data.Oracle {
     }
     
     [ListBindableAttribute(false)]
-    internal  class LoaderColumnSet : LoaderColumnCollectionBase {
+    public class OracleLoaderColumnCollection : LoaderColumnCollectionBase {
         
         internal IntPtr nativeHandle;
 
@@ -654,18 +654,18 @@ namespace Devart.Data.Oracle {
             return this.objectType;
         }
         
-        public LoaderColumn this[int position] {
+        public OracleLoaderColumn this[int position] {
             get {
-                return ((LoaderColumn)(this.List[position]));
+                return ((OracleLoaderColumn)(this.List[position]));
             }
             set {
                 this.List[position] = value;
             }
         }
         
-        public LoaderColumn this[string name] {
+        public OracleLoaderColumn this[string name] {
             get {
-                return ((LoaderColumn)(this.Find(name)));
+                return ((OracleLoaderColumn)(this.Find(name)));
             }
             set {
                 base.Replace(name, value);
@@ -674,7 +674,7 @@ namespace Devart.Data.Oracle {
         
         /// <summary>
         /// These overloads pass 0 for unset size, precision and scale and an empty format.
-        /// LoaderColumn accepts an empty format but throws on null.
+        /// OracleLoaderColumn accepts an empty format but throws on null.
         /// </summary>
         public  int Add(string name, OracleDbType dbType) {
             return this.Add(name, dbType, 0, 0, 0, "");
@@ -689,15 +689,15 @@ namespace Devart.Data.Oracle {
         }
         
         public  int Add(string name, OracleDbType dbType, int size, int precision, int scale, string format) {
-            LoaderColumn column = new LoaderColumn(name, dbType, size, precision, scale, format);
+            OracleLoaderColumn column = new OracleLoaderColumn(name, dbType, size, precision, scale, format);
             return base.Add(column);
         }
     }
 
     [TypeConverterAttribute(typeof(ParameterDescriptorConverter))]
-    internal  class LoaderColumn : LoaderColumnBase {
+    public class OracleLoaderColumn : LoaderColumnBase {
         
-        private LoaderColumnSet nestedColumns;
+        private OracleLoaderColumnCollection nestedColumns;
 
         internal int position;
 
@@ -707,27 +707,27 @@ namespace Devart.Data.Oracle {
 
         private string formatString = string.Empty;
         
-        public  LoaderColumn() : 
+        public  OracleLoaderColumn() : 
                 base() {
         }
         
-        public  LoaderColumn(string name, OracleDbType dbType) : 
+        public  OracleLoaderColumn(string name, OracleDbType dbType) : 
                 this(name, dbType, 0) {
         }
         
-        public  LoaderColumn(string name, OracleDbType dbType, int size) : 
+        public  OracleLoaderColumn(string name, OracleDbType dbType, int size) : 
                 this(name, dbType, size, 0, 0) {
         }
         
-        public  LoaderColumn(string name, OracleDbType dbType, int size, int precision, int scale) : 
+        public  OracleLoaderColumn(string name, OracleDbType dbType, int size, int precision, int scale) : 
                 this(name, dbType, size, precision, scale, string.Empty) {
         }
         
         /// <summary>
-        /// LoaderColumn does not override d or e, so size and precision are stored here whatever
+        /// OracleLoaderColumn does not override d or e, so size and precision are stored here whatever
         /// the type. The type filters in a and b apply only to later changes.
         /// </summary>
-        public  LoaderColumn(string name, OracleDbType dbType, int size, int precision, int scale, string format) : 
+        public  OracleLoaderColumn(string name, OracleDbType dbType, int size, int precision, int scale, string format) : 
                 base(name, size, precision, scale) {
 
             this.dbType = OracleDbType.VarChar;
@@ -746,12 +746,12 @@ namespace Devart.Data.Oracle {
         /// <summary>
         /// Created on first read, so this never returns null. Reading DataTypeName also creates it.
         /// </summary>
-        internal LoaderColumnSet NestedColumns {
+        internal OracleLoaderColumnCollection NestedColumns {
             get {
                 if ((this.nestedColumns != null)) {
                     return this.nestedColumns;
                 }
-                this.nestedColumns = new LoaderColumnSet();
+                this.nestedColumns = new OracleLoaderColumnCollection();
                 return this.nestedColumns;
             }
         }

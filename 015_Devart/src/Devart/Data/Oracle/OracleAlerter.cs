@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle
   [Devart.Common.Devart.Data.Oracle197064.ResourceDescription("OracleAlerter_Description")] 
   [System.ComponentModel.Design.Serialization.DesignerSerializer("Devart.Data.Oracle.Design.OracleAlerterSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [System.ComponentModel.Designer("Devart.Data.Oracle.Design.OracleAlerterDesigner, Devart.Data.Oracle.Design")]
-	partial class OracleAlerter : Component 
+	public partial class OracleAlerter : Component 
   {
 		/// <summary>
 		/// Maximum value for the wait timeout.

@@ -5,7 +5,7 @@ namespace Devart.Data.Oracle
   /// <summary>
   /// Provides data for a received alert.
   /// </summary>
-  internal class AlertReceivedEventArgs : EventArgs
+  public class AlertReceivedEventArgs : EventArgs
   {
     /// <summary>
     /// Immutable payload for the MessageReceived event.
@@ -39,7 +39,7 @@ namespace Devart.Data.Oracle
   /// <summary>
   /// Provides data for the timeout and stop notifications of the alerter.
   /// </summary>
-  internal class WaitEventArgs : EventArgs
+  public class WaitEventArgs : EventArgs
   {
     /// <summary>
     /// Carries no data; the event itself is the notification.
@@ -51,7 +51,7 @@ namespace Devart.Data.Oracle
   /// <summary>
   /// Provides data for an error that occurred in the alerter.
   /// </summary>
-  internal class AlertErrorEventArgs : EventArgs
+  public class AlertErrorEventArgs : EventArgs
   {
     /// <summary>
     /// The exception caught by the polling loop, passed unchanged to handlers.

@@ -16,7 +16,7 @@ namespace Devart.Data.Oracle
   [Designer("Devart.Data.Oracle.Design.OracleLoaderDesigner, Devart.Data.Oracle.Design")]
   [DesignerSerializer("Devart.Data.Oracle.Design.OracleLoaderSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [ResourceDescriptionAttribute("DbLoader_Description")]
-  internal class OracleLoader : LoaderBase
+  public class OracleLoader : LoaderBase
   {
     /// <summary>
     /// Created once by CreateWrapper and reused until the loader is disposed.
@@ -191,7 +191,7 @@ namespace Devart.Data.Oracle
       PrepareDataMeta(Connection, Columns, TableName);
     }
 
-    private static void PrepareDataMeta(OracleConnection connection, LoaderColumnSet column, string command)
+    private static void PrepareDataMeta(OracleConnection connection, OracleLoaderColumnCollection column, string command)
     {
       column.Clear();
       using (OracleCommand cmd = new OracleCommand())
@@ -210,7 +210,7 @@ namespace Devart.Data.Oracle
               // Read-only columns are skipped, so they never become load targets.
               if (!(bool)schema.Rows[i]["IsReadOnly"])
               {
-                LoaderColumn ldrColumn = new LoaderColumn();
+                OracleLoaderColumn ldrColumn = new OracleLoaderColumn();
                 ldrColumn.SetColumnName(columnName);
 
                 ldrColumn.DbType = (OracleDbType)schema.Rows[i]["ProviderType"];
@@ -299,12 +299,12 @@ namespace Devart.Data.Oracle
 
     protected override LoaderColumnCollectionBase CreateColumnCollection()
     {
-      return new LoaderColumnSet();
+      return new OracleLoaderColumnCollection();
     }
 
     protected override LoaderColumnBase CreateColumn(string columnName, Type type)
     {
-      return new LoaderColumn(UnquoteIdentifier(columnName),
+      return new OracleLoaderColumn(UnquoteIdentifier(columnName),
         OracleUtils.TypeToOracleDbType(type));
     }
     #endregion
@@ -392,14 +392,14 @@ namespace Devart.Data.Oracle
       wrapper.SetValue(columnIndex, value, Columns);
     }
 
-    // Object
-    public void SetParameterValue(string columnName, ObjectValue value)
+    // Object (ObjectValue is the provider's own object form, not handed to users)
+    internal void SetParameterValue(string columnName, ObjectValue value)
     {
       int columnIndex = GetColumnIndex(columnName);
       SetParameterValue(columnIndex, value);
     }
 
-    public void SetParameterValue(int columnIndex, ObjectValue value)
+    internal void SetParameterValue(int columnIndex, ObjectValue value)
     {
       CheckWrapper();
       wrapper.SetObject(columnIndex, value, Columns);
@@ -509,31 +509,31 @@ namespace Devart.Data.Oracle
     }
 
     /// <summary>
-    /// Provides the collection of LoaderColumn objects.
+    /// Provides the collection of OracleLoaderColumn objects.
     /// </summary>
     /// <value>
-    /// A LoaderColumnSet object containing LoaderColumn objects.
+    /// A OracleLoaderColumnCollection object containing OracleLoaderColumn objects.
     /// </value>
     /// <remarks>
-    /// Use this property to receive the collection of LoaderColumn objects. The LoaderColumn objects can be added, deleted or edited through this collection.
+    /// Use this property to receive the collection of OracleLoaderColumn objects. The OracleLoaderColumn objects can be added, deleted or edited through this collection.
     /// </remarks>
-    public new LoaderColumnSet Columns
+    public new OracleLoaderColumnCollection Columns
     {
       get
       {
-        return (LoaderColumnSet)_columns;
+        return (OracleLoaderColumnCollection)_columns;
       }
     }
     #endregion
 
     #region LoadCompleted
 
-    public void AddLoadCompletedHandler(LoadCompletedHandler value)
+    public void AddLoadCompletedHandler(OracleLoaderErrorEventHandler value)
     {
       Events.AddHandler(LoadCompletedEventKey, value);
     }
 
-    public void RemoveLoadCompletedHandler(LoadCompletedHandler value)
+    public void RemoveLoadCompletedHandler(OracleLoaderErrorEventHandler value)
     {
       Events.RemoveHandler(LoadCompletedEventKey, value);
     }

@@ -7,7 +7,7 @@ namespace Devart.Data.Oracle
   /// key and foreign keys while loading and enables them again at the end.
   /// </summary>
   [Flags]
-  internal enum OracleLoaderOptions
+  public enum OracleLoaderOptions
   {
     Default = 0,
     /// <summary>Rows go through an array-bound INSERT instead of the OCI direct path.</summary>
@@ -31,14 +31,14 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>What a load does after a failed batch; only Default (stop the load) is acted upon.</summary>
-  internal enum LoaderErrorHandling
+  public enum LoaderErrorHandling
   {
     Default = 0,
   }
 
   /// <summary>Raised every NotifyAfter rows; the handler may set Abort.</summary>
-  internal delegate void LoadNotifyHandler(object sender, ProgressEventArgs e);
+  public delegate void LoadNotifyHandler(object sender, ProgressEventArgs e);
 
   /// <summary>Raised when a statement of the load fails; the handler may set IsHandled to go on.</summary>
-  internal delegate void LoadCompletedHandler(object sender, OracleErrorEventArgs e);
+  public delegate void OracleLoaderErrorEventHandler(object sender, OracleLoaderErrorEventArgs e);
 }

@@ -10,7 +10,7 @@ namespace Devart.Data.Oracle
     [Designer("Devart.Data.Oracle.Design.OracleMonitorDesigner, Devart.Data.Oracle.Design")]
     [global::Devart.Common.Devart.Data.Oracle197064.ResourceDescription("DbMonitor_Description")]
     [ToolboxItem(true)]
-    internal class OracleMonitor : DbMonitorBase
+    public class OracleMonitor : DbMonitorBase
     {
         /// <summary>
         /// Held through a WeakReference, so this static slot alone does not keep a monitor alive.

@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle
     [ToolboxItem(typeof(OraclePackageToolboxItem))]
     [Designer("Devart.Data.Oracle.Design.OraclePackageDesigner, Devart.Data.Oracle.Design")]
     [DesignerSerializer("Devart.Data.Oracle.Design.OraclePackageSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-    internal partial class OraclePackage : Component
+    public partial class OraclePackage : Component
     {
         /// <summary>
         /// While packageName is null every call throws from CheckEstablishPackageName, even though

@@ -7,7 +7,7 @@ namespace Devart.Data.Oracle
   /// The rest of OraclePipe: its command, and the DBMS_PIPE calls that send the session's packed
   /// buffer to the pipe and receive the next message of the pipe into it.
   /// </summary>
-  internal partial class OraclePipe
+  public partial class OraclePipe
   {
     private OracleCommand command;
 

@@ -18,7 +18,7 @@ namespace Devart.Data.Oracle
     [ResourceDescription("OraclePipe_Description")]
     [DesignerSerializer("Devart.Data.Oracle.Design.OraclePipeSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
     [Designer("Devart.Data.Oracle.Design.OraclePipeDesigner, Devart.Data.Oracle.Design")]
-    internal partial class OraclePipe : Component
+    public partial class OraclePipe : Component
     {
         // Maximum timeout allowed when waiting for a message.
         private const int MAX_MESSAGE_WAIT_TIME = 24 * 60 * 60 * 1000;

@@ -11,7 +11,7 @@ namespace Devart.Data.Oracle
     /// <para id="usage">Supports the following value types: <b>VarChar</b>, <b>Number</b>,
     /// <b>Date</b>, <b>Raw</b> and <b>RowId</b>.</para>
     /// </remarks>
-    internal class OraclePipeMessage
+    public class OraclePipeMessage
 	{
 		private readonly OracleDbType dataType;
         private readonly object messageValue; 

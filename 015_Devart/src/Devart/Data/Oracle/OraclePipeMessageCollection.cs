@@ -6,7 +6,7 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Represents a collection of <see cref="OraclePipeMessage">messages</see> to be sent to or read from the <see cref="OraclePipe"/>.
     /// </summary>    
-    internal class OraclePipeMessageCollection : CollectionBase
+    public class OraclePipeMessageCollection : CollectionBase
 	{
 		/// <summary>
         /// Returns the messages of the collection, one per line.

@@ -3,7 +3,7 @@ using System;
 namespace Devart.Data.Oracle
 {
   /// <summary>A queue's object privilege (DBMS_AQADM.GRANT_QUEUE_PRIVILEGE: ENQUEUE, DEQUEUE, ALL).</summary>
-  internal enum OracleQueuePrivilege
+  public enum OracleQueuePrivilege
   {
     Enqueue = 1,
     Dequeue = 2,
@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle
   /// Enqueue | Dequeue grants both, one call each.
   /// </summary>
   [Flags]
-  internal enum OracleQueueSystemPrivilege
+  public enum OracleQueueSystemPrivilege
   {
     Enqueue = 1,
     Dequeue = 2,

@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle
   [ResourceDescription("OracleTrace_Description")]
   [DesignerSerializer("Devart.Data.Oracle.Design.OracleTraceSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [DesignTimeVisible(true)]
-  internal partial class OracleTrace : Component
+  public partial class OracleTrace : Component
   {
     #region Constants
 

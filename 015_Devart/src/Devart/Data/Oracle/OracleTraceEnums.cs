@@ -4,7 +4,7 @@ namespace Devart.Data.Oracle
 {
   /// <summary>What OracleTrace.EnableTrace asks of event 10046: binds (level 4), waits (level 8), timed statistics.</summary>
   [Flags]
-  internal enum TraceOptions
+  public enum TraceOptions
   {
     None = 0,
     TimedStatistics = 1,
@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle
 
   /// <summary>The traces now running on the connection: SQL (event 10046) and PL/SQL (DBMS_TRACE).</summary>
   [Flags]
-  internal enum TraceFlags
+  public enum TraceFlags
   {
     None = 0,
     Sql = 1,
@@ -23,7 +23,7 @@ namespace Devart.Data.Oracle
 
   /// <summary>The trace_level handed to DBMS_TRACE.SET_PLSQL_TRACE (its bit constants); Default traces nothing.</summary>
   [Flags]
-  internal enum PlsqlTraceLevel
+  public enum PlsqlTraceLevel
   {
     Default = 0,
     AllCalls = 1,

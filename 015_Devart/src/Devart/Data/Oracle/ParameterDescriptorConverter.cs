@@ -24,13 +24,13 @@ namespace Devart.Data.Oracle
 
 			if (destinationType == typeof(InstanceDescriptor))
 			{
-				if (value is LoaderColumn)
+				if (value is OracleLoaderColumn)
 				{
-					LoaderColumn descriptor = (LoaderColumn)value;
+					OracleLoaderColumn descriptor = (OracleLoaderColumn)value;
 
 					// The two byte arguments are always passed as zero, so precision and scale of
 					// the descriptor are never written to generated code.
-					ConstructorInfo info1 = typeof(LoaderColumn).GetConstructor(new Type[] { typeof(string), typeof(OracleDbType), typeof(int), typeof(int), typeof(int), typeof(string) });
+					ConstructorInfo info1 = typeof(OracleLoaderColumn).GetConstructor(new Type[] { typeof(string), typeof(OracleDbType), typeof(int), typeof(int), typeof(int), typeof(string) });
 					if (info1 != null)
 						return new InstanceDescriptor(info1, new object[]
                                 { 
@@ -44,7 +44,7 @@ namespace Devart.Data.Oracle
 				}
 			}
 
-			// Values that are not a LoaderColumn, or have no matching constructor, fall
+			// Values that are not a OracleLoaderColumn, or have no matching constructor, fall
 			// back to the default expandable-object conversion.
 			return base.ConvertTo(context, culture, value, destinationType);
 		}

@@ -35,7 +35,7 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>A binary value of the provider (RAW, LONG RAW, queue and pipe payloads); null when made from null.</summary>
-  internal struct BinaryValue : INullable
+  public struct BinaryValue : INullable
   {
     private readonly byte[] value;
 

@@ -8,7 +8,7 @@ namespace Devart.Data.Oracle
   /// MessageState to Persistent; Expiration and Attempts default to 0.
   /// </summary>
   [TypeConverter(typeof(PartitionOptionsConverter))]
-  internal class MessageProperties
+  public class MessageProperties
   {
     // Fields
     private int              _Expiration;
@@ -406,7 +406,7 @@ namespace Devart.Data.Oracle
   /// of -1.
   /// </summary>
   [TypeConverter(typeof(ExtendedOptionsConverter))]
-  internal class DequeueOptions
+  public class DequeueOptions
   {
     // Fields
     private string         _ConsumerName          = null;
@@ -654,7 +654,7 @@ namespace Devart.Data.Oracle
   /// constructor sets it.
   /// </summary>
   [TypeConverter(typeof(TypeOptionsConverter))]
-  internal class EnqueueOptions
+  public class EnqueueOptions
   {
     // Fields
     private RawPayload   _Payload                 = new RawPayload(null);

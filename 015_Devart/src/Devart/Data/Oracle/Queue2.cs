@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle
   [DesignerSerializer("Devart.Data.Oracle.Design.OracleQueueSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [ToolboxItem(true)]
   [Designer("Devart.Data.Oracle.Design.OracleQueueDesigner, Devart.Data.Oracle.Design")]
-  internal class OracleQueue : Component, ISupportInitialize
+  public class OracleQueue : Component, ISupportInitialize
   {
     private const uint OciHandleEnvironment = 1;
     private const uint OciHandleSubscription = 13;
@@ -205,12 +205,12 @@ namespace Devart.Data.Oracle
       return Enqueue((object)new BinaryValue(CharsetMapper.GetDefaultEncoding().GetBytes(payload)), messageProperties != null ? messageProperties : Properties, enqueueOptions != null ? enqueueOptions : EnqueueOptions);
     }
 
-    public RawPayload Enqueue(ObjectValue payload)
+    internal RawPayload Enqueue(ObjectValue payload)
     {
       return Enqueue((object)payload, Properties, EnqueueOptions);
     }
 
-    public RawPayload Enqueue(ObjectValue payload, MessageProperties messageProperties, EnqueueOptions enqueueOptions)
+    internal RawPayload Enqueue(ObjectValue payload, MessageProperties messageProperties, EnqueueOptions enqueueOptions)
     {
       return Enqueue((object)payload, messageProperties != null ? messageProperties : Properties, enqueueOptions != null ? enqueueOptions : EnqueueOptions);
     }
@@ -590,7 +590,7 @@ namespace Devart.Data.Oracle
       return EnqueueArray(p, messageProperties, enqueueOptions != null ? enqueueOptions : EnqueueOptions);
     }
 
-    public RawPayload[] Enqueue(ObjectValue[] payloads)
+    internal RawPayload[] Enqueue(ObjectValue[] payloads)
     {
       if (payloads == null)
         throw new ArgumentNullException("payloads");
@@ -602,7 +602,7 @@ namespace Devart.Data.Oracle
       return EnqueueArray(payloads, mp, EnqueueOptions);
     }
 
-    public RawPayload[] Enqueue(ObjectValue[] payloads, MessageProperties[] messageProperties, EnqueueOptions enqueueOptions)
+    internal RawPayload[] Enqueue(ObjectValue[] payloads, MessageProperties[] messageProperties, EnqueueOptions enqueueOptions)
     {
       if (payloads == null)
         throw new ArgumentNullException("payloads");

@@ -22,7 +22,7 @@ namespace Devart.Data.Oracle
 	DesignerSerializer("Devart.Data.Oracle.Design.OracleQueueAdminSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design"),
 	DesignTimeVisible(true)
 	]
-	internal class OracleQueueAdmin : Component, ISupportInitialize
+	public class OracleQueueAdmin : Component, ISupportInitialize
 	{
 		#region Constructors
 		/// <summary>

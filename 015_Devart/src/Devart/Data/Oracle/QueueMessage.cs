@@ -4,7 +4,7 @@ namespace Devart.Data.Oracle
   /// A message of an Advanced Queuing queue as OracleQueue enqueues and dequeues it: its id, its
   /// properties and one payload (RAW, XMLTYPE or an object type, as the queue table holds).
   /// </summary>
-  internal class QueueMessage
+  public class QueueMessage
   {
     private MessageProperties messageProperties = new MessageProperties();
 
@@ -22,6 +22,6 @@ namespace Devart.Data.Oracle
 
     public OracleXml XmlPayload { get; set; }
 
-    public ObjectValue ObjectPayload { get; set; }
+    internal ObjectValue ObjectPayload { get; set; }
   }
 }

@@ -5,7 +5,7 @@ using System.Text;
 namespace Devart.Data.Oracle
 {
   /// <summary>An Advanced Queuing message id (RAW(16)), shown as hex text.</summary>
-  internal class RawPayload
+  public class RawPayload
   {
     private readonly byte[] value;
 
@@ -43,7 +43,7 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>A sender, recipient or subscriber of a queue (SYS.AQ$_AGENT).</summary>
-  internal class OracleQueueAgent
+  public class OracleQueueAgent
   {
     public OracleQueueAgent()
     {
@@ -84,7 +84,7 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>A list of queue agents (recipients, subscribers, listen lists).</summary>
-  internal class AgentList : CollectionBase
+  public class AgentList : CollectionBase
   {
     public int Add(OracleQueueAgent agent)
     {
@@ -122,7 +122,7 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>The state of a queued message (MSG_STATE of DBMS_AQ.MESSAGE_PROPERTIES_T).</summary>
-  internal enum MessageSignature
+  public enum MessageSignature
   {
     Ready = 0,
     Waiting = 1,
@@ -131,14 +131,14 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>When an enqueue or dequeue takes effect (DBMS_AQ.ON_COMMIT / IMMEDIATE).</summary>
-  internal enum Visibility
+  public enum Visibility
   {
     OnCommit = 2,
     Immediate = 1,
   }
 
   /// <summary>Persistent or buffered messages (DBMS_AQ.PERSISTENT / BUFFERED).</summary>
-  internal enum DeliveryMode
+  public enum DeliveryMode
   {
     Persistent = 1,
     Buffered = 2,
@@ -146,7 +146,7 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>Which message a dequeue takes (DBMS_AQ.FIRST_MESSAGE ...).</summary>
-  internal enum NavigationMode
+  public enum NavigationMode
   {
     NextMessage = 3,
     NextTransaction = 2,
@@ -156,7 +156,7 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>How a dequeue treats the message (DBMS_AQ.BROWSE, LOCKED, REMOVE, REMOVE_NODATA).</summary>
-  internal enum DequeueMode
+  public enum DequeueMode
   {
     Browse = 1,
     Locked = 2,

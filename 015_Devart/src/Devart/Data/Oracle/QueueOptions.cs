@@ -12,7 +12,7 @@ namespace Devart.Data.Oracle
 	/// QueueOptionsConverter.
 	/// </summary>
 	[TypeConverter(typeof(QueueOptionsConverter))]
-	internal class OracleQueueOptions
+	public class OracleQueueOptions
 	{
 		#region Fields
 		private OracleQueueType _mode;

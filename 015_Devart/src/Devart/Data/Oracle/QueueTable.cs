@@ -19,7 +19,7 @@ namespace Devart.Data.Oracle
 	Devart.Common.Devart.Data.Oracle197064.ResourceDescription("QueueTable_Description"),
 	ToolboxItem(true)
 	]
-	internal class OracleQueueTable : System.ComponentModel.Component, System.ComponentModel.ISupportInitialize
+	public class OracleQueueTable : System.ComponentModel.Component, System.ComponentModel.ISupportInitialize
 	{
 		#region private members
 

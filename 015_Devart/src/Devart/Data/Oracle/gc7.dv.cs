@@ -58,7 +58,7 @@ namespace Devart.Data.Oracle
       }
       sb.Append(" (");
       bool first = true;
-      foreach (LoaderColumn column in Columns())
+      foreach (OracleLoaderColumn column in Columns())
       {
         if (first)
           first = false;
@@ -69,7 +69,7 @@ namespace Devart.Data.Oracle
       }
       sb.Append(" ) VALUES (");
       int num = 0;
-      foreach (LoaderColumn column in Columns())
+      foreach (OracleLoaderColumn column in Columns())
       {
         if (num > 0)
           sb.Append(", ");
@@ -110,7 +110,7 @@ namespace Devart.Data.Oracle
       int num = 0;
       foreach (OracleParameter parameter in command.Parameters)
       {
-        LoaderColumn column = Columns()[i];
+        OracleLoaderColumn column = Columns()[i];
         switch (parameter.OracleDbType)
         {
           case OracleDbType.Char:

@@ -48,7 +48,7 @@ namespace Devart.Data.Oracle
           // The error event receives the exception with -1 for both positions. If the handler
           // marks it handled, the exception is swallowed and the rows already cleared by the flush
           // are not resent.
-          OracleErrorEventArgs args = new OracleErrorEventArgs(exception, -1, -1);
+          OracleLoaderErrorEventArgs args = new OracleLoaderErrorEventArgs(exception, -1, -1);
           ErrorEvent()(Owner(), args);
           if (args.IsHandled)
             return;
@@ -80,7 +80,7 @@ namespace Devart.Data.Oracle
       {
         if (ErrorEvent() != null)
         {
-          OracleErrorEventArgs args = new OracleErrorEventArgs(exception, -1, -1);
+          OracleLoaderErrorEventArgs args = new OracleLoaderErrorEventArgs(exception, -1, -1);
           ErrorEvent()(Owner(), args);
           if (args.IsHandled)
             return;
@@ -128,7 +128,7 @@ namespace Devart.Data.Oracle
 
     public override void SetValue(int index,
       int value,
-      LoaderColumnSet columns)
+      OracleLoaderColumnCollection columns)
     {
       // Each typed setter goes through SetValueOrNull, so the index check and the in-batch flag
       // apply to all of them.
@@ -137,56 +137,56 @@ namespace Devart.Data.Oracle
 
     public override void SetValue(int index,
       double value,
-      LoaderColumnSet columns)
+      OracleLoaderColumnCollection columns)
     {
       SetValueOrNull(index, value, columns);
     }
 
     public override void SetValue(int index,
       OracleNumber value,
-      LoaderColumnSet columns)
+      OracleLoaderColumnCollection columns)
     {
       SetValueOrNull(index, value, columns);
     }
 
     public override void SetValue(int index,
       string value,
-      LoaderColumnSet columns)
+      OracleLoaderColumnCollection columns)
     {
       SetValueOrNull(index, value, columns);
     }
 
     public override void SetValue(int index,
       DateTime value,
-      LoaderColumnSet columns)
+      OracleLoaderColumnCollection columns)
     {
       SetValueOrNull(index, value, columns);
     }
 
     public override void SetValue(int index,
       OracleTimeStamp value,
-      LoaderColumnSet columns)
+      OracleLoaderColumnCollection columns)
     {
       SetValueOrNull(index, value, columns);
     }
 
     public override void SetObjectValue(int index,
       object value,
-      LoaderColumnSet columns)
+      OracleLoaderColumnCollection columns)
     {
       SetValueOrNull(index, value, columns);
     }
 
     public override void SetObject(int index,
       ObjectValue value,
-      LoaderColumnSet columns)
+      OracleLoaderColumnCollection columns)
     {
       SetValueOrNull(index, value, columns);
     }
 
     public override void SetValueOrNull(int index,
       object value,
-      LoaderColumnSet columns)
+      OracleLoaderColumnCollection columns)
     {
       if (index > columns.Count)
         throw new IndexOutOfRangeException(string.Format(ErrorMessages.GetString("ColumnWithIndexDoesNotExist"), index));
@@ -200,7 +200,7 @@ namespace Devart.Data.Oracle
     {
     }
 
-    protected override bool IsColumnSupported(LoaderColumn column)
+    protected override bool IsColumnSupported(OracleLoaderColumn column)
     {
       return true;
     }

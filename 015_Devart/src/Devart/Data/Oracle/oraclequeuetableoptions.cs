@@ -13,7 +13,7 @@ namespace Devart.Data.Oracle
 	/// whose order must match QueueTableOptionsConverter.
 	/// </summary>
 	[TypeConverter(typeof(QueueTableOptionsConverter))]
-	internal sealed class OracleQueueTableOptions
+	public sealed class OracleQueueTableOptions
 	{
 		#region Fields
 		/// <summary>

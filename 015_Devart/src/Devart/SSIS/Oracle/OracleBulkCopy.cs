@@ -15,7 +15,7 @@ namespace Devart.Data.Oracle
     EliminateDuplicates = 2
   }
 
-  internal delegate void OracleErrorEventHandler(object sender, OracleErrorEventArgs e);
+  internal delegate void OracleErrorEventHandler(object sender, OracleLoaderErrorEventArgs e);
 
   /// <summary>
   /// Loads rows into one table: values are set per column, Add queues the row, and every
@@ -129,7 +129,7 @@ namespace Devart.Data.Oracle
           {
             if ((Options & OracleBulkCopyOptions.AllowMultipleErrors) == 0)
               throw;
-            OracleErrorEventArgs args = new OracleErrorEventArgs(ex, 0, 0);
+            OracleLoaderErrorEventArgs args = new OracleLoaderErrorEventArgs(ex, 0, 0);
             if (Error != null)
               Error(this, args);
             if (!args.IsHandled && unhandled == null)

@@ -80,7 +80,7 @@ namespace Devart.SSIS.Oracle
       return bulkCopy;
     }
 
-    private void OnLoaderError(object sender, OracleErrorEventArgs e)
+    private void OnLoaderError(object sender, OracleLoaderErrorEventArgs e)
     {
       // Only error code 2298 is marked handled; every other error stays unhandled.
       if (e.Error.ErrorCode == 2298)

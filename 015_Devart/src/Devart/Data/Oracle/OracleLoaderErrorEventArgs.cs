@@ -6,14 +6,14 @@ namespace Devart.Data.Oracle
 	/// Carries an Oracle error together with its line and position. A handler can set IsHandled to
 	/// signal that the error was dealt with.
 	/// </summary>
-	internal class OracleErrorEventArgs : EventArgs
+	public class OracleLoaderErrorEventArgs : EventArgs
 	{
 		private OracleException error;
 		private int line;
 		private int position;
 		private bool isHandled;
 
-		internal OracleErrorEventArgs(OracleException error, int line, int position)
+		internal OracleLoaderErrorEventArgs(OracleException error, int line, int position)
 		{
 			this.error = error;
 			this.line = line;
