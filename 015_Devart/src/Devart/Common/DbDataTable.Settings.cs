@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Data;
+using System.Data.Common;
 
 namespace Devart.Common
 {
@@ -16,6 +17,7 @@ namespace Devart.Common
     private string updatingKeyFields = string.Empty;
     private string refreshingFields = string.Empty;
     private string name = string.Empty;
+    private string caption = string.Empty;
 
     /// <summary>The component name of the table: its site's name when sited.</summary>
     [Browsable(false)]
@@ -25,14 +27,36 @@ namespace Devart.Common
       set { name = value ?? string.Empty; }
     }
 
+    /// <summary>The table's title for display.</summary>
+    [DefaultValue("")]
+    public string Caption
+    {
+      get { return caption; }
+      set { caption = value ?? string.Empty; }
+    }
+
     /// <summary>
     /// Makes the table's columns from the select's schema before Open reads rows; a table with
     /// columns of its own (a typed table) overrides it to keep them.
     /// </summary>
     protected virtual void CreateColumns()
     {
-      if (Columns.Count == 0)
-        GetDataAdapter().FillSchema(this, SchemaType.Mapped);
+      if (Columns.Count > 0)
+        return;
+      DbConnection selectConnection = GetDataAdapter().SelectCommand.Connection;
+      bool open = selectConnection != null && selectConnection.State == ConnectionState.Closed;
+      if (open)
+        selectConnection.Open();
+      try
+      {
+        schemaTable = null;
+        ReadSchema(false);
+      }
+      finally
+      {
+        if (open)
+          selectConnection.Close();
+      }
     }
 
     /// <summary>The first row of the select's result that Open reads, from 0.</summary>

@@ -15,12 +15,10 @@ namespace Devart.Common
   public abstract partial class DbDataTable : DataTable
   {
     private DbConnection connection;
-    private DbCommand selectCommand;
     private DbCommand insertCommand;
     private DbCommand updateCommand;
     private DbCommand deleteCommand;
-    private DbDataAdapter adapter;
-    private DbCommandBuilder builder;
+    private bool adapterStale;
     private object owner;
     private bool suspended;
     private bool filling;
@@ -43,12 +41,6 @@ namespace Devart.Common
       RowDeleted += OnRowChanged;
     }
 
-    /// <summary>The provider's adapter, over which the table fills and updates.</summary>
-    protected abstract DbDataAdapter CreateDataAdapter();
-
-    /// <summary>The provider's command builder for adapter.</summary>
-    protected abstract DbCommandBuilder CreateCommandBuilder(DbDataAdapter adapter);
-
     [DefaultValue(null)]
     public DbConnection Connection
     {
@@ -56,7 +48,7 @@ namespace Devart.Common
       set
       {
         connection = value;
-        foreach (DbCommand command in new DbCommand[] { selectCommand, insertCommand, updateCommand, deleteCommand })
+        foreach (DbCommand command in new DbCommand[] { innerSelect, insertCommand, updateCommand, deleteCommand })
           if (command != null)
             command.Connection = value;
       }
@@ -65,8 +57,8 @@ namespace Devart.Common
     [DefaultValue(null)]
     public DbCommand SelectCommand
     {
-      get { return selectCommand; }
-      set { selectCommand = value; ResetAdapter(); }
+      get { return innerSelect; }
+      set { innerSelect = value; ResetAdapter(); }
     }
 
     [DefaultValue(null)]
@@ -162,23 +154,10 @@ namespace Devart.Common
       suspended = value;
     }
 
-    /// <summary>
-    /// The properties of the table's rows for binding, as its default view gives them, with each
-    /// child relation's list property wrapped in a NavigationProperty.
-    /// </summary>
+    /// <summary>The properties of the table's rows for binding (see BuildItemProperties).</summary>
     public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
     {
-      PropertyDescriptorCollection properties = ((ITypedList)DefaultView).GetItemProperties(listAccessors);
-      if (listAccessors != null && listAccessors.Length > 0)
-        return properties;
-      PropertyDescriptor[] result = new PropertyDescriptor[properties.Count];
-      for (int i = 0; i < properties.Count; i++)
-      {
-        PropertyDescriptor property = properties[i];
-        DataRelation relation = ChildRelations.Contains(property.Name) ? ChildRelations[property.Name] : null;
-        result[i] = relation != null ? new NavigationProperty(property, relation) : property;
-      }
-      return new PropertyDescriptorCollection(result);
+      return BuildItemProperties(listAccessors);
     }
 
     public DataColumnCollection GetColumns()
@@ -188,37 +167,33 @@ namespace Devart.Common
 
     private void ResetAdapter()
     {
-      adapter = null;
-      builder = null;
+      adapterStale = true;
     }
 
-    /// <summary>The adapter over this table's commands, made on first use.</summary>
+    /// <summary>The adapter over this table's commands, made on first use and again after a command or setting changed.</summary>
     protected DbDataAdapter GetDataAdapter()
     {
-      if (adapter == null)
-      {
-        if (selectCommand == null)
-          throw new InvalidOperationException("The SelectCommand property has not been set.");
-        if (selectCommand.Connection == null)
-          selectCommand.Connection = connection;
-        adapter = CreateDataAdapter();
-        adapter.SelectCommand = selectCommand;
-        adapter.InsertCommand = insertCommand;
-        adapter.UpdateCommand = updateCommand;
-        adapter.DeleteCommand = deleteCommand;
-        adapter.MissingSchemaAction = MissingSchemaAction.AddWithKey;
-        adapter.ReturnProviderSpecificTypes = returnProviderSpecificTypes;
-        if (insertCommand == null || updateCommand == null || deleteCommand == null)
-        {
-          builder = CreateCommandBuilder(adapter);
-          if (!quoted)
-          {
-            builder.QuotePrefix = string.Empty;
-            builder.QuoteSuffix = string.Empty;
-          }
-        }
-      }
-      return adapter;
+      EnsureOracleAdapter();
+      return innerOracleAdapter;
+    }
+
+    protected void EnsureOracleAdapter()
+    {
+      if (innerOracleAdapter != null && !adapterStale)
+        return;
+      if (innerSelect == null)
+        throw new InvalidOperationException("The SelectCommand property has not been set.");
+      if (innerSelect.Connection == null)
+        innerSelect.Connection = connection;
+      adapterStale = false;
+      ConfigureAdapter();
+    }
+
+    /// <summary>The command builder of the adapter (null until the adapter is made).</summary>
+    protected DbCommandBuilder GetCommandBuilder()
+    {
+      EnsureOracleAdapter();
+      return innerCommandBuilder;
     }
 
     /// <summary>Reads the select command's rows into the table, its schema first.</summary>
@@ -228,8 +203,7 @@ namespace Devart.Common
       try
       {
         Clear();
-        CreateColumns();
-        GetDataAdapter().Fill(startRecord, maxRecords, this);
+        FillFromCommand(GetDataAdapter().SelectCommand, startRecord, maxRecords);
         opened = true;
       }
       finally
@@ -248,7 +222,7 @@ namespace Devart.Common
     /// <summary>Opens the table if it is not open yet; DbDataSet calls it for each table.</summary>
     public void Prepare()
     {
-      if (!opened && selectCommand != null)
+      if (!opened && innerSelect != null)
         Open();
     }
 
@@ -271,7 +245,7 @@ namespace Devart.Common
       filling = true;
       try
       {
-        return GetDataAdapter().Update(this);
+        return UpdateObjectRows();
       }
       finally
       {
@@ -282,8 +256,8 @@ namespace Devart.Common
     /// <summary>Stops a fetch of the select command's rows that is still running (an Open on another thread); the rows read so far stay.</summary>
     public void CancelFetch()
     {
-      if (filling && selectCommand != null)
-        selectCommand.Cancel();
+      if (filling && innerSelect != null)
+        innerSelect.Cancel();
     }
 
     /// <summary>Writes the pending changes of cached updates.</summary>
@@ -300,6 +274,8 @@ namespace Devart.Common
       filling = true;
       try
       {
+        ResetObjectColumns(e.Row);
+        InitializeRowObjects(e.Row);
         GetDataAdapter().Update(new DataRow[] { e.Row });
       }
       finally
@@ -320,7 +296,7 @@ namespace Devart.Common
     public virtual void Cloned(DbDataTable clone)
     {
       clone.connection = connection;
-      clone.selectCommand = selectCommand;
+      clone.innerSelect = innerSelect;
       clone.insertCommand = insertCommand;
       clone.updateCommand = updateCommand;
       clone.deleteCommand = deleteCommand;

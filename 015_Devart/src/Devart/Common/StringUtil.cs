@@ -9,6 +9,12 @@ namespace Devart.Common
   /// </summary>
   internal static class StringUtil
   {
+    /// <summary>A Hashtable whose string keys match in any case (invariant culture's rules, or the current culture's).</summary>
+    public static System.Collections.Hashtable CreateCaseInsensitiveHashtable(bool invariant)
+    {
+      return new System.Collections.Hashtable(invariant ? StringComparer.InvariantCultureIgnoreCase : StringComparer.CurrentCultureIgnoreCase);
+    }
+
     /// <summary>
     /// True for null and for the empty string, which the option getters hand out for unset values.
     /// </summary>

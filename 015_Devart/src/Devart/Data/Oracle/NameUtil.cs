@@ -35,6 +35,24 @@ namespace Devart.Data.Oracle
       return string.Join(".", parts);
     }
 
+    /// <summary>The type of a value of this type: ObjectValue, ArrayValue or TableValue for object, VARRAY and nested table values, else its .NET type.</summary>
+    internal static System.Type c(OracleDbType type)
+    {
+      switch (type)
+      {
+        case OracleDbType.Object: return typeof(ObjectValue);
+        case OracleDbType.Array: return typeof(ArrayValue);
+        case OracleDbType.Table: return typeof(TableValue);
+        default: return OracleUtils.OracleDbTypeToType(type);
+      }
+    }
+
+    /// <summary>The type of an attribute's value of this type; the direct client holds attributes as .NET values whether provider-specific types are asked for or not.</summary>
+    internal static System.Type a(OracleDbType type, bool providerSpecific)
+    {
+      return c(type);
+    }
+
     /// <summary>The name a column of this type shows in a describe, as "VARCHAR2" or "TIMESTAMP WITH TIME ZONE".</summary>
     internal static string a(OracleDbType type)
     {

@@ -75,6 +75,30 @@ namespace Devart.Data.Oracle
       QuoteSuffix = value ? "\"" : string.Empty;
     }
 
+    private bool batchUpdates;
+
+    /// <summary>Whether the adapter's rows may be sent in batches; the adapter sends them one by one (a DbDataAdapter batches only where the provider's adapter overrides its batch members, and OracleDataAdapter does not).</summary>
+    public bool GetBatchUpdates()
+    {
+      return batchUpdates;
+    }
+
+    public void SetBatchUpdates(bool value)
+    {
+      batchUpdates = value;
+    }
+
+    /// <summary>Whether the built INSERT reads the inserted row back (the generated key values among it): RefreshMode's AfterInsert.</summary>
+    public bool GetReturnGeneratedKeys()
+    {
+      return (RefreshMode & Devart.Common.RefreshRowMode.AfterInsert) != 0;
+    }
+
+    public void SetReturnGeneratedKeys(bool value)
+    {
+      RefreshMode = value ? RefreshMode | Devart.Common.RefreshRowMode.AfterInsert : RefreshMode & ~Devart.Common.RefreshRowMode.AfterInsert;
+    }
+
     /// <summary>Whether the built commands quote names (SetQuoteIdentifiers).</summary>
     public bool Quoted
     {

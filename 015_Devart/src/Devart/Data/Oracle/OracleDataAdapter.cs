@@ -103,6 +103,50 @@ namespace Devart.Data.Oracle
       remove { Events.RemoveHandler(RowUpdatedEvent, value); }
     }
 
+    /// <summary>
+    /// Gives table a column for each field of reader that it lacks (as mapping names it; with
+    /// MissingSchemaAction Ignore such a field is skipped, with Error it fails), records in
+    /// schemaIndexes the column index of each ordinal (-1 for none) and in columnTypes the object
+    /// type of each object column by its name. With flatten an object column also gets one
+    /// column per attribute, named by the dotted path ("ADDR.CITY"; a nested object's attributes
+    /// one level further down).
+    /// </summary>
+    internal static void GenerateColumns(DataTable table, OracleDataReader reader, DataTableMapping mapping, bool providerSpecific, System.Collections.Hashtable schemaIndexes,
+      out System.Collections.Hashtable columnTypes, bool flatten, MissingSchemaAction action)
+    {
+      columnTypes = new System.Collections.Hashtable();
+      for (int i = 0; i < reader.FieldCount; i++)
+      {
+        string name = mapping.GetColumnMappingBySchemaAction(reader.GetName(i), MissingMappingAction.Passthrough).DataSetColumn;
+        int index = table.Columns.IndexOf(name);
+        if (index < 0 && action == MissingSchemaAction.Error)
+          throw new System.InvalidOperationException(string.Format("Missing the DataColumn '{0}' in the DataTable '{1}' for the SourceColumn '{2}'.", name, table.TableName, reader.GetName(i)));
+        if (index < 0 && action != MissingSchemaAction.Ignore)
+        {
+          table.Columns.Add(name, providerSpecific ? reader.GetProviderSpecificFieldType(i) : reader.GetFieldType(i));
+          index = table.Columns.Count - 1;
+        }
+        schemaIndexes[i] = index;
+        ObjectTypeInfo type = reader.GetMetaData(i);
+        if (type == null || index < 0)
+          continue;
+        columnTypes[name] = type;
+        if (flatten && type.g() == OracleDbType.Object)
+          AddAttributeColumns(table, name + ".", type);
+      }
+    }
+
+    private static void AddAttributeColumns(DataTable table, string prefix, ObjectTypeInfo type)
+    {
+      foreach (ColumnInfo3 field in type.e())
+      {
+        if (field.GetNestedSchema() != null && field.GetDbType() == OracleDbType.Object)
+          AddAttributeColumns(table, prefix + field.GetName() + ".", field.GetNestedSchema());
+        else if (field.GetNestedSchema() == null && !table.Columns.Contains(prefix + field.GetName()))
+          table.Columns.Add(prefix + field.GetName(), NameUtil.a(field.GetDbType(), false));
+      }
+    }
+
     protected override RowUpdatingEventArgs CreateRowUpdatingEvent(DataRow dataRow, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
     {
       return new OracleRowUpdatingEventArgs(dataRow, command, statementType, tableMapping);

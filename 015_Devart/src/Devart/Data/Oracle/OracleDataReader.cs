@@ -13,7 +13,9 @@ namespace Devart.Data.Oracle
   {
     private readonly IResultSource source;
     private readonly OracleConnection connection;
-    private readonly CommandBehavior behavior;
+    private CommandBehavior behavior;
+    private bool extendedInfo;
+    private OracleGetData objectMode;
     private object[] values;
     private bool closed;
     private bool hasRow;
@@ -127,7 +129,42 @@ namespace Devart.Data.Oracle
     public override Type GetFieldType(int ordinal)
     {
       CheckIndex(ordinal);
-      return source.GetFieldType(ordinal);
+      Type type = source.GetFieldType(ordinal);
+      return extendedInfo && type == typeof(OracleObject) ? typeof(ObjectValue) : type;
+    }
+
+    internal CommandBehavior GetCommandBehavior()
+    {
+      return behavior;
+    }
+
+    /// <summary>Sets the behavior the reader goes on with; GetSchemaTable marks key columns with KeyInfo.</summary>
+    internal void SetCommandBehavior(CommandBehavior value)
+    {
+      behavior = value;
+    }
+
+    /// <summary>With extended info an object column's values are the session's ObjectValue (GetFieldType gives it), as OracleDataTable keeps them, rather than OracleObject.</summary>
+    internal void SetExtendedInfo(bool value)
+    {
+      extendedInfo = value;
+    }
+
+    /// <summary>How OracleDataTable takes the values of the rows it reads.</summary>
+    internal void SetSafeMaxLength(OracleGetData value)
+    {
+      objectMode = value;
+    }
+
+    /// <summary>The object type of an object column, described by the connection; null for a column of another type.</summary>
+    internal ObjectTypeInfo GetMetaData(int ordinal)
+    {
+      int size, precision, scale;
+      bool isLong;
+      string typeName;
+      CheckIndex(ordinal);
+      source.Describe(ordinal, out size, out precision, out scale, out isLong, out typeName);
+      return typeName == null || connection == null ? null : DbObjectBase.FindType(typeName, connection);
     }
 
     public override string GetDataTypeName(int ordinal)
@@ -152,6 +189,8 @@ namespace Devart.Data.Oracle
       CheckIndex(ordinal);
       if (!hasRow)
         throw new InvalidOperationException("No current row.");
+      if (extendedInfo && values[ordinal] is DbObjectBase)
+        return ((DbObjectBase)values[ordinal]).GetAssoc();
       return values[ordinal] ?? DBNull.Value;
     }
 
@@ -267,6 +306,7 @@ namespace Devart.Data.Oracle
       table.Columns.Add(SchemaTableOptionalColumn.IsReadOnly, typeof(bool));
       table.Columns.Add("TypeSchemaName", typeof(string));
       table.Columns.Add("TypeName", typeof(string));
+      table.Columns.Add(SchemaTableColumn.IsUnique, typeof(bool));
       Match query = source.CommandText == null ? Match.Empty : singleTable.Match(source.CommandText);
       string owner = null, baseTable = null;
       string[] items = null;
@@ -316,7 +356,8 @@ namespace Devart.Data.Oracle
         int dot = typeName == null ? -1 : typeName.IndexOf('.');
         table.Rows.Add(source.GetName(i), i, size, source.GetFieldType(i), (int)source.GetOracleDbType(i), !keys.Contains(column), column == null ? null : owner,
           column == null ? null : baseTable, column, column != null && keys.Contains(column), baseTable != null && column == null, isLong, (short)precision, (short)scale,
-          baseTable != null && column == null, dot < 0 ? null : typeName.Substring(0, dot), dot < 0 ? typeName : typeName.Substring(dot + 1));
+          baseTable != null && column == null, dot < 0 ? null : typeName.Substring(0, dot), dot < 0 ? typeName : typeName.Substring(dot + 1),
+          column != null && keys.Count == 1 && keys.Contains(column));
       }
       return table;
     }
@@ -352,5 +393,14 @@ namespace Devart.Data.Oracle
       items.Add(list.Substring(start).Trim());
       return (string[])items.ToArray(typeof(string));
     }
+  }
+
+  /// <summary>
+  /// How an OracleDataTable reads the values of its rows: Read takes each value whole as its row
+  /// is read, the way the direct client fetches them.
+  /// </summary>
+  public enum OracleGetData
+  {
+    Read
   }
 }

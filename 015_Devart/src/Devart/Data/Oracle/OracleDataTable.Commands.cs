@@ -1,90 +1,14 @@
 using System.ComponentModel;
-using System.ComponentModel.Design.Serialization;
-using System.Data.Common;
-using Devart.Common;
 
 namespace Devart.Data.Oracle
 {
   /// <summary>
-  /// Represents a table of data that fills and updates itself through its own Oracle commands.
-  /// OracleDataTable.cs holds the object-type column handling of this class; it stays out of the
-  /// build until the object types (ObjectValue, OracleArray, TableValue) and DbDataTable's
-  /// object-column hooks stand.
+  /// The table's Oracle-typed command and connection properties and its row events, which the
+  /// designers (OracleDataTableDesigner, OracleDataTableSerializer) and typed data sets read as
+  /// properties declared on this class; OracleDataTable.cs holds the rest of the class.
   /// </summary>
-  [Designer("Devart.Data.Oracle.Design.OracleDataTableDesigner, Devart.Data.Oracle.Design")]
-  [DesignTimeVisible(true)]
-  [DesignerSerializer("Devart.Data.Oracle.Design.OracleDataTableSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-  [ToolboxItem(true)]
-  public class OracleDataTable : DbDataTable
+  public partial class OracleDataTable
   {
-    private static readonly object RowUpdatingEvent = new object();
-    private static readonly object RowUpdatedEvent = new object();
-
-    public OracleDataTable()
-    {
-    }
-
-    public OracleDataTable(string tableName) : this()
-    {
-      TableName = tableName;
-    }
-
-    /// <summary>Restores a serialized table (of a typed data set derived from OracleDataSet).</summary>
-    protected OracleDataTable(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
-    {
-    }
-
-    public OracleDataTable(OracleCommand command) : this()
-    {
-      SelectCommand = command;
-    }
-
-    public OracleDataTable(OracleCommand command, OracleConnection connection) : this()
-    {
-      SelectCommand = command;
-      Connection = connection;
-    }
-
-    public OracleDataTable(string commandText, OracleConnection connection) : this()
-    {
-      SelectCommand = new OracleCommand(commandText, connection);
-      Connection = connection;
-    }
-
-    public OracleDataTable(string commandText, string connectionString) : this()
-    {
-      Connection = new OracleConnection(connectionString);
-      SelectCommand = new OracleCommand(commandText, Connection);
-    }
-
-    protected override DbDataAdapter CreateDataAdapter()
-    {
-      OracleDataAdapter adapter = new OracleDataAdapter();
-      // Adapter row events are forwarded to this table's own subscribers.
-      adapter.RowUpdating += OnRowUpdating;
-      adapter.RowUpdated += OnRowUpdated;
-      return adapter;
-    }
-
-    protected override Devart.Common.DbCommandBuilder CreateCommandBuilder(DbDataAdapter adapter)
-    {
-      return new OracleCommandBuilder((OracleDataAdapter)adapter);
-    }
-
-    private void OnRowUpdating(object sender, OracleRowUpdatingEventArgs args)
-    {
-      OracleRowUpdatingEventHandler handler = (OracleRowUpdatingEventHandler)Events[RowUpdatingEvent];
-      if (handler != null)
-        handler(sender, args);
-    }
-
-    private void OnRowUpdated(object sender, OracleRowUpdatedEventArgs args)
-    {
-      OracleRowUpdatedEventHandler handler = (OracleRowUpdatedEventHandler)Events[RowUpdatedEvent];
-      if (handler != null)
-        handler(sender, args);
-    }
-
     [DefaultValue(null)]
     public new OracleConnection Connection
     {
@@ -122,14 +46,14 @@ namespace Devart.Data.Oracle
 
     public event OracleRowUpdatedEventHandler RowUpdated
     {
-      add { Events.AddHandler(RowUpdatedEvent, value); }
-      remove { Events.RemoveHandler(RowUpdatedEvent, value); }
+      add { AddRowUpdated(value); }
+      remove { RemoveRowUpdated(value); }
     }
 
     public event OracleRowUpdatingEventHandler RowUpdating
     {
-      add { Events.AddHandler(RowUpdatingEvent, value); }
-      remove { Events.RemoveHandler(RowUpdatingEvent, value); }
+      add { AddRowUpdating(value); }
+      remove { RemoveRowUpdating(value); }
     }
   }
 }

@@ -20,7 +20,7 @@ namespace Devart.Data.Oracle
   [ResourceDescription("DbDataTable_Description")]
   [DesignerSerializer("Devart.Data.Oracle.Design.OracleDataTableSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [ToolboxItem(true)]
-  internal class OracleDataTable : ScriptSource, ITypedList
+  public partial class OracleDataTable : DbDataTable, ITypedList
   {
     /// <summary>
     /// Keys for the Events handler list, so row-updating and row-updated subscribers are stored in
@@ -70,21 +70,21 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Only the select command is set here; the connection stays whatever the command carries.
     /// </summary>
-    public OracleDataTable(OracleCommand2 command) : this()
+    public OracleDataTable(OracleCommand command) : this()
     {
       SetSelectCommand(command);
     }
 
-    public OracleDataTable(OracleCommand2 command, OracleConnection connection) : this()
+    public OracleDataTable(OracleCommand command, OracleConnection connection) : this()
     {
       SetSelectCommand(command);
-      SetBaseConnection(connection);
+      base.Connection = connection;
     }
 
     public OracleDataTable(string commandText, OracleConnection connection) : this()
     {
-      SetSelectCommand(new OracleCommand2(commandText, connection));
-      SetBaseConnection(connection);
+      SetSelectCommand(new OracleCommand(commandText, connection));
+      base.Connection = connection;
     }
 
     /// <summary>
@@ -93,8 +93,8 @@ namespace Devart.Data.Oracle
     /// </summary>
     public OracleDataTable(string commandText, string connectionString) : this()
     {
-      SetBaseConnection(new OracleConnection(connectionString));
-      SetSelectCommand(new OracleCommand2(commandText, GetConnection()));
+      base.Connection = new OracleConnection(connectionString);
+      SetSelectCommand(new OracleCommand(commandText, GetConnection()));
     }
 
     /// <summary>
@@ -238,8 +238,8 @@ namespace Devart.Data.Oracle
       udtCommandBuilder.SetBatchUpdates(innerBatchUpdates);
       udtCommandBuilder.SetReturnGeneratedKeys(innerReturnGeneratedKeys);
       // Adapter row events are forwarded to this table's own subscribers.
-      oracleAdapter.AddUpdateHandler(new OracleRowUpdatingEventHandler(OnRowUpdating));
-      oracleAdapter.AddUpdateHandler(new OracleRowUpdatedEventHandler(OnRowUpdated));
+      oracleAdapter.RowUpdating += new OracleRowUpdatingEventHandler(OnRowUpdating);
+      oracleAdapter.RowUpdated += new OracleRowUpdatedEventHandler(OnRowUpdated);
       base.ConfigureAdapter();
     }
 
@@ -377,7 +377,7 @@ namespace Devart.Data.Oracle
             // A unique key may consist of multiple columns.
             SetUniqueConstraint(schemaTable, tableName, schemaName, primaryKeyColumnList);
             if (primaryKeyColumnList.Count > 0) 
-              this.SetPrimaryKey(primaryKeyColumnList.ToArray());
+              this.PrimaryKey = primaryKeyColumnList.ToArray();
           }
 
           // Set properties that cannot be set in the connector.
@@ -501,7 +501,7 @@ namespace Devart.Data.Oracle
         // Only leaf fields get a value; nested objects recurse and have no column of their own.
         if (arrayIndex >= 0 && metaData.nestedSchema == null)
         {
-          values[arrayIndex] = oraObject.GetFieldValue(metaData);
+          values[arrayIndex] = oraObject.c(metaData);
         }
 
         if (metaData.nestedSchema != null)
@@ -511,9 +511,9 @@ namespace Devart.Data.Oracle
           {
             case OracleDbType.Object:
               {
-                ObjectValue nestedObject = oraObject.GetFieldValue(metaData) as ObjectValue;
+                ObjectValue nestedObject = oraObject.c(metaData) as ObjectValue;
                 if (nestedObject != null)
-                  FillObjectValue(name + metaData.name + ".", nestedObject, values, metaData.GetNestedSchema().GetFields());
+                  FillObjectValue(name + metaData.name + ".", nestedObject, values, metaData.GetNestedSchema().e());
                 break;
               }
           }
@@ -528,7 +528,7 @@ namespace Devart.Data.Oracle
     protected override void CopyFieldValue(object[] values, int targetColumn, IDataReader reader, int sourceColumn)
     {
       OracleDataReader oracleReader = (OracleDataReader)reader;
-      OracleDbType valueType = oracleReader.GetOracleType(sourceColumn);
+      OracleDbType valueType = oracleReader.GetOracleDbType(sourceColumn);
       object value;
       if (ReturnProviderSpecificTypes)
         value = oracleReader.GetProviderSpecificValue(sourceColumn);
@@ -539,7 +539,7 @@ namespace Devart.Data.Oracle
       {
         ObjectValue oraObject = value as ObjectValue;
         if (oraObject != null)
-          FillObjectValue(Columns[(int) schemaIndexes[sourceColumn]].ColumnName + ".", oraObject, values, oraObject.GetFields());
+          FillObjectValue(Columns[(int) schemaIndexes[sourceColumn]].ColumnName + ".", oraObject, values, oraObject.e());
       }
       else
         values[targetColumn] = value;
@@ -574,7 +574,7 @@ namespace Devart.Data.Oracle
     /// </summary>
     private void FillObject(string name, ObjectValue obj, DataRow row)
     {
-      ObjectFieldCollection metaData = obj.typeInfo.GetFields();
+      ObjectFieldCollection metaData = obj.d().e();
       for (int i = 0; i < metaData.Count; i++)
       {
         ColumnInfo3 elem = metaData[i];
@@ -582,15 +582,15 @@ namespace Devart.Data.Oracle
         string checkName = name + elem.GetName();
 
         if (elem.nestedSchema == null)
-          obj.SetFieldValue(elem, row[checkName]);
+          obj.a(elem, row[checkName]);
         else
         {
           ObjectTypeInfo elemType = elem.nestedSchema;
-          if (elemType.GetDbType() == OracleDbType.Object)
+          if (elemType.g() == OracleDbType.Object)
           {
             ObjectValue tempObj = new ObjectValue(elemType);
             FillObject(checkName + ".", tempObj, row);
-            obj.SetFieldValue(elem, tempObj);
+            obj.a(elem, tempObj);
           }
         }
       }
@@ -612,7 +612,7 @@ namespace Devart.Data.Oracle
           DataColumn column = base.Columns[i];
           if (column.DataType == typeof(ObjectValue) ||
                column.DataType == typeof(TableValue) ||
-               column.DataType == typeof(OracleArray))
+               column.DataType == typeof(ArrayValue))
           {
             if (row[column] == DBNull.Value)
             {
@@ -620,7 +620,7 @@ namespace Devart.Data.Oracle
 
               if (metaData != null)
               {
-                if (metaData.dbType == OracleDbType.Object)
+                if (metaData.g() == OracleDbType.Object)
                 {
                   ObjectValue obj = new ObjectValue(metaData);
                   // With flattening on, the object is refilled from its field columns, so edits
@@ -629,9 +629,9 @@ namespace Devart.Data.Oracle
                     FillObject(column.ColumnName + ".", obj, row);
                   row[column] = obj;
                 }
-                else if (metaData.dbType == OracleDbType.Array)
-                  row[column] = new OracleArray(metaData);
-                else if (metaData.dbType == OracleDbType.Table)
+                else if (metaData.g() == OracleDbType.Array)
+                  row[column] = new ArrayValue(metaData);
+                else if (metaData.g() == OracleDbType.Table)
                   row[column] = new TableValue(metaData);
               }
             }
@@ -664,7 +664,7 @@ namespace Devart.Data.Oracle
       // The base properties are used for the top level and for accessors that do not start at a
       // column.
       if (listAccessors == null || listAccessors.Length == 0 || base.Columns.IndexOf(listAccessors[0].Name) < 0)
-        return base.GetProperties(listAccessors);
+        return base.BuildItemProperties(listAccessors);
 
       PropertyDescriptorCollection propertyDescriptors = new PropertyDescriptorCollection(null);
 
@@ -673,8 +673,8 @@ namespace Devart.Data.Oracle
       ObjectTypeInfo metaData = (ObjectTypeInfo)ColumnTypes[lastDescriptor.Name];
       if (metaData != null)
       {
-        if (metaData.GetDbType() == OracleDbType.Array || metaData.GetDbType() == OracleDbType.Table)
-          OracleArrayView.BuildPropertyDescriptors(propertyDescriptors, metaData, listAccessors, 1);
+        if (metaData.g() == OracleDbType.Array || metaData.g() == OracleDbType.Table)
+          OracleRowList.FillItemProperties(propertyDescriptors, metaData, listAccessors, 1);
         else
           ListBindingItem.BuildPropertyDescriptors(propertyDescriptors, metaData, listAccessors, 1);
       }
@@ -685,7 +685,7 @@ namespace Devart.Data.Oracle
 
     internal object GetPropertyValue(object obj, Type type, IEditableObject owner, PropertyDescriptor parent)
     {
-      return GetTypedValue(obj, type, owner, parent);
+      return CreateNestedValue(obj, type, owner, parent);
     }
 
     protected override object CreateNestedValue(object obj, Type type, IEditableObject owner, PropertyDescriptor parent)
@@ -701,7 +701,7 @@ namespace Devart.Data.Oracle
           if (index1 >= 0)
           {
             string subName = parent.Name.Substring(index1 + 1);
-            return oraObject.GetValue(subName);
+            return oraObject.c(subName);
           }
         }
       }
@@ -710,27 +710,27 @@ namespace Devart.Data.Oracle
       if (type == typeof(TableValue))
           return new TableTypeDescriptor((TableValue)obj, metaData, owner, parent);
       else
-        if (type == typeof(OracleArray))
-          return new OracleArrayView((OracleArray)obj, metaData, owner, parent);
+        if (type == typeof(ArrayValue))
+          return new OracleRowList((ArrayValue)obj, metaData, owner, parent);
         else
           if (type == typeof(ObjectValue))
             return new ListBindingItem((object)(ObjectValue)obj, metaData, owner, parent);
           else
-            return base.GetTypedValue(obj, type, owner, parent);
+            return base.CreateNestedValue(obj, type, owner, parent);
     }
 
     protected override object ExtractValue(object view, Type type, IEditableObject owner, PropertyDescriptor parent)
     {
       if (view is TableTypeDescriptor)
-        return ((TableTypeDescriptor)view).GetResultedArray();
+        return ((TableTypeDescriptor)view).GetRows();
       else
-        if (view is OracleArrayView)
-          return ((OracleArrayView)view).GetResultedArray();
+        if (view is OracleRowList)
+          return ((OracleRowList)view).GetRows();
         else
           if (view is ListBindingItem)
             return ((ListBindingItem)view).GetCurrentValue();
           else
-            return base.ExtractValueCore(view, type, owner, parent);
+            return base.ExtractValue(view, type, owner, parent);
     }
 
     protected override Type GetBindingType(Type type)
@@ -738,8 +738,8 @@ namespace Devart.Data.Oracle
       if (type == typeof(TableValue))
         return typeof(TableTypeDescriptor);
       else
-        if (type == typeof(OracleArray))
-          return typeof(OracleArrayView);
+        if (type == typeof(ArrayValue))
+          return typeof(OracleRowList);
         else
           if (type == typeof(ObjectValue))
             return typeof(ListBindingItem);
@@ -753,8 +753,8 @@ namespace Devart.Data.Oracle
     /// </summary>
     protected override void FillEmptyObjects(DataRow row)
     {
-      base.NewRowImpl(row);
-      foreach (DataColumn column in innerDataTable.Columns)
+      base.FillEmptyObjects(row);
+      foreach (DataColumn column in Columns)
       {
         if (row[column.ColumnName] == Convert.DBNull)
         {
@@ -766,8 +766,8 @@ namespace Devart.Data.Oracle
               row[column.ColumnName] = new ObjectValue(metaData);
           }
           else
-            if (column.DataType == typeof(OracleArray))
-              row[column.ColumnName] = new OracleArray(metaData);
+            if (column.DataType == typeof(ArrayValue))
+              row[column.ColumnName] = new ArrayValue(metaData);
             else
               if (column.DataType == typeof(TableValue))
                 row[column.ColumnName] = new TableValue(metaData);
@@ -792,7 +792,7 @@ namespace Devart.Data.Oracle
           // A name that is already present is not added again.
           if (descriptors[fullName] == null)
           {
-            Type type = NameUtil.GetClrType(metaData.dbType);
+            Type type = NameUtil.a(metaData.dbType, false);
             PropertyDescriptor desc = null;
             if (metaDataCollection != null)
               desc = metaDataCollection.Find(fullName, false);
@@ -808,7 +808,7 @@ namespace Devart.Data.Oracle
           {
             case OracleDbType.Object:
             {
-              GetElementDescriptors(fullName + ".", descriptors, metaData.nestedSchema.fields);
+              GetElementDescriptors(fullName + ".", descriptors, metaData.nestedSchema.e());
               break;
             }
           }
@@ -825,9 +825,9 @@ namespace Devart.Data.Oracle
         ObjectTypeInfo metaData = (ObjectTypeInfo)ColumnTypes[column.ColumnName];
         if (metaData != null)
         {
-          if (metaData.GetDbType() == OracleDbType.Object)
+          if (metaData.g() == OracleDbType.Object)
           {
-            GetElementDescriptors(column.ColumnName + ".", properties, metaData.fields);
+            GetElementDescriptors(column.ColumnName + ".", properties, metaData.e());
             return;
           }
         }
@@ -840,7 +840,7 @@ namespace Devart.Data.Oracle
           return;
       }
 
-      base.AddDefaultColumnProperties(properties, column);
+      base.AddColumnProperties(properties, column);
     }
 
     /// <summary>
@@ -858,7 +858,7 @@ namespace Devart.Data.Oracle
         {
           if (row.RowState == DataRowState.Modified)
           {
-            ResetObjects(row);
+            ResetObjectColumns(row);
             changedRows.Add(row);
           }
         }
@@ -874,13 +874,13 @@ namespace Devart.Data.Oracle
           for (int i = 0; i < changedRows.Count; i++)
           {
             DataRow row = (DataRow)changedRows[i];
-            InitializeObjects(row);
+            InitializeRowObjects(row);
           }
         }
       }
    }
 
-    internal object GetBoundValue(DbCommandBuilderBase builder, object obj, PropertyDescriptor descriptor)
+    internal object GetBoundValue(RowSource builder, object obj, PropertyDescriptor descriptor)
     {
       return GetElementValue(builder, obj, descriptor);
     }
@@ -889,27 +889,27 @@ namespace Devart.Data.Oracle
     {
       if (val == ObjectValue.GetMarker())
         return true;
-      if (val == OracleArray.GetMarker())
+      if (val == ArrayValue.GetMarker())
         return true;
       if (val == TableValue.GetMarker())
         return true;
 
-      return base.IsValidValue(val);
+      return base.IsObjectType(val);
     }
 
     protected override object CreateObjectValue(object val, DataColumn column)
     {
       if (val == ObjectValue.GetMarker() ||
-          val == OracleArray.GetMarker() ||
+          val == ArrayValue.GetMarker() ||
           val == TableValue.GetMarker())
       {
         ObjectTypeInfo metaData = (ObjectTypeInfo)ColumnTypes[column.ColumnName];
         if (val == ObjectValue.GetMarker()) return new ObjectValue(metaData);
-        if (val == OracleArray.GetMarker()) return new OracleArray(metaData);
+        if (val == ArrayValue.GetMarker()) return new ArrayValue(metaData);
         if (val == TableValue.GetMarker()) return new TableValue(metaData);
       }
 
-      return base.GetDefaultValue(val, column);
+      return base.CreateObjectValue(val, column);
     }
 
     /// <summary>
@@ -930,7 +930,7 @@ namespace Devart.Data.Oracle
         correctBehavior = CommandBehavior.CloseConnection;
       }
       // Paging is handed to the command, so the reader returns only the requested range.
-      OracleDataReader reader = ((OracleCommand2)command).InternalExecuteQuery(correctBehavior, startRecord, maxRecords);
+      OracleDataReader reader = ((OracleCommand)command).InternalExecuteQuery(correctBehavior, startRecord, maxRecords);
       reader.SetSafeMaxLength(this.innerStreamingGettingMode);
       reader.SetExtendedInfo(true);
       try
@@ -945,7 +945,7 @@ namespace Devart.Data.Oracle
 
     #region Properties
 
-    internal DataAdapterBase GetAdapter()
+    internal DbDataAdapterWithParamLiterals GetAdapter()
     {
       EnsureOracleAdapter();
       return innerOracleAdapter;
@@ -953,52 +953,52 @@ namespace Devart.Data.Oracle
 
     public OracleConnection GetConnection()
     {
-      return (OracleConnection)GetBaseConnection();
+      return (OracleConnection)base.Connection;
     }
 
-    public OracleCommand2 GetSelectCommand()
+    public OracleCommand GetSelectCommand()
     {
-      return (OracleCommand2)GetSelect();
+      return (OracleCommand)base.SelectCommand;
     }
 
-    public void SetSelectCommand(OracleCommand2 value)
+    public void SetSelectCommand(OracleCommand value)
     {
-      base.SetSelect(value);
+      base.SelectCommand = value;
     }
 
-    public OracleCommand2 GetInsertCommand()
+    public OracleCommand GetInsertCommand()
     {
-      return (OracleCommand2)GetInsert();
+      return (OracleCommand)base.InsertCommand;
     }
 
-    public void SetInsertCommand(OracleCommand2 value)
+    public void SetInsertCommand(OracleCommand value)
     {
-      base.SetInsert(value);
+      base.InsertCommand = value;
     }
 
-    public OracleCommand2 GetUpdateCommand()
+    public OracleCommand GetUpdateCommand()
     {
-      return (OracleCommand2)GetUpdate();
+      return (OracleCommand)base.UpdateCommand;
     }
 
-    public void SetUpdateCommand(OracleCommand2 value)
+    public void SetUpdateCommand(OracleCommand value)
     {
-      base.SetUpdate(value);
+      base.UpdateCommand = value;
     }
 
-    public OracleCommand2 GetDeleteCommand()
+    public OracleCommand GetDeleteCommand()
     {
-      return (OracleCommand2)GetDelete();
+      return (OracleCommand)base.DeleteCommand;
     }
 
-    public void SetDeleteCommand(OracleCommand2 value)
+    public void SetDeleteCommand(OracleCommand value)
     {
-      this.SetDelete(value);
+      base.DeleteCommand = value;
     }
 
     public DataTableMapping GetTableMapping()
     {
-      return GetMappings();
+      return TableMapping;
     }
 
     public bool GetPreserveObjects()
@@ -1059,42 +1059,42 @@ namespace Devart.Data.Oracle
 
     public string GetTableName()
     {
-      return GetTableNameCore();
+      return TableName;
     }
 
     public void SetTableName(string value)
     {
-      SetTableNameCore(value);
+      TableName = value;
     }
 
     public string GetNamespace()
     {
-      return GetNamespaceCore();
+      return Namespace;
     }
 
     public void SetNamespace(string value)
     {
-      SetNamespaceCore(value);
+      Namespace = value;
     }
 
     public string GetPrefix()
     {
-      return GetPrefixCore();
+      return Prefix;
     }
 
     public void SetPrefix(string value)
     {
-      SetPrefixCore(value);
+      Prefix = value;
     }
 
     public string GetCaption()
     {
-      return GetCaptionCore();
+      return Caption;
     }
 
     public void SetCaption(string value)
     {
-      SetCaptionCore(value);
+      Caption = value;
     }
 
     /// <summary>
@@ -1145,7 +1145,7 @@ namespace Devart.Data.Oracle
 
     protected override void ResetItem(object item)
     {
-      base.ResetItemCore(item);
+      base.ResetItem(item);
     }
 
     internal void SetAllValuesFlag(bool value)
@@ -1160,7 +1160,7 @@ namespace Devart.Data.Oracle
 
     public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
     {
-      return this.GetProperties(listAccessors);
+      return this.BuildItemProperties(listAccessors);
     }
 
     public string GetListName(PropertyDescriptor[] listAccessors)

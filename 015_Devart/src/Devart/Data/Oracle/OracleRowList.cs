@@ -8,6 +8,8 @@ namespace Devart.Data.Oracle
 {
 	internal partial class OracleRowList : IList, ICollection, IEnumerable, IBindingList, ITypedList, INullable
 	{
+		private ArrayValue cfr;
+
 		private ObjectTypeInfo typeInfo;
 
 		private ListChangedEventHandler listChanged;
@@ -24,7 +26,7 @@ namespace Devart.Data.Oracle
 		/// The owner is a ListBindingItem or a RowSource whose ownerProperty holds these rows. The
 		/// rows are re-read from it before each change.
 		/// </summary>
-		public OracleRowList(dz rows, ObjectTypeInfo typeInfo, IEditableObject owner, PropertyDescriptor ownerProperty)
+		public OracleRowList(ArrayValue rows, ObjectTypeInfo typeInfo, IEditableObject owner, PropertyDescriptor ownerProperty)
 		{
 			this.cfr = rows;
 			this.typeInfo = typeInfo;
@@ -41,9 +43,9 @@ namespace Devart.Data.Oracle
 		{
 			int i = 0;
 			ObjectTypeInfo itemType = this.typeInfo.cgj.GetNestedSchema();
-			while (i < this.cfr.get_Count())
+			while (i < this.cfr.Count)
 			{
-				ListBindingItem currentRecord = new ListBindingItem(this.cfr.d(i), itemType, false, this);
+				ListBindingItem currentRecord = new ListBindingItem(this.cfr[i], itemType, false, this);
 				currentRecord.index = i;
 				array.SetValue(currentRecord, index + i);
 				i++;
@@ -63,7 +65,7 @@ namespace Devart.Data.Oracle
 				{
 					return 0;
 				}
-				int num = this.cfr.get_Count();
+				int num = this.cfr.Count;
 				// The pending new row counts as the last item until it is committed or cancelled.
 				if (this.newItem != null)
 				{
@@ -77,7 +79,7 @@ namespace Devart.Data.Oracle
 		{
 			get
 			{
-				return this.cfr.get_IsSynchronized();
+				return ((ICollection)this.cfr).IsSynchronized;
 			}
 		}
 
@@ -85,7 +87,7 @@ namespace Devart.Data.Oracle
 		{
 			get
 			{
-				return this.cfr.get_SyncRoot();
+				return ((ICollection)this.cfr).SyncRoot;
 			}
 		}
 
@@ -101,7 +103,7 @@ namespace Devart.Data.Oracle
 		{
 			get
 			{
-				return this.cfr.h();
+				return ((IList)this.cfr).IsFixedSize;
 			}
 		}
 
@@ -109,7 +111,7 @@ namespace Devart.Data.Oracle
 		{
 			get
 			{
-				return this.cfr.i();
+				return this.cfr.IsReadOnly();
 			}
 		}
 
@@ -141,18 +143,18 @@ namespace Devart.Data.Oracle
 					return null;
 				}
 				// An index equal to the stored row count addresses the pending new row.
-				if (index == this.cfr.get_Count() && this.newItem != null)
+				if (index == this.cfr.Count && this.newItem != null)
 				{
 					return this.newItem;
 				}
 				object current;
-				if (index >= this.cfr.get_Count())
+				if (index >= this.cfr.Count)
 				{
 					current = null;
 				}
 				else
 				{
-					current = this.cfr.d(index);
+					current = this.cfr[index];
 				}
 				ListBindingItem currentRecord = this.GetCachedItem(index);
 				// A cached wrapper is reused only while it still wraps an equal value. Otherwise
@@ -167,11 +169,11 @@ namespace Devart.Data.Oracle
 			set
 			{
 				// At the new-row position the pending item is replaced before the value is stored.
-				if (index == this.GetRows().get_Count() && this.newItem != null)
+				if (index == this.GetRows().Count && this.newItem != null)
 				{
 					this.newItem = (ListBindingItem)value;
 				}
-				this.GetRows().b(index, ((ListBindingItem)value).GetCurrentValue());
+				this.GetRows()[index] = ((ListBindingItem)value).GetCurrentValue();
 			}
 		}
 
@@ -240,7 +242,7 @@ namespace Devart.Data.Oracle
 		void System.Collections.IList.RemoveAt(int index)
 		{
 			// The pending new row is not stored yet, so removing it only cancels it.
-			if (this.newItem != null && index == this.cfr.get_Count())
+			if (this.newItem != null && index == this.cfr.Count)
 			{
 				this.CancelNewRow();
 				return;
@@ -270,7 +272,7 @@ namespace Devart.Data.Oracle
 		protected virtual bool CanAddRows()
 		{
 			// The count includes a pending new row.
-			return ((ICollection)this).Count < this.typeInfo.k();
+			return ((ICollection)this).Count < this.typeInfo.cgi;
 		}
 
 		bool IBindingList.AllowNew
@@ -462,8 +464,8 @@ namespace Devart.Data.Oracle
 				this.cfr.Add(this.newItem.GetCurrentValue());
 				// Grows the cache to the new last index, so the indexer reuses the committed
 				// wrapper.
-				this.GetCachedItem(this.cfr.get_Count() - 1);
-				this.itemCache[this.cfr.get_Count() - 1] = this.newItem;
+				this.GetCachedItem(this.cfr.Count - 1);
+				this.itemCache[this.cfr.Count - 1] = this.newItem;
 			}
 			this.newItem = null;
 		}
@@ -484,7 +486,7 @@ namespace Devart.Data.Oracle
 			this.newItem = null;
 		}
 
-		public dz GetRows()
+		public ArrayValue GetRows()
 		{
 			return this.cfr;
 		}
@@ -503,18 +505,18 @@ namespace Devart.Data.Oracle
 				objectValue = (obj as ObjectValue);
 				if (objectValue != null)
 				{
-					this.cfr = (objectValue.b(this.ownerProperty.Name) as dz);
+					this.cfr = (objectValue.b(this.ownerProperty.Name) as ArrayValue);
 				}
 				else
 				{
-					this.cfr = (obj as dz);
+					this.cfr = (obj as ArrayValue);
 				}
 				return this.cfr;
 			}
 			Devart.Common.RowSource rowSource = this.owner as Devart.Common.RowSource;
 			if (rowSource != null)
 			{
-				return this.cfr = (dz)rowSource.p()[this.ownerProperty.Name, version];
+				return this.cfr = (ArrayValue)rowSource.p()[this.ownerProperty.Name, version];
 			}
 			return null;
 		}
@@ -564,7 +566,7 @@ namespace Devart.Data.Oracle
 			get
 			{
 				// Missing rows also count as null.
-				return this.cfr == null || this.cfr.n();
+				return this.cfr == null || this.cfr.IsNull;
 			}
 		}
 	}

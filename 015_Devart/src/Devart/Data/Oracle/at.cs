@@ -291,12 +291,12 @@ namespace Devart.Data.Oracle
 			// has no child properties, so the collection is left empty.
 			if (listAccessors != null && listAccessors.Length > 0 && level < listAccessors.Length)
 			{
-				ColumnInfo3 field = typeInfo.e().a(listAccessors[level].Name);
+				ColumnInfo3 field = typeInfo.e()[listAccessors[level].Name];
 				switch (field.GetDbType())
 				{
 					case OracleDbType.Array:
 					case OracleDbType.Table:
-						aq.a(properties, field.nestedSchema, listAccessors, level + 1);
+						OracleRowList.FillItemProperties(properties, field.nestedSchema, listAccessors, level + 1);
 						break;
 					case OracleDbType.Object:
 						BuildPropertyDescriptors(properties, field.nestedSchema, listAccessors, level + 1);
@@ -317,17 +317,17 @@ namespace Devart.Data.Oracle
 			for (int i = 0; i < fields.Count; i++)
 			{
 				PropertyDescriptor descriptor;
-				switch (fields.a(i).GetDbType())
+				switch (fields[i].GetDbType())
 				{
 					case OracleDbType.Array:
 					case OracleDbType.Object:
 					case OracleDbType.Table:
 						// Array, object and table fields get a nested descriptor, so reading them
 						// yields another bindable wrapper instead of the raw value.
-						descriptor = new NestedPropertyDescriptor(new ValuePropertyDescriptor(NameUtil.c(fields.a(i).GetDbType()), fields.a(i).GetName()), fields.a(i).GetNestedSchema());
+						descriptor = new NestedPropertyDescriptor(new ValuePropertyDescriptor(NameUtil.c(fields[i].GetDbType()), fields[i].GetName()), fields[i].GetNestedSchema());
 						break;
 					default:
-						descriptor = new ValuePropertyDescriptor(NameUtil.a(fields.a(i).GetDbType(), false), fields.a(i).GetName());
+						descriptor = new ValuePropertyDescriptor(NameUtil.a(fields[i].GetDbType(), false), fields[i].GetName());
 						break;
 				}
 				properties.Add(descriptor);
@@ -366,17 +366,17 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		internal object GetRowValue(DataRowVersion version)
 		{
-			if (this.ownerList is aq)
+			if (this.ownerList is OracleRowList)
 			{
-				aq ownerTable = (aq)this.ownerList;
-				dz currentValues = ownerTable.x();
-				dz versionValues = ownerTable.a(version) as dz;
+				OracleRowList ownerTable = (OracleRowList)this.ownerList;
+				ArrayValue currentValues = ownerTable.GetRows();
+				ArrayValue versionValues = ownerTable.ResolveRowSource(version) as ArrayValue;
 				// The record is located by reference in the current values, and the same index is
 				// read from the requested version. If it is not found, the wrapped value is left
 				// unchanged.
 				int ownerRecordIndex = currentValues.IndexOf(this.wrappedObject);
 				if (ownerRecordIndex >= 0)
-					this.wrappedObject = versionValues.b(ownerRecordIndex);
+					this.wrappedObject = versionValues[ownerRecordIndex];
 				return this.wrappedObject;
 			}
 			if (this.ownerList is ListBindingItem)
@@ -388,14 +388,14 @@ namespace Devart.Data.Oracle
 				ObjectValue obj = ((ListBindingItem)this.parentObject).GetRowValue(version) as ObjectValue;
 				if (obj != null)
 				{
-					this.wrappedObject = obj.b(obj.e().a(this.parentProperty.Name));
+					this.wrappedObject = obj.b(obj.e()[this.parentProperty.Name]);
 					return this.wrappedObject;
 				}
 				return null;
 			}
-			if (this.parentObject is Devart.Common.au)
+			if (this.parentObject is Devart.Common.RowSource)
 			{
-				return this.wrappedObject = ((Devart.Common.au)this.parentObject).p()[this.parentProperty.Name, version];
+				return this.wrappedObject = ((Devart.Common.RowSource)this.parentObject).p()[this.parentProperty.Name, version];
 			}
 			return null;
 		}
@@ -406,9 +406,9 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		internal void UpdateSource()
 		{
-			if (this.ownerList is aq)
+			if (this.ownerList is OracleRowList)
 			{
-				((aq)this.ownerList).y();
+				((OracleRowList)this.ownerList).BeginRowEdit();
 			}
 			else
 			{
@@ -424,9 +424,9 @@ namespace Devart.Data.Oracle
 					}
 					else
 					{
-						if (this.parentObject is Devart.Common.au)
+						if (this.parentObject is Devart.Common.RowSource)
 						{
-							((OracleDataTable)((Devart.Common.au)this.parentObject).p().Table).GetBoundValue((Devart.Common.au)this.parentObject, this.wrappedObject, this.parentProperty);
+							((OracleDataTable)((Devart.Common.RowSource)this.parentObject).p().Table).GetBoundValue((Devart.Common.RowSource)this.parentObject, this.wrappedObject, this.parentProperty);
 						}
 					}
 				}
@@ -435,9 +435,9 @@ namespace Devart.Data.Oracle
 
 		internal void EndSourceEdit()
 		{
-			if (this.ownerList is aq)
+			if (this.ownerList is OracleRowList)
 			{
-				((aq)this.ownerList).z();
+				((OracleRowList)this.ownerList).EndRowEdit();
 			}
 			else
 			{
@@ -453,7 +453,7 @@ namespace Devart.Data.Oracle
 					}
 					else
 					{
-						if (this.parentObject is Devart.Common.au)
+						if (this.parentObject is Devart.Common.RowSource)
 						{
 							((IEditableObject)this.parentObject).EndEdit();
 						}
@@ -480,8 +480,8 @@ namespace Devart.Data.Oracle
 			this.isEditing = false;
 			// Cancelling a new row asks the owning table to clear its pending new item. This must
 			// run before isNew is reset below.
-			if (this.ownerList is aq && this.isNew)
-				((aq)this.ownerList).a((ListBindingItem)null);
+			if (this.ownerList is OracleRowList && this.isNew)
+				((OracleRowList)this.ownerList).SetNewRow((ListBindingItem)null);
 			this.editValue = null;
 			this.isNew = false;
 			this.copyPending = false;
@@ -494,8 +494,8 @@ namespace Devart.Data.Oracle
 			// its pending new item. Existing rows commit only when a property was actually set.
 			if (this.isNew)
 			{
-				if (this.ownerList is aq && (object)((aq)this.ownerList).w() == (object)this)
-					((aq)this.ownerList).v();
+				if (this.ownerList is OracleRowList && (object)((OracleRowList)this.ownerList).GetNewRow() == (object)this)
+					((OracleRowList)this.ownerList).CommitNewRow();
 			}
 			else
 			{
@@ -567,7 +567,7 @@ namespace Devart.Data.Oracle
 				ObjectFieldCollection metaAttributes = this.typeInfo.e();
 				for (int i = 0; i < metaAttributes.Count; i++)
 				{
-					ColumnInfo3 metaAttribute = metaAttributes.a(i);
+					ColumnInfo3 metaAttribute = metaAttributes[i];
 					// Only scalar attributes are copied. Nested object, array and table attributes
 					// are absent from the edit copy and are not written back on commit.
 					if (metaAttribute.nestedSchema == null)
@@ -597,7 +597,7 @@ namespace Devart.Data.Oracle
 				ObjectFieldCollection metaAttributes = this.typeInfo.e();
 				for (int i = 0; i < metaAttributes.Count; i++)
 				{
-					ColumnInfo3 metaAttribute = metaAttributes.a(i);
+					ColumnInfo3 metaAttribute = metaAttributes[i];
 					if (metaAttribute.nestedSchema == null)
 						target.a(metaAttribute, edited.c(metaAttribute));
 				}
@@ -611,7 +611,7 @@ namespace Devart.Data.Oracle
 			// For non-object values inside a collection, reassigning this wrapper at its index
 			// stores the new value in the list. This relies on index having been set, because the
 			// default is -1.
-			if (this.GetInnerList() is aq)
+			if (this.GetInnerList() is OracleRowList)
 			{
 				((IList)this.GetInnerList())[this.index] = this;
 			}
@@ -629,11 +629,11 @@ namespace Devart.Data.Oracle
 				if (val == DBNull.Value)
 				{
 					if (property.PropertyType == typeof(ObjectValue))
-						val = new ObjectValue(obj.e().a(property.Name).nestedSchema);
+						val = new ObjectValue(obj.e()[property.Name].nestedSchema);
 					else if (property.PropertyType == typeof(TableValue))
-						val = new TableValue(obj.e().a(property.Name).nestedSchema);
-					else if (property.PropertyType == typeof(dz))
-						val = new dz(obj.e().a(property.Name).nestedSchema);
+						val = new TableValue(obj.e()[property.Name].nestedSchema);
+					else if (property.PropertyType == typeof(ArrayValue))
+						val = new ArrayValue(obj.e()[property.Name].nestedSchema);
 					obj.b(property.Name, val);
 				}
 				return val;
@@ -734,9 +734,9 @@ namespace Devart.Data.Oracle
 			{
 				return ((ListBindingItem)component).GetPropertyValue(this);
 			}
-			else if (component is Devart.Common.au)
+			else if (component is Devart.Common.RowSource)
 			{
-				Devart.Common.au row = (Devart.Common.au)component;
+				Devart.Common.RowSource row = (Devart.Common.RowSource)component;
 				DataRow dataRow = row.p();
 				if (dataRow == null)
 					return null;
@@ -763,9 +763,9 @@ namespace Devart.Data.Oracle
 			{
 				((ListBindingItem)component).SetPropertyValue(this, value);
 			}
-			else if (component is Devart.Common.au)
+			else if (component is Devart.Common.RowSource)
 			{
-				Devart.Common.au row = (Devart.Common.au)component;
+				Devart.Common.RowSource row = (Devart.Common.RowSource)component;
 				DataRow dataRow = row.p();
 				if (dataRow == null)
 					return;
@@ -780,7 +780,7 @@ namespace Devart.Data.Oracle
 					// column value does not resolve to an object, the write is silently dropped.
 					if (((OracleDataTable)row.p().Table).GetBoundValue(row, val, this) is ObjectValue valueToObject)
 					{
-						valueToObject.a(fieldName, value);
+						valueToObject.b(fieldName, value);
 					}
 				}
 				else
@@ -840,8 +840,8 @@ namespace Devart.Data.Oracle
 			// DBNull becomes null so the grid shows an empty nested cell.
 			if (value is TableValue)
 				return new TableTypeDescriptor((TableValue)value, this.schema, (IEditableObject)component, this);
-			if (value is dz)
-				return new aq((dz)value, this.schema, (IEditableObject)component, this);
+			if (value is ArrayValue)
+				return new OracleRowList((ArrayValue)value, this.schema, (IEditableObject)component, this);
 			if (value is ObjectValue)
 				return new ListBindingItem(value, this.schema, (IEditableObject)component, this);
 			if (value == DBNull.Value)
@@ -853,9 +853,9 @@ namespace Devart.Data.Oracle
 		{
 			// Unwraps binding wrappers back to raw values before storing, mirroring GetValue.
 			if (value is TableTypeDescriptor)
-				this.innerDescriptor.SetValue(component, ((TableTypeDescriptor)value).x());
-			else if (value is aq)
-				this.innerDescriptor.SetValue(component, ((aq)value).x());
+				this.innerDescriptor.SetValue(component, ((TableTypeDescriptor)value).GetRows());
+			else if (value is OracleRowList)
+				this.innerDescriptor.SetValue(component, ((OracleRowList)value).GetRows());
 			else if (value is ListBindingItem)
 				this.innerDescriptor.SetValue(component, ((ListBindingItem)value).GetCurrentValue());
 			else
