@@ -60,11 +60,16 @@ namespace Devart.Common
       innerOracleAdapter.DeleteCommand = deleteCommand;
       innerOracleAdapter.MissingSchemaAction = missingSchemaAction;
       innerOracleAdapter.ReturnProviderSpecificTypes = returnProviderSpecificTypes;
-      if (innerCommandBuilder != null && !quoted)
+      if (innerCommandBuilder == null)
+        return;
+      if (!quoted)
       {
         innerCommandBuilder.QuotePrefix = string.Empty;
         innerCommandBuilder.QuoteSuffix = string.Empty;
       }
+      innerCommandBuilder.KeyFields = updatingKeyFields;
+      innerCommandBuilder.UpdatingFields = updatingFields;
+      innerCommandBuilder.RefreshingFields = refreshingFields;
     }
 
     /// <summary>A table name qualified by its schema, as the provider writes it.</summary>
@@ -234,8 +239,10 @@ namespace Devart.Common
     }
 
     /// <summary>
-    /// The properties of the rows for binding: without accessors one per column (AddColumnProperties)
-    /// and one per child relation (a NavigationProperty); with accessors the default view's.
+    /// The properties of the rows for binding: without accessors one per column (AddColumnProperties;
+    /// a column of nested values as a NavigationProperty with no relation, whose accessors a data
+    /// set's list hands back to the table) and one per child relation (a NavigationProperty); with
+    /// accessors the default view's.
     /// </summary>
     protected virtual PropertyDescriptorCollection BuildItemProperties(PropertyDescriptor[] listAccessors)
     {
@@ -247,7 +254,7 @@ namespace Devart.Common
         AddColumnProperties(columns, column);
       PropertyDescriptorCollection properties = new PropertyDescriptorCollection(null);
       foreach (PropertyDescriptor property in columns)
-        properties.Add(property is ColumnProperty ? property : new RowSourceProperty(property));
+        properties.Add(!(property is ColumnProperty) ? new RowSourceProperty(property) : ((ColumnProperty)property).Nested ? new NavigationProperty(property, null) : property);
       foreach (DataRelation relation in ChildRelations)
         if (metaDataCollection.Find(relation.RelationName, false) != null)
           properties.Add(new NavigationProperty(metaDataCollection.Find(relation.RelationName, false), relation));
@@ -294,7 +301,8 @@ namespace Devart.Common
     /// <summary>
     /// Stores value, edited through the nested views of row's property descriptor, in row's column
     /// (the part of the descriptor's name before a dot) as a pending edit of the row, and returns
-    /// the value the row now holds.
+    /// the value the row now holds: a copy where value can be copied, so that the row's original
+    /// value stays as it was read.
     /// </summary>
     protected object GetElementValue(RowSource row, object value, PropertyDescriptor descriptor)
     {
@@ -303,7 +311,7 @@ namespace Devart.Common
       if (dot >= 0)
         column = column.Substring(0, dot);
       ((IEditableObject)row).BeginEdit();
-      row.p()[column] = value ?? DBNull.Value;
+      row.p()[column] = value is ICloneable ? ((ICloneable)value).Clone() : value ?? DBNull.Value;
       return row.p()[column];
     }
 
@@ -319,7 +327,7 @@ namespace Devart.Common
         this.column = column;
       }
 
-      private bool Nested
+      public bool Nested
       {
         get { return table.GetBindingType(column.DataType) != column.DataType; }
       }

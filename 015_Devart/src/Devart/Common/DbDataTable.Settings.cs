@@ -110,7 +110,7 @@ namespace Devart.Common
     public string UpdatingFields
     {
       get { return updatingFields; }
-      set { updatingFields = value ?? string.Empty; }
+      set { updatingFields = value ?? string.Empty; ResetAdapter(); }
     }
 
     /// <summary>The key fields, separated by ';', that the built commands find rows by.</summary>
@@ -118,14 +118,14 @@ namespace Devart.Common
     public string UpdatingKeyFields
     {
       get { return updatingKeyFields; }
-      set { updatingKeyFields = value ?? string.Empty; }
+      set { updatingKeyFields = value ?? string.Empty; ResetAdapter(); }
     }
 
     [DefaultValue("")]
     public string RefreshingFields
     {
       get { return refreshingFields; }
-      set { refreshingFields = value ?? string.Empty; }
+      set { refreshingFields = value ?? string.Empty; ResetAdapter(); }
     }
 
     /// <summary>Whether the table is open; setting it opens or closes the table.</summary>

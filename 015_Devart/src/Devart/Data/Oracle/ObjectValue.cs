@@ -7,7 +7,7 @@ namespace Devart.Data.Oracle
   /// An object-type value of the direct (managed) path: its type and one value per attribute.
   /// UdtSerializer reads and writes it in the pickled form; a null object keeps its type.
   /// </summary>
-  internal class ObjectValue : IObjectAccessor
+  internal class ObjectValue : IObjectAccessor, ICloneable
   {
     private static readonly object marker = new object();
 
@@ -99,6 +99,16 @@ namespace Devart.Data.Oracle
     public ObjectTypeInfo GetObjectType()
     {
       return type;
+    }
+
+    /// <summary>A copy of the object, its nested objects copied too, so a row's original and current values stay apart.</summary>
+    public object Clone()
+    {
+      ObjectValue copy = new ObjectValue(type);
+      copy.isNull = isNull;
+      foreach (DictionaryEntry entry in values)
+        copy.values[entry.Key] = entry.Value is ICloneable ? ((ICloneable)entry.Value).Clone() : entry.Value;
+      return copy;
     }
 
     public bool IsReadOnly()

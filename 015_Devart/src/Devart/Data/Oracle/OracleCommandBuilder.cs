@@ -51,6 +51,9 @@ namespace Devart.Data.Oracle
       object providerType = row[SchemaTableColumn.ProviderType];
       if (providerType is int && Enum.IsDefined(typeof(OracleDbType), (int)providerType))
         ((OracleParameter)parameter).OracleDbType = (OracleDbType)(int)providerType;
+      // An object column's parameter names the column's type (the reader's TypeSchemaName.TypeName).
+      if (row.Table.Columns.Contains("TypeName") && row["TypeName"] is string && row["TypeSchemaName"] is string)
+        ((OracleParameter)parameter).ObjectTypeName = row["TypeSchemaName"] + "." + row["TypeName"];
     }
 
     protected override string GetParameterName(int parameterOrdinal)

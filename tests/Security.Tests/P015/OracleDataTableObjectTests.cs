@@ -1,0 +1,69 @@
+using System.Collections;
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using Devart.Data.Oracle;
+using Xunit;
+
+namespace Security.Tests.P015
+{
+  /// <summary>
+  /// An OracleDataTable over an object table, bound as a form binds it (a BindingSource over its
+  /// OracleDataSet, and one over the object column): the object's attributes are the column's
+  /// bindable properties, and an edit made through them is written back by Update.
+  /// </summary>
+  public class OracleDataTableObjectTests : IClassFixture<OracleServerFixture>
+  {
+    private readonly OracleServerFixture server;
+
+    public OracleDataTableObjectTests(OracleServerFixture server)
+    {
+      this.server = server;
+    }
+
+    [Fact]
+    public void ObjectAttributesAreBindableAndAnEditIsWrittenBack()
+    {
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleCommand("CREATE TYPE TADDR AS OBJECT (CITY VARCHAR2(20), STREET VARCHAR2(30))", connection).ExecuteNonQuery();
+        new OracleCommand("CREATE TYPE TPERSON AS OBJECT (ID NUMBER(5), NAME VARCHAR2(20), ADDR TADDR)", connection).ExecuteNonQuery();
+        new OracleCommand("CREATE TABLE PEOPLE OF TPERSON", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO PEOPLE VALUES (1, 'Ann', TADDR('Oslo', 'Main St'))", connection).ExecuteNonQuery();
+
+        OracleDataTable table = new OracleDataTable("SELECT ID, NAME, ADDR FROM PEOPLE", connection);
+        table.TableName = "PEOPLE";
+        table.UpdatingKeyFields = "ID";
+        OracleDataSet dataSet = new OracleDataSet();
+        dataSet.Tables.Add(table);
+        table.Open();
+
+        // What binding to (dataSet, "PEOPLE.ADDR") asks of the set's list (ListBindingHelper.GetListItemProperties on .NET; Mono's does not implement it).
+        ITypedList sets = (ITypedList)((IListSource)dataSet).GetList();
+        PropertyDescriptor peopleProperty = sets.GetItemProperties(null)["PEOPLE"];
+        PropertyDescriptor addressProperty = sets.GetItemProperties(new[] { peopleProperty })["ADDR"];
+        PropertyDescriptorCollection attributes = sets.GetItemProperties(new[] { peopleProperty, addressProperty });
+        Assert.Equal(new[] { "CITY", "STREET" }, attributes.Cast<PropertyDescriptor>().Select(p => p.Name));
+        IEditableObject row = (IEditableObject)((IList)ListBindingHelper.GetList(dataSet, "PEOPLE"))[0];
+        IEditableObject address = (IEditableObject)((IList)addressProperty.GetValue(row))[0];
+        Assert.Equal("Oslo", attributes["CITY"].GetValue(address));
+
+        address.BeginEdit();
+        attributes["CITY"].SetValue(address, "Bergen");
+        address.EndEdit();
+        row.EndEdit();
+        Assert.Equal(DataRowState.Modified, table.Rows[0].RowState);
+        Assert.Equal(1, table.Update());
+
+        using (OracleDataReader reader = new OracleCommand("SELECT ADDR FROM PEOPLE", connection).ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          OracleObject stored = (OracleObject)reader.GetValue(0);
+          Assert.Equal(new object[] { "Bergen", "Main St" }, new[] { stored["CITY"], stored["STREET"] });
+        }
+      }
+    }
+  }
+}
