@@ -9,9 +9,10 @@ using Xunit;
 namespace Security.Tests.P015
 {
   /// <summary>
-  /// An OracleDataTable over an object table, bound as a form binds it (a BindingSource over its
-  /// OracleDataSet, and one over the object column): the object's attributes are the column's
-  /// bindable properties, and an edit made through them is written back by Update.
+  /// An OracleDataTable over an object table, bound as a form binds it (through its OracleDataSet's
+  /// list, and the object column's): the object's attributes are the column's bindable properties,
+  /// and an edit made through them is written back by Update; with objects not kept the table's own
+  /// properties are the attributes, dotted.
   /// </summary>
   public class OracleDataTableObjectTests : IClassFixture<OracleServerFixture>
   {
@@ -62,6 +63,35 @@ namespace Security.Tests.P015
           Assert.True(reader.Read());
           OracleObject stored = (OracleObject)reader.GetValue(0);
           Assert.Equal(new object[] { "Bergen", "Main St" }, new[] { stored["CITY"], stored["STREET"] });
+        }
+      }
+    }
+
+    [Fact]
+    public void WithObjectsNotKeptTheColumnShowsDottedAttributesThatWriteBack()
+    {
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleCommand("CREATE TYPE TSPOT AS OBJECT (X NUMBER, LABEL VARCHAR2(10))", connection).ExecuteNonQuery();
+        new OracleCommand("CREATE TABLE SPOTS (ID NUMBER(5) PRIMARY KEY, AT TSPOT)", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO SPOTS VALUES (4, TSPOT(2, 'gate'))", connection).ExecuteNonQuery();
+
+        OracleDataTable table = new OracleDataTable("SELECT ID, AT FROM SPOTS", connection);
+        table.SetPreserveObjects(false);
+        table.Open();
+        PropertyDescriptorCollection properties = table.GetItemProperties(null);
+        Assert.Equal(new[] { "ID", "AT.X", "AT.LABEL" }, properties.Cast<PropertyDescriptor>().Select(p => p.Name));
+        object row = ((IList)((IListSource)table).GetList())[0];
+        Assert.Equal("gate", properties["AT.LABEL"].GetValue(row));
+
+        properties["AT.LABEL"].SetValue(row, "door");
+        ((IEditableObject)row).EndEdit();
+        Assert.Equal(1, table.Update());
+        using (OracleDataReader reader = new OracleCommand("SELECT AT FROM SPOTS", connection).ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal(new object[] { 2m, "door" }, new[] { ((OracleObject)reader.GetValue(0))["X"], ((OracleObject)reader.GetValue(0))["LABEL"] });
         }
       }
     }

@@ -232,10 +232,10 @@ namespace Devart.Common
     {
     }
 
-    protected override void OnTableNewRow(DataTableNewRowEventArgs e)
+    // DataTable raises TableNewRow (and calls OnTableNewRow) only while the event has a handler.
+    private void OnNewRow(object sender, DataTableNewRowEventArgs e)
     {
       FillEmptyObjects(e.Row);
-      base.OnTableNewRow(e);
     }
 
     /// <summary>

@@ -33,12 +33,14 @@ namespace Devart.Common
     {
       RowChanged += OnRowChanged;
       RowDeleted += OnRowChanged;
+      TableNewRow += OnNewRow;
     }
 
     protected DbDataTable(SerializationInfo info, StreamingContext context) : base(info, context)
     {
       RowChanged += OnRowChanged;
       RowDeleted += OnRowChanged;
+      TableNewRow += OnNewRow;
     }
 
     [DefaultValue(null)]
