@@ -142,6 +142,16 @@ namespace OracleServer
 
     internal StoredPackage[] Packages() { lock (packages) return new List<StoredPackage>(packages.Values).ToArray(); }
 
+    /// <summary>Each sequence's name, increment and the number NEXTVAL gives next, as ALL_SEQUENCES lists them.</summary>
+    internal List<object[]> Sequences()
+    {
+      List<object[]> list = new List<object[]>();
+      lock (sequences)
+        foreach (KeyValuePair<string, long[]> seq in sequences)
+          list.Add(new object[] { seq.Key, seq.Value[1], seq.Value[2] == 0 ? seq.Value[0] : seq.Value[0] + seq.Value[1] });
+      return list;
+    }
+
     internal void DropSequence(string name)
     {
       lock (sequences)
@@ -216,6 +226,10 @@ namespace OracleServer
       "CREATE TEMP VIEW ALL_OBJECTS AS SELECT ORA_USER() OWNER, upper(name) OBJECT_NAME, upper(type) OBJECT_TYPE, 'VALID' STATUS FROM main.sqlite_master " +
       "UNION ALL SELECT OWNER, TYPE_NAME, 'TYPE', 'VALID' FROM temp.ALL_TYPES UNION ALL SELECT OWNER, OBJECT_NAME, OBJECT_TYPE, 'VALID' FROM temp.ALL_PACKAGE_OBJECTS;" +
       "CREATE TEMP VIEW USER_OBJECTS AS SELECT OBJECT_NAME, OBJECT_TYPE, STATUS FROM ALL_OBJECTS;" + // every object compiles in the stand-in
+      "CREATE TEMP TABLE ALL_SEQUENCES (SEQUENCE_OWNER VARCHAR2(128), SEQUENCE_NAME VARCHAR2(128), INCREMENT_BY NUMBER, LAST_NUMBER NUMBER);" + // refilled when a query names it
+      "CREATE TEMP TABLE ALL_TRIGGERS (OWNER VARCHAR2(128), TRIGGER_NAME VARCHAR2(128), TRIGGER_TYPE VARCHAR2(16), TRIGGERING_EVENT VARCHAR2(227), TABLE_OWNER VARCHAR2(128), TABLE_NAME VARCHAR2(128), STATUS VARCHAR2(8));" +
+      "CREATE TEMP VIEW ALL_PROCEDURES AS SELECT OWNER, OBJECT_NAME, NULL PROCEDURE_NAME, OBJECT_TYPE FROM ALL_OBJECTS WHERE OBJECT_TYPE IN ('PROCEDURE', 'FUNCTION', 'PACKAGE') " +
+      "UNION SELECT OWNER, PACKAGE_NAME, OBJECT_NAME, 'PACKAGE' FROM temp.ALL_ARGUMENTS WHERE PACKAGE_NAME IS NOT NULL;" + // the arguments are refilled when a query names it
       "CREATE TEMP TABLE ALL_TAB_IDENTITY_COLS (OWNER VARCHAR2(128), TABLE_NAME VARCHAR2(128), COLUMN_NAME VARCHAR2(128), GENERATION_TYPE VARCHAR2(10));" +
       "CREATE TEMP TABLE ALL_USERS (USERNAME VARCHAR2(128), USER_ID NUMBER);" +
       "CREATE TEMP TABLE ALL_TYPES (OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128), TYPE_OID RAW(16), TYPECODE VARCHAR2(30), ATTRIBUTES NUMBER, INCOMPLETE VARCHAR2(3));" +
@@ -406,8 +420,9 @@ namespace OracleServer
       }
       sql = sql.TrimEnd(';', ' ', '\r', '\n', '\t', '/');
       string upper = sql.ToUpperInvariant();
-      if (upper.Contains("ALL_ARGUMENTS")) RefreshArguments();
-      if (upper.Contains("ALL_OBJECTS") || upper.Contains("USER_OBJECTS")) RefreshPackageObjects();
+      if (upper.Contains("ALL_ARGUMENTS") || upper.Contains("ALL_PROCEDURES")) RefreshArguments();
+      if (upper.Contains("ALL_OBJECTS") || upper.Contains("USER_OBJECTS") || upper.Contains("ALL_PROCEDURES")) RefreshPackageObjects();
+      if (upper.Contains("ALL_SEQUENCES")) RefreshSequences();
       switch (word)
       {
         case "COMMIT": Commit(); return new Result();
@@ -480,6 +495,23 @@ namespace OracleServer
       }
       if (ddl) result.RowCount = 0;
       return result;
+    }
+
+    private void RefreshSequences()
+    {
+      Exec("DELETE FROM temp.ALL_SEQUENCES");
+      using (SqliteCommand cmd = conn.CreateCommand())
+      {
+        cmd.CommandText = "INSERT INTO temp.ALL_SEQUENCES VALUES (ORA_USER(), @n, @i, @l)";
+        foreach (object[] seq in engine.Sequences())
+        {
+          cmd.Parameters.Clear();
+          cmd.Parameters.AddWithValue("@n", ((string)seq[0]).ToUpperInvariant());
+          cmd.Parameters.AddWithValue("@i", seq[1]);
+          cmd.Parameters.AddWithValue("@l", seq[2]);
+          cmd.ExecuteNonQuery();
+        }
+      }
     }
 
     private static int DistinctIndex(List<string> names, string name)

@@ -248,6 +248,17 @@ namespace Security.Tests.P015
         Assert.Equal(new object[] { "VARCHAR2", 30, "N" }, new[] { columns.Rows[1]["DataType"], Convert.ToInt32(columns.Rows[1]["Length"]), columns.Rows[1]["Nullable"] });
         Assert.Equal("ID", ((DataRow)Assert.Single(connection.GetSchema("PrimaryKeyColumns", new[] { null, "T_SCHEMA" }).Rows))["Name"]);
         Assert.Equal("Yes", ((DataRow)Assert.Single(connection.GetSchema("Indexes", new[] { null, null, null, "T_SCHEMA" }).Rows))["IsUnique"]);
+
+        // A foreign key's columns with the columns they reference; sequences; package routines.
+        new OracleCommand("CREATE TABLE T_SCHEMA_REF (ID NUMBER(5) PRIMARY KEY, PARENT NUMBER(5) REFERENCES T_SCHEMA (ID))", connection).ExecuteNonQuery();
+        DataRow key = (DataRow)Assert.Single(connection.GetSchema("FullForeignKeyColumns", new[] { "SCOTT", "T_SCHEMA_REF" }).Rows);
+        Assert.Equal("PARENT T_SCHEMA ID", key["Name"] + " " + key["ReferencedTable"] + " " + key["ReferencedColumn"]);
+        new OracleCommand("CREATE SEQUENCE T_SCHEMA_SEQ START WITH 5", connection).ExecuteNonQuery();
+        Assert.Equal(5m, Convert.ToDecimal(((DataRow)Assert.Single(connection.GetSchema("Sequences", new[] { "SCOTT", "T_SCHEMA_SEQ" }).Rows))["LastNumber"]));
+        new OracleCommand("CREATE PACKAGE T_SCHEMA_PKG AS PROCEDURE RUN_IT(X NUMBER); FUNCTION GET_IT RETURN NUMBER; END;", connection).ExecuteNonQuery();
+        DataTable routines = connection.GetSchema("Procedures", new[] { "SCOTT", "T_SCHEMA_PKG" });
+        Assert.Equal(new[] { "GET_IT", "RUN_IT" }, routines.Rows.Cast<DataRow>().Select(r => (string)r["Name"]).OrderBy(n => n));
+        Assert.Throws<ArgumentException>(() => connection.GetSchema("Clusters"));
       }
     }
   }

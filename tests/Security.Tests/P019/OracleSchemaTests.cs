@@ -1,80 +1,62 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
+using System.Linq;
+using Devart.Data.Oracle;
 using Devart.Data.Oracle.AnalysisServices;
+using Security.Tests.P015;
 using Xunit;
 
 namespace Security.Tests.P019
 {
-	public class OracleSchemaTests
+	/// <summary>The designer's schema (OracleSchema) over the provider's OracleConnection, against the stand-in server.</summary>
+	public class OracleSchemaTests : IClassFixture<OracleServerFixture>
 	{
-		/// <summary>A connection that serves schema collections under the provider's column names and records the restrictions asked for.</summary>
-		private class SchemaConnection : DbConnection
+		private readonly OracleServerFixture server;
+
+		public OracleSchemaTests(OracleServerFixture server)
 		{
-			public readonly List<string> Asked = new List<string>();
-			public override DataTable GetSchema(string collectionName, string[] restrictionValues)
-			{
-				Asked.Add(collectionName + ":" + (restrictionValues == null ? "null" : string.Join(",", Array.ConvertAll(restrictionValues, r => r ?? "-"))));
-				var t = new DataTable(collectionName);
-				string[] columns;
-				switch (collectionName)
-				{
-					case "ssistables": columns = new[] { "Schema", "Name", "TableType" }; break;
-					case "Columns": columns = new[] { "Schema", "Table", "Name", "DataType", "Position", "Length" }; break;
-					case "Indexes": case "IndexColumns": columns = new[] { "Schema", "Table", "Name" }; break;
-					case "ForeignKeys": columns = new[] { "Schema", "Name", "Table", "ReferencedTable", "ReferencedKey" }; break;
-					default: columns = new[] { "X" }; break;
-				}
-				foreach (string c in columns) t.Columns.Add(c);
-				if (collectionName == "ssistables")
-				{
-					t.Rows.Add("HR", "EMP", "User");
-					t.Rows.Add("HR", "EMP_V", "view");
-				}
-				return t;
-			}
-			public override string ConnectionString { get; set; }
-			public override string Database { get { return ""; } }
-			public override string DataSource { get { return ""; } }
-			public override string ServerVersion { get { return ""; } }
-			public override ConnectionState State { get { return ConnectionState.Open; } }
-			public override void ChangeDatabase(string databaseName) { }
-			public override void Close() { }
-			public override void Open() { }
-			protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) { throw new NotSupportedException(); }
-			protected override DbCommand CreateDbCommand() { throw new NotSupportedException(); }
+			this.server = server;
 		}
 
 		[Fact]
-		public void CollectionsComeUnderTheDesignersNamesAndRestrictionOrder()
+		public void TablesColumnsAndKeysComeUnderTheDesignersNames()
 		{
-			var connection = new SchemaConnection();
-			var schema = new OracleSchema { DbConnection = connection };
+			using (var connection = new OracleConnection(server.ConnectionString()))
+			{
+				connection.Open();
+				foreach (string ddl in new[] {
+					"CREATE TABLE AS_DEPT (DEPTNO NUMBER(2) PRIMARY KEY, DNAME VARCHAR2(14))",
+					"CREATE TABLE AS_EMP (EMPNO NUMBER(4) PRIMARY KEY, ENAME VARCHAR2(10), DEPTNO NUMBER(2) REFERENCES AS_DEPT (DEPTNO))",
+					"CREATE UNIQUE INDEX AS_EMP_ENAME ON AS_EMP (ENAME)",
+					"CREATE VIEW AS_EMP_V AS SELECT EMPNO, ENAME FROM AS_EMP" })
+					new OracleCommand(ddl, connection).ExecuteNonQuery();
+				var schema = new OracleSchema { DbConnection = connection };
 
-			DataTable tables = schema.GetSchema("Tables", new[] { "HR", "EMP" });
-			Assert.Equal("SchemaName", tables.Columns[0].ColumnName);
-			Assert.Equal("TableName", tables.Columns[1].ColumnName);
-			Assert.Equal(new object[] { "TABLE", "VIEW" }, new[] { tables.Rows[0]["TableType"], tables.Rows[1]["TableType"] });
+				// Unrestricted: the user's tables and views.
+				DataTable tables = schema.GetSchema("Tables");
+				Assert.Equal(new[] { "AS_DEPT TABLE", "AS_EMP TABLE", "AS_EMP_V VIEW" }, Rows(tables, "TableName", "TableType").Where(r => r.StartsWith("AS_")).OrderBy(r => r));
+				Assert.All(tables.Rows.Cast<DataRow>(), r => Assert.Equal("SCOTT", r["SchemaName"]));
+				Assert.Equal(new[] { "AS_EMP TABLE", "AS_EMP_V VIEW" }, Rows(schema.GetSchema("Tables", new[] { "SCOTT", "AS_EMP%" }), "TableName", "TableType").OrderBy(r => r));
 
-			DataTable columns = schema.GetSchema("Columns", new[] { "HR", "EMP", null });
-			Assert.Equal(new[] { "SchemaName", "TableName", "ColumnName", "NativeDataType", "Ordinal", "DataSize" }, Names(columns));
+				DataTable columns = schema.GetSchema("Columns", new[] { "SCOTT", "AS_EMP", null });
+				Assert.Equal(new[] { "AS_EMP EMPNO NUMBER 1", "AS_EMP ENAME VARCHAR2 2", "AS_EMP DEPTNO NUMBER 3" }, Rows(columns, "TableName", "ColumnName", "NativeDataType", "Ordinal"));
+				Assert.Equal(new[] { "ENAME" }, Rows(schema.GetSchema("Columns", new[] { "SCOTT", "AS_EMP_V", "ENAME" }), "ColumnName"));
 
-			DataTable keys = schema.GetSchema("UniqueKeys", new[] { "HR", "PK_EMP", "EMP" });
-			Assert.Equal("ColumnName", keys.Columns[2].ColumnName);
-			DataTable fks = schema.GetSchema("ForeignKeys", new[] { null, "HR", "DEPT", null, "HR", "EMP" });
-			Assert.Equal(new[] { "SchemaName", "ForeignKeyName", "TableName", "ReferencedTableName", "ReferencedColumnName" }, Names(fks));
-			Assert.Null(schema.GetSchema("ForeignKeyColumns", new[] { "HR" }));
+				// Unique keys are the table's indexes; their columns by index.
+				Assert.Equal(new[] { "AS_EMP AS_EMP_ENAME", "AS_EMP PK_AS_EMP" }, Rows(schema.GetSchema("UniqueKeys", new[] { "SCOTT", null, "AS_EMP" }), "TableName", "ColumnName").OrderBy(r => r));
+				Assert.Equal(new[] { "AS_EMP_ENAME ENAME" }, Rows(schema.GetSchema("UniqueKeyColumns", new[] { "SCOTT", "AS_EMP_ENAME", "AS_EMP" }), "Index", "ColumnName"));
 
-			Assert.Equal(new[] { "ssistables:-,HR,EMP,-", "Columns:-,HR,EMP,-", "Indexes:-,HR,EMP,-,PK_EMP", "ForeignKeys:-,HR,DEPT,-,HR,EMP" }, connection.Asked.ToArray());
-			Assert.Throws<Exception>(() => schema.GetSchema("Columns", new[] { "HR" }));
+				DataTable keys = schema.GetSchema("ForeignKeys", new[] { "SCOTT", "AS_EMP" });
+				Assert.Equal(new[] { "SCOTT FK_AS_EMP_DEPTNO AS_EMP AS_DEPT PK_AS_DEPT" }, Rows(keys, "SchemaName", "ForeignKeyName", "TableName", "ReferencedTableName", "ReferencedColumnName"));
+				Assert.Empty(schema.GetSchema("ForeignKeys", new[] { "SCOTT", "AS_DEPT" }).Rows);
+
+				Assert.Throws<Exception>(() => schema.GetSchema("Columns", new[] { "SCOTT" }));
+			}
 		}
 
-		private static string[] Names(DataTable t)
+		private static string[] Rows(DataTable table, params string[] columns)
 		{
-			var names = new string[t.Columns.Count];
-			for (int i = 0; i < names.Length; i++) names[i] = t.Columns[i].ColumnName;
-			return names;
+			return table.Rows.Cast<DataRow>().Select(r => string.Join(" ", columns.Select(c => Convert.ToString(r[c])))).ToArray();
 		}
 
 		[Fact]

@@ -187,12 +187,11 @@ namespace Devart.Common.Design.DataSetWizard
 			return names;
 		}
 
-		// Tables and views name their owner "Owner", the procedure lists "Schema".
 		private static void AddNames(ArrayList names, DataTable schema, ArrayList routines)
 		{
 			foreach (DataRow row in schema.Rows)
 			{
-				string name = row[schema.Columns.Contains("Owner") ? "Owner" : "Schema"] + "." + row["Name"];
+				string name = row["Schema"] + "." + row["Name"];
 				names.Add(name);
 				if (routines != null)
 					routines.Add(name);

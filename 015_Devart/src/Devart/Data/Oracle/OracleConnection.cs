@@ -298,22 +298,39 @@ namespace Devart.Data.Oracle
       throw new NotSupportedException("An Oracle connection has no database to change to.");
     }
 
-    // The schema collections: name, the dictionary query, then the columns the restrictions
-    // compare (LIKE patterns) in their order.
+    // The schema collections that the provider's callers ask for: name, the dictionary query, then
+    // the result columns that the restrictions compare (LIKE patterns), in their order.
     private static readonly string[][] schemaCollections =
     {
-      new[] { MetaDataCollectionNames.Users, "SELECT USERNAME \"Name\", USER_ID \"Id\" FROM ALL_USERS", "USERNAME" },
-      new[] { MetaDataCollectionNames.Tables, "SELECT OWNER \"Owner\", TABLE_NAME \"Name\", TABLESPACE_NAME \"Tablespace\" FROM ALL_TABLES", "OWNER", "TABLE_NAME" },
-      new[] { MetaDataCollectionNames.Views, "SELECT OWNER \"Owner\", VIEW_NAME \"Name\" FROM ALL_VIEWS", "OWNER", "VIEW_NAME" },
-      new[] { MetaDataCollectionNames.Columns, "SELECT OWNER \"Owner\", TABLE_NAME \"Table\", COLUMN_NAME \"Name\", COLUMN_ID \"Position\", DATA_TYPE \"DataType\", DATA_LENGTH \"Length\", DATA_PRECISION \"Precision\", DATA_SCALE \"Scale\", NULLABLE \"Nullable\", DATA_DEFAULT \"Default\" FROM ALL_TAB_COLUMNS",
-        "OWNER", "TABLE_NAME", "COLUMN_NAME" },
-      new[] { MetaDataCollectionNames.Indexes, "SELECT OWNER \"Owner\", INDEX_NAME \"Name\", TABLE_OWNER \"TableOwner\", TABLE_NAME \"Table\", DECODE(UNIQUENESS, 'UNIQUE', 'Yes', 'No') \"IsUnique\" FROM ALL_INDEXES",
-        "OWNER", "INDEX_NAME", "TABLE_OWNER", "TABLE_NAME" },
-      new[] { MetaDataCollectionNames.IndexColumns, "SELECT INDEX_OWNER \"Owner\", INDEX_NAME \"Index\", TABLE_OWNER \"TableOwner\", TABLE_NAME \"Table\", COLUMN_NAME \"Name\", COLUMN_POSITION \"Position\" FROM ALL_IND_COLUMNS",
-        "INDEX_OWNER", "INDEX_NAME", "TABLE_OWNER", "TABLE_NAME", "COLUMN_NAME" },
-      new[] { MetaDataCollectionNames.PrimaryKeys, "SELECT OWNER \"Owner\", TABLE_NAME \"Table\", CONSTRAINT_NAME \"Name\" FROM ALL_CONSTRAINTS WHERE CONSTRAINT_TYPE = 'P'", "OWNER", "TABLE_NAME", "CONSTRAINT_NAME" },
-      new[] { MetaDataCollectionNames.PrimaryKeyColumns, "SELECT c.OWNER \"Owner\", c.TABLE_NAME \"Table\", c.CONSTRAINT_NAME \"ConstraintName\", c.COLUMN_NAME \"Name\", c.POSITION \"Position\" FROM ALL_CONS_COLUMNS c, ALL_CONSTRAINTS k"
-        + " WHERE k.OWNER = c.OWNER AND k.CONSTRAINT_NAME = c.CONSTRAINT_NAME AND k.CONSTRAINT_TYPE = 'P'", "c.OWNER", "c.TABLE_NAME", "c.CONSTRAINT_NAME" },
+      new[] { MetaDataCollectionNames.Users, "SELECT USERNAME \"Name\", USER_ID \"Id\" FROM ALL_USERS", "Name" },
+      new[] { MetaDataCollectionNames.Tables, "SELECT OWNER \"Schema\", TABLE_NAME \"Name\", TABLESPACE_NAME \"Tablespace\" FROM ALL_TABLES", "Schema", "Name" },
+      new[] { MetaDataCollectionNames.SSISTables, "SELECT OWNER \"Schema\", TABLE_NAME \"Name\", 'TABLE' \"TableType\" FROM ALL_TABLES UNION ALL SELECT OWNER, VIEW_NAME, 'VIEW' FROM ALL_VIEWS",
+        "Schema", "Name", "TableType" },
+      new[] { MetaDataCollectionNames.Views, "SELECT OWNER \"Schema\", VIEW_NAME \"Name\" FROM ALL_VIEWS", "Schema", "Name" },
+      new[] { MetaDataCollectionNames.Columns, "SELECT OWNER \"Schema\", TABLE_NAME \"Table\", COLUMN_NAME \"Name\", COLUMN_ID \"Position\", DATA_TYPE \"DataType\", DATA_LENGTH \"Length\", DATA_PRECISION \"Precision\", DATA_SCALE \"Scale\", NULLABLE \"Nullable\", DATA_DEFAULT \"Default\" FROM ALL_TAB_COLUMNS",
+        "Schema", "Table", "Name" },
+      new[] { "ViewColumns", "SELECT c.OWNER \"Schema\", c.TABLE_NAME \"Table\", c.COLUMN_NAME \"Name\", c.COLUMN_ID \"Position\", c.DATA_TYPE \"DataType\", c.DATA_LENGTH \"Length\", c.DATA_PRECISION \"Precision\", c.DATA_SCALE \"Scale\", c.NULLABLE \"Nullable\" FROM ALL_TAB_COLUMNS c, ALL_VIEWS v"
+        + " WHERE v.OWNER = c.OWNER AND v.VIEW_NAME = c.TABLE_NAME", "Schema", "Table", "Name" },
+      new[] { MetaDataCollectionNames.Indexes, "SELECT OWNER \"Schema\", INDEX_NAME \"Name\", TABLE_OWNER \"TableSchema\", TABLE_NAME \"Table\", DECODE(UNIQUENESS, 'UNIQUE', 'Yes', 'No') \"IsUnique\" FROM ALL_INDEXES",
+        "Schema", "Name", "TableSchema", "Table" },
+      new[] { MetaDataCollectionNames.IndexColumns, "SELECT INDEX_OWNER \"Schema\", INDEX_NAME \"Index\", TABLE_OWNER \"TableSchema\", TABLE_NAME \"Table\", COLUMN_NAME \"Name\", COLUMN_POSITION \"Position\" FROM ALL_IND_COLUMNS",
+        "Schema", "Index", "TableSchema", "Table", "Name" },
+      new[] { MetaDataCollectionNames.PrimaryKeys, "SELECT OWNER \"Schema\", TABLE_NAME \"Table\", CONSTRAINT_NAME \"Name\" FROM ALL_CONSTRAINTS WHERE CONSTRAINT_TYPE = 'P'", "Schema", "Table", "Name" },
+      new[] { MetaDataCollectionNames.PrimaryKeyColumns, "SELECT c.OWNER \"Schema\", c.TABLE_NAME \"Table\", c.CONSTRAINT_NAME \"ConstraintName\", c.COLUMN_NAME \"Name\", c.POSITION \"Position\" FROM ALL_CONS_COLUMNS c, ALL_CONSTRAINTS k"
+        + " WHERE k.OWNER = c.OWNER AND k.CONSTRAINT_NAME = c.CONSTRAINT_NAME AND k.CONSTRAINT_TYPE = 'P'", "Schema", "Table", "ConstraintName" },
+      new[] { MetaDataCollectionNames.ForeignKeys, "SELECT c.OWNER \"Schema\", c.CONSTRAINT_NAME \"Name\", c.TABLE_NAME \"Table\", r.OWNER \"ReferencedSchema\", r.TABLE_NAME \"ReferencedTable\", c.R_CONSTRAINT_NAME \"ReferencedKey\", c.DELETE_RULE \"DeleteRule\""
+        + " FROM ALL_CONSTRAINTS c, ALL_CONSTRAINTS r WHERE c.CONSTRAINT_TYPE = 'R' AND r.OWNER = c.R_OWNER AND r.CONSTRAINT_NAME = c.R_CONSTRAINT_NAME", "Schema", "Table", "Name" },
+      new[] { MetaDataCollectionNames.ForeignKeyColumns, "SELECT c.OWNER \"Schema\", c.TABLE_NAME \"Table\", c.CONSTRAINT_NAME \"Constraint\", c.COLUMN_NAME \"Name\", c.POSITION \"Position\" FROM ALL_CONS_COLUMNS c, ALL_CONSTRAINTS k"
+        + " WHERE k.OWNER = c.OWNER AND k.CONSTRAINT_NAME = c.CONSTRAINT_NAME AND k.CONSTRAINT_TYPE = 'R'", "Schema", "Table", "Constraint" },
+      new[] { MetaDataCollectionNames.FullForeignKeyColumns, "SELECT c.OWNER \"Schema\", c.TABLE_NAME \"Table\", c.CONSTRAINT_NAME \"Constraint\", c.COLUMN_NAME \"Name\", c.POSITION \"Position\", r.OWNER \"ReferencedSchema\", r.TABLE_NAME \"ReferencedTable\", r.COLUMN_NAME \"ReferencedColumn\""
+        + " FROM ALL_CONS_COLUMNS c, ALL_CONSTRAINTS k, ALL_CONS_COLUMNS r WHERE k.OWNER = c.OWNER AND k.CONSTRAINT_NAME = c.CONSTRAINT_NAME AND k.CONSTRAINT_TYPE = 'R'"
+        + " AND r.OWNER = k.R_OWNER AND r.CONSTRAINT_NAME = k.R_CONSTRAINT_NAME AND r.POSITION = c.POSITION", "Schema", "Table" },
+      new[] { MetaDataCollectionNames.Sequences, "SELECT SEQUENCE_OWNER \"Schema\", SEQUENCE_NAME \"Name\", INCREMENT_BY \"IncrementBy\", LAST_NUMBER \"LastNumber\" FROM ALL_SEQUENCES", "Schema", "Name" },
+      new[] { MetaDataCollectionNames.Triggers, "SELECT OWNER \"Schema\", TRIGGER_NAME \"Name\", TABLE_OWNER \"TableSchema\", TABLE_NAME \"Table\", TRIGGER_TYPE \"Type\", TRIGGERING_EVENT \"Event\", STATUS \"Status\" FROM ALL_TRIGGERS", "Schema", "Name" },
+      // Standalone procedures and functions (no package), and the routines of packages.
+      new[] { MetaDataCollectionNames.Procedures, "SELECT OWNER \"Schema\", DECODE(PROCEDURE_NAME, NULL, NULL, OBJECT_NAME) \"Package\", NVL(PROCEDURE_NAME, OBJECT_NAME) \"Name\", DECODE(PROCEDURE_NAME, NULL, OBJECT_TYPE, NULL) \"Type\" FROM ALL_PROCEDURES"
+        + " WHERE OBJECT_TYPE IN ('PROCEDURE', 'FUNCTION') OR PROCEDURE_NAME IS NOT NULL", "Schema", "Package", "Name" },
+      new[] { MetaDataCollectionNames.Packages, "SELECT OWNER \"Schema\", OBJECT_NAME \"Name\", STATUS \"Status\" FROM ALL_OBJECTS WHERE OBJECT_TYPE = 'PACKAGE'", "Schema", "Name" },
     };
 
     public override DataTable GetSchema()
@@ -328,8 +345,8 @@ namespace Devart.Data.Oracle
 
     /// <summary>
     /// A schema collection read from the data dictionary; each non-null restriction is a LIKE
-    /// pattern for the collection's next restriction column (Tables: owner, name; Columns: owner,
-    /// table, column; Indexes: owner, index, table owner, table; ...).
+    /// pattern for the collection's next restriction column (Tables: schema, name; Columns: schema,
+    /// table, column; Indexes: schema, index, table schema, table; ...).
     /// </summary>
     public override DataTable GetSchema(string collectionName, string[] restrictionValues)
     {
@@ -363,13 +380,13 @@ namespace Devart.Data.Oracle
         if (!string.Equals(collection[0], collectionName, StringComparison.OrdinalIgnoreCase))
           continue;
         OracleCommand command = new OracleCommand(string.Empty, this);
-        System.Text.StringBuilder sql = new System.Text.StringBuilder(collection[1]);
-        string joiner = collection[1].Contains(" WHERE ") ? " AND " : " WHERE ";
+        System.Text.StringBuilder sql = new System.Text.StringBuilder("SELECT * FROM (").Append(collection[1]).Append(")");
+        string joiner = " WHERE ";
         for (int i = 0; restrictionValues != null && i < restrictionValues.Length && i < collection.Length - 2; i++)
         {
           if (restrictionValues[i] == null)
             continue;
-          sql.Append(joiner).Append(collection[i + 2]).Append(" LIKE :r").Append(i);
+          sql.Append(joiner).Append('"').Append(collection[i + 2]).Append("\" LIKE :r").Append(i);
           joiner = " AND ";
           command.Parameters.Add("r" + i, restrictionValues[i]);
         }

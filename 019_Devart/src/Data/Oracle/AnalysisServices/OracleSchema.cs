@@ -79,29 +79,29 @@ namespace Devart.Data.Oracle.AnalysisServices
                 // error. A collection not listed here leaves the result null.
                 if (collectionName == "Tables")
                 {
-                    // The designer sends schema then table; the first slot (catalog) and the last
-                    // slot (table type) stay null so that views come back as well.
-                    result = new[]{null, restrictionValues[0], restrictionValues[1], null};
+                    // The designer sends schema then table; the last slot (table type) stays null
+                    // so that views come back as well.
+                    result = new[]{restrictionValues[0], restrictionValues[1], null};
                 }
 				else if ( collectionName == "Views" )
 				{
-                    result = new[] { null, restrictionValues[0], restrictionValues[1] };
+                    result = new[] { restrictionValues[0], restrictionValues[1] };
                 }
 				else if ( collectionName == "Columns" )
 				{
-					result = new[]{null, restrictionValues[0], restrictionValues[1], restrictionValues[2]};
+					result = new[]{restrictionValues[0], restrictionValues[1], restrictionValues[2]};
 				}
                 else if (collectionName == "UniqueKeys")
                 {
-                    // The designer passes schema, index name, table; the provider wants table
-                    // before index, so positions 1 and 2 swap, with nulls in the slots the
-                    // designer never sets. Example: {"HR", "PK_EMP", "EMP"} becomes {null, "HR",
-                    // "EMP", null, "PK_EMP"}.
-                    result = new[] { null, restrictionValues[0], restrictionValues[2], null, restrictionValues[1] };
+                    // The designer passes schema, index name, table; the provider's index
+                    // collections take index schema, index name, table schema, table, with null in
+                    // the slot the designer never sets. Example: {"HR", "PK_EMP", "EMP"} becomes
+                    // {null, "PK_EMP", "HR", "EMP"}.
+                    result = new[] { null, restrictionValues[1], restrictionValues[0], restrictionValues[2] };
                 }
                 else if (collectionName == "UniqueKeyColumns")
                 {
-					result = new[]{null, restrictionValues[0], restrictionValues[2], null, restrictionValues[1]};
+					result = new[]{null, restrictionValues[1], restrictionValues[0], restrictionValues[2]};
                 }
                 else if (collectionName == "ForeignKeys" || collectionName == "ForeignKeyColumns")
 				{
