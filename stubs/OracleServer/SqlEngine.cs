@@ -167,7 +167,7 @@ namespace OracleServer
     private bool inTransaction;
     public readonly string User;
 
-    private static readonly Regex NextValRe = new Regex(@"(?:\b\w+\.)?\b(\w+)\.(NEXTVAL|CURRVAL)\b", RegexOptions.IgnoreCase);
+    private static readonly Regex NextValRe = new Regex(@"(?:(?:\b\w+|""[^""]+"")\s*\.\s*)?(\b\w+|""[^""]+"")\s*\.\s*(NEXTVAL|CURRVAL)\b", RegexOptions.IgnoreCase);
     private static readonly Regex SysdateRe = new Regex(@"\bSYS(DATE|TIMESTAMP)\b", RegexOptions.IgnoreCase);
     private static readonly Regex PrefixRe = new Regex(@"(""[^""]+""|\b[A-Za-z_][\w$#]*)\s*\.\s*(?=""|[A-Za-z_])");
     private static readonly Regex SizeUnitRe = new Regex(@"\((\s*\d+)\s+(BYTE|CHAR)\s*\)", RegexOptions.IgnoreCase);
@@ -176,7 +176,7 @@ namespace OracleServer
     private static readonly Regex ExtractRe = new Regex(@"\bEXTRACT\s*\(\s*(YEAR|MONTH|DAY)\s+FROM\s+", RegexOptions.IgnoreCase);
     private static readonly Regex RowNumRe = new Regex(@"\bROWNUM\s*(<=|<|=)\s*(\d+)\b", RegexOptions.IgnoreCase);
     private static readonly Regex BindRe = new Regex(@"(?<![:\w]):(\w+)");
-    private static readonly Regex SequenceRe = new Regex(@"^CREATE\s+SEQUENCE\s+(?:\w+\.)?(\w+)(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+    private static readonly Regex SequenceRe = new Regex(@"^CREATE\s+SEQUENCE\s+(?:(?:\w+|""[^""]+"")\s*\.\s*)?(\w+|""[^""]+"")(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
     private static readonly Regex UserRe = new Regex(@"^CREATE\s+USER\s+""?(\w+)""?\s+IDENTIFIED\s+BY\s+""?([^""\s]+)""?", RegexOptions.IgnoreCase);
 
     public SqlSession(SqlEngine engine, string connectionString, string user)
@@ -191,6 +191,10 @@ namespace OracleServer
       conn.CreateFunction("TO_DATE", (string text, string format) => text == null ? null : FormatDate(ParseDate(text, format)));
       conn.CreateFunction("TO_CHAR", (object value) => value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture));
       conn.CreateFunction("ORA_USER", () => User.ToUpperInvariant());
+      conn.CreateFunction("ORA_NAME", (string name, string create) => name == null || create != null && create.Contains("\"" + name + "\"") ? name : name.ToUpperInvariant());
+      // NUMBER sums are exact (decimal); a sum with a fraction travels as the double nearest to it.
+      conn.CreateAggregate("SUM", (decimal?) null, (decimal? sum, object value) => value == null || value is DBNull ? sum : (sum ?? 0) + OraValue.ToNumber(value),
+        sum => sum == null ? null : sum == decimal.Truncate(sum.Value) && sum >= long.MinValue && sum <= long.MaxValue ? (object) (long) sum.Value : (double) sum.Value);
       conn.CreateFunction("SYS_CONTEXT", (string space, string key) => Regex.IsMatch(key ?? "", "^(CURRENT_SCHEMA|CURRENT_USER|SESSION_USER)$", RegexOptions.IgnoreCase) ? User.ToUpperInvariant() : null);
       conn.CreateFunction("SYS_GUID", () => Guid.NewGuid().ToByteArray());
       conn.CreateFunction("TO_NUMBER", (object value) => value == null ? null : (object) OraValue.Decode(OraValue.Encode(value, 2), 2));
@@ -217,13 +221,14 @@ namespace OracleServer
 
     /// <summary>
     /// The data dictionary views the provider's metadata queries read, over SQLite's catalog. All
-    /// objects belong to the session user; a primary key is named PK_table.
+    /// objects belong to the session user; a primary key is named PK_table. A name quoted in its
+    /// CREATE text keeps its case, others are upper case (ORA_NAME).
     /// </summary>
     private const string Dictionary =
       "CREATE TEMP VIEW SESSION_PRIVS AS SELECT 'CREATE SESSION' PRIVILEGE;" + // a logged-on session; the stand-in grants nothing else
       "CREATE TEMP TABLE ALL_TAB_PRIVS (GRANTEE VARCHAR2(128), TABLE_SCHEMA VARCHAR2(128), TABLE_NAME VARCHAR2(128), PRIVILEGE VARCHAR2(40));" +
       "CREATE TEMP TABLE ALL_PACKAGE_OBJECTS (OWNER VARCHAR2(128), OBJECT_NAME VARCHAR2(128), OBJECT_TYPE VARCHAR2(23));" + // refilled when a query names ALL_OBJECTS
-      "CREATE TEMP VIEW ALL_OBJECTS AS SELECT ORA_USER() OWNER, upper(name) OBJECT_NAME, upper(type) OBJECT_TYPE, 'VALID' STATUS FROM main.sqlite_master " +
+      "CREATE TEMP VIEW ALL_OBJECTS AS SELECT ORA_USER() OWNER, ORA_NAME(name, sql) OBJECT_NAME, upper(type) OBJECT_TYPE, 'VALID' STATUS FROM main.sqlite_master " +
       "UNION ALL SELECT OWNER, TYPE_NAME, 'TYPE', 'VALID' FROM temp.ALL_TYPES UNION ALL SELECT OWNER, OBJECT_NAME, OBJECT_TYPE, 'VALID' FROM temp.ALL_PACKAGE_OBJECTS;" +
       "CREATE TEMP VIEW USER_OBJECTS AS SELECT OBJECT_NAME, OBJECT_TYPE, STATUS FROM ALL_OBJECTS;" + // every object compiles in the stand-in
       "CREATE TEMP TABLE ALL_SEQUENCES (SEQUENCE_OWNER VARCHAR2(128), SEQUENCE_NAME VARCHAR2(128), INCREMENT_BY NUMBER, LAST_NUMBER NUMBER);" + // refilled when a query names it
@@ -236,26 +241,26 @@ namespace OracleServer
       "CREATE TEMP TABLE ALL_TYPE_ATTRS (OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128), ATTR_NAME VARCHAR2(128), ATTR_TYPE_OWNER VARCHAR2(128), ATTR_TYPE_NAME VARCHAR2(128), CHARACTER_SET_NAME VARCHAR2(44), ATTR_NO NUMBER);" +
       "CREATE TEMP TABLE ALL_ARGUMENTS (OWNER VARCHAR2(128), OBJECT_NAME VARCHAR2(128), PACKAGE_NAME VARCHAR2(128), OVERLOAD VARCHAR2(40), ARGUMENT_NAME VARCHAR2(128), POSITION NUMBER, SEQUENCE NUMBER, DATA_LEVEL NUMBER, " +
       "DATA_TYPE VARCHAR2(30), DEFAULTED VARCHAR2(1), IN_OUT VARCHAR2(9), DATA_LENGTH NUMBER, DATA_PRECISION NUMBER, DATA_SCALE NUMBER, TYPE_OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128));" +
-      "CREATE TEMP VIEW ALL_TABLES AS SELECT ORA_USER() OWNER, upper(name) TABLE_NAME, NULL TABLESPACE_NAME, 'NO' DROPPED FROM main.sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name NOT IN ('DUAL', 'ALL_QUEUE_TABLES', 'ALL_QUEUES');" +
+      "CREATE TEMP VIEW ALL_TABLES AS SELECT ORA_USER() OWNER, ORA_NAME(name, sql) TABLE_NAME, NULL TABLESPACE_NAME, 'NO' DROPPED FROM main.sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name NOT IN ('DUAL', 'ALL_QUEUE_TABLES', 'ALL_QUEUES');" +
       "CREATE TEMP VIEW USER_TABLES AS SELECT TABLE_NAME, TABLESPACE_NAME FROM ALL_TABLES;" +
-      "CREATE TEMP VIEW ALL_VIEWS AS SELECT ORA_USER() OWNER, upper(name) VIEW_NAME, sql TEXT FROM main.sqlite_master WHERE type = 'view';" +
+      "CREATE TEMP VIEW ALL_VIEWS AS SELECT ORA_USER() OWNER, ORA_NAME(name, sql) VIEW_NAME, sql TEXT FROM main.sqlite_master WHERE type = 'view';" +
       "CREATE TEMP VIEW USER_VIEWS AS SELECT VIEW_NAME, TEXT FROM ALL_VIEWS;" +
-      "CREATE TEMP VIEW ALL_TAB_COLUMNS AS SELECT ORA_USER() OWNER, upper(m.name) TABLE_NAME, upper(p.name) COLUMN_NAME, ORA_TYPE(p.type, 0) DATA_TYPE, " +
+      "CREATE TEMP VIEW ALL_TAB_COLUMNS AS SELECT ORA_USER() OWNER, ORA_NAME(m.name, m.sql) TABLE_NAME, ORA_NAME(p.name, m.sql) COLUMN_NAME, ORA_TYPE(p.type, 0) DATA_TYPE, " +
       "ORA_TYPE(p.type, 1) DATA_LENGTH, ORA_TYPE(p.type, 1) CHAR_LENGTH, ORA_TYPE(p.type, 2) DATA_PRECISION, ORA_TYPE(p.type, 3) DATA_SCALE, CASE WHEN p.\"notnull\" OR p.pk THEN 'N' ELSE 'Y' END NULLABLE, p.cid + 1 COLUMN_ID, p.dflt_value DATA_DEFAULT " +
       "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view') AND m.name NOT LIKE 'sqlite%' AND m.name <> 'DUAL';" +
       "CREATE TEMP VIEW USER_TAB_COLUMNS AS SELECT TABLE_NAME, COLUMN_NAME, DATA_TYPE, DATA_LENGTH, DATA_PRECISION, DATA_SCALE, NULLABLE, COLUMN_ID, DATA_DEFAULT FROM ALL_TAB_COLUMNS;" +
-      "CREATE TEMP VIEW ALL_CONSTRAINTS AS SELECT DISTINCT ORA_USER() OWNER, 'PK_' || upper(m.name) CONSTRAINT_NAME, 'P' CONSTRAINT_TYPE, upper(m.name) TABLE_NAME, 'ENABLED' STATUS, NULL R_OWNER, NULL R_CONSTRAINT_NAME, NULL DELETE_RULE " +
+      "CREATE TEMP VIEW ALL_CONSTRAINTS AS SELECT DISTINCT ORA_USER() OWNER, 'PK_' || ORA_NAME(m.name, m.sql) CONSTRAINT_NAME, 'P' CONSTRAINT_TYPE, ORA_NAME(m.name, m.sql) TABLE_NAME, 'ENABLED' STATUS, NULL R_OWNER, NULL R_CONSTRAINT_NAME, NULL DELETE_RULE " +
       "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0 " +
-      "UNION ALL SELECT ORA_USER(), 'FK_' || upper(m.name) || '_' || upper(f.\"from\"), 'R', upper(m.name), 'ENABLED', ORA_USER(), 'PK_' || upper(f.\"table\"), f.on_delete FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0;" +
+      "UNION ALL SELECT ORA_USER(), 'FK_' || ORA_NAME(m.name, m.sql) || '_' || ORA_NAME(f.\"from\", m.sql), 'R', ORA_NAME(m.name, m.sql), 'ENABLED', ORA_USER(), 'PK_' || ORA_NAME(f.\"table\", (SELECT x.sql FROM main.sqlite_master x WHERE x.name = f.\"table\" COLLATE NOCASE)), f.on_delete FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0;" +
       "CREATE TEMP VIEW USER_CONSTRAINTS AS SELECT * FROM ALL_CONSTRAINTS;" +
-      "CREATE TEMP VIEW ALL_CONS_COLUMNS AS SELECT ORA_USER() OWNER, 'PK_' || upper(m.name) CONSTRAINT_NAME, upper(m.name) TABLE_NAME, upper(p.name) COLUMN_NAME, p.pk POSITION " +
+      "CREATE TEMP VIEW ALL_CONS_COLUMNS AS SELECT ORA_USER() OWNER, 'PK_' || ORA_NAME(m.name, m.sql) CONSTRAINT_NAME, ORA_NAME(m.name, m.sql) TABLE_NAME, ORA_NAME(p.name, m.sql) COLUMN_NAME, p.pk POSITION " +
       "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0 " +
-      "UNION ALL SELECT ORA_USER(), 'FK_' || upper(m.name) || '_' || (SELECT upper(g.\"from\") FROM pragma_foreign_key_list(m.name) g WHERE g.id = f.id AND g.seq = 0), upper(m.name), upper(f.\"from\"), f.seq + 1 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table';" +
+      "UNION ALL SELECT ORA_USER(), 'FK_' || ORA_NAME(m.name, m.sql) || '_' || (SELECT ORA_NAME(g.\"from\", m.sql) FROM pragma_foreign_key_list(m.name) g WHERE g.id = f.id AND g.seq = 0), ORA_NAME(m.name, m.sql), ORA_NAME(f.\"from\", m.sql), f.seq + 1 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table';" +
       "CREATE TEMP VIEW USER_CONS_COLUMNS AS SELECT * FROM ALL_CONS_COLUMNS;" +
-      "CREATE TEMP VIEW ALL_INDEXES AS SELECT ORA_USER() OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || upper(m.name) ELSE upper(i.name) END INDEX_NAME, ORA_USER() TABLE_OWNER, upper(m.name) TABLE_NAME, CASE WHEN i.\"unique\" THEN 'UNIQUE' ELSE 'NONUNIQUE' END UNIQUENESS, 'NORMAL' INDEX_TYPE " +
+      "CREATE TEMP VIEW ALL_INDEXES AS SELECT ORA_USER() OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || ORA_NAME(m.name, m.sql) ELSE ORA_NAME(i.name, (SELECT x.sql FROM main.sqlite_master x WHERE x.name = i.name)) END INDEX_NAME, ORA_USER() TABLE_OWNER, ORA_NAME(m.name, m.sql) TABLE_NAME, CASE WHEN i.\"unique\" THEN 'UNIQUE' ELSE 'NONUNIQUE' END UNIQUENESS, 'NORMAL' INDEX_TYPE " +
       "FROM main.sqlite_master m JOIN pragma_index_list(m.name) i WHERE m.type = 'table';" +
       "CREATE TEMP VIEW USER_INDEXES AS SELECT * FROM ALL_INDEXES;" +
-      "CREATE TEMP VIEW ALL_IND_COLUMNS AS SELECT ORA_USER() INDEX_OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || upper(m.name) ELSE upper(i.name) END INDEX_NAME, ORA_USER() TABLE_OWNER, upper(m.name) TABLE_NAME, upper(c.name) COLUMN_NAME, c.seqno + 1 COLUMN_POSITION " +
+      "CREATE TEMP VIEW ALL_IND_COLUMNS AS SELECT ORA_USER() INDEX_OWNER, CASE WHEN i.origin = 'pk' THEN 'PK_' || ORA_NAME(m.name, m.sql) ELSE ORA_NAME(i.name, (SELECT x.sql FROM main.sqlite_master x WHERE x.name = i.name)) END INDEX_NAME, ORA_USER() TABLE_OWNER, ORA_NAME(m.name, m.sql) TABLE_NAME, ORA_NAME(c.name, m.sql) COLUMN_NAME, c.seqno + 1 COLUMN_POSITION " +
       "FROM main.sqlite_master m JOIN pragma_index_list(m.name) i JOIN pragma_index_info(i.name) c WHERE m.type = 'table';";
 
     private static bool SameValue(object a, object b)
@@ -371,6 +376,12 @@ namespace OracleServer
       }
     }
 
+    /// <summary>An identifier as the dictionary keeps it: a quoted one as written, others in upper case.</summary>
+    internal static string OraName(string token)
+    {
+      return token.StartsWith("\"") ? token.Trim('"') : token.ToUpperInvariant();
+    }
+
     private static string FirstWord(string sql)
     {
       Match m = Regex.Match(sql, @"^[\s(]*(\w+)");
@@ -415,7 +426,7 @@ namespace OracleServer
       if (word == "CREATE" || word == "DROP")
       {
         string instead = TypeDdl(sql);
-        if (instead == "" || instead == null && PackageDdl(sql)) return new Result();
+        if (instead == "" || instead == null && (PackageDdl(sql) || StoredCodeDdl(sql))) return new Result();
         if (instead != null) sql = instead;
       }
       sql = sql.TrimEnd(';', ' ', '\r', '\n', '\t', '/');
@@ -423,6 +434,7 @@ namespace OracleServer
       if (upper.Contains("ALL_ARGUMENTS") || upper.Contains("ALL_PROCEDURES")) RefreshArguments();
       if (upper.Contains("ALL_OBJECTS") || upper.Contains("USER_OBJECTS") || upper.Contains("ALL_PROCEDURES")) RefreshPackageObjects();
       if (upper.Contains("ALL_SEQUENCES")) RefreshSequences();
+      if (upper.Contains("ALL_TRIGGERS")) RefreshTriggers();
       switch (word)
       {
         case "COMMIT": Commit(); return new Result();
@@ -451,20 +463,25 @@ namespace OracleServer
           {
             Commit();
             long start = SequenceOption(seq.Groups[2].Value, "START WITH", 1), step = SequenceOption(seq.Groups[2].Value, "INCREMENT BY", 1);
-            engine.CreateSequence(seq.Groups[1].Value, start, step);
+            engine.CreateSequence(OraName(seq.Groups[1].Value), start, step);
             return new Result();
           }
           Match user = UserRe.Match(sql);
           if (user.Success) { engine.AddUser(user.Groups[1].Value, user.Groups[2].Value); return new Result(); }
           break;
         case "DROP":
-          Match drop = Regex.Match(sql, @"^DROP\s+SEQUENCE\s+(?:\w+\.)?(\w+)", RegexOptions.IgnoreCase);
-          if (drop.Success) { Commit(); engine.DropSequence(drop.Groups[1].Value); return new Result(); }
+          Match drop = Regex.Match(sql, @"^DROP\s+SEQUENCE\s+(?:(?:\w+|""[^""]+"")\s*\.\s*)?(\w+|""[^""]+"")", RegexOptions.IgnoreCase);
+          if (drop.Success) { Commit(); engine.DropSequence(OraName(drop.Groups[1].Value)); return new Result(); }
+          Match dropTable = Regex.Match(sql, @"^DROP\s+TABLE\s+(?:(?:\w+|""[^""]+"")\s*\.\s*)?(\w+|""[^""]+"")", RegexOptions.IgnoreCase);
+          if (dropTable.Success) engine.DropTriggersOn(OraName(dropTable.Groups[1].Value));
           sql = Regex.Replace(sql, @"\s+CASCADE\s+CONSTRAINTS|\s+PURGE", "", RegexOptions.IgnoreCase);
           break;
         case "SELECT":
           sql = Regex.Replace(sql, @"\s+FOR\s+UPDATE(\s+OF\s+.*?)?(\s+(NOWAIT|SKIP\s+LOCKED|WAIT\s+\d+))?$", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
           if (Regex.IsMatch(sql, @"\bCURSOR\s*\(", RegexOptions.IgnoreCase)) return RunWithCursors(sql, bindRows);
+          break;
+        case "INSERT":
+          sql = FireInsertTriggers(sql);
           break;
         case "TRUNCATE":
           sql = Regex.Replace(sql, @"^TRUNCATE\s+TABLE", "DELETE FROM", RegexOptions.IgnoreCase);
@@ -506,7 +523,7 @@ namespace OracleServer
         foreach (object[] seq in engine.Sequences())
         {
           cmd.Parameters.Clear();
-          cmd.Parameters.AddWithValue("@n", ((string)seq[0]).ToUpperInvariant());
+          cmd.Parameters.AddWithValue("@n", seq[0]);
           cmd.Parameters.AddWithValue("@i", seq[1]);
           cmd.Parameters.AddWithValue("@l", seq[2]);
           cmd.ExecuteNonQuery();
@@ -556,7 +573,7 @@ namespace OracleServer
         // N'text' (a national character literal) is text here.
         if (k + 1 < parts.Length) part = Regex.Replace(part, @"(?<![\w$#""])[Nn]$", "");
         string s = ExtractRe.Replace(part, m => "ORA_EXTRACT('" + m.Groups[1].Value.ToUpperInvariant() + "', ");
-        s = NextValRe.Replace(s, m => Rewrite(m.Groups[1].Value + "." + m.Groups[2].Value, m.Groups[2].Value.ToUpperInvariant() + "('" + m.Groups[1].Value.ToUpperInvariant() + "')"));
+        s = NextValRe.Replace(s, m => Rewrite(m.Groups[1].Value + "." + m.Groups[2].Value, m.Groups[2].Value.ToUpperInvariant() + "('" + OraName(m.Groups[1].Value) + "')"));
         s = SysdateRe.Replace(s, m => Rewrite(m.Value, m.Groups[1].Value.ToUpperInvariant() == "DATE" ? "datetime('now','localtime')" : "strftime('%Y-%m-%d %H:%M:%f','now','localtime')"));
         s = PrefixRe.Replace(s, m => engine.IsSchema(m.Groups[1].Value.Trim('"')) ? "" : m.Value);
         s = MinusRe.Replace(s, "EXCEPT");
@@ -627,12 +644,14 @@ namespace OracleServer
           try { declared[i] = reader.GetDataTypeName(i); } catch (InvalidOperationException) { declared[i] = ""; }
         }
         // The reader drops sizes ("number" for NUMBER(10,2)): take them from the base table.
+        bool[] computed = new bool[count];
         try
         {
           System.Data.DataTable schema = reader.GetSchemaTable();
           for (int i = 0; i < count && i < schema.Rows.Count; i++)
           {
             string table = schema.Rows[i]["BaseTableName"] as string, column = schema.Rows[i]["BaseColumnName"] as string;
+            computed[i] = string.IsNullOrEmpty(column);
             if (string.IsNullOrEmpty(table) || string.IsNullOrEmpty(column)) continue;
             using (SqliteCommand info = conn.CreateCommand())
             {
@@ -650,6 +669,10 @@ namespace OracleServer
         {
           object[] row = new object[count];
           for (int i = 0; i < count; i++) row[i] = reader.IsDBNull(i) ? null : reader.GetValue(i);
+          // SQLite adds, subtracts and multiplies in binary floating point: a computed NUMBER keeps
+          // the 15 significant digits that are exact in it (11.5 + 8.99 is 20.49, not 20.490000000000002).
+          for (int i = 0; i < count; i++)
+            if (computed[i] && row[i] is double && !double.IsNaN((double) row[i]) && Math.Abs((double) row[i]) < 7.9e28) row[i] = (double) (decimal) (double) row[i];
           result.Rows.Add(row);
         }
         result.Columns = new Column[count];
@@ -737,6 +760,7 @@ namespace OracleServer
           Match open = Regex.Match(statement, @"^OPEN\s+:(\w+)\s+FOR\s+(.+)$", options);
           Match loop = Regex.Match(statement, @"^FOR\s+(\w+)\s+IN\s*\((.*)\)\s*LOOP\b(.*)\bEND\s+LOOP$", options);
           Match ddl = Regex.Match(statement, @"^(?:SYS\s*\.\s*)?DBMS_UTILITY\s*\.\s*EXEC_DDL_STATEMENT\s*\((.*)\)$", options);
+          Match returning = Regex.Match(statement, @"^(INSERT\s+INTO\s+((?:(?:""[^""]+""|\w+)\s*\.\s*)?(?:""[^""]+""|\w+)).*?)\s+RETURNING\s+(.+?)\s+INTO\s+(:\w+(?:\s*,\s*:\w+)*)$", options);
           if (Regex.IsMatch(statement, @"^NULL$", RegexOptions.IgnoreCase)) continue;
           if (loop.Success)
           {
@@ -767,6 +791,14 @@ namespace OracleServer
             if (r.Rows.Count == 0) throw new OraException(1403, "no data found");
             string[] targets = assign.Success ? new[] { assign.Groups[1].Value.Substring(1) } : Regex.Split(into.Groups[2].Value.Replace(":", ""), @"\s*,\s*");
             for (int i = 0; i < targets.Length; i++) Assign(vars, outputs, targets[i].Trim(), i < r.Rows[0].Length ? r.Rows[0][i] : null);
+          }
+          else if (returning.Success)
+          {
+            // INSERT ... RETURNING exprs INTO targets: the inserted row's values (ROWID is SQLite's rowid).
+            sqlRowCount = RunWith(returning.Groups[1].Value, vars).RowCount;
+            Result r = RunWith("SELECT " + returning.Groups[3].Value + " FROM " + returning.Groups[2].Value + " WHERE ROWID = last_insert_rowid()", vars);
+            string[] targets = Regex.Split(returning.Groups[4].Value.Replace(":", ""), @"\s*,\s*");
+            for (int i = 0; i < targets.Length; i++) Assign(vars, outputs, targets[i].Trim(), r.Rows.Count > 0 && i < r.Rows[0].Length ? r.Rows[0][i] : null);
           }
           else if (!TryCall(statement, vars, outputs, out called)) sqlRowCount = RunWith(statement, vars).RowCount;
         }
@@ -965,6 +997,15 @@ namespace OracleServer
           byte[] raw = value as byte[];
           return raw != null ? raw : Encoding.UTF8.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
       }
+    }
+
+    /// <summary>A SQLite value as the NUMBER it stands for (text that is no number counts 0, as SQLite's own SUM takes it).</summary>
+    public static decimal ToNumber(object value)
+    {
+      decimal d;
+      if (value is long) return (long) value;
+      if (value is double) return ToDecimal((double) value);
+      return decimal.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : 0;
     }
 
     private static decimal ToDecimal(double value)

@@ -70,6 +70,64 @@ namespace Security.Tests.P004
       }
     }
 
+    // EF6's default key: an int identity, filled by the sequence and BEFORE INSERT trigger that the
+    // migration creates; SaveChanges reads each generated key back.
+    public class Note
+    {
+      public int Id { get; set; }
+      [MaxLength(40)]
+      public string Title { get; set; }
+    }
+
+    public class Notebook : DbContext
+    {
+      public Notebook(System.Data.Common.DbConnection connection) : base(connection, true) { }
+      public DbSet<Note> Notes { get; set; }
+    }
+
+    public class IdentityApplication : MarshalByRefObject
+    {
+      public string[] Run(string connectionString)
+      {
+        DbConfiguration.SetConfiguration(new OracleEntityProviderServicesConfiguration());
+        OracleEntityProviderConfig.Instance.Workarounds.IgnoreDboSchemaName = true;
+        var configuration = new DbMigrationsConfiguration { ContextType = typeof(Notebook), ContextKey = "Notebook", AutomaticMigrationsEnabled = true,
+          MigrationsAssembly = typeof(Notebook).Assembly, MigrationsNamespace = typeof(Notebook).FullName };
+        string[] scripts = new string[2];
+        for (int i = 0; i < 2; i++)
+        {
+          scripts[i] = new System.Data.Entity.Migrations.Infrastructure.MigratorScriptingDecorator(new DbMigrator(configuration, new Notebook(new OracleConnection(connectionString)))).ScriptUpdate(null, null);
+          new DbMigrator(configuration, new Notebook(new OracleConnection(connectionString))).Update();
+        }
+        Database.SetInitializer<Notebook>(null);
+        using (var notebook = new Notebook(new OracleConnection(connectionString)))
+        {
+          var notes = new[] { new Note { Title = "a" }, new Note { Title = "b" }, new Note { Title = "c" } };
+          notebook.Notes.AddRange(notes);
+          notebook.SaveChanges();
+          return new[] { scripts[0], scripts[1], string.Join(",", notes.Select(n => n.Id + n.Title)) };
+        }
+      }
+    }
+
+    [Fact]
+    public void IdentityKeysComeFromTheSequenceAndASecondUpdateScriptsNothing()
+    {
+      AppDomain domain = AppDomain.CreateDomain("ef6-identity", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        var application = (IdentityApplication)domain.CreateInstanceAndUnwrap(typeof(IdentityApplication).Assembly.FullName, typeof(IdentityApplication).FullName);
+        string[] result = application.Run(server.ConnectionString());
+        Assert.Contains("CREATE OR REPLACE TRIGGER \"Notes_INS_TRG\"", result[0]);
+        Assert.Equal("", result[1].Trim());
+        Assert.Equal("1a,2b,3c", result[2]);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+    }
+
     [Fact]
     public void UpdateDatabaseScriptCreatesTablesAndHistory()
     {

@@ -231,6 +231,14 @@ namespace Security.Tests.P015
         connection.Open();
         new OracleScript("CREATE TABLE T_SCRIPT (A NUMBER);\nINSERT INTO T_SCRIPT VALUES (1);\nBEGIN\n  INSERT INTO T_SCRIPT VALUES (2);\nEND;\n/\nUPDATE T_SCRIPT SET A = A * 10;\n", connection).Execute();
         Assert.Equal(30m, new OracleCommand("SELECT SUM(A) FROM T_SCRIPT", connection).ExecuteScalar());
+        // NUMBER arithmetic is decimal: no binary floating-point remainders.
+        new OracleScript("INSERT INTO T_SCRIPT VALUES (11.5);\nINSERT INTO T_SCRIPT VALUES (8.99);\n", connection).Execute();
+        Assert.Equal(20.49m, new OracleCommand("SELECT SUM(A) FROM T_SCRIPT WHERE A NOT IN (10, 20)", connection).ExecuteScalar());
+        using (OracleDataReader reader = new OracleCommand("SELECT 11.5 + 8.99, 0.1 * 3 FROM DUAL", connection).ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal(new object[] { 20.49m, 0.3m }, new[] { reader[0], reader[1] });
+        }
       }
     }
 
