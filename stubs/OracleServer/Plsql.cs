@@ -230,22 +230,30 @@ namespace OracleServer
       return new object[] { TypePart(upper, 0), TypePart(upper, 1), TypePart(upper, 2), TypePart(upper, 3) };
     }
 
-    /// <summary>Fills this session's package rows of ALL_OBJECTS: PACKAGE, and PACKAGE BODY once it has one.</summary>
+    /// <summary>
+    /// Fills this session's rows of ALL_OBJECTS that the engine keeps: PACKAGE, and PACKAGE BODY once
+    /// it has one; standalone PROCEDURE and FUNCTION; TRIGGER.
+    /// </summary>
     private void RefreshPackageObjects()
     {
       Exec("DELETE FROM temp.ALL_PACKAGE_OBJECTS");
+      List<string[]> objects = new List<string[]>();
+      foreach (StoredPackage package in engine.Packages())
+        foreach (string type in package.Body != null ? new[] { "PACKAGE", "PACKAGE BODY" } : new[] { "PACKAGE" })
+          objects.Add(new[] { package.Owner.ToUpperInvariant(), package.Name.ToUpperInvariant(), type });
+      foreach (StoredRoutine routine in engine.Routines()) objects.Add(new[] { routine.Owner, routine.Name, routine.Type });
+      foreach (StoredTrigger trigger in engine.Triggers()) objects.Add(new[] { trigger.Owner, trigger.Name, "TRIGGER" });
       using (Microsoft.Data.Sqlite.SqliteCommand cmd = conn.CreateCommand())
       {
         cmd.CommandText = "INSERT INTO temp.ALL_PACKAGE_OBJECTS VALUES (@o, @n, @t)";
-        foreach (StoredPackage package in engine.Packages())
-          foreach (string type in package.Body != null ? new[] { "PACKAGE", "PACKAGE BODY" } : new[] { "PACKAGE" })
-          {
-            cmd.Parameters.Clear();
-            cmd.Parameters.AddWithValue("@o", package.Owner.ToUpperInvariant());
-            cmd.Parameters.AddWithValue("@n", package.Name.ToUpperInvariant());
-            cmd.Parameters.AddWithValue("@t", type);
-            cmd.ExecuteNonQuery();
-          }
+        foreach (string[] o in objects)
+        {
+          cmd.Parameters.Clear();
+          cmd.Parameters.AddWithValue("@o", o[0]);
+          cmd.Parameters.AddWithValue("@n", o[1]);
+          cmd.Parameters.AddWithValue("@t", o[2]);
+          cmd.ExecuteNonQuery();
+        }
       }
     }
 

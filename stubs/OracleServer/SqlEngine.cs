@@ -227,12 +227,13 @@ namespace OracleServer
     private const string Dictionary =
       "CREATE TEMP VIEW SESSION_PRIVS AS SELECT 'CREATE SESSION' PRIVILEGE;" + // a logged-on session; the stand-in grants nothing else
       "CREATE TEMP TABLE ALL_TAB_PRIVS (GRANTEE VARCHAR2(128), TABLE_SCHEMA VARCHAR2(128), TABLE_NAME VARCHAR2(128), PRIVILEGE VARCHAR2(40));" +
-      "CREATE TEMP TABLE ALL_PACKAGE_OBJECTS (OWNER VARCHAR2(128), OBJECT_NAME VARCHAR2(128), OBJECT_TYPE VARCHAR2(23));" + // refilled when a query names ALL_OBJECTS
+      "CREATE TEMP TABLE ALL_PACKAGE_OBJECTS (OWNER VARCHAR2(128), OBJECT_NAME VARCHAR2(128), OBJECT_TYPE VARCHAR2(23));" + // the engine's objects, refilled when a query names ALL_OBJECTS
       "CREATE TEMP VIEW ALL_OBJECTS AS SELECT ORA_USER() OWNER, ORA_NAME(name, sql) OBJECT_NAME, upper(type) OBJECT_TYPE, 'VALID' STATUS FROM main.sqlite_master " +
       "UNION ALL SELECT OWNER, TYPE_NAME, 'TYPE', 'VALID' FROM temp.ALL_TYPES UNION ALL SELECT OWNER, OBJECT_NAME, OBJECT_TYPE, 'VALID' FROM temp.ALL_PACKAGE_OBJECTS;" +
       "CREATE TEMP VIEW USER_OBJECTS AS SELECT OBJECT_NAME, OBJECT_TYPE, STATUS FROM ALL_OBJECTS;" + // every object compiles in the stand-in
       "CREATE TEMP TABLE ALL_SEQUENCES (SEQUENCE_OWNER VARCHAR2(128), SEQUENCE_NAME VARCHAR2(128), INCREMENT_BY NUMBER, LAST_NUMBER NUMBER);" + // refilled when a query names it
       "CREATE TEMP TABLE ALL_TRIGGERS (OWNER VARCHAR2(128), TRIGGER_NAME VARCHAR2(128), TRIGGER_TYPE VARCHAR2(16), TRIGGERING_EVENT VARCHAR2(227), TABLE_OWNER VARCHAR2(128), TABLE_NAME VARCHAR2(128), STATUS VARCHAR2(8));" +
+      "CREATE TEMP TABLE ALL_SOURCE (OWNER VARCHAR2(128), NAME VARCHAR2(128), TYPE VARCHAR2(12), LINE NUMBER, TEXT VARCHAR2(4000));" +
       "CREATE TEMP VIEW ALL_PROCEDURES AS SELECT OWNER, OBJECT_NAME, NULL PROCEDURE_NAME, OBJECT_TYPE FROM ALL_OBJECTS WHERE OBJECT_TYPE IN ('PROCEDURE', 'FUNCTION', 'PACKAGE') " +
       "UNION SELECT OWNER, PACKAGE_NAME, OBJECT_NAME, 'PACKAGE' FROM temp.ALL_ARGUMENTS WHERE PACKAGE_NAME IS NOT NULL;" + // the arguments are refilled when a query names it
       "CREATE TEMP TABLE ALL_TAB_IDENTITY_COLS (OWNER VARCHAR2(128), TABLE_NAME VARCHAR2(128), COLUMN_NAME VARCHAR2(128), GENERATION_TYPE VARCHAR2(10));" +
@@ -435,6 +436,7 @@ namespace OracleServer
       if (upper.Contains("ALL_OBJECTS") || upper.Contains("USER_OBJECTS") || upper.Contains("ALL_PROCEDURES")) RefreshPackageObjects();
       if (upper.Contains("ALL_SEQUENCES")) RefreshSequences();
       if (upper.Contains("ALL_TRIGGERS")) RefreshTriggers();
+      if (upper.Contains("ALL_SOURCE")) RefreshSource();
       switch (word)
       {
         case "COMMIT": Commit(); return new Result();
@@ -671,6 +673,9 @@ namespace OracleServer
           for (int i = 0; i < count; i++) row[i] = reader.IsDBNull(i) ? null : reader.GetValue(i);
           // SQLite adds, subtracts and multiplies in binary floating point: a computed NUMBER keeps
           // the 15 significant digits that are exact in it (11.5 + 8.99 is 20.49, not 20.490000000000002).
+          // A RAW column keeps a hex literal written into it as text; Oracle converts it (HEXTORAW).
+          for (int i = 0; i < count; i++)
+            if (row[i] is string && declared[i] != null && declared[i].StartsWith("RAW", StringComparison.OrdinalIgnoreCase) && Regex.IsMatch((string) row[i], "^([0-9A-Fa-f]{2})+$")) row[i] = HexToRaw((string) row[i]);
           for (int i = 0; i < count; i++)
             if (computed[i] && row[i] is double && !double.IsNaN((double) row[i]) && Math.Abs((double) row[i]) < 7.9e28) row[i] = (double) (decimal) (double) row[i];
           result.Rows.Add(row);

@@ -1,8 +1,9 @@
-// Stand-in for the Oracle server (part of stubs/OracleServer): triggers (CREATE [OR REPLACE]
-// TRIGGER, DROP TRIGGER, ALL_TRIGGERS; a table's triggers go with it). A BEFORE INSERT ... FOR EACH
-// ROW trigger whose body only sets :NEW columns (SELECT expr INTO :NEW.col FROM DUAL; or
+// Stand-in for the Oracle server (part of stubs/OracleServer): triggers and standalone procedures
+// and functions (CREATE [OR REPLACE] TRIGGER|PROCEDURE|FUNCTION, DROP, ALL_TRIGGERS, ALL_OBJECTS and
+// their text in ALL_SOURCE; a table's triggers go with it). A BEFORE INSERT ... FOR EACH ROW
+// trigger whose body only sets :NEW columns (SELECT expr INTO :NEW.col FROM DUAL; or
 // :NEW.col := expr;) runs on each INSERT ... VALUES into its table: the row takes those values.
-// Other triggers are kept and listed with their text, not run.
+// Other triggers and the routines are kept and listed, not run.
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -17,9 +18,38 @@ namespace OracleServer
     public List<KeyValuePair<string, string>> Sets;
   }
 
+  /// <summary>A standalone procedure or function: its type (PROCEDURE, FUNCTION) and text.</summary>
+  internal sealed class StoredRoutine
+  {
+    public string Owner, Name, Type, Text;
+  }
+
   public sealed partial class SqlEngine
   {
     private readonly Dictionary<string, StoredTrigger> triggers = new Dictionary<string, StoredTrigger>(StringComparer.OrdinalIgnoreCase);
+    private readonly Dictionary<string, StoredRoutine> routines = new Dictionary<string, StoredRoutine>(StringComparer.OrdinalIgnoreCase);
+
+    internal void StoreRoutine(StoredRoutine routine, bool replace)
+    {
+      lock (routines)
+      {
+        StoredRoutine old;
+        if (routines.TryGetValue(routine.Name, out old) && (!replace || old.Type != routine.Type)) throw new OraException(955, "name is already used by an existing object");
+        routines[routine.Name] = routine;
+      }
+    }
+
+    internal void DropRoutine(string type, string name)
+    {
+      lock (routines)
+      {
+        StoredRoutine old;
+        if (!routines.TryGetValue(name, out old) || old.Type != type) throw new OraException(4043, "object " + name + " does not exist");
+        routines.Remove(name);
+      }
+    }
+
+    internal List<StoredRoutine> Routines() { lock (routines) return new List<StoredRoutine>(routines.Values); }
 
     internal void StoreTrigger(StoredTrigger trigger, bool replace)
     {
@@ -77,10 +107,19 @@ namespace OracleServer
         engine.StoreTrigger(trigger, m.Groups[1].Success);
         return true;
       }
-      m = Regex.Match(sql, @"^DROP\s+TRIGGER\s+" + QualifiedName + @"\s*;?$", RegexOptions.IgnoreCase);
+      m = Regex.Match(sql, @"^CREATE\s+(OR\s+REPLACE\s+)?(PROCEDURE|FUNCTION)\s+" + QualifiedName + @"(?=[\s(]).*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+      if (m.Success)
+      {
+        Commit();
+        engine.StoreRoutine(new StoredRoutine { Owner = User.ToUpperInvariant(), Name = OraName(m.Groups[4].Value), Type = m.Groups[2].Value.ToUpperInvariant(),
+          Text = Regex.Replace(sql, @"^CREATE\s+(OR\s+REPLACE\s+)?", "", RegexOptions.IgnoreCase) }, m.Groups[1].Success);
+        return true;
+      }
+      m = Regex.Match(sql, @"^DROP\s+(TRIGGER|PROCEDURE|FUNCTION)\s+" + QualifiedName + @"\s*;?$", RegexOptions.IgnoreCase);
       if (!m.Success) return false;
       Commit();
-      engine.DropTrigger(OraName(m.Groups[2].Value));
+      if (m.Groups[1].Value.ToUpperInvariant() == "TRIGGER") engine.DropTrigger(OraName(m.Groups[3].Value));
+      else engine.DropRoutine(m.Groups[1].Value.ToUpperInvariant(), OraName(m.Groups[3].Value));
       return true;
     }
 
@@ -136,6 +175,33 @@ namespace OracleServer
           else values[i] = values[i].Contains(":") ? "(CASE WHEN (" + values[i] + ") IS NULL THEN " + value + " ELSE " + value + " END)" : value;
         }
       return "INSERT INTO " + m.Groups[1].Value + " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")";
+    }
+
+    /// <summary>Fills ALL_SOURCE: each line of the routines' and triggers' text.</summary>
+    private void RefreshSource()
+    {
+      Exec("DELETE FROM temp.ALL_SOURCE");
+      List<string[]> objects = new List<string[]>();
+      foreach (StoredRoutine r in engine.Routines()) objects.Add(new[] { r.Owner, r.Name, r.Type, r.Text });
+      foreach (StoredTrigger t in engine.Triggers()) objects.Add(new[] { t.Owner, t.Name, "TRIGGER", t.Text });
+      using (SqliteCommand cmd = conn.CreateCommand())
+      {
+        cmd.CommandText = "INSERT INTO temp.ALL_SOURCE VALUES (@o, @n, @t, @l, @x)";
+        foreach (string[] o in objects)
+        {
+          string[] lines = o[3].Replace("\r\n", "\n").Split('\n');
+          for (int i = 0; i < lines.Length; i++)
+          {
+            cmd.Parameters.Clear();
+            cmd.Parameters.AddWithValue("@o", o[0]);
+            cmd.Parameters.AddWithValue("@n", o[1]);
+            cmd.Parameters.AddWithValue("@t", o[2]);
+            cmd.Parameters.AddWithValue("@l", i + 1);
+            cmd.Parameters.AddWithValue("@x", lines[i] + (i + 1 < lines.Length ? "\n" : ""));
+            cmd.ExecuteNonQuery();
+          }
+        }
+      }
     }
 
     private void RefreshTriggers()
