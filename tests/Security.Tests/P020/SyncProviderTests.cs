@@ -1,7 +1,7 @@
 using System;
 using Devart.Data.Oracle;
 using Devart.Data.Oracle.Synchronization;
-using Devart.Data.Synchronization;
+using Microsoft.Synchronization.Data;
 using Security.Tests.P015;
 using Xunit;
 
@@ -21,22 +21,16 @@ namespace Security.Tests.P020
 			using (var connection = new OracleConnection(server.ConnectionString()))
 			{
 				connection.Open();
-				var store = new OracleSyncScopeProvisioning(connection).syncConnection;
-				store.CreateObject(SyncObjectType.ScopeInfo);
-				// The entry as provisioning writes it (the stand-in server keeps a hex literal in a RAW
-				// column as text, so the id goes in as a RAW bind).
-				Guid scopeId = Guid.NewGuid();
-				using (var insert = new OracleCommand("INSERT INTO \"SCOTT\".\"scope_info\" (scope_id, sync_scope_name, scope_timestamp) VALUES (:id, :name, 42)", connection))
-				{
-					insert.Parameters.Add("id", OracleDbType.Raw).Value = scopeId.ToByteArray();
-					insert.Parameters.Add("name", OracleDbType.VarChar).Value = "orders";
-					insert.ExecuteNonQuery();
-				}
+				new OracleCommand("CREATE TABLE ITEMS (ID NUMBER(10) PRIMARY KEY, NAME VARCHAR2(40))", connection).ExecuteNonQuery();
+				var scope = new DbSyncScopeDescription("orders");
+				scope.Tables.Add(OracleSyncDescriptionBuilder.GetDescriptionForTable("ITEMS", connection));
+				new OracleSyncScopeProvisioning(connection, scope).Apply();
+				Guid scopeId = new Guid((byte[])new OracleCommand("SELECT scope_id FROM \"scope_info\" WHERE sync_scope_name = 'orders'", connection).ExecuteScalar());
 
 				var provider = new OracleSyncProvider("orders", connection);
 				Assert.True(provider.ReadScopeInfo());
 				Assert.Equal(scopeId, provider.ScopeId);
-				Assert.Equal(42, provider.ScopeTimestamp);
+				Assert.Equal(0, provider.ScopeTimestamp);
 				Assert.Null(provider.ScopeKnowledge);
 				Assert.False(new OracleSyncProvider("returns", connection).ReadScopeInfo());
 			}
