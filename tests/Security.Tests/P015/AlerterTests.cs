@@ -78,7 +78,8 @@ namespace Security.Tests.P015
         alerter.Running = false;
         Assert.True(stopped.WaitOne(10000));
         Assert.Null(error);
-        Assert.False(alerter.Running);
+        // Stopped is raised just before the wait loop clears its flags.
+        Assert.True(SpinWait.SpinUntil(() => !alerter.Running, 5000));
         OracleAlerter once = new OracleAlerter(signaling, "ORDERS") { WaitTimeout = 1 };
         Assert.Null(once.WaitForAlert());
       }
