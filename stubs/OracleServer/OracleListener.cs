@@ -575,7 +575,7 @@ namespace OracleServer
         if (!IsOut(result, i)) continue;
         object value = result.Vars[result.Binds[i]];
         Result rows = value as Result;
-        if (rows != null)
+        if (rows != null || bindTypes[i] == 102)
           CursorValue(rows);
         else
           output.Clr(national[i] && value != null ? Encoding.BigEndianUnicode.GetBytes(Convert.ToString(value)) : OraValue.Encode(value, bindTypes[i]));
@@ -584,14 +584,18 @@ namespace OracleServer
       }
     }
 
-    /// <summary>A REF CURSOR value (an out bind or a CURSOR() column): a byte 1, the cursor's description and its new id.</summary>
+    /// <summary>A REF CURSOR value (an out bind or a CURSOR() column): a byte 1, the cursor's description and its new id; a cursor never opened (null) has no columns and id 0.</summary>
     private void CursorValue(Result rows)
     {
-      int id = NewCursor();
-      cursors[id].Result = rows;
-      cursors[id].Described = true;
+      int id = 0;
+      if (rows != null)
+      {
+        id = NewCursor();
+        cursors[id].Result = rows;
+        cursors[id].Described = true;
+      }
       output.Byte(1);
-      DescribeBody(rows.Columns);
+      DescribeBody(rows != null ? rows.Columns : new Column[0]);
       output.UB2(id);
     }
 

@@ -415,6 +415,9 @@ namespace OracleServer
     {
       object value;
       if (TryCall(expression, vars, new HashSet<string>(), out value)) return value;
+      // A cursor variable (RETURN c) is its opened cursor, not a value SQLite can select.
+      Match name = Regex.Match(BindLocals(expression, vars), @"^\s*:(\w+)\s*$");
+      if (name.Success && vars.TryGetValue(name.Groups[1].Value, out value) && value is Result) return value;
       Result r = RunWith("SELECT " + BindLocals(expression, vars) + " FROM DUAL", vars);
       return r.Rows.Count > 0 ? r.Rows[0][0] : null;
     }

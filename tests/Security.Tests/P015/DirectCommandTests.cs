@@ -159,6 +159,48 @@ namespace Security.Tests.P015
     }
 
     [Fact]
+    public void RefCursorOutParametersAreOracleCursorsAndANullCursorIsDBNull()
+    {
+      using (OracleConnection connection = Open("T_CUR"))
+      {
+        new OracleCommand("INSERT INTO T_CUR (ID, NAME) VALUES (1, 'one')", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO T_CUR (ID, NAME) VALUES (2, 'two')", connection).ExecuteNonQuery();
+        new OracleCommand(@"CREATE OR REPLACE PACKAGE CUR_PKG AS
+  PROCEDURE GET_BOTH(P_ID IN NUMBER, P_ALL OUT SYS_REFCURSOR, P_ONE OUT SYS_REFCURSOR, P_NONE OUT SYS_REFCURSOR);
+END CUR_PKG;", connection).ExecuteNonQuery();
+        new OracleCommand(@"CREATE OR REPLACE PACKAGE BODY CUR_PKG AS
+  PROCEDURE GET_BOTH(P_ID IN NUMBER, P_ALL OUT SYS_REFCURSOR, P_ONE OUT SYS_REFCURSOR, P_NONE OUT SYS_REFCURSOR) IS
+  BEGIN
+    OPEN P_ALL FOR SELECT ID, NAME FROM T_CUR ORDER BY ID;
+    OPEN P_ONE FOR SELECT NAME FROM T_CUR WHERE ID = P_ID;
+  END;
+END CUR_PKG;", connection).ExecuteNonQuery();
+        var call = new OracleCommand("CUR_PKG.GET_BOTH", connection) { CommandType = CommandType.StoredProcedure };
+        call.Parameters.Add(new OracleParameter("P_ID", 2));
+        foreach (string name in new[] { "P_ALL", "P_ONE", "P_NONE" })
+          call.Parameters.Add(new OracleParameter(name, OracleDbType.Cursor) { Direction = ParameterDirection.Output });
+        call.ExecuteNonQuery();
+
+        Assert.Equal(DBNull.Value, call.Parameters["P_NONE"].Value);
+        // The second cursor is read first: each value reads its own cursor.
+        using (OracleDataReader one = ((OracleCursor)call.Parameters["P_ONE"].Value).GetDataReader())
+        {
+          Assert.True(one.Read());
+          Assert.Equal("two", one.GetString(0));
+          Assert.False(one.Read());
+        }
+        using (OracleDataReader all = ((OracleCursor)call.Parameters["P_ALL"].Value).GetDataReader())
+        {
+          Assert.True(all.Read());
+          Assert.Equal(1, all.GetInt32(0));
+          Assert.True(all.Read());
+          Assert.Equal("two", all.GetString(1));
+          Assert.False(all.Read());
+        }
+      }
+    }
+
+    [Fact]
     public void TransactionsRollBackAndCommitWhileOtherStatementsCommitAsTheyRun()
     {
       using (OracleConnection connection = Open("T_TX"))

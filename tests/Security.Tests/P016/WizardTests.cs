@@ -218,9 +218,19 @@ namespace Security.Tests.P016
     [Fact]
     public void PackageWizardWritesTheTypedPackageClassAndPutsThePackageOnTheForm()
     {
-      Execute(@"CREATE OR REPLACE PACKAGE WIZ_PKG AS
+      Execute("CREATE TABLE WIZ_EMP (EMPNO NUMBER(4), ENAME VARCHAR2(10), DEPTNO NUMBER(2))",
+        "INSERT INTO WIZ_EMP VALUES (7782, 'CLARK', 10)", "INSERT INTO WIZ_EMP VALUES (7369, 'SMITH', 20)",
+        @"CREATE OR REPLACE PACKAGE WIZ_PKG AS
   FUNCTION ADD_ONE(P_VALUE IN NUMBER, P_NOTE IN OUT VARCHAR2) RETURN NUMBER;
   PROCEDURE GET_TOTAL(P_DEPTNO IN NUMBER, P_TOTAL OUT NUMBER);
+  PROCEDURE GET_EMPS(P_DEPTNO IN NUMBER, P_IN OUT SYS_REFCURSOR, P_OTHERS OUT SYS_REFCURSOR);
+END WIZ_PKG;",
+        @"CREATE OR REPLACE PACKAGE BODY WIZ_PKG AS
+  PROCEDURE GET_EMPS(P_DEPTNO IN NUMBER, P_IN OUT SYS_REFCURSOR, P_OTHERS OUT SYS_REFCURSOR) IS
+  BEGIN
+    OPEN P_IN FOR SELECT ENAME FROM WIZ_EMP WHERE DEPTNO = P_DEPTNO;
+    OPEN P_OTHERS FOR SELECT ENAME FROM WIZ_EMP WHERE DEPTNO <> P_DEPTNO;
+  END;
 END WIZ_PKG;");
       PackageWizard wizard = new PackageWizard();
       wizard.GetConnection().ConnectionString = server.ConnectionString();
@@ -261,6 +271,34 @@ END WIZ_PKG;");
       Assert.Contains("public decimal AddOne(decimal pValue, ref string pNote)", code);
       Assert.Contains("public void GetTotal(decimal pDeptno, out decimal pTotal)", code);
       Assert.Contains("this.CallWithParameters(\"ADD_ONE\", parameters);", code);
+      Assert.Contains("public void GetEmps(decimal pDeptno, out Devart.Data.Oracle.OracleCursor pIn, out Devart.Data.Oracle.OracleCursor pOthers)", code);
+
+      // OraclePackage is internal: the class builds in an assembly that Devart.Data.Oracle lets in
+      // (InternalsVisibleTo Devart.Data.Oracle.Design), and its cursor method hands back the rows.
+      string output = Path.Combine(dir, "Devart.Data.Oracle.Design.dll");
+      System.CodeDom.Compiler.CompilerResults built = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+        new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll", "System.Data.dll", typeof(OracleConnection).Assembly.Location }, output), code);
+      Assert.Empty(built.Errors.Cast<System.CodeDom.Compiler.CompilerError>().Where(e => !e.IsWarning).Select(e => e.ErrorText));
+      Type wizPkg = System.Reflection.Assembly.Load(File.ReadAllBytes(output)).GetType("Shop.WizPkg");
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      using (OraclePackage typed = (OraclePackage)Activator.CreateInstance(wizPkg))
+      {
+        connection.Open();
+        typed.Connection = connection;
+        object[] args = { 10m, null, null };
+        wizPkg.GetMethod("GetEmps").Invoke(typed, args);
+        Assert.Equal(new[] { "CLARK" }, Names((OracleCursor)args[1]));
+        Assert.Equal(new[] { "SMITH" }, Names((OracleCursor)args[2]));
+      }
+    }
+
+    static List<string> Names(OracleCursor cursor)
+    {
+      List<string> names = new List<string>();
+      using (OracleDataReader reader = cursor.GetDataReader())
+        while (reader.Read())
+          names.Add(reader.GetString(0));
+      return names;
     }
   }
 }

@@ -10,8 +10,8 @@ namespace Devart.Data.Oracle
   /// One OracleCommand run by the direct client (OracleConnectionCore.Execute): the statement
   /// (OracleStatement) with the command's parameters in its bind buffer, then, for a query, its
   /// rows fetched FetchSize at a time into the define buffer and read from there. Out parameters
-  /// get their values back after the execute; the rows of a REF CURSOR out parameter are the
-  /// reader's next result.
+  /// get their values back after the execute; a REF CURSOR out parameter's value is an
+  /// OracleCursor, whose rows are also the reader's next result.
   /// Buffers hold a row after the other: each column's value slot, its indicator (2 bytes,
   /// -1 for NULL) and its length (2 bytes), at the offsets BindParameterInfo names.
   /// </summary>
@@ -35,6 +35,10 @@ namespace Devart.Data.Oracle
     private int rowIndex;
     private bool more;
     private int recordsAffected = -1;
+    // The current statement is an OracleCursor's, and whether this reader fetched from it: one
+    // it left unread stays open for the OracleCursor.
+    private bool shared;
+    private bool fetched;
     private readonly string commandText;
     // The connection's NumberMappings, and the .NET type each NUMBER column is read as by them (null: decimal).
     private readonly OracleNumberMappingCollection numberMappings;
@@ -88,11 +92,12 @@ namespace Devart.Data.Oracle
       }
     }
 
-    /// <summary>The rows of a cursor the server opened for a CURSOR() column.</summary>
-    private OracleStatementResult(OracleConnectionCore connection, StringValue cursor, OracleNumberMappingCollection numberMappings)
+    /// <summary>The rows of a cursor the server opened for a CURSOR() column or a REF CURSOR parameter.</summary>
+    internal OracleStatementResult(OracleConnectionCore connection, StringValue cursor, OracleConnection owner)
     {
       this.connection = connection;
-      this.numberMappings = numberMappings;
+      this.owner = owner;
+      numberMappings = owner != null ? owner.NumberMappings : null;
       fetchSize = DefaultFetchSize;
       pending.Enqueue(cursor);
       NextResult();
@@ -341,7 +346,8 @@ namespace Devart.Data.Oracle
             parameter.Value = DBNull.Value;
           else
           {
-            pending.Enqueue(new OracleStatement(connection, cursor, 3, RowDescriptor.Kind2));
+            parameter.Value = new OracleCursor(connection, cursor, owner);
+            pending.Enqueue(parameter.Value);
           }
           continue;
         }
@@ -549,6 +555,7 @@ namespace Devart.Data.Oracle
       {
         if (!more)
           return false;
+        fetched = true;
         more = statement.FetchRows(fetchSize);
         rowsInBuffer = statement.GetLastRowId();
         rowIndex = 0;
@@ -565,7 +572,7 @@ namespace Devart.Data.Oracle
         }
         // A CURSOR() column's value is a reader over the cursor the server opened for the row.
         if (values[i] != null && columns[i].TypeCode == 102)
-          values[i] = new OracleDataReader(new OracleStatementResult(connection, new OracleStatement(connection, (short)(rows[columns[i].Offset + rowIndex * rowSize] | (rows[columns[i].Offset + rowIndex * rowSize + 1] << 8)), 3, RowDescriptor.Kind2), numberMappings), null, CommandBehavior.Default);
+          values[i] = new OracleDataReader(new OracleStatementResult(connection, new OracleStatement(connection, (short)(rows[columns[i].Offset + rowIndex * rowSize] | (rows[columns[i].Offset + rowIndex * rowSize + 1] << 8)), 3, RowDescriptor.Kind2), owner), null, CommandBehavior.Default);
         if (values[i] != null && numberTypes[i] != null)
           values[i] = numberTypes[i] == typeof(bool) ? (decimal)values[i] != 0 : Convert.ChangeType(values[i], numberTypes[i], System.Globalization.CultureInfo.InvariantCulture);
       }
@@ -579,7 +586,10 @@ namespace Devart.Data.Oracle
       columns = null;
       if (pending.Count == 0)
         return false;
-      statement = (StringValue)pending.Dequeue();
+      object next = pending.Dequeue();
+      shared = next is OracleCursor;
+      fetched = false;
+      statement = shared ? ((OracleCursor)next).Statement : (StringValue)next;
       Define();
       return true;
     }
@@ -598,13 +608,17 @@ namespace Devart.Data.Oracle
     {
       CloseStatement();
       while (pending.Count > 0)
-        ((StringValue)pending.Dequeue()).Close();
+      {
+        object next = pending.Dequeue();
+        if (next is StringValue)
+          ((StringValue)next).Close();
+      }
       columns = null;
     }
 
     private void CloseStatement()
     {
-      if (statement != null)
+      if (statement != null && (!shared || fetched))
         statement.Close();
       statement = null;
     }

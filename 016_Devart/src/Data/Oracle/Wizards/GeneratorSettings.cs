@@ -132,6 +132,9 @@ namespace Devart.Data.Oracle.Wizards
       CodeTypeDeclaration type = new CodeTypeDeclaration(typeName);
       type.BaseTypes.Add(typeof(OraclePackage));
       type.IsPartial = true;
+      // The class is as visible as its base lets it be: an internal OraclePackage takes an internal class.
+      if (!typeof(OraclePackage).IsPublic)
+        type.TypeAttributes = (type.TypeAttributes & ~System.Reflection.TypeAttributes.VisibilityMask) | System.Reflection.TypeAttributes.NotPublic;
       CodeConstructor ctor = new CodeConstructor();
       ctor.Attributes = MemberAttributes.Public;
       ctor.Statements.Add(new CodeAssignStatement(new CodePropertyReferenceExpression(new CodeThisReferenceExpression(), "PackageName"),

@@ -1378,7 +1378,7 @@ namespace Devart.Data.Oracle.Wizards {
             Result = typeof(bool);
           break;
         case OracleDbType.Cursor:
-          Result = typeof(OracleDataReader);
+          Result = typeof(OracleCursor);
           break;
         case OracleDbType.Object:
           Result = typeof(OracleObject);
