@@ -135,7 +135,7 @@ namespace Devart.Data.Oracle
       if (value is IXmlValue)
         return new OracleXml((IXmlValue)value, connection);
       if (value is RefValue)
-        return new OracleRaw((RefValue)value, column.GetNestedSchema(), connection);
+        return new OracleRef((RefValue)value, column.GetNestedSchema(), connection);
       return value;
     }
 

@@ -68,7 +68,7 @@ namespace Devart.Data.Oracle
 	}
 
 	[TypeConverter(typeof(RefConverter))]
-	internal class OracleRaw : MarshalByRefObject, IDisposable, ICloneable, System.Data.SqlTypes.INullable
+	public class OracleRef : MarshalByRefObject, IDisposable, ICloneable, System.Data.SqlTypes.INullable
 	{
 		private OracleConnection connection = null;
 		private ObjectTypeInfo dataType = null;
@@ -76,15 +76,15 @@ namespace Devart.Data.Oracle
 		private object cachedValue = null;
 		private RefValue handle = null;
 
-		public OracleRaw(string value)
+		public OracleRef(string value)
 			: this(value, null, null) {
 		}
 
-		public OracleRaw(string value, ObjectTypeInfo oracleType)
+		internal OracleRef(string value, ObjectTypeInfo oracleType)
 			: this(value, oracleType, null) {
 		}
 
-		public OracleRaw(string value, ObjectTypeInfo oracleType, OracleConnection connection) {
+		internal OracleRef(string value, ObjectTypeInfo oracleType, OracleConnection connection) {
 			this.connection = connection;
 			this.dataType = oracleType;
 			if (value != null) {
@@ -100,7 +100,7 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		internal OracleRaw(RefValue block, ObjectTypeInfo oracleType, OracleConnection connection) {
+		internal OracleRef(RefValue block, ObjectTypeInfo oracleType, OracleConnection connection) {
 			this.connection = connection;
 			this.dataType = oracleType;
 			if (block != null)
@@ -202,7 +202,7 @@ namespace Devart.Data.Oracle
 			connection = value;
 		}
 
-		public ObjectTypeInfo DataType() {
+		internal ObjectTypeInfo DataType() {
 			return dataType;
 		}
 
@@ -222,7 +222,7 @@ namespace Devart.Data.Oracle
 			return cachedValue != null;
 		}
 
-		public bool SameValue(OracleRaw oracleRef) {
+		public bool SameValue(OracleRef oracleRef) {
 			if (oracleRef == null)
 				return false;
 			if ((bytes == null && oracleRef.bytes != null) || (bytes != null && oracleRef.bytes == null))
@@ -241,10 +241,10 @@ namespace Devart.Data.Oracle
 			return left == right;
 		}
 
-		public OracleRaw Duplicate() {
+		public OracleRef Duplicate() {
 			// The bytes are cloned so the copy and the original never share a buffer. The cached
 			// value and handle are not carried over.
-			return new OracleRaw((string)null, dataType, connection) { bytes = bytes == null ? null : (byte[])bytes.Clone() };
+			return new OracleRef((string)null, dataType, connection) { bytes = bytes == null ? null : (byte[])bytes.Clone() };
 		}
 
 		object ICloneable.Clone() {
@@ -254,7 +254,7 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// Shared instance with no bytes, so IsNull reports true.
 		/// </summary>
-		public static readonly OracleRaw Null = new OracleRaw((string)null);
+		public static readonly OracleRef Null = new OracleRef((string)null);
 	}
 
 	#endregion
@@ -358,7 +358,7 @@ namespace Devart.Data.Oracle
 					return null;
 				else
 					return convertedValue;
-			else if (value is DbObjectBase || value is ArrayValue || value is ObjectValue || value is OracleRaw || value is TableValue)
+			else if (value is DbObjectBase || value is ArrayValue || value is ObjectValue || value is OracleRef || value is TableValue)
 				return value;
 			else
 				convertedValue = ToDotNetValue(Value());

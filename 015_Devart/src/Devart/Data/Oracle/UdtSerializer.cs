@@ -238,7 +238,7 @@ namespace Devart.Data.Oracle
 			}
 			case 110:
 			{
-				OracleRaw reference = (OracleRaw)value;
+				OracleRef reference = (OracleRef)value;
 				reference.SetConnection(Context);
 				value = reference.Handle();
 				break;
@@ -380,7 +380,7 @@ namespace Devart.Data.Oracle
 			case 114:
 				return new OracleLob(Context, (LobStream)value, column.dbType);
 			case 110:
-				return new OracleRaw((RefValue)value, column.GetNestedSchema(), Context);
+				return new OracleRef((RefValue)value, column.GetNestedSchema(), Context);
 			case 58:
 				if (value is IXmlValue)
 				{

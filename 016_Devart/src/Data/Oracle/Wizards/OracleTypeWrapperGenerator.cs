@@ -1390,7 +1390,7 @@ namespace Devart.Data.Oracle.Wizards {
           Result = typeof(OracleTable);
           break;
         case OracleDbType.Ref:
-          Result = typeof(OracleObject);
+          Result = typeof(OracleRef);
           break;
         case OracleDbType.AnyData:
           Result = typeof(object);
