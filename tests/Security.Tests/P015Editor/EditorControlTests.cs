@@ -253,6 +253,47 @@ namespace Security.Tests.P015Editor
         }
 
         [Fact]
+        public void TextSetOverOldTextIsColouredOnScreenAndInTheExport()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT 1 FROM dual");
+                editor.Text = "-- note\r\nSELECT 'x' FROM dual";
+                editor.DrawToBitmap(new Bitmap(10, 10), new Rectangle(0, 0, 10, 10));
+                short[] comment = editor.Lines().LastIndexOfChar(0).GetCells();
+                short[] query = editor.Lines().LastIndexOfChar(1).GetCells();
+                Assert.NotEqual(0, (byte)comment[0]);
+                Assert.NotEqual(0, (byte)query[0]);
+                Assert.NotEqual((byte)comment[0], (byte)query[0]);
+                var html = new StringWriter();
+                Assert.True(new DocumentIO(editor, editor.Lines(), ReadMode.Binary).Save(html));
+                Assert.Contains("<span style=\"color:Blue\">SELECT</span>", html.ToString());
+            }
+        }
+
+        // At exit the editor, its scroll bars and their manager are finalized in no set order: the
+        // manager's finalizer must not show or move a bar that is disposed already.
+        [Fact]
+        public void ScrollManagerFinalizerLaysOutNoDisposedScrollBar()
+        {
+            using (var form = new Form())
+            {
+                var lines = new string[100];
+                for (int i = 0; i < lines.Length; i++)
+                    lines[i] = "SELECT " + i + " FROM dual";
+                ChartModel editor = Show(form, string.Join("\r\n", lines));
+                ScrollBar bar = editor.Scrolling().get_VerticalBar();
+                Assert.True(bar.Visible);
+                bar.Dispose();
+                Rectangle bounds = bar.Bounds;
+                object manager = editor.Scrolling();
+                manager.GetType().GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(manager, null);
+                Assert.False(bar.Visible);
+                Assert.Equal(bounds, bar.Bounds);
+            }
+        }
+
+        [Fact]
         public void SettingsDialogsReadAndApplyAChange()
         {
             using (var form = new Form())

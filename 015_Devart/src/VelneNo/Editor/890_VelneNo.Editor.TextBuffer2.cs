@@ -369,10 +369,9 @@ namespace VelneNo.Editor
 				if (this.owner != null)
 				{
 					((IBufferView)this.owner).SetBufferSource(this.owner.BufferSource() | PaintFlags.Flag2);
-					if (attributes != null)
-					{
-						((TextEditor)this.owner).SetDirtyFrom(this.Count);
-					}
+					// Lines with their colours given are highlighted; new plain text is lexed again
+					// from the first line.
+					((TextEditor)this.owner).SetDirtyFrom(attributes != null ? this.Count : 0);
 				}
 				// The whole range is marked changed, so listeners redraw everything after a
 				// reload.

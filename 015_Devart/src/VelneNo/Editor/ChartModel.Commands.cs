@@ -1020,12 +1020,49 @@ namespace VelneNo.Editor
 			else
 			{
 				if (completionBox == null)
+				{
 					completionBox = new AutoCompleteBox(this);
+					// Enter, a double click or the list's Select() choose the item; Escape closes.
+					((IEditableItem)completionBox).AddEditorEvent(new EditorEventHandler(OnCompletionClosed));
+					completionBox.GetListBox().DoubleClick += delegate { ((IEditableItem)completionBox).Select(); };
+				}
 				window = completionBox;
+				completion = request;
 			}
 			window.Owner = request.Items;
-			window.PlaceAt(PointToScreen(start));
+			// The popup sizes itself, stays on the screen and closes on a click outside it.
+			((IEditableItem)window).MoveTo(PointToScreen(start));
 			return request;
+		}
+
+		private CompletionRequest completion;
+
+		/// <summary>
+		/// The completion list closed: a chosen item replaces the word that starts where the list
+		/// was asked for (after "x." the column typed so far, and its rest right of the caret).
+		/// </summary>
+		private void OnCompletionClosed(object sender, AlertMessageHandler e)
+		{
+			CompletionRequest request = completion;
+			completion = null;
+			if (!e.Accepted || request == null || readOnlyView || e.Index < 0 || e.Index >= ((ICollection)request.Items).Count)
+			{
+				return;
+			}
+			Point start = request.StartPosition;
+			string line = Lines().NameAt(start.Y);
+			int end = Caret.Y == start.Y ? Math.Max(Caret.X, start.X) : start.X;
+			while (end < line.Length && (char.IsLetterOrDigit(line[end]) || line[end] == '_'))
+			{
+				end++;
+			}
+			selection.CommandPointSelection(SelectionType.Stream, start, new Point(end, start.Y));
+			((ICaretHost)source).SetCaretPosition(new Point(end, start.Y));
+			selection.CommandInsertText(request.Items.Names()[e.Index]);
+			modified = true;
+			ScrollToCaret();
+			OnTextChanged(EventArgs.Empty);
+			Focus();
 		}
 
 		/// <summary>The completion list now shown, or null.</summary>

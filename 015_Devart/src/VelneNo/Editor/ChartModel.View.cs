@@ -357,26 +357,33 @@ namespace VelneNo.Editor
 			{
 				return;
 			}
+			// The open completion list takes its keys, as if it had the focus: the arrows and
+			// pages move in it, Enter chooses, Escape closes.
+			AutoCompleteBox list = CompletionBox();
+			if (list != null && (e.KeyData == Keys.Return || e.KeyData == Keys.Escape || Array.IndexOf(list.GetListBox().NavigationKeys, e.KeyData) >= 0))
+			{
+				WindowHelper.SendWindowMessage(list.GetListBox().Handle, 0x100, (IntPtr)(int)e.KeyData, IntPtr.Zero);
+				e.SuppressKeyPress = true;
+				return;
+			}
 			// The key map runs the command bound to the key in the current chord table; a chord
-			// prefix only switches the table.
+			// prefix only switches the table. A key the map runs drops the character it makes
+			// (Enter, Ctrl+Z); one that makes none (End, an arrow) leaves the next alone.
 			if (keyBindings.TryGetKeyCode(e.KeyData, ref keySlot))
 			{
-				e.Handled = true;
-				suppressKeyPress = true;
+				e.SuppressKeyPress = true;
 				Invalidate();
 			}
 		}
 
-		private bool suppressKeyPress;
+		/// <summary>Every character is the editor's to take, none is a mnemonic of the form.</summary>
+		protected override bool IsInputChar(char charCode)
+		{
+			return true;
+		}
 
 		protected override void OnKeyPress(KeyPressEventArgs e)
 		{
-			if (suppressKeyPress)
-			{
-				suppressKeyPress = false;
-				e.Handled = true;
-				return;
-			}
 			base.OnKeyPress(e);
 			// Only printable characters reach the text; control characters are left to the key map.
 			if (!e.Handled && e.KeyChar >= ' ' && !readOnlyView)
@@ -587,6 +594,11 @@ namespace VelneNo.Editor
 			if (readOnlyView)
 			{
 				return;
+			}
+			// A character that ends the word closes the completion list without a choice.
+			if (CompletionBox() != null && !char.IsLetterOrDigit(value) && value != '_')
+			{
+				((IEditableItem)completionBox).Deselect();
 			}
 			selection.CommandInsertText(value == '\r' ? GetNewLineStr() : value.ToString());
 			modified = true;

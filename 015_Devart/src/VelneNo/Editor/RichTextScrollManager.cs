@@ -45,10 +45,13 @@ namespace VelneNo.Editor
         }
 
         /// <summary>
-        /// Empties both item collections when this object is finalized.
+        /// Empties both item collections when this object is finalized. Its view and the view's
+        /// scroll bars are unreachable by then, and may be disposed and finalized already: the
+        /// view is dropped first, so that clearing lays nothing out.
         /// </summary>
         ~RichTextScrollManager()
         {
+            this.host = null;
             this.verticalItems.Clear();
             this.horizontalItems.Clear();
         }

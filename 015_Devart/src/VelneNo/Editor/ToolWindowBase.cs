@@ -45,6 +45,17 @@ namespace VelneNo.Editor
 			ShowInTaskbar = false;
 			StartPosition = FormStartPosition.Manual;
 			KeyPreview = true;
+			GotFocus += new EventHandler(ReturnFocus);
+		}
+
+		/// <summary>
+		/// Windows Forms on Mono focuses a form as it shows, or its first control: unless Flag8
+		/// lets the popup keep the focus, it goes straight back to the host, as PlaceAt does.
+		/// </summary>
+		private void ReturnFocus(object sender, EventArgs e)
+		{
+			if (host != null && host.CanFocus && (Alignment & DisplayFlags.Flag8) == 0)
+				host.Focus();
 		}
 
 		public ChartModel Editor
@@ -109,6 +120,7 @@ namespace VelneNo.Editor
 			if (inner == null)
 			{
 				inner = CreateListBox();
+				inner.GotFocus += new EventHandler(ReturnFocus);
 				inner.Dock = DockStyle.Fill;
 				Controls.Add(inner);
 			}

@@ -411,6 +411,17 @@ internal class SourceEditorForm : System.Windows.Forms.Form
         })))
           view.AddColumn(columnNode);
       }
+      // The query editor lists these columns after "alias.": each table and view goes in as
+      // schema.name, and by its bare name too while only the user's own schema is shown.
+      ArrayList completion = ((SqlCompletionSource) this.mssqlParser1.Provider).Items();
+      completion.Clear();
+      foreach (BrowserNode node in list1)
+        foreach (string name in this.showAllSchemasButton.Checked ? new[] { node.Schema + "." + node.Name } : new[] { node.Schema + "." + node.Name, node.Name })
+        {
+          var item = new VelneNo.Syntax.Parsers.CompletionItem(name.Replace("\"", string.Empty));
+          item.Items.AddRange(columns.Where(x => x.Schema == node.Schema && x.Parent == node.Name).Select(x => x.Name).ToArray());
+          completion.Add(item);
+        }
       // The tree is cleared only after loading succeeds, so a failure keeps the previous tree.
       // Errors are shown to the user, not rethrown.
       this.tvObjects.Nodes.Clear();
