@@ -268,6 +268,10 @@ namespace Security.Tests.P015Editor
                 var html = new StringWriter();
                 Assert.True(new DocumentIO(editor, editor.Lines(), ReadMode.Binary).Save(html));
                 Assert.Contains("<span style=\"color:Blue\">SELECT</span>", html.ToString());
+                // So is a file loaded over it.
+                editor.LoadFromStream(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("SELECT 2 FROM dual")), ReadMode.Auto);
+                editor.DrawToBitmap(new Bitmap(10, 10), new Rectangle(0, 0, 10, 10));
+                Assert.Equal((byte)query[0], (byte)editor.Lines().LastIndexOfChar(0).GetCells()[0]);
             }
         }
 

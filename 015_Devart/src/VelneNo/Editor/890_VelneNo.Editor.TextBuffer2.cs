@@ -1024,6 +1024,7 @@ namespace VelneNo.Editor
 				{
 					IBufferView view = (IBufferView)this.owner;
 					view.SetBufferSource(view.BufferSource() | PaintFlags.Flag2);
+					((TextEditor)this.owner).SetDirtyFrom(0);
 				}
 				this.Slice(0, int.MaxValue);
 			}
