@@ -188,6 +188,134 @@ namespace Security.Tests.P026
       }
     }
 
+    /// <summary>Selects a row of a list page as a click does: the grid moves the page's link.</summary>
+    private static void Select(BaseListControl page, string grid, int row)
+    {
+      DataGridView view = (DataGridView)page.Controls.Find(grid, true)[0];
+      view.CurrentCell = view.Rows[row].Cells[0];
+      Pump();
+    }
+
+    private static BaseListControl Page(MainForm main, int item)
+    {
+      ((ListView)main.Controls.Find("lvEntityList", true)[0]).Items[item].Selected = true;
+      Pump();
+      BaseListControl page = (BaseListControl)main.Controls.Find("pnPage", true)[0].Controls[0];
+      page.ControlsEnabled(true);
+      return page;
+    }
+
+    private static string Text(Form form, string box)
+    {
+      return form.Controls.Find(box, true)[0].Text;
+    }
+
+    /// <summary>
+    /// With rows present, Edit opens the selected row, not the first, also under a filter that stays
+    /// on; Create opens an empty record, also under a filter that shows no row, and saves it; a
+    /// closed dialog's panel no longer follows the list. Mono 6.8's WinForms sets a lookup combo to
+    /// its list's first entry and OK writes that back, so only the typed fields are checked here.
+    /// </summary>
+    [Fact]
+    public void EditsTheSelectedRowAndCreatesANewOneWhileRowsArePresent()
+    {
+      using (MainForm main = new MainForm())
+      {
+        main.Show();
+        Pump();
+        OracleConnection connection = Field<OracleConnection>(main, "connection");
+        connection.ConnectionString = ConnectionString("demo");
+        connection.Open();
+        Field<OracleScript>(main, "scriptTables").Execute();
+        Execute("INSERT INTO \"CRM_DEMO\".\"Company\" (\"CompanyID\", \"CompanyName\") VALUES (1, 'Acme')",
+          "INSERT INTO \"CRM_DEMO\".\"Company\" (\"CompanyID\", \"CompanyName\") VALUES (2, 'Beta')",
+          "INSERT INTO \"CRM_DEMO\".\"Company\" (\"CompanyID\", \"CompanyName\") VALUES (3, 'Gamma')",
+          "INSERT INTO \"CRM_DEMO\".\"Person Contact\" (\"ContactID\", \"LastName\") VALUES (11, 'Lee')",
+          "INSERT INTO \"CRM_DEMO\".\"Person Contact\" (\"ContactID\", \"LastName\") VALUES (12, 'Kay')");
+        foreach (string order in new[] { "101, 1", "102, 2", "103, 2" })
+          Execute("INSERT INTO \"CRM_DEMO\".\"Orders\" (\"OrderID\", \"CompanyID\", \"OrderDate\", \"ShipDate\", \"Freight\") VALUES (" + order + ", SYSDATE, SYSDATE, 1)");
+        Call(main, "OpenTables");
+        CrmDemoDataSet data = Field<CrmDemoDataSet>(main, "crmDemoDataSet");
+        try
+        {
+          data.EnforceConstraints = true;
+          // Mono's date picker takes no empty date (see the job-4 test): a new order gets its dates.
+          data.Orders.TableNewRow += (sender, e) => e.Row["OrderDate"] = e.Row["ShipDate"] = new DateTime(2026, 12, 1);
+
+          BaseListControl orders = Page(main, 2);
+          ComboBox company = (ComboBox)orders.Controls.Find("companyComboBox", true)[0];
+          company.SelectedValue = 2;
+          Pump();
+          Select(orders, "ordersDataGridView", 1);
+          // The filter stays on while the dialog's panel binds.
+          Click(orders, orders.btEdit, form => { Assert.Equal("103", Text(form, "orderIDTextBox")); Assert.Equal(2, orders.dataLink.Count); Type(form, "freightTextBox", "7.5"); });
+          Assert.Equal(7.5m, Scalar("SELECT \"Freight\" FROM \"CRM_DEMO\".\"Orders\" WHERE \"OrderID\" = 103"));
+          Assert.Equal(2m, Scalar("SELECT SUM(\"Freight\") FROM \"CRM_DEMO\".\"Orders\" WHERE \"OrderID\" <> 103"));
+
+          // A company with no orders: the list is empty, and Create opens a new order, not 101.
+          company.SelectedValue = 3;
+          Pump();
+          Assert.Equal(0, orders.dataLink.Count);
+          Click(orders, orders.btCreate, form =>
+          {
+            Assert.Equal("", Text(form, "orderIDTextBox"));
+            Type(form, "orderIDTextBox", "104");
+            Type(form, "freightTextBox", "4");
+          });
+          Assert.Equal(4m, Scalar("SELECT \"Freight\" FROM \"CRM_DEMO\".\"Orders\" WHERE \"OrderID\" = 104"));
+          Assert.Equal(1m, Scalar("SELECT \"Freight\" FROM \"CRM_DEMO\".\"Orders\" WHERE \"OrderID\" = 101"));
+
+          ((OrderListControl)orders).FilterClear("Company");
+          ((OrderListControl)orders).FilterClear("Contact");
+          Select(orders, "ordersDataGridView", 1);
+          BaseControl closedPanel = null;
+          Click(orders, orders.btEdit, form =>
+          {
+            Assert.Equal("102", Text(form, "orderIDTextBox"));
+            closedPanel = (BaseControl)form.Controls.Find("orderIDTextBox", true)[0].Parent;
+            Type(form, "freightTextBox", "8");
+          });
+          Assert.Equal(8m, Scalar("SELECT \"Freight\" FROM \"CRM_DEMO\".\"Orders\" WHERE \"OrderID\" = 102"));
+          // The closed dialog's panel (and its lines grid) keeps its row while the list moves on.
+          Select(orders, "ordersDataGridView", 0);
+          Select(orders, "ordersDataGridView", 3);
+          Assert.Equal(1, closedPanel.dataLink.Position);
+
+          BaseListControl companies = Page(main, 1);
+          Select(companies, "companyDataGridView", 1);
+          Click(companies, companies.btEdit, form => { Assert.Equal("2", Text(form, "companyIDTextBox")); Type(form, "cityTextBox", "Rome"); });
+          Assert.Equal("Rome", Scalar("SELECT \"City\" FROM \"CRM_DEMO\".\"Company\" WHERE \"CompanyID\" = 2"));
+          Assert.Equal(1m, Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Company\" WHERE \"City\" IS NOT NULL"));
+          Click(companies, companies.btCreate, form =>
+          {
+            Assert.Equal("", Text(form, "companyNameTextBox"));
+            Type(form, "companyIDTextBox", "4");
+            Type(form, "companyNameTextBox", "Delta");
+          });
+          Assert.Equal("Delta", Scalar("SELECT \"CompanyName\" FROM \"CRM_DEMO\".\"Company\" WHERE \"CompanyID\" = 4"));
+          Assert.Equal("Beta", Scalar("SELECT \"CompanyName\" FROM \"CRM_DEMO\".\"Company\" WHERE \"CompanyID\" = 2"));
+
+          BaseListControl contacts = Page(main, 0);
+          Select(contacts, "contactDataGridView", 1);
+          Click(contacts, contacts.btEdit, form => { Assert.Equal("12", Text(form, "contactIDTextBox")); Type(form, "firstNameTextBox", "Bob"); });
+          Assert.Equal("Bob", Scalar("SELECT \"FirstName\" FROM \"CRM_DEMO\".\"Person Contact\" WHERE \"ContactID\" = 12"));
+          Click(contacts, contacts.btCreate, form =>
+          {
+            Assert.Equal("", Text(form, "lastNameTextBox"));
+            Type(form, "contactIDTextBox", "13");
+            Type(form, "lastNameTextBox", "Moe");
+          });
+          Assert.Equal("Moe", Scalar("SELECT \"LastName\" FROM \"CRM_DEMO\".\"Person Contact\" WHERE \"ContactID\" = 13"));
+          Assert.Equal(1m, Scalar("SELECT COUNT(*) FROM \"CRM_DEMO\".\"Person Contact\" WHERE \"FirstName\" IS NOT NULL"));
+        }
+        finally
+        {
+          main.Close();
+          data.Owner = null;
+        }
+      }
+    }
+
     [Fact]
     public void ConnectsCreatesTheTablesAndSavesEditsAndDeletesCompaniesContactsAndProducts()
     {

@@ -10,7 +10,9 @@ namespace Devart.Data
   /// current row: moving one moves the others, and a link that joins takes the current row of
   /// those already there (so an edit panel opened from a list edits the list's current row). A
   /// synchronized link with a DataMember (a relation) lists the child rows of that shared current
-  /// row.
+  /// row. A link that joins (bound inside BeginInit/EndInit) follows the shared row until it has
+  /// taken it, and it keeps the filter of the view that the links share. Only links whose owner is
+  /// on a shown form (or is no control) move together.
   /// </summary>
   [ToolboxItem(true)]
   [DesignTimeVisible(true)]
@@ -20,18 +22,19 @@ namespace Devart.Data
     private bool synchronized;
     private bool moving;
     private bool rerouting;
+    private bool joining;
     private object source;
     private object owner;
     private string name = string.Empty;
 
     public DataLink()
     {
-      ((ISupportInitializeNotification)this).Initialized += delegate { Join(); };
+      ((ISupportInitializeNotification)this).Initialized += delegate { joining = false; Join(); };
     }
 
     public DataLink(IContainer container) : base(container)
     {
-      ((ISupportInitializeNotification)this).Initialized += delegate { Join(); };
+      ((ISupportInitializeNotification)this).Initialized += delegate { joining = false; Join(); };
     }
 
     /// <summary>The component name of the link: its site's name when sited.</summary>
@@ -72,12 +75,23 @@ namespace Devart.Data
       return other != this && other.synchronized && other.source != null && other.source == source && string.IsNullOrEmpty(other.DataMember);
     }
 
-    /// <summary>The master link over the same table, one of the same owner first.</summary>
+    /// <summary>Whether the owner, where it is a control, is on a shown form: the link of a closed dialog or a removed page keeps its row.</summary>
+    private bool Shown
+    {
+      get
+      {
+        Control control = owner as Control;
+        Form form = control != null ? control.FindForm() : null;
+        return control == null || (form != null && form.Visible);
+      }
+    }
+
+    /// <summary>The master link over the same table, one of the same owner first, else a shown one.</summary>
     private DataLink FindMaster()
     {
       DataLink found = null;
       foreach (DataLink other in links)
-        if (IsMaster(other) && (found == null || (other.owner == owner && found.owner != owner)))
+        if (IsMaster(other) && (other.owner == owner || other.Shown) && (found == null || (other.owner == owner && found.owner != owner)))
           found = other;
       return found;
     }
@@ -111,8 +125,14 @@ namespace Devart.Data
             }
           }
         }
-        else if (master.Position >= 0 && master.Position < Count)
-          Move(master.Position);
+        else
+        {
+          // The links list one view: a joining link keeps its filter, and so the rows listed under it.
+          if (joining && master.SupportsFiltering)
+            Filter = ((IBindingListView)master.List).Filter;
+          if (master.Position >= 0 && master.Position < Count)
+            Move(master.Position);
+        }
       }
     }
 
@@ -135,6 +155,7 @@ namespace Devart.Data
       if (rerouting)
         return;
       source = DataSource;
+      joining = !((ISupportInitializeNotification)this).IsInitialized;
       Join();
     }
 
@@ -154,13 +175,13 @@ namespace Devart.Data
     protected override void OnPositionChanged(EventArgs e)
     {
       base.OnPositionChanged(e);
-      if (moving || !synchronized || !string.IsNullOrEmpty(DataMember))
+      if (moving || joining || !synchronized || !string.IsNullOrEmpty(DataMember))
         return;
       DataLink[] others;
       lock (links)
         others = links.ToArray();
       foreach (DataLink other in others)
-        if (other.IsMaster(this) && string.IsNullOrEmpty(other.DataMember) && other.Count > Position && other.Position != Position)
+        if (other.IsMaster(this) && other.Shown && string.IsNullOrEmpty(other.DataMember) && other.Count > Position && other.Position != Position)
           other.Move(Position);
     }
 
