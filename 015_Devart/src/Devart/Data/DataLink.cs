@@ -127,7 +127,7 @@ namespace Devart.Data
         }
         else
         {
-          // The links list one view: a joining link keeps its filter, and so the rows listed under it.
+          // The links list one view: a joining link takes its filter, so binding leaves the rows listed as they are.
           if (joining && master.SupportsFiltering)
             Filter = ((IBindingListView)master.List).Filter;
           if (master.Position >= 0 && master.Position < Count)
