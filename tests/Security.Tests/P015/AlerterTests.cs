@@ -78,6 +78,9 @@ namespace Security.Tests.P015
         alerter.Running = false;
         Assert.True(stopped.WaitOne(10000));
         Assert.Null(error);
+        // Stopped is raised before the wait thread clears the running flags.
+        for (int i = 0; i < 100 && alerter.Running; i++)
+          Thread.Sleep(50);
         Assert.False(alerter.Running);
         OracleAlerter once = new OracleAlerter(signaling, "ORDERS") { WaitTimeout = 1 };
         Assert.Null(once.WaitForAlert());
