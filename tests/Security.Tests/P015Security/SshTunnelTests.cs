@@ -86,9 +86,9 @@ namespace Security.Tests.P015Security
       Directory.Delete(dir, true);
     }
 
-    RawSocketConnection Connect(string password, string privateKey, SshAuthenticationType auth, string hostKey, string passphrase = null, int targetPort = 0)
+    RawSocketConnection Connect(string password, string privateKey, SshAuthenticationType auth, string hostKey, string passphrase = null, int targetPort = 0, bool? strict = null)
     {
-      var options = new SshOptions("127.0.0.1", port, Environment.UserName, password, null, privateKey, passphrase, auth, hostKey, hostKey != null);
+      var options = new SshOptions("127.0.0.1", port, Environment.UserName, password, null, privateKey, passphrase, auth, hostKey, strict ?? hostKey != null);
       var connector = new RawSocketConnection(options);
       connector.SetStatus(10000);
       connector.Connect(20000, "127.0.0.1", targetPort != 0 ? targetPort : ((IPEndPoint)echo.LocalEndpoint).Port);
@@ -190,6 +190,8 @@ namespace Security.Tests.P015Security
       }
     }
 
+    // Strict host key checking refuses a server whose key is not the one given, or any server when none
+    // is given; without it the given key is not checked.
     [Fact]
     public void RefusesAWrongPasswordAndAnUnknownHostKey()
     {
@@ -197,6 +199,11 @@ namespace Security.Tests.P015Security
       Assert.Contains("Authentication failed", denied.Message);
       Exception unknown = Assert.ThrowsAny<Exception>(() => Connect(null, dir + "/user_rsa", SshAuthenticationType.PublicKey, dir + "/user_rsa.pub"));
       Assert.Contains("Host key verification failed", unknown.Message);
+      Exception none = Assert.ThrowsAny<Exception>(() => Connect("secret", null, SshAuthenticationType.Password, null, strict: true));
+      Assert.Contains("Host key verification failed", none.Message);
+      RawSocketConnection loose = Connect(null, dir + "/user_rsa", SshAuthenticationType.PublicKey, dir + "/user_rsa.pub", strict: false);
+      try { Echoes(loose, "not strict"); }
+      finally { loose.Abort(); }
     }
   }
 }

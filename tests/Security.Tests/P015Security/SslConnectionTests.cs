@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -21,12 +22,17 @@ namespace Security.Tests.P015Security
     readonly string certDir;
     volatile string clientSeen;
 
+    // A 2048-bit key whose private exponent is a byte shorter than the modulus, as a few keys in a
+    // hundred are: Mono's RSA export pads it with a zero byte that Mono's TLS layer refuses.
+    static string KeyFile([CallerFilePath] string file = null) { return Path.Combine(Path.GetDirectoryName(file), "ShortExponentKey.pem"); }
+
     public SslConnectionTests()
     {
       // A self-signed certificate made for the test (Mono has no CertificateRequest).
       string dir = Path.Combine(Path.GetTempPath(), "ssl-" + Guid.NewGuid().ToString("N"));
       Directory.CreateDirectory(dir);
-      Run("req -x509 -newkey rsa:2048 -nodes -days 1 -subj /ST=Somewhere/O=Test/CN=db.test -keyout key.pem -out cert.pem", dir);
+      File.Copy(KeyFile(), Path.Combine(dir, "key.pem"));
+      Run("req -x509 -key key.pem -days 1 -subj /ST=Somewhere/O=Test/CN=db.test -out cert.pem", dir);
       Run("pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -passout pass:t -inkey key.pem -in cert.pem -out server.p12", dir);
       serverCertificate = new X509Certificate2(Path.Combine(dir, "server.p12"), "t", X509KeyStorageFlags.Exportable);
       certDir = dir;

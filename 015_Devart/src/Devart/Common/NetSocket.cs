@@ -76,8 +76,9 @@ namespace Devart.Common
       string publicKeyStorageString;
       convertFullNameToPassphraseStorageTypeAndString(publicKeyUrl, out publicKeyStorageType, out publicKeyStorageString);
 
+      // The host key reaches the session only with strict checking; with none given it then matches no server.
       ConnectionOptions options = new ConnectionOptions(logger, transportFactory, sshHost, sshPort, sshUser, sshPassword, algs,
-        keyStorageString, keyPassphrase, authentications, keyStorageType, publicKeyStorageString, compressionEnabled, publicKeyStorageType, keepAliveInterval);
+        keyStorageString, keyPassphrase, authentications, keyStorageType, strictHostKeyChecking ? publicKeyStorageString : null, compressionEnabled, publicKeyStorageType, keepAliveInterval);
 
       // serverInfo names the current stage, so a failure in AcquireConnection or OpenChannel
       // leaves that stage set; it is cleared only after the channel connects.

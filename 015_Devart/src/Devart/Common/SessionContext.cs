@@ -135,7 +135,7 @@ namespace Devart.Common
         config.Ciphers(options.Ciphers());
       config.KeepAliveInterval(options.Timeout());
       string hostKey = options.TerminalType();
-      if (!string.IsNullOrEmpty(hostKey))
+      if (hostKey != null)
         config.HostKeyCallback(delegate(SshKeyDescriptor info) { return IsKnownHostKey(info, hostKey); });
       socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
       socket.NoDelay = true;

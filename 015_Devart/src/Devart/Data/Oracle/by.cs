@@ -24,12 +24,36 @@ namespace Devart.Data.Oracle
         return;
       X509Certificate2 certificate = new X509Certificate2(options.Cert);
       if (!certificate.HasPrivateKey && options.Key != "")
-      {
-        RSA key = RSA.Create();
-        key.ImportParameters(PemKeyParser.ReadPrivateKeyFile(options.Key));
-        certificate = certificate.CopyWithPrivateKey(key);
-      }
+        certificate = certificate.CopyWithPrivateKey(new KeyFileValues(PemKeyParser.ReadPrivateKeyFile(options.Key)));
       this.Add(certificate);
+    }
+
+    /// <summary>
+    /// The key file's values as it holds them, which is all CopyWithPrivateKey reads. RSA.Create()'s
+    /// key pads a value shorter than its full length with a zero byte on export, and Mono's TLS layer
+    /// refuses such a value (not DER), leaving the certificate silently without its key.
+    /// </summary>
+    private sealed class KeyFileValues : RSA
+    {
+      private RSAParameters values;
+
+      public KeyFileValues(RSAParameters values)
+      {
+        this.ImportParameters(values);
+      }
+
+      public override RSAParameters ExportParameters(bool includePrivateParameters)
+      {
+        if (includePrivateParameters)
+          return this.values;
+        return new RSAParameters { Modulus = this.values.Modulus, Exponent = this.values.Exponent };
+      }
+
+      public override void ImportParameters(RSAParameters parameters)
+      {
+        this.values = parameters;
+        this.KeySizeValue = parameters.Modulus.Length * 8;
+      }
     }
 
     public bool b()
