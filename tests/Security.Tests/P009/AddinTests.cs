@@ -15,6 +15,7 @@ using Devart.Common.Addin;
 using Devart.Common.Vs;
 using Devart.Data.Oracle;
 using Devart.Data.Oracle.Addin;
+using Devart.Data.Oracle.Vs;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Xunit;
@@ -80,21 +81,6 @@ namespace Security.Tests.P009
       public void SetSelectedToolboxItem(ToolboxItem toolboxItem) { }
     }
 
-    // The package Visual Studio loads for the provider: the add-in and the command table's set.
-    class OraclePackage : VsPackageBase
-    {
-      public static readonly Guid CommandSet = Guid.NewGuid();
-      readonly OracleAddin addin = new OracleAddin();
-      protected override Guid CommandSetGuid => CommandSet;
-      protected override string ProductName => "dotConnect for Oracle";
-      protected override string ProductDescription => "ADO.NET provider for Oracle";
-      protected override string ProductIdentifier => "10.0";
-      protected override AddInBase Addin => addin;
-      protected override string CompanyName => "Devart";
-      protected override string ProductVersion => "10.0";
-      protected override string ProductEdition => "Professional";
-    }
-
     // The IDE's services as its OLE service provider gives them.
     class Services : Microsoft.VisualStudio.OLE.Interop.IServiceProvider, Microsoft.VisualStudio.Shell.IAsyncServiceProvider, Microsoft.VisualStudio.Shell.Interop.COMAsyncServiceProvider.IAsyncServiceProvider
     {
@@ -117,8 +103,16 @@ namespace Security.Tests.P009
       IVsBroadcastMessageEvents listener = null;
       object buildHook = null;
       string version = "t" + Guid.NewGuid().ToString("N");
+      // The selected project: one C# file of LINQ to SQL code, and its references.
+      string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "shop-" + Guid.NewGuid().ToString("N") + ".cs");
+      System.IO.File.WriteAllText(file, "using System.Data.Linq;\nclass Shop : System.Data.Linq.DataContext { const string Old = \"System.Data.Linq\"; }\n");
+      string reference = null;
+      EnvDTE.ProjectItem item = ComObject.Make<EnvDTE.ProjectItem>((name, args) => name == "get_Kind" ? EnvDTE.Constants.vsProjectItemKindPhysicalFile : name == "get_FileNames" ? file : null);
+      EnvDTE.Project project = ComObject.Make<EnvDTE.Project>((name, args) => name == "get_Name" ? "Shop" :
+        name == "get_ProjectItems" ? ComObject.Make<EnvDTE.ProjectItems>((n, a) => n == "GetEnumerator" ? new[] { item }.GetEnumerator() : null) :
+        name == "get_Object" ? ComObject.Make<VSLangProj.VSProject>((n, a) => n == "get_References" ? ComObject.Make<VSLangProj.References>((r, b) => { if (r == "Add") reference = (string)b[0]; return null; }) : null) : null);
       EnvDTE._DTE dte = ComObject.Make<EnvDTE._DTE>((name, args) =>
-        name == "get_Version" ? version : name == "get_Name" ? "Microsoft Visual Studio" :
+        name == "get_Version" ? version : name == "get_Name" ? "Microsoft Visual Studio" : name == "get_ActiveSolutionProjects" ? new object[] { project } :
         name == "GetService" && (Guid)args[0] == typeof(IToolboxService).GUID ? toolbox :
         name == "get_Events" ? ComObject.Make<EnvDTE.Events>((n, a) => n == "get_BuildEvents" ? ComObject.Make<EnvDTE.BuildEvents>((e, h) => { buildHook = h[0]; return null; }) : null) : null);
       IVsShell shell = ComObject.Make<IVsShell>((name, args) =>
@@ -139,15 +133,22 @@ namespace Security.Tests.P009
       typeof(ServiceProvider).GetField("globalProvider", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
       ServiceProvider.CreateFromSetSite(services);
 
-      OraclePackage package = new OraclePackage();
+      // The package as Visual Studio finds it: the provider assembly's public type that registers a
+      // package (under its GUID, with its menu resource, loading with the IDE), created by its name.
+      Type registered = typeof(OracleAddin).Assembly.GetExportedTypes().Single(t => t.IsDefined(typeof(PackageRegistrationAttribute), false));
+      Assert.Equal(new Guid(OracleVsGuids.PackageGuidString), registered.GUID);
+      Assert.True(registered.GetCustomAttributes(typeof(PackageRegistrationAttribute), false).Cast<PackageRegistrationAttribute>().Single().AllowsBackgroundLoading);
+      Assert.Equal("1000", registered.GetCustomAttributes(typeof(ProvideMenuResourceAttribute), false).Cast<ProvideMenuResourceAttribute>().Single().ResourceID);
+      Assert.Contains(registered.GetCustomAttributes(typeof(ProvideAutoLoadAttribute), false).Cast<ProvideAutoLoadAttribute>(), a => a.LoadGuid == new Guid(UIContextGuids80.NoSolution));
+      object package = Activator.CreateInstance(Type.GetType(registered.FullName + ", " + registered.Assembly.FullName, true));
       ((IVsPackage)package).SetSite(services);
       typeof(AsyncPackage).GetField("asyncProvider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(package, services);
       ThreadHelper.JoinableTaskFactory.Run(() => (Task)typeof(AsyncPackage).GetMethod("InitializeAsync", BindingFlags.Instance | BindingFlags.NonPublic)
         .Invoke(package, new object[] { CancellationToken.None, null }));
       Assert.NotNull(listener);
       IMenuCommandService commands = (IMenuCommandService)((IServiceProvider)package).GetService(typeof(IMenuCommandService));
-      Assert.True(commands.FindCommand(new CommandID(OraclePackage.CommandSet, 5376)).Visible);
-      Assert.False(commands.FindCommand(new CommandID(OraclePackage.CommandSet, 5120)).Visible);
+      Assert.True(commands.FindCommand(new CommandID(OracleVsGuids.CommandSetGuid, 5376)).Visible);
+      Assert.False(commands.FindCommand(new CommandID(OracleVsGuids.CommandSetGuid, 5120)).Visible);
 
       // Help > About: the package names the product; its About command shows the add-in's box.
       Assert.Equal(0, ((IVsInstalledProduct)package).OfficialName(out string officialName));
@@ -163,9 +164,34 @@ namespace Security.Tests.P009
         shown = string.Join("|", about.Controls.Cast<Control>().Select(c => c is ListView list ? string.Join(",", list.Items.Cast<ListViewItem>().Select(i => i.Text)) : c.Text));
         about.Close();
       };
-      commands.FindCommand(new CommandID(OraclePackage.CommandSet, 4352)).Invoke();
+      commands.FindCommand(new CommandID(OracleVsGuids.CommandSetGuid, 4352)).Invoke();
       Assert.Contains("dotConnect for Oracle " + typeof(OracleConnection).Assembly.GetName().Version + Environment.NewLine + "Microsoft Visual Studio " + version, shown);
       Assert.Contains("Devart.Data.Oracle,", shown);
+
+      // Tools > Upgrade LINQ to SQL code: once the user agrees, the package's command moves the selected
+      // project's code to the product's LINQ runtime (a string keeps its text) and references it.
+      string asked = "";
+      timer = new System.Windows.Forms.Timer { Interval = 100, Enabled = true };
+      timer.Tick += delegate
+      {
+        foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal).ToArray())
+        {
+          asked += box.Text + "|";
+          box.DialogResult = DialogResult.OK;
+        }
+      };
+      try
+      {
+        commands.FindCommand(new CommandID(OracleVsGuids.CommandSetGuid, 4864)).Invoke();
+        Assert.Equal("Linq Upgrade Wizard|Linq Upgrade Wizard|", asked);
+        Assert.Equal("using Devart.Data.Linq;\nclass Shop : Devart.Data.Linq.DataContext { const string Old = \"System.Data.Linq\"; }\n", System.IO.File.ReadAllText(file));
+        Assert.Equal("Devart.Data.Linq", reference);
+      }
+      finally
+      {
+        timer.Stop();
+        System.IO.File.Delete(file);
+      }
 
       // The IDE's first start with the add-in, as the package's handler of the IDE's activation runs
       // it (then hooks the LINQ designer's licence step to the build's start): the add-in's settings

@@ -21,7 +21,7 @@ namespace Devart.Common.Vs
 /// strings and add-in; this class registers the menu commands and answers the About box queries of
 /// IVsInstalledProduct.
 /// </summary>
-internal abstract class VsPackageBase : AsyncPackage, IVsInstalledProduct
+public abstract class VsPackageBase : AsyncPackage, IVsInstalledProduct
 {
 	#region Fields
 
@@ -46,7 +46,7 @@ internal abstract class VsPackageBase : AsyncPackage, IVsInstalledProduct
 
 	protected abstract string ProductIdentifier { get; }
 
-	protected abstract AddInBase Addin { get; }
+	internal abstract AddInBase Addin { get; }
 
 	protected abstract string CompanyName { get; }
 
