@@ -248,7 +248,7 @@ namespace OracleServer
       "CREATE TEMP VIEW USER_VIEWS AS SELECT VIEW_NAME, TEXT FROM ALL_VIEWS;" +
       "CREATE TEMP VIEW ALL_TAB_COLUMNS AS SELECT ORA_USER() OWNER, ORA_NAME(m.name, m.sql) TABLE_NAME, ORA_NAME(p.name, m.sql) COLUMN_NAME, ORA_TYPE(p.type, 0) DATA_TYPE, " +
       "ORA_TYPE(p.type, 1) DATA_LENGTH, ORA_TYPE(p.type, 1) CHAR_LENGTH, ORA_TYPE(p.type, 2) DATA_PRECISION, ORA_TYPE(p.type, 3) DATA_SCALE, CASE WHEN p.\"notnull\" OR p.pk THEN 'N' ELSE 'Y' END NULLABLE, p.cid + 1 COLUMN_ID, p.dflt_value DATA_DEFAULT " +
-      "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view') AND m.name NOT LIKE 'sqlite%' AND m.name <> 'DUAL';" +
+      "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view') AND m.name NOT LIKE 'sqlite%' AND m.name NOT IN ('DUAL', 'ALL_QUEUE_TABLES', 'ALL_QUEUES');" +
       "CREATE TEMP VIEW USER_TAB_COLUMNS AS SELECT TABLE_NAME, COLUMN_NAME, DATA_TYPE, DATA_LENGTH, DATA_PRECISION, DATA_SCALE, NULLABLE, COLUMN_ID, DATA_DEFAULT FROM ALL_TAB_COLUMNS;" +
       "CREATE TEMP VIEW ALL_CONSTRAINTS AS SELECT DISTINCT ORA_USER() OWNER, 'PK_' || ORA_NAME(m.name, m.sql) CONSTRAINT_NAME, 'P' CONSTRAINT_TYPE, ORA_NAME(m.name, m.sql) TABLE_NAME, 'ENABLED' STATUS, NULL R_OWNER, NULL R_CONSTRAINT_NAME, NULL DELETE_RULE " +
       "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0 " +
