@@ -273,9 +273,8 @@ END WIZ_PKG;");
       Assert.Contains("this.CallWithParameters(\"ADD_ONE\", parameters);", code);
       Assert.Contains("public void GetEmps(decimal pDeptno, out Devart.Data.Oracle.OracleCursor pIn, out Devart.Data.Oracle.OracleCursor pOthers)", code);
 
-      // OraclePackage is internal: the class builds in an assembly that Devart.Data.Oracle lets in
-      // (InternalsVisibleTo Devart.Data.Oracle.Design), and its cursor method hands back the rows.
-      string output = Path.Combine(dir, "Devart.Data.Oracle.Design.dll");
+      // The class builds in a user's assembly (no InternalsVisibleTo), and its cursor method hands back the rows.
+      string output = Path.Combine(dir, "Shop.dll");
       System.CodeDom.Compiler.CompilerResults built = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
         new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll", "System.Data.dll", typeof(OracleConnection).Assembly.Location }, output), code);
       Assert.Empty(built.Errors.Cast<System.CodeDom.Compiler.CompilerError>().Where(e => !e.IsWarning).Select(e => e.ErrorText));
