@@ -1,7 +1,9 @@
-// Stand-in for the Oracle server (part of stubs/OracleServer): object types. CREATE TYPE ... AS
-// OBJECT keeps the type (an id, its attributes), a constructor function per type builds the
-// value's pickled image as the provider's UdtSerializer reads it, and SQLite stores that image in
-// the column; dbms_pickler.get_type_shape, ALL_TYPES and ALL_TYPE_ATTRS describe the type.
+// Stand-in for the Oracle server (part of stubs/OracleServer): object and collection types.
+// CREATE TYPE ... AS OBJECT / VARRAY(n) OF / TABLE OF keeps the type (an id, its attributes or
+// element), a constructor function per type builds the value's pickled image as the provider's
+// UdtSerializer and CollectionSerializer read it, and SQLite stores that image in the column;
+// dbms_pickler.get_type_shape, ALL_TYPES, ALL_TYPE_ATTRS and ALL_COLL_TYPES describe the type.
+// A REF is the row's SQLite rowid and its object table's name; UTL_REF.SELECT_OBJECT reads it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,12 +13,14 @@ using Microsoft.Data.Sqlite;
 
 namespace OracleServer
 {
-  /// <summary>An object type: owner, name, its 16-byte id and its attributes (name, declared type).</summary>
+  /// <summary>An object type: owner, name, its 16-byte id and its attributes (name, declared type); a collection type has an element type instead (and a VARRAY its bound).</summary>
   internal sealed class ObjectType
   {
     public string Owner, Name;
     public byte[] Oid;
     public List<string[]> Attributes = new List<string[]>();
+    public string Element;
+    public int Bound;
   }
 
   internal sealed partial class SqlSession
@@ -31,8 +35,17 @@ namespace OracleServer
       {
         Commit();
         if (m.Groups[1].Success) return ""; // a type body: its member functions are not run here
-        if (!m.Groups[3].Success) throw new OraException(22900, "the stand-in creates object types only (AS OBJECT)");
         ObjectType type = new ObjectType { Owner = User.ToUpperInvariant(), Name = m.Groups[2].Value.ToUpperInvariant(), Oid = Guid.NewGuid().ToByteArray() };
+        if (!m.Groups[3].Success)
+        {
+          // A collection: VARRAY(n) OF element, or TABLE OF element (a nested table).
+          Match c = Regex.Match(sql.Substring(m.Index + m.Length), @"^(?:(?:VARRAY|VARYING\s+ARRAY)\s*\(\s*(\d+)\s*\)|(TABLE))\s+OF\s+(.+?)(?:\s+NOT\s+NULL)?\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+          if (!c.Success) throw new OraException(22900, "the stand-in creates object and collection types only (AS OBJECT, VARRAY, TABLE OF)");
+          type.Bound = c.Groups[1].Success ? int.Parse(c.Groups[1].Value) : 0;
+          type.Element = c.Groups[3].Value.Trim().ToUpperInvariant();
+          engine.StoreType(type);
+          return "";
+        }
         int open = m.Index + m.Length - 1;
         string body = sql.Substring(open + 1, Closing(sql, open) - open - 1);
         foreach (string attr in SplitArguments(body))
@@ -50,8 +63,12 @@ namespace OracleServer
         // An object table: a row per object, its columns the type's attributes.
         ObjectType type = engine.Type(m.Groups[2].Value);
         if (type == null) throw new OraException(902, "invalid datatype");
+        engine.ObjectTables[OraName(Regex.Replace(m.Groups[1].Value, @"^.*\.", ""))] = type.Name;
         return "CREATE TABLE " + m.Groups[1].Value + " (" + string.Join(", ", type.Attributes.ConvertAll(a => a[0] + " " + a[1])) + ")";
       }
+      // A nested-table column's storage table: the stand-in keeps the value in the column.
+      if (Regex.IsMatch(sql, @"^CREATE\s+TABLE\b.*\bNESTED\s+TABLE\b", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+        return Regex.Replace(sql, @"\s+NESTED\s+TABLE\s+""?\w+""?\s+STORE\s+AS\s+""?\w+""?", "", RegexOptions.IgnoreCase);
       m = Regex.Match(sql, @"^DROP\s+TYPE\s+(BODY\s+)?(?:\w+\.)?""?(\w+)""?(\s+FORCE)?\s*;?$", RegexOptions.IgnoreCase);
       if (!m.Success) return null;
       Commit();
@@ -65,15 +82,22 @@ namespace OracleServer
       int version = engine.TypeVersion;
       if (version == typesSeen) return;
       typesSeen = version;
-      Exec("DELETE FROM temp.ALL_TYPES; DELETE FROM temp.ALL_TYPE_ATTRS;");
+      Exec("DELETE FROM temp.ALL_TYPES; DELETE FROM temp.ALL_TYPE_ATTRS; DELETE FROM temp.ALL_COLL_TYPES;");
       foreach (ObjectType type in engine.Types())
       {
         ObjectType t = type;
         conn.CreateFunction(t.Name, (object[] args) => (object) Image(t, args));
-        Insert("INSERT INTO temp.ALL_TYPES VALUES (@0, @1, @2, 'OBJECT', @3, 'NO')", t.Owner, t.Name, t.Oid, (long) t.Attributes.Count);
+        Insert("INSERT INTO temp.ALL_TYPES VALUES (@0, @1, @2, @3, @4, 'NO')", t.Owner, t.Name, t.Oid, t.Element != null ? "COLLECTION" : "OBJECT", (long) t.Attributes.Count);
+        if (t.Element != null)
+        {
+          ObjectType element = engine.Type(t.Element);
+          Insert("INSERT INTO temp.ALL_COLL_TYPES VALUES (@0, @1, @2, @3, @4, @5)", t.Owner, t.Name, t.Bound > 0 ? "VARYING ARRAY" : "TABLE", t.Bound > 0 ? (object) (long) t.Bound : null,
+            element != null ? element.Owner : null, element != null ? element.Name : (string) TypePart(t.Element, 0));
+        }
         for (int i = 0; i < t.Attributes.Count; i++)
         {
-          ObjectType nested = engine.Type(t.Attributes[i][1]);
+          // A REF attribute names the type it points to.
+          ObjectType nested = engine.Type(Regex.Replace(t.Attributes[i][1], @"^REF\s+", ""));
           Insert("INSERT INTO temp.ALL_TYPE_ATTRS VALUES (@0, @1, @2, @3, @4, @5, @6)", t.Owner, t.Name, t.Attributes[i][0], nested != null ? nested.Owner : null,
             nested != null ? nested.Name : (string) TypePart(t.Attributes[i][1], 0), Regex.IsMatch(t.Attributes[i][1], "^(VARCHAR|CHAR|CLOB)") ? "CHAR_CS" : null, (long) i + 1);
         }
@@ -97,11 +121,13 @@ namespace OracleServer
     /// </summary>
     internal static byte[] Image(ObjectType type, object[] args)
     {
-      if (args.Length != type.Attributes.Count) throw new OraException(6553, "PLS-306: wrong number or types of arguments in call to '" + type.Name + "'");
       MemoryStream body = new MemoryStream();
+      // A collection's image: a flags byte and the element count, then the elements as attributes.
+      if (type.Element != null) { body.WriteByte(0); WriteLength(body, args.Length); }
+      else if (args.Length != type.Attributes.Count) throw new OraException(6553, "PLS-306: wrong number or types of arguments in call to '" + type.Name + "'");
       for (int i = 0; i < args.Length; i++)
       {
-        byte[] bytes = args[i] == null ? null : AttributeBytes(type.Attributes[i][1], args[i]);
+        byte[] bytes = args[i] == null ? null : AttributeBytes(type.Element ?? type.Attributes[i][1], args[i]);
         if (bytes == null) { body.WriteByte(255); continue; }
         WriteLength(body, bytes.Length);
         body.Write(bytes, 0, bytes.Length);
@@ -117,7 +143,7 @@ namespace OracleServer
     private static byte[] AttributeBytes(string declared, object value)
     {
       string t = declared.ToUpperInvariant();
-      if (value is byte[] && !t.StartsWith("RAW")) return (byte[]) value; // a nested object's image
+      if (value is byte[] && !t.StartsWith("RAW")) return (byte[]) value; // a nested object's or collection's image, a REF
       if (t.StartsWith("NUMBER") || t.StartsWith("INT") || t.StartsWith("FLOAT") || t.StartsWith("DEC")) return OraValue.Encode(value, 2);
       if (t.StartsWith("DATE")) return OraValue.Encode(value, 12);
       if (t.StartsWith("TIMESTAMP")) return OraValue.Encode(value, 180);
@@ -134,30 +160,87 @@ namespace OracleServer
     /// <summary>
     /// A type's shape as ObjectTypeInfo2.ParseTypeShape reads it: total length (Int32), a byte,
     /// version 1, two Int16, a byte, then a byte, an Int16 and the fields' length (Int32), each
-    /// attribute's tag and settings, and the end tag 42. Numbers are big-endian.
+    /// attribute's tag and settings, and the end tag 42. A collection's one field is tag 28 (an
+    /// Int32, the bound, 3 for a VARRAY), the end tag, then its element's field. Numbers are big-endian.
     /// </summary>
     internal byte[] Shape(ObjectType type)
     {
       MemoryStream fields = new MemoryStream();
-      foreach (string[] attr in type.Attributes)
+      if (type.Element != null)
       {
-        string t = attr[1];
-        Match size = Regex.Match(t, @"\(\s*(\d+)\s*(?:,\s*(-?\d+)\s*)?\)");
-        int n = size.Success ? int.Parse(size.Groups[1].Value) : 0;
-        if (engine.Type(t) != null) { fields.WriteByte(27); Int32(fields, 0); fields.WriteByte(108); }
-        else if (t.StartsWith("NUMBER") || t.StartsWith("DEC")) { fields.WriteByte(3); fields.WriteByte((byte) n); fields.WriteByte((byte) (size.Groups[2].Success ? int.Parse(size.Groups[2].Value) : 0)); }
-        else if (t.StartsWith("INT")) { fields.WriteByte(3); fields.WriteByte(38); fields.WriteByte(0); }
-        else if (t.StartsWith("DATE")) fields.WriteByte(2);
-        else if (t.StartsWith("RAW")) { fields.WriteByte(19); Int16(fields, n); }
-        else { fields.WriteByte(t.StartsWith("CHAR") ? (byte) 1 : (byte) 7); Int16(fields, n > 0 ? n : 4000); fields.WriteByte(1); Int16(fields, 0); }
+        fields.WriteByte(28); Int32(fields, 0); Int32(fields, type.Bound); fields.WriteByte((byte) (type.Bound > 0 ? 3 : 2));
+        fields.WriteByte(42);
+        Field(fields, type.Element);
       }
+      foreach (string[] attr in type.Attributes) Field(fields, attr[1]);
       fields.WriteByte(42);
       MemoryStream shape = new MemoryStream();
       int total = 4 + 1 + 1 + 2 + 2 + 1 + 1 + 2 + 4 + (int) fields.Length;
-      Int32(shape, total); shape.WriteByte(0); shape.WriteByte(1); Int16(shape, 0); Int16(shape, type.Attributes.Count); shape.WriteByte(0);
+      Int32(shape, total); shape.WriteByte(0); shape.WriteByte(1); Int16(shape, 0); Int16(shape, type.Element != null ? 1 : type.Attributes.Count); shape.WriteByte(0);
       shape.WriteByte(0); Int16(shape, 0); Int32(shape, (int) fields.Length);
       fields.WriteTo(shape);
       return shape.ToArray();
+    }
+
+    /// <summary>One attribute's (or element's) tag and settings: 7 VARCHAR2, 1 CHAR, 3 NUMBER(p,s), 2 DATE, 19 RAW, 9 REF, 27 an object or collection.</summary>
+    private void Field(Stream fields, string t)
+    {
+      Match size = Regex.Match(t, @"\(\s*(\d+)\s*(?:,\s*(-?\d+)\s*)?\)");
+      int n = size.Success ? int.Parse(size.Groups[1].Value) : 0;
+      if (Regex.IsMatch(t, @"^REF\s")) fields.WriteByte(9);
+      else if (engine.Type(t) != null) { fields.WriteByte(27); Int32(fields, 0); fields.WriteByte(108); }
+      else if (t.StartsWith("NUMBER") || t.StartsWith("DEC")) { fields.WriteByte(3); fields.WriteByte((byte) n); fields.WriteByte((byte) (size.Groups[2].Success ? int.Parse(size.Groups[2].Value) : 0)); }
+      else if (t.StartsWith("INT")) { fields.WriteByte(3); fields.WriteByte(38); fields.WriteByte(0); }
+      else if (t.StartsWith("DATE")) fields.WriteByte(2);
+      else if (t.StartsWith("RAW")) { fields.WriteByte(19); Int16(fields, n); }
+      else { fields.WriteByte(t.StartsWith("CHAR") ? (byte) 1 : (byte) 7); Int16(fields, n > 0 ? n : 4000); fields.WriteByte(1); Int16(fields, 0); }
+    }
+
+    /// <summary>REF(alias) in a statement: the REF of the row of the object table the alias names (ORA_REF of its name and rowid).</summary>
+    private string RefCall(string sql, string alias)
+    {
+      Match from = Regex.Match(Masked(sql), @"(?:\bFROM|\bJOIN|,)\s+(?:""?\w+""?\.)?(""?\w+""?)(?:\s+AS)?\s+" + Regex.Escape(alias) + @"\b", RegexOptions.IgnoreCase);
+      string table = from.Success ? OraName(from.Groups[1].Value) : OraName(alias), type;
+      if (!engine.ObjectTables.TryGetValue(table, out type)) throw new OraException(904, "\"" + alias.ToUpperInvariant() + "\": invalid identifier");
+      string call = Rewrite("REF(" + alias + ")", "ORA_REF('" + table + "', " + alias + ".rowid)");
+      refColumns[call] = type;
+      return call;
+    }
+
+    private readonly Dictionary<string, string> refColumns = new Dictionary<string, string>();
+
+    /// <summary>A REF: the row's rowid (8 bytes, big-endian), then its object table's name.</summary>
+    private static byte[] Reference(string table, long rowid)
+    {
+      byte[] name = Encoding.UTF8.GetBytes(table);
+      byte[] reference = new byte[8 + name.Length];
+      for (int i = 0; i < 8; i++) reference[i] = (byte) (rowid >> (56 - 8 * i));
+      Buffer.BlockCopy(name, 0, reference, 8, name.Length);
+      return reference;
+    }
+
+    /// <summary>UTL_REF.SELECT_OBJECT: the image of the object a REF points to (ORA-21700 when its row is gone).</summary>
+    private byte[] Dereference(byte[] reference)
+    {
+      OraException dangling = new OraException(21700, "object does not exist or is marked for delete");
+      if (reference == null || reference.Length <= 8) throw dangling;
+      long rowid = 0;
+      for (int i = 0; i < 8; i++) rowid = rowid << 8 | reference[i];
+      string table = Encoding.UTF8.GetString(reference, 8, reference.Length - 8), typeName;
+      ObjectType type = engine.ObjectTables.TryGetValue(table, out typeName) ? engine.Type(typeName) : null;
+      if (type == null) throw dangling;
+      using (SqliteCommand cmd = conn.CreateCommand())
+      {
+        cmd.CommandText = "SELECT " + string.Join(", ", type.Attributes.ConvertAll(a => a[0])) + " FROM \"" + table + "\" WHERE rowid = @r";
+        cmd.Parameters.AddWithValue("@r", rowid);
+        using (SqliteDataReader reader = cmd.ExecuteReader())
+        {
+          if (!reader.Read()) throw dangling;
+          object[] values = new object[reader.FieldCount];
+          for (int i = 0; i < values.Length; i++) values[i] = reader.IsDBNull(i) ? null : reader.GetValue(i);
+          return Image(type, values);
+        }
+      }
     }
 
     private static void Int16(Stream s, int v) { s.WriteByte((byte) (v >> 8)); s.WriteByte((byte) v); }
@@ -169,6 +252,8 @@ namespace OracleServer
   {
     private readonly Dictionary<string, ObjectType> types = new Dictionary<string, ObjectType>(StringComparer.OrdinalIgnoreCase);
     internal int TypeVersion;
+    /// <summary>Each object table (CREATE TABLE t OF type) and its type's name, which a REF's table names.</summary>
+    internal readonly System.Collections.Concurrent.ConcurrentDictionary<string, string> ObjectTables = new System.Collections.Concurrent.ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
     internal void StoreType(ObjectType type)
     {

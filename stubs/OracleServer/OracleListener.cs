@@ -577,6 +577,8 @@ namespace OracleServer
         Result rows = value as Result;
         if (rows != null || bindTypes[i] == 102)
           CursorValue(rows);
+        else if (bindTypes[i] == 109)
+          ObjectValue(value as byte[]);
         else
           output.Clr(national[i] && value != null ? Encoding.BigEndianUnicode.GetBytes(Convert.ToString(value)) : OraValue.Encode(value, bindTypes[i]));
         // A LONG / LONG RAW value read piecewise ends with its indicator and a second 16-bit field.

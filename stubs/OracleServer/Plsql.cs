@@ -364,6 +364,9 @@ namespace OracleServer
           result = 0L;
           return true;
         }
+        case "UTL_REF.SELECT_OBJECT":
+          SetArg(args, 1, vars, outputs, Dereference(Arg(args, 0, vars) as byte[]));
+          return true;
         case "DBMS_PIPE.RESET_BUFFER":
           packBuffer.Clear();
           return true;

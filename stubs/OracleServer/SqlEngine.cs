@@ -176,6 +176,7 @@ namespace OracleServer
     private static readonly Regex ExtractRe = new Regex(@"\bEXTRACT\s*\(\s*(YEAR|MONTH|DAY)\s+FROM\s+", RegexOptions.IgnoreCase);
     private static readonly Regex RowNumRe = new Regex(@"\bROWNUM\s*(<=|<|=)\s*(\d+)\b", RegexOptions.IgnoreCase);
     private static readonly Regex BindRe = new Regex(@"(?<![:\w]):(\w+)");
+    private static readonly Regex RefRe = new Regex(@"\bREF\s*\(\s*(\w+)\s*\)", RegexOptions.IgnoreCase);
     private static readonly Regex SequenceRe = new Regex(@"^CREATE\s+SEQUENCE\s+(?:(?:\w+|""[^""]+"")\s*\.\s*)?(\w+|""[^""]+"")(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
     private static readonly Regex UserRe = new Regex(@"^CREATE\s+USER\s+""?(\w+)""?\s+IDENTIFIED\s+BY\s+""?([^""\s]+)""?", RegexOptions.IgnoreCase);
 
@@ -207,6 +208,7 @@ namespace OracleServer
       });
       conn.CreateFunction("ORA_TYPE", (string type, long part) => TypePart(type, (int) part));
       conn.CreateFunction("HEXTORAW", (string hex) => HexToRaw(hex));
+      conn.CreateFunction("ORA_REF", (string table, long rowid) => Reference(table, rowid));
       conn.CreateFunction("REVERSE", (string text) => { if (text == null) return null; char[] chars = text.ToCharArray(); Array.Reverse(chars); return new string(chars); });
       conn.CreateFunction("ORA_EXTRACT", (string field, object value) => value == null ? null : (object) (long) (field == "YEAR" ? ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)).Year
         : field == "MONTH" ? ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)).Month : ParseDate(Convert.ToString(value, CultureInfo.InvariantCulture)).Day));
@@ -239,6 +241,7 @@ namespace OracleServer
       "CREATE TEMP TABLE ALL_TAB_IDENTITY_COLS (OWNER VARCHAR2(128), TABLE_NAME VARCHAR2(128), COLUMN_NAME VARCHAR2(128), GENERATION_TYPE VARCHAR2(10));" +
       "CREATE TEMP TABLE ALL_USERS (USERNAME VARCHAR2(128), USER_ID NUMBER);" +
       "CREATE TEMP TABLE ALL_TYPES (OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128), TYPE_OID RAW(16), TYPECODE VARCHAR2(30), ATTRIBUTES NUMBER, INCOMPLETE VARCHAR2(3));" +
+      "CREATE TEMP TABLE ALL_COLL_TYPES (OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128), COLL_TYPE VARCHAR2(30), UPPER_BOUND NUMBER, ELEM_TYPE_OWNER VARCHAR2(128), ELEM_TYPE_NAME VARCHAR2(128));" +
       "CREATE TEMP TABLE ALL_TYPE_ATTRS (OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128), ATTR_NAME VARCHAR2(128), ATTR_TYPE_OWNER VARCHAR2(128), ATTR_TYPE_NAME VARCHAR2(128), CHARACTER_SET_NAME VARCHAR2(44), ATTR_NO NUMBER);" +
       "CREATE TEMP TABLE ALL_ARGUMENTS (OWNER VARCHAR2(128), OBJECT_NAME VARCHAR2(128), PACKAGE_NAME VARCHAR2(128), OVERLOAD VARCHAR2(40), ARGUMENT_NAME VARCHAR2(128), POSITION NUMBER, SEQUENCE NUMBER, DATA_LEVEL NUMBER, " +
       "DATA_TYPE VARCHAR2(30), DEFAULTED VARCHAR2(1), IN_OUT VARCHAR2(9), DATA_LENGTH NUMBER, DATA_PRECISION NUMBER, DATA_SCALE NUMBER, TYPE_OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128));" +
@@ -581,6 +584,7 @@ namespace OracleServer
         s = MinusRe.Replace(s, "EXCEPT");
         s = UserRe2.Replace(s, m => Rewrite(m.Value, "ORA_USER()"));
         s = SizeUnitRe.Replace(s, "($1)");
+        s = RefRe.Replace(s, m => RefCall(sql, m.Groups[1].Value));
         s = BindRe.Replace(s, m => { found.Add(m.Groups[1].Value); return "@p" + (found.Count - 1); });
         sb.Append(s);
       }
@@ -684,13 +688,16 @@ namespace OracleServer
         for (int i = 0; i < count; i++)
         {
           string name = reader.GetName(i), oracle;
+          if (refColumns.TryGetValue(name, out oracle)) declared[i] = "REF " + oracle;
           if (rewritten.TryGetValue(name, out oracle)) name = oracle;
           if (name == "SYSDATE" || name.StartsWith("TO_DATE(")) declared[i] = "DATE";
           else if (name == "SYSTIMESTAMP") declared[i] = "TIMESTAMP";
           // Unquoted names are upper case on the server; a name quoted in the text keeps its case.
           if (sql.IndexOf("\"" + name + "\"", StringComparison.Ordinal) < 0) name = name.ToUpperInvariant();
-          ObjectType type = engine.Type(declared[i]);
-          result.Columns[i] = type != null ? new Column { Name = name, Type = 108, TypeOwner = type.Owner, TypeName = type.Name } : Describe(name, declared[i], result.Rows, i);
+          // An object or collection column says its type; a REF column (111) the type it points to.
+          Match reference = Regex.Match(declared[i] ?? "", @"^REF\s+(.+)$", RegexOptions.IgnoreCase);
+          ObjectType type = engine.Type(reference.Success ? reference.Groups[1].Value : declared[i]);
+          result.Columns[i] = type != null ? new Column { Name = name, Type = (byte) (reference.Success ? 111 : 108), TypeOwner = type.Owner, TypeName = type.Name } : Describe(name, declared[i], result.Rows, i);
         }
       }
       result.RowCount = result.Rows.Count;
@@ -868,6 +875,7 @@ namespace OracleServer
       if (ora.Success) return new OraException(int.Parse(ora.Groups[1].Value), ora.Groups[2].Value);
       Match m;
       if (message.Contains("no such table")) return new OraException(942, "table or view does not exist");
+      if ((m = Regex.Match(message, @"no such function: (\w+)")).Success) return new OraException(904, "\"" + m.Groups[1].Value.ToUpperInvariant() + "\": invalid identifier");
       if ((m = Regex.Match(message, @"no such column: (\S+)")).Success) return new OraException(904, "\"" + m.Groups[1].Value.ToUpperInvariant() + "\": invalid identifier");
       if (message.Contains("UNIQUE constraint failed") || message.Contains("PRIMARY KEY")) return new OraException(1, "unique constraint violated");
       if ((m = Regex.Match(message, @"NOT NULL constraint failed: (\S+)")).Success) return new OraException(1400, "cannot insert NULL into (" + m.Groups[1].Value.ToUpperInvariant() + ")");
@@ -1060,6 +1068,7 @@ namespace OracleServer
           return DecodeBinary(value);
         case 23:
         case 24:
+        case 111:
           return value;
         default:
           return Encoding.UTF8.GetString(value);

@@ -12,7 +12,7 @@ namespace Security.Tests.P015
   /// An OracleDataTable over an object table, bound as a form binds it (through its OracleDataSet's
   /// list, and the object column's): the object's attributes are the column's bindable properties,
   /// and an edit made through them is written back by Update; with objects not kept the table's own
-  /// properties are the attributes, dotted.
+  /// properties are the attributes, dotted. A VARRAY column's elements show the same way.
   /// </summary>
   public class OracleDataTableObjectTests : IClassFixture<OracleServerFixture>
   {
@@ -63,6 +63,45 @@ namespace Security.Tests.P015
           Assert.True(reader.Read());
           OracleObject stored = (OracleObject)reader.GetValue(0);
           Assert.Equal(new object[] { "Bergen", "Main St" }, new[] { stored["CITY"], stored["STREET"] });
+        }
+      }
+    }
+
+    [Fact]
+    public void AVarrayColumnShowsItsElementsAndAnEditedElementIsWrittenBack()
+    {
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleCommand("CREATE TYPE TMARKS AS VARRAY(10) OF NUMBER", connection).ExecuteNonQuery();
+        new OracleCommand("CREATE TABLE PUPILS (ID NUMBER(5) PRIMARY KEY, MARKS TMARKS)", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO PUPILS VALUES (1, TMARKS(4, 5, 3))", connection).ExecuteNonQuery();
+
+        OracleDataTable table = new OracleDataTable("SELECT ID, MARKS FROM PUPILS", connection);
+        table.TableName = "PUPILS";
+        OracleDataSet dataSet = new OracleDataSet();
+        dataSet.Tables.Add(table);
+        table.Open();
+
+        ITypedList sets = (ITypedList)((IListSource)dataSet).GetList();
+        PropertyDescriptor pupilsProperty = sets.GetItemProperties(null)["PUPILS"];
+        PropertyDescriptor marksProperty = sets.GetItemProperties(new[] { pupilsProperty })["MARKS"];
+        PropertyDescriptor element = sets.GetItemProperties(new[] { pupilsProperty, marksProperty })[0];
+        IEditableObject row = (IEditableObject)((IList)ListBindingHelper.GetList(dataSet, "PUPILS"))[0];
+        IList marks = (IList)marksProperty.GetValue(row);
+        Assert.Equal(new object[] { 4m, 5m, 3m }, marks.Cast<object>().Select(m => element.GetValue(m)));
+
+        IEditableObject second = (IEditableObject)marks[1];
+        second.BeginEdit();
+        element.SetValue(second, 2m);
+        second.EndEdit();
+        row.EndEdit();
+        Assert.Equal(1, table.Update());
+
+        using (OracleDataReader reader = new OracleCommand("SELECT MARKS FROM PUPILS", connection).ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal(new object[] { 4m, 2m, 3m }, ((OracleArray)reader.GetValue(0)).Cast<object>());
         }
       }
     }

@@ -216,6 +216,50 @@ namespace Security.Tests.P016
     }
 
     [Fact]
+    public void ObjectsWizardWritesAWrapperWhoseVarrayAndRefAttributesReadARow()
+    {
+      Execute("CREATE TYPE WIZ_PERSON_T AS OBJECT (NAME VARCHAR2(20))", "CREATE TABLE WIZ_PEOPLE OF WIZ_PERSON_T",
+        "CREATE TYPE WIZ_NUMS AS VARRAY(5) OF NUMBER", "CREATE TYPE WIZ_TEAM_T AS OBJECT (TITLE VARCHAR2(20), SCORES WIZ_NUMS, LEADER REF WIZ_PERSON_T)",
+        "CREATE TABLE WIZ_TEAMS (TEAM WIZ_TEAM_T)", "INSERT INTO WIZ_PEOPLE VALUES ('Ann')",
+        "INSERT INTO WIZ_TEAMS VALUES (WIZ_TEAM_T('red', WIZ_NUMS(7, 8), (SELECT REF(p) FROM WIZ_PEOPLE p)))");
+      GeneratorOptions wizard = new GeneratorOptions();
+      wizard.Connection.ConnectionString = server.ConnectionString();
+      using (DesignSurface surface = new DesignSurface(typeof(Form)))
+      {
+        IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+        Assert.Equal(DialogResult.OK, Run(wizard, host, Project(CSharpProject),
+          page => wizard.Next(),
+          page => wizard.Next(),
+          page =>
+          {
+            Field<TreeView>(page, "tvObjects").Nodes.Cast<TreeNode>().Single(n => n.Text == "SCOTT.WIZ_TEAM_T").Checked = true;
+            wizard.Next();
+          }));
+      }
+      Assert.Empty(Messages);
+      string code = File.ReadAllText(Path.Combine(dir, "WizTeamT.cs"));
+      Assert.Contains("public Devart.Data.Oracle.OracleArray Scores", code);
+      Assert.Contains("public Devart.Data.Oracle.OracleRef Leader", code);
+      System.CodeDom.Compiler.CompilerResults built = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+        new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll", "System.Data.dll", typeof(OracleConnection).Assembly.Location }) { GenerateInMemory = true }, code);
+      Assert.Empty(built.Errors.Cast<System.CodeDom.Compiler.CompilerError>().Where(e => !e.IsWarning).Select(e => e.ErrorText));
+      // The class takes a row's object: its VARRAY attribute's elements and the object its REF points to.
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        using (OracleDataReader reader = new OracleCommand("SELECT TEAM FROM WIZ_TEAMS", connection).ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Type wrapper = built.CompiledAssembly.GetType("Shop.WizTeamT");
+          object team = Activator.CreateInstance(wrapper, reader.GetValue(0));
+          Assert.Equal("red", wrapper.GetProperty("Title").GetValue(team));
+          Assert.Equal(new object[] { 7m, 8m }, ((OracleArray)wrapper.GetProperty("Scores").GetValue(team)).Cast<object>());
+          Assert.Equal("Ann", ((OracleObject)((OracleRef)wrapper.GetProperty("Leader").GetValue(team)).GetObject())["NAME"]);
+        }
+      }
+    }
+
+    [Fact]
     public void PackageWizardWritesTheTypedPackageClassAndPutsThePackageOnTheForm()
     {
       Execute("CREATE TABLE WIZ_EMP (EMPNO NUMBER(4), ENAME VARCHAR2(10), DEPTNO NUMBER(2))",

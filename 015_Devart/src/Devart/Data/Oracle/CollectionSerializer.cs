@@ -17,7 +17,8 @@ namespace Devart.Data.Oracle
 
     protected override void WriteBody(object value)
     {
-      IList elements = (IList)value;
+      // An OracleArray/OracleTable hands in its session value.
+      IList elements = (IList)(value is DbObjectBase ? ((DbObjectBase)value).GetAssoc() : value);
       ColumnInfo3 element = TypeInfo.Descriptor().cgj;
       Writer.WriteByte(0);
       WriteLength(elements.Count);

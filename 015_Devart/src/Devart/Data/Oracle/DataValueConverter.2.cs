@@ -54,6 +54,8 @@ namespace Devart.Data.Oracle
         case 23:
         case 95:
           return (byte[])value;
+        case 110:
+          return ((RefValue)value).a();
         default:
           throw new NotSupportedException(string.Format("Data type {0} is not supported in object attributes.", typeCode));
       }
@@ -90,6 +92,9 @@ namespace Devart.Data.Oracle
         case 23:
         case 95:
           return data;
+        case 110:
+          // A REF attribute: its bytes, typed by the attribute (UdtSerializer.ReadAttribute wraps it as OracleRef).
+          return connection.GetConverter().CreateRawValue(connection, null, data);
         default:
           throw new NotSupportedException(string.Format("Data type {0} is not supported in object attributes.", typeCode));
       }

@@ -115,6 +115,13 @@ namespace Devart.Data.Oracle
 
     protected abstract void SetItemByName(object value, string name);
 
+    /// <summary>Takes source's connection and its attributes or elements (ICustomOracleArray.FromOracleArray).</summary>
+    private protected void CopyFrom(DbObjectBase source)
+    {
+      connection = source.connection;
+      source.CopyTo(this);
+    }
+
     /// <summary>Copies this value's attributes or elements into target (of the same type).</summary>
     private protected virtual void CopyTo(DbObjectBase target)
     {
@@ -167,9 +174,14 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>A VARRAY value as the application sees it: a list of .NET values.</summary>
-  public class OracleArray : DbObjectBase, IEnumerable
+  public class OracleArray : DbObjectBase, IEnumerable, ICloneable, ICustomOracleArray
   {
     public OracleArray(string typeName, OracleConnection connection) : base(typeName, connection)
+    {
+    }
+
+    /// <summary>An empty value of the type, on no connection until it takes one (FromOracleArray).</summary>
+    public OracleArray(OracleType type) : base(type.DbType == OracleDbType.Table ? new TableValue(type.TypeInfo) : new ArrayValue(type.TypeInfo), null, false)
     {
     }
 
@@ -233,12 +245,35 @@ namespace Devart.Data.Oracle
       foreach (object item in Items)
         ((CollectionValue)target.GetAssoc()).Add(item);
     }
+
+    /// <summary>A copy with the same elements on the same connection.</summary>
+    public object Clone()
+    {
+      return GetObjectType().g() == OracleDbType.Table ? new OracleTable(Items, Connection, true) : new OracleArray(Items, Connection, true);
+    }
+
+    void ICustomOracleArray.FromOracleArray(NativeOracleArray array)
+    {
+      Items.Clear();
+      CopyFrom(array);
+    }
+
+    NativeOracleArray ICustomOracleArray.ToOracleArray(OracleConnection connection)
+    {
+      NativeOracleArray result = new NativeOracleArray(ObjectTypeName, connection);
+      CopyTo(result);
+      return result;
+    }
   }
 
   /// <summary>A nested table value as the application sees it.</summary>
   public class OracleTable : OracleArray
   {
     public OracleTable(string typeName, OracleConnection connection) : base(typeName, connection)
+    {
+    }
+
+    public OracleTable(OracleType type) : base(type)
     {
     }
 

@@ -19,4 +19,25 @@ namespace Devart.Data.Oracle
     {
     }
   }
+
+  /// <summary>
+  /// The collection side of the wrapper classes (the objects wizard's classes fill a VARRAY or nested
+  /// table attribute through it): an OracleArray/OracleTable takes the elements of a value and makes
+  /// one on a connection.
+  /// </summary>
+  public interface ICustomOracleArray
+  {
+    void FromOracleArray(NativeOracleArray array);
+
+    NativeOracleArray ToOracleArray(OracleConnection connection);
+  }
+
+  /// <summary>A collection value as ICustomOracleArray takes and gives it.</summary>
+  public class NativeOracleArray : OracleArray
+  {
+    public NativeOracleArray(string typeName, OracleConnection connection)
+      : base(typeName, connection)
+    {
+    }
+  }
 }

@@ -149,7 +149,7 @@ namespace Devart.Data.Oracle
   /// A VARRAY or nested-table value of the direct path: its collection type and the elements in
   /// order. CollectionSerializer reads and writes it in the pickled form.
   /// </summary>
-  internal class ArrayValue : CollectionBase, CollectionValue
+  internal class ArrayValue : CollectionBase, CollectionValue, ICloneable
   {
     private static readonly object marker = new object();
 
@@ -191,13 +191,13 @@ namespace Devart.Data.Oracle
     public int Add(object value)
     {
       isNull = false;
-      return List.Add(value);
+      return InnerList.Add(value);
     }
 
     public object this[int index]
     {
-      get { return List[index]; }
-      set { List[index] = value; }
+      get { return InnerList[index]; }
+      set { InnerList[index] = value; }
     }
 
     public object GetElement(int index)
@@ -208,23 +208,33 @@ namespace Devart.Data.Oracle
 
     public int IndexOf(object value)
     {
-      return List.IndexOf(value);
+      return InnerList.IndexOf(value);
     }
 
     public void Insert(int index, object value)
     {
       isNull = false;
-      List.Insert(index, value);
+      InnerList.Insert(index, value);
     }
 
     public void Remove(object value)
     {
-      List.Remove(value);
+      InnerList.Remove(value);
     }
 
     public bool Contains(object value)
     {
-      return List.Contains(value);
+      return InnerList.Contains(value);
+    }
+
+    /// <summary>A copy of the collection, its object elements copied too, so a row's original and current values stay apart.</summary>
+    public object Clone()
+    {
+      ArrayValue copy = this is TableValue ? new TableValue(type) : new ArrayValue(type);
+      copy.isNull = isNull;
+      foreach (object item in InnerList)
+        copy.InnerList.Add(item is ICloneable ? ((ICloneable)item).Clone() : item);
+      return copy;
     }
 
     /// <summary>The element type of the collection.</summary>

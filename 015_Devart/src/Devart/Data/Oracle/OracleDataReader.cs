@@ -130,7 +130,9 @@ namespace Devart.Data.Oracle
     {
       CheckIndex(ordinal);
       Type type = source.GetFieldType(ordinal);
-      return extendedInfo && type == typeof(OracleObject) ? typeof(ObjectValue) : type;
+      if (extendedInfo && (type == typeof(OracleObject) || type == typeof(OracleArray) || type == typeof(OracleTable)))
+        return type == typeof(OracleObject) ? typeof(ObjectValue) : type == typeof(OracleArray) ? typeof(ArrayValue) : typeof(TableValue);
+      return type;
     }
 
     internal CommandBehavior GetCommandBehavior()
@@ -144,7 +146,7 @@ namespace Devart.Data.Oracle
       behavior = value;
     }
 
-    /// <summary>With extended info an object column's values are the session's ObjectValue (GetFieldType gives it), as OracleDataTable keeps them, rather than OracleObject.</summary>
+    /// <summary>With extended info an object or collection column's values are the session's ObjectValue/ArrayValue/TableValue (GetFieldType gives it), as OracleDataTable keeps them, rather than OracleObject/OracleArray/OracleTable.</summary>
     internal void SetExtendedInfo(bool value)
     {
       extendedInfo = value;

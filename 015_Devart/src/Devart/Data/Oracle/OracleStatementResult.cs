@@ -163,9 +163,9 @@ namespace Devart.Data.Oracle
           for (int row = 0; row < iterations; row++)
             length = Math.Max(length, ValueLength(ElementOf(parameter, row, iterations)));
         SetType(ref binds[i], parameter, length);
-        if (parameter.OracleDbType == OracleDbType.Object)
+        if (parameter.OracleDbType == OracleDbType.Object || parameter.OracleDbType == OracleDbType.Array || parameter.OracleDbType == OracleDbType.Table)
         {
-          // An object goes as its pickled image, in the type of its value (else the one the parameter names).
+          // An object or collection goes as its pickled image, in the type of its value (else the one the parameter names).
           binds[i].TypeCode = 108;
           binds[i].TypeInfo = connection.GetOrCreateObject(parameter.Value is DbObjectBase ? ((DbObjectBase)parameter.Value).GetObjectType() : DbObjectBase.FindType(parameter.ObjectTypeName, command.Connection));
         }
@@ -260,7 +260,7 @@ namespace Devart.Data.Oracle
     }
 
     /// <summary>Puts one value in its slot of the row at rowOffset: the value, its indicator and its length.</summary>
-    private static void Write(BindParameterInfo bind, byte[] data, Hashtable values, int rowOffset, object value)
+    private void Write(BindParameterInfo bind, byte[] data, Hashtable values, int rowOffset, object value)
     {
       int offset = bind.Offset + rowOffset;
       bool isNull = value == null || value is DBNull;
@@ -286,7 +286,8 @@ namespace Devart.Data.Oracle
             length = WriteDate(data, offset, value is OracleTimeStamp ? ((OracleTimeStamp)value).Value : Convert.ToDateTime(value, System.Globalization.CultureInfo.InvariantCulture), bind.TypeCode == 180);
             break;
           case 108:
-            values[offset] = ((ObjectTypeInfo2)bind.TypeInfo).CreateSerializer(null).Serialize(value);
+            // The serializer binds REF and LOB attributes to the command's connection.
+            values[offset] = ((ObjectTypeInfo2)bind.TypeInfo).CreateSerializer(owner).Serialize(value);
             break;
           case 23:
             byte[] bytes = value is Guid ? ((Guid)value).ToByteArray() : value is BinaryValue ? ((BinaryValue)value).Value : (byte[])value;
@@ -434,7 +435,8 @@ namespace Devart.Data.Oracle
             slot = 2;
             break;
           case 108:
-            // An object column is fetched as its image in the type the describe names.
+          case 110:
+            // An object or collection column is fetched as its image in the type the describe names, a REF column as its bytes.
             string[] name = columns[i].ObjectTypeName.Split('.');
             columns[i].TypeInfo = connection.GetOrCreateObject(ObjectTypeInfo.Create(OracleUtils.UnQuote(name[0]), OracleUtils.UnQuote(name[1]), connection));
             slot = 1;
@@ -510,7 +512,10 @@ namespace Devart.Data.Oracle
         case 102:
           return typeof(OracleDataReader);
         case 108:
-          return typeof(OracleObject);
+          OracleDbType kind = ((ITypeDescriptor)columns[index].TypeInfo).Descriptor().g();
+          return kind == OracleDbType.Array ? typeof(OracleArray) : kind == OracleDbType.Table ? typeof(OracleTable) : typeof(OracleObject);
+        case 110:
+          return typeof(OracleRef);
         default:
           return typeof(string);
       }
@@ -568,7 +573,13 @@ namespace Devart.Data.Oracle
         if (columns[i].TypeCode == 108)
         {
           byte[] image = (byte[])rowValues[columns[i].Offset + rowIndex * rowSize];
-          values[i] = image == null ? null : new OracleObject((IObjectAccessor)((ObjectTypeInfo2)columns[i].TypeInfo).CreateSerializer(owner).Deserialize(image), owner, false);
+          values[i] = image == null ? null : DbObjectBase.Wrap((IObjectInstance)((ObjectTypeInfo2)columns[i].TypeInfo).CreateSerializer(owner).Deserialize(image), owner);
+        }
+        if (columns[i].TypeCode == 110)
+        {
+          byte[] reference = (byte[])rowValues[columns[i].Offset + rowIndex * rowSize];
+          ObjectTypeInfo target = ((ITypeDescriptor)columns[i].TypeInfo).Descriptor();
+          values[i] = reference == null || reference.Length == 0 ? null : new OracleRef(connection.GetConverter().CreateRawValue(connection, target, reference), target, owner);
         }
         // A CURSOR() column's value is a reader over the cursor the server opened for the row.
         if (values[i] != null && columns[i].TypeCode == 102)
