@@ -420,11 +420,12 @@ namespace OracleServer
       byte[] bindTypes = new byte[bindCount];
       bool[] national = new bool[bindCount]; // form 2 in the national charset: UTF-16 big-endian text
       bool[] repeated = new bool[bindCount]; // flag 128: a name's later occurrence in SQL, sent without a value
+      bool[] tables = new bool[bindCount];   // flag 64: a PL/SQL table, sent as its element count and the elements
       for (int i = 0; i < bindCount + defineCount; i++)
       {
         int charset, form, flags;
         byte bindType = ReadBindDescription(out charset, out form, out flags);
-        if (i < bindCount) { bindTypes[i] = bindType; national[i] = form == 2 && charset == NationalCharset; repeated[i] = (flags & 128) != 0; }
+        if (i < bindCount) { bindTypes[i] = bindType; national[i] = form == 2 && charset == NationalCharset; repeated[i] = (flags & 128) != 0; tables[i] = (flags & 64) != 0; }
       }
       int valueCount = Array.FindAll(repeated, r => !r).Length;
       // One row of values per iteration; a query sends one row whatever its prefetch count.
@@ -440,8 +441,14 @@ namespace OracleServer
           if (repeated[i]) continue;
           // An object (109): three empty fields, a 16-bit field, the image length, a 16-bit field, the image.
           if (bindTypes[i] == 109) { input.SizedBytes(); input.SizedBytes(); input.SizedBytes(); input.UB2(); int size = input.UB4(); input.UB2(); row[k++] = size > 0 ? input.Segment() : null; continue; }
-          byte[] value = input.Segment();
-          row[k++] = national[i] && value != null ? Encoding.BigEndianUnicode.GetString(value) : OraValue.Decode(value, bindTypes[i]);
+          if (tables[i])
+          {
+            IndexTable table = new IndexTable();
+            for (int n = input.UB4(), e = 1; e <= n; e++) table[e] = BindValue(input.Segment(), bindTypes[i], national[i]);
+            row[k++] = table;
+            continue;
+          }
+          row[k++] = BindValue(input.Segment(), bindTypes[i], national[i]);
         }
         rows.Add(row);
       }
@@ -468,7 +475,7 @@ namespace OracleServer
           if ((options & 0x100) != 0) sql.Commit();
           if (!query)
           {
-            if (result.Outputs != null && result.Outputs.Count > 0) OutBinds(result, bindTypes, national);
+            if (result.Outputs != null && result.Outputs.Count > 0) OutBinds(result, bindTypes, national, tables);
             StatusBlock(0, null, result.RowCount, cursorId);
             output.Flush();
             return;
@@ -564,7 +571,7 @@ namespace OracleServer
     /// direction per bind: 16 out, 32 in), then one row (tag 7) with the out values. A REF CURSOR
     /// value is a byte 1, the cursor's description and its id; its rows come by fetch.
     /// </summary>
-    private void OutBinds(Result result, byte[] bindTypes, bool[] national)
+    private void OutBinds(Result result, byte[] bindTypes, bool[] national, bool[] tables)
     {
       output.Byte(IoVector);
       output.Byte(0); output.UB2(0); output.UB4(0); output.UB4(1); output.UB2(0); output.UB4(0); output.UB4(0);
@@ -575,15 +582,34 @@ namespace OracleServer
         if (!IsOut(result, i)) continue;
         object value = result.Vars[result.Binds[i]];
         Result rows = value as Result;
-        if (rows != null || bindTypes[i] == 102)
+        if (tables[i])
+        {
+          // A PL/SQL table: its element count, then the elements in index order.
+          IndexTable table = value as IndexTable ?? new IndexTable();
+          output.UB4(table.Count);
+          foreach (object element in table.Values) output.Clr(OutValue(element, bindTypes[i], national[i]));
+        }
+        else if (rows != null || bindTypes[i] == 102)
           CursorValue(rows);
         else if (bindTypes[i] == 109)
           ObjectValue(value as byte[]);
         else
-          output.Clr(national[i] && value != null ? Encoding.BigEndianUnicode.GetBytes(Convert.ToString(value)) : OraValue.Encode(value, bindTypes[i]));
+          output.Clr(OutValue(value, bindTypes[i], national[i]));
         // A LONG / LONG RAW value read piecewise ends with its indicator and a second 16-bit field.
         if (bindTypes[i] == 8 || bindTypes[i] == 24) { output.UB2(0); output.UB2(0); }
       }
+    }
+
+    /// <summary>A bind's value from the wire: national text is UTF-16 big-endian.</summary>
+    private static object BindValue(byte[] value, byte type, bool national)
+    {
+      return national && value != null ? Encoding.BigEndianUnicode.GetString(value) : OraValue.Decode(value, type);
+    }
+
+    /// <summary>An out bind's value on the wire, in the bind's type (national text as UTF-16 big-endian).</summary>
+    private static byte[] OutValue(object value, byte type, bool national)
+    {
+      return national && value != null ? Encoding.BigEndianUnicode.GetBytes(Convert.ToString(value)) : OraValue.Encode(value, type);
     }
 
     /// <summary>A REF CURSOR value (an out bind or a CURSOR() column): a byte 1, the cursor's description and its new id; a cursor never opened (null) has no columns and id 0.</summary>

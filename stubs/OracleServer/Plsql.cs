@@ -425,7 +425,7 @@ namespace OracleServer
     private object Evaluate(string expression, Dictionary<string, object> vars)
     {
       object value;
-      if (TryCall(expression, vars, new HashSet<string>(), out value)) return value;
+      if (TryCall(expression, vars, new HashSet<string>(), out value) || TryElement(expression, vars, out value)) return value;
       // A cursor variable (RETURN c) is its opened cursor, not a value SQLite can select.
       Match name = Regex.Match(BindLocals(expression, vars), @"^\s*:(\w+)\s*$");
       if (name.Success && vars.TryGetValue(name.Groups[1].Value, out value) && value is Result) return value;
@@ -500,11 +500,13 @@ namespace OracleServer
       return Evaluate(args[index], vars);
     }
 
-    private static void SetArg(List<string> args, int index, Dictionary<string, object> vars, HashSet<string> outputs, object value)
+    private void SetArg(List<string> args, int index, Dictionary<string, object> vars, HashSet<string> outputs, object value)
     {
-      Match bind = Regex.Match(index < args.Count ? args[index] : "", @"^\s*:(\w+)\s*$");
+      // A bind, or an element of a table bind (:ids(1)).
+      Match bind = Regex.Match(index < args.Count ? args[index] : "", @"^\s*:(\w+)\s*(?:\((.+)\))?\s*$", RegexOptions.Singleline);
       if (!bind.Success) throw new OraException(6550, "PLS-00363: expression cannot be used as an assignment target");
-      Assign(vars, outputs, bind.Groups[1].Value, value);
+      if (bind.Groups[2].Success) SetElement(vars, outputs, bind.Groups[1].Value, bind.Groups[2].Value, value);
+      else Assign(vars, outputs, bind.Groups[1].Value, value);
     }
 
     private static string Text(object value)

@@ -1,8 +1,10 @@
 // Stand-in for the Oracle server (part of stubs/OracleServer): Advanced Queuing as the provider's
 // queue components call it - DBMS_AQADM's queue tables and queues (kept in ALL_QUEUE_TABLES and
-// ALL_QUEUES, each queue table a table of its messages) and DBMS_AQ.ENQUEUE/DEQUEUE (messages in
-// the table's sort order, taken once, a dequeue waiting up to its wait time), run from the
-// DECLARE blocks the components send, whose local variables and record fields become binds.
+// ALL_QUEUES, each queue table a table of its messages) and their subscribers (ALL_QUEUE_SUBSCRIBERS),
+// DBMS_AQ.ENQUEUE/DEQUEUE (messages in the table's sort order, taken once - on a multi-consumer
+// queue once by each subscriber, whose copy is a row of its own - a dequeue waiting up to its wait
+// time) and DBMS_AQ.LISTEN, run from the DECLARE blocks the components send, whose local variables
+// and record fields become binds; PL/SQL tables (index-by, and the binds of them) are IndexTables.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,7 +21,8 @@ namespace OracleServer
       "CREATE TABLE IF NOT EXISTS ALL_QUEUE_TABLES (OWNER VARCHAR2(128), QUEUE_TABLE VARCHAR2(128), TYPE VARCHAR2(7), OBJECT_TYPE VARCHAR2(261), SORT_ORDER VARCHAR2(22), " +
       "RECIPIENTS VARCHAR2(8), MESSAGE_GROUPING VARCHAR2(13), COMPATIBLE VARCHAR2(6), PRIMARY_INSTANCE NUMBER, SECONDARY_INSTANCE NUMBER, USER_COMMENT VARCHAR2(2000), SECURE VARCHAR2(3));" +
       "CREATE TABLE IF NOT EXISTS ALL_QUEUES (OWNER VARCHAR2(128), NAME VARCHAR2(128), QUEUE_TABLE VARCHAR2(128), QUEUE_TYPE VARCHAR2(20), MAX_RETRIES NUMBER, RETRY_DELAY NUMBER, " +
-      "ENQUEUE_ENABLED VARCHAR2(7), DEQUEUE_ENABLED VARCHAR2(7), RETENTION NUMBER, USER_COMMENT VARCHAR2(2000));";
+      "ENQUEUE_ENABLED VARCHAR2(7), DEQUEUE_ENABLED VARCHAR2(7), RETENTION NUMBER, USER_COMMENT VARCHAR2(2000));" +
+      "CREATE TABLE IF NOT EXISTS ALL_QUEUE_SUBSCRIBERS (OWNER VARCHAR2(128), QUEUE_NAME VARCHAR2(128), CONSUMER_NAME VARCHAR2(512), ADDRESS VARCHAR2(1024), DELIVERY_MODE NUMBER);";
 
     /// <summary>
     /// DECLARE decls BEGIN ... END; as a plain block: each declared name (and each record field,
@@ -70,7 +73,7 @@ namespace OracleServer
           bool raw = payload.ToUpperInvariant() == "RAW";
           if (!raw && engine.Type(AqName(payload)) == null) throw new OraException(902, "invalid datatype");
           Aq("CREATE TABLE \"" + table + "\" (Q_NAME VARCHAR2(128), MSGID RAW(16), CORRID VARCHAR2(128), PRIORITY NUMBER, STATE NUMBER, DELAY NUMBER, EXPIRATION NUMBER, ENQ_TIME DATE, " +
-            "RETRY_COUNT NUMBER, EXCEPTION_QUEUE VARCHAR2(128), SENDER_NAME VARCHAR2(128), SENDER_ADDRESS VARCHAR2(1024), ORIGINAL_MSGID RAW(16), DELIVERY_MODE NUMBER, USER_DATA RAW(2000))");
+            "RETRY_COUNT NUMBER, EXCEPTION_QUEUE VARCHAR2(128), SENDER_NAME VARCHAR2(128), SENDER_ADDRESS VARCHAR2(1024), ORIGINAL_MSGID RAW(16), DELIVERY_MODE NUMBER, USER_DATA RAW(2000), CONSUMER_NAME VARCHAR2(512))");
           Aq("INSERT INTO ALL_QUEUE_TABLES VALUES (@0, @1, @2, @3, @4, @5, @6, @7, @8, @9, @10, @11)", owner, table, raw ? "RAW" : "OBJECT", raw ? null : AqOwner(payload) + "." + AqName(payload),
             Text(Arg(args, 3, vars)) ?? "ENQ_TIME", Flag(Arg(args, 4, vars)) ? "MULTIPLE" : "SINGLE", Flag(Arg(args, 5, vars)) ? "TRANSACTIONAL" : "NONE", Text(Arg(args, 10, vars)) ?? "10.0.0",
             Arg(args, 8, vars) ?? 0L, Arg(args, 9, vars) ?? 0L, Text(Arg(args, 6, vars)), Flag(Arg(args, 12, vars)) ? "YES" : "NO");
@@ -85,6 +88,7 @@ namespace OracleServer
             throw new OraException(24002, "QUEUE_TABLE " + owner + "." + table + " does not exist");
           if (!Flag(Arg(args, 1, vars)) && Aq("SELECT 1 FROM ALL_QUEUES WHERE OWNER = @0 AND QUEUE_TABLE = @1", owner, table).Count > 0)
             throw new OraException(24005, "Inappropriate utilities used to perform DDL on AQ table " + owner + "." + table);
+          Aq("DELETE FROM ALL_QUEUE_SUBSCRIBERS WHERE OWNER = @0 AND QUEUE_NAME IN (SELECT NAME FROM ALL_QUEUES WHERE OWNER = @0 AND QUEUE_TABLE = @1)", owner, table);
           Aq("DELETE FROM ALL_QUEUES WHERE OWNER = @0 AND QUEUE_TABLE = @1", owner, table);
           Aq("DELETE FROM ALL_QUEUE_TABLES WHERE OWNER = @0 AND QUEUE_TABLE = @1", owner, table);
           Aq("DROP TABLE \"" + table + "\"");
@@ -123,6 +127,40 @@ namespace OracleServer
           Commit();
           Aq("DELETE FROM \"" + q[0] + "\" WHERE Q_NAME = @0", AqName(queue));
           Aq("DELETE FROM ALL_QUEUES WHERE OWNER = @0 AND NAME = @1", AqOwner(queue), AqName(queue));
+          Aq("DELETE FROM ALL_QUEUE_SUBSCRIBERS WHERE OWNER = @0 AND QUEUE_NAME = @1", AqOwner(queue), AqName(queue));
+          return true;
+        }
+        case "DBMS_AQADM.ADD_SUBSCRIBER":
+        {
+          // (queue, subscriber agent, rule, transformation, queue_to_queue, delivery_mode)
+          string queue = Text(Arg(args, 0, vars)), consumer = AqName(Text(((object[]) Arg(args, 1, vars))[0]));
+          if ((string) QueueRow(queue)[4] != "MULTIPLE") throw new OraException(24039, "Queue " + AqName(queue) + " not created in queue table for multiple consumers");
+          Commit();
+          if (Aq("SELECT 1 FROM ALL_QUEUE_SUBSCRIBERS WHERE OWNER = @0 AND QUEUE_NAME = @1 AND CONSUMER_NAME = @2", AqOwner(queue), AqName(queue), consumer).Count > 0)
+            throw new OraException(24034, "application " + consumer + " is already a subscriber for queue " + AqOwner(queue) + "." + AqName(queue));
+          Aq("INSERT INTO ALL_QUEUE_SUBSCRIBERS VALUES (@0, @1, @2, @3, @4)", AqOwner(queue), AqName(queue), consumer, ((object[]) Arg(args, 1, vars))[1], Arg(args, 5, vars) ?? 1L);
+          return true;
+        }
+        case "DBMS_AQADM.REMOVE_SUBSCRIBER":
+        {
+          // (queue, subscriber agent): the subscriber and the copies of messages it had not dequeued
+          string queue = Text(Arg(args, 0, vars)), consumer = AqName(Text(((object[]) Arg(args, 1, vars))[0]));
+          object[] q = QueueRow(queue);
+          Commit();
+          if (AqChanged("DELETE FROM ALL_QUEUE_SUBSCRIBERS WHERE OWNER = @0 AND QUEUE_NAME = @1 AND CONSUMER_NAME = @2", AqOwner(queue), AqName(queue), consumer) == 0)
+            throw new OraException(24035, "AQ agent " + consumer + " is not a subscriber for queue " + AqOwner(queue) + "." + AqName(queue));
+          Aq("DELETE FROM \"" + q[0] + "\" WHERE Q_NAME = @0 AND CONSUMER_NAME = @1", AqName(queue), consumer);
+          return true;
+        }
+        case "DBMS_AQADM.QUEUE_SUBSCRIBERS":
+        {
+          // An index-by table of the subscribers' agents, numbered from 0.
+          string queue = Text(Arg(args, 0, vars));
+          QueueRow(queue);
+          IndexTable subscribers = new IndexTable();
+          foreach (object[] row in Aq("SELECT CONSUMER_NAME, ADDRESS FROM ALL_QUEUE_SUBSCRIBERS WHERE OWNER = @0 AND QUEUE_NAME = @1 ORDER BY rowid", AqOwner(queue), AqName(queue)))
+            subscribers[subscribers.Count] = row;
+          result = subscribers;
           return true;
         }
         case "DBMS_AQ.ENQUEUE":
@@ -135,10 +173,18 @@ namespace OracleServer
           if (payload != null && !(payload is byte[])) throw new OraException(25215, "user_data type and queue type do not match");
           object[] sender = Field(args, 2, vars, "SENDER_ID") as object[] ?? new object[2];
           byte[] id = Guid.NewGuid().ToByteArray();
+          // A multi-consumer queue keeps a copy for each subscriber; a single-consumer one a row for nobody in particular.
+          List<object> consumers = new List<object> { null };
+          if ((string) q[4] == "MULTIPLE")
+          {
+            consumers = Aq("SELECT CONSUMER_NAME FROM ALL_QUEUE_SUBSCRIBERS WHERE OWNER = @0 AND QUEUE_NAME = @1", AqOwner(queue), AqName(queue)).ConvertAll(r => r[0]);
+            if (consumers.Count == 0) throw new OraException(24033, "no recipients for message");
+          }
           Begin();
-          Aq("INSERT INTO \"" + q[0] + "\" VALUES (@0, @1, @2, @3, 0, @4, @5, @6, 0, @7, @8, @9, @10, @11, @12)", AqName(queue), id, Field(args, 2, vars, "CORRELATION"),
-            Field(args, 2, vars, "PRIORITY") ?? 1L, Field(args, 2, vars, "DELAY") ?? 0L, Field(args, 2, vars, "EXPIRATION") ?? -1L, FormatDate(DateTime.Now), Field(args, 2, vars, "EXCEPTION_QUEUE"),
-            sender[0], sender[1], Field(args, 2, vars, "ORIGINAL_MSGID"), Field(args, 2, vars, "DELIVERY_MODE") ?? 1L, payload);
+          foreach (object consumer in consumers)
+            Aq("INSERT INTO \"" + q[0] + "\" VALUES (@0, @1, @2, @3, 0, @4, @5, @6, 0, @7, @8, @9, @10, @11, @12, @13)", AqName(queue), id, Field(args, 2, vars, "CORRELATION"),
+              Field(args, 2, vars, "PRIORITY") ?? 1L, Field(args, 2, vars, "DELAY") ?? 0L, Field(args, 2, vars, "EXPIRATION") ?? -1L, FormatDate(DateTime.Now), Field(args, 2, vars, "EXCEPTION_QUEUE"),
+              sender[0], sender[1], Field(args, 2, vars, "ORIGINAL_MSGID"), Field(args, 2, vars, "DELIVERY_MODE") ?? 1L, payload, consumer);
           SetArg(args, 4, vars, outputs, id);
           return true;
         }
@@ -152,13 +198,18 @@ namespace OracleServer
           double seconds = wait == null || Convert.ToDouble(wait, CultureInfo.InvariantCulture) < 0 ? 86400000 : Convert.ToDouble(wait, CultureInfo.InvariantCulture);
           bool browse = Convert.ToInt64(Field(args, 1, vars, "DEQUEUE_MODE") ?? 3L, CultureInfo.InvariantCulture) == 1;
           string order = string.Join(", ", Array.ConvertAll(((string) q[3]).Split(','), s => s.Trim().ToUpperInvariant() == "PRIORITY" ? "PRIORITY" : "rowid"));
+          // On a multi-consumer queue each subscriber takes its own copy.
+          string consumer = Text(Field(args, 1, vars, "CONSUMER_NAME"));
+          if ((string) q[4] != "MULTIPLE") consumer = null;
+          else if (consumer == null) throw new OraException(25231, "cannot dequeue because CONSUMER_NAME not specified");
+          else consumer = AqName(consumer);
           object[] row = null;
           bool found = engine.Messages.Poll(this, seconds, () =>
           {
             // Looked for outside a transaction, so a waiting dequeue holds no lock the enqueuing session needs.
             List<object[]> rows = Aq("SELECT rowid, MSGID, CORRID, PRIORITY, DELAY, EXPIRATION, RETRY_COUNT, EXCEPTION_QUEUE, ENQ_TIME, STATE, SENDER_NAME, SENDER_ADDRESS, ORIGINAL_MSGID, DELIVERY_MODE, USER_DATA " +
-              "FROM \"" + q[0] + "\" WHERE Q_NAME = @0 AND STATE = 0 AND (@1 IS NULL OR MSGID = @1) AND (@2 IS NULL OR CORRID LIKE @2) ORDER BY " + order + " LIMIT 1",
-              AqName(queue), Field(args, 1, vars, "MSGID"), Field(args, 1, vars, "CORRELATION"));
+              "FROM \"" + q[0] + "\" WHERE Q_NAME = @0 AND STATE = 0 AND (@1 IS NULL OR MSGID = @1) AND (@2 IS NULL OR CORRID LIKE @2) AND (@3 IS NULL OR CONSUMER_NAME = @3) ORDER BY " + order + " LIMIT 1",
+              AqName(queue), Field(args, 1, vars, "MSGID"), Field(args, 1, vars, "CORRELATION"), consumer);
             if (rows.Count == 0) return false;
             if (!browse)
             {
@@ -177,14 +228,70 @@ namespace OracleServer
           SetArg(args, 4, vars, outputs, row[1]);
           return true;
         }
+        case "DBMS_AQ.LISTEN":
+        {
+          // (agent list, wait, [listen delivery mode,] out agent[, out message delivery mode]): the first agent
+          // of the list whose queue (its address) has a message for it, waiting up to wait seconds (-1: forever).
+          IndexTable agents = Arg(args, 0, vars) as IndexTable ?? new IndexTable();
+          object wait = Arg(args, 1, vars);
+          double seconds = wait == null || Convert.ToDouble(wait, CultureInfo.InvariantCulture) < 0 ? 86400000 : Convert.ToDouble(wait, CultureInfo.InvariantCulture);
+          List<object[]> queues = new List<object[]>();
+          foreach (object[] agent in agents.Values) queues.Add(QueueRow(Text(agent[1])));
+          object[] found = null;
+          engine.Messages.Poll(this, seconds, () =>
+          {
+            int i = 0;
+            foreach (object[] agent in agents.Values)
+            {
+              object[] q = queues[i++];
+              string consumer = (string) q[4] == "MULTIPLE" ? AqName(Text(agent[0])) : null;
+              if (Aq("SELECT 1 FROM \"" + q[0] + "\" WHERE Q_NAME = @0 AND STATE = 0 AND (@1 IS NULL OR CONSUMER_NAME = @1) LIMIT 1", AqName(Text(agent[1])), consumer).Count > 0) { found = agent; return true; }
+            }
+            return false;
+          });
+          if (found == null) throw new OraException(25254, "time-out in LISTEN while waiting for a message");
+          string target = Regex.Match(args[args.Count == 3 ? 2 : 3], @"^\s*:(\w+)\s*$").Groups[1].Value;
+          Assign(vars, outputs, target, found);
+          Assign(vars, outputs, target + "__NAME", found[0]);
+          Assign(vars, outputs, target + "__ADDRESS", found[1]);
+          if (args.Count > 3) SetArg(args, 4, vars, outputs, 1L);
+          return true;
+        }
       }
       return false;
     }
 
-    /// <summary>A queue's table, whether it takes enqueues and dequeues, and its table's sort order; ORA-24010 when there is none.</summary>
+    /// <summary>
+    /// The collection forms of a block: table(index) (with .field of an agent record) and
+    /// table.COUNT (a local's name__COUNT once DECLARE made it a bind); false for other expressions.
+    /// </summary>
+    private bool TryElement(string expression, Dictionary<string, object> vars, out object value)
+    {
+      value = null;
+      object table;
+      Match count = Regex.Match(expression, @"^\s*:(\w+)__COUNT\s*$", RegexOptions.IgnoreCase);
+      if (count.Success && vars.TryGetValue(count.Groups[1].Value, out table) && table is IndexTable) { value = (long) ((IndexTable) table).Count; return true; }
+      Match element = Regex.Match(expression, @"^\s*:(\w+)\s*\((.+)\)\s*(?:\.\s*(\w+))?\s*$", RegexOptions.Singleline);
+      if (!element.Success || !vars.TryGetValue(element.Groups[1].Value, out table) || !(table is IndexTable)) return false;
+      long index = Convert.ToInt64(Evaluate(element.Groups[2].Value, vars), CultureInfo.InvariantCulture);
+      if (!((IndexTable) table).TryGetValue(index, out value)) throw new OraException(1403, "no data found");
+      if (element.Groups[3].Success) value = ((object[]) value)[element.Groups[3].Value.ToUpperInvariant() == "NAME" ? 0 : 1];
+      return true;
+    }
+
+    /// <summary>table(index) := value: the element of a PL/SQL table (a bind's or a local's), made when it is not one yet.</summary>
+    private void SetElement(Dictionary<string, object> vars, HashSet<string> outputs, string name, string index, object value)
+    {
+      object table;
+      if (!vars.TryGetValue(name, out table) || !(table is IndexTable)) table = new IndexTable();
+      ((IndexTable) table)[Convert.ToInt64(Evaluate(index, vars), CultureInfo.InvariantCulture)] = value;
+      Assign(vars, outputs, name, table);
+    }
+
+    /// <summary>A queue's table, whether it takes enqueues and dequeues, its table's sort order and recipients (SINGLE/MULTIPLE); ORA-24010 when there is none.</summary>
     private object[] QueueRow(string queue)
     {
-      List<object[]> rows = Aq("SELECT q.QUEUE_TABLE, q.ENQUEUE_ENABLED, q.DEQUEUE_ENABLED, t.SORT_ORDER FROM ALL_QUEUES q JOIN ALL_QUEUE_TABLES t ON t.OWNER = q.OWNER AND t.QUEUE_TABLE = q.QUEUE_TABLE " +
+      List<object[]> rows = Aq("SELECT q.QUEUE_TABLE, q.ENQUEUE_ENABLED, q.DEQUEUE_ENABLED, t.SORT_ORDER, t.RECIPIENTS FROM ALL_QUEUES q JOIN ALL_QUEUE_TABLES t ON t.OWNER = q.OWNER AND t.QUEUE_TABLE = q.QUEUE_TABLE " +
         "WHERE q.OWNER = @0 AND q.NAME = @1", AqOwner(queue), AqName(queue));
       if (rows.Count == 0) throw new OraException(24010, "QUEUE " + AqOwner(queue) + "." + AqName(queue) + " does not exist");
       return rows[0];
@@ -249,5 +356,10 @@ namespace OracleServer
       for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@" + i, values[i] ?? DBNull.Value);
       return cmd;
     }
+  }
+
+  /// <summary>A PL/SQL index-by table (a table bind's value, a collection local): its elements by index.</summary>
+  internal sealed class IndexTable : SortedDictionary<long, object>
+  {
   }
 }

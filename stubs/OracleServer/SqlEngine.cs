@@ -245,13 +245,13 @@ namespace OracleServer
       "CREATE TEMP TABLE ALL_TYPE_ATTRS (OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128), ATTR_NAME VARCHAR2(128), ATTR_TYPE_OWNER VARCHAR2(128), ATTR_TYPE_NAME VARCHAR2(128), CHARACTER_SET_NAME VARCHAR2(44), ATTR_NO NUMBER);" +
       "CREATE TEMP TABLE ALL_ARGUMENTS (OWNER VARCHAR2(128), OBJECT_NAME VARCHAR2(128), PACKAGE_NAME VARCHAR2(128), OVERLOAD VARCHAR2(40), ARGUMENT_NAME VARCHAR2(128), POSITION NUMBER, SEQUENCE NUMBER, DATA_LEVEL NUMBER, " +
       "DATA_TYPE VARCHAR2(30), DEFAULTED VARCHAR2(1), IN_OUT VARCHAR2(9), DATA_LENGTH NUMBER, DATA_PRECISION NUMBER, DATA_SCALE NUMBER, TYPE_OWNER VARCHAR2(128), TYPE_NAME VARCHAR2(128));" +
-      "CREATE TEMP VIEW ALL_TABLES AS SELECT ORA_USER() OWNER, ORA_NAME(name, sql) TABLE_NAME, NULL TABLESPACE_NAME, 'NO' DROPPED FROM main.sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name NOT IN ('DUAL', 'ALL_QUEUE_TABLES', 'ALL_QUEUES');" +
+      "CREATE TEMP VIEW ALL_TABLES AS SELECT ORA_USER() OWNER, ORA_NAME(name, sql) TABLE_NAME, NULL TABLESPACE_NAME, 'NO' DROPPED FROM main.sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%' AND name NOT IN ('DUAL', 'ALL_QUEUE_TABLES', 'ALL_QUEUES', 'ALL_QUEUE_SUBSCRIBERS');" +
       "CREATE TEMP VIEW USER_TABLES AS SELECT TABLE_NAME, TABLESPACE_NAME FROM ALL_TABLES;" +
       "CREATE TEMP VIEW ALL_VIEWS AS SELECT ORA_USER() OWNER, ORA_NAME(name, sql) VIEW_NAME, sql TEXT FROM main.sqlite_master WHERE type = 'view';" +
       "CREATE TEMP VIEW USER_VIEWS AS SELECT VIEW_NAME, TEXT FROM ALL_VIEWS;" +
       "CREATE TEMP VIEW ALL_TAB_COLUMNS AS SELECT ORA_USER() OWNER, ORA_NAME(m.name, m.sql) TABLE_NAME, ORA_NAME(p.name, m.sql) COLUMN_NAME, ORA_TYPE(p.type, 0) DATA_TYPE, " +
       "ORA_TYPE(p.type, 1) DATA_LENGTH, ORA_TYPE(p.type, 1) CHAR_LENGTH, ORA_TYPE(p.type, 2) DATA_PRECISION, ORA_TYPE(p.type, 3) DATA_SCALE, CASE WHEN p.\"notnull\" OR p.pk THEN 'N' ELSE 'Y' END NULLABLE, p.cid + 1 COLUMN_ID, p.dflt_value DATA_DEFAULT " +
-      "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view') AND m.name NOT LIKE 'sqlite%' AND m.name NOT IN ('DUAL', 'ALL_QUEUE_TABLES', 'ALL_QUEUES');" +
+      "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view') AND m.name NOT LIKE 'sqlite%' AND m.name NOT IN ('DUAL', 'ALL_QUEUE_TABLES', 'ALL_QUEUES', 'ALL_QUEUE_SUBSCRIBERS');" +
       "CREATE TEMP VIEW USER_TAB_COLUMNS AS SELECT TABLE_NAME, COLUMN_NAME, DATA_TYPE, DATA_LENGTH, DATA_PRECISION, DATA_SCALE, NULLABLE, COLUMN_ID, DATA_DEFAULT FROM ALL_TAB_COLUMNS;" +
       "CREATE TEMP VIEW ALL_CONSTRAINTS AS SELECT DISTINCT ORA_USER() OWNER, 'PK_' || ORA_NAME(m.name, m.sql) CONSTRAINT_NAME, 'P' CONSTRAINT_TYPE, ORA_NAME(m.name, m.sql) TABLE_NAME, 'ENABLED' STATUS, NULL R_OWNER, NULL R_CONSTRAINT_NAME, NULL DELETE_RULE " +
       "FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0 " +
@@ -771,9 +771,27 @@ namespace OracleServer
           Match into = Regex.Match(statement, @"^SELECT\s+(.*?)\s+INTO\s+(:\w+(?:\s*,\s*:\w+)*)\s+(FROM\b.*)$", options);
           Match open = Regex.Match(statement, @"^OPEN\s+:(\w+)\s+FOR\s+(.+)$", options);
           Match loop = Regex.Match(statement, @"^FOR\s+(\w+)\s+IN\s*\((.*)\)\s*LOOP\b(.*)\bEND\s+LOOP$", options);
+          Match range = Regex.Match(statement, @"^FOR\s+:?(\w+)\s+IN\s+(.+?)\s*\.\.\s*(.+?)\s+LOOP\b(.*)\bEND\s+LOOP$", options);
+          Match element = Regex.Match(statement, @"^:(\w+)\s*\(([^()]*(?:\([^()]*\))?[^()]*)\)\s*:=\s*(.+)$", options);
           Match ddl = Regex.Match(statement, @"^(?:SYS\s*\.\s*)?DBMS_UTILITY\s*\.\s*EXEC_DDL_STATEMENT\s*\((.*)\)$", options);
           Match returning = Regex.Match(statement, @"^(INSERT\s+INTO\s+((?:(?:""[^""]+""|\w+)\s*\.\s*)?(?:""[^""]+""|\w+)).*?)\s+RETURNING\s+(.+?)\s+INTO\s+(:\w+(?:\s*,\s*:\w+)*)$", options);
           if (Regex.IsMatch(statement, @"^NULL$", RegexOptions.IgnoreCase)) continue;
+          if (range.Success)
+          {
+            // A numeric FOR loop: the body runs once for each number from the first bound to the second.
+            long last = Convert.ToInt64(Evaluate(range.Groups[3].Value, vars) ?? 0L, CultureInfo.InvariantCulture);
+            for (long i = Convert.ToInt64(Evaluate(range.Groups[2].Value, vars) ?? 0L, CultureInfo.InvariantCulture); i <= last; i++)
+            {
+              vars[range.Groups[1].Value] = i;
+              RunBlock("BEGIN " + range.Groups[4].Value + " END;", vars, outputs);
+            }
+            continue;
+          }
+          if (element.Success)
+          {
+            SetElement(vars, outputs, element.Groups[1].Value, element.Groups[2].Value, TryCall(element.Groups[3].Value, vars, outputs, out called) ? called : Evaluate(element.Groups[3].Value, vars));
+            continue;
+          }
           if (loop.Success)
           {
             // A cursor FOR loop: the body runs once a row, with record.COLUMN as that row's value.
@@ -796,7 +814,7 @@ namespace OracleServer
           else if (open.Success) Assign(vars, outputs, open.Groups[1].Value, RunWith(open.Groups[2].Value, vars));
           else if (ret.Success) throw new ReturnSignal(ret.Groups[1].Value.Trim().Length > 0 ? Evaluate(ret.Groups[1].Value, vars) : null);
           else if (assign.Success && !assign.Groups[1].Value.StartsWith(":")) { if (!SetPackageVariable(assign.Groups[1].Value, Evaluate(assign.Groups[2].Value, vars))) throw new OraException(6550, "PLS-00201: identifier '" + assign.Groups[1].Value.ToUpperInvariant() + "' must be declared"); }
-          else if (assign.Success && TryCall(assign.Groups[2].Value, vars, outputs, out called)) Assign(vars, outputs, assign.Groups[1].Value.Substring(1), called);
+          else if (assign.Success && (TryCall(assign.Groups[2].Value, vars, outputs, out called) || TryElement(assign.Groups[2].Value, vars, out called))) Assign(vars, outputs, assign.Groups[1].Value.Substring(1), called);
           else if (assign.Success || into.Success)
           {
             Result r = RunWith(assign.Success ? "SELECT " + assign.Groups[2].Value + " FROM DUAL" : "SELECT " + into.Groups[1].Value + " " + into.Groups[3].Value, vars);

@@ -137,7 +137,9 @@ namespace Devart.Data.Oracle
 
     /// <summary>
     /// Lays the parameters out in the bind buffer, one row per iteration (array binding: the
-    /// ArrayLength elements of each value), and returns the iterations to run.
+    /// ArrayLength elements of each value), and returns the iterations to run. In a PL/SQL block a
+    /// parameter with an ArrayLength is a PL/SQL table instead: its ArrayLength elements have slots
+    /// of their own after the row, and the block runs once.
     /// </summary>
     private int Bind(StringValue executed, OracleCommand command, ref BindParameterInfo[] binds, ref byte[] data, Hashtable values)
     {
@@ -145,9 +147,10 @@ namespace Devart.Data.Oracle
       if (parameters.Count == 0)
         return 1;
       string[] names = command.PassParametersByName || command.CommandType == CommandType.StoredProcedure ? null : ((OracleStatement)executed).GetBindNames();
+      bool block = System.Text.RegularExpressions.Regex.IsMatch(GetText(command), @"^\s*(BEGIN|DECLARE)\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
       int iterations = 1;
       foreach (OracleParameter parameter in parameters)
-        if (parameter.ArrayLength > 0)
+        if (parameter.ArrayLength > 0 && !block)
           iterations = parameter.ArrayLength;
       binds = new BindParameterInfo[parameters.Count];
       int size = 0;
@@ -175,11 +178,33 @@ namespace Devart.Data.Oracle
         binds[i].LengthOffset = size + 2;
         size += 4;
       }
-      data = new byte[size * iterations];
+      int total = size * iterations;
       for (int i = 0; i < binds.Length; i++)
       {
-        binds[i].ValueStride = binds[i].IndicatorStride = binds[i].LengthStride = size;
+        if (!block || parameters[i].ArrayLength <= 0)
+          continue;
+        // A PL/SQL table: its element count (4 bytes), then a slot per element (value, indicator, length).
+        int slot = binds[i].BufferSize + 5;
+        binds[i].ArrayLength = binds[i].ElementCount = parameters[i].ArrayLength;
+        binds[i].ElementCountOffset = total;
+        binds[i].Offset = total + 4;
+        binds[i].Indicator = binds[i].Offset + binds[i].BufferSize + 1;
+        binds[i].LengthOffset = binds[i].Indicator + 2;
+        binds[i].ValueStride = binds[i].IndicatorStride = binds[i].LengthStride = slot;
+        total += 4 + slot * binds[i].ArrayLength;
+      }
+      data = new byte[total];
+      for (int i = 0; i < binds.Length; i++)
+      {
         OracleParameter parameter = parameters[i];
+        if (binds[i].ElementCount > 0)
+        {
+          Array elements = parameter.Direction == ParameterDirection.Output || parameter.Direction == ParameterDirection.ReturnValue ? null : parameter.Value as Array;
+          for (int element = 0; element < binds[i].ElementCount; element++)
+            Write(binds[i], data, values, element * binds[i].ValueStride, elements != null && element < elements.Length ? elements.GetValue(element) : null);
+          continue;
+        }
+        binds[i].ValueStride = binds[i].IndicatorStride = binds[i].LengthStride = size;
         for (int row = 0; row < iterations; row++)
         {
           object value = parameter.Direction == ParameterDirection.Output || parameter.Direction == ParameterDirection.ReturnValue ? null : ElementOf(parameter, row, iterations);
@@ -350,6 +375,16 @@ namespace Devart.Data.Oracle
             parameter.Value = new OracleCursor(connection, cursor, owner);
             pending.Enqueue(parameter.Value);
           }
+          continue;
+        }
+        if (binds[i].ElementCount > 0)
+        {
+          // A PL/SQL table: as many elements as the server sent, text as string[], RAW as byte[][].
+          int count = BigEndianConverter.ToInt32(data, binds[i].ElementCountOffset);
+          Array elements = Array.CreateInstance(binds[i].TypeCode == 1 || binds[i].TypeCode == 96 ? typeof(string) : binds[i].TypeCode == 23 ? typeof(byte[]) : typeof(object), count);
+          for (int element = 0; element < count; element++)
+            elements.SetValue(ReadValue(binds[i], data, values, element * binds[i].ValueStride), element);
+          parameter.Value = elements;
           continue;
         }
         object value = ReadValue(binds[i], data, values, 0);
