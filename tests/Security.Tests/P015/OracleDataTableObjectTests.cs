@@ -12,7 +12,8 @@ namespace Security.Tests.P015
   /// An OracleDataTable over an object table, bound as a form binds it (through its OracleDataSet's
   /// list, and the object column's): the object's attributes are the column's bindable properties,
   /// and an edit made through them is written back by Update; with objects not kept the table's own
-  /// properties are the attributes, dotted.
+  /// properties are the attributes, dotted, and with objects flattened each is a column whose edits
+  /// are written back.
   /// </summary>
   public class OracleDataTableObjectTests : IClassFixture<OracleServerFixture>
   {
@@ -92,6 +93,35 @@ namespace Security.Tests.P015
         {
           Assert.True(reader.Read());
           Assert.Equal(new object[] { 2m, "door" }, new[] { ((OracleObject)reader.GetValue(0))["X"], ((OracleObject)reader.GetValue(0))["LABEL"] });
+        }
+      }
+    }
+
+    [Fact]
+    public void WithObjectsFlattenedAnAttributeColumnsEditIsWrittenBack()
+    {
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleCommand("CREATE TYPE TMARK AS OBJECT (X NUMBER, LABEL VARCHAR2(10))", connection).ExecuteNonQuery();
+        new OracleCommand("CREATE TABLE MARKS (ID NUMBER(5) PRIMARY KEY, AT TMARK)", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO MARKS VALUES (1, TMARK(1, 'gate'))", connection).ExecuteNonQuery();
+        new OracleCommand("INSERT INTO MARKS VALUES (2, TMARK(2, 'well'))", connection).ExecuteNonQuery();
+
+        OracleDataTable table = new OracleDataTable("SELECT ID, AT FROM MARKS ORDER BY ID", connection);
+        table.SetPreserveObjects(false);
+        table.SetFlattenObjects(true);
+        table.Open();
+        // The object column is null as read (its values are in AT.X and AT.LABEL): the UPDATE does not compare it.
+        table.Rows[0]["AT.LABEL"] = "door";
+        table.Rows[1]["AT.X"] = 20m;
+        Assert.Equal(2, table.Update());
+        using (OracleDataReader reader = new OracleCommand("SELECT AT FROM MARKS ORDER BY ID", connection).ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal(new object[] { 1m, "door" }, new[] { ((OracleObject)reader.GetValue(0))["X"], ((OracleObject)reader.GetValue(0))["LABEL"] });
+          Assert.True(reader.Read());
+          Assert.Equal(new object[] { 20m, "well" }, new[] { ((OracleObject)reader.GetValue(0))["X"], ((OracleObject)reader.GetValue(0))["LABEL"] });
         }
       }
     }

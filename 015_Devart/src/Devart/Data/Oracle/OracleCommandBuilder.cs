@@ -56,6 +56,20 @@ namespace Devart.Data.Oracle
         ((OracleParameter)parameter).ObjectTypeName = row["TypeSchemaName"] + "." + row["TypeName"];
     }
 
+    /// <summary>
+    /// An object column is left out of the WHERE of the built UPDATE and DELETE (the base compares
+    /// no long column): an OracleDataTable that flattens objects holds it null as read, its values
+    /// being in the attribute columns, and rebuilds it from them only to write it.
+    /// </summary>
+    protected override DataTable GetSchemaTable(DbCommand sourceCommand)
+    {
+      DataTable schema = base.GetSchemaTable(sourceCommand);
+      foreach (DataRow row in schema.Rows)
+        if (row[SchemaTableColumn.ProviderType] is int && (int)row[SchemaTableColumn.ProviderType] == (int)OracleDbType.Object)
+          row[SchemaTableColumn.IsLong] = true;
+      return schema;
+    }
+
     protected override string GetParameterName(int parameterOrdinal)
     {
       return "p" + parameterOrdinal.ToString(System.Globalization.CultureInfo.InvariantCulture);
