@@ -216,12 +216,12 @@ namespace Security.Tests.P016
     }
 
     [Fact]
-    public void ObjectsWizardWritesAWrapperWhoseVarrayAndRefAttributesReadARow()
+    public void ObjectsWizardWritesAWrapperWhoseVarrayRefAndObjectAttributesReadAndWriteARow()
     {
       Execute("CREATE TYPE WIZ_PERSON_T AS OBJECT (NAME VARCHAR2(20))", "CREATE TABLE WIZ_PEOPLE OF WIZ_PERSON_T",
-        "CREATE TYPE WIZ_NUMS AS VARRAY(5) OF NUMBER", "CREATE TYPE WIZ_TEAM_T AS OBJECT (TITLE VARCHAR2(20), SCORES WIZ_NUMS, LEADER REF WIZ_PERSON_T)",
+        "CREATE TYPE WIZ_NUMS AS VARRAY(5) OF NUMBER", "CREATE TYPE WIZ_TEAM_T AS OBJECT (TITLE VARCHAR2(20), SCORES WIZ_NUMS, LEADER REF WIZ_PERSON_T, CAPTAIN WIZ_PERSON_T)",
         "CREATE TABLE WIZ_TEAMS (TEAM WIZ_TEAM_T)", "INSERT INTO WIZ_PEOPLE VALUES ('Ann')",
-        "INSERT INTO WIZ_TEAMS VALUES (WIZ_TEAM_T('red', WIZ_NUMS(7, 8), (SELECT REF(p) FROM WIZ_PEOPLE p)))");
+        "INSERT INTO WIZ_TEAMS VALUES (WIZ_TEAM_T('red', WIZ_NUMS(7, 8), (SELECT REF(p) FROM WIZ_PEOPLE p), WIZ_PERSON_T('Bob')))");
       GeneratorOptions wizard = new GeneratorOptions();
       wizard.Connection.ConnectionString = server.ConnectionString();
       using (DesignSurface surface = new DesignSurface(typeof(Form)))
@@ -243,19 +243,33 @@ namespace Security.Tests.P016
       System.CodeDom.Compiler.CompilerResults built = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
         new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll", "System.Data.dll", typeof(OracleConnection).Assembly.Location }) { GenerateInMemory = true }, code);
       Assert.Empty(built.Errors.Cast<System.CodeDom.Compiler.CompilerError>().Where(e => !e.IsWarning).Select(e => e.ErrorText));
-      // The class takes a row's object: its VARRAY attribute's elements and the object its REF points to.
+      // The class takes a row's object: its VARRAY attribute's elements, the object its REF points to and
+      // its object attribute; and gives an object that is written back.
       using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
       {
         connection.Open();
+        Type wrapper = built.CompiledAssembly.GetType("Shop.WizTeamT");
+        object team;
         using (OracleDataReader reader = new OracleCommand("SELECT TEAM FROM WIZ_TEAMS", connection).ExecuteReader())
         {
           Assert.True(reader.Read());
-          Type wrapper = built.CompiledAssembly.GetType("Shop.WizTeamT");
-          object team = Activator.CreateInstance(wrapper, reader.GetValue(0));
+          team = Activator.CreateInstance(wrapper, reader.GetValue(0));
           Assert.Equal("red", wrapper.GetProperty("Title").GetValue(team));
           Assert.Equal(new object[] { 7m, 8m }, ((OracleArray)wrapper.GetProperty("Scores").GetValue(team)).Cast<object>());
           Assert.Equal("Ann", ((OracleObject)((OracleRef)wrapper.GetProperty("Leader").GetValue(team)).GetObject())["NAME"]);
+          Assert.Equal("Bob", ((OracleObject)wrapper.GetProperty("Captain").GetValue(team))["NAME"]);
         }
+        OracleCommand insert = new OracleCommand("INSERT INTO WIZ_TEAMS VALUES (:t)", connection);
+        insert.Parameters.Add("t", OracleDbType.Object).Value = wrapper.GetMethod("ToOracleObject").Invoke(team, new object[] { connection });
+        insert.ExecuteNonQuery();
+        using (OracleDataReader reader = new OracleCommand("SELECT TEAM FROM WIZ_TEAMS", connection).ExecuteReader())
+          for (int row = 0; row < 2; row++)
+          {
+            Assert.True(reader.Read());
+            OracleObject read = (OracleObject)reader.GetValue(0);
+            Assert.Equal("Bob", ((OracleObject)read["CAPTAIN"])["NAME"]);
+            Assert.Equal(new object[] { 7m, 8m }, ((OracleArray)read["SCORES"]).Cast<object>());
+          }
       }
     }
 

@@ -10,10 +10,16 @@ namespace Devart.Data.Oracle
   /// by the index overrides below.
   /// </summary>
   [DefaultMember("Item")]
-  public class OracleObject : DbObjectBase, IObjectAccessor, IObjectInstance
+  public class OracleObject : DbObjectBase, IObjectAccessor, IObjectInstance, ICloneable, ICustomOracleObject
   {
     public OracleObject(string schema, OracleConnection connection)
       : base(schema, connection)
+    {
+    }
+
+    /// <summary>An empty value of the type, on no connection until it takes one (FromOracleObject).</summary>
+    public OracleObject(OracleType type)
+      : base(new ObjectValue(type.TypeInfo), null, false)
     {
     }
 
@@ -25,6 +31,24 @@ namespace Devart.Data.Oracle
     internal OracleObject(IObjectAccessor source, OracleConnection connection, bool copy)
       : base((IObjectInstance)source, connection, copy)
     {
+    }
+
+    /// <summary>A copy with the same attributes on the same connection.</summary>
+    public object Clone()
+    {
+      return new OracleObject(GetInterfaceView(), Connection, true);
+    }
+
+    void ICustomOracleObject.FromOracleObject(NativeOracleObject oraObject)
+    {
+      CopyFrom(oraObject);
+    }
+
+    NativeOracleObject ICustomOracleObject.ToOracleObject(OracleConnection connection)
+    {
+      NativeOracleObject result = new NativeOracleObject(ObjectTypeName, connection);
+      CopyTo(result);
+      return result;
     }
 
     internal IObjectAccessor GetInterfaceView()
