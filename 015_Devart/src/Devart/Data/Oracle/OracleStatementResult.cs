@@ -147,7 +147,8 @@ namespace Devart.Data.Oracle
       if (parameters.Count == 0)
         return 1;
       string[] names = command.PassParametersByName || command.CommandType == CommandType.StoredProcedure ? null : ((OracleStatement)executed).GetBindNames();
-      bool block = System.Text.RegularExpressions.Regex.IsMatch(GetText(command), @"^\s*(BEGIN|DECLARE)\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+      // A PL/SQL block or call, as the statement's parse classed it (BEGIN; DECLARE or CALL).
+      bool block = executed.GetStatementKind() == BindKind.Kind8 || executed.GetStatementKind() == BindKind.Kind9;
       int iterations = 1;
       foreach (OracleParameter parameter in parameters)
         if (parameter.ArrayLength > 0 && !block)
