@@ -779,7 +779,7 @@ namespace Devart.Common
 				if (!omitStringValue)
 				{
 					value = GetValue();
-					if ((options & ParseOptions.DoubledStringQuotes) != 0)
+					if (value != null && (options & ParseOptions.DoubledStringQuotes) != 0)
 						value = value.Replace(new string(quote, 2), quote.ToString());
 				}
 				else
