@@ -243,7 +243,7 @@ namespace Devart.Common.Entity
 				return false;
 			}
 			// Properties match only by name and by an instance that is either a variable with the
-			// same name or a property with the same name. Any other instance shape never matches.
+			// same name or a property that matches by these same rules. Any other instance shape never matches.
 			if (left.PropertyName != right.PropertyName)
 			{
 				return false;
@@ -258,7 +258,7 @@ namespace Devart.Common.Entity
 			PropertyReference rightProperty = right.Instance as PropertyReference;
 			if (leftProperty != null && rightProperty != null)
 			{
-				return leftProperty.PropertyName == rightProperty.PropertyName;
+				return IsSameProperty(leftProperty, rightProperty);
 			}
 			return false;
 		}
