@@ -355,7 +355,7 @@ namespace Devart.Common.Entity
 
     protected virtual byte[] ReadBytes(int i)
     {
-      object value = GetValue(i);
+      object value = InnerReader.GetValue(i);
       if (value is Guid)
         return ((Guid)value).ToByteArray();
       return (byte[])value;
