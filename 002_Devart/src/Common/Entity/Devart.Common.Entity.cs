@@ -19,15 +19,16 @@ namespace Devart.Common.Entity
         /// </summary>
         internal static int CountRecords(string item)
         {
-            int pos = 0;
+            int pos = -1;
             int count = 0;
-            while (pos > -1)
+            do
             {
-                // Searching from pos + 1 skips index 0, so a separator at the very start of the
-                // string is never counted.
+                // The first search starts at index 0, so a separator at the very start of the
+                // string is counted.
                 pos = item.IndexOf(RecordSeparator, pos + 1);
                 count++;
             }
+            while (pos > -1);
             // The loop also counts the final failed search that returns -1, so one is taken back.
             // For "a{sep}b{sep}c" the searches find two separators and then fail, giving 3 - 1 =
             // 2.
