@@ -461,7 +461,8 @@ namespace Devart.Common.Entity
     /// </summary>
     private string AppendSprocCommandParams(string commandText, DbParameterCollection parameters, List<string> paramNames, List<ColumnMapping> funcParams)
     {
-      if (parameters.Count != paramNames.Count)
+      List<DbParameterBase> callParams = parameters.Cast<DbParameterBase>().Where(p => p.Direction != ParameterDirection.ReturnValue).ToList();
+      if (callParams.Count != paramNames.Count)
         throw new InvalidOperationException("Unexpected parameter count.");
 
       StringBuilder builder = new StringBuilder(256);
@@ -472,7 +473,7 @@ namespace Devart.Common.Entity
       }
       builder.Append(commandText);
 
-      if (parameters.Count == 0)
+      if (callParams.Count == 0)
       {
         builder.Append("()");
         return builder.ToString();
@@ -481,9 +482,9 @@ namespace Devart.Common.Entity
       builder.Append("(");
 
       string paramSeparator = ComponentRegistry.ContextSettings.GetSeparator();
-      for (int i = 0; i < parameters.Count; ++i)
+      for (int i = 0; i < callParams.Count; ++i)
       {
-        DbParameterBase parameter = (DbParameterBase)parameters[i];
+        DbParameterBase parameter = callParams[i];
         if (i != 0)
           builder.Append(paramSeparator);
         if (ComponentRegistry.TypeMapper.ParametersAsLiterals)
