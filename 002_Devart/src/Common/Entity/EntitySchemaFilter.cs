@@ -28,11 +28,10 @@ namespace Devart.Common.Entity
       // Clears the frozen flag; any change means the filter is no longer the untouched default.
       Init(false);
 
-      List<string> empty = new List<string>();
       // Dictionary.Add throws on a schema that is already present. Existing entries are kept, not
       // cleared.
       foreach(string s in schemaNames)
-        SchemaObjects.Add(s, empty);
+        SchemaObjects.Add(s, new List<string>());
     }
 
     public void AddSchemaObject(string schemaName, string tableName)
