@@ -77,7 +77,7 @@ namespace Devart.Common.Entity
     protected override System.Data.Common.DbParameter GetParameter(string parameterName)
     {
       // Single throws when the name is missing and also when it appears more than once, so
-      // duplicate names break lookup, IndexOf, RemoveAt and SetParameter by name.
+      // duplicate names break lookup by name.
       return parameters.Single(p => p.ParameterName == parameterName);
     }
 
@@ -88,7 +88,7 @@ namespace Devart.Common.Entity
 
     public override int IndexOf(string parameterName)
     {
-      return parameters.IndexOf((DbParameterBase)GetParameter(parameterName));
+      return parameters.FindIndex(p => p.ParameterName == parameterName);
     }
 
     public override int IndexOf(object value)
