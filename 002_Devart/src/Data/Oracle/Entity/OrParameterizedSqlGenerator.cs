@@ -197,9 +197,9 @@ namespace Devart.Common.Entity
 
       // Maps the property name to the most recently created builder parameter, so this must run
       // right after the right operand is visited. Null values and existing parameter references
-      // add no builder parameter and are skipped. A repeated property name overwrites the earlier
-      // entry.
-      if (value.ExpressionKind != ExpressionKind2.Null && value.ExpressionKind != ExpressionKind2.DbParameter)
+      // add no builder parameter and are skipped, as are other non-constant operands and constants
+      // embedded in the SQL. A repeated property name overwrites the earlier entry.
+      if (value.ExpressionKind == ExpressionKind2.Constant && !ComponentRegistry.TypeMapper.ParametersAsLiterals && BuilderParameters.Count > 0)
         parameterMap[propertyName] = (DbParameter)BuilderParameters[BuilderParameters.Count - 1];
     }
 
@@ -279,8 +279,8 @@ namespace Devart.Common.Entity
 
     public override void Visit(ConstantExpression expression)
     {
-      // When constants are embedded, no parameter is created, so the ParameterMap entry for this
-      // comparison would point at an earlier parameter, or the index would fail on an empty list.
+      // When constants are embedded, no parameter is created, so RegisterParameter adds no
+      // ParameterMap entry for this comparison.
       if (ComponentRegistry.TypeMapper.ParametersAsLiterals)
       {
         sqlBuilder.Append(literalFormatter.FormatParameter(expression));
@@ -324,7 +324,7 @@ namespace Devart.Common.Entity
       // The dialect setting only decides whether a space follows NOT.
       string notSqlText = ComponentRegistry.ContextSettings.GetSpaceOperators() ? "NOT (" : "NOT(";
       sqlBuilder.Append(notSqlText);
-      expression.Visit(this);
+      expression.GetOperand().Visit(this);
       sqlBuilder.Append(")");
     }
 
