@@ -103,8 +103,8 @@ namespace Devart.Data.Oracle.Entity
     private string EscapeColumnName(string columnName)
     {
       // SCOPE is quoted. Lowercase or mixed-case spellings are quoted only when the dialect is
-      // case sensitive.
-      if (columnName == "SCOPE" || ComponentRegistry.SqlDialect.IsCaseSensitive && columnName.ToUpperInvariant() == "SCOPE")
+      // case insensitive.
+      if (columnName == "SCOPE" || !ComponentRegistry.SqlDialect.IsCaseSensitive && columnName.ToUpperInvariant() == "SCOPE")
         return "\"SCOPE\"";
       else
         return columnName;
