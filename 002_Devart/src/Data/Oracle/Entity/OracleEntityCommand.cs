@@ -60,6 +60,7 @@ namespace Devart.Data.Oracle.Entity
 				// it is wrapped in a one-row reader.
 				if (HasScalarReturnValue())
 				{
+					__dataReader.Dispose();
 					__dataReader = CreateReturnValueReader();
 				}
 			}
