@@ -615,6 +615,7 @@ namespace Devart.Data.Oracle.Entity
             });
             if (privileges.CanSelectTables())
             {
+              restrSchToTable = new Dictionary<string, SelectTable>();
               foreach (SelectTable current in privileges.GetSelectableTables())
               {
                 string tableKey = current.Schema + "|" + current.Name;
@@ -678,13 +679,13 @@ namespace Devart.Data.Oracle.Entity
           restrEnumerator = restrSchToTable.GetEnumerator();
         else
           restrEnumerator = default(Dictionary<string, SelectTable>.Enumerator);
-        int loopRestrIndex = 0;
+        int loopRestrIndex = tableColumns != null ? -1 : 0;
         // Runs at least once, so collections already loaded are copied even when there are no
         // tables to load one by one.
         do
         {
           SelectTable loopTable = null;
-          if (restrSchToTable != null && loopRestrIndex < restrSchToTable.Count)
+          if (restrSchToTable != null && loopRestrIndex >= 0 && loopRestrIndex < restrSchToTable.Count)
           {
             restrEnumerator.MoveNext();
             loopTable = restrEnumerator.Current.Value;
@@ -1167,13 +1168,13 @@ namespace Devart.Data.Oracle.Entity
             stringBuilder.Append("0=1");
           else if (privileges.CanSelectAnyTable())
             stringBuilder.Append("1=1");
-          else if (!privileges.CanSelectTables())
+          else if (!privileges.CanSelectViews())
           {
             stringBuilder.Append("TAB.OWNER = ");
             stringBuilder.Append(RestrictionsSupportedBuilder());
           }
           else
-            stringBuilder.AppendFormat("(TAB.OWNER = {0} OR\r\n   {1})", RestrictionsSupportedBuilder(), privileges.BuildTableFilter("TAB.OWNER", "TAB.VIEW_NAME"));
+            stringBuilder.AppendFormat("(TAB.OWNER = {0} OR\r\n   {1})", RestrictionsSupportedBuilder(), privileges.BuildViewFilter("TAB.OWNER", "TAB.VIEW_NAME"));
         }
         else
         {
