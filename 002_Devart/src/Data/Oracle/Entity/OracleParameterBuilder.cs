@@ -75,7 +75,7 @@ namespace Devart.Data.Oracle.Entity
         if (parameter.Value is DateTimeOffset)
         {
           DateTimeOffset dto = (DateTimeOffset)parameter.Value;
-          otimeStamp = new OracleTimeStamp(dto.DateTime, dto.Offset.ToString());
+          otimeStamp = new OracleTimeStamp(dto.DateTime, dto.ToString("zzz", System.Globalization.CultureInfo.InvariantCulture));
           parameter.OracleValue = otimeStamp;
         }
         else if (parameter.Value is DateTime)
