@@ -1285,13 +1285,15 @@ namespace System.Data.Common.CommandTrees
             }
 
             // In the EndsWith case the second argument is the length expression. When that
-            // expression's first argument is a registered parameter instance, the parameter is
-            // removed from Parameters because the LIKE no longer references it.
+            // expression's first argument is a registered parameter instance and the compared
+            // value is not a parameter of the same name, the parameter is removed from Parameters
+            // because the LIKE no longer references it.
             FunctionDefinition2 lengthFunction = second as FunctionDefinition2;
             if (lengthFunction != null && lengthFunction.GetArguments().Count > 0)
             {
                 DbParameter2 parameter = lengthFunction.GetArguments()[0] as DbParameter2;
-                if (parameter != null)
+                DbParameter2 compared = comparison.GetRight() as DbParameter2;
+                if (parameter != null && (compared == null || compared.ParameterName != parameter.ParameterName))
                 {
                     DbParameter2 registered = Parameters.FirstOrDefault(p => ReferenceEquals(p, parameter));
                     if (registered != null)
