@@ -155,7 +155,7 @@ namespace Devart.Data.Oracle.Entity
 		{
 			// For MAX and MIN the result type follows the element type: decimal?, string or
 			// DateTime?. The TResult given here must change together with the return type, or the
-			// cast in ExecuteFunction rejects the query.
+			// result of the query executed in ExecuteFunction does not match.
 			return ExecuteFunction<string>(arg, MethodBase.GetCurrentMethod());
 		}
 
@@ -454,11 +454,11 @@ namespace Devart.Data.Oracle.Entity
 		/// </summary>
 		static TResult ExecuteFunction<TResult>(object arg, MethodBase method)
 		{
-			// The argument is accepted only if it is an ObjectQuery<TResult>. A null argument, an
-			// in-memory list or array, or a query of any other element type fails the cast. All of
+			// The argument is accepted only if it is an ObjectQuery, whatever its element type. A
+			// null argument or an in-memory list or array fails the cast. All of
 			// these lead to the NotSupportedException instead of an aggregate computed on the
 			// client.
-			ObjectQuery<TResult> query = arg as ObjectQuery<TResult>;
+			ObjectQuery query = arg as ObjectQuery;
 			if (query == null)
 				throw CreateException();
 			// Builds a call to the public method itself, with the query as its single constant
