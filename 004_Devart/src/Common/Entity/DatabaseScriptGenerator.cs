@@ -83,7 +83,7 @@ namespace Devart.Common.Entity
       }
       // Separate ALTER-style foreign keys are emitted only when keys or their indexes are wanted
       // and the provider both supports them and creates them outside the table. Otherwise
-      // CreateTable has already put them inline.
+      // CreateTable has already put them inline when the provider supports them.
       if (!(ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys() || ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeyIndexes()) || !(this.Options.SupportsForeignKeys() && this.Options.CreateForeignKeysSeparately()))
         return;
       List<AssociationSet> associationSets = this.GetAssociationSets();
@@ -170,7 +170,7 @@ namespace Devart.Common.Entity
       if (identityColumns != null && identityColumns.Count > 1)
         throw new InvalidOperationException(string.Format("The table {0} can have only one identity column. The list of identity columns: \"{1}\".", (object) table.GetQuotedName(), (object) string.Join("\", \"", identityColumns.ToArray())));
       this.AssignPrimaryKey(tableAction.Table, entitySet);
-      bool inlineForeignKeys = (ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys() || ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeyIndexes()) && !this.Options.CreateForeignKeysSeparately();
+      bool inlineForeignKeys = (ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys() || ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeyIndexes()) && this.Options.SupportsForeignKeys() && !this.Options.CreateForeignKeysSeparately();
       if (inlineForeignKeys)
         this.AssignForeignKeys(tableAction.Table, entitySet);
       this.OnCreateTable(tableAction, entitySet);
@@ -1011,8 +1011,8 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// Fills the target with the quoted schema, the raw schema and the table name in the schema,
-    /// name and alias slots. Callers rely on that order.
+    /// Fills the target with the quoted schema and the table name in the schema slot and in both
+    /// the name and alias slots. Callers rely on that order.
     /// </summary>
     protected string SetTableNames(EntitySet entitySet, IQualifiedName target)
     {
@@ -1021,7 +1021,7 @@ namespace Devart.Common.Entity
       string table;
       string qualifiedName = this.GetQualifiedTableNameParts(entitySet, out quotedSchema, out schema, out table);
       target.SetSchema(quotedSchema);
-      target.SetName(schema);
+      target.SetName(table);
       target.SetAlias(table);
       return qualifiedName;
     }
