@@ -13,10 +13,12 @@ namespace Devart.Common.Entity
     {
       while (expression != null && expression.IsKind(DbExpressionKind.Cast))
       {
-        // A Cast-kind node that is not a CastExpression2 is never changed, so the loop would not
-        // end.
+        // A Cast-kind node that is not a CastExpression2 cannot be unwrapped, so it is returned
+        // as is.
         if (expression is CastExpression2 cast)
           expression = cast.GetOperand().Unwrap();
+        else
+          break;
       }
       return expression;
     }
