@@ -371,14 +371,13 @@ namespace Devart.Common.Entity
         }
 
         /// <summary>
-        /// Dispatches through Accept and returns the same node. Any replacement happens through the
-        /// setters on the parent.
+        /// Dispatches through Accept and returns the node produced by the visit. Any replacement is
+        /// stored through the setters on the parent.
         /// </summary>
         public ExpressionNode VisitExpression(ExpressionNode expression)
         {
             this.CheckArgument(expression, "expression");
-            expression.Accept(this);
-            return expression;
+            return expression.Accept(this);
         }
 
         protected virtual VariableReference VisitBinding(VariableReference binding)
