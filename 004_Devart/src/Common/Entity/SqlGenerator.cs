@@ -128,7 +128,7 @@ namespace Devart.Common.Entity
 			if (symbol.OutputColumnsRenamed)
 			{
 				columnBuilder.AppendFragment(columnSymbol);
-				select.OutputColumns.Add(columnSymbol.Name, columnSymbol);
+				select.OutputColumns[columnSymbol.Name] = columnSymbol;
 			}
 			else
 			{
@@ -210,7 +210,7 @@ namespace Devart.Common.Entity
 				return;
 			}
 
-			if (symbol.OutputColumnsRenamed)
+			if (symbol.OutputColumnsRenamed && !select.OutputColumnsRenamed)
 			{
 				select.OutputColumnsRenamed = true;
 				select.OutputColumns = new Dictionary<string, SymbolRef>();
