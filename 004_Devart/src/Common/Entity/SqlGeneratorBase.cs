@@ -79,12 +79,11 @@ namespace Devart.Common.Entity
           throw new InvalidOperationException("Unexpected SQL generation argument found.");
       }
       string propertyName = property.PropertyName;
-      // Null and raw SQL values create no parameter, so the last parameter in the list does not
-      // belong to them.
-      if (value.ExpressionKind == DbExpressionKind.Null || value.ExpressionKind == DbExpressionKind.Sql)
+      // Null and raw SQL values create no parameter, and neither do inlined values, so the last
+      // parameter in the list does not belong to them.
+      if (value.ExpressionKind == DbExpressionKind.Null || value.ExpressionKind == DbExpressionKind.Sql || ProviderSettings.DmlOptions().ParametersAsLiterals())
         return;
-      // Uses the most recently added parameter; when values are inlined this takes an earlier
-      // parameter or fails on an empty list.
+      // Uses the most recently added parameter.
       this.parameterMap[propertyName] = (DbParameter) this.GetParameterList()[this.GetParameterList().Count - 1];
     }
 
@@ -195,8 +194,8 @@ namespace Devart.Common.Entity
     public override void Visit(NotExpression expression)
     {
       this.sqlBuilder.Append(ProviderSettings.GetSyntax().SpaceAfterNot ? "NOT (" : "NOT(");
-      // The NotExpression itself is passed to Accept, not its operand.
-      expression.Accept((VoidExpressionVisitor) this);
+      // The operand of the NotExpression is written inside the parentheses.
+      expression.GetOperand().Accept((VoidExpressionVisitor) this);
       this.sqlBuilder.Append(")");
     }
 
