@@ -15,9 +15,9 @@ namespace Devart.Data.Oracle.Entity
 
     internal static SpatialGeometryType ToGeometryType(int gtype)
     {
-      // Only the low 4 bits of the type value are read. For example, 2003 & 15 gives 3, which is
-      // Polygon. The result can never be negative, so only values over 9 are rejected.
-      int typeValue = gtype & 15;
+      // Only the last decimal digit of the type value is read. For example, 2003 % 10 gives 3, which is
+      // Polygon. A negative type value gives a negative result, which is rejected.
+      int typeValue = gtype % 10;
       if (typeValue < 0 || typeValue > 9)
         throw new InvalidOperationException(string.Format((IFormatProvider) CultureInfo.InvariantCulture, "Unexpected GTYPE value '{0}'.", (object) gtype));
       return (SpatialGeometryType) typeValue;
