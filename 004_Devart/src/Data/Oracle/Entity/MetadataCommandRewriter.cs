@@ -273,6 +273,7 @@ namespace Devart.Data.Oracle.Entity
             }
             if (!storageModelsFound)
             {
+                edmxReader.Close();
                 return null;
             }
             XmlReader storageModelsReader = edmxReader.ReadSubtree();
@@ -285,6 +286,7 @@ namespace Devart.Data.Oracle.Entity
             {
                 entitySetList.AddRange(entityContainer.BaseEntitySets.OfType<EntitySet>());
             }
+            edmxReader.Close();
             return entitySetList;
         }
 
@@ -918,12 +920,12 @@ namespace Devart.Data.Oracle.Entity
             // loop guard below stops it from being used.
             var enumerator = databaseSelectTables != null ? databaseSelectTables.GetEnumerator() : new Dictionary<string, SelectTable>.Enumerator();
             // The loop always runs at least once, so that a schema loaded above is copied even
-            // when there is no table set. With a table set, it runs once per table, and each pass
-            // replaces schema with that table's keys.
-            for (int ind = 0; ind == 0 || (databaseSelectTables != null && ind < databaseSelectTables.Count); ind++)
+            // when there is no table set. With a table set, it runs once more per table, and each
+            // later pass replaces schema with that table's keys.
+            for (int ind = 0; ind == 0 || (databaseSelectTables != null && ind <= databaseSelectTables.Count); ind++)
             {
                 SelectTable currentSelectTable = null;
-                if (databaseSelectTables != null && ind < databaseSelectTables.Count)
+                if (databaseSelectTables != null && ind > 0 && ind <= databaseSelectTables.Count)
                 {
                     enumerator.MoveNext();
                     var kv = enumerator.Current;
@@ -986,7 +988,7 @@ namespace Devart.Data.Oracle.Entity
                         // survives only if that table is in the selectable set.
                         if (connectionInfoHelper != null && !connectionInfoHelper.HasSelectAnyTable() && tableSchema != currentUser)
                         {
-                            if (databaseSelectTables == null || !databaseSelectTables.ContainsKey(tableKey))
+                            if ((databaseSelectTables == null || !databaseSelectTables.ContainsKey(tableKey)) && !rowsToDelete.Contains(row))
                             {
                                 rowsToDelete.Add(row);
                             }
@@ -1530,14 +1532,14 @@ namespace Devart.Data.Oracle.Entity
                         }
                         else
                         {
-                            if (!connectionInfoHelper.HasSelectOnTables())
+                            if (!connectionInfoHelper.HasSelectOnViews())
                             {
                                 schemaQueryBuilder.Append("TAB.OWNER = ");
                                 schemaQueryBuilder.Append(this.ConnectedSchemaFunctionName);
                             }
                             else
                             {
-                                schemaQueryBuilder.AppendFormat("(TAB.OWNER = {0} OR\r\n   {1})", this.ConnectedSchemaFunctionName, connectionInfoHelper.FormatTableFilter("TAB.OWNER", "TAB.VIEW_NAME"));
+                                schemaQueryBuilder.AppendFormat("(TAB.OWNER = {0} OR\r\n   {1})", this.ConnectedSchemaFunctionName, connectionInfoHelper.FormatViewFilter("TAB.OWNER", "TAB.VIEW_NAME"));
                             }
                         }
                     }
