@@ -90,7 +90,7 @@ namespace Devart.Data.Oracle.Entity
 
         DateTimeOffset dateTimeOffset = (DateTimeOffset)value;
         
-        OracleTimeStamp timeStamp = new OracleTimeStamp(dateTimeOffset.DateTime, dateTimeOffset.Offset.ToString());
+        OracleTimeStamp timeStamp = new OracleTimeStamp(dateTimeOffset.DateTime, string.Format("{0}{1:00}:{2:00}", dateTimeOffset.Offset < TimeSpan.Zero ? "-" : "+", Math.Abs(dateTimeOffset.Offset.Hours), Math.Abs(dateTimeOffset.Offset.Minutes)));
         base.OracleValue = timeStamp;
       }
       else
