@@ -47,7 +47,10 @@ namespace Devart.Data.Oracle.Entity
         // A stored procedure with a scalar return value yields no rows, so the returned value is
         // wrapped as a single-row reader.
         if (this.HasReturnValue())
+        {
+          result.Close();
           result = this.CreateReturnValueReader();
+        }
       }
       // Every reader is wrapped with the parameter types; the null-as-empty wrapper is chosen only
       // when the global switch is on.
