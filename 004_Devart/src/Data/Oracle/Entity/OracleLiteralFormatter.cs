@@ -121,11 +121,11 @@ namespace Devart.Data.Oracle.Entity
       literal.Append("CAST('");
 
       TimeSpan ts = (TimeSpan) value;
-      // For example, 1 day, 2:03:04.005 is written as '1 2:3:4.5'. Parts are not zero-padded, and
-      // milliseconds are written without leading zeros.
+      // For example, 1 day, 2:03:04.005 is written as '1 2:3:4.005'. Parts are not zero-padded,
+      // except milliseconds, which are always written with three digits.
       if (ts.Milliseconds != 0)
       {
-        literal.Append(String.Format(CultureInfo.InvariantCulture, "{0} {1}:{2}:{3}.{4}",
+        literal.Append(String.Format(CultureInfo.InvariantCulture, "{0} {1}:{2}:{3}.{4:000}",
           ts.Days, ts.Hours, ts.Minutes, ts.Seconds, ts.Milliseconds));
       }
       else
