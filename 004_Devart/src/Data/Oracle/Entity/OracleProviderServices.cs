@@ -1271,8 +1271,10 @@ namespace Devart.Data.Oracle.Entity
     {
       byte precision = 7;
 
-      // When the precision facet is missing, the value read here is used later, not the initial 7.
+      // When the precision facet is missing, the default of 7 is kept.
       bool HAS_TIMESTAMP_PRECISION = EdmMetadataHelper.TryGetPrecision(edmType, out precision);
+      if (!HAS_TIMESTAMP_PRECISION)
+        precision = 7;
       bool IS_TIMESTEN = false;
       OracleEntityDbType nDT = OracleEntityDbType.Default;
       if (storeTypeName != null)
