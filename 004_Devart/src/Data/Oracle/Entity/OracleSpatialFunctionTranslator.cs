@@ -50,7 +50,6 @@ namespace Devart.Data.Oracle.Entity
       { "SqlServer_CURRENT_USER", "USER" },
       { "SqlServer_DATALENGTH", "LENGTH" },
       { "SqlServer_EXP", "EXP" },
-      { "SqlServer_RAND", "DBMS_RANDOM.RANDOM" },
       { "SqlServer_SIGN", "SIGN" },
       { "SqlServer_SIN", "SIN" },
       { "SqlServer_SOUNDEX", "SOUNDEX" },
@@ -217,6 +216,7 @@ namespace Devart.Data.Oracle.Entity
 
       #region SqlServer functions
       { "SqlServer_DATEPART", HandleSqlServerDatePartFunction },
+      { "SqlServer_RAND", HandleSqlServerRandFunction },
       #endregion
     };
 
@@ -534,14 +534,12 @@ namespace Devart.Data.Oracle.Entity
     private static SqlFragment AddSqlExpressionMilliseconds(SqlGenerator visitor, ExpressionNode operand)
     {
       SqlBuilder result = NewBuilder(visitor);
-      // TO_CHAR with 'FF' gives the fractional digits as an integer, and dividing by 1000 turns
-      // them into milliseconds. Example: with six fractional digits, 123456 becomes 123.456.
+      // TO_CHAR with 'FF3' gives the first three fractional digits as an integer, which are the
+      // milliseconds. Example: with six fractional digits, 123456 becomes 123.
       result.AppendFragment("TO_NUMBER(TO_CHAR(");
       AppendOperand(operand, visitor, result);
       result.AppendFragment(ProviderSettings.Syntax.Comma);
-      result.AppendFragment("'FF'))");
-      result.AppendFragment(ProviderSettings.Syntax.Divide);
-      result.AppendFragment("1000");
+      result.AppendFragment("'FF3'))");
       return result;
     }
 
@@ -663,7 +661,8 @@ namespace Devart.Data.Oracle.Entity
 
     private static void AppendEndsWithCondition(SqlBuilder result, SqlGenerator visitor, FunctionExpression node)
     {
-      // The match must exist, and its INSTR position must equal LENGTH(s) - LENGTH(suffix) + 1.
+      // The match must exist, and the position of its last occurrence (INSTR searching backward
+      // from the end) must equal LENGTH(s) - LENGTH(suffix) + 1.
       // Example: "abcde" ending with "de" gives INSTR = 4 = 5 - 2 + 1.
       result.AppendFragment("INSTR(");
       AppendOperand(node.Arguments[0], visitor, result);
@@ -675,6 +674,8 @@ namespace Devart.Data.Oracle.Entity
       AppendOperand(node.Arguments[0], visitor, result);
       result.AppendFragment(ProviderSettings.Syntax.Comma);
       AppendOperand(node.Arguments[1], visitor, result);
+      result.AppendFragment(ProviderSettings.Syntax.Comma);
+      result.AppendFragment("-1");
       result.AppendFragment(")");
       result.AppendFragment(ProviderSettings.Syntax.Equal);
       result.AppendFragment("LENGTH(");
@@ -2217,12 +2218,12 @@ namespace Devart.Data.Oracle.Entity
 
     private static SqlFragment HandleSpatialOverlapsFunction(SqlGenerator visitor, FunctionExpression node)
     {
-      return HandleSpatialRelate("CONTAINS", visitor, node);
+      return HandleSpatialRelate("OVERLAPBDYDISJOINT+OVERLAPBDYINTERSECT", visitor, node);
     }
 
     private static SqlFragment HandleSpatialWithinFunction(SqlGenerator visitor, FunctionExpression node)
     {
-      return HandleSpatialRelate("COVERS+CONTAINS", visitor, node);
+      return HandleSpatialRelate("INSIDE+COVEREDBY", visitor, node);
     }
 
     private static SqlFragment HandleSpatialRelate(string mask, SqlGenerator visitor, FunctionExpression node)
@@ -2256,9 +2257,9 @@ namespace Devart.Data.Oracle.Entity
         TypedExpression spatialType = GetPrimitiveArgument(node.Arguments[0], node.Name);
         SqlBuilder result = NewBuilder(visitor);
 
-        // SDO_GEOM.RELATE returns the mask name when the relationship holds. Comparing the result
-        // against the same mask text turns it into 1 or 0. Example: 'TOUCH' returned for mask
-        // 'TOUCH' gives 1.
+        // SDO_GEOM.RELATE returns the name of a matching relationship when one holds, and 'FALSE'
+        // otherwise. Comparing the result against 'FALSE' turns it into 1 or 0. Example: 'TOUCH'
+        // returned for mask 'TOUCH' gives 1.
         result.AppendFragment("(CASE WHEN SDO_GEOM.RELATE(");
         AppendOperand(node.Arguments[0], visitor, result);
         result.AppendFragment(ProviderSettings.Syntax.Comma);
@@ -2270,10 +2271,8 @@ namespace Devart.Data.Oracle.Entity
         result.AppendFragment(ProviderSettings.Syntax.Comma);
         result.AppendFragment(FormatSpatialTolerance(spatialType));
         result.AppendFragment(")");
-        result.AppendFragment(ProviderSettings.Syntax.Equal);
-        result.AppendFragment("'");
-        result.AppendFragment(mask);
-        result.AppendFragment("' THEN 1 ELSE 0 END)");
+        result.AppendFragment(ProviderSettings.Syntax.NotEqualsOperator);
+        result.AppendFragment("'FALSE' THEN 1 ELSE 0 END)");
         return result;
       }
     }
@@ -2555,6 +2554,14 @@ namespace Devart.Data.Oracle.Entity
     }
 
     #endregion
+
+    private static SqlFragment HandleSqlServerRandFunction(SqlGenerator visitor, FunctionExpression node)
+    {
+      // DBMS_RANDOM.VALUE returns a float in [0, 1); an optional seed argument is not passed on.
+      SqlBuilder result = NewBuilder(visitor);
+      result.AppendFragment("DBMS_RANDOM.VALUE");
+      return result;
+    }
 
     private static SqlFragment HandleSqlServerDatePartFunction(SqlGenerator visitor, FunctionExpression node)
     {
