@@ -542,7 +542,7 @@ namespace Devart.Data.Oracle.Entity
       if (result && expressionKind == DbExpressionKind.Filter && Provider.SupportsWindowFunctions)
       {
         OracleSelectStatement oracleSelect = (OracleSelectStatement)select;
-        return oracleSelect.Paging.Fetch == null && oracleSelect.Paging.Offset == null;
+        return oracleSelect.Paging == null || (oracleSelect.Paging.Fetch == null && oracleSelect.Paging.Offset == null);
       }
       return result;
     }
