@@ -1251,8 +1251,8 @@ namespace System.Data.Common.CommandTrees
       ExpressionNode when2 = expr.WhenExpressions()[1];
       if (!when1.IsKind(DbExpressionKind.Not) && when2.IsKind(DbExpressionKind.Not))
       {
-        // When the condition and the operand of the negation are found to differ, the rewrite
-        // proceeds; otherwise the method returns without changes.
+        // When the condition and the operand of the negation are found to differ, the method
+        // returns without changes; otherwise the rewrite proceeds.
         if (!ExpressionComparer.AreDifferent(when1, ((NotExpression)when2).GetOperand()))
           return;
       }
@@ -1364,11 +1364,16 @@ namespace System.Data.Common.CommandTrees
           {
             functionName = EntitySpatialServices.Default.ExtendedValueToProviderValueEdmFunction;
             // A companion SRID parameter named after the value parameter plus "_srid" is created.
-            ParameterReferenceExpression sridParameter = new ParameterReferenceExpression(((ParameterReferenceExpression)value).ParameterName + "_srid", PrimitiveTypeKind.Int32, 8002);
+            string sridName = ((ParameterReferenceExpression)value).ParameterName + "_srid";
+            ParameterReferenceExpression sridParameter = Parameters.FirstOrDefault(p => p.ParameterName == sridName);
+            if (sridParameter == null)
+            {
+              sridParameter = new ParameterReferenceExpression(sridName, PrimitiveTypeKind.Int32, 8002);
+              // The SRID parameter is inserted before the last entry, which assumes the value
+              // parameter was just appended at the end of the list.
+              Parameters.Insert(Parameters.Count - 1, sridParameter);
+            }
             srid = sridParameter;
-            // The SRID parameter is inserted before the last entry, which assumes the value
-            // parameter was just appended at the end of the list.
-            Parameters.Insert(Parameters.Count - 1, sridParameter);
           }
           break;
 
@@ -2244,7 +2249,7 @@ namespace System.Data.Common.CommandTrees
 
     /// <summary>
     /// A boolean provider function compared with true, or not-equal to false, is replaced by the
-    /// function itself. Every other boolean comparison becomes an IS NOT NULL test of the function.
+    /// function itself. Every other boolean comparison becomes the negation of the function.
     /// Returns false and changes nothing when the shape does not match.
     /// </summary>
     protected bool RewriteBooleanEquality(EqualityExpression expr, ref ExpressionNode expression)
@@ -2270,7 +2275,7 @@ namespace System.Data.Common.CommandTrees
       }
       else
       {
-        expression = ExpressionFactory.IsNotNull(func);
+        expression = new NotExpression(func);
       }
 
       return true;
