@@ -190,11 +190,12 @@ namespace Devart.Data.Oracle.Entity
       }
       else
       {
-        // Unlike the tables query, this OR is not parenthesised. A condition the callback appends
-        // with AND binds only to the grant list, not to the owner test.
+        // As in the tables query, the parentheses keep the OR group together when the callback
+        // appends a condition with AND.
+        whereString.Append("(");
         whereString.Append(ownerColumn);
         whereString.Append(SqlSyntax.Instance.EqualOperator);
-        whereString.AppendFormat("{0} OR\r\n{1}", UserString, userDigest.FormatViewsFilter(ownerColumn, viewNameColumn));
+        whereString.AppendFormat("{0} OR\r\n{1})", UserString, userDigest.FormatViewsFilter(ownerColumn, viewNameColumn));
       }
 
       if (modifyFilterCallback != null)
@@ -344,7 +345,7 @@ namespace Devart.Data.Oracle.Entity
         // TAB.OWNER and TAB.VIEW_NAME columns.
         if (userDigest.HasSelectAnyTable)
           whereString.Append("1=1");
-        else if (!userDigest.HasSelectTableAccess)
+        else if (!userDigest.HasSelectViewAccess)
         {
           whereString.Append("TAB.OWNER = ");
           whereString.Append(UserString);
@@ -352,7 +353,7 @@ namespace Devart.Data.Oracle.Entity
         else
         {
           whereString.AppendFormat("(TAB.OWNER = {0} OR\r\n   {1})", UserString,
-            userDigest.FormatTablesFilter("TAB.OWNER", "TAB.VIEW_NAME"));
+            userDigest.FormatViewsFilter("TAB.OWNER", "TAB.VIEW_NAME"));
         }
 
         string typeColumns = BuildNumberMappingString(ResourceNumberMappings, "DATA_TYPE", "DATA_PRECISION", "DATA_SCALE", false);
