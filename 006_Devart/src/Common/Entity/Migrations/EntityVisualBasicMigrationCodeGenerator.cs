@@ -7,10 +7,10 @@ namespace Devart.Common.Entity.Migrations
   using System.Data.Entity.Migrations.Utilities;
 
   /// <summary>
-  /// Derives from CSharpMigrationCodeGenerator, so the code it produces is whatever that base
+  /// Derives from VisualBasicMigrationCodeGenerator, so the code it produces is whatever that base
   /// emits.
   /// </summary>
-  public abstract class EntityVisualBasicMigrationCodeGenerator : CSharpMigrationCodeGenerator
+  public abstract class EntityVisualBasicMigrationCodeGenerator : VisualBasicMigrationCodeGenerator
   {
     private DboSchemaRewriter migrationsCodeGenerator;
 
