@@ -111,7 +111,7 @@ namespace Devart.Data.ReportingServices
             // Only a TransactionWrapper is accepted here; any other IDbTransaction makes the cast
             // throw. The wrapped transaction is passed to the underlying command.
             transactionWrapper = (TransactionWrapper) value;
-            GetUnderlyingCommand().Transaction = transactionWrapper.UnderlyingTransaction;
+            GetUnderlyingCommand().Transaction = transactionWrapper == null ? null : transactionWrapper.UnderlyingTransaction;
         }
     }
 
