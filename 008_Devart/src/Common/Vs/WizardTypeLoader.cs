@@ -11,7 +11,7 @@ namespace Devart.Common.Vs
       object[] atr = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(AssemblyFileVersionAttribute), false);
       string Version = "10.0.0.0";
       if (atr.Length > 0)
-        Console.WriteLine(((AssemblyFileVersionAttribute)atr[0]).Version);
+        Version = ((AssemblyFileVersionAttribute)atr[0]).Version;
       // The design assembly is bound by full strong name, so the version, culture and public key
       // token must all match the installed assembly.
       Assembly ass = Assembly.Load("Devart.Data.Oracle.Design ,Version=" + Version + ", Culture=neutral, PublicKeyToken=09af7300eec23701");
