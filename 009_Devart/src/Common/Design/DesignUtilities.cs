@@ -253,7 +253,7 @@ namespace Devart.Common.Design
 				rectangle.Width = (int)subKey.GetValue("Width", rectangle.Width);
 				rectangle.Height = (int)subKey.GetValue("Height", rectangle.Height);
 
-				Rectangle rect = new Rectangle(rectangle.Left, rectangle.Top, rectangle.Width, rectangle.Height - rectangle.Top);
+				Rectangle rect = new Rectangle(rectangle.Left, rectangle.Top, rectangle.Width, rectangle.Height);
 				rect.Intersect(Screen.PrimaryScreen.Bounds);
 				if (rect.Width < 10 || rect.Height == 0)
 				{
