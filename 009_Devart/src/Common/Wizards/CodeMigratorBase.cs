@@ -19,7 +19,7 @@ namespace Devart.Common.Wizards
 		/// </summary>
 		const string ODBCMigrationRegExp = 
 			"(?<string>\"[^\\n\"]*\")" +
-			"|(\\s(?<using>Microsoft.Data.Odbc)[\\s;])" +
+			"|(\\s(?<using>(Microsoft.Data.Odbc)|(System.Data.Odbc))[\\s;])" +
 			"|(\\W((?<namespace>(Microsoft.Data.Odbc)|(System.Data.Odbc))\\s*\\.\\s*){0,1}(?<typename>Odbc[a-zA-Z]+)(\\s*\\.\\s*\\[?(?<member>[A-Z][a-zA-Z0-9]+)\\]?){0,1}\\W)"
 			;
 
