@@ -306,7 +306,7 @@ namespace Devart.Data.Oracle.Design
         OracleDataReader reader = new OracleCommand(sql, conn).ExecuteReader();
         while (reader.Read())
         {
-          string owner = reader.GetString(0);
+          string owner = reader.IsDBNull(0) ? "" : reader.GetString(0);
           if (owner == "")
             tables.Add(OracleUtils.QuoteIfNeed(reader.GetString(1)));
           else
