@@ -134,7 +134,11 @@ namespace Devart.Data.Oracle.Vs.DDEX
             // A missing object name becomes "%.%", which matches any package and any member. A
             // lone "PKG." form gets ".%" appended, so every member of that package matches.
             if (GetElement(restrictions, 1) == null)
+            {
+              if (GetLength(restrictions) < 2)
+                restrictions = new string[2] { GetElement(restrictions, 0), null };
               restrictions[1] = "%.%";
+            }
             else if (OracleDataObjectEnumerator.HasMultipleIdentifies(GetElement(restrictions, 1)))
             {
               if (OracleNameUtils.SplitByDot(GetElement(restrictions, 1)).Length == 1)
