@@ -84,8 +84,9 @@ namespace Devart.Data.Oracle.Vs.DDEX
 			{
 				DataViewHierarchyAccessor dataViewHierarchyAccessor = base.DataViewHierarchyAccessor;
 				OracleConnection connection = dataViewHierarchyAccessor.Connection.GetLockedProviderObject() as OracleConnection;
-
 				string procName = dataViewHierarchyAccessor.GetNodeName(itemId);
+				try
+				{
 				int overload = OracleDataObjectEnumerator.GetOverload(ref procName);
 				string package = "";
 
@@ -116,6 +117,11 @@ namespace Devart.Data.Oracle.Vs.DDEX
 						return;
 
 					command.ExecuteNonQuery();
+				}
+				}
+				finally
+				{
+					dataViewHierarchyAccessor.Connection.UnlockProviderObject();
 				}
 
 				MessageBox.Show(string.Format("Procedure '{0}' executed successfully.", procName), "Successfully executed.", MessageBoxButtons.OK, MessageBoxIcon.Information);
