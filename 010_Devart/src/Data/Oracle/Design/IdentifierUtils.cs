@@ -310,7 +310,7 @@ namespace Devart.Data.Oracle.Design
 		
 			while (dr.Read()) 
 			{
-				string schema = dr.GetString(0);
+				string schema = dr.IsDBNull(0) ? "" : dr.GetString(0);
 				if (schema == "")
 					array_list.Add(OracleUtils.QuoteIfNeed(dr.GetString(1)));
 				else
