@@ -469,7 +469,8 @@ namespace Devart.Data.Oracle.Design
 			{
 				if (Command.Connection != null)
 				{
-					Command.Connection.Open();
+					if (Command.Connection.State != ConnectionState.Open)
+						Command.Connection.Open();
 					// Without a user id the owner filter cannot be built, so all types are listed.
 					bool b_all = cbAllTypes.Checked || ((OracleConnection)Command.Connection).UserId == null;
 
