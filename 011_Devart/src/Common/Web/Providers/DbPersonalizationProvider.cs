@@ -359,7 +359,7 @@ where
 			    {
 				    if (reader.Read())
 				    {
-					    num = reader.GetInt32(0);
+					    num = (int)GetCountValue(reader, 0);
 				    }
 			    }
 			    finally
