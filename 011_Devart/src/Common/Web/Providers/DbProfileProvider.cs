@@ -295,9 +295,9 @@ namespace Devart.Common.Web.Providers {
           cmd.Parameters.Add(CreateParameter("isanonymous", DbType.Boolean, isAnonymous));
         }
         try {
-          // Errors from the delete are swallowed, and deleteCount becomes only 0 or 1. It shows
-          // whether any row went, not how many.
-          if (cmd.ExecuteNonQuery() > 0) deleteCount++;
+          // Errors from the delete are swallowed, and deleteCount holds the number of rows
+          // removed.
+          deleteCount = cmd.ExecuteNonQuery();
         }
         catch { }
         if (transaction != null)
