@@ -65,7 +65,7 @@ namespace Devart.Common.Web.Providers
 		public object CreateUser(DbConnection conn, bool isAnonymous, string username, object userId, bool userMustNotExist)
 		{
 			MembershipCreateStatus status;
-			object guid = CreateUser(conn, isAnonymous, username, null, false, out status);
+			object guid = CreateUser(conn, isAnonymous, username, userId, userMustNotExist, out status);
 			switch (status)
 			{
 				case MembershipCreateStatus.Success:
