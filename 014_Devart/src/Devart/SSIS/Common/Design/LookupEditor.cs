@@ -42,6 +42,8 @@ namespace Devart.SSIS.Common.Design
 
     private bool isConnChanged = true;
 
+    private string loadedObjectName;
+
     private SsisComponentBase data;
 
 		protected override void Dispose(bool disposing)
@@ -485,6 +487,12 @@ namespace Devart.SSIS.Common.Design
         return;
       }
 
+      if (this.cbObjects.Text != this.loadedObjectName)
+      {
+        this.LoadSelectedObjectColumns();
+        return;
+      }
+
       string errorString;
       if (!this.isReferenceColumnValid(out errorString))
       {
@@ -634,6 +642,7 @@ namespace Devart.SSIS.Common.Design
 
     private void LoadSelectedObjectColumns()
     {
+      this.loadedObjectName = this.cbObjects.Text;
       this.constraintGrid.Rows.Clear();
 
       this.ReferenceColumns.Items.Clear();
@@ -749,9 +758,19 @@ namespace Devart.SSIS.Common.Design
 
         // Same display-text lookup as in btOk_Click. An empty pair passes the XOR check and
         // matches the empty-string entry at index 0, which is a string, so the cast throws.
-        DataType inputDataType = ((InputColumnItem)InputColumns.Items[InputColumns.Items.IndexOf(input)]).DataType;
+        int inputPos = InputColumns.Items.IndexOf(input);
+        int referencePos = ReferenceColumns.Items.IndexOf(reference);
+        if (inputPos == -1 || referencePos == -1)
+        {
+          errorString =
+            SsisComponentBase.FormatMessage("The input column named {0} or reference column named {1} is not found.",
+              input, reference);
+          return false;
+        }
+
+        DataType inputDataType = ((InputColumnItem)InputColumns.Items[inputPos]).DataType;
         DataType referenceDataType =
-          ((InputColumnItem)ReferenceColumns.Items[ReferenceColumns.Items.IndexOf(reference)]).DataType;
+          ((InputColumnItem)ReferenceColumns.Items[referencePos]).DataType;
 
         if (!LookupComponent.AreCompatibleTypes(inputDataType, referenceDataType))
         {
