@@ -571,9 +571,13 @@ namespace Devart.SSIS.Common
 								try {
 									FailoverCall( () => {
 										IDbTransaction trans = null;
+										bool restart = curRowError != -1;
+										if (restart)
+											buffer.CurrentRow = 0;
 										try {
 											trans = connection.BeginTransaction();
-											while (buffer.NextRow()) {
+											while (restart || buffer.NextRow()) {
+												restart = false;
 												curRowError = buffer.CurrentRow;
 												for (int i = 0; i < count; i++)
 													SetParameterValue( buffer, command, columnsInfo[i] );
@@ -684,9 +688,11 @@ namespace Devart.SSIS.Common
 
 			try {
 				FailoverCall( () => {
+					bool restart = curRowError != -1;
 					loader.Start();
 					try {
-						while (buffer.NextRow()) {
+						while (restart || buffer.NextRow()) {
+							restart = false;
 							curRowError = buffer.CurrentRow;
 							for (int i = 0; i < columnsInfo.Length; i++)
 								loader.SetParameterValue( columnsInfo[i].ColumnName, SsisHelper.GetBufferValue( buffer, columnsInfo[i].BufferColumnIndex ) );
