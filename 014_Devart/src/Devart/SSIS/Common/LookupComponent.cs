@@ -509,9 +509,11 @@ namespace Devart.SSIS.Common {
       }
       catch (DbException exc) {
         // A database error caused by the query text is rethrown. Any other database error goes
-        // through the input's error disposition for the current row.
+        // through the input's error disposition for the current row and every row after it.
         if (!Helper.IncorrectSqlQuery(exc)) {
-          AddErrorRow(buffer, errorOutput.ID, ComponentMetaData.InputCollection[0].ErrorRowDisposition, exc.Message, -1, exc);
+          do {
+            AddErrorRow(buffer, errorOutput.ID, ComponentMetaData.InputCollection[0].ErrorRowDisposition, exc.Message, -1, exc);
+          } while (buffer.NextRow());
         }
         else {
           throw;
