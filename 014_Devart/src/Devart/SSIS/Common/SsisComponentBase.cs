@@ -259,9 +259,9 @@ namespace Devart.SSIS.Common
 				// settings. For example, a value becomes "2020-01-31 13:05:00".
 				return System.Convert.ToDateTime(value).ToString(DateTimeFormat, System.Globalization.CultureInfo.InvariantCulture);
 			}
-			// Values other than dates go through Convert.ToString, which follows the current
-			// culture (for example, the decimal separator).
-			return System.Convert.ToString(value);
+			// Values other than dates go through Convert.ToString with the invariant culture,
+			// so the decimal separator is always a period.
+			return System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
@@ -279,13 +279,14 @@ namespace Devart.SSIS.Common
 
 		public string ReplaceVariableTokens(Microsoft.SqlServer.Dts.Runtime.Wrapper.IDTSVariableDispenser100 dispenser, string text)
 		{
-			// Each pass replaces one token and starts scanning again from the beginning. The loop
-			// ends when no complete "<@...>" token is left, or when the first token found names a
-			// variable the dispenser does not contain.
+			// Each pass replaces one token and scans again from the current position. The loop
+			// ends when no complete "<@...>" token is left. A token naming a variable the
+			// dispenser does not contain is left as is and the scan moves past it.
 			bool done;
+			int searchFrom = 0;
 			do
 			{
-				int start = text.IndexOf("<@");
+				int start = text.IndexOf("<@", searchFrom);
 				int end = -1;
 				string token = string.Empty;
 				string replacement = string.Empty;
@@ -333,6 +334,11 @@ namespace Devart.SSIS.Common
 					text = text.Replace(token, replacement);
 					done = false;
 				}
+				else
+				{
+					searchFrom = start + 2;
+					done = false;
+				}
 			}
 			while (!done);
 			return text;
@@ -343,9 +349,10 @@ namespace Devart.SSIS.Common
 			// Same scan as the dispenser overload, but it reads from the Variables collection,
 			// whose DataType is already a TypeCode.
 			bool done;
+			int searchFrom = 0;
 			do
 			{
-				int start = text.IndexOf("<@");
+				int start = text.IndexOf("<@", searchFrom);
 				int end = -1;
 				string token = string.Empty;
 				string replacement = string.Empty;
@@ -384,6 +391,11 @@ namespace Devart.SSIS.Common
 					// quotes.
 					replacement = (quoteValue ? ("'" + FormatValue(variable.Value, variable.DataType).Replace("'", "''") + "'") : FormatValue(variable.Value, variable.DataType));
 					text = text.Replace(token, replacement);
+					done = false;
+				}
+				else
+				{
+					searchFrom = start + 2;
 					done = false;
 				}
 			}
