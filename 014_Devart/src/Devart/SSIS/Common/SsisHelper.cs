@@ -25,6 +25,7 @@ namespace Devart.SSIS.Common
             column.Precision = output.Precision;
             column.Length = output.Length;
             column.Scale = output.Scale;
+            column.CodePage = output.CodePage;
             output.ExternalMetadataColumnID = column.ID;
         }
 
