@@ -483,19 +483,20 @@ namespace Devart.Common
 
 			for (int i = 0; i < relations.Length; i++)
 			{
-				string[] parrentColumns = new string[relations[i].ParentColumns.Length];
+				DataColumn[] parrentColumns = new DataColumn[relations[i].ParentColumns.Length];
 				for (int j = 0; j < relations[i].ParentColumns.Length; j++)
 				{
-					parrentColumns[j] = relations[i].ParentColumns[j].ColumnName;
+					parrentColumns[j] = Tables[relations[i].ParentTable.TableName].Columns[relations[i].ParentColumns[j].ColumnName];
 				}
-				string[] childColumns = new string[relations[i].ChildColumns.Length];
+				DataColumn[] childColumns = new DataColumn[relations[i].ChildColumns.Length];
 				for (int j = 0; j < relations[i].ChildColumns.Length; j++)
 				{
-					childColumns[j] = relations[i].ChildColumns[j].ColumnName;
+					childColumns[j] = Tables[relations[i].ChildTable.TableName].Columns[relations[i].ChildColumns[j].ColumnName];
 				}
 				DataRelation newRelation = new DataRelation(relations[i].RelationName,
-					relations[i].ParentTable.TableName, relations[i].ChildTable.TableName,
-					parrentColumns, childColumns, relations[i].Nested);
+					parrentColumns, childColumns, false);
+				newRelation.Nested = relations[i].Nested;
+				Relations.Add(newRelation);
 			}
 		}
 
@@ -1098,7 +1099,7 @@ namespace Devart.Common
 					return false;
 				for (int i = 0; i < aob1.Length; i++)
 				{
-					if (aob1[i] != aob2[i])
+					if (!object.Equals(aob1[i], aob2[i]))
 						return false;
 				}
 				return true;
@@ -1167,7 +1168,7 @@ namespace Devart.Common
 					break;
 				case ListChangedType.ItemAdded:
 				case ListChangedType.ItemChanged:
-					if (e.NewIndex == cm.Position)
+					if (cm != null && e.NewIndex == cm.Position)
 						doIt = true;
 					break;
 				case ListChangedType.PropertyDescriptorChanged:
@@ -1218,12 +1219,12 @@ namespace Devart.Common
 
 		private bool CanUsing()
 		{
-			// A currency manager provider is always usable. Otherwise the owner is cast to Control
-			// and must not be disposed, so an owner that is not a Control throws here.
+			// A currency manager provider is always usable. Otherwise the owner must be a Control
+			// that is not disposed; any other owner is not usable.
 			if (ls is ICurrencyManagerProvider)
 				return true;
 
-			if (ls == null || lsKeyValue == null || ((Control)lsKeyValue).IsDisposed)
+			if (ls == null || !(lsKeyValue is Control) || ((Control)lsKeyValue).IsDisposed)
 				return false;
 
 			return true;
