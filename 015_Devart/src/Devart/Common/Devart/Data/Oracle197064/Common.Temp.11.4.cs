@@ -178,7 +178,7 @@ namespace Devart.Data.Oracle {
 
 		~OracleDatabase()
 		{
-			this.Dispose();
+			this.ReleaseResources(false);
 		}
 
 		// <summary>
