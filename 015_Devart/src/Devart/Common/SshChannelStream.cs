@@ -245,9 +245,9 @@ namespace Devart.Common
                     signaled = StringUtil.a(readReady, new TimeSpan(0, 0, 0, 0, -1), false);
                 }
 
-                // A wait that returns unsignaled, or a wake caused by closing, both end the read
-                // with 0 rather than reading the queue.
-                if (signaled == false || receiver.IsClosed())
+                // A wait that returns unsignaled, or a wake caused by closing with nothing queued,
+                // ends the read with 0 rather than reading the queue.
+                if (signaled == false || (receiver.IsClosed() && receiver.ReceiveQueue().GetBufferedCount() == 0))
                 {
                     return 0;
                 }
