@@ -101,8 +101,10 @@ namespace Devart.Cryptography
             if (_disposed)
                 throw new ObjectDisposedException(GetType().FullName);
 
-            // Closes the inner hash; empty input never reaches HashCore, so no inner pad is
-            // absorbed in that case.
+            // Closes the inner hash; empty input never reaches HashCore, so the pads are
+            // built and the inner pad absorbed here in that case.
+            if (!_hashing)
+                HashCore(new byte[0], 0, 0);
             _iHash.TransformFinalBlock(new byte[0], 0, 0);
             byte[] hashval = _iHash.Hash;
             for (int i = 0; i < 64; i++)
