@@ -131,6 +131,7 @@ namespace Devart.Cryptography
     public override void GenerateKey()
     {
       KeyValue = ByteUtils.GenerateRandomBytes(KEY_BYTE_SIZE);
+      Key = KeyValue;
     }
 
     public override byte[] Key
