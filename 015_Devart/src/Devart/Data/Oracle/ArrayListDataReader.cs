@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 
 namespace Devart.Data.Oracle
 {
@@ -75,9 +76,9 @@ namespace Devart.Data.Oracle
         /// <param name="index">The number of row or a key into the array list in which data is contained.</param>
         public override DateTime GetDateTime(byte[] data, int offset, int index)
         {
-            // No format provider is passed here or in the decimal, double, float and other numeric
-            // parsers. The current thread culture therefore decides date order and the decimal
-            // separator: "1,5" reads as one and a half under a culture that uses a comma.
+            // No format provider is passed here or in the integer and NumberValue parsers. The
+            // current thread culture therefore decides date order and number formats there; the
+            // decimal, double and float parsers read text in the invariant culture.
             return DateTime.Parse(this.GetString(data, offset, index));
         }
         /// <summary>
@@ -99,7 +100,7 @@ namespace Devart.Data.Oracle
         /// <param name="index">The number of row or a key into the array list in which data is contained.</param>
         public override decimal GetDecimal(byte[] data, int offset, int index)
         {
-            return decimal.Parse(this.GetString(data, offset, index));
+            return decimal.Parse(this.GetString(data, offset, index), CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Returns the value of the specified column as a <see cref="double"/>.
@@ -109,7 +110,7 @@ namespace Devart.Data.Oracle
         /// <param name="index">The number of row or a key into the array list in which data is contained.</param>
         public override double GetDouble(byte[] data, int offset, int index)
         {
-            return double.Parse(this.GetString(data, offset, index));
+            return double.Parse(this.GetString(data, offset, index), CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Returns the value of the specified column as a <see cref="float"/>.
@@ -119,7 +120,7 @@ namespace Devart.Data.Oracle
         /// <param name="index">The number of row or a key into the array list in which data is contained.</param>
         public override float GetFloat(byte[] data, int offset, int index)
         {
-            return float.Parse(this.GetString(data, offset, index));
+            return float.Parse(this.GetString(data, offset, index), CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Returns the value of the specified column as a <see cref="short"/>.
