@@ -902,7 +902,19 @@ namespace Devart.Data.Oracle
     public override void SetObject(int i, object value, LoaderColumnSet mapping)
     {
       byte[] bytes = _connection.GetValueEncoding().GetBytes(value.ToString());
-      SetBytes(i, bytes, bytes.Length, _processedRowCount, mapping.GetColumn(i).Offset, mapping.NativeHandle);
+      SetBytes(i, bytes, GetSlotSize(i, mapping), _processedRowCount, mapping.GetColumn(i).Offset, mapping.NativeHandle);
+    }
+
+    private int GetSlotSize(int i, LoaderColumnSet mapping)
+    {
+      int end;
+      if (i + 1 < mapping.Count)
+        end = mapping.GetColumn(i + 1).Offset;
+      else if (mapping == GetColumns())
+        end = _dataStep;
+      else
+        end = mapping.BufferOffset + mapping.BufferSize;
+      return end - mapping.GetColumn(i).Offset;
     }
 
     public override void SetObjectValue(int i, ObjectValue value, LoaderColumnSet mapping)
