@@ -262,7 +262,7 @@ namespace Devart.Data.Oracle
                 switch (type)
                 {
                   case OracleDbType.Date:
-                    ldrColumn.FormatString = "dd.mm.yyyy";
+                    ldrColumn.FormatString = "DD.MM.YYYY fmHH24fm:MI:SS";
                     break;
                   case OracleDbType.TimeStamp:
                   case OracleDbType.TimeStampLTZ:
