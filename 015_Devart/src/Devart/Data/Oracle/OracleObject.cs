@@ -105,10 +105,10 @@ namespace Devart.Data.Oracle
         short ind;
         Conn.CheckError(
           Lib.OCI.OCICollGetElem(Conn.EnvHandle, Conn.ErrorHandle, _typeHandle, index, out exists, out pElem, out pInd));
-        // A missing indicator pointer is treated as -1 so that it fails the check below.
+        // A missing indicator pointer is treated as -1.
         ind = pInd == IntPtr.Zero ? (short)-1 : Marshal.ReadInt16(pInd);
-        // Scalar elements can only be overwritten when the slot exists and its indicator reads 0.
-        if (!exists || ind != 0)
+        // Scalar elements can only be written when the slot exists and has an indicator pointer.
+        if (!exists || pInd == IntPtr.Zero)
           throw new InvalidOperationException();
         if (value == null || value == DBNull.Value)
           Marshal.WriteInt16(pInd, -1);
