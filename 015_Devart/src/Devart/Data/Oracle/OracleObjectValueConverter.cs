@@ -269,8 +269,8 @@ namespace Devart.Data.Oracle
       switch (baq)
       {
         case DbType.AnsiString:
-        case DbType.Byte:
-        case DbType.SByte:
+        case DbType.String:
+        case DbType.StringFixedLength:
         case DbType.AnsiStringFixedLength:
           EnsureObjectBuffer();
           string v = (string)objectBuffer[offset];
