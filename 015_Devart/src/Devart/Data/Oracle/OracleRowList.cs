@@ -41,6 +41,10 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		void ICollection.CopyTo(Array array, int index)
 		{
+			if (this.cfr == null)
+			{
+				return;
+			}
 			int i = 0;
 			ObjectTypeInfo itemType = this.typeInfo.cgj.GetNestedSchema();
 			while (i < this.cfr.Count)
@@ -483,7 +487,7 @@ namespace Devart.Data.Oracle
 
 		public void SetNewRow(ListBindingItem item)
 		{
-			this.newItem = null;
+			this.newItem = item;
 		}
 
 		public ArrayValue GetRows()
