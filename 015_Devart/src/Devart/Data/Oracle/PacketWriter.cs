@@ -110,8 +110,8 @@ namespace Devart.Data.Oracle
 
     /// <summary>
     /// Writes the value as a byte count followed by its big-endian significant bytes, e.g. 0x1234
-    /// becomes 02 12 34 and zero becomes a single 00. A negative value never shifts to zero, so
-    /// such values are not encoded by this loop.
+    /// becomes 02 12 34 and zero becomes a single 00. The value is shifted as unsigned, so a
+    /// negative value is written as its four two's-complement bytes.
     /// </summary>
     private void WriteCompressedInt(int value, byte kind)
     {
@@ -119,7 +119,7 @@ namespace Devart.Data.Oracle
       while (value != 0)
       {
         this.numberBuffer[position] = (byte) ((uint) value & (uint) byte.MaxValue);
-        value >>= 8;
+        value = (int) ((uint) value >> 8);
         --position;
       }
       this.numberBuffer[position] = (byte) (4 - position);
