@@ -802,7 +802,8 @@ namespace Devart.Data.Oracle
         "  enqueue_options sys.dbms_aq.enqueue_options_t;\n" +
         "  msgid RAW(16);\n" +
         "  recipient_list sys.dbms_aq.aq$_recipient_list_t;\n" +
-        "  mess_prop sys.dbms_aq.message_properties_t;\n");
+        "  mess_prop sys.dbms_aq.message_properties_t;\n" +
+        "  pt sys.dbms_aq.message_properties_t;\n");
 
       sb.Append("BEGIN\n" +
         "  enqueue_options.visibility         := :visibility;\n" +
@@ -815,10 +816,12 @@ namespace Devart.Data.Oracle
       {
         if (messageProperties[i].Recipients != null && messageProperties[i].Recipients.Count != 0)
         {
+          sb.Append("  recipient_list.DELETE;\n");
           for (int j = 0; j < messageProperties[i].Recipients.Count; j++)
             sb.Append("  recipient_list(" + (j + 1).ToString() + ") := sys.aq$_agent(:recipient_name" + (i + 1).ToString() + (j + 1).ToString() + ", :recipient_address" + (i + 1).ToString() + (j + 1).ToString() + ", 0);\n");
         }
         sb.Append(
+          "  mess_prop := pt;\n" +
           "  mess_prop.priority        := :priority" + (i + 1).ToString() + ";\n" +
           "  mess_prop.delay           := :delay" + (i + 1).ToString() + ";\n" +
           "  mess_prop.expiration      := :expiration" + (i + 1).ToString() + ";\n" +
@@ -1390,6 +1393,8 @@ namespace Devart.Data.Oracle
           retVal[i] = new QueueMessage();
           if (PayloadTypeName == "RAW")
             retVal[i].BinaryPayload = new BinaryValue(cmd.Parameters["payload" + (i + 1).ToString()].Value as byte[]);
+          else if (PayloadTypeName == "XMLTYPE" || PayloadTypeName == "SYS.XMLTYPE")
+            retVal[i].XmlPayload = cmd.Parameters["payload" + (i + 1).ToString()].OracleValue as OracleXml;
           else
             retVal[i].ObjectPayload = cmd.Parameters["payload" + (i + 1).ToString()].Value as ObjectValue;
           retVal[i].MessageProperties.Priority = (int)cmd.Parameters["priority" + (i + 1).ToString()].Value;
