@@ -130,16 +130,17 @@ namespace Devart.Data.Oracle
                         InputReader.ReadByte();
                         InputReader.ReadByte();
                         int rowNumber = 0;
-                        // rowNumber is 1-based, taken from the index, and is set only when a
-                        // row-number entry exists. errorPosition is the index itself.
+                        // rowNumber and errorPosition are taken from the parsed lists, and are
+                        // set only when a matching entry exists. rowNumber is 1-based, while the
+                        // server sends 0-based row offsets.
                         if (rowNumbers != null && k < rowNumbers.Length)
                         {
-                            rowNumber = k + 1;
+                            rowNumber = rowNumbers[k] + 1;
                         }
                         int errorPosition = 0;
                         if (positions != null && k < positions.Length)
                         {
-                            errorPosition = k;
+                            errorPosition = positions[k];
                         }
                         OracleError error = new OracleError(rowNumber, errorPosition, message, ArgumentDirection.Unknown, (string) null, (string) null);
                         errors[k] = error;
