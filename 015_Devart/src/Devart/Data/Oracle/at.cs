@@ -503,6 +503,7 @@ namespace Devart.Data.Oracle
 				{
 					this.CommitEdit();
 					this.isEditing = false;
+					this.editValue = null;
 					this.OnListChanged(new ListChangedEventArgs(ListChangedType.ItemChanged, -1));
 				}
 			}
