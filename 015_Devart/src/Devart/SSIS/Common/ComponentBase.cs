@@ -222,8 +222,8 @@ namespace Devart.SSIS.Common
         // culture; for example 5 March 2021 14:07:09 becomes "2021-03-05 14:07:09".
         return Convert.ToDateTime(value).ToString(DateTimeFormat, CultureInfo.InvariantCulture);
       }
-      // Other types use Convert.ToString with the current culture.
-      return Convert.ToString(value);
+      // Other types use Convert.ToString with the invariant culture.
+      return Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
     public static string FormatMessage(string format, string arg)
