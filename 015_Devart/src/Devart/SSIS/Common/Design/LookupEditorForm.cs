@@ -199,13 +199,6 @@ namespace Devart.SSIS.Common.Design
       }
       else
       {
-        // This is written before the remaining checks. If a later check fails, the connection
-        // assignment stays on the metadata anyway.
-        if (item.Connection != null)
-        {
-          this.metadata.RuntimeConnectionCollection[0].ConnectionManager = DtsConvert.GetExtendedInterface(item.Connection);
-          this.metadata.RuntimeConnectionCollection[0].ConnectionManagerID = item.Connection.ID;
-        }
         if (string.IsNullOrEmpty(this.cbObjects.Text))
         {
           MessageBox.Show("Lookup object is not specified.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -221,6 +214,11 @@ namespace Devart.SSIS.Common.Design
           {
             // Validation has already passed here. Input and output columns are rebuilt from
             // scratch: RemoveAll, then re-add from the grid and the checklist.
+            if (item.Connection != null)
+            {
+              this.metadata.RuntimeConnectionCollection[0].ConnectionManager = DtsConvert.GetExtendedInterface(item.Connection);
+              this.metadata.RuntimeConnectionCollection[0].ConnectionManagerID = item.Connection.ID;
+            }
             wrapper.AcquireConnections(null);
             this.metadata.CustomPropertyCollection["Lookup Object"].Value = this.cbObjects.Text;
             IDTSInput100 input = this.metadata.InputCollection[0];
@@ -228,7 +226,7 @@ namespace Devart.SSIS.Common.Design
             input.InputColumnCollection.RemoveAll();
             foreach (DataGridViewRow row in this.ConstraintGrid.Rows)
             {
-              if (!row.IsNewRow)
+              if (!row.IsNewRow && !string.IsNullOrEmpty((string) row.Cells[0].Value))
               {
                 string inputName = (string) row.Cells[0].Value;
                 string referenceName = (string) row.Cells[1].Value;
@@ -413,9 +411,18 @@ namespace Devart.SSIS.Common.Design
             message = "Referential constraint columns are specified incorrectly. Referential columns must be specified in pairs.";
             return false;
           }
-          // IndexOf returns -1 if the name is not a current choice, and the indexer then throws.
-          DataType inputType = ((ColumnChoice) this.colInputColumns.Items[this.colInputColumns.Items.IndexOf(inputName)]).ColumnDataType;
-          DataType referenceType = ((ColumnChoice) this.colReferenceColumns.Items[this.colReferenceColumns.Items.IndexOf(referenceName)]).ColumnDataType;
+          if (string.IsNullOrEmpty(inputName) && string.IsNullOrEmpty(referenceName))
+            continue;
+          // IndexOf returns -1 if the name is not a current choice; such a row is rejected.
+          int inputIndex = this.colInputColumns.Items.IndexOf(inputName);
+          int referenceIndex = this.colReferenceColumns.Items.IndexOf(referenceName);
+          if (inputIndex < 0 || referenceIndex < 0)
+          {
+            message = string.Format("The input column named {0} or external key column named {1} is not available.", inputName, referenceName);
+            return false;
+          }
+          DataType inputType = ((ColumnChoice) this.colInputColumns.Items[inputIndex]).ColumnDataType;
+          DataType referenceType = ((ColumnChoice) this.colReferenceColumns.Items[referenceIndex]).ColumnDataType;
           if (!LookupComponent.AreDataTypesCompatible(inputType, referenceType))
           {
             message = ComponentBase.FormatMessage("The input column named {0} and external key column named {1} have incompatible data types.", inputName.ToString(), referenceName);
