@@ -562,7 +562,8 @@ internal class SourceEditorForm : System.Windows.Forms.Form
   private void DragColumn(ColumnNode column, Point pos)
   {
     ISyntaxToken treeNode = this.GetSyntaxElementByPos(pos);
-    treeNode = this.GetMSNode(treeNode, pos);
+    if (treeNode != null)
+      treeNode = this.GetMSNode(treeNode, pos);
     // When no target token is found, the column goes before the last item of the first SelectList
     // found in the parse tree. If there is no select list, or it is empty, the drop does nothing.
     if (treeNode == null)
