@@ -1035,15 +1035,13 @@ namespace Devart.SSIS.Common
     {
       var value = buffer[colInfo.BufferColumnIndex];
         
-      // For a null value, the builder's null-mapping parameters for this column are set to 1, so
-      // the generated WHERE compares with IS NULL rather than equality.
-      if ((value == null) || (value == DBNull.Value))
-        {
-        foreach (DbParameter p in cmd.Parameters)
-        {
-            if (p.SourceColumn == colInfo.ColumnName && p.SourceVersion == DataRowVersion.Original && p.SourceColumnNullMapping)
-                p.Value = 1;
-        }
+      // The builder's null-mapping parameters for this column are set to 1 for a null value and to
+      // 0 otherwise, so the generated WHERE compares with IS NULL only for null values.
+      bool isNull = (value == null) || (value == DBNull.Value);
+      foreach (DbParameter p in cmd.Parameters)
+      {
+          if (p.SourceColumn == colInfo.ColumnName && p.SourceVersion == DataRowVersion.Original && p.SourceColumnNullMapping)
+              p.Value = isNull ? 1 : 0;
       }
 
       FindParameter(cmd, colInfo).Value = value;
@@ -1098,7 +1096,7 @@ namespace Devart.SSIS.Common
 
       for (int i = 0; i < ComponentMetaData.InputCollection[0].InputColumnCollection.Count; i++)
       {
-        inputColColection.Add(ComponentMetaData.InputCollection[0].InputColumnCollection[i].ExternalMetadataColumnID, null);
+        inputColColection[ComponentMetaData.InputCollection[0].InputColumnCollection[i].ExternalMetadataColumnID] = null;
       }
 
       for (int i = 0; i < externalMetadataCollection.Count; i++)
