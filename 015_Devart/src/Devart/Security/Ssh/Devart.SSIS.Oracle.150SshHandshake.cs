@@ -14,7 +14,6 @@ namespace Devart.Security.Ssh
         private PublicKeyInfo connectionInfo;
         private byte[] serverKexInit;
         private byte[] clientKexInit;
-        private bool serverInitiated;
         private ManualResetEvent keysSent;
         private KeyExchange.KexState state;
         private const int MinGroupSize = 1024;
@@ -82,12 +81,10 @@ namespace Devart.Security.Ssh
             return true;
         }
 		/// <summary>
-		/// Starting a rekey from our side marks the exchange as client-initiated, so the host-key
-		/// callback runs again.
+		/// Starts a rekey from our side; the host-key callback runs again, as on every exchange.
 		/// </summary>
 		public void Rekey()
 		{
-		    serverInitiated = false;
 			state = KeyExchange.KexState.KexInitSent;
 			this.SendKexInit();
         }
@@ -101,9 +98,7 @@ namespace Devart.Security.Ssh
             switch (currentState)
 			{
 			case KeyExchange.KexState.Initial:
-				// A KEXINIT arriving in Initial state means the server started the exchange, and
-				// this suppresses the host-key callback in VerifyHostKey.
-				serverInitiated = true;
+				// A KEXINIT arriving in Initial state means the server started the exchange.
 				this.ProcessKexInit(packet);
 				this.SendKexInit();
 				switch (connectionInfo.RawCurve)
@@ -270,12 +265,14 @@ namespace Devart.Security.Ssh
 				generator = new BigNumber(2L);
 				prime = this.GetGroupPrime(connectionInfo.RawCurve);
 			}
-			byte[] randomBytesHMACKey = new byte[16];
+			MpintWriter primeWriter = new MpintWriter();
+			primeWriter.WriteMpint(prime);
+			byte[] randomBytesHMACKey = new byte[primeWriter.ToArray().Length];
 			using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
 			{
 			    rng.GetBytes(randomBytesHMACKey);
 			}
-			// A 128-bit private exponent taken from 16 random bytes.
+			// A private exponent taken from as many random bytes as the encoded prime.
 			this.privateExponent = new BigNumber(randomBytesHMACKey);
 			this.publicValue = generator.ModPow(this.privateExponent, prime);
 			MpintWriter mREKey = new MpintWriter();
@@ -468,9 +465,8 @@ namespace Devart.Security.Ssh
 				}
 				this.VerifyEd25519(hostKeyContents, array, hash);
 			}
-			// The user callback is asked only for client-initiated exchanges; returning false
-			// fails the exchange.
-			if (!serverInitiated && settings.HostKeyCallback() != null && !settings.HostKeyCallback().Invoke(connectionInfo))
+			// The user callback is asked for every exchange; returning false fails the exchange.
+			if (settings.HostKeyCallback() != null && !settings.HostKeyCallback().Invoke(connectionInfo))
 			{
 			    return false;
 			}
