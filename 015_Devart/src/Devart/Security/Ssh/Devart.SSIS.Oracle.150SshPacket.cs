@@ -83,7 +83,7 @@ namespace Devart.Security.Ssh
             }
             // Padding makes the encrypted part a multiple of blockSize, with at least 4 bytes;
             // e.g. block 16, payload 10, no ETM: 16 - 15 % 16 = 1, so 17.
-            int num = blockSize - (5 + data.Length - lengthOffset) % blockSize;
+            int num = blockSize - (5 + count - lengthOffset) % blockSize;
             while (num < 4)
             {
                 num += blockSize;
@@ -101,7 +101,7 @@ namespace Devart.Security.Ssh
             }
             // Packet length counts the padding-length byte, the payload and the padding, not the
             // length field itself.
-            packet.packetLength = 1 + data.Length + packet.padding.Length;
+            packet.packetLength = 1 + count + packet.padding.Length;
             return packet;
         }
         public static SshPacket ParsePlain(byte[] data, int offset, int length)
