@@ -337,6 +337,9 @@ namespace Devart.Security.Ssh
         terminalWidth = this.terminalWidth,
         bufferSize = this.bufferSize,
         useSecureDefaults = this.useSecureDefaults,
+        keepAliveInterval = this.keepAliveInterval,
+        connectTimeout = this.connectTimeout,
+        lineTerminator = this.lineTerminator,
         storage = this.storage,
         host = this.host,
         port = this.port
