@@ -76,6 +76,11 @@ namespace Devart.Security.Ssh
                         }
                         packetBuilder.Ensure(plen);
                         nrecv = socket.Receive(packetBuilder.Buffer, packetBuilder.Length, plen, SocketFlags.None);
+                        if (nrecv == 0)
+                        {
+                            ((IPacketErrorSink)EventSource).Close();
+                            return;
+                        }
                         packetBuilder.Length += nrecv;
                         EventSource.ProcessReceived(packetBuilder, out plen);
                     }
@@ -100,7 +105,7 @@ namespace Devart.Security.Ssh
             {
                 if (e is SocketException && ((SocketException)e).ErrorCode == 995)
                 {
-                    socket.BeginReceive(receiveBuffer, 0, receiveBuffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), null);
+                    StartReceive();
                 }
                 else if (!closed)
                 {
