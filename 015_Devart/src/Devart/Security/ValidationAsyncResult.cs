@@ -19,7 +19,11 @@ namespace Devart.Security
       get
       {
         if (waitHandle == null)
-          waitHandle = new ManualResetEvent(false);
+        {
+          waitHandle = new ManualResetEvent(isCompleted);
+          if (isCompleted)
+            waitHandle.Set();
+        }
         return waitHandle;
       }
     }
