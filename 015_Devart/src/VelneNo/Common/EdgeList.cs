@@ -39,7 +39,6 @@ namespace VelneNo.Common
 					if (comparison == 0)
 					{
 						found = true;
-						low = mid;
 					}
 				}
 			}
