@@ -256,9 +256,9 @@ namespace VelneNo.Common
 				int index;
 				for (; node.ChildNodes.FindRightmost(point, out index, rangeComparer); node = (SegmentNode)node.ChildNodes[index])
 				{
-					if (node.Index >= 0)
+					if (((SegmentNode)node.ChildNodes[index]).Index >= 0)
 					{
-						indexes.Add(node.Index);
+						indexes.Add(((SegmentNode)node.ChildNodes[index]).Index);
 					}
 				}
 			}
@@ -275,6 +275,7 @@ namespace VelneNo.Common
 				}
 				finally
 				{
+					sortPending = true;
 					EndUpdateAndSort();
 				}
 			}
@@ -288,9 +289,9 @@ namespace VelneNo.Common
 				int index;
 				for (; node.ChildNodes.FindRightmost(y, out index, lowerYComparer); node = (SegmentNode)node.ChildNodes[index])
 				{
-					if (node.Index >= 0)
+					if (((SegmentNode)node.ChildNodes[index]).Index >= 0)
 					{
-						indexes.Add(node.Index);
+						indexes.Add(((SegmentNode)node.ChildNodes[index]).Index);
 					}
 				}
 			}
@@ -306,6 +307,7 @@ namespace VelneNo.Common
 				}
 				finally
 				{
+					sortPending = true;
 					EndUpdateAndSort();
 				}
 			}
