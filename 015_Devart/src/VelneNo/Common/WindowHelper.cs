@@ -76,8 +76,8 @@ namespace VelneNo.Common
 			IntPtr screenDc = GdiNative.GetDC(IntPtr.Zero);
 			try
 			{
-				// Device capability 88 is read as width and 90 as height.
-				return new Size(GdiNative.GetDeviceCaps(screenDc, 88), GdiNative.GetDeviceCaps(screenDc, 90));
+				// Device capability 8 is read as width and 10 as height.
+				return new Size(GdiNative.GetDeviceCaps(screenDc, 8), GdiNative.GetDeviceCaps(screenDc, 10));
 			}
 			finally
 			{
@@ -143,12 +143,12 @@ namespace VelneNo.Common
 		{
 			// The hook is scoped to the calling thread only, so it must be removed on that same
 			// thread with RemoveHook.
-			return GdiNative.SetWindowsHookEx(7, hookProc, IntPtr.Zero, Thread.CurrentThread.ManagedThreadId);
+			return GdiNative.SetWindowsHookEx(7, hookProc, IntPtr.Zero, AppDomain.GetCurrentThreadId());
 		}
 
 		public static IntPtr InstallMessageHook(HelpHookProc hookProc)
 		{
-			return GdiNative.SetWindowsHookEx(4, hookProc, IntPtr.Zero, Thread.CurrentThread.ManagedThreadId);
+			return GdiNative.SetWindowsHookEx(4, hookProc, IntPtr.Zero, AppDomain.GetCurrentThreadId());
 		}
 
 		public static bool RemoveHook(IntPtr hook)
@@ -236,14 +236,14 @@ namespace VelneNo.Common
 		{
 			// Truncating to short keeps the low 16 bits as a signed value, so screen coordinates
 			// left of or above the origin come back negative.
-			return (short)value.ToInt32();
+			return (short)value.ToInt64();
 		}
 
 		public static short GetHighWord(IntPtr value)
 		{
-			// The shift happens after narrowing to 32 bits, so on 64-bit builds any bits above 32
+			// Only bits 16 to 31 survive the narrowing to short, so on 64-bit builds any bits above 32
 			// in the pointer are ignored.
-			return (short)(value.ToInt32() >> 16);
+			return (short)(value.ToInt64() >> 16);
 		}
 
 		public static void ScrollArea(IntPtr handle, int dx, int dy, System.Drawing.Rectangle rect)
