@@ -61,6 +61,7 @@ namespace VelneNo.Design.Dialogs
 			Rectangle r = ClientRectangle;
 			_listBox.SetBounds(r.Left,r.Top,r.Width,r.Height);
 			_listBox.ItemCheck += new ItemCheckEventHandler(OnItemCheck);
+			_listBox.PreviewKeyDown += new PreviewKeyDownEventHandler(OnListBoxPreviewKeyDown);
 			_listBox.Visible = true;
 
 			// Starts at eight rows high; SetValue later resizes to the item count.
@@ -152,6 +153,15 @@ namespace VelneNo.Design.Dialogs
 			}
 		}
 
+
+		/// <summary>
+		/// Escape pressed in the hosted list restores the value present when the editor opened.
+		/// </summary>
+		private void OnListBoxPreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+		{
+			if (e.KeyData == Keys.Escape)
+				_value = _origionalValue;
+		}
 
 		protected void BeginUpdate()
 		{
