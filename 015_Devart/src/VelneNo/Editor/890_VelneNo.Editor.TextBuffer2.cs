@@ -1064,7 +1064,7 @@ namespace VelneNo.Editor
 			int count = this.tabStops.Length;
 			if (count == 0)
 			{
-				return EditorDefaults.DefaultTabCount;
+				return (position / EditorDefaults.DefaultTabCount + 1) * EditorDefaults.DefaultTabCount;
 			}
 			int distance = position - this.tabStops[count - 1];
 			int step = 0;
@@ -1108,10 +1108,8 @@ namespace VelneNo.Editor
 				position += length + tabWidth;
 				if (column < position)
 				{
-					// A column inside a tab maps to the tab character itself, unless roundDown is
-					// false and the column is nearer the stop's end. In that case the column snaps
-					// to the following character.
-					if (position - column >= tabWidth || roundDown)
+					// A column inside a tab maps to the tab character itself.
+					if (position - column >= tabWidth)
 					{
 						break;
 					}
