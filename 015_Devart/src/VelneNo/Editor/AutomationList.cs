@@ -168,7 +168,7 @@ namespace VelneNo.Editor
                     // from their first point.
                     if (lane.StartTime == A_0.Y)
                     {
-                        num3 = lane.Points.FindRightmost(A_0.X, out num, this.pointSearchComparer) ? (num + 1) : lane.Points.Count;
+                        num3 = lane.Points.FindRightmost(A_0.X, out num, this.pointSearchComparer) ? (num + 1) : 0;
                     }
                     int num4 = num3;
                     while (num4 < lane.Points.Count)
