@@ -287,7 +287,7 @@ namespace VelneNo.Editor {
                 this.pageSetupDialog                 = new PageSetupDialog();
                 this.pageSetupDialog.Document        = this.document;
                 this.pageSetupDialog.PrinterSettings = this.printerSettings;
-                this.pageSetupDialog.PageSettings    = new PageSettings();
+                this.pageSetupDialog.PageSettings    = this.document.DefaultPageSettings;
             }
             return this.pageSetupDialog;
         }
