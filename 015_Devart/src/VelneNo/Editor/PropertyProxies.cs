@@ -180,7 +180,7 @@ namespace VelneNo.Editor
             get 
             {
                 if( scrollManager == null )
-                    return EditorDefaults.ScrollModeFlagsValue;
+                    return mode;
                 else
                     return scrollManager.get_Options(); 
             }
