@@ -593,8 +593,8 @@ namespace VelneNo.Syntax
 		{
             this.name = name;
             this.isBuiltIn = isBuiltIn;
-            // The Font is built with Regular. The given style is kept only in the fontStyle field.
-            this.font = new Font( fontFamily, fontSize, FontStyle.Regular );
+            // The Font is built with the given style, which is also kept in the fontStyle field.
+            this.font = new Font( fontFamily, fontSize, fontStyle );
             this.fontFamily = fontFamily;
             this.fontSize = fontSize;
             this.fontStyle = fontStyle;
@@ -696,8 +696,8 @@ namespace VelneNo.Syntax
         public void SetStyle( string styleName, IStyle style )
         {
             IStyle found;
-            FindStyle( styleName, out found );
-            found = style;
+            if( FindStyle( styleName, out found ) )
+                styles[Array.IndexOf( styles, (SyntaxStyle)found )] = (SyntaxStyle)style;
         }
 
         /// <summary>
