@@ -894,7 +894,7 @@ namespace VelneNo.Editor
 		}
 
 		/// <summary>
-		/// Line Bottom is excluded, so the last line of the selection is not tested.
+		/// Every line from Top through Bottom is tested, including the last line of the selection.
 		/// </summary>
 		private bool HasReadOnlyLines()
 		{
@@ -902,7 +902,7 @@ namespace VelneNo.Editor
 			{
 				Rectangle rectangle = this.CommandBounds();
 				int top = rectangle.Top;
-				while (top < this.CommandBounds().Bottom)
+				while (top <= this.CommandBounds().Bottom)
 				{
 					if (((IDocumentOptions)this.view.Source()).IsOptionFlagSet(top))
 					{
