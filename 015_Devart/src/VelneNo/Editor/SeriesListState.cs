@@ -38,8 +38,8 @@ namespace VelneNo.Editor
 		{
 			this.list = list;
 
-			// Attaching replaces the target list's contents with the captured items; items must
-			// not be null.
+			// Attaching replaces the target list's contents with the captured items; without
+			// captured items the list is left as it is.
 			this.Apply(this.items);
 		}
 
@@ -61,7 +61,7 @@ namespace VelneNo.Editor
 		{
 
 			this.items = items;
-			if (list != null)
+			if (list != null && items != null)
 			{
 				list.Clear();
 				foreach (ColorStyle style in items)
