@@ -272,7 +272,7 @@ namespace VelneNo.Editor
 
         #region Variables
 
-        private int enumeratorIndex;
+        private int enumeratorIndex = -1;
         private bool markersEnabled;
         private IHighlightHost markers;
         private CollapsedRangeList wrapBreaks;
@@ -351,8 +351,8 @@ namespace VelneNo.Editor
 
         public void Reset()     // IEnumerator function
         {
-            // Starts at 0, not -1, so the first MoveNext skips row 0.
-            enumeratorIndex = 0;
+            // Starts at -1, so the first MoveNext lands on row 0.
+            enumeratorIndex = -1;
         }
 
         public int GetVisibleCount()
