@@ -47,7 +47,7 @@ namespace VelneNo.Editor
 		private System.Windows.Forms.Timer parseTimer;
 		private Point caret;
 		private bool readOnly;
-		private static bool overwrite;
+		private bool overwrite;
 		private bool modified;
 		private int lineLock;
 		private bool singleLine;
@@ -1359,7 +1359,7 @@ namespace VelneNo.Editor
 					ClearRedo();
 					int first = ((IDocumentNodes)sender).RowHeight();
 					int last = ((IDocumentNodes)sender).RowSpacing();
-					ApplyOptionBounds(new Rectangle(0, first, 0, last));
+					ApplyOptionBounds(new Rectangle(0, first, 0, last - first));
 					modified = false;
 					MarkLinesDirty(first, last);
 					SetBufferSource(ChangeFlags() | PaintFlags.Flag12 | PaintFlags.Flag1 | PaintFlags.Flag4 | PaintFlags.Flag2 | PaintFlags.Flag22);
@@ -2397,10 +2397,9 @@ namespace VelneNo.Editor
 					}
 					modified = true;
 					// Highlighting is valid only up to parsedLine; pulling it back to the first
-					// edited line makes HasOptionFlag reparse from there. Line 0 is excluded
-					// because firstChangedLine of 0 is indistinguishable from the reset done by
-					// SetDirtyFrom.
-					if (firstChangedLine > 0)
+					// edited line makes HasOptionFlag reparse from there. A firstChangedLine of -1
+					// means no line was marked in this batch.
+					if (firstChangedLine >= 0)
 					{
 						parsedLine = Math.Min(parsedLine, firstChangedLine);
 					}
