@@ -689,6 +689,7 @@ namespace VelneNo.Syntax.Parsers
             node.Clear();
             this.ParseNextToken();
             this.ParseSelection(node);
+            this.ResolveDeferredNodes();
             deferredNodes.Clear();
             return true;
         }
