@@ -1221,7 +1221,7 @@ namespace VelneNo.Syntax.Parsers
 			{
 				FileInfo file = new FileInfo(name);
 				if (file.Exists)
-					assembly = Assembly.LoadFile(name);
+					assembly = Assembly.LoadFile(file.FullName);
 				else
 					assembly = Assembly.Load(name);
 			}
@@ -1332,13 +1332,13 @@ namespace VelneNo.Syntax.Parsers
 			private static string GetNodeText(XmlNode a_node)
 			{
 				string comment = string.Empty;
-				if (a_node is XmlText)
+				if (a_node is XmlText || a_node is XmlAttribute)
 				{
 					comment = a_node.InnerText;
-					// Text nodes inside <see cref="..."/> style content carry an ID such as
+					// Attribute values of <see cref="..."/> style content carry an ID such as
 					// "T:System.String". The kind prefix is dropped, and any ".#ctor" suffix is
 					// cut off, so that only the readable name remains.
-					int num = comment.IndexOf(":");
+					int num = a_node is XmlAttribute ? comment.IndexOf(":") : -1;
 					if (num >= 0)
 						comment = comment.Substring(num + 1);
 					num = comment.IndexOf(".#ctor");
@@ -1497,11 +1497,10 @@ namespace VelneNo.Syntax.Parsers
 				// or a type key such as "T:System.String". For parameters, parms is
 				// ".param:<name>", which matches the keys that AddParamDocs stores.
 				object obj = ht[postfix + ":" + baseType.FullName + (name != string.Empty ? "." + name : string.Empty) + parms];
-				// A missing key returns an empty string, not null. BuildDocKey only falls back to
-				// DeclaringType and the base-type loop when this returns null, so those fallbacks
-				// run only when the member has no assembly.
+				// A missing key returns null, so BuildDocKey falls back to DeclaringType and the
+				// base-type loop.
 				if (obj == null)
-					return string.Empty;
+					return null;
 
 				// Each line break, together with the whitespace that follows it, becomes one
 				// space, so indented multi-line summaries read as a single line in the completion
