@@ -293,9 +293,9 @@ namespace VelneNo.Syntax
 			PatternFilter filter = (PatternFilter) scheme.GetLineRule(nStyle);
 			Match match = filter.GetRegex().Match(range);
 			int nPos = 0;
-			// The style starts at 0, not nStyle; a match whose pattern sets no line rule therefore
-			// switches to style 0.
-			int nNewStyle = 0;
+			// The style starts at nStyle; a match whose pattern sets no line rule therefore
+			// keeps the current style.
+			int nNewStyle = nStyle;
 			int nToken = 0;
 			while (match.Success)
 			{
