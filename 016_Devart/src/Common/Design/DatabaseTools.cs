@@ -603,9 +603,13 @@ namespace Devart.Common.Design
         if (command.Connection == null)
           throw new InvalidOperationException("Connection not specified.");
 
-        // The connection must be open before ExecuteReader. It is opened unconditionally, so a
-        // command whose connection is already open will throw here.
-        command.Connection.Open();
+        // The connection must be open before ExecuteReader. It is opened only when closed, and a
+        // connection opened here is closed again on exit.
+        bool openedHere = command.Connection.State == ConnectionState.Closed;
+        if (openedHere)
+          command.Connection.Open();
+        try
+        {
         if (command.CommandType != CommandType.StoredProcedure)
         {
           string tableName = null;
@@ -695,6 +699,12 @@ namespace Devart.Common.Design
           string procName = designerHelper.DbToolsProvider.GetQuotedRoutineName(command.CommandText);
           ((IDbForgeService)_ideService).EditDatabaseObject(command.Connection.ConnectionString, "Function,Procedure", procName);
           return;
+        }
+        }
+        finally
+        {
+          if (openedHere)
+            command.Connection.Close();
         }
       }
 
