@@ -293,7 +293,7 @@ namespace Devart.Common.Design
 				bounds.Width = (int)key.GetValue(strWidth, bounds.Width);
 				bounds.Height = (int)key.GetValue(strHeight, bounds.Height);
 
-				Rectangle clientRect = new Rectangle(bounds.Left, bounds.Top, bounds.Width, bounds.Height - bounds.Top);
+				Rectangle clientRect = new Rectangle(bounds.Left, bounds.Top, bounds.Width, bounds.Height);
 				clientRect.Intersect(Screen.PrimaryScreen.Bounds);
 
 				if (clientRect.Width < 10 || clientRect.Height == 0)  // form is not visible
