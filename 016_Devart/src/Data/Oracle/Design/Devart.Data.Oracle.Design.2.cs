@@ -686,6 +686,8 @@ namespace Devart.Data.Oracle.Design {
       OracleConnection con = (OracleConnection)connection;
       if(con != null)
         con.Open();
+      else
+        return;
       string tableQuery;
       // ORACLE servers are queried through the data dictionary views. Any other server type uses
       // the SYS.TABLES and SYS.VIEWS catalog instead.
