@@ -152,6 +152,8 @@ namespace Devart.Data.Oracle
         {
             if (IdentifierHelper.RequiresQuoting(name))
                 return "\"" + name + "\"";
+            if (IdentifierHelper.IsQuoted(name))
+                return name;
             return name.ToUpper(CultureInfo.InvariantCulture);
         }
         /// <summary>
