@@ -660,6 +660,7 @@ namespace Devart.Data.Oracle.Wizards
 				MessageBox.Show(this, Ex.Message, Wizard.Parent.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			finally {
+				con.Close();
 				Cursor.Current = Cursors.Default;
 			}
 		}
