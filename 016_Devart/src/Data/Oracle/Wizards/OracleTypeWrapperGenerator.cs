@@ -153,10 +153,9 @@ namespace Devart.Data.Oracle.Wizards {
           caseSensitive = false;
           Type providerType = options.LanguageProviderType;
           // The provider type stays typeof(object) until its assembly is loaded. The Assembly.Load
-          // call is done for that effect, and CreateInstance then uses the type read before the
-          // load.
+          // call is done for that effect, and the type is then taken from the loaded assembly.
           if (providerType == typeof(object))
-            Assembly.Load("RemObjects.Oxygene.CodeModel");
+            providerType = Assembly.Load("RemObjects.Oxygene.CodeModel").GetType("RemObjects.Oxygene.CodeDom.OxygeneCodeProvider");
           codeDomProvider = (CodeDomProvider)Activator.CreateInstance(providerType);
           if (Namespace == rootNamespace)
             Namespace = "";
@@ -199,7 +198,7 @@ namespace Devart.Data.Oracle.Wizards {
           else if (Language == DotNetLanguage.Oxygene) {
             Type providerType = options.LanguageProviderType;
             if (providerType == typeof(object))
-              Assembly.Load("RemObjects.Oxygene.CodeModel");
+              providerType = Assembly.Load("RemObjects.Oxygene.CodeModel").GetType("RemObjects.Oxygene.CodeDom.OxygeneCodeProvider");
             codeDomProvider = (CodeDomProvider)Activator.CreateInstance(providerType);
             if (ProjectIsWebSite(currentProject))
               filename = Path.Combine(Path.Combine((string)currentProject.Properties.Item("FullPath").Value, "App_Code"), className + ".pas");
@@ -1017,7 +1016,7 @@ namespace Devart.Data.Oracle.Wizards {
 
       // Add Parameters
       // Do we need to add body of the method?
-      if (call.Parameters.Count > 1) {
+      if (call.Parameters.Count > 0) {
         // Add Parameters collection variable
         method.Statements.Add(new CodeVariableDeclarationStatement(
           "OracleParameterCollection", collectionName,
@@ -1144,14 +1143,14 @@ namespace Devart.Data.Oracle.Wizards {
       }
 
       // ExecuteMethod gets this, the connection, the type name and the routine name, plus the
-      // parameter collection only when the body above declared it. With a single derived parameter
+      // parameter collection only when the body above declared it. With no derived parameters
       // there is no collection and the call takes four arguments.
-      CodeExpression[] arguments = new CodeExpression[(call.Parameters.Count > 1) ? 5 : 4];
+      CodeExpression[] arguments = new CodeExpression[(call.Parameters.Count > 0) ? 5 : 4];
       arguments[0] = new CodeThisReferenceExpression();
       arguments[1] = new CodeVariableReferenceExpression("connection");
       arguments[2] = new CodePrimitiveExpression(type.Name);
       arguments[3] = new CodePrimitiveExpression(physicalName);
-      if (call.Parameters.Count > 1) {
+      if (call.Parameters.Count > 0) {
         arguments[4] = new CodeVariableReferenceExpression(collectionName);
       }
       CodeMethodInvokeExpression methodInvoke = new CodeMethodInvokeExpression(
