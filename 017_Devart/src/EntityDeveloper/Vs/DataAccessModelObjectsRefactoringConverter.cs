@@ -27,9 +27,9 @@ namespace Devart.EntityDeveloper.Vs
 					// element then lives in the default namespace.
 					if (item.PropertyName == "Namespace" && !String.IsNullOrEmpty((string)item.Value) && (string)item.Value != context.GetDefaultNamespace())
 					{
-						// An element with no namespace of its own was generated into
-						// DefaultNamespace, so that is taken as the namespace currently in code.
-						string oldNamespace = !String.IsNullOrEmpty(((ICodeElement)item.ModelObject).Namespace) ? ((ICodeElement)item.ModelObject).Namespace : context.DefaultNamespace;
+						// An element with no namespace of its own was generated into the
+						// effective default namespace, so that is taken as the namespace currently in code.
+						string oldNamespace = !String.IsNullOrEmpty(((ICodeElement)item.ModelObject).Namespace) ? ((ICodeElement)item.ModelObject).Namespace : context.GetDefaultNamespace();
 						refactorCodes.Add(new RefactoringCodeObject(item.ModelObject.Name, (string)item.Value, oldNamespace, RefactoringCodeKind.Namespace));
 					}
 				}
