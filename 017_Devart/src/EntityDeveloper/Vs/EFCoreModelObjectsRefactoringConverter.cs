@@ -27,9 +27,9 @@ namespace Devart.EntityDeveloper.Vs
 					// the element then lives in the default namespace.
 					if (item.PropertyName == "Namespace" && !String.IsNullOrEmpty((string)item.Value) && (string)item.Value != context.GetDefaultNamespace())
 					{
-						// An element with an empty namespace was generated into DefaultNamespace,
-						// which is taken as its namespace in code.
-						string oldNamespace = !String.IsNullOrEmpty(((ICodeElement)item.ModelObject).Namespace) ? ((ICodeElement)item.ModelObject).Namespace : context.DefaultNamespace;
+						// An element with an empty namespace was generated into the effective
+						// default namespace, which is taken as its namespace in code.
+						string oldNamespace = !String.IsNullOrEmpty(((ICodeElement)item.ModelObject).Namespace) ? ((ICodeElement)item.ModelObject).Namespace : context.GetDefaultNamespace();
 						refactorCodes.Add(new RefactoringCodeObject(item.ModelObject.Name, (string)item.Value, oldNamespace, RefactoringCodeKind.Namespace));
 					}
 				}
