@@ -271,7 +271,7 @@ namespace Devart.EntityDeveloper.Vs
         // The same editor object serves as both doc view and doc data.
         IntPtr iUnkInstance = Marshal.GetIUnknownForObject(viewWindow.Editor);
         ppunkDocView = iUnkInstance;
-        ppunkDocData = iUnkInstance;
+        ppunkDocData = Marshal.GetIUnknownForObject(viewWindow.Editor);
         return 0; // S_OK
       } // using DpiScope
     }
