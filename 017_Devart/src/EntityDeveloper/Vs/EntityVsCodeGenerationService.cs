@@ -94,7 +94,7 @@ namespace Devart.EntityDeveloper.Vs
 
       string metadataFolderName = string.Empty;
 
-      if (model.MetadataArtifactProcessing == MetadataArtifactProcessing.CopyToOutputDirectory)
+      if (model.MetadataArtifactProcessing == MetadataArtifactProcessing.Embedded)
       {
         // Embedded-resource style URI. "*" searches all loaded assemblies when the model sits in
         // the startup project; otherwise the model project's assembly name is used.
@@ -576,20 +576,19 @@ namespace Devart.EntityDeveloper.Vs
             continue;
 
           // Splitting on dots gives four parts for "HR.GET_EMP.RefCursor.C1" and three for
-          // "GET_EMP.RefCursor.C1", so the three-part branch reads them as schema, procedure and
-          // cursor. Entries written by AddORACLENetRefCursorParameterSettings therefore never
-          // match the model cursors exactly in the duplicate check.
+          // "GET_EMP.RefCursor.C1", matching the names written by
+          // AddORACLENetRefCursorParameterSettings.
           string[] nameParts = name.Split('.');
-          if (nameParts.Length == 3)
+          if (nameParts.Length == 4 && nameParts[2] == @"RefCursor")
           {
             cursorProcedureInfo.SchemaName = nameParts[0];
             cursorProcedureInfo.ProcedureName = nameParts[1];
-            cursorProcedureInfo.CursorName = nameParts[2];
+            cursorProcedureInfo.CursorName = nameParts[3];
           }
-          else if (nameParts.Length == 2)
+          else if (nameParts.Length == 3 && nameParts[1] == @"RefCursor")
           {
             cursorProcedureInfo.ProcedureName = nameParts[0];
-            cursorProcedureInfo.CursorName = nameParts[1];
+            cursorProcedureInfo.CursorName = nameParts[2];
           }
           else
             continue;
