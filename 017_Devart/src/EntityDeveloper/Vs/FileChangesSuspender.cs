@@ -25,6 +25,11 @@ namespace Devart.EntityDeveloper.Vs
     /// </summary>
     List<string> suspendedFiles = new List<string>();
 
+    /// <summary>
+    /// Doc data of each suspended file, so Resume reloads the document it is given.
+    /// </summary>
+    Dictionary<string, IVsPersistDocData> persistDocDatas = new Dictionary<string, IVsPersistDocData>();
+
     public FileChangesSuspender(IVsRunningDocumentTable runningDocumentTable, IVsFileChangeEx fileChangeEx)
     {
       this.runningDocumentTable = runningDocumentTable;
@@ -63,9 +68,9 @@ namespace Devart.EntityDeveloper.Vs
             object obj = Marshal.GetObjectForIUnknown(docData);
             if (obj is IVsPersistDocData)
             {
-              // Only the last suspended document's doc data is held, so Resume reloads that
-              // document whatever file it is given.
+              // Doc data is kept per file so Resume reloads the document it is given.
               this.persistDocData = obj as IVsPersistDocData;
+              this.persistDocDatas[fileName] = this.persistDocData;
               if (this.persistDocData is IVsDocDataFileChangeControl)
               {
                 this.docDataFileChangeControl = this.persistDocData as IVsDocDataFileChangeControl;
@@ -95,11 +100,18 @@ namespace Devart.EntityDeveloper.Vs
         return;
       if (this.fileChangeEx != null)
       {
+        IVsPersistDocData fileDocData;
+        if (this.persistDocDatas.TryGetValue(fileName, out fileDocData))
+        {
+          this.persistDocData = fileDocData;
+          this.docDataFileChangeControl = fileDocData as IVsDocDataFileChangeControl;
+        }
         // Reload first so the editor shows the new text before notifications start again.
         this.persistDocData.ReloadDocData(1);
 
         ErrorHandler.ThrowOnFailure(this.fileChangeEx.IgnoreFile(0, fileName, 0));
         this.suspendedFiles.Remove(fileName);
+        this.persistDocDatas.Remove(fileName);
         if (this.docDataFileChangeControl != null)
           ErrorHandler.ThrowOnFailure(this.docDataFileChangeControl.IgnoreFileChanges(0));
       }
