@@ -28,16 +28,6 @@ namespace Devart.EntityDeveloper.Vs
     {
       List<string> references = new List<string>();
 
-      // VB and C# projects return here with no references, so the steps below apply only to other
-      // project types.
-      if (ModelProject.IsVBProject())
-        return references;
-
-      if (ModelProject.IsCSProject())
-      {
-        return references;
-      }
-
       if (Model.Settings.TargetFramework != global::EntityDeveloper.TargetFramework.Platform)
       {
         // important, LinqConnectContextModel is located in Devart.Data.Linq.Model.dll
