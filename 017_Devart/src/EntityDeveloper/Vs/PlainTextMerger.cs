@@ -56,7 +56,7 @@ namespace Devart.EntityDeveloper.Vs
       if (res != null && res.Length == 2)
       {
         bool[] patchResults = res[1] as bool[];
-        if (patchResults != null && patchResults.Length > 0)
+        if (patchResults != null)
         {
           // The merge is accepted only if every patch applied; the cache then moves to the new
           // generation.
