@@ -31,8 +31,8 @@ namespace Devart.EntityDeveloper.Vs {
     }
 
     /// <summary>
-    /// Shows the folder picker and fills outputInfo from the choice; always returns false, even
-    /// after OK, so callers cannot use the result to detect a selection.
+    /// Shows the folder picker and fills outputInfo from the choice; returns true after OK and
+    /// false when the dialog is cancelled.
     /// </summary>
     public bool GetSolution(OutputInfo outputInfo) {
       var projItem = new OutputProjectItem();
@@ -66,6 +66,7 @@ namespace Devart.EntityDeveloper.Vs {
             }
             break;
         }
+        return true;
       }
 
       return false;
