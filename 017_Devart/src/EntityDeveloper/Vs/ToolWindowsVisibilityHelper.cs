@@ -198,22 +198,29 @@ namespace Devart.EntityDeveloper.Vs
     /// </summary>
     internal void SetInitialWindowVisibilityInfo()
     {
-      WindowVisibility windowVisibility = this.m_windowVisibilities[typeof(ModelExplorerToolWindow).GUID];
-      windowVisibility.ViewModeStore.Clear();
-      windowVisibility.DebugModeStore.Clear();
-      windowVisibility.ViewModeStore[this.m_secondaryContextCookie] = true;
-      windowVisibility.ViewModeStore[this.m_primaryContextCookie] = true;
+      WindowVisibility windowVisibility;
+      if (this.m_windowVisibilities.TryGetValue(typeof(ModelExplorerToolWindow).GUID, out windowVisibility))
+      {
+        windowVisibility.ViewModeStore.Clear();
+        windowVisibility.DebugModeStore.Clear();
+        windowVisibility.ViewModeStore[this.m_secondaryContextCookie] = true;
+        windowVisibility.ViewModeStore[this.m_primaryContextCookie] = true;
+      }
 
-      windowVisibility = this.m_windowVisibilities[typeof(DatabaseExplorerToolWindow).GUID];
-      windowVisibility.ViewModeStore.Clear();
-      windowVisibility.DebugModeStore.Clear();
-      windowVisibility.ViewModeStore[this.m_secondaryContextCookie] = true;
-      windowVisibility.ViewModeStore[this.m_primaryContextCookie] = true;
+      if (this.m_windowVisibilities.TryGetValue(typeof(DatabaseExplorerToolWindow).GUID, out windowVisibility))
+      {
+        windowVisibility.ViewModeStore.Clear();
+        windowVisibility.DebugModeStore.Clear();
+        windowVisibility.ViewModeStore[this.m_secondaryContextCookie] = true;
+        windowVisibility.ViewModeStore[this.m_primaryContextCookie] = true;
+      }
 
-      windowVisibility = this.m_windowVisibilities[typeof(DiagramOverviewToolWindow).GUID];
-      windowVisibility.ViewModeStore.Clear();
-      windowVisibility.DebugModeStore.Clear();
-      windowVisibility.ViewModeStore[this.m_secondaryContextCookie] = true;
+      if (this.m_windowVisibilities.TryGetValue(typeof(DiagramOverviewToolWindow).GUID, out windowVisibility))
+      {
+        windowVisibility.ViewModeStore.Clear();
+        windowVisibility.DebugModeStore.Clear();
+        windowVisibility.ViewModeStore[this.m_secondaryContextCookie] = true;
+      }
     }
     /// <summary>
     /// Shows or hides each tracked window to match the store for the current context and mode.
@@ -406,7 +413,12 @@ namespace Devart.EntityDeveloper.Vs
           string subKeyName = visibility.Window.Id.ToString();
           // The window key is deleted first so cookies no longer in the store do not survive from
           // an older save.
-          key.DeleteSubKey(subKeyName, false);
+          RegistryKey oldWindowKey = key.OpenSubKey(subKeyName);
+          if (oldWindowKey != null)
+          {
+            oldWindowKey.Close();
+            key.DeleteSubKeyTree(subKeyName);
+          }
           using (RegistryKey windowKey = key.CreateSubKey(subKeyName))
           {
             this.SaveWindowVisibilityInfo(windowKey, visibility.ViewModeStore);
