@@ -69,7 +69,12 @@ namespace Devart.EntityDeveloper.Vs
 								if (changed)
 								{
 									foreach (RefactoringCodeObject childObj in obj.Value)
-										RenameElement(FindMember(element.Children, vsCMElement.vsCMElementVariable, childObj.Name) as CodeElement2, ModelUtils.GetEscapedString(childObj.NewName, provider));
+									{
+										if (childObj.Kind == RefactoringCodeKind.Namespace)
+											RenameElement(FindNamespace(item, ModelUtils.GetEscapedString(obj.Key.NewName, provider)), ModelUtils.GetEscapedString(childObj.NewName, provider));
+										else
+											RenameElement(FindMember(element.Children, vsCMElement.vsCMElementVariable, childObj.Name) as CodeElement2, ModelUtils.GetEscapedString(childObj.NewName, provider));
+									}
 								}
 								break;
 							}
