@@ -70,9 +70,11 @@ namespace Devart.EntityDeveloper.Vs
         {
           object oId, oProjectItem;
           if (hierarchy.GetProperty(itemId, (int)__VSHPROPID.VSHPROPID_Parent, out oId) == VSConstants.S_OK &&
-            hierarchy.GetProperty(Convert.ToUInt32(oId), (int)__VSHPROPID.VSHPROPID_ExtObject, out oProjectItem) == VSConstants.S_OK)
+            hierarchy.GetProperty(unchecked((uint)Convert.ToInt64(oId)), (int)__VSHPROPID.VSHPROPID_ExtObject, out oProjectItem) == VSConstants.S_OK)
           {
-            ((ProjectItem)oProjectItem).ProjectItems.AddFromFileSafely(itemName);
+            // The project root's automation object is the project itself, not a project item.
+            ProjectItems parentItems = oProjectItem is EnvDTE.Project ? ((EnvDTE.Project)oProjectItem).ProjectItems : ((ProjectItem)oProjectItem).ProjectItems;
+            parentItems.AddFromFileSafely(itemName);
           }
         }
         else if (modelProjectItem.ProjectItems != null)
