@@ -269,9 +269,8 @@ namespace Devart.Common.Design
 				rect.Width = (int)regKey.GetValue("Width", rect.Width);
 				rect.Height = (int)regKey.GetValue("Height", rect.Height);
 
-				// The height here is rect.Height minus rect.Top, e.g. top 50 and height 300 give
-				// 250 before the intersection with the primary screen.
-				Rectangle redRect = new Rectangle(rect.Left, rect.Top, rect.Width, rect.Height - rect.Top);
+				// The whole saved rectangle is intersected with the primary screen.
+				Rectangle redRect = new Rectangle(rect.Left, rect.Top, rect.Width, rect.Height);
 				redRect.Intersect(Screen.PrimaryScreen.Bounds);
 				if (redRect.Width < 10 || redRect.Height == 0)
 					rect.Location = new Point(0, 0);
