@@ -155,6 +155,10 @@ public class ShowFigure : System.Windows.Forms.UserControl
 			case 1:
 			case 2:
 			case 3:
+			case 4:
+			case 5:
+			case 6:
+			case 7:
 				// SdoElemInfo is read in triples: offset, etype, interpretation.
 				for(int i=0;i<figure.SdoElemInfo.Length/3;i++)
 				{
@@ -487,7 +491,7 @@ public class ShowFigure : System.Windows.Forms.UserControl
 										(decimal)(mouseX-20+(e.X-mouseX)/2)/scaleX,
 										(decimal)(this.Height-20-e.Y)/scaleY,
 										(decimal)(e.X-20)/scaleX,
-										(decimal)(this.Height-20-(e.Y-mouseY)/2)/scaleY,
+										(decimal)(this.Height-20-mouseY-(e.Y-mouseY)/2)/scaleY,
 										(decimal)(mouseX-20+(e.X-mouseX)/2)/scaleX,
 										(decimal)(this.Height-20-mouseY)/scaleY,}
 									,false);
@@ -585,6 +589,10 @@ public class ShowFigure : System.Windows.Forms.UserControl
 			SdoGeometry _figure=new SdoGeometry(figure);
 			for(int i=0;i<_figure.SdoElemInfo.Length/3;i++)
 				_figure.SdoElemInfo[i*3]++;	//Hack due to paramert offset in SDO_GEOMETRY is 1 based 
+			for(int i=0;i<_figure.SdoElemInfo.Length/3;i++)
+				if(_figure.SdoElemInfo[i*3+1]==1005 || _figure.SdoElemInfo[i*3+1]==2005)
+					for(int j=i+1;j<=i+(int)_figure.SdoElemInfo[i*3+2];j++)
+						_figure.SdoElemInfo[1+j*3]=2;
 			return _figure;
 		}
 		set
@@ -602,10 +610,10 @@ public class ShowFigure : System.Windows.Forms.UserControl
 					switch((int)ElemInfo[pos+1])
 					{
 					case 4:
-						// After a compound line string header (etype 4), the elements from i+1 up
-						// to the header's interpretation value are given etype 2. This makes Paint
+						// After a compound line string header (etype 4), the header's
+						// interpretation value of elements from i+1 on are given etype 2. This makes Paint
 						// draw them as plain line or arc pieces.
-						for(int j=i+1;j<(int)ElemInfo[pos+2]+1;j++)
+						for(int j=i+1;j<i+(int)ElemInfo[pos+2]+1;j++)
 							ElemInfo[1+j*3]=2;
 						break;
 					case 1005:
@@ -613,7 +621,7 @@ public class ShowFigure : System.Windows.Forms.UserControl
 						// After a compound polygon header, the same range of elements is given
 						// etype 1003. Paint then sends them through the polygon branch, where
 						// CompoundFlag widens their end position.
-						for(int j=i+1;j<(int)ElemInfo[pos+2]+1;j++)
+						for(int j=i+1;j<i+(int)ElemInfo[pos+2]+1;j++)
 							ElemInfo[1+j*3]=1003;
 						break;
 					}
