@@ -41,7 +41,7 @@ namespace CrmDemo {
                 rowProduct_CategoriesRow.ItemArray = new object[] {
                         CategoryID,
                         CategoryName,
-                        parentProduct_CategoriesRowByProductCategories_Parent[0]};
+                        ((parentProduct_CategoriesRowByProductCategories_Parent != null) ? parentProduct_CategoriesRowByProductCategories_Parent[0] : null)};
                 this.Rows.Add(rowProduct_CategoriesRow);
                 return rowProduct_CategoriesRow;
             }
