@@ -196,7 +196,7 @@ namespace CrmDemo
       else
       {
         // MultiSelect is off, so the first selected item is the only one.
-        string entity = lvEntityList.SelectedItems[0].Text;
+        string entity = lvEntityList.SelectedItems.Count > 0 ? lvEntityList.SelectedItems[0].Text : null;
 
         if (e.Alt && e.KeyCode == Keys.A)
         {
