@@ -92,8 +92,8 @@ namespace CrmDemo
     protected override bool NewRow()
     {
       bool result = false;
-      // Commit only when the base edit succeeds. Otherwise the transaction is disposed without a
-      // commit, which rolls it back, and the tables are reloaded to drop the uncommitted state.
+      // Commit only when the base edit succeeds. Otherwise the transaction is rolled back, and the
+      // tables are then reloaded to drop the uncommitted state.
       using (var transaction = MainDataSet.Connection.BeginTransaction())
       {
         try
@@ -102,7 +102,10 @@ namespace CrmDemo
           if (result)
             transaction.Commit();
           else
+          {
+            transaction.Rollback();
             RefreshTables();
+          }
         }
         catch (Exception ex)
         {
@@ -130,7 +133,10 @@ namespace CrmDemo
           if (result)
             transaction.Commit();
           else
+          {
+            transaction.Rollback();
             RefreshTables();
+          }
         }
         catch (Exception ex)
         {
