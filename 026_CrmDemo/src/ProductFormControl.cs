@@ -255,7 +255,7 @@ namespace CrmDemo {
       // 
       this.discontinuedCheckBox.AutoSize = true;
       this.discontinuedCheckBox.Location = new System.Drawing.Point(116, 209);
-      this.discontinuedCheckBox.DataBindings.Add(new Binding("Checked", dataLink, "Discontinued", false));
+      this.discontinuedCheckBox.DataBindings.Add(new Binding("Checked", dataLink, "Discontinued", true));
       this.discontinuedCheckBox.Name = "discontinuedCheckBox";
       this.discontinuedCheckBox.Size = new System.Drawing.Size(15, 14);
       this.discontinuedCheckBox.TabIndex = 17;
