@@ -45,9 +45,10 @@ namespace EntityDeveloper.ConsoleApp
                 }
             }
 
-            // A settings file is read only when no model file was given. Its provider, connection
-            // and templates are defaults that the command-line options below override.
-            if (String.IsNullOrEmpty(modelFile))
+            // A settings file is read when one was named or when no model file was given. Its
+            // provider, connection and templates are defaults that the command-line options below
+            // override.
+            if (String.IsNullOrEmpty(modelFile) || !String.IsNullOrEmpty(_options.SettingsFile))
             {
                 loadedSettingsFile = GetModelSettingsFile(_options.SettingsFile, attachingToDatabaseWithTools);
                 if (!String.IsNullOrEmpty(loadedSettingsFile))
