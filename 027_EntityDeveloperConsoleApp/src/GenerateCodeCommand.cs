@@ -37,8 +37,8 @@ namespace EntityDeveloper.ConsoleApp
 
         /// <summary>
         /// Requires at least one enabled template. Generation errors are caught here and printed
-        /// with the innermost exception's message, so they do not reach Run and the exit code is
-        /// not set to -1.
+        /// with the innermost exception's message, then rethrown so they reach Run and the exit
+        /// code is set to -1.
         /// </summary>
         public static void GenerateCode(ContextModel m)
         {
@@ -75,6 +75,7 @@ namespace EntityDeveloper.ConsoleApp
                 ConsoleOutput.WriteLine("Code generation failed.");
                 while (ex.InnerException != null) ex = ex.InnerException;
                 ConsoleOutput.WriteLine(ex.Message);
+                throw;
             }
         }
     }
