@@ -50,9 +50,8 @@ namespace Devart.Data.Synchronization.Base
 
     public override int GetHashCode()
     {
-      // The hash includes ExtendedInfo while Equals ignores it, so 2.1.a and 2.1.b are equal yet
-      // may hash differently.
-      return this.ToString().GetHashCode();
+      // The hash uses only major and minor, as Equals does, so 2.1.a and 2.1.b hash alike.
+      return unchecked(this.MajorVersion * 397 ^ this.MinorVersion);
     }
 
     public int CompareTo(object obj)
@@ -84,7 +83,9 @@ namespace Devart.Data.Synchronization.Base
     /// <param name="schemaInfo2">second object</param>
     public static bool operator ==(DbSyncSchemaInfo schemaInfo1, DbSyncSchemaInfo schemaInfo2)
     {
-      // A null left operand throws NullReferenceException; a null right operand gives false.
+      // Two null operands are equal; a single null operand gives false.
+      if (ReferenceEquals(schemaInfo1, null))
+        return ReferenceEquals(schemaInfo2, null);
       return schemaInfo1.Equals(schemaInfo2);
     }
 
@@ -95,7 +96,7 @@ namespace Devart.Data.Synchronization.Base
     /// <param name="schemaInfo2">second object</param>
     public static bool operator !=(DbSyncSchemaInfo schemaInfo1, DbSyncSchemaInfo schemaInfo2)
     {
-      return !schemaInfo1.Equals(schemaInfo2);
+      return !(schemaInfo1 == schemaInfo2);
     }
 
     /// <summary>
