@@ -96,8 +96,8 @@ namespace Devart.EntityDeveloper.Vs
             // The base initialization must run first so that GetService can resolve IDE services
             // in the steps below.
             base.Initialize();
-            // Any exception during setup is swallowed, so a partly initialized package stays
-            // loaded. Later code must tolerate null fields such as priorityCommandTarget,
+            // Any exception during setup is passed on to the IDE, which reports the failed package
+            // load. Later code must tolerate null fields such as priorityCommandTarget,
             // vsScaffoldingService or toolWindowsVisibilityHelper.
             try
             {
@@ -155,6 +155,7 @@ namespace Devart.EntityDeveloper.Vs
             }
             catch
             {
+                throw;
             }
         }
 
@@ -401,7 +402,7 @@ namespace Devart.EntityDeveloper.Vs
             ServiceManager.AddService(typeof(ITextEditorService).GUID, qEditors);
 
             // This cast assumes the option group always holds a bool for this key. A missing or
-            // differently typed value throws, and the exception is swallowed by the try block in
+            // differently typed value throws, and the exception is passed on by the try block in
             // Initialize.
             bool getUpdates = (bool)ServiceManager.Options.GetValue("GeneralOptions", "CheckUpdatesOnStartup");
             if (getUpdates)
