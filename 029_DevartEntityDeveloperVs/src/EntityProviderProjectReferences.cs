@@ -131,9 +131,11 @@ namespace Devart.EntityDeveloper.Vs
 					providerName = invariantName + ".Entity.EF4";
 					break;
 				case EntityFrameworkVersion.v5:
-					// Unlike AddDevartProviderAssemblies, only Oracle gets the EF5 folder here;
-					// MySQL and PostgreSQL map to EF4.
-					if (invariantName == "Devart.Data.Oracle")
+					// As in AddDevartProviderAssemblies, Oracle, MySQL and PostgreSQL get the EF5
+					// folder here; others map to EF4.
+					if (invariantName == "Devart.Data.Oracle" ||
+						invariantName == "Devart.Data.MySql" ||
+						invariantName == "Devart.Data.PostgreSql")
 					{
 						providerFolder = "\\Entity\\EF5";
 						providerName = invariantName + ".Entity.EF5";
