@@ -54,7 +54,7 @@ namespace Devart.EntityDeveloper.Vs
 
             IVsUIShell shell = serviceProvider.GetService(typeof(SVsUIShell)) as IVsUIShell;
             // A window whose frame or IToolWindow cannot be found is left out of _windows, and
-            // InitDefaults then throws KeyNotFoundException for it.
+            // InitDefaults then skips it.
             InitWindow(shell, typeof(ModelExplorerToolWindow).GUID);
             InitWindow(shell, typeof(DatabaseExplorerToolWindow).GUID);
             InitWindow(shell, typeof(DiagramOverviewToolWindow).GUID);
@@ -78,22 +78,29 @@ namespace Devart.EntityDeveloper.Vs
         /// </summary>
         internal void InitDefaults()
         {
-            WindowVisibility visibility = _windows[typeof(ModelExplorerToolWindow).GUID];
-            visibility.ShellWindow.Clear();
-            visibility.DebugWindow.Clear();
-            visibility.ShellWindow[_edDocUICookie] = true;
-            visibility.ShellWindow[_shellDocUICookie] = true;
+            WindowVisibility visibility;
+            if (_windows.TryGetValue(typeof(ModelExplorerToolWindow).GUID, out visibility))
+            {
+                visibility.ShellWindow.Clear();
+                visibility.DebugWindow.Clear();
+                visibility.ShellWindow[_edDocUICookie] = true;
+                visibility.ShellWindow[_shellDocUICookie] = true;
+            }
 
-            visibility = _windows[typeof(DatabaseExplorerToolWindow).GUID];
-            visibility.ShellWindow.Clear();
-            visibility.DebugWindow.Clear();
-            visibility.ShellWindow[_edDocUICookie] = true;
-            visibility.ShellWindow[_shellDocUICookie] = true;
+            if (_windows.TryGetValue(typeof(DatabaseExplorerToolWindow).GUID, out visibility))
+            {
+                visibility.ShellWindow.Clear();
+                visibility.DebugWindow.Clear();
+                visibility.ShellWindow[_edDocUICookie] = true;
+                visibility.ShellWindow[_shellDocUICookie] = true;
+            }
 
-            visibility = _windows[typeof(DiagramOverviewToolWindow).GUID];
-            visibility.ShellWindow.Clear();
-            visibility.DebugWindow.Clear();
-            visibility.ShellWindow[_edDocUICookie] = true;
+            if (_windows.TryGetValue(typeof(DiagramOverviewToolWindow).GUID, out visibility))
+            {
+                visibility.ShellWindow.Clear();
+                visibility.DebugWindow.Clear();
+                visibility.ShellWindow[_edDocUICookie] = true;
+            }
         }
 
         /// <summary>
@@ -307,7 +314,7 @@ namespace Devart.EntityDeveloper.Vs
                     string windowName = visibility.Window.Id.ToString();
                     // The old subkey is deleted first, so cookies no longer in the table do not
                     // survive from an earlier session.
-                    rootKey.DeleteSubKey(windowName, false);
+                    rootKey.DeleteSubKeyTree(windowName, false);
                     using (RegistryKey windowKey = rootKey.CreateSubKey(windowName))
                     {
                         SaveVisibility(windowKey, visibility.ShellWindow);
