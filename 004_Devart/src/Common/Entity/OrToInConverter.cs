@@ -236,7 +236,7 @@ namespace Devart.Common.Entity
 
 		/// <summary>
 		/// Two properties match when names agree and both instances are the same variable, or both
-		/// are properties with the same name; any other instance shape never matches.
+		/// are properties that match by these same rules; any other instance shape never matches.
 		/// </summary>
 		private bool IsSameProperty(PropertyExpression first, PropertyExpression second)
 		{
@@ -256,7 +256,7 @@ namespace Devart.Common.Entity
 			}
 			PropertyExpression firstInstance = first.Instance as PropertyExpression;
 			PropertyExpression secondInstance = second.Instance as PropertyExpression;
-			return firstInstance != null && secondInstance != null && firstInstance.PropertyName == secondInstance.PropertyName;
+			return firstInstance != null && secondInstance != null && this.IsSameProperty(firstInstance, secondInstance);
 		}
 
 		/// <summary>
