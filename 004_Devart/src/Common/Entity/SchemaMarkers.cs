@@ -12,15 +12,15 @@ namespace Devart.Common.Entity
 		/// </summary>
 		internal static int CountMarkers(string text)
 		{
-			int index = 0;
+			int index = -1;
 			int count = 0;
-			while (index > -1)
+			do
 			{
-				// Searching starts at index + 1, so a marker at position 0 is skipped on the first
-				// pass.
+				// The first pass searches from position 0, so a marker there is counted.
 				index = text.IndexOf(SchemaMarkers.MarkerGuid, index + 1);
 				count++;
 			}
+			while (index > -1);
 			// The last pass always finds nothing and returns -1, so it is removed from the count.
 			count--;
 			return count;
