@@ -282,6 +282,13 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
           yield return "like " + name;
         yield return "max " + depts.GroupBy(d => 1).Select(g => OracleAggregateFunctions.Max(g.Select(d => (decimal)d.Deptno))).Single();
       }
+
+      public IEnumerable<string> EndsWithParameter(ObjectContext context)
+      {
+        var esql = context.CreateQuery<DbDataRecord>("SELECT d.Dname FROM ScottEntities.Depts AS d WHERE Right(d.Loc, Length(@suffix)) = @suffix", new ObjectParameter("suffix", "YORK"));
+        foreach (DbDataRecord record in esql)
+          yield return record.GetString(0);
+      }
     }
 
     [Fact]
@@ -369,6 +376,12 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
       Assert.Contains(Sent("SELECT"), q => q.Contains("LENGTH(\"Extent1\".LOC)") && q.Contains("LOWER(\"Extent1\".DNAME)"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("WHERE \"Extent1\".DNAME LIKE 'AC%'"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("MAX("));
+    }
+
+    [Fact]
+    public void EndsWithOnAParameterKeepsTheParameter()
+    {
+      Assert.Equal(new[] { "ACCOUNTING" }, Run("EndsWithParameter"));
     }
   }
 }
