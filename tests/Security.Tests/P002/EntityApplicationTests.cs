@@ -289,6 +289,12 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
         foreach (DbDataRecord record in esql)
           yield return record.GetString(0);
       }
+
+      public IEnumerable<string> DirectAggregates(ObjectContext context)
+      {
+        ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
+        yield return "count " + OracleAggregateFunctions.Count(depts.Select(d => d.Dname)) + ", avg " + OracleAggregateFunctions.Avg(depts.Select(d => (decimal)d.Deptno));
+      }
     }
 
     [Fact]
@@ -382,6 +388,12 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
     public void EndsWithOnAParameterKeepsTheParameter()
     {
       Assert.Equal(new[] { "ACCOUNTING" }, Run("EndsWithParameter"));
+    }
+
+    [Fact]
+    public void AggregateFunctionsOf003RunOnAnEntityQueryDirectly()
+    {
+      Assert.Equal(new[] { "count 2, avg 20" }, Run("DirectAggregates"));
     }
   }
 }
