@@ -2149,10 +2149,12 @@ namespace System.Data.Common.CommandTrees
             if (parameterExpr != null && parameterExpr.Arguments.Count > 0)
             {
               ParameterReferenceExpression param = parameterExpr.Arguments[0] as ParameterReferenceExpression;
-              if (param != null)
+              ParameterReferenceExpression compared = expr.GetRight() as ParameterReferenceExpression;
+              if (param != null && (compared == null || compared.ParameterName != param.ParameterName))
               {
                 // The parameter used as the Right length argument is dropped from Parameters by
-                // reference, since it no longer appears in the rewritten LIKE.
+                // reference, since it no longer appears in the rewritten LIKE, unless the compared
+                // value is a parameter of the same name.
                 ParameterReferenceExpression removeParam = Parameters.FirstOrDefault(p => (object)p == param);
                 if (removeParam != null)
                   Parameters.Remove(removeParam);
