@@ -26,7 +26,7 @@ namespace Devart.Data.Oracle.Entity
     {
       // The argument must be a query that Entity Framework can run. An in-memory sequence, or a
       // null argument, falls through to the exception.
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<decimal> query = arg as ObjectQuery<decimal>;
       if (query == null)
       {
         // In-memory sequences are rejected instead of aggregated locally, so the result always
@@ -63,7 +63,7 @@ namespace Devart.Data.Oracle.Entity
     {
       // This cast, the null check and the Execute call below follow the same pattern as the AVG
       // overloads.
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<decimal> query = arg as ObjectQuery<decimal>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -87,7 +87,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "COUNT")]
     public static decimal? Count(IEnumerable<string> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<string> query = arg as ObjectQuery<string>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -97,7 +97,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "COUNT")]
     public static decimal? Count(IEnumerable<DateTime> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<DateTime> query = arg as ObjectQuery<DateTime>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -107,7 +107,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "COUNT")]
     public static decimal? Count(IEnumerable<DateTime?> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<DateTime?> query = arg as ObjectQuery<DateTime?>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -117,7 +117,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "COUNT")]
     public static decimal? Count(IEnumerable<byte[]> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<byte[]> query = arg as ObjectQuery<byte[]>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -132,7 +132,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "MAX")]
     public static decimal? Max(IEnumerable<decimal> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<decimal> query = arg as ObjectQuery<decimal>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -170,7 +170,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "MAX")]
     public static DateTime? Max(IEnumerable<DateTime> arg)
     {
-      ObjectQuery<DateTime?> query = arg as ObjectQuery<DateTime?>;
+      ObjectQuery<DateTime> query = arg as ObjectQuery<DateTime>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -195,7 +195,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "MIN")]
     public static decimal? Min(IEnumerable<decimal> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<decimal> query = arg as ObjectQuery<decimal>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -229,7 +229,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "MIN")]
     public static DateTime? Min(IEnumerable<DateTime> arg)
     {
-      ObjectQuery<DateTime?> query = arg as ObjectQuery<DateTime?>;
+      ObjectQuery<DateTime> query = arg as ObjectQuery<DateTime>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -258,7 +258,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "SUM")]
     public static decimal? Sum(IEnumerable<decimal> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<decimal> query = arg as ObjectQuery<decimal>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -288,7 +288,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "STDDEV")]
     public static decimal? Stddev(IEnumerable<decimal> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<decimal> query = arg as ObjectQuery<decimal>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -313,7 +313,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "STDDEV_SAMP")]
     public static decimal? StddevSamp(IEnumerable<decimal> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<decimal> query = arg as ObjectQuery<decimal>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -338,7 +338,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "STDDEV_POP")]
     public static decimal? StddevPop(IEnumerable<decimal> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<decimal> query = arg as ObjectQuery<decimal>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -367,7 +367,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "VARIANCE")]
     public static decimal? Variance(IEnumerable<decimal> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<decimal> query = arg as ObjectQuery<decimal>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -392,7 +392,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "VAR_SAMP")]
     public static decimal? VarSamp(IEnumerable<decimal> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<decimal> query = arg as ObjectQuery<decimal>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -417,7 +417,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "VAR_POP")]
     public static decimal? VarPop(IEnumerable<decimal> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<decimal> query = arg as ObjectQuery<decimal>;
       if (query == null)
       {
         throw CreateNotSupportedException();
@@ -446,7 +446,7 @@ namespace Devart.Data.Oracle.Entity
     [DbFunction("Devart.Data.Oracle", "MEDIAN")]
     public static decimal? Median(IEnumerable<decimal> arg)
     {
-      ObjectQuery<decimal?> query = arg as ObjectQuery<decimal?>;
+      ObjectQuery<decimal> query = arg as ObjectQuery<decimal>;
       if (query == null)
       {
         throw CreateNotSupportedException();
