@@ -423,9 +423,11 @@ namespace Devart.EntityDeveloper.Vs
           {
             object parentId, parentItem;
             if (hierarchy.GetProperty(id, (int)__VSHPROPID.VSHPROPID_Parent, out parentId) == VSConstants.S_OK &&
-              hierarchy.GetProperty(Convert.ToUInt32(parentId), (int)__VSHPROPID.VSHPROPID_ExtObject, out parentItem) == VSConstants.S_OK)
+              hierarchy.GetProperty(unchecked((uint)Convert.ToInt64(parentId)), (int)__VSHPROPID.VSHPROPID_ExtObject, out parentItem) == VSConstants.S_OK)
             {
-              (parentItem as ProjectItem).ProjectItems.AddFromFileSafely(path);
+              // The project root's automation object is the project itself, not a project item.
+              ProjectItems parentItems = parentItem is EnvDTE.Project ? ((EnvDTE.Project)parentItem).ProjectItems : ((ProjectItem)parentItem).ProjectItems;
+              parentItems.AddFromFileSafely(path);
             }
           }
           else
