@@ -22,8 +22,8 @@ namespace Devart.EntityDeveloper.Vs
     }
 
     /// <summary>
-    /// Shows the project or folder picker and writes the choice into outputInfo; it returns false
-    /// whatever the user chooses.
+    /// Shows the project or folder picker and writes the choice into outputInfo; it returns true
+    /// after OK and false when the picker is cancelled.
     /// </summary>
     public bool GetSolution(OutputInfo outputInfo)
     {
@@ -63,6 +63,7 @@ namespace Devart.EntityDeveloper.Vs
             }
             break;
         }
+        return true;
       }
       return false;
     }
