@@ -86,5 +86,39 @@ namespace Security.Tests.P024
         Assert.Equal(18, edited.SdoOrdinate.Length);
       }
     }
+
+    [Fact]
+    public void ShowFigureDrawsAMultiPolygonAndGivesACompoundPolygonBackAsSet()
+    {
+      using (Form form = new Form())
+      {
+        GeometryDemoControl control = new GeometryDemoControl();
+        control.Dock = DockStyle.Fill;
+        form.ClientSize = new Size(400, 300);
+        form.Controls.Add(control);
+        form.Show();
+        Pump();
+        ShowFigure figure = control.ShowFigure;
+        int axes = DarkPixels(figure);
+
+        // A multi-polygon (GTYPE 2007) of two triangles is drawn like a polygon's rings.
+        SdoGeometry triangles = new SdoGeometry();
+        triangles.SdoGType = 2007;
+        triangles.SdoElemInfo = new decimal[] { 1, 1003, 1, 9, 1003, 1 };
+        triangles.SdoOrdinate = new decimal[] { 1, 1, 4, 1, 2, 4, 1, 1, 6, 6, 9, 6, 7, 9, 6, 6 };
+        figure.Figure = triangles;
+        Assert.True(DarkPixels(figure) > axes + 100);
+
+        // A point, then a compound polygon (header 1005) of a line and an arc: read back, its
+        // pieces are line and arc elements (etype 2) again.
+        SdoGeometry compound = new SdoGeometry();
+        compound.SdoGType = 2003;
+        compound.SdoElemInfo = new decimal[] { 1, 1, 1, 3, 1005, 2, 3, 2, 1, 5, 2, 2 };
+        compound.SdoOrdinate = new decimal[] { 1, 1, 2, 2, 8, 2, 10, 6, 2, 2 };
+        figure.Figure = compound;
+        Assert.True(DarkPixels(figure) > axes);
+        Assert.Equal(new decimal[] { 1, 1, 1, 3, 1005, 2, 3, 2, 1, 5, 2, 2 }, figure.Figure.SdoElemInfo);
+      }
+    }
   }
 }
