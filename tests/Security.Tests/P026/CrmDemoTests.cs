@@ -55,6 +55,24 @@ namespace Security.Tests.P026
     }
 
     [Fact]
+    public void AKeyPressedWhileTheEntityListHasNoSelectionKeepsThePage()
+    {
+      using (MainForm main = new MainForm())
+      {
+        main.Show();
+        Pump();
+        // A click beside the items leaves the entity list with no selection; the page stays.
+        ListView entities = (ListView)main.Controls.Find("lvEntityList", true)[0];
+        entities.SelectedItems.Clear();
+        Pump();
+        Assert.Empty(entities.SelectedItems);
+        typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { new KeyEventArgs(Keys.Alt | Keys.A) });
+        Assert.IsType<OrderListControl>(main.Controls.Find("pnPage", true)[0].Controls[0]);
+        Unregister();
+      }
+    }
+
+    [Fact]
     public void EditPanelShowsTheListsCurrentRowAndTheListFiltersByCompany()
     {
       using (MainForm main = new MainForm())
