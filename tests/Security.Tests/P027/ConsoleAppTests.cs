@@ -175,6 +175,25 @@ namespace Security.Tests.P027
         }
 
         [Fact]
+        public void CreateModelReadsANamedSettingsFileBesideAModelFile()
+        {
+            ModelDescriptor descriptor = EdConfiguration.GetEFCoreDescriptor();
+            ContextModel model = descriptor.CreateContextModel();
+            InitSettingsCommand.ApplyTemplates(model, descriptor, new[] { "EF Core" });
+            string edps = Path.Combine(dir, "Model.edps");
+            Call(new InitSettingsCommand(new InitSettingsOptions()), "SaveSettingsToFile", model, edps);
+            File.WriteAllText(edps, File.ReadAllText(edps).Replace("<Connection />", "<Connection Provider=\"Mono.Data.Sqlite\" ConnectionString=\"Data Source=a.db\" />"));
+
+            // The provider, connection and templates come from the settings file; its templates then
+            // reach the trial check.
+            var (code, output) = Run("Create-Model", "--SettingsFile", "Model.edps", "--ModelFile", "Shop.efml");
+            Assert.Equal(255, code);
+            Assert.Contains("Using model settings file", output);
+            Assert.DoesNotContain("parameter is empty", output);
+            Assert.Contains("EF Core trial is finished.", output);
+        }
+
+        [Fact]
         public void GenerateCodeWritesOneClassPerEntityThatCompiles()
         {
             Model("Data Source=none", Customer + "<Entity Name=\"Order\"><Property Name=\"Id\" Type=\"long\" PrimaryKey=\"true\"/><Property Name=\"Total\" Type=\"decimal\" Nullable=\"true\"/></Entity>");
