@@ -209,6 +209,15 @@ namespace Security.Tests.P027
         }
 
         [Fact]
+        public void GenerateCodeThatCannotWriteAClassFailsTheCommand()
+        {
+            Model("Data Source=none", Customer);
+            // A folder stands where the class file goes: Run ends the command with exit code -1.
+            Directory.CreateDirectory(Path.Combine(dir, "Customer.cs"));
+            Assert.ThrowsAny<Exception>(() => Output(() => GenerateCodeCommand.GenerateCode(Load())));
+        }
+
+        [Fact]
         public void ValidateModelReportsEachBrokenRuleAndNoneForAGoodModel()
         {
             Model("Data Source=none", Customer);
