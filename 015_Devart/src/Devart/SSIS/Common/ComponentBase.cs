@@ -239,9 +239,10 @@ namespace Devart.SSIS.Common
     public string ReplaceVariableTokens(IDTSVariableDispenser100 variableDispenser, string text)
     {
       bool done = false;
+      int searchFrom = 0;
       while (!done)
       {
-        int start = text.IndexOf("<@");
+        int start = text.IndexOf("<@", searchFrom);
         int end = -1;
         string token = string.Empty;
         string replacement = string.Empty;
@@ -270,8 +271,7 @@ namespace Devart.SSIS.Common
             name = token.Substring(2, token.Length - 3);
           }
 
-          // An unknown name leaves done true, so the loop stops at the first unresolved token and
-          // any tokens after it stay unreplaced.
+          // An unknown name is left as is, and the scan goes on after it.
           if (variableDispenser.Contains(name))
           {
             IDTSVariable100 variable = ComponentUtils.GetVariable(variableDispenser, name);
@@ -284,9 +284,14 @@ namespace Devart.SSIS.Common
               ? "'" + FormatValue(variable.Value, typeCode).Replace("'", "''") + "'"
               : FormatValue(variable.Value, typeCode);
             // Replace swaps every occurrence of the same token at once, and the loop then rescans
-            // from the start, so a replacement value that itself contains "<@...>" is expanded
+            // from the same place, so a replacement value that itself contains "<@...>" is expanded
             // again.
             text = text.Replace(token, replacement);
+            done = false;
+          }
+          else
+          {
+            searchFrom = start + 2;
             done = false;
           }
         }
@@ -301,9 +306,10 @@ namespace Devart.SSIS.Common
     public string ReplaceVariableTokens(Variables variables, string text)
     {
       bool done = false;
+      int searchFrom = 0;
       while (!done)
       {
-        int start = text.IndexOf("<@");
+        int start = text.IndexOf("<@", searchFrom);
         int end = -1;
         string token = string.Empty;
         string replacement = string.Empty;
@@ -336,6 +342,11 @@ namespace Devart.SSIS.Common
               ? "'" + FormatValue(variable.Value, variable.DataType).Replace("'", "''") + "'"
               : FormatValue(variable.Value, variable.DataType);
             text = text.Replace(token, replacement);
+            done = false;
+          }
+          else
+          {
+            searchFrom = start + 2;
             done = false;
           }
         }
