@@ -10,8 +10,7 @@ namespace Devart.SSIS.Common
     internal class ComponentUtils
     {
         /// <summary>
-        /// Creates a metadata column that mirrors the output column and links the two by ID. Code
-        /// page is not copied.
+        /// Creates a metadata column that mirrors the output column and links the two by ID.
         /// </summary>
         public static void AddExternalMetadataColumn(IDTSExternalMetadataColumnCollection100 ec, IDTSOutputColumn100 col)
         {
@@ -21,6 +20,7 @@ namespace Devart.SSIS.Common
             metadatacol.Precision = (int)col.Precision;
             metadatacol.Length = col.Length;
             metadatacol.Scale = (int)col.Scale;
+            metadatacol.CodePage = col.CodePage;
 
             col.ExternalMetadataColumnID = metadatacol.ID;
         }
