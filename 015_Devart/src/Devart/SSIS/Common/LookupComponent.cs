@@ -528,11 +528,15 @@ namespace Devart.SSIS.Common
 			catch (DbException ex)
 			{
 				// Errors for which Helper.IsTransientError(ex) returns true are rethrown. Other database errors
-				// are handled as error rows for the current row, following the input's error
-				// disposition.
+				// are handled as error rows for the current row and every row after it, following the
+				// input's error disposition.
 				if (!Helper.IsTransientError(ex))
 				{
-					AddErrorRow(buffer, errorOutput.ID, this.ComponentMetaData.InputCollection[0].ErrorRowDisposition, ex.Message, -1, ex);
+					do
+					{
+						AddErrorRow(buffer, errorOutput.ID, this.ComponentMetaData.InputCollection[0].ErrorRowDisposition, ex.Message, -1, ex);
+					}
+					while (buffer.NextRow());
 				}
 				else
 				{
