@@ -679,11 +679,17 @@ namespace Devart.SSIS.Common
                     FailoverCall(() =>
                     {
                         IDbTransaction transaction = null;
+                        // A retry after rows were sent starts again from row 0, because the failed
+                        // attempt was rolled back.
+                        bool restart = lastSuccessfullyProcessedRow != -1;
+                        if (restart)
+                            buffer.CurrentRow = 0;
                         try
                         {
                             transaction = connection.BeginTransaction();
-                            while (buffer.NextRow())
+                            while (restart || buffer.NextRow())
                             {
+                                restart = false;
                                 // Holds the last row inserted. After a successful commit, rows 0
                                 // through this one go to the regular output.
                                 lastSuccessfullyProcessedRow = buffer.CurrentRow;
@@ -833,11 +839,15 @@ namespace Devart.SSIS.Common
       {
           FailoverCall(() =>
           {
+              // A retry after rows were loaded starts again from row 0, where the catch below left
+              // the buffer.
+              bool restart = lastSuccessfullyProcessedRow != -1;
               this.loader.BeginLoad();
               try
               {
-                  while (buffer.NextRow())
+                  while (restart || buffer.NextRow())
                   {
+                      restart = false;
                       // Every row is directed only after EndLoad succeeds, since rows may be
                       // written only when the load ends.
                       lastSuccessfullyProcessedRow = buffer.CurrentRow;
