@@ -44,6 +44,7 @@ namespace Devart.SSIS.Common.Design
     private DataGridViewComboBoxColumn colInputColumns;
     private DataGridViewComboBoxColumn colReferenceColumns;
     private bool tablesNeedReload = true;
+    private string loadedObjectName;
 
     public LookupEditorForm(IServiceProvider serviceProvider, IDTSComponentMetaData100 metadata, Connections connections)
     {
@@ -203,6 +204,12 @@ namespace Devart.SSIS.Common.Design
         {
           MessageBox.Show("Lookup object is not specified.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
+        else if (this.cbObjects.Text != this.loadedObjectName)
+        {
+          // An object name typed into the box has no columns loaded yet: they are loaded now, and
+          // OK is pressed again once they are mapped.
+          this.LoadLookupColumns();
+        }
         else
         {
           string message;
@@ -324,6 +331,7 @@ namespace Devart.SSIS.Common.Design
 
     private void LoadLookupColumns()
     {
+      this.loadedObjectName = this.cbObjects.Text;
       this.ConstraintGrid.Rows.Clear();
       this.colReferenceColumns.Items.Clear();
       this.colReferenceColumns.Items.Add(string.Empty);
