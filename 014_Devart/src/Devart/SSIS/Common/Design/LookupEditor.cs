@@ -472,15 +472,6 @@ namespace Devart.SSIS.Common.Design
         return;
       }
 
-      if (itemConn.Connection != null)
-      {
-        // The connection is written to the metadata before the object and constraint checks, so it
-        // is kept even if one of those checks later stops the save.
-        this.metadata.RuntimeConnectionCollection[0].ConnectionManager =
-          DtsConvert.GetExtendedInterface(itemConn.Connection);
-        this.metadata.RuntimeConnectionCollection[0].ConnectionManagerID = itemConn.Connection.ID;
-      }
-
       if (string.IsNullOrEmpty(this.cbObjects.Text))
       {
         MessageBox.Show("Lookup object is not specified.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -500,6 +491,15 @@ namespace Devart.SSIS.Common.Design
         return;
       }
 
+      // The connection is written to the metadata only after the object and constraint checks, so
+      // a check that stops the save leaves the metadata unchanged.
+      if (itemConn.Connection != null)
+      {
+        this.metadata.RuntimeConnectionCollection[0].ConnectionManager =
+          DtsConvert.GetExtendedInterface(itemConn.Connection);
+        this.metadata.RuntimeConnectionCollection[0].ConnectionManagerID = itemConn.Connection.ID;
+      }
+
       // Connections are acquired only after every validation step, because each early return above
       // skips ReleaseConnections.
       comp.AcquireConnections(null);
@@ -517,7 +517,7 @@ namespace Devart.SSIS.Common.Design
 
       foreach (DataGridViewRow row in this.constraintGrid.Rows)
       {
-        if (row.IsNewRow)
+        if (row.IsNewRow || string.IsNullOrEmpty((string)row.Cells[0].Value))
           continue;
 
         string keyInput = (string)row.Cells[0].Value;
@@ -748,7 +748,7 @@ namespace Devart.SSIS.Common.Design
         bool isReferenceEmpty = string.IsNullOrEmpty(reference);
 
         // XOR is true only when exactly one side of the row is empty; rows with both sides empty
-        // are let through.
+        // are let through and skipped.
         if (isInputNameEmpty ^ isReferenceEmpty)
         {
           errorString =
@@ -756,8 +756,10 @@ namespace Devart.SSIS.Common.Design
           return false;
         }
 
-        // Same display-text lookup as in btOk_Click. An empty pair passes the XOR check and
-        // matches the empty-string entry at index 0, which is a string, so the cast throws.
+        if (isInputNameEmpty && isReferenceEmpty)
+          continue;
+
+        // Same display-text lookup as in btOk_Click.
         int inputPos = InputColumns.Items.IndexOf(input);
         int referencePos = ReferenceColumns.Items.IndexOf(reference);
         if (inputPos == -1 || referencePos == -1)
