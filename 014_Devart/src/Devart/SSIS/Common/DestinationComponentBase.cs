@@ -834,13 +834,12 @@ namespace Devart.SSIS.Common
 		{
 			object value = SsisHelper.GetBufferValue( buffer, colInfo.BufferColumnIndex );
 			// When the builder's WHERE clause uses a null-mapping flag for this column, the flag
-			// is set to 1 so that the comparison matches NULL.
-			if (value == null || value == DBNull.Value) {
-				// Looks up for a parameter corresponding to original value of updated row
-				foreach (DbParameter p in cmd.Parameters) {
-					if (p.SourceColumn == colInfo.ColumnName && p.SourceVersion == DataRowVersion.Original && p.SourceColumnNullMapping) {
-						p.Value = 1;
-					}
+			// is set to 1 for a null value, so that the comparison matches NULL, and to 0 otherwise.
+			bool isNull = value == null || value == DBNull.Value;
+			// Looks up for a parameter corresponding to original value of updated row
+			foreach (DbParameter p in cmd.Parameters) {
+				if (p.SourceColumn == colInfo.ColumnName && p.SourceVersion == DataRowVersion.Original && p.SourceColumnNullMapping) {
+					p.Value = isNull ? 1 : 0;
 				}
 			}
 			FindParameter( cmd, colInfo ).Value = value;
@@ -895,7 +894,7 @@ namespace Devart.SSIS.Common
 
 			var mappedIds = new Hashtable( inCols.Count );
 			for (int i = 0; i < inCols.Count; i++)
-				mappedIds.Add( inCols[i].ExternalMetadataColumnID, null );
+				mappedIds[inCols[i].ExternalMetadataColumnID] = null;
 
 			for (int i = 0; i < extCols.Count; i++) {
 				rowIndex = SsisHelper.FindColumnRowIndex( extCols[i].Name, tableSchema );
