@@ -197,6 +197,45 @@ namespace Security.Tests.P015Ssis
     }
 
     [Fact]
+    public void LookupRedirectsEveryRowWhenItsQueryFails()
+    {
+      Execute("CREATE TABLE SSIS_REGION (DEPTNO NUMBER(2), REGION VARCHAR2(10))", "CREATE TABLE SSIS_CLERK (ENAME VARCHAR2(10), DEPTNO NUMBER(2))",
+        "INSERT INTO SSIS_CLERK VALUES ('ADAMS', 20)", "INSERT INTO SSIS_CLERK VALUES ('JAMES', 30)", "INSERT INTO SSIS_CLERK VALUES ('MILLER', 10)");
+      DataFlow flow = new DataFlow();
+      ComponentMetaData source = AddSource(flow, "SELECT ENAME, DEPTNO FROM SSIS_CLERK ORDER BY ENAME");
+      ComponentMetaData lookup = (ComponentMetaData)flow.Add(new OracleLookup());
+      IDTSInput100 input = lookup.InputCollection[0];
+      flow.Connect(source.OutputCollection[0], input);
+      lookup.RuntimeConnectionCollection[0].ConnectionManager = source.RuntimeConnectionCollection[0].ConnectionManager;
+      CManagedComponentWrapper design = lookup.Instantiate();
+      design.SetComponentProperty("Lookup Object", "SSIS_REGION");
+      IDTSVirtualInput100 virtualInput = input.GetVirtualInput();
+      IDTSVirtualInputColumn100 deptno = virtualInput.VirtualInputColumnCollection.Cast<IDTSVirtualInputColumn100>().Single(c => c.Name == "DEPTNO");
+      IDTSInputColumn100 key = design.SetUsageType(input.ID, virtualInput, deptno.LineageID, DTSUsageType.UT_READONLY);
+      design.SetInputColumnProperty(input.ID, key.ID, "ReferenceColumn", "DEPTNO");
+      IDTSOutput100 match = lookup.OutputCollection[0];
+      design.AcquireConnections(null);
+      try
+      {
+        IDTSOutputColumn100 region = design.InsertOutputColumnAt(match.ID, 0, "REGION", "");
+        design.SetOutputColumnProperty(match.ID, region.ID, "SourceColumn", "REGION");
+      }
+      finally
+      {
+        design.ReleaseConnections();
+      }
+      // The lookup table is gone when the flow runs, so the lookup query fails; with the rows set
+      // to be redirected, each of them reaches the error output.
+      Execute("DROP TABLE SSIS_REGION");
+      input.ErrorRowDisposition = DTSRowDisposition.RD_RedirectRow;
+
+      flow.Execute();
+
+      Assert.Equal(new[] { "ADAMS", "JAMES", "MILLER" }, flow.RowsAt(lookup.OutputCollection[2]).Select(r => r["ENAME"]));
+      Assert.Empty(flow.RowsAt(match));
+    }
+
+    [Fact]
     public void LookupEditorTakesAKeyPairAndALookedUpColumnOnOk()
     {
       Execute("CREATE TABLE SSIS_LOC (DEPTNO NUMBER(2), LOC VARCHAR2(13))", "CREATE TABLE SSIS_STAFF (ENAME VARCHAR2(10), DEPTNO NUMBER(2))");
