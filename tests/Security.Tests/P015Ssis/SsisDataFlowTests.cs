@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Devart.Data.Oracle;
 using Devart.SSIS.Common;
 using Devart.SSIS.Oracle;
@@ -90,6 +92,29 @@ namespace Security.Tests.P015Ssis
       Assert.Equal(2, rows.Count);
       Assert.Equal("two", rows[1]["NAME"]);
       Assert.Equal(2, Convert.ToInt32(rows[1]["ID"]));
+    }
+
+    [Fact]
+    public void SourceSqlTakesEachKnownVariableInAnyCulture()
+    {
+      Execute("CREATE TABLE SSIS_PAY (ENAME VARCHAR2(10), PAY NUMBER(7,2), NOTE VARCHAR2(20))",
+        "INSERT INTO SSIS_PAY VALUES ('WARD', 1.25, 'x')", "INSERT INTO SSIS_PAY VALUES ('KING', 1.75, 'x')");
+      DataFlow flow = new DataFlow();
+      flow.Package.Variables.Add("Limit", false, "User", 1.5m);
+      CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+      // A culture that writes 1.5 as "1,5".
+      Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+      try
+      {
+        // '<@User::Note>' names no variable and is left as it is; the token after it is still replaced.
+        ComponentMetaData source = AddSource(flow, "SELECT ENAME FROM SSIS_PAY WHERE NOTE <> '<@User::Note>' AND PAY > <@User::Limit>");
+        flow.Execute();
+        Assert.Equal("KING", Assert.Single(flow.RowsAt(source.OutputCollection[0]))["ENAME"]);
+      }
+      finally
+      {
+        Thread.CurrentThread.CurrentCulture = culture;
+      }
     }
 
     /// <summary>A destination on the flow writing into table, each input column mapped to the table's column of its name.</summary>
