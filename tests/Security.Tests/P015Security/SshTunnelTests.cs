@@ -176,6 +176,43 @@ namespace Security.Tests.P015Security
       }
     }
 
+    // What the far end sends just before it closes is still read after the channel has closed.
+    [Fact]
+    public void BytesSentBeforeTheFarEndClosesAreStillRead()
+    {
+      var farewell = new TcpListener(IPAddress.Loopback, 0);
+      farewell.Start();
+      new Thread(() =>
+      {
+        try
+        {
+          using (TcpClient c = farewell.AcceptTcpClient())
+          {
+            c.GetStream().ReadByte();
+            c.GetStream().Write(System.Text.Encoding.ASCII.GetBytes("bye"), 0, 3);
+          }
+        }
+        catch { }
+      }) { IsBackground = true }.Start();
+      RawSocketConnection connector = Connect(null, dir + "/user_rsa", SshAuthenticationType.PublicKey, null, null, ((IPEndPoint)farewell.LocalEndpoint).Port);
+      try
+      {
+        Stream stream = connector.GetStream();
+        stream.Write(new byte[] { 1 }, 0, 1);
+        for (int i = 0; i < 200 && connector.IsConnected; i++) Thread.Sleep(50);
+        Assert.False(connector.IsConnected);
+        byte[] back = new byte[3];
+        int read = 0, n;
+        while (read < back.Length && (n = stream.Read(back, read, back.Length - read)) > 0) read += n;
+        Assert.Equal("bye", System.Text.Encoding.ASCII.GetString(back, 0, read));
+      }
+      finally
+      {
+        connector.Abort();
+        farewell.Stop();
+      }
+    }
+
     // An application's connection string names the tunnel (the SSH:// protocol of the server and the SSH
     // keys): the session to the stand-in Oracle server runs through sshd's forwarded channel.
     [Fact]
