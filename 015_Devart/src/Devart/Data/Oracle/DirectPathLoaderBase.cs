@@ -248,12 +248,13 @@ namespace Devart.Data.Oracle {
                 System.Text.StringBuilder sql = new System.Text.StringBuilder(1024);
                 sql.Append("BEGIN\n");
                 sql.Append("  FOR c IN\n");
+                sql.Append("  (");
                 // Foreign-key part. With both KeepForeignKeys and KeepSelfReferencingForeignKeys set it is skipped. With neither set, every
                 // foreign key of the table is taken. With only KeepSelfReferencingForeignKeys set, it takes keys pointing at
                 // other tables; with only KeepForeignKeys set, keys pointing back at the table itself.
                 if ((!this.HasOption(OracleLoaderOptions.KeepForeignKeys) 
                             || !this.HasOption(OracleLoaderOptions.KeepSelfReferencingForeignKeys))) {
-                    sql.Append("  (SELECT c.owner, c.table_name, c.constraint_name, c.constraint_type\n");
+                    sql.Append("SELECT c.owner, c.table_name, c.constraint_name, c.constraint_type\n");
                     // r is the referenced constraint, joined so the filters below can test which
                     // table a key points at.
                     sql.Append("   FROM user_constraints c, user_constraints r\n");
