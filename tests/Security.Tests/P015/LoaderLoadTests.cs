@@ -52,5 +52,24 @@ namespace Security.Tests.P015
         }
       }
     }
+
+    [Fact]
+    public void LoadsWhileKeepingBothKindsOfForeignKeys()
+    {
+      using (OracleConnection connection = new OracleConnection(server.ConnectionString()))
+      {
+        connection.Open();
+        new OracleCommand("CREATE TABLE LOADED_KEPT (ID NUMBER(10))", connection).ExecuteNonQuery();
+        // With both foreign-key options only the primary-key part of the constraint toggling is left.
+        OracleLoader loader = new OracleLoader(null, connection, OracleLoaderOptions.KeepForeignKeys | OracleLoaderOptions.KeepSelfReferencingForeignKeys);
+        loader.SetTableName("LOADED_KEPT");
+        loader.Columns.Add("ID", OracleDbType.Number);
+        loader.Open();
+        loader.SetParameterValue("ID", 7);
+        loader.NextRow();
+        loader.EndLoad();
+        Assert.Equal(7, System.Convert.ToInt32(new OracleCommand("SELECT ID FROM LOADED_KEPT", connection).ExecuteScalar()));
+      }
+    }
   }
 }
