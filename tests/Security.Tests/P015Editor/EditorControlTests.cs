@@ -275,6 +275,44 @@ namespace Security.Tests.P015Editor
             }
         }
 
+        // "/*" typed at the start of the first line opens a block comment: the line below is
+        // coloured again, as comment.
+        [Fact]
+        public void ABlockCommentOpenedOnTheFirstLineRecoloursTheLinesBelow()
+        {
+            using (var form = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT 1\r\nFROM dual");
+                editor.DrawToBitmap(new Bitmap(10, 10), new Rectangle(0, 0, 10, 10));
+                byte keyword = (byte)editor.Lines().LastIndexOfChar(1).GetCells()[0];
+                ((ICaretHost)editor).SetCaretPosition(new Point(0, 0));
+                editor.InsertChar('/');
+                editor.InsertChar('*');
+                editor.DrawToBitmap(new Bitmap(10, 10), new Rectangle(0, 0, 10, 10));
+                byte comment = (byte)editor.Lines().LastIndexOfChar(0).GetCells()[0];
+                Assert.NotEqual(keyword, comment);
+                Assert.Equal(comment, (byte)editor.Lines().LastIndexOfChar(1).GetCells()[0]);
+            }
+        }
+
+        // Insert switches overwrite mode in its own editor only.
+        [Fact]
+        public void InsertTogglesOverwriteInItsOwnEditorOnly()
+        {
+            using (var form = new Form())
+            using (var other = new Form())
+            {
+                ChartModel editor = Show(form, "SELECT 1");
+                ChartModel second = Show(other, "SELECT 2");
+                Assert.True(Key(editor, Keys.Insert));
+                Assert.True(((IEditorModes)editor.Source()).OverwriteMode);
+                Assert.False(((IEditorModes)second.Source()).OverwriteMode);
+                ((ICaretHost)second).SetCaretPosition(new Point(7, 0));
+                second.InsertChar('3');
+                Assert.Equal("SELECT 32", second.Text);
+            }
+        }
+
         // At exit the editor, its scroll bars and their manager are finalized in no set order: the
         // manager's finalizer must not show or move a bar that is disposed already.
         [Fact]
