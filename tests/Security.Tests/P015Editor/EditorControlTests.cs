@@ -416,6 +416,29 @@ namespace Security.Tests.P015Editor
             finally { File.Delete(file); }
         }
 
+        // A line that starts inside a block comment stays in it past a match that sets no line
+        // rule; only the closing match leaves it.
+        [Fact]
+        public void ALineStartingInABlockCommentStaysInItPastAMatchOfNoLineRule()
+        {
+            var scheme = new SyntaxScheme();
+            scheme.TokenRuleArray = new[] { new SyntaxStyle { Name = "Comment" }, new SyntaxStyle { Name = "Note" } };
+            var open = new SyntaxPattern { Name = "open", TokenIndex = 0, LineIndex = 1, AlternativeArray = new[] { "/\\*" } };
+            var note = new SyntaxPattern { Name = "note", TokenIndex = 1, AlternativeArray = new[] { "TODO" } };
+            var close = new SyntaxPattern { Name = "close", TokenIndex = 0, LineIndex = 0, AlternativeArray = new[] { "\\*/" } };
+            scheme.LineRuleArray = new[]
+            {
+                new PatternFilter { Name = "Code", Items = new[] { open } },
+                new PatternFilter { Name = "Comment", Items = new[] { note, close } }
+            };
+            var component = new SyntaxComponent { SettingsData = scheme };
+            short[] cells = new short[20];
+            Assert.Equal(1, component.BeginParsing(1, 0, "TODO later", ref cells));
+            Assert.Equal(2, cells[0]);
+            Assert.Equal(0, component.BeginParsing(1, 0, "TODO */ x", ref cells));
+            Assert.Equal(1, component.BeginParsing(0, 0, "x /* TODO", ref cells));
+        }
+
         [Fact]
         public void ExportsColouredHtmlAndRtf()
         {
