@@ -76,8 +76,6 @@ namespace Devart.Data.Oracle.Entity
       // data.
       functionNames.Add("SqlServer_DATALENGTH", "LENGTH");
       functionNames.Add("SqlServer_EXP", "EXP");
-      // DBMS_RANDOM.RANDOM returns an integer, not a fraction between 0 and 1.
-      functionNames.Add("SqlServer_RAND", "DBMS_RANDOM.RANDOM");
       functionNames.Add("SqlServer_SIGN", "SIGN");
       functionNames.Add("SqlServer_SIN", "SIN");
       functionNames.Add("SqlServer_SOUNDEX", "SOUNDEX");
@@ -191,6 +189,8 @@ namespace Devart.Data.Oracle.Entity
       aggregateFunctionNames.Add("VarP", "VAR_POP");
 
       #endregion
+
+      esqlFunctions.Add("SqlServer_RAND", Rand);
 
       // The SQL Server DATEPART form is registered last. It reuses the same EXTRACT,
       // fractional-second and offset builders as the canonical functions.
@@ -1045,6 +1045,17 @@ namespace Devart.Data.Oracle.Entity
       result.AppendFragment("TO_TIMESTAMP(");
       AppendExpression(expression.Arguments[1], context, result);
       result.AppendFragment(")");
+      return result;
+    }
+
+    /// <summary>
+    /// SQL Server RAND: DBMS_RANDOM.VALUE returns a float in [0, 1); an optional seed argument is
+    /// not passed on.
+    /// </summary>
+    private static ISqlNode Rand(IMetadataContext context, FunctionDefinition2 expression)
+    {
+      SqlFragmentList result = CreateBuilder(context);
+      result.AppendFragment("DBMS_RANDOM.VALUE");
       return result;
     }
 
