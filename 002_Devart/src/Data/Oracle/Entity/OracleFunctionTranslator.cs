@@ -468,9 +468,8 @@ namespace Devart.Data.Oracle.Entity
     }
 
     /// <summary>
-    /// The FF format returns fractional-second digits, and dividing by 1000 is meant to produce
-    /// milliseconds. For example, '123456000' (FF9) / 1000 = 123456, so the result depends on the
-    /// value's fractional precision.
+    /// The FF3 format returns the first three fractional-second digits, which are the
+    /// milliseconds. For example, '123456' (FF6) gives 123.
     /// </summary>
     private static ISqlNode FractionalSecondsFunctionCore(IMetadataContext context, DbExpression2 dateTimeExpression)
     {
@@ -478,9 +477,7 @@ namespace Devart.Data.Oracle.Entity
       result.AppendFragment("TO_NUMBER(TO_CHAR(");
       AppendExpression(dateTimeExpression, context, result);
       result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
-      result.AppendFragment("'FF'))");
-      result.AppendFragment(ComponentRegistry.ContextSettings.GetDivide());
-      result.AppendFragment("1000");
+      result.AppendFragment("'FF3'))");
       return result;
     }
 
