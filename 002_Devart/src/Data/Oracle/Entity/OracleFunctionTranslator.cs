@@ -608,8 +608,8 @@ namespace Devart.Data.Oracle.Entity
 
     /// <summary>
     /// Checks that the last occurrence ends the string, via position = len(s) − len(t) + 1. For
-    /// example, s='abcbc' and t='bc' gives 5−2+1 = 4, but plain INSTR finds 2, so this form can
-    /// miss a suffix when the string appears earlier too.
+    /// example, s='abcbc' and t='bc' gives 5−2+1 = 4, which INSTR searching backward from the end
+    /// finds.
     /// </summary>
     private static void EndsWithCore(SqlFragmentList result, IMetadataContext context, FunctionDefinition2 expression)
     {
@@ -623,6 +623,8 @@ namespace Devart.Data.Oracle.Entity
       AppendExpression(expression.Arguments[0], context, result);
       result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
       AppendExpression(expression.Arguments[1], context, result);
+      result.AppendFragment(ComponentRegistry.ContextSettings.GetSeparator());
+      result.AppendFragment("-1");
       result.AppendFragment(")");
       result.AppendFragment(ComponentRegistry.ContextSettings.GetEqual());
       result.AppendFragment("LENGTH(");
