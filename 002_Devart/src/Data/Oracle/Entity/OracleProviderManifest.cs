@@ -923,6 +923,8 @@ namespace Devart.Data.Oracle.Entity
 		{
 			byte scale = DefaultPrecision;
 			bool scaleSpecified = MetadataHelper.TryGetPrecision(type, out scale);
+			if (!scaleSpecified)
+				scale = DefaultPrecision;
 			bool isTTOracleLite = false;
 			OracleStoreType oracleStoreType = OracleStoreType.Unknown;
 			if (storeTypeName != null)
