@@ -72,7 +72,7 @@ namespace Devart.Data.Oracle.Entity
         // the type changes.
         if (parameterEx.Value is DateTimeOffset value2)
         {
-          oraTimeStamp = new OracleTimeStamp(value2.DateTime, value2.Offset.ToString());
+          oraTimeStamp = new OracleTimeStamp(value2.DateTime, string.Format("{0}{1:00}:{2:00}", value2.Offset < TimeSpan.Zero ? "-" : "+", Math.Abs(value2.Offset.Hours), Math.Abs(value2.Offset.Minutes)));
           parameterEx.OracleValue = oraTimeStamp;
         }
         else if (parameterEx.Value is DateTime time)
