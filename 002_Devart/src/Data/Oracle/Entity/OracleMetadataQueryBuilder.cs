@@ -220,7 +220,10 @@ namespace Devart.Data.Oracle.Entity
         }
       }
       if (!flag)
+      {
+        xmlReader.Close();
         return null;
+      }
       XmlReader subtree = xmlReader.ReadSubtree();
       // The storage schema subtree is loaded as store metadata, and only the entity sets of its
       // containers are kept.
@@ -231,6 +234,7 @@ namespace Devart.Data.Oracle.Entity
       List<EntitySet> list = new List<EntitySet>();
       foreach (EntityContainer current in list2)
         list.AddRange(current.BaseEntitySets.OfType<EntitySet>());
+      xmlReader.Close();
       return list;
     }
 
