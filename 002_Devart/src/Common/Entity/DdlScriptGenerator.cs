@@ -180,9 +180,9 @@ namespace Devart.Common.Entity
 				throw new InvalidOperationException(string.Format("The table {0} can have only one identity column. The list of identity columns: \"{1}\".", table.GetLabel(), string.Join("\", \"", identityColumns.ToArray())));
 			SetPrimaryKey(createTable.Table, entitySet);
 
-			// When triggers are not supported, foreign keys go inline in the create-table
-			// statement instead of being added later as separate statements.
-			bool addKeys = (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() || ComponentRegistry.NameResolver.ColumnOptions.GetVisible()) && !Settings.SupportsTriggers();
+			// When sequences are supported and triggers are not, foreign keys go inline in the
+			// create-table statement instead of being added later as separate statements.
+			bool addKeys = (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() || ComponentRegistry.NameResolver.ColumnOptions.GetVisible()) && Settings.SupportsSequences() && !Settings.SupportsTriggers();
 			if (addKeys)
 			{
 				AddForeignKeysToTable(createTable.Table, entitySet);
