@@ -72,6 +72,16 @@ namespace Security.Tests.P004
       Assert.Equal("DELETE FROM \"SCOTT\".\"DEPT\" WHERE \"DEPTNO\" = :p0", Text(delete));
     }
 
+    // A NOT in a modification predicate is written around its operand.
+    [Fact]
+    public void NotInAModificationPredicateWrapsItsOperand()
+    {
+      DbExpressionBinding target = Dept().Scan().BindAs("target");
+      DbCommand delete = CreateCommand(new DbDeleteCommandTree(new MetadataWorkspace(), DataSpace.SSpace, target,
+        target.Variable.Property("DEPTNO").Equal(DbExpression.FromInt32(50)).And(target.Variable.Property("DNAME").IsNull().Not())));
+      Assert.Equal("DELETE FROM \"SCOTT\".\"DEPT\" WHERE \"DEPTNO\" = :p0 AND (NOT (\"DNAME\" IS NULL))", Text(delete));
+    }
+
     // Provider functions (the manifest's store functions, as OracleFunctions maps them) and EF's
     // canonical functions translate to Oracle's.
     [Fact]
