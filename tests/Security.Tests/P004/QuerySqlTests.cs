@@ -128,6 +128,28 @@ namespace Security.Tests.P004
       }
     }
 
+    // EndsWith compares the last occurrence of the suffix (INSTR searching from the end) with the
+    // end position; Within asks whether the first value is inside, or covered by, the second.
+    [Fact]
+    public void EndsWithAndSpatialWithinTestTheRightRelationship()
+    {
+      DbExpressionBinding dept = Dept().Scan().BindAs("Extent1");
+      DbCommand command = CreateCommand(dept.Project(DbExpressionBuilder.NewRow(new[] {
+        new KeyValuePair<string, DbExpression>("E", EdmFunctions.EndsWith(dept.Variable.Property("DNAME"), DbExpression.FromString("ES"))) })));
+      Assert.Equal("SELECT CASE WHEN INSTR(\"Extent1\".\"DNAME\", N'ES') > 0 AND INSTR(\"Extent1\".\"DNAME\", N'ES', -1) = LENGTH(\"Extent1\".\"DNAME\") - LENGTH(N'ES') + 1 THEN 1 ELSE 0 END AS \"E\" FROM \"SCOTT\".\"DEPT\" \"Extent1\"",
+        Text(command));
+      var types = Manifest.GetStoreTypes();
+      EdmProperty id = EdmProperty.Create("ID", TypeUsage.CreateDefaultTypeUsage(types.Single(t => t.Name == "int")));
+      EdmProperty shape = EdmProperty.Create("SHAPE", TypeUsage.CreateDefaultTypeUsage(types.Single(t => t.Name == "sdo_geometry")));
+      EntitySet places = EntitySet.Create("PLACES", "SCOTT", "PLACES", null, EntityType.Create("PLACES", "Scott", DataSpace.SSpace, new[] { "ID" }, new[] { id, shape }, null), null);
+      EntityContainer.Create("PlacesStore", DataSpace.SSpace, new[] { places }, null, null);
+      DbExpressionBinding scan = places.Scan().BindAs("Extent1");
+      command = CreateCommand(scan.Project(DbExpressionBuilder.NewRow(new[] {
+        new KeyValuePair<string, DbExpression>("W", System.Data.Entity.Core.Common.CommandTrees.ExpressionBuilder.Spatial.SpatialEdmFunctions.SpatialWithin(scan.Variable.Property("SHAPE"), scan.Variable.Property("SHAPE"))) })));
+      Assert.Equal("SELECT (CASE WHEN SDO_GEOM.RELATE(\"Extent1\".\"SHAPE\", 'INSIDE+COVEREDBY', \"Extent1\".\"SHAPE\", 0.005) <> 'FALSE' THEN 1 ELSE 0 END) AS \"W\" FROM \"SCOTT\".\"PLACES\" \"Extent1\"",
+        Text(command));
+    }
+
     // A function import (DbFunctionCommandTree) runs as a stored procedure with its parameters'
     // directions.
     [Fact]
