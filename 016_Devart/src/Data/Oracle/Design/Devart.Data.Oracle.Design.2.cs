@@ -737,7 +737,7 @@ namespace Devart.Data.Oracle.Design {
       while(reader.Read()) {
         StringBuilder strBuilder = new StringBuilder();
         // An empty owner marks an object in the current schema, which is listed by its bare name.
-        if(reader.GetString(0) == "")
+        if(reader.IsDBNull(0) || reader.GetString(0) == "")
           strBuilder = AppendName(strBuilder, reader.GetString(1), false);
         else
           strBuilder = AppendName(AppendName(strBuilder, reader.GetString(0), true), reader.GetString(1), false);
