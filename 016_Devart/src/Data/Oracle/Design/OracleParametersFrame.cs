@@ -483,7 +483,8 @@ namespace Devart.Data.Oracle.Design
 			{
 				if (Command.Connection != null)
 				{
-					Command.Connection.Open();
+					if (Command.Connection.State != ConnectionState.Open)
+						Command.Connection.Open();
 					// Without a user id there is no owner to filter on, so all owners are listed.
 					bool noRestriction = cbAllTypes.Checked || ((OracleConnection)Command.Connection).UserId == null;
 					string cmdText;
