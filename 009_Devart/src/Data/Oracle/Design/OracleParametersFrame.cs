@@ -544,7 +544,8 @@ namespace Devart.Data.Oracle.Design
       {
         if (Command.Connection != null)
         {
-          Command.Connection.Open();
+          if (Command.Connection.State != ConnectionState.Open)
+            Command.Connection.Open();
 
           // Without a user id the owner filter cannot be bound, so all types are listed.
           bool allTypes = cbAllTypes.Checked || ((OracleConnection)Command.Connection).UserId == null;
