@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Devart.Common.Design;
@@ -74,6 +76,32 @@ namespace Security.Tests.P009
       handler = new OracleDataViewSupport().CreateCommandHandler(null, newQuery, accessor);
       Assert.True(handler.GetCommandStatus(new int[0], newQuery, OleCommandTextType.None, new OleCommandStatus()).Enabled);
       Assert.Null(new OracleDataViewSupport().CreateCommandHandler(null, execute, accessor));
+      support.Close();
+    }
+
+    // Execute whose parameters form is cancelled gives the connection back: a Server Explorer
+    // refresh on another thread enumerates on it afterwards instead of waiting for ever.
+    [Fact]
+    public void CancelledExecuteLeavesTheConnectionToOtherThreads()
+    {
+      OracleProviderObjectFactory factory = new OracleProviderObjectFactory();
+      DataConnectionSupport support = (DataConnectionSupport)factory.CreateObject(typeof(DataConnectionSupport));
+      support.Initialize(new OracleConnection());
+      DataConnection connection = new DataConnection(support, server.ConnectionString());
+      support.Open(false);
+      new OracleCommand("CREATE PACKAGE SE_CANCEL_PKG AS PROCEDURE TOUCH(P_NO IN NUMBER); END SE_CANCEL_PKG;", (OracleConnection)support.ProviderObject).ExecuteNonQuery();
+      ServiceContainer services = new ServiceContainer();
+      services.AddService(typeof(IUIService), new DesignerVerbTests.UiService());
+      DataViewHierarchyAccessor accessor = new DataViewHierarchyAccessor(connection, services);
+      int node = accessor.AddNode("PackageProcedures", new Dictionary<string, object> { { "Name", "TOUCH" }, { "Package", "SE_CANCEL_PKG" } });
+      OleCommand execute = new OleCommand(new System.Guid("501822E1-B5AF-11d0-B4DC-00A0C91506EF"), 0x3062);
+      DataViewCommandHandler handler = new OracleDataViewSupport().CreateCommandHandler("PackageProcedure", execute, accessor);
+      DesignerVerbTests.OnModal(form => form.CancelButton.PerformClick());
+      handler.ExecuteCommand(node, execute, OleCommandExecutionOption.DoDefault, null);
+
+      Thread refresh = new Thread(() => connection.EnumerateObjects(new OracleDataObjectSupport(), "", null).Close()) { IsBackground = true };
+      refresh.Start();
+      Assert.True(refresh.Join(TimeSpan.FromSeconds(30)));
       support.Close();
     }
   }
