@@ -70,6 +70,29 @@ namespace Security.Tests.P009
       }
     }
 
+    // The package members of a schema: PackageObject with only the schema restriction lists the
+    // members of every package.
+    [Fact]
+    public void PackageObjectsOfASchemaListEveryPackageMember()
+    {
+      using (OracleConnection oracle = new OracleConnection(server.ConnectionString()))
+      {
+        oracle.Open();
+        new OracleCommand("CREATE PACKAGE DDEX_PKG AS PROCEDURE PING(P_NO IN NUMBER); END DDEX_PKG;", oracle).ExecuteNonQuery();
+      }
+      OracleProviderObjectFactory factory = new OracleProviderObjectFactory();
+      DataConnectionSupport support = (DataConnectionSupport)factory.CreateObject(typeof(DataConnectionSupport));
+      support.Initialize(new OracleConnection());
+      DataConnection connection = new DataConnection(support, server.ConnectionString());
+      using (DataReader members = connection.EnumerateObjects(new OracleDataObjectSupport(), "PackageObject", new object[] { "SCOTT" }))
+      {
+        bool found = false;
+        while (members.Read())
+          found |= "DDEX_PKG.PING".Equals(members.GetItem("FullName"));
+        Assert.True(found);
+      }
+    }
+
     // 009's own rule over the properties: only a Server makes them complete.
     [Fact]
     public void ConnectionPropertiesAreCompleteOnlyWithAServer()
