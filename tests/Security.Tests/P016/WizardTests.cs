@@ -140,6 +140,42 @@ namespace Security.Tests.P016
       }
     }
 
+    // Test Connection on the connection page, clicked twice, then Next: each click reports success
+    // and the next page still logs on.
+    [Fact]
+    public void ObjectsWizardTestsTheConnectionTwiceAndGoesOn()
+    {
+      GeneratorOptions wizard = new GeneratorOptions();
+      wizard.Connection.ConnectionString = server.ConnectionString();
+      List<string> reported = new List<string>();
+      // Each message box is noted and answered with its first button.
+      EventHandler answer = delegate
+      {
+        Form box = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+        if (box == null)
+          return;
+        reported.Add(MessageText(box));
+        box.Controls.OfType<Button>().OrderBy(b => b.TabIndex).First().PerformClick();
+      };
+      Application.Idle += answer;
+      try
+      {
+        wizard.Start();
+        wizard.Parent.Show();
+        wizard.Next();
+        Field<Button>(wizard.CurrentPage, "btTest").PerformClick();
+        Field<Button>(wizard.CurrentPage, "btTest").PerformClick();
+        wizard.Next();
+        Assert.Equal(new[] { "Successfully connected!", "Successfully connected!" }, reported);
+        Assert.Equal("ObjectSelectionPage", wizard.CurrentPage.GetType().Name);
+      }
+      finally
+      {
+        Application.Idle -= answer;
+        wizard.Parent.Dispose();
+      }
+    }
+
     [Fact]
     public void PackageWizardLogsOnAndListsTheUsersPackages()
     {
