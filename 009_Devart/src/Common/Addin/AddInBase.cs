@@ -233,7 +233,7 @@ namespace Devart.Common.Addin
                                                GetProviderHelper.DbToolsDontShowKey + "AddIn", GetProviderHelper.DbToolsCondition, GetProviderHelper.DbToolsHelpUrl, (DTE)GetDte, GetProviderHelper.ProviderHasDeveloperEdition);
         // Shown only if the user has not opted out, the tools condition is not already met, and a
         // modal dialog is allowed now.
-        if (!dd.ShouldShowDialog() && !DownloadDialog.GetCondition(GetProviderHelper.DbToolsCondition) && dd.ShouldShowOnActiveWindow())
+        if (!dd.GetDontShowDialog() && !DownloadDialog.GetCondition(GetProviderHelper.DbToolsCondition) && dd.ShouldShowOnActiveWindow())
         {
           dd.ShowDialog(uiService.GetDialogOwnerWindow());
         }

@@ -601,7 +601,7 @@ namespace Devart.Common.Design {
 				GetProviderHelper().ProviderHasDeveloperEdition
 			);
       if(!DownloadDialog.GetCondition(GetProviderHelper().DbToolsCondition)) {
-        if(!form.ShouldShowDialog())
+        if(!form.GetDontShowDialog())
           form.ShowDialog();
         else
           MessageBox.Show(string.Format("{0} is not installed.", GetProviderHelper().DbToolsDescription), "Devart", MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -75,7 +75,7 @@ namespace Devart.Common.Design
 		/// Returns the stored flag, which Load copies into the checkbox. It returns true outside
 		/// the IDE versions listed in IsVSys.
 		/// </summary>
-		public bool ShouldShowDialog()
+		public bool GetDontShowDialog()
 		{
 			if (!IsVSys)
 				return true;
@@ -127,7 +127,7 @@ namespace Devart.Common.Design
 		}
 
 		/// <summary>
-		/// Static counterpart of ShouldShowDialog for callers that have no dialog instance; it
+		/// Static counterpart of GetDontShowDialog for callers that have no dialog instance; it
 		/// splits regKeyName the same way and likewise creates the key on first use.
 		/// </summary>
 		static public bool GetDontShowDialog(string regKeyName)
@@ -197,7 +197,7 @@ namespace Devart.Common.Design
 		{
 			// Read in Load rather than the constructor, so the checkbox reflects the registry
 			// value at the moment the form is shown.
-			cbDontShow.Checked = ShouldShowDialog();
+			cbDontShow.Checked = GetDontShowDialog();
 
 			// Closing from Load still raises FormClosed, so the current checkbox value is written
 			// back.

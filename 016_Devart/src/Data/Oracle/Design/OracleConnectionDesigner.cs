@@ -150,7 +150,7 @@ namespace Devart.Data.Oracle.Design
 			// Nothing is shown once the tools condition holds.
 			if (!DownloadDialog.GetCondition(OracleDbToolsProviderHelper.Instance.DbToolsCondition))
 			{
-				if (!downloadDialog.ShouldShowDialog())
+				if (!downloadDialog.GetDontShowDialog())
 				{
 					downloadDialog.ShowDialog();
 				}

@@ -75,7 +75,7 @@ namespace Devart.Data.Oracle.Design
             true);
         // Nothing happens when the tools condition is met.
         if (DownloadDialog.GetCondition(OracleDbToolsProviderHelper.Instance.DbToolsCondition) == false)
-            if (!dlg.ShouldShowDialog())
+            if (!dlg.GetDontShowDialog())
                 dlg.ShowDialog();
             else
                 MessageBox.Show(String.Format("{0} is not installed.", OracleDbToolsProviderHelper.Instance.DbToolsDescription), "Devart", MessageBoxButtons.OK, MessageBoxIcon.Error);
