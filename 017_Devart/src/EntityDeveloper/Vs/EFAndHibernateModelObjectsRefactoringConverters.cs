@@ -54,8 +54,8 @@ namespace Devart.EntityDeveloper.Vs
 				if (context != null)
 				{
 					EntityContextModel entityModel = (EntityContextModel)context;
-					// Here the new container name is passed as the name and the current one as the
-					// new name.
+					// Value holds the old container name and the model already carries the new one,
+					// so the old name is passed as the name and the current one as the new name.
 					if (modelObject.PropertyName == "EntityContainerName")
 						list.Add(new RefactoringCodeObject((string)modelObject.Value, entityModel.EntityContainerName, RefactoringCodeKind.ClassName));
 					else if (modelObject.PropertyName == "Namespace")
