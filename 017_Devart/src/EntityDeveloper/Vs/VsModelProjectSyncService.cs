@@ -65,12 +65,12 @@ namespace Devart.EntityDeveloper.Vs
           || e.Owner is EnumTypeMember
         )
         {
-          // With no subscriber, the new value is never read.
+          // With no subscriber, the old value is never read.
           if (ChangingObject != null)
           {
-            object newName = null;
+            object oldValue = null;
             if (e.EventArgs.PropertyName == "Name")
-              newName = ((ModelObjectBase)e.Owner).Name;
+              oldValue = ((ModelObjectBase)e.Owner).Name;
             else
             {
               // Any other property is read by reflection under its own name; if the owner has no
@@ -78,11 +78,11 @@ namespace Devart.EntityDeveloper.Vs
               var prop = e.Owner.GetType().GetProperty(e.EventArgs.PropertyName, BindingFlags.Instance | BindingFlags.Public);
               if (prop == null)
                 return;
-              newName = prop.GetValue(e.Owner, null);
+              oldValue = prop.GetValue(e.Owner, null);
             }
             // Raised while the change is still pending, so subscribers see the owner alongside the
             // value passed in.
-            ChangingObject(this, new RefactoringObjectEventEventArgs((ModelObjectBase)e.Owner, e.EventArgs.PropertyName, newName));
+            ChangingObject(this, new RefactoringObjectEventEventArgs((ModelObjectBase)e.Owner, e.EventArgs.PropertyName, oldValue));
           }
         }
       }
