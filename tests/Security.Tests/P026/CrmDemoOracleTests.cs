@@ -108,7 +108,7 @@ namespace Security.Tests.P026
     }
 
     /// <summary>
-    /// Job 4 on the Orders page: Create opens EditForm on a new order; entering the lines grid
+    /// On the Orders page: Create opens EditForm on a new order; entering the lines grid
     /// writes the order in the page's open transaction, and the two lines go through the grid's
     /// link (the order's relation gives them its OrderID); OK commits it all at once (another
     /// session sees none of it before); then Edit, the lines removed in the form, and Delete.
@@ -239,7 +239,7 @@ namespace Security.Tests.P026
         try
         {
           data.EnforceConstraints = true;
-          // Mono's date picker takes no empty date (see the job-4 test): a new order gets its dates.
+          // Mono's date picker takes no empty date (see CreatesAnOrderWithTwoLinesInOneTransactionThenEditsAndDeletesIt): a new order gets its dates.
           data.Orders.TableNewRow += (sender, e) => e.Row["OrderDate"] = e.Row["ShipDate"] = new DateTime(2026, 12, 1);
 
           BaseListControl orders = Page(main, 2);

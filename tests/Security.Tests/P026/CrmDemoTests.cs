@@ -112,7 +112,7 @@ namespace Security.Tests.P026
           Assert.Equal(0, list.dataLink.Position);
         }
 
-        // The company filter of the list (job 3): another company's order drops out until cleared.
+        // The company filter of the list: another company's order drops out until cleared.
         CrmDemoDataSet.CompanyRow other = data.Company.NewCompanyRow();
         other.CompanyID = 2;
         other.CompanyName = "Other";
