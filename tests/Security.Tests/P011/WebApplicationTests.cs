@@ -68,7 +68,7 @@ namespace Security.Tests.P011
 				var host = (AspNetHost)ApplicationHost.CreateApplicationHost(typeof(AspNetHost), "/", site);
 				int status;
 
-				// Job 5: the site map nodes come from the database.
+				// The site map nodes come from the database.
 				Assert.Equal("OracleSiteMapProvider: Home / Products /Products.aspx", host.Get("SiteMap.aspx", out status).Trim());
 				Assert.Equal(200, status);
 

@@ -7,7 +7,7 @@ using Xunit;
 namespace Security.Tests.P015
 {
   /// <summary>
-  /// Jobs 2 to 4 through the public classes over the direct client (OracleConnectionCore.Execute,
+  /// Commands through the public classes over the direct client (OracleConnectionCore.Execute,
   /// OracleStatementResult) against the stand-in server: statements with parameters, readers,
   /// transactions, a DataAdapter.
   /// </summary>

@@ -4,7 +4,7 @@ using Xunit;
 namespace Security.Tests.P015
 {
   /// <summary>
-  /// Job 1 over 015's own TNS client (OracleConnectionCore) against the stand-in server.
+  /// Connecting over 015's own TNS client (OracleConnectionCore) against the stand-in server.
   /// </summary>
   public class DirectConnectionTests : IClassFixture<OracleServerFixture>
   {

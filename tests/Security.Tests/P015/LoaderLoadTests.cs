@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Security.Tests.P015
 {
-  /// <summary>Job 1: OracleLoader loads rows into a table of the stand-in server in batches.</summary>
+  /// <summary>OracleLoader loads rows into a table of the stand-in server in batches.</summary>
   public class LoaderLoadTests : IClassFixture<OracleServerFixture>
   {
     private readonly OracleServerFixture server;
