@@ -1,7 +1,7 @@
 namespace VelneNo.Editor
 {
 	/// <summary>
-	/// Handler shape carrying de as its argument.
+	/// Handler shape carrying LayoutChangeEventArgs as its argument.
 	/// </summary>
-	internal delegate void CellChangedHandler(object sender, de e);
+	internal delegate void CellChangedHandler(object sender, LayoutChangeEventArgs e);
 }

@@ -1178,7 +1178,7 @@ namespace VelneNo.Editor
 
         private void RaiseWrapChanged(bool changed, int first, int last)
         {
-            ((IParseListener)(object)owner).OnEvent(this, new de(PaintFlags.Flag15, first, last, changed));
+            ((IParseListener)(object)owner).OnEvent(this, new LayoutChangeEventArgs(PaintFlags.Flag15, first, last, changed));
         }
 
         private void ClearWrapRange(int first, int last)
@@ -2198,7 +2198,7 @@ namespace VelneNo.Editor
             }
 
             this.Rewind();
-            ((IParseListener)(object)owner).OnEvent(this, new de(PaintFlags.Flag14, first, last, true));
+            ((IParseListener)(object)owner).OnEvent(this, new LayoutChangeEventArgs(PaintFlags.Flag14, first, last, true));
         }
 
         protected void OnLayoutChanged()

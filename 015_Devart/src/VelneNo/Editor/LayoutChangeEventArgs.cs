@@ -6,14 +6,14 @@ namespace VelneNo.Editor
 	/// Tells the editor which lines a layout change (word wrap, folding) touched and whether the
 	/// layout changed.
 	/// </summary>
-	internal class de : EventArgs
+	internal class LayoutChangeEventArgs : EventArgs
 	{
 		public PaintFlags Flags;
 		public int First;
 		public int Last;
 		public bool Changed;
 
-		public de(PaintFlags flags, int first, int last, bool changed)
+		public LayoutChangeEventArgs(PaintFlags flags, int first, int last, bool changed)
 		{
 			Flags = flags;
 			First = first;
