@@ -23,7 +23,7 @@ namespace VelneNo.Editor {
 		/// autoOpen starts true. The link color and font style start at their defaults.
 		/// </summary>
 		private bool autoOpen = true;
-		private dh clickArgs;
+		private LinkClickedEventArgs clickArgs;
 		private IEditorView view;
 		private PageChangedHandler pageChanged;
 		private Color linkColor = EditorDefaults.LinkColor;
@@ -31,7 +31,7 @@ namespace VelneNo.Editor {
 
 		public IFontStyleSource() {
 			// A single argument object is created once and reused for every click.
-			this.clickArgs = new dh("", false);
+			this.clickArgs = new LinkClickedEventArgs("", false);
 		}
 
 		public IFontStyleSource(IEditorView view) : this() {
@@ -112,14 +112,14 @@ namespace VelneNo.Editor {
 		public void SetTitle(string link) {
 			// The shared argument object is reset on every call so that a Handled flag from an
 			// earlier click does not block this one.
-			this.clickArgs.a = link;
-			this.clickArgs.b = false;
+			this.clickArgs.Link = link;
+			this.clickArgs.Handled = false;
 
 			if (this.pageChanged != null) {
 				this.pageChanged(this, this.clickArgs);
 			}
 
-			if (!this.clickArgs.b) {
+			if (!this.clickArgs.Handled) {
 				Uri uri;
 
 				// Only absolute URIs that are neither file paths nor UNC paths are passed to the

@@ -1,7 +1,7 @@
 namespace VelneNo.Editor
 {
 	/// <summary>
-	/// Handler shape carrying dh as its argument.
+	/// Handler shape carrying LinkClickedEventArgs as its argument.
 	/// </summary>
-	internal delegate void PageChangedHandler(object sender, dh e);
+	internal delegate void PageChangedHandler(object sender, LinkClickedEventArgs e);
 }
