@@ -111,15 +111,15 @@ namespace VelneNo.Editor {
         ViewChangedHandler printListener;
 
         /// <summary>
-        /// Handlers share one args object, so the last value set in args.a wins; with no handler or
+        /// Handlers share one args object, so the last value set in args.Editor wins; with no handler or
         /// no value, a new ChartModel is used.
         /// </summary>
         public ChartModel ShowPageSetup() {
             if ( this.printListener != null ) {
-                dm args = new dm();
+                PrintRequestEventArgs args = new PrintRequestEventArgs();
                 this.printListener.Invoke( this, args );
-                if ( args.a != null )
-                    return args.a;
+                if ( args.Editor != null )
+                    return args.Editor;
             }
 
             return new ChartModel();

@@ -1,7 +1,7 @@
 namespace VelneNo.Editor
 {
 	/// <summary>
-	/// Handler shape carrying dm as its argument.
+	/// Handler shape carrying PrintRequestEventArgs as its argument.
 	/// </summary>
-	internal delegate void ViewChangedHandler(object sender, dm e);
+	internal delegate void ViewChangedHandler(object sender, PrintRequestEventArgs e);
 }
