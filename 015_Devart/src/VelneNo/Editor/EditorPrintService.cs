@@ -323,9 +323,9 @@ namespace VelneNo.Editor {
 
         public void SetFooterFormat( ScrollFlags value ) { this.footerFormat = value; }
 
-        public object CreateState() { return new ei( this ); }
+        public object CreateState() { return new PrintJobMemento( this ); }
 
-        public void RestoreState( object state ) { ( (ei)state ).a( this ); }
+        public void RestoreState( object state ) { ( (PrintJobMemento)state ).Apply( this ); }
 
         public void AddPrintListener( ViewChangedHandler handler ) { this.printListener += handler; }
         public void RemovePrintListener( ViewChangedHandler handler ) { this.printListener -= handler; }

@@ -1,22 +1,22 @@
 namespace VelneNo.Editor
 {
-	/// <summary>The saved header and footer formats of a print job, put back with a.</summary>
-	internal class ei
+	/// <summary>The saved header and footer formats of a print job, put back with Apply.</summary>
+	internal class PrintJobMemento
 	{
 		public ScrollFlags HeaderFormat;
 		public ScrollFlags FooterFormat;
 
-		public ei()
+		public PrintJobMemento()
 		{
 		}
 
-		public ei(IPrintJob source)
+		public PrintJobMemento(IPrintJob source)
 		{
 			HeaderFormat = source.HeaderFormat();
 			FooterFormat = source.FooterFormat();
 		}
 
-		public void a(IPrintJob target)
+		public void Apply(IPrintJob target)
 		{
 			target.SetHeaderFormat(HeaderFormat);
 			target.SetFooterFormat(FooterFormat);
