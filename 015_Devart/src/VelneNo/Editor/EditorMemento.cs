@@ -19,7 +19,7 @@ namespace VelneNo.Editor {
 		private bool readOnly;
 		private bool overwriteMode;
 		private SearchOptions tabMode;
-		private ey[] items;
+		private Bookmark[] items;
 		private RangeStyle[] ranges;
 		private ChangeFlags undoPolicy;
 		private int undoLimit;
@@ -39,7 +39,7 @@ namespace VelneNo.Editor {
 		public EditorMemento() {
 			this.editOptions = EditorDefaults.ViewModeFlagsValue;
 			this.tabMode = EditorDefaults.MarkerStyleFlagsValue;
-			this.items = new ey[0];
+			this.items = new Bookmark[0];
 			this.ranges = new RangeStyle[0];
 			this.undoPolicy = EditorDefaults.PrintOptionFlagsValue;
 			this.openBrackets = new char[0];
@@ -184,18 +184,18 @@ namespace VelneNo.Editor {
 		/// Builds a snapshot array with one entry per item in the editor's collection. Items that
 		/// do not carry the three strings get null for all of them.
 		/// </summary>
-		public ey[] Items() {
+		public Bookmark[] Items() {
 			if (this.owner != null) {
-				ey[] result = new ey[this.owner.CursorColumn().Count];
+				Bookmark[] result = new Bookmark[this.owner.CursorColumn().Count];
 
 				for (int i = 0; i < this.owner.CursorColumn().Count; i++) {
 					IViewportInfo item = this.owner.CursorColumn().ItemAt(i);
 
 					if (item is IStringSettings) {
-						result[i] = new ey(item.ViewportWidth(), item.ViewportHeight(), item.ViewportScroll(), ((IStringSettings) item).Title(), ((IStringSettings) item).Subtitle(), ((IStringSettings) item).Footer());
+						result[i] = new Bookmark(item.ViewportWidth(), item.ViewportHeight(), item.ViewportScroll(), ((IStringSettings) item).Title(), ((IStringSettings) item).Subtitle(), ((IStringSettings) item).Footer());
 					}
 					else {
-						result[i] = new ey(item.ViewportWidth(), item.ViewportHeight(), item.ViewportScroll(), (string) null, (string) null, (string) null);
+						result[i] = new Bookmark(item.ViewportWidth(), item.ViewportHeight(), item.ViewportScroll(), (string) null, (string) null, (string) null);
 					}
 				}
 
@@ -211,7 +211,7 @@ namespace VelneNo.Editor {
 		/// are all null is recreated as a plain TokenPosition, which matches how such items were
 		/// read back in Items().
 		/// </summary>
-		public void Items(ey[] value) {
+		public void Items(Bookmark[] value) {
 			this.items = value;
 
 			if (this.owner != null) {
@@ -221,7 +221,7 @@ namespace VelneNo.Editor {
 				// entries of that kind.
 				foreach (IStringSettings item in value) {
 					if (item.Title() != null || item.Subtitle() != null || item.Footer() != null) {
-						this.owner.CursorColumn().Add(new ey(((IViewportInfo) item).ViewportWidth(), ((IViewportInfo) item).ViewportHeight(), ((IViewportInfo) item).ViewportScroll(), item.Title(), item.Subtitle(), item.Footer()));
+						this.owner.CursorColumn().Add(new Bookmark(((IViewportInfo) item).ViewportWidth(), ((IViewportInfo) item).ViewportHeight(), ((IViewportInfo) item).ViewportScroll(), item.Title(), item.Subtitle(), item.Footer()));
 					}
 					else {
 						this.owner.CursorColumn().Add(new TokenPosition(((IViewportInfo) item).ViewportWidth(), ((IViewportInfo) item).ViewportHeight(), ((IViewportInfo) item).ViewportScroll()));

@@ -209,7 +209,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             {
                 this.SetCapacity(A_1);
             }
-            this.SetItem(new ey(A_0.Y, A_0.X, A_1, A_2, A_3, A_4));
+            this.SetItem(new Bookmark(A_0.Y, A_0.X, A_1, A_2, A_3, A_4));
             ((IBufferView) this.owner).SetBufferRange(A_0.Y, A_0.Y);
             ITextDocument doc = this.owner;
             ((IBufferView) doc).SetBufferSource(doc.BufferSource() | PaintFlags.Flag8);

@@ -4,13 +4,13 @@ namespace VelneNo.Editor
 	/// A bookmark: its position (row, column, bookmark index as the offset) with a name, a
 	/// description and the file it belongs to.
 	/// </summary>
-	internal class ey : TokenPosition, IStringSettings
+	internal class Bookmark : TokenPosition, IStringSettings
 	{
 		private string title;
 		private string subtitle;
 		private string footer;
 
-		public ey(int row, int column, int offset, string title, string subtitle, string footer) : base(row, column, offset)
+		public Bookmark(int row, int column, int offset, string title, string subtitle, string footer) : base(row, column, offset)
 		{
 			this.title = title;
 			this.subtitle = subtitle;
