@@ -159,7 +159,7 @@ namespace VelneNo.Editor
 			selection = value;
 		}
 
-		public void SetBookmarks(a5 value)
+		public void SetBookmarks(IGutter value)
 		{
 			gutter = value;
 			Invalidate();

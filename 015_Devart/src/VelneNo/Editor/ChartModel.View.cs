@@ -69,7 +69,7 @@ namespace VelneNo.Editor
 				int gutterWidth = GutterWidth();
 				if (gutterWidth > 0)
 				{
-					gutter.a(painter, new Rectangle(0, client.Top, gutterWidth, client.Height), scrolling.get_SelectionStart());
+					gutter.DrawGutter(painter, new Rectangle(0, client.Top, gutterWidth, client.Height), scrolling.get_SelectionStart());
 				}
 				Rectangle text = new Rectangle(gutterWidth, client.Top, Math.Max(client.Width - gutterWidth, 0), client.Height);
 				painter.IntersectClipRect(text.Left, text.Top, text.Width, text.Height);

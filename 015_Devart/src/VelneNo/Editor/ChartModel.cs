@@ -19,7 +19,7 @@ namespace VelneNo.Editor
 		private IHighlightLayout outlining;
 		private IScrollableText scrolling;
 		private IPageGrid pages;
-		private a5 gutter;
+		private IGutter gutter;
 		private IDrawingSurface margin;
 		private IPanelState lineSeparator;
 		private IPaintSettings braces;
@@ -112,7 +112,7 @@ namespace VelneNo.Editor
 			return pages;
 		}
 
-		public a5 Gutter()
+		public IGutter Gutter()
 		{
 			return gutter;
 		}

@@ -178,12 +178,12 @@ namespace VelneNo.Editor {
             this.printView.Font = view.Font;
             ( (ChartModel)(object)this.printView ).UpdateFontMetrics();
             ( (IGridState)this.printView ).set_IsDirty( !( ( this.printJob.HeaderFormat() & ScrollFlags.Flag3 ) == 0 ) );
-            this.printView.Gutter().a( view.Gutter() );
-            this.printView.Gutter().a( false );
-            this.printView.Gutter().a( ( this.printJob.HeaderFormat() & ScrollFlags.Flag1 ) == 0 ? RenderFlags.None : RenderFlags.Flag1 );
-            this.printView.Gutter().d( this.printView.BackColor );
+            this.printView.Gutter().CopyFrom( view.Gutter() );
+            this.printView.Gutter().SetShowLineNumbers( false );
+            this.printView.Gutter().SetOptions( ( this.printJob.HeaderFormat() & ScrollFlags.Flag1 ) == 0 ? RenderFlags.None : RenderFlags.Flag1 );
+            this.printView.Gutter().SetHighlightColor( this.printView.BackColor );
             if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().IsEmptySelection() )
-                this.printView.Gutter().b( this.printView.Gutter().af() + view.Selection().CommandBounds().Top );
+                this.printView.Gutter().SetStartLine( this.printView.Gutter().GetStartLine() + view.Selection().CommandBounds().Top );
             this.printView.Margin().IsVisible = false;
 
             ( (ISelectionProvider)this.printView.Braces()).SetSelectionFlags( TextFlags.None );
@@ -193,7 +193,7 @@ namespace VelneNo.Editor {
 
             if ( !( ( this.printJob.HeaderFormat() & ScrollFlags.Flag5 ) != 0 ) ) {
                 ( (IRenderHost)this.printView ).SetRenderEnabled( true );
-                this.printView.Gutter().c( this.printView.ForeColor );
+                this.printView.Gutter().SetNumberColor( this.printView.ForeColor );
             }
 
             this.printView.Scrolling().set_SelectionStart( 0 );

@@ -11,7 +11,7 @@ using System.Windows.Forms;
 using System.Text.RegularExpressions;
 using System.Resources;
 
-internal class GutterControl : a5
+internal class GutterControl : IGutter
 {
 	private Brush				backBrush;
 	private Pen					borderPen;
@@ -1279,50 +1279,50 @@ internal class GutterControl : a5
 		return view != null && view.IsViewFocused();
 	}
 
-	public void CopyFrom(a5 A_0)
+	public void CopyFrom(IGutter A_0)
 	{
 		// Batches all the setters so the copy causes a single redraw in EndUpdate, instead of one
 		// per property.
 		BeginUpdate();
 		try
 		{
-			padding			= A_0.y();
+			padding			= A_0.GetPadding();
 
 			// Only a solid brush's color is copied. The brush object itself is kept.
-			if (A_0.z() is SolidBrush) ((SolidBrush)backBrush).Color = ((SolidBrush)A_0.z()).Color;
+			if (A_0.GetBackBrush() is SolidBrush) ((SolidBrush)backBrush).Color = ((SolidBrush)A_0.GetBackBrush()).Color;
 
-			GetBorderPen().Color	= A_0.aa().Color;
-			GetBorderPen().Width	= A_0.aa().Width;
+			GetBorderPen().Color	= A_0.GetBorderPen().Color;
+			GetBorderPen().Width	= A_0.GetBorderPen().Width;
 
-			SetShowLineNumbers(A_0.ad());
-			SetStartLine(A_0.af());
-			SetLeftMarginWidth(A_0.ag());
-			SetRightMarginWidth(A_0.ah());
-			SetSeparatorColor(A_0.ai());
-			SetNumberColor(A_0.aj());
-			SetLineNumberAlignment(A_0.ak());
+			SetShowLineNumbers(A_0.GetShowLineNumbers());
+			SetStartLine(A_0.GetStartLine());
+			SetLeftMarginWidth(A_0.GetLeftMarginWidth());
+			SetRightMarginWidth(A_0.GetRightMarginWidth());
+			SetSeparatorColor(A_0.GetSeparatorColor());
+			SetNumberColor(A_0.GetNumberColor());
+			SetLineNumberAlignment(A_0.GetLineNumberAlignment());
 
-			SetMarkerBorderColor(A_0.ax());
-			SetMarkerFillColor(A_0.ay());
-			SetLineNumberFormat(A_0.az());
-			SetMarkerWidth(A_0.aw());
+			SetMarkerBorderColor(A_0.GetMarkerBorderColor());
+			SetMarkerFillColor(A_0.GetMarkerFillColor());
+			SetLineNumberFormat(A_0.GetLineNumberFormat());
+			SetMarkerWidth(A_0.GetMarkerWidth());
 
-			SetInnerLeftPadding(A_0.al());
-			SetInnerRightPadding(A_0.am());
-			SetOptions(A_0.an());
+			SetInnerLeftPadding(A_0.GetInnerLeftPadding());
+			SetInnerRightPadding(A_0.GetInnerRightPadding());
+			SetOptions(A_0.GetOptions());
 
-			SetDefaultImageIndex(A_0.ap());
-			SetMarkerImageIndex(A_0.aq());
+			SetDefaultImageIndex(A_0.GetDefaultImageIndex());
+			SetMarkerImageIndex(A_0.GetMarkerImageIndex());
 
 			// Without its own list, the default list takes on the source's image stream. Otherwise
 			// the source's list object is used directly.
 			if (images == null)
 			{
-				GetImages().ImageStream = A_0.ao().ImageStream;
+				GetImages().ImageStream = A_0.GetImages().ImageStream;
 			}
 			else
 			{
-				SetImages(A_0.ao());
+				SetImages(A_0.GetImages());
 			}
 		}
 		finally
@@ -1477,7 +1477,7 @@ internal class GutterControl : a5
 		}
 	}
 
-	void a5.a(VelneNo.Common.IGraphicsContext A_0, System.Drawing.Rectangle A_1, int A_2)
+	void IGutter.DrawGutter(VelneNo.Common.IGraphicsContext A_0, System.Drawing.Rectangle A_1, int A_2)
 	{	
 		DrawGutter(A_0, A_1, A_2);
 	}
@@ -1487,7 +1487,7 @@ internal class GutterControl : a5
 		SetPadding(EditorDefaults.SmallIconSize);
 	}
 
-	void a5.t()
+	void IGutter.ResetPadding()
 	{	
 		ResetPadding();
 	}
@@ -1497,7 +1497,7 @@ internal class GutterControl : a5
 		SetMarkerWidth(EditorDefaults.DefaultPanelWidth);
 	}
 
-	void a5.u()
+	void IGutter.ResetMarkerWidth()
 	{	
 		ResetMarkerWidth();
 	}
@@ -1507,7 +1507,7 @@ internal class GutterControl : a5
 		SetMarkerBorderColor(EditorDefaults.PanelTextColor);
 	}
 
-	void a5.v()
+	void IGutter.ResetMarkerBorderColor()
 	{	
 		ResetMarkerBorderColor();
 	}
@@ -1517,7 +1517,7 @@ internal class GutterControl : a5
 		SetMarkerFillColor(EditorDefaults.PanelColor);
 	}
 
-	void a5.w()
+	void IGutter.ResetMarkerFillColor()
 	{	
 		ResetMarkerFillColor();
 	}
@@ -1527,7 +1527,7 @@ internal class GutterControl : a5
 		SetLineNumberFormat(EditorDefaults.CharsCountToken);
 	}
 
-	void a5.x()
+	void IGutter.ResetLineNumberFormat()
 	{	
 		ResetLineNumberFormat();
 	}
@@ -1537,7 +1537,7 @@ internal class GutterControl : a5
 		SetBackColor(EditorDefaults.ControlFaceColor);
 	}
 
-	void a5.a()
+	void IGutter.ResetBackColor()
 	{	
 		ResetBackColor();
 	}
@@ -1547,7 +1547,7 @@ internal class GutterControl : a5
 		SetBorderColor(EditorDefaults.DisabledTextColor);
 	}
 
-	void a5.b()
+	void IGutter.ResetBorderColor()
 	{	
 		ResetBorderColor();
 	}
@@ -1557,7 +1557,7 @@ internal class GutterControl : a5
 		SetSeparatorColor(EditorDefaults.KeywordColor);
 	}
 
-	void a5.g()
+	void IGutter.ResetSeparatorColor()
 	{	
 		ResetSeparatorColor();
 	}
@@ -1567,7 +1567,7 @@ internal class GutterControl : a5
 		SetNumberColor(EditorDefaults.BackgroundColor);
 	}
 
-	void a5.h()
+	void IGutter.ResetNumberColor()
 	{	
 		ResetNumberColor();
 	}
@@ -1577,7 +1577,7 @@ internal class GutterControl : a5
 		SetFoldLineColor(EditorDefaults.WarningHighlightColor);
 	}
 
-	void a5.r()
+	void IGutter.ResetFoldLineColor()
 	{	
 		ResetFoldLineColor();
 	}
@@ -1587,7 +1587,7 @@ internal class GutterControl : a5
 		SetFoldBackgroundColor(EditorDefaults.AddedTextColor);
 	}
 
-	void a5.s()
+	void IGutter.ResetFoldBackgroundColor()
 	{	
 		ResetFoldBackgroundColor();
 	}
@@ -1597,7 +1597,7 @@ internal class GutterControl : a5
 		SetShowLineNumbers(true);
 	}
 
-	void a5.c()
+	void IGutter.ResetShowLineNumbers()
 	{	
 		ResetShowLineNumbers();
 	}
@@ -1607,7 +1607,7 @@ internal class GutterControl : a5
 		SetStartLine(EditorDefaults.SingleStep);
 	}
 
-	void a5.d()
+	void IGutter.ResetStartLine()
 	{	
 		ResetStartLine();
 	}
@@ -1617,7 +1617,7 @@ internal class GutterControl : a5
 		SetLeftMarginWidth(EditorDefaults.TabMultiplier);
 	}
 
-	void a5.e()
+	void IGutter.ResetLeftMarginWidth()
 	{	
 		ResetLeftMarginWidth();
 	}
@@ -1627,7 +1627,7 @@ internal class GutterControl : a5
 		SetRightMarginWidth(EditorDefaults.TabMultiplier);
 	}
 
-	void a5.f()
+	void IGutter.ResetRightMarginWidth()
 	{	
 		ResetRightMarginWidth();
 	}
@@ -1637,7 +1637,7 @@ internal class GutterControl : a5
 		SetLineNumberAlignment(System.Drawing.StringAlignment.Near);
 	}
 
-	void a5.i()
+	void IGutter.ResetLineNumberAlignment()
 	{	
 		ResetLineNumberAlignment();
 	}
@@ -1647,7 +1647,7 @@ internal class GutterControl : a5
 		SetInnerLeftPadding(EditorDefaults.MinVisibleLines);
 	}
 
-	void a5.j()
+	void IGutter.ResetInnerLeftPadding()
 	{	
 		ResetInnerLeftPadding();
 	}
@@ -1657,7 +1657,7 @@ internal class GutterControl : a5
 		SetInnerRightPadding(EditorDefaults.MinVisibleLines);
 	}
 
-	void a5.k()
+	void IGutter.ResetInnerRightPadding()
 	{	
 		ResetInnerRightPadding();
 	}
@@ -1667,7 +1667,7 @@ internal class GutterControl : a5
 		SetOptions(EditorDefaults.ExpandFlagsValue);
 	}
 
-	void a5.l()
+	void IGutter.ResetOptions()
 	{	
 		ResetOptions();
 	}
@@ -1677,7 +1677,7 @@ internal class GutterControl : a5
 		SetDefaultImageIndex(EditorDefaults.HoverDelay);
 	}
 
-	void a5.m()
+	void IGutter.ResetDefaultImageIndex()
 	{	
 		ResetDefaultImageIndex();
 	}
@@ -1687,7 +1687,7 @@ internal class GutterControl : a5
 		SetMarkerImageIndex(EditorDefaults.EnterKeyCode);
 	}
 
-	void a5.n()
+	void IGutter.ResetMarkerImageIndex()
 	{	
 		ResetMarkerImageIndex();
 	}
@@ -1697,7 +1697,7 @@ internal class GutterControl : a5
 		SetHighlightCurrentLine(false);
 	}
 
-	void a5.o()
+	void IGutter.DisableHighlightCurrentLine()
 	{	
 		DisableHighlightCurrentLine();
 	}
@@ -1707,7 +1707,7 @@ internal class GutterControl : a5
 		SetHighlightColor(EditorDefaults.ErrorColor);
 	}
 
-	void a5.p()
+	void IGutter.ResetHighlightColor()
 	{	
 		ResetHighlightColor();
 	}
@@ -1717,7 +1717,7 @@ internal class GutterControl : a5
 		SetDrawsBackground(true);
 	}
 
-	void a5.q()
+	void IGutter.EnableDrawsBackground()
 	{	
 		EnableDrawsBackground();
 	}
@@ -1850,7 +1850,7 @@ internal class GutterControl : a5
 		return r;
 	}
 
-	Rectangle a5.ae()
+	Rectangle IGutter.GetTextBounds()
 	{	
 		return GetTextBounds();
 	}
@@ -1861,7 +1861,7 @@ internal class GutterControl : a5
 		return padding;
 	}
 
-	int a5.y()
+	int IGutter.GetPadding()
 	{	
 		return GetPadding();
 	}
@@ -1881,7 +1881,7 @@ internal class GutterControl : a5
 		}
 	}
 
-	void a5.a(int A_0)
+	void IGutter.SetPadding(int A_0)
 	{	
 		SetPadding(A_0);
 	}
@@ -1892,7 +1892,7 @@ internal class GutterControl : a5
 		return backBrush;
 	}
 
-	Brush a5.z()
+	Brush IGutter.GetBackBrush()
 	{	
 		return GetBackBrush();
 	}
@@ -1913,7 +1913,7 @@ internal class GutterControl : a5
 		return (backBrush is SolidBrush ? ((SolidBrush)backBrush).Color : EditorDefaults.ControlFaceColor);
 	}
 
-	Color a5.ab()
+	Color IGutter.GetBackColor()
 	{	
 		return GetBackColor();
 	}
@@ -1938,7 +1938,7 @@ internal class GutterControl : a5
 		return borderPen;
 	}
 
-	Pen a5.aa()
+	Pen IGutter.GetBorderPen()
 	{	
 		return GetBorderPen();
 	}
@@ -1959,7 +1959,7 @@ internal class GutterControl : a5
 		return borderPen.Color;
 	}
 
-	Color a5.ac()
+	Color IGutter.GetBorderColor()
 	{	
 		return GetBorderColor();
 	}
@@ -1980,7 +1980,7 @@ internal class GutterControl : a5
 		return showLineNumbers;
 	}
 
-	bool a5.ad()
+	bool IGutter.GetShowLineNumbers()
 	{	
 		return GetShowLineNumbers();
 	}
@@ -2001,7 +2001,7 @@ internal class GutterControl : a5
 		}
 	}
 
-	void a5.a(bool A_0)
+	void IGutter.SetShowLineNumbers(bool A_0)
 	{	
 		SetShowLineNumbers(A_0);
 	}
@@ -2012,7 +2012,7 @@ internal class GutterControl : a5
 		return startLine;
 	}
 
-	int a5.af()
+	int IGutter.GetStartLine()
 	{	
 		return GetStartLine();
 	}
@@ -2030,7 +2030,7 @@ internal class GutterControl : a5
 		}
 	}
 
-	void a5.b(int A_0)
+	void IGutter.SetStartLine(int A_0)
 	{	
 		SetStartLine(A_0);
 	}
@@ -2041,7 +2041,7 @@ internal class GutterControl : a5
 		return leftMarginWidth;
 	}
 
-	int a5.ag()
+	int IGutter.GetLeftMarginWidth()
 	{	
 		return GetLeftMarginWidth();
 	}
@@ -2058,7 +2058,7 @@ internal class GutterControl : a5
 		}
 	}
 
-	void a5.c(int A_0)
+	void IGutter.SetLeftMarginWidth(int A_0)
 	{	
 		SetLeftMarginWidth(A_0);
 	}
@@ -2069,7 +2069,7 @@ internal class GutterControl : a5
 		return rightMarginWidth;
 	}
 
-	int a5.ah()
+	int IGutter.GetRightMarginWidth()
 	{	
 		return GetRightMarginWidth();
 	}
@@ -2084,7 +2084,7 @@ internal class GutterControl : a5
 		}
 	}
 
-	void a5.d(int A_0)
+	void IGutter.SetRightMarginWidth(int A_0)
 	{	
 		SetRightMarginWidth(A_0);
 	}
@@ -2095,7 +2095,7 @@ internal class GutterControl : a5
 		return separatorColor;
 	}
 
-	Color a5.ai()
+	Color IGutter.GetSeparatorColor()
 	{	
 		return GetSeparatorColor();
 	}
@@ -2117,7 +2117,7 @@ internal class GutterControl : a5
 		return numberColor;
 	}
 
-	Color a5.aj()
+	Color IGutter.GetNumberColor()
 	{	
 		return GetNumberColor();
 	}
@@ -2138,7 +2138,7 @@ internal class GutterControl : a5
 		return lineNumberAlignment;
 	}
 
-	StringAlignment a5.ak()
+	StringAlignment IGutter.GetLineNumberAlignment()
 	{
 		return GetLineNumberAlignment();
 	}
@@ -2159,7 +2159,7 @@ internal class GutterControl : a5
 		return innerLeftPadding;
 	}
 
-	int a5.al()
+	int IGutter.GetInnerLeftPadding()
 	{
 		return GetInnerLeftPadding();
 	}
@@ -2174,7 +2174,7 @@ internal class GutterControl : a5
 		}
 	}
 
-	void a5.e(int A_0)
+	void IGutter.SetInnerLeftPadding(int A_0)
 	{	
 		SetInnerLeftPadding(A_0);
 	}
@@ -2185,7 +2185,7 @@ internal class GutterControl : a5
 		return innerRightPadding;
 	}
 
-	int a5.am()
+	int IGutter.GetInnerRightPadding()
 	{
 		return GetInnerRightPadding();
 	}
@@ -2200,7 +2200,7 @@ internal class GutterControl : a5
 		}
 	}
 
-	void a5.f(int A_0)
+	void IGutter.SetInnerRightPadding(int A_0)
 	{	
 		SetInnerRightPadding(A_0);
 	}
@@ -2211,7 +2211,7 @@ internal class GutterControl : a5
 		return options;
 	}
 
-	RenderFlags a5.an()
+	RenderFlags IGutter.GetOptions()
 	{
 		return GetOptions();
 	}
@@ -2239,7 +2239,7 @@ internal class GutterControl : a5
 		return images;
 	}
 
-	ImageList a5.ao()
+	ImageList IGutter.GetImages()
 	{	
 		return GetImages();
 	}
@@ -2260,7 +2260,7 @@ internal class GutterControl : a5
 		return defaultImageIndex;
 	}
 
-	int a5.ap()
+	int IGutter.GetDefaultImageIndex()
 	{	
 		return GetDefaultImageIndex();
 	}
@@ -2275,7 +2275,7 @@ internal class GutterControl : a5
 		}
 	}
 
-	void a5.g(int A_0)
+	void IGutter.SetDefaultImageIndex(int A_0)
 	{	
 		SetDefaultImageIndex(A_0);
 	}
@@ -2286,7 +2286,7 @@ internal class GutterControl : a5
 		return markerImageIndex;
 	}
 
-	int a5.aq()
+	int IGutter.GetMarkerImageIndex()
 	{	
 		return GetMarkerImageIndex();
 	}
@@ -2301,7 +2301,7 @@ internal class GutterControl : a5
 		}
 	}
 
-	void a5.h(int A_0)
+	void IGutter.SetMarkerImageIndex(int A_0)
 	{	
 		SetMarkerImageIndex(A_0);
 	}
@@ -2312,7 +2312,7 @@ internal class GutterControl : a5
 		return highlightCurrentLine;
 	}
 
-	bool a5.ar()
+	bool IGutter.IsHighlightCurrentLine()
 	{	
 		return IsHighlightCurrentLine();
 	}
@@ -2330,7 +2330,7 @@ internal class GutterControl : a5
 		}
 	}
 
-	void a5.b(bool A_0)
+	void IGutter.SetHighlightCurrentLine(bool A_0)
 	{	
 		SetHighlightCurrentLine(A_0);
 	}
@@ -2341,7 +2341,7 @@ internal class GutterControl : a5
 		return drawsBackground;
 	}
 
-	bool a5.at()
+	bool IGutter.GetDrawsBackground()
 	{	
 		return GetDrawsBackground();
 	}
@@ -2353,7 +2353,7 @@ internal class GutterControl : a5
 		drawsBackground = A_0;
 	}
 
-	void a5.c(bool A_0)
+	void IGutter.SetDrawsBackground(bool A_0)
 	{	
 		SetDrawsBackground(A_0);
 	}
@@ -2364,7 +2364,7 @@ internal class GutterControl : a5
 		return highlightColor;
 	}
 
-	Color a5.@as()
+	Color IGutter.GetHighlightColor()
 	{	
 		return GetHighlightColor();
 	}
@@ -2388,7 +2388,7 @@ internal class GutterControl : a5
 		return foldLineColor;
 	}
 
-	Color a5.au()
+	Color IGutter.GetFoldLineColor()
 	{	
 		return GetFoldLineColor();
 	}
@@ -2409,7 +2409,7 @@ internal class GutterControl : a5
 		return foldBackgroundColor;
 	}
 
-	Color a5.av()
+	Color IGutter.GetFoldBackgroundColor()
 	{	
 		return GetFoldBackgroundColor();
 	}
@@ -2430,7 +2430,7 @@ internal class GutterControl : a5
 		return markerWidth;
 	}
 
-	int a5.aw()
+	int IGutter.GetMarkerWidth()
 	{	
 		return GetMarkerWidth();
 	}
@@ -2449,7 +2449,7 @@ internal class GutterControl : a5
 		}
 	}
 
-	void a5.i(int A_0)
+	void IGutter.SetMarkerWidth(int A_0)
 	{	
 		SetMarkerWidth(A_0);
 	}
@@ -2460,7 +2460,7 @@ internal class GutterControl : a5
 		return markerBorderColor;
 	}
 
-	Color a5.ax()
+	Color IGutter.GetMarkerBorderColor()
 	{	
 		return GetMarkerBorderColor();
 	}
@@ -2484,7 +2484,7 @@ internal class GutterControl : a5
 		return markerFillColor;
 	}
 
-	Color a5.ay()
+	Color IGutter.GetMarkerFillColor()
 	{	
 		return GetMarkerFillColor();
 	}
@@ -2508,7 +2508,7 @@ internal class GutterControl : a5
 		return lineNumberFormat;
 	}
 
-	string a5.az()
+	string IGutter.GetLineNumberFormat()
 	{	
 		return GetLineNumberFormat();
 	}
@@ -2579,43 +2579,43 @@ internal class GutterControl : a5
 	{
 		lineNumberFormatting		-= A_0;
 	}
-	// The setters the view, the print job and the settings dialog call through a5.
-	void a5.a(a5 A_0)
+	// The setters the view, the print job and the settings dialog call through IGutter.
+	void IGutter.CopyFrom(IGutter A_0)
 	{
 		CopyFrom(A_0);
 	}
 
-	void a5.a(RenderFlags A_0)
+	void IGutter.SetOptions(RenderFlags A_0)
 	{
 		SetOptions(A_0);
 	}
 
-	void a5.a(Color A_0)
+	void IGutter.SetBackColor(Color A_0)
 	{
 		SetBackColor(A_0);
 	}
 
-	void a5.b(Color A_0)
+	void IGutter.SetBorderColor(Color A_0)
 	{
 		SetBorderColor(A_0);
 	}
 
-	void a5.c(Color A_0)
+	void IGutter.SetNumberColor(Color A_0)
 	{
 		SetNumberColor(A_0);
 	}
 
-	void a5.d(Color A_0)
+	void IGutter.SetHighlightColor(Color A_0)
 	{
 		SetHighlightColor(A_0);
 	}
 
-	void a5.f(Color A_0)
+	void IGutter.SetMarkerFillColor(Color A_0)
 	{
 		SetMarkerFillColor(A_0);
 	}
 
-	void a5.g(Color A_0)
+	void IGutter.SetMarkerBorderColor(Color A_0)
 	{
 		SetMarkerBorderColor(A_0);
 	}

@@ -281,7 +281,7 @@ namespace VelneNo.Editor {
 		void SetDocumentHost(ITextDocument value);
 		void SetOptions(IDocumentNodes value);
 		void SetCommandSink(ICommandSink value);
-		void SetBookmarks(a5 value);
+		void SetBookmarks(IGutter value);
 		void SetGutter(IDrawingSurface value);
 		void SetRuler(ISeriesList value);
 		void SetPrintJob(IPrintJob value);
@@ -326,7 +326,7 @@ namespace VelneNo.Editor {
 		IHighlightLayout Outlining();
 		IScrollableText Scrolling();
 		IPageGrid Pages();
-		a5 Gutter();
+		IGutter Gutter();
 		IDrawingSurface Margin();
 		IPanelState LineSeparator();
 		IPaintSettings Braces();

@@ -1025,7 +1025,7 @@ namespace VelneNo.Editor
 		private ICommandSink _Selection;
 		private SeriesList _LexStyles;
 		private IPanelState _LineSeparator;
-		private a5 _Gutter;
+		private IGutter _Gutter;
 		private IPaintSettings _Braces;
 		private IHighlightLayout _Outlining;
 		private IFindHost _Spelling;

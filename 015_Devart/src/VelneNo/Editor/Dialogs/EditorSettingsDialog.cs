@@ -185,9 +185,9 @@ namespace VelneNo.Editor.Dialogs
 		/// </summary>
 		public void AddProvider(ChartModel editor)
 		{
-			this.Breakpoints(editor.Gutter().an());
+			this.Breakpoints(editor.Gutter().GetOptions());
 			this.Margins(editor.LineSeparator().PrintOptions);
-			this.TabSize(editor.Gutter().y());
+			this.TabSize(editor.Gutter().GetPadding());
 			this.AutoIndent(((IStatusBar)editor.HyperText()).IsStatusVisible());
 			this.IndentSize(editor.IndentSize());
 			this.Style(editor.ViewOptions());
@@ -195,7 +195,7 @@ namespace VelneNo.Editor.Dialogs
 			this.Ruler(editor.Outlining().LayoutGrid());
 			this.ScrollBars(editor.Scrolling().get_ScrollBars());
 			this.Bookmarks(editor.Selection().CommandBinding());
-			this.WordWrap(editor.Gutter().ad());
+			this.WordWrap(editor.Gutter().GetShowLineNumbers());
 			this.ShowLineNumbers(editor.ShowLineNumbers());
 			this.Keywords(editor.Source().DocumentEncoding().Indexes());
 			this.ShowWhitespace(editor.Source().DocumentEncoding().IsDirty());
@@ -223,12 +223,12 @@ namespace VelneNo.Editor.Dialogs
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName) != null)
 			{
-				this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName).ForeColor = editor.Gutter().ai();
+				this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName).ForeColor = editor.Gutter().GetSeparatorColor();
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName) != null)
 			{
-				this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).BackColor = editor.Gutter().ab();
-				this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).ForeColor = editor.Gutter().ac();
+				this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).BackColor = editor.Gutter().GetBackColor();
+				this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).ForeColor = editor.Gutter().GetBorderColor();
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
 			{
@@ -236,11 +236,11 @@ namespace VelneNo.Editor.Dialogs
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
 			{
-				this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName).ForeColor = editor.Gutter().au();
+				this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName).ForeColor = editor.Gutter().GetFoldLineColor();
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
 			{
-				this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName).ForeColor = editor.Gutter().av();
+				this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName).ForeColor = editor.Gutter().GetFoldBackgroundColor();
 			}
 			if (this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName) != null)
 			{
@@ -279,14 +279,14 @@ namespace VelneNo.Editor.Dialogs
 				((ILayoutModel)editor.Outlining()).SetLayoutValid(this.ShowEndOfLine());
 				((ILayoutModel)editor.Outlining()).SetLayoutGrid(this.AutoIndent());
 				editor.Font = this.Bookmarks();
-				editor.Gutter().a(this.ShowLineNumbers());
+				editor.Gutter().SetOptions(this.ShowLineNumbers());
 				editor.LineSeparator().PrintOptions = this.WordWrap();
-				editor.Gutter().a(this.Comments());
+				editor.Gutter().SetPadding(this.Comments());
 				editor.SetIndentSize(this.Regions());
 				editor.SetViewOptions(this.Breakpoints());
 				editor.Scrolling().set_ScrollBars(this.Margins());
 				editor.Selection().SetCommandBinding(this.ExportSettings());
-				editor.Gutter().a(this.ShowWhitespace());
+				editor.Gutter().SetShowLineNumbers(this.ShowWhitespace());
 				editor.SetShowLineNumbers(this.HighlightLine());
 				((IIndexState)editor.Source().DocumentEncoding()).Indexes(this.Margins2());
 				((IIndexState)editor.Source().DocumentEncoding()).IsDirty(this.TabSize());
@@ -308,16 +308,16 @@ namespace VelneNo.Editor.Dialogs
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName) != null)
 				{
-					editor.Gutter().c(this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName).ForeColor);
+					editor.Gutter().SetNumberColor(this.document.GetBlock().GetStyle(LocalizedStrings.LineNumbersInternalName).ForeColor);
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName) != null)
 				{
-					editor.Gutter().d(this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName).BackColor);
+					editor.Gutter().SetHighlightColor(this.document.GetBlock().GetStyle(LocalizedStrings.WindowColorInternalName).BackColor);
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName) != null)
 				{
-					editor.Gutter().a(this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).BackColor);
-					editor.Gutter().b(this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).ForeColor);
+					editor.Gutter().SetBackColor(this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).BackColor);
+					editor.Gutter().SetBorderColor(this.document.GetBlock().GetStyle(LocalizedStrings.GutterPenColorInternalName).ForeColor);
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.WhiteSpaceInternalName) != null)
 				{
@@ -325,11 +325,11 @@ namespace VelneNo.Editor.Dialogs
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName) != null)
 				{
-					editor.Gutter().f(this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName).ForeColor);
+					editor.Gutter().SetMarkerFillColor(this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorChangedInternalName).ForeColor);
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName) != null)
 				{
-					editor.Gutter().g(this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName).ForeColor);
+					editor.Gutter().SetMarkerBorderColor(this.document.GetBlock().GetStyle(LocalizedStrings.LineModificatorSavedInternalName).ForeColor);
 				}
 				if (this.document.GetBlock().GetStyle(LocalizedStrings.LineSeparatorInternalName) != null)
 				{
