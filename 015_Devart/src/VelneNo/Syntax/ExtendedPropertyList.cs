@@ -1,28 +1,28 @@
 namespace VelneNo.Syntax
 {
     /// <summary>
-    /// Holds ExtendedProperty objects exposed through a2; both add methods create fresh instances.
+    /// Holds ExtendedProperty objects exposed through IExtendedProperty; both add methods create fresh instances.
     /// </summary>
     [System.Reflection.DefaultMemberAttribute("Item")]
     internal class ExtendedPropertyList : System.Collections.ArrayList, VelneNo.Syntax.IEntryList
     {
-        public VelneNo.Syntax.a2 Entries()
+        public VelneNo.Syntax.IExtendedProperty Entries()
         {
-            VelneNo.Syntax.a2 property = new VelneNo.Syntax.ExtendedProperty();
+            VelneNo.Syntax.IExtendedProperty property = new VelneNo.Syntax.ExtendedProperty();
             base.Add(property);
             return property;
         }
         
-        public VelneNo.Syntax.a2 EntryAt(System.Int32 index)
+        public VelneNo.Syntax.IExtendedProperty EntryAt(System.Int32 index)
         {
-            VelneNo.Syntax.a2 property = new VelneNo.Syntax.ExtendedProperty();
+            VelneNo.Syntax.IExtendedProperty property = new VelneNo.Syntax.ExtendedProperty();
             base.Insert(index, property);
             return property;
         }
         
-        public VelneNo.Syntax.a2 Indexer(int index)
+        public VelneNo.Syntax.IExtendedProperty Indexer(int index)
         {
-            return ((VelneNo.Syntax.a2)(base[index]));
+            return ((VelneNo.Syntax.IExtendedProperty)(base[index]));
         }
     }
 }

@@ -189,12 +189,12 @@ internal interface ITagSetList : IList, ICollection, IEnumerable
 [DefaultMember("Item")]
 internal interface IEntryList : IList, ICollection, IEnumerable
 {
-  a2 Entries();
+  IExtendedProperty Entries();
 
-  a2 EntryAt(int index);
+  IExtendedProperty EntryAt(int index);
 
   [SpecialName]
-  a2 Indexer(int index);
+  IExtendedProperty Indexer(int index);
 }
 
 [DefaultMember("Item")]

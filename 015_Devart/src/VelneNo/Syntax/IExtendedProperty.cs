@@ -3,7 +3,7 @@ namespace VelneNo.Syntax
 	/// <summary>
 	/// An entry of an IEntryList: a tag set (ExtendedProperty).
 	/// </summary>
-	internal interface a2 : ITagSet
+	internal interface IExtendedProperty : ITagSet
 	{
 	}
 }
