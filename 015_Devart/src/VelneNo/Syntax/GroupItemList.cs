@@ -44,12 +44,12 @@ namespace VelneNo.Syntax
         /// Supplies the selected block's children on expand and marks it expandable only when it
         /// has some.
         /// </summary>
-        public override void OnNodeExpanding(object object0, b6 rectangle1)
+        public override void OnNodeExpanding(object object0, NodeExpandingEventArgs rectangle1)
         {
-            if (rectangle1.a && SelectedIndex() >= 0 && SelectedIndex() < Count)
+            if (rectangle1.Expanding && SelectedIndex() >= 0 && SelectedIndex() < Count)
             {
-                rectangle1.e=Indexer(SelectedIndex()).Next();
-                rectangle1.c=rectangle1.e.Count > 0;
+                rectangle1.Children=Indexer(SelectedIndex()).Next();
+                rectangle1.CanExpand=rectangle1.Children.Count > 0;
             }
             base.OnNodeExpanding(object0, rectangle1);
         }

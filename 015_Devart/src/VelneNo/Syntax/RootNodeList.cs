@@ -38,15 +38,15 @@ namespace VelneNo.Syntax
         /// When expanding the selected entry and it is a block, supplies that block's children and
         /// marks it expandable only if there are any.
         /// </summary>
-        public override void OnNodeExpanding(object object0, b6 rectangle1)
+        public override void OnNodeExpanding(object object0, NodeExpandingEventArgs rectangle1)
         {
-            if (rectangle1.a && SelectedIndex() >= 0 && SelectedIndex() < Count)
+            if (rectangle1.Expanding && SelectedIndex() >= 0 && SelectedIndex() < Count)
             {
                 object interface0=this[SelectedIndex()];
                 if (interface0 is ISyntaxBlock)
                 {
-                    rectangle1.e=((ISyntaxBlock)interface0).Next();
-                    rectangle1.c=rectangle1.e.Count > 0;
+                    rectangle1.Children=((ISyntaxBlock)interface0).Next();
+                    rectangle1.CanExpand=rectangle1.Children.Count > 0;
                 }
             }
             base.OnNodeExpanding(object0, rectangle1);

@@ -33,7 +33,7 @@ namespace VelneNo.Syntax
         }
 
         #region Events
-        public virtual void OnNodeExpanding(object number0, b6 rectangle1)
+        public virtual void OnNodeExpanding(object number0, NodeExpandingEventArgs rectangle1)
         {
             if (nodeExpanding != null)
             {
