@@ -49,8 +49,8 @@ namespace VelneNo.Common
 		{
 			if (this.IsFixedWidth())
 			{
-				// For a fixed-width entry every character reports the Ascent value.
-				return this.Ascent;
+				// For a fixed-width entry every character reports the AverageCharWidth value.
+				return this.AverageCharWidth;
 			}
 			// Characters up to 255 index the prefilled table directly; anything above goes through
 			// the lazy table below.

@@ -47,14 +47,14 @@ namespace VelneNo.Common
 			if (this.currentEntry != null)
 			{
 				// NeedsRefresh starts from the current entry's IsProportional and is cleared as
-				// soon as any cached variant has a different Ascent.
+				// soon as any cached variant has a different AverageCharWidth.
 				this.needsRefresh = this.currentEntry.IsProportional;
-				int ascent = this.currentEntry.Ascent;
+				int averageCharWidth = this.currentEntry.AverageCharWidth;
 				IDictionaryEnumerator enumerator = this.entries.GetEnumerator();
 				enumerator.Reset();
 				while (enumerator.MoveNext())
 				{
-					if (this.needsRefresh && ((SelectedFont)enumerator.Value).Ascent != ascent)
+					if (this.needsRefresh && ((SelectedFont)enumerator.Value).AverageCharWidth != averageCharWidth)
 					{
 						this.needsRefresh = false;
 					}

@@ -46,9 +46,9 @@ namespace VelneNo.Common
                 return int.MaxValue;
             if (count <= 0)
                 return 0;
-            // In fixed-pitch mode Ascent is used as the width of every cell.
+            // In fixed-pitch mode AverageCharWidth is used as the width of every cell.
             if (this.IsFixedPitch())
-                return count * font.Ascent;
+                return count * font.AverageCharWidth;
             return count * ((CharWidthEntry) font).GetCharWidth(ch);
         }
 
@@ -64,7 +64,7 @@ namespace VelneNo.Common
             if (width > 0)
             {
                 if (this.IsFixedPitch())
-                    charWidth = font.Ascent;
+                    charWidth = font.AverageCharWidth;
                 else
                     charWidth = ((CharWidthEntry) font).GetCharWidth(ch);
                 if (charWidth > 0)
@@ -94,7 +94,7 @@ namespace VelneNo.Common
             if (count == -1)
                 count = text.Length - start;
             if (this.IsFixedPitch())
-                return count * font.Ascent;
+                return count * font.AverageCharWidth;
             int width = 0;
             // Adds up the cached widths one character at a time; start and count must stay inside
             // the text or the indexer throws.
@@ -119,7 +119,7 @@ namespace VelneNo.Common
             }
             if (this.IsFixedPitch())
             {
-                int charWidth = font.Ascent;
+                int charWidth = font.AverageCharWidth;
                 // A zero character width would divide by zero, so every character is taken to fit.
                 if (charWidth == 0)
                     fitCount = count;

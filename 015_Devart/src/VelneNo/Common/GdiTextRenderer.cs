@@ -401,14 +401,14 @@ namespace VelneNo.Common
 		}
 
 		/// <summary>
-		/// The average character width of the current font (the entry's Ascent holds the metric's
-		/// average width); 0 when no font entry exists yet.
+		/// The average character width of the current font (the entry's AverageCharWidth); 0
+		/// when no font entry exists yet.
 		/// </summary>
 		public int CharWidth
 		{
 			get
 			{
-				return this.CurrentFontEntry == null ? 0 : this.CurrentFontEntry.Ascent;
+				return this.CurrentFontEntry == null ? 0 : this.CurrentFontEntry.AverageCharWidth;
 			}
 		}
 

@@ -57,7 +57,7 @@ namespace VelneNo.Common
             }
         }
 
-        public int Ascent
+        public int AverageCharWidth
         {
             get
             {
