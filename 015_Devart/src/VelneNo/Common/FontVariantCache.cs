@@ -46,9 +46,9 @@ namespace VelneNo.Common
 			this.maxGlyphHeight = 0;
 			if (this.currentEntry != null)
 			{
-				// NeedsRefresh starts from the current entry's IsProportional and is cleared as
+				// NeedsRefresh starts from the current entry's IsFixedPitch and is cleared as
 				// soon as any cached variant has a different AverageCharWidth.
-				this.needsRefresh = this.currentEntry.IsProportional;
+				this.needsRefresh = this.currentEntry.IsFixedPitch;
 				int averageCharWidth = this.currentEntry.AverageCharWidth;
 				IDictionaryEnumerator enumerator = this.entries.GetEnumerator();
 				enumerator.Reset();

@@ -9,7 +9,7 @@ namespace VelneNo.Common
 
         private GdiNative.TextMetric metrics;
 
-        private bool isProportional;
+        private bool isFixedPitch;
 
         protected IntPtr deviceContext;
 
@@ -26,8 +26,8 @@ namespace VelneNo.Common
             this.deviceContext = deviceContext;
             GdiNative.SelectObject(deviceContext, this.handle);
             GdiNative.GetTextMetrics(deviceContext, ref this.metrics);
-            // The low bit of the pitch flags is tested; a clear bit is taken as proportional.
-            isProportional = (this.metrics.s & 1) == 0;
+            // The low bit of the pitch flags is tested; a clear bit means fixed pitch.
+            isFixedPitch = (this.metrics.s & 1) == 0;
         }
 
         /// <summary>
@@ -73,11 +73,11 @@ namespace VelneNo.Common
             }
         }
 
-        public bool IsProportional
+        public bool IsFixedPitch
         {
             get
             {
-                return isProportional;
+                return isFixedPitch;
             }
         }
     }
