@@ -14,7 +14,7 @@ namespace VelneNo.Common
 
 		private SelectedFont currentEntry;
 
-		private bool needsRefresh;
+		private bool isFixedPitch;
 
 		private int maxGlyphHeight;
 
@@ -35,35 +35,35 @@ namespace VelneNo.Common
 		}
 
 		/// <summary>
-		/// Recomputes NeedsRefresh and MaxGlyphHeight over all cached variants. It returns true
+		/// Recomputes IsFixedPitch and MaxGlyphHeight over all cached variants. It returns true
 		/// when either value moved, though GetEntry ignores that result.
 		/// </summary>
 		private bool UpdateMetrics()
 		{
-			bool oldNeedsRefresh = this.needsRefresh;
+			bool oldIsFixedPitch = this.isFixedPitch;
 			int oldMaxGlyphHeight = this.maxGlyphHeight;
-			this.needsRefresh = false;
+			this.isFixedPitch = false;
 			this.maxGlyphHeight = 0;
 			if (this.currentEntry != null)
 			{
-				// NeedsRefresh starts from the current entry's IsFixedPitch and is cleared as
+				// IsFixedPitch starts from the current entry's IsFixedPitch and is cleared as
 				// soon as any cached variant has a different AverageCharWidth.
-				this.needsRefresh = this.currentEntry.IsFixedPitch;
+				this.isFixedPitch = this.currentEntry.IsFixedPitch;
 				int averageCharWidth = this.currentEntry.AverageCharWidth;
 				IDictionaryEnumerator enumerator = this.entries.GetEnumerator();
 				enumerator.Reset();
 				while (enumerator.MoveNext())
 				{
-					if (this.needsRefresh && ((SelectedFont)enumerator.Value).AverageCharWidth != averageCharWidth)
+					if (this.isFixedPitch && ((SelectedFont)enumerator.Value).AverageCharWidth != averageCharWidth)
 					{
-						this.needsRefresh = false;
+						this.isFixedPitch = false;
 					}
 					// MaxGlyphHeight is the largest Height across every cached variant, not only
 					// the current one.
 					this.maxGlyphHeight = System.Math.Max(this.maxGlyphHeight, ((SelectedFont)enumerator.Value).Height);
 				}
 			}
-			return (oldNeedsRefresh != this.needsRefresh ? true : oldMaxGlyphHeight != this.maxGlyphHeight);
+			return (oldIsFixedPitch != this.isFixedPitch ? true : oldMaxGlyphHeight != this.maxGlyphHeight);
 		}
 
 		protected virtual SelectedFont CreateEntry(Font font)
@@ -113,11 +113,11 @@ namespace VelneNo.Common
 			}
 		}
 
-		public bool NeedsRefresh
+		public bool IsFixedPitch
 		{
 			get
 			{
-				return this.needsRefresh;
+				return this.isFixedPitch;
 			}
 		}
 

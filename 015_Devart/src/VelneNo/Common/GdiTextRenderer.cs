@@ -379,11 +379,11 @@ namespace VelneNo.Common
 			}
 		}
 
-		public bool FontVariantChanged
+		public bool IsFontFixedPitch
 		{
 			get
 			{
-				return this.fontCache.NeedsRefresh;
+				return this.fontCache.IsFixedPitch;
 			}
 		}
 
@@ -416,7 +416,7 @@ namespace VelneNo.Common
 		{
 			get
 			{
-				// Like FontVariantChanged, this needs a font cache to exist and has no null guard.
+				// Like IsFontFixedPitch, this needs a font cache to exist and has no null guard.
 				return this.fontCache.MaxGlyphHeight;
 			}
 		}
