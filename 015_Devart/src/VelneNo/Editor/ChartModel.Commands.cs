@@ -1638,14 +1638,14 @@ namespace VelneNo.Editor
 			closed = (EventHandler)Delegate.Remove(closed, handler);
 		}
 
-		public void AddViewListener(CellChangedHandler handler)
+		public void AddViewListener(LayoutChangeEventHandler handler)
 		{
-			viewListener = (CellChangedHandler)Delegate.Combine(viewListener, handler);
+			viewListener = (LayoutChangeEventHandler)Delegate.Combine(viewListener, handler);
 		}
 
-		public void RemoveViewListener(CellChangedHandler handler)
+		public void RemoveViewListener(LayoutChangeEventHandler handler)
 		{
-			viewListener = (CellChangedHandler)Delegate.Remove(viewListener, handler);
+			viewListener = (LayoutChangeEventHandler)Delegate.Remove(viewListener, handler);
 		}
 
 		public void AddViewChanged(EventHandler handler)

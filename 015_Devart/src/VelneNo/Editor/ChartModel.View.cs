@@ -53,7 +53,7 @@ namespace VelneNo.Editor
 		private EventHandler loaded;
 		private EventHandler closed;
 		private EventHandler viewChanged;
-		private CellChangedHandler viewListener;
+		private LayoutChangeEventHandler viewListener;
 		private SelectionChangedHandler selectionChanged;
 		private TokenChangedHandler tokenChanged;
 

@@ -312,8 +312,8 @@ namespace VelneNo.Editor {
 		void SetViewModified(bool value);
 		Color ForegroundColor();
 		void SetForegroundColor(Color value);
-		void AddViewListener(CellChangedHandler handler);
-		void RemoveViewListener(CellChangedHandler handler);
+		void AddViewListener(LayoutChangeEventHandler handler);
+		void RemoveViewListener(LayoutChangeEventHandler handler);
 		void AddViewChanged(EventHandler handler);
 		void RemoveViewChanged(EventHandler handler);
 		void AddViewPaint(PaintEventHandler handler);

@@ -3,5 +3,5 @@ namespace VelneNo.Editor
 	/// <summary>
 	/// Handler shape carrying LayoutChangeEventArgs as its argument.
 	/// </summary>
-	internal delegate void CellChangedHandler(object sender, LayoutChangeEventArgs e);
+	internal delegate void LayoutChangeEventHandler(object sender, LayoutChangeEventArgs e);
 }
