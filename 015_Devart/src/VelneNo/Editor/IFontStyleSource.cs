@@ -25,7 +25,7 @@ namespace VelneNo.Editor {
 		private bool autoOpen = true;
 		private LinkClickedEventArgs clickArgs;
 		private IEditorView view;
-		private PageChangedHandler pageChanged;
+		private LinkClickedEventHandler pageChanged;
 		private Color linkColor = EditorDefaults.LinkColor;
 		private FontStyle linkFontStyle = EditorDefaults.UnderlineStyle;
 
@@ -271,12 +271,12 @@ namespace VelneNo.Editor {
 		/// each other.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.Synchronized)]
-		public void AddPageChanged(PageChangedHandler handler) {
+		public void AddPageChanged(LinkClickedEventHandler handler) {
 			this.pageChanged += handler;
 		}
 
 		[MethodImpl(MethodImplOptions.Synchronized)]
-		public void RemovePageChanged(PageChangedHandler handler) {
+		public void RemovePageChanged(LinkClickedEventHandler handler) {
 			this.pageChanged -= handler;
 		}
 		

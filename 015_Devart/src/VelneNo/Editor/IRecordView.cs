@@ -32,8 +32,8 @@ namespace VelneNo.Editor
 		/// <summary>
 		/// Handlers added here must be removed with the same delegate through RemovePageChanged.
 		/// </summary>
-		void AddPageChanged(PageChangedHandler handler);
+		void AddPageChanged(LinkClickedEventHandler handler);
 
-		void RemovePageChanged(PageChangedHandler handler);
+		void RemovePageChanged(LinkClickedEventHandler handler);
 	}
 }

@@ -3,5 +3,5 @@ namespace VelneNo.Editor
 	/// <summary>
 	/// Handler shape carrying LinkClickedEventArgs as its argument.
 	/// </summary>
-	internal delegate void PageChangedHandler(object sender, LinkClickedEventArgs e);
+	internal delegate void LinkClickedEventHandler(object sender, LinkClickedEventArgs e);
 }
