@@ -108,7 +108,7 @@ namespace VelneNo.Editor {
         }
 
 
-        ViewChangedHandler printListener;
+        PrintRequestEventHandler printListener;
 
         /// <summary>
         /// Handlers share one args object, so the last value set in args.Editor wins; with no handler or
@@ -327,8 +327,8 @@ namespace VelneNo.Editor {
 
         public void RestoreState( object state ) { ( (PrintJobMemento)state ).Apply( this ); }
 
-        public void AddPrintListener( ViewChangedHandler handler ) { this.printListener += handler; }
-        public void RemovePrintListener( ViewChangedHandler handler ) { this.printListener -= handler; }
+        public void AddPrintListener( PrintRequestEventHandler handler ) { this.printListener += handler; }
+        public void RemovePrintListener( PrintRequestEventHandler handler ) { this.printListener -= handler; }
         public void AddPrintCompleted( EventHandler handler ) { this.printCompleted += handler; }
         public void RemovePrintCompleted( EventHandler handler ) { this.printCompleted -= handler; }
     }

@@ -110,8 +110,8 @@ namespace VelneNo.Editor {
 		PrintPreviewDialog PrintPreviewView();
 		IModalDialog PrintOptionsPanel();
 		void SetPrintOptionsPanel(IModalDialog value);
-		void AddPrintListener(ViewChangedHandler handler);
-		void RemovePrintListener(ViewChangedHandler handler);
+		void AddPrintListener(PrintRequestEventHandler handler);
+		void RemovePrintListener(PrintRequestEventHandler handler);
 		void AddPrintCompleted(EventHandler handler);
 		void RemovePrintCompleted(EventHandler handler);
 	}

@@ -3,5 +3,5 @@ namespace VelneNo.Editor
 	/// <summary>
 	/// Handler shape carrying PrintRequestEventArgs as its argument.
 	/// </summary>
-	internal delegate void ViewChangedHandler(object sender, PrintRequestEventArgs e);
+	internal delegate void PrintRequestEventHandler(object sender, PrintRequestEventArgs e);
 }
