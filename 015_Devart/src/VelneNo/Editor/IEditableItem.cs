@@ -79,9 +79,9 @@ namespace VelneNo.Editor
 		/// <summary>
 		/// Uses the Syntax namespace handler, not the Editor one with the same name.
 		/// </summary>
-		void AddEventRelay(VelneNo.Syntax.NodeChangedHandler handler);
+		void AddEventRelay(VelneNo.Syntax.NodeExpandingEventHandler handler);
 
-		void RemoveEventRelay(VelneNo.Syntax.NodeChangedHandler handler);
+		void RemoveEventRelay(VelneNo.Syntax.NodeExpandingEventHandler handler);
 
 		void AddTextLookup(NodeEventHandler2 handler);
 

@@ -28,7 +28,7 @@ namespace VelneNo.Editor
 		private Point offset;
 		private bool locked;
 		private int updateCount;
-		private VelneNo.Syntax.NodeChangedHandler relay;
+		private VelneNo.Syntax.NodeExpandingEventHandler relay;
 		private NodeEventHandler2 lookup;
 		private EditorEventHandler closed;
 		/// <summary>
@@ -398,13 +398,13 @@ namespace VelneNo.Editor
 		Point IEditableItem.get_Offset() { return offset; }
 		void IEditableItem.set_Offset(Point value) { offset = value; }
 
-		void IEditableItem.AddEventRelay(VelneNo.Syntax.NodeChangedHandler handler)
+		void IEditableItem.AddEventRelay(VelneNo.Syntax.NodeExpandingEventHandler handler)
 		{
 			relay += handler;
 			if (owner != null) owner.SubscribeAdded(handler);
 		}
 
-		void IEditableItem.RemoveEventRelay(VelneNo.Syntax.NodeChangedHandler handler)
+		void IEditableItem.RemoveEventRelay(VelneNo.Syntax.NodeExpandingEventHandler handler)
 		{
 			relay -= handler;
 			if (owner != null) owner.UnsubscribeAdded(handler);

@@ -384,11 +384,11 @@ internal interface ISyntaxCollection : IList, ICollection, IEnumerable
   /// </summary>
   [MethodImpl(MethodImplOptions.Synchronized)]
   [SpecialName]
-  void SubscribeAdded(NodeChangedHandler handler);
+  void SubscribeAdded(NodeExpandingEventHandler handler);
 
   [MethodImpl(MethodImplOptions.Synchronized)]
   [SpecialName]
-  void UnsubscribeAdded(NodeChangedHandler handler);
+  void UnsubscribeAdded(NodeExpandingEventHandler handler);
 
   [MethodImpl(MethodImplOptions.Synchronized)]
   [SpecialName]

@@ -15,7 +15,7 @@ namespace VelneNo.Syntax
         private bool allowEdit;
         private bool isSorted;
         private string caption;
-        private NodeChangedHandler nodeExpanding;
+        private NodeExpandingEventHandler nodeExpanding;
         private NodeEventHandler2 selectionChanged;
 
         /// <summary>
@@ -485,12 +485,12 @@ namespace VelneNo.Syntax
 		/// The Added pair maps to the nodeExpanding event, and the Removed pair below maps to
 		/// selectionChanged.
 		/// </summary>
-		public void SubscribeAdded(NodeChangedHandler handler0)
+		public void SubscribeAdded(NodeExpandingEventHandler handler0)
 		{
 			nodeExpanding+=handler0;
 		}
 
-		public void UnsubscribeAdded(NodeChangedHandler handler0)
+		public void UnsubscribeAdded(NodeExpandingEventHandler handler0)
 		{
 			nodeExpanding-=handler0;
 		}

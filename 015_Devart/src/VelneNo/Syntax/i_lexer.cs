@@ -85,7 +85,7 @@ namespace VelneNo.Syntax
     }
 
     internal delegate void NodeEventHandler2(object sender, ChangeEventArgs e);
-    internal delegate void NodeChangedHandler(object sender, NodeExpandingEventArgs e);
+    internal delegate void NodeExpandingEventHandler(object sender, NodeExpandingEventArgs e);
 
     internal enum ScanState
     {
