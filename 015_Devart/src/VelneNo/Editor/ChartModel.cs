@@ -52,7 +52,7 @@ namespace VelneNo.Editor
 			lineSeparator = new LineHighlight(this);
 			whiteSpace = new WhiteSpaceSettings(this);
 			braces = new BracketPaintSettings(this);
-			hyperText = new IFontStyleSource(this);
+			hyperText = new HyperTextSettings(this);
 			spelling = new FindHighlightSettings(this);
 			keyBindings = new IUndoHost(this);
 			lexStyles = new SeriesList(this);

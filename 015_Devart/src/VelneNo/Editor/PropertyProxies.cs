@@ -393,7 +393,7 @@ namespace VelneNo.Editor
         /// Keeps a font style and a color string while no source is attached. Once a source is
         /// attached, the properties read from and write through to it.
         /// </summary>
-        IFontStyleSource source;
+        HyperTextSettings source;
 
         // Type
         private FontStyle style = EditorDefaults.UnderlineStyle;
@@ -403,7 +403,7 @@ namespace VelneNo.Editor
         {
         }
 
-        public FontStyleProxy( IFontStyleSource source ) : this()
+        public FontStyleProxy( HyperTextSettings source ) : this()
         {
             this.source = source;
         }
@@ -426,7 +426,7 @@ namespace VelneNo.Editor
         /// <summary>
         /// The source is stored before the setters run, so the cached values reach it.
         /// </summary>
-        public virtual void Attach( IFontStyleSource source )
+        public virtual void Attach( HyperTextSettings source )
         {
             this.source = source;
             

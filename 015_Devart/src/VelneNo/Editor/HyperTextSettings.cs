@@ -18,7 +18,7 @@ namespace VelneNo.Editor {
 	/// <summary>
 	/// Контейнер для хранения и передачи настроек внешних ссылок.
 	/// </summary>
-	internal class IFontStyleSource : IRecordView, IStatusBar {
+	internal class HyperTextSettings : IRecordView, IStatusBar {
 		/// <summary>
 		/// autoOpen starts true. The link color and font style start at their defaults.
 		/// </summary>
@@ -29,12 +29,12 @@ namespace VelneNo.Editor {
 		private Color linkColor = EditorDefaults.LinkColor;
 		private FontStyle linkFontStyle = EditorDefaults.UnderlineStyle;
 
-		public IFontStyleSource() {
+		public HyperTextSettings() {
 			// A single argument object is created once and reused for every click.
 			this.clickArgs = new LinkClickedEventArgs("", false);
 		}
 
-		public IFontStyleSource(IEditorView view) : this() {
+		public HyperTextSettings(IEditorView view) : this() {
 			this.view = view;
 		}
 
