@@ -54,7 +54,7 @@ namespace VelneNo.Editor
 			braces = new BracketPaintSettings(this);
 			hyperText = new HyperTextSettings(this);
 			spelling = new FindHighlightSettings(this);
-			keyBindings = new IUndoHost(this);
+			keyBindings = new KeyBindingMap(this);
 			lexStyles = new SeriesList(this);
 			pages = new PageGrid(this);
 			printing = new EditorPrintService(this);

@@ -662,7 +662,7 @@ namespace VelneNo.Editor
 
 		private EditorCommands Commands()
 		{
-			return ((IUndoHost)this.view.KeyBindings()).Commands;
+			return ((KeyBindingMap)this.view.KeyBindings()).Commands;
 		}
 
 		private int IndentWidth(int level)

@@ -202,9 +202,9 @@ namespace VelneNo.Editor.Dialogs
 			this.SetShowTabs(editor.ShowIndentGuides());
 			this.ShowEndOfLine(editor.WhiteSpace().IsEnabled());
 			this.Theme(editor.Pages().Alignment());
-			this.Comments(((IUndoHost)editor.KeyBindings()).Commands.GetCommandNames());
-			this.Regions(((IUndoHost)editor.KeyBindings()).fKeyHandlers);
-			this.Tag((IUndoHost)editor.KeyBindings());
+			this.Comments(((KeyBindingMap)editor.KeyBindings()).Commands.GetCommandNames());
+			this.Regions(((KeyBindingMap)editor.KeyBindings()).fKeyHandlers);
+			this.Tag((KeyBindingMap)editor.KeyBindings());
 			this.BaseFont(editor.Font);
 			// Each named style is looked up again on every use; a null result means the scheme has
 			// no such style and the editor value is not copied.
@@ -816,15 +816,15 @@ namespace VelneNo.Editor.Dialogs
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public IUndoHost Tag()
+		public KeyBindingMap Tag()
 		{
-			return this.undoHost;
+			return this.keyBindings;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void Tag(IUndoHost value)
+		public void Tag(KeyBindingMap value)
 		{
-			this.undoHost = value;
+			this.keyBindings = value;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -870,6 +870,6 @@ namespace VelneNo.Editor.Dialogs
 		internal PrintFlags printFlags;
 		internal EditFlags editFlags;
 		internal AlignMode alignMode;
-		internal IUndoHost undoHost;
+		internal KeyBindingMap keyBindings;
 	}
 }

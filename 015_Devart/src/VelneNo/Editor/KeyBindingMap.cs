@@ -3,13 +3,13 @@ using System.Windows.Forms;
 
 namespace VelneNo.Editor
 {
-    internal class IUndoHost : IKeyBindings
+    internal class KeyBindingMap : IKeyBindings
     {
         private Hashtable fmaps;
         private EditorCommands fClassifier;
         private ChartModel fActionManager;
 
-        public IUndoHost(ChartModel aActionManager)
+        public KeyBindingMap(ChartModel aActionManager)
         {
             fActionManager = aActionManager;
             fClassifier = new EditorCommands(aActionManager);
