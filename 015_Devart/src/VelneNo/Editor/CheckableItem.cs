@@ -6,18 +6,18 @@ namespace VelneNo.Editor
 {
 	internal partial class CheckableItem : LabeledRegion
 	{
-		private IHighlightHost host;
+		private OutliningMarkers host;
 
 		/// <summary>
 		/// The host may be null; the item still works but sends no change notice and always shows
 		/// its label.
 		/// </summary>
-		public CheckableItem(IHighlightHost host, Point start, Point end, int level, string text) : base(start, end, level, text)
+		public CheckableItem(OutliningMarkers host, Point start, Point end, int level, string text) : base(start, end, level, text)
 		{
 			this.host = host;
 		}
 
-		public CheckableItem(IHighlightHost host, Point start, Point end, int level, string text, bool enabled) : base(start, end, level, text, enabled)
+		public CheckableItem(OutliningMarkers host, Point start, Point end, int level, string text, bool enabled) : base(start, end, level, text, enabled)
 		{
 			this.host = host;
 		}
@@ -40,7 +40,7 @@ namespace VelneNo.Editor
 				base.Start(value);
 				if (this.host != null)
 				{
-					this.host.a(this, true);
+					this.host.OnMarkerToggled(this, true);
 				}
 			}
 		}
@@ -52,7 +52,7 @@ namespace VelneNo.Editor
 		[System.Runtime.CompilerServices.SpecialName]
 		public override string Prefix()
 		{
-			if (this.host != null && (this.host.c().LayoutGrid() & EditFlags.Flag3) == 0)
+			if (this.host != null && (this.host.Buffer().LayoutGrid() & EditFlags.Flag3) == 0)
 			{
 				return string.Empty;
 			}

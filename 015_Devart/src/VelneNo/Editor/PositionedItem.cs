@@ -13,7 +13,7 @@ namespace VelneNo.Editor
 		/// The two indexes are only stored here; the host, range, level and text go to the base
 		/// class.
 		/// </summary>
-		public PositionedItem(IHighlightHost host, Point start, Point end, int firstIndex, int secondIndex, int level, string text) : base(host, start, end, level, text)
+		public PositionedItem(OutliningMarkers host, Point start, Point end, int firstIndex, int secondIndex, int level, string text) : base(host, start, end, level, text)
 		{
 			this.firstIndex = firstIndex;
 			this.secondIndex = secondIndex;

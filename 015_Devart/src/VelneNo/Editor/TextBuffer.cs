@@ -274,7 +274,7 @@ namespace VelneNo.Editor
 
         private int enumeratorIndex = -1;
         private bool markersEnabled;
-        private IHighlightHost markers;
+        private OutliningMarkers markers;
         private CollapsedRangeList wrapBreaks;
         private bool wordWrap;
         private bool wrapAtMargin;
@@ -309,7 +309,7 @@ namespace VelneNo.Editor
         public TextBuffer(IEditorView owner, IDocumentNodes lines)
         {
             this.owner = owner;
-            markers = new IHighlightHost(this);
+            markers = new OutliningMarkers(this);
             wrapBreaks = new CollapsedRangeList(this);
             this.lineMarkers = new ArrayList();
 
@@ -359,7 +359,7 @@ namespace VelneNo.Editor
         {
             // Visible rows are real lines plus one per wrap break minus the rows hidden by
             // collapsed markers.
-            return lines.Count + wrapBreaks.Count - markers.e();
+            return lines.Count + wrapBreaks.Count - markers.HiddenLineCount();
         }
 
         int IDocumentView.GetCount()
@@ -605,7 +605,7 @@ namespace VelneNo.Editor
 
         public bool MoveLayoutTo(Point position)
         {
-            return markers.a(position);
+            return markers.IsHidden(position);
         }
 
         bool ILayoutModel.IsPointInLayout(Point position)
@@ -615,7 +615,7 @@ namespace VelneNo.Editor
 
         public bool GetWidths(int line)
         {
-            return markers.a(line);
+            return markers.IsLineHidden(line);
         }
 
         bool ILayoutModel.IsIndexEditable(int line)
@@ -878,7 +878,7 @@ namespace VelneNo.Editor
                     if (validate)
                     {
                         if (enable)
-                            enable = markers.b(((Extent)bookmark).a()) == null;
+                            enable = markers.HidingMarker(((Extent)bookmark).a()) == null;
                         else
                         {
                             Extent otherMark = markers.GetExactSegment(((Extent)bookmark).a());
@@ -999,7 +999,7 @@ namespace VelneNo.Editor
             if (!markersEnabled)
                 return 0;
 
-            return markers.d().Count;
+            return markers.CollapsedMarkers().Count;
         }
 
         public int LayoutHeight()
@@ -1104,8 +1104,8 @@ namespace VelneNo.Editor
             {
                 // With markers on, the start moves to the first line of any collapsed region and
                 // the break index is taken in marker-adjusted lines.
-                markers.a(ref i_start);
-                i_rec = markers.c(i_start);
+                markers.MoveToVisibleLine(ref i_start);
+                i_rec = markers.LineToRow(i_start);
             }
 
             int maxRow = 0;
@@ -1195,8 +1195,8 @@ namespace VelneNo.Editor
             if (markersEnabled)
             {
                 // Breaks are keyed by marker-adjusted lines, so the range is converted first.
-                first = markers.c(first);
-                last = markers.c(last);
+                first = markers.LineToRow(first);
+                last = markers.LineToRow(last);
             }
             wrapBreaks.RemoveRange(first, last);
         }
@@ -1939,14 +1939,14 @@ namespace VelneNo.Editor
             if (markersEnabled)
             {
                 // Moves to the first real line of the collapsed region containing this line.
-                markers.a(ref line);
+                markers.MoveToVisibleLine(ref line);
 
                 if (this.TryGetLineText(line, ref s, ref tokens, withTokens, false))
                 {
                     int lineLength = s.Length;
 
                     // search prev marker[s] on physical line
-                    markers.a(line, lineMarkers);
+                    markers.CollapsedMarkersAt(line, lineMarkers);
                     // Walks markers from last to first so replacements later in the line do not
                     // shift earlier offsets.
                     for (int i = lineMarkers.Count - 1; i >= 0; i--)
@@ -2257,7 +2257,7 @@ namespace VelneNo.Editor
                 }
 
                 if (markersEnabled)
-                    markers.a(ref pointA, false);
+                    markers.ToRealPoint(ref pointA, false);
 
                 // extract visual line
                 this.GetDisplayLine(pointA.Y, ref s, ref tokens, withTokens, true);
@@ -2326,13 +2326,13 @@ namespace VelneNo.Editor
                 short[] tokens = null;
                 // Column to index conversion uses the displayed line, so tabs and marker text
                 // count.
-                this.GetDisplayLine(markersEnabled ? markers.d(pointA.Y) : pointA.Y,
+                this.GetDisplayLine(markersEnabled ? markers.RowToLine(pointA.Y) : pointA.Y,
                     ref s, ref tokens, false, false);
                 pointA.X = ((TextBuffer2)(object)lines).IndexFromColumn(s, pointA.X, logical);
             }
 
             if (markersEnabled)
-                markers.a(ref pointA, atStart);
+                markers.ToRealPoint(ref pointA, atStart);
 
             return pointA;
         }
@@ -2342,7 +2342,7 @@ namespace VelneNo.Editor
             Point pointA = new Point(x, y);
             if (markersEnabled)
             {
-                markers.a(ref pointA);
+                markers.ToVisiblePoint(ref pointA);
             }
 
             if (pointA.X != int.MaxValue)
@@ -2367,7 +2367,7 @@ namespace VelneNo.Editor
         protected internal bool HasNoPendingLines()
         {
             // True once all unhidden lines have been wrapped.
-            return !this.get_IsDirty() || lastCalculatedLine >= lines.Count - markers.e() - 1;
+            return !this.get_IsDirty() || lastCalculatedLine >= lines.Count - markers.HiddenLineCount() - 1;
         }
 
         protected internal void MoveCaretToEnd(bool updateOwner)

@@ -9,30 +9,30 @@ namespace VelneNo.Editor
 	/// The outlining markers of a TextBuffer. A marker whose Start() is false is collapsed: the
 	/// lines after its first one, up to its last, are hidden.
 	/// </summary>
-	internal class IHighlightHost : SegmentTree
+	internal class OutliningMarkers : SegmentTree
 	{
 		private TextBuffer buffer;
 
-		public IHighlightHost(TextBuffer buffer)
+		public OutliningMarkers(TextBuffer buffer)
 		{
 			this.buffer = buffer;
 		}
 
 		/// <summary>The buffer, whose LayoutGrid flags tell how markers are shown.</summary>
-		public TextBuffer c()
+		public TextBuffer Buffer()
 		{
 			return this.buffer;
 		}
 
 		/// <summary>A marker was collapsed or expanded: the buffer lays its rows out again.</summary>
-		public void a(CheckableItem item, bool changed)
+		public void OnMarkerToggled(CheckableItem item, bool changed)
 		{
 			if (changed && this.buffer != null)
 				this.buffer.ResetCalculation();
 		}
 
 		/// <summary>The collapsed markers.</summary>
-		public IList d()
+		public IList CollapsedMarkers()
 		{
 			ArrayList list = new ArrayList();
 			foreach (ITokenInfo token in this)
@@ -45,7 +45,7 @@ namespace VelneNo.Editor
 		private ArrayList HiddenRanges()
 		{
 			ArrayList ranges = new ArrayList();
-			foreach (ITokenInfo token in this.d())
+			foreach (ITokenInfo token in this.CollapsedMarkers())
 			{
 				int from = ((Extent)token).a().Y + 1, to = ((Extent)token).b().Y;
 				if (to < from)
@@ -68,7 +68,7 @@ namespace VelneNo.Editor
 		}
 
 		/// <summary>The number of lines hidden by collapsed markers; nested ones count once.</summary>
-		public int e()
+		public int HiddenLineCount()
 		{
 			int hidden = 0;
 			foreach (Point range in this.HiddenRanges())
@@ -77,7 +77,7 @@ namespace VelneNo.Editor
 		}
 
 		/// <summary>Real line to visible row: the hidden lines above it are taken off.</summary>
-		public int c(int line)
+		public int LineToRow(int line)
 		{
 			int row = line;
 			foreach (Point range in this.HiddenRanges())
@@ -90,7 +90,7 @@ namespace VelneNo.Editor
 		}
 
 		/// <summary>Visible row to real line: the hidden lines up to it are added back.</summary>
-		public int d(int row)
+		public int RowToLine(int row)
 		{
 			int line = row;
 			foreach (Point range in this.HiddenRanges())
@@ -100,57 +100,57 @@ namespace VelneNo.Editor
 		}
 
 		/// <summary>The collapsed marker that hides the position, or null.</summary>
-		public ITokenInfo b(Point position)
+		public ITokenInfo HidingMarker(Point position)
 		{
-			foreach (ITokenInfo token in this.d())
+			foreach (ITokenInfo token in this.CollapsedMarkers())
 				if (this.Hides((Extent)token, position.Y))
 					return token;
 			return null;
 		}
 
 		/// <summary>True when the position lies in the hidden part of a collapsed marker.</summary>
-		public bool a(Point position)
+		public bool IsHidden(Point position)
 		{
-			return this.b(position) != null;
+			return this.HidingMarker(position) != null;
 		}
 
 		/// <summary>True when the line is hidden by a collapsed marker.</summary>
-		public bool a(int line)
+		public bool IsLineHidden(int line)
 		{
-			return this.a(new Point(0, line));
+			return this.IsHidden(new Point(0, line));
 		}
 
 		/// <summary>A hidden line moves up to the first line of the outermost collapsed marker.</summary>
-		public void a(ref int line)
+		public void MoveToVisibleLine(ref int line)
 		{
 			ITokenInfo token;
-			while ((token = this.b(new Point(0, line))) != null)
+			while ((token = this.HidingMarker(new Point(0, line))) != null)
 				line = ((Extent)token).a().Y;
 		}
 
 		/// <summary>Fills the list with the collapsed markers that begin on the line.</summary>
-		public int a(int line, IList list)
+		public int CollapsedMarkersAt(int line, IList list)
 		{
 			list.Clear();
-			foreach (ITokenInfo token in this.d())
+			foreach (ITokenInfo token in this.CollapsedMarkers())
 				if (((Extent)token).a().Y == line)
 					list.Add(token);
 			return list.Count;
 		}
 
 		/// <summary>Real point to visible point; a hidden point goes to its marker's start.</summary>
-		public void a(ref Point point)
+		public void ToVisiblePoint(ref Point point)
 		{
 			ITokenInfo token;
-			while ((token = this.b(point)) != null)
+			while ((token = this.HidingMarker(point)) != null)
 				point = ((Extent)token).a();
-			point.Y = this.c(point.Y);
+			point.Y = this.LineToRow(point.Y);
 		}
 
 		/// <summary>Visible point to real point.</summary>
-		public void a(ref Point point, bool atStart)
+		public void ToRealPoint(ref Point point, bool atStart)
 		{
-			point.Y = this.d(point.Y);
+			point.Y = this.RowToLine(point.Y);
 		}
 
 		private bool Hides(Extent extent, int line)
