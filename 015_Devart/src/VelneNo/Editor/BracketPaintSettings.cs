@@ -197,11 +197,11 @@ namespace VelneNo.Editor {
 		/// defaults. The PaintFontStyle method below does the same for the close brackets.
 		/// </summary>
 		public bool PaintColor() {
-			return ((ChartModel) (object) this.view).IsBraceMatchingEnabled() && !this.CharArraysEqual(this.OpenBrackets(), EditorDefaults.OpenBrackets);
+			return ((ChartModel) this.view).IsBraceMatchingEnabled() && !this.CharArraysEqual(this.OpenBrackets(), EditorDefaults.OpenBrackets);
 		}
 
 		public bool PaintFontStyle() {
-			return ((ChartModel) (object) this.view).IsBraceMatchingEnabled() && !this.CharArraysEqual(this.CloseBrackets(), EditorDefaults.CloseBrackets);
+			return ((ChartModel) this.view).IsBraceMatchingEnabled() && !this.CharArraysEqual(this.CloseBrackets(), EditorDefaults.CloseBrackets);
 		}
 		
 		/// <summary>

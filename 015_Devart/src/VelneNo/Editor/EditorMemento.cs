@@ -239,7 +239,7 @@ namespace VelneNo.Editor {
 				RangeStyle[] result = new RangeStyle[this.owner.CursorLine().Count];
 
 				for (int i = 0; i < this.owner.CursorLine().Count; i++) {
-					result[i] = ((RowCollection) (object) this.owner.CursorLine()).ElementAt(i);
+					result[i] = ((RowCollection) this.owner.CursorLine()).ElementAt(i);
 				}
 
 				return result;
@@ -257,7 +257,7 @@ namespace VelneNo.Editor {
 			this.ranges = value;
 
 			if (this.owner != null) {
-				RowCollection rows = (RowCollection) (object) this.owner.CursorLine();
+				RowCollection rows = (RowCollection) this.owner.CursorLine();
 				rows.Clear();
 
 				foreach (RangeStyle range in value) {
@@ -396,7 +396,7 @@ namespace VelneNo.Editor {
 		public VelneNo.Syntax.ComponentState SyntaxState() {
 			// With no syntax component on the editor, the stored value is returned instead of a
 			// new state.
-			return this.owner == null || this.owner.SelectLine() == null ? this.syntaxState : (VelneNo.Syntax.ComponentState) ((SyntaxComponent) (object) this.owner.SelectLine()).CreateState;
+			return this.owner == null || this.owner.SelectLine() == null ? this.syntaxState : (VelneNo.Syntax.ComponentState) ((SyntaxComponent) this.owner.SelectLine()).CreateState;
 		}
 	
 		/// <summary>
@@ -407,12 +407,12 @@ namespace VelneNo.Editor {
 			this.syntaxState = value;
 
 			if (this.owner != null && this.owner.SelectLine() != null && value != null) {
-				((SyntaxComponent) (object) this.owner.SelectLine()).CreateState = value;
+				((SyntaxComponent) this.owner.SelectLine()).CreateState = value;
 			}
 		}
 		
 		public EditorOptions Options() {
-			return this.owner == null ? this.options : (EditorOptions) ((TextBuffer2) (object) this.owner.MarkSaved()).RowHeight();
+			return this.owner == null ? this.options : (EditorOptions) ((TextBuffer2) this.owner.MarkSaved()).RowHeight();
 		}
 
 		/// <summary>
@@ -422,7 +422,7 @@ namespace VelneNo.Editor {
 			this.options = value;
 
 			if (this.owner != null && value != null) {
-				((TextBuffer2) (object) this.owner.MarkSaved()).RestoreMemento(value);
+				((TextBuffer2) this.owner.MarkSaved()).RestoreMemento(value);
 			}
 		}
 	}

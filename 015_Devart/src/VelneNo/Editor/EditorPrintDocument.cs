@@ -30,7 +30,7 @@ namespace VelneNo.Editor {
         
         int CalculatePageCount( IEditorView view, Rectangle bounds, out int linesPerPage ) {
             view.Bounds = bounds;
-            ( (TextBuffer)(object)view.DisplayLines() ).MoveCaretToEnd( true );
+            ( (TextBuffer)view.DisplayLines() ).MoveCaretToEnd( true );
             int lastLine = view.DisplayLines().GetCount( ) - 1;
             // At least 1, so the division below never divides by zero.
             linesPerPage = Math.Max( view.VisibleLines(), 1 );
@@ -136,7 +136,7 @@ namespace VelneNo.Editor {
                     context.ClearWorldTransform();
                 }
 
-                ( (ChartModel)(object)this.printView ).DrawPage( context,
+                ( (ChartModel)this.printView ).DrawPage( context,
                                                           this.lineOffset,
                                                           new Rectangle( new Point( 0, 0 ), textBounds.Size ),
                                                           marginBounds.Location,
@@ -163,20 +163,20 @@ namespace VelneNo.Editor {
             this.PrinterSettings.MinimumPage = 1;
             this.PrinterSettings.FromPage = Math.Max( this.PrinterSettings.FromPage, 1 );
             this.PrinterSettings.ToPage = Math.Max( this.PrinterSettings.ToPage, 1 );
-            this.printView = ( (EditorPrintService)(object)this.printJob ).ShowPageSetup();
+            this.printView = ( (EditorPrintService)this.printJob ).ShowPageSetup();
 
             // With Flag4 set and bk() false the text is copied; otherwise the print view shares
             // the editor's document host.
             if ( ( this.printJob.HeaderFormat() & ScrollFlags.Flag4 ) != 0 && !view.Selection().IsEmptySelection() ) {
                 ( (IRenderHost)this.printView ).SetRenderMode( view.Lexer() );
-                ( (TextBuffer2)(object)this.printView.Lines() ).SetText( view.Selection().CommandLabel(), view.Source().IsHighlightLanguage( ) ? ( (SelectionController)(object)view.Selection() ).SelectedTextRaw() : null );
+                ( (TextBuffer2)this.printView.Lines() ).SetText( view.Selection().CommandLabel(), view.Source().IsHighlightLanguage( ) ? ( (SelectionController)view.Selection() ).SelectedTextRaw() : null );
             }
             else
                 this.printView.SetDocumentHost( view.Source() );
 
             this.printView.SetViewTheme( TextAlignment.a );
             this.printView.Font = view.Font;
-            ( (ChartModel)(object)this.printView ).UpdateFontMetrics();
+            ( (ChartModel)this.printView ).UpdateFontMetrics();
             ( (IGridState)this.printView ).set_IsDirty( !( ( this.printJob.HeaderFormat() & ScrollFlags.Flag3 ) == 0 ) );
             this.printView.Gutter().CopyFrom( view.Gutter() );
             this.printView.Gutter().SetShowLineNumbers( false );
@@ -203,7 +203,7 @@ namespace VelneNo.Editor {
             if ( updatePageRange )
                 this.PrinterSettings.ToPage = Math.Max( this.CalculatePageCount( this.printView ), 1 );
 
-            ( (EditorPrintService)(object)this.printJob ).ShowPrintPreview();
+            ( (EditorPrintService)this.printJob ).ShowPrintPreview();
         }
     }
 }

@@ -89,7 +89,7 @@ namespace VelneNo.Editor
 			_IscreenPointerY = screenY;
 			if(_IEditor != null)
 			{
-				ChartModel myBox = (ChartModel)(object)_IEditor;
+				ChartModel myBox = (ChartModel)_IEditor;
 				Rectangle rectangle;
 				if(myBox.Pages().Alignment() == AlignMode.Right)
 				{
@@ -205,7 +205,7 @@ namespace VelneNo.Editor
 					}
 				}
 				Point point = _IEditor.ClampViewCoords(screenX, screenY);
-				Point offset = ((ChartModel)(object)_IEditor).ColumnToPoint(
+				Point offset = ((ChartModel)_IEditor).ColumnToPoint(
 					Position, 
 					point.Y, 
 					true);

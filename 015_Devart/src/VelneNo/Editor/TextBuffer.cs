@@ -784,7 +784,7 @@ namespace VelneNo.Editor
         {
             // Runs only for bracket languages; each marker's flag is set from the syntax node at
             // its start.
-            if (((TextEditor)(object)owner.Source()).IsBracketLanguage())
+            if (((TextEditor)owner.Source()).IsBracketLanguage())
             {
                 ISyntaxDocument document = owner.Lexer() as ISyntaxDocument;
 
@@ -882,7 +882,7 @@ namespace VelneNo.Editor
                         else
                         {
                             Extent otherMark = markers.GetExactSegment(((Extent)bookmark).a());
-                            enable = otherMark != null && ((ITokenInfo)(object)otherMark).Start();
+                            enable = otherMark != null && ((ITokenInfo)otherMark).Start();
                         }
                     }
                     // just save attributes, we shouldn't work with markers inside iterator
@@ -1122,7 +1122,7 @@ namespace VelneNo.Editor
                 else
                     pageIndex = 0;
                 if (!wrapAtMargin)
-                    wrapWidth = ((PageSetupPanel)(object)pageGrid.GetItem(pageIndex)).get_Origin();
+                    wrapWidth = ((PageSetupPanel)pageGrid.GetItem(pageIndex)).get_Origin();
             }
             else
             {
@@ -1170,15 +1170,15 @@ namespace VelneNo.Editor
             if (pageGrid.GetItem(pageIndex).GetPageOffset() < row)
             {
                 pageIndex = pageIndex + 1;
-                ((IPageSettings)(object)pageGrid).a(pageIndex, pageIndex, false);
+                ((IPageSettings)pageGrid).a(pageIndex, pageIndex, false);
                 if (!wrapAtMargin)
-                    width = ((PageSetupPanel)(object)pageGrid.GetItem(pageIndex)).get_Origin();
+                    width = ((PageSetupPanel)pageGrid.GetItem(pageIndex)).get_Origin();
             }
         }
 
         private void RaiseWrapChanged(bool changed, int first, int last)
         {
-            ((IParseListener)(object)owner).OnEvent(this, new LayoutChangeEventArgs(PaintFlags.Flag15, first, last, changed));
+            ((IParseListener)owner).OnEvent(this, new LayoutChangeEventArgs(PaintFlags.Flag15, first, last, changed));
         }
 
         private void ClearWrapRange(int first, int last)
@@ -1227,7 +1227,7 @@ namespace VelneNo.Editor
                             this.AdvancePage(pageGrid, ref pageIndex, row, ref width);
 
                         int nc;
-                        ((IRenderHost)(object)owner).MeasureTextOut(s, tokens, num, -1, width, out nc, true);
+                        ((IRenderHost)owner).MeasureTextOut(s, tokens, num, -1, width, out nc, true);
                         // preserve word
                         if (num + nc < num2)
                             for (int j = nc; j > 0; j--)
@@ -1311,7 +1311,7 @@ namespace VelneNo.Editor
             if (wrapAtMargin)
                 return owner.Margin().Width * owner.Painter().CharWidth;
 
-            return owner.ViewBounds().Width - ((GutterControl)(object)owner.Gutter()).GetContentWidth();
+            return owner.ViewBounds().Width - ((GutterControl)owner.Gutter()).GetContentWidth();
         }
 
         public virtual void Refresh()
@@ -1928,7 +1928,7 @@ namespace VelneNo.Editor
             string s = string.Empty;
             short[] tokens = null;
             this.GetLineTextForEdit(line, ref s, ref tokens, true);
-            return ((IRenderHost)(object)owner).MeasureText(s, tokens, 0, -1);
+            return ((IRenderHost)owner).MeasureText(s, tokens, 0, -1);
         }
 
         /// <summary>
@@ -2030,7 +2030,7 @@ namespace VelneNo.Editor
                 }
                 // apply attributes
                 if (expand)
-                    ((TextBuffer2)(object)lines).ExpandTabsInText(ref s, ref tokens, withTokens && tokens != null);
+                    ((TextBuffer2)lines).ExpandTabsInText(ref s, ref tokens, withTokens && tokens != null);
             }
             else
                 this.TryGetLineText(line, ref s, ref tokens, withTokens, expand);
@@ -2198,7 +2198,7 @@ namespace VelneNo.Editor
             }
 
             this.Rewind();
-            ((IParseListener)(object)owner).OnEvent(this, new LayoutChangeEventArgs(PaintFlags.Flag14, first, last, true));
+            ((IParseListener)owner).OnEvent(this, new LayoutChangeEventArgs(PaintFlags.Flag14, first, last, true));
         }
 
         protected void OnLayoutChanged()
@@ -2230,7 +2230,7 @@ namespace VelneNo.Editor
                     this.MarkSpaces(s, ref tokens);
                 }
                 if (expand)
-                    ((TextBuffer2)(object)lines).ExpandTabsInText(ref s, ref tokens, withTokens);
+                    ((TextBuffer2)lines).ExpandTabsInText(ref s, ref tokens, withTokens);
 
                 return true;
             }
@@ -2328,7 +2328,7 @@ namespace VelneNo.Editor
                 // count.
                 this.GetDisplayLine(markersEnabled ? markers.RowToLine(pointA.Y) : pointA.Y,
                     ref s, ref tokens, false, false);
-                pointA.X = ((TextBuffer2)(object)lines).IndexFromColumn(s, pointA.X, logical);
+                pointA.X = ((TextBuffer2)lines).IndexFromColumn(s, pointA.X, logical);
             }
 
             if (markersEnabled)
