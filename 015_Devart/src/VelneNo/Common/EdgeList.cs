@@ -140,7 +140,7 @@ namespace VelneNo.Common
 				}
 				if (y == editY && (x >= editX && !after || (x > editX && after == true)))
 				{
-					if (x != 2147483647)
+					if (x != int.MaxValue)
 					{
 						x = x + deltaX;
 					}
@@ -156,13 +156,13 @@ namespace VelneNo.Common
 					// after it when deleting lines.
 					if (y == editY && deltaY >= 0 || y + deltaY == editY && deltaY < 0)
 					{
-						if (x != 2147483647)
+						if (x != int.MaxValue)
 						{
 							x = x + deltaX;
 						}
 						x = Math.Max(x, 0);
 					}
-					if (y != 2147483647)
+					if (y != int.MaxValue)
 					{
 						y = y + deltaY;
 					}
@@ -190,13 +190,13 @@ namespace VelneNo.Common
 				{
 					if (point.Y == rect.Bottom)
 					{
-						return point.X >= rect.Left && (point.X < rect.Right || inclusive && point.X == rect.Right && point.X == 2147483647);
+						return point.X >= rect.Left && (point.X < rect.Right || inclusive && point.X == rect.Right && point.X == int.MaxValue);
 					}
 					return point.X >= rect.Left;
 				}
 				else
 				{
-					return point.Y != rect.Bottom || (point.X < rect.Right || inclusive && point.X == rect.Right && point.X == 2147483647);
+					return point.Y != rect.Bottom || (point.X < rect.Right || inclusive && point.X == rect.Right && point.X == int.MaxValue);
 				}
 			}
 			return false;

@@ -28,7 +28,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             for (int i = 0; i < base.Count; i++)
             {
                 IViewportInfo item = this.ItemAt(i);
-                if (item.ViewportScroll() == 0x7fffffff)
+                if (item.ViewportScroll() == int.MaxValue)
                 {
                     // The comparison is strict, so an entry on the caret line is skipped and
                     // repeated calls keep moving forward.
@@ -45,7 +45,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             {
                 for (int j = 0; j < base.Count; j++)
                 {
-                    if (this.ItemAt(j).ViewportScroll() == 0x7fffffff)
+                    if (this.ItemAt(j).ViewportScroll() == int.MaxValue)
                     {
                         num = j;
                         break;
@@ -58,7 +58,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             for (int k = base.Count - 1; k >= 0; k--)
             {
                 IViewportInfo item2 = this.ItemAt(k);
-                if (item2.ViewportScroll() == 0x7fffffff)
+                if (item2.ViewportScroll() == int.MaxValue)
                 {
                     if (item2.ViewportWidth() < this.owner.CaretPosition().Y)
                     {
@@ -73,7 +73,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             {
                 for (int m = base.Count - 1; m >= 0; m--)
                 {
-                    if (this.ItemAt(m).ViewportScroll() == 0x7fffffff)
+                    if (this.ItemAt(m).ViewportScroll() == int.MaxValue)
                     {
                         num = m;
                         break;
@@ -107,7 +107,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.Update);
         try
         {
-            if (A_2 != 0x7fffffff)
+            if (A_2 != int.MaxValue)
             {
                 this.SetCapacity(A_2);
             }
@@ -136,7 +136,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
                 IViewportInfo current = (IViewportInfo) enumerator.Current;
                 this.Add(this.CreateItem(current.ViewportWidth(), current.ViewportHeight(), current.ViewportScroll()));
             }
-            ((IBufferView) this.owner).SetBufferRange(0, 0x7fffffff);
+            ((IBufferView) this.owner).SetBufferRange(0, int.MaxValue);
             ITextDocument doc = this.owner;
             ((IBufferView) doc).SetBufferSource(doc.BufferSource() | PaintFlags.Flag8);
         }
@@ -205,7 +205,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
         ((IBufferView) this.owner).FindBufferIndex(VelneNo.Syntax.TokenKind.Update);
         try
         {
-            if (A_1 != 0x7fffffff)
+            if (A_1 != int.MaxValue)
             {
                 this.SetCapacity(A_1);
             }
@@ -240,7 +240,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
     public int SwapItems(int A_0, int A_1)
     {
         int num;
-        if (A_0 == 0x7fffffff)
+        if (A_0 == int.MaxValue)
         {
             num = this.IndexOfKey(A_1);
             while ((num >= 0) && (num < base.Count))
@@ -329,7 +329,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
     /// </summary>
     public void Reset()
     {
-        this.MoveItem(this.owner.CaretPosition().Y, 0x7fffffff);
+        this.MoveItem(this.owner.CaretPosition().Y, int.MaxValue);
     }
 
     public void Remove2(IViewportInfo A_0)
@@ -421,7 +421,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             try
             {
                 base.Clear();
-                ((IBufferView) this.owner).SetBufferRange(0, 0x7fffffff);
+                ((IBufferView) this.owner).SetBufferRange(0, int.MaxValue);
                 IBufferView view = (IBufferView) this.owner;
                 view.SetBufferSource(view.BufferSource() | PaintFlags.Flag8);
                 return;
@@ -482,7 +482,7 @@ internal class EventList : VelneNo.Editor.SortedItemList, IItemList2, IList, ICo
             for (int i = this.Count - 1; i >= 0; i--)
             {
                 IViewportInfo item = this.ItemAt(i);
-                if (item.ViewportScroll() == 0x7fffffff)
+                if (item.ViewportScroll() == int.MaxValue)
                 {
                     ((IBufferView) this.owner).SetBufferRange(item.ViewportWidth(), item.ViewportWidth());
                     this.Remove(item);
