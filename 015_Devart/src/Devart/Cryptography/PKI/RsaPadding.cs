@@ -5,10 +5,10 @@ using Devart.Cryptography.PKI;
 namespace E9DD99316F3B1534313011B162B1E83A
 {
   /// <summary>PKCS#1 v1.5 block padding: 00 | type | pad bytes | 00 | data.</summary>
-  internal static class o
+  internal static class Pkcs1Padding
   {
     /// <summary>Strips the padding of the given block type from a block whose leading zero is already gone.</summary>
-    public static BigNumber a(BigNumber block, int type)
+    public static BigNumber Unpad(BigNumber block, int type)
     {
       byte[] data = block.k();
       if (data.Length < 11 || data[0] != type)
@@ -28,7 +28,7 @@ namespace E9DD99316F3B1534313011B162B1E83A
     }
 
     /// <summary>Pads a message with block type 1 to length bytes.</summary>
-    public static BigNumber b(BigNumber message, int length)
+    public static BigNumber Pad(BigNumber message, int length)
     {
       byte[] data = message.k();
       if (data.Length > length - 11)
@@ -43,8 +43,8 @@ namespace E9DD99316F3B1534313011B162B1E83A
   }
 
   /// <summary>The DER DigestInfo prefix of a SHA-1 hash.</summary>
-  internal static class j
+  internal static class Sha1DigestInfo
   {
-    public static readonly byte[] a = { 0x30, 0x21, 0x30, 0x09, 0x06, 0x05, 0x2B, 0x0E, 0x03, 0x02, 0x1A, 0x05, 0x00, 0x04, 0x14 };
+    public static readonly byte[] Prefix = { 0x30, 0x21, 0x30, 0x09, 0x06, 0x05, 0x2B, 0x0E, 0x03, 0x02, 0x1A, 0x05, 0x00, 0x04, 0x14 };
   }
 }

@@ -71,12 +71,12 @@ namespace Devart.Cryptography.PKI
 
     public byte[] Sign(byte[] data) {
       byte[] hash = (new SHA1CryptoServiceProvider()).ComputeHash(data);
-      byte[] digestInfo = new byte[hash.Length + j.a.Length];
-      Array.Copy(j.a, 0, digestInfo, 0, j.a.Length);
-      Array.Copy(hash, 0, digestInfo, j.a.Length, hash.Length);
+      byte[] digestInfo = new byte[hash.Length + Sha1DigestInfo.Prefix.Length];
+      Array.Copy(Sha1DigestInfo.Prefix, 0, digestInfo, 0, Sha1DigestInfo.Prefix.Length);
+      Array.Copy(hash, 0, digestInfo, Sha1DigestInfo.Prefix.Length, hash.Length);
       BigNumber message = new BigNumber(digestInfo);
       int length = (this.dvd.Modulus().f() + 7) / 8;
-      message = o.b(message, length);
+      message = Pkcs1Padding.Pad(message, length);
       return this.Decrypt(message.k());
     }
 

@@ -49,17 +49,17 @@ internal class RsaPublicKey : PublicKeyFormat, IPublicKey
 
 	public void VerifyPadded(byte[] signature, byte[] hash)
 	{
-		byte[] array = o.a(this.ApplyKey(signature), 1).k();
-		// The recovered bytes must be exactly the j.a prefix followed by the hash, so any other
+		byte[] array = Pkcs1Padding.Unpad(this.ApplyKey(signature), 1).k();
+		// The recovered bytes must be exactly the Sha1DigestInfo prefix followed by the hash, so any other
 		// length is rejected before comparing.
-		if (array.Length != j.a.Length + hash.Length)
+		if (array.Length != Sha1DigestInfo.Prefix.Length + hash.Length)
 		{
 			throw new PkiException("result is too short");
 		}
-		// Expected bytes are built as j.a then hash, matching the recovered layout.
+		// Expected bytes are built as Sha1DigestInfo.Prefix then hash, matching the recovered layout.
 		byte[] array2 = new byte[array.Length];
-		Buffer.BlockCopy(j.a, 0, array2, 0, j.a.Length);
-		Buffer.BlockCopy(hash, 0, array2, j.a.Length, hash.Length);
+		Buffer.BlockCopy(Sha1DigestInfo.Prefix, 0, array2, 0, Sha1DigestInfo.Prefix.Length);
+		Buffer.BlockCopy(hash, 0, array2, Sha1DigestInfo.Prefix.Length, hash.Length);
 		if (ByteUtils.CompareBytes(array2, array) != 0)
 		{
 			throw new PkiException("failed to verify");
