@@ -1,8 +1,7 @@
 using System;
 using Devart.Cryptography.Devart.Data.Oracle197064;
-using Devart.Cryptography.PKI;
 
-namespace E9DD99316F3B1534313011B162B1E83A
+namespace Devart.Cryptography.PKI
 {
   /// <summary>PKCS#1 v1.5 block padding: 00 | type | pad bytes | 00 | data.</summary>
   internal static class Pkcs1Padding

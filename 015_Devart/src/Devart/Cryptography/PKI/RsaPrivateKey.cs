@@ -1,6 +1,5 @@
 using Devart.Cryptography.Devart.Data.Oracle197064;
 using System;
-using E9DD99316F3B1534313011B162B1E83A;
 using System.Security.Cryptography;
 
 namespace Devart.Cryptography.PKI

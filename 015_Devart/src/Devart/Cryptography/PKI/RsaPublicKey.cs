@@ -1,4 +1,3 @@
-using E9DD99316F3B1534313011B162B1E83A;
 using Devart.Common;
 using Devart.Cryptography.Devart.Data.Oracle197064;
 using System;
