@@ -68,8 +68,8 @@ namespace Devart.Cryptography.PKI
 
     private static BigNumber[] GeneratePrimes(uint bits, int subprimeBits, Random random) {
       BigNumber one = new BigNumber(1L);
-      l sieve = new l(16000);
-      uint count = sieve.a() - 1u;
+      PrimeSieve sieve = new PrimeSieve(16000);
+      uint count = sieve.CountPlusOne() - 1u;
       BigNumber primeP = null;
       BigNumber primeQ = BigNumber.cvh(subprimeBits, 20, random);
       long[] smallPrimes = new long[(int) count];
@@ -79,7 +79,7 @@ namespace Devart.Cryptography.PKI
       int prime = 2;
       while (prime != 0) {
         smallPrimes[index] = prime;
-        prime = sieve.a(prime);
+        prime = sieve.NextPrime(prime);
         index++;
       }
       for (index = 0; index < count; index++) {

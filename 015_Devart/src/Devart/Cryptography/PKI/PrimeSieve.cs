@@ -6,12 +6,12 @@ namespace Devart.Cryptography.PKI
   /// Sieve of Eratosthenes for the small primes below a limit, used to weed out DSA prime
   /// candidates.
   /// </summary>
-  internal class l
+  internal class PrimeSieve
   {
     private readonly BitArray composite;
     private readonly uint count;
 
-    public l(int limit)
+    public PrimeSieve(int limit)
     {
       composite = new BitArray(limit);
       for (int i = 2; i < limit; i++)
@@ -25,13 +25,13 @@ namespace Devart.Cryptography.PKI
     }
 
     /// <summary>The number of primes in the sieve plus one.</summary>
-    public uint a()
+    public uint CountPlusOne()
     {
       return count + 1;
     }
 
     /// <summary>The next prime after the given one, or 0 past the last.</summary>
-    public int a(int prime)
+    public int NextPrime(int prime)
     {
       for (int i = prime + 1; i < composite.Length; i++)
         if (!composite[i])
