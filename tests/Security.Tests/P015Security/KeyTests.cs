@@ -15,7 +15,7 @@ namespace Security.Tests.P015Security
   public class KeyTests
   {
     static readonly byte[] Message = Encoding.ASCII.GetBytes("session id and userauth request");
-    static byte[] Hex(string s) { return m.a(s); }
+    static byte[] Hex(string s) { return EdByteUtils.FromHex(s); }
     static BigNumber N(byte[] b) { return new BigNumber(b); }
 
     static string Openssl(string dir, string args)

@@ -143,20 +143,20 @@ namespace Devart.Cryptography.Ed
     /// <summary>Reduces a 64-byte little-endian number modulo l to 32 bytes.</summary>
     public byte[] a(byte[] s)
     {
-      return m.ToBytes(m.ToInteger(s) % L, 32);
+      return EdByteUtils.ToBytes(EdByteUtils.ToInteger(s) % L, 32);
     }
 
     /// <summary>(h * a + r) mod l, each read from its first 32 little-endian bytes.</summary>
     public byte[] a(byte[] h, byte[] a, byte[] r)
     {
-      return m.ToBytes((Scalar(h) * Scalar(a) + Scalar(r)) % L, 32);
+      return EdByteUtils.ToBytes((Scalar(h) * Scalar(a) + Scalar(r)) % L, 32);
     }
 
     private static BigInteger Scalar(byte[] bytes)
     {
       byte[] first = new byte[32];
       Buffer.BlockCopy(bytes, 0, first, 0, 32);
-      return m.ToInteger(first);
+      return EdByteUtils.ToInteger(first);
     }
 
     /// <summary>X25519 (RFC 7748): the clamped scalar k times the point with u-coordinate u.</summary>
@@ -166,8 +166,8 @@ namespace Devart.Cryptography.Ed
       kc[0] &= 248; kc[31] &= 127; kc[31] |= 64;
       byte[] ub = (byte[])u.Clone();
       ub[31] &= 127;
-      BigInteger p = field.Q, x1 = m.ToInteger(ub) % p, x2 = 1, z2 = 0, x3 = x1, z3 = 1;
-      BigInteger scalar = m.ToInteger(kc);
+      BigInteger p = field.Q, x1 = EdByteUtils.ToInteger(ub) % p, x2 = 1, z2 = 0, x3 = x1, z3 = 1;
+      BigInteger scalar = EdByteUtils.ToInteger(kc);
       int swap = 0;
       for (int t = 254; t >= 0; t--)
       {
@@ -184,7 +184,7 @@ namespace Devart.Cryptography.Ed
         z2 = E * ((AA + 121665 * E) % p) % p;
       }
       if (swap == 1) { x2 = x3; z2 = z3; }
-      return m.ToBytes(x2 * BigInteger.ModPow(z2, p - 2, p) % p, 32);
+      return EdByteUtils.ToBytes(x2 * BigInteger.ModPow(z2, p - 2, p) % p, 32);
     }
   }
 }

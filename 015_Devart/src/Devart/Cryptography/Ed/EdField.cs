@@ -16,7 +16,7 @@ namespace Devart.Cryptography.Ed
     public EdDomainParameters(int bits, byte[] q, CodecBase codec)
     {
       this.bits = bits;
-      this.Q = m.ToInteger(q);
+      this.Q = EdByteUtils.ToInteger(q);
       this.Codec = codec;
       codec.dwi = this;
     }
@@ -111,9 +111,9 @@ namespace Devart.Cryptography.Ed
   }
 
   /// <summary>Hex and comparison helpers.</summary>
-  internal static class m
+  internal static class EdByteUtils
   {
-    public static byte[] a(string hex)
+    public static byte[] FromHex(string hex)
     {
       byte[] result = new byte[hex.Length / 2];
       for (int i = 0; i < result.Length; i++)
@@ -122,7 +122,7 @@ namespace Devart.Cryptography.Ed
     }
 
     /// <summary>1 when both arrays hold the same bytes, else 0; the time does not depend on where they differ.</summary>
-    public static int a(byte[] first, byte[] second)
+    public static int ConstantTimeEquals(byte[] first, byte[] second)
     {
       if (first.Length != second.Length)
         return 0;
@@ -151,6 +151,6 @@ namespace Devart.Cryptography.Ed
   /// <summary>Curve25519 base point for X25519: u = 9.</summary>
   internal static class b
   {
-    public static readonly byte[] g = m.ToBytes(9, 32);
+    public static readonly byte[] g = EdByteUtils.ToBytes(9, 32);
   }
 }

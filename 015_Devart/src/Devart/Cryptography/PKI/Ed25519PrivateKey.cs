@@ -106,7 +106,7 @@ namespace Devart.Cryptography.PKI
       if (publicKey.Length != derived.Length) {
         return false;
       }
-      return global::Devart.Cryptography.Ed.m.a(derived, publicKey) == 1;
+      return global::Devart.Cryptography.Ed.EdByteUtils.ConstantTimeEquals(derived, publicKey) == 1;
     }
   }
 }

@@ -82,7 +82,7 @@ namespace Devart.Cryptography.PKI
                 s
                 ).g();
 
-            if (m.a(encodedR, EncodedPoint) != 1)
+            if (EdByteUtils.ConstantTimeEquals(encodedR, EncodedPoint) != 1)
             {
                 throw new PkiException("Failed to verify");
             }
