@@ -149,8 +149,8 @@ namespace Devart.Cryptography.Ed
   }
 
   /// <summary>Curve25519 base point for X25519: u = 9.</summary>
-  internal static class b
+  internal static class X25519BasePoint
   {
-    public static readonly byte[] g = EdByteUtils.ToBytes(9, 32);
+    public static readonly byte[] U = EdByteUtils.ToBytes(9, 32);
   }
 }

@@ -87,7 +87,7 @@ namespace Devart.Cryptography.PKI
     private byte[] DerivePublicKey(byte[] key, bool isSeed) {
       byte[] publicKey;
       if (!isSeed) {
-        publicKey = this.curve.Encoding().a(key, global::Devart.Cryptography.Ed.b.g);
+        publicKey = this.curve.Encoding().a(key, global::Devart.Cryptography.Ed.X25519BasePoint.U);
       }
       else {
         using (SHA512 sha512 = SHA512.Create()) {
