@@ -7,26 +7,26 @@ namespace Devart.Cryptography.Ed
   /// The twisted Edwards curve -x^2 + y^2 = 1 + d x^2 y^2 over a field, with I = sqrt(-1) for
   /// decoding points.
   /// </summary>
-  internal class c
+  internal class EdwardsCurve
   {
     private readonly EdDomainParameters field;
     internal readonly FieldElement D;
     internal readonly FieldElement I;
 
-    public c(EdDomainParameters field, byte[] d, FieldElement i)
+    public EdwardsCurve(EdDomainParameters field, byte[] d, FieldElement i)
     {
       this.field = field;
       this.D = field.a(d);
       this.I = i;
     }
 
-    public EdDomainParameters a()
+    public EdDomainParameters Field()
     {
       return field;
     }
 
     /// <summary>Decodes a point (y with the sign of x in the top bit).</summary>
-    public KeyParameters a(byte[] encoded, bool precompute)
+    public KeyParameters DecodePoint(byte[] encoded, bool precompute)
     {
       byte[] yBytes = (byte[])encoded.Clone();
       bool xNegative = (yBytes[31] & 0x80) != 0;
@@ -57,7 +57,7 @@ namespace Devart.Cryptography.Ed
     /// <summary>Decodes a public key; with negate set the point comes back as -A, as verification uses it.</summary>
     public KeyParameters DecodePubkey(byte[] encoded, bool negate)
     {
-      KeyParameters point = a(encoded, false);
+      KeyParameters point = DecodePoint(encoded, false);
       return negate ? point.Negate() : point;
     }
   }
@@ -65,15 +65,15 @@ namespace Devart.Cryptography.Ed
   /// <summary>A point of the curve in extended coordinates (X:Y:Z:T), x = X/Z, y = Y/Z, xy = T/Z.</summary>
   internal class KeyParameters
   {
-    private readonly c curve;
+    private readonly EdwardsCurve curve;
     private readonly FieldElement X, Y, Z, T;
 
-    internal KeyParameters(c curve, FieldElement x, FieldElement y)
-      : this(curve, x, y, curve.a().Element(1), x.Multiply(y))
+    internal KeyParameters(EdwardsCurve curve, FieldElement x, FieldElement y)
+      : this(curve, x, y, curve.Field().Element(1), x.Multiply(y))
     {
     }
 
-    private KeyParameters(c curve, FieldElement x, FieldElement y, FieldElement z, FieldElement t)
+    private KeyParameters(EdwardsCurve curve, FieldElement x, FieldElement y, FieldElement z, FieldElement t)
     {
       this.curve = curve;
       X = x; Y = y; Z = z; T = t;
@@ -86,7 +86,7 @@ namespace Devart.Cryptography.Ed
 
     internal KeyParameters Add(KeyParameters q)
     {
-      FieldElement two = curve.a().Element(2);
+      FieldElement two = curve.Field().Element(2);
       FieldElement a = Y.Subtract(X).Multiply(q.Y.Subtract(q.X));
       FieldElement b = Y.Add(X).Multiply(q.Y.Add(q.X));
       FieldElement cc = T.Multiply(two).Multiply(curve.D).Multiply(q.T);
@@ -98,7 +98,7 @@ namespace Devart.Cryptography.Ed
     /// <summary>Multiplies the point by a scalar given as 32 little-endian bytes.</summary>
     public KeyParameters c(byte[] scalar)
     {
-      KeyParameters result = new KeyParameters(curve, curve.a().Element(0), curve.a().Element(1));
+      KeyParameters result = new KeyParameters(curve, curve.Field().Element(0), curve.Field().Element(1));
       KeyParameters addend = this;
       for (int i = 0; i < 256; i++)
       {

@@ -5,7 +5,7 @@ namespace Devart.Cryptography.Ed
 {
   internal class EdCurveParameters
   {
-    private readonly c curve;
+    private readonly EdwardsCurve curve;
 
     private readonly string hashName;
 
@@ -13,9 +13,9 @@ namespace Devart.Cryptography.Ed
 
     private readonly KeyParameters keyParameters;
 
-    public EdCurveParameters(c curve, string hashName, EdPointEncoding encoding, KeyParameters keyParameters) {
+    public EdCurveParameters(EdwardsCurve curve, string hashName, EdPointEncoding encoding, KeyParameters keyParameters) {
       HashAlgorithm hashAlgorithm = HashAlgorithm.Create(hashName);
-      if (curve.a().a() / 4 != hashAlgorithm.HashSize / 8) {
+      if (curve.Field().a() / 4 != hashAlgorithm.HashSize / 8) {
         throw new ArgumentException("Hash output is not 2b-bit");
       }
       this.curve = curve;
@@ -24,7 +24,7 @@ namespace Devart.Cryptography.Ed
       this.keyParameters = keyParameters;
     }
 
-    public c Curve() {
+    public EdwardsCurve Curve() {
       return this.curve;
     }
 

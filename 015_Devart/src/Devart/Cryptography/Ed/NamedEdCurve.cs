@@ -4,7 +4,7 @@ namespace Devart.Cryptography.Ed
   {
     private readonly string name;
 
-    public NamedEdCurve(string name, c curve, string hashName, EdPointEncoding encoding, KeyParameters keyParameters)
+    public NamedEdCurve(string name, EdwardsCurve curve, string hashName, EdPointEncoding encoding, KeyParameters keyParameters)
       : base(curve, hashName, encoding, keyParameters)
     {
       this.name = name;
