@@ -96,7 +96,7 @@ namespace Devart.Cryptography
         {
             if (this.providerHandle != IntPtr.Zero)
             {
-                a2.CryptReleaseContext(this.providerHandle, 0);
+                AdvApi32.CryptReleaseContext(this.providerHandle, 0);
             }
             // ReleaseContexts acts on the static instance, not necessarily on this one.
             ReleaseContexts();
@@ -116,7 +116,7 @@ namespace Devart.Cryptography
                 }
                 for (int k = 0; k < providerTypes.Length; k++)
                 {
-                    a2.CryptAcquireContext(ref instance.containerHandle, GetContainerName(), null, providerTypes[k], num1);
+                    AdvApi32.CryptAcquireContext(ref instance.containerHandle, GetContainerName(), null, providerTypes[k], num1);
                 }
             }
         }
@@ -186,13 +186,13 @@ namespace Devart.Cryptography
                             // Set before each attempt so it names the type whose handle was
                             // obtained.
                             providerType = providerTypes[k];
-                            if (a2.CryptAcquireContext(ref phProv, szProvider, null, providerTypes[k], num3) == 0)
+                            if (AdvApi32.CryptAcquireContext(ref phProv, szProvider, null, providerTypes[k], num3) == 0)
                             {
                                 // If the keyset is missing, retry once with CryptNewKeyset to
                                 // create it.
                                 if (Marshal.GetLastWin32Error() == -2146893802)
                                 {
-                                    a2.CryptAcquireContext(ref phProv, szProvider, null, providerTypes[k], num3 | 8);
+                                    AdvApi32.CryptAcquireContext(ref phProv, szProvider, null, providerTypes[k], num3 | 8);
                                 }
                                 else if (num2 != 0)
                                 {
@@ -200,9 +200,9 @@ namespace Devart.Cryptography
                                     // machine-keyset flag, keeping only silent, and create the
                                     // keyset if it is missing.
                                     num3 = num1;
-                                    if ((a2.CryptAcquireContext(ref phProv, szProvider, null, providerTypes[k], num3) == 0) && (Marshal.GetLastWin32Error() == -2146893802))
+                                    if ((AdvApi32.CryptAcquireContext(ref phProv, szProvider, null, providerTypes[k], num3) == 0) && (Marshal.GetLastWin32Error() == -2146893802))
                                     {
-                                        a2.CryptAcquireContext(ref phProv, szProvider, null, providerTypes[k], num3 | 8);
+                                        AdvApi32.CryptAcquireContext(ref phProv, szProvider, null, providerTypes[k], num3 | 8);
                                     }
                                 }
                             }

@@ -6,7 +6,7 @@ namespace Devart.Cryptography
   /// <summary>
   /// CryptoAPI entry points used by CryptoProviderContext (advapi32, Windows only).
   /// </summary>
-  internal static class a2
+  internal static class AdvApi32
   {
     [DllImport(NativeConstants.AdvApi32Library, CharSet = NativeConstants.CryptCharSet, SetLastError = true)]
     internal static extern int CryptAcquireContext(ref IntPtr phProv, string pszContainer, string pszProvider, int dwProvType, uint dwFlags);
