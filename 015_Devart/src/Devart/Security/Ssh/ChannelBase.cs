@@ -2,7 +2,7 @@ namespace Devart.Security.Ssh
 {
   internal abstract class ChannelBase
   {
-    protected am TransportContext;
+    protected SshChannelType TransportContext;
     protected int LocalChannelId;
     protected int RemoteChannelId;
     protected SessionBase SessionOwner;
@@ -18,7 +18,7 @@ namespace Devart.Security.Ssh
 
     public abstract void SendEof();
 
-    protected ChannelBase(SessionBase session, IChannelSink endpoint, am context)
+    protected ChannelBase(SessionBase session, IChannelSink endpoint, SshChannelType context)
     {
       this.SessionOwner = session;
       this.EndpointSink = endpoint;
@@ -46,7 +46,7 @@ namespace Devart.Security.Ssh
       return this.SessionOwner;
     }
 
-    public am Transport()
+    public SshChannelType Transport()
     {
       return this.TransportContext;
     }

@@ -230,7 +230,7 @@ namespace Devart.Security.Ssh
                                                       int destinationPort, string originatorHost,
                                                       int originatorPort)
         {
-            SshChannel channel = new SshChannel(this, sink, am.DirectTcpip);
+            SshChannel channel = new SshChannel(this, sink, SshChannelType.DirectTcpip);
             MpintWriter buf = new MpintWriter();
             buf.WriteMessageType(PacketTypeSsh2.CHANNEL_OPEN);
             buf.Put("direct-tcpip");
@@ -282,7 +282,7 @@ namespace Devart.Security.Ssh
             MpintWriter buf = new MpintWriter();
             if (channel.HasValue)
             {
-                SshChannel nChannel = new SshChannel(this, channel.Handle, am.ForwardedTcpip, remote_id, ConfigSnapshot.BufferSize(), lwsize);
+                SshChannel nChannel = new SshChannel(this, channel.Handle, SshChannelType.ForwardedTcpip, remote_id, ConfigSnapshot.BufferSize(), lwsize);
                 buf.WriteMessageType(PacketTypeSsh2.CHANNEL_OPEN_CONFIRMATION);
                 buf.Put(remote_id);
                 buf.Put(nChannel.LocalId());

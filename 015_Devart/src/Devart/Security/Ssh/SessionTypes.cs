@@ -9,7 +9,7 @@ using Devart.Cryptography.PKI;
 namespace Devart.Security.Ssh
 {
   /// <summary>The kind of a channel: what SSH_MSG_CHANNEL_OPEN asked for.</summary>
-  internal enum am
+  internal enum SshChannelType
   {
     Session,
     DirectTcpip,

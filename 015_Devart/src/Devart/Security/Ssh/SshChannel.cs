@@ -7,7 +7,7 @@ namespace Devart.Security.Ssh
 {
     internal class SshChannel : ChannelBase
     {
-        public SshChannel(SessionBase session, IChannelSink sink, am type)
+        public SshChannel(SessionBase session, IChannelSink sink, SshChannelType type)
             : base(session, sink, type)
         {
             windowAdjusted = new ManualResetEvent(false);
@@ -16,21 +16,21 @@ namespace Devart.Security.Ssh
             int initialState;
             switch (type)
             {
-                case am.DirectTcpip:
+                case SshChannelType.DirectTcpip:
                     initialState = 1;
                     break;
-                case am.Exec:
+                case SshChannelType.Exec:
                     initialState = 3;
                     break;
                 default:
-                    initialState = type != am.Session ? 0 : 1;
+                    initialState = type != SshChannelType.Session ? 0 : 1;
                     break;
             }
             state = initialState;
             writer = new MpintWriter();
         }
 
-        public SshChannel(SessionBase session, IChannelSink sink, am type,
+        public SshChannel(SessionBase session, IChannelSink sink, SshChannelType type,
                           int remoteChannelId, int windowSize, int maxPacketSize)
             : base(session, sink, type)
         {
@@ -185,12 +185,12 @@ namespace Devart.Security.Ssh
             }
             if (state != 0)
             {
-                if (TransportContext == am.DirectTcpip)
+                if (TransportContext == SshChannelType.DirectTcpip)
                 {
                     HandleDirectOpenReply(sink, packetType, packet, fromReceiver);
                     return;
                 }
-                if (TransportContext == am.Session)
+                if (TransportContext == SshChannelType.Session)
                 {
                     HandleSessionOpenReply(sink, packetType, packet, fromReceiver);
                     return;
