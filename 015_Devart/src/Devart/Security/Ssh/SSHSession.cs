@@ -33,14 +33,14 @@ namespace Devart.Security.Ssh
             get { return current_handler != null;}
         }
 
-        internal override au Authenticate(TransportBase transport)
+        internal override AuthenticationState Authenticate(TransportBase transport)
         {
             Transport = transport;
             KeyExchange hs = new KeyExchange(this, null);
             if (!hs.RunClientExchange())
             {
                 Transport.Close();
-                return au.Failure;
+                return AuthenticationState.Failure;
             }
             SendServiceRequest("ssh-userauth");
             CurrentAuthState = Authenticate();
@@ -66,7 +66,7 @@ namespace Devart.Security.Ssh
             }
         }
 
-        private au Authenticate()
+        private AuthenticationState Authenticate()
         {
             string service = "ssh-connection";
             MpintWriter pkt = new MpintWriter();
@@ -132,11 +132,11 @@ namespace Devart.Security.Ssh
             do
             {
                 CurrentAuthState = AuthAck();
-            } while (CurrentAuthState == au.MoreData);
+            } while (CurrentAuthState == AuthenticationState.MoreData);
             return CurrentAuthState;
         }
 
-        private au AuthAck()
+        private AuthenticationState AuthAck()
         {
             SshDataReader packet;
             PacketTypeSsh2 packetType;
@@ -147,7 +147,7 @@ namespace Devart.Security.Ssh
                 if (packetType == PacketTypeSsh2.USERAUTH_FAILURE)
                 {
                     ByteUtils.BytesToAsciiString(packet.ReadBlob());
-                    return au.Failure;
+                    return AuthenticationState.Failure;
                 }
                 if (packetType == PacketTypeSsh2.USERAUTH_BANNER)
                     continue;
@@ -157,7 +157,7 @@ namespace Devart.Security.Ssh
             if (packetType == PacketTypeSsh2.USERAUTH_SUCCESS)
             {
                 DataTransport.SetSink(new SessionPacketSink(this));
-                return au.Success;
+                return AuthenticationState.Success;
             }
             if (packetType == PacketTypeSsh2.USERAUTH_INFO_REQUEST)
             {
@@ -181,7 +181,7 @@ namespace Devart.Security.Ssh
                 if (messages.Length!=0)
                      ListenerInstance.SendRequest(name, instruction, messages, replies);
                 SendAuthenticationResponse(replies);
-                return au.MoreData;
+                return AuthenticationState.MoreData;
             }
             throw new SshProtocolException("protocol error: unexpected packet type " + packetType);
         }
@@ -198,7 +198,7 @@ namespace Devart.Security.Ssh
             Send(reply.Buffer);
         }
 
-        public au AnswerKeyboardInteractive(string[] responses)
+        public AuthenticationState AnswerKeyboardInteractive(string[] responses)
         {
             if (ConfigSnapshot.AuthMethod() != SshAuthenticationMethod.KeyboardInteractive)
                 throw new SshProtocolException(
@@ -211,7 +211,7 @@ namespace Devart.Security.Ssh
                pkt.Put(response);
             Send(pkt.Buffer);
             CurrentAuthState = AuthAck();
-            if (CurrentAuthState == au.Failure)
+            if (CurrentAuthState == AuthenticationState.Failure)
             {
                 MpintWriter buf = new MpintWriter();
                 buf.WriteMessageType(PacketTypeSsh2.USERAUTH_REQUEST);

@@ -16,7 +16,7 @@ namespace Devart.Security.Ssh
     protected SessionConfig ConfigSnapshot;
     protected bool ClosedFlag;
     protected bool ActiveFlag;
-    protected au CurrentAuthState;
+    protected AuthenticationState CurrentAuthState;
     protected HybridDictionary Channels;
     protected int ChannelCounter;
     /// <summary>
@@ -50,7 +50,7 @@ namespace Devart.Security.Ssh
       return this.ConfigSnapshot;
     }
 
-    public au AuthState()
+    public AuthenticationState AuthState()
     {
       return this.CurrentAuthState;
     }
@@ -94,7 +94,7 @@ namespace Devart.Security.Ssh
       return SessionBase.Create(config, listener, stream, (TransportBase) dataChannel);
     }
 
-    internal abstract au Authenticate(TransportBase transport);
+    internal abstract AuthenticationState Authenticate(TransportBase transport);
 
     public abstract void Disconnect(string description);
 
@@ -265,8 +265,8 @@ namespace Devart.Security.Ssh
       // in place for whatever the peer sends back.
       transport.SetEventSource(session.Processor);
       SessionBase.SendVersion(transport, config);
-      au authState = session.Authenticate(transport);
-      if (authState == au.Failure)
+      AuthenticationState authState = session.Authenticate(transport);
+      if (authState == AuthenticationState.Failure)
       {
         // The transport is closed before the throw, because the caller never receives the session
         // and cannot close it.

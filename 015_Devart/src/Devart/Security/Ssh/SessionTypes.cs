@@ -18,7 +18,7 @@ namespace Devart.Security.Ssh
   }
 
   /// <summary>The state of user authentication.</summary>
-  internal enum au
+  internal enum AuthenticationState
   {
     Success,
     Failure,
