@@ -85,7 +85,7 @@ namespace Devart.Security.Ssh
     /// </summary>
     public SessionBase Login(SessionConfig config, SshChannelBase listener, string host, int port)
     {
-      t stream = new t(config);
+      ServerVersionReader stream = new ServerVersionReader(config);
       DataChannel dataChannel = new DataChannel(stream);
       ChannelBase channel = this.OpenDirectChannel((IChannelSink) dataChannel, host, port, "localhost", 0);
       // The data channel learns its channel only after Connect returns, because Connect takes the
@@ -207,13 +207,13 @@ namespace Devart.Security.Ssh
         throw new InvalidOperationException("UserName property is not set");
       if (config.Password() == null)
         throw new InvalidOperationException("Password property is not set");
-      t stream = new t(config);
+      ServerVersionReader stream = new ServerVersionReader(config);
       SocketTransport transport = new SocketTransport(socket, stream);
       transport.StartReceive();
       return SessionBase.Establish(config, listener, stream, (TransportBase) transport);
     }
 
-    internal static SessionBase Create(SessionConfig config, SshChannelBase listener, t stream, TransportBase transport)
+    internal static SessionBase Create(SessionConfig config, SshChannelBase listener, ServerVersionReader stream, TransportBase transport)
     {
       if (config.UserName() == null)
         throw new InvalidOperationException("UserName property is not set");
@@ -252,12 +252,12 @@ namespace Devart.Security.Ssh
       }
     }
 
-    private static SessionBase Establish(SessionConfig config, SshChannelBase listener, t stream, TransportBase transport)
+    private static SessionBase Establish(SessionConfig config, SshChannelBase listener, ServerVersionReader stream, TransportBase transport)
     {
-      stream.i();
-      if (stream.g() != (byte) 0)
-        throw new SshProtocolException(stream.h());
-      string serverVersion = stream.a();
+      stream.WaitForVersion();
+      if (stream.Status() != (byte) 0)
+        throw new SshProtocolException(stream.Error());
+      string serverVersion = stream.ServerVersion();
       if (config.EncryptionMode() == ar.a)
         throw new NotSupportedException("SHH1 protocol is not supported.");
       SessionBase session = (SessionBase) new SshSession(config, listener, serverVersion, SshWire.GetVersionString(config.EncryptionMode()));

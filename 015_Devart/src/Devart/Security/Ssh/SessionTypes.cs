@@ -281,7 +281,7 @@ namespace Devart.Security.Ssh
   /// The first processor of a connection: reads the server's version line ("SSH-2.0-...") and
   /// leaves the bytes after it for the packet decoder that follows.
   /// </summary>
-  internal class t : IReceiveHandler, IPacketErrorSink
+  internal class ServerVersionReader : IReceiveHandler, IPacketErrorSink
   {
     private SessionConfig config;
     private ManualResetEvent done = new ManualResetEvent(false);
@@ -289,13 +289,13 @@ namespace Devart.Security.Ssh
     private byte status;
     private string error;
 
-    public t(SessionConfig config)
+    public ServerVersionReader(SessionConfig config)
     {
       this.config = config;
     }
 
     /// <summary>Waits for the version line (or the connect timeout, when set).</summary>
-    public void i()
+    public void WaitForVersion()
     {
       int timeout = config.ConnectTimeout() > 0 ? config.ConnectTimeout() : -1;
       if (!done.WaitOne(timeout, false))
@@ -305,11 +305,11 @@ namespace Devart.Security.Ssh
       }
     }
 
-    public byte g() { return status; }
+    public byte Status() { return status; }
 
-    public string h() { return error; }
+    public string Error() { return error; }
 
-    public string a() { return serverVersion; }
+    public string ServerVersion() { return serverVersion; }
 
     void IReceiveHandler.ProcessReceived(ReceiveBuffer buffer, out int missing)
     {
