@@ -18,7 +18,7 @@ namespace Devart.Security.Ssh
     private string userName;
     private string password;
     private string keyFile;
-    private e hostKeyCallback;
+    private HostKeyValidator hostKeyCallback;
     private string terminalType;
     private int terminalWidth;
     private int terminalHeight;
@@ -123,12 +123,12 @@ namespace Devart.Security.Ssh
       this.keyFile = value;
     }
 
-    public e HostKeyCallback()
+    public HostKeyValidator HostKeyCallback()
     {
       return this.hostKeyCallback;
     }
 
-    public void HostKeyCallback(e value)
+    public void HostKeyCallback(HostKeyValidator value)
     {
       this.hostKeyCallback = value;
     }

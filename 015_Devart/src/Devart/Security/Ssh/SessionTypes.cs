@@ -26,7 +26,7 @@ namespace Devart.Security.Ssh
   }
 
   /// <summary>Asked whether the server's host key (in the connection info) is accepted.</summary>
-  internal delegate bool e(SshKeyDescriptor connectionInfo);
+  internal delegate bool HostKeyValidator(SshKeyDescriptor connectionInfo);
 
   internal enum MacAlgorithm
   {
