@@ -98,11 +98,11 @@ namespace Devart.Security.Ssh
   }
 
   /// <summary>
-  /// The SSH protocol version of a session: a is SSH-1, which is not supported, b is SSH-2.
+  /// The SSH protocol version of a session: Ssh1 is SSH-1, which is not supported, Ssh2 is SSH-2.
   /// </summary>
-  internal enum ar
+  internal enum SshEncryptionMode
   {
-    a = 0,
-    b = 1,
+    Ssh1 = 0,
+    Ssh2 = 1,
   }
 }

@@ -258,7 +258,7 @@ namespace Devart.Security.Ssh
       if (stream.Status() != (byte) 0)
         throw new SshProtocolException(stream.Error());
       string serverVersion = stream.ServerVersion();
-      if (config.EncryptionMode() == ar.a)
+      if (config.EncryptionMode() == SshEncryptionMode.Ssh1)
         throw new NotSupportedException("SHH1 protocol is not supported.");
       SessionBase session = (SessionBase) new SshSession(config, listener, serverVersion, SshWire.GetVersionString(config.EncryptionMode()));
       // The key exchange is handed to the transport before the version line is written, so it is
@@ -279,7 +279,7 @@ namespace Devart.Security.Ssh
     private static void SendVersion(TransportBase transport, SessionConfig config)
     {
       string str = SshWire.GetVersionString(config.EncryptionMode());
-      if (config.EncryptionMode() == ar.a)
+      if (config.EncryptionMode() == SshEncryptionMode.Ssh1)
       {
         str += config.LineTerminator();
       }

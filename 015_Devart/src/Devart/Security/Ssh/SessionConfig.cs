@@ -9,7 +9,7 @@ namespace Devart.Security.Ssh
   /// </summary>
   internal class SessionConfig : ICloneable
   {
-    private ar encryptionMode;
+    private SshEncryptionMode encryptionMode;
     private SshAlgorithm[] ciphers;
     private PublicKeyAlgorithm[] hostKeyAlgorithms;
     private KeyExchangeAlgorithm[] keyExchangeAlgorithms;
@@ -33,12 +33,12 @@ namespace Devart.Security.Ssh
     private string host;
     private int port;
 
-    public ar EncryptionMode()
+    public SshEncryptionMode EncryptionMode()
     {
       return this.encryptionMode;
     }
 
-    public void EncryptionMode(ar value)
+    public void EncryptionMode(SshEncryptionMode value)
     {
       this.encryptionMode = value;
     }
@@ -272,7 +272,7 @@ namespace Devart.Security.Ssh
       this.terminalType = "vt100";
       this.terminalWidth = 80;
       this.terminalHeight = 25;
-      this.encryptionMode = ar.b;
+      this.encryptionMode = SshEncryptionMode.Ssh2;
       this.ciphers = new SshAlgorithm[3]
       {
         SshAlgorithm.AES_192_CBC,
@@ -304,7 +304,7 @@ namespace Devart.Security.Ssh
       this.bufferSize = 4096;
       this.maxPacketSize = 65536;
       this.useSecureDefaults = true;
-      // SessionBase.SendVersion uses this only for mode ar.a. Other modes end the version line in
+      // SessionBase.SendVersion uses this only for mode SshEncryptionMode.Ssh1. Other modes end the version line in
       // CR LF.
       this.lineTerminator = "\n";
       this.storage = StorageType.File;

@@ -4,8 +4,8 @@ namespace Devart.Security.Ssh
 {
   internal class SshWire
   {
-    public static string GetVersionString(ar version) {
-      if (version != default(ar)) {
+    public static string GetVersionString(SshEncryptionMode version) {
+      if (version != default(SshEncryptionMode)) {
         return "SSH-2.0-Devart-1.0";
       }
       return "SSH-1.5-Devart-1.0";
