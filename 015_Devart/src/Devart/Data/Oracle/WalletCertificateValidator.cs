@@ -9,10 +9,10 @@ namespace Devart.Data.Oracle
 {
   internal class WalletCertificateValidator
   {
-    private by wallet = (by) null;
+    private ClientCertificateList wallet = (ClientCertificateList) null;
     private string serverCertDn;
 
-    public WalletCertificateValidator(by walletStore, string expectedSubject)
+    public WalletCertificateValidator(ClientCertificateList walletStore, string expectedSubject)
     {
       this.wallet = walletStore;
       this.serverCertDn = expectedSubject;
@@ -20,36 +20,36 @@ namespace Devart.Data.Oracle
 
     public static WalletCertificateValidator Create(SslOptions options, string expectedSubject)
     {
-      by walletStore = new by();
+      ClientCertificateList walletStore = new ClientCertificateList();
       if (options != null)
       {
-        walletStore.a(options);
-        if (walletStore.b())
+        walletStore.AddFromOptions(options);
+        if (walletStore.HasCertificates())
           return new WalletCertificateValidator(walletStore, expectedSubject);
         if (options.WalletPath != "")
         {
-          walletStore.b(options.WalletPath);
+          walletStore.AddFromWallet(options.WalletPath);
           return new WalletCertificateValidator(walletStore, expectedSubject);
         }
       }
       switch (OracleHelper.TraceOptions)
       {
         case LogLevelOptions.Level1:
-          walletStore.b(OracleHelper.ConnectionTag);
+          walletStore.AddFromWallet(OracleHelper.ConnectionTag);
           break;
         case LogLevelOptions.Level2:
-          walletStore.c(OracleHelper.ConnectionTag);
+          walletStore.AddFromStore(OracleHelper.ConnectionTag);
           break;
         case LogLevelOptions.Level3:
-          walletStore.a();
+          walletStore.AddFromMyStore();
           break;
         default:
           throw new Exception("Not supported wallet method");
       }
-      if (walletStore.b())
+      if (walletStore.HasCertificates())
         return new WalletCertificateValidator(walletStore, expectedSubject);
       else
-        return new WalletCertificateValidator((by) null, expectedSubject);
+        return new WalletCertificateValidator((ClientCertificateList) null, expectedSubject);
     }
 
     private bool SubjectsMatch(string actual, string expected)
@@ -80,7 +80,7 @@ namespace Devart.Data.Oracle
       get
       {
         if (this.wallet != null)
-          return this.wallet.c();
+          return this.wallet.Certificates();
         else
           return (X509CertificateCollection) null;
       }

@@ -10,7 +10,7 @@ namespace Devart.Data.Oracle
   /// files, from a wallet (a PKCS#12 file, or a directory holding ewallet.p12), or from a
   /// certificate store of the current user. Only certificates with a private key are kept.
   /// </summary>
-  internal class by
+  internal class ClientCertificateList
   {
     private X509CertificateCollection certificates = new X509CertificateCollection();
 
@@ -18,7 +18,7 @@ namespace Devart.Data.Oracle
     /// Cert names a certificate file (DER, PEM or PKCS#12); Key, when given, the PEM private key
     /// that goes with it.
     /// </summary>
-    public void a(SslOptions options)
+    public void AddFromOptions(SslOptions options)
     {
       if (options.Cert == "")
         return;
@@ -56,7 +56,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public bool b()
+    public bool HasCertificates()
     {
       return this.certificates.Count > 0;
     }
@@ -64,7 +64,7 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Reads a wallet without a password; an unset or absent location adds nothing.
     /// </summary>
-    public void b(string walletPath)
+    public void AddFromWallet(string walletPath)
     {
       if (string.IsNullOrEmpty(walletPath))
         return;
@@ -81,7 +81,7 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// The current user's certificate store of that name (My when unset).
     /// </summary>
-    public void c(string storeName)
+    public void AddFromStore(string storeName)
     {
       X509Store store = new X509Store(string.IsNullOrEmpty(storeName) ? "My" : storeName, StoreLocation.CurrentUser);
       store.Open(OpenFlags.ReadOnly);
@@ -96,12 +96,12 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public void a()
+    public void AddFromMyStore()
     {
-      this.c("My");
+      this.AddFromStore("My");
     }
 
-    public X509CertificateCollection c()
+    public X509CertificateCollection Certificates()
     {
       return this.certificates;
     }
