@@ -9,7 +9,7 @@ namespace Devart.Data.Oracle
 {
   internal class WalletCertificateValidator
   {
-    private ClientCertificateList wallet = (ClientCertificateList) null;
+    private ClientCertificateList wallet = null;
     private string serverCertDn;
 
     public WalletCertificateValidator(ClientCertificateList walletStore, string expectedSubject)
@@ -49,7 +49,7 @@ namespace Devart.Data.Oracle
       if (walletStore.HasCertificates())
         return new WalletCertificateValidator(walletStore, expectedSubject);
       else
-        return new WalletCertificateValidator((ClientCertificateList) null, expectedSubject);
+        return new WalletCertificateValidator(null, expectedSubject);
     }
 
     private bool SubjectsMatch(string actual, string expected)
@@ -82,7 +82,7 @@ namespace Devart.Data.Oracle
         if (this.wallet != null)
           return this.wallet.Certificates();
         else
-          return (X509CertificateCollection) null;
+          return null;
       }
     }
   }
