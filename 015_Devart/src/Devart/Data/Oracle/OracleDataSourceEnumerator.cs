@@ -29,7 +29,7 @@ namespace Devart.Data.Oracle {
 			dataTable.Columns.Add(dataColumn3);
 			dataTable.Columns.Add(dataColumn4);
 			dataTable.Columns.Add(dataColumn5);
-			foreach (DataSourceInfo current in fs.d(A_0))
+			foreach (DataSourceInfo current in TnsNamesReader.ReadDataSources(A_0))
 			{
 				DataRow dataRow = dataTable.NewRow();
 				dataRow["InstanceName"] = current.InstanceName;
@@ -94,10 +94,10 @@ namespace Devart.Data.Oracle {
 	using System.Text.RegularExpressions;
 
 	// <summary>The data sources named in tnsnames.ora (in TNS_ADMIN, else in ORACLE_HOME/network/admin).</summary>
-	internal static class fs
+	internal static class TnsNamesReader
 	{
 		// <summary>Each "alias = (DESCRIPTION = ...)" entry whose HOST is the server given, or all entries for an empty name.</summary>
-		internal static List<DataSourceInfo> d(string server)
+		internal static List<DataSourceInfo> ReadDataSources(string server)
 		{
 			List<DataSourceInfo> sources = new List<DataSourceInfo>();
 			string home = Environment.GetEnvironmentVariable("ORACLE_HOME");

@@ -1429,7 +1429,7 @@ namespace Devart.Data.Oracle {
 			dataTable.Columns.Add(dataColumn3);
 			dataTable.Columns.Add(dataColumn4);
 			dataTable.Columns.Add(dataColumn5);
-			foreach (DataSourceInfo current in fs.d(A_0))
+			foreach (DataSourceInfo current in TnsNamesReader.ReadDataSources(A_0))
 			{
 				DataRow dataRow = dataTable.NewRow();
 				dataRow["InstanceName"] = current.InstanceName;
