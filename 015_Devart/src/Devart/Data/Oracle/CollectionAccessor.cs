@@ -3,13 +3,13 @@ using System;
 namespace Devart.Data.Oracle
 {
   /// <summary>An Oracle VARRAY value bound to the connection that read it.</summary>
-  internal class cz
+  internal class ConnectedCollectionValue
   {
     internal readonly CollectionValue value;
     internal readonly OracleConnection connection;
     internal readonly bool isReadOnly;
 
-    internal cz(CollectionValue value, OracleConnection connection, bool isReadOnly)
+    internal ConnectedCollectionValue(CollectionValue value, OracleConnection connection, bool isReadOnly)
     {
       this.value = value;
       this.connection = connection;

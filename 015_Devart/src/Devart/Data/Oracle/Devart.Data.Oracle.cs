@@ -379,8 +379,8 @@ namespace Devart.Data.Oracle
 	}
 	internal interface IObjectMapper
 	{
-		void Write(cz value);
-		cz Read(OracleConnection connection);
+		void Write(ConnectedCollectionValue value);
+		ConnectedCollectionValue Read(OracleConnection connection);
 	}
 	internal delegate void SshOptionsChangedHandler(string name, object value);
 	[System.Flags]
