@@ -18,12 +18,12 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>Tells of a changed value: the name of what changed and its new value.</summary>
-  internal class ed : EventArgs
+  internal class ValueChangedEventArgs : EventArgs
   {
     internal readonly string name;
     internal readonly object value;
 
-    internal ed(string name, object value)
+    internal ValueChangedEventArgs(string name, object value)
     {
       this.name = name;
       this.value = value;

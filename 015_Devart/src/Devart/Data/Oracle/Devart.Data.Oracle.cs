@@ -406,7 +406,7 @@ namespace Devart.Data.Oracle
 		internal const string TypeSchemaName = "TypeSchemaName";
 		internal const string IdentityType = "IdentityType";
 	}
-	internal delegate void ChangeEventHandler(object sender, ed e);
+	internal delegate void ChangeEventHandler(object sender, ValueChangedEventArgs e);
 	internal delegate void StateEventHandler(object sender, ee e);
 	internal delegate void CallbackHandler(ef value);
 	internal enum CommandState
