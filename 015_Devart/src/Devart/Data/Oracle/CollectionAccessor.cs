@@ -31,11 +31,11 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>Tells of a state change of a notification or subscription.</summary>
-  internal class ee : EventArgs
+  internal class StateChangedEventArgs : EventArgs
   {
     internal readonly int state;
 
-    internal ee(int state)
+    internal StateChangedEventArgs(int state)
     {
       this.state = state;
     }

@@ -407,7 +407,7 @@ namespace Devart.Data.Oracle
 		internal const string IdentityType = "IdentityType";
 	}
 	internal delegate void ChangeEventHandler(object sender, ValueChangedEventArgs e);
-	internal delegate void StateEventHandler(object sender, ee e);
+	internal delegate void StateEventHandler(object sender, StateChangedEventArgs e);
 	internal delegate void CallbackHandler(ef value);
 	internal enum CommandState
 	{
