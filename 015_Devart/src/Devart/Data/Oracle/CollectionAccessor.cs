@@ -42,11 +42,11 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>The value handed to a callback.</summary>
-  internal class ef
+  internal class CallbackValue
   {
     internal readonly object value;
 
-    internal ef(object value)
+    internal CallbackValue(object value)
     {
       this.value = value;
     }

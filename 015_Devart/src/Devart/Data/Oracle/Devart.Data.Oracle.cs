@@ -408,7 +408,7 @@ namespace Devart.Data.Oracle
 	}
 	internal delegate void ChangeEventHandler(object sender, ValueChangedEventArgs e);
 	internal delegate void StateEventHandler(object sender, StateChangedEventArgs e);
-	internal delegate void CallbackHandler(ef value);
+	internal delegate void CallbackHandler(CallbackValue value);
 	internal enum CommandState
 	{
 		State0 = 0,
