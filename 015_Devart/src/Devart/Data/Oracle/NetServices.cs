@@ -68,30 +68,30 @@ namespace Devart.Data.Oracle
 
   /// <summary>
   /// Authentication service (1): offers the adapters for an OS-authenticated logon (NTS, KERBEROS5)
-  /// or none; a() tells whether the server chose one, b() its name.
+  /// or none; HasChosenAdapter() tells whether the server chose one, ChosenAdapterName() its name.
   /// </summary>
-  internal class bi : NetService
+  internal class AuthenticationService : NetService
   {
     private bool osAuthentication;
     private string chosenName;
 
-    public bi(OracleAuthSession session)
+    public AuthenticationService(OracleAuthSession session)
       : base(session, 1)
     {
     }
 
     /// <summary>Whether the logon is OS-authenticated (no user name, or "/").</summary>
-    public void a(bool osAuthentication)
+    public void SetOsAuthentication(bool osAuthentication)
     {
       this.osAuthentication = osAuthentication;
     }
 
-    public bool a()
+    public bool HasChosenAdapter()
     {
       return !string.IsNullOrEmpty(this.chosenName);
     }
 
-    public string b()
+    public string ChosenAdapterName()
     {
       return this.chosenName;
     }

@@ -195,11 +195,11 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public bi AuthLayer
+    public AuthenticationService AuthLayer
     {
       get
       {
-        return this.layers[1] as bi;
+        return this.layers[1] as AuthenticationService;
       }
     }
 
@@ -231,7 +231,7 @@ namespace Devart.Data.Oracle
     {
       this.layers.Add((ProtocolBase) null);
       this.layerFlags = 1;
-      bi authLayer = new bi(this);
+      AuthenticationService authLayer = new AuthenticationService(this);
       this.layerFlags |= authLayer.BeginSession();
       this.layers.Add((ProtocolBase) authLayer);
       bk sessionLayer = new bk(this);
@@ -248,7 +248,7 @@ namespace Devart.Data.Oracle
       this.layerFlags &= -17;
     }
 
-    protected void OnLayerConnected(bi layer, string name, string value)
+    protected void OnLayerConnected(AuthenticationService layer, string name, string value)
     {
     }
 
@@ -291,14 +291,14 @@ namespace Devart.Data.Oracle
       }
       for (int index = 1; index <= 4; ++index)
         this.layers[index].Reset();
-      bi authLayer = (bi) this.layers[1];
+      AuthenticationService authLayer = (AuthenticationService) this.layers[1];
       bool isKerberos = false;
       bool isNts = false;
-      if (authLayer.a())
+      if (authLayer.HasChosenAdapter())
       {
-        if (authLayer.b() == "KERBEROS5")
+        if (authLayer.ChosenAdapterName() == "KERBEROS5")
           isKerberos = true;
-        else if (authLayer.b() == "NTS")
+        else if (authLayer.ChosenAdapterName() == "NTS")
           isNts = true;
       }
       ushort extraLength = 0;

@@ -1034,7 +1034,7 @@ namespace Devart.Data.Oracle
 						// flag is cleared and the connection is returned without authenticating.
 						if ((accept.ConnectFlags1 & 5) == 1 && (accept.ConnectFlags2 & 8) == 0)
 						{
-							sessionInfo.AuthLayer.a(authOption);
+							sessionInfo.AuthLayer.SetOsAuthentication(authOption);
 							sessionInfo.Authenticate();
 						}
 						else
