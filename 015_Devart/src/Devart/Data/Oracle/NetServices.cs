@@ -179,11 +179,11 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>Encryption service (2): with 'none' agreed, packets go unencrypted.</summary>
-  internal class bk : AlgorithmService
+  internal class EncryptionService : AlgorithmService
   {
     private static readonly byte[] offered = new byte[] { OracleAuthSession.LayerNone };
 
-    public bk(OracleAuthSession session)
+    public EncryptionService(OracleAuthSession session)
       : base(session, 2)
     {
     }

@@ -203,11 +203,11 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public bk SessionLayer
+    public EncryptionService SessionLayer
     {
       get
       {
-        return this.layers[2] as bk;
+        return this.layers[2] as EncryptionService;
       }
     }
 
@@ -234,7 +234,7 @@ namespace Devart.Data.Oracle
       AuthenticationService authLayer = new AuthenticationService(this);
       this.layerFlags |= authLayer.BeginSession();
       this.layers.Add((ProtocolBase) authLayer);
-      bk sessionLayer = new bk(this);
+      EncryptionService sessionLayer = new EncryptionService(this);
       this.layerFlags |= sessionLayer.BeginSession();
       this.layers.Add((ProtocolBase) sessionLayer);
       bj cryptoLayer = new bj(this);
