@@ -201,11 +201,11 @@ namespace Devart.Data.Oracle
   }
 
   /// <summary>Data integrity service (3): with 'none' agreed, packets carry no checksum.</summary>
-  internal class bj : AlgorithmService
+  internal class DataIntegrityService : AlgorithmService
   {
     private static readonly byte[] offered = new byte[] { OracleAuthSession.MethodNone };
 
-    public bj(OracleAuthSession session)
+    public DataIntegrityService(OracleAuthSession session)
       : base(session, 3)
     {
     }

@@ -211,11 +211,11 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public bj CryptoLayer
+    public DataIntegrityService CryptoLayer
     {
       get
       {
-        return this.layers[3] as bj;
+        return this.layers[3] as DataIntegrityService;
       }
     }
 
@@ -237,7 +237,7 @@ namespace Devart.Data.Oracle
       EncryptionService sessionLayer = new EncryptionService(this);
       this.layerFlags |= sessionLayer.BeginSession();
       this.layers.Add((ProtocolBase) sessionLayer);
-      bj cryptoLayer = new bj(this);
+      DataIntegrityService cryptoLayer = new DataIntegrityService(this);
       this.layerFlags |= cryptoLayer.BeginSession();
       this.layers.Add((ProtocolBase) cryptoLayer);
       bl checksumLayer = new bl(this);
