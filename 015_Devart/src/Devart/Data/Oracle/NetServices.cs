@@ -228,12 +228,12 @@ namespace Devart.Data.Oracle
   /// <summary>
   /// Supervisor service (4): a connection id and the list of services this client runs.
   /// </summary>
-  internal class bl : NetService
+  internal class SupervisorService : NetService
   {
     private static readonly ushort[] services = new ushort[] { 4, 1, 2, 3 };
     private byte[] connectionId = new byte[8];
 
-    public bl(OracleAuthSession session)
+    public SupervisorService(OracleAuthSession session)
       : base(session, 4)
     {
       using (RandomNumberGenerator random = RandomNumberGenerator.Create())

@@ -219,11 +219,11 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public bl ChecksumLayer
+    public SupervisorService ChecksumLayer
     {
       get
       {
-        return this.layers[4] as bl;
+        return this.layers[4] as SupervisorService;
       }
     }
 
@@ -240,7 +240,7 @@ namespace Devart.Data.Oracle
       DataIntegrityService cryptoLayer = new DataIntegrityService(this);
       this.layerFlags |= cryptoLayer.BeginSession();
       this.layers.Add((ProtocolBase) cryptoLayer);
-      bl checksumLayer = new bl(this);
+      SupervisorService checksumLayer = new SupervisorService(this);
       this.layerFlags |= checksumLayer.BeginSession();
       this.layers.Add((ProtocolBase) checksumLayer);
       if ((this.layerFlags & 16) <= 0 || (this.layerFlags & 8) <= 0)
