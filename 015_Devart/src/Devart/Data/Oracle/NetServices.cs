@@ -270,10 +270,10 @@ namespace Devart.Data.Oracle
 
   /// <summary>
   /// The cipher of an encrypted or checksummed session: AES-CBC over the data of a packet (the
-  /// last byte of the last block holds the pad count), and two key streams (send d(n), receive
-  /// c(n)) that the data integrity checksum mixes in. e(nonce) renews the IV.
+  /// last byte of the last block holds the pad count), and two key streams (SendKeyStream(n),
+  /// ReceiveKeyStream(n)) that the data integrity checksum mixes in. ResetIv(nonce) renews the IV.
   /// </summary>
-  internal class bu
+  internal class SessionCipher
   {
     private Aes aes = Aes.Create();
     private ICryptoTransform sendStream;
@@ -281,14 +281,14 @@ namespace Devart.Data.Oracle
     private long sendCounter;
     private long receiveCounter;
 
-    public bu(byte[] key, byte[] iv)
+    public SessionCipher(byte[] key, byte[] iv)
     {
       this.aes.Key = key;
       this.aes.Padding = PaddingMode.None;
-      this.e(iv);
+      this.ResetIv(iv);
     }
 
-    public void e(byte[] nonce)
+    public void ResetIv(byte[] nonce)
     {
       byte[] iv = new byte[16];
       Array.Copy(nonce, iv, Math.Min(nonce.Length, iv.Length));
@@ -298,7 +298,7 @@ namespace Devart.Data.Oracle
       this.receiveCounter = 1L << 62;
     }
 
-    public int d(ref byte[] buffer, int offset, int length)
+    public int Encrypt(ref byte[] buffer, int offset, int length)
     {
       int padded = (length / 16 + 1) * 16;
       if (buffer.Length < offset + padded + 1)
@@ -312,7 +312,7 @@ namespace Devart.Data.Oracle
     }
 
     /// <summary>Returns the plain length, or -1 when the data is no whole number of blocks or its pad count is wrong.</summary>
-    public int e(ref byte[] buffer, int offset, int length)
+    public int Decrypt(ref byte[] buffer, int offset, int length)
     {
       if (length <= 0 || length % 16 != 0)
         return -1;
@@ -324,12 +324,12 @@ namespace Devart.Data.Oracle
       return length - pad;
     }
 
-    public byte[] d(int count)
+    public byte[] SendKeyStream(int count)
     {
       return this.KeyStream(count, ref this.sendCounter);
     }
 
-    public byte[] c(int count)
+    public byte[] ReceiveKeyStream(int count)
     {
       return this.KeyStream(count, ref this.receiveCounter);
     }
@@ -353,7 +353,7 @@ namespace Devart.Data.Oracle
       return stream;
     }
 
-    public void b()
+    public void Clear()
     {
       this.aes.Clear();
     }

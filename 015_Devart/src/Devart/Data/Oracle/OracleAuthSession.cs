@@ -48,8 +48,8 @@ namespace Devart.Data.Oracle
     private ushort receiveSequence = 0;
     private bool isDirty;
     private HashAlgorithm hasher;
-    private bu encryptionLayer;
-    private bu signingLayer;
+    private SessionCipher encryptionLayer;
+    private SessionCipher signingLayer;
     private bool isFirstPacket;
     private bool hasSigning;
     private OracleNetSession session;
@@ -171,7 +171,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public bu EncryptionLayer
+    public SessionCipher EncryptionLayer
     {
       get
       {
@@ -183,7 +183,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public bu SigningLayer2
+    public SessionCipher SigningLayer2
     {
       get
       {
@@ -384,12 +384,12 @@ namespace Devart.Data.Oracle
         this.nonce[index] = (byte) ((uint) this.nonce[index] ^ (uint) value[index]);
       if (this.signingLayer != null)
       {
-        this.signingLayer.e(this.nonce);
+        this.signingLayer.ResetIv(this.nonce);
         this.isDirty = true;
       }
       if (this.hasher == null)
         return;
-      this.encryptionLayer.e(this.nonce);
+      this.encryptionLayer.ResetIv(this.nonce);
       this.isDirty = true;
     }
 
@@ -436,10 +436,10 @@ namespace Devart.Data.Oracle
     public void CloseLayers()
     {
       if (this.signingLayer != null)
-        this.signingLayer.b();
+        this.signingLayer.Clear();
       if (this.encryptionLayer == null)
         return;
-      this.encryptionLayer.b();
+      this.encryptionLayer.Clear();
     }
   }
 }

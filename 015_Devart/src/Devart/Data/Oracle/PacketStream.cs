@@ -243,14 +243,14 @@ namespace Devart.Data.Oracle
         int hashSize = this.session.SessionInfo.Hasher.HashSize / 8;
         this.session.SessionInfo.Hasher.Initialize();
         this.session.SessionInfo.Hasher.TransformBlock(this.outBuffer, 10, length, this.outBuffer, 10);
-        byte[] keyStream = this.session.SessionInfo.EncryptionLayer.d(hashSize);
+        byte[] keyStream = this.session.SessionInfo.EncryptionLayer.SendKeyStream(hashSize);
         this.session.SessionInfo.Hasher.TransformFinalBlock(keyStream, 0, hashSize);
         byte[] hash = this.session.SessionInfo.Hasher.Hash;
         Array.Copy((Array) hash, 0, (Array) this.outBuffer, (int) this.dataLength, hash.Length);
         length += hash.Length;
       }
       if (this.session.SessionInfo.SigningLayer2 != null)
-        length = this.session.SessionInfo.SigningLayer2.d(ref this.outBuffer, 10, length);
+        length = this.session.SessionInfo.SigningLayer2.Encrypt(ref this.outBuffer, 10, length);
       int end = length + 10;
       if (this.session.SessionInfo.Hasher != null || this.session.SessionInfo.SigningLayer2 != null)
       {
@@ -273,7 +273,7 @@ namespace Devart.Data.Oracle
       length -= 10;
       if (this.session.SessionInfo.SigningLayer2 != null)
       {
-        length = this.session.SessionInfo.SigningLayer2.e(ref this.inBuffer, 10, length);
+        length = this.session.SessionInfo.SigningLayer2.Decrypt(ref this.inBuffer, 10, length);
         if (length < 0)
           throw new OracleException(3113, ErrorMessages.GetString("ORA03113"));
       }
@@ -285,7 +285,7 @@ namespace Devart.Data.Oracle
           throw new OracleException(12656, ErrorMessages.GetString("ORA12656"));
         this.session.SessionInfo.Hasher.Initialize();
         this.session.SessionInfo.Hasher.TransformBlock(this.inBuffer, 10, length, this.inBuffer, 10);
-        byte[] keyStream = this.session.SessionInfo.EncryptionLayer.c(hashSize);
+        byte[] keyStream = this.session.SessionInfo.EncryptionLayer.ReceiveKeyStream(hashSize);
         this.session.SessionInfo.Hasher.TransformFinalBlock(keyStream, 0, keyStream.Length);
         byte[] hash = this.session.SessionInfo.Hasher.Hash;
         for (int index = 0; index < hashSize; ++index)
