@@ -363,11 +363,11 @@ namespace Devart.Data.Oracle
   /// The session's data packets as a stream, for the NTS handshake of NegotiateStream: writes go
   /// out as one packet each, reads take what the server's packets carry.
   /// </summary>
-  internal class bh : Stream
+  internal class SessionDataStream : Stream
   {
     private OracleNetSession session;
 
-    public bh(OracleNetSession session)
+    public SessionDataStream(OracleNetSession session)
     {
       this.session = session;
     }

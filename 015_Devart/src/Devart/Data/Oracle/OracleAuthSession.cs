@@ -337,7 +337,7 @@ namespace Devart.Data.Oracle
         }
         else if (isNts)
         {
-          NegotiateStream negotiateStream = new NegotiateStream((Stream) new bh(this.session), true);
+          NegotiateStream negotiateStream = new NegotiateStream((Stream) new SessionDataStream(this.session), true);
           negotiateStream.AuthenticateAsClient(CredentialCache.DefaultNetworkCredentials, "", ProtectionLevel.None, TokenImpersonationLevel.Identification);
         }
         this.session.CommandContext.SendPacket();
