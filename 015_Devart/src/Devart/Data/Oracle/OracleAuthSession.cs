@@ -203,7 +203,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public EncryptionService SessionLayer
+    public EncryptionService EncryptionServiceLayer
     {
       get
       {
@@ -211,7 +211,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public DataIntegrityService CryptoLayer
+    public DataIntegrityService IntegrityLayer
     {
       get
       {
@@ -219,7 +219,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public SupervisorService ChecksumLayer
+    public SupervisorService SupervisorLayer
     {
       get
       {
@@ -234,15 +234,15 @@ namespace Devart.Data.Oracle
       AuthenticationService authLayer = new AuthenticationService(this);
       this.layerFlags |= authLayer.BeginSession();
       this.layers.Add((ProtocolBase) authLayer);
-      EncryptionService sessionLayer = new EncryptionService(this);
-      this.layerFlags |= sessionLayer.BeginSession();
-      this.layers.Add((ProtocolBase) sessionLayer);
-      DataIntegrityService cryptoLayer = new DataIntegrityService(this);
-      this.layerFlags |= cryptoLayer.BeginSession();
-      this.layers.Add((ProtocolBase) cryptoLayer);
-      SupervisorService checksumLayer = new SupervisorService(this);
-      this.layerFlags |= checksumLayer.BeginSession();
-      this.layers.Add((ProtocolBase) checksumLayer);
+      EncryptionService encryptionServiceLayer = new EncryptionService(this);
+      this.layerFlags |= encryptionServiceLayer.BeginSession();
+      this.layers.Add((ProtocolBase) encryptionServiceLayer);
+      DataIntegrityService integrityLayer = new DataIntegrityService(this);
+      this.layerFlags |= integrityLayer.BeginSession();
+      this.layers.Add((ProtocolBase) integrityLayer);
+      SupervisorService supervisorLayer = new SupervisorService(this);
+      this.layerFlags |= supervisorLayer.BeginSession();
+      this.layers.Add((ProtocolBase) supervisorLayer);
       if ((this.layerFlags & 16) <= 0 || (this.layerFlags & 8) <= 0)
         return;
       this.layerFlags &= -17;
