@@ -196,7 +196,7 @@ namespace Devart.Data.Oracle
     public override void Reset()
     {
       if (this.chosen == OracleAuthSession.LayerNone)
-        this.channel.SigningLayer2 = null;
+        this.channel.EncryptionCipher = null;
     }
   }
 
@@ -220,7 +220,7 @@ namespace Devart.Data.Oracle
       if (this.chosen == OracleAuthSession.MethodNone)
       {
         this.channel.Hasher = null;
-        this.channel.EncryptionLayer = null;
+        this.channel.ChecksumCipher = null;
       }
     }
   }

@@ -48,8 +48,8 @@ namespace Devart.Data.Oracle
     private ushort receiveSequence = 0;
     private bool isDirty;
     private HashAlgorithm hasher;
-    private SessionCipher encryptionLayer;
-    private SessionCipher signingLayer;
+    private SessionCipher checksumCipher;
+    private SessionCipher encryptionCipher;
     private bool isFirstPacket;
     private bool hasSigning;
     private OracleNetSession session;
@@ -171,27 +171,27 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public SessionCipher EncryptionLayer
+    public SessionCipher ChecksumCipher
     {
       get
       {
-        return this.encryptionLayer;
+        return this.checksumCipher;
       }
       set
       {
-        this.encryptionLayer = value;
+        this.checksumCipher = value;
       }
     }
 
-    public SessionCipher SigningLayer2
+    public SessionCipher EncryptionCipher
     {
       get
       {
-        return this.signingLayer;
+        return this.encryptionCipher;
       }
       set
       {
-        this.signingLayer = value;
+        this.encryptionCipher = value;
       }
     }
 
@@ -342,13 +342,13 @@ namespace Devart.Data.Oracle
         }
         this.session.CommandContext.SendPacket();
       }
-      this.hasSigning = this.signingLayer != null || this.hasher != null;
+      this.hasSigning = this.encryptionCipher != null || this.hasher != null;
       this.session.CurrentSduSize = this.session.DefaultSduSize;
-      if (this.signingLayer != null || this.hasher != null)
+      if (this.encryptionCipher != null || this.hasher != null)
         --this.session.CurrentSduSize;
       if (this.hasher != null)
         this.session.CurrentSduSize -= this.hasher.HashSize;
-      if (this.signingLayer != null)
+      if (this.encryptionCipher != null)
       {
         this.session.CurrentSduSize -= 11;
         this.session.CurrentSduSize &= -16;
@@ -382,14 +382,14 @@ namespace Devart.Data.Oracle
         length = this.nonce.Length;
       for (int index = 0; index < length; ++index)
         this.nonce[index] = (byte) ((uint) this.nonce[index] ^ (uint) value[index]);
-      if (this.signingLayer != null)
+      if (this.encryptionCipher != null)
       {
-        this.signingLayer.ResetIv(this.nonce);
+        this.encryptionCipher.ResetIv(this.nonce);
         this.isDirty = true;
       }
       if (this.hasher == null)
         return;
-      this.encryptionLayer.ResetIv(this.nonce);
+      this.checksumCipher.ResetIv(this.nonce);
       this.isDirty = true;
     }
 
@@ -435,11 +435,11 @@ namespace Devart.Data.Oracle
 
     public void CloseLayers()
     {
-      if (this.signingLayer != null)
-        this.signingLayer.Clear();
-      if (this.encryptionLayer == null)
+      if (this.encryptionCipher != null)
+        this.encryptionCipher.Clear();
+      if (this.checksumCipher == null)
         return;
-      this.encryptionLayer.Clear();
+      this.checksumCipher.Clear();
     }
   }
 }

@@ -243,16 +243,16 @@ namespace Devart.Data.Oracle
         int hashSize = this.session.SessionInfo.Hasher.HashSize / 8;
         this.session.SessionInfo.Hasher.Initialize();
         this.session.SessionInfo.Hasher.TransformBlock(this.outBuffer, 10, length, this.outBuffer, 10);
-        byte[] keyStream = this.session.SessionInfo.EncryptionLayer.SendKeyStream(hashSize);
+        byte[] keyStream = this.session.SessionInfo.ChecksumCipher.SendKeyStream(hashSize);
         this.session.SessionInfo.Hasher.TransformFinalBlock(keyStream, 0, hashSize);
         byte[] hash = this.session.SessionInfo.Hasher.Hash;
         Array.Copy((Array) hash, 0, (Array) this.outBuffer, (int) this.dataLength, hash.Length);
         length += hash.Length;
       }
-      if (this.session.SessionInfo.SigningLayer2 != null)
-        length = this.session.SessionInfo.SigningLayer2.Encrypt(ref this.outBuffer, 10, length);
+      if (this.session.SessionInfo.EncryptionCipher != null)
+        length = this.session.SessionInfo.EncryptionCipher.Encrypt(ref this.outBuffer, 10, length);
       int end = length + 10;
-      if (this.session.SessionInfo.Hasher != null || this.session.SessionInfo.SigningLayer2 != null)
+      if (this.session.SessionInfo.Hasher != null || this.session.SessionInfo.EncryptionCipher != null)
       {
         this.outBuffer[end] = !this.session.SessionInfo.IsDirty ? (byte) 0 : (byte) 1;
         ++end;
@@ -263,7 +263,7 @@ namespace Devart.Data.Oracle
     private int VerifySecurity()
     {
       int length = this.session.PendingBytes;
-      if (this.session.SessionInfo.Hasher != null || this.session.SessionInfo.SigningLayer2 != null)
+      if (this.session.SessionInfo.Hasher != null || this.session.SessionInfo.EncryptionCipher != null)
       {
         --length;
         int dirtyFlag = (int) this.inBuffer[length];
@@ -271,9 +271,9 @@ namespace Devart.Data.Oracle
           throw new OracleException(3113, ErrorMessages.GetString("ORA03113"));
       }
       length -= 10;
-      if (this.session.SessionInfo.SigningLayer2 != null)
+      if (this.session.SessionInfo.EncryptionCipher != null)
       {
-        length = this.session.SessionInfo.SigningLayer2.Decrypt(ref this.inBuffer, 10, length);
+        length = this.session.SessionInfo.EncryptionCipher.Decrypt(ref this.inBuffer, 10, length);
         if (length < 0)
           throw new OracleException(3113, ErrorMessages.GetString("ORA03113"));
       }
@@ -285,7 +285,7 @@ namespace Devart.Data.Oracle
           throw new OracleException(12656, ErrorMessages.GetString("ORA12656"));
         this.session.SessionInfo.Hasher.Initialize();
         this.session.SessionInfo.Hasher.TransformBlock(this.inBuffer, 10, length, this.inBuffer, 10);
-        byte[] keyStream = this.session.SessionInfo.EncryptionLayer.ReceiveKeyStream(hashSize);
+        byte[] keyStream = this.session.SessionInfo.ChecksumCipher.ReceiveKeyStream(hashSize);
         this.session.SessionInfo.Hasher.TransformFinalBlock(keyStream, 0, keyStream.Length);
         byte[] hash = this.session.SessionInfo.Hasher.Hash;
         for (int index = 0; index < hashSize; ++index)
