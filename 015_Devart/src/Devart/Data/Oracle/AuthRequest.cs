@@ -84,10 +84,10 @@ namespace Devart.Data.Oracle
 				int keyLength = sessionKey.Length;
 				if (keyLength == 16)
 				{
-					passwordHash = bo.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), sessionKey);
+					passwordHash = DesPasswordVerifier.ComputeProof(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), sessionKey);
 					if (changePassword)
 					{
-						newPasswordHash = bo.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), this.TrimQuotes(this.GetNewPassword()), sessionKey);
+						newPasswordHash = DesPasswordVerifier.ComputeProof(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), this.TrimQuotes(this.GetNewPassword()), sessionKey);
 					}
 				}
 				else
@@ -98,18 +98,18 @@ namespace Devart.Data.Oracle
 						{
 							OracleHelper.ThrowGenericError();
 						}
-						passwordHash = bn.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), ProtocolInfo.ServerTypeCode, this.verifierType, sessionKey, this.verifierData, this.cskSalt, this.vgenCount, this.sderCount, ref this.clientKey, ref this.encryptedSessionKey, ref this.authData, ref this.derivedKey, out this.speedyKey);
+						passwordHash = Sha1PasswordVerifier.ComputeProof(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), ProtocolInfo.ServerTypeCode, this.verifierType, sessionKey, this.verifierData, this.cskSalt, this.vgenCount, this.sderCount, ref this.clientKey, ref this.encryptedSessionKey, ref this.authData, ref this.derivedKey, out this.speedyKey);
 						if (changePassword)
 						{
-							newPasswordHash = bn.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), this.TrimQuotes(this.GetNewPassword()), ProtocolInfo.ServerTypeCode, this.verifierType, sessionKey, this.verifierData, this.cskSalt, this.vgenCount, this.sderCount, ref this.clientKey, ref this.encryptedSessionKey, ref this.authData, ref this.derivedKey, out this.speedyKey);
+							newPasswordHash = Sha1PasswordVerifier.ComputeProof(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), this.TrimQuotes(this.GetNewPassword()), ProtocolInfo.ServerTypeCode, this.verifierType, sessionKey, this.verifierData, this.cskSalt, this.vgenCount, this.sderCount, ref this.clientKey, ref this.encryptedSessionKey, ref this.authData, ref this.derivedKey, out this.speedyKey);
 						}
 					}
 					else
 					{
-						passwordHash = bp.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), sessionKey);
+						passwordHash = AesPasswordVerifier.ComputeProof(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), sessionKey);
 						if (changePassword)
 						{
-							newPasswordHash = bp.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), this.TrimQuotes(this.GetNewPassword()), sessionKey);
+							newPasswordHash = AesPasswordVerifier.ComputeProof(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.TrimQuotes(this.GetUserName()), this.TrimQuotes(this.GetNewPassword()), sessionKey);
 						}
 					}
 				}

@@ -36,7 +36,7 @@ namespace Devart.Data.Oracle
 			}
 			else
 			{
-				passwordHash = bo.a(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.GetUserName(), sessionKey);
+				passwordHash = DesPasswordVerifier.ComputeProof(ProtocolInfo.ClientNEncoding, this.TrimQuotes(this.GetDataSource()), this.GetUserName(), sessionKey);
 			}
 			byte[] userBytes = ProtocolInfo.ClientNEncoding.GetBytes(this.GetDataSource());
 			if (userBytes.Length == 0)

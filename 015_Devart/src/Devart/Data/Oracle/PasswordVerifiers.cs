@@ -14,20 +14,20 @@ namespace Devart.Data.Oracle
   /// made of MD5 of the two halves of bytes 16 to 40 of server key XOR client key. Keys and
   /// proofs travel as upper-case hex text.
   /// </summary>
-  internal static class bn
+  internal static class Sha1PasswordVerifier
   {
     private const uint Sha1Verifier = 6949;
 
-    public static byte[] a(Encoding encoding, string user, string password, byte serverType, uint verifierType, byte[] sessionKey, byte[] verifierData, byte[] cskSalt, int vgenCount, int sderCount, ref byte[] clientKey, ref byte[] encryptedSessionKey, ref byte[] authData, ref byte[] derivedKey, out byte[] speedyKey)
+    public static byte[] ComputeProof(Encoding encoding, string user, string password, byte serverType, uint verifierType, byte[] sessionKey, byte[] verifierData, byte[] cskSalt, int vgenCount, int sderCount, ref byte[] clientKey, ref byte[] encryptedSessionKey, ref byte[] authData, ref byte[] derivedKey, out byte[] speedyKey)
     {
-      return a(encoding, user, password, password, serverType, verifierType, sessionKey, verifierData, cskSalt, vgenCount, sderCount, ref clientKey, ref encryptedSessionKey, ref authData, ref derivedKey, out speedyKey);
+      return ComputeProof(encoding, user, password, password, serverType, verifierType, sessionKey, verifierData, cskSalt, vgenCount, sderCount, ref clientKey, ref encryptedSessionKey, ref authData, ref derivedKey, out speedyKey);
     }
 
     /// <summary>
     /// The proof of secret, made with the key of password; the first call makes the client key,
     /// a second call (for a new password) reuses it so that both proofs share the combined key.
     /// </summary>
-    public static byte[] a(Encoding encoding, string user, string password, string secret, byte serverType, uint verifierType, byte[] sessionKey, byte[] verifierData, byte[] cskSalt, int vgenCount, int sderCount, ref byte[] clientKey, ref byte[] encryptedSessionKey, ref byte[] authData, ref byte[] derivedKey, out byte[] speedyKey)
+    public static byte[] ComputeProof(Encoding encoding, string user, string password, string secret, byte serverType, uint verifierType, byte[] sessionKey, byte[] verifierData, byte[] cskSalt, int vgenCount, int sderCount, ref byte[] clientKey, ref byte[] encryptedSessionKey, ref byte[] authData, ref byte[] derivedKey, out byte[] speedyKey)
     {
       speedyKey = null;
       if (verifierType != Sha1Verifier)
@@ -105,21 +105,21 @@ namespace Devart.Data.Oracle
   /// (DES-CBC) with the session key. The proof is the hex text of the cipher and a final digit
   /// with the number of pad bytes.
   /// </summary>
-  internal static class bo
+  internal static class DesPasswordVerifier
   {
-    public static byte[] a(Encoding encoding, string user, string password, byte[] sessionKey)
+    public static byte[] ComputeProof(Encoding encoding, string user, string password, byte[] sessionKey)
     {
-      return a(encoding, user, password, password, sessionKey);
+      return ComputeProof(encoding, user, password, password, sessionKey);
     }
 
-    public static byte[] a(Encoding encoding, string user, string password, string secret, byte[] sessionKey)
+    public static byte[] ComputeProof(Encoding encoding, string user, string password, string secret, byte[] sessionKey)
     {
-      byte[] key = Des(PasswordHash(user, password), bn.FromHex(Encoding.ASCII.GetString(sessionKey)), false);
+      byte[] key = Des(PasswordHash(user, password), Sha1PasswordVerifier.FromHex(Encoding.ASCII.GetString(sessionKey)), false);
       byte[] secretBytes = encoding.GetBytes(secret);
       int pad = (8 - secretBytes.Length % 8) % 8;
       byte[] plain = new byte[secretBytes.Length + pad];
       Buffer.BlockCopy(secretBytes, 0, plain, 0, secretBytes.Length);
-      return Encoding.ASCII.GetBytes(bn.ToHex(Des(key, plain, true)) + pad);
+      return Encoding.ASCII.GetBytes(Sha1PasswordVerifier.ToHex(Des(key, plain, true)) + pad);
     }
 
     /// <summary>The DES hash of the upper-cased user name and password (8 bytes).</summary>
@@ -150,28 +150,28 @@ namespace Devart.Data.Oracle
 
   /// <summary>
   /// The password proof for servers that send a 16-byte session key (32 hex digits) and no
-  /// verifier: the key is the DES password hash of bo padded with zeros to 16 bytes; the server's
+  /// verifier: the key is the DES password hash of DesPasswordVerifier padded with zeros to 16 bytes; the server's
   /// session key is decrypted with it (AES-128-CBC, zero IV), and the password, after 16 random
   /// bytes, is encrypted (PKCS#7) with the session key. Upper-case hex text.
   /// </summary>
-  internal static class bp
+  internal static class AesPasswordVerifier
   {
-    public static byte[] a(Encoding encoding, string user, string password, byte[] sessionKey)
+    public static byte[] ComputeProof(Encoding encoding, string user, string password, byte[] sessionKey)
     {
-      return a(encoding, user, password, password, sessionKey);
+      return ComputeProof(encoding, user, password, password, sessionKey);
     }
 
-    public static byte[] a(Encoding encoding, string user, string password, string secret, byte[] sessionKey)
+    public static byte[] ComputeProof(Encoding encoding, string user, string password, string secret, byte[] sessionKey)
     {
       byte[] key = new byte[16];
-      Buffer.BlockCopy(bo.PasswordHash(user, password), 0, key, 0, 8);
-      byte[] session = bn.Aes(key, bn.FromHex(Encoding.ASCII.GetString(sessionKey)), false, PaddingMode.None);
+      Buffer.BlockCopy(DesPasswordVerifier.PasswordHash(user, password), 0, key, 0, 8);
+      byte[] session = Sha1PasswordVerifier.Aes(key, Sha1PasswordVerifier.FromHex(Encoding.ASCII.GetString(sessionKey)), false, PaddingMode.None);
       byte[] secretBytes = encoding.GetBytes(secret);
       byte[] plain = new byte[16 + secretBytes.Length];
       using (RandomNumberGenerator random = RandomNumberGenerator.Create())
         random.GetBytes(plain, 0, 16);
       Buffer.BlockCopy(secretBytes, 0, plain, 16, secretBytes.Length);
-      return Encoding.ASCII.GetBytes(bn.ToHex(bn.Aes(session, plain, true, PaddingMode.PKCS7)));
+      return Encoding.ASCII.GetBytes(Sha1PasswordVerifier.ToHex(Sha1PasswordVerifier.Aes(session, plain, true, PaddingMode.PKCS7)));
     }
   }
 }
