@@ -17,7 +17,7 @@ namespace Devart.Common
   {
   }
 
-  internal class p : EventArgs
+  internal class ItemEventArgs : EventArgs
   {
   }
 }

@@ -220,7 +220,7 @@ namespace Devart.Common
 		Kind9 = 9,
 		Kind10 = 10,
 	}
-	internal delegate void ItemEventHandler(object sender, p e);
+	internal delegate void ItemEventHandler(object sender, ItemEventArgs e);
 	internal enum WorkState
 	{
 		State0 = 0,
