@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Devart.Data.Oracle
 {
   /// <summary>
-  /// The row cycle of a writer that sends rows in batches (gt.dv.cs): the row being set, and the
+  /// The row cycle of a writer that sends rows in batches (BulkRowWriterBase.cs): the row being set, and the
   /// steps a subclass gives (prepare, queue a row, send, commit, roll back).
   /// </summary>
   internal abstract partial class BulkRowWriterBase
