@@ -30,7 +30,7 @@ namespace Devart.Data.Oracle
     protected abstract void SetRowValue(int index, object value);
   }
 
-  /// <summary>The statement, queued rows and load transaction of gc7.dv.cs.</summary>
+  /// <summary>The statement, queued rows and load transaction of BulkInsertWriter.cs.</summary>
   internal partial class BulkInsertWriter
   {
     private OracleCommand command;
