@@ -41,7 +41,7 @@ namespace Devart.Common
 namespace Devart.Data.Oracle
 {
   /// <summary>
-  /// Represents the Oracle database script ("/" ends PL/SQL blocks). OracleScript.dv.cs holds the
+  /// Represents the Oracle database script ("/" ends PL/SQL blocks). OracleScriptReader.cs holds the
   /// parser-driven form of this class (as OracleScriptReader); it waits for ScriptParser and the
   /// statement classes it runs on.
   /// </summary>
