@@ -1,6 +1,6 @@
 namespace Devart.Common
 {
-  using global::Devart.Common.Devart.Data.Oracle197064;
+  using global::Devart.Data.Oracle;
   using System;
   using System.IO;
   using System.Net.Sockets;

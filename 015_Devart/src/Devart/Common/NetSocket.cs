@@ -1,7 +1,7 @@
 namespace Devart.Common
 {
   using System;
-  using global::Devart.Common.Devart.Data.Oracle197064;
+  using global::Devart.Data.Oracle;
   using global::Devart.Security;
   using global::Devart.Security.Ssh;
 

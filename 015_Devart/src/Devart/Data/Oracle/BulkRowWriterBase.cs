@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Text;
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

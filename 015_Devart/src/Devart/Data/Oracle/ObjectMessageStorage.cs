@@ -120,7 +120,7 @@ namespace Devart.Data.Oracle
       // Flag bit 32, and any descriptor with bit 1 set, is rejected as an unsupported type after
       // its fields are consumed.
       if ((flag & 32) != 0)
-        throw new OracleException(3115, (string)Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("NetUnsupportedDataType"));
+        throw new OracleException(3115, (string)ErrorMessages.GetString("NetUnsupportedDataType"));
 
       if ((flag & 1) == 0)
       {
@@ -135,7 +135,7 @@ namespace Devart.Data.Oracle
           objectType = TypeInfo.ConnectionInfo().GetCachedObject(typeId);
 
           if (objectType == null)
-            throw new OracleException(3115, (string)Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("NetUnsupportedDataType"));
+            throw new OracleException(3115, (string)ErrorMessages.GetString("NetUnsupportedDataType"));
         }
         return;
       }
@@ -143,15 +143,15 @@ namespace Devart.Data.Oracle
       int length = Reader.ReadInt32();
 
       if (type == 108)
-        throw new OracleException(3115, (string)Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("NetUnsupportedDataType"));
+        throw new OracleException(3115, (string)ErrorMessages.GetString("NetUnsupportedDataType"));
 
       if (length == 1)
       {
         Reader.ReadByte();
-        throw new OracleException(3115, (string)Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("NetUnsupportedDataType"));
+        throw new OracleException(3115, (string)ErrorMessages.GetString("NetUnsupportedDataType"));
       }
 
-      throw new OracleException(3115, (string)Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("NetUnsupportedDataType"));
+      throw new OracleException(3115, (string)ErrorMessages.GetString("NetUnsupportedDataType"));
     }
 
     void WriteBdt(ByteWriter outStream, int type, ObjectTypeInfo2 objectType)

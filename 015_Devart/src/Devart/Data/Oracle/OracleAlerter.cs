@@ -11,7 +11,7 @@ namespace Devart.Data.Oracle
   /// </summary>
   [ToolboxItem(true)]
   [DesignTimeVisible(true)]
-  [Devart.Common.Devart.Data.Oracle197064.ResourceDescription("OracleAlerter_Description")] 
+  [ResourceDescription("OracleAlerter_Description")] 
   [System.ComponentModel.Design.Serialization.DesignerSerializer("Devart.Data.Oracle.Design.OracleAlerterSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [System.ComponentModel.Designer("Devart.Data.Oracle.Design.OracleAlerterDesigner, Devart.Data.Oracle.Design")]
 	public partial class OracleAlerter : Component 

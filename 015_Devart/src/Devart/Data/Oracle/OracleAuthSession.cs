@@ -7,7 +7,6 @@ using System.Net.Security;
 using System.Security.Principal;
 using System.IO;
 using System.Net.Sockets;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

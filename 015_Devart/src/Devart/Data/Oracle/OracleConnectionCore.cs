@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Text;
 using System.Threading;
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

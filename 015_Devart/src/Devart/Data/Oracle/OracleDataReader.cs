@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.Common;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

@@ -7,7 +7,6 @@ using System.Data;
 using System.Data.Common;
 using System.Runtime.Serialization;
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

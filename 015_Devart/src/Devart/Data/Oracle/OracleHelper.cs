@@ -231,15 +231,15 @@ namespace Devart.Data.Oracle
 
     internal static void ThrowUnknownError(int code)
     {
-      throw new System.Exception(Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("NETUnknownError") + " " + code.ToString());
+      throw new System.Exception(ErrorMessages.GetString("NETUnknownError") + " " + code.ToString());
     }
 
     internal static void ThrowNetworkError(int code)
     {
       // A zero code is reported as ORA-12571 rather than as a generic network error with code 0.
       if (code == 0)
-        throw new OracleException(12571, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA12571"));
-      throw new OracleException(code, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("NETNetworkError") + " " + code.ToString());
+        throw new OracleException(12571, ErrorMessages.GetString("ORA12571"));
+      throw new OracleException(code, ErrorMessages.GetString("NETNetworkError") + " " + code.ToString());
     }
 
     internal static bool IsUnicodeCharsetId(int charsetId)

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

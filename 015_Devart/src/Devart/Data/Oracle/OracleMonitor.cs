@@ -8,7 +8,7 @@ using Devart.Common;
 namespace Devart.Data.Oracle
 {
     [Designer("Devart.Data.Oracle.Design.OracleMonitorDesigner, Devart.Data.Oracle.Design")]
-    [global::Devart.Common.Devart.Data.Oracle197064.ResourceDescription("DbMonitor_Description")]
+    [ResourceDescription("DbMonitor_Description")]
     [ToolboxItem(true)]
     public class OracleMonitor : DbMonitorBase
     {

@@ -102,7 +102,7 @@ namespace Devart.Data.Oracle
 			}
 			else
 			{
-				throw new OracleException(12538, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA12538"));
+				throw new OracleException(12538, ErrorMessages.GetString("ORA12538"));
 			}
 			// connectTimeout is in seconds, and the connector takes milliseconds.
 			result.SetStatus(connectTimeout * 1000);
@@ -1099,7 +1099,7 @@ namespace Devart.Data.Oracle
 						isOpen = true;
 					}
 				}
-				throw new OracleException(12561, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA12561"));
+				throw new OracleException(12561, ErrorMessages.GetString("ORA12561"));
 			}
 			catch
 			{
@@ -1216,19 +1216,19 @@ namespace Devart.Data.Oracle
 							{
 								case 10049:
 								case 10061:
-									lastNetworkError = new OracleException(12541, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA12541"));
+									lastNetworkError = new OracleException(12541, ErrorMessages.GetString("ORA12541"));
 									break;
 								case 10060:
-									lastNetworkError = new OracleException(12170, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA12170"));
+									lastNetworkError = new OracleException(12170, ErrorMessages.GetString("ORA12170"));
 									break;
 								case 11001:
 								case 11002:
-									lastNetworkError = new OracleException(12545, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA12545"));
+									lastNetworkError = new OracleException(12545, ErrorMessages.GetString("ORA12545"));
 									break;
 								default:
 									{
 										string hostInfo = "\nHost = " + host + ":" + port.ToString();
-										lastNetworkError = new OracleException(0, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("NETNetworkError") + ": " + errorCode.ToString() + " - " + ex.Message + hostInfo);
+										lastNetworkError = new OracleException(0, ErrorMessages.GetString("NETNetworkError") + ": " + errorCode.ToString() + " - " + ex.Message + hostInfo);
 									}
 									break;
 							}
@@ -1256,7 +1256,7 @@ namespace Devart.Data.Oracle
 					{
 						throw lastError;
 					}
-					throw new OracleException(0, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("NETNetworkError"));
+					throw new OracleException(0, ErrorMessages.GetString("NETNetworkError"));
 				}
 			}
 		}
@@ -1305,12 +1305,12 @@ namespace Devart.Data.Oracle
 			{
 				// A write failure closes the session and is reported as 3113 (lost connection).
 				this.CloseConnection();
-				throw new OracleException(3113, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA03113"));
+				throw new OracleException(3113, ErrorMessages.GetString("ORA03113"));
 			}
 			catch (IOException)
 			{
 				this.CloseConnection();
-				throw new OracleException(3113, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA03113"));
+				throw new OracleException(3113, ErrorMessages.GetString("ORA03113"));
 			}
 		}
 		protected int ReceiveBytes(byte[] buffer, int offset, int count)
@@ -1329,7 +1329,7 @@ namespace Devart.Data.Oracle
 					{
 						PendingBytes = 0;
 						this.CloseConnection();
-						throw new OracleException(3113, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA03113"));
+						throw new OracleException(3113, ErrorMessages.GetString("ORA03113"));
 					}
 					total += read;
 				}
@@ -1337,12 +1337,12 @@ namespace Devart.Data.Oracle
 			catch (SocketException)
 			{
 				this.CloseConnection();
-				throw new OracleException(3113, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA03113"));
+				throw new OracleException(3113, ErrorMessages.GetString("ORA03113"));
 			}
 			catch (IOException)
 			{
 				this.CloseConnection();
-				throw new OracleException(3113, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA03113"));
+				throw new OracleException(3113, ErrorMessages.GetString("ORA03113"));
 			}
 			return total;
 		}
@@ -1389,7 +1389,7 @@ namespace Devart.Data.Oracle
 			// I/O error.
 			if (!isOpen)
 			{
-				throw new OracleException(3114, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA03114"));
+				throw new OracleException(3114, ErrorMessages.GetString("ORA03114"));
 			}
 		}
 		public bool IsOpen

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Reflection;
 
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

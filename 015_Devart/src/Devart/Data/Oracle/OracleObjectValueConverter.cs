@@ -3,7 +3,6 @@ using System.Collections;
 using System.Data;
 using System.Text;
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.Design.Serialization;
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 using System.Data;
 
 namespace Devart.Data.Oracle

@@ -6,7 +6,6 @@ using System.Data.Common;
 using System.Collections;
 using System.ComponentModel;
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

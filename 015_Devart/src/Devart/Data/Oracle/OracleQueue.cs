@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

@@ -7,7 +7,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Threading;
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

@@ -263,8 +263,8 @@ namespace Devart.Data.Oracle {
             // Copies are taken so the additions below never change the shared base tables. The
             // Hashtable(IDictionary) constructor uses the default comparer, so lookups in these
             // copies match keys exactly, case included; every key added here is uppercase.
-            OracleSqlTokens.SymbolTokens = new System.Collections.Hashtable(Devart.Common.Devart.Data.Oracle197064.SqlTokenCodes.SymbolTokens);
-            OracleSqlTokens.KeywordTokens = new System.Collections.Hashtable(Devart.Common.Devart.Data.Oracle197064.SqlTokenCodes.KeywordTokens);
+            OracleSqlTokens.SymbolTokens = new System.Collections.Hashtable(SqlTokenCodes.SymbolTokens);
+            OracleSqlTokens.KeywordTokens = new System.Collections.Hashtable(SqlTokenCodes.KeywordTokens);
             // Hashtable.Add throws on a duplicate key, so no key added here may already be in the
             // base tables or appear twice. A clash fails this type initializer, and every later
             // use of the class then throws TypeInitializationException.

@@ -6,7 +6,6 @@ namespace Devart.Data.Oracle
     using System.Globalization;
     using System.Text;
     using System.Threading;
-    using Devart.Common.Devart.Data.Oracle197064;
 
     internal class OracleStatement : StringValue
     {
@@ -628,7 +627,7 @@ namespace Devart.Data.Oracle
             this.ddj = buffer;
             this.ddk = map;
             if (this.ddx == null || this.ddy == null)
-                throw new OracleException(1036, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA01036"));
+                throw new OracleException(1036, ErrorMessages.GetString("ORA01036"));
             if (parameters != null)
             {
                 int boundCount = 0;
@@ -656,7 +655,7 @@ namespace Devart.Data.Oracle
                     }
 
                     if (nameIndex == -1)
-                        throw new OracleException(1036, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA01036"));
+                        throw new OracleException(1036, ErrorMessages.GetString("ORA01036"));
                     for (int index = 0; index < this.ddy.Count; ++index)
                     {
                         if (this.ddy[index].Key == nameIndex)
@@ -676,7 +675,7 @@ namespace Devart.Data.Oracle
                 // boundCount counts occurrences, not names. Every occurrence of every bind must be
                 // covered by some parameter.
                 if (boundCount < this.ddi.Length)
-                    throw new OracleException(1036, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA01036"));
+                    throw new OracleException(1036, ErrorMessages.GetString("ORA01036"));
             }
         }
 
@@ -1070,7 +1069,7 @@ namespace Devart.Data.Oracle
             if (request.p() == 24344)
             {
                 this.ddm = true;
-                this.ddn = Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA24344");
+                this.ddn = ErrorMessages.GetString("ORA24344");
             }
 
             this.u = request.l();
@@ -1119,7 +1118,7 @@ namespace Devart.Data.Oracle
         public override bool FetchRows(int rowCount)
         {
             if (this.w < RowDescriptor.Kind2)
-                throw new OracleException(24338, Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ORA24338"));
+                throw new OracleException(24338, ErrorMessages.GetString("ORA24338"));
             ExecuteRequestBase request = this.v;
             if (request == null)
             {

@@ -155,7 +155,7 @@ namespace Devart.Data.Oracle
     /// <summary>The error for a value of this converter's type read or written as another.</summary>
     protected InvalidCastException ConvertError(Type from, Type to)
     {
-      return new InvalidCastException(string.Format(Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("ConvertFailed"), from, to));
+      return new InvalidCastException(string.Format(ErrorMessages.GetString("ConvertFailed"), from, to));
     }
 
     /// <summary>A DATE (7 bytes) or TIMESTAMP (11) value at offset as a timestamp.</summary>

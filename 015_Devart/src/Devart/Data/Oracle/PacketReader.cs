@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

@@ -4,7 +4,6 @@ using System.ComponentModel.Design;
 using System.ComponentModel;
 using System;
 using System.Reflection;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

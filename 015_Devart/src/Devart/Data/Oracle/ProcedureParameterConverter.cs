@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System;
 using System.Data;
 using Devart.Common;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

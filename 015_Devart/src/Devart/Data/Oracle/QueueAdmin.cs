@@ -4,7 +4,6 @@ using System.ComponentModel.Design.Serialization;
 using System.Data;
 using System.Globalization;
 using System.Text;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

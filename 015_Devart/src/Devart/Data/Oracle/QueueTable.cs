@@ -4,7 +4,6 @@ using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
 using System.Data;
 using System.Text;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {
@@ -16,7 +15,7 @@ namespace Devart.Data.Oracle
 	DesignTimeVisible(true),
 	DesignerSerializer("Devart.Data.Oracle.Design.OracleQueueTableSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design"),
 	Designer("Devart.Data.Oracle.Design.OracleQueueTableDesigner, Devart.Data.Oracle.Design"),
-	Devart.Common.Devart.Data.Oracle197064.ResourceDescription("QueueTable_Description"),
+	ResourceDescription("QueueTable_Description"),
 	ToolboxItem(true)
 	]
 	public class OracleQueueTable : System.ComponentModel.Component, System.ComponentModel.ISupportInitialize

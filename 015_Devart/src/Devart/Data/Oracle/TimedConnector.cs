@@ -3,7 +3,6 @@ using Devart.Common;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
-using Devart.Common.Devart.Data.Oracle197064;
 
 namespace Devart.Data.Oracle
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;
-using Devart.Common.Devart.Data.Oracle197064;
 using System.ComponentModel.Design.Serialization;
 using System.Globalization;
 using Devart.Data.Oracle;

@@ -271,7 +271,7 @@ namespace Devart.Security.Ssh
         // The transport is closed before the throw, because the caller never receives the session
         // and cannot close it.
         transport.Close();
-        throw new SshProtocolException(Devart.Common.Devart.Data.Oracle197064.ErrorMessages.GetString("AuthenticationFailed"));
+        throw new SshProtocolException(Devart.Data.Oracle.ErrorMessages.GetString("AuthenticationFailed"));
       }
       return session;
     }

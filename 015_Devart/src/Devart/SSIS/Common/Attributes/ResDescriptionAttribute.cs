@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using Devart.Common.Devart.Data.Oracle197064;
+using Devart.Data.Oracle;
 
 namespace Devart.SSIS.Common.Attributes
 {

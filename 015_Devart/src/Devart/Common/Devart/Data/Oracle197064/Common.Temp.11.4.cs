@@ -1,4 +1,4 @@
-namespace Devart.Common.Devart.Data.Oracle197064 {
+namespace Devart.Data.Oracle {
 	using System;
 	using System.ComponentModel;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 
-namespace Devart.Common.Devart.Data.Oracle197064
+namespace Devart.Data.Oracle
 {
   /// <summary>
   /// The provider's message texts by key, read from the embedded ErrorMessages.txt. An unknown key

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-namespace Devart.Common.Devart.Data.Oracle197064
+namespace Devart.Data.Oracle
 {
   /// <summary>A component's description, read by key from the provider's message texts.</summary>
   [AttributeUsage(AttributeTargets.All)]

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-namespace Devart.Common.Devart.Data.Oracle197064
+namespace Devart.Data.Oracle
 {
   #region SqlTokenCodes
   /// <summary>
