@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
-using Devart.Cryptography.Devart.Data.Oracle197064;
+using Devart.Cryptography;
 using Devart.Cryptography.Ed;
 using Devart.Cryptography.PKI;
 using Devart.Security;

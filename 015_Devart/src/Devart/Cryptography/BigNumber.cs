@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Numerics;
 
-namespace Devart.Cryptography.Devart.Data.Oracle197064
+namespace Devart.Cryptography
 {
   /// <summary>
   /// Arbitrary-size integer for the key and key-exchange code, over System.Numerics.BigInteger.

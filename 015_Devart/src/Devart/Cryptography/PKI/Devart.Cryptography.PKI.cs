@@ -19,7 +19,7 @@ namespace Devart.Cryptography.PKI
 	}
 	internal interface KeyWriter
 	{
-		void WriteMpint(global::Devart.Cryptography.Devart.Data.Oracle197064.BigNumber value);
+		void WriteMpint(BigNumber value);
 		void Put(byte[] data);
 	}
 }

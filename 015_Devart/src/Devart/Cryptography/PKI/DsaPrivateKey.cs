@@ -1,4 +1,3 @@
-using Devart.Cryptography.Devart.Data.Oracle197064;
 using System;
 
 namespace Devart.Cryptography.PKI

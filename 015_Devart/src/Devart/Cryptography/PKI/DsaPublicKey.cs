@@ -1,6 +1,5 @@
 using System;
 
-using global::Devart.Cryptography.Devart.Data.Oracle197064;
 
 namespace Devart.Cryptography.PKI
 {

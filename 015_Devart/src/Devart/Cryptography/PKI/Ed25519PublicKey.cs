@@ -1,7 +1,6 @@
 using System;
 using System.Security.Cryptography;
 
-using global::Devart.Cryptography.Devart.Data.Oracle197064;
 using global::Devart.Cryptography.Ed;
 
 namespace Devart.Cryptography.PKI

@@ -1,5 +1,4 @@
 using System;
-using Devart.Cryptography.Devart.Data.Oracle197064;
 
 namespace Devart.Cryptography.PKI
 {

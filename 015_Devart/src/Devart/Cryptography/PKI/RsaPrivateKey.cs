@@ -1,4 +1,3 @@
-using Devart.Cryptography.Devart.Data.Oracle197064;
 using System;
 using System.Security.Cryptography;
 

@@ -1,5 +1,4 @@
 using Devart.Common;
-using Devart.Cryptography.Devart.Data.Oracle197064;
 using System;
 
 namespace Devart.Cryptography.PKI;

@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using System.Threading;
 using Devart.Common;
 using Devart.Cryptography;
-using Devart.Cryptography.Devart.Data.Oracle197064;
 using Devart.Cryptography.PKI;
 namespace Devart.Security.Ssh
 {

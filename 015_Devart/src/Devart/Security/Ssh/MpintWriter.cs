@@ -1,4 +1,4 @@
-using Devart.Cryptography.Devart.Data.Oracle197064;
+using Devart.Cryptography;
 
 namespace Devart.Security.Ssh
 {

@@ -1,6 +1,6 @@
 using System.IO;
 using System.Text;
-using Devart.Cryptography.Devart.Data.Oracle197064;
+using Devart.Cryptography;
 
 namespace Devart.Security.Ssh
 {

@@ -1,6 +1,6 @@
 using System;
 
-using Devart.Cryptography.Devart.Data.Oracle197064;
+using Devart.Cryptography;
 
 namespace Devart.Data.Oracle.NHibernate
 {
