@@ -163,7 +163,7 @@ namespace Devart.Data.Oracle
 		bool IsReadOnly();
 		void SetNull(bool value);
 	}
-	/// <summary>Attribute access of an object value, as OracleObject (DbObjectAccessor.cs) calls it.</summary>
+	/// <summary>Attribute access of an object value, as OracleObject (OracleObject.cs) calls it.</summary>
 	internal interface IObjectAccessor : IObjectInstance
 	{
 		object ReadAttribute(ColumnInfo3 attribute);
