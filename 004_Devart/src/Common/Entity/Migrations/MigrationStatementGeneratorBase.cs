@@ -56,8 +56,8 @@ namespace Devart.Common.Entity.Migrations
 
 			// The preparer and the factory must both get the mode before their own work runs, so
 			// operations and batches agree.
-			preparer.c(scriptMode);
-			var actions = preparer.a(migrationOperations);
+			preparer.SetScriptMode(scriptMode);
+			var actions = preparer.Prepare(migrationOperations);
 
 			ScriptBatchFactory factory = CreateScriptBuilder(manifest);
 			factory.b(scriptMode);
@@ -65,8 +65,8 @@ namespace Devart.Common.Entity.Migrations
 
 			// The last run time is moved forward on every call, so the gap is always measured from
 			// the previous call.
-			TimeSpan elapsed = preparer.af() - GetLastRunTime();
-			SetLastRunTime(preparer.af());
+			TimeSpan elapsed = preparer.GetLastRunTime() - GetLastRunTime();
+			SetLastRunTime(preparer.GetLastRunTime());
 			// A header is added only when at least 8 seconds have passed, e.g. 00:00:10 after the
 			// previous run gives one; 00:00:05 gives none.
 			bool addHeader = elapsed >= new TimeSpan(0, 0, 8);

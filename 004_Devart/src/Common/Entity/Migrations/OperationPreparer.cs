@@ -16,7 +16,7 @@ namespace Devart.Common.Entity.Migrations
     /// <summary>
     /// Sets whether the statements go to a script (Update-Database -Script) instead of being run.
     /// </summary>
-    internal void c(bool value)
+    internal void SetScriptMode(bool value)
     {
       scriptMode = value;
     }
@@ -29,12 +29,12 @@ namespace Devart.Common.Entity.Migrations
     /// <summary>
     /// Prepares the operations.
     /// </summary>
-    internal abstract List<MigrationOperation> a(IEnumerable<MigrationOperation> migrationOperations);
+    internal abstract List<MigrationOperation> Prepare(IEnumerable<MigrationOperation> migrationOperations);
 
     /// <summary>
     /// The time of the last preparation.
     /// </summary>
-    internal abstract DateTime af();
+    internal abstract DateTime GetLastRunTime();
   }
 
   /// <summary>

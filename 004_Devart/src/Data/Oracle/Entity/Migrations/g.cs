@@ -28,7 +28,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
       this.lastRunTime = lastRunTime;
     }
 
-    internal override List<MigrationOperation> a(IEnumerable<MigrationOperation> migrationOperations)
+    internal override List<MigrationOperation> Prepare(IEnumerable<MigrationOperation> migrationOperations)
     {
       List<MigrationOperation> result = new List<MigrationOperation>();
       Add(result, migrationOperations);
@@ -84,7 +84,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
         throw new InvalidOperationException(string.Format("The table {0} can have only one identity column. The list of identity columns: \"{1}\".", operation.Name, string.Join("\", \"", identityColumns.ToArray())));
     }
 
-    internal override DateTime af()
+    internal override DateTime GetLastRunTime()
     {
       return lastRunTime;
     }
