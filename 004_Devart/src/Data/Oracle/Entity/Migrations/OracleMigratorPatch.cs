@@ -28,7 +28,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
 
 		protected override OperationPreparer CreateOperationPreparer(ProviderManifestBase manifest)
 		{
-			return new g((CommandContext)manifest, GetConnectionContext(), GetCommandContext(), GetProviderContext(), GetLastRunTime());
+			return new OracleOperationPreparer((CommandContext)manifest, GetConnectionContext(), GetCommandContext(), GetProviderContext(), GetLastRunTime());
 		}
 	}
 

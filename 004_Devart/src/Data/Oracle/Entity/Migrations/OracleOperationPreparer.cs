@@ -11,7 +11,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
   /// settings say, opens the migrations of an idempotent script (UpdateDatabaseOperation) and
   /// rejects operations Oracle migrations cannot write.
   /// </summary>
-  internal class g : OperationPreparer
+  internal class OracleOperationPreparer : OperationPreparer
   {
     private readonly CommandContext manifest;
     private readonly object connectionContext;
@@ -19,7 +19,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
     private readonly object providerContext;
     private DateTime lastRunTime;
 
-    internal g(CommandContext manifest, object connectionContext, object commandContext, object providerContext, DateTime lastRunTime)
+    internal OracleOperationPreparer(CommandContext manifest, object connectionContext, object commandContext, object providerContext, DateTime lastRunTime)
     {
       this.manifest = manifest;
       this.connectionContext = connectionContext;
