@@ -60,8 +60,8 @@ namespace Devart.Common.Entity.Migrations
 			var actions = preparer.Prepare(migrationOperations);
 
 			ScriptBatchFactory factory = CreateScriptBuilder(manifest);
-			factory.b(scriptMode);
-			ScriptBuilderBase builder = factory.a(actions);
+			factory.SetScriptMode(scriptMode);
+			ScriptBuilderBase builder = factory.CreateBuilder(actions);
 
 			// The last run time is moved forward on every call, so the gap is always measured from
 			// the previous call.

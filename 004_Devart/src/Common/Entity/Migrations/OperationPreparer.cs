@@ -47,7 +47,7 @@ namespace Devart.Common.Entity.Migrations
     /// <summary>
     /// Sets whether the batches go to a script instead of being run.
     /// </summary>
-    internal void b(bool value)
+    internal void SetScriptMode(bool value)
     {
       scriptMode = value;
     }
@@ -57,7 +57,7 @@ namespace Devart.Common.Entity.Migrations
       get { return scriptMode; }
     }
 
-    internal abstract ScriptBuilderBase a(List<MigrationOperation> operations);
+    internal abstract ScriptBuilderBase CreateBuilder(List<MigrationOperation> operations);
 
     /// <summary>
     /// Joins the formatted statements of a database script (DatabaseScriptGenerator) into batches.

@@ -33,7 +33,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
       this.manifest = manifest;
     }
 
-    internal override ScriptBuilderBase a(List<MigrationOperation> operations)
+    internal override ScriptBuilderBase CreateBuilder(List<MigrationOperation> operations)
     {
       builder = new OracleScriptDialect(manifest);
       foreach (MigrationOperation operation in operations)
