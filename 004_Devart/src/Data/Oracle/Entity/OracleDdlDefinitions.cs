@@ -89,10 +89,10 @@ namespace Devart.Data.Oracle.Entity
   }
 
   /// <summary>
-  /// Batches an Oracle database script (the migration batch factory q writes migrations the same
+  /// Batches an Oracle database script (the migration batch factory OracleMigrationScriptBatchFactory writes migrations the same
   /// way) and says how identity columns are filled.
   /// </summary>
-  internal class OracleScriptBatchFactory : q
+  internal class OracleScriptBatchFactory : OracleMigrationScriptBatchFactory
   {
     internal OracleScriptBatchFactory(CommandContext context)
       : base(context)

@@ -23,7 +23,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
 		/// </summary>
 		protected override ScriptBatchFactory CreateScriptBuilder(ProviderManifestBase manifest)
 		{
-			return new q((CommandContext)manifest);
+			return new OracleMigrationScriptBatchFactory((CommandContext)manifest);
 		}
 
 		protected override OperationPreparer CreateOperationPreparer(ProviderManifestBase manifest)

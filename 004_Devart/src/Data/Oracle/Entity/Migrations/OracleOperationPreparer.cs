@@ -78,7 +78,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
     {
       List<string> identityColumns = new List<string>();
       foreach (ColumnModel column in operation.Columns)
-        if (q.IsSequenceIdentity(column))
+        if (OracleMigrationScriptBatchFactory.IsSequenceIdentity(column))
           identityColumns.Add(column.Name);
       if (identityColumns.Count > 1)
         throw new InvalidOperationException(string.Format("The table {0} can have only one identity column. The list of identity columns: \"{1}\".", operation.Name, string.Join("\", \"", identityColumns.ToArray())));

@@ -17,7 +17,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
   /// Oracle script batch factory: writes each prepared migration operation as Oracle DDL/DML, one
   /// batch per statement or PL/SQL block, into an OracleScriptDialect.
   /// </summary>
-  internal class q : ScriptBatchFactory
+  internal class OracleMigrationScriptBatchFactory : ScriptBatchFactory
   {
     // Oracle errors ALTER ... MODIFY raises when the nullability asked for is already there.
     private const int AlreadyNotNull = 1442;
@@ -28,7 +28,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
     private readonly CommandContext manifest;
     private OracleScriptDialect builder;
 
-    internal q(CommandContext manifest)
+    internal OracleMigrationScriptBatchFactory(CommandContext manifest)
     {
       this.manifest = manifest;
     }
