@@ -18,7 +18,7 @@ namespace Devart.Common.Entity
 		/// Returns true when Differ finds no difference, that is, when both trees match node for
 		/// node.
 		/// </summary>
-		public static bool AreDifferent(ExpressionNode left, ExpressionNode right)
+		public static bool AreEqual(ExpressionNode left, ExpressionNode right)
 		{
             return (!ExpressionComparer.Differ(left, right));
 		}

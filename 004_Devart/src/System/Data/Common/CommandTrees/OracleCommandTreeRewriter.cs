@@ -1022,9 +1022,9 @@ namespace System.Data.Common.CommandTrees
       if (length == null || length.Name != "Length" || length.Arguments.Count != 1)
         return;
       ExpressionNode length1 = length.Arguments[0];
-      // The rewrite goes on only when ExpressionComparer.AreDifferent returns true for the
+      // The rewrite goes on only when ExpressionComparer.AreEqual returns true for the
       // Substring source and the Length argument.
-      if (!ExpressionComparer.AreDifferent(f.Arguments[0], length1))
+      if (!ExpressionComparer.AreEqual(f.Arguments[0], length1))
         return;
       ExpressionNode substringRight = f.Arguments[1];
       // Case with a literal start: the start must be exactly one more than the literal subtracted
@@ -1050,7 +1050,7 @@ namespace System.Data.Common.CommandTrees
           return;
         if (Convert.ToInt64(((ConstantExpression)sum2).Value) != 1)
           return;
-        if (!ExpressionComparer.AreDifferent(sum1, idx2))
+        if (!ExpressionComparer.AreEqual(sum1, idx2))
           return;
       }
       else

@@ -1253,12 +1253,12 @@ namespace System.Data.Common.CommandTrees
       {
         // When the condition and the operand of the negation are found to differ, the method
         // returns without changes; otherwise the rewrite proceeds.
-        if (!ExpressionComparer.AreDifferent(when1, ((NotExpression)when2).GetOperand()))
+        if (!ExpressionComparer.AreEqual(when1, ((NotExpression)when2).GetOperand()))
           return;
       }
       else if (when1.IsKind(DbExpressionKind.Not) && !when2.IsKind(DbExpressionKind.Not))
       {
-        if (!ExpressionComparer.AreDifferent(((NotExpression)when1).GetOperand(), when2))
+        if (!ExpressionComparer.AreEqual(((NotExpression)when1).GetOperand(), when2))
           return;
       }
       else
