@@ -15,7 +15,7 @@ namespace Devart.Common.Entity
       return new IsNullExpression(operand);
     }
 
-    public static NotExpression IsNotNull(ExpressionNode operand)
+    public static NotExpression Not(ExpressionNode operand)
     {
       return new NotExpression(operand);
     }

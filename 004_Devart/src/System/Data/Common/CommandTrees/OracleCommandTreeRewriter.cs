@@ -670,7 +670,7 @@ namespace System.Data.Common.CommandTrees
           target = isNull;
         else if (apply.IsKind(DbExpressionKind.NotEquals))
         {
-          NotExpression notNull = ExpressionFactory.IsNotNull(isNull);
+          NotExpression notNull = ExpressionFactory.Not(isNull);
           target = notNull;
         }
 
