@@ -393,17 +393,17 @@ namespace Devart.Common.Entity
 			}
 		}
 
-		internal virtual int GetTypeSize(string typeName)
+		internal virtual int GetDatabaseSpecificType(string typeName)
 		{
 			return TypedValueExpression.DefaultSize;
 		}
 
-		internal virtual int GetTypeSizeAndKind(string typeName, out EdmPrimitiveTypeKind typeKind)
+		internal virtual int GetDatabaseSpecificTypeAndKind(string typeName, out EdmPrimitiveTypeKind typeKind)
 		{
 			// Callers get the default kind, so overrides must set typeKind themselves when it
 			// matters.
 			typeKind = default(EdmPrimitiveTypeKind);
-			return this.GetTypeSize(typeName);
+			return this.GetDatabaseSpecificType(typeName);
 		}
 
 		protected static NotSupportedException CreateUnsupportedTypeException(string typeName)

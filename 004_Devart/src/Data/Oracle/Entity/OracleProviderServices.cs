@@ -980,7 +980,7 @@ namespace Devart.Data.Oracle.Entity
     /// Maps each store type name to a fixed integer code. Some names share a code, such as "raw"
     /// and "guid". An unknown name throws.
     /// </summary>
-    internal override int GetTypeSize(string storeTypeName)
+    internal override int GetDatabaseSpecificType(string storeTypeName)
     {
       switch (storeTypeName)
       {

@@ -370,15 +370,15 @@ namespace System.Data.Common.CommandTrees
       return kind;
     }
 
-    protected override void AdjustBinaryTypeInfo(string typeName, ref int size, ref PrimitiveTypeKind kind)
+    protected override void AdjustBinaryTypeInfo(string typeName, ref int databaseType, ref PrimitiveTypeKind kind)
     {
-      // The store type name is lowered before lookup. A size of 0 or less from the lookup leaves
-      // the size unchanged.
+      // The store type name is lowered before lookup. A type code of 0 or less from the lookup
+      // leaves the database type unchanged.
       typeName = typeName.ToLowerInvariant();
-      int typeSize = GetOracleProviderServices().GetTypeSize(typeName);
-      if (typeSize > 0)
+      int storeType = GetOracleProviderServices().GetDatabaseSpecificType(typeName);
+      if (storeType > 0)
       {
-        size = typeSize;
+        databaseType = storeType;
       }
     }
 

@@ -926,7 +926,7 @@ namespace System.Data.Common.CommandTrees
       return type;
     }
 
-    protected virtual void AdjustBinaryTypeInfo(string typeName, ref int size, ref PrimitiveTypeKind t)
+    protected virtual void AdjustBinaryTypeInfo(string typeName, ref int databaseType, ref PrimitiveTypeKind t)
     {
     }
 
