@@ -56,19 +56,19 @@ namespace Devart.Common.Entity
 			return ValueNodeBase.DefaultFlags;
 		}
 
-		internal virtual int GetSizeForTypeName(string typeName)
+		internal virtual int GetDatabaseSpecificType(string typeName)
 		{
 			return ValueNodeBase.DefaultFlags;
 		}
 
 		/// <summary>
-		/// Kind defaults to None, and the size comes from GetSizeForTypeName, so overriding that
-		/// one method changes both.
+		/// Kind defaults to None, and the type code comes from GetDatabaseSpecificType, so
+		/// overriding that one method changes both.
 		/// </summary>
-		internal virtual int GetTypeSizeWithKind(string typeName, out PrimitiveKind kind)
+		internal virtual int GetDatabaseSpecificTypeAndKind(string typeName, out PrimitiveKind kind)
 		{
 			kind = PrimitiveKind.None;
-			return this.GetSizeForTypeName(typeName);
+			return this.GetDatabaseSpecificType(typeName);
 		}
 
 		internal ProviderVersionBase GetStorage()

@@ -672,7 +672,7 @@ namespace Devart.Data.Oracle.Entity
 		/// argument to the Get...TypeUsage calls, for example 22 for raw and 3 for blob. Unknown
 		/// names throw.
 		/// </summary>
-		internal override int GetSizeForTypeName(string storeType)
+		internal override int GetDatabaseSpecificType(string storeType)
 		{
 			switch (storeType)
 			{
