@@ -985,7 +985,7 @@ namespace Devart.Data.Oracle.Entity
       switch (storeTypeName)
       {
         case "ref cursor":
-          return 7;
+          return (int)OracleEntityDbType.Cursor;
         case "returning ref cursor":
           return 33;
           
@@ -999,83 +999,83 @@ namespace Devart.Data.Oracle.Entity
         case "double":
         case "real":
         case "float":
-          return 19;
+          return (int)OracleEntityDbType.Number;
 
         case "binary_float":
         case "single":
-          return 10;
+          return (int)OracleEntityDbType.Float;
         
         case "binary_double":
-          return 9;
+          return (int)OracleEntityDbType.Double;
         
         case "char":
-          return 5;
+          return (int)OracleEntityDbType.Char;
         
         case "nchar":
-          return 16;
+          return (int)OracleEntityDbType.NChar;
         
         case "varchar2":
-          return 28;
+          return (int)OracleEntityDbType.VarChar;
         
         case "nvarchar2":
-          return 18;
+          return (int)OracleEntityDbType.NVarChar;
         
         case "clob":
-          return 6;
+          return (int)OracleEntityDbType.Clob;
         
         case "nclob":
-          return 17;
+          return (int)OracleEntityDbType.NClob;
 
         case "long":
-          return 14;
+          return (int)OracleEntityDbType.Long;
         
         case "date":
-          return 8;
+          return (int)OracleEntityDbType.Date;
         
         case "timestamp":
-          return 25;
+          return (int)OracleEntityDbType.TimeStamp;
         
         case "timestamp with time zone":
         case "datetimeoffset":
-          return 27;
+          return (int)OracleEntityDbType.TimeStampTZ;
 
         case "timestamp with local time zone":
-          return 26;
+          return (int)OracleEntityDbType.TimeStampLTZ;
 
         case "interval year to month":
-          return 13;
+          return (int)OracleEntityDbType.IntervalYM;
 
         case "interval day to second":
-          return 12;
+          return (int)OracleEntityDbType.IntervalDS;
 
         case "blob":
-          return 3;
+          return (int)OracleEntityDbType.Blob;
 
         case "raw":
         case "guid":
-          return 22;
+          return (int)OracleEntityDbType.Raw;
         
         case "pl/sql boolean":
-          return 4;
+          return (int)OracleEntityDbType.Boolean;
         
         case "long raw":
-          return 15;
+          return (int)OracleEntityDbType.LongRaw;
         
         case "rowid":
         case "urowid":
-          return 23;
+          return (int)OracleEntityDbType.RowId;
         
         case "xmltype":
-          return 29;
+          return (int)OracleEntityDbType.Xml;
         
         case "raw guid as string":
-          return 31;
+          return (int)OracleEntityDbType.RawGuidAsString;
         
         case "table":
-          return 24;
+          return (int)OracleEntityDbType.Table;
         
         case "yes no char as boolean":
-          return 34;
+          return (int)OracleEntityDbType.YesNoCharAsBoolean;
         
         default:
           throw new InvalidOperationException(

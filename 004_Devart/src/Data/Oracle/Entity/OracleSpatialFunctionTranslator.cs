@@ -321,9 +321,9 @@ namespace Devart.Data.Oracle.Entity
       TypedExpression primitiveType = (object)node.Arguments[0] as TypedExpression;
       if (primitiveType != null)
       {
-        // Strings whose provider-specific type code is one of the two checked values are cut with
-        // DBMS_LOB.SUBSTR; all others use SUBSTR.
-        isNVarchar = primitiveType.PrimitiveTypeKind == PrimitiveTypeKind.String && ((int)primitiveType.DatabaseSpecificType == 6 || (int)primitiveType.DatabaseSpecificType == 17);
+        // Strings whose provider-specific type code is Clob or NClob are cut with DBMS_LOB.SUBSTR;
+        // all others use SUBSTR.
+        isNVarchar = primitiveType.PrimitiveTypeKind == PrimitiveTypeKind.String && (primitiveType.DatabaseSpecificType == (int)OracleEntityDbType.Clob || primitiveType.DatabaseSpecificType == (int)OracleEntityDbType.NClob);
       }
 
       SqlBuilder result = NewBuilder(visitor);

@@ -526,10 +526,10 @@ namespace Devart.Data.Oracle.Entity
       if (escape != null)
       {
         OracleEntityDbType oracleType = (OracleEntityDbType)escape.DatabaseSpecificType;
-        // An escape typed as national character, or left with no type set (0), is switched to
-        // database type 28 before the base writes the type specifier.
-        if (oracleType == OracleEntityDbType.NVarChar || oracleType == OracleEntityDbType.NChar || oracleType == OracleEntityDbType.NClob || (int)oracleType == 0)
-          escape.DatabaseSpecificType = 28;
+        // An escape typed as national character, or left with no type set (Default), is switched
+        // to database type VarChar before the base writes the type specifier.
+        if (oracleType == OracleEntityDbType.NVarChar || oracleType == OracleEntityDbType.NChar || oracleType == OracleEntityDbType.NClob || oracleType == OracleEntityDbType.Default)
+          escape.DatabaseSpecificType = (int)OracleEntityDbType.VarChar;
       }
       base.WriteTypeSpecifier(builder, expression);
     }

@@ -95,9 +95,9 @@ namespace Devart.Data.Oracle.Entity
 
 		private string ReadString(int ordinal, TypedExpression column)
 		{
-			// A column of database-specific type 31 is read as a GUID and returned as 32 hex
-			// digits without hyphens.
-			if (column != null && column.DatabaseSpecificType == 31)
+			// A column of database-specific type RawGuidAsString is read as a GUID and returned as
+			// 32 hex digits without hyphens.
+			if (column != null && column.DatabaseSpecificType == (int)OracleEntityDbType.RawGuidAsString)
 			{
 				return this.acn.GetGuid(ordinal).ToString("N");
 			}
@@ -116,8 +116,9 @@ namespace Devart.Data.Oracle.Entity
 
 		private bool ReadBoolean(int ordinal, TypedExpression column)
 		{
-			// Type 34 accepts only "Y" or "N"; any other text, including lowercase, throws.
-			if (column != null && column.DatabaseSpecificType == 34)
+			// Type YesNoCharAsBoolean accepts only "Y" or "N"; any other text, including lowercase,
+			// throws.
+			if (column != null && column.DatabaseSpecificType == (int)OracleEntityDbType.YesNoCharAsBoolean)
 			{
 				string value = this.acn.GetString(ordinal);
 				if (value == "Y")
