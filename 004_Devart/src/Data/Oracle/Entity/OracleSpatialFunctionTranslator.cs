@@ -317,17 +317,17 @@ namespace Devart.Data.Oracle.Entity
 
     private static SqlFragment HandleCanonicalSubstringFunction(SqlGenerator visitor, FunctionExpression node)
     {
-      bool isNVarchar = false;
+      bool isLob = false;
       TypedExpression primitiveType = (object)node.Arguments[0] as TypedExpression;
       if (primitiveType != null)
       {
         // Strings whose provider-specific type code is Clob or NClob are cut with DBMS_LOB.SUBSTR;
         // all others use SUBSTR.
-        isNVarchar = primitiveType.PrimitiveTypeKind == PrimitiveTypeKind.String && (primitiveType.DatabaseSpecificType == (int)OracleEntityDbType.Clob || primitiveType.DatabaseSpecificType == (int)OracleEntityDbType.NClob);
+        isLob = primitiveType.PrimitiveTypeKind == PrimitiveTypeKind.String && (primitiveType.DatabaseSpecificType == (int)OracleEntityDbType.Clob || primitiveType.DatabaseSpecificType == (int)OracleEntityDbType.NClob);
       }
 
       SqlBuilder result = NewBuilder(visitor);
-      if (!isNVarchar)
+      if (!isLob)
       {
         result.AppendFragment("SUBSTR(");
         AppendOperand(node.Arguments[0], visitor, result);
