@@ -2,8 +2,9 @@ namespace Devart.Data.Oracle.Entity
 {
   /// <summary>
   /// Oracle store type of a column or parameter. The codes are the ones that
-  /// OracleProviderManifest.GetMaxLength returns for each store type name and that the manifest
-  /// keeps as a type's database-specific type; the ones that stand in OracleDbType have its values.
+  /// OracleProviderManifest.GetDatabaseSpecificType returns for each store type name and that the
+  /// manifest keeps as a type's database-specific type; the ones that stand in OracleDbType have its
+  /// values.
   /// </summary>
   internal enum OracleStoreType
   {
