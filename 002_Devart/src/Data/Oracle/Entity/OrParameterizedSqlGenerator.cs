@@ -40,7 +40,7 @@ namespace Devart.Data.Oracle.Entity
         // National or unknown store types on the escape expression get their type replaced before
         // the escape is written. This changes the shared expression node, not a copy.
         if (usage == OracleStoreType.NVarChar || usage == OracleStoreType.NChar || usage == OracleStoreType.NClob || usage == OracleStoreType.Unknown)
-          type.DatabaseSpecificType = 28;
+          type.DatabaseSpecificType = (int)OracleStoreType.VarChar;
       }
       base.AppendEscape(expression);
     }

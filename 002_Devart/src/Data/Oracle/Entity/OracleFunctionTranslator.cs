@@ -249,7 +249,7 @@ namespace Devart.Data.Oracle.Entity
       var type = (object)expression.Arguments[0] as ColumnMapping;
       if (type != null)
         clob = type.PrimitiveTypeKind == PrimitiveKind.String &&
-               (type.DatabaseSpecificType == 6 || type.DatabaseSpecificType == 17);
+               (type.DatabaseSpecificType == (int)OracleStoreType.Clob || type.DatabaseSpecificType == (int)OracleStoreType.NClob);
 
       SqlFragmentList result = CreateBuilder(context);
       if (!clob)

@@ -677,9 +677,9 @@ namespace Devart.Data.Oracle.Entity
 			switch (storeType)
 			{
 				case "ref cursor":
-					return 7;
+					return (int)OracleStoreType.RefCursor;
 				case "returning ref cursor":
-					return 33;
+					return (int)OracleStoreType.SubRefCursor;
 				case "decimal":
 				case "bool":
 				case "byte":
@@ -690,59 +690,59 @@ namespace Devart.Data.Oracle.Entity
 				case "double":
 				case "real":
 				case "float":
-					return 19;
+					return (int)OracleStoreType.Number;
 				case "binary_float":
 				case "single":
-					return 10;
+					return (int)OracleStoreType.Float;
 				case "binary_double":
-					return 9;
+					return (int)OracleStoreType.Double;
 				case "char":
-					return 5;
+					return (int)OracleStoreType.Char;
 				case "nchar":
-					return 16;
+					return (int)OracleStoreType.NChar;
 				case "varchar2":
-					return 28;
+					return (int)OracleStoreType.VarChar;
 				case "nvarchar2":
-					return 18;
+					return (int)OracleStoreType.NVarChar;
 				case "clob":
-					return 6;
+					return (int)OracleStoreType.Clob;
 				case "nclob":
-					return 17;
+					return (int)OracleStoreType.NClob;
 				case "long":
-					return 14;
+					return (int)OracleStoreType.Long;
 				case "date":
-					return 8;
+					return (int)OracleStoreType.Date;
 				case "timestamp":
-					return 25;
+					return (int)OracleStoreType.TimeStamp;
 				case "timestamp with time zone":
 				case "datetimeoffset":
-					return 27;
+					return (int)OracleStoreType.TimeStampWithTimeZone;
 				case "timestamp with local time zone":
-					return 26;
+					return (int)OracleStoreType.TimeStampLocal;
 				case "interval year to month":
-					return 13;
+					return (int)OracleStoreType.IntervalYM;
 				case "interval day to second":
-					return 12;
+					return (int)OracleStoreType.IntervalDS;
 				case "blob":
-					return 3;
+					return (int)OracleStoreType.Blob;
 				case "raw":
 				case "guid":
-					return 22;
+					return (int)OracleStoreType.Raw;
 				case "pl/sql boolean":
-					return 4;
+					return (int)OracleStoreType.Boolean;
 				case "long raw":
-					return 15;
+					return (int)OracleStoreType.LongRaw;
 				case "rowid":
 				case "urowid":
-					return 23;
+					return (int)OracleStoreType.RowId;
 				case "xmltype":
-					return 29;
+					return (int)OracleStoreType.XmlType;
 				case "raw guid as string":
-					return 31;
+					return (int)OracleStoreType.Guid;
 				case "table":
-					return 24;
+					return (int)OracleStoreType.Table;
 				case "yes no char as boolean":
-					return 34;
+					return (int)OracleStoreType.YesNoBoolean;
 				default:
 					throw new InvalidOperationException(string.Format("Unexpected store type '{0}'.", storeType));
 			}

@@ -429,11 +429,11 @@ namespace Devart.Data.Oracle.Entity
             if (typed != null)
             {
                 OracleStoreType kind = (OracleStoreType)typed.DatabaseSpecificType;
-                // National-character and unset string types are replaced with store type 28 before
-                // the base class writes the parameter.
-                if (kind == OracleStoreType.NVarChar || kind == OracleStoreType.NChar || kind == OracleStoreType.NClob || (int)kind == 0)
+                // National-character and unset string types are replaced with store type VarChar
+                // before the base class writes the parameter.
+                if (kind == OracleStoreType.NVarChar || kind == OracleStoreType.NChar || kind == OracleStoreType.NClob || kind == OracleStoreType.Default)
                 {
-                    typed.DatabaseSpecificType = 28;
+                    typed.DatabaseSpecificType = (int)OracleStoreType.VarChar;
                 }
             }
             base.AppendTypedParameter(result, parameter);
