@@ -71,13 +71,13 @@ namespace Devart.Data.Oracle.Entity
       ((OracleTableEntity)table.Table).SetLocked(IsDefaultSchema(associationSetSource));
     }
 
-    protected override ConstraintEntity CreateForeignKey(ReferentialConstraint associationType, EntitySet setSource, EntitySet setDependent)
+    protected override ConstraintEntity CreateForeignKey(ReferentialConstraint associationType, EntitySet setDependent, EntitySet setPrincipal)
     {
-      DefineForeignKeyIndexConditions(setSource, setDependent);
-      return base.CreateForeignKey(associationType, setSource, setDependent);
+      DefineForeignKeyIndexConditions(setDependent, setPrincipal);
+      return base.CreateForeignKey(associationType, setDependent, setPrincipal);
     }
 
-    private void DefineForeignKeyIndexConditions(EntitySet setSource, EntitySet setDependent)
+    private void DefineForeignKeyIndexConditions(EntitySet setDependent, EntitySet setPrincipal)
     {
       // A grant is needed only when the referencing table lives in another schema, and only under
       // schema-level delete behaviour. It is skipped when table permissions are already granted.
@@ -86,20 +86,20 @@ namespace Devart.Data.Oracle.Entity
       if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != global::Devart.Common.Entity.DeleteDatabaseBehaviour.Schema)
         return;
 
-      string schemaSource = GetEntityTableName(setSource);
       string schemaDependent = GetEntityTableName(setDependent);
-      if (string.IsNullOrEmpty(schemaDependent) || string.IsNullOrEmpty(schemaSource))
+      string schemaPrincipal = GetEntityTableName(setPrincipal);
+      if (string.IsNullOrEmpty(schemaPrincipal) || string.IsNullOrEmpty(schemaDependent))
         return;
 
-      // The REFERENCES grant goes to the schema of setSource on the table of setDependent. Without
-      // it, creating the cross-schema foreign key would fail for lack of privilege.
-      if (schemaDependent != schemaSource)
+      // The REFERENCES grant goes to the schema of setDependent on the table of setPrincipal.
+      // Without it, creating the cross-schema foreign key would fail for lack of privilege.
+      if (schemaPrincipal != schemaDependent)
       {
         StringBuilder sb = new StringBuilder(100);
         sb.Append("GRANT REFERENCES ON ");
-        sb.Append(GetQualifiedName(setDependent));
+        sb.Append(GetQualifiedName(setPrincipal));
         sb.Append(" TO ");
-        sb.Append(QuoteIdentifier(schemaSource));
+        sb.Append(QuoteIdentifier(schemaDependent));
         SynonymDefinition permissionCommand = new SynonymDefinition();
         permissionCommand.SetLabel(sb.ToString());
         statements.Add(permissionCommand);
