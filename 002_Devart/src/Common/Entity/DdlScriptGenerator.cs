@@ -84,7 +84,7 @@ namespace Devart.Common.Entity
 
 			if (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() || ComponentRegistry.NameResolver.ColumnOptions.GetVisible())
 			{
-				if (Settings.SupportsSequences() && Settings.SupportsTriggers())
+				if (Settings.SupportsForeignKeys() && Settings.SupportsTriggers())
 				{
 					List<AssociationSet> list = GetAssociationSets();
 					if (list.Count > 0)
@@ -180,9 +180,9 @@ namespace Devart.Common.Entity
 				throw new InvalidOperationException(string.Format("The table {0} can have only one identity column. The list of identity columns: \"{1}\".", table.GetLabel(), string.Join("\", \"", identityColumns.ToArray())));
 			SetPrimaryKey(createTable.Table, entitySet);
 
-			// When sequences are supported and triggers are not, foreign keys go inline in the
+			// When foreign keys are supported and triggers are not, foreign keys go inline in the
 			// create-table statement instead of being added later as separate statements.
-			bool addKeys = (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() || ComponentRegistry.NameResolver.ColumnOptions.GetVisible()) && Settings.SupportsSequences() && !Settings.SupportsTriggers();
+			bool addKeys = (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() || ComponentRegistry.NameResolver.ColumnOptions.GetVisible()) && Settings.SupportsForeignKeys() && !Settings.SupportsTriggers();
 			if (addKeys)
 			{
 				AddForeignKeysToTable(createTable.Table, entitySet);
@@ -667,7 +667,7 @@ namespace Devart.Common.Entity
 
 			if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.ModelObjectsOnly)
 			{
-				if (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() && Settings.SupportsSequences() && GetAssociationSets().Count > 0)
+				if (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() && Settings.SupportsForeignKeys() && GetAssociationSets().Count > 0)
 				{
 					DropForeignKeys();
 				}

@@ -9,7 +9,7 @@ namespace Devart.Common.Entity
     private bool _caseSensitive;
     private bool _quotedIdentifiers;
     private bool _schemaPrefix;
-    private bool _supportsSequences;
+    private bool _supportsForeignKeys;
     private bool _supportsTriggers;
     private bool _supportsIndexes;
     private bool _supportsPartitions;
@@ -38,7 +38,7 @@ namespace Devart.Common.Entity
       SetCaseSensitive(false);
       SetQuotedIdentifiers(false);
       SetSchemaPrefix(false);
-      SetSupportsSequences(true);
+      SetSupportsForeignKeys(true);
       SetSupportsTriggers(true);
       SetSupportsIndexes(true);
       SetSupportsPartitions(false);
@@ -84,14 +84,14 @@ namespace Devart.Common.Entity
       _schemaPrefix = value;
     }
 
-    public bool SupportsSequences()
+    public bool SupportsForeignKeys()
     {
-      return _supportsSequences;
+      return _supportsForeignKeys;
     }
 
-    public void SetSupportsSequences(bool value)
+    public void SetSupportsForeignKeys(bool value)
     {
-      _supportsSequences = value;
+      _supportsForeignKeys = value;
     }
 
     public bool SupportsTriggers()

@@ -12,7 +12,7 @@ namespace Devart.Data.Oracle.Entity
       SetCaseSensitive(true);
       SetQuotedIdentifiers(true);
       SetSchemaPrefix(false);
-      SetSupportsSequences(true);
+      SetSupportsForeignKeys(true);
       SetSupportsPartitions(true);
       SetSupportsComments(false);
 
