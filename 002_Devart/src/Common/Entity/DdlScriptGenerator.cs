@@ -295,7 +295,7 @@ namespace Devart.Common.Entity
 			IndexEntity primaryKey = ObjectFactory.DefaultPrimaryKey();
 			// The primary-key name is the prefixed table name, shortened or made unique when a
 			// key-name length is set.
-			primaryKey.SetLabel(QuoteIdentifier(NormalizeName(PrefixTableName(GetEntitySchema(setToClaim)))));
+			primaryKey.SetLabel(QuoteIdentifier(NormalizeName(PrefixTableName(GetEntityTableName(setToClaim)))));
 			primaryKey.SetIdentifier(GetQualifiedName(setToClaim));
 			primaryKey.SetItems(QuotePropertyNames(keys));
 			return primaryKey;
@@ -349,7 +349,7 @@ namespace Devart.Common.Entity
 			if (Settings.SupportsSynonyms())
 				foreignKeyInfo.SetTable(GetQualifiedName(toSet));
 			else
-				foreignKeyInfo.SetTable(QuoteIdentifier(GetEntitySchema(toSet)));
+				foreignKeyInfo.SetTable(QuoteIdentifier(GetEntityTableName(toSet)));
 			foreignKeyInfo.SetColumns(QuotePropertyNames(constraint.FromProperties));
 
 			if (Settings.SupportsPartitions())
@@ -817,10 +817,8 @@ namespace Devart.Common.Entity
 		{
 			ReferentialConstraint constraint = associationSet.ElementType.ReferentialConstraints.Single();
 			EntitySet toSet = associationSet.AssociationSetEnds.Where(set => set.CorrespondingAssociationEndMember == constraint.ToRole).Single().EntitySet;
-			// The variable names are swapped: schemaName holds the schema and tableName the table,
-			// because GetEntityTableName returns the schema and GetEntitySchema returns the table.
-			string schemaName = NormalizeName(GetEntityTableName(toSet));
-			string tableName = NormalizeName(GetEntitySchema(toSet));
+			string schemaName = NormalizeName(GetEntitySchemaName(toSet));
+			string tableName = NormalizeName(GetEntityTableName(toSet));
 			SelectList drop = StatementFactory.CreateD8Action();
 			drop.SetCaption(QuoteIdentifier(GetConstraintName(constraint)));
 			drop.Name(QualifyName(schemaName, tableName));
@@ -858,7 +856,7 @@ namespace Devart.Common.Entity
 		{
 			if (!EntityFrameworkEnvironment.IsVersion43OrHigher())
 				return false;
-			string tableName = GetEntitySchema(entitySetToClaim);
+			string tableName = GetEntityTableName(entitySetToClaim);
 			return tableName == EntityFrameworkEnvironment.HistoryTableName || (ComponentRegistry.SqlDialect.UseCustomHistoryTable && tableName == EntityFrameworkEnvironment.HistoryTablePrefix);
 		}
 
@@ -879,16 +877,12 @@ namespace Devart.Common.Entity
 			return EdmExtensions.GetEntitySets(StoreItems);
 		}
 
-		/// <summary>
-		/// Returns the schema name despite its own name. Callers rely on this swap, so renaming one
-		/// without the other breaks qualification.
-		/// </summary>
-		protected string GetEntityTableName(EntitySet entitySet)
+		protected string GetEntitySchemaName(EntitySet entitySet)
 		{
 			return EdmExtensions.GetSchemaName(entitySet);
 		}
 
-		protected string GetEntitySchema(EntitySet entitySet)
+		protected string GetEntityTableName(EntitySet entitySet)
 		{
 			return EdmExtensions.GetTableName(entitySet);
 		}
@@ -1057,8 +1051,8 @@ namespace Devart.Common.Entity
 
 		private string GetSchemaAndTableName(EntitySet entitySet, out string schemaQualifier, out string schemaName, out string tableName)
 		{
-			schemaName = NormalizeName(GetEntityTableName(entitySet));
-			tableName = GetSchemaName(GetEntitySchema(entitySet));
+			schemaName = NormalizeName(GetEntitySchemaName(entitySet));
+			tableName = GetSchemaName(GetEntityTableName(entitySet));
 			return ComposeQualifiedName(schemaName, tableName, out schemaQualifier);
 		}
 
@@ -1071,7 +1065,7 @@ namespace Devart.Common.Entity
 
 		protected void ApplyTableName(EntitySet entitySet)
 		{
-			MakeUniqueName(GetEntitySchema(entitySet), Settings.GetTableNameLength());
+			MakeUniqueName(GetEntityTableName(entitySet), Settings.GetTableNameLength());
 		}
 
 		protected string PrefixTableName(string name)
@@ -1195,7 +1189,7 @@ namespace Devart.Common.Entity
 			}
 			else
 			{
-				schemaCollection = entitySetCollection.Select(entitySet => GetEntityTableName(entitySet)).Where(name => !string.IsNullOrEmpty(name)).Distinct().ToList();
+				schemaCollection = entitySetCollection.Select(entitySet => GetEntitySchemaName(entitySet)).Where(name => !string.IsNullOrEmpty(name)).Distinct().ToList();
 			}
 			if (schemaCollection.Count == 0)
 			{

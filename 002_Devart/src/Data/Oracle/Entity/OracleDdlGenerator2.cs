@@ -86,8 +86,8 @@ namespace Devart.Data.Oracle.Entity
       if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != global::Devart.Common.Entity.DeleteDatabaseBehaviour.Schema)
         return;
 
-      string schemaDependent = GetEntityTableName(setDependent);
-      string schemaPrincipal = GetEntityTableName(setPrincipal);
+      string schemaDependent = GetEntitySchemaName(setDependent);
+      string schemaPrincipal = GetEntitySchemaName(setPrincipal);
       if (string.IsNullOrEmpty(schemaPrincipal) || string.IsNullOrEmpty(schemaDependent))
         return;
 
@@ -208,11 +208,8 @@ namespace Devart.Data.Oracle.Entity
       {
         foreach (EntitySet entitySet in entitySets)
         {
-          string schema = GetEntityTableName(entitySet);
-          // The naming here is reversed: GetEntityTableName returns the schema and GetEntitySchema
-          // returns the table name, which matches how schema and tableName are passed to
-          // AddSchemaObject. The same pattern appears in DropForeignKeys.
-          string tableName = GetEntitySchema(entitySet);
+          string schema = GetEntitySchemaName(entitySet);
+          string tableName = GetEntityTableName(entitySet);
           // An entity set with no schema is counted against the connection's current schema.
           if (string.IsNullOrEmpty(schema))
             schema = EntitySchemaFilter.CurrentSchemaMarker;
@@ -327,8 +324,8 @@ namespace Devart.Data.Oracle.Entity
         EntitySet dependentSet = associationSet.AssociationSetEnds
           .Where(end => end.CorrespondingAssociationEndMember == constraint.ToRole)
           .Single().EntitySet;
-        string schema = NormalizeName(GetEntityTableName(dependentSet));
-        string tableName = NormalizeName(GetEntitySchema(dependentSet));
+        string schema = NormalizeName(GetEntitySchemaName(dependentSet));
+        string tableName = NormalizeName(GetEntityTableName(dependentSet));
         if (string.IsNullOrEmpty(schema))
           schema = EntitySchemaFilter.CurrentSchemaMarker;
         criteria.AddSchemaObject(schema, tableName);
@@ -493,7 +490,7 @@ namespace Devart.Data.Oracle.Entity
 
     private string GetSequenceBaseName(EntitySet entitySet)
     {
-      string sequenceTableName = GetEntitySchema(entitySet) + ObjectNameAffixes.SequenceSuffix;
+      string sequenceTableName = GetEntityTableName(entitySet) + ObjectNameAffixes.SequenceSuffix;
       // The name is shortened to the server's sequence-name limit after the suffix is added, so
       // prefix, table name and suffix together fit that length.
       return NormalizeName(ShortenName(ObjectNameAffixes.SequencePrefix, sequenceTableName, Settings.GetSequenceNameLength()));
@@ -501,7 +498,7 @@ namespace Devart.Data.Oracle.Entity
 
     private string GetAutoincrementName(EntitySet entitySet)
     {
-      string triggerTableName = GetEntitySchema(entitySet) + ObjectNameAffixes.InsertTriggerSuffix;
+      string triggerTableName = GetEntityTableName(entitySet) + ObjectNameAffixes.InsertTriggerSuffix;
       return GetFullSequenceName(entitySet, QuoteIdentifier(NormalizeName(ShortenName(ObjectNameAffixes.TriggerPrefix, triggerTableName, Settings.GetTriggerNameLength()))));
     }
 
@@ -511,7 +508,7 @@ namespace Devart.Data.Oracle.Entity
     /// </summary>
     private string GetFullSequenceName(EntitySet entitySet, string sequenceName)
     {
-      string schema = GetEntityTableName(entitySet);
+      string schema = GetEntitySchemaName(entitySet);
       if (!string.IsNullOrEmpty(schema))
         sequenceName = QuoteIdentifier(NormalizeName(schema)) + "." + sequenceName;
       return sequenceName;
