@@ -1052,11 +1052,11 @@ namespace Devart.Common.Entity
 		private string GetSchemaAndTableName(EntitySet entitySet, out string schemaQualifier, out string schemaName, out string tableName)
 		{
 			schemaName = NormalizeName(GetEntitySchemaName(entitySet));
-			tableName = GetSchemaName(GetEntityTableName(entitySet));
+			tableName = NormalizeTableName(GetEntityTableName(entitySet));
 			return ComposeQualifiedName(schemaName, tableName, out schemaQualifier);
 		}
 
-		protected virtual string GetSchemaName(string name)
+		protected virtual string NormalizeTableName(string name)
 		{
 			if (ComponentRegistry.SqlDialect.UseCustomHistoryTable && EntityFrameworkEnvironment.IsVersion43OrHigher() && name == EntityFrameworkEnvironment.HistoryTableName)
 				return EntityFrameworkEnvironment.HistoryTablePrefix;
