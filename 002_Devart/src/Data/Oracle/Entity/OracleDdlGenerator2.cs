@@ -71,10 +71,10 @@ namespace Devart.Data.Oracle.Entity
       ((OracleTableEntity)table.Table).SetLocked(IsDefaultSchema(associationSetSource));
     }
 
-    protected override ConstraintEntity CreateForeignKey(ReferentialConstraint associationType, EntitySet setDependent, EntitySet setPrincipal)
+    protected override ConstraintEntity CreateForeignKey(ReferentialConstraint constraint, EntitySet setDependent, EntitySet setPrincipal)
     {
       DefineForeignKeyIndexConditions(setDependent, setPrincipal);
-      return base.CreateForeignKey(associationType, setDependent, setPrincipal);
+      return base.CreateForeignKey(constraint, setDependent, setPrincipal);
     }
 
     private void DefineForeignKeyIndexConditions(EntitySet setDependent, EntitySet setPrincipal)
@@ -132,9 +132,9 @@ namespace Devart.Data.Oracle.Entity
       return constraint;
     }
 
-    protected override DeleteRule GetForeignKeyAction(ReferentialConstraint associationType)
+    protected override DeleteRule GetForeignKeyAction(ReferentialConstraint constraint)
     {
-      DeleteRule kind = base.GetForeignKeyAction(associationType);
+      DeleteRule kind = base.GetForeignKeyAction(constraint);
       // NoAction is mapped to Restrict; every other rule passes through unchanged.
       return kind == DeleteRule.NoAction
         ? DeleteRule.Restrict
