@@ -358,7 +358,7 @@ namespace Devart.Common.Entity
     {
       private bool quotedIdentifiers;
       private bool generateDefaultNames = true;
-      private bool implicitCasts = true;
+      private bool addTableNameInDefaultIndexName = true;
       private bool skipSchemaCheck;
 
       public bool GetQuotedIdentifiers() { return quotedIdentifiers; }
@@ -370,8 +370,8 @@ namespace Devart.Common.Entity
       /// <summary>
       /// When set (the default), an index name EF made up gets the table name after its prefix.
       /// </summary>
-      public bool GetImplicitCasts() { return implicitCasts; }
-      public void SetImplicitCasts(bool value) { implicitCasts = value; }
+      public bool GetAddTableNameInDefaultIndexName() { return addTableNameInDefaultIndexName; }
+      public void SetAddTableNameInDefaultIndexName(bool value) { addTableNameInDefaultIndexName = value; }
 
       public bool GetSkipSchemaCheck() { return skipSchemaCheck; }
       public void SetSkipSchemaCheck(bool value) { skipSchemaCheck = value; }

@@ -99,9 +99,9 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </value>
     public bool AddTableNameInDefaultIndexName
     {
-      // Stored in the ImplicitCasts flag, which defaults to true.
-      get { return ProviderSettings.CodeFirstOptions.GetImplicitCasts(); }
-      set { ProviderSettings.CodeFirstOptions.SetImplicitCasts(value); }
+      // Defaults to true.
+      get { return ProviderSettings.CodeFirstOptions.GetAddTableNameInDefaultIndexName(); }
+      set { ProviderSettings.CodeFirstOptions.SetAddTableNameInDefaultIndexName(value); }
     }
 
     /// <summary>

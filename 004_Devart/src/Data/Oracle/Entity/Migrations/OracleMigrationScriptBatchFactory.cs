@@ -224,7 +224,7 @@ namespace Devart.Data.Oracle.Entity.Migrations
     private string IndexName(IndexOperation operation)
     {
       string name = operation.Name;
-      if (ProviderSettings.CodeFirstOptions.GetImplicitCasts() && operation.HasDefaultName && name.Length > 2 && name[2] == '_')
+      if (ProviderSettings.CodeFirstOptions.GetAddTableNameInDefaultIndexName() && operation.HasDefaultName && name.Length > 2 && name[2] == '_')
         name = name.Insert(2, "_" + ObjectName(operation.Table));
       return SchemaPrefix(operation.Table) + Quote(name);
     }
