@@ -28,12 +28,12 @@ namespace Devart.Common.Entity
       return DbActionNode.CreateInstance();
     }
 
-    public virtual CheckConstraintInfo CreateFmAction()
+    public virtual CheckConstraintInfo CreateCheckConstraintInfo()
     {
       return CheckConstraintInfo.Create();
     }
 
-    public virtual UniqueConstraintInfo CreateFoAction()
+    public virtual UniqueConstraintInfo CreateUniqueConstraintInfo()
     {
       return UniqueConstraintInfo.Create();
     }
@@ -43,17 +43,17 @@ namespace Devart.Common.Entity
       return DbTableAction.CreateInstance();
     }
 
-    public virtual ColumnReference CreateMAction()
+    public virtual ColumnReference CreateColumnReference()
     {
       return ColumnReference.Create();
     }
 
-    public virtual EmptyStatement CreateDvAction()
+    public virtual EmptyStatement CreateEmptyStatement()
     {
       return EmptyStatement.Create();
     }
 
-    public virtual LabelNode CreateRAction()
+    public virtual LabelNode CreateLabelNode()
     {
       return LabelNode.Create();
     }
@@ -63,7 +63,7 @@ namespace Devart.Common.Entity
       return DbVariableAction.CreateInstance();
     }
 
-    public virtual ViewReference CreateC9Action()
+    public virtual ViewReference CreateViewReference()
     {
       return ViewReference.Create();
     }
@@ -73,12 +73,12 @@ namespace Devart.Common.Entity
       return DbForeignKeyAction.CreateInstance();
     }
 
-    public virtual SelectList CreateD8Action()
+    public virtual SelectList CreateSelectList()
     {
       return SelectList.Create();
     }
 
-    public virtual IndexDefinition CreateWAction()
+    public virtual IndexDefinition CreateIndexDefinition()
     {
       return IndexDefinition.Create();
     }
@@ -88,47 +88,47 @@ namespace Devart.Common.Entity
       return IndexDescriptor.Create();
     }
 
-    public virtual AliasNode CreateGbAction()
+    public virtual AliasNode CreateAliasNode()
     {
       return AliasNode.Create();
     }
 
-    public virtual LockHint CreateBeAction()
+    public virtual LockHint CreateLockHint()
     {
       return LockHint.Create();
     }
 
-    public virtual Wildcard CreateE4Action()
+    public virtual Wildcard CreateWildcard()
     {
       return Wildcard.Create();
     }
 
-    public virtual ProcedureDefinition CreateAmAction()
+    public virtual ProcedureDefinition CreateProcedureDefinition()
     {
       return ProcedureDefinition.Create();
     }
 
-    public virtual FunctionDefinition CreateC8Action()
+    public virtual FunctionDefinition CreateFunctionDefinition()
     {
       return FunctionDefinition.Create();
     }
 
-    public virtual PackageDefinition CreateBnAction()
+    public virtual PackageDefinition CreatePackageDefinition()
     {
       return PackageDefinition.Create();
     }
 
-    public virtual NegatedPredicate CreateC0Action()
+    public virtual NegatedPredicate CreateNegatedPredicate()
     {
       return NegatedPredicate.Create();
     }
 
-    public virtual TriggerDefinition CreateC2Action()
+    public virtual TriggerDefinition CreateTriggerDefinition()
     {
       return TriggerDefinition.Create();
     }
 
-    public virtual LimitClause CreateD3Action()
+    public virtual LimitClause CreateLimitClause()
     {
       return LimitClause.Create();
     }
@@ -136,27 +136,27 @@ namespace Devart.Common.Entity
     /// <summary>
     /// These two types are built with a constructor, while the others use static Create methods.
     /// </summary>
-    public virtual SynonymDefinition CreateYAction()
+    public virtual SynonymDefinition CreateSynonymDefinition()
     {
       return new SynonymDefinition();
     }
 
-    public virtual CommentDefinition CreateAbAction()
+    public virtual CommentDefinition CreateCommentDefinition()
     {
       return new CommentDefinition();
     }
 
-    public virtual KeyDefinition CreateE3Action()
+    public virtual KeyDefinition CreateKeyDefinition()
     {
       return KeyDefinition.Create();
     }
 
-    public virtual PartitionedIndexDefinition CreateD5Action()
+    public virtual PartitionedIndexDefinition CreatePartitionedIndexDefinition()
     {
       return PartitionedIndexDefinition.Create();
     }
 
-    public virtual UniqueKeyDefinition CreateB8Action()
+    public virtual UniqueKeyDefinition CreateUniqueKeyDefinition()
     {
       return UniqueKeyDefinition.Create();
     }

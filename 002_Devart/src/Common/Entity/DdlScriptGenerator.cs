@@ -434,7 +434,7 @@ namespace Devart.Common.Entity
 				statements.Add(comment);
 			}
 
-			IndexDefinition createIndex = StatementFactory.CreateWAction();
+			IndexDefinition createIndex = StatementFactory.CreateIndexDefinition();
 			createIndex.SetDetails(CreateForeignKeyIndex(foreignKey, table));
 			statements.Add(createIndex);
 		}
@@ -630,7 +630,7 @@ namespace Devart.Common.Entity
 
 		protected virtual void AddDropTableByName(string name)
 		{
-			LockHint schema = StatementFactory.CreateBeAction();
+			LockHint schema = StatementFactory.CreateLockHint();
 			schema.HintText(QuoteIdentifier(name));
 			statements.Add(schema);
 		}
@@ -742,7 +742,7 @@ namespace Devart.Common.Entity
 
 		protected virtual void AddDropTable(EntitySet entitySet)
 		{
-			ColumnReference delete = StatementFactory.CreateMAction();
+			ColumnReference delete = StatementFactory.CreateColumnReference();
 			delete.Name(ApplyNameParts(entitySet, delete));
 			statements.Add(delete);
 		}
@@ -756,7 +756,7 @@ namespace Devart.Common.Entity
 		{
 			if (!EntityFrameworkEnvironment.IsVersion43OrHigher())
 				return;
-			ColumnReference delete = StatementFactory.CreateMAction();
+			ColumnReference delete = StatementFactory.CreateColumnReference();
 			delete.IsVisible(true);
 			StringBuilder builder = new StringBuilder(32);
 			if (!ComponentRegistry.SqlDialect.GetIncludeIndexes() && !ComponentRegistry.SqlDialect.GetIncludeKeys())
@@ -795,7 +795,7 @@ namespace Devart.Common.Entity
 
 		private void DeleteSchemaName(string name)
 		{
-			Wildcard drop = StatementFactory.CreateE4Action();
+			Wildcard drop = StatementFactory.CreateWildcard();
 			drop.SetSource(QuoteIdentifier(name));
 			statements.Add(drop);
 		}
@@ -819,7 +819,7 @@ namespace Devart.Common.Entity
 			EntitySet toSet = associationSet.AssociationSetEnds.Where(set => set.CorrespondingAssociationEndMember == constraint.ToRole).Single().EntitySet;
 			string schemaName = NormalizeName(GetEntitySchemaName(toSet));
 			string tableName = NormalizeName(GetEntityTableName(toSet));
-			SelectList drop = StatementFactory.CreateD8Action();
+			SelectList drop = StatementFactory.CreateSelectList();
 			drop.SetCaption(QuoteIdentifier(GetConstraintName(constraint)));
 			drop.Name(QualifyName(schemaName, tableName));
 			statements.Add(drop);

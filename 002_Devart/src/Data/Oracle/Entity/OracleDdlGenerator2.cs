@@ -47,7 +47,7 @@ namespace Devart.Data.Oracle.Entity
 
         NumericSpec sequence = ObjectFactory.DefaultSequence();
         sequence.SetLabel(fullSequenceName);
-        ProcedureDefinition defineSequenceTask = StatementFactory.CreateAmAction();
+        ProcedureDefinition defineSequenceTask = StatementFactory.CreateProcedureDefinition();
         defineSequenceTask.SetSpec(sequence);
         statements.Add(defineSequenceTask);
 
@@ -60,7 +60,7 @@ namespace Devart.Data.Oracle.Entity
           "  SELECT {0}.NEXTVAL INTO :NEW.{1} FROM DUAL;",
           sequenceName,
           QuoteIdentifier(NormalizeName(primaryKeyProperty.Name))));
-        TriggerDefinition defineIdentityTask = StatementFactory.CreateC2Action();
+        TriggerDefinition defineIdentityTask = StatementFactory.CreateTriggerDefinition();
         defineIdentityTask.SetTrigger(trigger);
         statements.Add(defineIdentityTask);
       }
@@ -307,7 +307,7 @@ namespace Devart.Data.Oracle.Entity
       if (OracleDdlGenerator.ResolveIdentityTrigger(TypeMapper))
       {
         string sequenceName = GetFullSequenceName(entitySet, GetSequenceName(entitySet));
-        NegatedPredicate dropCommandText = StatementFactory.CreateC0Action();
+        NegatedPredicate dropCommandText = StatementFactory.CreateNegatedPredicate();
         dropCommandText.SetSource(sequenceName);
         statements.Add(dropCommandText);
       }
@@ -390,7 +390,7 @@ namespace Devart.Data.Oracle.Entity
         throw ExceptionFactory.CreateUnexpectedServerTypeException(TypeMapper.ServerType);
       }
 
-      SynonymDefinition deleteBlock = StatementFactory.CreateYAction();
+      SynonymDefinition deleteBlock = StatementFactory.CreateSynonymDefinition();
       deleteBlock.SetLabel(deleteBlockText);
       statements.Add(deleteBlock);
     }
@@ -459,7 +459,7 @@ namespace Devart.Data.Oracle.Entity
       dropText.Append("    END IF;\n");
       dropText.Append("  END LOOP;\n");
       dropText.Append("END;\n");
-      SynonymDefinition dropCommandText = StatementFactory.CreateYAction();
+      SynonymDefinition dropCommandText = StatementFactory.CreateSynonymDefinition();
       dropCommandText.SetLabel(dropText.ToString());
       statements.Add(dropCommandText);
     }
