@@ -16,7 +16,7 @@ namespace Devart.Common.Entity
 		}
 
 		protected AliasNode()
-			: base(ActionKind.q)
+			: base(ActionKind.AliasNode)
 		{
 		}
 

@@ -17,7 +17,7 @@ namespace Devart.Common.Entity
 		}
 
 		protected ColumnReference()
-			: base(ActionKind.d)
+			: base(ActionKind.ColumnReference)
 		{
 		}
 

@@ -16,7 +16,7 @@ namespace Devart.Common.Entity
 		}
 
 		protected EmptyStatement()
-			: base(ActionKind.e)
+			: base(ActionKind.EmptyStatement)
 		{
 		}
 

@@ -16,7 +16,7 @@ namespace Devart.Common.Entity
 		}
 
 		protected LabelNode()
-			: base(ActionKind.f)
+			: base(ActionKind.LabelNode)
 		{ 
 		}
 

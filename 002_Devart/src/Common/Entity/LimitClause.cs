@@ -16,7 +16,7 @@ namespace Devart.Common.Entity
 		}
 
 		protected LimitClause()
-			: base(ActionKind.w)
+			: base(ActionKind.LimitClause)
 		{
 		}
 

@@ -16,7 +16,7 @@ namespace Devart.Common.Entity
 		}
 
 		protected LockHint()
-			: base(ActionKind.a)
+			: base(ActionKind.LockHint)
 		{
 		}
 

@@ -16,7 +16,7 @@ namespace Devart.Common.Entity
 		}
 
 		protected NegatedPredicate()
-			: base(ActionKind.s)
+			: base(ActionKind.NegatedPredicate)
 		{
 		}
 

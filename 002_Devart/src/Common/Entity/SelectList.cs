@@ -18,7 +18,7 @@ namespace Devart.Common.Entity
 		}
 
 		protected SelectList()
-			: base(ActionKind.n)
+			: base(ActionKind.SelectList)
 		{
 		}
 

@@ -17,7 +17,7 @@ namespace Devart.Common.Entity
 		}
 
 		protected ViewReference()
-			: base(ActionKind.l)
+			: base(ActionKind.ViewReference)
 		{
 		}
 

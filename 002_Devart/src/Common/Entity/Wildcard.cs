@@ -16,7 +16,7 @@ namespace Devart.Common.Entity
 		}
 
 		protected Wildcard()
-			: base(ActionKind.b)
+			: base(ActionKind.Wildcard)
 		{
 		}
 
