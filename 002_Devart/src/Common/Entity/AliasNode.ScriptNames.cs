@@ -7,7 +7,7 @@ namespace Devart.Common.Entity
 	/// </summary>
 	internal partial class AliasNode
 	{
-		private string qk;
+		private string alias;
 
 		/// <summary>
 		/// The table being reset is named by the column expression the action carries.
@@ -19,7 +19,7 @@ namespace Devart.Common.Entity
 
 		public string GetConstraintName()
 		{
-			return qk;
+			return alias;
 		}
 
 		/// <summary>
@@ -32,7 +32,7 @@ namespace Devart.Common.Entity
 
 		public string NewIndexName
 		{
-			get { return qk; }
+			get { return alias; }
 		}
 	}
 }

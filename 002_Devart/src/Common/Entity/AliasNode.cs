@@ -29,12 +29,12 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public string Alias()
 		{
-			return qk;
+			return alias;
 		}
 
 		public void Alias(string __paramValue)
 		{
-			qk = __paramValue;
+			alias = __paramValue;
 		}
 
 		#endregion Properties

@@ -7,24 +7,24 @@ namespace Devart.Common.Entity
 	/// </summary>
 	internal partial class ColumnReference
 	{
-		private bool pv;
-		private string pw;
-		private string px;
-		private string py;
+		private bool isVisible;
+		private string name;
+		private string schema;
+		private string qualifier;
 
 		void INamedReference.SetName(string value)
 		{
-			pw = value;
+			name = value;
 		}
 
 		void INamedReference.SetSchemaName(string value)
 		{
-			px = value;
+			schema = value;
 		}
 
 		void INamedReference.SetObjectName(string value)
 		{
-			py = value;
+			qualifier = value;
 		}
 
 		/// <summary>
@@ -32,7 +32,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public string GetTableName()
 		{
-			return pw;
+			return name;
 		}
 	}
 }

@@ -40,17 +40,17 @@ namespace Devart.Common.Entity
 
 		public bool IsVisible()
 		{
-			return pv;
+			return isVisible;
 		}
 
 		public void IsVisible(bool __paramValue)
 		{
-			pv = __paramValue;
+			isVisible = __paramValue;
 		}
 
 		public string Name()
 		{
-			return pw;
+			return name;
 		}
 
 		/// <summary>
@@ -64,12 +64,12 @@ namespace Devart.Common.Entity
 
 		public void Name(string __paramValue)
 		{
-			pw = __paramValue;
+			name = __paramValue;
 		}
 
 		public string Schema()
 		{
-			return px;
+			return schema;
 		}
 
 		string INamedReference.GetSchemaName()
@@ -79,12 +79,12 @@ namespace Devart.Common.Entity
 
 		public void Schema(string __paramValue)
 		{
-			px = __paramValue;
+			schema = __paramValue;
 		}
 
 		public string Qualifier()
 		{
-			return py;
+			return qualifier;
 		}
 
 		string INamedReference.GetObjectName()
@@ -94,7 +94,7 @@ namespace Devart.Common.Entity
 
 		public void Qualifier(string __paramValue)
 		{
-			py = __paramValue;
+			qualifier = __paramValue;
 		}
 
 		#endregion Properties

@@ -7,6 +7,6 @@ namespace Devart.Common.Entity
 	/// </summary>
 	internal partial class LabelNode
 	{
-		private string pz;
+		private string label;
 	}
 }

@@ -29,12 +29,12 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public string Label()
 		{
-			return pz;
+			return label;
 		}
 
 		public void Label(string __paramValue)
 		{
-			pz = __paramValue;
+			label = __paramValue;
 		}
 
 		#endregion Properties

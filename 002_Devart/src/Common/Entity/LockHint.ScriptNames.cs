@@ -7,15 +7,15 @@ namespace Devart.Common.Entity
 	/// </summary>
 	internal partial class LockHint
 	{
-		private bool ql;
-		private string qm;
+		private bool isForUpdate;
+		private string hintText;
 
 		/// <summary>
 		/// The dropped object: the hint text names it.
 		/// </summary>
 		public string GetObjectName()
 		{
-			return qm;
+			return hintText;
 		}
 	}
 }

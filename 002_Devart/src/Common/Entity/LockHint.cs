@@ -41,22 +41,22 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public bool IsForUpdate()
 		{
-			return ql;
+			return isForUpdate;
 		}
 
 		public void IsForUpdate(bool __paramValue)
 		{
-			ql = __paramValue;
+			isForUpdate = __paramValue;
 		}
 
 		public string HintText()
 		{
-			return qm;
+			return hintText;
 		}
 
 		public void HintText(string __paramValue)
 		{
-			qm = __paramValue;
+			hintText = __paramValue;
 		}
 
 		#endregion Properties

@@ -7,7 +7,7 @@ namespace Devart.Common.Entity
 	/// </summary>
 	internal partial class NegatedPredicate
 	{
-		private bool qn;
+		private bool isNegated;
 
 		public string GetSequenceName()
 		{

@@ -29,12 +29,12 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public bool IsNegated()
 		{
-			return qn;
+			return isNegated;
 		}
 
 		public void IsNegated(bool __paramValue)
 		{
-			qn = __paramValue;
+			isNegated = __paramValue;
 		}
 
 		#endregion Properties

@@ -7,34 +7,34 @@ namespace Devart.Common.Entity
 	/// </summary>
 	internal partial class SelectList
 	{
-		private List<string> qf;
-		private string qg;
-		private string qh;
-		private string qi;
+		private List<string> columns;
+		private string name;
+		private string schema;
+		private string qualifier;
 
 		void INamedReference.SetName(string value)
 		{
-			qg = value;
+			name = value;
 		}
 
 		void INamedReference.SetSchemaName(string value)
 		{
-			qh = value;
+			schema = value;
 		}
 
 		string INamedReference.GetObjectName()
 		{
-			return qi;
+			return qualifier;
 		}
 
 		void INamedReference.SetObjectName(string value)
 		{
-			qi = value;
+			qualifier = value;
 		}
 
 		public string GetTableName()
 		{
-			return qg;
+			return name;
 		}
 
 		public string GetConstraintName()

@@ -43,17 +43,17 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public List<string> Columns()
 		{
-			return qf;
+			return columns;
 		}
 
 		public void Columns(List<string> __paramValue)
 		{
-			qf = __paramValue;
+			columns = __paramValue;
 		}
 
 		public string Name()
 		{
-			return qg;
+			return name;
 		}
 
 		/// <summary>
@@ -67,12 +67,12 @@ namespace Devart.Common.Entity
 
 		public void Name(string __paramValue)
 		{
-			qg = __paramValue;
+			name = __paramValue;
 		}
 
 		public string Schema()
 		{
-			return qh;
+			return schema;
 		}
 
 		string INamedReference.GetSchemaName()
@@ -82,17 +82,17 @@ namespace Devart.Common.Entity
 
 		public void Schema(string __paramValue)
 		{
-			qh = __paramValue;
+			schema = __paramValue;
 		}
 
 		public string Qualifier()
 		{
-			return qi;
+			return qualifier;
 		}
 
 		public void Qualifier(string __paramValue)
 		{
-			qi = __paramValue;
+			qualifier = __paramValue;
 		}
 
 		#endregion Properties

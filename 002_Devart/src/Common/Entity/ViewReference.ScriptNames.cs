@@ -7,23 +7,23 @@ namespace Devart.Common.Entity
 	/// </summary>
 	internal partial class ViewReference
 	{
-		private string qb;
-		private string qc;
-		private string qd;
+		private string name;
+		private string schema;
+		private string qualifier;
 
 		void INamedReference.SetName(string value)
 		{
-			qb = value;
+			name = value;
 		}
 
 		void INamedReference.SetSchemaName(string value)
 		{
-			qc = value;
+			schema = value;
 		}
 
 		void INamedReference.SetObjectName(string value)
 		{
-			qd = value;
+			qualifier = value;
 		}
 
 		/// <summary>
@@ -31,7 +31,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		public string GetTableName()
 		{
-			return qb;
+			return name;
 		}
 
 		/// <summary>

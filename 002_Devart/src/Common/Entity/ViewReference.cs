@@ -39,7 +39,7 @@ namespace Devart.Common.Entity
 
 		public string Name()
 		{
-			return qb;
+			return name;
 		}
 
 		/// <summary>
@@ -53,12 +53,12 @@ namespace Devart.Common.Entity
 
 		public void Name(string __paramValue)
 		{
-			qb = __paramValue;
+			name = __paramValue;
 		}
 
 		public string Schema()
 		{
-			return qc;
+			return schema;
 		}
 
 		string INamedReference.GetSchemaName()
@@ -68,12 +68,12 @@ namespace Devart.Common.Entity
 
 		public void Schema(string __paramValue)
 		{
-			qc = __paramValue;
+			schema = __paramValue;
 		}
 
 		public string Qualifier()
 		{
-			return qd;
+			return qualifier;
 		}
 
 		string INamedReference.GetObjectName()
@@ -83,7 +83,7 @@ namespace Devart.Common.Entity
 
 		public void Qualifier(string __paramValue)
 		{
-			qd = __paramValue;
+			qualifier = __paramValue;
 		}
 
 		#endregion Properties
