@@ -15,23 +15,23 @@ namespace Devart.Common.Entity
     /// <summary>
     /// The provider's reader.
     /// </summary>
-    protected readonly DbDataReader acn;
+    protected readonly DbDataReader innerReader;
 
     /// <summary>
     /// The expected type of each result column, by ordinal; null when the command has none.
     /// </summary>
-    protected readonly List<TypedExpression> aco;
+    protected readonly List<TypedExpression> resultColumns;
 
     protected CommandReader(DbDataReader reader, List<TypedExpression> columns)
     {
       ArgumentGuard.RequireNotNull(reader, "reader");
-      acn = reader;
-      aco = columns;
+      innerReader = reader;
+      resultColumns = columns;
     }
 
     public List<TypedExpression> Attributes()
     {
-      return aco;
+      return resultColumns;
     }
 
     /// <summary>
@@ -39,7 +39,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public object GetProviderValue(int ordinal)
     {
-      return acn.GetValue(ordinal);
+      return innerReader.GetValue(ordinal);
     }
 
     /// <summary>
@@ -62,7 +62,7 @@ namespace Devart.Common.Entity
     /// </summary>
     protected virtual object ReadValue(int ordinal)
     {
-      return acn.GetValue(ordinal);
+      return innerReader.GetValue(ordinal);
     }
 
     protected virtual TimeSpan ReadTimeSpan(int ordinal)
@@ -90,48 +90,48 @@ namespace Devart.Common.Entity
 
     public override object this[int ordinal] { get { return GetValue(ordinal); } }
     public override object this[string name] { get { return GetValue(GetOrdinal(name)); } }
-    public override int Depth { get { return acn.Depth; } }
-    public override int FieldCount { get { return acn.FieldCount; } }
-    public override bool HasRows { get { return acn.HasRows; } }
-    public override bool IsClosed { get { return acn.IsClosed; } }
-    public override int RecordsAffected { get { return acn.RecordsAffected; } }
-    public override int VisibleFieldCount { get { return acn.VisibleFieldCount; } }
+    public override int Depth { get { return innerReader.Depth; } }
+    public override int FieldCount { get { return innerReader.FieldCount; } }
+    public override bool HasRows { get { return innerReader.HasRows; } }
+    public override bool IsClosed { get { return innerReader.IsClosed; } }
+    public override int RecordsAffected { get { return innerReader.RecordsAffected; } }
+    public override int VisibleFieldCount { get { return innerReader.VisibleFieldCount; } }
 
-    public override bool GetBoolean(int ordinal) { return acn.GetBoolean(ordinal); }
-    public override byte GetByte(int ordinal) { return acn.GetByte(ordinal); }
-    public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) { return acn.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length); }
-    public override char GetChar(int ordinal) { return acn.GetChar(ordinal); }
-    public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) { return acn.GetChars(ordinal, dataOffset, buffer, bufferOffset, length); }
-    public override string GetDataTypeName(int ordinal) { return acn.GetDataTypeName(ordinal); }
-    public override DateTime GetDateTime(int ordinal) { return acn.GetDateTime(ordinal); }
-    public override decimal GetDecimal(int ordinal) { return acn.GetDecimal(ordinal); }
-    public override double GetDouble(int ordinal) { return acn.GetDouble(ordinal); }
-    public override Type GetFieldType(int ordinal) { return acn.GetFieldType(ordinal); }
-    public override float GetFloat(int ordinal) { return acn.GetFloat(ordinal); }
-    public override Guid GetGuid(int ordinal) { return acn.GetGuid(ordinal); }
-    public override short GetInt16(int ordinal) { return acn.GetInt16(ordinal); }
-    public override int GetInt32(int ordinal) { return acn.GetInt32(ordinal); }
-    public override long GetInt64(int ordinal) { return acn.GetInt64(ordinal); }
-    public override string GetName(int ordinal) { return acn.GetName(ordinal); }
-    public override int GetOrdinal(string name) { return acn.GetOrdinal(name); }
-    public override string GetString(int ordinal) { return acn.GetString(ordinal); }
-    public override Type GetProviderSpecificFieldType(int ordinal) { return acn.GetProviderSpecificFieldType(ordinal); }
-    public override object GetProviderSpecificValue(int ordinal) { return acn.GetProviderSpecificValue(ordinal); }
-    public override DataTable GetSchemaTable() { return acn.GetSchemaTable(); }
-    public override bool IsDBNull(int ordinal) { return acn.IsDBNull(ordinal); }
-    public override bool NextResult() { return acn.NextResult(); }
-    public override bool Read() { return acn.Read(); }
+    public override bool GetBoolean(int ordinal) { return innerReader.GetBoolean(ordinal); }
+    public override byte GetByte(int ordinal) { return innerReader.GetByte(ordinal); }
+    public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) { return innerReader.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length); }
+    public override char GetChar(int ordinal) { return innerReader.GetChar(ordinal); }
+    public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) { return innerReader.GetChars(ordinal, dataOffset, buffer, bufferOffset, length); }
+    public override string GetDataTypeName(int ordinal) { return innerReader.GetDataTypeName(ordinal); }
+    public override DateTime GetDateTime(int ordinal) { return innerReader.GetDateTime(ordinal); }
+    public override decimal GetDecimal(int ordinal) { return innerReader.GetDecimal(ordinal); }
+    public override double GetDouble(int ordinal) { return innerReader.GetDouble(ordinal); }
+    public override Type GetFieldType(int ordinal) { return innerReader.GetFieldType(ordinal); }
+    public override float GetFloat(int ordinal) { return innerReader.GetFloat(ordinal); }
+    public override Guid GetGuid(int ordinal) { return innerReader.GetGuid(ordinal); }
+    public override short GetInt16(int ordinal) { return innerReader.GetInt16(ordinal); }
+    public override int GetInt32(int ordinal) { return innerReader.GetInt32(ordinal); }
+    public override long GetInt64(int ordinal) { return innerReader.GetInt64(ordinal); }
+    public override string GetName(int ordinal) { return innerReader.GetName(ordinal); }
+    public override int GetOrdinal(string name) { return innerReader.GetOrdinal(name); }
+    public override string GetString(int ordinal) { return innerReader.GetString(ordinal); }
+    public override Type GetProviderSpecificFieldType(int ordinal) { return innerReader.GetProviderSpecificFieldType(ordinal); }
+    public override object GetProviderSpecificValue(int ordinal) { return innerReader.GetProviderSpecificValue(ordinal); }
+    public override DataTable GetSchemaTable() { return innerReader.GetSchemaTable(); }
+    public override bool IsDBNull(int ordinal) { return innerReader.IsDBNull(ordinal); }
+    public override bool NextResult() { return innerReader.NextResult(); }
+    public override bool Read() { return innerReader.Read(); }
     public override IEnumerator GetEnumerator() { return new DbEnumerator(this); }
 
     public override void Close()
     {
-      acn.Close();
+      innerReader.Close();
     }
 
     protected override void Dispose(bool disposing)
     {
       if (disposing)
-        acn.Dispose();
+        innerReader.Dispose();
       base.Dispose(disposing);
     }
   }

@@ -17,26 +17,26 @@ namespace Devart.Data.Oracle.Entity
 
     public override string GetString(int ordinal)
     {
-      if (acn.IsDBNull(ordinal) && IsStringColumn(ordinal))
+      if (innerReader.IsDBNull(ordinal) && IsStringColumn(ordinal))
         return string.Empty;
       return base.GetString(ordinal);
     }
 
     public override bool IsDBNull(int ordinal)
     {
-      return acn.IsDBNull(ordinal) && !IsStringColumn(ordinal);
+      return innerReader.IsDBNull(ordinal) && !IsStringColumn(ordinal);
     }
 
     protected override object ReadValue(int ordinal)
     {
-      if (acn.IsDBNull(ordinal) && IsStringColumn(ordinal))
+      if (innerReader.IsDBNull(ordinal) && IsStringColumn(ordinal))
         return string.Empty;
       return base.ReadValue(ordinal);
     }
 
     private bool IsStringColumn(int ordinal)
     {
-      return aco != null && ordinal < aco.Count && aco[ordinal] != null && aco[ordinal].PrimitiveTypeKind == PrimitiveTypeKind.String;
+      return resultColumns != null && ordinal < resultColumns.Count && resultColumns[ordinal] != null && resultColumns[ordinal].PrimitiveTypeKind == PrimitiveTypeKind.String;
     }
   }
 }

@@ -9,7 +9,7 @@ namespace Devart.Data.Oracle.Entity
 	{
 		private OracleDataReader GetOracleReader()
 		{
-			return (OracleDataReader)this.acn;
+			return (OracleDataReader)this.innerReader;
 		}
 
 		public OracleDataTable GetOracleTable()
@@ -32,13 +32,13 @@ namespace Devart.Data.Oracle.Entity
 		/// </summary>
 		protected override object ReadValue(int ordinal)
 		{
-			if (this.acn.IsDBNull(ordinal))
+			if (this.innerReader.IsDBNull(ordinal))
 			{
 				return DBNull.Value;
 			}
-			if (this.aco != null)
+			if (this.resultColumns != null)
 			{
-				TypedExpression column = this.aco[ordinal];
+				TypedExpression column = this.resultColumns[ordinal];
 				if (column != null)
 				{
 					switch (column.PrimitiveTypeKind)
@@ -46,49 +46,49 @@ namespace Devart.Data.Oracle.Entity
 					case PrimitiveTypeKind.String:
 						return this.ReadString(ordinal, column);
 					case PrimitiveTypeKind.Int32:
-						return this.acn.GetInt32(ordinal);
+						return this.innerReader.GetInt32(ordinal);
 					case PrimitiveTypeKind.Int64:
-						return this.acn.GetInt64(ordinal);
+						return this.innerReader.GetInt64(ordinal);
 					case PrimitiveTypeKind.Double:
-						return this.acn.GetDouble(ordinal);
+						return this.innerReader.GetDouble(ordinal);
 					case PrimitiveTypeKind.Decimal:
-						return this.acn.GetDecimal(ordinal);
+						return this.innerReader.GetDecimal(ordinal);
 					case PrimitiveTypeKind.DateTime:
-						return this.acn.GetDateTime(ordinal);
+						return this.innerReader.GetDateTime(ordinal);
 					case PrimitiveTypeKind.Int16:
-						return this.acn.GetInt16(ordinal);
+						return this.innerReader.GetInt16(ordinal);
 					case PrimitiveTypeKind.SByte:
 						// Signed bytes are read as Int16 and narrowed; values outside -128..127
 						// wrap without an error.
-						return (sbyte)this.acn.GetInt16(ordinal);
+						return (sbyte)this.innerReader.GetInt16(ordinal);
 					case PrimitiveTypeKind.Byte:
-						return this.acn.GetByte(ordinal);
+						return this.innerReader.GetByte(ordinal);
 					case PrimitiveTypeKind.Single:
-						return this.acn.GetFloat(ordinal);
+						return this.innerReader.GetFloat(ordinal);
 					case PrimitiveTypeKind.DateTimeOffset:
 						return this.ReadDateTimeOffset(ordinal);
 					case PrimitiveTypeKind.Time:
 						return this.ReadTimeSpan(ordinal);
 					case PrimitiveTypeKind.Binary:
-						return this.acn.GetValue(ordinal);
+						return this.innerReader.GetValue(ordinal);
 					case PrimitiveTypeKind.Boolean:
 						return this.ReadBoolean(ordinal, column);
 					case PrimitiveTypeKind.Guid:
-						return this.acn.GetGuid(ordinal);
+						return this.innerReader.GetGuid(ordinal);
 					}
 					// Reached only for a primitive kind with no case above.
 					throw ErrorFactory.Unexpected(column.PrimitiveTypeKind);
 				}
 			}
-			return this.acn.GetValue(ordinal);
+			return this.innerReader.GetValue(ordinal);
 		}
 
 		public override string GetString(int ordinal)
 		{
 			TypedExpression column = null;
-			if (this.aco != null)
+			if (this.resultColumns != null)
 			{
-				column = this.aco[ordinal];
+				column = this.resultColumns[ordinal];
 			}
 			return this.ReadString(ordinal, column);
 		}
@@ -99,7 +99,7 @@ namespace Devart.Data.Oracle.Entity
 			// 32 hex digits without hyphens.
 			if (column != null && column.DatabaseSpecificType == (int)OracleEntityDbType.RawGuidAsString)
 			{
-				return this.acn.GetGuid(ordinal).ToString("N");
+				return this.innerReader.GetGuid(ordinal).ToString("N");
 			}
 			return base.GetString(ordinal);
 		}
@@ -107,9 +107,9 @@ namespace Devart.Data.Oracle.Entity
 		public override bool GetBoolean(int ordinal)
 		{
 			TypedExpression column = null;
-			if (this.aco != null)
+			if (this.resultColumns != null)
 			{
-				column = this.aco[ordinal];
+				column = this.resultColumns[ordinal];
 			}
 			return this.ReadBoolean(ordinal, column);
 		}
@@ -120,7 +120,7 @@ namespace Devart.Data.Oracle.Entity
 			// throws.
 			if (column != null && column.DatabaseSpecificType == (int)OracleEntityDbType.YesNoCharAsBoolean)
 			{
-				string value = this.acn.GetString(ordinal);
+				string value = this.innerReader.GetString(ordinal);
 				if (value == "Y")
 				{
 					return true;
@@ -133,14 +133,14 @@ namespace Devart.Data.Oracle.Entity
 			}
 			else
 			{
-				Type fieldType = this.acn.GetFieldType(ordinal);
+				Type fieldType = this.innerReader.GetFieldType(ordinal);
 				if (fieldType == typeof(bool))
 				{
-					return this.acn.GetBoolean(ordinal);
+					return this.innerReader.GetBoolean(ordinal);
 				}
 				if (fieldType == typeof(string))
 				{
-					string text = this.acn.GetString(ordinal);
+					string text = this.innerReader.GetString(ordinal);
 					// Text columns accept "Y" or "1" as true and "N" or "0" as false; anything
 					// else throws.
 					if (!(text == "Y") && !(text == "1"))
@@ -162,7 +162,7 @@ namespace Devart.Data.Oracle.Entity
 					{
 						// Numeric columns are true when non-zero; a FormatException while reading
 						// gives false.
-						return this.acn.GetDecimal(ordinal) != decimal.Zero;
+						return this.innerReader.GetDecimal(ordinal) != decimal.Zero;
 					}
 					catch (FormatException)
 					{
@@ -174,7 +174,7 @@ namespace Devart.Data.Oracle.Entity
 
 		protected override TimeSpan ReadTimeSpan(int ordinal)
 		{
-			return (TimeSpan)this.acn.GetValue(ordinal);
+			return (TimeSpan)this.innerReader.GetValue(ordinal);
 		}
 
 		protected override DateTimeOffset ReadDateTimeOffset(int ordinal)
