@@ -85,9 +85,8 @@ namespace Devart.Common.Entity
 			}
 			return TryGetFacetValue(typeUsage, FacetNames.MaxLengthFacet, out maxLength);
 		}
-		internal static bool TryGetUnicode(TypeUsage typeUsage, out bool value)
+		internal static bool TryGetFixedLength(TypeUsage typeUsage, out bool value)
 		{
-			// Despite the name, this reads the FixedLength facet.
 			if (!IsOfPrimitiveKind(typeUsage, PrimitiveTypeKind.String) && !IsOfPrimitiveKind(typeUsage, PrimitiveTypeKind.Binary))
 			{
 				value = false;
@@ -95,14 +94,13 @@ namespace Devart.Common.Entity
 			}
 			return TryGetFacetValue(typeUsage, FacetNames.FixedLengthFacet, out value);
 		}
-		internal static bool TryGetFixedLength(TypeUsage typeUsage, out bool value)
+		internal static bool TryGetUnicode(TypeUsage typeUsage, out bool value)
 		{
 			if (!IsOfPrimitiveKind(typeUsage, PrimitiveTypeKind.String))
 			{
 				value = false;
 				return false;
 			}
-			// Despite the name, this reads the Unicode facet.
 			return TryGetFacetValue(typeUsage, FacetNames.UnicodeFacet, out value);
 		}
 		internal static bool TryGetPrecision(TypeUsage typeUsage, out byte precision)

@@ -33,14 +33,12 @@ namespace Devart.Data.Oracle.Entity
 
         case PrimitiveTypeKind.String:
           bool isUnicode;
-          // The output names are swapped: isUnicode holds the fixed-length facet and isFixedLength
-          // holds the unicode facet.
-          MetadataHelper.TryGetFixedLength(sValue, out isUnicode);
+          MetadataHelper.TryGetUnicode(sValue, out isUnicode);
           int length1;
           // If the facet is absent length1 stays 0, which passes both length limits below.
           MetadataHelper.TryGetMaxLength(sValue, out length1);
           bool isFixedLength;
-          MetadataHelper.TryGetUnicode(sValue, out isFixedLength);
+          MetadataHelper.TryGetFixedLength(sValue, out isFixedLength);
           if (isFixedLength == true)
           {
             // Fixed-length strings use a fixed 4000 limit; longer ones fall to the marker switch.
