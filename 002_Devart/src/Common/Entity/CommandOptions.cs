@@ -165,10 +165,10 @@ namespace Devart.Common.Entity
     public void ApplyTo(StoredProcedureCall call, DbCommand command)
     {
       StoredProcedure2 procedure = call.Procedure;
-      // As the SQL writer reads it: the function's name, and its schema in StoredProcedure2.Name.
-      command.CommandText = string.IsNullOrEmpty(procedure.Name)
+      // As the SQL writer reads it: the function's name, and its schema in StoredProcedure2.Schema.
+      command.CommandText = string.IsNullOrEmpty(procedure.Schema)
         ? QuoteIdentifier(procedure.GetName())
-        : QuoteIdentifier(procedure.Name) + "." + QuoteIdentifier(procedure.GetName());
+        : QuoteIdentifier(procedure.Schema) + "." + QuoteIdentifier(procedure.GetName());
       command.CommandType = System.Data.CommandType.StoredProcedure;
       ParameterBuilder builder = sharedParameters ?? CreateStatementContext();
       foreach (DbParameter2 argument in procedure.Parameters)

@@ -64,7 +64,7 @@ namespace Devart.Common.Entity
 
       return definition.Kind == ReturnMode.Function &&
           ComponentRegistry.TypeMapper.ValueGenerator().CheckParameters() &&
-          String.IsNullOrEmpty(((StoredProcedureCall)definition).Procedure.Schema);
+          String.IsNullOrEmpty(((StoredProcedureCall)definition).Procedure.CommandText);
     }
 
     /// <summary>

@@ -5,9 +5,9 @@ namespace Devart.Common.Entity
     /// </summary>
     internal interface IProcedureDefinition
     {
-        string GetName();
-
         string GetSchema();
+
+        string GetCommandText();
 
         bool GetIsReadOnly();
 

@@ -183,11 +183,11 @@ namespace Devart.Common.Entity
       var procedure = function as StoredProcedure2;
       if (procedure != null)
       {
-        if (!string.IsNullOrEmpty(procedure.Name) && !ComponentRegistry.SqlDialect.GetIncludeKeys())
+        if (!string.IsNullOrEmpty(procedure.Schema) && !ComponentRegistry.SqlDialect.GetIncludeKeys())
         {
-          if (!ComponentRegistry.SqlDialect.GetIncludeIndexes() || (procedure.Name != EntityFrameworkEnvironment.DefaultSchema))
+          if (!ComponentRegistry.SqlDialect.GetIncludeIndexes() || (procedure.Schema != EntityFrameworkEnvironment.DefaultSchema))
           {
-            builder.AppendFragment(this.context.Quoter.QuoteIdentifier(procedure.Name));
+            builder.AppendFragment(this.context.Quoter.QuoteIdentifier(procedure.Schema));
             builder.AppendFragment(".");
           }
         }

@@ -9,8 +9,8 @@ namespace Devart.Common.Entity
     /// </summary>
     internal sealed class StoredProcedure2 : FunctionDefinition2, IProcedureDefinition
     {
-        private string name;
         private string schema;
+        private string commandText;
         private bool isReadOnly;
         private string alias;
 
@@ -21,28 +21,6 @@ namespace Devart.Common.Entity
         public static StoredProcedure2 Create()
         {
             return new StoredProcedure2();
-        }
-
-        public string Name
-        {
-            get
-            {
-                return name;
-            }
-
-            set
-            {
-                name = value;
-            }
-        }
-
-        /// <summary>
-        /// The IProcedureDefinition getters are implemented explicitly and only pass the matching
-        /// property through.
-        /// </summary>
-        string IProcedureDefinition.GetName()
-        {
-            return this.Name;
         }
 
         public string Schema
@@ -58,9 +36,31 @@ namespace Devart.Common.Entity
             }
         }
 
+        /// <summary>
+        /// The IProcedureDefinition getters are implemented explicitly and only pass the matching
+        /// property through.
+        /// </summary>
         string IProcedureDefinition.GetSchema()
         {
             return this.Schema;
+        }
+
+        public string CommandText
+        {
+            get
+            {
+                return commandText;
+            }
+
+            set
+            {
+                commandText = value;
+            }
+        }
+
+        string IProcedureDefinition.GetCommandText()
+        {
+            return this.CommandText;
         }
 
         public bool IsReadOnly

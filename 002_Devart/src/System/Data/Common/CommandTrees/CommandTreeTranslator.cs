@@ -990,10 +990,8 @@ namespace System.Data.Common.CommandTrees
             string realName = MetadataHelper.GetStoreFunctionName(function);
             if (!string.IsNullOrEmpty(realName))
                 result.SetName(realName);
-            // The Name property receives the schema and the Schema property receives the command
-            // text. Both values are assigned exactly as these helpers return them.
-            result.Name = MetadataHelper.GetSchema(function);
-            result.Schema = MetadataHelper.GetCommandText(function);
+            result.Schema = MetadataHelper.GetSchema(function);
+            result.CommandText = MetadataHelper.GetCommandText(function);
 
             bool isConcealedFunction;
             string sIsConcealedFunction = MetadataHelper.GetMetadataProperty<string>(function, "http://devart.com/schemas/edml/StorageSchemaExtensions/1.0:IsConcealedFunction");
