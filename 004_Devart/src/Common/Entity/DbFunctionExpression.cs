@@ -15,9 +15,9 @@ namespace Devart.Common.Entity
     private string _alias;
     private bool _nullable;
     /// <summary>
-    /// Holds the name of the result-set (cursor) parameter (SetSchema), which GetSize returns.
+    /// Holds the name of the result-set (cursor) parameter.
     /// </summary>
-    private string _schema;
+    private string _resultSetParameterName;
 
     private DbFunctionExpression()
     {
@@ -78,14 +78,14 @@ namespace Devart.Common.Entity
       _nullable = value;
     }
 
-    public string GetSize()
+    public string GetResultSetParameterName()
     {
-      return _schema;
+      return _resultSetParameterName;
     }
 
-    public void SetSchema(string value)
+    public void SetResultSetParameterName(string value)
     {
-      _schema = value;
+      _resultSetParameterName = value;
     }
 
     List<ExpressionNode> IMetadataWriter.Arguments
@@ -93,9 +93,9 @@ namespace Devart.Common.Entity
       get { return Arguments; }
     }
 
-    void IMetadataWriter.SetSchema(string value)
+    void IMetadataWriter.SetResultSetParameterName(string value)
     {
-      SetSchema(value);
+      SetResultSetParameterName(value);
     }
 
     /// <summary>

@@ -26,7 +26,7 @@ namespace Devart.Common.Entity
     List<ExpressionNode> Arguments { get; }
     void SetName3(string value);
     void SetAlias(string value);
-    void SetSchema(string value);
+    void SetResultSetParameterName(string value);
   }
   /// <summary>
   /// This interface does not derive from INamed; it declares its own Name accessors.

@@ -216,11 +216,11 @@ namespace Devart.Data.Oracle.Entity
       }
 
       //parameter for the result of the stored function execution
-      if (!String.IsNullOrEmpty(function.GetSize()))
+      if (!String.IsNullOrEmpty(function.GetResultSetParameterName()))
       {
         OracleDbParameter resultPrm = (OracleDbParameter) CreateParameter();
         resultPrm.SetPrimitiveKind(PrimitiveTypeKind.Default);
-        resultPrm.ParameterName = function.GetSize();
+        resultPrm.ParameterName = function.GetResultSetParameterName();
         resultPrm.Direction = ParameterDirection.Output;
         resultPrm.OracleDbType = OracleDbType.Cursor;
         parameters.Add(resultPrm);

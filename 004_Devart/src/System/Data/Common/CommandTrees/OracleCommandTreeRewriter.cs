@@ -385,12 +385,12 @@ namespace System.Data.Common.CommandTrees
     public override DbFunctionExpression TranslateStoreFunction(EdmFunction function)
     {
       DbFunctionExpression result = base.CreateStoreFunction(function);
-      // A function with a result-set parameter name in its storage metadata uses that name as its
-      // schema.
+      // A function with a result-set parameter name in its storage metadata keeps that name for
+      // its result-set parameter.
       string resultSetParameterName = EdmMetadataHelper.GetMetadata<string>(function, "http://devart.com/schemas/edml/StorageSchemaExtensions/1.0:ResultSetParameterName");
       if (!string.IsNullOrEmpty(resultSetParameterName))
       {
-        result.SetSchema(resultSetParameterName);
+        result.SetResultSetParameterName(resultSetParameterName);
       }
 
       return result;
