@@ -9,9 +9,9 @@ namespace Devart.Common.Entity
   internal sealed class DbFunctionExpression : FunctionExpression, IMetadataWriter, INamed, TypedExpression
   {
     /// <summary>
-    /// Holds the function's schema (SetName3), which ResultType returns.
+    /// Holds the function's schema.
     /// </summary>
-    private string _name;
+    private string _schema;
     private string _alias;
     private bool _nullable;
     /// <summary>
@@ -31,23 +31,23 @@ namespace Devart.Common.Entity
       return new DbFunctionExpression();
     }
 
-    public new string ResultType()
+    public string GetSchema()
     {
-      return _name;
+      return _schema;
     }
 
-    public void SetName3(string value)
+    public void SetSchema(string value)
     {
-      _name = value;
+      _schema = value;
     }
 
     /// <summary>
     /// IMetadataWriter members route to the public setters, so both paths store into the same
     /// fields.
     /// </summary>
-    void IMetadataWriter.SetName3(string value)
+    void IMetadataWriter.SetSchema(string value)
     {
-      SetName3(value);
+      SetSchema(value);
     }
 
     public string GetAlias()

@@ -24,7 +24,7 @@ namespace Devart.Common.Entity
   internal interface IMetadataWriter : INamed, TypedExpression
   {
     List<ExpressionNode> Arguments { get; }
-    void SetName3(string value);
+    void SetSchema(string value);
     void SetAlias(string value);
     void SetResultSetParameterName(string value);
   }

@@ -167,11 +167,11 @@ namespace Devart.Common.Entity
       {
         // The schema prefix is written only when a schema is present and schema names are not
         // globally omitted. The default schema can also be suppressed on its own.
-        if (!string.IsNullOrEmpty(storeFunction.ResultType()) && !ProviderSettings.Workarounds().IgnoreSchemaName())
+        if (!string.IsNullOrEmpty(storeFunction.GetSchema()) && !ProviderSettings.Workarounds().IgnoreSchemaName())
         {
-          if (!ProviderSettings.Workarounds().IgnoreDboSchemaName() || !(storeFunction.ResultType() == MigrationDefaults.DefaultSchema))
+          if (!ProviderSettings.Workarounds().IgnoreDboSchemaName() || !(storeFunction.GetSchema() == MigrationDefaults.DefaultSchema))
           {
-            fragments.AppendFragment(_maker.GetTypeHelper().QuoteIdentifier(storeFunction.ResultType()));
+            fragments.AppendFragment(_maker.GetTypeHelper().QuoteIdentifier(storeFunction.GetSchema()));
             fragments.AppendFragment(".");
           }
         }

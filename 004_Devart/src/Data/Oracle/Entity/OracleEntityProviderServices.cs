@@ -100,7 +100,7 @@ namespace Devart.Data.Oracle.Entity
           // A function import runs as a stored procedure [schema.]name with its parameters.
           Devart.Common.Entity.DbFunctionExpression function = ((FunctionCommandTree)tree).Definition;
           command.CommandType = System.Data.CommandType.StoredProcedure;
-          command.CommandText = (string.IsNullOrEmpty(function.ResultType()) ? "" : OracleIdentifiers.FormatName(function.ResultType()) + ".") + OracleIdentifiers.FormatName(function.Name);
+          command.CommandText = (string.IsNullOrEmpty(function.GetSchema()) ? "" : OracleIdentifiers.FormatName(function.GetSchema()) + ".") + OracleIdentifiers.FormatName(function.Name);
           foreach (DbParameterBase parameter in new OracleParameterMapper().CreateProcedureParameters(function))
             command.Parameters.Add(parameter);
           break;

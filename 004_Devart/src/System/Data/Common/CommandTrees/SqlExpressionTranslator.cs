@@ -786,7 +786,7 @@ namespace System.Data.Common.CommandTrees
     {
       Devart.Common.Entity.DbFunctionExpression result = Devart.Common.Entity.DbFunctionExpression.Create();
       result.SetName(string.IsNullOrEmpty(function.StoreFunctionNameAttribute) ? function.Name : function.StoreFunctionNameAttribute);
-      result.SetName3(function.Schema);
+      result.SetSchema(function.Schema);
       return result;
     }
 
