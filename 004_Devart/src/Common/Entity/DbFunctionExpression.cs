@@ -65,10 +65,7 @@ namespace Devart.Common.Entity
       SetAlias(value);
     }
 
-    /// <summary>
-    /// Returns the nullable flag, despite the method name.
-    /// </summary>
-    public bool GetTypeKind()
+    public bool IsNullable()
     {
       return _nullable;
     }

@@ -226,7 +226,7 @@ namespace Devart.Data.Oracle.Entity
         parameters.Add(resultPrm);
       }
 
-      if (function.GetTypeKind())
+      if (function.IsNullable())
       {
         OracleEntityDbType dbType =
           (OracleEntityDbType) ((TypedValueExpression) function).GetSize();
