@@ -42,7 +42,7 @@ namespace Security.Tests.P002
     {
       StoredProcedure2 procedure = StoredProcedure2.Create();
       procedure.SetName("RAISE_SAL");
-      procedure.Name = "SCOTT";
+      procedure.Schema = "SCOTT";
       procedure.GetArguments().Add(new DbParameter2("EMPNO", PrimitiveKind.Int32));
       procedure.GetArguments().Add(new DbParameter2("NEW_SAL", PrimitiveKind.Decimal) { Mode = ParameterMode.Out });
 
