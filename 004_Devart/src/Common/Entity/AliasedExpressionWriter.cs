@@ -83,7 +83,7 @@ namespace Devart.Common.Entity
         return (string) this.GetAlias();
       if (this.GetAlias() is SqlFragment)
         return this.Render((SqlFragment) this.GetAlias(), generator);
-      throw new InvalidOperationException(string.Format("Unexpected alias type '{0}'.", (object) this.GetAlias().GetType().FullName));
+      throw new InvalidOperationException(string.Format("Unexpected alias type '{0}'.", this.GetAlias().GetType().FullName));
     }
 
     private string Render(SqlFragment fragment, SqlGenerator generator)

@@ -63,8 +63,8 @@ namespace Devart.Common.Entity
     /// </summary>
     public DatabaseScriptGenerator(StoreItemCollection storeItemCollection, DbConnection connection, int? commandTimeout, ProviderManifestBase2 providerManifest) : base()
     {
-      ArgumentGuard.RequireNotNull((object) storeItemCollection, "storeItemCollection");
-      ArgumentGuard.RequireNotNull((object) providerManifest, "providerManifest");
+      ArgumentGuard.RequireNotNull(storeItemCollection, "storeItemCollection");
+      ArgumentGuard.RequireNotNull(providerManifest, "providerManifest");
       this.StoreItems = storeItemCollection;
       this.ProviderManifest = providerManifest;
       this.Connection = connection;
@@ -168,7 +168,7 @@ namespace Devart.Common.Entity
       // More than one identity column is rejected for the whole table, after all columns are
       // gathered.
       if (identityColumns != null && identityColumns.Count > 1)
-        throw new InvalidOperationException(string.Format("The table {0} can have only one identity column. The list of identity columns: \"{1}\".", (object) table.GetQuotedName(), (object) string.Join("\", \"", identityColumns.ToArray())));
+        throw new InvalidOperationException(string.Format("The table {0} can have only one identity column. The list of identity columns: \"{1}\".", table.GetQuotedName(), string.Join("\", \"", identityColumns.ToArray())));
       this.AssignPrimaryKey(tableAction.Table, entitySet);
       bool inlineForeignKeys = (ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeys() || ProviderSettings.ScriptOptions().ForeignKeyOptions().CreateForeignKeyIndexes()) && this.Options.SupportsForeignKeys() && !this.Options.CreateForeignKeysSeparately();
       if (inlineForeignKeys)
@@ -885,7 +885,7 @@ namespace Devart.Common.Entity
 
     private static Exception CreateUnexpectedBehaviourException(DeleteDatabaseBehaviour behaviour)
     {
-      return (Exception) new InvalidOperationException(string.Format("Unexpected DeleteDatabaseBehaviour value {0}.", (object) behaviour));
+      return new InvalidOperationException(string.Format("Unexpected DeleteDatabaseBehaviour value {0}.", behaviour));
     }
 
     /// <summary>

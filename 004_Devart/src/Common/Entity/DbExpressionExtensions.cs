@@ -38,7 +38,7 @@ namespace Devart.Common.Entity
         value = constant.Value;
         return true;
       }
-      value = (object) null;
+      value = null;
       return false;
     }
 

@@ -106,7 +106,7 @@ namespace Devart.Common.Entity
       /// </summary>
       public override TypedExpression Visit(ExpressionNode expression)
       {
-        throw new NotSupportedException(string.Format("The specified expression is of an unsupported type: '{0}'.", (object) expression.GetType().FullName));
+        throw new NotSupportedException(string.Format("The specified expression is of an unsupported type: '{0}'.", expression.GetType().FullName));
       }
 
       public override TypedExpression Visit(FilterExpression expression)

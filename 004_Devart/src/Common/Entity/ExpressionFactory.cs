@@ -54,7 +54,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public static ExpressionNode AlwaysTrue()
     {
-      return ExpressionFactory.Equal(ExpressionFactory.Constant((object) 1, PrimitiveTypeKind.Int32, 0, typeof (int)), ExpressionFactory.Constant((object) 1, PrimitiveTypeKind.Int32, 0, typeof (int)));
+      return ExpressionFactory.Equal(ExpressionFactory.Constant(1, PrimitiveTypeKind.Int32, 0, typeof (int)), ExpressionFactory.Constant(1, PrimitiveTypeKind.Int32, 0, typeof (int)));
     }
 
     /// <summary>
@@ -62,7 +62,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public static ExpressionNode AlwaysFalse()
     {
-      return ExpressionFactory.Equal(ExpressionFactory.Constant((object) 0, PrimitiveTypeKind.Int32, 0, typeof (int)), ExpressionFactory.Constant((object) 1, PrimitiveTypeKind.Int32, 0, typeof (int)));
+      return ExpressionFactory.Equal(ExpressionFactory.Constant(0, PrimitiveTypeKind.Int32, 0, typeof (int)), ExpressionFactory.Constant(1, PrimitiveTypeKind.Int32, 0, typeof (int)));
     }
   }
 }

@@ -19,7 +19,7 @@ namespace Devart.Data.Oracle.Entity
       // Only primitive types can be mapped, so anything else stops here rather than falling
       // through to a default.
       if (!EdmMetadataHelper.TryGetPrimitiveKind(typeUsage, out kind))
-        throw new InvalidOperationException(string.Format("OracleEntityDbType detection failed: Unexpected TypeUsage: '{0}'.", (object) typeUsage));
+        throw new InvalidOperationException(string.Format("OracleEntityDbType detection failed: Unexpected TypeUsage: '{0}'.", typeUsage));
       switch (kind)
       {
         case PrimitiveTypeKind.Boolean:

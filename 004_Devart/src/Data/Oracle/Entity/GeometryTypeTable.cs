@@ -19,7 +19,7 @@ namespace Devart.Data.Oracle.Entity
       // Polygon. A negative type value gives a negative result, which is rejected.
       int typeValue = gtype % 10;
       if (typeValue < 0 || typeValue > 9)
-        throw new InvalidOperationException(string.Format((IFormatProvider) CultureInfo.InvariantCulture, "Unexpected GTYPE value '{0}'.", (object) gtype));
+        throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "Unexpected GTYPE value '{0}'.", gtype));
       return (SpatialGeometryType) typeValue;
     }
 
@@ -39,7 +39,7 @@ namespace Devart.Data.Oracle.Entity
 
     internal static int GetTypeCode(SpatialGeometryType type) => GeometryTypeTable.TypeCodes()[(int) type];
 
-    internal static string GetTypeCodeText(SpatialGeometryType type) => GeometryTypeTable.GetTypeCode(type).ToString((IFormatProvider) CultureInfo.InvariantCulture);
+    internal static string GetTypeCodeText(SpatialGeometryType type) => GeometryTypeTable.GetTypeCode(type).ToString(CultureInfo.InvariantCulture);
 
     private static string[] OracleTypeNames()
     {

@@ -370,7 +370,7 @@ namespace Devart.Data.Oracle.Entity
                         {
                             // Positions 11 and 12 are the identity and computed flags in the table
                             // details result layout.
-                            row[11] = (object)true;
+                            row[11] = true;
                         }
                         else
                         {
@@ -381,7 +381,7 @@ namespace Devart.Data.Oracle.Entity
                                 throw new InvalidOperationException();
                             }
 
-                            row[12] = (object)true;
+                            row[12] = true;
                         }
                         row.EndEdit();
                         if (viewColumns.Count == 0)

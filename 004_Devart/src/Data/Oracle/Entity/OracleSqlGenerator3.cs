@@ -81,7 +81,7 @@ namespace Devart.Data.Oracle.Entity
           break;
         default:
           // Any other target type throws instead of producing SQL.
-          throw new NotSupportedException(string.Format("Casting to '{0}' is not supported.", (object)cast.GetTypeKind()));
+          throw new NotSupportedException(string.Format("Casting to '{0}' is not supported.", cast.GetTypeKind()));
       }
       this.sqlBuilder.Append("CAST(");
       this.Visit(cast.GetOperand());

@@ -14,9 +14,9 @@ namespace Devart.Data.Oracle.Entity
     /// This runs GetEngineName, which itself throws a plain InvalidOperationException for an
     /// unknown engine. So this message is never built for an engine outside the named list.
     /// </summary>
-    internal static Exception CreateUnexpectedEngineException() => (Exception) new InvalidOperationException(string.Format("Unexpected SpatialEngine '{0}'.", (object) SpatialErrorFactory.GetEngineName()));
+    internal static Exception CreateUnexpectedEngineException() => new InvalidOperationException(string.Format("Unexpected SpatialEngine '{0}'.", SpatialErrorFactory.GetEngineName()));
 
-    internal static Exception CreateUnexpectedEngineFunctionException(FunctionExpression function) => (Exception) new InvalidOperationException(string.Format("Unexpected SpatialEngine '{0}' (function '{1}').", (object) SpatialErrorFactory.GetEngineName(), (object) function.Name));
+    internal static Exception CreateUnexpectedEngineFunctionException(FunctionExpression function) => new InvalidOperationException(string.Format("Unexpected SpatialEngine '{0}' (function '{1}').", SpatialErrorFactory.GetEngineName(), function.Name));
 
     internal static NotSupportedException CreateEdmFunctionNotSupportedException(FunctionExpression function) => SpatialErrorFactory.CreateNotSupportedException(SpatialErrorFactory.GetEngineName(), "Edm function", function.Name);
 
@@ -27,9 +27,9 @@ namespace Devart.Data.Oracle.Entity
 
     internal static NotSupportedException CreateOracleFunctionNotSupportedException(string functionName) => SpatialErrorFactory.CreateNotSupportedException(SpatialErrorFactory.GetEngineName(), "Oracle function", functionName);
 
-    private static NotSupportedException CreateNotSupportedException(string engineName, string kind, string name) => new NotSupportedException(string.Format("{0} does not support {1} '{2}'.", (object) engineName, (object) kind, (object) name));
+    private static NotSupportedException CreateNotSupportedException(string engineName, string kind, string name) => new NotSupportedException(string.Format("{0} does not support {1} '{2}'.", engineName, kind, name));
 
-    internal static NotSupportedException CreateDoesNotSupportFeatureException(string feature) => new NotSupportedException(string.Format("{0} does not support {1}.", (object) SpatialErrorFactory.GetEngineName(), (object) feature));
+    internal static NotSupportedException CreateDoesNotSupportFeatureException(string feature) => new NotSupportedException(string.Format("{0} does not support {1}.", SpatialErrorFactory.GetEngineName(), feature));
 
     /// <summary>
     /// Gives the engine's display name for error messages, and throws for any value not listed.
