@@ -468,9 +468,9 @@ namespace Devart.Data.Oracle.Entity
     public override SqlFragment Visit(NullExpression expression)
     {
       SqlBuilder builder = CreateBuilder();
-      // A string null of size 29 is written as a bare NULL with no CAST around it. Every other
-      // null is cast to its target type.
-      if (expression.GetTypeKind() == PrimitiveTypeKind.String && expression.GetSize() == 29)
+      // A string null of database type Xml is written as a bare NULL with no CAST around it. Every
+      // other null is cast to its target type.
+      if (expression.GetTypeKind() == PrimitiveTypeKind.String && expression.GetSize() == (int)OracleEntityDbType.Xml)
         builder.AppendFragment("NULL");
       else
         AppendValue(builder, "NULL", expression);
