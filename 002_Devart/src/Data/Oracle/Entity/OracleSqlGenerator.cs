@@ -400,7 +400,7 @@ namespace Devart.Data.Oracle.Entity
             SqlFragmentList result = NewStringBuilder();
             // A string null with this flag value is emitted as bare NULL. Any other null is
             // wrapped in a typed cast so that its column type is known.
-            if (expression.GetValueType() == PrimitiveKind.String && expression.GetFlags() == 29)
+            if (expression.GetValueType() == PrimitiveKind.String && expression.GetFlags() == (int)OracleStoreType.XmlType)
             {
                 result.AppendFragment("NULL");
             }
