@@ -9,7 +9,7 @@ namespace Devart.Common.Entity
 
     public ScriptDescription SchemaOptions { get; private set; }
 
-    public ScriptFlags ColumnOptions { get; private set; }
+    public ScriptFlags ForeignKeyOptions { get; private set; }
 
     public IndexOptions IndexOptions { get; private set; }
 
@@ -17,7 +17,7 @@ namespace Devart.Common.Entity
     {
       this.DeleteOptions = new DeleteOptions();
       this.SchemaOptions = new ScriptDescription();
-      this.ColumnOptions = new ScriptFlags();
+      this.ForeignKeyOptions = new ScriptFlags();
       this.IndexOptions = new IndexOptions();
     }
   }

@@ -82,7 +82,7 @@ namespace Devart.Common.Entity
 					AppendCreateTable(setToClaim);
 			}
 
-			if (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() || ComponentRegistry.NameResolver.ColumnOptions.GetVisible())
+			if (ComponentRegistry.NameResolver.ForeignKeyOptions.GetEnabled() || ComponentRegistry.NameResolver.ForeignKeyOptions.GetIndexCreation())
 			{
 				if (Settings.SupportsForeignKeys() && Settings.SupportsTriggers())
 				{
@@ -95,12 +95,12 @@ namespace Devart.Common.Entity
 						{
 							AppendForeignKey(set);
 						}
-						if (ComponentRegistry.NameResolver.ColumnOptions.GetVisible())
+						if (ComponentRegistry.NameResolver.ForeignKeyOptions.GetIndexCreation())
 							CreateIndexesForForeignKeys();
 						// The key statements are still built when only the index option is on,
 						// because CreateIndexesForForeignKeys reads them to find columns. They are
 						// removed afterwards, so only the indexes are kept.
-						if (!ComponentRegistry.NameResolver.ColumnOptions.GetEnabled())
+						if (!ComponentRegistry.NameResolver.ForeignKeyOptions.GetEnabled())
 						{
 							SchemaAction[] foreignKeys = statements.OfType<DbForeignKeyAction>().ToArray();
 							statements.RemoveAll(statement => foreignKeys.Contains(statement));
@@ -182,7 +182,7 @@ namespace Devart.Common.Entity
 
 			// When foreign keys are supported and triggers are not, foreign keys go inline in the
 			// create-table statement instead of being added later as separate statements.
-			bool addKeys = (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() || ComponentRegistry.NameResolver.ColumnOptions.GetVisible()) && Settings.SupportsForeignKeys() && !Settings.SupportsTriggers();
+			bool addKeys = (ComponentRegistry.NameResolver.ForeignKeyOptions.GetEnabled() || ComponentRegistry.NameResolver.ForeignKeyOptions.GetIndexCreation()) && Settings.SupportsForeignKeys() && !Settings.SupportsTriggers();
 			if (addKeys)
 			{
 				AddForeignKeysToTable(createTable.Table, entitySet);
@@ -194,13 +194,13 @@ namespace Devart.Common.Entity
 
 			if (addKeys)
 			{
-				if (ComponentRegistry.NameResolver.ColumnOptions.GetVisible())
+				if (ComponentRegistry.NameResolver.ForeignKeyOptions.GetIndexCreation())
 				{
 					CreateForeignKeys(createTable.Table);
 				}
 				// The constraints are cleared after the statement has been added, so only index
 				// creation uses them when key output is off.
-				if (!ComponentRegistry.NameResolver.ColumnOptions.GetEnabled())
+				if (!ComponentRegistry.NameResolver.ForeignKeyOptions.GetEnabled())
 				{
 					createTable.Table.SetConstraints(null);
 				}
@@ -667,7 +667,7 @@ namespace Devart.Common.Entity
 
 			if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.ModelObjectsOnly)
 			{
-				if (ComponentRegistry.NameResolver.ColumnOptions.GetEnabled() && Settings.SupportsForeignKeys() && GetAssociationSets().Count > 0)
+				if (ComponentRegistry.NameResolver.ForeignKeyOptions.GetEnabled() && Settings.SupportsForeignKeys() && GetAssociationSets().Count > 0)
 				{
 					DropForeignKeys();
 				}

@@ -9,28 +9,26 @@ namespace Devart.Common.Entity
     public EntityProviderForeignKeyConfigurationElement() : base()
     {
       // Seeds from the runtime script flags, so omitted attributes keep their current values.
-      Copy(ComponentRegistry.NameResolver.ColumnOptions, this);
+      Copy(ComponentRegistry.NameResolver.ForeignKeyOptions, this);
     }
 
     protected override void PostDeserialize()
     {
-      Copy(this, ComponentRegistry.NameResolver.ColumnOptions);
+      Copy(this, ComponentRegistry.NameResolver.ForeignKeyOptions);
     }
 
     private static void Copy(EntityProviderForeignKeyConfigurationElement source,
       ScriptFlags target)
     {
       target.SetEnabled(source.Enabled);
-      // IndexCreation is stored through the flags' Visible member. The reverse Copy reads it back
-      // through GetVisible.
-      target.SetVisible(source.IndexCreation);
+      target.SetIndexCreation(source.IndexCreation);
     }
 
     private static void Copy(ScriptFlags source,
       EntityProviderForeignKeyConfigurationElement target)
     {
       target.Enabled = source.GetEnabled();
-      target.IndexCreation = source.GetVisible();
+      target.IndexCreation = source.GetIndexCreation();
     }
 
     [ConfigurationProperty("Enabled")]

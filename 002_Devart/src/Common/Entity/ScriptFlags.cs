@@ -3,7 +3,7 @@ namespace Devart.Common.Entity
   internal class ScriptFlags
   {
     private bool enabled;
-    private bool visible;
+    private bool indexCreation;
 
     /// <summary>
     /// Both flags start as true.
@@ -11,7 +11,7 @@ namespace Devart.Common.Entity
     public ScriptFlags()
     {
       SetEnabled(true);
-      SetVisible(true);
+      SetIndexCreation(true);
     }
 
     public bool GetEnabled()
@@ -24,14 +24,14 @@ namespace Devart.Common.Entity
       enabled = value;
     }
 
-    public bool GetVisible()
+    public bool GetIndexCreation()
     {
-      return visible;
+      return indexCreation;
     }
 
-    public void SetVisible(bool value)
+    public void SetIndexCreation(bool value)
     {
-      visible = value;
+      indexCreation = value;
     }
   }
 }

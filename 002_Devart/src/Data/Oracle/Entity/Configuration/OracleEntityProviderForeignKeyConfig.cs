@@ -19,11 +19,11 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       get
       {
-        return ComponentRegistry.NameResolver.ColumnOptions.GetEnabled();
+        return ComponentRegistry.NameResolver.ForeignKeyOptions.GetEnabled();
       }
       set
       {
-        ComponentRegistry.NameResolver.ColumnOptions.SetEnabled(value);
+        ComponentRegistry.NameResolver.ForeignKeyOptions.SetEnabled(value);
       }
     }
 
@@ -34,11 +34,11 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       get
       {
-        return ComponentRegistry.NameResolver.ColumnOptions.GetVisible();
+        return ComponentRegistry.NameResolver.ForeignKeyOptions.GetIndexCreation();
       }
       set
       {
-        ComponentRegistry.NameResolver.ColumnOptions.SetVisible(value);
+        ComponentRegistry.NameResolver.ForeignKeyOptions.SetIndexCreation(value);
       }
     }
 
