@@ -445,7 +445,7 @@ namespace Devart.Common.Entity
 			index.SetEnabled(false);
 
 			string indexName = QuoteIdentifier(PrefixIndexName(foreignKey.GetCaption()));
-			if (Settings.SupportsComments() || ComponentRegistry.SqlDialect.GetIncludeKeys())
+			if (Settings.SupportsComments() || ComponentRegistry.SqlDialect.GetIgnoreSchemaName())
 			{
 				index.SetLabel(indexName);
 			}
@@ -726,7 +726,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		private static void CheckForIgnoreSchemaName()
 		{
-			if (ComponentRegistry.SqlDialect.GetIncludeKeys() && ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
+			if (ComponentRegistry.SqlDialect.GetIgnoreSchemaName() && ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
 			{
 				throw new NotSupportedException("IgnoreSchemaName and DeleteDatabaseBehaviour.Schema cannot be used simultaneously.");
 			}
@@ -759,7 +759,7 @@ namespace Devart.Common.Entity
 			ColumnReference delete = StatementFactory.CreateColumnReference();
 			delete.IsVisible(true);
 			StringBuilder builder = new StringBuilder(32);
-			if (!ComponentRegistry.SqlDialect.GetIncludeIndexes() && !ComponentRegistry.SqlDialect.GetIncludeKeys())
+			if (!ComponentRegistry.SqlDialect.GetIgnoreDboSchemaName() && !ComponentRegistry.SqlDialect.GetIgnoreSchemaName())
 			{
 				string schemaName = ComponentRegistry.SqlDialect.UseCustomHistoryTable ? EntityFrameworkEnvironment.DefaultSchema : QuoteIdentifier(EntityFrameworkEnvironment.DefaultSchema);
 				builder.Append(schemaName);
@@ -1183,7 +1183,7 @@ namespace Devart.Common.Entity
 			}
 			List<string> schemaCollection;
 
-			if (ComponentRegistry.SqlDialect.GetIncludeKeys())
+			if (ComponentRegistry.SqlDialect.GetIgnoreSchemaName())
 			{
 				schemaCollection = new List<string>();
 			}

@@ -141,7 +141,7 @@ namespace Devart.Common.Entity
 			SetQueryCache(new ScriptOptions());
 			// The index setting is fixed once, at type initialization, from whether the framework
 			// is loaded at that moment.
-			SqlDialect.SetIncludeIndexes(EntityFrameworkEnvironment.IsFrameworkLoaded());
+			SqlDialect.SetIgnoreDboSchemaName(EntityFrameworkEnvironment.IsFrameworkLoaded());
 		}
 
 		public static SqlSyntaxOptions ContextSettings

@@ -16,7 +16,7 @@ namespace Devart.Common.Entity
 				throw new ArgumentNullException("entitySet");
 			}
 			// With this dialect setting on, no schema is emitted at all.
-			if (ComponentRegistry.SqlDialect.GetIncludeKeys())
+			if (ComponentRegistry.SqlDialect.GetIgnoreSchemaName())
 			{
 				return null;
 			}
@@ -32,7 +32,7 @@ namespace Devart.Common.Entity
 				}
 			}
 			// With this setting, the default schema is dropped so names stay unqualified.
-			if (ComponentRegistry.SqlDialect.GetIncludeIndexes() && schema == EntityFrameworkEnvironment.DefaultSchema)
+			if (ComponentRegistry.SqlDialect.GetIgnoreDboSchemaName() && schema == EntityFrameworkEnvironment.DefaultSchema)
 			{
 				return null;
 			}

@@ -27,18 +27,18 @@ namespace Devart.Common.Entity
     /// </summary>
     private static void Assign(EntityProviderWorkaroundConfigurationSection source, SchemaOptions target)
     {
-      target.SetIncludeKeys(source.IgnoreSchemaName);
-      target.SetIncludeIndexes(source.IgnoreDboSchemaName);
-      target.SetIncludeRelations(source.DisableQuoting);
-      target.SetIncludeDefaults(source.UseInvariantProviderManifestToken);
+      target.SetIgnoreSchemaName(source.IgnoreSchemaName);
+      target.SetIgnoreDboSchemaName(source.IgnoreDboSchemaName);
+      target.SetDisableQuoting(source.DisableQuoting);
+      target.SetUseInvariantProviderManifestToken(source.UseInvariantProviderManifestToken);
     }
 
     private static void Assign(SchemaOptions source, EntityProviderWorkaroundConfigurationSection target)
     {
-      target.IgnoreSchemaName = source.GetIncludeKeys();
-      target.IgnoreDboSchemaName = source.GetIncludeIndexes();
-      target.DisableQuoting = source.GetIncludeRelations();
-      target.UseInvariantProviderManifestToken = source.GetIncludeDefaults();
+      target.IgnoreSchemaName = source.GetIgnoreSchemaName();
+      target.IgnoreDboSchemaName = source.GetIgnoreDboSchemaName();
+      target.DisableQuoting = source.GetDisableQuoting();
+      target.UseInvariantProviderManifestToken = source.GetUseInvariantProviderManifestToken();
     }
 
     [ConfigurationProperty("IgnoreSchemaName")]

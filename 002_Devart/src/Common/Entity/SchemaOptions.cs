@@ -1,52 +1,52 @@
 namespace Devart.Common.Entity
 {
 	/// <summary>
-	/// Schema generation switches; all off by default.
+	/// Workaround switches (OracleEntityProviderWorkaroundConfig); all off by default.
 	/// </summary>
 	internal class SchemaOptions
 	{
-		private bool includeKeys;
-		private bool includeIndexes;
-		private bool includeRelations;
-		private bool includeDefaults;
+		private bool ignoreSchemaName;
+		private bool ignoreDboSchemaName;
+		private bool disableQuoting;
+		private bool useInvariantProviderManifestToken;
 		public SchemaOptions()
 		{
-			this.SetIncludeKeys(false);
-			this.SetIncludeIndexes(false);
-			this.SetIncludeRelations(false);
-			this.SetIncludeDefaults(false);
+			this.SetIgnoreSchemaName(false);
+			this.SetIgnoreDboSchemaName(false);
+			this.SetDisableQuoting(false);
+			this.SetUseInvariantProviderManifestToken(false);
 		}
-		public bool GetIncludeKeys()
+		public bool GetIgnoreSchemaName()
 		{
-			return this.includeKeys;
+			return this.ignoreSchemaName;
 		}
-		public void SetIncludeKeys(bool value)
+		public void SetIgnoreSchemaName(bool value)
 		{
-			this.includeKeys = value;
+			this.ignoreSchemaName = value;
 		}
-		public bool GetIncludeIndexes()
+		public bool GetIgnoreDboSchemaName()
 		{
-			return this.includeIndexes;
+			return this.ignoreDboSchemaName;
 		}
-		public void SetIncludeIndexes(bool value)
+		public void SetIgnoreDboSchemaName(bool value)
 		{
-			this.includeIndexes = value;
+			this.ignoreDboSchemaName = value;
 		}
-		public bool GetIncludeRelations()
+		public bool GetDisableQuoting()
 		{
-			return this.includeRelations;
+			return this.disableQuoting;
 		}
-		public void SetIncludeRelations(bool value)
+		public void SetDisableQuoting(bool value)
 		{
-			this.includeRelations = value;
+			this.disableQuoting = value;
 		}
-		public bool GetIncludeDefaults()
+		public bool GetUseInvariantProviderManifestToken()
 		{
-			return this.includeDefaults;
+			return this.useInvariantProviderManifestToken;
 		}
-		public void SetIncludeDefaults(bool value)
+		public void SetUseInvariantProviderManifestToken(bool value)
 		{
-			this.includeDefaults = value;
+			this.useInvariantProviderManifestToken = value;
 		}
 
 		// Switches that only the provider code reads; each is off unless a host turns it on.

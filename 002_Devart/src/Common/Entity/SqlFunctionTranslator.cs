@@ -183,9 +183,9 @@ namespace Devart.Common.Entity
       var procedure = function as StoredProcedure2;
       if (procedure != null)
       {
-        if (!string.IsNullOrEmpty(procedure.Schema) && !ComponentRegistry.SqlDialect.GetIncludeKeys())
+        if (!string.IsNullOrEmpty(procedure.Schema) && !ComponentRegistry.SqlDialect.GetIgnoreSchemaName())
         {
-          if (!ComponentRegistry.SqlDialect.GetIncludeIndexes() || (procedure.Schema != EntityFrameworkEnvironment.DefaultSchema))
+          if (!ComponentRegistry.SqlDialect.GetIgnoreDboSchemaName() || (procedure.Schema != EntityFrameworkEnvironment.DefaultSchema))
           {
             builder.AppendFragment(this.context.Quoter.QuoteIdentifier(procedure.Schema));
             builder.AppendFragment(".");

@@ -16,26 +16,26 @@ namespace Devart.Data.Oracle.Entity.Configuration
 
     public bool IgnoreSchemaName
     {
-      get { return ComponentRegistry.SqlDialect.GetIncludeKeys(); }
-      set { ComponentRegistry.SqlDialect.SetIncludeKeys(value); }
+      get { return ComponentRegistry.SqlDialect.GetIgnoreSchemaName(); }
+      set { ComponentRegistry.SqlDialect.SetIgnoreSchemaName(value); }
     }
 
     public bool IgnoreDboSchemaName
     {
-      get { return ComponentRegistry.SqlDialect.GetIncludeIndexes(); }
-      set { ComponentRegistry.SqlDialect.SetIncludeIndexes(value); }
+      get { return ComponentRegistry.SqlDialect.GetIgnoreDboSchemaName(); }
+      set { ComponentRegistry.SqlDialect.SetIgnoreDboSchemaName(value); }
     }
 
     public bool DisableQuoting
     {
-      get { return ComponentRegistry.SqlDialect.GetIncludeRelations(); }
-      set { ComponentRegistry.SqlDialect.SetIncludeRelations(value); }
+      get { return ComponentRegistry.SqlDialect.GetDisableQuoting(); }
+      set { ComponentRegistry.SqlDialect.SetDisableQuoting(value); }
     }
 
     public bool UseInvariantProviderManifestToken
     {
-      get { return ComponentRegistry.SqlDialect.GetIncludeDefaults(); }
-      set { ComponentRegistry.SqlDialect.SetIncludeDefaults(value); }
+      get { return ComponentRegistry.SqlDialect.GetUseInvariantProviderManifestToken(); }
+      set { ComponentRegistry.SqlDialect.SetUseInvariantProviderManifestToken(value); }
     }
 
     /// <summary>
