@@ -1121,7 +1121,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		protected string ShortenName(string prefix, string name, int maxLength)
 		{
-			if (ComponentRegistry.QueryCache.GetIncludeComments())
+			if (ComponentRegistry.QueryCache.GetTruncateLongDefaultNames())
 				return TruncateName(prefix, name, maxLength);
 			return MakeUniqueName(name, maxLength);
 		}

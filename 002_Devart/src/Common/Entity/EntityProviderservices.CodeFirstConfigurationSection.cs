@@ -23,22 +23,21 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// The section property names and the option setters are paired by position, not by name. Keep
-    /// this method and the reverse Assign in step, or a round trip will move values between
+    /// Keep this method and the reverse Assign in step, or a round trip will move values between
     /// options.
     /// </summary>
     private static void Assign(EntityProviderCodeFirstConfigurationSection source, ScriptOptions target)
     {
-      target.SetQuoteIdentifiers(source.AddTableNameInDefaultIndexName);
-      target.SetDropIfExists(source.DisableIndexQuoting);
-      target.SetIncludeSchema(source.RemoveSchemaFromDefaultConstraintName);
+      target.SetAddTableNameInDefaultIndexName(source.AddTableNameInDefaultIndexName);
+      target.SetDisableIndexQuoting(source.DisableIndexQuoting);
+      target.SetRemoveSchemaFromDefaultConstraintName(source.RemoveSchemaFromDefaultConstraintName);
     }
 
     private static void Assign(ScriptOptions source, EntityProviderCodeFirstConfigurationSection target)
     {
-      target.AddTableNameInDefaultIndexName = source.GetQuoteIdentifiers();
-      target.DisableIndexQuoting = source.GetDropIfExists();
-      target.RemoveSchemaFromDefaultConstraintName = source.GetIncludeSchema();
+      target.AddTableNameInDefaultIndexName = source.GetAddTableNameInDefaultIndexName();
+      target.DisableIndexQuoting = source.GetDisableIndexQuoting();
+      target.RemoveSchemaFromDefaultConstraintName = source.GetRemoveSchemaFromDefaultConstraintName();
     }
 
     /// <summary>

@@ -2,63 +2,63 @@ namespace Devart.Common.Entity
 {
   internal class ScriptOptions
   {
-    private bool dropIfExists;
-    private bool includeSchema;
-    private bool quoteIdentifiers;
-    private bool includeComments;
+    private bool disableIndexQuoting;
+    private bool removeSchemaFromDefaultConstraintName;
+    private bool addTableNameInDefaultIndexName;
+    private bool truncateLongDefaultNames;
     private bool emitDefaults;
 
     /// <summary>
-    /// Defaults: only schema inclusion and identifier quoting start as true; the other options
-    /// start as false.
+    /// Defaults: only RemoveSchemaFromDefaultConstraintName and AddTableNameInDefaultIndexName
+    /// start as true; the other options start as false.
     /// </summary>
     public ScriptOptions()
     {
-      SetDropIfExists(false);
-      SetIncludeSchema(true);
-      SetQuoteIdentifiers(true);
+      SetDisableIndexQuoting(false);
+      SetRemoveSchemaFromDefaultConstraintName(true);
+      SetAddTableNameInDefaultIndexName(true);
       SetEmitDefaults(false);
-      SetIncludeComments(false);
+      SetTruncateLongDefaultNames(false);
     }
 
-    public bool GetDropIfExists()
+    public bool GetDisableIndexQuoting()
     {
-      return dropIfExists;
+      return disableIndexQuoting;
     }
 
-    public void SetDropIfExists(bool value)
+    public void SetDisableIndexQuoting(bool value)
     {
-      dropIfExists = value;
+      disableIndexQuoting = value;
     }
 
-    public bool GetIncludeSchema()
+    public bool GetRemoveSchemaFromDefaultConstraintName()
     {
-      return includeSchema;
+      return removeSchemaFromDefaultConstraintName;
     }
 
-    public void SetIncludeSchema(bool value)
+    public void SetRemoveSchemaFromDefaultConstraintName(bool value)
     {
-      includeSchema = value;
+      removeSchemaFromDefaultConstraintName = value;
     }
 
-    public bool GetQuoteIdentifiers()
+    public bool GetAddTableNameInDefaultIndexName()
     {
-      return quoteIdentifiers;
+      return addTableNameInDefaultIndexName;
     }
 
-    public void SetQuoteIdentifiers(bool value)
+    public void SetAddTableNameInDefaultIndexName(bool value)
     {
-      quoteIdentifiers = value;
+      addTableNameInDefaultIndexName = value;
     }
 
-    public bool GetIncludeComments()
+    public bool GetTruncateLongDefaultNames()
     {
-      return includeComments;
+      return truncateLongDefaultNames;
     }
 
-    public void SetIncludeComments(bool value)
+    public void SetTruncateLongDefaultNames(bool value)
     {
-      includeComments = value;
+      truncateLongDefaultNames = value;
     }
 
     public bool GetEmitDefaults()

@@ -24,49 +24,48 @@ namespace Devart.Data.Oracle.Entity.Configuration
     }
 
     /// <summary>
-    /// Stored in the shared query cache under the DropIfExists flag, so it changes for every user
-    /// of that cache.
+    /// Stored in the shared code-first options, so it changes for every user of them.
     /// </summary>
     [Obsolete("Use DisableIndexQuoting for backward compatibility with old Code-First Migrations projects (migrations created and applied with 6.xx versions of dotConnect for Oracle). Do not use this configuration option with new projects.")]
     public bool DisableIndexQuoting
     {
       get
       {
-        return ComponentRegistry.QueryCache.GetDropIfExists();
+        return ComponentRegistry.QueryCache.GetDisableIndexQuoting();
       }
       set
       {
-        ComponentRegistry.QueryCache.SetDropIfExists(value);
+        ComponentRegistry.QueryCache.SetDisableIndexQuoting(value);
       }
     }
 
     /// <summary>
-    /// Backed by the shared cache's IncludeSchema flag, whose default is true.
+    /// Defaults to true.
     /// </summary>
     public bool RemoveSchemaFromDefaultConstraintName
     {
       get
       {
-        return ComponentRegistry.QueryCache.GetIncludeSchema();
+        return ComponentRegistry.QueryCache.GetRemoveSchemaFromDefaultConstraintName();
       }
       set
       {
-        ComponentRegistry.QueryCache.SetIncludeSchema(value);
+        ComponentRegistry.QueryCache.SetRemoveSchemaFromDefaultConstraintName(value);
       }
     }
 
     /// <summary>
-    /// Backed by the shared cache's QuoteIdentifiers flag, whose default is true.
+    /// Defaults to true.
     /// </summary>
     public bool AddTableNameInDefaultIndexName
     {
       get
       {
-        return ComponentRegistry.QueryCache.GetQuoteIdentifiers();
+        return ComponentRegistry.QueryCache.GetAddTableNameInDefaultIndexName();
       }
       set
       {
-        ComponentRegistry.QueryCache.SetQuoteIdentifiers(value);
+        ComponentRegistry.QueryCache.SetAddTableNameInDefaultIndexName(value);
       }
     }
 
@@ -105,17 +104,17 @@ namespace Devart.Data.Oracle.Entity.Configuration
     }
 
     /// <summary>
-    /// Backed by the shared cache's IncludeComments flag, whose default is false.
+    /// Defaults to false.
     /// </summary>
     public bool TruncateLongDefaultNames
     {
       get
       {
-        return ComponentRegistry.QueryCache.GetIncludeComments();
+        return ComponentRegistry.QueryCache.GetTruncateLongDefaultNames();
       }
       set
       {
-        ComponentRegistry.QueryCache.SetIncludeComments(value);
+        ComponentRegistry.QueryCache.SetTruncateLongDefaultNames(value);
       }
     }
 
