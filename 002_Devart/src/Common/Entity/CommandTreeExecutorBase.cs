@@ -34,7 +34,7 @@ namespace Devart.Common.Entity
 
       // A batch command is used only when batching is enabled and this tree can be batched;
       // otherwise each tree gets its own provider command.
-      if (!(ComponentRegistry.TypeMapper.ValueGenerator().IsBatchingEnabled() && CommandBatch.CanBatch(commandTree)))
+      if (!(ComponentRegistry.DmlOptions.ValueGenerator().IsBatchingEnabled() && CommandBatch.CanBatch(commandTree)))
       {
         command = CreateCommand();
       }

@@ -82,7 +82,7 @@ namespace Devart.Common.Entity
 					AppendCreateTable(setToClaim);
 			}
 
-			if (ComponentRegistry.NameResolver.ForeignKeyOptions.GetEnabled() || ComponentRegistry.NameResolver.ForeignKeyOptions.GetIndexCreation())
+			if (ComponentRegistry.DatabaseScript.ForeignKeyOptions.GetEnabled() || ComponentRegistry.DatabaseScript.ForeignKeyOptions.GetIndexCreation())
 			{
 				if (Settings.SupportsForeignKeys() && Settings.SupportsTriggers())
 				{
@@ -95,12 +95,12 @@ namespace Devart.Common.Entity
 						{
 							AppendForeignKey(set);
 						}
-						if (ComponentRegistry.NameResolver.ForeignKeyOptions.GetIndexCreation())
+						if (ComponentRegistry.DatabaseScript.ForeignKeyOptions.GetIndexCreation())
 							CreateIndexesForForeignKeys();
 						// The key statements are still built when only the index option is on,
 						// because CreateIndexesForForeignKeys reads them to find columns. They are
 						// removed afterwards, so only the indexes are kept.
-						if (!ComponentRegistry.NameResolver.ForeignKeyOptions.GetEnabled())
+						if (!ComponentRegistry.DatabaseScript.ForeignKeyOptions.GetEnabled())
 						{
 							SchemaAction[] foreignKeys = statements.OfType<DbForeignKeyAction>().ToArray();
 							statements.RemoveAll(statement => foreignKeys.Contains(statement));
@@ -182,7 +182,7 @@ namespace Devart.Common.Entity
 
 			// When foreign keys are supported and triggers are not, foreign keys go inline in the
 			// create-table statement instead of being added later as separate statements.
-			bool addKeys = (ComponentRegistry.NameResolver.ForeignKeyOptions.GetEnabled() || ComponentRegistry.NameResolver.ForeignKeyOptions.GetIndexCreation()) && Settings.SupportsForeignKeys() && !Settings.SupportsTriggers();
+			bool addKeys = (ComponentRegistry.DatabaseScript.ForeignKeyOptions.GetEnabled() || ComponentRegistry.DatabaseScript.ForeignKeyOptions.GetIndexCreation()) && Settings.SupportsForeignKeys() && !Settings.SupportsTriggers();
 			if (addKeys)
 			{
 				AddForeignKeysToTable(createTable.Table, entitySet);
@@ -194,13 +194,13 @@ namespace Devart.Common.Entity
 
 			if (addKeys)
 			{
-				if (ComponentRegistry.NameResolver.ForeignKeyOptions.GetIndexCreation())
+				if (ComponentRegistry.DatabaseScript.ForeignKeyOptions.GetIndexCreation())
 				{
 					CreateForeignKeys(createTable.Table);
 				}
 				// The constraints are cleared after the statement has been added, so only index
 				// creation uses them when key output is off.
-				if (!ComponentRegistry.NameResolver.ForeignKeyOptions.GetEnabled())
+				if (!ComponentRegistry.DatabaseScript.ForeignKeyOptions.GetEnabled())
 				{
 					createTable.Table.SetConstraints(null);
 				}
@@ -445,7 +445,7 @@ namespace Devart.Common.Entity
 			index.SetEnabled(false);
 
 			string indexName = QuoteIdentifier(PrefixIndexName(foreignKey.GetCaption()));
-			if (Settings.SupportsComments() || ComponentRegistry.SqlDialect.GetIgnoreSchemaName())
+			if (Settings.SupportsComments() || ComponentRegistry.Workarounds.GetIgnoreSchemaName())
 			{
 				index.SetLabel(indexName);
 			}
@@ -533,9 +533,9 @@ namespace Devart.Common.Entity
 		{
 			BeforeGenerate();
 			List<EntitySet> entitySetCollection = GetEntitySets();
-			if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema || ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
+			if (ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema || ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
 			{
-				if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
+				if (ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
 					CreateDatabase();
 				string[] extraNames = GetExtraCreateNames();
 				if (entitySetCollection.Count > 0 || extraNames.Length != 0)
@@ -665,9 +665,9 @@ namespace Devart.Common.Entity
 			List<EntitySet> entitySetCollection = GetEntitySets();
 			bool entityCollectionIsEmpty = entitySetCollection.Count == 0;
 
-			if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.ModelObjectsOnly)
+			if (ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.ModelObjectsOnly)
 			{
-				if (ComponentRegistry.NameResolver.ForeignKeyOptions.GetEnabled() && Settings.SupportsForeignKeys() && GetAssociationSets().Count > 0)
+				if (ComponentRegistry.DatabaseScript.ForeignKeyOptions.GetEnabled() && Settings.SupportsForeignKeys() && GetAssociationSets().Count > 0)
 				{
 					DropForeignKeys();
 				}
@@ -679,14 +679,14 @@ namespace Devart.Common.Entity
 				}
 				DropHistoryTable();
 			}
-			else if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
+			else if (ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
 			{
 				DropDatabase();
 			}
 			else
 			{
 				List<string> schemaNames = GetSchemaNames(entitySetCollection);
-				if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
+				if (ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
 				{
 					if (!entityCollectionIsEmpty)
 					{
@@ -698,7 +698,7 @@ namespace Devart.Common.Entity
 						DropHistoryTable();
 					}
 				}
-				else if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.AllSchemaObjects)
+				else if (ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.AllSchemaObjects)
 				{
 					DropSchemaObjects(schemaNames);
 					if (!entityCollectionIsEmpty)
@@ -708,7 +708,7 @@ namespace Devart.Common.Entity
 				}
 				else
 				{
-					throw CreateSchemaArgumentOutOfRange(ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour());
+					throw CreateSchemaArgumentOutOfRange(ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour());
 				}
 			}
 			AfterGenerate();
@@ -721,12 +721,12 @@ namespace Devart.Common.Entity
 		}
 
 		/// <summary>
-		/// Throws when the dialect ignores schema names and the behaviour is Schema, because the
+		/// Throws when IgnoreSchemaName is set and the behaviour is Schema, because the
 		/// schema list would then hold only the current-schema marker.
 		/// </summary>
 		private static void CheckForIgnoreSchemaName()
 		{
-			if (ComponentRegistry.SqlDialect.GetIgnoreSchemaName() && ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
+			if (ComponentRegistry.Workarounds.GetIgnoreSchemaName() && ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Schema)
 			{
 				throw new NotSupportedException("IgnoreSchemaName and DeleteDatabaseBehaviour.Schema cannot be used simultaneously.");
 			}
@@ -759,13 +759,13 @@ namespace Devart.Common.Entity
 			ColumnReference delete = StatementFactory.CreateColumnReference();
 			delete.IsVisible(true);
 			StringBuilder builder = new StringBuilder(32);
-			if (!ComponentRegistry.SqlDialect.GetIgnoreDboSchemaName() && !ComponentRegistry.SqlDialect.GetIgnoreSchemaName())
+			if (!ComponentRegistry.Workarounds.GetIgnoreDboSchemaName() && !ComponentRegistry.Workarounds.GetIgnoreSchemaName())
 			{
-				string schemaName = ComponentRegistry.SqlDialect.UseCustomHistoryTable ? EntityFrameworkEnvironment.DefaultSchema : QuoteIdentifier(EntityFrameworkEnvironment.DefaultSchema);
+				string schemaName = ComponentRegistry.Workarounds.UseCustomHistoryTable ? EntityFrameworkEnvironment.DefaultSchema : QuoteIdentifier(EntityFrameworkEnvironment.DefaultSchema);
 				builder.Append(schemaName);
 				builder.Append(".");
 			}
-			string tableName = ComponentRegistry.SqlDialect.UseCustomHistoryTable ? EntityFrameworkEnvironment.HistoryTablePrefix : QuoteIdentifier(EntityFrameworkEnvironment.HistoryTableName);
+			string tableName = ComponentRegistry.Workarounds.UseCustomHistoryTable ? EntityFrameworkEnvironment.HistoryTablePrefix : QuoteIdentifier(EntityFrameworkEnvironment.HistoryTableName);
 			builder.Append(tableName);
 			delete.Name(builder.ToString());
 			statements.Add(delete);
@@ -835,9 +835,9 @@ namespace Devart.Common.Entity
 
 		private void DropCreateSchemaNames(List<string> schemaNames, List<EntitySet> entitySetCollection, string methodName)
 		{
-			if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != DeleteDatabaseBehaviour.Database && ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != DeleteDatabaseBehaviour.Schema)
+			if (ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() != DeleteDatabaseBehaviour.Database && ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() != DeleteDatabaseBehaviour.Schema)
 			{
-				throw CreateSchemaArgumentOutOfRange(ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour());
+				throw CreateSchemaArgumentOutOfRange(ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour());
 			}
 			if (EntityFrameworkEnvironment.IsVersion43OrHigher() && entitySetCollection.Count == 1)
 			{
@@ -857,7 +857,7 @@ namespace Devart.Common.Entity
 			if (!EntityFrameworkEnvironment.IsVersion43OrHigher())
 				return false;
 			string tableName = GetEntityTableName(entitySetToClaim);
-			return tableName == EntityFrameworkEnvironment.HistoryTableName || (ComponentRegistry.SqlDialect.UseCustomHistoryTable && tableName == EntityFrameworkEnvironment.HistoryTablePrefix);
+			return tableName == EntityFrameworkEnvironment.HistoryTableName || (ComponentRegistry.Workarounds.UseCustomHistoryTable && tableName == EntityFrameworkEnvironment.HistoryTablePrefix);
 		}
 
 		private void RemoveUsedSchemaNames(List<string> schemaNames)
@@ -1058,7 +1058,7 @@ namespace Devart.Common.Entity
 
 		protected virtual string NormalizeTableName(string name)
 		{
-			if (ComponentRegistry.SqlDialect.UseCustomHistoryTable && EntityFrameworkEnvironment.IsVersion43OrHigher() && name == EntityFrameworkEnvironment.HistoryTableName)
+			if (ComponentRegistry.Workarounds.UseCustomHistoryTable && EntityFrameworkEnvironment.IsVersion43OrHigher() && name == EntityFrameworkEnvironment.HistoryTableName)
 				return EntityFrameworkEnvironment.HistoryTablePrefix;
 			return NormalizeName(name);
 		}
@@ -1121,7 +1121,7 @@ namespace Devart.Common.Entity
 		/// </summary>
 		protected string ShortenName(string prefix, string name, int maxLength)
 		{
-			if (ComponentRegistry.QueryCache.GetTruncateLongDefaultNames())
+			if (ComponentRegistry.CodeFirstOptions.GetTruncateLongDefaultNames())
 				return TruncateName(prefix, name, maxLength);
 			return MakeUniqueName(name, maxLength);
 		}
@@ -1171,9 +1171,9 @@ namespace Devart.Common.Entity
 		}
 
 		/// <summary>
-		/// Returns the distinct non-empty schema names of the sets. When the dialect ignores schema
-		/// names, or no set has a schema name, the list holds only the current-schema marker, so it
-		/// is never empty.
+		/// Returns the distinct non-empty schema names of the sets. When IgnoreSchemaName is set, or
+		/// no set has a schema name, the list holds only the current-schema marker, so it is never
+		/// empty.
 		/// </summary>
 		protected List<string> GetSchemaNames(List<EntitySet> entitySetCollection)
 		{
@@ -1183,7 +1183,7 @@ namespace Devart.Common.Entity
 			}
 			List<string> schemaCollection;
 
-			if (ComponentRegistry.SqlDialect.GetIgnoreSchemaName())
+			if (ComponentRegistry.Workarounds.GetIgnoreSchemaName())
 			{
 				schemaCollection = new List<string>();
 			}

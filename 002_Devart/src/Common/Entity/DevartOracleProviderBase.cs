@@ -36,7 +36,7 @@ namespace Devart.Common.Entity
       this.connection = connection;
       this.commands = commands;
       parameterBuilder = CreateParameterBuilder();
-      if (ComponentRegistry.TypeMapper.ParametersAsLiterals)
+      if (ComponentRegistry.DmlOptions.ParametersAsLiterals)
       {
         literalFormatter = CreateSqlGenerator();
       }
@@ -63,7 +63,7 @@ namespace Devart.Common.Entity
         return true;
 
       return definition.Kind == ReturnMode.Function &&
-          ComponentRegistry.TypeMapper.ValueGenerator().CheckParameters() &&
+          ComponentRegistry.DmlOptions.ValueGenerator().CheckParameters() &&
           String.IsNullOrEmpty(((StoredProcedureCall)definition).Procedure.CommandText);
     }
 
@@ -123,7 +123,7 @@ namespace Devart.Common.Entity
       // With inline parameters, values are written into the SQL as literals and the command
       // carries no parameters. Otherwise, the parameters collected from every statement are typed
       // with the batch settings and attached once.
-      if (!ComponentRegistry.TypeMapper.ParametersAsLiterals)
+      if (!ComponentRegistry.DmlOptions.ParametersAsLiterals)
       {
         DbParameterBase[] outParameters = parameterBuilder.GetParameters().ToArray();
         if (outParameters.Length != 0)
@@ -163,7 +163,7 @@ namespace Devart.Common.Entity
     /// </summary>
     public void ValidateRowCount()
     {
-      if (ComponentRegistry.TypeMapper.ValueGenerator().UseTransactions())
+      if (ComponentRegistry.DmlOptions.ValueGenerator().UseTransactions())
         CheckRowCount(command, rowsAffected);
     }
 
@@ -245,7 +245,7 @@ namespace Devart.Common.Entity
       if (!cmd.IsResultAttached)
         throw new InvalidOperationException();
 
-      if (!ComponentRegistry.TypeMapper.ParametersAsLiterals)
+      if (!ComponentRegistry.DmlOptions.ParametersAsLiterals)
         cmd.ResultSink.MergeParameters(parameterBuilder);
       cmd.ResultSink.ApplyTo((SelectStatement)cmd.Entry, cmd.WrappedCommand);
       cmd.ResultSink = null;
@@ -258,7 +258,7 @@ namespace Devart.Common.Entity
       if (!cmd.IsResultAttached)
         throw new InvalidOperationException();
 
-      if (!ComponentRegistry.TypeMapper.ParametersAsLiterals)
+      if (!ComponentRegistry.DmlOptions.ParametersAsLiterals)
         cmd.ResultSink.MergeParameters(parameterBuilder);
       cmd.ResultSink.ApplyTo((UpdateStatement)cmd.Entry, cmd.WrappedCommand);
       cmd.ResultSink = null;
@@ -420,7 +420,7 @@ namespace Devart.Common.Entity
       if (!cmd.IsResultAttached)
         throw new InvalidOperationException();
 
-      if (!ComponentRegistry.TypeMapper.ParametersAsLiterals)
+      if (!ComponentRegistry.DmlOptions.ParametersAsLiterals)
         cmd.ResultSink.MergeParameters(parameterBuilder);
       cmd.ResultSink.ApplyTo((DeleteStatement)cmd.Entry, cmd.WrappedCommand);
       cmd.ResultSink = null;
@@ -442,7 +442,7 @@ namespace Devart.Common.Entity
 
       StoredProcedure2 procedure = ((StoredProcedureCall)cmd.Entry).Procedure;
       List<ColumnMapping> parameters = null;
-      if (ComponentRegistry.TypeMapper.ParametersAsLiterals)
+      if (ComponentRegistry.DmlOptions.ParametersAsLiterals)
         parameters = ((IEnumerable)procedure.Parameters).OfType<ColumnMapping>().ToList();
 
       List<string> paramNames = parameterBuilder.RenameParameters(cmd.WrappedCommand, parameters);
@@ -487,7 +487,7 @@ namespace Devart.Common.Entity
         DbParameterBase parameter = callParams[i];
         if (i != 0)
           builder.Append(paramSeparator);
-        if (ComponentRegistry.TypeMapper.ParametersAsLiterals)
+        if (ComponentRegistry.DmlOptions.ParametersAsLiterals)
           builder.Append(GenerateInlineParamText(funcParams[i], parameter));
         else
           builder.Append(FormatParameter(paramNames[i], parameter.ParameterName));
@@ -585,7 +585,7 @@ namespace Devart.Common.Entity
       SetTypeUsages(typeUsages);
       // A rewriter is created only when batching is enabled. Without one, ExecuteNonQuery runs the
       // wrapped command directly.
-      if (ComponentRegistry.TypeMapper.ValueGenerator().IsBatchingEnabled())
+      if (ComponentRegistry.DmlOptions.ValueGenerator().IsBatchingEnabled())
         SetCommandRewriter(CreateRewriter());
     }
 
@@ -864,7 +864,7 @@ namespace Devart.Common.Entity
     public ParameterBuilder()
     {
       SetParameters(new List<DbParameterBase>());
-      if (ComponentRegistry.TypeMapper.ReuseParameters)
+      if (ComponentRegistry.DmlOptions.ReuseParameters)
         parameterLookup = new Dictionary<DbType, List<DbParameterBase>>();
     }
 
@@ -890,7 +890,7 @@ namespace Devart.Common.Entity
 
     private void AddToParameters(DbParameterBase param)
     {
-      if (ComponentRegistry.TypeMapper.ReuseParameters)
+      if (ComponentRegistry.DmlOptions.ReuseParameters)
       {
         List<DbParameterBase> typeGroup;
         if (!parameterLookup.TryGetValue(param.DbType, out typeGroup))
@@ -1077,7 +1077,7 @@ namespace Devart.Common.Entity
       param.Value = value;
       SetParameterType(param, typeUsage);
 
-      if (ComponentRegistry.TypeMapper.ReuseParameters)
+      if (ComponentRegistry.DmlOptions.ReuseParameters)
       {
         DbParameterBase findResult = FindParameterInLookup(param);
         if (findResult != null && findResult != param)
@@ -1144,7 +1144,7 @@ namespace Devart.Common.Entity
           paramNames.Add(param.ParameterName);
           param.ParameterName = GenerateParameterName();
 
-          if (ComponentRegistry.TypeMapper.ReuseParameters)
+          if (ComponentRegistry.DmlOptions.ReuseParameters)
           {
             DbParameterBase findResult = FindParameterInLookup(param);
             if (findResult != null && findResult != param)

@@ -119,13 +119,13 @@ namespace Devart.Common.Entity
 
 		private static GenerationOptions generationOptions;
 
-		private static EntityInsertOptions typeMapper;
+		private static EntityInsertOptions dmlOptions;
 
-		private static ScriptOptions2 nameResolver;
+		private static ScriptOptions2 databaseScript;
 
-		private static SchemaOptions sqlDialect;
+		private static SchemaOptions workarounds;
 
-		private static ScriptOptions queryCache;
+		private static ScriptOptions codeFirstOptions;
 
 		private ComponentRegistry()
 		{
@@ -135,13 +135,13 @@ namespace Devart.Common.Entity
 		{
 			SetContextSettings(new SqlSyntaxOptions());
 			SetGenerationOptions(new GenerationOptions());
-			SetTypeMapper(new EntityInsertOptions());
-			SetNameResolver(new ScriptOptions2());
-			SetSqlDialect(new SchemaOptions());
-			SetQueryCache(new ScriptOptions());
-			// The index setting is fixed once, at type initialization, from whether the framework
+			SetDmlOptions(new EntityInsertOptions());
+			SetDatabaseScript(new ScriptOptions2());
+			SetWorkarounds(new SchemaOptions());
+			SetCodeFirstOptions(new ScriptOptions());
+			// IgnoreDboSchemaName is set once, at type initialization, from whether the framework
 			// is loaded at that moment.
-			SqlDialect.SetIgnoreDboSchemaName(EntityFrameworkEnvironment.IsFrameworkLoaded());
+			Workarounds.SetIgnoreDboSchemaName(EntityFrameworkEnvironment.IsFrameworkLoaded());
 		}
 
 		public static SqlSyntaxOptions ContextSettings
@@ -164,44 +164,44 @@ namespace Devart.Common.Entity
 			generationOptions = value;
 		}
 
-		public static EntityInsertOptions TypeMapper
+		public static EntityInsertOptions DmlOptions
 		{
-			get { return typeMapper; }
+			get { return dmlOptions; }
 		}
 
-		private static void SetTypeMapper(EntityInsertOptions value)
+		private static void SetDmlOptions(EntityInsertOptions value)
 		{
-			typeMapper = value;
+			dmlOptions = value;
 		}
 
-		public static ScriptOptions2 NameResolver
+		public static ScriptOptions2 DatabaseScript
 		{
-			get { return nameResolver; }
+			get { return databaseScript; }
 		}
 
-		private static void SetNameResolver(ScriptOptions2 value)
+		private static void SetDatabaseScript(ScriptOptions2 value)
 		{
-			nameResolver = value;
+			databaseScript = value;
 		}
 
-		public static SchemaOptions SqlDialect
+		public static SchemaOptions Workarounds
 		{
-			get { return sqlDialect; }
+			get { return workarounds; }
 		}
 
-		private static void SetSqlDialect(SchemaOptions value)
+		private static void SetWorkarounds(SchemaOptions value)
 		{
-			sqlDialect = value;
+			workarounds = value;
 		}
 
-		public static ScriptOptions QueryCache
+		public static ScriptOptions CodeFirstOptions
 		{
-			get { return queryCache; }
+			get { return codeFirstOptions; }
 		}
 
-		private static void SetQueryCache(ScriptOptions value)
+		private static void SetCodeFirstOptions(ScriptOptions value)
 		{
-			queryCache = value;
+			codeFirstOptions = value;
 		}
 	}
 	/// <summary>

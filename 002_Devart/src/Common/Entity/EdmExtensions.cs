@@ -16,7 +16,7 @@ namespace Devart.Common.Entity
 				throw new ArgumentNullException("entitySet");
 			}
 			// With this dialect setting on, no schema is emitted at all.
-			if (ComponentRegistry.SqlDialect.GetIgnoreSchemaName())
+			if (ComponentRegistry.Workarounds.GetIgnoreSchemaName())
 			{
 				return null;
 			}
@@ -32,7 +32,7 @@ namespace Devart.Common.Entity
 				}
 			}
 			// With this setting, the default schema is dropped so names stay unqualified.
-			if (ComponentRegistry.SqlDialect.GetIgnoreDboSchemaName() && schema == EntityFrameworkEnvironment.DefaultSchema)
+			if (ComponentRegistry.Workarounds.GetIgnoreDboSchemaName() && schema == EntityFrameworkEnvironment.DefaultSchema)
 			{
 				return null;
 			}

@@ -7,18 +7,18 @@ namespace Devart.Common.Entity
   public abstract class EntityProviderCommonSchemaConfigurationElement : ConfigurationElement
   {
     /// <summary>
-    /// Seeds DeleteDatabaseBehaviour from ComponentRegistry.NameResolver.DeleteOptions, so an omitted
+    /// Seeds DeleteDatabaseBehaviour from ComponentRegistry.DatabaseScript.DeleteOptions, so an omitted
     /// attribute keeps the current runtime value.
     /// </summary>
     public EntityProviderCommonSchemaConfigurationElement() : base()
     {
-      Copy(ComponentRegistry.NameResolver.DeleteOptions, this);
+      Copy(ComponentRegistry.DatabaseScript.DeleteOptions, this);
     }
 
     protected override void PostDeserialize()
     {
       // Pushes the value read from the file into that same runtime object.
-      Copy(this, ComponentRegistry.NameResolver.DeleteOptions);
+      Copy(this, ComponentRegistry.DatabaseScript.DeleteOptions);
     }
 
     private static void Copy(EntityProviderCommonSchemaConfigurationElement source,

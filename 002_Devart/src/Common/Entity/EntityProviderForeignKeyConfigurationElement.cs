@@ -9,12 +9,12 @@ namespace Devart.Common.Entity
     public EntityProviderForeignKeyConfigurationElement() : base()
     {
       // Seeds from the runtime script flags, so omitted attributes keep their current values.
-      Copy(ComponentRegistry.NameResolver.ForeignKeyOptions, this);
+      Copy(ComponentRegistry.DatabaseScript.ForeignKeyOptions, this);
     }
 
     protected override void PostDeserialize()
     {
-      Copy(this, ComponentRegistry.NameResolver.ForeignKeyOptions);
+      Copy(this, ComponentRegistry.DatabaseScript.ForeignKeyOptions);
     }
 
     private static void Copy(EntityProviderForeignKeyConfigurationElement source,

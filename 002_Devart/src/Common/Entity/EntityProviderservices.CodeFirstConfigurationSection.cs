@@ -10,7 +10,7 @@ namespace Devart.Common.Entity
     {
       // The constructor seeds the element from the shared options object, so attributes left out
       // of the config file keep the values already in effect.
-      Assign(ComponentRegistry.QueryCache, this);
+      Assign(ComponentRegistry.CodeFirstOptions, this);
     }
 
     /// <summary>
@@ -19,7 +19,7 @@ namespace Devart.Common.Entity
     /// </summary>
     protected override void PostDeserialize()
     {
-      Assign(this, ComponentRegistry.QueryCache);
+      Assign(this, ComponentRegistry.CodeFirstOptions);
     }
 
     /// <summary>

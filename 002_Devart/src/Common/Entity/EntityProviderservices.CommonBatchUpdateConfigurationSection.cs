@@ -12,12 +12,12 @@ namespace Devart.Common.Entity
   {
     public EntityProviderCommonBatchUpdateConfigurationSection()
     {
-      Assign(ComponentRegistry.TypeMapper.ValueGenerator(), this);
+      Assign(ComponentRegistry.DmlOptions.ValueGenerator(), this);
     }
 
     protected override void PostDeserialize()
     {
-      Assign(this, ComponentRegistry.TypeMapper.ValueGenerator());
+      Assign(this, ComponentRegistry.DmlOptions.ValueGenerator());
     }
 
     /// <summary>

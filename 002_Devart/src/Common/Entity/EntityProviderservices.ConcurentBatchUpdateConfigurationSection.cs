@@ -12,7 +12,7 @@ namespace Devart.Common.Entity
   {
     public EntityProviderConcurentBatchUpdateConfigurationSection()
     {
-      Assign(ComponentRegistry.TypeMapper.ValueGenerator(), this);
+      Assign(ComponentRegistry.DmlOptions.ValueGenerator(), this);
     }
 
     /// <summary>
@@ -22,7 +22,7 @@ namespace Devart.Common.Entity
     protected override void PostDeserialize()
     {
       base.PostDeserialize();
-      Assign(this, ComponentRegistry.TypeMapper.ValueGenerator());
+      Assign(this, ComponentRegistry.DmlOptions.ValueGenerator());
     }
 
     private static void Assign(EntityProviderConcurentBatchUpdateConfigurationSection source, BatchOptions target)

@@ -12,12 +12,12 @@ namespace Devart.Common.Entity
     /// </summary>
     public EntityProviderDmlConfigurationSection()
     {
-      Assign(ComponentRegistry.TypeMapper, this);
+      Assign(ComponentRegistry.DmlOptions, this);
     }
 
     protected override void PostDeserialize()
     {
-      Assign(this, ComponentRegistry.TypeMapper);
+      Assign(this, ComponentRegistry.DmlOptions);
     }
 
     /// <summary>

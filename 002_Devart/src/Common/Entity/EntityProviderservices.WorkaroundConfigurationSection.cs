@@ -12,12 +12,12 @@ namespace Devart.Common.Entity
     /// </summary>
     public EntityProviderWorkaroundConfigurationSection()
     {
-      Assign(ComponentRegistry.SqlDialect, this);
+      Assign(ComponentRegistry.Workarounds, this);
     }
 
     protected override void PostDeserialize()
     {
-      Assign(this, ComponentRegistry.SqlDialect);
+      Assign(this, ComponentRegistry.Workarounds);
     }
 
     /// <summary>

@@ -40,7 +40,7 @@ namespace Devart.Common.Entity
 
       // With quoted output on EF 4.3 or later, the history table is matched by its prefix instead
       // of its full name.
-      if (ComponentRegistry.SqlDialect.QuotedOutput && EntityFrameworkEnvironment.IsVersion43OrHigher() && tableName == EntityFrameworkEnvironment.HistoryTableName)
+      if (ComponentRegistry.Workarounds.QuotedOutput && EntityFrameworkEnvironment.IsVersion43OrHigher() && tableName == EntityFrameworkEnvironment.HistoryTableName)
         tableName = EntityFrameworkEnvironment.HistoryTablePrefix;
 
       if (!SchemaObjects.Keys.Contains(schemaName))
@@ -132,7 +132,7 @@ namespace Devart.Common.Entity
       if (UseUpperCase())
         return s.ToUpperInvariant();
       else
-        if (!ComponentRegistry.SqlDialect.QuotedOutput)
+        if (!ComponentRegistry.Workarounds.QuotedOutput)
           return s;
         else
           if (UseLowerCase())

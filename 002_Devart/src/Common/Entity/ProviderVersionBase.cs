@@ -31,7 +31,7 @@ namespace Devart.Common.Entity
         private string ResolveName(Version version)
         {
             this.Initialize(version);
-            if (ComponentRegistry.SqlDialect.HideVersion())
+            if (ComponentRegistry.Workarounds.HideVersion())
             {
                 return this.GetProviderName;
             }

@@ -30,7 +30,7 @@ namespace Devart.Common.Entity
         {
           // When the connection cannot open and the delete behaviour is Database, the default
           // version is used so work can go on without a server.
-          if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
+          if (ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
             return DefaultServerVersion();
           throw;
         }

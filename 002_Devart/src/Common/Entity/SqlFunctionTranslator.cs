@@ -175,17 +175,17 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// Stored procedures get a quoted schema prefix unless the dialect suppresses it, or the
-    /// dialect allows leaving out the default schema and the name is that schema.
+    /// Stored procedures get a quoted schema prefix unless IgnoreSchemaName is set, or
+    /// IgnoreDboSchemaName is set and the name is the default schema.
     /// </summary>
     internal void WriteMemberReference(SqlFragmentList builder, FunctionDefinition2 function)
     {
       var procedure = function as StoredProcedure2;
       if (procedure != null)
       {
-        if (!string.IsNullOrEmpty(procedure.Schema) && !ComponentRegistry.SqlDialect.GetIgnoreSchemaName())
+        if (!string.IsNullOrEmpty(procedure.Schema) && !ComponentRegistry.Workarounds.GetIgnoreSchemaName())
         {
-          if (!ComponentRegistry.SqlDialect.GetIgnoreDboSchemaName() || (procedure.Schema != EntityFrameworkEnvironment.DefaultSchema))
+          if (!ComponentRegistry.Workarounds.GetIgnoreDboSchemaName() || (procedure.Schema != EntityFrameworkEnvironment.DefaultSchema))
           {
             builder.AppendFragment(this.context.Quoter.QuoteIdentifier(procedure.Schema));
             builder.AppendFragment(".");

@@ -17,9 +17,9 @@ namespace Devart.Common.Entity
             // Starts with an empty list so callers can add entries without a null check. No public
             // setter exists, so this list instance is never replaced.
             SetEntries(new List<ColumnInfo>());
-            // The description default comes from the registry's name resolver, so a new table
-            // depends on ComponentRegistry being ready when it is constructed.
-            SetDescription(ComponentRegistry.NameResolver.SchemaOptions.GetDescription());
+            // The description default comes from the registry's database script options, so a new
+            // table depends on ComponentRegistry being ready when it is constructed.
+            SetDescription(ComponentRegistry.DatabaseScript.SchemaOptions.GetDescription());
         }
         
         #region Factory constructor

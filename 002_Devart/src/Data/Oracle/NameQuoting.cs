@@ -48,7 +48,7 @@ namespace Devart.Data.Oracle
     {
       // With quoted output the name is returned unchanged, except ROWNUM, which always goes
       // through QuoteIfNeed.
-      if (ComponentRegistry.SqlDialect.QuotedOutput && name != "ROWNUM")
+      if (ComponentRegistry.Workarounds.QuotedOutput && name != "ROWNUM")
         return name;
       return OracleUtils.QuoteIfNeed(name);
     }

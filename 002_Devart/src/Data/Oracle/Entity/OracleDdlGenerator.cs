@@ -104,7 +104,7 @@ namespace Devart.Data.Oracle.Entity
     {
       // SCOPE is quoted. Lowercase or mixed-case spellings are quoted only when the dialect is
       // case insensitive.
-      if (columnName == "SCOPE" || !ComponentRegistry.SqlDialect.IsCaseSensitive && columnName.ToUpperInvariant() == "SCOPE")
+      if (columnName == "SCOPE" || !ComponentRegistry.Workarounds.IsCaseSensitive && columnName.ToUpperInvariant() == "SCOPE")
         return "\"SCOPE\"";
       else
         return columnName;

@@ -81,9 +81,9 @@ namespace Devart.Data.Oracle.Entity
     {
       // A grant is needed only when the referencing table lives in another schema, and only under
       // schema-level delete behaviour. It is skipped when table permissions are already granted.
-      if (ComponentRegistry.SqlDialect.GrantTablesPermission)
+      if (ComponentRegistry.Workarounds.GrantTablesPermission)
         return;
-      if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != global::Devart.Common.Entity.DeleteDatabaseBehaviour.Schema)
+      if (ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() != global::Devart.Common.Entity.DeleteDatabaseBehaviour.Schema)
         return;
 
       string schemaDependent = GetEntitySchemaName(setDependent);
@@ -167,7 +167,7 @@ namespace Devart.Data.Oracle.Entity
       // run only when the delete behaviour is AllSchemaObjects; for any other behaviour an empty
       // model is simply reported as having objects.
       bool all = entitySets.Count == 0;
-      if (all && ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() != global::Devart.Common.Entity.DeleteDatabaseBehaviour.AllSchemaObjects)
+      if (all && ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() != global::Devart.Common.Entity.DeleteDatabaseBehaviour.AllSchemaObjects)
       {
         return true;
       }

@@ -207,7 +207,7 @@ namespace Devart.Data.Oracle.Entity
         commandText.Append(delimiter);
         string quotedName = NameQuoting.QuoteIdentifier(columnName);
         commandText.Append(quotedName);
-        if (ComponentRegistry.SqlDialect.UseColumnAliases)
+        if (ComponentRegistry.Workarounds.UseColumnAliases)
         {
           string aliasName = NameQuoting.QuoteIfNeeded(columnName);
           // An alias is added only when the quoted and alias forms differ, so column names in the

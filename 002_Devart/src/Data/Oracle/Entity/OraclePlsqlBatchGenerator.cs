@@ -24,7 +24,7 @@ namespace Devart.Data.Oracle.Entity
     {
       // When this check is false no counter is declared and codeSegmentReturns stays null, so
       // appending it adds nothing.
-      if (ComponentRegistry.TypeMapper.ValueGenerator().UseTransactions())
+      if (ComponentRegistry.DmlOptions.ValueGenerator().UseTransactions())
       {
         if (ComponentRegistry.ContextSettings.GetSpaceOperators())
         {
@@ -84,7 +84,7 @@ namespace Devart.Data.Oracle.Entity
     protected override DbCommandBase CreateCommand2()
     {
       OracleCommand command = (OracleCommand)base.CreateCommand2();      
-      if (ComponentRegistry.TypeMapper.ValueGenerator().UseTransactions())
+      if (ComponentRegistry.DmlOptions.ValueGenerator().UseTransactions())
       {
         // The output parameter is added under the same condition that makes the block assign :ret,
         // so the parameter and the bind variable always appear together.

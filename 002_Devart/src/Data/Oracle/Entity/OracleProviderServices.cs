@@ -55,7 +55,7 @@ namespace Devart.Data.Oracle.Entity
         {
           // When DeleteDatabaseBehaviour is Database, a failed open does not throw. It returns the
           // default version with the default server type and a null IsDirect.
-          if (ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
+          if (ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour() == DeleteDatabaseBehaviour.Database)
           {
             storageInfo.ServerVersion = DefaultServerVersion();
             return storageInfo;

@@ -199,7 +199,7 @@ namespace Devart.Common.Entity
       // right after the right operand is visited. Null values and existing parameter references
       // add no builder parameter and are skipped, as are other non-constant operands and constants
       // embedded in the SQL. A repeated property name overwrites the earlier entry.
-      if (value.ExpressionKind == ExpressionKind2.Constant && !ComponentRegistry.TypeMapper.ParametersAsLiterals && BuilderParameters.Count > 0)
+      if (value.ExpressionKind == ExpressionKind2.Constant && !ComponentRegistry.DmlOptions.ParametersAsLiterals && BuilderParameters.Count > 0)
         parameterMap[propertyName] = (DbParameter)BuilderParameters[BuilderParameters.Count - 1];
     }
 
@@ -281,7 +281,7 @@ namespace Devart.Common.Entity
     {
       // When constants are embedded, no parameter is created, so RegisterParameter adds no
       // ParameterMap entry for this comparison.
-      if (ComponentRegistry.TypeMapper.ParametersAsLiterals)
+      if (ComponentRegistry.DmlOptions.ParametersAsLiterals)
       {
         sqlBuilder.Append(literalFormatter.FormatParameter(expression));
       }
@@ -406,7 +406,7 @@ namespace Devart.Common.Entity
 
       // An alias is added only when the dialect quotes identifiers with case and aliases are on,
       // and only if the quoted name differs from the alias form.
-      if (ComponentRegistry.SqlDialect.QuoteIdentifiersWithCase && UsesAliases)
+      if (ComponentRegistry.Workarounds.QuoteIdentifiersWithCase && UsesAliases)
       {
         string aliasName = identifierFormatter.ToAliasName(expression.PropertyName);
         if (propertyName != aliasName)

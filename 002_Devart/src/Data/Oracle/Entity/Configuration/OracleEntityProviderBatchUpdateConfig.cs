@@ -3,7 +3,7 @@ using Devart.Common.Entity;
 namespace Devart.Data.Oracle.Entity.Configuration
 {
   /// <summary>
-  /// Batch update settings. Every property forwards to ComponentRegistry.TypeMapper.ValueGenerator() and
+  /// Batch update settings. Every property forwards to ComponentRegistry.DmlOptions.ValueGenerator() and
   /// stores nothing itself.
   /// </summary>
   public class OracleEntityProviderBatchUpdateConfig : DbEntityProviderConfig
@@ -17,8 +17,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool Enabled
     {
-      get { return ComponentRegistry.TypeMapper.ValueGenerator().IsBatchingEnabled(); }
-      set { ComponentRegistry.TypeMapper.ValueGenerator().SetBatchingEnabled(value); }
+      get { return ComponentRegistry.DmlOptions.ValueGenerator().IsBatchingEnabled(); }
+      set { ComponentRegistry.DmlOptions.ValueGenerator().SetBatchingEnabled(value); }
     }
 
     /// <summary>
@@ -26,8 +26,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public int BatchSize
     {
-      get { return ComponentRegistry.TypeMapper.ValueGenerator().GetCommandTimeout(); }
-      set { ComponentRegistry.TypeMapper.ValueGenerator().SetCommandTimeout(value); }
+      get { return ComponentRegistry.DmlOptions.ValueGenerator().GetCommandTimeout(); }
+      set { ComponentRegistry.DmlOptions.ValueGenerator().SetCommandTimeout(value); }
     }
 
     /// <summary>
@@ -35,8 +35,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool AsynchronousBatch
     {
-      get { return ComponentRegistry.TypeMapper.ValueGenerator().IsQuoteIdentifiers(); }
-      set { ComponentRegistry.TypeMapper.ValueGenerator().SetQuoteIdentifiers(value); }
+      get { return ComponentRegistry.DmlOptions.ValueGenerator().IsQuoteIdentifiers(); }
+      set { ComponentRegistry.DmlOptions.ValueGenerator().SetQuoteIdentifiers(value); }
     }
 
     /// <summary>
@@ -44,8 +44,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public bool ConcurrencyCheck
     {
-      get { return ComponentRegistry.TypeMapper.ValueGenerator().UseTransactions(); }
-      set { ComponentRegistry.TypeMapper.ValueGenerator().SetUseTransactions(value); }
+      get { return ComponentRegistry.DmlOptions.ValueGenerator().UseTransactions(); }
+      set { ComponentRegistry.DmlOptions.ValueGenerator().SetUseTransactions(value); }
     }
   }
 }

@@ -31,11 +31,11 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       get
       {
-        return ComponentRegistry.QueryCache.GetDisableIndexQuoting();
+        return ComponentRegistry.CodeFirstOptions.GetDisableIndexQuoting();
       }
       set
       {
-        ComponentRegistry.QueryCache.SetDisableIndexQuoting(value);
+        ComponentRegistry.CodeFirstOptions.SetDisableIndexQuoting(value);
       }
     }
 
@@ -46,11 +46,11 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       get
       {
-        return ComponentRegistry.QueryCache.GetRemoveSchemaFromDefaultConstraintName();
+        return ComponentRegistry.CodeFirstOptions.GetRemoveSchemaFromDefaultConstraintName();
       }
       set
       {
-        ComponentRegistry.QueryCache.SetRemoveSchemaFromDefaultConstraintName(value);
+        ComponentRegistry.CodeFirstOptions.SetRemoveSchemaFromDefaultConstraintName(value);
       }
     }
 
@@ -61,11 +61,11 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       get
       {
-        return ComponentRegistry.QueryCache.GetAddTableNameInDefaultIndexName();
+        return ComponentRegistry.CodeFirstOptions.GetAddTableNameInDefaultIndexName();
       }
       set
       {
-        ComponentRegistry.QueryCache.SetAddTableNameInDefaultIndexName(value);
+        ComponentRegistry.CodeFirstOptions.SetAddTableNameInDefaultIndexName(value);
       }
     }
 
@@ -110,11 +110,11 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       get
       {
-        return ComponentRegistry.QueryCache.GetTruncateLongDefaultNames();
+        return ComponentRegistry.CodeFirstOptions.GetTruncateLongDefaultNames();
       }
       set
       {
-        ComponentRegistry.QueryCache.SetTruncateLongDefaultNames(value);
+        ComponentRegistry.CodeFirstOptions.SetTruncateLongDefaultNames(value);
       }
     }
 

@@ -3,7 +3,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
   using Devart.Common.Entity;
 
   /// <summary>
-  /// DML options. Most properties forward to the shared type mapper, so setting them here changes
+  /// DML options. Most properties forward to the shared DML options, so setting them here changes
   /// global state; UseReturningClause is kept per instance and starts as true.
   /// </summary>
   public class OracleEntityProviderDmlConfig : DbEntityProviderConfig
@@ -21,26 +21,26 @@ namespace Devart.Data.Oracle.Entity.Configuration
 
     public bool ParametersAsLiterals
     {
-      get { return ComponentRegistry.TypeMapper.ParametersAsLiterals; }
-      set { ComponentRegistry.TypeMapper.ParametersAsLiterals = value; }
+      get { return ComponentRegistry.DmlOptions.ParametersAsLiterals; }
+      set { ComponentRegistry.DmlOptions.ParametersAsLiterals = value; }
     }
 
     public InsertNullBehaviour InsertNullBehaviour
     {
-      get { return (InsertNullBehaviour)ComponentRegistry.TypeMapper.InsertNullBehaviour; }
-      set { ComponentRegistry.TypeMapper.InsertNullBehaviour = (Common.Entity.InsertNullBehaviour)value; }
+      get { return (InsertNullBehaviour)ComponentRegistry.DmlOptions.InsertNullBehaviour; }
+      set { ComponentRegistry.DmlOptions.InsertNullBehaviour = (Common.Entity.InsertNullBehaviour)value; }
     }
 
     public bool ReuseParameters
     {
-      get { return ComponentRegistry.TypeMapper.ReuseParameters; }
-      set { ComponentRegistry.TypeMapper.ReuseParameters = value; }
+      get { return ComponentRegistry.DmlOptions.ReuseParameters; }
+      set { ComponentRegistry.DmlOptions.ReuseParameters = value; }
     }
 
     public bool EmptyUpdates
     {
-      get { return ComponentRegistry.TypeMapper.EmptyUpdates; }
-      set { ComponentRegistry.TypeMapper.EmptyUpdates = value; }
+      get { return ComponentRegistry.DmlOptions.EmptyUpdates; }
+      set { ComponentRegistry.DmlOptions.EmptyUpdates = value; }
     }
 
     public bool UseReturningClause

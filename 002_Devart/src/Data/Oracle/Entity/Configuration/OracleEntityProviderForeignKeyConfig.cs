@@ -19,11 +19,11 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       get
       {
-        return ComponentRegistry.NameResolver.ForeignKeyOptions.GetEnabled();
+        return ComponentRegistry.DatabaseScript.ForeignKeyOptions.GetEnabled();
       }
       set
       {
-        ComponentRegistry.NameResolver.ForeignKeyOptions.SetEnabled(value);
+        ComponentRegistry.DatabaseScript.ForeignKeyOptions.SetEnabled(value);
       }
     }
 
@@ -34,11 +34,11 @@ namespace Devart.Data.Oracle.Entity.Configuration
     {
       get
       {
-        return ComponentRegistry.NameResolver.ForeignKeyOptions.GetIndexCreation();
+        return ComponentRegistry.DatabaseScript.ForeignKeyOptions.GetIndexCreation();
       }
       set
       {
-        ComponentRegistry.NameResolver.ForeignKeyOptions.SetIndexCreation(value);
+        ComponentRegistry.DatabaseScript.ForeignKeyOptions.SetIndexCreation(value);
       }
     }
 

@@ -12,7 +12,7 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     internal OracleEntityProviderIndexConfig()
     {
-      ComponentRegistry.NameResolver.IndexOptions.Enabled = false;
+      ComponentRegistry.DatabaseScript.IndexOptions.Enabled = false;
     }
 
     public string Tablespace

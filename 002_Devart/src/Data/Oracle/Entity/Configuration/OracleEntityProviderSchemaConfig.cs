@@ -27,8 +27,8 @@ namespace Devart.Data.Oracle.Entity.Configuration
     /// </summary>
     public DeleteDatabaseBehaviour DeleteDatabaseBehaviour
     {
-      get { return (DeleteDatabaseBehaviour)ComponentRegistry.NameResolver.DeleteOptions.DeleteBehaviour(); }
-      set { ComponentRegistry.NameResolver.DeleteOptions.SetDeleteBehaviour((global::Devart.Common.Entity.DeleteDatabaseBehaviour)value); }
+      get { return (DeleteDatabaseBehaviour)ComponentRegistry.DatabaseScript.DeleteOptions.DeleteBehaviour(); }
+      set { ComponentRegistry.DatabaseScript.DeleteOptions.SetDeleteBehaviour((global::Devart.Common.Entity.DeleteDatabaseBehaviour)value); }
     }
 
     public string DefaultTablespace

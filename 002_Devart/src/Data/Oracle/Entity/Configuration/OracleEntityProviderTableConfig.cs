@@ -17,9 +17,9 @@ namespace Devart.Data.Oracle.Entity.Configuration
     public string Tablespace
     {
       // This instance stores nothing. Both accessors forward to the object returned by
-      // ComponentRegistry.NameResolver.
-      get { return ComponentRegistry.NameResolver.SchemaOptions.GetDescription(); }
-      set { ComponentRegistry.NameResolver.SchemaOptions.SetDescription(value); }
+      // ComponentRegistry.DatabaseScript.
+      get { return ComponentRegistry.DatabaseScript.SchemaOptions.GetDescription(); }
+      set { ComponentRegistry.DatabaseScript.SchemaOptions.SetDescription(value); }
     }
   }
 }

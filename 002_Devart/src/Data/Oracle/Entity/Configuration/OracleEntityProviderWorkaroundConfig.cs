@@ -16,26 +16,26 @@ namespace Devart.Data.Oracle.Entity.Configuration
 
     public bool IgnoreSchemaName
     {
-      get { return ComponentRegistry.SqlDialect.GetIgnoreSchemaName(); }
-      set { ComponentRegistry.SqlDialect.SetIgnoreSchemaName(value); }
+      get { return ComponentRegistry.Workarounds.GetIgnoreSchemaName(); }
+      set { ComponentRegistry.Workarounds.SetIgnoreSchemaName(value); }
     }
 
     public bool IgnoreDboSchemaName
     {
-      get { return ComponentRegistry.SqlDialect.GetIgnoreDboSchemaName(); }
-      set { ComponentRegistry.SqlDialect.SetIgnoreDboSchemaName(value); }
+      get { return ComponentRegistry.Workarounds.GetIgnoreDboSchemaName(); }
+      set { ComponentRegistry.Workarounds.SetIgnoreDboSchemaName(value); }
     }
 
     public bool DisableQuoting
     {
-      get { return ComponentRegistry.SqlDialect.GetDisableQuoting(); }
-      set { ComponentRegistry.SqlDialect.SetDisableQuoting(value); }
+      get { return ComponentRegistry.Workarounds.GetDisableQuoting(); }
+      set { ComponentRegistry.Workarounds.SetDisableQuoting(value); }
     }
 
     public bool UseInvariantProviderManifestToken
     {
-      get { return ComponentRegistry.SqlDialect.GetUseInvariantProviderManifestToken(); }
-      set { ComponentRegistry.SqlDialect.SetUseInvariantProviderManifestToken(value); }
+      get { return ComponentRegistry.Workarounds.GetUseInvariantProviderManifestToken(); }
+      set { ComponentRegistry.Workarounds.SetUseInvariantProviderManifestToken(value); }
     }
 
     /// <summary>

@@ -537,7 +537,7 @@ namespace System.Data.Common.CommandTrees
                 // When a custom history table is configured, the default history table name is
                 // replaced by the configured prefix. This applies only in environments reported as
                 // version 4.3 or higher.
-                if (ComponentRegistry.SqlDialect.UseCustomHistoryTable && EntityFrameworkEnvironment.IsVersion43OrHigher() && scanExpression.GetName() == EntityFrameworkEnvironment.HistoryTableName)
+                if (ComponentRegistry.Workarounds.UseCustomHistoryTable && EntityFrameworkEnvironment.IsVersion43OrHigher() && scanExpression.GetName() == EntityFrameworkEnvironment.HistoryTableName)
                 {
                     scanExpression.SetName(EntityFrameworkEnvironment.HistoryTablePrefix);
                 }
