@@ -571,8 +571,8 @@ namespace Devart.Data.Oracle.Entity
     /// Values of mapping.DatabaseSpecificType that get special conversion in GetString and
     /// GetBoolean.
     /// </summary>
-    private const int GuidType = 31;
-    private const int YesNoCharAsBooleanType = 34;
+    private const int GuidType = (int)OracleStoreType.Guid;
+    private const int YesNoCharAsBooleanType = (int)OracleStoreType.YesNoBoolean;
     #endregion
 
     #region Constructors
