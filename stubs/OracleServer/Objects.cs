@@ -63,7 +63,7 @@ namespace OracleServer
         // An object table: a row per object, its columns the type's attributes.
         ObjectType type = engine.Type(m.Groups[2].Value);
         if (type == null) throw new OraException(902, "invalid datatype");
-        engine.ObjectTables[OraName(Regex.Replace(m.Groups[1].Value, @"^.*\.", ""))] = type.Name;
+        engine.ObjectTables[AqName(m.Groups[1].Value)] = type.Name;
         return "CREATE TABLE " + m.Groups[1].Value + " (" + string.Join(", ", type.Attributes.ConvertAll(a => a[0] + " " + a[1])) + ")";
       }
       // A nested-table column's storage table: the stand-in keeps the value in the column.
@@ -91,7 +91,7 @@ namespace OracleServer
         if (t.Element != null)
         {
           ObjectType element = engine.Type(t.Element);
-          Insert("INSERT INTO temp.ALL_COLL_TYPES VALUES (@0, @1, @2, @3, @4, @5)", t.Owner, t.Name, t.Bound > 0 ? "VARYING ARRAY" : "TABLE", t.Bound > 0 ? (object) (long) t.Bound : null,
+          Insert("INSERT INTO temp.ALL_COLL_TYPES VALUES (@0, @1, @2, @3)", t.Owner, t.Name,
             element != null ? element.Owner : null, element != null ? element.Name : (string) TypePart(t.Element, 0));
         }
         for (int i = 0; i < t.Attributes.Count; i++)

@@ -22,7 +22,7 @@ namespace OracleServer
       "RECIPIENTS VARCHAR2(8), MESSAGE_GROUPING VARCHAR2(13), COMPATIBLE VARCHAR2(6), PRIMARY_INSTANCE NUMBER, SECONDARY_INSTANCE NUMBER, USER_COMMENT VARCHAR2(2000), SECURE VARCHAR2(3));" +
       "CREATE TABLE IF NOT EXISTS ALL_QUEUES (OWNER VARCHAR2(128), NAME VARCHAR2(128), QUEUE_TABLE VARCHAR2(128), QUEUE_TYPE VARCHAR2(20), MAX_RETRIES NUMBER, RETRY_DELAY NUMBER, " +
       "ENQUEUE_ENABLED VARCHAR2(7), DEQUEUE_ENABLED VARCHAR2(7), RETENTION NUMBER, USER_COMMENT VARCHAR2(2000));" +
-      "CREATE TABLE IF NOT EXISTS ALL_QUEUE_SUBSCRIBERS (OWNER VARCHAR2(128), QUEUE_NAME VARCHAR2(128), CONSUMER_NAME VARCHAR2(512), ADDRESS VARCHAR2(1024), DELIVERY_MODE NUMBER);";
+      "CREATE TABLE IF NOT EXISTS ALL_QUEUE_SUBSCRIBERS (OWNER VARCHAR2(128), QUEUE_NAME VARCHAR2(128), CONSUMER_NAME VARCHAR2(512), ADDRESS VARCHAR2(1024));";
 
     /// <summary>
     /// DECLARE decls BEGIN ... END; as a plain block: each declared name (and each record field,
@@ -138,7 +138,7 @@ namespace OracleServer
           Commit();
           if (Aq("SELECT 1 FROM ALL_QUEUE_SUBSCRIBERS WHERE OWNER = @0 AND QUEUE_NAME = @1 AND CONSUMER_NAME = @2", AqOwner(queue), AqName(queue), consumer).Count > 0)
             throw new OraException(24034, "application " + consumer + " is already a subscriber for queue " + AqOwner(queue) + "." + AqName(queue));
-          Aq("INSERT INTO ALL_QUEUE_SUBSCRIBERS VALUES (@0, @1, @2, @3, @4)", AqOwner(queue), AqName(queue), consumer, ((object[]) Arg(args, 1, vars))[1], Arg(args, 5, vars) ?? 1L);
+          Aq("INSERT INTO ALL_QUEUE_SUBSCRIBERS VALUES (@0, @1, @2, @3)", AqOwner(queue), AqName(queue), consumer, ((object[]) Arg(args, 1, vars))[1]);
           return true;
         }
         case "DBMS_AQADM.REMOVE_SUBSCRIBER":
@@ -238,6 +238,7 @@ namespace OracleServer
           List<object[]> queues = new List<object[]>();
           foreach (object[] agent in agents.Values) queues.Add(QueueRow(Text(agent[1])));
           object[] found = null;
+          object mode = null;
           engine.Messages.Poll(this, seconds, () =>
           {
             int i = 0;
@@ -245,7 +246,8 @@ namespace OracleServer
             {
               object[] q = queues[i++];
               string consumer = (string) q[4] == "MULTIPLE" ? AqName(Text(agent[0])) : null;
-              if (Aq("SELECT 1 FROM \"" + q[0] + "\" WHERE Q_NAME = @0 AND STATE = 0 AND (@1 IS NULL OR CONSUMER_NAME = @1) LIMIT 1", AqName(Text(agent[1])), consumer).Count > 0) { found = agent; return true; }
+              List<object[]> message = Aq("SELECT DELIVERY_MODE FROM \"" + q[0] + "\" WHERE Q_NAME = @0 AND STATE = 0 AND (@1 IS NULL OR CONSUMER_NAME = @1) LIMIT 1", AqName(Text(agent[1])), consumer);
+              if (message.Count > 0) { found = agent; mode = message[0][0]; return true; }
             }
             return false;
           });
@@ -254,7 +256,7 @@ namespace OracleServer
           Assign(vars, outputs, target, found);
           Assign(vars, outputs, target + "__NAME", found[0]);
           Assign(vars, outputs, target + "__ADDRESS", found[1]);
-          if (args.Count > 3) SetArg(args, 4, vars, outputs, 1L);
+          if (args.Count > 3) SetArg(args, 4, vars, outputs, mode);
           return true;
         }
       }
@@ -314,8 +316,7 @@ namespace OracleServer
     {
       string name = qualified ?? "";
       if (name.LastIndexOf('.') >= 0) name = name.Substring(name.LastIndexOf('.') + 1);
-      name = name.Trim();
-      return name.StartsWith("\"") ? name.Trim('"') : name.ToUpperInvariant();
+      return OraName(name.Trim());
     }
 
     private string AqOwner(string qualified)

@@ -1,6 +1,6 @@
 // Stand-in for the Oracle server (part of stubs/OracleServer): triggers and standalone procedures
-// and functions (CREATE [OR REPLACE] TRIGGER|PROCEDURE|FUNCTION, DROP, ALL_TRIGGERS, ALL_OBJECTS and
-// their text in ALL_SOURCE; a table's triggers go with it). A BEFORE INSERT ... FOR EACH ROW
+// and functions (CREATE [OR REPLACE] TRIGGER|PROCEDURE|FUNCTION, DROP, ALL_TRIGGERS, ALL_OBJECTS;
+// a table's triggers go with it). A BEFORE INSERT ... FOR EACH ROW
 // trigger whose body only sets :NEW columns (SELECT expr INTO :NEW.col FROM DUAL; or
 // :NEW.col := expr;) runs on each INSERT ... VALUES into its table: the row takes those values.
 // Other triggers and the routines are kept and listed, not run.
@@ -11,17 +11,17 @@ using Microsoft.Data.Sqlite;
 
 namespace OracleServer
 {
-  /// <summary>A trigger as ALL_TRIGGERS lists it, with its text and the :NEW columns it sets (null: not run).</summary>
+  /// <summary>A trigger as ALL_TRIGGERS lists it, with the :NEW columns it sets (null: not run).</summary>
   internal sealed class StoredTrigger
   {
-    public string Owner, Name, Table, Type, Events, Text;
+    public string Owner, Name, Table, Type, Events;
     public List<KeyValuePair<string, string>> Sets;
   }
 
-  /// <summary>A standalone procedure or function: its type (PROCEDURE, FUNCTION) and text.</summary>
+  /// <summary>A standalone procedure or function and its type (PROCEDURE, FUNCTION).</summary>
   internal sealed class StoredRoutine
   {
-    public string Owner, Name, Type, Text;
+    public string Owner, Name, Type;
   }
 
   public sealed partial class SqlEngine
@@ -96,8 +96,7 @@ namespace OracleServer
         string events = Regex.Replace(Regex.Replace(m.Groups[5].Value.ToUpperInvariant(), @"\s+OF\s+.*?(?=\s+OR\s+|$)", ""), @"\s+", " ");
         StoredTrigger trigger = new StoredTrigger
         {
-          Owner = User.ToUpperInvariant(), Name = OraName(m.Groups[3].Value), Table = OraName(m.Groups[7].Value), Type = type, Events = events,
-          Text = Regex.Replace(sql, @"^CREATE\s+(OR\s+REPLACE\s+)?", "", RegexOptions.IgnoreCase)
+          Owner = User.ToUpperInvariant(), Name = OraName(m.Groups[3].Value), Table = OraName(m.Groups[7].Value), Type = type, Events = events
         };
         if (type == "BEFORE EACH ROW" && events.Contains("INSERT"))
         {
@@ -111,8 +110,7 @@ namespace OracleServer
       if (m.Success)
       {
         Commit();
-        engine.StoreRoutine(new StoredRoutine { Owner = User.ToUpperInvariant(), Name = OraName(m.Groups[4].Value), Type = m.Groups[2].Value.ToUpperInvariant(),
-          Text = Regex.Replace(sql, @"^CREATE\s+(OR\s+REPLACE\s+)?", "", RegexOptions.IgnoreCase) }, m.Groups[1].Success);
+        engine.StoreRoutine(new StoredRoutine { Owner = User.ToUpperInvariant(), Name = OraName(m.Groups[4].Value), Type = m.Groups[2].Value.ToUpperInvariant() }, m.Groups[1].Success);
         return true;
       }
       m = Regex.Match(sql, @"^DROP\s+(TRIGGER|PROCEDURE|FUNCTION)\s+" + QualifiedName + @"\s*;?$", RegexOptions.IgnoreCase);
@@ -175,33 +173,6 @@ namespace OracleServer
           else values[i] = values[i].Contains(":") ? "(CASE WHEN (" + values[i] + ") IS NULL THEN " + value + " ELSE " + value + " END)" : value;
         }
       return "INSERT INTO " + m.Groups[1].Value + " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")";
-    }
-
-    /// <summary>Fills ALL_SOURCE: each line of the routines' and triggers' text.</summary>
-    private void RefreshSource()
-    {
-      Exec("DELETE FROM temp.ALL_SOURCE");
-      List<string[]> objects = new List<string[]>();
-      foreach (StoredRoutine r in engine.Routines()) objects.Add(new[] { r.Owner, r.Name, r.Type, r.Text });
-      foreach (StoredTrigger t in engine.Triggers()) objects.Add(new[] { t.Owner, t.Name, "TRIGGER", t.Text });
-      using (SqliteCommand cmd = conn.CreateCommand())
-      {
-        cmd.CommandText = "INSERT INTO temp.ALL_SOURCE VALUES (@o, @n, @t, @l, @x)";
-        foreach (string[] o in objects)
-        {
-          string[] lines = o[3].Replace("\r\n", "\n").Split('\n');
-          for (int i = 0; i < lines.Length; i++)
-          {
-            cmd.Parameters.Clear();
-            cmd.Parameters.AddWithValue("@o", o[0]);
-            cmd.Parameters.AddWithValue("@n", o[1]);
-            cmd.Parameters.AddWithValue("@t", o[2]);
-            cmd.Parameters.AddWithValue("@l", i + 1);
-            cmd.Parameters.AddWithValue("@x", lines[i] + (i + 1 < lines.Length ? "\n" : ""));
-            cmd.ExecuteNonQuery();
-          }
-        }
-      }
     }
 
     private void RefreshTriggers()

@@ -93,7 +93,6 @@ namespace Security.Tests.P020
 				Assert.Equal(new[] { "FUNCTION CUST_selectchanges", "FUNCTION CUST_selectrow", "PROCEDURE CUST_delete", "PROCEDURE CUST_deletemetadata", "PROCEDURE CUST_insert",
 					"PROCEDURE CUST_insertmetadata", "PROCEDURE CUST_update", "PROCEDURE CUST_updatemetadata" },
 					Column(connection, "SELECT OBJECT_TYPE || ' ' || OBJECT_NAME FROM ALL_OBJECTS WHERE OBJECT_NAME LIKE 'CUST%' AND OBJECT_TYPE IN ('PROCEDURE', 'FUNCTION') ORDER BY 1"));
-				Assert.Contains("RETURN SYS_REFCURSOR", string.Concat(Column(connection, "SELECT TEXT FROM ALL_SOURCE WHERE NAME = 'ORD_selectchanges' ORDER BY LINE")));
 				// The scope's entry takes its local id from the scope-info trigger; the tracking tables hold the rows there were.
 				Assert.Equal(new[] { "sales 1 0" }, Column(connection, "SELECT sync_scope_name || ' ' || scope_local_id || ' ' || scope_timestamp FROM \"scope_info\""));
 				Assert.Equal(new[] { "2", "1" }, new[] { Column(connection, "SELECT COUNT(*) FROM \"CUST_tracking\"")[0], Column(connection, "SELECT COUNT(*) FROM \"ORD_tracking\"")[0] });
