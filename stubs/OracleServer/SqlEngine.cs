@@ -520,18 +520,7 @@ namespace OracleServer
     private void RefreshSequences()
     {
       Exec("DELETE FROM temp.ALL_SEQUENCES");
-      using (SqliteCommand cmd = conn.CreateCommand())
-      {
-        cmd.CommandText = "INSERT INTO temp.ALL_SEQUENCES VALUES (ORA_USER(), @n, @i, @l)";
-        foreach (object[] seq in engine.Sequences())
-        {
-          cmd.Parameters.Clear();
-          cmd.Parameters.AddWithValue("@n", seq[0]);
-          cmd.Parameters.AddWithValue("@i", seq[1]);
-          cmd.Parameters.AddWithValue("@l", seq[2]);
-          cmd.ExecuteNonQuery();
-        }
-      }
+      foreach (object[] seq in engine.Sequences()) Insert("INSERT INTO temp.ALL_SEQUENCES VALUES (ORA_USER(), @0, @1, @2)", seq);
     }
 
     private static int DistinctIndex(List<string> names, string name)

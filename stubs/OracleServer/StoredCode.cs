@@ -178,20 +178,8 @@ namespace OracleServer
     private void RefreshTriggers()
     {
       Exec("DELETE FROM temp.ALL_TRIGGERS");
-      using (SqliteCommand cmd = conn.CreateCommand())
-      {
-        cmd.CommandText = "INSERT INTO temp.ALL_TRIGGERS VALUES (@o, @n, @t, @e, @o, @tb, 'ENABLED')";
-        foreach (StoredTrigger t in engine.Triggers())
-        {
-          cmd.Parameters.Clear();
-          cmd.Parameters.AddWithValue("@o", t.Owner);
-          cmd.Parameters.AddWithValue("@n", t.Name);
-          cmd.Parameters.AddWithValue("@t", t.Type);
-          cmd.Parameters.AddWithValue("@e", t.Events);
-          cmd.Parameters.AddWithValue("@tb", t.Table);
-          cmd.ExecuteNonQuery();
-        }
-      }
+      foreach (StoredTrigger t in engine.Triggers())
+        Insert("INSERT INTO temp.ALL_TRIGGERS VALUES (@0, @1, @2, @3, @0, @4, 'ENABLED')", t.Owner, t.Name, t.Type, t.Events, t.Table);
     }
   }
 }
