@@ -73,28 +73,10 @@ namespace Devart.Common
     }
 
     /// <summary>A table name qualified by its schema, as the provider writes it.</summary>
-    protected virtual string BuildQualifiedName(string table, string schema)
-    {
-      return string.IsNullOrEmpty(schema) ? table : schema + "." + table;
-    }
+    protected abstract string BuildQualifiedName(string table, string schema);
 
     /// <summary>Reads the rows of command from startRecord, at most maxRecords (0: all); the connection is opened for the read when closed.</summary>
-    protected virtual int FillFromCommand(DbCommand command, int startRecord, int maxRecords)
-    {
-      CommandBehavior behavior = InternalGetCommandBehavior();
-      if (command.Connection != null && command.Connection.State == ConnectionState.Closed)
-      {
-        command.Connection.Open();
-        behavior |= CommandBehavior.CloseConnection;
-      }
-      using (IDataReader reader = command.ExecuteReader(behavior))
-      {
-        for (int i = 0; i < startRecord && reader.Read(); i++)
-        {
-        }
-        return Fill(reader, startRecord, maxRecords);
-      }
-    }
+    protected abstract int FillFromCommand(DbCommand command, int startRecord, int maxRecords);
 
     /// <summary>
     /// Adds the rows of reader (positioned at startRecord) to the table, at most maxRecords (0: all):
@@ -139,18 +121,10 @@ namespace Devart.Common
     }
 
     /// <summary>The select's schema table (GetSchemaTable of the reader being read); null without one.</summary>
-    protected virtual DataTable FetchSchemaTable()
-    {
-      if (schemaTable == null && innerReader != null)
-        schemaTable = innerReader.GetSchemaTable();
-      return schemaTable;
-    }
+    protected abstract DataTable FetchSchemaTable();
 
     /// <summary>Makes the table's columns: from the select's schema through the adapter.</summary>
-    protected virtual void ReadSchema(bool enforceConstraints)
-    {
-      GetDataAdapter().FillSchema(this, SchemaType.Mapped);
-    }
+    protected abstract void ReadSchema(bool enforceConstraints);
 
     /// <summary>
     /// Maps each ordinal of the reader to the column the table mapping gives it (schemaIndexes),
@@ -191,11 +165,7 @@ namespace Devart.Common
         CopyFieldValue(values, targetColumn, reader, sourceColumn);
     }
 
-    protected virtual void CopyFieldValue(object[] values, int targetColumn, IDataReader reader, int sourceColumn)
-    {
-      DbDataReader dbReader = reader as DbDataReader;
-      values[targetColumn] = returnProviderSpecificTypes && dbReader != null ? dbReader.GetProviderSpecificValue(sourceColumn) : reader.GetValue(sourceColumn);
-    }
+    protected abstract void CopyFieldValue(object[] values, int targetColumn, IDataReader reader, int sourceColumn);
 
     /// <summary>Whether val stands for a value the column makes itself (CreateObjectValue) rather than a value to store.</summary>
     protected virtual bool IsObjectType(object val)
@@ -268,10 +238,7 @@ namespace Devart.Common
     }
 
     /// <summary>The type that binding shows for values of type: a bindable view's type for a structured value, else type.</summary>
-    protected virtual Type GetBindingType(Type type)
-    {
-      return type;
-    }
+    protected abstract Type GetBindingType(Type type);
 
     /// <summary>The value binding shows for obj, a value of type read from owner's property parent.</summary>
     protected virtual object CreateNestedValue(object obj, Type type, IEditableObject owner, PropertyDescriptor parent)
