@@ -147,7 +147,7 @@ internal partial class SyntaxEditControl
                     if (!ahi.r())
                     {
                         Point pointScreen = PointToClient(MousePosition);
-                        pointScreen = PointToScreen(this.m(ahi.r(), this.j(pointScreen.X, pointScreen.Y).Y));
+                        pointScreen = PointToScreen(this.m(0, this.j(pointScreen.X, pointScreen.Y).Y));
                         Point mousePosition = MousePosition;
                         // Unlike the branches above, Y here follows the mouse position rather than
                         // the text line.
