@@ -96,6 +96,12 @@ namespace Security.Tests.P015Security
       pub.Verify(fw.CreateSignature(hash), hash);
       sig[5] ^= 1;
       Assert.Throws<PkiException>(() => pub.Verify(sig, hash));
+      // a new key takes its primes and x from a cryptographic source
+      using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+      {
+        DsaPrivateKey made = DsaPrivateKey.Generate(1024, rng);
+        made.Verify(made.Sign(hash), hash);
+      }
     }
 
     [Fact]

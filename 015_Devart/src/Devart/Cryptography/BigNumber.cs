@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Numerics;
+using System.Security.Cryptography;
 
 namespace Devart.Cryptography
 {
@@ -59,7 +60,7 @@ namespace Devart.Cryptography
     public static bool NotEquals(BigNumber a, BigNumber b) { return k(a, b); }
 
     /// <summary>A probable prime of exactly the given bit length.</summary>
-    public static BigNumber cvh(int bits, int certainty, Random random)
+    public static BigNumber cvh(int bits, int certainty, RandomNumberGenerator random)
     {
       BigNumber candidate = new BigNumber();
       do
@@ -71,10 +72,10 @@ namespace Devart.Cryptography
     }
 
     /// <summary>Sets this number to a random value of at most the given bit length.</summary>
-    public void cvh(int bits, Random random)
+    public void cvh(int bits, RandomNumberGenerator random)
     {
       byte[] data = new byte[(bits + 7) / 8];
-      random.NextBytes(data);
+      random.GetBytes(data);
       if (bits % 8 != 0)
         data[0] &= (byte)((1 << (bits % 8)) - 1);
       value = new BigNumber(data).value;

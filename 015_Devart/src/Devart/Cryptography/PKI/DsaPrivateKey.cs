@@ -49,7 +49,7 @@ namespace Devart.Cryptography.PKI
       this.dvi.Verify(signature, message);
     }
 
-    public static DsaPrivateKey Generate(int bits, Random random) {
+    public static DsaPrivateKey Generate(int bits, System.Security.Cryptography.RandomNumberGenerator random) {
       BigNumber one = new BigNumber(1L);
       BigNumber[] primes = DsaPrivateKey.GeneratePrimes((uint) bits, 160, random);
       BigNumber primeP = primes[0];
@@ -65,7 +65,7 @@ namespace Devart.Cryptography.PKI
       return new DsaPrivateKey(primeP, generator, primeQ, publicY, privateX);
     }
 
-    private static BigNumber[] GeneratePrimes(uint bits, int subprimeBits, Random random) {
+    private static BigNumber[] GeneratePrimes(uint bits, int subprimeBits, System.Security.Cryptography.RandomNumberGenerator random) {
       BigNumber one = new BigNumber(1L);
       PrimeSieve sieve = new PrimeSieve(16000);
       uint count = sieve.CountPlusOne() - 1u;
@@ -127,7 +127,7 @@ namespace Devart.Cryptography.PKI
       return new BigNumber[] { primeP, primeQ };
     }
 
-    private static BigNumber FindGenerator(BigNumber primeQ, BigNumber primeP, Random random) {
+    private static BigNumber FindGenerator(BigNumber primeQ, BigNumber primeP, System.Security.Cryptography.RandomNumberGenerator random) {
       BigNumber one = new BigNumber(1L);
       BigNumber pMinusOne = BigNumber.n(primeP, new BigNumber(1L));
       BigNumber cofactor = BigNumber.e(pMinusOne, primeQ);

@@ -112,7 +112,7 @@ namespace Devart.Cryptography.PKI
       return parameters;
     }
 
-    public static RsaPrivateKey Generate(int bits, Random random) {
+    public static RsaPrivateKey Generate(int bits, RandomNumberGenerator random) {
       BigNumber one = new BigNumber(1L);
       BigNumber primeP = null;
       BigNumber primeQ = null;
