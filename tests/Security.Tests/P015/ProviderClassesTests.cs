@@ -111,6 +111,16 @@ namespace Security.Tests.P015
       Assert.True(OracleNumber.NotEqual(OracleNumber.BuildFromInvariantString("2.5"), OracleNumber.FromInt(2)));
     }
 
+    [Fact]
+    public void ARestrictedRowIdPrintsAsBlockRowAndFile()
+    {
+      // block 0x1234, row 5, file 4, each field byte-swapped as PacketReader.ReadDescriptor keeps it
+      var raw = new IdFormatter.RawGuid { Low = OracleHelper.SwapUInt32Bytes(0x1234), Sequence = OracleHelper.SwapUInt16Bytes(5), Mid = OracleHelper.SwapUInt16Bytes(4) };
+      var status = new IdFormatter.GuidStruct { Low = raw.Low, Sequence = raw.Sequence, Mid = raw.Mid };
+      Assert.Equal("00001234.0005.0004", IdFormatter.FormatRawGuid(raw));
+      Assert.Equal("00001234.0005.0004", IdFormatter.FormatGuid(status));
+    }
+
     private sealed class Script : Devart.Common.DbScript
     {
     }

@@ -826,10 +826,9 @@ namespace Devart.Data.Oracle {
 		internal static string FormatGuid(IdFormatter.GuidStruct guid) {
 			String _value = String.Empty;
 			if (guid.High == 0) {
-				// Low and Sequence are shifted right by 8 before formatting, but Mid is not. The
-				// int cast makes X8 format the 32-bit pattern. For example, Low 0x12345678 prints
-				// as "00123456".
-				_value += ((int)(guid.Low >> 8)).ToString("X8") + "." + (guid.Sequence >> 8).ToString("X4") + "." + guid.Mid.ToString("X4");
+				// The fields hold the reader's byte-swapped values, as in FormatRawGuid, so each is
+				// swapped back before printing. The int cast makes X8 format the 32-bit pattern.
+				_value += ((int)IdFormatter.SwapUInt32(guid.Low)).ToString("X8") + "." + IdFormatter.SwapUInt16(guid.Sequence).ToString("X4") + "." + IdFormatter.SwapUInt16(guid.Mid).ToString("X4");
 			}
 			else {
 
@@ -866,8 +865,8 @@ namespace Devart.Data.Oracle {
 	
 		/// <summary>
 		/// The counterpart of FormatGuid for the packed wire layout. In the hex branch each field
-		/// is byte-swapped before printing, and Low and Sequence are not shifted. In the base64
-		/// branch the fields are converted without swapping.
+		/// is byte-swapped before printing, as in FormatGuid. In the base64 branch the fields are
+		/// converted without swapping.
 		/// </summary>
 		internal static string FormatRawGuid(IdFormatter.RawGuid guid) {
 			String _value = String.Empty;
