@@ -112,13 +112,18 @@ namespace Security.Tests.P015
     }
 
     [Fact]
-    public void ARestrictedRowIdPrintsAsBlockRowAndFile()
+    public void RowIdsPrintAsBlockRowFileOrAsBase64Symbols()
     {
       // block 0x1234, row 5, file 4, each field byte-swapped as PacketReader.ReadDescriptor keeps it
       var raw = new IdFormatter.RawGuid { Low = OracleHelper.SwapUInt32Bytes(0x1234), Sequence = OracleHelper.SwapUInt16Bytes(5), Mid = OracleHelper.SwapUInt16Bytes(4) };
       var status = new IdFormatter.GuidStruct { Low = raw.Low, Sequence = raw.Sequence, Mid = raw.Mid };
       Assert.Equal("00001234.0005.0004", IdFormatter.FormatRawGuid(raw));
       Assert.Equal("00001234.0005.0004", IdFormatter.FormatGuid(status));
+      // an extended one (object 73196, file 4, block 151, row 0) as 6, 3, 6 and 3 base64 symbols
+      raw = new IdFormatter.RawGuid { High = OracleHelper.SwapUInt32Bytes(73196), Mid = OracleHelper.SwapUInt16Bytes(4), Low = OracleHelper.SwapUInt32Bytes(151) };
+      status = new IdFormatter.GuidStruct { High = raw.High, Mid = raw.Mid, Low = raw.Low };
+      Assert.Equal("AAAR3sAAEAAAACXAAA", IdFormatter.FormatRawGuid(raw));
+      Assert.Equal("AAAR3sAAEAAAACXAAA", IdFormatter.FormatGuid(status));
     }
 
     private sealed class Script : Devart.Common.DbScript

@@ -832,8 +832,8 @@ namespace Devart.Data.Oracle {
 			}
 			else {
 
-				// p is a uint even for the 16-bit fields. The 16-bit swap result is widened before
-				// conversion, and only the first 2 bytes of that array are encoded.
+				// p is a uint even for the 16-bit fields, so those are narrowed back to 2 bytes
+				// before conversion.
 				uint p = 0;
 				
 				p = IdFormatter.SwapUInt32(guid.High);
@@ -843,13 +843,13 @@ namespace Devart.Data.Oracle {
 				_value += IdFormatter.EncodeBase64(BigEndianConverter.a(p), 4, -4);
 
 				p = IdFormatter.SwapUInt16(guid.Mid);
-				_value += IdFormatter.EncodeBase64(BigEndianConverter.a(p), 2, -2);
+				_value += IdFormatter.EncodeBase64(BigEndianConverter.a((ushort) p), 2, -2);
 
 				p = IdFormatter.SwapUInt32(guid.Low);
 				_value += IdFormatter.EncodeBase64(BigEndianConverter.a(p), 4, -4);
 
 				p = IdFormatter.SwapUInt16(guid.Sequence);
-				_value += IdFormatter.EncodeBase64(BigEndianConverter.a(p), 2, -2);
+				_value += IdFormatter.EncodeBase64(BigEndianConverter.a((ushort) p), 2, -2);
 			}
 			return _value;
 		}
@@ -865,8 +865,8 @@ namespace Devart.Data.Oracle {
 	
 		/// <summary>
 		/// The counterpart of FormatGuid for the packed wire layout. In the hex branch each field
-		/// is byte-swapped before printing, as in FormatGuid. In the base64 branch the fields are
-		/// converted without swapping.
+		/// is byte-swapped before printing, as in FormatGuid, and so is each field in the base64
+		/// branch.
 		/// </summary>
 		internal static string FormatRawGuid(IdFormatter.RawGuid guid) {
 			String _value = String.Empty;
@@ -877,7 +877,7 @@ namespace Devart.Data.Oracle {
 
 				// The fields are emitted in the order High, Mid, Low, Sequence, using the same
 				// 6/3/6/3 symbol split as FormatGuid. The result is always 18 characters.
-				_value = IdFormatter.EncodeBase64(BigEndianConverter.a(guid.High), 4, -4) + IdFormatter.EncodeBase64(BigEndianConverter.a(guid.Mid), 2, -2) + IdFormatter.EncodeBase64(BigEndianConverter.a(guid.Low), 4, -4) + IdFormatter.EncodeBase64(BigEndianConverter.a(guid.Sequence), 2, -2);
+				_value = IdFormatter.EncodeBase64(BigEndianConverter.a(IdFormatter.SwapUInt32(guid.High)), 4, -4) + IdFormatter.EncodeBase64(BigEndianConverter.a(IdFormatter.SwapUInt16(guid.Mid)), 2, -2) + IdFormatter.EncodeBase64(BigEndianConverter.a(IdFormatter.SwapUInt32(guid.Low)), 4, -4) + IdFormatter.EncodeBase64(BigEndianConverter.a(IdFormatter.SwapUInt16(guid.Sequence)), 2, -2);
 			}
 			return _value;
 		}
