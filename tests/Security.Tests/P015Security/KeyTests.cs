@@ -48,6 +48,11 @@ namespace Security.Tests.P015Security
         // the key's CRT coefficient is primeP^-1 mod primeQ, the framework's is Q^-1 mod P
         var own = new RsaPrivateKey(N(pkcs1.Exponent), N(pkcs1.D), N(pkcs1.Modulus), N(pkcs1.InverseQ), N(pkcs1.Q), N(pkcs1.P));
         Assert.Equal(expected, own.Sign(Message));
+        // a signature whose value has a leading zero byte keeps it
+        byte[] other = Message;
+        for (int i = 0; fw.SignData(other, new SHA1CryptoServiceProvider())[0] != 0; i++)
+          other = Encoding.ASCII.GetBytes("message " + i);
+        Assert.Equal(fw.SignData(other, new SHA1CryptoServiceProvider()), own.Sign(other));
         own.Verify(expected, Message);
         var pubKey = new RsaPublicKey(N(pub.Exponent), N(pub.Modulus));
         pubKey.VerifyPadded(expected, new SHA1CryptoServiceProvider().ComputeHash(Message));

@@ -75,7 +75,11 @@ namespace Devart.Cryptography.PKI
       BigNumber message = new BigNumber(digestInfo);
       int length = (this.dvd.Modulus().f() + 7) / 8;
       message = Pkcs1Padding.Pad(message, length);
-      return this.Decrypt(message.k());
+      // The signature is as long as the modulus, leading zero bytes included.
+      byte[] value = this.Decrypt(message.k());
+      byte[] signature = new byte[length];
+      Array.Copy(value, 0, signature, length - value.Length, value.Length);
+      return signature;
     }
 
     private BigNumber DecryptCrt(BigNumber input, BigNumber exponentP, BigNumber exponentQ) {
