@@ -48,6 +48,11 @@ namespace Security.Tests.P015Security
         // the key's CRT coefficient is primeP^-1 mod primeQ, the framework's is Q^-1 mod P
         var own = new RsaPrivateKey(N(pkcs1.Exponent), N(pkcs1.D), N(pkcs1.Modulus), N(pkcs1.InverseQ), N(pkcs1.Q), N(pkcs1.P));
         Assert.Equal(expected, own.Sign(Message));
+        // a signature whose value has a leading zero byte keeps it
+        byte[] other = Message;
+        for (int i = 0; fw.SignData(other, new SHA1CryptoServiceProvider())[0] != 0; i++)
+          other = Encoding.ASCII.GetBytes("message " + i);
+        Assert.Equal(fw.SignData(other, new SHA1CryptoServiceProvider()), own.Sign(other));
         own.Verify(expected, Message);
         var pubKey = new RsaPublicKey(N(pub.Exponent), N(pub.Modulus));
         pubKey.VerifyPadded(expected, new SHA1CryptoServiceProvider().ComputeHash(Message));
@@ -96,6 +101,12 @@ namespace Security.Tests.P015Security
       pub.Verify(fw.CreateSignature(hash), hash);
       sig[5] ^= 1;
       Assert.Throws<PkiException>(() => pub.Verify(sig, hash));
+      // a new key takes its primes and x from a cryptographic source
+      using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+      {
+        DsaPrivateKey made = DsaPrivateKey.Generate(1024, rng);
+        made.Verify(made.Sign(hash), hash);
+      }
     }
 
     [Fact]
