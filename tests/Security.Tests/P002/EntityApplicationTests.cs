@@ -290,6 +290,11 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
           yield return record.GetString(0);
       }
 
+      public IEnumerable<string> Distinct(ObjectContext context)
+      {
+        return context.CreateObjectSet<Dept>("Depts").Select(d => d.Loc).Distinct().ToList();
+      }
+
       public IEnumerable<string> DirectAggregates(ObjectContext context)
       {
         ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
@@ -382,6 +387,13 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
       Assert.Contains(Sent("SELECT"), q => q.Contains("LENGTH(\"Extent1\".LOC)") && q.Contains("LOWER(\"Extent1\".DNAME)"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("WHERE \"Extent1\".DNAME LIKE 'AC%'"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("MAX("));
+    }
+
+    [Fact]
+    public void DistinctOfAProjectionReturnsEachValueOnce()
+    {
+      Execute("INSERT INTO DEPT VALUES (40, 'OPERATIONS', 'CHICAGO')");
+      Assert.Equal(new[] { "CHICAGO", "NEW YORK" }, Run("Distinct").OrderBy(l => l));
     }
 
     [Fact]

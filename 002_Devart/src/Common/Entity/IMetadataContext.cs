@@ -745,6 +745,9 @@ namespace Devart.Common.Entity
             SqlStatement result = PushSelectStatement(input.Expression, input.VariableName, input.Expression, out fromSymbol);
             if (!CanOmitProjection(result, ExpressionKind2.Project))
                 result = PushSelectStatement(result, input.VariableName, input.Expression, out fromSymbol);
+            // SimplifyDistinctProjection marks a projection that took over a DISTINCT as deferred.
+            if (expression.IsDeferred)
+                result.IsDistinct = true;
             selectStatementStack.Push(result);
             symbolTable.BeginScope();
             AddFromItem(result, input.VariableName, fromSymbol);
