@@ -1595,37 +1595,37 @@ namespace Devart.Data.Oracle.Entity
     }
     
     [EdmFunction("Devart.Data.Oracle", "REGEXP_SUBSTR")]
-    public static int? RegexpSubstr(string value, string pattern) {
+    public static string RegexpSubstr(string value, string pattern) {
       throw Error();
     }
     
     [EdmFunction("Devart.Data.Oracle", "REGEXP_SUBSTR")]
-    public static int? RegexpSubstr(string value, string pattern, int? position) {
+    public static string RegexpSubstr(string value, string pattern, int? position) {
       throw Error();
     }
     
     [EdmFunction("Devart.Data.Oracle", "REGEXP_SUBSTR")]
-    public static int? RegexpSubstr(string value, string pattern, int? position, int? occurrence) {
+    public static string RegexpSubstr(string value, string pattern, int? position, int? occurrence) {
       throw Error();
     }
     
     [EdmFunction("Devart.Data.Oracle", "REGEXP_SUBSTR")]
-    public static int? RegexpSubstr(string value, string pattern, int? position, int? occurrence, string match_parameter) {
+    public static string RegexpSubstr(string value, string pattern, int? position, int? occurrence, string match_parameter) {
       throw Error();
     }
     
     [EdmFunction("Devart.Data.Oracle", "REGEXP_REPLACE")]
-    public static int? RegexpReplace(string value, string pattern) {
+    public static string RegexpReplace(string value, string pattern) {
       throw Error();
     }
     
     [EdmFunction("Devart.Data.Oracle", "REGEXP_REPLACE")]
-    public static int? RegexpReplace(string value, string pattern, string replace_string) {
+    public static string RegexpReplace(string value, string pattern, string replace_string) {
       throw Error();
     }
     
     [EdmFunction("Devart.Data.Oracle", "REGEXP_REPLACE")]
-    public static int? RegexpReplace(string value, string pattern, string replace_string, int? position) {
+    public static string RegexpReplace(string value, string pattern, string replace_string, int? position) {
       throw Error();
     }
     
@@ -1634,12 +1634,12 @@ namespace Devart.Data.Oracle.Entity
     /// match.
     /// </summary>
     [EdmFunction("Devart.Data.Oracle", "REGEXP_REPLACE")]
-    public static int? RegexpReplace(string value, string pattern, string replace_string, int? position, int? occurrence) {
+    public static string RegexpReplace(string value, string pattern, string replace_string, int? position, int? occurrence) {
       throw Error();
     }
     
     [EdmFunction("Devart.Data.Oracle", "REGEXP_REPLACE")]
-    public static int? RegexpReplace(string value, string pattern, string replace_string, int? position, int? occurrence, string match_parameter) {
+    public static string RegexpReplace(string value, string pattern, string replace_string, int? position, int? occurrence, string match_parameter) {
       throw Error();
     }
     #endregion
