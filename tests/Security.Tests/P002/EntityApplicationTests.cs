@@ -378,6 +378,10 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
       Assert.Equal(3, queries.Length);
       Assert.All(queries, q => Assert.Contains("FROM DEPT \"Extent1\"", q));
       Assert.Contains(Sent("SELECT"), q => q.Contains("(UPPER(\"Extent1\".DNAME)) = (UPPER('accounting'))"));
+      // Indenting set by its older attribute spelling indents the nested queries.
+      lock (statements.Items) statements.Items.Clear();
+      Run("Query", "<Devart.Data.Oracle.Entity><SqlFormatting MultilineStatements=\"true\" Identation=\"true\" /></Devart.Data.Oracle.Entity>");
+      Assert.Contains(Sent("SELECT"), q => q.Contains("\n\t"));
     }
 
     [Fact]

@@ -15,6 +15,9 @@ namespace Devart.Common.Entity
 
     protected override void PostDeserialize()
     {
+      // The deserializer keeps Identation in its own entry and does not call its setter.
+      if (ElementInformation.Properties["Identation"].ValueOrigin == PropertyValueOrigin.SetHere)
+        Indenting = (bool)base["Identation"];
       Assign(this, ComponentRegistry.ContextSettings);
     }
 
@@ -60,8 +63,8 @@ namespace Devart.Common.Entity
     }
 
     /// <summary>
-    /// Identation keeps an older attribute spelling working. It reads and writes Indenting, so both
-    /// attribute names share one value and the one applied last wins.
+    /// Identation keeps an older attribute spelling working. In code it reads and writes Indenting;
+    /// from a file PostDeserialize copies it into Indenting, so there it wins over Indenting.
     /// </summary>
     [ConfigurationProperty("Identation")]
     [Obsolete("Use 'Indenting' option.")]
