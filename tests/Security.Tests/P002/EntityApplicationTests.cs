@@ -295,6 +295,22 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
         return context.CreateObjectSet<Dept>("Depts").Select(d => d.Loc).Distinct().ToList();
       }
 
+      // The SQL of an offset taken from a column (the stand-in has no TO_TIMESTAMP_TZ to run it).
+      public IEnumerable<string> DateTimeOffsetSql(ObjectContext context)
+      {
+        yield return context.CreateQuery<DbDataRecord>("SELECT CreateDateTimeOffset(2020, 1, 1, 0, 0, 0, d.Deptno) FROM ScottEntities.Depts AS d").ToTraceString();
+      }
+
+      // Model first: the store type of a DateTimeOffset property without precision, then its column.
+      public IEnumerable<string> DateTimeOffsetColumn(ObjectContext context)
+      {
+        DbProviderServices services = DbProviderServices.GetProviderServices(((EntityConnection)context.Connection).StoreConnection);
+        TypeUsage store = services.GetProviderManifest("Oracle, 11.2.0").GetStoreType(TypeUsage.CreateDefaultTypeUsage(PrimitiveType.GetEdmPrimitiveType(PrimitiveTypeKind.DateTimeOffset)));
+        object precision = store.Facets["Precision"].Value;
+        string ssdl = Ssdl.Replace("<Property Name=\"LOC\"", "<Property Name=\"AT\" Type=\"" + store.EdmType.Name + "\"" + (precision == null ? "" : " Precision=\"" + precision + "\"") + " /><Property Name=\"LOC\"");
+        yield return services.CreateDatabaseScript("Oracle, 11.2.0", new StoreItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(ssdl)) }));
+      }
+
       public IEnumerable<string> DirectAggregates(ObjectContext context)
       {
         ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
@@ -398,6 +414,14 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
     {
       Execute("INSERT INTO DEPT VALUES (40, 'OPERATIONS', 'CHICAGO')");
       Assert.Equal(new[] { "CHICAGO", "NEW YORK" }, Run("Distinct").OrderBy(l => l));
+    }
+
+    [Fact]
+    public void DateTimeOffsetIsBuiltAndTypedWithWholeHoursAndDefaultPrecision()
+    {
+      // An offset of 90 minutes is +1:30, not +1.5:30.
+      Assert.Contains("TRUNC(ABS(\"Extent1\".DEPTNO) / 60)", Run("DateTimeOffsetSql").Single());
+      Assert.Contains("AT TIMESTAMP(7) WITH TIME ZONE", Run("DateTimeOffsetColumn").Single());
     }
 
     [Fact]

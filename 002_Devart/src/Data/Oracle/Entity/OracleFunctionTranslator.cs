@@ -747,10 +747,11 @@ namespace Devart.Data.Oracle.Entity
       else
       {
         // A non-constant offset closes the literal and builds the sign, hours and minutes with
-        // string concatenation in SQL. The offset expression is emitted three times.
+        // string concatenation in SQL. The offset expression is emitted three times; TRUNC keeps
+        // the hours whole, as Oracle's division does not.
         result.AppendFragment("' || (CASE WHEN (");
         AppendExpression(offsetExpression, context, result);
-        result.AppendFragment(") >= 0 THEN '+' ELSE '-' END) || (ABS(");
+        result.AppendFragment(") >= 0 THEN '+' ELSE '-' END) || TRUNC(ABS(");
         AppendExpression(offsetExpression, context, result);
         result.AppendFragment(") / 60) || ':' || MOD(ABS(");
         AppendExpression(offsetExpression, context, result);

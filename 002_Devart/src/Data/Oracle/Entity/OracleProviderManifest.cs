@@ -981,9 +981,9 @@ namespace Devart.Data.Oracle.Entity
 		private TypeUsage GetEdmDateTimeOffsetType(TypeUsage type, ReadOnlyMetadataCollection<Facet> typeFacets, string storeTypeName)
 		{
 			byte scale = DefaultPrecision;
-			// The return value is ignored, so a missing facet leaves whatever TryGetPrecision
-			// wrote to the out parameter. That value is not necessarily the initializer.
-			MetadataHelper.TryGetPrecision(type, out scale);
+			// A missing facet makes TryGetPrecision write 0, so the default is put back.
+			if (!MetadataHelper.TryGetPrecision(type, out scale))
+				scale = DefaultPrecision;
 			if (scale != DefaultPrecision)
 				return CreateDateTimeOffsetType("datetimeoffset", scale, 27);
 			return CreateDateTimeOffsetType("datetimeoffset", null, 27);
