@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity;
+using System.Data.Entity.Core.Objects;
 using System.Data.Entity.Infrastructure;
 using System.Linq;
 using Devart.Data.Oracle;
@@ -60,6 +61,21 @@ namespace Security.Tests.P004
         }
         return lines.ToArray();
       }
+
+      public string[] RegexpResultTypes(string connectionString)
+      {
+        DbConfiguration.SetConfiguration(new OracleEntityProviderServicesConfiguration());
+        Database.SetInitializer<Scott>(null);
+        var builder = new DbModelBuilder();
+        builder.Entity<Dept>();
+        DbCompiledModel model = builder.Build(new DbProviderInfo("Devart.Data.Oracle", "Oracle, 11.2.0.1")).Compile();
+        using (var context = new Scott(new OracleConnection(connectionString), model))
+        {
+          var depts = ((IObjectContextAdapter)context).ObjectContext.CreateObjectSet<Dept>();
+          return new[] { ((ObjectQuery)depts.Select(d => OracleFunctions.RegexpSubstr(d.Dname, "S."))).GetResultType().EdmType.Name,
+            ((ObjectQuery)depts.Select(d => OracleFunctions.RegexpReplace(d.Dname, "S", "s"))).GetResultType().EdmType.Name };
+        }
+      }
     }
 
     [Fact]
@@ -86,6 +102,23 @@ namespace Security.Tests.P004
       {
         connection.Open();
         Assert.Equal("RESEARCH", new OracleCommand("SELECT DNAME FROM DEPT WHERE DEPTNO = 50", connection).ExecuteScalar());
+      }
+    }
+
+    // REGEXP_SUBSTR and REGEXP_REPLACE give text: EF joins each stub to the manifest's function
+    // and reads the column as that function's type.
+    [Fact]
+    public void RegexpSubstrAndReplaceResultsAreText()
+    {
+      AppDomain domain = AppDomain.CreateDomain("ef6-regexp", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        var application = (Application)domain.CreateInstanceAndUnwrap(typeof(Application).Assembly.FullName, typeof(Application).FullName);
+        Assert.Equal(new[] { "String", "String" }, application.RegexpResultTypes(server.ConnectionString()));
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
       }
     }
 

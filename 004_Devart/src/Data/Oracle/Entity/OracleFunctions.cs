@@ -1906,55 +1906,55 @@ namespace Devart.Data.Oracle.Entity
     }
 
     [DbFunction("Devart.Data.Oracle", "REGEXP_SUBSTR")]
-    public static int? RegexpSubstr(string value, string pattern)
+    public static string RegexpSubstr(string value, string pattern)
     {
       throw OracleFunctions.NotSupported();
     }
 
     [DbFunction("Devart.Data.Oracle", "REGEXP_SUBSTR")]
-    public static int? RegexpSubstr(string value, string pattern, int? position)
+    public static string RegexpSubstr(string value, string pattern, int? position)
     {
       throw OracleFunctions.NotSupported();
     }
 
     [DbFunction("Devart.Data.Oracle", "REGEXP_SUBSTR")]
-    public static int? RegexpSubstr(string value, string pattern, int? position, int? occurrence)
+    public static string RegexpSubstr(string value, string pattern, int? position, int? occurrence)
     {
       throw OracleFunctions.NotSupported();
     }
 
     [DbFunction("Devart.Data.Oracle", "REGEXP_SUBSTR")]
-    public static int? RegexpSubstr(string value, string pattern, int? position, int? occurrence, string match_parameter)
+    public static string RegexpSubstr(string value, string pattern, int? position, int? occurrence, string match_parameter)
     {
       throw OracleFunctions.NotSupported();
     }
 
     [DbFunction("Devart.Data.Oracle", "REGEXP_REPLACE")]
-    public static int? RegexpReplace(string value, string pattern)
+    public static string RegexpReplace(string value, string pattern)
     {
       throw OracleFunctions.NotSupported();
     }
 
     [DbFunction("Devart.Data.Oracle", "REGEXP_REPLACE")]
-    public static int? RegexpReplace(string value, string pattern, string replace_string)
+    public static string RegexpReplace(string value, string pattern, string replace_string)
     {
       throw OracleFunctions.NotSupported();
     }
 
     [DbFunction("Devart.Data.Oracle", "REGEXP_REPLACE")]
-    public static int? RegexpReplace(string value, string pattern, string replace_string, int? position)
+    public static string RegexpReplace(string value, string pattern, string replace_string, int? position)
     {
       throw OracleFunctions.NotSupported();
     }
 
     [DbFunction("Devart.Data.Oracle", "REGEXP_REPLACE")]
-    public static int? RegexpReplace(string value, string pattern, string replace_string, int? position, int? occurrence)
+    public static string RegexpReplace(string value, string pattern, string replace_string, int? position, int? occurrence)
     {
       throw OracleFunctions.NotSupported();
     }
 
     [DbFunction("Devart.Data.Oracle", "REGEXP_REPLACE")]
-    public static int? RegexpReplace(string value, string pattern, string replace_string, int? position, int? occurrence, string match_parameter)
+    public static string RegexpReplace(string value, string pattern, string replace_string, int? position, int? occurrence, string match_parameter)
     {
       throw OracleFunctions.NotSupported();
     }
