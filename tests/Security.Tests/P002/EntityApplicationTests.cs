@@ -311,6 +311,13 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
         yield return services.CreateDatabaseScript("Oracle, 11.2.0", new StoreItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(ssdl)) }));
       }
 
+      // A national (N'') literal of Entity SQL is a unicode, varying string: NVARCHAR2.
+      public IEnumerable<string> NationalLiteral(ObjectContext context)
+      {
+        foreach (DbDataRecord record in context.CreateQuery<DbDataRecord>("SELECT d.Loc FROM ScottEntities.Depts AS d WHERE d.Dname = N'SALES'"))
+          yield return record.GetString(0);
+      }
+
       public IEnumerable<string> DirectAggregates(ObjectContext context)
       {
         ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
@@ -422,6 +429,13 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
       // An offset of 90 minutes is +1:30, not +1.5:30.
       Assert.Contains("TRUNC(ABS(\"Extent1\".DEPTNO) / 60)", Run("DateTimeOffsetSql").Single());
       Assert.Contains("AT TIMESTAMP(7) WITH TIME ZONE", Run("DateTimeOffsetColumn").Single());
+    }
+
+    [Fact]
+    public void ANationalLiteralIsWrittenAsNationalText()
+    {
+      Assert.Equal(new[] { "CHICAGO" }, Run("NationalLiteral"));
+      Assert.Contains(Sent("SELECT"), q => q.Contains("\"Extent1\".DNAME = N'SALES'"));
     }
 
     [Fact]

@@ -50,7 +50,7 @@ namespace Devart.Data.Oracle.Entity
               }
               else
               {
-                return OracleStoreType.NVarChar;
+                return OracleStoreType.Char;
               }
             }
           }
@@ -61,7 +61,7 @@ namespace Devart.Data.Oracle.Entity
             {
               if (isUnicode == true)
               {
-                return OracleStoreType.Char;
+                return OracleStoreType.NVarChar;
               }
               else
               {
