@@ -318,6 +318,29 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
           yield return record.GetString(0);
       }
 
+      // A TIMESTAMP WITH TIME ZONE column, mapped to the DateTime that the manifest's GetEdmType gives it.
+      public IEnumerable<string> TimeZoneColumn(ObjectContext context)
+      {
+        string csdl = Csdl.Replace("<Property Name=\"Loc\"", "<Property Name=\"Hired\" Type=\"DateTime\" /><Property Name=\"Loc\"");
+        string ssdl = Ssdl.Replace("<Property Name=\"LOC\"", "<Property Name=\"HIRED\" Type=\"TIMESTAMP WITH TIME ZONE\" /><Property Name=\"LOC\"");
+        string msl = Msl.Replace("<ScalarProperty Name=\"Loc\"", "<ScalarProperty Name=\"Hired\" ColumnName=\"HIRED\" /><ScalarProperty Name=\"Loc\"");
+        var conceptual = new EdmItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(csdl)) });
+        var store = new StoreItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(ssdl)) });
+        var workspace = new MetadataWorkspace();
+        workspace.RegisterItemCollection(conceptual);
+        workspace.RegisterItemCollection(store);
+        workspace.RegisterItemCollection(new System.Data.Mapping.StorageMappingItemCollection(conceptual, store, new[] { System.Xml.XmlReader.Create(new StringReader(msl)) }));
+        using (var connection = new EntityConnection(workspace, ((EntityConnection)context.Connection).StoreConnection))
+        {
+          connection.Open();
+          EntityCommand command = connection.CreateCommand();
+          command.CommandText = "SELECT d.Dname, d.Hired FROM ScottEntities.Depts AS d WHERE d.Hired IS NOT NULL";
+          using (DbDataReader reader = command.ExecuteReader(System.Data.CommandBehavior.SequentialAccess))
+            while (reader.Read())
+              yield return reader.GetString(0) + " " + reader.GetDateTime(1).ToString("yyyy-MM-dd HH:mm");
+        }
+      }
+
       public IEnumerable<string> DirectAggregates(ObjectContext context)
       {
         ObjectSet<Dept> depts = context.CreateObjectSet<Dept>("Depts");
@@ -436,6 +459,14 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
     {
       Assert.Equal(new[] { "CHICAGO" }, Run("NationalLiteral"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("\"Extent1\".DNAME = N'SALES'"));
+    }
+
+    [Fact]
+    public void ATimeZoneColumnReadsAsDateTime()
+    {
+      Execute("DROP TABLE DEPT", "CREATE TABLE DEPT (DEPTNO NUMBER(10) PRIMARY KEY, DNAME VARCHAR2(14), HIRED TIMESTAMP WITH TIME ZONE, LOC VARCHAR2(13))",
+        "INSERT INTO DEPT VALUES (30, 'SALES', TO_DATE('2020-01-02 03:04', 'YYYY-MM-DD HH24:MI'), 'CHICAGO')");
+      Assert.Equal(new[] { "SALES 2020-01-02 03:04" }, Run("TimeZoneColumn"));
     }
 
     [Fact]

@@ -165,5 +165,13 @@ namespace Security.Tests.P004
       Assert.Equal("SCOTT.RAISE_SAL", command.CommandText);
       Assert.Equal(new[] { "EMPNO Input", "NEW_SAL Output" }, command.Parameters.Cast<DbParameter>().Select(p => p.ParameterName + " " + p.Direction).ToArray());
     }
+
+    // A TIMESTAMP WITH TIME ZONE column's model type (as the model wizard asks for it) is a DateTime.
+    [Fact]
+    public void ATimeZoneColumnIsADateTime()
+    {
+      TypeUsage column = TypeUsage.CreateDefaultTypeUsage(Manifest.GetStoreTypes().Single(t => t.Name == "TIMESTAMP WITH TIME ZONE"));
+      Assert.Equal(PrimitiveTypeKind.DateTime, ((PrimitiveType)Manifest.GetEdmType(column).EdmType).PrimitiveTypeKind);
+    }
   }
 }
