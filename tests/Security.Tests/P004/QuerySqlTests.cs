@@ -93,6 +93,11 @@ namespace Security.Tests.P004
         new KeyValuePair<string, DbExpression>("U", upper.Invoke(scan.Variable.Property("DNAME"))),
         new KeyValuePair<string, DbExpression>("S", EdmFunctions.Substring(scan.Variable.Property("DNAME"), DbExpression.FromInt32(1), DbExpression.FromInt32(3))) })));
       Assert.Equal("SELECT UPPER(\"Extent1\".\"DNAME\") AS \"U\", SUBSTR(\"Extent1\".\"DNAME\", 1, 3) AS \"S\" FROM \"SCOTT\".\"DEPT\" \"Extent1\"", Text(command));
+      // An offset of 90 minutes from a column is +1:30, not +1.5:30.
+      DbExpression one = DbExpression.FromInt32(1);
+      command = CreateCommand(scan.Project(DbExpressionBuilder.NewRow(new[] { new KeyValuePair<string, DbExpression>("T",
+        EdmFunctions.CreateDateTimeOffset(DbExpression.FromInt32(2020), one, one, one, one, DbExpression.FromDouble(0), scan.Variable.Property("DEPTNO"))) })));
+      Assert.Contains("TRUNC(ABS(\"Extent1\".\"DEPTNO\") / 60)", Text(command));
     }
 
     // Spatial columns are SDO_GEOMETRY; EF's spatial functions become SDO_GEOM calls with the

@@ -800,10 +800,11 @@ namespace Devart.Data.Oracle.Entity
       else
       {
         // A non-constant offset is built in SQL: the string literal is closed, then the sign,
-        // ABS(offset)/60 and MOD(ABS(offset), 60) are concatenated to form the TZH:TZM part.
+        // TRUNC(ABS(offset)/60) and MOD(ABS(offset), 60) are concatenated to form the TZH:TZM
+        // part; TRUNC keeps the hours whole, as Oracle's division does not.
         result.AppendFragment("' || (CASE WHEN (");
         AppendOperand(offsetExpr, visitor, result);
-        result.AppendFragment(") >= 0 THEN '+' ELSE '-' END) || (ABS(");
+        result.AppendFragment(") >= 0 THEN '+' ELSE '-' END) || TRUNC(ABS(");
         AppendOperand(offsetExpr, visitor, result);
         result.AppendFragment(") / 60) || ':' || MOD(ABS(");
         AppendOperand(offsetExpr, visitor, result);
