@@ -56,6 +56,7 @@ namespace Security.Tests.P004
       [DatabaseGenerated(DatabaseGeneratedOption.None)]
       public int Id { get; set; }
       public DateTime At { get; set; }
+      public DateTimeOffset Zoned { get; set; }
     }
 
     public class Shop : DbContext
@@ -161,10 +162,10 @@ namespace Security.Tests.P004
       }
     }
 
-    // A DateTime mapped without a precision facet keeps the default precision, so its column keeps
-    // the fractional seconds.
+    // A DateTime or DateTimeOffset mapped without a precision facet keeps the default precision, so
+    // its column keeps the fractional seconds.
     [Fact]
-    public void DateTimeWithoutPrecisionKeepsFractionalSeconds()
+    public void DateTimesWithoutPrecisionKeepFractionalSeconds()
     {
       AppDomain domain = AppDomain.CreateDomain("ef6-ddl", null, AppDomain.CurrentDomain.SetupInformation);
       try
@@ -172,6 +173,7 @@ namespace Security.Tests.P004
         var application = (Application)domain.CreateInstanceAndUnwrap(typeof(Application).Assembly.FullName, typeof(Application).FullName);
         string script = application.EventScript(server.ConnectionString());
         Assert.Contains("\"At\" TIMESTAMP(7) NOT NULL,", script);
+        Assert.Contains("\"Zoned\" TIMESTAMP(7) WITH TIME ZONE NOT NULL,", script);
       }
       finally
       {

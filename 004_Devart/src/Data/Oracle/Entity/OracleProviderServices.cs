@@ -1347,7 +1347,9 @@ namespace Devart.Data.Oracle.Entity
     TypeUsage GetDateTimeOffsetUsageType(TypeUsage edmType, ReadOnlyMetadataCollection<Facet> facets, string storeTypeName)
     {
       byte scale = 7;
-      EdmMetadataHelper.TryGetPrecision(edmType, out scale);
+      // A missing precision facet makes TryGetPrecision write 0, so the default of 7 is put back.
+      if (!EdmMetadataHelper.TryGetPrecision(edmType, out scale))
+        scale = 7;
       // As with timestamps, a scale of 7 is left off the usage and any other value is kept.
       if (scale != 7)
         return CreateDateTimeOffsetType("datetimeoffset", scale, 27);
