@@ -873,9 +873,9 @@ namespace Devart.Data.Oracle
       OracleNetSession session = this.netSession;
       lock(session)
       {
-        this.Connect(settings, OracleHelper.AsyncEnabled);
         try
         {
+          this.Connect(settings, OracleHelper.AsyncEnabled);
           bool osAuthentication = false;
           // An empty password is allowed only with an empty or "/" user id, which means OS
           // authentication, and only on server version 5 or later. Every other empty password
