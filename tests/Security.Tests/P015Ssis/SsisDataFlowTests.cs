@@ -219,6 +219,36 @@ namespace Security.Tests.P015Ssis
 
       Assert.Equal(new[] { "CLARK=ACCOUNTING", "KING=ACCOUNTING", "SMITH=RESEARCH" }, flow.RowsAt(match).Select(r => r["ENAME"] + "=" + r["DNAME"]));
       Assert.Equal("NOBODY", Assert.Single(flow.RowsAt(lookup.OutputCollection[1]))["ENAME"]);
+
+      // A key of the date-with-time type (DT_DATE) is looked up with its time, fractions of a second too.
+      Execute("CREATE TABLE SSIS_SHIFT (STARTS TIMESTAMP, CREW VARCHAR2(10))", "CREATE TABLE SSIS_CALL (STARTS TIMESTAMP)",
+        "INSERT INTO SSIS_SHIFT VALUES ('2024-01-02 10:20:30.5', 'NIGHT')", "INSERT INTO SSIS_CALL VALUES ('2024-01-02 10:20:30.5')");
+      flow = new DataFlow();
+      source = AddSource(flow, "SELECT STARTS FROM SSIS_CALL");
+      source.OutputCollection[0].OutputColumnCollection[0].SetDataTypeProperties(DataType.DT_DATE, 0, 0, 0, 0);
+      lookup = (ComponentMetaData)flow.Add(new OracleLookup());
+      input = lookup.InputCollection[0];
+      flow.Connect(source.OutputCollection[0], input);
+      lookup.RuntimeConnectionCollection[0].ConnectionManager = source.RuntimeConnectionCollection[0].ConnectionManager;
+      design = lookup.Instantiate();
+      design.SetComponentProperty("Lookup Object", "SSIS_SHIFT");
+      virtualInput = input.GetVirtualInput();
+      key = design.SetUsageType(input.ID, virtualInput, virtualInput.VirtualInputColumnCollection[0].LineageID, DTSUsageType.UT_READONLY);
+      design.SetInputColumnProperty(input.ID, key.ID, "ReferenceColumn", "STARTS");
+      match = lookup.OutputCollection[0];
+      design.AcquireConnections(null);
+      try
+      {
+        design.SetOutputColumnProperty(match.ID, design.InsertOutputColumnAt(match.ID, 0, "CREW", "").ID, "SourceColumn", "CREW");
+      }
+      finally
+      {
+        design.ReleaseConnections();
+      }
+
+      flow.Execute();
+
+      Assert.Equal("NIGHT", Assert.Single(flow.RowsAt(match))["CREW"]);
     }
 
     [Fact]

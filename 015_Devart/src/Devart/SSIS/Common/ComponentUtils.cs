@@ -356,11 +356,11 @@ namespace Devart.SSIS.Common
                 case DataType.DT_NTEXT:
                     return DbType.String;
                 case DataType.DT_DBDATE:
-                case DataType.DT_DATE:
                     return DbType.Date;
                 case DataType.DT_DBTIME2:
                 case DataType.DT_DBTIME:
                     return DbType.Time;
+                case DataType.DT_DATE:
                 case DataType.DT_BYREF_FILETIME:
                 case DataType.DT_DBTIMESTAMP:
                     return DbType.DateTime;
