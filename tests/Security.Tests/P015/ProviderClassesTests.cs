@@ -67,6 +67,17 @@ namespace Security.Tests.P015
       Assert.Equal(OracleDbType.Int64, command.Parameters["sal"].OracleDbType);
       Assert.Throws<IndexOutOfRangeException>(() => command.Parameters["missing"]);
       Assert.Throws<ArgumentException>(() => ((System.Collections.IList)command.Parameters).Add("not a parameter"));
+
+      // The designer saves a parameter through the constructor its converter names, precision and scale with it.
+      foreach (bool nullMapping in new[] { false, true })
+      {
+        OracleParameter amount = new OracleParameter("amount", OracleDbType.Number) { Precision = 10, Scale = 2, SourceColumnNullMapping = nullMapping };
+        var descriptor = (System.ComponentModel.Design.Serialization.InstanceDescriptor)System.ComponentModel.TypeDescriptor.GetConverter(amount)
+          .ConvertTo(amount, typeof(System.ComponentModel.Design.Serialization.InstanceDescriptor));
+        OracleParameter saved = (OracleParameter)descriptor.Invoke();
+        Assert.Equal(new object[] { "amount", OracleDbType.Number, (byte)10, (byte)2, nullMapping },
+          new object[] { saved.ParameterName, saved.OracleDbType, saved.Precision, saved.Scale, saved.SourceColumnNullMapping });
+      }
     }
 
     [Fact]
