@@ -149,6 +149,18 @@ namespace Security.Tests.P015Security
         Echoes(open, "still up");
       }
       finally { open.Abort(); }
+
+      // A refused session channel reads the server's reason in the same way and sends no CLOSE (this
+      // session has no transport to send one on); the reply comes as the session hands it on (its type
+      // and recipient channel read), as nothing here opens a session channel.
+      var sink = new Devart.Common.SshChannelStream.ChannelBuffer();
+      var channel = new SshChannel(new SshSession(new SessionConfig(), sink, "", ""), sink, SshChannelType.Session);
+      var reply = new MpintWriter();
+      reply.Put(4);
+      reply.Put("open failed");
+      reply.Put("");
+      channel.HandlePacket(sink, PacketTypeSsh2.CHANNEL_OPEN_FAILURE, reply.Buffer.Length, new SshDataReader(reply.Buffer), true);
+      Assert.Equal("open failed", sink.openError);
     }
 
     [Fact]

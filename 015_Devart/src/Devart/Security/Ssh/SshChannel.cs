@@ -297,10 +297,12 @@ namespace Devart.Security.Ssh
                     return;
                 case PacketTypeSsh2.CHANNEL_OPEN_FAILURE:
                     packet.ReadInt32();
-                    packet.ReadInt32();
                     string description = ByteUtils.BytesToAsciiString(packet.ReadBlob());
+                    // The server holds no channel to close: the channel only leaves the session.
+                    state = -1;
+                    SessionOwner.Remove(LocalChannelId);
                     sink.RaiseError(null, description);
-                    break;
+                    return;
                 default:
                     sink.RaiseError(null, "opening channel failed; packet type=" + packetType);
                     break;
