@@ -33,6 +33,9 @@ namespace Security.Tests.P015
       Assert.Equal("SCOTT.\"Msg\"", options.PayloadTypeName);
       InstanceDescriptor descriptor = (InstanceDescriptor)TypeDescriptor.GetConverter(options).ConvertTo(options, typeof(InstanceDescriptor));
       Assert.Equal(options, descriptor.Invoke());
+      // An agent shown by its name alone is saved as a call to its constructor with the name.
+      descriptor = (InstanceDescriptor)new NameTypeConverter().ConvertTo(new OracleQueueAgent("APP1"), typeof(InstanceDescriptor));
+      Assert.Equal(new OracleQueueAgent("APP1"), descriptor.Invoke());
     }
   }
 }

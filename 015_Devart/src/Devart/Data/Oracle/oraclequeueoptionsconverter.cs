@@ -103,10 +103,9 @@ namespace Devart.Data.Oracle
 			if (destinationType == null)
 				throw new ArgumentException("Invalid destination type");
 
-			// The value returned here is the name string, not an InstanceDescriptor, even though
-			// the requested type is InstanceDescriptor.
+			// The agent is saved as a call to its (string) constructor with the name alone.
 			if (destinationType == typeof(InstanceDescriptor) && value is OracleQueueAgent)
-				return ((OracleQueueAgent)value).Name;
+				return new InstanceDescriptor(typeof(OracleQueueAgent).GetConstructor(new Type[] { typeof(string) }), new object[] { ((OracleQueueAgent)value).Name });
 
 			return base.ConvertTo(context, culture, value, destinationType);
 		}
