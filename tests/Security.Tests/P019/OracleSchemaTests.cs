@@ -42,8 +42,8 @@ namespace Security.Tests.P019
 				Assert.Equal(new[] { "AS_EMP EMPNO NUMBER 1", "AS_EMP ENAME VARCHAR2 2", "AS_EMP DEPTNO NUMBER 3" }, Rows(columns, "TableName", "ColumnName", "NativeDataType", "Ordinal"));
 				Assert.Equal(new[] { "ENAME" }, Rows(schema.GetSchema("Columns", new[] { "SCOTT", "AS_EMP_V", "ENAME" }), "ColumnName"));
 
-				// Unique keys are the table's indexes; their columns by index.
-				Assert.Equal(new[] { "AS_EMP AS_EMP_ENAME", "AS_EMP PK_AS_EMP" }, Rows(schema.GetSchema("UniqueKeys", new[] { "SCOTT", null, "AS_EMP" }), "TableName", "ColumnName").OrderBy(r => r));
+				// Unique keys are the table's indexes, named under Index as in their columns; their columns by index.
+				Assert.Equal(new[] { "AS_EMP AS_EMP_ENAME", "AS_EMP PK_AS_EMP" }, Rows(schema.GetSchema("UniqueKeys", new[] { "SCOTT", null, "AS_EMP" }), "TableName", "Index").OrderBy(r => r));
 				Assert.Equal(new[] { "AS_EMP_ENAME ENAME" }, Rows(schema.GetSchema("UniqueKeyColumns", new[] { "SCOTT", "AS_EMP_ENAME", "AS_EMP" }), "Index", "ColumnName"));
 
 				DataTable keys = schema.GetSchema("ForeignKeys", new[] { "SCOTT", "AS_EMP" });

@@ -221,8 +221,9 @@ namespace Devart.Data.Oracle.AnalysisServices
 				result.Columns["Schema"].ColumnName="SchemaName";
 				result.Columns["Table"].ColumnName="TableName";
 
-				// In both index collections, "Name" becomes ColumnName.
-				result.Columns["Name"].ColumnName="ColumnName";
+				// "Name" is the index in Indexes, which becomes Index as IndexColumns names it, and
+				// the column in IndexColumns, which becomes ColumnName.
+				result.Columns["Name"].ColumnName = collectionName == "UniqueKeys" ? "Index" : "ColumnName";
 
 				return result;
 			}
