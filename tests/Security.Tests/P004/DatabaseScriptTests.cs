@@ -130,7 +130,8 @@ namespace Security.Tests.P004
         string script = lines[0];
         Assert.Contains("CREATE TABLE \"SCOTT\".\"CUSTOMERS\" (" + Environment.NewLine + "  \"Id\" NUMBER(10) NOT NULL," + Environment.NewLine +
           "  \"Name\" NVARCHAR2(40) NOT NULL," + Environment.NewLine + "  CONSTRAINT \"PK_CUSTOMERS\" PRIMARY KEY (\"Id\")" + Environment.NewLine + ")", script);
-        Assert.Contains("ALTER TABLE \"SCOTT\".\"ORDERS\" ADD CONSTRAINT \"FK_Order_Customer\" FOREIGN KEY (\"CustomerId\") REFERENCES \"SCOTT\".\"CUSTOMERS\" (\"Id\")", script);
+        // A required customer is deleted with its orders (the convention's cascade delete).
+        Assert.Contains("ALTER TABLE \"SCOTT\".\"ORDERS\" ADD CONSTRAINT \"FK_Order_Customer\" FOREIGN KEY (\"CustomerId\") REFERENCES \"SCOTT\".\"CUSTOMERS\" (\"Id\") ON DELETE CASCADE", script);
         Assert.Contains("CREATE INDEX \"SCOTT\".\"IX_FK_Order_Customer\" ON \"SCOTT\".\"ORDERS\" (\"CustomerId\")", script);
         Assert.Equal(new[] { "exists False", "exists True", "saved 2", "Smith 12.5", "exists False" }, lines.Skip(1));
       }

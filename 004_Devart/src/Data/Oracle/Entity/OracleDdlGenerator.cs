@@ -132,10 +132,10 @@ namespace Devart.Data.Oracle.Entity
     protected override ReferentialActionKind GetReferentialAction(ReferentialConstraint constraint)
     {
       ReferentialActionKind action = base.GetReferentialAction(constraint);
-      // Cascade delete is downgraded to NoAction, so the generated foreign keys never carry ON
-      // DELETE CASCADE. Every other action passes through unchanged.
-      if (action == ReferentialActionKind.Cascade)
-        return ReferentialActionKind.NoAction;
+      // NoAction is written as no clause (Oracle has no ON DELETE NO ACTION); cascade delete keeps
+      // its ON DELETE CASCADE. Every other action passes through unchanged.
+      if (action == ReferentialActionKind.NoAction)
+        return ReferentialActionKind.None;
       return action;
     }
 
