@@ -70,6 +70,9 @@ namespace Security.Tests.P004
         Assert.Equal("ALTER TABLE \"Lines\" ADD CONSTRAINT \"FK_Lines_Orders\" FOREIGN KEY (\"OrderId\") REFERENCES \"Orders\" (\"Id\") ON DELETE CASCADE", sql[3]);
         Assert.Equal("DROP INDEX \"IX_Orders_Customer\"", sql[4]);
         Assert.Equal(new[] { "DROP TABLE \"Orders\"", "DROP SEQUENCE \"Orders_SEQ\"" }, sql.Skip(5).ToArray());
+        // An operation without a kind of its own passes the rewriting and is refused by its name.
+        var error = Assert.Throws<NotSupportedException>(() => Generate(new AlterProcedureOperation("dbo.Touch", "BEGIN NULL; END;")));
+        Assert.Contains("AlterProcedureOperation", error.Message);
       }
       finally
       {

@@ -51,8 +51,8 @@ namespace Devart.Common.Entity.Migrations
 
 		private MigrationOperation Process(MigrationOperation op)
 		{
-			// The kind comes from the runtime type name, so an operation type with no enum member
-			// makes GetOperationKind throw.
+			// The kind comes from the runtime type name; an operation type with no enum member
+			// passes through unchanged.
 			switch (op.GetOperationKind())
 			{
 				case OperationKind.UpdateDatabaseOperation:
@@ -280,7 +280,10 @@ namespace Devart.Common.Entity.Migrations
 	{
 		public static OperationKind GetOperationKind(this MigrationOperation op)
 		{
-			return (OperationKind)Enum.Parse(typeof(OperationKind), op.GetType().Name);
+			// A type with no member of its own (AlterProcedureOperation, a custom operation) gets a
+			// kind no case names, so each switch takes its default branch.
+			OperationKind kind;
+			return Enum.TryParse(op.GetType().Name, out kind) ? kind : (OperationKind)(-1);
 		}
 
 		public static bool HasAnonymousArguments(this MigrationOperation op)
