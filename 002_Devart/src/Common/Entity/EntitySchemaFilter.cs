@@ -92,10 +92,11 @@ namespace Devart.Common.Entity
             string upperCaseKey = NormalizeName(key);
             ssql.AppendFormat("{0} = '{1}'", schemaColumn, EscapeLiteral(upperCaseKey));
           }
-          if (tableColumn != null)
+          if (tableColumn != null && SchemaObjects[key].Count > 0)
             ssql.Append(" AND ");
         }
-        if (tableColumn != null)
+        // A schema given without tables (SetSchemas, AddCurrentSchema) stands for all of its tables.
+        if (tableColumn != null && SchemaObjects[key].Count > 0)
         {
           List<string> tables = SchemaObjects[key];
           if (tables.Count == 1)

@@ -298,7 +298,10 @@ namespace Devart.Common.Entity
         if (i > 0)
           clause.Append(" OR ");
         clause.Append('(').Append(this.SchemaCondition(schemaField, this.items[i].Key));
-        clause.Append(" AND ").Append(nameField).Append(" = ").Append(this.Literal(this.items[i].Value)).Append(')');
+        // A schema appended without a name (AppendSchemas) stands for all of its objects.
+        if (this.items[i].Value != null)
+          clause.Append(" AND ").Append(nameField).Append(" = ").Append(this.Literal(this.items[i].Value));
+        clause.Append(')');
       }
       return clause.Append(')').ToString();
     }

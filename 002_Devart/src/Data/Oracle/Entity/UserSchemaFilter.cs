@@ -64,7 +64,7 @@ namespace Devart.Data.Oracle.Entity
               string upperCaseKey = NormalizeName(key);
               ssql.AppendFormat("{0} = '{1}'", schemaColumn, EscapeLiteral(upperCaseKey));
             }
-            if (tableColumn != null)
+            if (tableColumn != null && SchemaObjects[key].Count > 0)
               ssql.Append(" AND ");
           }
           if (tableColumn != null)
