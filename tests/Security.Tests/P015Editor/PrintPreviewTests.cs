@@ -108,6 +108,17 @@ namespace Security.Tests.P015Editor
                 Assert.True(Ink(pages[1].Image, firstLines) > 50);
                 // The 40 lines left for page 2 end well above its footer.
                 Assert.Equal(0, Ink(pages[1].Image, new Rectangle(100, 760, 600, 240)));
+
+                // One line more than a whole page (60 lines) goes on a page of its own.
+                editor.Text = text.ToString(0, text.ToString().IndexOf("\r\n  , e.col61"));
+                document.PrepareDocument(editor);
+                preview = new PreviewPrintController();
+                document.PrintController = preview;
+                document.Print();
+                pages = preview.GetPreviewPageInfo();
+                Assert.Equal(2, pages.Length);
+                Assert.True(Ink(pages[1].Image, new Rectangle(100, 100, 200, 20)) > 20);
+                Assert.Equal(0, Ink(pages[1].Image, new Rectangle(100, 120, 600, 880)));
             }
         }
     }

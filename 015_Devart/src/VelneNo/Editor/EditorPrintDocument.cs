@@ -31,13 +31,13 @@ namespace VelneNo.Editor {
         int CalculatePageCount( IEditorView view, Rectangle bounds, out int linesPerPage ) {
             view.Bounds = bounds;
             ( (TextBuffer)view.DisplayLines() ).MoveCaretToEnd( true );
-            int lastLine = view.DisplayLines().GetCount( ) - 1;
+            int lineCount = view.DisplayLines().GetCount( );
             // At least 1, so the division below never divides by zero.
             linesPerPage = Math.Max( view.VisibleLines(), 1 );
-            // Ceiling division: lastLine 100 at 40 lines per page gives 2 plus 1 for the
-            // remainder, so 3 pages. lastLine 0 gives 0, which callers raise to 1.
-            this.pageCount = lastLine / linesPerPage;
-            if ( lastLine % linesPerPage != 0 ) this.pageCount++;
+            // Ceiling division: 41 lines at 40 lines per page give 1 plus 1 for the remainder,
+            // so 2 pages. No lines give 0, which callers raise to 1.
+            this.pageCount = lineCount / linesPerPage;
+            if ( lineCount % linesPerPage != 0 ) this.pageCount++;
             return this.pageCount;
         }
 
