@@ -96,6 +96,14 @@ namespace Security.Tests.P015Editor
             // The query over several lines is an outlining region.
             var regions = new ArrayList();
             Assert.Equal(1, ((ISyntaxDocument)parser).MakeInputHintList(regions));
+
+            // Lines given as an array replace those given before.
+            ((ISyntaxState)parser).SetLinesFromArray(Text);
+            ((ISyntaxState)parser).SetLinesFromArray(new[] { "update dept set x = 1" });
+            ((ISyntaxDocument)parser).Load();
+            Assert.Equal(new[] { "update dept set x = 1" }, ((ISyntaxState)parser).GetLinesArray());
+            Assert.Equal(1, parser.Tokens.Root().ChildCount());
+            Assert.Equal((int)MsSqlNodeType.Update, parser.Tokens.Root().GetChildList().GetItem(0).GetDepth());
         }
 
         [Fact]

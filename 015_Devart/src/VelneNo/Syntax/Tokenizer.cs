@@ -389,8 +389,8 @@ namespace VelneNo.Syntax
 
 			this.m_oLines = m_oDefaultLines;
 
-			// Lines are appended to the default collection, so calling this again keeps the lines
-			// that were added before.
+			// The given lines replace those of an earlier call.
+			m_oDefaultLines.Clear();
 			foreach (string l_sToken in A_0)
 				m_oDefaultLines.Add(l_sToken);
 		}
