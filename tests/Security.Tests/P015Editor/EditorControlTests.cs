@@ -350,6 +350,17 @@ namespace Security.Tests.P015Editor
                 Assert.False(editor.ShowLineNumbers());
                 Assert.Equal(8, editor.IndentSize());
 
+                // The ruler's settings saved in a memento come back after a change.
+                var ruler = (RulerStyle)editor.Margin();
+                ruler.Position = 100;
+                ruler.Dashes = new[] { 4, 8 };
+                object saved = ruler.CreateMemento();
+                ruler.Position = 60;
+                ruler.Dashes = new[] { 2 };
+                ruler.RestoreMemento(saved);
+                Assert.Equal(100, ruler.Position);
+                Assert.Equal(new[] { 4, 8 }, ruler.Dashes);
+
                 var flags = new FlagEnumDialog();
                 flags.SetValue(AnchorStyles.Top | AnchorStyles.Left);
                 Assert.Equal(2, flags.GetCheckList().CheckedItems.Count);

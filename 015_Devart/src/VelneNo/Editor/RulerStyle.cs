@@ -595,7 +595,9 @@ namespace VelneNo.Editor
 		}
 		public object CreateMemento()
 		{
-			return new RulerStyleMemento(this);
+			RulerStyleMemento memento = new RulerStyleMemento(this);
+			memento.Capture();
+			return memento;
 		}
 		public void RestoreMemento(object myData)
 		{
