@@ -332,6 +332,11 @@ namespace Security.Tests.P015Editor
                 manager.GetType().GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(manager, null);
                 Assert.False(bar.Visible);
                 Assert.Equal(bounds, bar.Bounds);
+                // A manager with no view takes an offset as the vertical one does: nothing to notify.
+                var unhosted = new RichTextScrollManager(null);
+                unhosted.set_VerticalOffset(3);
+                unhosted.set_HorizontalOffset(3);
+                Assert.Equal(unhosted.get_VerticalOffset(), unhosted.get_HorizontalOffset());
             }
         }
 

@@ -1044,9 +1044,9 @@ namespace VelneNo.Editor
                     }
                 }
             }
-            // The mirror of the vertical setter: the field is updated, the bars are synced, and g
-            // receives the old horizontal offset before horizontalScrolled fires.
-            if (this.horizontalOffset != value)
+            // The mirror of the vertical setter: with a host, the field is updated, the bars are
+            // synced, and g receives the old horizontal offset before horizontalScrolled fires.
+            if (this.host != null && this.horizontalOffset != value)
             {
                 int oldHorizontalValue = this.horizontalOffset;
                 this.horizontalOffset = value;
