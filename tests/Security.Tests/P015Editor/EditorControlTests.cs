@@ -142,6 +142,36 @@ namespace Security.Tests.P015Editor
             }
         }
 
+        // Plain text (no parser) in a proportional font: a span is measured from the column it
+        // starts at, and word wrap breaks the line where the view ends.
+        [Fact]
+        public void PlainTextIsMeasuredFromTheColumnAskedAndWrapsThere()
+        {
+            using (var form = new Form())
+            {
+                var editor = new ChartModel { Dock = DockStyle.Fill, Font = new Font("DejaVu Sans", 10f) };
+                form.ClientSize = new Size(300, 200);
+                form.Controls.Add(editor);
+                editor.Text = new string('i', 40) + new string('W', 40);
+                form.Show();
+                Application.DoEvents();
+                var host = (IRenderHost)editor;
+                int narrow = host.MeasureSpan(0, 0, 10);
+                int wide = host.MeasureSpan(0, 40, 10);
+                Assert.True(wide > narrow, narrow + " / " + wide);
+                int count;
+                Assert.Equal(wide, host.MeasureSpanOut(0, 40, -1, wide, out count, true));
+                Assert.Equal(10, count);
+                // Wrapped, no row is wider than the view: the rows take at least the whole
+                // line's width.
+                int whole = host.MeasureSpan(0, 0, 80);
+                editor.SetWordWrap(true);
+                Application.DoEvents();
+                int rows = editor.DisplayLines().GetCount();
+                Assert.True(rows * ((TextBuffer)editor.DisplayLines()).get_Zoom() >= whole, rows + " rows for " + whole);
+            }
+        }
+
         [Fact]
         public void MouseClickPlacesTheCaretAndDragSelects()
         {

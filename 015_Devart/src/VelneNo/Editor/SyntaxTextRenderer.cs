@@ -289,14 +289,14 @@ namespace VelneNo.Editor
             // text, and the part beyond is made up with spaces further down.
             int l_nLength = (A_3 < 0 ? (A_0.Length - A_2) : (System.Math.Min(A_3, A_0.Length - A_2)));
 
-			// With no parse context or in the block margin the whole text is measured in one font,
+			// With no parse context or in the block margin the span is measured in one font,
 			// with no runs.
 			if (this.RenderMode()==null || m_oEditor.IsFixedPitch())
 			{
 				if (!A_6)
 				{
 					if (l_nLength >= 0)
-						l_nWidth = m_oEditor.MeasureTextRange(A_0, 0, l_nLength);
+						l_nWidth = m_oEditor.MeasureTextRange(A_0, A_2, l_nLength);
 					else
 						l_nWidth = m_oEditor.MeasureText(A_0);
 
@@ -306,13 +306,12 @@ namespace VelneNo.Editor
 					return l_nWidth;
 				}
 				else
-					l_nWidth = this.m_oEditor.MeasureTextFit(A_0, A_4, out A_5, A_8);
+					l_nWidth = this.m_oEditor.MeasureTextFitFull(A_0, A_2, l_nLength, A_4, out A_5, A_8);
 			}
 			else
 			{
-				// This reads A_1[0], not A_1[A_2], so the first run uses the style of column 0
-				// even when the measurement starts later.
-				int l_nState = (ushort)A_1[0];	
+				// The first run takes the style of the column the measurement starts at.
+				int l_nState = (ushort)A_1[A_2];	
 				int l_nState2 = l_nState;
 				int col_j = A_2;
 
