@@ -452,6 +452,16 @@ namespace Security.Tests.P015Editor
                 Assert.Equal("TODO", rule.Items[0].SubPatternArray[0].Words[0]);
                 Assert.Equal(0, rule.Items[0].TokenIndex);
                 Assert.Equal("-- x", rule.GetRegex().Match("SELECT 1 -- x").Value);
+                // The rule's expression follows a pattern that changed and told it so, and a
+                // change of its case setting, which the notice keeps.
+                rule.Items[0].AlternativeArray = new[] { "REM[^\\n]*" };
+                ((IHighlightRule)rule).Build();
+                Assert.Equal("REM x", rule.GetRegex().Match("SELECT 1 REM x").Value);
+                rule.CaseSensitive = true;
+                Assert.False(rule.GetRegex().IsMatch("rem x"));
+                ((IHighlightRule)rule).Build();
+                Assert.True(rule.CaseSensitive);
+                Assert.False(rule.GetRegex().IsMatch("rem x"));
 
                 var host = new GridHost();
                 loaded.SettingsData = (SyntaxScheme)new VelneNo.Design.SchemeEditor().EditValue(host, host, loaded.SettingsData);

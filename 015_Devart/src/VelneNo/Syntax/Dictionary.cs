@@ -84,9 +84,8 @@ namespace VelneNo.Syntax
 
 		protected internal void SetPattern(string aPattern)
 		{
-			// Rebuilding is skipped when the text is unchanged, so a case-sensitivity change alone
-			// does not rebuild the expression if the combined text stays the same.
-			if (_word != aPattern)
+			// Rebuilding is skipped when neither the text nor the case setting changed.
+			if (_word != aPattern || ((_keyWordRegex.Options & RegexOptions.IgnoreCase) != 0) == _caseSensitive)
 			{
 				_word = aPattern;
 				// ExplicitCapture keeps unnamed parentheses inside patterns from adding groups, so
@@ -137,12 +136,11 @@ namespace VelneNo.Syntax
 		#region event handlers
 		
 		/// <summary>
-		/// Forces case sensitivity off, which rebuilds the expression only when it was previously
-		/// on.
+		/// Rebuilds the expression from the current patterns, keeping the case setting.
 		/// </summary>
 		public virtual void Refresh()
 		{
-			CaseSensitive = false;
+			UpdateKeyWordRegex();
 		}
 
 		void IHighlightRule.Build()
