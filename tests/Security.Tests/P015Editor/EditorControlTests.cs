@@ -70,6 +70,24 @@ namespace Security.Tests.P015Editor
                         }
                     Assert.True(blue > 10, "keyword pixels: " + blue);
                 }
+                // Shown white space: one marker per space, also after the font grows.
+                editor.Text = "x    y";
+                editor.WhiteSpace().IsEnabled(true);
+                foreach (float size in new[] { 10f, 20f })
+                {
+                    editor.Font = new Font("Courier New", size);
+                    using (var bitmap = new Bitmap(form.ClientSize.Width, form.ClientSize.Height))
+                    {
+                        editor.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+                        Point from = editor.TextToScreen(4, 0), to = editor.TextToScreen(5, 0);
+                        int ink = 0;
+                        for (int x = from.X; x < to.X; x++)
+                            for (int y = from.Y; y < from.Y + editor.Painter().LineHeight; y++)
+                                if (bitmap.GetPixel(x, y).GetBrightness() < 0.9f)
+                                    ink++;
+                        Assert.True(ink > 0, "no marker in the last space at " + size + "pt");
+                    }
+                }
             }
         }
 

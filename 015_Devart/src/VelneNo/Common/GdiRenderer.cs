@@ -439,9 +439,7 @@ namespace VelneNo.Common
         }
 
         /// <summary>
-        /// The array is shared and only grows. A larger request refills it with the new width, but
-        /// a smaller one returns the old array and keeps its old values, so callers must not rely
-        /// on the width of an array they reused.
+        /// The array is shared and only grows; every request fills it with the width asked for.
         /// </summary>
         protected internal int[] GetWidthBuffer(int size, int width)
         {
@@ -454,9 +452,9 @@ namespace VelneNo.Common
                 this.ClearWidthBuffer();
                 this.widthBufferSize = size;
                 this.widthBuffer = new int[this.widthBufferSize];
-                for (int index = 0; index < this.widthBufferSize; ++index)
-                    this.widthBuffer[index] = width >= 0 ? width : this.CharWidth;
             }
+            for (int index = 0; index < this.widthBufferSize; ++index)
+                this.widthBuffer[index] = width >= 0 ? width : this.CharWidth;
             return this.widthBuffer;
         }
 
