@@ -70,6 +70,24 @@ namespace Security.Tests.P015Editor
                         }
                     Assert.True(blue > 10, "keyword pixels: " + blue);
                 }
+                // Shown white space: one marker per space, also after the font grows.
+                editor.Text = "x    y";
+                editor.WhiteSpace().IsEnabled(true);
+                foreach (float size in new[] { 10f, 20f })
+                {
+                    editor.Font = new Font("Courier New", size);
+                    using (var bitmap = new Bitmap(form.ClientSize.Width, form.ClientSize.Height))
+                    {
+                        editor.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+                        Point from = editor.TextToScreen(4, 0), to = editor.TextToScreen(5, 0);
+                        int ink = 0;
+                        for (int x = from.X; x < to.X; x++)
+                            for (int y = from.Y; y < from.Y + editor.Painter().LineHeight; y++)
+                                if (bitmap.GetPixel(x, y).GetBrightness() < 0.9f)
+                                    ink++;
+                        Assert.True(ink > 0, "no marker in the last space at " + size + "pt");
+                    }
+                }
             }
         }
 
@@ -139,6 +157,36 @@ namespace Security.Tests.P015Editor
                 Assert.True(Key(editor, Keys.End));
                 Assert.True(editor.Scrolling().get_Column() > 0);
                 Assert.Equal(editor.Scrolling().get_Column(), across.Value);
+            }
+        }
+
+        // Plain text (no parser) in a proportional font: a span is measured from the column it
+        // starts at, and word wrap breaks the line where the view ends.
+        [Fact]
+        public void PlainTextIsMeasuredFromTheColumnAskedAndWrapsThere()
+        {
+            using (var form = new Form())
+            {
+                var editor = new ChartModel { Dock = DockStyle.Fill, Font = new Font("DejaVu Sans", 10f) };
+                form.ClientSize = new Size(300, 200);
+                form.Controls.Add(editor);
+                editor.Text = new string('i', 40) + new string('W', 40);
+                form.Show();
+                Application.DoEvents();
+                var host = (IRenderHost)editor;
+                int narrow = host.MeasureSpan(0, 0, 10);
+                int wide = host.MeasureSpan(0, 40, 10);
+                Assert.True(wide > narrow, narrow + " / " + wide);
+                int count;
+                Assert.Equal(wide, host.MeasureSpanOut(0, 40, -1, wide, out count, true));
+                Assert.Equal(10, count);
+                // Wrapped, no row is wider than the view: the rows take at least the whole
+                // line's width.
+                int whole = host.MeasureSpan(0, 0, 80);
+                editor.SetWordWrap(true);
+                Application.DoEvents();
+                int rows = editor.DisplayLines().GetCount();
+                Assert.True(rows * ((TextBuffer)editor.DisplayLines()).get_Zoom() >= whole, rows + " rows for " + whole);
             }
         }
 
@@ -332,6 +380,11 @@ namespace Security.Tests.P015Editor
                 manager.GetType().GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(manager, null);
                 Assert.False(bar.Visible);
                 Assert.Equal(bounds, bar.Bounds);
+                // A manager with no view takes an offset as the vertical one does: nothing to notify.
+                var unhosted = new RichTextScrollManager(null);
+                unhosted.set_VerticalOffset(3);
+                unhosted.set_HorizontalOffset(3);
+                Assert.Equal(unhosted.get_VerticalOffset(), unhosted.get_HorizontalOffset());
             }
         }
 
@@ -349,6 +402,17 @@ namespace Security.Tests.P015Editor
                 settings.RemoveProvider(editor);
                 Assert.False(editor.ShowLineNumbers());
                 Assert.Equal(8, editor.IndentSize());
+
+                // The ruler's settings saved in a memento come back after a change.
+                var ruler = (RulerStyle)editor.Margin();
+                ruler.Position = 100;
+                ruler.Dashes = new[] { 4, 8 };
+                object saved = ruler.CreateMemento();
+                ruler.Position = 60;
+                ruler.Dashes = new[] { 2 };
+                ruler.RestoreMemento(saved);
+                Assert.Equal(100, ruler.Position);
+                Assert.Equal(new[] { 4, 8 }, ruler.Dashes);
 
                 var flags = new FlagEnumDialog();
                 flags.SetValue(AnchorStyles.Top | AnchorStyles.Left);
@@ -406,6 +470,16 @@ namespace Security.Tests.P015Editor
                 Assert.Equal("TODO", rule.Items[0].SubPatternArray[0].Words[0]);
                 Assert.Equal(0, rule.Items[0].TokenIndex);
                 Assert.Equal("-- x", rule.GetRegex().Match("SELECT 1 -- x").Value);
+                // The rule's expression follows a pattern that changed and told it so, and a
+                // change of its case setting, which the notice keeps.
+                rule.Items[0].AlternativeArray = new[] { "REM[^\\n]*" };
+                ((IHighlightRule)rule).Build();
+                Assert.Equal("REM x", rule.GetRegex().Match("SELECT 1 REM x").Value);
+                rule.CaseSensitive = true;
+                Assert.False(rule.GetRegex().IsMatch("rem x"));
+                ((IHighlightRule)rule).Build();
+                Assert.True(rule.CaseSensitive);
+                Assert.False(rule.GetRegex().IsMatch("rem x"));
 
                 var host = new GridHost();
                 loaded.SettingsData = (SyntaxScheme)new VelneNo.Design.SchemeEditor().EditValue(host, host, loaded.SettingsData);
