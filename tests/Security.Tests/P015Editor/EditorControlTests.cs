@@ -413,6 +413,29 @@ namespace Security.Tests.P015Editor
                 ruler.RestoreMemento(saved);
                 Assert.Equal(100, ruler.Position);
                 Assert.Equal(new[] { 4, 8 }, ruler.Dashes);
+                // So do the braces', the links', the selection's and the document's.
+                var braces = (BracketPaintSettings)editor.Braces();
+                var links = (HyperTextSettings)editor.HyperText();
+                var selection = (SelectionController)editor.Selection();
+                var document = (TextEditor)editor.Source();
+                braces.SetPaintFontStyle(FontStyle.Italic);
+                links.set_FontStyle(FontStyle.Bold);
+                selection.SetCommandForeColor(Color.Red);
+                document.ReadOnly = true;
+                object[] mementos = { braces.CreateMemento(), links.CreateMemento(), selection.CreateMemento(), document.CreateMemento() };
+                braces.SetPaintFontStyle(FontStyle.Underline);
+                links.set_FontStyle(FontStyle.Italic);
+                selection.SetCommandForeColor(Color.Blue);
+                document.ReadOnly = false;
+                braces.RestoreMemento(mementos[0]);
+                links.RestoreMemento(mementos[1]);
+                selection.RestoreMemento(mementos[2]);
+                document.RestoreMemento(mementos[3]);
+                Assert.Equal(FontStyle.Italic, braces.TextFontStyle());
+                Assert.Equal(FontStyle.Bold, links.get_FontStyle());
+                Assert.Equal(Color.Red, selection.CommandForeColor());
+                Assert.True(document.ReadOnly);
+                Assert.Equal("SELECT 1 FROM dual", editor.Text);
 
                 var flags = new FlagEnumDialog();
                 flags.SetValue(AnchorStyles.Top | AnchorStyles.Left);

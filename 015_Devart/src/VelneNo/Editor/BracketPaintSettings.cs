@@ -304,7 +304,9 @@ namespace VelneNo.Editor {
 		/// Возвращает объект со всеми настройками.
 		/// </summary>
 		public object CreateMemento() {
-			return new BracketPaintMemento(this);
+			BracketPaintMemento memento = new BracketPaintMemento(this);
+			memento.Load();
+			return memento;
 		}
 
 		/// <summary>

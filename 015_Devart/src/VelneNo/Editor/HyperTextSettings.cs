@@ -292,7 +292,9 @@ namespace VelneNo.Editor {
 		/// Создает объект с текущими настройками.
 		/// </summary>
 		public object CreateMemento() {
-			return new FontStyleProxy(this);
+			FontStyleProxy memento = new FontStyleProxy(this);
+			memento.Load();
+			return memento;
 		}
 
 		/// <summary>

@@ -3571,7 +3571,9 @@ namespace VelneNo.Editor
 
 		public object CreateMemento()
 		{
-			return new SelectionMemento(this);
+			SelectionMemento memento = new SelectionMemento(this);
+			memento.Load();
+			return memento;
 		}
 
 		public void RestoreMemento(object memento)

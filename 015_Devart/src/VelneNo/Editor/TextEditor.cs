@@ -4202,7 +4202,9 @@ namespace VelneNo.Editor
 
 		public virtual object CreateMemento()
 		{
-			return new EditorMemento(this);
+			EditorMemento memento = new EditorMemento(this);
+			memento.Load();
+			return memento;
 		}
 
 		public virtual void RestoreMemento(object memento)
