@@ -436,6 +436,24 @@ namespace Security.Tests.P015Editor
                 Assert.Equal(Color.Red, selection.CommandForeColor());
                 Assert.True(document.ReadOnly);
                 Assert.Equal("SELECT 1 FROM dual", editor.Text);
+                // And the styles list's, the scroller's and the gutter's saved states.
+                var styles = (SeriesList)editor.LexStyles();
+                var scroller = (RichTextScrollManager)editor.Scrolling();
+                var gutter = (GutterControl)editor.Gutter();
+                styles.AddSeries(new ColorStyle(editor));
+                scroller.set_FallbackExtent(300);
+                gutter.SetPadding(9);
+                int count = styles.Count;
+                object[] states = { styles.SaveState(), scroller.SaveState(), gutter.SaveState() };
+                styles.Clear();
+                scroller.set_FallbackExtent(400);
+                gutter.SetPadding(2);
+                styles.RestoreState(states[0]);
+                scroller.RestoreState(states[1]);
+                gutter.RestoreState(states[2]);
+                Assert.Equal(count, styles.Count);
+                Assert.Equal(300, scroller.get_FallbackExtent());
+                Assert.Equal(9, gutter.GetPadding());
 
                 var flags = new FlagEnumDialog();
                 flags.SetValue(AnchorStyles.Top | AnchorStyles.Left);

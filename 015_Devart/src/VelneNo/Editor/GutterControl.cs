@@ -2531,7 +2531,9 @@ internal class GutterControl : IGutter
 	{
 		// The returned object is meant to be passed back to RestoreState, which casts it to
 		// StyleSettings.
-		return new StyleSettings(this);
+		StyleSettings state = new StyleSettings(this);
+		state.Load();
+		return state;
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]

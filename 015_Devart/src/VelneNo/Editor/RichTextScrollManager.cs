@@ -1286,7 +1286,9 @@ namespace VelneNo.Editor
         [SpecialName]
         public object SaveState()
         {
-            return new EditorViewProxy(this);
+            EditorViewProxy saver = new EditorViewProxy(this);
+            saver.Load();
+            return saver;
         }
 
         [SpecialName]

@@ -97,11 +97,13 @@ namespace VelneNo.Editor
 		}
 
 		/// <summary>
-		/// The snapshot holds this list but captures nothing until Capture is called.
+		/// The snapshot captures the list's current styles.
 		/// </summary>
 		public object SaveState()
 		{
-			return new SeriesListState(this);
+			SeriesListState state = new SeriesListState(this);
+			state.Capture();
+			return state;
 		}
 
 		public void RestoreState(object state)
