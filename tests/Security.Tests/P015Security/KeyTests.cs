@@ -58,6 +58,8 @@ namespace Security.Tests.P015Security
         pubKey.VerifyPadded(expected, new SHA1CryptoServiceProvider().ComputeHash(Message));
         Assert.Throws<PkiException>(() => pubKey.VerifyPadded(expected, new SHA1CryptoServiceProvider().ComputeHash(Encoding.ASCII.GetBytes("other"))));
         Assert.ThrowsAny<Exception>(() => PemKeyParser.ParsePrivateKey(Encoding.ASCII.GetBytes("-----BEGIN CERTIFICATE-----\nAAAA\n-----END CERTIFICATE-----")));
+        // the private key blob's size: the framework's blob of this key is as long
+        Assert.Equal((uint)fw.ExportCspBlob(true).Length, PemKeyParser.BuildBlockA(1024).Word16Value);
       }
       finally { Directory.Delete(dir, true); }
     }
@@ -101,6 +103,9 @@ namespace Security.Tests.P015Security
       pub.Verify(fw.CreateSignature(hash), hash);
       sig[5] ^= 1;
       Assert.Throws<PkiException>(() => pub.Verify(sig, hash));
+      // the DSA key blob's sizes, private and public
+      Assert.Equal((uint)fw.ExportCspBlob(true).Length, PemKeyParser.BuildBlockB(1024).Field15Value);
+      Assert.Equal((uint)fw.ExportCspBlob(false).Length, PemKeyParser.BuildBlockB(1024).Field16Value);
       // a new key takes its primes and x from a cryptographic source
       using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
       {

@@ -437,7 +437,7 @@ namespace Devart.Security
       state.Word6Value = size >> 4;
       state.Word7Value = size >> 3;
 
-      state.Word16Value = first + second + state.Word1Value + state.Word2Value + state.Word3Value + state.Word12Value + state.Word5Value + state.Word6Value + state.Word7Value;
+      state.Word16Value = first + second + state.Word1Value + state.Word2Value + state.Word3Value + state.Word4Value + state.Word5Value + state.Word6Value + state.Word7Value;
       state.Word17Value = first + second + state.Word1Value;
 
       uint current = first;
@@ -469,8 +469,8 @@ namespace Devart.Security
       header.Field5Value = 4;
       header.Field6Value = 20;
 
-      header.Field15Value = first + second - header.Field0Value + header.Field1Value + header.Field2Value + header.Field3Value + header.Field5Value + header.Field6Value;
-      header.Field16Value = first + second - header.Field0Value + header.Field1Value + header.Field2Value + header.Field4Value + header.Field5Value + header.Field6Value;
+      header.Field15Value = first + second + header.Field0Value + header.Field1Value + header.Field2Value + header.Field3Value + header.Field5Value + header.Field6Value;
+      header.Field16Value = first + second + header.Field0Value + header.Field1Value + header.Field2Value + header.Field4Value + header.Field5Value + header.Field6Value;
 
       uint current = first;
 
