@@ -163,6 +163,44 @@ namespace Security.Tests.P015Security
       Assert.Equal("open failed", sink.openError);
     }
 
+    class BrokenWire : TransportBase
+    {
+      public BrokenWire() : base(null) { }
+      internal override bool HasData { get { return false; } }
+      internal override void WriteByte(byte value) { throw new IOException("Broken pipe"); }
+      internal override void Write(byte[] buffer, int offset, int count) { throw new IOException("Broken pipe"); }
+      internal override void Flush() { }
+      internal override void Close() { }
+    }
+
+    class Tunnel : Devart.Common.NetSocket
+    {
+      public Tunnel(Devart.Common.SshChannelStream stream) : base("127.0.0.1", 1) { channel = stream; }
+    }
+
+    // The server's open confirmation makes a forwarded or an exec channel ready (the reply comes as
+    // the session hands it on). When the connection then breaks, a write through the tunnel fails
+    // with the error of its last attempt.
+    [Fact]
+    public void AConfirmedChannelIsReadyAndAWriteItCannotSendFails()
+    {
+      foreach (SshChannelType type in new[] { SshChannelType.DirectTcpip, SshChannelType.Exec })
+      {
+        var sink = new Devart.Common.SshChannelStream.ChannelBuffer();
+        var session = new SshSession(new SessionConfig(), sink, "", "");
+        var channel = new SshChannel(session, sink, type);
+        var reply = new MpintWriter();
+        reply.Put(7);
+        reply.Put(65536);
+        reply.Put(32768);
+        channel.HandlePacket(sink, PacketTypeSsh2.CHANNEL_OPEN_CONFIRMATION, reply.Buffer.Length, new SshDataReader(reply.Buffer), true);
+        Assert.True(sink.IsOpen(), type + " channel not ready");
+        session.Transport = new BrokenWire();
+        Stream stream = new Tunnel(new Devart.Common.SshChannelStream(null, channel)).GetStream();
+        Assert.Equal("Broken pipe", Assert.Throws<IOException>(() => stream.Write(new byte[] { 1, 2, 3 }, 0, 3)).Message);
+      }
+    }
+
     [Fact]
     public void ForwardsAChannelThroughTheTunnelWithAPrivateKey()
     {

@@ -170,7 +170,7 @@ namespace Devart.Common
     /// <param name="count">The number of bytes to write.</param>
     protected override void WriteBytes(byte[] buffer, int offset, int count) {
       // Up to three send attempts, 10 ms apart. The loop stops at the first send that returns
-      // without throwing.
+      // without throwing; the third failure is thrown to the caller.
       int tryCount = 3;
       int tryTimeoutMs = 10;
       if (channel != null) {
@@ -178,6 +178,8 @@ namespace Devart.Common
           try {
             channel.Write(buffer, offset, count);
           } catch {
+            if (i == tryCount - 1)
+              throw;
             System.Threading.Thread.Sleep(tryTimeoutMs);
             continue; // next attempt 
           }

@@ -20,7 +20,7 @@ namespace Devart.Security.Ssh
                     initialState = 1;
                     break;
                 case SshChannelType.Exec:
-                    initialState = 3;
+                    initialState = 1;
                     break;
                 default:
                     initialState = type != SshChannelType.Session ? 0 : 1;
@@ -190,7 +190,7 @@ namespace Devart.Security.Ssh
                     HandleDirectOpenReply(sink, packetType, packet, fromReceiver);
                     return;
                 }
-                if (TransportContext == SshChannelType.Session)
+                if (TransportContext == SshChannelType.Session || TransportContext == SshChannelType.Exec)
                 {
                     HandleSessionOpenReply(sink, packetType, packet, fromReceiver);
                     return;
