@@ -57,6 +57,15 @@ namespace Security.Tests.P011
 				insert.Parameters.Add(parameter);
 				insert.ExecuteNonQuery();
 				Assert.Equal(names, new OracleCommand("SELECT propertynames FROM profile_blob", conn).ExecuteScalar());
+
+				// A Guid with no value goes in as NULL.
+				new OracleCommand("CREATE TABLE profile_raw (userid RAW(16))", conn).ExecuteNonQuery();
+				var insertId = new OracleCommand("INSERT INTO profile_raw (userid) VALUES (:userid)", conn);
+				var id = new OracleParameter { ParameterName = "userid" };
+				new Profiles().Bind(id, DbType.Guid, null);
+				insertId.Parameters.Add(id);
+				insertId.ExecuteNonQuery();
+				Assert.Equal(1m, new OracleCommand("SELECT COUNT(*) FROM profile_raw WHERE userid IS NULL", conn).ExecuteScalar());
 			}
 		}
 	}

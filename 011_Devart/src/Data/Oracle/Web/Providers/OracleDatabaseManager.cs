@@ -278,12 +278,11 @@ namespace Devart.Data.Oracle.Web.Providers
                 break;
             }
 
-            // Unlike the null-checked versions, this one always casts the value, so a null Guid
-            // value throws here.
+            // The value is assigned even when it is null; a null Guid value stays null.
             switch (dbType)
             {
             case DbType.Guid:
-                orParameter.Value = ((Guid)value).ToByteArray();
+                orParameter.Value = value == null ? null : ((Guid)value).ToByteArray();
                 break;
             default:
                 orParameter.Value = value;
@@ -340,7 +339,7 @@ namespace Devart.Data.Oracle.Web.Providers
             switch (dbType)
             {
             case DbType.Guid:
-                orParameter.Value = ((Guid)value).ToByteArray();
+                orParameter.Value = value == null ? null : ((Guid)value).ToByteArray();
                 break;
             default:
                 orParameter.Value = value;

@@ -68,11 +68,11 @@ namespace Devart.Data.Oracle.Web.Providers
                     orParameter.DbType = dbType;
                     break;
             }
-            // The value is assigned even when it is null. A null Guid value makes the cast throw.
+            // The value is assigned even when it is null; a null Guid value stays null.
             switch (dbType)
             {
                 case DbType.Guid:
-                    orParameter.Value = ((Guid)value).ToByteArray();
+                    orParameter.Value = value == null ? null : ((Guid)value).ToByteArray();
                     break;
                 default:
                     orParameter.Value = value;
