@@ -654,7 +654,8 @@ public class ShowFigure : System.Windows.Forms.UserControl
 			// offset 2.
 			if(figure.SdoElemInfo.Length==0 && figure.SdoOrdinate.Length==0 && figure.SdoPoint!=null)
 			{
-				figure.SdoGType=(decimal)gtype;
+				// A second point makes a multipoint (5), another kind a collection (4).
+				figure.SdoGType=figure.GetGType()%4==gtype%100 ? gtype+4 : gtype-gtype%100+4;
 				figure.SdoSrid=0;
 				Point3D p=figure.SdoPoint;
 				figure.SdoElemInfo=new decimal[6];
@@ -683,6 +684,9 @@ public class ShowFigure : System.Windows.Forms.UserControl
 					ElemInfo[len]=figure.SdoOrdinate.Length;
 					ElemInfo[len+1]=type1;
 					ElemInfo[len+2]=type2;
+					// One more element of the figure's kind gives its multi type (point 1 -> 5,
+					// line 2 -> 6, polygon 3 -> 7), of another kind a collection (4).
+					figure.SdoGType=figure.GetGType()%4==gtype%100 ? gtype+4 : gtype-gtype%100+4;
 					if(bPol)
 						isPolinom=true;
 				}
@@ -701,8 +705,8 @@ public class ShowFigure : System.Windows.Forms.UserControl
 			figure.SdoSrid=0;
 			figure.SdoPoint=null;
 			figure.SdoElemInfo=new decimal[3];
-			// The first figure always starts at offset 0. GType is taken from the first figure and
-			// is not updated later, except on the point-only path.
+			// The first figure always starts at offset 0 and gives the GType; each element added
+			// later updates it.
 			ElemInfo[0]=0;ElemInfo[1]=type1;ElemInfo[2]=type2;
 			figure.SdoOrdinate=new decimal[arrayLength];
 			for(int i=0;i<arrayLength;i++)

@@ -84,6 +84,19 @@ namespace Security.Tests.P024
         SdoGeometry edited = figure.Figure;
         Assert.Equal(new decimal[] { 1, 1, 1, 3, 2, 1, 7, 1003, 1, 15, 2, 1 }, edited.SdoElemInfo);
         Assert.Equal(18, edited.SdoOrdinate.Length);
+
+        // Cleared, then a point and a line, each chosen from the menu a right click brings back:
+        // the two kinds make a collection (GTYPE 2004).
+        mouseDown.Invoke(figure, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 100, 200, 0) });
+        figure.ContextMenu.MenuItems[7].PerformClick();
+        figure.ContextMenu.MenuItems[0].PerformClick();
+        mouseDown.Invoke(figure, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 100, 200, 0) });
+        mouseDown.Invoke(figure, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 100, 200, 0) });
+        figure.ContextMenu.MenuItems[1].PerformClick();
+        mouseDown.Invoke(figure, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 100, 200, 0) });
+        mouseDown.Invoke(figure, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 300, 100, 0) });
+        Assert.Equal(new decimal[] { 1, 1, 1, 3, 2, 1 }, figure.Figure.SdoElemInfo);
+        Assert.Equal(2004m, figure.Figure.SdoGType);
       }
     }
 
