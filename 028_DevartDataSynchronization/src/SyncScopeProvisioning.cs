@@ -34,6 +34,9 @@ namespace Devart.Data.Synchronization
     /// </summary>
     protected SyncScopeProvisioning()
     {
+      // Without a connection the sync connection wraps none; Tables starts empty.
+      this.syncConnection = CreateSyncConnection(null);
+      tables = new SyncTableProvisioningCollection();
     }
 
     /// <summary>
