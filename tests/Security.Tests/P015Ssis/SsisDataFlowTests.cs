@@ -118,9 +118,9 @@ namespace Security.Tests.P015Ssis
     }
 
     /// <summary>A destination on the flow writing into table, each input column mapped to the table's column of its name.</summary>
-    private ComponentMetaData AddDestination(DataFlow flow, ComponentMetaData source, string table)
+    private ComponentMetaData AddDestination(DataFlow flow, ComponentMetaData source, string table, OracleDestination component = null)
     {
-      ComponentMetaData destination = (ComponentMetaData)flow.Add(new OracleDestination());
+      ComponentMetaData destination = (ComponentMetaData)flow.Add(component ?? new OracleDestination());
       IDTSInput100 input = destination.InputCollection[0];
       flow.Connect(source.OutputCollection[0], input);
       destination.RuntimeConnectionCollection[0].ConnectionManager = source.RuntimeConnectionCollection[0].ConnectionManager;
@@ -181,6 +181,64 @@ namespace Security.Tests.P015Ssis
       Dictionary<string, object> bad = Assert.Single(flow.RowsAt(destination.OutputCollection[0]));
       Assert.Equal(1, bad["ErrorCode"]);
       Assert.Equal("2=two,3=THREE", contents());
+
+      // A bulk insert whose loader refuses a row when it is added: the buffer is then inserted row by
+      // row, and the rows the loader held before the refused one go in once.
+      Execute("CREATE TABLE SSIS_LOAD (ID NUMBER(5), NAME VARCHAR2(20) NOT NULL)", "DELETE FROM SSIS_IN",
+        "INSERT INTO SSIS_IN VALUES (1, 'one')", "INSERT INTO SSIS_IN VALUES (2, NULL)", "INSERT INTO SSIS_IN VALUES (3, 'three')");
+      flow = new DataFlow();
+      source = AddSource(flow, "SELECT ID, NAME FROM SSIS_IN ORDER BY ID");
+      destination = AddDestination(flow, source, "SSIS_LOAD", new CheckingDestination());
+      destination.InputCollection[0].ErrorRowDisposition = DTSRowDisposition.RD_RedirectRow;
+      flow.Execute();
+      Assert.Equal(2, Convert.ToInt32(Assert.Single(flow.RowsAt(destination.OutputCollection[0]))["ID"]));
+      Assert.Equal("1=one,3=three", string.Join(",", Query("SELECT ID, NAME FROM SSIS_LOAD ORDER BY ID").Select(r => Convert.ToInt32(r[0]) + "=" + r[1])));
+    }
+
+    /// <summary>A destination whose loader holds the rows until EndLoad and refuses, when it is added, a row with no NAME.</summary>
+    private class CheckingDestination : OracleDestination
+    {
+      protected override Devart.Common.Loader initializeLoader()
+      {
+        return new CheckingLoader((OracleConnection)connection, Table);
+      }
+    }
+
+    private class CheckingLoader : Devart.Common.Loader
+    {
+      private readonly OracleConnection connection;
+      private readonly string table;
+      private readonly Dictionary<string, object> current = new Dictionary<string, object>();
+      private readonly List<object[]> rows = new List<object[]>();
+
+      public CheckingLoader(OracleConnection connection, string table)
+      {
+        this.connection = connection;
+        this.table = table;
+      }
+
+      public override void BeginLoad() { rows.Clear(); }
+
+      public override void SetValue(string columnName, object value) { current[columnName] = value; }
+
+      public override void Add()
+      {
+        if (current["NAME"] == null)
+          throw new ArgumentException("NAME takes a value.");
+        rows.Add(new[] { current["ID"], current["NAME"] });
+      }
+
+      public override void EndLoad()
+      {
+        foreach (object[] row in rows)
+        {
+          OracleCommand insert = new OracleCommand("INSERT INTO " + table + " (ID, NAME) VALUES (:id, :name)", connection);
+          insert.Parameters.Add("id", row[0]);
+          insert.Parameters.Add("name", row[1]);
+          insert.ExecuteNonQuery();
+        }
+        rows.Clear();
+      }
     }
 
     [Fact]

@@ -714,10 +714,14 @@ namespace Devart.SSIS.Common
 					} catch {
 						// The buffer is rewound and the loader drained before rethrowing, so that
 						// a retry by FailoverCall, or the single-insert fallback, starts again
-						// from row 0.
+						// from row 0. Before that fallback the pending rows are dropped (Start
+						// begins afresh) rather than flushed, so none goes in twice.
 						buffer.CurrentRow = 0;
 						try {
-							loader.Flush();
+							if (UseSingleInsertsIfBulkFailed && input.ErrorRowDisposition == DTSRowDisposition.RD_RedirectRow)
+								loader.Start();
+							else
+								loader.Flush();
 						} catch { }
 						throw;
 					}

@@ -887,9 +887,14 @@ namespace Devart.SSIS.Common
                   buffer.CurrentRow = 0;
                   try
                   {
-                      // Closes the load before rethrowing. An error here is dropped so the
-                      // original exception is kept.
-                      loader.EndLoad();
+                      // Closes the load before rethrowing. When the single-insert pass is to replay
+                      // the buffer from row 0, the rows still pending are dropped (BeginLoad starts
+                      // the load afresh) rather than written, so none goes in twice. An error here
+                      // is dropped so the original exception is kept.
+                      if (UseSingleInsertsIfBulkFailed && (input.ErrorRowDisposition == DTSRowDisposition.RD_RedirectRow))
+                          loader.BeginLoad();
+                      else
+                          loader.EndLoad();
                   }
                   catch
                   {
