@@ -134,7 +134,8 @@ namespace Security.Tests.P004
     }
 
     // EndsWith compares the last occurrence of the suffix (INSTR searching from the end) with the
-    // end position; Within asks whether the first value is inside, or covered by, the second.
+    // end position; a contains test written as IndexOf(..) > 0 becomes LIKE, where a % or _ of the
+    // text matches itself; Within asks whether the first value is inside, or covered by, the second.
     [Fact]
     public void EndsWithAndSpatialWithinTestTheRightRelationship()
     {
@@ -142,6 +143,10 @@ namespace Security.Tests.P004
       DbCommand command = CreateCommand(dept.Project(DbExpressionBuilder.NewRow(new[] {
         new KeyValuePair<string, DbExpression>("E", EdmFunctions.EndsWith(dept.Variable.Property("DNAME"), DbExpression.FromString("ES"))) })));
       Assert.Equal("SELECT CASE WHEN INSTR(\"Extent1\".\"DNAME\", N'ES') > 0 AND INSTR(\"Extent1\".\"DNAME\", N'ES', -1) = LENGTH(\"Extent1\".\"DNAME\") - LENGTH(N'ES') + 1 THEN 1 ELSE 0 END AS \"E\" FROM \"SCOTT\".\"DEPT\" \"Extent1\"",
+        Text(command));
+      DbExpressionBinding contains = Dept().Scan().BindAs("Extent1");
+      command = CreateCommand(contains.Filter(EdmFunctions.IndexOf(contains.Variable.Property("DNAME"), DbExpression.FromString("5%_OFF")).GreaterThan(DbExpression.FromInt32(0))));
+      Assert.Equal("SELECT \"Extent1\".\"DEPTNO\", \"Extent1\".\"DNAME\" FROM \"SCOTT\".\"DEPT\" \"Extent1\" WHERE \"Extent1\".\"DNAME\" LIKE N'%5/%/_OFF%' ESCAPE '/'",
         Text(command));
       var types = Manifest.GetStoreTypes();
       EdmProperty id = EdmProperty.Create("ID", TypeUsage.CreateDefaultTypeUsage(types.Single(t => t.Name == "int")));

@@ -2183,6 +2183,14 @@ namespace System.Data.Common.CommandTrees
         string value = con.Value as string;
         if (!string.IsNullOrEmpty(value))
         {
+          // Wildcards in the searched text match themselves, escaped as the manifest escapes a
+          // LIKE argument.
+          char escapeChar;
+          if (GetProviderServices().SupportsEscapingLikeArgument(out escapeChar) && GetProviderServices().EscapeLikeArgument(value) != value)
+          {
+            value = GetProviderServices().EscapeLikeArgument(value);
+            escape = ConstantExpression.Create(escapeChar.ToString(), PrimitiveTypeKind.String, GetProviderServices().DefaultSize, typeof(string));
+          }
           switch (likeType)
           {
             case LikeType.StartsWith:
