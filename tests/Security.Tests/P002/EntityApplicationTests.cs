@@ -321,16 +321,7 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
       // A TIMESTAMP WITH TIME ZONE column, mapped to the DateTime that the manifest's GetEdmType gives it.
       public IEnumerable<string> TimeZoneColumn(ObjectContext context)
       {
-        string csdl = Csdl.Replace("<Property Name=\"Loc\"", "<Property Name=\"Hired\" Type=\"DateTime\" /><Property Name=\"Loc\"");
-        string ssdl = Ssdl.Replace("<Property Name=\"LOC\"", "<Property Name=\"HIRED\" Type=\"TIMESTAMP WITH TIME ZONE\" /><Property Name=\"LOC\"");
-        string msl = Msl.Replace("<ScalarProperty Name=\"Loc\"", "<ScalarProperty Name=\"Hired\" ColumnName=\"HIRED\" /><ScalarProperty Name=\"Loc\"");
-        var conceptual = new EdmItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(csdl)) });
-        var store = new StoreItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(ssdl)) });
-        var workspace = new MetadataWorkspace();
-        workspace.RegisterItemCollection(conceptual);
-        workspace.RegisterItemCollection(store);
-        workspace.RegisterItemCollection(new System.Data.Mapping.StorageMappingItemCollection(conceptual, store, new[] { System.Xml.XmlReader.Create(new StringReader(msl)) }));
-        using (var connection = new EntityConnection(workspace, ((EntityConnection)context.Connection).StoreConnection))
+        using (EntityConnection connection = WithHired(context, "TIMESTAMP WITH TIME ZONE"))
         {
           connection.Open();
           EntityCommand command = connection.CreateCommand();
@@ -339,6 +330,32 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
             while (reader.Read())
               yield return reader.GetString(0) + " " + reader.GetDateTime(1).ToString("yyyy-MM-dd HH:mm");
         }
+      }
+
+      // The SQL of the hour, minute and second of a DATE column (the stand-in has no TO_TIMESTAMP to run it).
+      public IEnumerable<string> DatePartsSql(ObjectContext context)
+      {
+        using (EntityConnection connection = WithHired(context, "DATE"))
+        {
+          EntityCommand command = connection.CreateCommand();
+          command.CommandText = "SELECT Hour(d.Hired), Minute(d.Hired), Second(d.Hired) FROM ScottEntities.Depts AS d";
+          yield return command.ToTraceString();
+        }
+      }
+
+      /// <summary>The model with a DateTime property Hired over a HIRED column of the given store type.</summary>
+      private static EntityConnection WithHired(ObjectContext context, string storeType)
+      {
+        string csdl = Csdl.Replace("<Property Name=\"Loc\"", "<Property Name=\"Hired\" Type=\"DateTime\" /><Property Name=\"Loc\"");
+        string ssdl = Ssdl.Replace("<Property Name=\"LOC\"", "<Property Name=\"HIRED\" Type=\"" + storeType + "\" /><Property Name=\"LOC\"");
+        string msl = Msl.Replace("<ScalarProperty Name=\"Loc\"", "<ScalarProperty Name=\"Hired\" ColumnName=\"HIRED\" /><ScalarProperty Name=\"Loc\"");
+        var conceptual = new EdmItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(csdl)) });
+        var store = new StoreItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(ssdl)) });
+        var workspace = new MetadataWorkspace();
+        workspace.RegisterItemCollection(conceptual);
+        workspace.RegisterItemCollection(store);
+        workspace.RegisterItemCollection(new System.Data.Mapping.StorageMappingItemCollection(conceptual, store, new[] { System.Xml.XmlReader.Create(new StringReader(msl)) }));
+        return new EntityConnection(workspace, ((EntityConnection)context.Connection).StoreConnection);
       }
 
       public IEnumerable<string> DirectAggregates(ObjectContext context)
@@ -467,6 +484,15 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
       Execute("DROP TABLE DEPT", "CREATE TABLE DEPT (DEPTNO NUMBER(10) PRIMARY KEY, DNAME VARCHAR2(14), HIRED TIMESTAMP WITH TIME ZONE, LOC VARCHAR2(13))",
         "INSERT INTO DEPT VALUES (30, 'SALES', TO_DATE('2020-01-02 03:04', 'YYYY-MM-DD HH24:MI'), 'CHICAGO')");
       Assert.Equal(new[] { "SALES 2020-01-02 03:04" }, Run("TimeZoneColumn"));
+    }
+
+    // Oracle takes HOUR, MINUTE and SECOND only from a timestamp: a DATE value goes through TO_TIMESTAMP.
+    [Fact]
+    public void HourMinuteAndSecondOfADateColumnAreTakenFromATimestamp()
+    {
+      string sql = Run("DatePartsSql").Single();
+      Assert.All(new[] { "HOUR", "MINUTE", "SECOND" }, part =>
+        Assert.Contains("EXTRACT(" + part + " FROM (TO_TIMESTAMP(TO_CHAR(\"Extent1\".HIRED, 'yyyy-mm-dd hh24:mi:ss'), 'yyyy-mm-dd hh24:mi:ss')))", sql));
     }
 
     [Fact]

@@ -420,7 +420,7 @@ namespace Devart.Data.Oracle.Entity
 
       // Oracle allows EXTRACT of HOUR, MINUTE and SECOND only from TIMESTAMP values, not from
       // DATE. Those parts round-trip the value through TO_CHAR and TO_TIMESTAMP unless the type is
-      // known to be DateTime.
+      // known to be Time (an interval).
       bool toTimestamp;
       switch (datepart)
       {
@@ -436,7 +436,7 @@ namespace Devart.Data.Oracle.Entity
           var primitiveType = dateTimeExpression.ToSql();
           // An unknown type (null) also takes the conversion path.
           toTimestamp = primitiveType == null ||
-                         primitiveType.PrimitiveTypeKind != PrimitiveKind.DateTime;
+                         primitiveType.PrimitiveTypeKind != PrimitiveKind.Time;
           result.AppendFragment(datepart);
           break;
         default:
