@@ -489,12 +489,15 @@ namespace Devart.Data.Oracle.Entity
       throw Error();
     }
     
-    [EdmFunction("Devart.Data.Oracle", "ATAN2")]
+    /// <summary>
+    /// ATAN2 takes two operands; of one, y, the result is ATAN2(y, 1), which is ATAN(y).
+    /// </summary>
+    [EdmFunction("Devart.Data.Oracle", "ATAN")]
     public static decimal? Atan2(decimal? arg) {
       throw Error();
     }
     
-    [EdmFunction("Devart.Data.Oracle", "ATAN2")]
+    [EdmFunction("Devart.Data.Oracle", "ATAN")]
     public static decimal? Atan2(double? arg) {
       throw Error();
     }
@@ -827,7 +830,7 @@ namespace Devart.Data.Oracle.Entity
     }
     
     [EdmFunction("Devart.Data.Oracle", "FROM_TZ")]
-    public static DateTime? FromTz(DateTime? arg0, string arg1) {
+    public static DateTimeOffset? FromTz(DateTime? arg0, string arg1) {
       throw Error();
     }
     
@@ -1027,17 +1030,17 @@ namespace Devart.Data.Oracle.Entity
     }
     
     [EdmFunction("Devart.Data.Oracle", "TO_TIMESTAMP_TZ")]
-    public static DateTime? ToTimestampTz(string value) {
+    public static DateTimeOffset? ToTimestampTz(string value) {
       throw Error();
     }
     
     [EdmFunction("Devart.Data.Oracle", "TO_TIMESTAMP_TZ")]
-    public static DateTime? ToTimestampTz(string value, string format) {
+    public static DateTimeOffset? ToTimestampTz(string value, string format) {
       throw Error();
     }
     
     [EdmFunction("Devart.Data.Oracle", "TO_TIMESTAMP_TZ")]
-    public static DateTime? ToTimestampTz(string value, string format, string nlsparam) {
+    public static DateTimeOffset? ToTimestampTz(string value, string format, string nlsparam) {
       throw Error();
     }
     

@@ -281,6 +281,9 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
         foreach (string name in depts.Where(d => OracleFunctions.Like(d.Dname, "AC%")).Select(d => d.Dname))
           yield return "like " + name;
         yield return "max " + depts.GroupBy(d => 1).Select(g => OracleAggregateFunctions.Max(g.Select(d => (decimal)d.Deptno))).Single();
+        yield return "offset " + ((ObjectQuery)depts.Select(d => OracleFunctions.ToTimestampTz(d.Dname, "YYYY-MM-DD TZH:TZM"))).GetResultType().EdmType.Name;
+        foreach (decimal? atan in depts.OrderBy(d => d.Deptno).Select(d => OracleFunctions.Atan2((decimal?)d.Deptno)))
+          yield return "atan " + Math.Round(atan.Value, 4).ToString(System.Globalization.CultureInfo.InvariantCulture);
       }
 
       public IEnumerable<string> EndsWithParameter(ObjectContext context)
@@ -450,7 +453,7 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
     [Fact]
     public void FunctionsOf003BecomeOracleFunctions()
     {
-      Assert.Equal(new[] { "length 7", "like ACCOUNTING", "max 30" }, Run("Functions"));
+      Assert.Equal(new[] { "length 7", "like ACCOUNTING", "max 30", "offset DateTimeOffset", "atan 1.4711", "atan 1.5375" }, Run("Functions"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("LENGTH(\"Extent1\".LOC)") && q.Contains("LOWER(\"Extent1\".DNAME)"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("WHERE \"Extent1\".DNAME LIKE 'AC%'"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("MAX("));

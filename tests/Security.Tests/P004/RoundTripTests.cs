@@ -73,8 +73,24 @@ namespace Security.Tests.P004
         {
           var depts = ((IObjectContextAdapter)context).ObjectContext.CreateObjectSet<Dept>();
           return new[] { ((ObjectQuery)depts.Select(d => OracleFunctions.RegexpSubstr(d.Dname, "S."))).GetResultType().EdmType.Name,
-            ((ObjectQuery)depts.Select(d => OracleFunctions.RegexpReplace(d.Dname, "S", "s"))).GetResultType().EdmType.Name };
+            ((ObjectQuery)depts.Select(d => OracleFunctions.RegexpReplace(d.Dname, "S", "s"))).GetResultType().EdmType.Name,
+            ((ObjectQuery)depts.Select(d => OracleFunctions.ToTimestampTz(d.Dname))).GetResultType().EdmType.Name,
+            ((ObjectQuery)depts.Select(d => OracleFunctions.ToTimestampTz(d.Dname, "YYYY-MM-DD HH24:MI TZH:TZM"))).GetResultType().EdmType.Name,
+            ((ObjectQuery)depts.Select(d => OracleFunctions.ToTimestampTz(d.Dname, "YYYY-MM-DD HH24:MI TZH:TZM", "NLS_DATE_LANGUAGE = AMERICAN"))).GetResultType().EdmType.Name,
+            ((ObjectQuery)depts.Select(d => OracleFunctions.FromTz(OracleFunctions.Sysdate(), "+05:00"))).GetResultType().EdmType.Name };
         }
+      }
+
+      public string[] Atan2OfOneOperand(string connectionString)
+      {
+        DbConfiguration.SetConfiguration(new OracleEntityProviderServicesConfiguration());
+        Database.SetInitializer<Scott>(null);
+        var builder = new DbModelBuilder();
+        builder.Entity<Dept>();
+        DbCompiledModel model = builder.Build(new DbProviderInfo("Devart.Data.Oracle", "Oracle, 11.2.0.1")).Compile();
+        using (var context = new Scott(new OracleConnection(connectionString), model))
+          return context.Depts.Select(d => OracleFunctions.Atan2((decimal?)d.Deptno)).ToList()
+            .Concat(context.Depts.Select(d => OracleFunctions.Atan2((double?)d.Deptno)).ToList()).Select(v => Math.Round(v.Value, 4).ToString(System.Globalization.CultureInfo.InvariantCulture)).ToArray();
       }
     }
 
@@ -105,8 +121,9 @@ namespace Security.Tests.P004
       }
     }
 
-    // REGEXP_SUBSTR and REGEXP_REPLACE give text: EF joins each stub to the manifest's function
-    // and reads the column as that function's type.
+    // REGEXP_SUBSTR and REGEXP_REPLACE give text, TO_TIMESTAMP_TZ and FROM_TZ a value with its
+    // offset: EF joins each stub to the manifest's function and reads the column as that function's
+    // type. Atan2 of one operand is ATAN2(y, 1), the arctangent of y.
     [Fact]
     public void RegexpSubstrAndReplaceResultsAreText()
     {
@@ -114,7 +131,15 @@ namespace Security.Tests.P004
       try
       {
         var application = (Application)domain.CreateInstanceAndUnwrap(typeof(Application).Assembly.FullName, typeof(Application).FullName);
-        Assert.Equal(new[] { "String", "String" }, application.RegexpResultTypes(server.ConnectionString()));
+        Assert.Equal(new[] { "String", "String", "DateTimeOffset", "DateTimeOffset", "DateTimeOffset", "DateTimeOffset" }, application.RegexpResultTypes(server.ConnectionString()));
+        using (var server = new OracleServerFixture())
+        using (var connection = new OracleConnection(server.ConnectionString()))
+        {
+          connection.Open();
+          foreach (string sql in new[] { "CREATE TABLE DEPT (DEPTNO NUMBER(2) PRIMARY KEY, DNAME VARCHAR2(14))", "INSERT INTO DEPT VALUES (1, 'ONE')" })
+            new OracleCommand(sql, connection).ExecuteNonQuery();
+          Assert.Equal(new[] { "0.7854", "0.7854" }, application.Atan2OfOneOperand(server.ConnectionString()));
+        }
       }
       finally
       {

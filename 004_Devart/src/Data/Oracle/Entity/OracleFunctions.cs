@@ -602,13 +602,16 @@ namespace Devart.Data.Oracle.Entity
       throw OracleFunctions.NotSupported();
     }
 
-    [DbFunction("Devart.Data.Oracle", "ATAN2")]
+    /// <summary>
+    /// ATAN2 takes two operands; of one, y, the result is ATAN2(y, 1), which is ATAN(y).
+    /// </summary>
+    [DbFunction("Devart.Data.Oracle", "ATAN")]
     public static Decimal? Atan2(Decimal? arg)
     {
       throw OracleFunctions.NotSupported();
     }
 
-    [DbFunction("Devart.Data.Oracle", "ATAN2")]
+    [DbFunction("Devart.Data.Oracle", "ATAN")]
     public static Decimal? Atan2(double? arg)
     {
       throw OracleFunctions.NotSupported();
@@ -1007,7 +1010,7 @@ namespace Devart.Data.Oracle.Entity
     }
 
     [DbFunction("Devart.Data.Oracle", "FROM_TZ")]
-    public static DateTime? FromTz(DateTime? arg0, string arg1)
+    public static DateTimeOffset? FromTz(DateTime? arg0, string arg1)
     {
       throw OracleFunctions.NotSupported();
     }
@@ -1245,19 +1248,19 @@ namespace Devart.Data.Oracle.Entity
     }
 
     [DbFunction("Devart.Data.Oracle", "TO_TIMESTAMP_TZ")]
-    public static DateTime? ToTimestampTz(string value)
+    public static DateTimeOffset? ToTimestampTz(string value)
     {
       throw OracleFunctions.NotSupported();
     }
 
     [DbFunction("Devart.Data.Oracle", "TO_TIMESTAMP_TZ")]
-    public static DateTime? ToTimestampTz(string value, string format)
+    public static DateTimeOffset? ToTimestampTz(string value, string format)
     {
       throw OracleFunctions.NotSupported();
     }
 
     [DbFunction("Devart.Data.Oracle", "TO_TIMESTAMP_TZ")]
-    public static DateTime? ToTimestampTz(string value, string format, string nlsparam)
+    public static DateTimeOffset? ToTimestampTz(string value, string format, string nlsparam)
     {
       throw OracleFunctions.NotSupported();
     }
