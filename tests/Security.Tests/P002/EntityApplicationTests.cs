@@ -281,6 +281,9 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
         foreach (string name in depts.Where(d => OracleFunctions.Like(d.Dname, "AC%")).Select(d => d.Dname))
           yield return "like " + name;
         yield return "max " + depts.GroupBy(d => 1).Select(g => OracleAggregateFunctions.Max(g.Select(d => (decimal)d.Deptno))).Single();
+        yield return "offset " + ((ObjectQuery)depts.Select(d => OracleFunctions.ToTimestampTz(d.Dname, "YYYY-MM-DD TZH:TZM"))).GetResultType().EdmType.Name;
+        foreach (decimal? atan in depts.OrderBy(d => d.Deptno).Select(d => OracleFunctions.Atan2((decimal?)d.Deptno)))
+          yield return "atan " + Math.Round(atan.Value, 4).ToString(System.Globalization.CultureInfo.InvariantCulture);
       }
 
       public IEnumerable<string> EndsWithParameter(ObjectContext context)
@@ -321,16 +324,7 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
       // A TIMESTAMP WITH TIME ZONE column, mapped to the DateTime that the manifest's GetEdmType gives it.
       public IEnumerable<string> TimeZoneColumn(ObjectContext context)
       {
-        string csdl = Csdl.Replace("<Property Name=\"Loc\"", "<Property Name=\"Hired\" Type=\"DateTime\" /><Property Name=\"Loc\"");
-        string ssdl = Ssdl.Replace("<Property Name=\"LOC\"", "<Property Name=\"HIRED\" Type=\"TIMESTAMP WITH TIME ZONE\" /><Property Name=\"LOC\"");
-        string msl = Msl.Replace("<ScalarProperty Name=\"Loc\"", "<ScalarProperty Name=\"Hired\" ColumnName=\"HIRED\" /><ScalarProperty Name=\"Loc\"");
-        var conceptual = new EdmItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(csdl)) });
-        var store = new StoreItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(ssdl)) });
-        var workspace = new MetadataWorkspace();
-        workspace.RegisterItemCollection(conceptual);
-        workspace.RegisterItemCollection(store);
-        workspace.RegisterItemCollection(new System.Data.Mapping.StorageMappingItemCollection(conceptual, store, new[] { System.Xml.XmlReader.Create(new StringReader(msl)) }));
-        using (var connection = new EntityConnection(workspace, ((EntityConnection)context.Connection).StoreConnection))
+        using (EntityConnection connection = WithHired(context, "TIMESTAMP WITH TIME ZONE"))
         {
           connection.Open();
           EntityCommand command = connection.CreateCommand();
@@ -339,6 +333,32 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
             while (reader.Read())
               yield return reader.GetString(0) + " " + reader.GetDateTime(1).ToString("yyyy-MM-dd HH:mm");
         }
+      }
+
+      // The SQL of the hour, minute and second of a DATE column (the stand-in has no TO_TIMESTAMP to run it).
+      public IEnumerable<string> DatePartsSql(ObjectContext context)
+      {
+        using (EntityConnection connection = WithHired(context, "DATE"))
+        {
+          EntityCommand command = connection.CreateCommand();
+          command.CommandText = "SELECT Hour(d.Hired), Minute(d.Hired), Second(d.Hired) FROM ScottEntities.Depts AS d";
+          yield return command.ToTraceString();
+        }
+      }
+
+      /// <summary>The model with a DateTime property Hired over a HIRED column of the given store type.</summary>
+      private static EntityConnection WithHired(ObjectContext context, string storeType)
+      {
+        string csdl = Csdl.Replace("<Property Name=\"Loc\"", "<Property Name=\"Hired\" Type=\"DateTime\" /><Property Name=\"Loc\"");
+        string ssdl = Ssdl.Replace("<Property Name=\"LOC\"", "<Property Name=\"HIRED\" Type=\"" + storeType + "\" /><Property Name=\"LOC\"");
+        string msl = Msl.Replace("<ScalarProperty Name=\"Loc\"", "<ScalarProperty Name=\"Hired\" ColumnName=\"HIRED\" /><ScalarProperty Name=\"Loc\"");
+        var conceptual = new EdmItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(csdl)) });
+        var store = new StoreItemCollection(new[] { System.Xml.XmlReader.Create(new StringReader(ssdl)) });
+        var workspace = new MetadataWorkspace();
+        workspace.RegisterItemCollection(conceptual);
+        workspace.RegisterItemCollection(store);
+        workspace.RegisterItemCollection(new System.Data.Mapping.StorageMappingItemCollection(conceptual, store, new[] { System.Xml.XmlReader.Create(new StringReader(msl)) }));
+        return new EntityConnection(workspace, ((EntityConnection)context.Connection).StoreConnection);
       }
 
       public IEnumerable<string> DirectAggregates(ObjectContext context)
@@ -433,7 +453,7 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
     [Fact]
     public void FunctionsOf003BecomeOracleFunctions()
     {
-      Assert.Equal(new[] { "length 7", "like ACCOUNTING", "max 30" }, Run("Functions"));
+      Assert.Equal(new[] { "length 7", "like ACCOUNTING", "max 30", "offset DateTimeOffset", "atan 1.4711", "atan 1.5375" }, Run("Functions"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("LENGTH(\"Extent1\".LOC)") && q.Contains("LOWER(\"Extent1\".DNAME)"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("WHERE \"Extent1\".DNAME LIKE 'AC%'"));
       Assert.Contains(Sent("SELECT"), q => q.Contains("MAX("));
@@ -467,6 +487,15 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
       Execute("DROP TABLE DEPT", "CREATE TABLE DEPT (DEPTNO NUMBER(10) PRIMARY KEY, DNAME VARCHAR2(14), HIRED TIMESTAMP WITH TIME ZONE, LOC VARCHAR2(13))",
         "INSERT INTO DEPT VALUES (30, 'SALES', TO_DATE('2020-01-02 03:04', 'YYYY-MM-DD HH24:MI'), 'CHICAGO')");
       Assert.Equal(new[] { "SALES 2020-01-02 03:04" }, Run("TimeZoneColumn"));
+    }
+
+    // Oracle takes HOUR, MINUTE and SECOND only from a timestamp: a DATE value goes through TO_TIMESTAMP.
+    [Fact]
+    public void HourMinuteAndSecondOfADateColumnAreTakenFromATimestamp()
+    {
+      string sql = Run("DatePartsSql").Single();
+      Assert.All(new[] { "HOUR", "MINUTE", "SECOND" }, part =>
+        Assert.Contains("EXTRACT(" + part + " FROM (TO_TIMESTAMP(TO_CHAR(\"Extent1\".HIRED, 'yyyy-mm-dd hh24:mi:ss'), 'yyyy-mm-dd hh24:mi:ss')))", sql));
     }
 
     [Fact]
