@@ -438,8 +438,10 @@ FROM (SELECT v.CatalogName, v.SchemaName, v.Name, c.Name AS ColumnName, c.Ordina
     [Fact]
     public void ConfigSectionOptionsChangeTheSql()
     {
-      string section = "<Devart.Data.Oracle.Entity><Workarounds IgnoreSchemaName=\"true\" /><QueryOptions CaseInsensitiveComparison=\"true\" /></Devart.Data.Oracle.Entity>";
-      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING<SALES", "matched 1, with % 0, ending YORK 1", "ACCOUNTING" }, Run("Query", section));
+      string section = "<Devart.Data.Oracle.Entity><Workarounds IgnoreSchemaName=\"true\" /><QueryOptions CaseInsensitiveComparison=\"true\" NoEscapeLike=\"true\" /></Devart.Data.Oracle.Entity>";
+      Assert.Equal(new[] { "30 SALES CHICAGO", "10 ACCOUNTING NEW YORK", "ACCOUNTING<SALES", "matched 1, with % 2, ending YORK 1", "ACCOUNTING" }, Run("Query", section));
+      // NoEscapeLike: the text's % stays a wildcard (every row matches), with no escape.
+      Assert.Contains(Sent("SELECT"), q => q.Contains("\"Extent1\".LOC LIKE '%%%'") && !q.Contains("ESCAPE"));
       string[] queries = Sent("SELECT \"Extent1\"");
       Assert.Equal(3, queries.Length);
       Assert.All(queries, q => Assert.Contains("FROM DEPT \"Extent1\"", q));

@@ -1316,8 +1316,9 @@ namespace System.Data.Common.CommandTrees
                 // pattern is wrapped in Concat calls with a "%" constant instead.
                 if (!string.IsNullOrEmpty(text))
                 {
-                    // Wildcards in the searched text match themselves, escaped with '~'.
-                    if (text.IndexOfAny(new[] { '%', '_', '~' }) >= 0)
+                    // Wildcards in the searched text match themselves, escaped with '~', unless
+                    // NoEscapeLike (UseAliases) leaves the text as it is.
+                    if (!ComponentRegistry.GenerationOptions.UseAliases() && text.IndexOfAny(new[] { '%', '_', '~' }) >= 0)
                     {
                         text = text.Replace("~", "~~").Replace("%", "~%").Replace("_", "~_");
                         escape = ConstantExpression.Create("~", PrimitiveKind.String, constant.GetFlags(), typeof(string));
