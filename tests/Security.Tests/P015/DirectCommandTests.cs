@@ -85,6 +85,9 @@ namespace Security.Tests.P015
           Assert.False(reader.Read());
         }
 
+        var comment = new OracleCommand("SELECT NAME FROM T_STMT\n-- read by the nightly job\tat 02:30\nWHERE ID = :id", connection);
+        comment.Parameters.Add(new OracleParameter("id", 2));
+        Assert.Equal("TWO", comment.ExecuteScalar());
         var positional = new OracleCommand("SELECT NAME FROM T_STMT WHERE ID = :anything", connection) { PassParametersByName = false };
         positional.Parameters.Add(new OracleParameter("p1", 2));
         Assert.Equal("TWO", positional.ExecuteScalar());

@@ -134,9 +134,8 @@ namespace Devart.Data.Oracle
                 char ch = text[position];
                 switch (ch)
                 {
-                    // Only tab and LF end a "--" comment, so with CRLF line endings the LF still
-                    // closes it.
-                    case '\t':
+                    // Only LF ends a "--" comment, so with CRLF line endings the LF still closes
+                    // it.
                     case '\n':
                         lineComment = false;
                         break;
