@@ -266,6 +266,12 @@ END CUR_PKG;", connection).ExecuteNonQuery();
         Assert.Equal(2, table.Update());
         Assert.Equal("b,c", string.Join(",", new OracleCommand("SELECT NAME FROM T_ODT ORDER BY ID", connection).ExecuteScalar(), new OracleCommand("SELECT NAME FROM T_ODT WHERE ID = 2", connection).ExecuteScalar()));
       }
+      // A table on a closed connection opens it for the read and closes it again, also when the select fails.
+      using (var closed = new OracleConnection(server.ConnectionString()))
+      {
+        Assert.Throws<OracleException>(() => new OracleDataTable("SELECT ID, NAME FROM T_ODT_MISSING", closed).Open());
+        Assert.Equal(ConnectionState.Closed, closed.State);
+      }
     }
 
     [Fact]

@@ -140,6 +140,13 @@ namespace Devart.Common
         }
         return command.ExecuteReader(opened ? CommandBehavior.CloseConnection : CommandBehavior.Default);
       }
+      catch
+      {
+        // No reader came back to close the connection opened here.
+        if (!nonQuery && opened)
+          connection.Close();
+        throw;
+      }
       finally
       {
         if (nonQuery && opened)

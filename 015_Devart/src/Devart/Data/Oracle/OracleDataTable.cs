@@ -929,16 +929,20 @@ namespace Devart.Data.Oracle
         correctBehavior = CommandBehavior.CloseConnection;
       }
       // Paging is handed to the command, so the reader returns only the requested range.
-      OracleDataReader reader = ((OracleCommand)command).InternalExecuteQuery(correctBehavior, startRecord, maxRecords);
-      reader.SetSafeMaxLength(this.innerStreamingGettingMode);
-      reader.SetExtendedInfo(true);
+      OracleDataReader reader = null;
       try
       {
+        reader = ((OracleCommand)command).InternalExecuteQuery(correctBehavior, startRecord, maxRecords);
+        reader.SetSafeMaxLength(this.innerStreamingGettingMode);
+        reader.SetExtendedInfo(true);
         return Fill(reader, startRecord, maxRecords);
       }
       finally
       {
-        reader.Close();
+        if (reader != null)
+          reader.Close();
+        else if (correctBehavior == CommandBehavior.CloseConnection)
+          command.Connection.Close();
       }
     }
 
