@@ -1,3 +1,4 @@
+using Devart.Common;
 using Devart.Data.Oracle;
 using Xunit;
 
@@ -29,6 +30,19 @@ namespace Security.Tests.P015
         connection.Close();
         trace.Dispose();
         Assert.Null(trace.Connection);
+        Assert.Equal(new[] { DbMonitorEventType.Disconnect, DbMonitorEventType.Disconnect }, new[] { MonitorHookTests.Read(reader).Kind, MonitorHookTests.Read(reader).Kind });
+
+        // The default options also time the statements, and a dump file size is set: both for this session only.
+        connection.Open();
+        MonitorHookTests.Read(reader);
+        MonitorHookTests.Read(reader);
+        trace = new OracleTrace(connection) { DumpFileSize = 1024 };
+        trace.EnableTrace();
+        Assert.Equal("ALTER SESSION SET timed_statistics = TRUE", MonitorHookTests.Read(reader).Text);
+        Assert.Equal("ALTER SESSION SET max_dump_file_size = 1024", MonitorHookTests.Read(reader).Text);
+        Assert.Equal("ALTER SESSION SET EVENTS '10046 trace name context forever, level 1'", MonitorHookTests.Read(reader).Text);
+        connection.Close();
+        trace.Dispose();
       });
     }
   }

@@ -181,9 +181,9 @@ namespace Devart.Data.Oracle
       CheckConnection();
       string sql;
       if (enabled)
-        sql = "ALTER SYSTEM SET timed_statistics = TRUE";
+        sql = "ALTER SESSION SET timed_statistics = TRUE";
       else
-        sql = "ALTER SYSTEM SET timed_statistics = FALSE";
+        sql = "ALTER SESSION SET timed_statistics = FALSE";
       new OracleCommand(sql, connection).ExecuteNonQuery();
     }
 
@@ -201,9 +201,9 @@ namespace Devart.Data.Oracle
         CheckConnection();
         string sql;
         if (size == OracleTrace.UnlimitedDumpFileSize)
-          sql = "ALTER SYSTEM SET max_dump_file_size = UNLIMITED";
+          sql = "ALTER SESSION SET max_dump_file_size = UNLIMITED";
         else
-          sql = "ALTER SYSTEM SET max_dump_file_size = " + size.ToString();
+          sql = "ALTER SESSION SET max_dump_file_size = " + size.ToString();
         new OracleCommand(sql, connection).ExecuteNonQuery();
       }
     }
