@@ -155,14 +155,14 @@ namespace Devart.Data.Oracle
         if (reader.Read())
         {
           spid = reader.GetString(0);
-          traceId = reader.GetString(1);
+          traceId = reader.GetValue(1) as string;
           if (traceId == null)
             traceId = "";
         }
       }
 
-      cmd.CommandText = "SELECT value FROM v$parameter WHERE name = 'service_names'";
-      string serviceName = (string)cmd.ExecuteScalar();
+      cmd.CommandText = "SELECT value FROM v$parameter WHERE name = 'instance_name'";
+      string instanceName = (string)cmd.ExecuteScalar();
 
       cmd.CommandText = "SELECT value FROM v$parameter WHERE name = 'user_dump_dest'";
       string dumpDirectory = (string)cmd.ExecuteScalar();
@@ -173,7 +173,7 @@ namespace Devart.Data.Oracle
         fileNameFormat = fileNameFormat.Replace("{_TRACEID}", "_{2}");
       else
         fileNameFormat = fileNameFormat.Replace("{_TRACEID}", "{2}");
-      return dumpDirectory + @"\" + string.Format(fileNameFormat, serviceName.ToLower(CultureInfo.InvariantCulture), spid, traceId.ToLower(CultureInfo.InvariantCulture));
+      return dumpDirectory + @"\" + string.Format(fileNameFormat, instanceName.ToLower(CultureInfo.InvariantCulture), spid, traceId.ToLower(CultureInfo.InvariantCulture));
     }
 
     private void SetTimedStatistics(bool enabled)
