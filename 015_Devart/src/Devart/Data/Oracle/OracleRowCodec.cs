@@ -804,10 +804,7 @@ namespace Devart.Data.Oracle
                                                     }
                                                     else if (parameter.BufferSize >= 2)
                                                     {
-                                                        // The decoded value is cut to 16 bits before the
-                                                        // range check, so a larger magnitude wraps instead
-                                                        // of throwing.
-                                                        uint magnitude = (ushort)OracleNumber2.b(this.scratch, 0, length, out sign);
+                                                        uint magnitude = OracleNumber2.b(this.scratch, 0, length, out sign);
                                                         if (magnitude > 32767u)
                                                         {
                                                             throw new OverflowException("Value was either too large or too small for an Int16.");
@@ -826,7 +823,7 @@ namespace Devart.Data.Oracle
                                                     }
                                                     else
                                                     {
-                                                        uint magnitude = (ushort)OracleNumber2.b(this.scratch, 0, length, out sign);
+                                                        uint magnitude = OracleNumber2.b(this.scratch, 0, length, out sign);
                                                         if (magnitude > 127u)
                                                         {
                                                             throw new OverflowException("Value was either too large or too small for an Int8.");
