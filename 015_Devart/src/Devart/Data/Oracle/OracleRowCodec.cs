@@ -1592,9 +1592,7 @@ namespace Devart.Data.Oracle
                                 case 110:
                                     {
                                         data = (byte[])this.objectValues[dataOffset];
-                                        // Unlike code 108, a null entry in objectValues is not
-                                        // handled here.
-                                        length = data.Length;
+                                        length = ((data == null) ? 0 : data.Length);
                                         break;
                                     }
                                 case 187:
