@@ -85,6 +85,9 @@ namespace Security.Tests.P015
           Assert.False(reader.Read());
         }
 
+        var comment = new OracleCommand("SELECT NAME FROM T_STMT\n-- read by the nightly job\tat 02:30\nWHERE ID = :id", connection);
+        comment.Parameters.Add(new OracleParameter("id", 2));
+        Assert.Equal("TWO", comment.ExecuteScalar());
         var positional = new OracleCommand("SELECT NAME FROM T_STMT WHERE ID = :anything", connection) { PassParametersByName = false };
         positional.Parameters.Add(new OracleParameter("p1", 2));
         Assert.Equal("TWO", positional.ExecuteScalar());
@@ -262,6 +265,12 @@ END CUR_PKG;", connection).ExecuteNonQuery();
         table.Rows.Add(2, "c");
         Assert.Equal(2, table.Update());
         Assert.Equal("b,c", string.Join(",", new OracleCommand("SELECT NAME FROM T_ODT ORDER BY ID", connection).ExecuteScalar(), new OracleCommand("SELECT NAME FROM T_ODT WHERE ID = 2", connection).ExecuteScalar()));
+      }
+      // A table on a closed connection opens it for the read and closes it again, also when the select fails.
+      using (var closed = new OracleConnection(server.ConnectionString()))
+      {
+        Assert.Throws<OracleException>(() => new OracleDataTable("SELECT ID, NAME FROM T_ODT_MISSING", closed).Open());
+        Assert.Equal(ConnectionState.Closed, closed.State);
       }
     }
 
