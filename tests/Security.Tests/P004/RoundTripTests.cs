@@ -42,7 +42,8 @@ namespace Security.Tests.P004
 
     public class Application : MarshalByRefObject
     {
-      public string[] Run(string connectionString, bool codeBased = true)
+      /// <summary>The Scott context over the stand-in, with the provider registered in code unless codeBased is false.</summary>
+      private static Scott Open(string connectionString, bool codeBased = true)
       {
         if (codeBased)
           DbConfiguration.SetConfiguration(new OracleEntityProviderServicesConfiguration());
@@ -50,8 +51,13 @@ namespace Security.Tests.P004
         var builder = new DbModelBuilder();
         builder.Entity<Dept>();
         DbCompiledModel model = builder.Build(new DbProviderInfo("Devart.Data.Oracle", "Oracle, 11.2.0.1")).Compile();
+        return new Scott(new OracleConnection(connectionString), model);
+      }
+
+      public string[] Run(string connectionString, bool codeBased = true)
+      {
         var lines = new List<string>();
-        using (var context = new Scott(new OracleConnection(connectionString), model))
+        using (var context = Open(connectionString, codeBased))
         {
           int deptno = 20;
           lines.AddRange(context.Depts.Where(d => d.Deptno > deptno).OrderBy(d => d.Dname).ToList().Select(d => d.Deptno + " " + d.Dname));
@@ -64,12 +70,7 @@ namespace Security.Tests.P004
 
       public string[] RegexpResultTypes(string connectionString)
       {
-        DbConfiguration.SetConfiguration(new OracleEntityProviderServicesConfiguration());
-        Database.SetInitializer<Scott>(null);
-        var builder = new DbModelBuilder();
-        builder.Entity<Dept>();
-        DbCompiledModel model = builder.Build(new DbProviderInfo("Devart.Data.Oracle", "Oracle, 11.2.0.1")).Compile();
-        using (var context = new Scott(new OracleConnection(connectionString), model))
+        using (var context = Open(connectionString))
         {
           var depts = ((IObjectContextAdapter)context).ObjectContext.CreateObjectSet<Dept>();
           return new[] { ((ObjectQuery)depts.Select(d => OracleFunctions.RegexpSubstr(d.Dname, "S."))).GetResultType().EdmType.Name,
@@ -83,12 +84,7 @@ namespace Security.Tests.P004
 
       public string[] Atan2OfOneOperand(string connectionString)
       {
-        DbConfiguration.SetConfiguration(new OracleEntityProviderServicesConfiguration());
-        Database.SetInitializer<Scott>(null);
-        var builder = new DbModelBuilder();
-        builder.Entity<Dept>();
-        DbCompiledModel model = builder.Build(new DbProviderInfo("Devart.Data.Oracle", "Oracle, 11.2.0.1")).Compile();
-        using (var context = new Scott(new OracleConnection(connectionString), model))
+        using (var context = Open(connectionString))
           return context.Depts.Select(d => OracleFunctions.Atan2((decimal?)d.Deptno)).ToList()
             .Concat(context.Depts.Select(d => OracleFunctions.Atan2((double?)d.Deptno)).ToList()).Select(v => Math.Round(v.Value, 4).ToString(System.Globalization.CultureInfo.InvariantCulture)).ToArray();
       }
